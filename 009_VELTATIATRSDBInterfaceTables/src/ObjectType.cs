@@ -1,0 +1,43 @@
+namespace VELTATIA.TRS.DB.Interface.Tables
+{
+    /// <summary> Object types. </summary>
+    public enum ObjectType
+    {
+        /// <summary> User.</summary>
+        User = 1,
+        /// <summary> Group.</summary>
+        Group = 2,
+        /// <summary> Application.</summary>
+        Application = 3,
+        /// <summary> Submission.</summary>
+        Submission = 4,
+        /// <summary> Module.</summary>
+        Module = 5,
+        /// <summary> Folder.</summary>
+        Folder = 6,
+        /// <summary> Leaf.</summary>
+        Leaf = 7,
+        /// <summary> File.</summary>
+        File = 8,
+        /// <summary> Report.</summary>
+        Report = 9,
+        /// <summary> Document.</summary>
+        Document = 10,
+        /// <summary> Page.</summary>
+        Page = 11,
+        /// <summary> Annotation.</summary>
+        Annotation = 12,
+        /// <summary> Comment.</summary>
+        Comment = 13,
+        /// <summary> Publication.</summary>
+        Publication = 14,
+        /// <summary> Volume.</summary>
+        Volume = 15,
+        /// <summary> Administration.</summary>
+        Administration = 16,
+        /// <summary> Region.</summary>
+        Region = 101,
+        /// <summary> PubExplorer.</summary>
+        PubExplorer = 102
+    }
+}

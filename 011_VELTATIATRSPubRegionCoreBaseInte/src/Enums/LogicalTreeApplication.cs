@@ -1,0 +1,9 @@
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
+{
+	public enum LogicalTreeApplication
+	{
+		All,
+		FirstLevel,
+		SpecificLevels
+	}
+}

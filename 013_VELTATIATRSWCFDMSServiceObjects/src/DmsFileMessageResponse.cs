@@ -1,0 +1,26 @@
+using VELTATIA.TRS.WCF.DMS.Domain;
+using System.ServiceModel;
+using System.Xml.Serialization;
+
+namespace VELTATIA.TRS.WCF.DMS.ServiceObjects
+{
+    /// <summary>
+    /// Message contract variant of DmsFileResponse; Result has no header or body attribute of its
+    /// own.
+    /// </summary>
+    [MessageContract]
+    public class DmsFileMessageResponse : MessageResponseBase
+    {
+        public DmsFile Result { get; set; }
+
+        public DmsFileMessageResponse() : base()
+        {
+            
+        }
+
+        public DmsFileMessageResponse(DmsFile res) : this()
+        {
+            Result = res;
+        }
+    }
+}

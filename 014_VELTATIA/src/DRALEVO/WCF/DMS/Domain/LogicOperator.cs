@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace VELTATIA.DRALEVO.WCF.DMS.Domain
+{
+    [DataContract]
+    public enum LogicOperator
+    {
+        [EnumMember]
+        And,
+        [EnumMember]
+        Or,
+        [EnumMember]
+        None
+    }
+}

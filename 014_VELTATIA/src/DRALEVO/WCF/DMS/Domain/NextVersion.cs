@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+
+namespace VELTATIA.DRALEVO.WCF.DMS.Domain
+{
+    [DataContract]
+    public enum NextVersion
+    {
+        [EnumMember]
+        Same = 0,
+        [EnumMember]
+        Minor = 1,
+        [EnumMember]
+        Major = 2
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace VELTATIA.TRS.WCF.DMS.Domain
+{
+    /// <summary>
+    /// Represents a compound document.
+    /// </summary>
+    [DataContract]
+    public class DmsCompound : DmsFile
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+
+namespace VELTATIA.TRS.WCF.DMS.Domain
+{
+    /// <summary>
+    /// Represents a folder.
+    /// </summary>
+    [DataContract(IsReference = true)]
+    public class DmsFolder : DmsFolderInfo
+    {
+    }
+}

@@ -1,0 +1,24 @@
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Base.Clone;
+using VELTATIA.TRS.eCTD.Core.Interface.Clone;
+
+namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Clones
+{
+    /// <summary>
+    /// Region submission clone; both constructors pass straight to the base clone.
+    /// </summary>
+    public class Submission : eCTD.Core.Base.Clone.Submission
+    {
+        public Submission(ISubmission coreRegionSubmission) : base(coreRegionSubmission)
+        {
+
+        }
+
+        /// <summary>
+        /// Takes the owning application along with the submission being cloned.
+        /// </summary>
+        public Submission(IApplication application, ISubmission submission) : base(application, submission)
+        {
+        }
+    }
+}

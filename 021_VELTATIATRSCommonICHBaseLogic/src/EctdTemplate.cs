@@ -1,0 +1,9 @@
+namespace VELTATIA.TRS.Common.ICH.Base.Logic
+{
+	/// <summary>
+	/// Adds nothing to the core class.
+	/// </summary>
+	public class EctdTemplate : Core.Logic.EctdTemplate
+	{
+	}
+}

@@ -1,0 +1,18 @@
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.ICH.Base.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.DB.WCF.Interface;
+using log4net;
+using IQueryable = VELTATIA.TRS.Common.Utility.Helper.IQueryable;
+
+namespace VELTATIA.TRS.Common.ICH.Base.Logic
+{
+    public abstract class ServerIchDtd : ServerIch, IServerIchDtd
+    {
+        /// <summary>
+        /// Each format version gives its own DTD version string.
+        /// </summary>
+        public abstract string IchDtdVersion { get; }
+    }
+}

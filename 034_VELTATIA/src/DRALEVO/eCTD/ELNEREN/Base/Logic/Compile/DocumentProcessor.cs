@@ -1,0 +1,15 @@
+using VELTATIA.DRALEVO.eCTD.Core.Interface;
+
+namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
+{
+    /// <summary>
+    /// ELNEREN compile document processor; all logic lives in the core base class.
+    /// </summary>
+    public class DocumentProcessor : Core.Base.Compile.DocumentProcessor
+    {
+        public DocumentProcessor(IContext context)
+            : base(context)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.DRALEVO.eCTD.Core.Interface;
+using VELTATIA.DRALEVO.eCTD.Core.Interface.Compile;
+
+namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
+{
+    /// <summary>
+    /// Abstract ELNEREN property type for compilation; concrete property kinds derive from it, and the
+    /// base holds all logic.
+    /// </summary>
+    public abstract class Property : Core.Base.Compile.Property
+    {
+        public Property(IDocContent docContent, ILeafObject leaf, ISchema schema)
+            : base(docContent, leaf, schema)
+        {
+        }
+    }
+}

@@ -1,0 +1,23 @@
+namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
+{
+    /// <summary>
+    /// Identifies the document type for the import process.
+    /// </summary>
+    public enum DocImportType
+    {
+        /// <summary>
+        /// Indicates that the canonical PDF is an input for the import process.
+        /// </summary>
+        PDF = 0,
+
+        /// <summary>
+        /// Indicates that the PDF renditions, if available, are an input for the import process.
+        /// </summary>
+        PDFRenditions = 1,
+
+        /// <summary>
+        /// Indicates that all available document renditions are an input for the import process.
+        /// </summary>
+        All = 2
+    }
+}

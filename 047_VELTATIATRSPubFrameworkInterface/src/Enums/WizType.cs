@@ -1,0 +1,43 @@
+namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
+{
+    /// <summary>
+    /// Defines a set of values used with the WizType property.
+    /// </summary>
+    public enum WizType
+    {
+        /// <summary>
+        /// Instructs a action to create a pub actions for a new publication.
+        /// </summary>
+        NewPub, // 0
+
+        /// <summary>
+        /// Instructs a action to create a pub actions with a template publication.
+        /// </summary>
+        NewPubWithTemplate, // 1
+
+        /// <summary>
+        /// Instructs a action to import an eCTD for a new publication.
+        /// </summary>
+        NewPubFromEctd, // 2
+
+        /// <summary>
+        /// Instructs a action to import an ixp/ixp3 for a publication.
+        /// </summary>
+        Import, // 3
+
+        /// <summary>
+        /// Instructs a action to set the pub actions for a publication.
+        /// </summary>
+        PubProperties, // 4
+
+        /// <summary>
+        /// Instructs a action to create a pub actions for a template publication.
+        /// </summary>
+        NewTemplate, // 5
+
+        /// <summary>
+        /// Instructs a action to create a pub actions for a copied publication.
+        /// </summary>
+        ClonedPub, // 6
+    }
+}

@@ -1,0 +1,17 @@
+using VELTATIA.DRALEVO.DMS.Cache.Interface;
+using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+using log4net;
+
+namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+{
+    /// <summary>
+    /// How cached files are compared: by metadata, by checksum, or a combination of both.
+    /// </summary>
+    public enum CompareCondition
+    {
+        Meta,
+        MD5,
+        MetaAndMD5,
+        MetaOrMD5
+    }
+}

@@ -1,0 +1,15 @@
+namespace VELTATIA.DRALEVO.DMS.Cache.Logic.ObjectCollections
+{
+    using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+
+    public class VolumeCollection : BaseCollection<Volume>
+    {
+        /// <summary>
+        /// Factory used by Select to add a missing volume under the requested name.
+        /// </summary>
+        protected override Volume CreateNewInstance(string name)
+        {
+            return new Volume(name);
+        }
+    }
+}

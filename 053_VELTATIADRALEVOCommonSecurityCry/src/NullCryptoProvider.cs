@@ -1,0 +1,27 @@
+using VELTATIA.DRALEVO.Common.Security.Interface;
+
+namespace VELTATIA.DRALEVO.Common.Security.Cryptography
+{
+  public class NullCryptoProvider : ICryptoProvider
+  {
+    public virtual byte[] Encrypt(byte[] plaintext)
+    {
+      return plaintext;
+    }
+
+    public virtual byte[] Decrypt(byte[] ciphertext)
+    {
+      return ciphertext;
+    }
+
+    public virtual string Encrypt(string plaintext)
+    {
+      return plaintext;
+    }
+
+    public virtual string Decrypt(string ciphertext)
+    {
+      return ciphertext;
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.TL;
+
+namespace VELTATIA.TRS.Common.Core.Interface
+{
+	/// <summary>
+	/// Application that owns submissions and resolves the current form of a leaf.
+	/// </summary>
+	public interface IApplication : INamedObject
+	{
+		void UpdateApplicationInfo(string name, string description);
+		System.Collections.CollectionBase Submissions{get;set;}
+		/// <summary>
+		/// Leaf IDs are preserved unless the caller passes false.
+		/// </summary>
+		ILeafObject GetModifiedLeaf(ILeafObject leaf, bool isPreserveLeafID = true);
+		ILeafObject GetModifiedLeafByHref(ILeafObject leaf);
+		ILeafObject GetLeaf(long leafNodeKey, ILeafObject refLeaf);
+		IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves, ILeafObject refLeaf);
+	}
+}

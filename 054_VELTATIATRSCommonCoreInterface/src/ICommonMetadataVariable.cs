@@ -1,0 +1,14 @@
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.TL;
+
+namespace VELTATIA.TRS.Common.Core.Interface
+{
+	public interface ICommonMetadataVariable
+	{
+		/// <summary>
+		/// Saves one metadata value for a node group at the given order.
+		/// </summary>
+		void SaveMetadata(IMetaData md, INodeGroup ng, string dataName, string newValue, long order);
+	}
+}

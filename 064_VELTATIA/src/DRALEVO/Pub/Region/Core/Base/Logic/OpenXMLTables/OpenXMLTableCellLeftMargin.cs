@@ -1,0 +1,13 @@
+using DocumentFormat.OpenXml.Wordprocessing;
+
+namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
+{
+    public class OpenXMLTableCellLeftMargin
+    {
+        public TableCellLeftMargin Handle = null;
+        public OpenXMLTableCellLeftMargin(TableCellLeftMargin leftMargin)
+        {
+            Handle = leftMargin;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
+{
+	/// <summary>
+	/// w:tblCellMar.
+	/// </summary>
+    public class WordMLTableCellMarginNode : WordMLNode
+    {
+        private WordMLTableMarginLeftNode _left;
+        #region Public Method
+
+        #endregion
+
+        #region Public properties
+
+        public new static string Tag { get { return "tblCellMar"; } }
+
+        public WordMLTableMarginLeftNode Left
+        {
+            get
+            {
+                if ( _left is null )
+                {
+                    // The left margin element is created on first access if it is missing.
+                    _left = (WordMLTableMarginLeftNode)_owner.GetChildElementWithType( typeof( WordMLTableMarginLeftNode ), _node );
+                }
+
+                return _left;
+            }
+        }
+
+        #endregion
+    }
+}

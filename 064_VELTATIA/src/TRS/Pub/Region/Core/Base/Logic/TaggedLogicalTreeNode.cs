@@ -1,0 +1,20 @@
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
+{
+    public class TaggedLogicalTreeNode : LogicalTreeNode, Interface.ITaggedLogicalTreeNode
+    {
+        #region Interface Implementation: ITaggedLogicalTreeNode
+
+        public System.Collections.Hashtable Tags { get; set; }
+        /// <summary>
+        /// Hides the base Clone, so calls through a LogicalTreeNode reference skip copying tags.
+        /// </summary>
+        public new object Clone()
+        {
+            Interface.ITaggedLogicalTreeNode node = base.Clone() as TaggedLogicalTreeNode;
+            // Shallow copy with shared tag values; a null Tags throws here.
+            node.Tags = Tags.Clone() as System.Collections.Hashtable;
+            return node;
+        }
+        #endregion
+    }
+}

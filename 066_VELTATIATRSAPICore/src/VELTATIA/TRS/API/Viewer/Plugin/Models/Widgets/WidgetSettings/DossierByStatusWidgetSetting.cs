@@ -1,0 +1,13 @@
+using VELTATIA.TRS.API.Core.Models;
+using System.ComponentModel.Composition;
+using System.Xml.Serialization;
+
+namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Widgets.WidgetSettings
+{
+    [Export(typeof(WidgetSettingModel))]
+    [XmlType("DossierByStatusWidgetSetting")]
+    public class DossierByStatusWidgetSetting : WidgetSettingModel
+    {
+        public override string RegistrationName => "viewer-dossier-by-status";
+    }
+}

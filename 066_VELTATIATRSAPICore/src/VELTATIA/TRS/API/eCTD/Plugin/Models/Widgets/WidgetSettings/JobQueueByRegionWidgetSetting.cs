@@ -1,0 +1,16 @@
+using VELTATIA.TRS.API.Core.Models;
+using System.ComponentModel.Composition;
+using System.Xml.Serialization;
+
+namespace VELTATIA.TRS.API.eCTD.Plugin.Models.Widgets.WidgetSettings
+{
+    [Export(typeof(MultiRecordsWidgetSettingModel))]
+    [XmlType("JobQueueByRegionWidgetSetting")]
+    public class JobQueueByRegionWidgetSetting : MultiRecordsWidgetSettingModel
+    {
+        public override string RegistrationName => "jobqueue-by-region";
+
+        [XmlElement("Records")]
+        public override int Records { get; set; }
+    }
+}

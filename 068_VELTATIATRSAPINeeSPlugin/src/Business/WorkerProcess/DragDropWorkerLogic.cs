@@ -1,0 +1,23 @@
+using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Pub.Main.Global.Logic;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Unity.Attributes;
+
+namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
+{
+    /// <summary>
+    /// Adds no behaviour; the base class builds the drag and drop worker.
+    /// </summary>
+    public class DragDropWorkerLogic : WorkerProcessBaseLogic
+    {
+        public override async Task<IWorkerProcess> CreateWorkerProcess(WorkerProcessModel model, CancellationToken cancelToken)
+        {
+            return await base.CreateWorkerProcess(model, cancelToken);
+        }
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess
+{
+    public class DragDropWorkerModel : WorkerProcessModel
+    {
+
+    }
+}

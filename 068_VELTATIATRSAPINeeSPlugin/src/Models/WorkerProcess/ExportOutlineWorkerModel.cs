@@ -1,0 +1,8 @@
+namespace VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess
+{
+    public class ExportOutlineWorkerModel : WorkerProcessModel
+    {
+
+
+    }
+}

@@ -1,0 +1,25 @@
+namespace VELTATIA.TRS.eCTD.Core.Base
+{
+    using VELTATIA.TRS.Common.Core.Interface;
+    using VELTATIA.TRS.Common.Packaging;
+    using VELTATIA.TRS.Common.Packaging.Logic;
+    using VELTATIA.TRS.Common.Utility.Helper;
+    using VELTATIA.TRS.Common.Win.Interface.IO;
+
+    /// <summary>
+    /// This class adds no members. Both constructors only forward to the common LifeCycleFolder
+    /// base.
+    /// </summary>
+    public abstract class LifeCycleFolder : VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder
+    {
+        public LifeCycleFolder()
+            : base()
+        {
+        }
+
+        public LifeCycleFolder(IFolderObject folder)
+            : base(folder)
+        {
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.DRALEVO.Common.ICH.Base.Interface;
+using VELTATIA.DRALEVO.Common.ELNEREN.Package.Interface;
+using VELTATIA.DRALEVO.eCTD.Core.Base;
+using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface;
+
+namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic
+{
+    /// <summary>
+    /// IchDTD client base class
+    /// </summary>
+    public abstract class ClientIchDtd : ClientIch, VELTATIA.DRALEVO.eCTD.ICH.Base.Interface.IClientIchDtd
+    {
+        /// <summary>
+        /// Gets ICH DTD version
+        /// </summary>
+        public abstract string IchDtdVersion { get; }
+
+        /// <summary>
+        /// The ICH DTD Framework Common Logic
+        /// </summary>
+        public FrameworkCommon ICHFrameworkCommonLogic { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using VELTATIA.TRS.Common.Core.Data;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// Adds no members; all behaviour comes from DBBaseFactory closed over
+    /// IDBAlternateTitleService.
+    /// </summary>
+    public class DBAlternateTitleServiceFactory : DBBaseFactory<IDBAlternateTitleService>, IDBAlternateTitleServiceFactory
+    {
+    }
+}

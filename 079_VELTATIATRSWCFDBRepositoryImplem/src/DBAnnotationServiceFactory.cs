@@ -1,0 +1,15 @@
+#region
+
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+#endregion
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// All behaviour comes from DBBaseFactory. This type only binds it to IDBAnnotationService.
+    /// </summary>
+    public class DBAnnotationServiceFactory : DBBaseFactory<IDBAnnotationService>,IDBAnnotationServiceFactory
+    {}
+}

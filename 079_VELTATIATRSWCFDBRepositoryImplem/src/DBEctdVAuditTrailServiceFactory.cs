@@ -1,0 +1,18 @@
+using System.ServiceModel;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// The body is empty; channel creation is inherited from DBBaseFactory for
+    /// IDBEctdVAuditTrailService.
+    /// </summary>
+    public class DBEctdVAuditTrailServiceFactory : DBBaseFactory<IDBEctdVAuditTrailService>, IDBEctdVAuditTrailServiceFactory
+    {
+
+
+
+    }
+
+}

@@ -1,0 +1,14 @@
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// Empty: channel creation is inherited from DBBaseFactory; gives IDBExplorerServiceFactory a
+    /// concrete type.
+    /// </summary>
+    public class DBExplorerServiceFactory : DBBaseFactory<IDBExplorerService>,
+        IDBExplorerServiceFactory
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// DBNodeServiceFactory class inherited from DBBaseFactory class
+    /// </summary>
+    public class DBNodeServiceFactory : DBBaseFactory<IDBNodeService>, IDBNodeServiceFactory
+    {
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Data;
+using System.Reflection;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using log4net;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    public class DBRegistryValueRepository : DBBaseRepository<IDBRegistryValueServiceFactory, IDBRegistryValueService>, IDBRegistryValueRepository
+    {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        public long? AddNew(VelvovoRegistryValue param)
+        {
+            IDBRegistryValueService client = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBRegistryValueRepository function: " + "AddNew"))
+            {
+                try
+                {
+                    client = DBServiceFactory.CreateChannel();
+                    return client.AddNew(param);
+                }
+                catch (Exception e)
+                {
+                    if (Log.IsErrorEnabled) Log.Error("AddNew threw exception: ", e);
+                    throw;
+                }
+                finally
+                {
+                    client?.Dispose();
+                }
+            }
+        }
+
+        public long? Update(VelvovoRegistryValue param)
+        {
+            IDBRegistryValueService client = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBRegistryValueRepository function: " + "Update"))
+            {
+                try
+                {
+                    client = DBServiceFactory.CreateChannel();
+                    return client.Update(param);
+                }
+                catch (Exception e)
+                {
+                    if (Log.IsErrorEnabled) Log.Error("Update threw exception: ", e);
+                    throw;
+                }
+                finally
+                {
+                    client?.Dispose();
+                }
+            }
+        }
+
+        public long? Delete(long param)
+        {
+            IDBRegistryValueService client = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBRegistryValueRepository function: " + "Delete"))
+            {
+                try
+                {
+                    client = DBServiceFactory.CreateChannel();
+                    return client.Delete(param);
+                }
+                catch (Exception e)
+                {
+                    if (Log.IsErrorEnabled) Log.Error("Delete threw exception: ", e);
+                    throw;
+                }
+                finally
+                {
+                    client?.Dispose();
+                }
+            }
+        }
+
+        public DataSet OpenRegistryValue()
+        {
+            IDBRegistryValueService client = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBRegistryValueRepository function: " + "OpenRegistryValue"))
+            {
+                try
+                {
+                    client = DBServiceFactory.CreateChannel();
+                    return client.OpenRegistryValue();
+                }
+                catch (Exception e)
+                {
+                    if (Log.IsErrorEnabled) Log.Error("OpenRegistryValue threw exception: ", e);
+                    throw;
+                }
+                finally
+                {
+                    client?.Dispose();
+                }
+            }
+        }
+    }
+}

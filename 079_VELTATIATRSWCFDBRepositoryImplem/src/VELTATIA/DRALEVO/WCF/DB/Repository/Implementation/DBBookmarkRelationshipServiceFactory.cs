@@ -1,0 +1,14 @@
+using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.DRALEVO.WCF.DB.Contract;
+using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// This class is empty: channel creation comes entirely from DBBaseFactory for this contract.
+    /// </summary>
+    public class DBBookmarkRelationshipServiceFactory : DBBaseFactory<IDBBookmarkRelationshipService>, IDBBookmarkRelationshipServiceFactory
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+{
+    using VELTATIA.DRALEVO.WCF.DB.Contract;
+    using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+
+    /// <summary>
+    /// Adds nothing of its own. It binds DBBaseFactory to IDBPropertyService so
+    /// IDBPropertyServiceFactory has a concrete type.
+    /// </summary>
+    public class DBPropertyServiceFactory : DBBaseFactory<IDBPropertyService>, IDBPropertyServiceFactory
+    {
+    }
+}

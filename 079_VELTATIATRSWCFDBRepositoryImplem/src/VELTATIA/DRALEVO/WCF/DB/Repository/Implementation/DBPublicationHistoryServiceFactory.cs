@@ -1,0 +1,14 @@
+namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+{
+    using VELTATIA.DRALEVO.WCF.DB.Contract;
+    using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+
+    /// <summary>
+    /// Adds nothing of its own. It binds DBBaseFactory to IDBPublicationHistoryService so
+    /// IDBPublicationHistoryServiceFactory has a concrete type.
+    /// </summary>
+    public class DBPublicationHistoryServiceFactory : DBBaseFactory<IDBPublicationHistoryService>,
+        IDBPublicationHistoryServiceFactory
+    {
+    }
+}

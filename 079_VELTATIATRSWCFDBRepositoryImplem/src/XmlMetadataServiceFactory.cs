@@ -1,0 +1,14 @@
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    /// <summary>
+    /// All channel creation comes from DBBaseFactory. This type only ties it to
+    /// IXmlMetadataServiceFactory.
+    /// </summary>
+    public class XmlMetadataServiceFactory : DBBaseFactory<IMetaDataService>, IXmlMetadataServiceFactory
+    {
+
+    }
+}

@@ -1,0 +1,15 @@
+namespace VELTATIA.DRALEVO.Common.Utility.Helper.Enums
+
+{
+	/// <summary>
+	/// The declaration order fixes the values from 0 to 4, so new members belong at the end.
+	/// </summary>
+	public enum SearchTypeEnum
+	{
+		DOCUMENTUM,
+		LISTVIEW,
+		DMS,
+		SHAREPOINT,
+		UNKNOWN
+	}
+}

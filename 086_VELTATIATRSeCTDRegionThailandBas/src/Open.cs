@@ -1,0 +1,34 @@
+using System.Net.Mime;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Errors;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface.BusinessLogic;
+using VELTATIA.TRS.Common.Security.Interface.Enums;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.eCTD.Agent.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agent;
+using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base;
+using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base.Agent;
+using VELTATIA.TRS.eCTD.Core.Interface.Package;
+using VELTATIA.TRS.eCTD.Core.Interface.Statistics;
+using VELTATIA.TRS.eCTD.Core.Interface.System.IO;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
+using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
+using VELTATIA.TRS.Job.Interface;
+using Unity.Resolution;
+using IImport = VELTATIA.TRS.eCTD.Core.Interface.Import.IImport;
+
+namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
+{
+	/// <summary>
+	/// Uses the core Open behaviour with no changes for this region.
+	/// </summary>
+	public class Open : VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Open , VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IOpen
+    {}
+}

@@ -1,0 +1,18 @@
+namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Enums
+{
+    /// <summary>
+    /// Enumeration to denote to which nodes to apply the autonumbering
+    /// </summary>
+    public enum AutoNumberApplication
+    {
+        EntirePublication,
+        /// <summary>
+        /// Applies numbering to the selected nodes and all their descendants.
+        /// </summary>
+        SelectedNodesAndAllChildren,
+        /// <summary>
+        /// Numbers the selected nodes only, treated as one level.
+        /// </summary>
+        SelectedNodesOnlyAsOneLevel
+    }
+}

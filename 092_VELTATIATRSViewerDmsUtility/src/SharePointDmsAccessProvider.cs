@@ -1,0 +1,139 @@
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Implementation.MD5;
+using VELTATIA.TRS.WCF.DMS.Utilities;
+using VELTATIA.TRS.Common.Security.Base;
+using VELTATIA.TRS.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.Entity;
+using VELTATIA.TRS.Common.Win.IO;
+using System;
+using System.Configuration;
+using System.Data;
+using System.Text.RegularExpressions;
+using VELTATIA.TRS.Viewer.Utilities.Extension;
+
+namespace VELTATIA.TRS.Viewer.DmsUtility
+{
+    /// <summary>
+    /// Provider for the collaboration portal; relative paths have their leading backslashes removed
+    /// before the base lookup.
+    /// </summary>
+    internal class SharePointDmsAccessProvider : BaseDmsAccessProvider
+    {
+        private const string SHARE_POINT_ENDPOINT = "SharePoint2013 Endpoints";
+        private const string DEFAULTVOLUMEPATHVALUE = "SharePoint2013";
+
+        public SharePointDmsAccessProvider(string cacheID, DmsCredential dmsCredential)
+            : base(cacheID, dmsCredential)
+        {
+
+        }
+
+        internal override DmsFile GetDmsFile(DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
+        {
+            // The multiContentType flag is not passed on to the base lookup.
+            return base.GetDmsFile(dmsVolume, relativePath.TrimStart('\\'), contenType);
+        }
+
+        internal override DmsVolumeType GetVolumeType(DmsVolume dmsVolume)
+        {
+            return DmsVolumeType.SharePoint;
+        }
+
+        internal override DmsVolume GetDmsVolume(string fullPath)
+        {
+            DmsVolume volume = null;
+            try
+            {
+                fullPath = GetRealFullPath(fullPath);
+
+                // Get volume name
+                string retType;
+                string volumeName;
+                string volumePath;
+                // When the endpoint cannot split the full name, the volume name is worked out from
+                // the path itself.
+                if (!this.DmsMetaRepository.SplitFullName(GetClientEndPoint(), fullPath, out retType, out volumeName, out volumePath))
+                {
+                    volumeName = GetVolumeNameByPath(fullPath);
+                }
+
+                volume = GetDmsVolumeByVolumeName(volumeName);
+            }
+            catch (Exception ex)
+            {
+                // An exception is swallowed only when a volume was already found; otherwise it is
+                // rethrown.
+                if (volume == null)
+                    throw ex;
+            }
+
+            if (volume == null)
+            {
+                throw new Exception(string.Format("Volume not found for path {0}", fullPath));
+            }
+
+            return volume;
+        }
+
+        /// <summary>
+        /// "SharePoint2013\site" gives "site"; any other number of parts returns the whole trimmed
+        /// path.
+        /// </summary>
+        private string GetVolumeNameByPath(string fullPath)
+        {
+            fullPath = fullPath.Trim(Path.DirectorySeparatorChar);
+
+            string[] tmp = fullPath.Split(Path.DirectorySeparatorChar);
+            string volumeName = (tmp.Length == 2) ? tmp[1] : fullPath;
+
+            return volumeName;
+        }
+
+        internal override DmsFolder GetDmsFolder(DmsVolume dmsVolume, string relativeFolderPath)
+        {
+            return base.GetDmsFolder(dmsVolume, relativeFolderPath.TrimStart('\\'));
+        }
+
+        internal override string GetClientEndPoint()
+        {
+            string clientEndPoint = string.Empty;
+            clientEndPoint = System.Configuration.ConfigurationManager.AppSettings[SHARE_POINT_ENDPOINT];
+            return clientEndPoint;
+        }
+
+        protected override string GetRealFullPath(string fullPath)
+        {
+            string defaultVolumePath = ViewerAppSettings.GetConfigValue<string>(DEFAULTVOLUMEPATHCONFIG, DEFAULTVOLUMEPATHVALUE);
+            // The test is on "sharepoint" alone, so any path starting with that word, in any case,
+            // is left unchanged.
+            if (!(fullPath.ToLower().StartsWith("sharepoint")))
+                return defaultVolumePath + "\\" + fullPath;
+            else
+                return fullPath;
+        }
+
+        /// <summary>
+        /// Removes every case-insensitive occurrence of parentPath, then any leading separators.
+        /// </summary>
+        internal static string GetRelativePath(string fullPath, string parentPath)
+        {
+            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
+        }
+
+        internal override DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString)
+        {
+            throw new NotSupportedException();
+        }
+
+        internal override string GetArchiveType(DmsVolumeType volumeType)
+        {
+            if (volumeType == DmsVolumeType.SharePoint)
+            {
+                return DEFAULTVOLUMEPATHVALUE;
+            }
+            return string.Empty;
+        }
+    }
+}

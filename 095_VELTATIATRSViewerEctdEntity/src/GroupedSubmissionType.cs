@@ -1,0 +1,20 @@
+using System.Runtime.Serialization;
+
+namespace VELTATIA.TRS.Viewer.Ectd.Entity
+{
+    /// <summary>
+    /// Marks a submission as standalone or as the primary or secondary part of a group.
+    /// </summary>
+    [DataContract]
+    public enum GroupedSubmissionType
+    {
+        [EnumMember]
+        Normal,
+
+        [EnumMember]
+        Primary,
+
+        [EnumMember]
+        NonPrimary
+    }
+}

@@ -1,0 +1,10 @@
+namespace VELTATIA.TRS.Viewer.Ectd.Entity
+{
+    /// <summary>
+    /// Unlike Modules, this has None and All for filtering.
+    /// </summary>
+    public enum ModuleType
+    {
+        None, All, M1, M2, M3, M4, M5
+    }
+}

@@ -1,0 +1,26 @@
+namespace VELTATIA.TRS.Viewer.Entity
+{
+    /// <summary>
+    /// 3 is unused; these values may be kept in audit records, so existing numbers must not be
+    /// reassigned.
+    /// </summary>
+    public enum ActionType
+    {
+        Login = 0,
+        Logout = 1,
+        Open = 2,
+        Add = 4,
+        Modify = 5,
+        Delete = 6,
+        Enable = 7,
+        Disable = 8,
+        Freeze = 9,
+        Unfreeze = 10,
+        Download = 11,
+        Export = 12,
+        Email = 13,
+        Scan = 14,
+        Favorite = 15,
+        SubmitToESGNextGen = 16
+    }
+}

@@ -1,0 +1,16 @@
+namespace VELTATIA.TRS.Viewer.Entity
+{
+     public enum ApplicationType
+    {
+        eCTD = 0,
+        NoneCTD = 1,
+        TMF = 2,
+        eCTD4 = 3,
+        EAEU = 4,
+        UnKnown=5,
+        /// <summary>
+        /// UnKnown and None differ: None is for TMF applications that have no PDF and no leaf.
+        /// </summary>
+        None = 6 //for TMF application which has no PDF and LEAF
+    }
+}

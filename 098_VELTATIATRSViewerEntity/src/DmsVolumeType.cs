@@ -1,0 +1,21 @@
+namespace VELTATIA.TRS.Viewer.Entity
+{
+    /// <summary>
+    /// Volume media type
+    /// </summary>
+    public enum DmsVolumeType
+    {
+        /// <summary>
+        /// Values are explicit integer codes, so adding a back end means appending a new number
+        /// rather than reordering; stored or transmitted codes would otherwise change meaning.
+        /// </summary>
+        Unknown = 0,
+        Documentum = 1,
+        FirstDoc = 2,
+        FileSystem = 3,
+        SharePoint2013 = 4,
+        TortenexVault = 5,
+        AmazonS3 = 6,
+        Cara= 7
+    };
+}

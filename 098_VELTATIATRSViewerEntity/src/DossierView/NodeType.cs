@@ -1,0 +1,25 @@
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
+{
+    public enum NodeType
+    {
+        /// <summary>
+        /// Every member has an explicit code, so new node kinds should append after 14 to keep
+        /// existing tree data valid.
+        /// </summary>
+        Submission = 0,
+        Section = 1,
+        Study = 2,
+        DocContent = 3,
+        Lable = 4,
+        Templateholder = 5,
+        NodeExtension = 6,
+        Elneren = 7,
+        Document = 8,
+        ELNERENTemplateholder = 9,
+        ELNERENContentholder = 10,
+        GroupTitle = 11,
+        MetadataHolder = 12,
+        FileTagFolder = 13,
+        PlaceHolder = 14
+    }
+}

@@ -1,0 +1,14 @@
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
+{
+    /// <summary>
+    /// None is 4, not 0, so a default value reads as NotStarted.
+    /// </summary>
+    public enum WorkflowStatusEnum
+    {
+        NotStarted = 0,
+        InReview = 1,
+        OnHold = 2,
+        Completed = 3,
+        None = 4
+    }
+}

@@ -1,0 +1,11 @@
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
+{
+    /// <summary>
+    /// Explicit codes keep recorded update origins stable.
+    /// </summary>
+    public enum WorkflowUpdateType
+    {
+        Manually = 0,
+        Automatically = 1
+    }
+}

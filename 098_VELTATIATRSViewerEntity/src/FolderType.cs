@@ -1,0 +1,12 @@
+namespace VELTATIA.TRS.Viewer.Entity
+{
+    /// <summary>
+    /// None is 2, not 0, so a default-initialised value reads as Application rather than None.
+    /// </summary>
+    public enum FolderType
+    {
+        Application = 0,
+        Submission = 1,
+        None = 2
+    };
+}

@@ -1,0 +1,18 @@
+using VELTATIA.TRS.Viewer.Entity.Application;
+using VELTATIA.TRS.Viewer.Entity.SchemaManagement;
+
+namespace VELTATIA.TRS.Viewer.Entity
+{
+    public class InvalidApplication : Dossier
+    {
+        public override string DisplayName
+        {
+            get
+            {
+                return "Invalid Dossier";
+            }
+        }
+    }
+
+
+}

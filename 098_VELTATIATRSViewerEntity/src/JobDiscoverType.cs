@@ -1,0 +1,12 @@
+namespace VELTATIA.TRS.Viewer.Entity
+{
+    /// <summary>
+    /// Explicit values keep the kind of discovered change stable when stored with a job.
+    /// </summary>
+    public enum JobDiscoverType
+    {
+        Create = 0,
+        Update = 1,
+        Delete = 2
+    }
+}

@@ -1,0 +1,64 @@
+using System.Runtime.Serialization;
+
+namespace VELTATIA.TRS.Viewer.Entity
+{
+    /// <summary>
+    /// Only members marked EnumMember take part in data contract serialization; a member without it
+    /// fails to serialize.
+    /// </summary>
+    [DataContract]
+    public enum ObjectType
+    {
+        [EnumMember]
+        User = 1,
+        [EnumMember]
+        Group = 2,
+        [EnumMember]
+        Administration = 16,
+        [EnumMember]
+        Repository = 111,
+        [EnumMember]
+        EctdConnection = 112,
+        [EnumMember]
+        DossierType = 113,
+        /// <summary>
+        /// This member has no EnumMember attribute, so sending it through a data contract
+        /// serializer fails.
+        /// </summary>
+        EctdDossierType = 208,
+        [EnumMember]
+        Dossier = 114,
+        [EnumMember]
+        TMF = 115,
+        [EnumMember]
+        TMFView = 116,
+        [EnumMember]
+        Document = 117,
+        [EnumMember]
+        Submission = 118,
+        [EnumMember]
+        CorrespondenceSettings = 200,
+        [EnumMember]
+        DossierClassification = 201,
+        [EnumMember]
+        SubtypeConfiguration = 202,
+        /// <summary>
+        /// UserPreference and DossierTypeModule share the value 203, so a 203 read back converts to
+        /// one name only and the two cannot be told apart.
+        /// </summary>
+        [EnumMember]
+        UserPreference = 203,
+        [EnumMember]
+        DossierTypeModule = 203,
+        [EnumMember]
+        DossierModule = 204,
+        [EnumMember]
+        SubmissionModule = 205,
+        [EnumMember]
+        RepositoryModule = 206,
+        [EnumMember]
+        EctdConnectionModule = 207,
+        [EnumMember]
+        Task = 209
+    }
+}
