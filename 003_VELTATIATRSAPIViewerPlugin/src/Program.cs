@@ -17,8 +17,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
         /// services and the pipeline.
         /// </summary>
         public static IWebHost BuildWebHost(string[] args) =>
-            WebHost.CreateDefaultBuilder(args)
-                .UseStartup<Startup>()
+            CreateWebHostBuilder(args)
                 .Build();
+
+        public static IWebHostBuilder CreateWebHostBuilder(string[] args) =>
+            WebHost.CreateDefaultBuilder(args)
+                .UseStartup<Startup>();
     }
 }

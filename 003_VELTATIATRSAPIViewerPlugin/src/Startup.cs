@@ -16,6 +16,11 @@ using Microsoft.Extensions.PlatformAbstractions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Linq;
+using Unity;
+using Unity.Microsoft.DependencyInjection;
+using VELTATIA.TRS.Unity.Container;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin
 {
@@ -28,13 +33,36 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
 
         public IConfiguration Configuration { get; }
 
+        /// <summary>
+        /// Root container: each plugin package found in this program's assembly configures its own
+        /// child container under it, and it serves the controllers.
+        /// </summary>
+        public IUnityContainer Container { get; } = new UnityContainer();
+
         // This method gets called by the runtime. Use this method to add services to the container.
-        public void ConfigureServices(IServiceCollection services)
+        public IServiceProvider ConfigureServices(IServiceCollection services)
         {
            
             // Registers IMemoryCache for constructor injection in other components.
             services.AddMemoryCache();
-            services.AddMvc();
+            services.AddMvc(options => options.EnableEndpointRouting = false).AddControllersAsServices();
+
+            var apiLocator = new APILocator();
+            var assemblies = new[] { typeof(Startup).Assembly };
+            apiLocator.FluentConfigurationUnity(Container, Configuration, assemblies, AppContext.BaseDirectory);
+            var policies = apiLocator.ComposePolicies(assemblies).ToList();
+            services.AddAuthorization(options =>
+            {
+                foreach (var policy in policies)
+                {
+                    options.AddPolicy(policy.Policy, builder => builder.Requirements = policy.Requirements);
+                }
+            });
+            foreach (var policy in policies)
+            {
+                services.AddSingleton(policy.Handler);
+            }
+            return services.BuildServiceProvider(Container);
         }
 
         // This method gets called by the runtime. Use this method to configure the HTTP request pipeline.

@@ -1,7 +1,7 @@
 using Unity;
 using Microsoft.Extensions.Configuration;
 
-namespace VELTATIA.DRALEVO.API.Package
+namespace VELTATIA.TRS.API.Package
 {
     /// <summary>
     /// Contract each add-on module fulfils: a name, service registration from configuration, and

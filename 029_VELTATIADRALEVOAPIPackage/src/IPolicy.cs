@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 using System.Collections.Generic;
 
-namespace VELTATIA.DRALEVO.API.Package
+namespace VELTATIA.TRS.API.Package
 {
     /// <summary>
     /// A named authorization policy from a module, with its requirements and the handler that

@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Configuration;
 using Unity;
-namespace VELTATIA.DRALEVO.API.Package
+namespace VELTATIA.TRS.API.Package
 {
     public abstract class PluginPackage : IPluginPackage
     {
