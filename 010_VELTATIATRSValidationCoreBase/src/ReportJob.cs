@@ -37,7 +37,7 @@ using VELTATIA.TRS.Validation.Core.Interface.Utility;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Validation.Core.Base
 {

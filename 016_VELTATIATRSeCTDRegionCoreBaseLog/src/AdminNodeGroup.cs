@@ -1,6 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using System;
-using Unity.Attributes;
+using Unity;
 using Unity.Strategies;
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

@@ -5,7 +5,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 using System;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

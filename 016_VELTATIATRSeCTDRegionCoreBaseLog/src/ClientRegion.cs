@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using System;
-using Unity.Attributes;
+using Unity;
 using clr = VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic

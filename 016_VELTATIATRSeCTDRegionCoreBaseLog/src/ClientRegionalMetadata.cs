@@ -14,7 +14,7 @@ using System.Configuration;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.XML.Filter;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.XML;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.OtherModel;

@@ -28,19 +28,19 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
     /// </summary>
     public abstract class Clone : IClone
     {
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ILeaf> CloneLeafObject { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IEctdApplication, string, IConfigurationSettings, IApplication> CreateApplicationFunc { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IApplication, Common.Core.Interface.ISubmission, ISubmission> CreateSubmissionFunc { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<INodeGroup> CreateNodeGroup { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         private IServiceHelper _serviceHelper;

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Xml;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

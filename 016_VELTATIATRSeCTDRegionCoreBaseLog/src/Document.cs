@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
@@ -18,7 +18,7 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.eCTD.Core.Base.Pdf;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

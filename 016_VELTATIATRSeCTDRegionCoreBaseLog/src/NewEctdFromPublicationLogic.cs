@@ -31,7 +31,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using log4net;
 #endregion Using Directives
 

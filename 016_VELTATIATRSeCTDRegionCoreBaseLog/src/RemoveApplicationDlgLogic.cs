@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using System;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using System;
 using System.IO;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Utility.Utitlity;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Core.Logic.Section;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;

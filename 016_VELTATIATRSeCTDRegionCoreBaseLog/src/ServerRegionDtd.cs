@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using IEctdSchema = VELTATIA.TRS.eCTD.Core.Interface.ISchema;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

@@ -17,7 +17,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 
 #endregion Using Directives

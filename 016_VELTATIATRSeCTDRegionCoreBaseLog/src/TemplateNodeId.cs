@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using Unity.Attributes;
+using Unity;
 using Unity.Resolution;
 
 #endregion Using Directives

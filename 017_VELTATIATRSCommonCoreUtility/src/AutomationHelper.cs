@@ -21,7 +21,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
         public String PublisherServiceUrl => String.Format("net.pipe://{0}/pubautomation", System.Net.Dns.GetHostName().ToUpper());
 
         private IServiceHelper _serviceHelper = null;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
         protected IServiceHelper ServiceHelper
         {

@@ -34,15 +34,15 @@ namespace VELTATIA.TRS.Common.Core.Utility
         private ICacheFactory _cacheFactory = null;          
         private bool? _allowDmsMappingCaching = null;
            
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDmsMetaRepository> CreateDmsMetaRepository { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDmsCredentialProvider> CreateDmsCredentialProvider { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IUser> CreateUser { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ILoginService> GetLoginService { get; set; }
 
         public ILoginService LoginService
@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDmsManager> GetDmsManager { get; set; }
 
         public IDmsManager DmsManager
@@ -79,7 +79,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ILanguageService> GetLanguageService { get; set; }
 
         public ILanguageService LanguageService
@@ -98,7 +98,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPropertyService> GetPropertyService { get; set; }
 
         public IPropertyService PropertyService
@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IResourceService> GetResourceService { get; set; }
         public IResourceService ResourceService
         {
@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfigService> GetConfigService { get; set; }
 
         public IConfigService ConfigService
@@ -146,7 +146,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IFileUtilityService> GetFileUtilityService { get; set; }
 
         public IFileUtilityService FileUtilityService
@@ -165,7 +165,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IStringParserService> GetStringParserService { get; set; }
 
         public IStringParserService StringParserService
@@ -184,7 +184,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IAuditTrailManager> GetAuditTrailService { get; set; }
 
         public IAuditTrailManager AuditTrailService
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ITemplateManager> GetTemplateManager { get; set; }
 
         public ITemplateManager TemplateManager
@@ -219,7 +219,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
                 return _templateManager;
             }
         }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICacheFactory> GetCacheFactory { get; set; }
 
         public ICacheFactory CacheFactory

@@ -19,7 +19,7 @@ using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Placeholder.Logic
 {

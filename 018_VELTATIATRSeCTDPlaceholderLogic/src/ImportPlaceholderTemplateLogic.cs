@@ -15,7 +15,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using System.Configuration;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Placeholder.Logic
 {

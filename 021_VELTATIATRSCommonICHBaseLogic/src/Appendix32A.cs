@@ -9,7 +9,7 @@ using System.Xml;
 
 using log4net;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;

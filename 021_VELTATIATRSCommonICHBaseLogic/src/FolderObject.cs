@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using Unity.Attributes;
+using Unity;
 using System.Collections;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;

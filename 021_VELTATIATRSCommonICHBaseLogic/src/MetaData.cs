@@ -2,7 +2,7 @@ using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using IAttributeNames = VELTATIA.TRS.Common.Core.Interface.IAttributeNames;
 
 

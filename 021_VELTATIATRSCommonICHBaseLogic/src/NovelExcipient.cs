@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Logic
 {

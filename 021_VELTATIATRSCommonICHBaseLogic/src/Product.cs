@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.ICH.Base.Logic.Model.Common;
 
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 
 using VELTATIA.TRS.Common.AuditTrail.Base; 

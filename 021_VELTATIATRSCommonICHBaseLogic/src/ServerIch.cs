@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Logic
 {

@@ -14,7 +14,7 @@ using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Logic
 {

@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
         /// <summary>
         /// Open is injected by Unity as a factory, so each call can yield a fresh IOpen.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IOpen> Open { get; set; }
     }
 }

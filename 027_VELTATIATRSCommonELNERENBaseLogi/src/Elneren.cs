@@ -8,7 +8,7 @@ using System.IO;
 
 using Unity;
 using Unity.Lifetime;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

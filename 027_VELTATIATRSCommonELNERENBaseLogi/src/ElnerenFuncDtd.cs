@@ -1,6 +1,6 @@
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
@@ -11,10 +11,10 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
     /// </summary>
     public abstract class ElnerenFuncDtd : IElnerenFuncDtd
     {
-        [Unity.Attributes.Dependency("SupportedValidValuesXml")]
+        [global::Unity.Dependency("SupportedValidValuesXml")]
         public string DefaultSupportedValidValuesXml { get; set; }
 
-        [Unity.Attributes.Dependency("InfoTypeAttributeName")]
+        [global::Unity.Dependency("InfoTypeAttributeName")]
         public string DefaultInfoTypeAttributeName { get; set; }
 
         public abstract IEctdTemplate GetElnerenTemplate(string parentTemplateNodeId);

@@ -1,7 +1,7 @@
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Globalization;
 using VELTATIA.TRS.Common.Win.IO;
@@ -19,13 +19,13 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
     {
         #region Functions pointers
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfig> GetConfigService { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper.ElnerenUtility> GetElnerenUtility { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<string, StudyFileFormat, string, IStudyFile> CreateStudyFile { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Interface.IServiceHelper> GetServiceHelper { get; set; }
         #endregion
 
@@ -45,7 +45,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
         #endregion
 
         #region Constructors
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public StudyFile()
         {
 
@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
         /// Rewrites FileName into a StudyID-first shape by format, then parses it; an empty
         /// FileName leaves all parts empty.
         /// </summary>
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void InitializeStudyFile()
         {
             if (string.IsNullOrEmpty(this.FileName)) return;

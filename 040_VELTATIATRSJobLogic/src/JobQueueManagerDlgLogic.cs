@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.Job.Logic
     using System.IO;
     using System.Threading.Tasks;
 
-    using Unity.Attributes;
+    using global::Unity;
 
     /// <summary>
     /// Handles logic for JobQueueManagerDlg

@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.Job.Logic
     using log4net;
     using Newtonsoft.Json.Linq;
 
-    using Unity.Attributes;
+    using global::Unity;
 
     /// <summary>
     /// A class that holds parameters to be passed to the JobHandler

@@ -4,7 +4,7 @@ namespace VELTATIA.TRS.Job.Logic
 
     using log4net;
 
-    using Unity.Attributes;
+    using global::Unity;
 
     /// <summary>
     /// A class that holds parameters to be passed to the JobHandler

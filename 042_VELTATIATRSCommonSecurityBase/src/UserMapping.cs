@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 using System.Data.SqlClient;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.AuditTrail.Base;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic
 {

@@ -8,7 +8,7 @@ using IchPackageIntf = VELTATIA.TRS.Common.ICH.Package.Interface;
 using RegionPackageIntf = VELTATIA.TRS.Common.Region.Core.Package.Interface;
 
 using VELTATIA.TRS.ISM.ICH.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic
 {

@@ -6,7 +6,7 @@ using DomainIntf = VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using DomainLogic = VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using DBIntf = VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
 
 namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic

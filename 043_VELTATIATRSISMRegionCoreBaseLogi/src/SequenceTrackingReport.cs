@@ -20,7 +20,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.ISM.Main.Base;
 

@@ -6,7 +6,7 @@ using VELTATIA.TRS.ISM.Main.Base.Logic;
 using VELTATIA.TRS.ISM.Main.Interface;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic
 {

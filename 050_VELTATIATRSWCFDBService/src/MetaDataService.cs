@@ -26,7 +26,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
         private AppSetting _appSetting;
         private IObjectGenerator _objectGenerator;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<AppSetting> GetConfiguration { get; set; }
 
         /// <summary>
@@ -41,10 +41,10 @@ namespace VELTATIA.TRS.WCF.DB.Service
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public ValAppSetting ValAppSetting { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IObjectGenerator> CreateObjectGenerator { get; set; }
 
         public IObjectGenerator ObjectGeneratorInstance

@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 
 using TRSOBJ;
 using VELTATIA.TRS.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 

@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;
 using System.Collections;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

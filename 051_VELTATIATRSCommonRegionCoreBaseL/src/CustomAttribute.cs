@@ -4,7 +4,7 @@ using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using System.Data;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -11,7 +11,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Data;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 

@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using System;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

@@ -13,7 +13,7 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;

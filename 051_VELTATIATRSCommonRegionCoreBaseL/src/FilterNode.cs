@@ -4,7 +4,7 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.DB.WCF.Interface;
 

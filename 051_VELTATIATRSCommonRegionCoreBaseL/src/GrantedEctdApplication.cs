@@ -26,14 +26,14 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
     #region Dependency
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<IRegionalObject> CreateRegionalObject
     {
       get;
       set;
     }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<IEctdApplication> GetEctdApplication
     {
       get;
@@ -60,7 +60,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
       set;
     }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<IDBAclEntryRepository> GetDBAclEntryRepository
     {
       get;
@@ -80,14 +80,14 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
       }
     }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<IEctdApplication, IPrivileges, IGrantedEctdApplication> CreateGrantedEctdApplication
     {
       get;
       set;
     }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<IGrantedObject> GetGrantedObject
     {
       get;
@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
       Application = app;
     }
 
-    [Unity.Attributes.InjectionConstructor]
+    [global::Unity.InjectionConstructor]
     public GrantedEctdApplication()
     {
       // Property injection runs after construction, so Privileges is always null at this point.
@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
       }
     }
 
-    [Unity.Attributes.InjectionMethod]
+    [global::Unity.InjectionMethod]
     public void Initialize()
     {
 

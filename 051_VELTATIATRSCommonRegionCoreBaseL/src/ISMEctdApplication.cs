@@ -26,11 +26,11 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// </summary>
         private IDBApplicationRepository _dbApplicationRepository;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IISMEctdApplication, IEctdSubmission> CreateEctdSubmission { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IISMEctdApplication> CreateApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
         protected IDBApplicationRepository DBApplicationRepository
         {
@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
         private IDBSubmissionRepository _dbSubmissionRepository;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBSubmissionRepository> GetDBSubmissionRepository { get; set; }
         protected IDBSubmissionRepository DBSubmissionRepository
         {
@@ -64,12 +64,12 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// Unlike the other dependencies, this factory is not cached. GetMappedPublications calls
         /// it on every use, and it must be injected before that call.
         /// </summary>
-        [Unity.Attributes.Dependency] // As property
+        [global::Unity.Dependency] // As property
         public Func<IDBPublicationRepository>
             GetDBPublicationRepository { get; set; }
 
         private ObjectCacheManager _cacheManager;
-        [Unity.Attributes.Dependency] // As property
+        [global::Unity.Dependency] // As property
         public Func<ObjectCacheManager>
             GetObjectCacheManager { get; set; }
         protected ObjectCacheManager CacheManager
@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             }
         }
         private PubPublication _pubPublicationService;
-        [Unity.Attributes.Dependency] // As property
+        [global::Unity.Dependency] // As property
         public Func<PubPublication>
             GetPubPublicationService { get; set; }
         protected PubPublication PubPublicationService
@@ -100,7 +100,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         }
 
         private IEctdSubmission _ectdSubmissionService;
-        [Unity.Attributes.Dependency] // As property
+        [global::Unity.Dependency] // As property
         public Func<IEctdSubmission>
             GetEctdSubmissionService { get; set; }
         protected IEctdSubmission EctdSubmissionService

@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     {
         private IDBEctdTemplateRepository _dbEctdTemplateRepository;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBEctdTemplateRepository> GetDBEctdTemplateRepository { get; set; }
         /// <summary>
         /// Resolved from the Unity factory on first use and then cached. It is null if the factory
@@ -54,18 +54,18 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             set { DataModel.Type = value; }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IISMEctdTemplate> CreateTemplate { get; set; }
 
         public EctdTemplate DataModel { get; set; } = new EctdTemplate();
 
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public ISMEctdTemplate()
         {
         }
 
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void Initialize() { }
 
         //***********************************************

@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     {
         private IDBMetaDataNameRepository _dbMetaDataNameRepository;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBMetaDataNameRepository> GetDBMetaDataNameRepository { get; set; }
         protected IDBMetaDataNameRepository DBMetaDataNameRepository
         {
@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
 
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IMetadataName> CreateMetadataName { get; set; }
 
         //**********************************

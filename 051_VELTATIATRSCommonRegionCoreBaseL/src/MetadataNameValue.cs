@@ -28,7 +28,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         // DEPENDENCIES
         //***********************
         private IMetadataName _metadataNameService;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IMetadataName> GetMetadataNameService { get; set; }
         /// <summary>
         /// Each getter is null if its factory was not injected, and the methods below use it
@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             }
         }
         private IMetadataValue _metadataValueService;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IMetadataValue> GetMetadataValueService { get; set; }
 
 
@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             }
         }
         private ISubPubMapping _subPubMappingService;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ISubPubMapping> GetSubPubMapping { get; set; }
 
         public ISubPubMapping SubPubMappingService
@@ -109,12 +109,12 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         }
         private DataRow _dataRow;
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public MetadataNameValue()
         {
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IMetadataNameValue> CreateMetadataNameValue { get; set; }
         /// <summary>
         /// Assigns the DataModel of mName and subPub to this object's own service instances rather

@@ -27,10 +27,10 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
         public Data.Domain.VelvovoMetadatavalue DataModel { get; set; } = new Data.Domain.VelvovoMetadatavalue();
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IMetadataValue> CreateMetadataValue { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBMetaDataValueRepository> GetDBMetadataValueRepository { get; set; }
 
         /// <summary>

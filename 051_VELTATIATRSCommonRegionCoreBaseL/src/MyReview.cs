@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

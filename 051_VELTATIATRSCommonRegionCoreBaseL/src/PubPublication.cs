@@ -2,7 +2,7 @@ using System;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using PubPublicationLib = VELTATIA.TRS.Common.Core.Logic.PubPublication;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic

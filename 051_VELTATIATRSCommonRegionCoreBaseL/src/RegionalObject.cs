@@ -11,7 +11,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using Unity.Lifetime;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic

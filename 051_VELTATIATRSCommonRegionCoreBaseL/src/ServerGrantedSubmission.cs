@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         private IDBAclEntryRepository _dbAclEntryRepository;
         private IPrivileges _privileges;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBAclEntryRepository> GetDBAclEntryRepository { get; set; }
 
         protected IDBAclEntryRepository DBAclEntryRepository
@@ -44,13 +44,13 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IGrantedSubmission> CreateServerGrantedSubmission { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IRegionalObject> CreateServerRegionalObject { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IGrantedObject> GrantedObject { get; set; }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             set { _privileges = value; }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IEctdApplication> CreateEctdApplication { get; set; }
 
         public ISubmission Submission { get; set; }
@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// </summary>
         public IIdObject Object { get => Submission; set => Submission = value as ISubmission; }
         
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public ServerGrantedSubmission()
         {
         }

@@ -1,6 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

@@ -10,7 +10,7 @@ using System.Collections;
 using System.Linq;
 using System.Data;
 using System.IO;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;

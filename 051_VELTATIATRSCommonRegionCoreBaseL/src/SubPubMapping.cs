@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic

@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic

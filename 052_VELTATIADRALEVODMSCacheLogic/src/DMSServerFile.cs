@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.DMS.Cache.Logic
 {

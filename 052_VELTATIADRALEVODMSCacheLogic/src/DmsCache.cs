@@ -2,7 +2,7 @@ using VELTATIA.DRALEVO.DMS.Cache.Interface;
 using System;
 
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.DMS.Cache.Logic
 {

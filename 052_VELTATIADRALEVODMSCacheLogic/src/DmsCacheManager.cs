@@ -7,7 +7,7 @@ using log4net;
 using System.Reflection;
 using VELTATIA.DRALEVO.WCF.DMS.Implementation.MD5;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 
 namespace VELTATIA.DRALEVO.DMS.Cache.Logic

@@ -16,7 +16,7 @@ using VELTATIA.DRALEVO.Common.Core.Interface;
 
 using log4net;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.DMS.Cache.Logic
 {

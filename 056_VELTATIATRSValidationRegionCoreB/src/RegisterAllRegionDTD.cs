@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Validation.Region.Core.Interface;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Unity.Lifetime;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;

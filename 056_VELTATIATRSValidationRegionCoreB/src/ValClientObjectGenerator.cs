@@ -5,7 +5,7 @@ using System.Configuration;
 using System.Linq;
 using VELTATIA.TRS.Validation.Region.Core.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using Configuration = System.Configuration.Configuration;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;

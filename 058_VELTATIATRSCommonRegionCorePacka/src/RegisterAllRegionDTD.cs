@@ -9,7 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Unity.Lifetime;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Logic

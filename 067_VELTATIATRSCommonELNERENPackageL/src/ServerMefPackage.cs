@@ -4,7 +4,7 @@ using System.Configuration;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using System.IO;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Core.Interface;

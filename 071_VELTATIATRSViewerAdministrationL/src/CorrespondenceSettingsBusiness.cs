@@ -17,7 +17,7 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using VeltatiaUnity = Unity.Attributes;
+using VeltatiaUnity = Unity;
 
 namespace VELTATIA.TRS.Viewer.Administration.Logic
 {

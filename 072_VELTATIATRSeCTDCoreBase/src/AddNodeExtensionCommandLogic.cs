@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;

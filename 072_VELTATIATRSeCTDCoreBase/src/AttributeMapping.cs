@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
 

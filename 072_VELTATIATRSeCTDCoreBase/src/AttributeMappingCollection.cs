@@ -25,11 +25,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     public class AttributeMappingCollection : CollectionBase
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IAdminNodeGroup> CreateAdminNodeGroup { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IServiceHelper> ServiceHelper { get; set; }
         public virtual void Add(IAttributeMapping mapping)
         {

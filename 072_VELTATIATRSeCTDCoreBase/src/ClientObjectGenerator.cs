@@ -22,10 +22,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     {
         private VELTATIA.TRS.Common.Package.Interface.ITrsApplication _trsApplication;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> GetTrsApplication { get; set; }
         protected VELTATIA.TRS.Common.Package.Interface.ITrsApplication TrsApplication
         {
@@ -39,9 +39,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Interface.ITemplateManager> GetTemplateManager { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Logic.EctdTemplate> CreateEctdTemplateInstance { get; set; }
 
         ILog _log = LogManager.GetLogger(typeof(ClientObjectGenerator));

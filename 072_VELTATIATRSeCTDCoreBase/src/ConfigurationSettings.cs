@@ -30,7 +30,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 	using DmsFile = VELTATIA.TRS.WCF.DMS.Domain.File;
 	using File = System.IO.File;
 	using VELTATIA.TRS.Common.Utility.Helper;
-	using Unity.Attributes;
+	using global::Unity;
 
 	public class ConfigurationSettings : IConfigurationSettings, IDisposable
 	{

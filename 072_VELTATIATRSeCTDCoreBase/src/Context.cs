@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -17,7 +17,7 @@ using System.IO;
 using log4net;
 
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 using IDmsFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;

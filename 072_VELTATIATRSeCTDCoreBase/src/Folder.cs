@@ -11,7 +11,7 @@ using System.Collections.Specialized;
 using System.Configuration;
 
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Logic;
 using log4net;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Compile;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -6,7 +6,7 @@ using System.Data;
 using System.Resources;
 using System.Reflection;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using System;
 
 namespace VELTATIA.TRS.eCTD.Core.Base

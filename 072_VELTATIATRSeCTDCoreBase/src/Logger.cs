@@ -12,7 +12,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Configuration.Base.eCTD;
 using VELTATIA.TRS.Common.Configuration.Interface;

@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using log4net;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

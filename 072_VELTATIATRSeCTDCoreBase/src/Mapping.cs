@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
-    using Unity.Attributes;
+    using global::Unity;
 
     public class Mapping : IMapping
     {

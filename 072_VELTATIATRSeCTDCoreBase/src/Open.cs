@@ -19,7 +19,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     using VELTATIA.TRS.WCF.DB.Objects;
     using log4net;
     using Unity;
-    using Unity.Attributes;
+    using global::Unity;
 
     public class Open
     {

@@ -5,7 +5,7 @@ using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -6,7 +6,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -14,16 +14,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         private Interface.ILogLevelCollection _logLevels = null;
         private Interface.IValidFileSizeCollection _validFileSizes = null;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Common.Core.Interface.ITemplate, Interface.ISchema> CreateTemplate { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Common.Configuration.Interface.ISchema, Interface.ISchema> CreateConfigurationSchema { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Interface.ISchemaService> CreateSchemaService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Common.Logging.Interface.ILogMessages> CreateLogMessage { get; set; }
         
         public Common.Configuration.Interface.ISchema _schema;

@@ -9,10 +9,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     /// </summary>
     public class Schemas : Interface.ISchemas
     {
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Common.Configuration.Interface.ISchema, Common.Configuration.Interface.ISchema, Interface.ISchemas> CreateSchemas { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Agent.Interface.IAgentApplication> CreateAgentApplication { get; set; }
 
         private readonly Common.Configuration.Interface.ISchema _indexSchema = null;
@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
         private Interface.ISchema _regional = null;
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public Schemas()
         {
         }

@@ -23,16 +23,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             _context = context;
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Interface.IConfigurationSettings, EventLog> CreateEventLog { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Common.Core.Interface.ITemplate, Common.Core.Interface.ITemplate, Interface.ISchemas> GetSchemas { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Common.Logging.LogEntry.LogMessages> LogMessages { get; set; }
 
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void CreateInstance()
         {
             this._eventLog = this.CreateEventLog(_context.CurrentSettings);

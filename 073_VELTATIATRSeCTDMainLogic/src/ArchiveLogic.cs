@@ -21,7 +21,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 
 	using VELTATIA.TRS.Job.Logic;
 
-	using Unity.Attributes;
+	using global::Unity;
 
 	public class ArchiveLogic
 	{

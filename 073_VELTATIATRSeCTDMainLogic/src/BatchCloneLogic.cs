@@ -17,7 +17,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 
 using VELTATIA.TRS.Job.Logic;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Main.Logic
 {

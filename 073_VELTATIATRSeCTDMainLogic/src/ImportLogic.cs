@@ -18,7 +18,7 @@ using VELTATIA.TRS.Common.Utility.Helper.Comparers;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using UnityInject = Unity.Attributes.DependencyAttribute;
+using UnityInject = Unity.DependencyAttribute;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Utilities;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Base;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

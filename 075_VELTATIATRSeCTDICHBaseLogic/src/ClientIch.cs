@@ -1,7 +1,7 @@
 using System;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.ICH.Base.Logic;
 using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

@@ -14,7 +14,7 @@ using CommonIch = VELTATIA.TRS.Common.ICH.Base.Interface;
 using IchInterface = VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using Coreinterface = VELTATIA.TRS.Common.Core.Interface;
 using EctdCore = VELTATIA.TRS.eCTD.Core.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

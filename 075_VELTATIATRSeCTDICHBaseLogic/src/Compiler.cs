@@ -33,7 +33,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;

@@ -12,7 +12,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.eCTD.ICH.Base.Interface;
     using Unity;
-    using Unity.Attributes;
+    using global::Unity;
 
     #endregion
 

@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     /// </summary>
     public class Document : VELTATIA.TRS.eCTD.Core.Base.Pdf.Document
     {
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public Document()
         {
         }

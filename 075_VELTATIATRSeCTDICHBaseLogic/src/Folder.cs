@@ -20,7 +20,7 @@ using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Newtonsoft.Json;

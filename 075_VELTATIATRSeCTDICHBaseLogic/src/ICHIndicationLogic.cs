@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Enum;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -27,7 +27,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

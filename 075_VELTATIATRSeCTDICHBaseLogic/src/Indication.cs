@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     /// </summary>
     public class Indication : VELTATIA.TRS.Common.ICH.Base.Logic.Indication
     {
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public Indication() { }
 
         public Indication(string name) : this(name, null) { }

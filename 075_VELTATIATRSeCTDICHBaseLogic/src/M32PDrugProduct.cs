@@ -1,5 +1,5 @@
 using VELTATIA.TRS.Common.Data.Interface.Attributes;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

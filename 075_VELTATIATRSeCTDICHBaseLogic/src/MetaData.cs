@@ -6,7 +6,7 @@ using System;
 using System.Security;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Logic;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -27,7 +27,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.DomainEntities;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

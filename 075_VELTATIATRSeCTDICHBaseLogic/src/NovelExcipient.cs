@@ -11,7 +11,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     /// </summary>
     public class NovelExcipient : VELTATIA.TRS.Common.ICH.Base.Logic.NovelExcipient
     {
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public NovelExcipient() { }
 
         public NovelExcipient(string name) : this(name, null) { }

@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     /// </summary>
     public class Product : VELTATIA.TRS.Common.ICH.Base.Logic.Product
     {
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public Product() { }
 
         public Product(string name, string dosageForm, string dosageStrength, string manufacturer,

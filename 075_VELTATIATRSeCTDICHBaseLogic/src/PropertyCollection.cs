@@ -12,7 +12,7 @@ using System.Xml.XPath;
 using VELTATIA.TRS.eCTD.Core.Interface.Attributes;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -2,7 +2,7 @@ using System;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using System.IO;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

@@ -4,7 +4,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using System;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     /// </summary>
     public class Substance : VELTATIA.TRS.Common.ICH.Base.Logic.Substance
     {
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public Substance() { }
 
         public Substance(string name, string manufacturer, string folderName) : base(name, manufacturer, folderName) { }

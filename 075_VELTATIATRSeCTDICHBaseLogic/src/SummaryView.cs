@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Logic;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using System;
 using System.Linq;

@@ -1,7 +1,7 @@
 using log4net;
 using System;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {

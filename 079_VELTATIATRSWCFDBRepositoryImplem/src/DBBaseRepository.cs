@@ -12,7 +12,7 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Logging.Timer;

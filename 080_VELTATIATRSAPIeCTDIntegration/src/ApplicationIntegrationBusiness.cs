@@ -19,7 +19,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using EctdAppSubmission = VELTATIA.TRS.Common.Core.Logic.Submission;
 
 namespace VELTATIA.TRS.API.eCTD.Integration

@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -16,7 +16,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -7,7 +7,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

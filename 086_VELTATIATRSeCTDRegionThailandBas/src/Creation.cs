@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.Common.Data.Domain;
 using System.Reflection;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Configuration.Logic;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using System;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

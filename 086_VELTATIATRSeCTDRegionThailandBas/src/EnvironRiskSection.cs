@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -21,7 +21,7 @@ using VELTATIA.TRS.Common.Package.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base;
 using IImport = VELTATIA.TRS.eCTD.Core.Interface.Import.IImport;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Unity.Resolution;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic.Xml;

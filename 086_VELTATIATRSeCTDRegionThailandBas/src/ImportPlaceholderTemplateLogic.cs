@@ -12,7 +12,7 @@ using System.Xml;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Unity.Resolution;
 using System.IO;
 using VELTATIA.TRS.Common.Configuration.Interface.BusinessLogic;

@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Security.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Interface.Helper;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.DB.WCF.Interface.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Configuration;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Static;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -3,7 +3,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Core.Logic.Static;
 using VELTATIA.TRS.eCTD.Core.Logic.Serialization;
 using VELTATIA.TRS.eCTD.Core.Logic.Import;
 using VELTATIA.TRS.eCTD.Core.Logic.Import.Parser;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -7,7 +7,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Unity.Attributes;
+using Unity;
 using System.IO;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

@@ -13,7 +13,7 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
     }
     public class DmsMetaRepositoryHelper
     {
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDmsMetaRepository> CreateDmsMetaRepository { get; set; }
     }
 }

@@ -11,7 +11,7 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business;
 

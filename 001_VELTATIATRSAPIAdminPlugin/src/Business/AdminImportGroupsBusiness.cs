@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.ISM.Admin.Interface;
 
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Security.Interface;
 
 using log4net;

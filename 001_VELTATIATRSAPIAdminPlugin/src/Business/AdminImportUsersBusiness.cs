@@ -22,7 +22,7 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

@@ -46,19 +46,19 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         /// </summary>
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         /// <value>The get configuration.</value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfig> GetConfig { get; set; }
         /// <value>The get Idms Credential.</value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<DmsCredential> GetDmsCredential { get; set; }
         /// <value>The get user.</value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<TrsUser> GetTrsUser { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<NoticationService> _noticationService { get; set; }
 
         private ICacheFactory _cacheFactory;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICacheFactory> GetCacheFactory { get; set; }
 
         public ICacheFactory CacheFactory

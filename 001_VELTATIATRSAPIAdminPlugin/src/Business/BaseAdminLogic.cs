@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.ISM.Admin.Logic.Dialogs;
 using System;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using System.Text;
 using System.Xml;

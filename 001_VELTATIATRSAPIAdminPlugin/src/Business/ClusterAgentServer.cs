@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using Unity.Attributes;
+using Unity;
 
 using log4net;
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Composition;
-using Unity.Attributes;
+using Unity;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Http;
 using log4net;
@@ -38,10 +38,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         private readonly Microsoft.Extensions.Caching.Distributed.IDistributedCache _distributedCache;
         private readonly IConfiguration _configuration;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IUserMapping> GetUserMappingService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<FolderBusiness> GetDmsFolderBusiness { get; set; }
 
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

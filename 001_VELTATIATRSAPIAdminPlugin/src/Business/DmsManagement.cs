@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Data.SqlTypes;
 
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

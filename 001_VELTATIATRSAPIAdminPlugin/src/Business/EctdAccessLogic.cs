@@ -5,7 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.Common.Core.Interface;

@@ -6,7 +6,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business

@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Config;
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.DB.Interface.Tables;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Resources;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;

@@ -6,7 +6,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

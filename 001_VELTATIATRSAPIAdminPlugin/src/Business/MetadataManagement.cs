@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Package.Interface;
-using Unity.Attributes;
+using Unity;
 using System.Reflection;
 using System.Xml.Serialization;
 using log4net;

@@ -5,7 +5,7 @@ using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
-using Unity.Attributes;
+using Unity;
 using System.Reflection;
 using log4net;
 

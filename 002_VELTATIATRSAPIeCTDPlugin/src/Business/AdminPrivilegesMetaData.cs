@@ -7,7 +7,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
 #pragma warning disable 618
-using Unity.Attributes;
+using Unity;
 using Unity.Lifetime;
 using Unity.Injection;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Job.Interface;

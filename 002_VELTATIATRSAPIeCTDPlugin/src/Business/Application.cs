@@ -2,7 +2,7 @@ using log4net;
 using System.Configuration;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Data.Domain;
-using Unity.Attributes;
+using Unity;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using VELTATIA.TRS.API.Core.Business;

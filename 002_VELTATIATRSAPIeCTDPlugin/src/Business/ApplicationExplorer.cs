@@ -52,7 +52,7 @@ using System.Runtime.Caching;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using Application = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -19,7 +19,7 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using log4net;
 using VELTATIA.TRS.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 

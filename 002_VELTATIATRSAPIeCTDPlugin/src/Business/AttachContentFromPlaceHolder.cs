@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.Core.DI;
 using VELTATIA.TRS.API.Core.Resources;
 using VELTATIA.TRS.API.eCTD.Plugin.Common;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.AttributeMapping.WCF.Domain;
 using VELTATIA.TRS.Common.AttributeMapping.Base;
 using VELTATIA.TRS.Common.Core.Interface;

@@ -52,12 +52,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         private IUserService _userService;
 
         #region Injected Service
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
         #endregion
 
         #region Dependency
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IUserService> GetUserService { get; set; }
 
         /// <summary>

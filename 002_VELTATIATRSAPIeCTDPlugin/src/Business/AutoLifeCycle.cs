@@ -26,7 +26,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using GARVANEX.License.Interface;
-using Unity.Attributes;
+using Unity;
 using log4net;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -32,7 +32,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using WinTrsApplication = VELTATIA.TRS.Common.Win.Interface.ITrsApplication;

@@ -20,7 +20,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Data.Interface;
 using static VELTATIA.TRS.eCTD.Core.Interface.Commands.IPrimarySubmissionLogic;

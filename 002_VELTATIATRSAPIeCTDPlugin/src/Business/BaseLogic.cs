@@ -1,6 +1,6 @@
 #region using
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.Core;
 using log4net;
 using System;

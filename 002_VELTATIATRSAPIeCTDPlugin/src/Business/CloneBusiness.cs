@@ -41,7 +41,7 @@ using System.Configuration;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using ITemplate = VELTATIA.TRS.Common.Region.Core.Base.Interface.ITemplate;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;

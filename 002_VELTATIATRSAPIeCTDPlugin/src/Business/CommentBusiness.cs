@@ -1,6 +1,6 @@
 using log4net;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 using System.Data;
 using VELTATIA.TRS.Common.Core.Logic;
 using System.Collections;

@@ -10,7 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

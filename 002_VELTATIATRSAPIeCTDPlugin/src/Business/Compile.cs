@@ -33,7 +33,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
-using Unity.Attributes;
+using Unity;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 using JobQueue = VELTATIA.TRS.Job.Logic.JobQueue;
 
@@ -45,26 +45,26 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         private const String SendEmailSettingsKey = "SendEmailNotification.Settings";
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IJobOptions> CreateJobOptions { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<JobQueue> CreateJobQueue { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.eCTD.Main.Base.CompileJobViewModel> CreateCompileJobViewModel
         {
             get;
             set;
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ClusterSelectionPresenter> CreateClusterSelectionPresenter { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<DocumentTypeEx> CreateDocumentTypeEx { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Interface.IAttributeMapping> CreateAttributeMapping { get; set; }
 
         [Dependency]

@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using log4net;
 using Newtonsoft.Json;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business;
 

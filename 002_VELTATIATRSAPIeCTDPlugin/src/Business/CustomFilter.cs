@@ -38,15 +38,15 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         #endregion
         #region Properties
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ITrsApplication> TrsApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICustomFilter> GetCustomFilter { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IFilterNode> GetFilterNode { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IFilterNode> CreateFilterNode { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IObjectGenerator> CreateObjectGenerator { get; set; }
 
         protected IObjectGenerator ObjectGenerator

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Configuration;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.API.eCTD.Integration.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using log4net;
 
-using Unity.Attributes;
+using Unity;
 
 using Path = System.IO.Path;
 using VELTATIA.TRS.WCF.DMS.Domain;

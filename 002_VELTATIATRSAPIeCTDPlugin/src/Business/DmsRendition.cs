@@ -5,7 +5,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -25,7 +25,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using Unity.Attributes;
+using Unity;
 using System.Configuration;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.PDF.Vlm.Helpers;
 using VELTATIA.TRS.Common.Utility.Helper;

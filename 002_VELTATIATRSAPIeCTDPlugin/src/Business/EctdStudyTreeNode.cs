@@ -23,7 +23,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// Unity calls this after construction because of the InjectionMethod attribute; it does
         /// nothing, so container setup adds no state beyond the constructor.
         /// </summary>
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void InitializeData()
         {
         }

@@ -20,7 +20,7 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using log4net;
 using Microsoft.Extensions.Localization;
-using Unity.Attributes;
+using Unity;
 using ILifeCycleFolder = VELTATIA.TRS.Common.Core.Interface.ILifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

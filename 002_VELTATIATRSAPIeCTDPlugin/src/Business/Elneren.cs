@@ -59,38 +59,38 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         #region Dependency Injection
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<string, StudyFileFormat, string, IStudyFile> CreateStudyFile { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ITrsApplication> TrsApplication { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ApplicationExplorer> GetApplicationExplorer { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Application> GetApplicationFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ILifeCycleFolder> CreateLifeCycleFolder { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IElnerenCategory> GetElnerenCategory { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Configuration.Interface.IConfig> ConfigService { get; set; }
 
         /// <summary>
         /// Get a new instance of <see cref="NodeExtensionVariable"/>.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<NodeExtensionVariable> GetNodeExtensionVariable { get; set; }
 
         /// <summary>
         /// Get a new instance of <see cref="EctdFrameworkCommon"/>.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
 
         /// <summary>
@@ -111,45 +111,45 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <summary>
         /// Get a new instance of <see cref="IStudyFile"/>.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IStudyFile> StudyFileLogic { get; set; }
 
         /// <summary>
         /// Get a new instance of <see cref="IDmsDocument"/>.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IDmsDocument> DmsDocumentLogic { get; set; }
 
         /// <summary>
         /// Get a new instance of <see cref="IDmsVersion"/>.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IDmsVersion> DmsVersionLogic { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.AuditTrail.Interface.IAuditTrailManager> AuditTrailService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Security.Interface.ILoginService> LoginService { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<EctdDragDrop> EctdDragDrop { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper.ElnerenUtility> ElnerenUtility { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<LeafPropertiesLogic> LeafPropertiesLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Data.Interface.IFileObject> GetFileObject { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<CoreInterface.IObjectGenerator> CreateObjectGenerator { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper.ElnerenUtility> GetElnerenUtility { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<EctdDragDrop> CreateEctdDragDrop { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICommon> GetCommonService { get; set; }
 
         protected ICommon CommonService
@@ -166,10 +166,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         private ICommon _commonService;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ImportTemplate> GetImportTemplate { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<AppSetting> GetConfiguration { get; set; }
 
         /// <summary>
@@ -188,10 +188,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         }
 
         private AppSetting _appSetting;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<LeafObject> LeafObjectBusiness { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<LockSectionBusiness> GetLockSectionBusiness { get; set; }
 
         /// <summary>
@@ -211,10 +211,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         private LockSectionBusiness _lockSectionBusiness;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<CoreInterface.IPropertyService> GetPropertyService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IStringLocalizerFactory> LocalizerFactory { get; set; }
 
         IStringLocalizer _ectdLocalizer;
@@ -231,7 +231,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ApplicationExplorer> ApplicationExplorer { get; set; }
         #endregion Dependency Injection
 

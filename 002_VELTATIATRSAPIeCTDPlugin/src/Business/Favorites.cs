@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.eCTD.Plugin.Comparers;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Cache;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Win.Interface;
 using System.Reflection;
 using log4net;

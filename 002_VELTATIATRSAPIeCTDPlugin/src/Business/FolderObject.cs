@@ -17,7 +17,7 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using System.Linq;
     using System.Reflection;
     using System.Threading.Tasks;
-    using Unity.Attributes;
+    using global::Unity;
     using VELTATIA.TRS.Common.AuditTrail.Base;
     using VELTATIA.TRS.Common.Data.Interface;
     using VELTATIA.TRS.Common.Package.Interface;

@@ -20,7 +20,7 @@ using VELTATIA.TRS.Common.ICH.Base.Logic.Services;
 
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Base;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -28,7 +28,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using System.IO;
 using log4net;
 using JobQueue = VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue;

@@ -61,17 +61,17 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     {
         private ImportPlaceholderTemplateLogic _importPlaceholderTemplateLogic;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Application> GetApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ApplicationExplorer> ApplicationExplorerLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<EctdFrameworkCommon> ectdFrameworkCommonLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<LeafObject> CreateLeafObject { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ImportPlaceholderTemplateLogic> GetImportPlaceholderTemplateLogic { get; set; }
 
         protected ImportPlaceholderTemplateLogic ImportPlaceholderTemplateLogic
@@ -87,7 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ImportTemplate> GetImportTemplateLogic { get; set; }
 
         private ImportTemplate _importTemplateLogic;
@@ -105,7 +105,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         }
 
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IServiceHelper> _serviceHelper { get; set; }
 
         public bool IsEnabledImportPlaceholderTemplateCommand(IEctdApplication application, string selectedSubmissionNumber)

@@ -12,7 +12,7 @@ using System.Linq;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -27,7 +27,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 #endregion

@@ -51,35 +51,35 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Business.Application> ApplicationLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<DmsDocumentHelper> DmsDocumentHelper { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<PathHelper> PathHelper { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IAuditTrailManager> AuditTrailService { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Configuration.Interface.IConfig> ConfigLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ApplicationExplorer> ApplicationExplorerLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Security.Interface.ILoginService> LoginService { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDmsRendition> GetDmsRendition { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VlmLink> CreateVcmLink { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VlmBookmark> CreateVcmBookmark { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Business.FolderObject> GetFolderObjectLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<EctdTreeNode> CreateEctdTreeNode { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ApplicationExplorer> GetApplicationExplorer { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.eCTD.Core.Base.FrameworkCommon> GetFrameworkCommonLogic { get; set; }
         private VELTATIA.TRS.eCTD.Core.Base.FrameworkCommon _frameworkCommonLogic;
         /// <summary>
@@ -98,7 +98,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return _frameworkCommonLogic;
             }
         }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<EctdFrameworkCommon> GetEctdFrameworkCommon { get; set; }
         private EctdFrameworkCommon _ectdFrameworkCommonLogic;
         /// <summary>

@@ -35,7 +35,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using Microsoft.Extensions.Localization;
-using Unity.Attributes;
+using Unity;
 using Task = System.Threading.Tasks.Task;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic;
 using log4net;
 using System.Reflection;

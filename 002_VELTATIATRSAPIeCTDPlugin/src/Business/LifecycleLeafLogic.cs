@@ -30,7 +30,7 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

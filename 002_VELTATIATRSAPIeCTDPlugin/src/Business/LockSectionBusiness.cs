@@ -14,7 +14,7 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using log4net;
 using Microsoft.Extensions.DependencyInjection;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using ILog = log4net.ILog;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -10,7 +10,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using System.Collections.Generic;
 using log4net;
 using Newtonsoft.Json;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.ICH.Package.Interface;

@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 using log4net;
 using System.Reflection;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Interface;
 using System.IO;
 using System.Linq;

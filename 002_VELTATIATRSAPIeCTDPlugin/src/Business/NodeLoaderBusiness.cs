@@ -33,7 +33,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using log4net;
 using Result = VELTATIA.TRS.eCTD.Core.Interface.LogicResult;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

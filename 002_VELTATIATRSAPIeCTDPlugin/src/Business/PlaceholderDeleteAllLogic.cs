@@ -33,7 +33,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 
 using CommandType = System.Data.CommandType;
 
-using Unity.Attributes;
+using Unity;
 using log4net;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -17,7 +17,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Commands;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Win.Interface;

@@ -17,7 +17,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <value>
         /// The application bus.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Application> ApplicationBus { get; set; }
 
         /// <summary>
@@ -61,14 +61,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <value>
         /// The ApplicationExplorer.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ApplicationExplorer> Explorer { get; set; }
 
         /// <summary>
         /// This resolves the TRS application, which is used to find the region package and the
         /// region DTD infos.
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ITrsApplication> GetTrsApplication { get; set; }
         /// <summary>
         ///   Gets or sets plugin's container of Unity

@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         private IUserService _userService;
         private IDBApplicationRepository _dbApplicationRepository;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IEctdApplication> GetEctdApplication { get; set; }
         public IEctdApplication EctdApplication
         {
@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
         public IServiceHelper ServiceHelper
         {
@@ -57,7 +57,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IUserService> GetUserService { get; set; }
         public IUserService UserService
         {
@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
         public IDBApplicationRepository DBApplicationRepository
         {

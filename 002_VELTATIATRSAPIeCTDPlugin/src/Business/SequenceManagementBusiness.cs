@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Unity.Resolution;
 using VELTATIA.TRS.API.eCTD.Integration;
 using VELTATIA.TRS.eCTD.Core.Interface;

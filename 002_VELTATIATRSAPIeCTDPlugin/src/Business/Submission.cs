@@ -45,37 +45,37 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IEctdApplication> GetEctdApplicationFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
        
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<EctdCommon> GetEctdCommonFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IProducts> CreateProducts { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICustomStatus> GetCustomStatusFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ISubmission> GetSubmissionFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ApplicationExplorer> GetApplicationExplorerFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Application> GetApplicationFunc { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ITrsApplication> GetTrsApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<RecentDossier> GetRecentDossier {  get; set; } 
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfig> configBusiness { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<FolderBusiness> GetDmsFolderBusiness { get; set; }
 
         public IUnityContainer PluginContainer { get; set; }
 
         private IEctdApplication _application = null;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IObjectGenerator> CreateObjectGenerator { get; set; }
         /// <summary>
         /// Created on first use and reused. Stays null when no factory is injected.
@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
         private IObjectGenerator _objectGenerator = null;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VLinkManager> CreateVLinkManager { get; set; }
         /// <summary>
         /// Created on first use and reused for every later cache release.
@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
         private VLinkManager _vLinkManager = null;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VBookmarkManager> GetVBookmarkManager { get; set; }
         protected VBookmarkManager VBookmarkManager
         {
@@ -123,10 +123,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
         private VBookmarkManager _vBookmarkManager = null;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<LeafPropertiesLogic> GetLeafPropertiesLogic { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IUserService> UserService { get; set; }
         #region Functions
 

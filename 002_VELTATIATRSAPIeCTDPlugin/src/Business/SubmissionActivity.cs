@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

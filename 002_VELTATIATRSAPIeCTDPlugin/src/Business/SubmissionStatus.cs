@@ -24,7 +24,7 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Main.Logic;
-using Unity.Attributes;
+using Unity;
 using Unity.Resolution;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Common.Win.Exception;

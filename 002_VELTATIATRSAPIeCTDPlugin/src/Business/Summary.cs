@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;

@@ -26,7 +26,7 @@ using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using NavigationType = VELTATIA.TRS.Common.Core.Interface.Enums.NavigationType;
 using ActionStatus = VELTATIA.TRS.Common.Core.Interface.Enums.ActionStatus;
 using VELTATIA.TRS.eCTD.Region.Core.Base;

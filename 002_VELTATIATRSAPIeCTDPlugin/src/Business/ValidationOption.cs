@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Threading.Tasks;
 

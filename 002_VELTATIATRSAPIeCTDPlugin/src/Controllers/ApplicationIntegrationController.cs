@@ -14,7 +14,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models.Commands;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 using VELTATIA.TRS.API.eCTD.Integration;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

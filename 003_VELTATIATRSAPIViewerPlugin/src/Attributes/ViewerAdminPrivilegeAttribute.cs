@@ -6,7 +6,7 @@ using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Attributes
 {

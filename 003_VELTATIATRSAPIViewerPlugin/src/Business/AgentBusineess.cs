@@ -33,7 +33,7 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.API.Viewer.Plugin.Services;
 using Microsoft.AspNetCore.Http;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;

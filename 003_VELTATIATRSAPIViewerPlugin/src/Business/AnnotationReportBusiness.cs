@@ -36,7 +36,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 using static VELTATIA.TRS.Viewer.Ectd.Entity.Constant;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -46,7 +46,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using static VELTATIA.TRS.API.Viewer.Plugin.Helper.ExportHelper;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -33,7 +33,7 @@ using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 using Microsoft.AspNetCore.Http;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
 using VELTATIA.TRS.Viewer.DashBoard.Services.Contracts;
 

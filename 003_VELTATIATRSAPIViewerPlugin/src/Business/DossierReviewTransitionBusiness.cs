@@ -21,7 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
         #region Properties
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IServiceHelper> GetServiceHelper { get; set; }
 
         protected Func<Microsoft.Extensions.Localization.IStringLocalizerFactory> LocalizerFactory { get; set; }

@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
     using System.Net;
     using System.Text.RegularExpressions;
     using System.Web;
-    using Unity.Attributes;
+    using global::Unity;
     using VeltatiaFolderRootInfo = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
     using FolderType = VELTATIA.TRS.Viewer.Entity.FolderType;
     using NodeType = VELTATIA.TRS.Viewer.Entity.DossierView.NodeType;

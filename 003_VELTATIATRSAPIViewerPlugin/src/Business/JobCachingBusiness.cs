@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using Dashboard = VELTATIA.TRS.API.Core.Business.Dashboard;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

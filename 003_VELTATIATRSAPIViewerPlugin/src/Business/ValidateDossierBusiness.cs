@@ -9,7 +9,7 @@ using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Plugin;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business;
 

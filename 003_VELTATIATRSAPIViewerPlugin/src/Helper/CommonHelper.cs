@@ -13,7 +13,7 @@ using VELTATIA.TRS.Common.PDF.Vlm;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 using static System.Net.Mime.MediaTypeNames;
 

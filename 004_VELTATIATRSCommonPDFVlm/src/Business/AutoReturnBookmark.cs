@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.PDF.Vlm.Helpers;
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
 using log4net;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Business
 {

@@ -8,7 +8,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using log4net;
 using System;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Business
 {

@@ -15,7 +15,7 @@ using VELTATIA.TRS.Common.PDF.Vlm.Helpers;
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using System.IO;
 using System.Text;
 using System.Reflection;

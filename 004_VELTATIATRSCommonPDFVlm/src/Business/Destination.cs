@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.PDF.Vlm.Models;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Business
 {

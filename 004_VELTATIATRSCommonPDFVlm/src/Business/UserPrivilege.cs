@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,5 +1,5 @@
 using VELTATIA.TRS.Common.PDF.Logic;
-using Unity.Attributes;
+using Unity;
 using System;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Business

@@ -29,7 +29,7 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Xml;
 using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.DB.WCF.Interface.Domain;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Core

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 using System.IO;
 using System.Text;
 using VELTATIA.TRS.Common.Core.Interface;

@@ -19,7 +19,7 @@ using VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
 {

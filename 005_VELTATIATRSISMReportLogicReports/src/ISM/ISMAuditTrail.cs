@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
     using VELTATIA.TRS.WCF.DB.Repository.Interface;
     using log4net;
     using VELTATIA.TRS.Job.Interface;  
-    using Unity.Attributes;
+    using global::Unity;
 
     /// <summary>
     /// ISM Audit trail report class

@@ -11,7 +11,7 @@ using System.Text;
 
 using log4net;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;

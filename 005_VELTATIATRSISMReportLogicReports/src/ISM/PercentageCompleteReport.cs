@@ -5,7 +5,7 @@ using System.Data;
 using System.ServiceModel;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -10,7 +10,7 @@ using System.Linq;
 using VELTATIA.TRS.ISM.Report.Interface;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD;
 

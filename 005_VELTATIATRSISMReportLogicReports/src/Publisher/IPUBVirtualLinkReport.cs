@@ -10,7 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic.Thread;
 using VELTATIA.TRS.ISM.Report.Interface;
 using VELTATIA.TRS.ISM.Report.Interface.Models;

@@ -16,7 +16,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
 {

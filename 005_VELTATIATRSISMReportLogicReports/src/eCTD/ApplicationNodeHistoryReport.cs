@@ -15,7 +15,7 @@ using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 {

@@ -15,7 +15,7 @@ using VELTATIA.TRS.ISM.Report.Interface.Models;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD

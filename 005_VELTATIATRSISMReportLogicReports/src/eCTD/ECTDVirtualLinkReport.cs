@@ -18,7 +18,7 @@ using System.Reflection;
 using System.ServiceModel;
 using DataRequest = VELTATIA.TRS.ISM.Report.Interface.Models.DataRequest;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using Unity.Attributes;
+using Unity;
 using System.IO;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -16,7 +16,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.ISM.Report.Interface;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD

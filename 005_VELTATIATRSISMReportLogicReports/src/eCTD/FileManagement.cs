@@ -18,7 +18,7 @@ using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Logging.Timer;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 {

@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.ISM.Report.Logic.Helper.eCTD;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

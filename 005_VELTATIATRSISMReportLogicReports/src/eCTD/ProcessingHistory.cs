@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
     public class ProcessingHistory : AbstractEctdReport
     {
         private IDBJobQueueRepository _dbJobQueueRepository;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBJobQueueRepository>? GetDBJobQueueRepository { get; set; }
 
         /// <summary>

@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 {

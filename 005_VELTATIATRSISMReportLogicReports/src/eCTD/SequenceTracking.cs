@@ -19,7 +19,7 @@ using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 {

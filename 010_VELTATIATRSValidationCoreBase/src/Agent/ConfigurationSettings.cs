@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.Validation.Core.Base.Agent
     using VELTATIA.TRS.Job.Interface;
     using System;
     using System.Collections.Specialized;
-    using Unity.Attributes;
+    using global::Unity;
 
     /// <summary>
     /// Validation ConfigurationSettings.

@@ -1,7 +1,7 @@
 #region U s i n g
 
 using VELTATIA.TRS.Common.Core.Logic;
-using Unity.Attributes;
+using Unity;
 
 #endregion U s i n g
 

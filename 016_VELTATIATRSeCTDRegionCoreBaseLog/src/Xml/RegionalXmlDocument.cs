@@ -7,7 +7,7 @@ using System.Xml;
 
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Xml

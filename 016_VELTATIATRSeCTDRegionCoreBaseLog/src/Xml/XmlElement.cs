@@ -4,7 +4,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Xml

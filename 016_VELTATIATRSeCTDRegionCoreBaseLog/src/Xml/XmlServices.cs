@@ -5,7 +5,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Xml
 {

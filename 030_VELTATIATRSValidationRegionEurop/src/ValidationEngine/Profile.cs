@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Validation.Region.Europe.V3_1_1.Logic.ValidationEngine
 {

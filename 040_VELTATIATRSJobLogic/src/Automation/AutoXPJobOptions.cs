@@ -1,7 +1,7 @@
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Xml;
 

@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 	using VELTATIA.TRS.Common.Utility.Helper;
 	using VELTATIA.TRS.Common.Win.Logic;
 	using VELTATIA.TRS.Job.Interface;
-	using Unity.Attributes;
+	using global::Unity;
 	using System.Linq;
 	using System.Collections.Generic;
 	/// <summary>

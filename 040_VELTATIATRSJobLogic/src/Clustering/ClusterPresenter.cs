@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 	using VELTATIA.TRS.Common.Logging.Interface;
 	using VELTATIA.TRS.Common.Logging.LogEntry;
 	using VELTATIA.TRS.Job.Interface;
-	using Unity.Attributes;
+	using global::Unity;
 
 	/// <summary>
 	/// Binds a cluster editing view to a private clone of the shared ClusterManager, so edits reach

@@ -11,7 +11,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 	using VELTATIA.TRS.Job.Interface;
 
 	using log4net;
-	using Unity.Attributes;
+	using global::Unity;
     using System.Linq;
 
     /// <summary>

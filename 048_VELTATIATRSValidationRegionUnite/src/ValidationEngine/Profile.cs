@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Validation.Region.UnitedStates.V2_0_1.Logic.ValidationEngine
 {

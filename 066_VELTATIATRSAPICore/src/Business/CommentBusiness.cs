@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Reflection;
 using System.Collections;

@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using log4net.Config;
 using Microsoft.Extensions.Localization;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic.Param;
 
 namespace VELTATIA.TRS.API.Core.Business

@@ -14,7 +14,7 @@ using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Business;
 public class CustomColumn: BaseDmsBusiness

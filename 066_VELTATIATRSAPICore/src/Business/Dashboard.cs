@@ -20,7 +20,7 @@ using VELTATIA.TRS.API.Core.Models.Widgets;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.API.Core.Models.Common;
 using VELTATIA.TRS.Common.Security.Helper;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Core.Interface;

@@ -11,7 +11,7 @@ using System.Threading;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Base;

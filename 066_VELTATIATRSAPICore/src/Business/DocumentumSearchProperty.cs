@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Business
 {

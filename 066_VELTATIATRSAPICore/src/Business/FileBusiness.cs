@@ -48,7 +48,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using Unity.Attributes;
+using Unity;
 using static VELTATIA.TRS.Common.Data.Interface.Enums.TrsEnums;
 using static VELTATIA.TRS.Common.Utility.Helper.StringHelper;
 using VELTATIA.TRS.Common.PDF.Logic.Helpers;

@@ -5,7 +5,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Cache;
 
 namespace VELTATIA.TRS.API.Core.Business

@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.API.Core.Models;
 using log4net;
 using Microsoft.Extensions.Configuration;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Business
 {

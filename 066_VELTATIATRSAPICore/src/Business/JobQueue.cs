@@ -15,7 +15,7 @@ using VELTATIA.TRS.Job.Interface.Enums;
 using log4net;
 using VELTATIA.TRS.Job.Logic.Automation;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Business
 {

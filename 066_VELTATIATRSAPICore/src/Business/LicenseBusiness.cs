@@ -33,7 +33,7 @@ using System.Reflection;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Unity.Injection;
 using Unity.Resolution;
 

@@ -45,10 +45,10 @@ namespace VELTATIA.TRS.API.Core.Business
     public class NotificationMessageBusiness : IDisposable
     {
         #region DI
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<RegistryFactory> GetRegistryFactory { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         private IServiceHelper _serviceHelper;
@@ -70,22 +70,22 @@ namespace VELTATIA.TRS.API.Core.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<INotificationMessage> NotificationMessageService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPropertyService> GetPropertyService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<string, IPropertyService> GetPropertyServiceWithParam { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IObjectGenerator> ObjectGeneratorService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<TrsUser> CreateTrsUser { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<NoticationService> _noticationService { get; set; }
 
         protected IUser LoggedinUser => ServiceHelper?.LoginService?.User;
@@ -95,12 +95,12 @@ namespace VELTATIA.TRS.API.Core.Business
         /// </summary>
         private TrsUser velvoVoUser => CreateTrsUser();
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<UserGroup> CreateUserGroup { get; set; }
 
         private UserGroup velvoVoGroup => CreateUserGroup();
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IUserService> GetUserService { get; set; }
 
         private IUserService _userService;

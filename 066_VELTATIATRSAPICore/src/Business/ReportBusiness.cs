@@ -1,5 +1,5 @@
 using VELTATIA.TRS.Validation.Core.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Job.Logic;
 using System;
 using System.Reflection;

@@ -13,7 +13,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Job.Logic.Clustering;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using Directory = System.IO.Directory;
 using Path = System.IO.Path;
 

@@ -5,7 +5,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Business
 {

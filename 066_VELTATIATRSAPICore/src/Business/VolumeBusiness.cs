@@ -26,7 +26,7 @@ using VELTATIA.TRS.WCF.DMS.Settings;
 using log4net;
 using Newtonsoft.Json;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Utility.Helper.UriParser;
 using VELTATIA.TRS.Common.Data.Domain.ISM;
 using System.Net.Http;

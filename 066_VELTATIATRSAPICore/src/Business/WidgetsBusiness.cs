@@ -36,22 +36,22 @@ namespace VELTATIA.TRS.API.Core.Business
         private IGrantedObject _grantedObject;
         #region Unity Dependency
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Dashboard> GetDashboardFunc { get; set; }
         
-        [Unity.Attributes.Dependency("ISM")]
+        [global::Unity.Dependency("ISM")]
         public Func<ICSCLicense> AdminLicenseFunc { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBJobQueueRepository> GetDBJobQueueRepository { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<JobQueue> CreateJobQueue { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IEctdApplication> GetEctdApplication { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IProducts> GetProductsService { get; set; }
 
         /// <summary>
@@ -76,10 +76,10 @@ namespace VELTATIA.TRS.API.Core.Business
             return ApplicationLogic.Value.GetGrantedObject.Value;
         }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<EctdApplicationDependency> ApplicationLogic { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBPublicationRepository> GetDBPublicationRepository { get; set; }
 
         /// <summary>
@@ -98,10 +98,10 @@ namespace VELTATIA.TRS.API.Core.Business
             }
         }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublicationFactory> CreatePublicationFactory { get; set; }
         
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IGrantedObject > GetGrantedObject { get; set; }
         /// <summary>
         /// Same lazy pattern. GetGrantedService below reads from ApplicationLogic instead of this

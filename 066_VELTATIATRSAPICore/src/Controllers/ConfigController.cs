@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Controllers
 {

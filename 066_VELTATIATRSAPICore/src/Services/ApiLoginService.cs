@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Services
 {

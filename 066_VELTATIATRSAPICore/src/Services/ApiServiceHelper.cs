@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;

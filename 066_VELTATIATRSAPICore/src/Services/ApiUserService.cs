@@ -14,7 +14,7 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using TimeZoneConverter;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System;
 using System.Collections;

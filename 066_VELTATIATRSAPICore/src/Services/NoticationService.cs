@@ -10,7 +10,7 @@ using Microsoft.AspNetCore.SignalR;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Services
 {

@@ -29,7 +29,7 @@ using log4net;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Primitives;
 using Microsoft.IdentityModel.Tokens;
-using Unity.Attributes;
+using Unity;
 using Microsoft.AspNetCore.Http;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 

@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Utility.Helper.Wrapper;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Services
 {

@@ -16,7 +16,7 @@ using Microsoft.Extensions.Localization;
 using System;
 using System.Threading.Tasks;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

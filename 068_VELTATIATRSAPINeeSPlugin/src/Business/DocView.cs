@@ -14,7 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using static VELTATIA.TRS.DMS.Cache.Logic.FileBaseCache;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business

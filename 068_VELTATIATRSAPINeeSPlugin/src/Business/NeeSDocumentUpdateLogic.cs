@@ -11,7 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

@@ -10,7 +10,7 @@ using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

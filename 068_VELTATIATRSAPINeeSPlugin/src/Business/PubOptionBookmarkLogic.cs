@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using log4net;

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

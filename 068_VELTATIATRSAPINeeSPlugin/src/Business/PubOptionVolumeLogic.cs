@@ -10,7 +10,7 @@ using Microsoft.AspNetCore.Http;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.DB.WCF.Repository.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

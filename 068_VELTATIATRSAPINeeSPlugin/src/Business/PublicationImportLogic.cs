@@ -16,7 +16,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

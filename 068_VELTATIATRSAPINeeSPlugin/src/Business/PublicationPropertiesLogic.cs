@@ -6,7 +6,7 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using System.Drawing.Text;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.DB.WCF.Interface;
 using System;
 using System.Collections.Generic;

@@ -18,7 +18,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using log4net;
 using Microsoft.Extensions.Configuration;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

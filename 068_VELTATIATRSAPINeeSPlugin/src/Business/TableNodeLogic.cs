@@ -26,7 +26,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <summary>
         /// Service for Publication service
         /// </summary>
-        [Unity.Attributes.DependencyAttribute]
+        [global::Unity.DependencyAttribute]
         public System.Func<PublicationLogic>? GetPublicationLogic
         {
             get;
@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <summary>
         /// Getting service for CreateTableNode
         /// </summary>
-        [Unity.Attributes.DependencyAttribute]
+        [global::Unity.DependencyAttribute]
         public System.Func<ITableNode>? GetCreateTableNode {
             get;
             set;
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <summary>
         /// Getting service for PublicationBrowserService
         /// </summary>
-        [Unity.Attributes.DependencyAttribute]
+        [global::Unity.DependencyAttribute]
         public System.Func<IPublicationBrowserLogic> GetPublicationBrowserService
         {
             get;

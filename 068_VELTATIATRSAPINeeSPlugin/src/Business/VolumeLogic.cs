@@ -17,7 +17,7 @@ using VELTATIA.TRS.Common.Office.Interface;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

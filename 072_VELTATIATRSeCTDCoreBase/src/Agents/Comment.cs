@@ -5,7 +5,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Enum;
 using System;
 using System.Collections;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 using IComment = VELTATIA.TRS.eCTD.Core.Interface.Agents.IComment;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents

@@ -17,7 +17,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Base.Exceptions.Validation;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using log4net;

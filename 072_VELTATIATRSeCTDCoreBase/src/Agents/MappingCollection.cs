@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using log4net;
 
 using VELTATIA.TRS.eCTD.Core.Interface;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using log4net;
 using System.Reflection;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

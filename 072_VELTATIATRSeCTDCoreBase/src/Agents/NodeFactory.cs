@@ -4,7 +4,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using System;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

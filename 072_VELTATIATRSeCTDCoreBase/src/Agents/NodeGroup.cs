@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-    using Unity.Attributes;
+    using global::Unity;
     using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
     using CoreNodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
     using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;

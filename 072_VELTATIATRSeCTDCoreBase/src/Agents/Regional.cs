@@ -4,7 +4,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-    using Unity.Attributes;
+    using global::Unity;
     using CoreNodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
     /// <summary>

@@ -15,10 +15,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
   public class SubmissionBase : AgentInterface::ISubmissionBase, DataInterface::IIdObject, IDisposable
   {
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<Interface::IConfigurationSettings, Interface::ISchema, AgentInterface::ITemplate> GetTeamplate { get; set; }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<CommonCoreInterface::ITemplate, CommonCoreInterface::ITemplate, Interface::ISchemas> GetSchemas { get; set; }
 
     protected Interface::IConfigurationSettings _configurationSettings = null;
@@ -337,13 +337,13 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     }
 
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<AgentInterface::ISubmissionBase, CommonCoreInterface::ILeafObject, AgentInterface::ILeaf> CreateLeaf2Param { get; set; }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<DmsInterface::IDirectory> CreateDmsDirectory { get; set; }
 
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<Interface::IFolder> CreateFolder { get; set; }
 
     /// <summary>
@@ -368,7 +368,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 
     #region Constructors
 
-    [Unity.Attributes.InjectionConstructor]
+    [global::Unity.InjectionConstructor]
     public SubmissionBase()
     {
     }

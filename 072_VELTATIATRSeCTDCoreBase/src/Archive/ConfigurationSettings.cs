@@ -15,7 +15,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Archive;
 

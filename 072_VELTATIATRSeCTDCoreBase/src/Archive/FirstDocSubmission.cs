@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Microsoft.Win32;
-using Unity.Attributes;
+using Unity;
 using FdkEctdConnectorPort = VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService.FdkEctdConnectorPort;
 using FdkEctdConnectorPortClient = VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService.FdkEctdConnectorPortClient;
 

@@ -13,7 +13,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging.LogEntry;
-using Unity.Attributes;
+using Unity;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Clone.IApplication;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
 using IPermission = VELTATIA.TRS.eCTD.Core.Interface.IPermission;

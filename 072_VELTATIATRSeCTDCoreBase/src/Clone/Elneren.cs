@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Clone;
-using Unity.Attributes;
+using Unity;
 using IElneren = VELTATIA.TRS.eCTD.Core.Interface.Clone.IElneren;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;

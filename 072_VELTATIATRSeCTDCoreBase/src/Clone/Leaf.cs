@@ -20,7 +20,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Clone;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using Unity.Attributes;
+using Unity;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;

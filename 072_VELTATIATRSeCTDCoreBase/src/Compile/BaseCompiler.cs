@@ -12,7 +12,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using Unity.Attributes;
+using Unity;
 using System.Reflection;
 using System.Collections;
 using System.Text.RegularExpressions;

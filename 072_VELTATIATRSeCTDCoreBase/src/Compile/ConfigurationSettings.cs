@@ -12,7 +12,7 @@ using System.IO;
 using System.Reflection;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;

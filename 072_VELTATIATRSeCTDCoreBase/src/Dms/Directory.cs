@@ -9,7 +9,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using System.Collections.Generic;
 using System.IO;

@@ -19,7 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 using Path = System.IO.Path;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 

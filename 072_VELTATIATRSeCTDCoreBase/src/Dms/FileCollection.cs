@@ -6,7 +6,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System;
 using System.Collections;
-using Unity.Attributes;
+using Unity;
 
 // ReSharper disable once CheckNamespace
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

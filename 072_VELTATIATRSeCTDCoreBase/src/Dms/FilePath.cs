@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
-using Unity.Attributes;
+using Unity;
 
 // ReSharper disable once CheckNamespace
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

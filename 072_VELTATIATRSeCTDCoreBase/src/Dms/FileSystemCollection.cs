@@ -8,7 +8,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.ServiceModel;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 

@@ -10,7 +10,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Win.IO;
-using Unity.Attributes;
+using Unity;
 
 // ReSharper disable once CheckNamespace
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

@@ -7,7 +7,7 @@ using log4net;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.ServiceModel;
-using Unity.Attributes;
+using Unity;
 
 // ReSharper disable once CheckNamespace
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

@@ -11,7 +11,7 @@ using System.Runtime.Caching;
 using System.Reflection;
 
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;

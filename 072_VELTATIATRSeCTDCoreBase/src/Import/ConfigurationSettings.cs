@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Job.Interface.Options;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Configuration;
 using System.Collections.Specialized;

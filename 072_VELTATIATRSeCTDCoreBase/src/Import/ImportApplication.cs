@@ -13,7 +13,7 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Logging.Interface.Entities;
 using System.Reflection;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections.Generic;
 

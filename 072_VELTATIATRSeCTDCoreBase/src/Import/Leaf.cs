@@ -7,7 +7,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Exceptions;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -15,7 +15,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Pdf;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
 {

@@ -4,7 +4,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using log4net;
 using log4net.Core;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.eCTD.Core.Base.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Pdf

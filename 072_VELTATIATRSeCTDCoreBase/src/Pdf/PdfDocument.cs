@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
 {

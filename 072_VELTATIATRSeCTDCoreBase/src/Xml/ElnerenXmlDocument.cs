@@ -12,7 +12,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Base.Exceptions;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Unity.Attributes;
+using Unity;
 using System;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml

@@ -12,7 +12,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Validations;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {

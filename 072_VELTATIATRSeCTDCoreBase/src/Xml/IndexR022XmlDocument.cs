@@ -26,7 +26,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using Unity.Attributes;
+using Unity;
 using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 using File = System.IO.File;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Reflection;
 using System.Xml;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;

@@ -11,7 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Unity.Attributes;
+using Unity;
 
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;

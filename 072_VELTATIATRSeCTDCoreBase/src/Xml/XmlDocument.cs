@@ -26,23 +26,23 @@ using IXmlFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
 using IFolderNodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 using TrsException = VELTATIA.TRS.Common.Data.Logic.TrsException;
-using Unity.Attributes;
+using Unity;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
     public class XmlDocument : IXmlDocument, IDisposable
     {
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfigurationSettings, IFile, IXmlDocument> CreateXmlDocument2ParamsSettingFileDocumentType { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IMetaData> CreateMetaData { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ISchemaService> GetSchemaService { get; set; }
 
         private IAttributeNameConverter _attributeNameConverter;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IAttributeNameConverter> GetAttributeNameConverter { get; set; }
         protected IAttributeNameConverter AttributeNameConverter
         {
@@ -55,11 +55,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 return _attributeNameConverter;
             }
         }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IXmlDocument, System.Xml.XmlElement, IXmlElement> CreateXmlElementInstance { get; set; }
 
         private IFile _fileService;
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IFile> GetFileService { get; set; }
         protected IFile FileService
         {
@@ -75,10 +75,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 return _fileService;
             }
         }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IAttributeNames> GetAttributeNames { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IFolder> CreateFolderInstance { get; set; }
         IFolder _folder;
         protected IFolder GetFolderInstance
@@ -92,18 +92,18 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 return _folder;
             }
         }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IXmlDocument, DocumentType, UrlResolver> CreateResolverWithDocumentType { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IXmlDocument, UrlResolver> CreateResolver { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IXmlElement, ILeafElement> CreateLeafElementInstance { get; set; }
 
         INode _node;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfigurationSettings, IXmlElement, INodeExtension> CreateNodeExtension { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ITemplate> AgentTemplateService { get; set; }
 
         protected virtual string StrDocEnv { get; }
@@ -123,7 +123,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         protected IXmlSubmission XmlSubmission;
         protected ITemplate _template;
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public XmlDocument()
         {
         }
@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         #endregion
 
         #region Handle
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void Initialize()
         {
             Handle.XmlResolver = Resolver;

@@ -11,7 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;

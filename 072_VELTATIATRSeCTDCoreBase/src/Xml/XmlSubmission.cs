@@ -15,7 +15,7 @@ using VELTATIA.TRS.eCTD.Agent.Interface;
 
 using VELTATIA.TRS.Common.Data.Interface;
 using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using Unity.Attributes;
+using Unity;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IRegional = VELTATIA.TRS.eCTD.ICH.Base.Interface.Agents.IRegional;
 

@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.eCTD.Core.Base;

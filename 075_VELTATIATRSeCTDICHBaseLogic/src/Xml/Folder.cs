@@ -1,5 +1,5 @@
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;

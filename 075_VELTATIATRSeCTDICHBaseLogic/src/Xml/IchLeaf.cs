@@ -5,7 +5,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
-using Unity.Attributes;
+using Unity;
 using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 using ILogger = VELTATIA.TRS.eCTD.Core.Interface.ILogger;
 using IRegional = VELTATIA.TRS.eCTD.Core.Interface.Agents.IRegional;

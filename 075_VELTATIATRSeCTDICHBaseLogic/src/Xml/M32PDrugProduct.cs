@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Xml;
 using log4net;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using log4net.Repository.Hierarchy;
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
 {

@@ -17,19 +17,19 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
     /// </summary>
     public class XmlServices : Core.Base.Xml.XmlServices
     {
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IXmlSubmission, IFile, IIchIndexXmlDocument> CreateIndexXmldocument { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IConfigurationSettings, IFile, DocumentType, IIchIndexXmlDocument> CreateIndexXmldocumentWithDocumentType { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IFile> FileService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<IServerIchDtd> IchDtd { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IXmlSubmission, XmlDocument, ISchema, IIchIndexXmlDocument> CreateIndexXmlDocumentInstant { get; set; }
 
         public override IIndexXmlDocument OpenIndexXmlDocument(IConfigurationSettings settings, IDirectoryPath submissionPath, DocumentType documentType)

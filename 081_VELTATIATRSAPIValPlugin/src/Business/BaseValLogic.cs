@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business
         private IServiceHelper _serviceHelper;
         private IProducts _product;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IProducts> GetProducts { get; set; }
 
         /// <summary>

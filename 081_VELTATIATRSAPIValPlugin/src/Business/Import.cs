@@ -25,19 +25,19 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business
         /// is used.
         /// </summary>
         const string DMSNAME = "Tortenex";
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IJobOptions> CreateJobOptions { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<RegionLogic> RegionLogic { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ClusterSelectionPresenter> CreateClusterSelectionPresenter { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<JobQueue> CreateJobQueue { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { set; get; }
 
         public IServiceHelper ServiceHelper
@@ -53,11 +53,11 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business
                 return _serviceHelper;
             }
         }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.API.Core.Business.TortenexQuery> TortenexLogic { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ITrsApplication> TrsApplication { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPropertyService> GetPropertyService { set; get; }
         public async System.Threading.Tasks.Task<object> GetVolumns()
         {

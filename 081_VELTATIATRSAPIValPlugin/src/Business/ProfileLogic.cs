@@ -16,10 +16,10 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business
     /// </summary>
     public class ProfileLogic : BaseValLogic
     {
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IProfile> ProfileService { set; get; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ISkippedRule> SkippedRuleService { set; get; }
 
         public async System.Threading.Tasks.Task<long> CreateProfile(ProfileModel profileModel)

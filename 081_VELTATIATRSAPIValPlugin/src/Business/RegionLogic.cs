@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Xml;
 using System.Threading.Tasks;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.Val.Plugin.Models;
 using VELTATIA.TRS.Validation.Region.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;

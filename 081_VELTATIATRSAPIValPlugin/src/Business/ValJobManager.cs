@@ -17,7 +17,7 @@ using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Validation.Core.Interface;
 using VELTATIA.TRS.Validation.Region.Core.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Val.Plugin.Business
 {

@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Business
 {

@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.PDF.Vlm.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Business
 {

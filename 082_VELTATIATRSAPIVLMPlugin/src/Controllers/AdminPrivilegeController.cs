@@ -5,7 +5,7 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.VLM.Plugin.Resources;
 using Newtonsoft.Json;
 namespace VELTATIA.TRS.API.VLM.Plugin.Controllers

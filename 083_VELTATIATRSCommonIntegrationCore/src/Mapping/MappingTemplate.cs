@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using Unity.Attributes;
+using Unity;
 
 
 namespace VELTATIA.TRS.Common.Integration.Core.Mapping

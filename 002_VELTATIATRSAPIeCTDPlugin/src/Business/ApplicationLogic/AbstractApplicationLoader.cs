@@ -11,7 +11,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Security.Interface;
 using System.Collections;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Logic.Helpers;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 {

@@ -6,7 +6,7 @@ using VeltatiaLogger = log4net.Core.ILogger;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
-using Unity.Attributes;
+using Unity;
 using Unity.Injection;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Security.Interface;

@@ -43,7 +43,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation

@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

@@ -5,7 +5,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Common.Core.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

@@ -1,7 +1,7 @@
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using log4net;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

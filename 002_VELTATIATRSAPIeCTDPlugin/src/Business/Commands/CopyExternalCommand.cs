@@ -2,7 +2,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Logic;
 using log4net;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

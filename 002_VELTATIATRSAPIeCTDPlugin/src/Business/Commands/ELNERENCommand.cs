@@ -18,16 +18,16 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         #region Dependency_Inject
 
-        [Unity.Attributes.Dependency] public Lazy<ITrsApplication> GetTrsApplicationFunc { get; set; }
+        [global::Unity.Dependency] public Lazy<ITrsApplication> GetTrsApplicationFunc { get; set; }
 
-        [Unity.Attributes.Dependency] public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
+        [global::Unity.Dependency] public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
 
-        [Unity.Attributes.Dependency("eCTDXPress")]
+        [global::Unity.Dependency("eCTDXPress")]
         public Func<ILicense> License { get; set; }
 
-        [Unity.Attributes.Dependency] public Lazy<Application> GetApplicationFunc { get; set; }
+        [global::Unity.Dependency] public Lazy<Application> GetApplicationFunc { get; set; }
 
-        [Unity.Attributes.Dependency] public Lazy<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
+        [global::Unity.Dependency] public Lazy<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
 
         #endregion
 

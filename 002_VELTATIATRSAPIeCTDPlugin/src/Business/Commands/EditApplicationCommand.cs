@@ -19,13 +19,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets func license
         /// </summary>
-        [Unity.Attributes.Dependency("eCTDXPress")]
+        [global::Unity.Dependency("eCTDXPress")]
         public Func<GARVANEX.License.Interface.ILicense> License { get; set; }
 
         /// <summary>
         /// Gets or sets func get application
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Application> GetApplication { get; set; }
 
         /// <summary>

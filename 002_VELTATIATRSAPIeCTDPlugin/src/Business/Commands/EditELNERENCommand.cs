@@ -26,43 +26,43 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets func TrsApplication
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> GetTrsApplicationFunc { get; set; }
 
         /// <summary>
         /// Gets or sets func GetServiceHelperFunc
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
 
         /// <summary>
         /// Gets or sets func license
         /// </summary>
-        [Unity.Attributes.Dependency("eCTDXPress")]
+        [global::Unity.Dependency("eCTDXPress")]
         public Func<GARVANEX.License.Interface.ILicense> License { get; set; }
 
         /// <summary>
         /// Gets or sets func GetApplicationFunc
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Application> GetApplicationFunc { get; set; }
 
         /// <summary>
         /// Gets or sets func GetFrameworkCommon
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
 
         /// <summary>
         /// Gets or sets func GetApplicationExplorer
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ApplicationExplorer> GetApplicationExplorer { get; set; }
 
         /// <summary>
         /// Gets or sets func GetLockSectionBusiness
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<LockSectionBusiness> GetLockSectionBusiness { get; set; }
 
         /// <summary>

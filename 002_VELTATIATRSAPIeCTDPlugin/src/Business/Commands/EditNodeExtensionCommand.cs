@@ -19,13 +19,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets func get application
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> getTrsApplicationFunc { get; set; }
 
         /// <summary>
         /// Gets or sets func get application explorer
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ApplicationExplorer> getApplicationExplorerFunc { get; set; }
 
         private SubmissionStatus _submissionStatusBusiness;
@@ -33,7 +33,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets func GetSubmissionStatusBusiness
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<SubmissionStatus> GetSubmissionStatusBusiness { get; set; }
 
         /// <summary>

@@ -25,13 +25,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets application logic
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Application> ApplicationLogic { get; set; }
 
         /// <summary>
         /// Gets or sets id of framework
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<EctdFrameworkCommon> GetEctdFrameworkCommonFunc { get; set; }
 
         /// <summary>

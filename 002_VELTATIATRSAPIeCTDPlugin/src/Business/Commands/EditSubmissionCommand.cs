@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets func GetApplication
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<Application> GetApplication { get; set; }
 
         /// <summary>

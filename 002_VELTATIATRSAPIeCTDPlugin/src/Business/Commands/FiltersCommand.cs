@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <summary>
         /// Gets or sets func GetGrantedEctdApplication
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Interface.IGrantedEctdApplication> GetGrantedEctdApplication { get; set; }
 
 

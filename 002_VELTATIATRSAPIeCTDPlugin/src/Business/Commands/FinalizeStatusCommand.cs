@@ -7,7 +7,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

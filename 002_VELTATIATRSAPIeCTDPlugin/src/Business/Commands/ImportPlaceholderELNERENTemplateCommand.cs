@@ -34,7 +34,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         ///     The trs application function.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<ITrsApplication> GetTrsApplicationFunc { get; set; }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         ///     The get service helper function.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         /// The license.
         /// </value>
-        [Unity.Attributes.Dependency("eCTDXPress")]
+        [global::Unity.Dependency("eCTDXPress")]
         public Func<GARVANEX.License.Interface.ILicense> License { get; set; }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         ///     The get application function.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<Application> GetApplicationFunc { get; set; }
 
         /// <summary>
@@ -70,12 +70,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         /// The get framework common.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Lazy<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
 
         /// <summary>Gets or sets the application explorer.</summary>
         /// <value>The application explorer.</value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ApplicationExplorer> GetApplicationExplorer { get; set; }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         /// The get submission status business.
         /// </value>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<SubmissionStatus> GetSubmissionStatusBusiness { get; set; }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands

@@ -11,7 +11,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Security.Base;

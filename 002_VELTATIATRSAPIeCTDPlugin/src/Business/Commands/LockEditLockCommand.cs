@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands

@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Commands.License;
 using System.Threading.Tasks;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

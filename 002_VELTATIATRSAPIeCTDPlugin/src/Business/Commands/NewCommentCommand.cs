@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using IPrimarySubmissionLogic =
     VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 

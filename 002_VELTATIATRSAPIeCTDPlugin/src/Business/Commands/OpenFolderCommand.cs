@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Commands.License;
 using System.Threading.Tasks;
 using GARVANEX.License.Interface;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using System.Reflection;
 

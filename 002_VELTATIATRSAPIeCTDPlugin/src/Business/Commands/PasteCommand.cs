@@ -7,7 +7,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Logging;
 using Newtonsoft.Json;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

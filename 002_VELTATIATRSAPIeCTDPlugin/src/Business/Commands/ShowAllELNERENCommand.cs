@@ -20,20 +20,20 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 
         #region Dependency_Inject
 
-        [Unity.Attributes.Dependency] public Lazy<ITrsApplication> GetTrsApplicationFunc { get; set; }
+        [global::Unity.Dependency] public Lazy<ITrsApplication> GetTrsApplicationFunc { get; set; }
 
-        [Unity.Attributes.Dependency] public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
+        [global::Unity.Dependency] public Func<IServiceHelper> GetServiceHelperFunc { get; set; }
 
-        [Unity.Attributes.Dependency("eCTDXPress")]
+        [global::Unity.Dependency("eCTDXPress")]
         public Func<ILicense> License { get; set; }
 
-        [Unity.Attributes.Dependency] public Lazy<Application> GetApplicationFunc { get; set; }
+        [global::Unity.Dependency] public Lazy<Application> GetApplicationFunc { get; set; }
 
-        [Unity.Attributes.Dependency] public Lazy<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
+        [global::Unity.Dependency] public Lazy<EctdFrameworkCommon> GetFrameworkCommon { get; set; }
 
-        [Unity.Attributes.Dependency] public Func<ApplicationExplorer> GetApplicationExplorer { get; set; }
+        [global::Unity.Dependency] public Func<ApplicationExplorer> GetApplicationExplorer { get; set; }
 
-        [Unity.Attributes.Dependency] public Func<SubmissionStatus> GetSubmissionStatusBusiness { get; set; }
+        [global::Unity.Dependency] public Func<SubmissionStatus> GetSubmissionStatusBusiness { get; set; }
 
         #endregion
 

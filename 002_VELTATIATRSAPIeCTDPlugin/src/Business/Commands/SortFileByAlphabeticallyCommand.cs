@@ -9,8 +9,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
     public class SortFileByAlphabeticallyCommand : BaseCommand
     {
 
-        [Unity.Attributes.Dependency] public Func<Application> GetApplication { get; set; }
-        [Unity.Attributes.Dependency] public Func<SortFileByAlphabetically> GetSortFileByAlphabetically { get; set; }
+        [global::Unity.Dependency] public Func<Application> GetApplication { get; set; }
+        [global::Unity.Dependency] public Func<SortFileByAlphabetically> GetSortFileByAlphabetically { get; set; }
 
         public override async Task<bool> HasPrivilege()
         {

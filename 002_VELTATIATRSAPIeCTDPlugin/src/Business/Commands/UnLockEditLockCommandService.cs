@@ -27,10 +27,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 
         #region Dependency_Inject
 
-        [Unity.Attributes.Dependency] public Lazy<Application> GetApplication { get; set; }
-        [Unity.Attributes.Dependency] public Lazy<ITrsApplication> TrsApplication { get; set; }
-        [Unity.Attributes.Dependency] public Func<ApplicationExplorer> ApplicationExplorer { get; set; }
-        [Unity.Attributes.Dependency] public Func<SubmissionStatus> SubmissionStatusBusiness { get; set; }
+        [global::Unity.Dependency] public Lazy<Application> GetApplication { get; set; }
+        [global::Unity.Dependency] public Lazy<ITrsApplication> TrsApplication { get; set; }
+        [global::Unity.Dependency] public Func<ApplicationExplorer> ApplicationExplorer { get; set; }
+        [global::Unity.Dependency] public Func<SubmissionStatus> SubmissionStatusBusiness { get; set; }
 
         /// <summary>
         /// Gets or sets the get service helper.
@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// <value>
         /// The get service helper.
         /// </value>
-        [Unity.Attributes.Dependency] public Func<IServiceHelper> GetServiceHelper { get; set; }
+        [global::Unity.Dependency] public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         #endregion
 

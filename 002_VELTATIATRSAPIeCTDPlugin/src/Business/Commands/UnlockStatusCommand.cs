@@ -17,12 +17,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 
         #region Dependency_Inject
 
-        [Unity.Attributes.Dependency] public Lazy<Application> GetApplication { get; set; }
-        [Unity.Attributes.Dependency] public Lazy<ITrsApplication> TrsApplication { get; set; }
-        [Unity.Attributes.Dependency] public Func<ApplicationExplorer> ApplicationExplorer { get; set; }
-        [Unity.Attributes.Dependency] public Func<SubmissionStatus> SubmissionStatusBusiness { get; set; }
+        [global::Unity.Dependency] public Lazy<Application> GetApplication { get; set; }
+        [global::Unity.Dependency] public Lazy<ITrsApplication> TrsApplication { get; set; }
+        [global::Unity.Dependency] public Func<ApplicationExplorer> ApplicationExplorer { get; set; }
+        [global::Unity.Dependency] public Func<SubmissionStatus> SubmissionStatusBusiness { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<LockSectionBusiness> GetLockSectionBusiness { get; set; }
         #endregion
 

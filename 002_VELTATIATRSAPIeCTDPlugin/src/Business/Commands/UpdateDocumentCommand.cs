@@ -16,7 +16,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        [Unity.Attributes.Dependency] public Func<IEctdApplication> GetEctdApplicationService { get; set; }
+        [global::Unity.Dependency] public Func<IEctdApplication> GetEctdApplicationService { get; set; }
         protected long ApplicationId { get; set; }
 
         private long SubmissionId { get; set; }

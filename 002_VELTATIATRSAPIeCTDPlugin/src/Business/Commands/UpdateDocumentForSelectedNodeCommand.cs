@@ -22,10 +22,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         #region Dependency_Inject
-        [Unity.Attributes.Dependency] public Func<Application> GetApplicationFunc { get; set; }
-        [Unity.Attributes.Dependency] public Func<ApplicationExplorer> GetApplicationExplorerFunc { get; set; }
-        [Unity.Attributes.Dependency] public Func<Application> GetApplication { get; set; }
-        [Unity.Attributes.Dependency] public Func<IEctdApplication> GetEctdApplicationService { get; set; }
+        [global::Unity.Dependency] public Func<Application> GetApplicationFunc { get; set; }
+        [global::Unity.Dependency] public Func<ApplicationExplorer> GetApplicationExplorerFunc { get; set; }
+        [global::Unity.Dependency] public Func<Application> GetApplication { get; set; }
+        [global::Unity.Dependency] public Func<IEctdApplication> GetEctdApplicationService { get; set; }
         protected long ApplicationId { get; set; }
         private long SubmissionId { get; set; }
         private long NodeID { get; set; }

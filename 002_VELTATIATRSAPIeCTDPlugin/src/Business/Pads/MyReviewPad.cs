@@ -14,7 +14,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using System.Reflection;
 

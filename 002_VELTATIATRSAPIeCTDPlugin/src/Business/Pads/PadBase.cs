@@ -6,7 +6,7 @@ using log4net;
 using Newtonsoft.Json;
 using System.Reflection;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;

@@ -28,7 +28,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using DIContainerAccessPlugin = VELTATIA.TRS.Viewer.Plugin.DIContainerAccess;
 using Privileges = VELTATIA.TRS.Common.Security.Base.Privileges;
 

@@ -6,7 +6,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling
     using VELTATIA.TRS.Viewer.DmsUtility;
     using VELTATIA.TRS.Viewer.Utilities;
     using Microsoft.Win32;
-    using Unity.Attributes;
+    using global::Unity;
     using System;
     using System.IO;
     using System.Linq;

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling;
 
 public class PDFHandler : AbstractCopyFile
 {
-    [Unity.Attributes.Dependency]
+    [global::Unity.Dependency]
     public Func<DmsHelper> GetDmsHelper { get; set; }
     public override string RegistrationName => "PDFHandler";
     /// <summary>

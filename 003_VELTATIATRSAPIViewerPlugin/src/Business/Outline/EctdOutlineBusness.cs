@@ -42,9 +42,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
         private IDossierSearchDBAccess _dossierSearchDBAccessWithoutTransaction;
         private TrsUser _trsUser;
         public Dictionary<string, string> Resources { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         protected Func<IServiceHelper> ServiceHelper { get; set; }
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<TrsUser> CreateTrsUser { get; set; }
         /// <summary>
         /// The user is created on first use and then kept for the life of this instance.

@@ -62,7 +62,7 @@ using System.Threading;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Cache;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Viewer.Dossier;
 using System.Configuration;
 using VELTATIA.TRS.Viewer.Ectd;

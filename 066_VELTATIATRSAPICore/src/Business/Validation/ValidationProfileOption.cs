@@ -12,7 +12,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Claims;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Core.Business.Validation
 {

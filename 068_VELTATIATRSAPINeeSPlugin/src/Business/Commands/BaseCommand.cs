@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Pub.Main.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Win.Logic;
 using log4net;
 using System;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands
 {

@@ -7,7 +7,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Security.Base;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Win.Logic;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands

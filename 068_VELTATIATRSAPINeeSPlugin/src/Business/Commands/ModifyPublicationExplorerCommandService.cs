@@ -6,7 +6,7 @@ using log4net;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Win.Logic;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands

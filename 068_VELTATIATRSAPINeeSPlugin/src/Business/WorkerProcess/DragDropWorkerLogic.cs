@@ -5,7 +5,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
 {

@@ -20,7 +20,7 @@ using System;
 using System.Drawing;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
 {

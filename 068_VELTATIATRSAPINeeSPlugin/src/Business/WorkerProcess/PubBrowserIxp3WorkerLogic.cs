@@ -7,7 +7,7 @@ using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
 {

@@ -18,7 +18,7 @@ using System;
 using System.Drawing;
 using System.Threading;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
 {

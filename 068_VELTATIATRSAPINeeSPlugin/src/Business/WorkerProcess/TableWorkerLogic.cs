@@ -6,7 +6,7 @@ using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using VELTATIA.TRS.Pub.Main.Logic.Commands;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
 using VELTATIA.TRS.Common.Data.Interface;
 using System.Threading;

@@ -5,7 +5,7 @@ using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.Val.Plugin.Business.Commands
 {

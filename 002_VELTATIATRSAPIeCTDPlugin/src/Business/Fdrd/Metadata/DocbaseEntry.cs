@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Fdrd.Metadata
 {

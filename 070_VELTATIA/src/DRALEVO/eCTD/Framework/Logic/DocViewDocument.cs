@@ -20,7 +20,7 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 {

@@ -18,7 +18,7 @@ using System;
 using System.Configuration;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
 {

@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
         private FrameworkCommon _frameworkCommonLogic;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.eCTD.Core.Base.FrameworkCommon> GetFrameworkCommonLogic { get; set; }
 
         protected VELTATIA.TRS.eCTD.Core.Base.FrameworkCommon FrameworkCommonLogic
@@ -45,12 +45,12 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
         private IServiceHelper _serviceHelper;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Interface.IServiceHelper> GetServiceHelper { get; set; }
 
         protected IServiceHelper ServiceHelper => this._serviceHelper ?? (this._serviceHelper = this.GetServiceHelper?.Invoke());
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public AutoTitleModule()
         {
         }

@@ -1,7 +1,7 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using System;
 using System.Diagnostics.CodeAnalysis;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

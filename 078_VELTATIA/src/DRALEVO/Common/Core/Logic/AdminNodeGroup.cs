@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.DB.WCF.Interface;

@@ -14,7 +14,7 @@ using VELTATIA.DRALEVO.Common.Core.Logic.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using DocumentType = VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType;
 using VELTATIA.DRALEVO.Common.Data.Logic;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;

@@ -6,7 +6,7 @@ using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

@@ -7,7 +7,7 @@ using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Job.Interface;
 
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

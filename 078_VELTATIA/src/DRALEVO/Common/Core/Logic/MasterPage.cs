@@ -12,7 +12,7 @@ using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 
-using Unity.Attributes;
+using Unity;
 using System.Collections.Generic;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic

@@ -8,7 +8,7 @@ using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.DB.Object;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic

@@ -13,7 +13,7 @@ using System.Data;
 using System.Linq;
 using System.Security;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

@@ -8,7 +8,7 @@ using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using System;
 using System.Collections;
 using System.Data;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;

@@ -290,7 +290,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private IPubNodeHelper _pubNodeHelperService;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public System.Func<IPubNodeHelper> GetPubNodeHelperService { get; set; }
         protected IPubNodeHelper PubNodeHelperService
         {
@@ -373,7 +373,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             _parentNode = parentNode;
         }
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public PubNodeCollection()
         {
         }
@@ -692,7 +692,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         private IDBNodeHistoryRepository _dbNodeHistoryRepository;
         private IDBJobQueueRepository _dbJobQueueRepository;
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public System.Func<IDBPublicationHistoryRepository> GetDBPublicationHistoryRepository { get; set; }
         protected IDBPublicationHistoryRepository DBPublicationHistoryRepository
         {
@@ -706,7 +706,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public System.Func<IDBNodeHistoryRepository> GetDBNodeHistoryRepository { get; set; }
         protected IDBNodeHistoryRepository DBNodeHistoryRepository
         {
@@ -720,7 +720,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public System.Func<IDBJobQueueRepository> GetDBJobQueueRepository { get; set; }
         protected IDBJobQueueRepository DBJobQueueRepository
         {
@@ -754,7 +754,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         private ArrayList _allJobKeys = new ArrayList();
         private DataTable _history;
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public PubNodeHistory()
         {
         }

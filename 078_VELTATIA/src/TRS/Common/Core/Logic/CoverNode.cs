@@ -7,7 +7,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 	using VELTATIA.TRS.Common.Data.Interface.Enums;
 	using VELTATIA.TRS.DB.WCF.Interface;
 	using log4net;
-    using Unity.Attributes;
+    using global::Unity;
 
     public class CoverNode : PubNode, ICoverNode
     {

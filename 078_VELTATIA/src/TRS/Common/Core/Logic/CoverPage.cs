@@ -6,7 +6,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     using System.Reflection;
     using Data.Domain;
     using Data.Logic;
-    using Unity.Attributes;
+    using global::Unity;
     using WCF.DB.Repository.Interface;
     using Interface;
     using Data.Interface.Enums;

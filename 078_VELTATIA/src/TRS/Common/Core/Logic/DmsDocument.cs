@@ -20,7 +20,7 @@ using System.Data;
 using System.Globalization;
 using System.Threading.Tasks;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -11,7 +11,7 @@ using System;
 using System.Collections;
 using System.Configuration;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

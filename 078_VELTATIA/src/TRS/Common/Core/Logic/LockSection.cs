@@ -7,7 +7,7 @@ using System.Data;
 using System.Linq;
 using System.Configuration;
 using VELTATIA.TRS.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -19,7 +19,7 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Threading;
 using System.Timers;
-using Unity.Attributes;
+using Unity;
 using log4net;
 
 namespace VELTATIA.TRS.Common.Core.Logic

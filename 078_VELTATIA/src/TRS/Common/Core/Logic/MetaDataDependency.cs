@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

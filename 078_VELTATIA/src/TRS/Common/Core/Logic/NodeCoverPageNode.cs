@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Core.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Domain.Publication;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {
@@ -47,7 +47,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         #region Initialization
 
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void Initialize()
         {
             _childNodes = GetPubNodeCollection1Param.Invoke(this);

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Domain.Publication;
 
@@ -48,7 +48,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         #region Initialization
 
-        [Unity.Attributes.InjectionMethod]
+        [global::Unity.InjectionMethod]
         public void Initialize()
         {
             _childNodes = GetPubNodeCollection1Param.Invoke(this);

@@ -17,7 +17,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 #endregion
 

@@ -4,7 +4,7 @@ using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using System.Reflection;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.IO;

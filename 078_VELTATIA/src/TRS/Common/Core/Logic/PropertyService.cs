@@ -8,7 +8,7 @@ using System.Reflection;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Security.Interface;
 using System.Configuration;
 using System.Linq;

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using VELTATIA.TRS.Common.Core.Interface.BusinessRule;
 using VELTATIA.TRS.Common.Core.Interface.Helper;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -10,7 +10,7 @@ using System.Security.Authentication;
 using System.Security;
 using System.Security.Permissions;
 using System.Security.Policy;
-using Unity.Attributes;
+using Unity;
 
 
 

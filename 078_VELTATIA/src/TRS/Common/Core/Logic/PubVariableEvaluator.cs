@@ -2,7 +2,7 @@ using System;
 using Unity.Resolution;
 using Unity.Lifetime;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using System.Text.RegularExpressions;
 using System.Text;
 using log4net;

@@ -8,7 +8,7 @@ using System.Security.Permissions;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Core.Interface;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -11,7 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -3,7 +3,7 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using Newtonsoft.Json;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Core.Interface;

@@ -4,7 +4,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 //***** Must add Project Reference ***** 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Configuration;

@@ -4,7 +4,7 @@ using System.Xml;
 using System.Reflection;
 
 //***** Must add Project Reference ***** 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -2,7 +2,7 @@ using log4net;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Data.Interface;

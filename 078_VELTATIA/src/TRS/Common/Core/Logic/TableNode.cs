@@ -21,7 +21,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -4,7 +4,7 @@ using System.Data.SqlTypes;
 using System.Collections;
 using System.Collections.Generic;
 //***** Must add Project Reference ***** 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -12,7 +12,7 @@ using System.ComponentModel.Design;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Common.Logging.Timer;

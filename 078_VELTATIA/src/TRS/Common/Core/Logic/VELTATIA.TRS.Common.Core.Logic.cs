@@ -1,5 +1,5 @@
-namespace VELTATIA.TRS.Common.Core.Logic{public class SubmissionStatus:VELTATIA.TRS.Common.Core.Interface.ISubmissionStatus,VELTATIA.TRS.Common.Data.Interface.IIdObject,System.IDisposable{protected const string Type="Submission Status";[Unity.Attributes.DependencyAttribute]
-public System.Func<VELTATIA.TRS.Common.Core.Interface.ICustomStatus>CustomStatus{get;set;}[Unity.Attributes.DependencyAttribute]
+namespace VELTATIA.TRS.Common.Core.Logic{public class SubmissionStatus:VELTATIA.TRS.Common.Core.Interface.ISubmissionStatus,VELTATIA.TRS.Common.Data.Interface.IIdObject,System.IDisposable{protected const string Type="Submission Status";[global::Unity.DependencyAttribute]
+public System.Func<VELTATIA.TRS.Common.Core.Interface.ICustomStatus>CustomStatus{get;set;}[global::Unity.DependencyAttribute]
 public System.Func<SubmissionStatus>CreateSubmissionStatus{get;set;}public virtual VELTATIA.TRS.Common.Core.Interface.ISubmissionStatus New{get{SubmissionStatus status=CreateSubmissionStatus.Invoke();status.SetStatus("[New]");return status;}}public virtual VELTATIA.TRS.Common.Core.Interface.ISubmissionStatus Import{get{SubmissionStatus status=CreateSubmissionStatus.Invoke();status.SetStatus("[Import]");return status;}}public virtual void SetStatus(string name){_status=this.CustomStatus.Invoke().GetCustomStatus(name,Type);}public virtual void Dispose(){this.CustomStatus=null;CreateSubmissionStatus=null;_status=null;}protected VELTATIA.TRS.Common.Core.Interface.ICustomStatus _status=null;
 /// <summary>
 /// Unity builds instances through this empty constructor and fills CustomStatus and
@@ -8,7 +8,7 @@ public System.Func<SubmissionStatus>CreateSubmissionStatus{get;set;}public virtu
 /// never change this instance. Each call gets a fresh SubmissionStatus from CreateSubmissionStatus
 /// and looks up "[New]" or "[Import]" under the "Submission Status" type on that new object.
 /// </summary>
-[Unity.Attributes.InjectionConstructorAttribute]
+[global::Unity.InjectionConstructorAttribute]
 public SubmissionStatus(){}
 /// <summary>
 /// The ID is not stored here. Both get and set pass straight through to the ICustomStatus chosen by

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Runtime.CompilerServices;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Cache;
 

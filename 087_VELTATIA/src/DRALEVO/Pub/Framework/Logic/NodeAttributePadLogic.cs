@@ -10,7 +10,7 @@ using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Data.Domain;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Win.Base;
 using System.Linq;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;

@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections;
 using System.Security;

@@ -18,7 +18,7 @@ using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers;
-using Unity.Attributes;
+using Unity;
 using System.Runtime.InteropServices;
 using VELTATIA.TRS.Common.Logging.Timer;
 using IDocument = VELTATIA.TRS.Common.Core.Interface.IDocument;

@@ -35,7 +35,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
     using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 
     using Unity;
-    using Unity.Attributes;
+    using global::Unity;
     
     using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
     using IDmsHelperUtilities = VELTATIA.TRS.Pub.Framework.Interface.IDmsHelperUtilities;

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
-using Unity.Attributes;
+using Unity;
 using Unity;
 
 namespace VELTATIA.TRS.Pub.Main.Logic

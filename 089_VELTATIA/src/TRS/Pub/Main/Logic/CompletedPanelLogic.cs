@@ -12,7 +12,7 @@ using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables;
 
-using Unity.Attributes;
+using Unity;
 using Unity;
 using VELTATIA.TRS.Pub.Main.Interface;
 

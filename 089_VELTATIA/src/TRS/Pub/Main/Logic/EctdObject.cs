@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using Unity.Attributes;
+using Unity;
 using System.Linq;
 using System;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;

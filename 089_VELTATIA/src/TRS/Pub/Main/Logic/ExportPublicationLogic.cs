@@ -11,7 +11,7 @@ using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Pub.Main.Interface.Helper;

@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 {
     using log4net;
     using System.Linq;
-    using Unity.Attributes;
+    using global::Unity;
 
     /// <summary>
     ///   Provides all the required logic to the Import PUB page

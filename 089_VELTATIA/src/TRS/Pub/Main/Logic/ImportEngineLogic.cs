@@ -21,7 +21,7 @@ using VELTATIA.TRS.Pub.Ich.Base.Logic;
 using VELTATIA.TRS.Pub.Main.Interface;
 using System.Linq;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using log4net;
 using System.Xml.Xsl;
 using System.Xml.Xsl.Runtime;

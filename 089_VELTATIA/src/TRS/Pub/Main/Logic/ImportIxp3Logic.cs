@@ -15,7 +15,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Xml;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.Linq.Expressions;
 using VELTATIA.TRS.Common.Data.Interface.AuditTrail;

@@ -9,7 +9,7 @@ using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Job.Interface;

@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Pub.Main.Interface;
 using System.Windows.Forms;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 
 namespace VELTATIA.TRS.Pub.Main.Logic

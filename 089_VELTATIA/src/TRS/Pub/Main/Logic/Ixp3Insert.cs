@@ -16,7 +16,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System.IO;
 using System.Windows.Forms;
 using System.Security;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.Linq.Expressions;

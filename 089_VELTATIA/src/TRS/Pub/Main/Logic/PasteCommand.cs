@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using System.Windows.Forms;
-using Unity.Attributes;
+using Unity;
 using log4net;
 
 using VELTATIA.TRS.Common.AuditTrail.Base;

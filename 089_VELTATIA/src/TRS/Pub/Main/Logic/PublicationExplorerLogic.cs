@@ -28,7 +28,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             LogManager.GetLogger(
                 System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        [Unity.Attributes.InjectionConstructor]
+        [global::Unity.InjectionConstructor]
         public PublicationExplorerLogic()
         {
         }
@@ -585,7 +585,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         private IServiceHelper _serviceHelper;
@@ -603,7 +603,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IProducts> GetProductsService { get; set; }
 
         private IProducts _productsService;
@@ -619,7 +619,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IGrantedPublications> GetGrantedPublicationsService { get; set; }
 
         private IGrantedPublications _grantedPublicationsService;
@@ -636,10 +636,10 @@ namespace VELTATIA.TRS.Pub.Main.Logic
         }
 
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublication, IPrivileges, IGrantedPublications> GetGrantedPublicationsByPublicationAndPrivileges { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublicationController> GetPublicationController { get; set; }
         private IPublicationController _publicationController;
         public IPublicationController PublicationController
@@ -653,7 +653,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
         }
 
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublication> GetPublicationService { get; set; }
 
         private IPublication _publicationService;
@@ -667,44 +667,44 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IProduct> GetProductService {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublicationType> GetPublicationTypeService {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICategory> GetCategoryService { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublicationFactory> GetPublicationFactoryService {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublicationFactorySingleton> GetPublicationFactorySingleton {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ObjectCacheManager> GetObjectCacheManagerService {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<long, ObjectType, IIdObject, IPrivileges, IGrantedObject> GetGrantedObjectWith4Param {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICustomObject> GetCustomObject { get; set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublication, Boolean, ICloneWorker> GetCloneWorker { get; set; }
 
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICustomObject, ICompletedPanelLogic> GetCompletedPanel { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<ICustomObject, PubFromEctdWorker> CreatePubFromEctdWorker {get;set;}
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<PdfLibraryHelper> PdfLibraryHelper { get; set; }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IEctdApplication> GetEctdApplicationService { get; set; }
 
         private IEctdApplication _ectdApplication;

@@ -21,7 +21,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Main.Logic
 {

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Main.Logic
 {

@@ -19,7 +19,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using DocumentUpdateTypes = VELTATIA.TRS.Pub.Framework.Interface.Enums.DocumentUpdateTypes;
 
 namespace VELTATIA.TRS.Pub.Main.Logic

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository {
   public class DmsUtility : IDmsUtility, IDisposable {

@@ -11,7 +11,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 using log4net;
 using Newtonsoft.Json;

@@ -13,7 +13,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.Text;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using System;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Clone;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using CommonElneren = VELTATIA.TRS.Common.ELNEREN.Base.Interface.IElneren;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic

@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Pdf;

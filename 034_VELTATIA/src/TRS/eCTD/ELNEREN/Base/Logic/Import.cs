@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Unity.Attributes;
+using Unity;
 
 using log4net;
 

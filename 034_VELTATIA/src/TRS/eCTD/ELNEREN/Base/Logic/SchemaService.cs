@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

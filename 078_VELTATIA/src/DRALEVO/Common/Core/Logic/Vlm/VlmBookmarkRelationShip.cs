@@ -6,7 +6,7 @@ using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using VELTATIA.DRALEVO.DB.WCF.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic.Attributes
 {

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Attribute;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 using Unity.Lifetime;
 
 namespace VELTATIA.TRS.Common.Core.Logic.Attributes

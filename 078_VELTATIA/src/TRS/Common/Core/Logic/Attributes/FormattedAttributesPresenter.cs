@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Utility.Helper;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic.Attributes
 {

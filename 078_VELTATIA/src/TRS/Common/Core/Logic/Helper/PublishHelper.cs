@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Logic.Helper

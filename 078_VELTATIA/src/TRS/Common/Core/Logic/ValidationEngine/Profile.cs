@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
     using Common.Data.Domain;
     using Common.Data.Logic;
     using Common.Utility.Helper.Extensions;
-    using Unity.Attributes;
+    using global::Unity;
     using WCF.DB.Interface;
     using WCF.DB.Repository.Interface;
     #endregion

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using VELTATIA.TRS.Common.Core.Interface.Models;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
 {

@@ -18,7 +18,7 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using Unity.Resolution;
 using File = VELTATIA.TRS.Common.Win.IO.File;
 

@@ -8,7 +8,7 @@ using System;
 using System.Collections;
 using System.Data;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 {

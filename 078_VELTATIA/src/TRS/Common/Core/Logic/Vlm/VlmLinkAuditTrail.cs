@@ -12,7 +12,7 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 {

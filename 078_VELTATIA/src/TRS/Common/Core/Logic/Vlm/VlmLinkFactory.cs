@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 
 
-using Unity.Attributes;
+using Unity;
 
 
 

@@ -16,7 +16,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 
-using Unity.Attributes;
+using Unity;
 
 
 

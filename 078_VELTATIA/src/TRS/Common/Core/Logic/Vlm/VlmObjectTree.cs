@@ -11,7 +11,7 @@ using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.WCF.DB;

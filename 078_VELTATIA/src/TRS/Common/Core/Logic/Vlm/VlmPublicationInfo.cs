@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.WCF.DB;
 using VELTATIA.TRS.WCF.DB.Interface;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;

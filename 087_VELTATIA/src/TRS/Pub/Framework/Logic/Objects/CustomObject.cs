@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Xml;
 using VELTATIA.TRS.Common.Logging.Timer;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Framework.Logic.Objects
 {

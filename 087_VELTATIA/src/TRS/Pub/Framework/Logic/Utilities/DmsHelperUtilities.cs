@@ -12,7 +12,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using System.Collections.Generic;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
 {

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
 {

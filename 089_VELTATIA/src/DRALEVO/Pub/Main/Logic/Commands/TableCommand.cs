@@ -26,7 +26,7 @@ using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Win.IO;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using Enums = VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Job.Interface.Enums;

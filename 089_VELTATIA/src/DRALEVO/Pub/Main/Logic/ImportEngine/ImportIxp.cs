@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Utility.Helper;

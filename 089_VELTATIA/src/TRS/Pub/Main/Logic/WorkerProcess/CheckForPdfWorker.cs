@@ -3,7 +3,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
     #region Using Directives
     using System;
 	using System.Collections;
-	using Unity.Attributes;
+	using global::Unity;
 	using VELTATIA.TRS.Common.Core.Interface;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess;
 	using VELTATIA.TRS.Common.Data.Interface.Enums;

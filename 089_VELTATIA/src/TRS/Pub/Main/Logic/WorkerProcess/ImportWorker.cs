@@ -4,7 +4,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 	using VELTATIA.TRS.Common.Core.Logic;
 	using VELTATIA.TRS.Common.Data.Interface.Enums;
 	using VELTATIA.TRS.Pub.Framework.Interface;
-	using Unity.Attributes;
+	using global::Unity;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers;
 	using VELTATIA.TRS.Pub.Main.Logic.ImportEngine;
 	using VELTATIA.TRS.Pub.Main.Interface;

@@ -4,7 +4,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 	using System.Xml;
 	using VELTATIA.TRS.Common.Core.Interface;
 	using VELTATIA.TRS.Common.Core.Logic;
-	using Unity.Attributes;
+	using global::Unity;
 	using VELTATIA.TRS.Pub.Main.Logic.WizardUtilities;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess;
 	using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -2,7 +2,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 {
     #region Using Directives
     using System;
-    using Unity.Attributes;
+    using global::Unity;
 	using VELTATIA.TRS.Common.Core.Interface;
 	using VELTATIA.TRS.WCF.DMS.Domain;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess;

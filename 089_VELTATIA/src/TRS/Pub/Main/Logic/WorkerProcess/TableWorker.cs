@@ -3,7 +3,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 	using System;
 	using System.Collections;
 	using System.Text;
-	using Unity.Attributes;
+	using global::Unity;
 	using VELTATIA.TRS.Common.AuditTrail.Base;
 	using VELTATIA.TRS.Common.AuditTrail.Interface;
 	using VELTATIA.TRS.Common.Core.Interface;

@@ -53,7 +53,7 @@ using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Security;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions.NotifyProperties;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using File = System.IO.File;
 #endregion
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base

@@ -9,7 +9,7 @@ using System.ServiceModel;
 using VELTATIA.DRALEVO.WCF.DMS.Interface;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;
 using VELTATIA.DRALEVO.Common.Security.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
 {

@@ -26,7 +26,7 @@ using System.Web;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Xsl;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 {

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Reflection;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using Newtonsoft.Json.Linq;
 
 using VELTATIA.DRALEVO.Common.Data.Domain;

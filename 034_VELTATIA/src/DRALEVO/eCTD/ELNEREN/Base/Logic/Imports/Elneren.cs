@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Imports
 {

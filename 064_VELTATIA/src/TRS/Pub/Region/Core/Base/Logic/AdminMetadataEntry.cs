@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Globalization;
 using System.Linq;

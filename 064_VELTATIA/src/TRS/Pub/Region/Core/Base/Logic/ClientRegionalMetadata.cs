@@ -35,7 +35,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
         #region Properties
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         public IPublication Publication { get; set; }
@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         /// <summary>
         /// Concrete CommonLogic
         /// </summary>
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<CommonLogic> GetCommonLogicNew { get; set; }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         public VELTATIA.TRS.Common.AuditTrail.Interface.IAuditTrailManager AuditTrailService => ServiceHelper.AuditTrailService;
 
         //Publication meta data
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IPublicationMetaData> GetPublicationMetaData { get; set; }
 
         /// <summary>

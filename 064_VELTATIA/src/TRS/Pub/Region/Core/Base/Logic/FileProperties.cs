@@ -3,7 +3,7 @@ using System.Collections;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;

@@ -1,7 +1,7 @@
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic

@@ -43,7 +43,7 @@ using Microsoft.Win32;
 using VELTATIA.TRS.Common.Core.Logic;
 
 using System.Diagnostics;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.PDF.Interface.Enums;
 using Magnification = VELTATIA.TRS.Common.Core.Logic.Magnification;

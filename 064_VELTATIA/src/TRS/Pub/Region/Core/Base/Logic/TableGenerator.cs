@@ -6,7 +6,7 @@ using System.Text;
 using System.Xml;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Configuration.Interface;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic

@@ -19,7 +19,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tools;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Logic;
 using MSWord = VELTATIA.TRS.Common.Office.Interface.Word;
 

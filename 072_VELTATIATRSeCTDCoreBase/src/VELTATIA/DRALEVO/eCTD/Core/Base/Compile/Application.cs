@@ -1,4 +1,4 @@
-using Unity.Attributes;
+using Unity;
 using System.Collections;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;

@@ -1,5 +1,5 @@
 using log4net;
-using Unity.Attributes;
+using Unity;
 using System;
 using System.Linq;
 using System.Reflection;

@@ -10,7 +10,7 @@ using System.Xml;
 
 using log4net;
 using Newtonsoft.Json.Linq;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Interface;

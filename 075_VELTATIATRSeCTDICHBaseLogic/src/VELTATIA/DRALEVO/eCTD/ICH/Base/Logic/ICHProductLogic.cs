@@ -9,7 +9,7 @@ using VELTATIA.DRALEVO.eCTD.Framework.Logic;
 using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface.Enum;
 using System;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic
 {

@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic
 {

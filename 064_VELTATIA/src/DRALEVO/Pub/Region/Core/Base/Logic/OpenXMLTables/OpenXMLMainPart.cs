@@ -5,7 +5,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
 {

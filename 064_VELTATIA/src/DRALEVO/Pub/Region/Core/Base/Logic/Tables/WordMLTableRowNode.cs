@@ -2,7 +2,7 @@ using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface.Enums;
 using System;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
 {

@@ -1,7 +1,7 @@
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using System;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
 {

@@ -3,7 +3,7 @@ using System.Xml;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Common.Win.Base;
 using VELTATIA.DRALEVO.Common.FirstDoc.Services;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
 {

@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.PDF.Interface;
 
 using log4net;
 using VELTATIA.TRS.Common.Logging.Timer;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using log4net;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers

@@ -17,7 +17,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Xml;
-using Unity.Attributes;
+using Unity;
 using MessageSeverity = VELTATIA.TRS.Common.Data.Interface.Enums.MessageSeverity;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers

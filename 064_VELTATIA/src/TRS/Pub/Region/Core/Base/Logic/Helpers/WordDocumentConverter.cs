@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using VELTATIA.TRS.Common.Office.Interface;
 using VELTATIA.TRS.Common.Office.Interface.Word;
-using Unity.Attributes;
+using Unity;
 using log4net;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers

@@ -11,12 +11,12 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Pub.Region.Core.Base;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes

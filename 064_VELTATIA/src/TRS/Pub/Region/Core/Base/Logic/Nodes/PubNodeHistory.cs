@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 
 using log4net;
@@ -16,7 +16,7 @@ using log4net;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
 {

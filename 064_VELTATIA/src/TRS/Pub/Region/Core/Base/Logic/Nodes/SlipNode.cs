@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 
 using Unity;
-using Unity.Attributes;
+using Unity;
 
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 

@@ -2,7 +2,7 @@ using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
 {

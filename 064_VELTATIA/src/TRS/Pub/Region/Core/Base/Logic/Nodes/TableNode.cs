@@ -14,7 +14,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using VELTATIA.TRS.Common.Data.Interface;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
 {

@@ -8,7 +8,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System;
 using System.Collections;
 using log4net;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects
 {

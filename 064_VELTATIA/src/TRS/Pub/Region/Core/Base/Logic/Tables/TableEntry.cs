@@ -11,7 +11,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
@@ -724,7 +724,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 
         #region NEW Properites
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<IDBTableEntryNodesRepository> GetDBTableEntryNodesRepository { get; set; }
         protected IDBTableEntryNodesRepository DBTableEntryNodesRepository
         {
@@ -740,7 +740,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
             }
         }
 
-        [Unity.Attributes.Dependency]
+        [global::Unity.Dependency]
         public Func<TableGenerator> GetTableGenerator { get; set; }
         protected TableGenerator TableGenerator
         {

@@ -3,7 +3,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 	using System;
 	using System.Collections;
 	using System.Xml;
-	using Unity.Attributes;
+	using global::Unity;
 	using System.Collections.Specialized;
 	using System.Globalization;
 	using VELTATIA.TRS.Common.Core.Interface;

@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using System.Collections;
 using System.Security.Cryptography;
 using System.Xml;

@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using System.Linq;
 using System.Xml;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -1,5 +1,5 @@
 using System;
-using Unity.Attributes;
+using Unity;
 using System.Xml;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables

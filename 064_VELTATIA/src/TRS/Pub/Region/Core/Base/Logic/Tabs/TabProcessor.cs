@@ -8,7 +8,7 @@ using System.IO;
 using System.Reflection;
 using log4net;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Office.Interface.Word;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Text;
 using Unity;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using log4net;

@@ -14,7 +14,7 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables;
 using System.Data;
-using Unity.Attributes;
+using Unity;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 
 

@@ -11,7 +11,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Unity.Attributes;
+using Unity;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
 {
