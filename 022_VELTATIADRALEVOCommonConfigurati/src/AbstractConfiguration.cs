@@ -1,6 +1,6 @@
 using System;
 using VELTATIA.DRALEVO.Common.Configuration.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.DRALEVO.Common.Configuration.Base
 {

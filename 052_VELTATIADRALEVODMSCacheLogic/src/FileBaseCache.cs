@@ -12,7 +12,7 @@ using VELTATIA.DRALEVO.Common.Configuration.AppSetting;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 
 using log4net;
 

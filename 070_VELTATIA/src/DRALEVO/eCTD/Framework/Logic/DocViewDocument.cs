@@ -1,8 +1,8 @@
 using log4net;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
@@ -80,7 +80,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
         {
         }
 
-        protected virtual bool GetXmlDocument(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType xType, string sessionFolder, ref string targetLocation)
+        protected virtual bool GetXmlDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType xType, string sessionFolder, ref string targetLocation)
         {
             string typeString = Enum.GetName(typeof(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType), xType);
             IFolderObject parent = leaf.ParentFolder;
@@ -119,7 +119,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
             return false;
         }
-        protected virtual bool CopyFilesToLocalFolder(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type)
+        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type)
         {
             ArrayList fileList = null;
             if (leaf.FileObject != null && type == VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.DefineXml)
@@ -164,7 +164,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             }
             return true;
         }
-        protected virtual bool CopyFilesToLocalFolder(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type, ArrayList fileList)
+        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type, ArrayList fileList)
         {
             IFolderObject parentLeaf = leaf.ParentFolder;
 
@@ -220,7 +220,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return true;
         }
 
-        protected virtual bool GetDocumentToLocalFolder(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, string tempFolder)
+        protected virtual bool GetDocumentToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder)
         {
             string sTarget = string.Empty;
             string fileName = string.Empty;
@@ -272,7 +272,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                 CopyFolder(folderpath, destPath);
             }
         }
-        public virtual VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, ref string sTarget)
+        public virtual VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, ref string sTarget)
         {
             bool isCompiled = false;
             string compiledPath = null;
@@ -519,7 +519,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return false;
         }
 
-        public virtual bool GetContentProcedure(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile dmsFile, string contentType, string localPath, VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf)
+        public virtual bool GetContentProcedure(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile dmsFile, string contentType, string localPath, VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf)
         {
             // Write access is given only to native leaves, and only when the privilege for the
             // leaf's module is granted. Any other module gets Read.

@@ -1,6 +1,6 @@
 using Unity;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.DB.WCF.Interface;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -8,16 +8,16 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using System.Data;
 using System.Linq;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic.Attributes;
 using VELTATIA.DRALEVO.Common.Core.Logic.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using DocumentType = VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Data.Logic;
 using Unity;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic

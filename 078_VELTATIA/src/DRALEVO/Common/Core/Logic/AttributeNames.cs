@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Core.Interface.Enums;
+using VELTATIA.TRS.Common.Core.Interface.Enums;
 using System.Diagnostics.CodeAnalysis;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic

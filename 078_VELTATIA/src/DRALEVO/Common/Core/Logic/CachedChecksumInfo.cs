@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Job.Interface;
 
 using log4net;

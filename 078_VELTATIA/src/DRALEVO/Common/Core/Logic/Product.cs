@@ -1,12 +1,12 @@
 using System.Collections;
 using System.Data;
 using System;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Interface.Objects;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Objects;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.DB.Object;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using Unity;
 using VELTATIA.DRALEVO.Common.Utility.Helper;

@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using System.Collections;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic

@@ -1,7 +1,7 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.DB.WCF.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Interface;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Data;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using VELTATIA.DRALEVO.DB.WCF.Interface;
 using Unity;

@@ -6,7 +6,7 @@ using System.Reflection;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using Unity;
 
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 
 namespace VELTATIA.DRALEVO.Pub.Framework.Logic.Utilities

@@ -8,14 +8,14 @@ using System.Security.Principal;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Security.Base;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Package.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.DRALEVO.Common.Win.Interface;
 using VELTATIA.DRALEVO.DB.WCF.Interface;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
@@ -27,7 +27,7 @@ using VELTATIA.DRALEVO.Common.Win.IO;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using Unity;
 using Unity;
-using Enums = VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 
 

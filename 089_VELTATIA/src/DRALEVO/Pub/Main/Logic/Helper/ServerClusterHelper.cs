@@ -1,8 +1,8 @@
 using System;
 using System.Reflection;
 using Unity;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.DRALEVO.Job.Interface.Enums;
 using VELTATIA.DRALEVO.Job.Logic;
 using VELTATIA.DRALEVO.Job.Logic.Clustering;

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using Unity;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using Directory = VELTATIA.DRALEVO.Common.Win.IO.Directory;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;

@@ -3,7 +3,7 @@ using VELTATIA.DRALEVO.API.Viewer.Plugin.Models.Common;
 using VELTATIA.DRALEVO.API.Viewer.Plugin.Models.Download;
 using VELTATIA.DRALEVO.API.Viewer.Plugin.Models.FileHandling;
 using VELTATIA.DRALEVO.Cache;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Common.Win.IO;
 using VELTATIA.DRALEVO.Viewer.AuditTrail.Entity;

@@ -5,11 +5,11 @@ using log4net;
 using Unity;
 using Newtonsoft.Json.Linq;
 
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Core.Logic.Base;
 using VELTATIA.DRALEVO.Common.Core.Logic.Vlm;
 using VELTATIA.DRALEVO.Common.Security.Base;

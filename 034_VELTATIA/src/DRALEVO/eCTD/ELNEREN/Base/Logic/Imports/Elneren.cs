@@ -1,5 +1,5 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Import;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;

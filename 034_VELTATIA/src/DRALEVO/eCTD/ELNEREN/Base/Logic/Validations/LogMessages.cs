@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Validations
 {

@@ -1,6 +1,6 @@
 using Unity;
 using System.Collections;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;

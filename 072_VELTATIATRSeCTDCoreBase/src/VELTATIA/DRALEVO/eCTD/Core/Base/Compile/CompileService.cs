@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Model;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;

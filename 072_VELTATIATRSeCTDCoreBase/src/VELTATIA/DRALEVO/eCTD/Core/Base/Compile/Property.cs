@@ -4,7 +4,7 @@ using System;
 using System.Reflection;
 using System.Security;
 using System.Xml;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Win.IO;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;

@@ -12,9 +12,9 @@ using log4net;
 using Newtonsoft.Json.Linq;
 using Unity;
 
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
@@ -23,7 +23,7 @@ using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Dms;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Import;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 
@@ -37,7 +37,7 @@ using VELTATIA.DRALEVO.Cache;
 
 using System.Threading;
 
-using ILeaf = VELTATIA.DRALEVO.Common.Core.Interface.ILeaf;
+using ILeaf = VELTATIA.TRS.Common.Core.Interface.ILeaf;
 using XmlDocument = System.Xml.XmlDocument;
 using XmlElement = System.Xml.XmlElement;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.ICH.Base.Interface;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper;

@@ -3,7 +3,7 @@ using System.Data;
 using System.Reflection;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Logging;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Contract;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Contract;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;

@@ -1,5 +1,5 @@
 using VELTATIA.DRALEVO.Cache;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using System;

@@ -6,7 +6,7 @@ using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 {
-    using VELTATIA.DRALEVO.Common.Data.Domain;
+    using VELTATIA.TRS.Common.Data.Domain;
     using VELTATIA.DRALEVO.Common.Logging.Timer;
     using log4net;
 

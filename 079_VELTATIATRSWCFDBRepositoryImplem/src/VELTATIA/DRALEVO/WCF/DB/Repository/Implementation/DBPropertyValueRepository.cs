@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 {
-    using VELTATIA.DRALEVO.Common.Data.Domain;
+    using VELTATIA.TRS.Common.Data.Domain;
 
     /// <summary>
     /// Uses the same per-call pattern as DBPropertyRepository: one channel per call, timed, with

@@ -7,7 +7,7 @@ using log4net;
 
 namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 {
-    using VELTATIA.DRALEVO.Common.Data.Domain;
+    using VELTATIA.TRS.Common.Data.Domain;
     using VELTATIA.DRALEVO.Common.Logging.Timer;
 
     /// <summary>

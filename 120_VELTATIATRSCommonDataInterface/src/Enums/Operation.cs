@@ -1,0 +1,31 @@
+using System;
+
+namespace VELTATIA.TRS.Common.Data.Interface.Enums
+{
+    [Serializable]
+    public enum Operation
+    {
+        Append,
+        Delete,
+        Replace,
+        NONE,
+        NoOperation,
+        Add,
+        New,
+        Deleted,
+        NotSpecified,
+        Create,
+        delete,
+        DELETE,
+        INSERT,
+        DeletedOperate,
+        None,
+        Modify,
+        MoveUp,
+        MoveDown,
+        add,
+        ADDED,
+        UNCHANGED,
+        MODIFIED
+    }
+}

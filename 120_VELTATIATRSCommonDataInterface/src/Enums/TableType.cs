@@ -1,0 +1,54 @@
+using System;
+
+namespace VELTATIA.TRS.Common.Data.Interface.Enums
+{
+    [Serializable]
+    public enum TableType
+    {
+        Preamble,
+        Merged,
+        Document,
+        Chapter,
+        Link,
+        Volume,
+        Module,
+        Section,
+        Overall,
+        PublicationSection,
+        VolumePart,
+        RCL,
+        CTL,
+        OverallTOC,
+        VolumeTOC,
+        TOF,
+        VolumeTOF,
+        TOT,
+        TOE,
+        IndesignTable,
+        ModuleTable,
+        OutlineTable,
+        AllPurposeTable,
+        VolumeTable,
+        Cross_Reference,
+        Illustration,
+        All,
+        PRINT_TOC,
+        DICTIONARY_TOC,
+        DataLibrary,
+        VolumeOrOverallToc,
+        DocumentsReferenced,
+        Custom,
+        DocTableType,
+        ModuleTableType,
+        OveralTableType,
+        OtherTableType,
+        SectionTableType,
+        VolumeTableType,
+        Figure,
+        Toc,
+        InHouseTable,
+        AllPurpose,
+        Doc,
+        Book
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+
+namespace VELTATIA.TRS.Common.Data.Interface.Enums
+{
+    [Serializable]
+    public enum TrsProducts
+    {
+        Ectd,
+        eCTD,
+        REVIEW,
+        Main,
+        None,
+        TRSeCTD,
+        CsmTrs,
+        REGION,
+        ectd,
+        VLM,
+        ectdXpresso,
+        DossierBuilder,
+        Publishing,
+        RapidRegistration,
+        Autoxp,
+        Validation,
+        AutoXP,
+        AdministrationShell,
+        Publisher,
+        ISM,
+        iSight,
+        TrsStudio,
+        TrsShell,
+        TrsTranslate,
+        Viewer,
+        eCTDXPress,
+        Regional,
+        RPS,
+        VELVOVOPublisher,
+        SSO,
+        Report,
+        ViewerValidation,
+        Global,
+        ViewerVLM,
+        QAGENT,
+        Publication,
+        Pub,
+        NeeS,
+        Vlm,
+        Security,
+        TradeSecret,
+        VAL,
+        PUBLISHER
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace VELTATIA.TRS.Common.Data.Interface.Enums
+{
+    [Serializable]
+    public enum WorkerProcessStatus
+    {
+        FinishedWithErrors,
+        FinishedSuccessfully,
+        Idle,
+        Working,
+        Preworking,
+        Cancelled,
+        Failed,
+        Cleanup,
+        Closed,
+        Successful,
+        Completed
+    }
+}

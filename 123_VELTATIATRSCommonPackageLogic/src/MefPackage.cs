@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using Unity;
+using VELTATIA.TRS.Common.Package.Interface;
+
+namespace VELTATIA.TRS.Common.Package.Logic
+{
+    /// <summary>
+    /// Base of the plug-in packages. A package keeps its settings in the .config file beside its
+    /// assembly ("Name.dll.config"); derived packages open it in Configuration.
+    /// </summary>
+    public abstract class MefPackage : IMefPackage
+    {
+        public virtual System.Configuration.Configuration Configuration
+        {
+            get { return null; }
+        }
+
+        public virtual string DirectoryPath
+        {
+            get { return Path.GetDirectoryName(GetType().Assembly.Location); }
+        }
+
+        public abstract void FluentUnityRegistration(IUnityContainer container);
+
+        /// <summary> The config file of the assembly that defines <paramref name="type"/>. </summary>
+        protected static string TypeToAppConfigFile(Type type)
+        {
+            if (type == null) throw new ArgumentNullException(nameof(type));
+            return type.Assembly.Location + ".config";
+        }
+    }
+}
