@@ -1,6 +1,4 @@
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Domain.Compare;
-using VELTATIA.TRS.Common.Data.Domain.FDA;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Reflection;
 using log4net;
 
-using VELTATIA.TRS.Common.Data.Config;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;

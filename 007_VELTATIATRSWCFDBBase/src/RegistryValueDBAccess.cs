@@ -13,7 +13,6 @@ using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 
-using VELTATIA.TRS.Common.Data.Interface.ISATypes;
 
 using VELTATIA.TRS.Common.Logging.Timer;
 

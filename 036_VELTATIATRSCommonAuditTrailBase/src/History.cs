@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.AuditTrail.Interface.Const;
 using System;
 
 namespace VELTATIA.TRS.Common.AuditTrail.Base

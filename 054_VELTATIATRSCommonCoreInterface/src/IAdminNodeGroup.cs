@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.Data.Interface.TL;
 using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Interface

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.TL;
 
 namespace VELTATIA.TRS.Common.Core.Interface
 {

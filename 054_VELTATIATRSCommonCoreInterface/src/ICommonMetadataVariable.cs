@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.TL;
 
 namespace VELTATIA.TRS.Common.Core.Interface
 {

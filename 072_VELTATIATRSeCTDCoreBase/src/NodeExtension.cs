@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Package.Interface.Entity;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using System;
 using System.Collections.Generic;

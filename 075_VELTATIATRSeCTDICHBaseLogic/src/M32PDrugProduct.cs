@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.Data.Interface.Attributes;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

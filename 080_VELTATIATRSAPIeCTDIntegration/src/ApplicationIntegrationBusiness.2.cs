@@ -20,8 +20,6 @@ using VELTATIA.TRS.Cache.Extensions;
 using System.Reflection;
 using log4net;
 using System.Threading.Tasks;
-using VELTATIA.TRS.Common.Core.Interface.EctdFiles;
-using VELTATIA.TRS.Common.Core.Interface.EctdFiles.xml;
 using Sequence = VELTATIA.TRS.DB.WCF.Interface.BusinessParamObject.Sequence;
 using static VELTATIA.TRS.Common.Core.Interface.IDictionaryData;
 using static VELTATIA.TRS.Common.Core.Interface.IDictionaries;

@@ -24,8 +24,6 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Unity;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
-using LeafOperation = VELTATIA.TRS.Common.Core.Interface.Enums.LeafOperation;
-using LeafType = VELTATIA.TRS.Common.Core.Interface.Enums.LeafType;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {

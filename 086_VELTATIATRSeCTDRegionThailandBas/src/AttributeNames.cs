@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.Data.Interface.Attributes;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Configuration.Logic.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.TechFile;
 using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;

@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.PDF.Interface.Helper;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using System.IO;
-using VELTATIA.TRS.Common.Package.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base;
 using IImport = VELTATIA.TRS.eCTD.Core.Interface.Import.IImport;
 using Unity;

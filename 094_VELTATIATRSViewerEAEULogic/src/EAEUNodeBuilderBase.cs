@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Domain.Connection;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Ectd.Entity;

@@ -13,8 +13,6 @@ using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
-using VELTATIA.TRS.Common.Core.Interface.Exceptions;
-using VELTATIA.TRS.Common.Core.Interface.Security;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

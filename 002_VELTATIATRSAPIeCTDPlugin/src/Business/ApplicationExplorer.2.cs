@@ -7,7 +7,6 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.API.Integration;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Cache;
-using VELTATIA.TRS.Common.Data.Base;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -52,15 +51,12 @@ using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.API.Core.Base.Builder;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Logic;
 using VELTATIA.TRS.eCTD.Core.Base.Helpers;
 using VELTATIA.TRS.Job.Logic.BackgroundJobs;
 using VELTATIA.TRS.API.eCTD.Integration.Models.Core;
 using VELTATIA.TRS.Common.Core.Logic.Constants;
-using VELTATIA.TRS.Common.Core.Interface.Builder.Impl;
 using VELTATIA.TRS.Common.ELNEREN.Base.Constants.DbConstants;
 using VELTATIA.TRS.Common.ELNEREN.Base.Constants;
-using VELTATIA.TRS.Common.Data.Interface.Constants;
 using System.Runtime.CompilerServices;
 using VELTATIA.TRS.VPS.ApiClient.DmsPublish;
 using VELTATIA.TRS.VPS.ApiClient.DmsPublish.RequestBodies;
@@ -69,10 +65,8 @@ using VELTATIA.TRS.RealTimeValidation.Models.Responses.DScanner;
 using VELTATIA.TRS.RealTimeValidation.ApiClient.XmlValidation;
 using VELTATIA.TRS.RealTimeValidation.Models.Responses.XmlValidation;
 using System.Linq;
-using VELTATIA.TRS.Common.AuditTrail.Interface.Enum;
 using VELTATIA.TRS.Common.Region.Core.Base.Constants;
 using Microsoft.AspNetCore.Mvc;
-using VELTATIA.TRS.Common.Package.Interface.Constants;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

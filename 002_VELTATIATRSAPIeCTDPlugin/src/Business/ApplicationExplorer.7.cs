@@ -13,7 +13,6 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Base.History;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Models;
 using VELTATIA.TRS.Common.Logging.Base;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Package.Interface;

@@ -27,7 +27,6 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using System.Configuration;
 using System.Text;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using VELTATIA.TRS.Common.Core.Interface.Cache;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;

@@ -2,10 +2,6 @@ using GARVANEX.TrsIntegrator.BusinessLogic.MEF;
 using VELTATIA.TRS.Common.Core.Base.Attributes.ObjectModel;
 using VELTATIA.TRS.Common.Core.Base.ObjectModel;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Attributes;
-using VELTATIA.TRS.Common.Core.Interface.ObjectGeneration;
-using VELTATIA.TRS.Common.Core.Interface.ObjectModel;
-using VELTATIA.TRS.Common.Data.Base.Application;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
@@ -25,7 +21,6 @@ using System.Xml;
 using VELTATIA.TRS.Workflow.BaseLogic.Workflow.Comparison;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
-using VELTATIA.TRS.Common.Data.Business;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

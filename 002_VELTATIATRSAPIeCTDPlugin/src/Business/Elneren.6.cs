@@ -54,7 +54,6 @@ using System.Xml.Linq;
 using LogManager = VELTATIA.TRS.Logging.LogManager;
 using VELTATIA.TRS.Logging.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Base;
-using VELTATIA.TRS.Common.AuditTrail.Service;
 using VELTATIA.TRS.Core.Application.Configuration;
 using VELTATIA.TRS.Common.ICH.Package;
 using VELTATIA.TRS.API.Core;

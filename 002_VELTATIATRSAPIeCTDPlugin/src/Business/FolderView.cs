@@ -4,7 +4,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.API.eCTD.Plugin.Common.Logic.Helper;
     using VELTATIA.TRS.API.eCTD.Plugin.Models;
     using VELTATIA.TRS.Common.Core.Interface;
-    using VELTATIA.TRS.Common.Core.Interface.eCTD;
     using VELTATIA.TRS.Common.Core.Logic;
     using VELTATIA.TRS.Common.Core.Logic.eCTD.Helper;
     using VELTATIA.TRS.Common.Data.Interface.Enums;
@@ -35,7 +34,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.Common.Window.Base.DocumentContainer;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.Common.Utility.Helper.Diagnostics;
-    using VELTATIA.TRS.Common.Data.Interface.Exceptions;
     using VELTATIA.TRS.Common.Framework.Window.Base.Interface.Document;
     using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
     using VELTATIA.TRS.Common.Core.Logic.Helper;
@@ -62,7 +60,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.API.eCTD.Plugin.Common.Logic;
     using VELTATIA.TRS.API.eCTD.Plugin.domain;
     using VELTATIA.TRS.Common.PromiseToConform.Logic.Helper;
-    using VELTATIA.TRS.Common.Core.Interface.Logging;
     using VELTATIA.TRS.Common.Core.Logic.Logging;
     using VELTATIA.TRS.Common.WCF.DB.Objects.eCTD;
     using VELTATIA.TRS.Common.Region.Core.Package.Logic;
@@ -74,11 +71,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.Common.ICH.Base.Interface;
     using VELTATIA.TRS.Common.ICH.Package.Interface;
     using System.Data.Common;
-    using VELTATIA.TRS.Common.Core.Interface.JobManager;
-    using VELTATIA.TRS.Common.Data.Interface.DmsInterface;
     using System.Text.Json.Nodes;
     using VELTATIA.TRS.WindowManager.Window.Logic.Extensions;
-    using VELTATIA.TRS.Common.Core.Interface.DTD;
     using VELTATIA.TRS.Common.FirstDoc.Services.Models;
     using VELTATIA.TRS.Common.FirstDoc.Services;
     using VELTATIA.TRS.Common.FirstDoc.Services.Abstracts;

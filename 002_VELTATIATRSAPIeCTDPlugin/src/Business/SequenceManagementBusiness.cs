@@ -26,9 +26,7 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Configuration;
-using VELTATIA.TRS.Common.Package.Interface.MefInterfaces;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface.MefInterface;
-using VELTATIA.TRS.Common.Core.Interface.MefInterfaces.ApplicaitonMefInterfaces;
 using VELTATIA.TRS.Common.Configuration;
 using Newtonsoft.Json;
 

@@ -27,8 +27,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Unity;
-using NavigationType = VELTATIA.TRS.Common.Core.Interface.Enums.NavigationType;
-using ActionStatus = VELTATIA.TRS.Common.Core.Interface.Enums.ActionStatus;
 using VELTATIA.TRS.eCTD.Region.Core.Base;
 using VELTATIA.TRS.API.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Enums;

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Widgets;
 using VELTATIA.TRS.Cache;
-using VELTATIA.TRS.Common.Data.Domain.Access;
 using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.Administration.Interface;

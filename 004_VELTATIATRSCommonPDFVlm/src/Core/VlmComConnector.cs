@@ -24,7 +24,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Cache.Data.Interface.Message;
 using VELTATIA.TRS.Cache.Helper;
 using System.Data;
-using VELTATIA.TRS.Common.Data.Logic.Vlm;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Xml;
 using System.Linq;

@@ -28,7 +28,6 @@ using Newtonsoft.Json;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 using Unity;
 using VELTATIA.TRS.Common.Utility.Helper.UriParser;
-using VELTATIA.TRS.Common.Data.Domain.ISM;
 using System.Net.Http;
 using VELTATIA.TRS.Job.Logic.Clustering;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
-using VELTATIA.TRS.Common.AuditTrail.Utility;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Exceptions;

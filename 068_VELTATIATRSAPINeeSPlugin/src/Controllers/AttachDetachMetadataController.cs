@@ -5,7 +5,6 @@ using log4net;
 using System.Reflection;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
-using VELTATIA.TRS.Common.Data.Interface.MetaData;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Controllers;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
-using VELTATIA.TRS.Common.Data.Interface.Entities;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface.Entities;

@@ -6,7 +6,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using System.Linq;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Core.Logic;
-    using VELTATIA.TRS.Common.Data.Interface.Agents;
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Search;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Clone;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -25,7 +25,6 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
-using DefaultAttributeNames = VELTATIA.TRS.Common.Data.Interface.Polymorphism.DefaultAttributeNames;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
 using VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;

@@ -15,7 +15,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Validations;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.TRS.Common.Data.Interface.Common;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml

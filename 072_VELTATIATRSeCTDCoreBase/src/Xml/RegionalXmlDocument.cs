@@ -20,7 +20,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Validations;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.Common.Data.Interface.Common;
 using File = VELTATIA.TRS.eCTD.Core.Base.Dms.File;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.VLM.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Models;
-using VELTATIA.TRS.Common.Data.Domain.WCF.Models;
 using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.PDF.Vlm.Business;
 using VELTATIA.TRS.WCF.DMS.Domain.Models;

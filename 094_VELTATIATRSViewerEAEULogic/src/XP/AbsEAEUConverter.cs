@@ -1,6 +1,4 @@
 using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction;
-using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction.ODM;
-using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction.Query;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Viewer.Ectd.Logic.XP;

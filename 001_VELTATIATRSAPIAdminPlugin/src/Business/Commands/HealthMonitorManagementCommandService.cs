@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Services;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Data.Business.Services;
 using log4net;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business.Commands

@@ -2,7 +2,6 @@ using GARVANEX.License.Interface;
 
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Repositories;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Comparer;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;

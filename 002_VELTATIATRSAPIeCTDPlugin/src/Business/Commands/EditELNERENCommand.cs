@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging;
-using VELTATIA.TRS.Common.Data.Domain.Concrete;
 using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands

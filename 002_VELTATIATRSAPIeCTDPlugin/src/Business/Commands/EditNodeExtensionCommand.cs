@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Package.Interface.Utility;
 using log4net;
 using System;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ using System.Data;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Interface.Objects;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.DB.Object;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface.Typed;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Data.Base;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -49,7 +48,6 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Job.Interface.Interfaces.Implementations;
 using VELTATIA.TRS.Job.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Enums;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -1,10 +1,8 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Event;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Data.Logic.Constants;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using System;

@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Domain.Publication;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
 

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Core.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Domain.Publication;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -7,10 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using System.Runtime.Remoting.Contexts;
 using System.Runtime.Remoting.Messaging;
-using VELTATIA.TRS.Common.Core.Interface.EventArgsClasses;
 using System.Windows.Forms;
-using VELTATIA.TRS.Common.Core.Interface.BusinessRule;
-using VELTATIA.TRS.Common.Core.Interface.Helper;
 using Unity;
 using Unity;
 

@@ -11,7 +11,6 @@ using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Reflection;
-using VELTATIA.TRS.Common.Core.Interface.Exceptions;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Security.Interface;

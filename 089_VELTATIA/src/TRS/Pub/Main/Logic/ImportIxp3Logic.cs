@@ -18,7 +18,6 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using Unity;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.Linq.Expressions;
-using VELTATIA.TRS.Common.Data.Interface.AuditTrail;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 namespace VELTATIA.TRS.Pub.Main.Logic
 {

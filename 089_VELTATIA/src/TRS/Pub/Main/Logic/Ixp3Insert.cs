@@ -20,7 +20,6 @@ using Unity;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.Linq.Expressions;
-using VELTATIA.TRS.Common.Data.Interface.AuditTrail;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using Application = System.Windows.Forms.Application;
 

@@ -1,5 +1,3 @@
-using VELTATIA.TRS.Common.Data.Domain.Request;
-using VELTATIA.TRS.Common.Data.Interface.Configuration;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Interface.Configuration;

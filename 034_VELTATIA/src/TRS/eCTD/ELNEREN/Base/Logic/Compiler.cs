@@ -9,8 +9,6 @@ using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Attributes;
-using VELTATIA.TRS.Common.Data.Interface.Xml;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Win.IO;

@@ -10,7 +10,6 @@ using VELTATIA.DRALEVO.Common.Core.Configuration;
 using VELTATIA.DRALEVO.Common.Core.Enum;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Parameter;
-using VELTATIA.TRS.Common.Data.Configuration;
 using VELTATIA.DRALEVO.Common.Exceptions;
 using VELTATIA.DRALEVO.Common.Logging.LogEntry;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;

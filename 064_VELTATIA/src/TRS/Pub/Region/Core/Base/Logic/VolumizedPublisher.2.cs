@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.AuditTrail.Base;
-using VELTATIA.TRS.Common.AuditTrail.Base.Extensions;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Configuration.Keys;
@@ -9,7 +8,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Extensions;
 using VELTATIA.TRS.Common.Core.Logic.Page.Process.EventArgs;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Domain.Extensions;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;

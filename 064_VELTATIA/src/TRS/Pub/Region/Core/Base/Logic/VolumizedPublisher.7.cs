@@ -11,14 +11,11 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.Common.AuditTrail.Interface.Objects;
-using VELTATIA.TRS.Common.AuditTrail.Interface.ServiceContracts;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Configuration.Keys;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.RecordEvents;
-using VELTATIA.TRS.Common.Data.Domain.Schema.PubMemberType;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;

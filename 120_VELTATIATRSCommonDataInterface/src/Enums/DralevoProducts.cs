@@ -1,0 +1,12 @@
+using System;
+
+namespace VELTATIA.TRS.Common.Data.Interface.Enums
+{
+    [Serializable]
+    public enum DralevoProducts
+    {
+        eCTD,
+        Pub,
+        ISM
+    }
+}

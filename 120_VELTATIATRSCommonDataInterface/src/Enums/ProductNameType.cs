@@ -1,0 +1,11 @@
+using System;
+
+namespace VELTATIA.TRS.Common.Data.Interface.Enums
+{
+    [Serializable]
+    public enum ProductNameType
+    {
+        Brand,
+        Generic
+    }
+}
