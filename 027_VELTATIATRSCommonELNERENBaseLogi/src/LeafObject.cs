@@ -7,7 +7,6 @@ using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using Unity;
-using IFolder = VELTATIA.TRS.Common.Core.Interface.IFolder;
 using ILeafObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic

@@ -21,8 +21,6 @@ using System.Reflection;
 using log4net;
 using System.Threading.Tasks;
 using Sequence = VELTATIA.TRS.DB.WCF.Interface.BusinessParamObject.Sequence;
-using static VELTATIA.TRS.Common.Core.Interface.IDictionaryData;
-using static VELTATIA.TRS.Common.Core.Interface.IDictionaries;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {
