@@ -1,0 +1,16 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IAttrMappingDBAccess
+    {
+        long? AddNew(VelvovoAttrmapping param);
+        long? Update(VelvovoAttrmapping param);
+        long? Delete(long param);
+        DataSet GetAllAttributeMappings();
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.DB.Interface.Tables;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IBookmarkGroupDBAccess
+    {
+        Nullable<long> AddNew(LmBookmarkgroup param);
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using VELTATIA.TRS.DB.Interface.Tables;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface ICachedChecksumDBAccess
+    {
+        Nullable<long> AddNew(DO.VelvovoCachedchecksum param);
+        DO.VelvovoCachedchecksum Find(long param);
+        Nullable<long> Update(DO.VelvovoCachedchecksum param);
+        Nullable<long> Delete(long param);
+        DO.VelvovoCachedchecksum GetCachedChecksumByRenditionKey(long dmsRenditionKey);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IDmsConfigDBAccess
+    {
+        long? AddNew(LmDmsconfig param);
+        long? Update(LmDmsconfig param);
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Data;
+using System.Linq;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IDocumentDBAccess : IRepository<VELTATIA.TRS.Common.Data.Domain.IpubDocument>
+    {
+        DataSet GetAllDocuments();
+    }
+}

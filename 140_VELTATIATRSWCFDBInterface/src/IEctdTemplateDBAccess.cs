@@ -1,0 +1,19 @@
+using System;
+using System.Collections;
+using System.Data;
+using VELTATIA.TRS.Common.Configuration;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IEctdTemplateDBAccess : IRepository<EctdTemplate>
+    {
+        DataSet RetrieveAll();
+        EctdTemplate GetRegionTemplateForSubmission(long submissionKey);
+        DataSet GetRelatedSubmissionTemplates();
+        DataTable GetTemplateType(string applicationName);
+        DataTable GetTemplateInfo(long submissionKey, string category);
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface ILeafNodeHistoryDBAccess
+    {
+        Int64? AddNew(EctdLeafnodehistory param);
+        DataSet GetHistoryLeafListByAppId(long applicationId);
+    }
+}

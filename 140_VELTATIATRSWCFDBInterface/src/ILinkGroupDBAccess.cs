@@ -1,0 +1,11 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface ILinkGroupDBAccess : IRepository<LmLinkgroup>
+    {
+    }
+}

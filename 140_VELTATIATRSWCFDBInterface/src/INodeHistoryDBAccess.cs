@@ -1,0 +1,12 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Configuration;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface INodeHistoryDBAccess : IRepository<IpubNodehistory>
+    {
+    }
+}

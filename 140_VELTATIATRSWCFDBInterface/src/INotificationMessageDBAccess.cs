@@ -1,0 +1,13 @@
+using System;
+using System.Data;
+using System.Linq;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface INotificationMessageDBAccess
+    {
+        Int64? AddNew(NotificationMessage param);
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Util;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IPropertyDBAccess
+    {
+        DataSet OpenProperty(int propertykey);
+        long? AddNew(VelvovoProperty param);
+        long? Update(VelvovoProperty param);
+        long? Delete(long param);
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Data;
+using System.Linq;
+using VELTATIA.TRS.Common.Configuration;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface ITableEntryNodesDBAccess
+    {
+        Nullable<long> AddNew(IpubTableentrynode param);
+        Nullable<long> Delete(long param);
+        Nullable<long> Update(IpubTableentrynode param);
+        DataSet GetTableEntryNodes();
+    }
+}

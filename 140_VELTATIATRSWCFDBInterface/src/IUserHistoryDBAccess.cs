@@ -1,0 +1,16 @@
+using System;
+using System.Data;
+using System.Linq;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IUserHistoryDBAccess
+    {
+        Int64? AddNew(VelvovoUserhistory param);
+        DataSet GetUserHistory(Int64 userKey);
+    }
+}

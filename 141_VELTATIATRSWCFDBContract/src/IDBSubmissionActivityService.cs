@@ -1,0 +1,7 @@
+
+namespace VELTATIA.TRS.WCF.DB.Contract
+{
+    public interface IDBSubmissionActivityService : IDBService
+    {
+    }
+}

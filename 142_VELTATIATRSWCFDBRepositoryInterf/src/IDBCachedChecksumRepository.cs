@@ -1,0 +1,11 @@
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBCachedChecksumRepository : IDBAccess, IDisposable, IRepository<VelvovoCachedchecksum>
+    {
+        VelvovoCachedchecksum GetCachedChecksumByRenditionKey(long dmsrenditionkey);
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Data;
+using System.Linq;
+using VELTATIA.TRS.Common.Caching;
+using VELTATIA.TRS.Common.Configuration;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBEctdTemplateRepository : IDBAccess, IDisposable, IRepository<EctdTemplate>
+    {
+        string GetRegionalNamebyApplicationId(long applicationId);
+        EctdTemplate GetRegionTemplateForSubmission(long submissionKey);
+        DataSet RetrieveAll();
+        DataTable GetTemplateType(string applicationName);
+        DataSet GetRelatedSubmissionTemplates();
+        string GetRegionalTemplateTypeUsingByApplication(long applicationId);
+        DataTable GetTemplateInfo(long submissionKey, string category);
+    }
+}

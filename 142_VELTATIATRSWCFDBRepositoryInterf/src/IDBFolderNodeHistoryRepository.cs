@@ -1,0 +1,15 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Core;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBFolderNodeHistoryRepository : IDBAccess, IDisposable, IRepository<EctdFoldernodehistory>
+    {
+        DataSet GetHistory(object param);
+    }
+}

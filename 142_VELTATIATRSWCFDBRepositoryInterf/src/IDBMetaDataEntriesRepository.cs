@@ -1,0 +1,10 @@
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBMetaDataEntriesRepository : IDBAccess, IDisposable, IRepository<IpubMetadataentRy>
+    {
+    }
+}

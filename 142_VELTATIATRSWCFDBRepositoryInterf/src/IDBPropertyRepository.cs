@@ -1,0 +1,12 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBPropertyRepository : IDBAccess, IDisposable, IRepository<VelvovoProperty>
+    {
+        DataSet OpenProperty(int propertykey);
+    }
+}

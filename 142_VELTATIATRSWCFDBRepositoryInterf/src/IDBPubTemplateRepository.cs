@@ -1,0 +1,18 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBPubTemplateRepository : IDBAccess, IDisposable
+    {
+        long? AddNew(IpubTemplate param);
+        long? Delete(long param);
+        DataSet GetRelatedDmsRenditionsOfTemplatesByTemplateType(int type);
+        long? Update(IpubTemplate param);
+        DataSet GetTemplateByIds(long[] keys);
+        DataSet GetTemplateAndRenditionByIds(long[] keys, int type = 1);
+        bool Remove(long param);
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBRemoteFileManagerHistoryRepository : IDBAccess, IDisposable
+    {
+        long? AddNew(VelvovoRemoteFileManagerHistory param);
+        DataTable GetRemoteFileManagerHistoryReport(int actionCode, string userName, DateTime startDate, DateTime endDate);
+    }
+}

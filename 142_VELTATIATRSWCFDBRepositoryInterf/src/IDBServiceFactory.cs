@@ -1,0 +1,8 @@
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBServiceFactory<T>
+    {
+        T CreateChannel();
+    }
+}

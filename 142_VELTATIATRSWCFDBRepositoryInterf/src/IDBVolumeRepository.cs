@@ -1,0 +1,14 @@
+using System;
+using System.Data;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBVolumeRepository : IDBAccess, IDisposable, IRepository<IpubVolume>
+    {
+        int? GetLockStatus(long volumeKey);
+        DataSet GetVolumes();
+    }
+}
