@@ -15,7 +15,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
     public partial class HyperlinkDBAccess:DBAccess, IHyperlinkDBAccess
     {
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private uint PageSize { get { return (uint)AppSetting.LinkDBAccessPageSize; } }
 
         /// <summary>

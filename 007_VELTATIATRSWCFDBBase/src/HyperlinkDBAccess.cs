@@ -16,7 +16,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
     /// and rethrows a new Exception that carries only the message text, so callers never see the
     /// original exception type.
     /// </summary>
-    public class HyperlinkDBAccess : DBAccess, IHyperlinkDBAccess
+    public partial class HyperlinkDBAccess : DBAccess, IHyperlinkDBAccess
     {
         private static readonly ILog Log = LogManager.GetLogger("TrsLogger");
 

@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
+using DO = VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.WCF.DB.Interface
 {

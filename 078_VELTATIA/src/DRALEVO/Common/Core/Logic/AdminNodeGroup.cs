@@ -1,7 +1,7 @@
 using Unity;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.DB.WCF.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;

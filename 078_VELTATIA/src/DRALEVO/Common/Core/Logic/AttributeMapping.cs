@@ -16,7 +16,7 @@ using DocumentType = VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using Unity;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 
 

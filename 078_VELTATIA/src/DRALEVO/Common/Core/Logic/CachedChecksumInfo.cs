@@ -5,7 +5,7 @@ using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic

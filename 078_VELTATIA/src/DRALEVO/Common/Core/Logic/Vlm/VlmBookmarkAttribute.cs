@@ -3,12 +3,12 @@ using System.Collections;
 using System.Data;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.DB.WCF.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
 using Unity;
-using VELTATIA.DRALEVO.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic.Vlm

@@ -2,13 +2,13 @@ using System;
 using System.Data;
 using System.Reflection;
 using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.WCF.DB.Contract;
-using VELTATIA.DRALEVO.WCF.DB.Interface;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Logging;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     /// <summary>
     /// Each public method opens its own channel from DBServiceFactory, makes one service call and

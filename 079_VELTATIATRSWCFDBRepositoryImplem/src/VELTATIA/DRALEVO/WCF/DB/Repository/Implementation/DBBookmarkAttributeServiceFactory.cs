@@ -1,8 +1,8 @@
 using VELTATIA.DRALEVO.Common.Logging;
-using VELTATIA.DRALEVO.WCF.DB.Contract;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     /// <summary>
     /// This class is empty: channel creation comes entirely from DBBaseFactory for this contract.

@@ -4,11 +4,11 @@ using System.Reflection;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Logging;
 using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.WCF.DB.Contract;
-using VELTATIA.DRALEVO.WCF.DB.Interface;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     public class DBBookmarkGroupRepository : DBBaseRepository<IDBBookmarkGroupServiceFactory, IDBBookmarkGroupService>, IDBBookmarkGroupRepository
     {

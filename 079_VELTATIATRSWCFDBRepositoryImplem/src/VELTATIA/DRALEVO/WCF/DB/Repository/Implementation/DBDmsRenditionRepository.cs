@@ -1,18 +1,18 @@
 using VELTATIA.DRALEVO.Cache;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;
 using System.Data;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     /// <summary>
     /// Every public method follows one pattern: open a channel from DBServiceFactory, forward the
     /// arguments unchanged, dispose the channel, and log then rethrow any exception. New methods
     /// should keep to it so timing and logging stay uniform.
     /// </summary>
-    public class DBDmsRenditionRepository : DBBaseRepository<IDBDmsRenditionServiceFactory, VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService>, IDBDmsRenditionRepository
+    public class DBDmsRenditionRepository : DBBaseRepository<IDBDmsRenditionServiceFactory, VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService>, IDBDmsRenditionRepository
     {
         /// <summary>
         /// The logger takes its name from the declaring type, so it stays correct if the class is
@@ -24,7 +24,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
         {
             // Declared outside the try so the finally block can reach it. It must start as null to
             // cover a failed channel creation.
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             // The timer wraps the whole try/finally, so the measured time covers channel creation,
             // the remote call and the channel's disposal. It is recorded for failed calls too.
@@ -58,7 +58,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public VelvovoDmsrendition Find(long param)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: Find"))
             {
@@ -82,7 +82,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public long? Update(VelvovoDmsrendition param)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: Update"))
             {
@@ -106,7 +106,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public long? Delete(long param)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: Delete"))
             {
@@ -130,7 +130,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public DataSet GetAllDmsRenditionByDmsVersionkey(long dmsverionkey)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: GetAllDmsRenditionByDmsVersionkey"))
             {
@@ -154,7 +154,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public VelvovoDmsrendition GetDmsRenditionByVersionWithContentType(long dmsVersionKey, string contentType)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: GetDmsRenditionByVersionWithContentType"))
             {
@@ -180,7 +180,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public DataSet GetAllRenditionsbyApplication(long applicationId)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: GetAllRenditionsbyApplication"))
             {
@@ -207,7 +207,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public DataSet GetAllRenditionsIncludePrimarybyApplication(long applicationId)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: GetAllRenditionsIncludePrimarybyApplication"))
             {
@@ -231,7 +231,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public DataSet GetAllRenditionsbyParentTemplate(long applicationId, string parentTemplateNodeId)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: GetAllRenditionsbyParentTemplate"))
             {
@@ -257,7 +257,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public DataSet GetAllRenditionsbyTemplate(long applicationId, string templateNodeId)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: GetAllRenditionsbyTemplate"))
             {
@@ -283,7 +283,7 @@ namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 
         public long? UpdateStatusByDmsRenditionKey(long dmsRenditionKey, string status)
         {
-            VELTATIA.DRALEVO.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
+            VELTATIA.TRS.WCF.DB.Contract.IDBDmsRenditionService dbSvc = null;
 
             using (var t = LogTimerFactory.DatabaseRunTimer(Log, $"Class: DBDmsRenditionRepository function: UpdateStatusByDmsRenditionKey"))
             {

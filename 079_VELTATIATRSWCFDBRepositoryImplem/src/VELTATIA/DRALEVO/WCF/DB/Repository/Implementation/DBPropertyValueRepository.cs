@@ -1,12 +1,12 @@
 using System;
 using System.Data;
-using VELTATIA.DRALEVO.WCF.DB.Contract;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using log4net;
 using System.Reflection;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     using VELTATIA.DRALEVO.Common.Data.Domain;
 

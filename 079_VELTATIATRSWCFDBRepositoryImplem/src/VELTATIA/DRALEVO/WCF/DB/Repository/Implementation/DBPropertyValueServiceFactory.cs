@@ -1,7 +1,7 @@
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
-    using VELTATIA.DRALEVO.WCF.DB.Contract;
-    using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+    using VELTATIA.TRS.WCF.DB.Contract;
+    using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
     /// <summary>
     /// Adds nothing of its own. It binds DBBaseFactory to IDBPropertyValueService so

@@ -1,11 +1,11 @@
 using System;
 using System.Data;
 using System.Reflection;
-using VELTATIA.DRALEVO.WCF.DB.Contract;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     using VELTATIA.DRALEVO.Common.Data.Domain;
     using VELTATIA.DRALEVO.Common.Logging.Timer;
