@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
 	public class ContentTypeUtils
 	{

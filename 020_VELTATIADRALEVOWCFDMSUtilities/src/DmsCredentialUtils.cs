@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
 	/// <summary>
 	/// This class provide a set of methods for processing DmsCredential object.

@@ -9,7 +9,7 @@ using VELTATIA.DRALEVO.Common.Win.IO.SecurityPermission;
 using File = VELTATIA.DRALEVO.Common.Win.IO.File;
 using FileInfo = VELTATIA.DRALEVO.Common.Win.IO.FileInfo;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
 	/// <summary>
 	/// File utilities for upload and download content file

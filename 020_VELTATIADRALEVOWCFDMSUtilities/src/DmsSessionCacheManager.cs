@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Caching;
 using log4net;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
     /// <summary>
     /// This class is used for management session in-memory between DMS and Objectstore

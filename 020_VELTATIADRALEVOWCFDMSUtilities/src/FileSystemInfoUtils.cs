@@ -1,8 +1,8 @@
 using System.IO;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
 using VELTATIA.DRALEVO.Common.Win.IO;
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
 	public class FileSystemInfoUtils
 	{
@@ -10,9 +10,9 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 		/// The directory is converted without its parent, so only one directory level is carried
 		/// over.
 		/// </summary>
-		public VELTATIA.DRALEVO.WCF.DMS.Domain.FileInfo ConvertToDomainFileInfo(Common.Win.IO.FileInfo fileInfo)
+		public VELTATIA.TRS.WCF.DMS.Domain.FileInfo ConvertToDomainFileInfo(Common.Win.IO.FileInfo fileInfo)
 		{
-			var result = new VELTATIA.DRALEVO.WCF.DMS.Domain.FileInfo
+			var result = new VELTATIA.TRS.WCF.DMS.Domain.FileInfo
 			{
 				Checksum = fileInfo.Checksum,
 				CreationTime = fileInfo.CreationTime,
@@ -32,7 +32,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 			return result;
 		}
 
-		public VELTATIA.DRALEVO.Common.Win.IO.FileInfo ConvertToIOFileInfo(VELTATIA.DRALEVO.WCF.DMS.Domain.FileInfo fileInfo)
+		public VELTATIA.DRALEVO.Common.Win.IO.FileInfo ConvertToIOFileInfo(VELTATIA.TRS.WCF.DMS.Domain.FileInfo fileInfo)
 		{
 			// Writes Text to FullName through CreateText, creating or overwriting that file on
 			// disk.
@@ -45,11 +45,11 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 			return result;
 		}
 
-		public VELTATIA.DRALEVO.WCF.DMS.Domain.DirectoryInfo ConvertToDomainDirectory(Common.Win.IO.DirectoryInfo directoryInfo, bool getParent)
+		public VELTATIA.TRS.WCF.DMS.Domain.DirectoryInfo ConvertToDomainDirectory(Common.Win.IO.DirectoryInfo directoryInfo, bool getParent)
 		{
 			// Goes up one level only; the converted parent's own Parent is null.
 			var parent = getParent ? ConvertToDomainDirectory(directoryInfo.Parent, false) : null;
-			var result = new VELTATIA.DRALEVO.WCF.DMS.Domain.DirectoryInfo
+			var result = new VELTATIA.TRS.WCF.DMS.Domain.DirectoryInfo
 						 {
 							 CreationTime = directoryInfo.CreationTime,
 							 Exists = directoryInfo.Exists,

@@ -2,9 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
 	public class LabelUtils
 	{

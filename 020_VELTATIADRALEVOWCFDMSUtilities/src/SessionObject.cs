@@ -1,6 +1,6 @@
 using System;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
+namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
     /// <summary>
     /// Cached sessions are disposed by the cache when their entry is removed or expires.

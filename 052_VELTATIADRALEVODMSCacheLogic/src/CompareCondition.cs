@@ -1,8 +1,8 @@
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
-using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+using VELTATIA.TRS.DMS.Cache.Interface;
+using VELTATIA.TRS.DMS.Cache.Logic.Objects;
 using log4net;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     /// <summary>
     /// How cached files are compared: by metadata, by checksum, or a combination of both.

@@ -3,7 +3,7 @@ using System.Configuration;
 using System.Drawing;
 using VELTATIA.DRALEVO.Common.Win.IO;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     /// <summary>
     /// Selects which staleness check GetCachePath runs on an existing cache entry before returning

@@ -1,14 +1,14 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using Unity;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     public class DmsServerFile
     {

@@ -1,10 +1,10 @@
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
+using VELTATIA.TRS.DMS.Cache.Interface;
 using System;
 
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     /// <summary>
     /// Thin facade that forwards every call to a lazily created FileBaseCache.

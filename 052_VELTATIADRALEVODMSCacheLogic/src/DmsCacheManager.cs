@@ -1,16 +1,16 @@
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.Common.Logging;
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
+using VELTATIA.TRS.DMS.Cache.Interface;
 using System;
 using System.IO;
 using log4net;
 using System.Reflection;
-using VELTATIA.DRALEVO.WCF.DMS.Implementation.MD5;
+using VELTATIA.TRS.WCF.DMS.Implementation.MD5;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using Unity;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     /// <summary>
     /// Decides whether a file may be cached and keeps the working copy and the cached copy in sync.
@@ -21,7 +21,7 @@ namespace VELTATIA.DRALEVO.DMS.Cache.Logic
         private IDmsCache _cache = null;
 
         [Dependency]
-        public Func<VELTATIA.DRALEVO.DMS.Cache.Interface.IDmsCache> CreateDmsCacheInstance { get; set; }
+        public Func<VELTATIA.TRS.DMS.Cache.Interface.IDmsCache> CreateDmsCacheInstance { get; set; }
 
         /// <summary>
         /// Runs after Unity injection, so CreateDmsCacheInstance is set by the time it is called.

@@ -10,15 +10,15 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using VELTATIA.DRALEVO.Common.Configuration.AppSetting;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.DMS.Cache.Logic.Objects;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 
 using log4net;
 
 using Unity;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     /// <summary>
     /// Disk cache indexed by driver, volume, object ID and content type, persisted as XML in
@@ -178,7 +178,7 @@ namespace VELTATIA.DRALEVO.DMS.Cache.Logic
             if (version == null)
                 return null;
 
-            VELTATIA.DRALEVO.DMS.Cache.Logic.Objects.Rendition cacheFile = version.Renditions.Search(contentType);
+            VELTATIA.TRS.DMS.Cache.Logic.Objects.Rendition cacheFile = version.Renditions.Search(contentType);
 
             if (cacheFile == null)
                 return null;
@@ -238,7 +238,7 @@ namespace VELTATIA.DRALEVO.DMS.Cache.Logic
             }
 
             // Select creates missing levels, unlike Search, which returns null.
-            VELTATIA.DRALEVO.DMS.Cache.Logic.Objects.Rendition cacheFile = this._repository.Drivers.Select(dmsServerFile.DriverName).Volumes.Select(dmsServerFile.VolumeName).Versions.Select(dmsServerFile.NativeObjectID).Renditions.Select(contentType);
+            VELTATIA.TRS.DMS.Cache.Logic.Objects.Rendition cacheFile = this._repository.Drivers.Select(dmsServerFile.DriverName).Volumes.Select(dmsServerFile.VolumeName).Versions.Select(dmsServerFile.NativeObjectID).Renditions.Select(contentType);
 
             string checksum = getChecksum == null
                 ? dmsServerFile.GetChecksum(contentType)
@@ -513,7 +513,7 @@ namespace VELTATIA.DRALEVO.DMS.Cache.Logic
             while (currentRepositorySize > this.MaxSize && this._sweepFileList.Count > 0)
             {
                 SweepFileInfo sfi = this._sweepFileList[0] as SweepFileInfo;
-                VELTATIA.DRALEVO.DMS.Cache.Logic.Objects.Rendition cacheFile = this._repository.Drivers.Search(sfi.DriverName).Volumes.Search(sfi.VolumeName).Versions.Search(sfi.ObjectID).Renditions.Search(sfi.ContentType);
+                VELTATIA.TRS.DMS.Cache.Logic.Objects.Rendition cacheFile = this._repository.Drivers.Search(sfi.DriverName).Volumes.Search(sfi.VolumeName).Versions.Search(sfi.ObjectID).Renditions.Search(sfi.ContentType);
                 
                 // Entries accessed since the list was built no longer match and are skipped.
                 if (sfi.LastAccessTime == cacheFile.LastAccessTime)
@@ -539,7 +539,7 @@ namespace VELTATIA.DRALEVO.DMS.Cache.Logic
             }
         }
 
-        private bool CompareMeta(DmsServerFile serverFile, VELTATIA.DRALEVO.DMS.Cache.Logic.Objects.Rendition cacheFile)
+        private bool CompareMeta(DmsServerFile serverFile, VELTATIA.TRS.DMS.Cache.Logic.Objects.Rendition cacheFile)
             {
                 // The full metadata check applies only when the content type equals the rendition
                 // name; otherwise the modified time decides.

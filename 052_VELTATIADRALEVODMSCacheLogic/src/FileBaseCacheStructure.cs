@@ -1,10 +1,10 @@
-using VELTATIA.DRALEVO.DMS.Cache.Logic.ObjectCollections;
-using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+using VELTATIA.TRS.DMS.Cache.Logic.ObjectCollections;
+using VELTATIA.TRS.DMS.Cache.Logic.Objects;
 using System;
 using System.Collections;
 using System.Xml.Serialization;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     public class FileInfo
     {

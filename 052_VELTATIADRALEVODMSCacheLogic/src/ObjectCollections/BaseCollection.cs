@@ -1,8 +1,8 @@
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic.ObjectCollections
+namespace VELTATIA.TRS.DMS.Cache.Logic.ObjectCollections
 {
     using System.Collections.Generic;
     using System.Linq;
-    using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+    using VELTATIA.TRS.DMS.Cache.Logic.Objects;
 
     public abstract class BaseCollection<T> : List<T> where T : DmsObject
     {

@@ -1,6 +1,6 @@
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic.ObjectCollections
+namespace VELTATIA.TRS.DMS.Cache.Logic.ObjectCollections
 {
-    using VELTATIA.DRALEVO.DMS.Cache.Logic.Objects;
+    using VELTATIA.TRS.DMS.Cache.Logic.Objects;
 
     public class VersionCollection : BaseCollection<Version>
     {

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic.Objects
+namespace VELTATIA.TRS.DMS.Cache.Logic.Objects
 {
     using System;
     using System.Collections;

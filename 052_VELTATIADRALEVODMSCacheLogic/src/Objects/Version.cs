@@ -1,8 +1,8 @@
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic.Objects
+namespace VELTATIA.TRS.DMS.Cache.Logic.Objects
 {
     using System.Collections;
     using System.Xml.Serialization;
-    using VELTATIA.DRALEVO.DMS.Cache.Logic.ObjectCollections;
+    using VELTATIA.TRS.DMS.Cache.Logic.ObjectCollections;
 
     public class Version : DmsObject
     {

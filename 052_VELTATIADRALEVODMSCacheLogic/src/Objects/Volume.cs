@@ -1,6 +1,6 @@
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic.Objects
+namespace VELTATIA.TRS.DMS.Cache.Logic.Objects
 {
-    using VELTATIA.DRALEVO.DMS.Cache.Logic.ObjectCollections;
+    using VELTATIA.TRS.DMS.Cache.Logic.ObjectCollections;
     using System.Collections;
     using System.Xml.Serialization;
 

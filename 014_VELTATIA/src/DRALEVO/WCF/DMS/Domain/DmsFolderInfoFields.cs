@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Domain
+namespace VELTATIA.TRS.WCF.DMS.Domain
 {
     /// <summary>
     /// Flags over uint because FolderInfos uses bit 31, which does not fit in int. Values combine

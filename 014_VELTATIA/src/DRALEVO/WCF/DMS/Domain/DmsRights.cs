@@ -1,6 +1,6 @@
 using System;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Domain
+namespace VELTATIA.TRS.WCF.DMS.Domain
 {
     /// <summary>
     /// Aliased members share a bit, e.g. ListDirectory and ReadData are both 1.

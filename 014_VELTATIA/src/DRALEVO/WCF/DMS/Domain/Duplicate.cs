@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Domain
+namespace VELTATIA.TRS.WCF.DMS.Domain
 {
     /// <summary>
     /// None is 0, so it is the default and combines with no other flag.

@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Domain
+namespace VELTATIA.TRS.WCF.DMS.Domain
 {
     [DataContract]
     public enum NextVersion

@@ -10,7 +10,7 @@ using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -507,7 +507,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return result;
         }
 
-        protected virtual bool HasRendition(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile dmsFile, string leafContentType)
+        protected virtual bool HasRendition(VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile, string leafContentType)
         {
             foreach (string contentType in dmsFile.ContentTypes)
             {
@@ -519,7 +519,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return false;
         }
 
-        public virtual bool GetContentProcedure(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile dmsFile, string contentType, string localPath, VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf)
+        public virtual bool GetContentProcedure(VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile, string contentType, string localPath, VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf)
         {
             // Write access is given only to native leaves, and only when the privilege for the
             // leaf's module is granted. Any other module gets Read.

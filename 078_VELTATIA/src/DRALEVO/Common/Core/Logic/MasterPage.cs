@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Objects;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;

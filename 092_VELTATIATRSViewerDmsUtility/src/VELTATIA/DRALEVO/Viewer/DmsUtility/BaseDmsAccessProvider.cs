@@ -4,12 +4,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using VELTATIA.DRALEVO.Viewer.Entity;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System.Data;
 using VELTATIA.DRALEVO.Common.Win.IO;
 using System.Configuration;
-using DmsVolume = VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVolume;
+using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 
 namespace VELTATIA.DRALEVO.Viewer.DmsUtility
 {
@@ -196,10 +196,10 @@ namespace VELTATIA.DRALEVO.Viewer.DmsUtility
             string clientEndPoint = GetClientEndPoint();
             List<VELTATIA.DRALEVO.Viewer.Entity.DmsVolume> volumes = new List<VELTATIA.DRALEVO.Viewer.Entity.DmsVolume>();
             
-            List<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVolume> dmsVolumes = null;
+            List<VELTATIA.TRS.WCF.DMS.Domain.DmsVolume> dmsVolumes = null;
             try
             {                
-               dmsVolumes = this.DmsMetaRepository.Volumes(clientEndPoint).ToList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVolume>();
+               dmsVolumes = this.DmsMetaRepository.Volumes(clientEndPoint).ToList<VELTATIA.TRS.WCF.DMS.Domain.DmsVolume>();
             
                 if (dmsVolumes != null && dmsVolumes.Count > 0)
                 {
@@ -630,7 +630,7 @@ namespace VELTATIA.DRALEVO.Viewer.DmsUtility
 
         internal virtual IList<DmsObject> GetFolderChildren(DmsFolder dmsFolder)
         {
-            IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsObject> folderChildren = new List<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsObject>();
+            IList<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> folderChildren = new List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject>();
 
             try
             {

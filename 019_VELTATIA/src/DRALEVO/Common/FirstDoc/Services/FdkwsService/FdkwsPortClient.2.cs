@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     
     
     public partial class FdkwsPortClient : System.ServiceModel.ClientBase<FdkwsPort>, FdkwsPort {
@@ -9,8 +9,8 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// checkoutReturnMtom member of the reply. Whatever the service leaves out of that member
         /// comes back as null, because no check is made here.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutReturnMtom FdkCheckoutMtom(string objectId, bool getContent, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutReturnMtom FdkCheckoutMtom(string objectId, bool getContent, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest();
             inValue.objectId = objectId;
             inValue.getContent = getContent;
             inValue.credentials = credentials;
@@ -19,7 +19,7 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
             // implemented explicitly, so it cannot be called through the class type. Without the
             // cast, the call resolves to this four-argument overload and fails to compile. The
             // same pattern is used by every wrapper below.
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckoutMtom(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckoutMtom(inValue);
             return retVal.checkoutReturnMtom;
         }
         
@@ -29,7 +29,7 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// The first use of Channel opens the underlying channel.
         /// </summary>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckoutMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckoutMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest request) {
             return base.Channel.FdkCheckoutMtomAsync(request);
         }
         
@@ -39,17 +39,17 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// result themselves. Exceptions from the call surface when the task is awaited, not when
         /// this method returns.
         /// </summary>
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomResponse> FdkCheckoutMtomAsync(string objectId, bool getContent, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomResponse> FdkCheckoutMtomAsync(string objectId, bool getContent, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckoutMtomRequest();
             inValue.objectId = objectId;
             inValue.getContent = getContent;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckoutMtomAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckoutMtomAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetCheckinOperationOptions(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetCheckinOperationOptions(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest request) {
             return base.Channel.FdkGetCheckinOperationOptions(request);
         }
         
@@ -57,26 +57,26 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Fetches the check-in options for one object before a check-in. Only the
         /// checkinOperationOptions member of the reply is returned.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinOperationOptions FdkGetCheckinOperationOptions(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinOperationOptions FdkGetCheckinOperationOptions(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest();
             inValue.objectId = objectId;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetCheckinOperationOptions(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetCheckinOperationOptions(inValue);
             return retVal.checkinOperationOptions;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetCheckinOperationOptionsAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetCheckinOperationOptionsAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest request) {
             return base.Channel.FdkGetCheckinOperationOptionsAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse> FdkGetCheckinOperationOptionsAsync(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsResponse> FdkGetCheckinOperationOptionsAsync(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetCheckinOperationOptionsRequest();
             inValue.objectId = objectId;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetCheckinOperationOptionsAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetCheckinOperationOptionsAsync(inValue);
         }
         
         /// <summary>
@@ -85,7 +85,7 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// aborted and replaced rather than reused.
         /// </summary>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckin(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckin(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest request) {
             return base.Channel.FdkCheckin(request);
         }
         
@@ -95,8 +95,8 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// returned value. retainLock is passed through unchanged; what it does is decided by the
         /// service.
         /// </summary>
-        public string FdkCheckin(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest();
+        public string FdkCheckin(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest();
             inValue.objectId = objectId;
             inValue.version = version;
             inValue.logEntry = logEntry;
@@ -105,17 +105,17 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckin(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckin(inValue);
             return retVal.newId;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckinAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckinAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest request) {
             return base.Channel.FdkCheckinAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse> FdkCheckinAsync(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinResponse> FdkCheckinAsync(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinRequest();
             inValue.objectId = objectId;
             inValue.version = version;
             inValue.logEntry = logEntry;
@@ -124,11 +124,11 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckinAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckinAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckinMtom(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckinMtom(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest request) {
             return base.Channel.FdkCheckinMtom(request);
         }
         
@@ -137,8 +137,8 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// contentData description. Both fields are set independently. A null content array is sent
         /// as it is; no substitution happens here.
         /// </summary>
-        public string FdkCheckinMtom(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, byte[] content, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest();
+        public string FdkCheckinMtom(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, byte[] content, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest();
             inValue.objectId = objectId;
             inValue.version = version;
             inValue.logEntry = logEntry;
@@ -150,12 +150,12 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckinMtom(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckinMtom(inValue);
             return retVal.newId;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckinMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCheckinMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest request) {
             return base.Channel.FdkCheckinMtomAsync(request);
         }
         
@@ -163,8 +163,8 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Async form of the attachment check-in. The task yields the full response, and newId must
         /// be taken from it.
         /// </summary>
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse> FdkCheckinMtomAsync(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, byte[] content, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomResponse> FdkCheckinMtomAsync(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinVersion version, string logEntry, bool retainLock, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceValueObject properties, byte[] content, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCheckinMtomRequest();
             inValue.objectId = objectId;
             inValue.version = version;
             inValue.logEntry = logEntry;
@@ -174,11 +174,11 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckinMtomAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCheckinMtomAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCancelCheckout(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCancelCheckout(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest request) {
             return base.Channel.FdkCancelCheckout(request);
         }
         
@@ -186,30 +186,30 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Releases a checkout without storing new content. The reply's resultId is returned as a
         /// plain string and is not interpreted here.
         /// </summary>
-        public string FdkCancelCheckout(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest();
+        public string FdkCancelCheckout(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest();
             inValue.objectId = objectId;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCancelCheckout(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCancelCheckout(inValue);
             return retVal.resultId;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCancelCheckoutAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkCancelCheckoutAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest request) {
             return base.Channel.FdkCancelCheckoutAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse> FdkCancelCheckoutAsync(string objectId, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutResponse> FdkCancelCheckoutAsync(string objectId, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkCancelCheckoutRequest();
             inValue.objectId = objectId;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCancelCheckoutAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkCancelCheckoutAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetAnnotationServerPostData(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetAnnotationServerPostData(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest request) {
             return base.Channel.FdkGetAnnotationServerPostData(request);
         }
         
@@ -217,30 +217,30 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Parameter is a single id. The reply member is called results but holds one
         /// FdkAnnotationServerPostData, not an array.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkAnnotationServerPostData FdkGetAnnotationServerPostData(string id, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkAnnotationServerPostData FdkGetAnnotationServerPostData(string id, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest();
             inValue.id = id;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetAnnotationServerPostData(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetAnnotationServerPostData(inValue);
             return retVal.results;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetAnnotationServerPostDataAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetAnnotationServerPostDataAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest request) {
             return base.Channel.FdkGetAnnotationServerPostDataAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse> FdkGetAnnotationServerPostDataAsync(string id, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataResponse> FdkGetAnnotationServerPostDataAsync(string id, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetAnnotationServerPostDataRequest();
             inValue.id = id;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetAnnotationServerPostDataAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetAnnotationServerPostDataAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentInfo(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentInfo(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest request) {
             return base.Channel.FdkGetContentInfo(request);
         }
         
@@ -249,30 +249,30 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// client neither checks nor reorders it, so any matching of entries to ids rests on the
         /// service's ordering. An empty or null id array is sent unchanged.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentInfo[] FdkGetContentInfo(string[] id, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentInfo[] FdkGetContentInfo(string[] id, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest();
             inValue.id = id;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentInfo(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentInfo(inValue);
             return retVal.results;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentInfoAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentInfoAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest request) {
             return base.Channel.FdkGetContentInfoAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse> FdkGetContentInfoAsync(string[] id, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoResponse> FdkGetContentInfoAsync(string[] id, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentInfoRequest();
             inValue.id = id;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentInfoAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentInfoAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContent(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContent(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest request) {
             return base.Channel.FdkGetContent(request);
         }
         
@@ -281,30 +281,30 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// fetch and is sent as given. The returned array is the service's results and is not the
         /// same array instance that was passed in.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] FdkGetContent(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] FdkGetContent(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest();
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContent(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContent(inValue);
             return retVal.results;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest request) {
             return base.Channel.FdkGetContentAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse> FdkGetContentAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentResponse> FdkGetContentAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentRequest();
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentMtom(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentMtom(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest request) {
             return base.Channel.FdkGetContentMtom(request);
         }
         
@@ -312,30 +312,30 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Attachment-based fetch. It takes the same FdkContentData descriptors as the inline
         /// fetch, but each result is an FdkGetContentReturnMtom carrying its own binary part.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentReturnMtom[] FdkGetContentMtom(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentReturnMtom[] FdkGetContentMtom(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest();
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentMtom(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentMtom(inValue);
             return retVal.results;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetContentMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest request) {
             return base.Channel.FdkGetContentMtomAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse> FdkGetContentMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomResponse> FdkGetContentMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetContentMtomRequest();
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentMtomAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetContentMtomAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContent(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContent(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest request) {
             return base.Channel.FdkSetContent(request);
         }
         
@@ -344,18 +344,18 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// signalled only by the absence of an exception. Keep the call even though retVal is
         /// unused, because it is what sends the request.
         /// </summary>
-        public void FdkSetContent(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest();
+        public void FdkSetContent(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest();
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
             // retVal is deliberately unused. The synchronous call still blocks until the reply
             // arrives, so faults from the service are raised here.
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContent(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContent(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContentAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContentAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest request) {
             return base.Channel.FdkSetContentAsync(request);
         }
         
@@ -363,16 +363,16 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Async store. The task completes with an FdkSetContentResponse that carries no value the
         /// synchronous form exposes. Awaiting it is still needed for faults to be observed.
         /// </summary>
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse> FdkSetContentAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentResponse> FdkSetContentAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkContentData[] contentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentRequest();
             inValue.contentData = contentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContentAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContentAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContentMtom(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContentMtom(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest request) {
             return base.Channel.FdkSetContentMtom(request);
         }
         
@@ -381,29 +381,29 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// request field is named setContentData instead of contentData. Like the inline store, it
         /// discards the response.
         /// </summary>
-        public void FdkSetContentMtom(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentDataMtom[] setContentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest();
+        public void FdkSetContentMtom(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentDataMtom[] setContentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest();
             inValue.setContentData = setContentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContentMtom(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContentMtom(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContentMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkSetContentMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest request) {
             return base.Channel.FdkSetContentMtomAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse> FdkSetContentMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentDataMtom[] setContentData, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomResponse> FdkSetContentMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentDataMtom[] setContentData, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkSetContentMtomRequest();
             inValue.setContentData = setContentData;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContentMtomAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkSetContentMtomAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContent(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContent(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest request) {
             return base.Channel.FdkViewContent(request);
         }
         
@@ -412,36 +412,36 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// through as it is. When returnContent is false the service decides what the data holds.
         /// The client forwards the flag and does not check the result.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentData FdkViewContent(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentData FdkViewContent(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest();
             inValue.objectId = objectId;
             inValue.requestedFormat = requestedFormat;
             inValue.requestedPageModifier = requestedPageModifier;
             inValue.returnContent = returnContent;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContent(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContent(inValue);
             return retVal.results;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContentAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContentAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest request) {
             return base.Channel.FdkViewContentAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse> FdkViewContentAsync(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentResponse> FdkViewContentAsync(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentRequest();
             inValue.objectId = objectId;
             inValue.requestedFormat = requestedFormat;
             inValue.requestedPageModifier = requestedPageModifier;
             inValue.returnContent = returnContent;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContentAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContentAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContentMtom(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContentMtom(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest request) {
             return base.Channel.FdkViewContentMtom(request);
         }
         
@@ -449,36 +449,36 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Same inputs as FdkViewContent, but the reply is an FdkViewContentDataMtom with the
         /// content as an attachment. The two forms are not interchangeable at the type level.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentDataMtom FdkViewContentMtom(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentDataMtom FdkViewContentMtom(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest();
             inValue.objectId = objectId;
             inValue.requestedFormat = requestedFormat;
             inValue.requestedPageModifier = requestedPageModifier;
             inValue.returnContent = returnContent;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContentMtom(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContentMtom(inValue);
             return retVal.results;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContentMtomAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkViewContentMtomAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest request) {
             return base.Channel.FdkViewContentMtomAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse> FdkViewContentMtomAsync(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomResponse> FdkViewContentMtomAsync(string objectId, string requestedFormat, string requestedPageModifier, bool returnContent, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkViewContentMtomRequest();
             inValue.objectId = objectId;
             inValue.requestedFormat = requestedFormat;
             inValue.requestedPageModifier = requestedPageModifier;
             inValue.returnContent = returnContent;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContentMtomAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkViewContentMtomAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetMultiUseTicket(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetMultiUseTicket(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest request) {
             return base.Channel.FdkGetMultiUseTicket(request);
         }
         
@@ -486,30 +486,30 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Asks for a ticket on the named docbase and returns the multiUseTicket string exactly as
         /// received. Ticket values are credentials in practice, so avoid logging them.
         /// </summary>
-        public string FdkGetMultiUseTicket(string docbase, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest();
+        public string FdkGetMultiUseTicket(string docbase, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest();
             inValue.docbase = docbase;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetMultiUseTicket(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetMultiUseTicket(inValue);
             return retVal.multiUseTicket;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetMultiUseTicketAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkGetMultiUseTicketAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest request) {
             return base.Channel.FdkGetMultiUseTicketAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse> FdkGetMultiUseTicketAsync(string docbase, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketResponse> FdkGetMultiUseTicketAsync(string docbase, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkGetMultiUseTicketRequest();
             inValue.docbase = docbase;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetMultiUseTicketAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkGetMultiUseTicketAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStatus(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStatus(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest request) {
             return base.Channel.FdkChangeStatus(request);
         }
         
@@ -517,28 +517,28 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Changes the status of a single id. It returns newId from the reply, which callers should
         /// use in place of the id they passed, in the same way as check-in.
         /// </summary>
-        public string FdkChangeStatus(string id, string newStatus, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest();
+        public string FdkChangeStatus(string id, string newStatus, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest();
             inValue.id = id;
             inValue.newStatus = newStatus;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStatus(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStatus(inValue);
             return retVal.newId;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStatusAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStatusAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest request) {
             return base.Channel.FdkChangeStatusAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse> FdkChangeStatusAsync(string id, string newStatus, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusResponse> FdkChangeStatusAsync(string id, string newStatus, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStatusRequest();
             inValue.id = id;
             inValue.newStatus = newStatus;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStatusAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStatusAsync(inValue);
         }
         
         /// <summary>
@@ -546,7 +546,7 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// GetChangeStateModel. Any rename must change the interface member, not the message types.
         /// </summary>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateInitModel(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateInitModel(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest request) {
             return base.Channel.FdkChangeStateInitModel(request);
         }
         
@@ -555,34 +555,34 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// unchanged, and the int is not range-checked here. The returned model is what the later
         /// AddDocuments and AddRelatedDocuments calls expect as their changeStateModel argument.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel FdkChangeStateInitModel(string[] ids, int workflowMode, string docbase, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel FdkChangeStateInitModel(string[] ids, int workflowMode, string docbase, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest();
             inValue.ids = ids;
             inValue.workflowMode = workflowMode;
             inValue.docbase = docbase;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateInitModel(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateInitModel(inValue);
             return retVal.changeStateModel;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateInitModelAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateInitModelAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest request) {
             return base.Channel.FdkChangeStateInitModelAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse> FdkChangeStateInitModelAsync(string[] ids, int workflowMode, string docbase, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelResponse> FdkChangeStateInitModelAsync(string[] ids, int workflowMode, string docbase, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateGetChangeStateModelRequest();
             inValue.ids = ids;
             inValue.workflowMode = workflowMode;
             inValue.docbase = docbase;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateInitModelAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateInitModelAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddDocumentsToModel(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddDocumentsToModel(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest request) {
             return base.Channel.FdkChangeStateAddDocumentsToModel(request);
         }
         
@@ -591,35 +591,35 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// returned instance forward, because this method does not update the one passed in.
         /// vdocProcessingMode is an unchecked int.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel FdkChangeStateAddDocumentsToModel(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string[] ids, int vdocProcessingMode, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel FdkChangeStateAddDocumentsToModel(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string[] ids, int vdocProcessingMode, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest();
             inValue.changeStateModel = changeStateModel;
             inValue.ids = ids;
             inValue.vdocProcessingMode = vdocProcessingMode;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddDocumentsToModel(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddDocumentsToModel(inValue);
             // The reply member here is named model, not changeStateModel as in the init call.
             return retVal.model;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddDocumentsToModelAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddDocumentsToModelAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest request) {
             return base.Channel.FdkChangeStateAddDocumentsToModelAsync(request);
         }
         
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse> FdkChangeStateAddDocumentsToModelAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string[] ids, int vdocProcessingMode, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelResponse> FdkChangeStateAddDocumentsToModelAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string[] ids, int vdocProcessingMode, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddDocumentsToModelRequest();
             inValue.changeStateModel = changeStateModel;
             inValue.ids = ids;
             inValue.vdocProcessingMode = vdocProcessingMode;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddDocumentsToModelAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddDocumentsToModelAsync(inValue);
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddRelatedDocumentsToModel(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddRelatedDocumentsToModel(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest request) {
             return base.Channel.FdkChangeStateAddRelatedDocumentsToModel(request);
         }
         
@@ -627,19 +627,19 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Adds the documents related to one id through relationName. Like the other model steps,
         /// it returns a new model from the reply, which must replace the caller's copy.
         /// </summary>
-        public VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel FdkChangeStateAddRelatedDocumentsToModel(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string id, string relationName, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest();
+        public VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel FdkChangeStateAddRelatedDocumentsToModel(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string id, string relationName, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest();
             inValue.changeStateModel = changeStateModel;
             inValue.id = id;
             inValue.relationName = relationName;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse retVal = ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddRelatedDocumentsToModel(inValue);
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse retVal = ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddRelatedDocumentsToModel(inValue);
             return retVal.model;
         }
         
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse> VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddRelatedDocumentsToModelAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest request) {
+        System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse> VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddRelatedDocumentsToModelAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest request) {
             return base.Channel.FdkChangeStateAddRelatedDocumentsToModelAsync(request);
         }
         
@@ -647,14 +647,14 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// Async form. The task yields the whole response, and the updated model must be read from
         /// its model member.
         /// </summary>
-        public System.Threading.Tasks.Task<VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse> FdkChangeStateAddRelatedDocumentsToModelAsync(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string id, string relationName, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
-            global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest inValue = new global::VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest();
+        public System.Threading.Tasks.Task<VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelResponse> FdkChangeStateAddRelatedDocumentsToModelAsync(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateModel changeStateModel, string id, string relationName, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkServiceCredentials credentials, VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkParam[] @params) {
+            global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest inValue = new global::VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddRelatedDocumentsToModelRequest();
             inValue.changeStateModel = changeStateModel;
             inValue.id = id;
             inValue.relationName = relationName;
             inValue.credentials = credentials;
             inValue.@params = @params;
-            return ((VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddRelatedDocumentsToModelAsync(inValue);
+            return ((VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort)(this)).FdkChangeStateAddRelatedDocumentsToModelAsync(inValue);
         }
         
         /// <summary>
@@ -662,7 +662,7 @@ namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
         /// rules apply as for the other channel calls.
         /// </summary>
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
-        VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddVirtualChildrenToModelResponse VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddVirtualChildrenToModel(VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddVirtualChildrenToModelRequest request) {
+        VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddVirtualChildrenToModelResponse VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkwsPort.FdkChangeStateAddVirtualChildrenToModel(VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService.FdkChangeStateAddVirtualChildrenToModelRequest request) {
             return base.Channel.FdkChangeStateAddVirtualChildrenToModel(request);
         }
     }

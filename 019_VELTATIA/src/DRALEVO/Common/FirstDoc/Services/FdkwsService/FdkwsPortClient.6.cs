@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     public partial class FdkwsPortClient : System.ServiceModel.ClientBase<FdkwsPort>, FdkwsPort {
         public System.Threading.Tasks.Task<FdkSearchGroupsResponse> FdkSearchGroupsAsync(string groupName, bool enabledGroupsOnly, string docbase, FdkServiceCredentials credentials, FdkParam[] @params) {
             FdkSearchGroupsRequest inValue = new FdkSearchGroupsRequest();

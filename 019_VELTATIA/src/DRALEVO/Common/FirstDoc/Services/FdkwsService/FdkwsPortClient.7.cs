@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     
     public partial class FdkwsPortClient : System.ServiceModel.ClientBase<FdkwsPort>, FdkwsPort {
         

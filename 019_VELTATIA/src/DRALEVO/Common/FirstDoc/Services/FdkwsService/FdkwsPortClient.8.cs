@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService {
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     
     
     public partial class FdkwsPortClient : System.ServiceModel.ClientBase<FdkwsPort>, FdkwsPort {

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.FirstDoc.Services.FdkwsService
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService
 {
     /// <summary>Service Client</summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

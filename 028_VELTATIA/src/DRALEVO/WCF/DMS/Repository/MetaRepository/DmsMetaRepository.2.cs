@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using VELTATIA.DRALEVO.Common.Configuration;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
+namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 {
     public partial class DmsMetaRepository : IDmsMetaRepository
     {
@@ -15,7 +15,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// cannot be read from a null item, and a null name cannot be looked up as a dictionary
         /// key.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsDocument> FolderGetDocuments(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsDocument> FolderGetDocuments(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder)
         {
             // A null folder is rejected before anything else because every later step reads
             // folder.DmsRepositoryName.
@@ -59,7 +59,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// Only the folder is checked here. The path is passed to the backend unchanged, including
         /// when it is null or empty.
         /// </summary>
-        public VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder FolderCreateFolder(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path)
+        public VELTATIA.TRS.WCF.DMS.Domain.DmsFolder FolderCreateFolder(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path)
         {
             if (folder == null)
             {
@@ -89,7 +89,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The list of paths is forwarded without any check. Whether the backend accepts a null,
         /// empty or duplicate list, and what it returns for one, is decided there.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder> FolderCreateFolders(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, System.Collections.Generic.List<string> paths)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> FolderCreateFolders(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, System.Collections.Generic.List<string> paths)
         {
             if (folder == null)
             {
@@ -121,7 +121,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The name and nativeType values are forwarded without checks. Only the parent folder
         /// decides which backend handles the request.
         /// </summary>
-        public VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder FolderCreateFolderWithNativeType(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string name, string nativeType)
+        public VELTATIA.TRS.WCF.DMS.Domain.DmsFolder FolderCreateFolderWithNativeType(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string name, string nativeType)
         {
             if (folder == null)
             {
@@ -151,7 +151,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The document type is passed through as given. Only the folder's repository name is
         /// validated before the call is routed.
         /// </summary>
-        public VELTATIA.DRALEVO.WCF.DMS.Domain.DmsDocument FolderCreateDocument(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType documentType)
+        public VELTATIA.TRS.WCF.DMS.Domain.DmsDocument FolderCreateDocument(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.TRS.WCF.DMS.Domain.DocumentType documentType)
         {
             if (folder == null)
             {
@@ -181,7 +181,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The new name is not checked here. Any rule on an empty name or a clash with an existing
         /// name belongs to the backend.
         /// </summary>
-        public VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder FolderRename(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string newName)
+        public VELTATIA.TRS.WCF.DMS.Domain.DmsFolder FolderRename(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string newName)
         {
             if (folder == null)
             {
@@ -211,7 +211,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// Routing uses only the destination folder. The sourceVolume and the object id list are
         /// not checked, and they reach the same backend as the destination.
         /// </summary>
-        public System.Collections.Generic.List<string> CopyToFolder(string sourceVolume, System.Collections.Generic.List<string> listObjectId, VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder desFolder, bool isDeleteSourceObject)
+        public System.Collections.Generic.List<string> CopyToFolder(string sourceVolume, System.Collections.Generic.List<string> listObjectId, VELTATIA.TRS.WCF.DMS.Domain.DmsFolder desFolder, bool isDeleteSourceObject)
         {
             // The destination folder is the item validated here, because its repository name picks
             // the backend that performs the copy or move.
@@ -245,7 +245,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The type filter is forwarded as given. The folder only selects which backend's trash is
         /// read.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsObject> TrashRetrieve(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string type)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> TrashRetrieve(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string type)
         {
             if (folder == null)
             {
@@ -275,7 +275,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// This method validates a file rather than a folder, but it uses the same three checks and
         /// the same routing on DmsRepositoryName.
         /// </summary>
-        public bool TrashRestore(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile file)
+        public bool TrashRestore(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file)
         {
             if (file == null)
             {
@@ -311,7 +311,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// Erasing from the trash goes through the same checks as restoring. An unregistered name
         /// is rejected before any backend is opened.
         /// </summary>
-        public bool TrashErase(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile file)
+        public bool TrashErase(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file)
         {
             if (file == null)
             {
@@ -343,7 +343,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The path is not checked. Only the folder's repository name decides which backend returns
         /// the current versions.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVersion> FolderSelectCurrentVersions(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsVersion> FolderSelectCurrentVersions(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path)
         {
             if (folder == null)
             {
@@ -373,7 +373,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// This is the same as FolderSelectCurrentVersions, with the document type also passed to
         /// the backend unchanged.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVersion> FolderSelectCurrentVersionsWithDocumentType(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType documentType)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsVersion> FolderSelectCurrentVersionsWithDocumentType(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.TRS.WCF.DMS.Domain.DocumentType documentType)
         {
             if (folder == null)
             {
@@ -403,7 +403,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// This method returns a single version rather than a list. What it returns when there is
         /// no match or more than one match depends on the backend.
         /// </summary>
-        public VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVersion FolderSelectSingleCurrentVersion(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path)
+        public VELTATIA.TRS.WCF.DMS.Domain.DmsVersion FolderSelectSingleCurrentVersion(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path)
         {
             if (folder == null)
             {
@@ -433,7 +433,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// This is the single-version lookup with an extra document type filter. The filter is not
         /// validated here.
         /// </summary>
-        public VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVersion FolderSelectSingleCurrentVersionWithDocumentType(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType documentType)
+        public VELTATIA.TRS.WCF.DMS.Domain.DmsVersion FolderSelectSingleCurrentVersionWithDocumentType(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.TRS.WCF.DMS.Domain.DocumentType documentType)
         {
             if (folder == null)
             {
@@ -463,7 +463,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The path and document type are forwarded unchanged. Only the folder is used to route the
         /// request.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsDocument> FolderSelectDocuments(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType documentType)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsDocument> FolderSelectDocuments(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path, VELTATIA.TRS.WCF.DMS.Domain.DocumentType documentType)
         {
             if (folder == null)
             {
@@ -493,7 +493,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
         /// The object name, document type and content type are all passed to the backend without
         /// checks. The folder alone selects which backend handles the query.
         /// </summary>
-        public System.Collections.Generic.IList<VELTATIA.DRALEVO.WCF.DMS.Domain.DmsDocument> FolderSelectDocumentsWithContentType(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFolder folder, string objectName, VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType documentType, VELTATIA.DRALEVO.WCF.DMS.Domain.ContentType contentType)
+        public System.Collections.Generic.IList<VELTATIA.TRS.WCF.DMS.Domain.DmsDocument> FolderSelectDocumentsWithContentType(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string objectName, VELTATIA.TRS.WCF.DMS.Domain.DocumentType documentType, VELTATIA.TRS.WCF.DMS.Domain.ContentType contentType)
         {
             if (folder == null)
             {

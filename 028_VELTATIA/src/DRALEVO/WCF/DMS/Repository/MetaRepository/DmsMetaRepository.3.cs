@@ -4,11 +4,11 @@ using System.IO;
 
 using log4net; 
 
-using VELTATIA.DRALEVO.WCF.DMS.Domain; 
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface; 
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects; 
+using VELTATIA.TRS.WCF.DMS.Domain; 
+using VELTATIA.TRS.WCF.DMS.Repository.Interface; 
+using VELTATIA.TRS.WCF.DMS.ServiceObjects; 
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository 
+namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository 
 { 
     public partial class DmsMetaRepository :  
         IDmsMetaRepository,

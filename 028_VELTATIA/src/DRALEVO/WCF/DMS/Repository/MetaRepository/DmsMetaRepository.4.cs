@@ -1,13 +1,13 @@
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Reflection;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository {
+namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
   public partial class DmsMetaRepository : IDmsMetaRepository, IDmsRepositoryCore, IDmsMetaExecute, IDisposable {
     /// <summary>
     /// Routes a download of chosen subfolders and files to the backend named by

@@ -1,12 +1,12 @@
 using log4net;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
+namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 {
     public partial class DmsMetaRepository : IDmsMetaRepository, IDmsRepositoryCore, IDmsMetaExecute, IDisposable
     {

@@ -1,8 +1,8 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using System.Linq;
 using System.Reflection;
 using Unity;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository {
+namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
   public class DmsUtility : IDmsUtility, IDisposable {
     private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 

@@ -1,10 +1,10 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DMS.Utilities;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface.Enums;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
 using System;
 using System.ComponentModel.Composition;
@@ -13,7 +13,7 @@ using System.Linq;
 using System.Reflection;
 using Unity;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.MetaRepository
+namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 {
     public class DmsValidation : IDmsValidation, IDisposable
     {

@@ -7,13 +7,13 @@ using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using Unity;
 
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.DRALEVO.Pub.Framework.Logic.Utilities
 {
 	using log4net;
 
-	using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+	using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 	using VELTATIA.DRALEVO.Common.Logging.Timer;
 	using VELTATIA.DRALEVO.Common.Utility.Helper;
 	

@@ -24,11 +24,11 @@ using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;
 using VELTATIA.DRALEVO.Common.PDF.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Win.IO;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 using Unity;
 using Enums = VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.Commands

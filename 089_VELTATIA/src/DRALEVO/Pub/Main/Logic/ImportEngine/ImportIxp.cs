@@ -8,8 +8,8 @@ using VELTATIA.DRALEVO.Common.Utility.Helper;
 using Directory = VELTATIA.DRALEVO.Common.Win.IO.Directory;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Win.Base;
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.ImportEngine

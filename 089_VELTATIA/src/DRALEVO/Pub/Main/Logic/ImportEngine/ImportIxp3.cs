@@ -7,8 +7,8 @@ using VELTATIA.DRALEVO.Common.Logging.Timer;
 using Directory = VELTATIA.DRALEVO.Common.Win.IO.Directory;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.Pub.Main.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.ImportEngine
 {

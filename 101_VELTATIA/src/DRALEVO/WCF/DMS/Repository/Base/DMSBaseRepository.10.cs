@@ -2,22 +2,22 @@ using System.IO;
 using System.Collections.Generic;
 using System;
 
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using log4net;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.Interface;
 using VELTATIA.DRALEVO.Common.Logging.Interface;
 using VELTATIA.DRALEVO.Common.Logging.LogEntry;
-using VELTATIA.DRALEVO.WCF.DMS.Utilities;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
+using VELTATIA.TRS.DMS.Cache.Interface;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository where T : DmsRepositoryFactory
     {

@@ -1,10 +1,10 @@
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     using VELTATIA.DRALEVO.Common.Logging.Timer;
-    using VELTATIA.DRALEVO.WCF.DMS.Contract;
-    using VELTATIA.DRALEVO.WCF.DMS.Domain;
-    using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-    using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+    using VELTATIA.TRS.WCF.DMS.Contract;
+    using VELTATIA.TRS.WCF.DMS.Domain;
+    using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+    using VELTATIA.TRS.WCF.DMS.ServiceObjects;
     using System;
     using System.Collections.Generic;
     using System.ServiceModel;

@@ -4,15 +4,15 @@ using System.ServiceModel;
 using VELTATIA.DRALEVO.Common.Configuration;
 using System.ServiceModel.Configuration;
 using log4net;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.Interface;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository where T : DmsRepositoryFactory
     {

@@ -1,16 +1,16 @@
 using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System.Collections.Generic;
 using System.Data;
 using System.ServiceModel;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     /// <summary>
-    /// Base repository of Dms specific repositories in "VELTATIA.DRALEVO.WCF.DMS.Repository.*"
+    /// Base repository of Dms specific repositories in "VELTATIA.TRS.WCF.DMS.Repository.*"
     /// a concrete extension of this base class must supply all abstract methods
     /// and also must replace T DmsRepositoryFactory with the vendor specific 
     /// repository factory that derives from DmsRepositoryFactory.

@@ -1,13 +1,13 @@
 using System;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using System.Collections.Generic;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository
         where T : DmsRepositoryFactory

@@ -1,16 +1,16 @@
 using log4net;
 using VELTATIA.DRALEVO.Common.Logging.LogEntry;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
-using FileInfo = VELTATIA.DRALEVO.WCF.DMS.Domain.FileInfo;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using FileInfo = VELTATIA.TRS.WCF.DMS.Domain.FileInfo;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository where T : DmsRepositoryFactory
     {

@@ -1,17 +1,17 @@
 using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
-using VELTATIA.DRALEVO.WCF.DMS.Utilities;
+using VELTATIA.TRS.DMS.Cache.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.ServiceModel;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository where T : DmsRepositoryFactory
     {

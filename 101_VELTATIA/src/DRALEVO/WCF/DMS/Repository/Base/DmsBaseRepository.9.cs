@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     using System;
     using System.Collections.Generic;
@@ -6,10 +6,10 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
     using System.ServiceModel;
 
     using VELTATIA.DRALEVO.Common.Logging.Timer;
-    using VELTATIA.DRALEVO.WCF.DMS.Contract;
-    using VELTATIA.DRALEVO.WCF.DMS.Domain;
-    using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-    using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+    using VELTATIA.TRS.WCF.DMS.Contract;
+    using VELTATIA.TRS.WCF.DMS.Domain;
+    using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+    using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 
     /// <summary>
     /// Class for DMS Repositories

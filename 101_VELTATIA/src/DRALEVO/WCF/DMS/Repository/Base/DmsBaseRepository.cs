@@ -23,11 +23,11 @@ using VELTATIA.DRALEVO.Common.Utility.Helper.Exceptions.General;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Parameter;
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.DMS.Cache.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using log4net;
 using System;
 using System.Collections;
@@ -40,14 +40,14 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Check;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Create;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Derive;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Execute;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Get;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Modify;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Search;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Check;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Create;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Derive;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Execute;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Get;
+using VELTATIA.TRS.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Modify;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Search;
 using Convert = System.Convert;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Security;
@@ -56,7 +56,7 @@ using Unity;
 using Unity;
 using File = System.IO.File;
 #endregion
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository where T : DmsRepositoryFactory
     {

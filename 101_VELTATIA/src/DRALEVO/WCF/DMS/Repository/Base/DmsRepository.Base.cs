@@ -1,20 +1,20 @@
 using System;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Utilities;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Utilities;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.DRALEVO.Common.Logging.Interface;
 using VELTATIA.DRALEVO.Common.Logging.LogEntry;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     /// <summary>
     /// Base Repository class

@@ -1,17 +1,17 @@
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using System;
 using System.Reflection;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.Interface;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using Unity;
 
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository
         where T : DmsRepositoryFactory
@@ -195,7 +195,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
         public Func<IDmsDriverService> GetServiceFactory { get; set; }
         #endregion
         #region Properties
-        public string ContractName => "VELTATIA.DRALEVO.WCF.DMS.Contract.IDmsDriverService";
+        public string ContractName => "VELTATIA.TRS.WCF.DMS.Contract.IDmsDriverService";
         public abstract string EndPointName { get; set; }
         #endregion
         #region Methods

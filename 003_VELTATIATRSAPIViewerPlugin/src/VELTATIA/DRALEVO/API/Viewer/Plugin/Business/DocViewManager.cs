@@ -16,7 +16,7 @@ using VELTATIA.DRALEVO.Viewer.Entity;
 using VELTATIA.DRALEVO.Viewer.Entity.DossierView;
 using VELTATIA.DRALEVO.Viewer.Plugin;
 using VELTATIA.DRALEVO.Viewer.Utilities;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -9,9 +9,9 @@ using VELTATIA.DRALEVO.eCTD.Core.Base.Model;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Dms;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using ILeaf = VELTATIA.DRALEVO.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile

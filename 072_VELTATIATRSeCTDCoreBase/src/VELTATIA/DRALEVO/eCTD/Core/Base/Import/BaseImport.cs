@@ -27,10 +27,10 @@ using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.WCF.DMS.Utilities;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Threading.Tasks;
 using System.Linq;
 using VELTATIA.DRALEVO.Cache;

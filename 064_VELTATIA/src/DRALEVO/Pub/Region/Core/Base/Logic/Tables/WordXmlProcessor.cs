@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Common.Win.Base;
-using VELTATIA.DRALEVO.Common.FirstDoc.Services;
+using VELTATIA.TRS.Common.FirstDoc.Services;
 using Unity;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
