@@ -10,6 +10,7 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService
         {
         }
 
+#if NETFRAMEWORK
         public FdkwsPortClient(string endpointConfigurationName) :
             base(endpointConfigurationName)
         {
@@ -24,6 +25,7 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService
             base(endpointConfigurationName, remoteAddress)
         {
         }
+#endif
 
         public FdkwsPortClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) :
             base(binding, remoteAddress)

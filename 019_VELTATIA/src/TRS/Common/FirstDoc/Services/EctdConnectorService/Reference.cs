@@ -53,6 +53,7 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService {
         public FdkEctdConnectorPortClient() {
         }
         
+#if NETFRAMEWORK
         public FdkEctdConnectorPortClient(string endpointConfigurationName) : 
                 base(endpointConfigurationName) {
         }
@@ -64,6 +65,7 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService {
         public FdkEctdConnectorPortClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(endpointConfigurationName, remoteAddress) {
         }
+#endif
         
         public FdkEctdConnectorPortClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {

@@ -1,0 +1,10 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkGetProductQualityDataResponse", IsWrapped=true)]
+    public partial class FdkGetProductQualityDataResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public FdkProductQualityData[] productQualityData;
+    }
+}

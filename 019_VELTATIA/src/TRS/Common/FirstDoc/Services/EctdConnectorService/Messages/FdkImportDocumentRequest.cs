@@ -1,0 +1,19 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkImportDocument", IsWrapped=true)]
+    public partial class FdkImportDocumentRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public FdkServiceValueObject objectProperties;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=1)]
+        public string docbase;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=2)]
+        public FdkServiceCredentials credentials;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=3)]
+        public FdkParam[] @params;
+    }
+}

@@ -1,0 +1,10 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.EctdConnectorService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkSaveEctdBackboneResponse", IsWrapped=true)]
+    public partial class FdkSaveEctdBackboneResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public string backboneId;
+    }
+}

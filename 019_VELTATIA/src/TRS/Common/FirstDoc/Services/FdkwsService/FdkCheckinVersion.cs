@@ -1,0 +1,12 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.6.1067.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.fdk-vendor.example/fdk/common")]
+    public enum FdkCheckinVersion {
+        
+        /// <remarks/>
+        FDK_CHECKIN_VERSION_NEW,
+    }
+}

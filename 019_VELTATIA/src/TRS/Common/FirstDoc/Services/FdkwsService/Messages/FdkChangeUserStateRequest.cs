@@ -1,0 +1,22 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkChangeUserState", IsWrapped=true)]
+    public partial class FdkChangeUserStateRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public string userName;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=1)]
+        public bool doEnable;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=2)]
+        public string docbase;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=3)]
+        public FdkServiceCredentials credentials;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=4)]
+        public FdkParam[] @params;
+    }
+}

@@ -1,0 +1,10 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkDictMaintAddRelationshipEntryResponse", IsWrapped=true)]
+    public partial class FdkDictMaintAddRelationshipEntryResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public FdkServiceValueObject dictionaryRelationshipEntryProperties;
+    }
+}

@@ -1,0 +1,25 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkDictMaintIsDictionaryAdminUser", IsWrapped=true)]
+    public partial class FdkDictMaintIsDictionaryAdminUserRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public string userName;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=1)]
+        public string dictName;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=2)]
+        public bool isRelationship;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=3)]
+        public string docbase;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=4)]
+        public FdkServiceCredentials credentials;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=5)]
+        public FdkParam[] @params;
+    }
+}

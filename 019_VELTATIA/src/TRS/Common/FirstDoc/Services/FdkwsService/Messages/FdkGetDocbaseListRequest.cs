@@ -1,0 +1,10 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkGetDocbaseList", IsWrapped=true)]
+    public partial class FdkGetDocbaseListRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public FdkParam[] @params;
+    }
+}

@@ -1,0 +1,22 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkGetGroupChildren", IsWrapped=true)]
+    public partial class FdkGetGroupChildrenRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public FdkRecipient group;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=1)]
+        public string userGroupBrowserClass;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=2)]
+        public string docbase;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=3)]
+        public FdkServiceCredentials credentials;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=4)]
+        public FdkParam[] @params;
+    }
+}

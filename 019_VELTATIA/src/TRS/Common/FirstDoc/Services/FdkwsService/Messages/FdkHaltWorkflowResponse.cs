@@ -1,0 +1,7 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkHaltWorkflowResponse", IsWrapped=true)]
+    public partial class FdkHaltWorkflowResponse {
+    }
+}

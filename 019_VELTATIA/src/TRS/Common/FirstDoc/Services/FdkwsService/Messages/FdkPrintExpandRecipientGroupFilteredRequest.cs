@@ -1,0 +1,25 @@
+namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="FdkPrintExpandRecipientGroupFiltered", IsWrapped=true)]
+    public partial class FdkPrintExpandRecipientGroupFilteredRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=0)]
+        public FdkPrintDocument printDocument;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=1)]
+        public FdkRecipient group;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=2)]
+        public string filterText;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=3)]
+        public bool isCaseSensitive;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=4)]
+        public FdkServiceCredentials credentials;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Order=5)]
+        public FdkParam[] @params;
+    }
+}
