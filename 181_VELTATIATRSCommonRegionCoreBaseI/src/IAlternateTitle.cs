@@ -1,0 +1,25 @@
+using System.Collections;
+using System.Data;
+using System;
+using TRSOBJ;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IAlternateTitle
+    {
+        EctdAlternatetitle DataModel { get; set; }
+        void InsertDb();
+        void DeleteDb();
+        void UpdateDb();
+        EctdAlternatetitle Data2Object(DataRow row);
+    }
+}

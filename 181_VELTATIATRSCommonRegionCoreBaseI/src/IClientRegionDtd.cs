@@ -1,0 +1,11 @@
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IClientRegionDtd
+    {
+        string RegionDTDVersion { get; }
+        int GuidanceNumber { get; }
+        string DTDSchemaVersion { get; }
+    }
+}

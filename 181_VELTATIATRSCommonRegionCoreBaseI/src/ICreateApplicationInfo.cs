@@ -1,0 +1,11 @@
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface ICreateApplicationInfo
+    {
+        ICreateSubmissionInfo CreateSubmissionInfo { get; set; }
+        string Description { get; set; }
+        string Name { get; set; }
+    }
+}

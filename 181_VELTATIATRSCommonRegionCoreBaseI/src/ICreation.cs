@@ -1,0 +1,17 @@
+using System.Collections;
+using System;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface ICreation
+    {
+        IDBNodeGroupRepository DBNodeGroupRepository { get; }
+        IApplication CreateApplication(ICreateApplicationInfo createApplicationInfo);
+        ISubmission CreateSubmission(ICreateSubmissionInfo createSubmissionInfo);
+        ISubmission CreateSubmissionFromPublication(ICreateSubmissionInfo createSubmissionInfo, ArrayList publicationInfo);
+    }
+}

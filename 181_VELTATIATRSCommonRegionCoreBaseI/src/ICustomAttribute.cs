@@ -1,0 +1,23 @@
+using System.Collections;
+using System.Data;
+using System;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface ICustomAttribute
+    {
+        EctdCustomattribute DataModel { get; set; }
+        CollectionBase GetCustomAttributeList(long submissionKey);
+        void InsertDb();
+        void DeleteDb();
+        void UpdateDb();
+        EctdCustomattribute Data2Object(DataRow row);
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections;
+using System;
+using Unity;
+using VELTATIA.TRS.Cache;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IFilterNode
+    {
+        EctdFilternode DataModel { get; set; }
+        CollectionBase GetFilterNodes(long filterKey);
+        void DeleteAll(long filterKey);
+        void InsertDb();
+        void DeleteDb();
+        void UpdateDb();
+        EctdFilternode Data2Object(System.Data.DataRow row);
+    }
+}

@@ -1,0 +1,24 @@
+using SysStringBuilder = System.Text.StringBuilder;
+using System.Data;
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.DB.Interface.Tables;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IISMEctdTemplate
+    {
+        string Type { get; set; }
+        EctdTemplate DataModel { get; set; }
+        void Initialize();
+        EctdTemplate Data2Object(DataRow row);
+        IISMEctdTemplate GetRegionTemplateForSubmission(IEctdSubmission subm);
+    }
+}

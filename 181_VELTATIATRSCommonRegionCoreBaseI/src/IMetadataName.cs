@@ -1,0 +1,31 @@
+using System.Collections;
+using System.Data;
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.DB.Interface.Tables;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IMetadataName
+    {
+        DataRow DataRow { get; }
+        long? MetadataNameKey { get; set; }
+        string DisplayName { get; }
+        bool? ExplorerUse { get; set; }
+        bool? SystemUse { get; set; }
+        VelvovoMetadataname DataModel { get; set; }
+        int CountAll();
+        CollectionBase GetAll();
+        void InsertDb();
+        void UpdateDb();
+        void DeleteDb();
+        VelvovoMetadataname Data2Object(DataRow row);
+    }
+}

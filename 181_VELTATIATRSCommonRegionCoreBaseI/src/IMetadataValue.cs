@@ -1,0 +1,36 @@
+using Common.Region.Core.Base.Interface;
+using DB.Interface.Tables;
+using Data.Domain;
+using System.Collections.Generic;
+using System.Collections;
+using System.Data;
+using System.Text;
+using System;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IMetadataValue
+    {
+        Data.Domain.VelvovoMetadatavalue DataModel { get; set; }
+        System.Data.DataRow DataRow { get; }
+        long? MetadataValueKey { get; set; }
+        long? MetadataNameKey { get; set; }
+        long? SubPubMappingKey { get; set; }
+        string Value { get; set; }
+        long? HintProductKey { get; set; }
+        long? HintSourceKey { get; set; }
+        bool? IsHidden { get; set; }
+        DateTime LastUpdated { get; set; }
+        void InsertDb();
+        void DeleteDb();
+        void UpdateDb();
+        Data.Domain.VelvovoMetadatavalue Data2Object(DataRow row);
+        string GetMetadataValue(long metadataValueID);
+    }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Collections;
+using System;
+using Unity;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IPubExplorer
+    {
+        IpubExplorer DataModel { get; set; }
+        void InsertDb();
+        IpubExplorer Data2Object(System.Data.DataRow row);
+    }
+}

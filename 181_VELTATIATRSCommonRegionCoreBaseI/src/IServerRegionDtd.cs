@@ -1,0 +1,10 @@
+using VELTATIA.TRS.Common.Region.Core.Base.Logic;
+
+namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
+{
+    public interface IServerRegionDtd
+    {
+        int GuidanceNumber { get; }
+        string DTDSchemaVersion { get; }
+    }
+}

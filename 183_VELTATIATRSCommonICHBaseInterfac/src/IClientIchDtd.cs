@@ -1,0 +1,10 @@
+using VELTATIA.TRS.Common.ICH.Base.Logic;
+using VELTATIA.TRS.Common.Win.Interface;
+
+namespace VELTATIA.TRS.Common.ICH.Base.Interface
+{
+    public interface IClientIchDtd
+    {
+        string IchDtdVersion { get; }
+    }
+}

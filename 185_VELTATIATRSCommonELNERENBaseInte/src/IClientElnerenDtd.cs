@@ -1,0 +1,14 @@
+using System;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
+
+namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
+{
+    public interface IClientElnerenDtd
+    {
+        string ElnerenDtdVersion { get; }
+        IMetadataVariable MetadataVariable { get; }
+    }
+}

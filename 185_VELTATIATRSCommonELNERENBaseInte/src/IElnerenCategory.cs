@@ -1,0 +1,15 @@
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
+
+namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
+{
+    public interface IElnerenCategory
+    {
+        string Name { get; set; }
+        string InfoType { get; set; }
+        string Value { get; set; }
+        string TemplateNodeId { get; }
+        INodeGroup NodeGroup { get; set; }
+        bool IsEqual(IElnerenCategory elnerenCtg );
+    }
+}

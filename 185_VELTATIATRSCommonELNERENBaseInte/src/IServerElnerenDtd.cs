@@ -1,0 +1,9 @@
+using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
+
+namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
+{
+    public interface IServerElnerenDtd
+    {
+        string ElnerenDtdVersion { get; }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Configuration;
+using System.IO;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Package.Logic;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
+
+namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
+{
+    public interface IClientMefPackage
+    {
+        IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
+        ILeafObject LeafObject { get; set; }
+        IFolderObject FolderObject { get; set; }
+        IDocViewDocument DocViewDocument { get; set; }
+        IClientElnerenDtd EctdElnerenDtd { get; set; }
+        IEctdTemplate EctdTemplate { get; set; }
+    }
+}

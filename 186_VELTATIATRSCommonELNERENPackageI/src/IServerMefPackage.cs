@@ -1,0 +1,19 @@
+using System.Configuration;
+using System.IO;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Package.Logic;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
+
+namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
+{
+    public interface IServerMefPackage
+    {
+        IXmlServices XmlServices { get; set; }
+        IEctdTemplate EctdTemplate { get; set; }
+        IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
+    }
+}

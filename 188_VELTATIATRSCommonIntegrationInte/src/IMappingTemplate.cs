@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Caching;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using System.Xml.XPath;
+using System.Xml;
+using System;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Integration.Core.Mapping;
+
+namespace VELTATIA.TRS.Common.Integration.Interface
+{
+    public interface IMappingTemplate
+    {
+        string MapGroupTemplateNodeIdAttribute { get; }
+        string NodeType { get; }
+        IServiceHelper ServiceHelper { get; }
+        XDocument GenerateRegionalMappingTemplate();
+        void ProcessRegionalMappingTemplate(XElement xe, Dictionary<string, string> groupMapping, Dictionary<string, string> metadataMapping);
+    }
+}

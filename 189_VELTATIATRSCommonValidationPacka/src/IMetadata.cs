@@ -1,0 +1,16 @@
+using System.ComponentModel.Composition;
+using System;
+using VELTATIA.TRS.Common.Validation.Package.Logic;
+using VELTATIA.TRS.Job.Interface.Enums;
+using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+
+namespace VELTATIA.TRS.Common.Validation.Package.Interface
+{
+    public interface IMetadata
+    {
+        ValidationCategory Category { get; }
+        string Region { get; }
+        string Version { get; }
+        ValidationType Type { get; }
+    }
+}
