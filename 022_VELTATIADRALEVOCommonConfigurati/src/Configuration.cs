@@ -4,7 +4,7 @@ using System.IO;
 using System.Xml.Serialization;
 using VELTATIA.DRALEVO.Common.Configuration.Base.eCTD;
 using VELTATIA.DRALEVO.Common.Configuration.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic.Static;
+using VELTATIA.TRS.Common.Core.Logic.Static;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 
 namespace VELTATIA.DRALEVO.Common.Configuration.Base

@@ -1,6 +1,6 @@
 using log4net;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Security.Interface;

@@ -3,7 +3,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// AbstractService implementation

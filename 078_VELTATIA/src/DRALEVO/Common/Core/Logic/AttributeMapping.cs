@@ -9,8 +9,8 @@ using System.Reflection;
 using System.Data;
 using System.Linq;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic.Attributes;
-using VELTATIA.DRALEVO.Common.Core.Logic.Helper;
+using VELTATIA.TRS.Common.Core.Logic.Attributes;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using DocumentType = VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType;
 using VELTATIA.DRALEVO.Common.Data.Logic;
@@ -20,7 +20,7 @@ using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Implements the <see cref="IAttributeMapping"/> interface to provide logic for attribute mapping operations.

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// AttributeNames implementation

@@ -1,7 +1,7 @@
 using VELTATIA.DRALEVO.Common.Core.Interface.Enums;
 using System.Diagnostics.CodeAnalysis;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// AttributeVariableDefinition implementation

@@ -8,7 +8,7 @@ using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Holds a rendition file's checksum together with its length, creation time and last write

@@ -4,7 +4,7 @@ using System.Linq;
 
 using VELTATIA.DRALEVO.Common.Core.Interface;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Typed list of ILifeCycleFolder kept in insertion order, or in the order set by Insert.

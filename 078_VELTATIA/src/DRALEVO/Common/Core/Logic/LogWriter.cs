@@ -9,7 +9,7 @@ using VELTATIA.DRALEVO.Job.Interface;
 using log4net;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// 操作LOG 対象クラス

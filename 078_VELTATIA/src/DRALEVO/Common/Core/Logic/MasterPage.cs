@@ -15,7 +15,7 @@ using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using Unity;
 using System.Collections.Generic;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// 这是一个摸板页类

@@ -11,7 +11,7 @@ using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using Unity;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Product node stored as one explorer record. ID, Name and parent key are read and written

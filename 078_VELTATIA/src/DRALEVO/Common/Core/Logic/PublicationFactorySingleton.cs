@@ -1,7 +1,7 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using System.Collections;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     public class PublicationFactorySingleton : IPublicationFactorySingleton
     {

@@ -15,7 +15,7 @@ using System.Security;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     [Serializable]
     public class PublicationMetaData : NameObject, IPublicationMetaData

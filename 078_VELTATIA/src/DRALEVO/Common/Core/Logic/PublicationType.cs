@@ -10,7 +10,7 @@ using System.Collections;
 using System.Data;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     public class PublicationType : NameObject, IPublicationType
     {

@@ -2,7 +2,7 @@ using VELTATIA.DRALEVO.Common.Core.Interface;
 using System;
 using System.Collections;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     public class PublicationTypeCollection : CollectionBase
     {

@@ -43,7 +43,6 @@ using VELTATIA.TRS.WCF.DB.Interface;
 using System.Runtime.Remoting;
 using VELTATIA.TRS.Common.Logging.Timer;
 using SN = VELTATIA.TRS.Common.Security.Base.Subnet;
-using System.Windows.Forms;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Cache;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Drawing;
-using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 namespace VELTATIA.TRS.Common.Core.Logic

@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Security.Interface;
 using System.Runtime.Remoting.Contexts;
 using System.Runtime.Remoting.Messaging;
 using VELTATIA.TRS.Common.Core.Interface.EventArgsClasses;
-using System.Windows.Forms;
 using VELTATIA.TRS.Common.Core.Interface.BusinessRule;
 using VELTATIA.TRS.Common.Core.Interface.Helper;
 using Unity;

@@ -11,7 +11,7 @@ using Unity;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic.Vlm
+namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 {
     /// <summary>
     /// Bookmark attribute record whose values all live in DataModel; the properties below only

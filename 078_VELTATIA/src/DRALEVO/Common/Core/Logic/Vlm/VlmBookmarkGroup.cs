@@ -10,7 +10,7 @@ using Unity;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic.Vlm
+namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 {
     /// <summary>
     /// Bookmark group record; only inserts and lookups reach the database, because delete and

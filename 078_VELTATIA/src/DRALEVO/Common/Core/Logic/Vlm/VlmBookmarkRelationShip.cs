@@ -10,7 +10,7 @@ using Unity;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic.Vlm
+namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 {
     /// <summary>
     /// Link between a bookmark and a group. ID and BookmarkGroupKey read and write the same field,

@@ -24,7 +24,7 @@ using VELTATIA.DRALEVO.eCTD.Core.Interface.Dms;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Import;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 
 using VELTATIA.DRALEVO.WCF.DMS.Domain;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.ICH.Base.Interface;
 using VELTATIA.DRALEVO.Common.Security.Interface;

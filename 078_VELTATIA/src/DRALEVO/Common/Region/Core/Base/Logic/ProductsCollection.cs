@@ -2,7 +2,7 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 
-namespace VELTATIA.DRALEVO.Common.Region.Core.Base.Logic
+namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {
     /// <summary>
     /// Collection class for IProducts objects

@@ -1,5 +1,5 @@
 using System;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Reflection;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using log4net;
