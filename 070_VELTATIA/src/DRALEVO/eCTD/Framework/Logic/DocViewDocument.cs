@@ -1,6 +1,6 @@
 using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Security.Interface;
