@@ -19,6 +19,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Pdf;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using Unity;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

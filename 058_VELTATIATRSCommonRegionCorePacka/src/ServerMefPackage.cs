@@ -13,6 +13,7 @@ using VELTATIA.TRS.Common.Package.Logic;
 using log4net;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Logic
 {

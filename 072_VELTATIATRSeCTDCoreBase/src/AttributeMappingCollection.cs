@@ -15,6 +15,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System.Linq;
+using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 
 
 namespace VELTATIA.TRS.eCTD.Core.Base

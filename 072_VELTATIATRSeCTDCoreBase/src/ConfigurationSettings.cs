@@ -1,3 +1,4 @@
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 namespace VELTATIA.TRS.eCTD.Core.Base
 {
 	using VELTATIA.TRS.Common.Configuration.Base;

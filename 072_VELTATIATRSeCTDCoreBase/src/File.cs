@@ -21,6 +21,7 @@ using Unity;
 
 using IDmsFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -28,6 +28,9 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 #endregion
 

@@ -73,6 +73,9 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Events;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Activity;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

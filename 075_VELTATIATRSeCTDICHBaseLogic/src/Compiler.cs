@@ -38,6 +38,9 @@ using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

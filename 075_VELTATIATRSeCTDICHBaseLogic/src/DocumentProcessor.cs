@@ -2,6 +2,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

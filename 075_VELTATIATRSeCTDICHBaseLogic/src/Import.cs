@@ -28,6 +28,9 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using Unity;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -37,6 +37,7 @@ using log4net;
 using Microsoft.Extensions.Localization;
 using Unity;
 using Task = System.Threading.Tasks.Task;
+using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

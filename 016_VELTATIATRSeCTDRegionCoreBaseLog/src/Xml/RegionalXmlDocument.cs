@@ -9,6 +9,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Xml
 {

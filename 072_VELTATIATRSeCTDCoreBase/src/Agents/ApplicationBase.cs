@@ -16,6 +16,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Constants;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Linq;
 using Unity;
 using IComment = VELTATIA.TRS.eCTD.Core.Interface.Agents.IComment;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -26,6 +26,7 @@ using IComment = VELTATIA.TRS.eCTD.Core.Interface.Agents.IComment;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 using IDms = VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -17,6 +17,8 @@ using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using System.Xml.XPath;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging.LogEntry;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -5,6 +5,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using System;
 using Unity;
 using Unity;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -1,3 +1,5 @@
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     using System;

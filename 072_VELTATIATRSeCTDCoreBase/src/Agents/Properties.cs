@@ -1,3 +1,4 @@
+using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     using System.Collections;

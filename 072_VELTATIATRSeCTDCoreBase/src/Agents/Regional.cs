@@ -1,3 +1,4 @@
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     using System;

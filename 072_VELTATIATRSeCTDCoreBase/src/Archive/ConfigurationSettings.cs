@@ -16,6 +16,8 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using Unity;
+using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Archive.IApplication;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Archive;
 

@@ -49,6 +49,12 @@ using Directory = VELTATIA.TRS.eCTD.Core.Base.Dms.Directory;
 using File = VELTATIA.TRS.eCTD.Core.Base.Dms.File;
 using FileNotFoundException = VELTATIA.TRS.eCTD.Core.Base.Dms.FileNotFoundException;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {

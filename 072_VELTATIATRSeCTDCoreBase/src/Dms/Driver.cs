@@ -10,6 +10,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using Unity;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 {

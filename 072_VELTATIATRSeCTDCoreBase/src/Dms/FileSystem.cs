@@ -10,6 +10,8 @@ using log4net;
 using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 // ReSharper disable once CheckNamespace
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

@@ -36,6 +36,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agent;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 #endregion
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using log4net;
 using System.Reflection;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Import
 {

@@ -1,3 +1,4 @@
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 namespace VELTATIA.TRS.eCTD.Core.Base.Import
 {
 	using VELTATIA.TRS.Common.Core.Interface;

@@ -16,6 +16,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Pdf;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
 using Unity;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
 {

@@ -6,6 +6,7 @@ using log4net;
 using log4net.Core;
 using Unity;
 using VELTATIA.TRS.eCTD.Core.Base.Dms;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
 {

@@ -14,6 +14,8 @@ using VELTATIA.TRS.eCTD.Core.Base.Exceptions;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Unity;
 using System;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {

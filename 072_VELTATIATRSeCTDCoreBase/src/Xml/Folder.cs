@@ -13,6 +13,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 using Unity;
 using Unity;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {

@@ -21,6 +21,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 using log4net;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
     /// <summary>This is the xml document for the index.xml</summary>

@@ -21,6 +21,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using IAttribute = VELTATIA.TRS.eCTD.Core.Interface.Xml.IAttribute;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {

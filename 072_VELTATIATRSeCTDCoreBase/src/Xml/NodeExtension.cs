@@ -18,6 +18,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.Common.Data.Interface.Common;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
 	/// <summary>

@@ -28,6 +28,11 @@ using IFolderNodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 using TrsException = VELTATIA.TRS.Common.Data.Logic.TrsException;
 using Unity;
 using Unity;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {

@@ -11,6 +11,7 @@ using System.Reflection;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using log4net;
 using ILeafObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Imports
 {

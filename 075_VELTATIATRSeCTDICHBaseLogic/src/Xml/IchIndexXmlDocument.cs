@@ -25,6 +25,7 @@ using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using log4net;
 using Newtonsoft.Json;
 using Unity;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
 {

@@ -8,6 +8,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface.DTD;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
 {

@@ -9,6 +9,8 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using log4net;
 using Unity;
 using CommonElneren = VELTATIA.TRS.Common.ELNEREN.Base.Interface.IElneren;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
+using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

@@ -1,5 +1,5 @@
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 
 namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
 {

@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
 
 namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
 {

@@ -1,6 +1,6 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Compile;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 
 namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
 {

@@ -1,17 +1,18 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Import;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Import;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Core.Base.Import;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Import;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using log4net;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Unity;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Imports
 {

@@ -1,12 +1,12 @@
 using Unity;
 using System.Collections;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
-using IConfigurationSettings = VELTATIA.DRALEVO.eCTD.Core.Interface.Compile.IConfigurationSettings;
+using VELTATIA.TRS.eCTD.Core.Base.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 
-namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
+namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
     public class Application : ApplicationBase
     {

@@ -7,14 +7,14 @@ using System.Linq;
 using System.Reflection;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Model;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Compile;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Model;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Core.Base.Model;
+using VELTATIA.TRS.eCTD.Core.Base.Xml;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Compile;
+using VELTATIA.TRS.eCTD.Core.Interface.Model;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
-namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
+namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
     public class CompileService : ICompileService
     {

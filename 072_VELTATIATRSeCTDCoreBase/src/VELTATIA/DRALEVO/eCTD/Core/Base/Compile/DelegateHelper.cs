@@ -5,16 +5,17 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Model;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Dms;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Core.Base.Model;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
-using ILeaf = VELTATIA.DRALEVO.eCTD.Core.Interface.Agents.ILeaf;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
-namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
+namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
     /// <summary>
     /// Each constructor fills only the fields one group of methods reads: the leaf element for
@@ -26,7 +27,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
     {
         private readonly ILeafElement leafElement;
         private readonly ILeaf leaf;
-        private readonly VELTATIA.DRALEVO.eCTD.Core.Interface.Model.IFile file;
+        private readonly VELTATIA.TRS.eCTD.Core.Interface.Model.IFile file;
 
         private readonly bool useChecksumCache;
         private readonly SetChecksum setCachedChecksum;
@@ -108,7 +109,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
             return DateTime.Now;
         }
 
-        public DelegateHelper(ILeaf leaf, VELTATIA.DRALEVO.eCTD.Core.Interface.Model.IFile file, bool useChecksumCache, SetChecksum setCachedChecksum)
+        public DelegateHelper(ILeaf leaf, VELTATIA.TRS.eCTD.Core.Interface.Model.IFile file, bool useChecksumCache, SetChecksum setCachedChecksum)
         {
             this.leaf = leaf;
             this.file = file;

@@ -6,13 +6,13 @@ using System.Security;
 using System.Xml;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Win.IO;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Compile;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
-using IConfigurationSettings = VELTATIA.DRALEVO.eCTD.Core.Interface.IConfigurationSettings;
+using VELTATIA.TRS.eCTD.Core.Base.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Compile;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
+namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
     /// <summary>
     /// Base for a leaf's site-identifier property element. Subclasses supply the template, and

@@ -16,13 +16,13 @@ using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Dms;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Import;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Core.Base.Agents;
+using VELTATIA.TRS.eCTD.Core.Base.Xml;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Import;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
@@ -40,8 +40,10 @@ using System.Threading;
 using ILeaf = VELTATIA.DRALEVO.Common.Core.Interface.ILeaf;
 using XmlDocument = System.Xml.XmlDocument;
 using XmlElement = System.Xml.XmlElement;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
-namespace VELTATIA.DRALEVO.eCTD.Core.Base.Import
+namespace VELTATIA.TRS.eCTD.Core.Base.Import
 {
   /// <summary>
   /// Derived classes supply Leaves and, where used, SaveMetadata and ProcessElneren, which throw here.
@@ -78,13 +80,13 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Import
 
     #region properties
 
-    public abstract IEnumerable<VELTATIA.DRALEVO.eCTD.Core.Interface.Import.ILeaf> Leaves { get; }
+    public abstract IEnumerable<VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf> Leaves { get; }
 
-    public virtual VELTATIA.DRALEVO.eCTD.Core.Interface.Import.IConfigurationSettings ImportSettings
+    public virtual VELTATIA.TRS.eCTD.Core.Interface.Import.IConfigurationSettings ImportSettings
     {
       // Null when Settings does not implement the import settings interface; the same applies to
       // ValidationSettings.
-      get { return Settings as VELTATIA.DRALEVO.eCTD.Core.Interface.Import.IConfigurationSettings; }
+      get { return Settings as VELTATIA.TRS.eCTD.Core.Interface.Import.IConfigurationSettings; }
     }
 
     public virtual VELTATIA.DRALEVO.Validation.Core.Interface.Agent.IConfigurationSettings ValidationSettings
@@ -238,14 +240,14 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Import
 
     public virtual void ProcessLeaves()
     {
-      var logger = (VELTATIA.DRALEVO.eCTD.Core.Interface.ILogger)Settings.Context.LogManager.GetLogger(GetType());
+      var logger = (VELTATIA.TRS.eCTD.Core.Interface.ILogger)Settings.Context.LogManager.GetLogger(GetType());
 
       IDirectory submissionFolder = CreateSubmissionFolder(_configurationSettings.CopyFile, _configurationSettings.DmsCopyPath);
 
       CreateLeafs(logger, submissionFolder);
     }
 
-    protected virtual void CreateLeafs(VELTATIA.DRALEVO.eCTD.Core.Interface.ILogger logger, IDirectory submissionFolder)
+    protected virtual void CreateLeafs(VELTATIA.TRS.eCTD.Core.Interface.ILogger logger, IDirectory submissionFolder)
     {
       //4279
       string regionalShortName = _configurationSettings.RegionalName?.ToUpper();
@@ -925,7 +927,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Import
     /// <param name="submissionDirectory"></param>
     /// <param name="settings"></param>
     /// <returns></returns>
-    public void GenerateFileFromIndexR022(XmlReader reader, string path, IDirectory submissionDirectory, VELTATIA.DRALEVO.eCTD.Core.Interface.IConfigurationSettings settings, ref ILeafObject leaf, ref bool binaryMode, string templatePath = null)
+    public void GenerateFileFromIndexR022(XmlReader reader, string path, IDirectory submissionDirectory, VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings settings, ref ILeafObject leaf, ref bool binaryMode, string templatePath = null)
     {
       if (leaf == null) return;
 
@@ -1112,7 +1114,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Import
         }
         else
         {
-          reg = leaf.IsRegional ? string.Format(@"../../../{{0}}/{0}#{{1}}", (((VELTATIA.DRALEVO.eCTD.Core.Interface.IConfigurationSettings)ValidationSettings).ServerRegion).FilePath) : "../{0}/index.xml#{1}";
+          reg = leaf.IsRegional ? string.Format(@"../../../{{0}}/{0}#{{1}}", (((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)ValidationSettings).ServerRegion).FilePath) : "../{0}/index.xml#{1}";
         }
 
 

@@ -1,7 +1,7 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.ICH.Base.Interface;
 using VELTATIA.DRALEVO.Common.ELNEREN.Package.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Base;
+using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface;
 
 namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic

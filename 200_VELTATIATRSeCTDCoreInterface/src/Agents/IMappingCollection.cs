@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
+{
+    public interface IMappingCollection
+    {
+        IMappingCollection Open(ITemplate template);
+        string GetElementName(string templateNodeId);
+    }
+}

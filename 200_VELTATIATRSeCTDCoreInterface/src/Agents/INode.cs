@@ -1,0 +1,22 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.XPath;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
+{
+    public interface INode
+    {
+        ITemplate Template { get; }
+        string Name { get; }
+        bool CanHaveLeaf { get; }
+        bool CanHaveNodeExtension { get; }
+        IEnumerable<INode> Children { get; }
+        string[] Aliases { get; }
+        IPropertyCollection Properties { get; }
+        INode Parent { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
+{
+    public interface IProperties
+    {
+        bool IsCompatible(IProperties properties);
+    }
+}

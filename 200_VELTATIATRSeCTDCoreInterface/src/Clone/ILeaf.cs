@@ -1,0 +1,30 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface.Search;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
+using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
+{
+    public interface ILeaf : VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf
+    {
+        IFolderObject GetFolder(ISubmission submission, ref Dictionary<long, double> offsetSortOrderDic);
+        Hashtable ConsolidateTo(ISubmission submission, ref Hashtable consolidatedLeafs, ref Dictionary<long, double> offsetSortOrderDic, bool isUpdateHref = false, Dictionary<string, string> languageCodes=null);
+        ILeaf CopyTo(ISubmission submission, ref Dictionary<long, double> offsetSortOrderDic, bool isUpdateHref = false, Dictionary<string, string> languageCodes = null);
+        ILeaf CreateLeaf(ISubmission submission, IFolderObject folder, Operation operation, bool isUpdateHref = false, Dictionary<string, string> languageCodes=null);
+        bool IsEligibleToClone();
+        double GetMaxSortOrder(IFolderObject folder);
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.eCTD.Agent.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
+{
+    using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+
+    public interface IDirectory : IFileSystem
+    {
+        IDirectory Create(IConfigurationSettings settings, IDirectoryPath path);
+        IDirectory Open(IConfigurationSettings settings, IDirectoryPath path, out Exception exception);
+        bool Exist(IConfigurationSettings settings, IDirectoryPath path);
+        DmsVersion OpenFile(string name, DocumentType documentType, VELTATIA.TRS.WCF.DMS.Domain.Label[] labels);
+        void CopyFrom(VELTATIA.TRS.Common.Win.IO.FileInfo file, DocumentType targetDocumentType, NextVersion targetVersion);
+        bool HasFile(IFilePath finding);
+        ICollection GetFiles(string name);
+        ICollection GetDirectories(string name);
+        void Initialize(ISubmissionBase submission);
+        bool IsEmpty { get; }
+        IEnumerable<ICollection> GetRecursiveFiles();
+        DmsFolder Handle { get; }
+        DmsObject[] Children { get; }
+        IDirectory CreateFolder(string name);
+        IDirectory CreateSubDirectory(string path);
+        void Delete();
+        IDirectoryPath Path { get; }
+        IContext Context { get; }
+    }
+}

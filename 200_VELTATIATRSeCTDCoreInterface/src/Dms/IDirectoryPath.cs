@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
+{
+    public interface IDirectoryPath : IPath
+    {
+        IDirectoryPath Create(string driver, string volume, string directory);
+        IDirectoryPath Combine(global::System.String path);
+        string FullNameWithoutVolume { get; }
+    }
+}

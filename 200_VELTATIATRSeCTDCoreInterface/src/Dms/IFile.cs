@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.ServiceObjects;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using Path = System.IO.Path;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
+{
+    using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+
+    public interface IFile : IFileSystem
+    {
+        IDmsRendition DmsRenditionService { get; }
+        void Initialize();
+        IFile Open(IConfigurationSettings settings, DmsFile dmsFile, ContentType contentType, Label[] labels);
+        string Extension { get; }
+        ContentType ContentType { get; }
+        DmsFile Handle { get; }
+        long Length { get; }
+        TempFile CopyTo();
+        string ObjectName { get; }
+        StreamWriter CreateText();
+        DmsRendition CopyFrom(Common.Win.IO.FileInfo file, DocumentType targetDocumentType, NextVersion targetVersion);
+        void Save(DocumentType targetDocumentType, NextVersion targetVersion);
+        DmsVersion Version { get; }
+        Label[] Labels { get; }
+        IDmsRendition CreateLink();
+        DateTime CreationTime { get; }
+        void Delete();
+        IFilePath FilePath { get; }
+        bool Exist(IConfigurationSettings settings, IFilePath path);
+        bool Exists { get; }
+        Common.Win.IO.FileInfo LocalCopy { get; }
+        bool IsPdf { get; }
+        string Checksum { get; }
+        string ApplicationVersion { get; }
+        bool HasLocalCopy { get; }
+        void Purge(bool forcibly);
+        string ChronicleId { get; }
+        DmsFile GetFile(DmsFile file, Label[] labels);
+        string Name { get; }
+        IList<DmsAttribute> Attributes { get; }
+        IFilePath Path { get; }
+    }
+}

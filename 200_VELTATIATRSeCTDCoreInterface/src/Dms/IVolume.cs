@@ -1,0 +1,41 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.eCTD.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
+{
+    using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+
+    public interface IVolume
+    {
+        IVolume Open(IConfigurationSettings settings, IPath path);
+        string UserName { get; }
+        string Password { get; }
+        void Login();
+        string Name { get; }
+        bool IsFile(string objId);
+        bool HasFile(string objId);
+        DmsFile GetFileFromObjectId(string objectId, Label[] labels);
+        DmsFile GetFileFromChronicleId(string chronicleId, Label[] labels, string jobID = null);
+        IDirectory CreateDirectory(IDirectoryPath path);
+        DmsVolume Handle { get; }
+        IDirectory RootDirectory { get; }
+        ContentType GetContentType(string extension);
+        string GetExtension(ContentType contentType);
+        IDriver Driver { get; }
+    }
+}

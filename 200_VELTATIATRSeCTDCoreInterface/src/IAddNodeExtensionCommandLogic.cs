@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+
+    public interface IAddNodeExtensionCommandLogic
+    {
+        INodeGroup CreateNodeGroupNodeExtension(IFolderObject parent, string param, string nodeTitle, string sFolderName, string leafPath, bool isNodeExtensionSubfolder, double lastSortOrder);
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IAttributeValueMapping
+    {
+        string VelvovoValue { get; }
+        string DmsValue { get; }
+    }
+}

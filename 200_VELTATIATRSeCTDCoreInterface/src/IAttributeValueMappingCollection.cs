@@ -1,0 +1,11 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IAttributeValueMappingCollection
+    {
+        void Add(IAttributeValueMapping mapping);
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IAutoRenameModule : IDisposable
+    {
+        bool IsPdfAndNotReference(ILeafObject leaf);
+        string GenerateProperName(ILeafObject leaf, string newName, string oldName);
+        string ReplaceVariable(ILeafObject leafObject, string name);
+        string CheckNameOccupied(ILeafObject leafObj, string newName, global::System.Collections.ArrayList leaves, ref global::System.Collections.Generic.IList<long> invalidLeaf);
+    }
+}

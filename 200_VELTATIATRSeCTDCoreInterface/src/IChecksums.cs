@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+
+    public interface IChecksums
+    {
+        string GetChecksum( ILeaf leaf );
+        void AddRange( IChecksums checksums );
+        void Add( string href, string checksum );
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IDataProcessor : IDisposable
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.AuditTrail.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Win.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+    using ISubmission = VELTATIA.TRS.Common.Core.Interface.ISubmission;
+
+    public interface IEditNodeExtensionCommandLogic
+    {
+        bool EditNodeExtension(ISubmission selectedSubmission, IFolderObject folderObject, INodeGroup ng, string dlgTitle, string dlgFolderName, string dlgParam, bool dlgIsNodeExtensionSubfolder, bool dlgIsTitleChanged);
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+    using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
+
+    public interface IFolder
+    {
+        IFolderObject Handle { get; set; }
+        Agents.INodeGroup NodeGroup { get; }
+        ILeafObject CreateLeaf(ILeafElement leaf, DocumentType targetDocumentType, NextVersion targetVersion);
+        IFolder ParentFolder { get; }
+        IFolder[] SubFolders { get; }
+        VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup CreateNodeExtension(INodeExtension nodeExtension);
+        VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup OpenNodeExtension(INodeExtension nodeExtension);
+        string TemplateNodeId { get; }
+        Agents.ILeaf[] Leaves { get; }
+        void CopyTo(IFolder folder, DocumentType targetDocumentType);
+        Agents.ISubmissionBase Submission { get; set; }
+        string Title { get; }
+        IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
+        IFolder CreateInstance(IFolderObject rawFolder, ISubmissionBase submission);
+        IFolderObject Select(IEnumerable<IFolderObject> folders, IFolderObject source, Interface.IConfigurationSettings settings);
+        byte Match(IFolderObject folder, StringDictionary values, IConfigurationSettings settings);
+        IXmlElement XmlElement { get; }
+        ISchemaInfo SchemaInfo { get; }
+        string Name { get; }
+        Common.Data.Interface.Enums.FolderType Type { get; }
+        VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
+        bool HasAttribute(string name);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Job.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface ILogManager
+    {
+        ITrsLogger GetLogger(Type type);
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface ILogger
+    {
+        event AddLogEventHandler AddLogEvent;
+        void CreateInstance();
+        void Initialize(Type type);
+        void Warn(string format, params object[] args);
+        void Log(string format, params object[] args);
+        ISubmissionBase GetEctdSubmission();
+        void Success(Common.Logging.Interface.ILogEntry logEntry, Exception exception);
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.DB.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IMapping
+    {
+        IDmsMetaRepository GetDmsMetaRepository();
+        bool IgnoreUnderscores { get; set; }
+        bool BypassICHNamingChecking { get; set; }
+        CollectionBase ConfigCollection { get; set; }
+        string StudyID(Hashtable eCTDMappings);
+        string StudyTitle(Hashtable eCTDMappings);
+        object Join(object[] values);
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using VELTATIA.TRS.Common.AuditTrail.Interface;
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Package.Interface.Entity;
+using VELTATIA.TRS.Common.ELNEREN.Package.Interface.MultiRegion;
+using VELTATIA.TRS.Common.ICH.Base.Interface.Enum;
+using VELTATIA.TRS.Common.Log.Interface.Enums;
+using VELTATIA.TRS.Common.PDF.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.Common.Package.Interface.Entity;
+using VELTATIA.TRS.Common.Region.Core.Base.Interface.Interpretation;
+using VELTATIA.TRS.Common.Region.Core.Ich.Package.Interface;
+using VELTATIA.TRS.DB.Objects.Entity;
+using VELTATIA.TRS.DB.Objects.Entity.Application.Validation.Action;
+using VELTATIA.TRS.Job.Interface;
+using VELTATIA.TRS.Job.Interface.Enums;
+using VELTATIA.TRS.Region.Core.Base.Interface.Processing.Action;
+using VELTATIA.TRS.Validation.Core.Interface.Model;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Objects;
+using VELTATIA.TRS.WCF.DB.ServiceObjects.Helper;
+using VELTATIA.TRS.WCF.DB.ServiceObjects.WCFService;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain.Enumeration;
+using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Activity;
+using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Dms;
+using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Processing;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface.Helper;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.WCFService;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.ICH.Base.Interface.Processing.Action;
+using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
+using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Events;
+using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+using VELTATIA.TRS.eCTD.Validation.Core.Interface.Enums;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+    using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+
+    public interface INodeExtension : IFolder
+    {
+        double SortOrder { get; }
+        string Title { get; }
+        string FolderName { get; }
+        INode Parent { get; }
+        bool IsRegional { get; }
+        ILeafObject CreateLeaf(ILeafElement leaf, DocumentType targetDocumentType, NextVersion targetVersion);
+        string GetMetadataValue(string name);
+        IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
+        VELTATIA.TRS.Common.Core.Interface.INodeGroup CreateNodeExtension(IFolderObject parentFolder, bool isNodeExtensionSubfolder, string title, string folderName, string param, double sortOrder = -1);
+        double GetMaxSortOrder(IFolderObject folder);
+        void SetEAEUProperties(ILeafObject leafObject, ILeafElement leaf);
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using VELTATIA.TRS.Common.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IProperty
+    {
+        void Initialize();
+        string Key { get; }
+        string Value { get; }
+        string[] Aliases { get; }
+        bool IsCompatible( IProperty property );
+    }
+}

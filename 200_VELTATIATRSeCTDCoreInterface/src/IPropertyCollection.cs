@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IPropertyCollection
+    {
+        void Initialize();
+        IEnumerator GetEnumerator();
+        bool IsCompatible( IPropertyCollection properties );
+        void Add( IProperty property );
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IValidFileSize
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml;
+using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.DRALEVO.Common.Data.Interface;
+using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using ILeaf = VELTATIA.DRALEVO.Common.Core.Interface.ILeaf;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Import
+{
+    public interface IBaseImport : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
+    {
+        IEnumerable<VELTATIA.DRALEVO.eCTD.Core.Interface.Import.ILeaf> Leaves { get; }
+        VELTATIA.DRALEVO.eCTD.Core.Interface.Import.IConfigurationSettings ImportSettings { get; }
+        ICacheFactory CacheFactory();
+        void SaveMetadata();
+        void ProcessLeaves();
+        string GetHRef(bool isRegional, ILeafObject leaf);
+        string ReplaceMetadata(string s, bool escape, Boolean trim, JObject jObject);
+        ArrayList SplitTitle(string text);
+    }
+}

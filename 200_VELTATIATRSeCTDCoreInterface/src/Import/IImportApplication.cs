@@ -1,0 +1,20 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Entities;
+using VELTATIA.TRS.Common.Logging.Interface.Entities;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Import
+{
+    public interface IImportApplication
+    {
+        Boolean IsNewlyCreated { get; }
+    }
+}

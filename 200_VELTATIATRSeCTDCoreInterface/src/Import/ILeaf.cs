@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Entities;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Import
+{
+    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+
+    public interface ILeaf
+    {
+        ILeafElement LeafElement { get; }
+        String FileName { get; }
+        bool IsNodeExtension { get; }
+        IFolder Folder { get; }
+        Boolean Validate(ILogger logger);
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.PDF.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
+{
+    public interface IAnnotation
+    {
+        readonly uint Index { get; set; }
+        Interface.Pdf.IPage Page { get; }
+        VELTATIA.TRS.Common.PDF.Interface.IAnnotation Handle { get; }
+        string Text { get; }
+    }
+}

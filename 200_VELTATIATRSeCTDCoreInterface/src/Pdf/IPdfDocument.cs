@@ -1,0 +1,16 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.PDF.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
+{
+    public interface IPdfDocument
+    {
+        void Initialize();
+        string FullName { get; }
+        IDocument Handle { get; }
+        Document Document { get; }
+        Interface.Dms.IFile DmsFile { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
+{
+    public interface IDocuments
+    {
+        IIndexXmlDocument Index { get; }
+        IRegionalXmlDocument Regional { get; }
+        IChecksums Checksums { get; }
+        ILeafElement SelectLeaf(IFilePath filePath);
+    }
+}

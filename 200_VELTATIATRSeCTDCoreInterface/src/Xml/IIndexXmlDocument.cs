@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.PDF.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
+{
+    using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+
+    public interface IIndexXmlDocument : IXmlDocument
+    {
+        string FileName { get; }
+        IRegionalXmlDocument Regional { get; set; }
+        string Checksum { get; }
+        void RemoveEmptyFolder();
+        void MergeDuplicateNodes();
+        bool Contains(IFile file);
+    }
+}
