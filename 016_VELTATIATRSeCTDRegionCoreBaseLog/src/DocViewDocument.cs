@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Configuration;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 
 

@@ -8,10 +8,8 @@ using VELTATIA.TRS.eCTD.Core.Base.Pdf;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Base;
-using VELTATIA.TRS.eCTD.Core.Interface.Configuration;
 using VELTATIA.TRS.eCTD.Core.Interface.Archive;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using UnitySchemaConstants = VELTATIA.TRS.eCTD.Core.Interface.UnitySchemaConstants;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;

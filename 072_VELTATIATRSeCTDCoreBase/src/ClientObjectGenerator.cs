@@ -7,7 +7,6 @@ using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Common;
 using log4net;
 using System;
 using System.Collections;

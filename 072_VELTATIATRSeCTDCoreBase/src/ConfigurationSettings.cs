@@ -1,4 +1,3 @@
-using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 namespace VELTATIA.TRS.eCTD.Core.Base
 {
 	using VELTATIA.TRS.Common.Configuration.Base;
@@ -32,6 +31,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 	using File = System.IO.File;
 	using VELTATIA.TRS.Common.Utility.Helper;
 	using global::Unity;
+	using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 	public class ConfigurationSettings : IConfigurationSettings, IDisposable
 	{

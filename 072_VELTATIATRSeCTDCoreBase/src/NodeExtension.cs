@@ -12,7 +12,6 @@ using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Config;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -9,7 +9,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using System;
 using System.Data;
 using System.Xml.XPath;
-using VELTATIA.TRS.eCTD.Core.Interface.Attributes;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using Unity;

@@ -8,8 +8,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using VELTATIA.TRS.eCTD.Core.Interface.Package;
-using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base.Package;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
 using Unity;
 

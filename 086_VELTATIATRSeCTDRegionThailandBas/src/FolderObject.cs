@@ -1,7 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Interface.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Agent;
-using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base;
 using Unity.Resolution;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

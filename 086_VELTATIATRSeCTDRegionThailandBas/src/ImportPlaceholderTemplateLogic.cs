@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Agent;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;

@@ -1,8 +1,4 @@
 using System.Runtime.CompilerServices;
-using VELTATIA.TRS.eCTD.Core.Interface.Agent;
-using VELTATIA.TRS.eCTD.Core.Interface.Domain;
-using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base;
-using VELTATIA.TRS.eCTD.Core.Interface.Metadata;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using Unity.Resolution;
 

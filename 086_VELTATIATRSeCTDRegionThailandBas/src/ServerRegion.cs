@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Serialization;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.eCTD.Framework.Logic.Import;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;

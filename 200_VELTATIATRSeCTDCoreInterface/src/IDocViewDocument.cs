@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
     {
         IList<string> Messages { get; set; }
         DmsFile DmsFile { get; set; }
-        VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, ref string sTarget);
+        VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, ref string sTarget);
         string GetCompiledPath(ILeafObject leaf);
     }
 }

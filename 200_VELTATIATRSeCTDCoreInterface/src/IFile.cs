@@ -11,6 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using IDmsFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

@@ -15,12 +15,11 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
-    using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
-
     public interface IFolder
     {
         IFolderObject Handle { get; set; }

@@ -14,12 +14,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     public interface ILogger
     {
-        event AddLogEventHandler AddLogEvent;
         void CreateInstance();
         void Initialize(Type type);
         void Warn(string format, params object[] args);
         void Log(string format, params object[] args);
         ISubmissionBase GetEctdSubmission();
-        void Success(Common.Logging.Interface.ILogEntry logEntry, Exception exception);
     }
 }

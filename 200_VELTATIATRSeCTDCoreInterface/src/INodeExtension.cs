@@ -47,10 +47,11 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Events;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface.Enums;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
     public interface INodeExtension : IFolder

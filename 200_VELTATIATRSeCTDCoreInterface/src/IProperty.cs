@@ -9,7 +9,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     public interface IProperty
     {
-        void Initialize();
         string Key { get; }
         string Value { get; }
         string[] Aliases { get; }

@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.AttributeMapping.Base.Domain;
 using VELTATIA.TRS.Common.PDF.Vlm;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -41,7 +41,6 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Base.Configuration;
 using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Logic;
 using VELTATIA.TRS.eCTD.Core.Logic.Handler;
 using VELTATIA.TRS.eCTD.Framework.Logic.PDFManager;
 using VELTATIA.TRS.eCTD.Main.Logic;

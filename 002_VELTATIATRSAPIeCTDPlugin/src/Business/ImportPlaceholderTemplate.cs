@@ -18,7 +18,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Interfaces;
 using VELTATIA.TRS.Common.Utility.Helper.Models;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Files;
 using VELTATIA.TRS.eCTD.Main;

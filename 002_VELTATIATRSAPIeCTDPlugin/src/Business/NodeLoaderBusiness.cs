@@ -16,7 +16,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.Job.Interface.Infra;
 using VELTATIA.TRS.Job.Logic.Infra;
 using VELTATIA.TRS.WCF.DB.Interface.Repository;
@@ -32,7 +31,6 @@ using CommandType = System.Data.CommandType;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using log4net;
-using Result = VELTATIA.TRS.eCTD.Core.Interface.LogicResult;
 using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

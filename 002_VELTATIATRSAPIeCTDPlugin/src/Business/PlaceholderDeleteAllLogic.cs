@@ -14,7 +14,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.Job.Interface.Infra;
 using VELTATIA.TRS.Job.Logic.Infra;
 using VELTATIA.TRS.WCF.DB.Interface.Repository;

@@ -16,7 +16,6 @@ using VELTATIA.TRS.Common.Win;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using Unity;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.AuditTrail.Interface;

@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Constants;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;

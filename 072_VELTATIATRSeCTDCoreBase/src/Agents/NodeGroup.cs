@@ -1,5 +1,3 @@
-using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
-using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     using System;
@@ -16,6 +14,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
     using CoreNodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
     using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
+    using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+    using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
 
     /// <summary>
     /// Agent wrapper over a core node group. Injected factories build related agents, folders and

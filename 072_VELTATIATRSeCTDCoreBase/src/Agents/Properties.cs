@@ -1,10 +1,10 @@
-using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     using System.Collections;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Core.Logic;
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+    using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
     /// <summary>
     /// Wraps a metadata collection so that two groups can be compared by their property values.
     /// </summary>

@@ -1,4 +1,3 @@
-using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     using System;
@@ -7,6 +6,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;
     using global::Unity;
     using CoreNodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+    using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
     /// <summary>
     /// Exposes a submission's regional section as a node together with its template type.

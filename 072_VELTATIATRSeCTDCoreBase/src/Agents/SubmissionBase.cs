@@ -171,7 +171,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
       }
     }
 
-    public virtual Interface::IFolder SelectFolder(Interface::INode node)
+    public virtual Interface::IFolder SelectFolder(AgentInterface::INode node)
     {
       // Walks from the node up through its parents and uses the first one whose aliases match any
       // folder; null when no ancestor matches.

@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.Core.Base.Services.File;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Services.File;
 using VELTATIA.TRS.Job.Interface;
 using log4net;
 using System;

@@ -12,7 +12,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.TRS.eCTD.Core.Interface.Services.File;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Clone

@@ -32,7 +32,6 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Agent;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;

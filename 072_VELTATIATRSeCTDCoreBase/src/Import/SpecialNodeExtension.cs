@@ -1,4 +1,3 @@
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 namespace VELTATIA.TRS.eCTD.Core.Base.Import
 {
 	using VELTATIA.TRS.Common.Core.Interface;
@@ -6,6 +5,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
 	using VELTATIA.TRS.eCTD.Core.Interface.Import;
 	using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 	using System;
+	using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 	/// <summary>
 	/// Exposes a special folder definition as a node extension under a parent folder. It can only

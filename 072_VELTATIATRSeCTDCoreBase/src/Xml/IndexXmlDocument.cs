@@ -13,10 +13,7 @@ using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.ConfigurationSettings.ValidationConfigurationSettings;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Repositories;
-using VELTATIA.TRS.eCTD.Core.Interface.Validations;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 

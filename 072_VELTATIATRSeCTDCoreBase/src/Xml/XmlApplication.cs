@@ -21,10 +21,7 @@ using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
 using IDirectoryPath = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectoryPath;
 using IPath = VELTATIA.TRS.eCTD.Core.Interface.Dms.IPath;
 using IXmlApplication = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlApplication;
-using IXmlLeaf = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlLeaf;
 using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
-using IXmlOperation = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlOperation;
-using ISuperId = VELTATIA.TRS.eCTD.Core.Interface.ISuperId;
 using ISequenceNumber = VELTATIA.TRS.Common.Data.Interface.ISequenceNumber;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase;
 

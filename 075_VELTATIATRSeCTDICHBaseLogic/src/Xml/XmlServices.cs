@@ -5,7 +5,6 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.TRS.eCTD.Core.Interface.DTD;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;

@@ -13,6 +13,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 
@@ -20,7 +21,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
-    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
     public interface ILeaf
     {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {

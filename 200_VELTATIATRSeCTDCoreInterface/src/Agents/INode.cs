@@ -5,6 +5,8 @@ using System.Linq;
 using System.Xml.XPath;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {

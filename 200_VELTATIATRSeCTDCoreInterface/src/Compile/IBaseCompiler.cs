@@ -23,7 +23,10 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
 using XmlElement = System.Xml.XmlElement;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile

@@ -26,8 +26,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
     public interface IBaseImport : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
     {
-        IEnumerable<VELTATIA.DRALEVO.eCTD.Core.Interface.Import.ILeaf> Leaves { get; }
-        VELTATIA.DRALEVO.eCTD.Core.Interface.Import.IConfigurationSettings ImportSettings { get; }
+        IEnumerable<VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf> Leaves { get; }
+        VELTATIA.TRS.eCTD.Core.Interface.Import.IConfigurationSettings ImportSettings { get; }
         ICacheFactory CacheFactory();
         void SaveMetadata();
         void ProcessLeaves();

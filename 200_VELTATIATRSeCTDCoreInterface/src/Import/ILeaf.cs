@@ -7,10 +7,11 @@ using VELTATIA.TRS.Common.Data.Interface.Entities;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
-    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
     public interface ILeaf
     {

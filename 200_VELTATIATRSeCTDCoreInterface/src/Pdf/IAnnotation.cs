@@ -7,7 +7,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
     public interface IAnnotation
     {
-        readonly uint Index { get; set; }
         Interface.Pdf.IPage Page { get; }
         VELTATIA.TRS.Common.PDF.Interface.IAnnotation Handle { get; }
         string Text { get; }

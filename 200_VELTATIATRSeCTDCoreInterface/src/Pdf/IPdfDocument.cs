@@ -5,6 +5,8 @@ using VELTATIA.TRS.Common.PDF.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
+    using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+
     public interface IPdfDocument
     {
         void Initialize();

@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base.Data;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using System;
 using System.Linq;

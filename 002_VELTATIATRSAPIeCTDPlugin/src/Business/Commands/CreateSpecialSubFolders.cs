@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using System;
 using System.Linq;

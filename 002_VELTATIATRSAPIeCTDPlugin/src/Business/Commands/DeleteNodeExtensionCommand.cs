@@ -2,7 +2,6 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using System;
 using System.Reflection;

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.eCTD.Integration;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

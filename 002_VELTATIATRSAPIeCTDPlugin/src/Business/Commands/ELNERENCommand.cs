@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using GARVANEX.License.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Common.Data.Interface;

@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using System;
 using System.Linq;

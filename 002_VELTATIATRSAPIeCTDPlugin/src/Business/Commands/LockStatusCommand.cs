@@ -11,7 +11,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 

@@ -5,7 +5,6 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands.License;
 using System.Threading.Tasks;
 using log4net;
 using Unity;

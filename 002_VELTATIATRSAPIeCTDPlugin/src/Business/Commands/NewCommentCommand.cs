@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Logging;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using Unity;
 using IPrimarySubmissionLogic =

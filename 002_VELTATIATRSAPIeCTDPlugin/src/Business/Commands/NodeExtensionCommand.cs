@@ -4,7 +4,6 @@ using GARVANEX.License.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands.License;
 using VELTATIA.TRS.eCTD.Main.Logic;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Interface;

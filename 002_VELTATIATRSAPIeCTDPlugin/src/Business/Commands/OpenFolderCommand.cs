@@ -5,7 +5,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands.License;
 using System.Threading.Tasks;
 using GARVANEX.License.Interface;
 using Unity;

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

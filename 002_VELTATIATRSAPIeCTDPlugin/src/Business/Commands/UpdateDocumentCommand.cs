@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using log4net;
 using System.Reflection;

@@ -22,7 +22,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Elneren.Checker;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 

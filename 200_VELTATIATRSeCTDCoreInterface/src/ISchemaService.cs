@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
+namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     public interface ISchemaService
     {
