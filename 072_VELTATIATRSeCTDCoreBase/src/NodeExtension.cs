@@ -12,7 +12,6 @@ using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Config;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -73,6 +72,9 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Events;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Activity;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

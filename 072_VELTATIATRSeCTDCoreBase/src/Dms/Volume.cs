@@ -32,10 +32,10 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Agent;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 #endregion
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Dms

@@ -13,11 +13,12 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Validations;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.Common.Data.Interface.Common;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
 	/// <summary>
