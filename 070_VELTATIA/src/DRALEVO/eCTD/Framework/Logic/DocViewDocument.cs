@@ -1,16 +1,16 @@
 using log4net;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.eCTD.Core.Base.Xml;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Enums;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ using System.Text;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
+namespace VELTATIA.TRS.eCTD.Framework.Logic
 {
     public class DocViewDocument : IDocViewDocument
     {
@@ -50,7 +50,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
         }
 
         [Dependency]
-        public Lazy<VELTATIA.DRALEVO.Common.Configuration.Interface.IConfig> GetConfig { get; set; }
+        public Lazy<VELTATIA.TRS.Common.Configuration.Interface.IConfig> GetConfig { get; set; }
         public string DefaultVersionLabel
         {
             get
@@ -60,7 +60,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                 if (_defaultVersionLabel == null)
                 {
                     ILoginService loginService = ServiceHelper.LoginService;
-                    VELTATIA.DRALEVO.Common.Configuration.Interface.IConfig config = GetConfig.Value.GetConfig(DefaultVersionLabelConfig, VersionLabelConfig);
+                    VELTATIA.TRS.Common.Configuration.Interface.IConfig config = GetConfig.Value.GetConfig(DefaultVersionLabelConfig, VersionLabelConfig);
                     _defaultVersionLabel = config.StringValue;
                 }
                 return _defaultVersionLabel;
@@ -80,9 +80,9 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
         {
         }
 
-        protected virtual bool GetXmlDocument(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType xType, string sessionFolder, ref string targetLocation)
+        protected virtual bool GetXmlDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType xType, string sessionFolder, ref string targetLocation)
         {
-            string typeString = Enum.GetName(typeof(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType), xType);
+            string typeString = Enum.GetName(typeof(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType), xType);
             IFolderObject parent = leaf.ParentFolder;
 
             string tempFolder = Path.Combine(sessionFolder, typeString);
@@ -96,17 +96,17 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
             // Always uses the DefineXml rules, whatever xType is. The template folder is tried
             // first, and the web listing is used only when no local template folder exists.
-            if (!CopyFilesToLocalFolder(leaf, tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.DefineXml)) return false;
+            if (!CopyFilesToLocalFolder(leaf, tempFolder, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.DefineXml)) return false;
 
-            if (!CopyUtilFilesToLocalFolder(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.DefineXml, tempFolder))
+            if (!CopyUtilFilesToLocalFolder(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.DefineXml, tempFolder))
             {
-                DownloadFilesFromWebClient(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.DefineXml, tempFolder);
+                DownloadFilesFromWebClient(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.DefineXml, tempFolder);
             }
             return true;
         }
-        protected virtual bool CopyUtilFilesToLocalFolder(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType enumType, string targetFolder)
+        protected virtual bool CopyUtilFilesToLocalFolder(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType enumType, string targetFolder)
         {
-            string typeString = Enum.GetName(typeof(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType), enumType);
+            string typeString = Enum.GetName(typeof(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType), enumType);
 
             string strAssemblyLocation = Path.GetDirectoryName(this.GetType().Assembly.Location);
             string tempFolder = Path.Combine(strAssemblyLocation, "Templates", typeString);
@@ -119,16 +119,16 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
             return false;
         }
-        protected virtual bool CopyFilesToLocalFolder(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type)
+        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType type)
         {
             ArrayList fileList = null;
-            if (leaf.FileObject != null && type == VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.DefineXml)
+            if (leaf.FileObject != null && type == VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.DefineXml)
             {
                 string sTarget = Path.Combine(tempFolder, leaf.FileObject.Name);
                 // sTarget is passed by ref and comes back with the rendition extension added. The
                 // related-file scan reads that path.
-                VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult res = GetDocument(leaf, ref sTarget);
-                if (res == VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult.Successed)
+                VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult res = GetDocument(leaf, ref sTarget);
+                if (res == VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult.Successed)
                 {
                     fileList = GetFilesRelatedToDefineXML(sTarget);
                 }
@@ -136,9 +136,9 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
             return CopyFilesToLocalFolder(leaf, tempFolder, type, fileList);
         }
-        protected virtual bool DownloadFilesFromWebClient(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType xmlType, string tempFolder)
+        protected virtual bool DownloadFilesFromWebClient(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType xmlType, string tempFolder)
         {
-            string typeString = Enum.GetName(typeof(VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType), xmlType);
+            string typeString = Enum.GetName(typeof(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType), xmlType);
             string xmlString = GetFolderInfoXml(typeString);
 
             XmlDocument folderXml = new XmlDocument();
@@ -164,7 +164,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             }
             return true;
         }
-        protected virtual bool CopyFilesToLocalFolder(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type, ArrayList fileList)
+        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType type, ArrayList fileList)
         {
             IFolderObject parentLeaf = leaf.ParentFolder;
 
@@ -197,7 +197,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
                 switch (type)
                 {
-                    case VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.ViewXL:
+                    case VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.ViewXL:
                         // For ViewXL, only archive siblings are fetched.
                         if (childLeaf.LeafType == LeafType.Archive)
                         {
@@ -207,9 +207,9 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                             }
                         }
                         break;
-                    case VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.Unknown:
-                    case VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.ConfigXml:
-                    case VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType.DefineXml:
+                    case VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.Unknown:
+                    case VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.ConfigXml:
+                    case VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.DefineXml:
                         if (!GetDocumentToLocalFolder(childLeaf, tempFolder))
                         {
                             return false;
@@ -220,7 +220,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return true;
         }
 
-        protected virtual bool GetDocumentToLocalFolder(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, string tempFolder)
+        protected virtual bool GetDocumentToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder)
         {
             string sTarget = string.Empty;
             string fileName = string.Empty;
@@ -272,7 +272,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                 CopyFolder(folderpath, destPath);
             }
         }
-        public virtual VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf, ref string sTarget)
+        public virtual VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, ref string sTarget)
         {
             bool isCompiled = false;
             string compiledPath = null;
@@ -290,7 +290,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
                 if (StringHelper.IsNullOrEmpty(compiledPath, true))
                 {
-                    return VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult.Failed;
+                    return VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult.Failed;
                 }
             }
 
@@ -352,7 +352,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                     // repository scope does only this lookup and login, and the fetch itself runs
                     // in a new scope.
                     bool loginSuccess = dmsMetaRepos.VolumeTryLogin(dmsMetaRepos.LoggedOnUser, volume, null) >= 0;
-                    if (!loginSuccess) return VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult.Failed;
+                    if (!loginSuccess) return VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult.Failed;
                 }
             }
 
@@ -476,7 +476,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                         sTarget = sTarget + ext;
                     }
                     DmsFile = dmsFile;
-                    return VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.GetDocumentResult.Successed;
+                    return VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult.Successed;
                 }
             }
         }
@@ -507,7 +507,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return result;
         }
 
-        protected virtual bool HasRendition(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile dmsFile, string leafContentType)
+        protected virtual bool HasRendition(VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile, string leafContentType)
         {
             foreach (string contentType in dmsFile.ContentTypes)
             {
@@ -519,7 +519,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             return false;
         }
 
-        public virtual bool GetContentProcedure(VELTATIA.DRALEVO.WCF.DMS.Domain.DmsFile dmsFile, string contentType, string localPath, VELTATIA.DRALEVO.Common.Core.Interface.ILeafObject leaf)
+        public virtual bool GetContentProcedure(VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile, string contentType, string localPath, VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf)
         {
             // Write access is given only to native leaves, and only when the privilege for the
             // leaf's module is granted. Any other module gets Read.

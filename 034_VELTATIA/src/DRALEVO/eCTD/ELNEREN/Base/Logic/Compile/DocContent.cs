@@ -1,7 +1,7 @@
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 
-namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
+namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Compile
 {
     /// <summary>
     /// ELNEREN-specific document content type; adds no behaviour to the core compile base.

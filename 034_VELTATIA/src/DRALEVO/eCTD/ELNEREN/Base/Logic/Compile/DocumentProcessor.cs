@@ -1,6 +1,6 @@
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
 
-namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
+namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Compile
 {
     /// <summary>
     /// ELNEREN compile document processor; all logic lives in the core base class.

@@ -1,8 +1,8 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Compile;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 
-namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Compile
+namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Compile
 {
     /// <summary>
     /// Abstract ELNEREN property type for compilation; concrete property kinds derive from it, and the

@@ -1,11 +1,11 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Base.Import;
-using VELTATIA.DRALEVO.eCTD.Core.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Import;
-using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.eCTD.Core.Base.Import;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Import;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using log4net;
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ using System.Linq;
 using System.Reflection;
 using Unity;
 
-namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Imports
+namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Imports
 {
     /// <summary>
     /// Study tagging file leaf: exposes the parsed ELNEREN content and places the leaf in the folder

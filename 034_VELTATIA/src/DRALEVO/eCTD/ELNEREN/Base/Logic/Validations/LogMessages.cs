@@ -1,6 +1,6 @@
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Domain;
 
-namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Validations
+namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Validations
 {
     /// <summary>
     /// Overrides the shared log-message catalogue so study-tagging-file checks resolve to the

@@ -1,15 +1,15 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.ICH.Base.Interface;
-using VELTATIA.DRALEVO.Common.ELNEREN.Package.Interface;
-using VELTATIA.DRALEVO.eCTD.Core.Base;
-using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.ICH.Base.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
+using VELTATIA.TRS.eCTD.Core.Base;
+using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 
-namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic
+namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
     /// <summary>
     /// IchDTD client base class
     /// </summary>
-    public abstract class ClientIchDtd : ClientIch, VELTATIA.DRALEVO.eCTD.ICH.Base.Interface.IClientIchDtd
+    public abstract class ClientIchDtd : ClientIch, VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIchDtd
     {
         /// <summary>
         /// Gets ICH DTD version

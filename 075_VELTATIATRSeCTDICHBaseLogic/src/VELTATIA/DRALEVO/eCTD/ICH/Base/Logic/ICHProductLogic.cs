@@ -1,17 +1,17 @@
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.ICH.Base.Interface;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.eCTD.Framework.Logic;
-using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface.Enum;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.ICH.Base.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.eCTD.Framework.Logic;
+using VELTATIA.TRS.eCTD.ICH.Base.Interface.Enum;
 using System;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic
+namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
     /// <summary>
     /// Base logic for ICH product sections; the factory delegates are supplied by Unity property

@@ -1,14 +1,14 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface.Enum;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.eCTD.ICH.Base.Interface.Enum;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.eCTD.ICH.Base.Logic
+namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
     public abstract partial class ICHSubstanceLogic
     {
