@@ -1,0 +1,10 @@
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+
+namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Agents
+{
+    public interface IRegional : VELTATIA.TRS.eCTD.Core.Interface.Agents.IRegional
+    {
+
+    }
+}

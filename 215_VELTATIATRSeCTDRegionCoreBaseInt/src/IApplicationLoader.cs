@@ -1,0 +1,8 @@
+namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
+{
+    public interface IApplicationLoader
+    {
+        long GetNextTemporaryFolderID();
+        long GetOpenCommmentStatusKey();
+    }
+}

@@ -1,0 +1,13 @@
+using VELTATIA.TRS.Common.Core.Interface;
+using System;
+
+namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
+{
+    public interface IClientRegion : VELTATIA.TRS.Common.Region.Core.Base.Interface.IClientRegion, System.IDisposable
+    {
+        string StartSequence { get; }
+        bool OptionToInheritIchMetadata { get; set; }
+        IEctdTemplate RegionalTemplate { get; }
+        IEctdTemplate ICHTemplate { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
+{
+    public interface IRegionVersion
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.ICH.Base.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
+
+namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
+{
+    public interface IClientIchDtd : IClientIch
+    {
+        string IchDtdVersion { get; }
+    }
+}

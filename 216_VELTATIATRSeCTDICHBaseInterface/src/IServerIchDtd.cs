@@ -1,0 +1,14 @@
+using VELTATIA.TRS.Common.Configuration.Base;
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Compile;
+using VELTATIA.TRS.eCTD.Core.Interface.Import;
+
+namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
+{
+    public interface IServerIchDtd : IServerIch
+    {
+        ISchema[] ReadXmlSchema();
+        string IchDtdVersion { get; }
+    }
+}
