@@ -22,7 +22,6 @@ using static System.Linq.Enumerable;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.WebObjects.WebMetadataModel;
 using Unity;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Version;
 using System.ComponentModel.Design;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
@@ -296,12 +295,12 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         {
             throw new NotImplementedException();
         }
-        public virtual Task<bool> CanUpdateMetaData(ISubmission submission, Object model)
+        public virtual Task<bool> CanUpdateMetaData(ISubmission submission, object model)
         {
             throw new NotImplementedException();
         }
 
-        public virtual Task<bool> CanAddNewMetaData(ISubmission submission, Object model)
+        public virtual Task<bool> CanAddNewMetaData(ISubmission submission, object model)
         {
             throw new NotImplementedException();
         }

@@ -15,7 +15,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
-using VELTATIA.TRS.eCTD.ICH.Base.Logic.Attribute;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml;
 using VELTATIA.TRS.WCF.DB.Objects.WCF;
 using VELTATIA.TRS.WCF.DB.Objects.WCF.Enums;

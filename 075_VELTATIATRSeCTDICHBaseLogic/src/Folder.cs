@@ -14,7 +14,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml;
-using VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml.Elements;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;

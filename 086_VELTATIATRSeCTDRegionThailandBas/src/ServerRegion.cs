@@ -1,6 +1,4 @@
 using System.Xml.Serialization;
-using VELTATIA.TRS.eCTD.Core.Logic.Submission;
-using VELTATIA.TRS.eCTD.Core.Logic.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
@@ -10,12 +8,8 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Serialization;
 using VELTATIA.TRS.eCTD.Framework.Logic;
-using VELTATIA.TRS.eCTD.Framework.Logic.Import;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Static;
-using VELTATIA.TRS.eCTD.Core.Logic.Serialization;
-using VELTATIA.TRS.eCTD.Core.Logic.Import;
-using VELTATIA.TRS.eCTD.Core.Logic.Import.Parser;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

@@ -8,6 +8,5 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
     {
         ISubmission Handle { get; }
         bool IsEnabled { get; }
-        VelvovoJobqueue Jobqueue { get; set; }
     }
 }

@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         Task<object> CheckExistedSequenceNumber(object webMetaDataNodeGroup);
         Task<bool> CheckApplicationContainLeafs(ISubmission submission, string applicationNumber);
         Task<bool> CheckM11FormContainsLeafs(ISubmission submission, long nodeGroupKey);
-        Task<bool> CanUpdateMetaData(ISubmission submission, Object model);
-        Task<bool> CanAddNewMetaData(ISubmission submission, Object model);
+        Task<bool> CanUpdateMetaData(ISubmission submission, object model);
+        Task<bool> CanAddNewMetaData(ISubmission submission, object model);
     }
 }

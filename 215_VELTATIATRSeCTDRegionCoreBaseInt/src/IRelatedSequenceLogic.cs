@@ -4,7 +4,6 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VELTATIA.TRS.Common.AuditTrail.Base;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
 {

@@ -1,10 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using System;
-using VELTATIA.TRS.eCTD.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.eCTD.Agent.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Serialization;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
 {

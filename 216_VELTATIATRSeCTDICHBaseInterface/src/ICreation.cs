@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
 {

@@ -4,7 +4,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;

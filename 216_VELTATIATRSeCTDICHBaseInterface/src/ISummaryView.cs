@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface

@@ -1,5 +1,4 @@
 using System.Xml;
-using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
@@ -7,7 +6,6 @@ using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;

@@ -4,12 +4,10 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Newtonsoft.Json;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml
 {

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
