@@ -1,11 +1,9 @@
-using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Instance;
-using VELTATIA.TRS.eCTD.Core.Interface;
-
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Interface
 {
-    public interface IOpen : VELTATIA.TRS.eCTD.Core.Interface.IOpen
+    /// <summary>
+    /// Opens the ELNEREN part of a submission; the opening itself is the eCTD core's.
+    /// </summary>
+    public interface IOpen
     {
-
     }
 }
