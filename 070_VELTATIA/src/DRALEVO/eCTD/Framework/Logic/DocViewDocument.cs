@@ -3,10 +3,10 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
@@ -22,7 +22,7 @@ using System.Text;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
+namespace VELTATIA.TRS.eCTD.Framework.Logic
 {
     public class DocViewDocument : IDocViewDocument
     {
@@ -50,7 +50,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
         }
 
         [Dependency]
-        public Lazy<VELTATIA.DRALEVO.Common.Configuration.Interface.IConfig> GetConfig { get; set; }
+        public Lazy<VELTATIA.TRS.Common.Configuration.Interface.IConfig> GetConfig { get; set; }
         public string DefaultVersionLabel
         {
             get
@@ -60,7 +60,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                 if (_defaultVersionLabel == null)
                 {
                     ILoginService loginService = ServiceHelper.LoginService;
-                    VELTATIA.DRALEVO.Common.Configuration.Interface.IConfig config = GetConfig.Value.GetConfig(DefaultVersionLabelConfig, VersionLabelConfig);
+                    VELTATIA.TRS.Common.Configuration.Interface.IConfig config = GetConfig.Value.GetConfig(DefaultVersionLabelConfig, VersionLabelConfig);
                     _defaultVersionLabel = config.StringValue;
                 }
                 return _defaultVersionLabel;
@@ -80,7 +80,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
         {
         }
 
-        protected virtual bool GetXmlDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType xType, string sessionFolder, ref string targetLocation)
+        protected virtual bool GetXmlDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType xType, string sessionFolder, ref string targetLocation)
         {
             string typeString = Enum.GetName(typeof(VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType), xType);
             IFolderObject parent = leaf.ParentFolder;
@@ -119,7 +119,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
 
             return false;
         }
-        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type)
+        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType type)
         {
             ArrayList fileList = null;
             if (leaf.FileObject != null && type == VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType.DefineXml)
@@ -164,7 +164,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
             }
             return true;
         }
-        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.DRALEVO.eCTD.Core.Interface.Enums.XmlDocType type, ArrayList fileList)
+        protected virtual bool CopyFilesToLocalFolder(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, string tempFolder, VELTATIA.TRS.eCTD.Core.Interface.Enums.XmlDocType type, ArrayList fileList)
         {
             IFolderObject parentLeaf = leaf.ParentFolder;
 

@@ -1,6 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -14,7 +14,7 @@ using System.Reflection;
 using Unity;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
-namespace VELTATIA.DRALEVO.eCTD.ELNEREN.Base.Logic.Imports
+namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Imports
 {
     /// <summary>
     /// Study tagging file leaf: exposes the parsed ELNEREN content and places the leaf in the folder
