@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System;
+using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
+using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
+using VELTATIA.TRS.Viewer.Ectd.Entity;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.Entity.Exceptions;
+using VELTATIA.TRS.Viewer.Entity;
+using VELTATIA.TRS.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+using VELTATIA.TRS.Viewer.UserManagement.Interface;
+using VELTATIA.TRS.Viewer.Utilities;
+using log4net;
+
+namespace VELTATIA.TRS.Viewer.Dossier.Interface
+{
+    public interface IDossierSearchBusiness
+    {
+        List<Entity.DossierView.Dossier> SearchDossiers(string keyword, List<string> IchColumnDisplay = null);
+        List<Entity.DossierView.Dossier> GetDossiersBySearchKey(bool checkRight, long searchKey);
+        List<IchMetaDataInfoModel> GetDossierListIchMetadata(List<string> IchColumnDisplay = null, string dossierKeys = null);
+        List<Entity.DossierView.Dossier> GetAllDossiers(bool checkRight, List<string> IchColumnDisplay = null);
+        List<Entity.DossierView.Dossier> GetAllDossierByExport(bool checkRight, string regions = "");
+        Entity.DossierView.Dossier GetDossier(string documentPath, bool checkPrivilege);
+        Entity.DossierView.Dossier GetDossierByPath(string documentPath, bool checkPrivilege);
+        List<string> GetSubmissionFromMetadata(string keyword, long dossierKey);
+        List<Entity.DossierView.Dossier> GetReportDossierByStatus();
+        int GetNumberRecordsForExport(bool checkRight, string regions = "");
+        bool IsFavoriteDossier(long dossierKey, long userKey);
+        IEnumerable<Entity.DossierView.Dossier> GetDossierByAppNumber(string applicationNumber);
+        int CountAccessSubmission(EctdApplication dosserWithSubmission, List<string> sequenceNumbers);
+        List<Entity.DossierView.Dossier> GetDossiersByAdvancedSearchCriteria(List<AdvancedSearchCriteria> searchCriteriaList, bool checkRight);
+    }
+}

@@ -1,0 +1,26 @@
+using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System;
+using VELTATIA.TRS.Common.Configuration.AppSetting;
+using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
+using VELTATIA.TRS.Viewer.DataAccess.Interface;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.Entity;
+using VELTATIA.TRS.Viewer.Utilities;
+using log4net;
+
+namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
+{
+    public interface IDossierSearchDBAccess
+    {
+        List<Dossier> GetDossiersBySearchCriteria(List<DossierSearchCriteria> dossierCriteriaConfig, List<AdvancedSearchCriteria> adavancedSearchCriteria, long userKey);
+        List<Dossier> GetGroupSubmissionByApplicationNumberKeys(List<AdvancedSearchCriteria> applicationNumberCriterias);
+        IEnumerable<Dossier> GetDossierByRegionalNavigate(IEnumerable<RegionalCriteria> criteria, string appNumber, long userKey);
+        List<Dossier> SearchDossiers(string keyword, string wildcard, long userKey);
+        Dossier GetDossier(string documentPath);
+        List<string> GetSubmissionFromMetadata(string keyword, long dossierKey);
+        Dossier GetDossierByRfmPath(string documentPath);
+    }
+}
