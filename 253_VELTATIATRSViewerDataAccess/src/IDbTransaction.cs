@@ -1,0 +1,9 @@
+namespace VELTATIA.TRS.Viewer.DataAccess.Interface
+{
+    public interface IDbTransaction
+    {
+        void HandleTransaction();
+
+        void Rollback();
+    }
+}
