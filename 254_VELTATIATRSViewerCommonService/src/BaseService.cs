@@ -1,0 +1,38 @@
+using log4net;
+using System.Reflection;
+using VELTATIA.TRS.Viewer.AuthToken;
+using VELTATIA.TRS.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+
+namespace VELTATIA.TRS.Viewer.Common.Service
+{
+    /// <summary>
+    /// Base of the viewer services. CurrentUser is the user of the request the service serves
+    /// (from IAuthenticationService) unless a caller sets it. ProcessServiceOperationCompleted is
+    /// where a service releases what it held for that user.
+    /// </summary>
+    public abstract class BaseService
+    {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private TrsVwrUser _currentUser;
+
+        public TrsVwrUser CurrentUser
+        {
+            get
+            {
+                if (_currentUser == null)
+                {
+                    _currentUser = DIContainerAccess.Instance.Resolve<IAuthenticationService>().User as TrsVwrUser;
+                    if (_currentUser == null && Log.IsDebugEnabled) Log.Debug("The service runs without a signed-in viewer user");
+                }
+                return _currentUser;
+            }
+            set { _currentUser = value; }
+        }
+
+        protected virtual void ProcessServiceOperationCompleted()
+        {
+            _currentUser = null;
+        }
+    }
+}
