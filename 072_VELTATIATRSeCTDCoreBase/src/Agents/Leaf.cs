@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Extensions;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -25,6 +24,7 @@ using IComment = VELTATIA.TRS.eCTD.Core.Interface.Agents.IComment;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 using IDms = VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -4,6 +4,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Core.Logic;
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+    using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
     /// <summary>
     /// Wraps a metadata collection so that two groups can be compared by their property values.
     /// </summary>

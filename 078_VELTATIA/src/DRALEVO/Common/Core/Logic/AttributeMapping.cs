@@ -9,18 +9,18 @@ using System.Reflection;
 using System.Data;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic.Attributes;
-using VELTATIA.DRALEVO.Common.Core.Logic.Helper;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using DocumentType = VELTATIA.DRALEVO.WCF.DMS.Domain.DocumentType;
+using VELTATIA.TRS.Common.Core.Logic.Attributes;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
 using VELTATIA.TRS.Common.Data.Logic;
 using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Implements the <see cref="IAttributeMapping"/> interface to provide logic for attribute mapping operations.

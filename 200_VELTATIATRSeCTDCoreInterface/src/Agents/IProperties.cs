@@ -1,0 +1,13 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Interface;
+using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
+{
+    public interface IProperties
+    {
+        bool IsCompatible(IProperties properties);
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.PDF.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
+{
+    using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+
+    public interface IPdfDocument
+    {
+        void Initialize();
+        string FullName { get; }
+        IDocument Handle { get; }
+        Document Document { get; }
+        Interface.Dms.IFile DmsFile { get; }
+    }
+}
