@@ -1,11 +1,25 @@
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
+using VELTATIA.TRS.Common.ICH.Package.Interface;
+using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+
 namespace VELTATIA.TRS.Common.Package.Interface
 {
     /// <summary> Finds the loaded plug-in packages by region, ICH or ELNEREN DTD version. </summary>
     public interface ITrsApplication
     {
+        IEnumerable<IRegionDTDInfo> RegionDtdInfos { get; }
+        IEnumerable<IIchDTDInfo> IchDtdInfos { get; }
+        IEnumerable<IElnerenDTDInfo> ElnerenDtdInfos { get; }
         IMefPackage FindRegionMefPackage(string region, string version);
         IMefPackage FindIchMefPackage(string version);
         IMefPackage FindElnerenMefPackage(string version);
+        /// <summary> The package registered under the DTD's full name. </summary>
+        IMefPackage FindMEFPackage(string fullName);
+        /// <summary> The package holding the schema of the region's DTD version, or null. </summary>
+        IMefPackage FindRegionDTDSchemaMefPackage(string region, string version);
+        /// <summary> The region DTD version the application knows for the given version text. </summary>
+        string FindRegionVersion(string region, string version);
         T GetExportVlue<T>(string contractName);
     }
 }
