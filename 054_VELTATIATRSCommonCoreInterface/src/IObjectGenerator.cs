@@ -69,13 +69,13 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// MD107 --> for EU 2.0.3
         /// MD102 --> For JPJa 4.2
         /// </summary>
-        Configuration GetConfiguration(string region , string version);
+        System.Configuration.Configuration GetConfiguration(string region , string version);
 
         /// <summary>
         /// Returns the ICH Configuration Object based on ICH Version passed. This configuration object
         /// contains all the ICH metadata.
         /// </summary>
-        Configuration GetIchConfiguration(string version);
+        System.Configuration.Configuration GetIchConfiguration(string version);
 
         /// <summary>
         /// Picks the validation profile for a region and DTD version pair, the same key

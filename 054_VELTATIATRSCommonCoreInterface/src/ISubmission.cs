@@ -23,11 +23,11 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// Region, ICH and ELNEREN settings are kept as separate Configuration objects, one for each
         /// template kind.
         /// </summary>
-        Configuration RegionConfiguration { get; set; }
+        System.Configuration.Configuration RegionConfiguration { get; set; }
 
-        Configuration IchConfiguration { get; set; }
+        System.Configuration.Configuration IchConfiguration { get; set; }
 
-        Configuration ElnerenConfiguration { get; set; }
+        System.Configuration.Configuration ElnerenConfiguration { get; set; }
 
         String PrimarySubmissionCompiledPath { get; set; }
 
@@ -245,7 +245,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// </summary>
         bool ValidateCloneRegionVersion(ISubmission selectedSub);
 
-        bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, AccessPrivileges privCode);
+        bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, Common.Data.Interface.Enums.AccessPrivileges privCode);
 
         ArrayList Messages { get; set; }
 
