@@ -2,9 +2,17 @@ using System;
 
 namespace VELTATIA.TRS.Common.Data.Interface.Enums
 {
+    /// <summary>
+    /// Modules of a dossier. Callers loop over the ranges Ectd to Package and Applications to
+    /// Reports, so those members stay next to each other.
+    /// </summary>
     [Serializable]
     public enum Modules
     {
+        Ectd,
+        Package,
+        Applications,
+        Reports,
         M1,
         M4,
         M5,
@@ -105,10 +113,6 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         ich,
         CE,
         PA,
-        Applications,
-        Reports,
-        Ectd,
-        Package,
         LeafRegion,
         m1,
         NoModule,
