@@ -10,6 +10,7 @@ using VELTATIA.TRS.API.Viewer.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Utility;
+using VELTATIA.TRS.Common.Utility.Misc;
 using VELTATIA.TRS.Common.Package.Logic;
 using VELTATIA.TRS.Viewer.Administration.Service.Contract;
 using VELTATIA.TRS.Viewer.Administration.Service.Impl;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Unity;
 using VELTATIA.TRS.API.Package;
+using VELTATIA.TRS.Common.Utility.Misc;
 using System.IO;
 using System.Composition.Convention;
 using System.Composition.Hosting;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Utilities

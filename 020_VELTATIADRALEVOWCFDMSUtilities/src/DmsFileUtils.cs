@@ -4,10 +4,10 @@ using System.IO;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using log4net;
-using VELTATIA.DRALEVO.Common.Win.IO;
-using VELTATIA.DRALEVO.Common.Win.IO.SecurityPermission;
-using File = VELTATIA.DRALEVO.Common.Win.IO.File;
-using FileInfo = VELTATIA.DRALEVO.Common.Win.IO.FileInfo;
+using VELTATIA.TRS.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO.SecurityPermission;
+using File = VELTATIA.TRS.Common.Win.IO.File;
+using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 {
@@ -87,7 +87,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 				// write time can be set.
 				SetReadOnly(destFileName, false);
 				// The write time is stamped with now instead of keeping the copied file's time.
-				File.SetLastWriteTime(VELTATIA.DRALEVO.Common.Win.IO.Convert.ToLongFileName(destFileName), DateTime.Now);
+				File.SetLastWriteTime(VELTATIA.TRS.Common.Win.IO.Convert.ToLongFileName(destFileName), DateTime.Now);
 			}
 			catch (Exception ex)
 			{
@@ -232,7 +232,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 			foreach(var invalidPathChar in System.IO.Path.GetInvalidPathChars())
         fileName = fileName.Replace(invalidPathChar, '-');
 	
-			foreach(var directorySeparatorChar in VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars)
+			foreach(var directorySeparatorChar in VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars)
         fileName = fileName.Replace(directorySeparatorChar, '-');
 			
 			return fileName;

@@ -1,7 +1,7 @@
 using System.IO;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 {
 	public class FileSystemInfoUtils
@@ -32,11 +32,11 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 			return result;
 		}
 
-		public VELTATIA.DRALEVO.Common.Win.IO.FileInfo ConvertToIOFileInfo(VELTATIA.DRALEVO.WCF.DMS.Domain.FileInfo fileInfo)
+		public VELTATIA.TRS.Common.Win.IO.FileInfo ConvertToIOFileInfo(VELTATIA.DRALEVO.WCF.DMS.Domain.FileInfo fileInfo)
 		{
 			// Writes Text to FullName through CreateText, creating or overwriting that file on
 			// disk.
-			var result = new VELTATIA.DRALEVO.Common.Win.IO.FileInfo(fileInfo.FullName);
+			var result = new VELTATIA.TRS.Common.Win.IO.FileInfo(fileInfo.FullName);
 			using (StreamWriter sw = result.CreateText())
 			{
 				sw.Write(fileInfo.Text);

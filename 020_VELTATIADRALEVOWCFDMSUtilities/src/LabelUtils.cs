@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Utilities

@@ -3,9 +3,9 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Reflection;
 using log4net;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 {

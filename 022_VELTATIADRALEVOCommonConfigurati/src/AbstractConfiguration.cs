@@ -1,8 +1,8 @@
 using System;
-using VELTATIA.DRALEVO.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 
-namespace VELTATIA.DRALEVO.Common.Configuration.Base
+namespace VELTATIA.TRS.Common.Configuration.Base
 {
   public abstract class AbstractConfiguration : IConfiguration, INamedObject, IIdObject, IDisposable
   {

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.Configuration.Base
+namespace VELTATIA.TRS.Common.Configuration.Base
 {
   [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
   [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "14.0.0.0")]

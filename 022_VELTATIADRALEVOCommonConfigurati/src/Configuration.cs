@@ -2,12 +2,12 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Xml.Serialization;
-using VELTATIA.DRALEVO.Common.Configuration.Base.eCTD;
-using VELTATIA.DRALEVO.Common.Configuration.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic.Static;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Configuration.Base.eCTD;
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Core.Logic.Static;
+using VELTATIA.TRS.Common.Utility.Helper;
 
-namespace VELTATIA.DRALEVO.Common.Configuration.Base
+namespace VELTATIA.TRS.Common.Configuration.Base
 {
   public class Configuration
   {
@@ -95,10 +95,10 @@ namespace VELTATIA.DRALEVO.Common.Configuration.Base
     {
       using (TextReader reader = new StreamReader(path))
       {
-        XmlSerializer serializer = StaticMethods.GetSerializer<VELTATIA.DRALEVO.Common.Configuration.Base.eCTD.Schemas>("Schemas", null);
+        XmlSerializer serializer = StaticMethods.GetSerializer<VELTATIA.TRS.Common.Configuration.Base.eCTD.Schemas>("Schemas", null);
         if (serializer != null)
         {
-          ISchema[] configuration = ((VELTATIA.DRALEVO.Common.Configuration.Base.eCTD.Schemas)(serializer.Deserialize(reader))).SchemaCollection;
+          ISchema[] configuration = ((VELTATIA.TRS.Common.Configuration.Base.eCTD.Schemas)(serializer.Deserialize(reader))).SchemaCollection;
           return configuration;
         }
         return null;

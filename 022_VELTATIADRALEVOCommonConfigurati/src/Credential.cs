@@ -1,7 +1,7 @@
 using System;
-using VELTATIA.DRALEVO.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Configuration.Interface;
 
-namespace VELTATIA.DRALEVO.Common.Configuration.Base
+namespace VELTATIA.TRS.Common.Configuration.Base
 {
   public class Credential : ICredential
   {

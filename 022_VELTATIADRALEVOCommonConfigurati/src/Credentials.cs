@@ -1,6 +1,6 @@
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Cryptography;
 
-namespace VELTATIA.DRALEVO.Common.Configuration.Base
+namespace VELTATIA.TRS.Common.Configuration.Base
 {
   public class Credentials
   {

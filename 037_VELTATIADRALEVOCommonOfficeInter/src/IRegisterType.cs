@@ -1,8 +1,8 @@
-using VELTATIA.DRALEVO.Common.Office.Interface.Excel;
-using VELTATIA.DRALEVO.Common.Office.Interface.Word;
+using VELTATIA.TRS.Common.Office.Interface.Excel;
+using VELTATIA.TRS.Common.Office.Interface.Word;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface
+namespace VELTATIA.TRS.Common.Office.Interface
 {
     /// <summary>
     /// Driver assemblies implement this interface; OfficeAppLoader calls Register and then reads

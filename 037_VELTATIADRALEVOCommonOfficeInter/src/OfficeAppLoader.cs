@@ -4,7 +4,7 @@ using System.Reflection;
 using Unity;
 using Unity.Injection;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface
+namespace VELTATIA.TRS.Common.Office.Interface
 {
     public static class OfficeAppLoader
     {

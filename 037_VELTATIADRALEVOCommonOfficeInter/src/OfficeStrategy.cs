@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.Office.Interface
+namespace VELTATIA.TRS.Common.Office.Interface
 {
     public enum OfficeStrategy
     {

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.Office.Interface
+namespace VELTATIA.TRS.Common.Office.Interface
 {
     /// <summary>
     /// Values are declared in this order and are numbered by position, so reordering changes their

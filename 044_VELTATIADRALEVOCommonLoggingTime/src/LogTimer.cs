@@ -2,7 +2,7 @@ using log4net;
 using System;
 using System.Diagnostics;
 
-namespace VELTATIA.DRALEVO.Common.Logging.Timer
+namespace VELTATIA.TRS.Common.Logging.Timer
 {
     /// <summary>
     /// Times the span from construction to disposal and logs it once, at the severity of the

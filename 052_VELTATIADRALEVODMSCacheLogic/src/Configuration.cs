@@ -1,7 +1,7 @@
 using System;
 using System.Configuration;
 using System.Drawing;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 
 namespace VELTATIA.DRALEVO.DMS.Cache.Logic
 {

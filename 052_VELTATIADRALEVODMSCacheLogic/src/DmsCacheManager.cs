@@ -1,14 +1,14 @@
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging;
 using VELTATIA.DRALEVO.DMS.Cache.Interface;
 using System;
 using System.IO;
 using log4net;
 using System.Reflection;
 using VELTATIA.DRALEVO.WCF.DMS.Implementation.MD5;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 
 namespace VELTATIA.DRALEVO.DMS.Cache.Logic
 {

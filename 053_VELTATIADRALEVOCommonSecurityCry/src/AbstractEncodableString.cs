@@ -1,9 +1,9 @@
 using System;
-using VELTATIA.DRALEVO.Common.Configuration.AppSetting;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Configuration.AppSetting;
+using VELTATIA.TRS.Common.Security.Interface;
 
 
-namespace VELTATIA.DRALEVO.Common.Security.Cryptography
+namespace VELTATIA.TRS.Common.Security.Cryptography
 {
   [Serializable]
   public abstract class AbstractEncodableString : IEncodeString

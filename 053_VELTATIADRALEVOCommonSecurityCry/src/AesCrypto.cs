@@ -3,9 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using VELTATIA.DRALEVO.Common.Configuration.AppSetting;
+using VELTATIA.TRS.Common.Configuration.AppSetting;
 
-namespace VELTATIA.DRALEVO.Common.Security.Cryptography
+namespace VELTATIA.TRS.Common.Security.Cryptography
 {
   public sealed class AesCrypto
   {

@@ -1,7 +1,7 @@
 using System;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 
-namespace VELTATIA.DRALEVO.Common.Security.Cryptography
+namespace VELTATIA.TRS.Common.Security.Cryptography
 {
   public class AesSha1EncryptedData
   {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace VELTATIA.DRALEVO.Common.Security.Cryptography
+namespace VELTATIA.TRS.Common.Security.Cryptography
 {
   /// <summary>
   /// class for Crypto purpose

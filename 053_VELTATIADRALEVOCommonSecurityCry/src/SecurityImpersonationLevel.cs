@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.Security.Cryptography
+namespace VELTATIA.TRS.Common.Security.Cryptography
 {
     public enum SecurityImpersonationLevel
     {

@@ -16,7 +16,7 @@ using Unity;
 
 namespace VELTATIA.TRS.Common.Configuration.Logic
 {
-    public class Config : NameObject
+    public class Config : NameObject, IConfig
         , IConfig
     {
         public Config()

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.IO;
 
-namespace VELTATIA.DRALEVO.Common.Utility.Misc
+namespace VELTATIA.TRS.Common.Utility.Misc
 {
   public class DirectoryUtilities
   {

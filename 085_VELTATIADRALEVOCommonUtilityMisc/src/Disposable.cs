@@ -1,6 +1,6 @@
 using System;
 
-namespace VELTATIA.DRALEVO.Common.Utility.Misc
+namespace VELTATIA.TRS.Common.Utility.Misc
 {
   public class Disposable : IDisposable
   {

@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.DRALEVO.Pub.Main.Base
 {

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 
-namespace VELTATIA.DRALEVO.Common.Configuration.Base.Diagnostics
+namespace VELTATIA.TRS.Common.Configuration.Base.Diagnostics
 {
   class Process
   {

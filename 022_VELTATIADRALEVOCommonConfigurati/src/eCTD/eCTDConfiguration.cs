@@ -1,8 +1,8 @@
 using System;
-using VELTATIA.DRALEVO.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Configuration.Interface;
 using System.Xml.Serialization;
 
-namespace VELTATIA.DRALEVO.Common.Configuration.Base.eCTD
+namespace VELTATIA.TRS.Common.Configuration.Base.eCTD
 {
   public class LogLevel : ILogLevel
   {

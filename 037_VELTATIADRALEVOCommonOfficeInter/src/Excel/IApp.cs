@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Excel
+namespace VELTATIA.TRS.Common.Office.Interface.Excel
 {
     /// <summary>
     /// The COM GUID and dual interface layout are part of the contract; changing either breaks

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Excel
+namespace VELTATIA.TRS.Common.Office.Interface.Excel
 {
     [ComVisible(true)]
     [Guid("DB18D173-46D9-4964-8CCE-BEFFE5A83D84")]

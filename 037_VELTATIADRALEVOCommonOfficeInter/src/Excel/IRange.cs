@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Excel
+namespace VELTATIA.TRS.Common.Office.Interface.Excel
 {
     [ComVisible(true)]
     [Guid("5EE9CCA2-84C2-49FB-BA17-7151B0B710D7")]

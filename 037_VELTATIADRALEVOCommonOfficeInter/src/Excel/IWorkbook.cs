@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Excel
+namespace VELTATIA.TRS.Common.Office.Interface.Excel
 {
     [ComVisible(true)]
     [Guid("8063F58A-5D3D-46C3-A85C-3748079100AB")]

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Excel
+namespace VELTATIA.TRS.Common.Office.Interface.Excel
 {
     [ComVisible(true)]
     [Guid("C4F94F82-E4B5-4C9F-B5CD-77729CC7C7ED")]

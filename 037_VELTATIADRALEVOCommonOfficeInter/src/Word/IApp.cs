@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Word
+namespace VELTATIA.TRS.Common.Office.Interface.Word
 {
     [ComVisible(true)]
     [Guid("ED59FA07-BA94-4651-AEB1-F861A58B18DB")]

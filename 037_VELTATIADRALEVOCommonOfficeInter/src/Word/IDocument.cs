@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Word
+namespace VELTATIA.TRS.Common.Office.Interface.Word
 {
     [ComVisible(true)]
     [Guid("04165BCA-4A1E-4727-95BD-1BD3FA124069")]

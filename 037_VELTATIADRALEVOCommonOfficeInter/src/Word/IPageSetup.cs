@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Word
+namespace VELTATIA.TRS.Common.Office.Interface.Word
 {
     [ComVisible(true)]
     [Guid("29321D04-DE50-4064-9C9B-E4E942D4021A")]

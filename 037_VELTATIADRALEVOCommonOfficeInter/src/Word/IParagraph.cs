@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Word
+namespace VELTATIA.TRS.Common.Office.Interface.Word
 {
     [ComVisible(true)]
     [Guid("32565F22-7707-4474-9EB1-6F26820C9BF3")]

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Word
+namespace VELTATIA.TRS.Common.Office.Interface.Word
 {
     [ComVisible(true)]
     [Guid("88066F85-A66C-4200-A049-D2970240546F")]

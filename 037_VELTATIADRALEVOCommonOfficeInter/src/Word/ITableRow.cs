@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Office.Interface.Word
+namespace VELTATIA.TRS.Common.Office.Interface.Word
 {
     [ComVisible(true)]
     [Guid("77B5CBCB-ADA4-4468-B189-5446B957CA86")]

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
     /// <summary>
     /// Constants and imports for Win32 logon and token duplication. The values are passed unchanged

@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 using Microsoft.Win32.SafeHandles;
 using log4net;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
 	/// <summary>
 	/// Static directory helpers. Paths under 248 characters go to System.IO, and longer ones go

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Runtime.Serialization;
 using log4net;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
 	/// <summary>
 	/// Wraps System.IO.DirectoryInfo when the path is under 248 characters. Otherwise Handle is
@@ -38,13 +38,13 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
             // Forward slashes become backslashes before combining, so that segment splitting in
             // FileSystemInfo sees a single separator style.
             path = path.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
-            return new DirectoryInfo(VELTATIA.DRALEVO.Common.Win.IO.Path.Combine(FullName, path));
+            return new DirectoryInfo(VELTATIA.TRS.Common.Win.IO.Path.Combine(FullName, path));
         }
 
         public FileSystemInfo Combine(string path, bool isFileName)
         {
 			path = path.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
-            if(isFileName) return new FileInfo(VELTATIA.DRALEVO.Common.Win.IO.Path.Combine(FullName, path));
+            if(isFileName) return new FileInfo(VELTATIA.TRS.Common.Win.IO.Path.Combine(FullName, path));
             return Combine(path);
         }
 
@@ -58,8 +58,8 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
 
 			// Compares path segments case-insensitively and builds a relative path with "/"
 			// separators. For example, C:\a\b\c against base C:\a\x gives "../b/c".
-			string[] m = mediaPath.Split(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars);
-			string[] b = basePath.Split(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars);
+			string[] m = mediaPath.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
+			string[] b = basePath.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
                       
 			// get the lowest nummber of parts (min of m and b)
 			int l = Math.Min(m.Length, b.Length);
@@ -96,7 +96,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
 					String shortPath = this.Path;
 
 					//http://msdn.microsoft.com/library/default.asp?url=/library/en-us/fileio/fs/naming_a_file.asp
-					int index = shortPath.LastIndexOfAny(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars,shortPath.Length-2);
+					int index = shortPath.LastIndexOfAny(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars,shortPath.Length-2);
 					// With a trailing separator the cut keeps the separator, so "X\a\b\" yields
 					// "X\a\" while "X\a\b" yields "X\a".
 					if(shortPath.EndsWith("\\")) index++;
@@ -281,8 +281,8 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
 
         public DirectoryInfo CreateSubdirectory(string path)
         {
-            path = path.Replace(VELTATIA.DRALEVO.Common.Win.IO.Path.AltDirectorySeparatorChar, VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChar);
-            path = VELTATIA.DRALEVO.Common.Win.IO.Path.Combine(this.FullName, path);
+            path = path.Replace(VELTATIA.TRS.Common.Win.IO.Path.AltDirectorySeparatorChar, VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChar);
+            path = VELTATIA.TRS.Common.Win.IO.Path.Combine(this.FullName, path);
             // AltDirectorySeparatorChar is normalised first, so "a/b" becomes a nested path under
             // FullName.
             return Directory.CreateDirectory(path);

@@ -4,7 +4,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using Microsoft.Win32.SafeHandles;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
 	[DataContract]
 	public class File

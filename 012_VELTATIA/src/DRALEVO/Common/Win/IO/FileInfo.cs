@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Cryptography;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
     /// <summary>
     /// File wrapper. The public string constructor always passes a null handle, so every path goes
@@ -34,7 +34,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
         {
             get 
             {
-				if(_fileInfo == null) return new DirectoryInfo(VELTATIA.DRALEVO.Common.Win.IO.Path.GetDirectoryName(this.Path));
+				if(_fileInfo == null) return new DirectoryInfo(VELTATIA.TRS.Common.Win.IO.Path.GetDirectoryName(this.Path));
 				return new DirectoryInfo(_fileInfo.Directory);
             }
         }
@@ -44,7 +44,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
             string relative = "";
             // Adds one "../" for each separator in reference.Path, then appends this path as it
             // stands. For example, reference "a\b\c.txt" and this "x.txt" give "../../x.txt".
-            int depthReference = reference.Path.Split(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars).Length;
+            int depthReference = reference.Path.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars).Length;
             for (int i = 1; i < depthReference; i++)
                 relative += "../";
             relative += this.Path;
@@ -117,7 +117,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
         {
 			get
 			{
-				if(_fileInfo == null) return VELTATIA.DRALEVO.Common.Win.IO.Path.GetExtension(this.Path);
+				if(_fileInfo == null) return VELTATIA.TRS.Common.Win.IO.Path.GetExtension(this.Path);
 				return _fileInfo.Extension;
 			}                
         }
@@ -169,7 +169,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
         {
             get
             {
-                return VELTATIA.DRALEVO.Common.Win.IO.Path.GetFileNameWithoutExtension(FullName);
+                return VELTATIA.TRS.Common.Win.IO.Path.GetFileNameWithoutExtension(FullName);
             }
         }
 
@@ -204,7 +204,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
             {
                 // Counts segments, including an empty leading one for UNC and an empty trailing
                 // one after a final separator. "C:\a\b.txt" gives 3.
-                return FullName.Split(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars).Length;
+                return FullName.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars).Length;
             }
         }
     }

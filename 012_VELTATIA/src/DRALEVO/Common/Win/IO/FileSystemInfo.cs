@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
     [DataContract]
     public abstract class FileSystemInfo
@@ -23,7 +23,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
 			path = path.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
 			// Collapses "." and "..". For example, "C:\a\.\b\..\c" becomes "C:\a\c". A ".." with
 			// nothing before it calls RemoveAt(-1) and throws.
-			string[] segments = path.Split(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars);
+			string[] segments = path.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
 			System.Collections.ArrayList buffer = new System.Collections.ArrayList(segments.Length);
 			foreach (string segment in segments)
 			{
@@ -37,7 +37,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
 				}
 				buffer.Add(segment);
 			}
-			this.Path = string.Join(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChar.ToString(),
+			this.Path = string.Join(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChar.ToString(),
 				(string[])buffer.ToArray(typeof(string)));
 		}
 
@@ -64,7 +64,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
         {
             get
             {
-                string[] s = Path.Split(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars);
+                string[] s = Path.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
                 string name = s[s.Length - 1];
                 // A trailing separator leaves an empty last segment, so the segment before it is
                 // used as the name.
@@ -154,7 +154,7 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
             {
                 // The search starts at index 2 to skip "C:" or the leading "\\" of UNC. For
                 // example, "C:\a\b" gives volume "C:".
-                int volumeEnd = FullName.IndexOfAny(VELTATIA.DRALEVO.Common.Win.IO.Path.DirectorySeparatorChars, 2);
+                int volumeEnd = FullName.IndexOfAny(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars, 2);
                 return volumeEnd < 0 ? FullName : FullName.Substring(0, volumeEnd);
             }
         }

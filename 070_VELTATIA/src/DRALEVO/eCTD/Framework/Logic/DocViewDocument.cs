@@ -3,10 +3,10 @@ using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.DRALEVO.Common.ELNEREN.Base.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Enums;
@@ -50,7 +50,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
         }
 
         [Dependency]
-        public Lazy<VELTATIA.DRALEVO.Common.Configuration.Interface.IConfig> GetConfig { get; set; }
+        public Lazy<VELTATIA.TRS.Common.Configuration.Interface.IConfig> GetConfig { get; set; }
         public string DefaultVersionLabel
         {
             get
@@ -60,7 +60,7 @@ namespace VELTATIA.DRALEVO.eCTD.Framework.Logic
                 if (_defaultVersionLabel == null)
                 {
                     ILoginService loginService = ServiceHelper.LoginService;
-                    VELTATIA.DRALEVO.Common.Configuration.Interface.IConfig config = GetConfig.Value.GetConfig(DefaultVersionLabelConfig, VersionLabelConfig);
+                    VELTATIA.TRS.Common.Configuration.Interface.IConfig config = GetConfig.Value.GetConfig(DefaultVersionLabelConfig, VersionLabelConfig);
                     _defaultVersionLabel = config.StringValue;
                 }
                 return _defaultVersionLabel;

@@ -1,5 +1,5 @@
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -3,8 +3,8 @@ using System.Diagnostics.CodeAnalysis;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using Unity;
 

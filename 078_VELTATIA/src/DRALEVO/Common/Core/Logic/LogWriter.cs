@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Job.Interface;
 

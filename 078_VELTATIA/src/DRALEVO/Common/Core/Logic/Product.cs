@@ -9,7 +9,7 @@ using VELTATIA.DRALEVO.Common.DB.Object;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using Unity;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic
 {

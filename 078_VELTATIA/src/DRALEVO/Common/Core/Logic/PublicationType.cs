@@ -2,7 +2,7 @@ using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using System;

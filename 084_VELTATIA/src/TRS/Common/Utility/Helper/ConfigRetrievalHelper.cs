@@ -148,15 +148,15 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		{
 			// When the application runs from the local file system, its own configuration file
 			// path is returned unchanged.
-			string mappedPath = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			string mappedPath = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath;
 			var uri = new Uri(AppDomain.CurrentDomain.BaseDirectory);
 			// When the base directory is not a file URI, the configuration file is downloaded from
 			// the same base location and saved as XML into propertiesDirectory. The local copy's
 			// path is returned.
 			if(!uri.IsFile)
 			{
-				mappedPath = Path.Combine(propertiesDirectory, Path.GetFileName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));			
-				var url = new Uri(uri, Path.GetFileName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile));
+				mappedPath = Path.Combine(propertiesDirectory, Path.GetFileName(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath));			
+				var url = new Uri(uri, Path.GetFileName(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath));
 
 				var request = (HttpWebRequest)WebRequest.Create(url);
 				request.KeepAlive = false;

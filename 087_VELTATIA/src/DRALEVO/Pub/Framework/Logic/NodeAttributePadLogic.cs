@@ -7,14 +7,14 @@ using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using Unity;
-using VELTATIA.DRALEVO.Common.Win.Base;
+using VELTATIA.TRS.Common.Win.Base;
 using System.Linq;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;
-using VELTATIA.DRALEVO.Common.Configuration.Interface;
+using VELTATIA.TRS.Common.Configuration.Interface;
 
 namespace VELTATIA.DRALEVO.Pub.Framework.Logic
 {

@@ -7,7 +7,7 @@ using VELTATIA.DRALEVO.Viewer.Entity;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using System.Data;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 using System.Configuration;
 using DmsVolume = VELTATIA.DRALEVO.WCF.DMS.Domain.DmsVolume;
 
@@ -391,7 +391,7 @@ namespace VELTATIA.DRALEVO.Viewer.DmsUtility
 
                 // Relative segments are resolved first, then forward slashes become backslashes
                 // before the repository lookup.
-                relativePath = VELTATIA.DRALEVO.Common.Win.IO.Path.ResolveRelativePaths(relativePath).Replace(@"/", @"\");
+                relativePath = VELTATIA.TRS.Common.Win.IO.Path.ResolveRelativePaths(relativePath).Replace(@"/", @"\");
 
                 return GetDmsFile(volume, relativePath, contenType);
             }

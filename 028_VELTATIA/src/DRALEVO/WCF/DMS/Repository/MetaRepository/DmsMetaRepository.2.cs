@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Configuration;
+using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 

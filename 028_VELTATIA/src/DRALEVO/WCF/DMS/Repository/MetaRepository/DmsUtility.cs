@@ -1,6 +1,6 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using log4net;

@@ -4,11 +4,11 @@ using System.Data;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.DRALEVO.DB.WCF.Interface;
 using Unity;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 
 namespace VELTATIA.DRALEVO.Common.Core.Logic.Vlm
 {

@@ -9,7 +9,7 @@ using System.Reflection;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Collections
+namespace VELTATIA.TRS.Common.Utility.Helper.Collections
 
 {
 	public static class Enumerable

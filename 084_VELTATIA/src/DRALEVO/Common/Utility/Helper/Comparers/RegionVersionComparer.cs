@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Comparers
+namespace VELTATIA.TRS.Common.Utility.Helper.Comparers
 
 {
 	/// <summary>

@@ -6,7 +6,7 @@ using System.Linq;
 
 // ReSharper disable RedundantNameQualifier
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Comparers
+namespace VELTATIA.TRS.Common.Utility.Helper.Comparers
 
 {
 

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Enums
+namespace VELTATIA.TRS.Common.Utility.Helper.Enums
 
 {
 	/// <summary>

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Extensions
+namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 
 {
 	public static class EnumerableExtension

@@ -19,7 +19,7 @@ using System.Data;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Extensions
+namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 
 {
 	public static class ObjectExtension

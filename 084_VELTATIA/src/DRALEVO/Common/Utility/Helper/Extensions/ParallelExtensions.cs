@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Extensions
+namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 
 {
 	public static class ParallelExtensions

@@ -2,7 +2,7 @@ using System;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Extensions
+namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 {
 	public static class StringExtension
 	{

@@ -14,7 +14,7 @@ using log4net;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Extensions
+namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 
 {
 	public static class XmlSchemaExtension

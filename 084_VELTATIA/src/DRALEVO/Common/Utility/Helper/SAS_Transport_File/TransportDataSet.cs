@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities;
+using VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities;
 using System.IO;
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File
+namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
 {
 public class TransportDataset : SASDataset
 {
@@ -168,4 +168,4 @@ public class TransportDataset : SASDataset
 
 
 
-} //namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File
+} //namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File

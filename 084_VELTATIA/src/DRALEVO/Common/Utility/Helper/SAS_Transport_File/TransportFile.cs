@@ -1,9 +1,9 @@
-using VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities;
+using VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File
+namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
 {
     public class TransportFile
     {
@@ -78,4 +78,4 @@ namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File
 		#endregion
 
     }
-} //namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File
+} //namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File

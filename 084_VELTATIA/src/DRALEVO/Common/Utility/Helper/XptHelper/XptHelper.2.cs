@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.XptHelper
+namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
 
 {
 	/// <summary>

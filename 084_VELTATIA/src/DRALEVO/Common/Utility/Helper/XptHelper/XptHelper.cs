@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.XptHelper
+namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
 {
     /// <summary>
     /// One value in an observation, tied to its column by index rather than by its place in the

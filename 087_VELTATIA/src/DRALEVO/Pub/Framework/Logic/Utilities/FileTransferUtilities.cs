@@ -14,8 +14,8 @@ namespace VELTATIA.DRALEVO.Pub.Framework.Logic.Utilities
 	using log4net;
 
 	using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-	using VELTATIA.DRALEVO.Common.Logging.Timer;
-	using VELTATIA.DRALEVO.Common.Utility.Helper;
+	using VELTATIA.TRS.Common.Logging.Timer;
+	using VELTATIA.TRS.Common.Utility.Helper;
 	
 
 	public class FileTransferUtilities : IFileTransferUtilities

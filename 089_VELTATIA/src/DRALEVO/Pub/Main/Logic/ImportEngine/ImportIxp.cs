@@ -3,14 +3,14 @@ using System.IO;
 using System.Xml;
 using Unity;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using Directory = VELTATIA.DRALEVO.Common.Win.IO.Directory;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Utility.Helper;
+using Directory = VELTATIA.TRS.Common.Win.IO.Directory;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Win.Base;
+using VELTATIA.TRS.Common.Win.Base;
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.ImportEngine
 {

@@ -6,15 +6,15 @@ using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 using log4net;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using System.ServiceModel;
 using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Interface;
-using VELTATIA.DRALEVO.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.DRALEVO.WCF.DMS.Utilities;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.DMS.Cache.Interface;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.Common.Configuration;
+using VELTATIA.TRS.Common.Configuration;
 using System.ServiceModel.Configuration;
 using log4net;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Contract;
 using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Interface;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base

@@ -1,7 +1,7 @@
-using VELTATIA.DRALEVO.Common.Logging.LogEntry;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.WCF.DMS.Contract;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Interface;

@@ -5,7 +5,7 @@ using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
 {

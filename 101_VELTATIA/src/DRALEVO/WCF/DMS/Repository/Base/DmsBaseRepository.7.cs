@@ -1,6 +1,6 @@
 using log4net;
-using VELTATIA.DRALEVO.Common.Logging.LogEntry;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.DRALEVO.DMS.Cache.Interface;
 using VELTATIA.DRALEVO.WCF.DMS.Contract;
 using VELTATIA.DRALEVO.WCF.DMS.Domain;

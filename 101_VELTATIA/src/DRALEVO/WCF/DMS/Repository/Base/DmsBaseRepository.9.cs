@@ -5,7 +5,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
     using System.IO;
     using System.ServiceModel;
 
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Logging.Timer;
     using VELTATIA.DRALEVO.WCF.DMS.Contract;
     using VELTATIA.DRALEVO.WCF.DMS.Domain;
     using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;

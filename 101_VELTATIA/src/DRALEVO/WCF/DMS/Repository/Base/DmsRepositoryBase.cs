@@ -4,11 +4,11 @@ using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
 using log4net;
 using System;
 using System.Reflection;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using System.ServiceModel;
 using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Interface;
 using Unity;
 
 namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base

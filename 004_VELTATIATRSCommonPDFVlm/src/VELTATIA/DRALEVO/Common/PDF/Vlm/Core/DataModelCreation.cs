@@ -12,11 +12,11 @@ using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Core.Logic.Base;
 using VELTATIA.DRALEVO.Common.Core.Logic.Vlm;
-using VELTATIA.DRALEVO.Common.Security.Base;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Base;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.DRALEVO.Common.PDF.Logic.Transfer;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.PDF.Vlm.Models;
 namespace VELTATIA.DRALEVO.Common.PDF.Vlm.Core
 {

@@ -6,7 +6,7 @@ using System.Configuration;
 using System.Linq;
 using System.Reflection;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Model;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Agents;
@@ -187,7 +187,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
                 // with the container only, so disposing it removes nothing.
                 if (xmlDocuments == null || xmlDocuments.Any(document => document == null))
                 {
-                    return new VELTATIA.DRALEVO.Common.Utility.Misc.Disposable(DelegateHelperWithEntityContainer(EntityContainer).UnloadSubmission);
+                    return new VELTATIA.TRS.Common.Utility.Misc.Disposable(DelegateHelperWithEntityContainer(EntityContainer).UnloadSubmission);
                 }
                 // The first document's last write time stands for the whole submission.
                 // UpdateChecksum compares file times against it.
@@ -208,7 +208,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
                 }
                 // Disposing this removes the submission row and the file rows its leaves
                 // reference.
-                return new VELTATIA.DRALEVO.Common.Utility.Misc.Disposable(DelegateHelperWith2Params(EntityContainer, submissionRow).UnloadSubmission);
+                return new VELTATIA.TRS.Common.Utility.Misc.Disposable(DelegateHelperWith2Params(EntityContainer, submissionRow).UnloadSubmission);
             }
             catch (Exception exception)
             {

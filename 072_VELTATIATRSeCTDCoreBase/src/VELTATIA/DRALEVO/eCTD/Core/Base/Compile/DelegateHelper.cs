@@ -359,7 +359,7 @@ namespace VELTATIA.DRALEVO.eCTD.Core.Base.Compile
 
             // target file info
             ContentType contentType = _rendition == null
-                ? _target.Volume.GetContentType(VELTATIA.DRALEVO.Common.Win.IO.Path.GetExtension(this.leaf.FullHRef))
+                ? _target.Volume.GetContentType(VELTATIA.TRS.Common.Win.IO.Path.GetExtension(this.leaf.FullHRef))
                 : _rendition.ContentType;
 
             var creationTime = _rendition == null ? _target.CreationTime : _rendition.CreationTime;

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Security;
 using System.Xml;
 using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Compile;

@@ -15,7 +15,7 @@ using Unity;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Agents;
 using VELTATIA.DRALEVO.eCTD.Core.Base.Xml;
 using VELTATIA.DRALEVO.eCTD.Core.Interface;
@@ -25,15 +25,15 @@ using VELTATIA.DRALEVO.eCTD.Core.Interface.Import;
 using VELTATIA.DRALEVO.eCTD.Core.Interface.Xml;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 
 using VELTATIA.DRALEVO.WCF.DMS.Domain;
 using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.DRALEVO.WCF.DMS.Utilities;
 using System.Threading.Tasks;
 using System.Linq;
-using VELTATIA.DRALEVO.Cache;
+using VELTATIA.TRS.Cache;
 
 using System.Threading;
 

@@ -1,6 +1,6 @@
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.eCTD.ICH.Base.Interface.Enum;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.Reflection;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Contract;
 using VELTATIA.DRALEVO.WCF.DB.Interface;

@@ -4,8 +4,8 @@ using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.WCF.DB.Contract;
 using VELTATIA.DRALEVO.WCF.DB.Interface;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging;
 
 namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 {

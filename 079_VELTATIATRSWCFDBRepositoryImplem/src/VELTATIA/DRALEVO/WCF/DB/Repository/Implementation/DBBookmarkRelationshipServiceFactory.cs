@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging;
 using VELTATIA.DRALEVO.WCF.DB.Contract;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 

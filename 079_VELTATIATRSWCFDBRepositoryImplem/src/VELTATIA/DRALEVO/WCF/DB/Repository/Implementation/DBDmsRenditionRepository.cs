@@ -1,6 +1,6 @@
-using VELTATIA.DRALEVO.Cache;
+using VELTATIA.TRS.Cache;
 using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 using System;
 using System.Data;

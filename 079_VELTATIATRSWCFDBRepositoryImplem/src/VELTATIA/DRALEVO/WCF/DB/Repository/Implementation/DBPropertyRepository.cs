@@ -7,7 +7,7 @@ using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
 namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 {
     using VELTATIA.DRALEVO.Common.Data.Domain;
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Logging.Timer;
     using log4net;
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using VELTATIA.DRALEVO.WCF.DB.Contract;
 using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using log4net;
 using System.Reflection;
 

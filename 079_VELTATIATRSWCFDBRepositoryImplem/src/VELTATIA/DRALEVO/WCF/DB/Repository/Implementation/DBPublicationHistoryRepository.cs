@@ -8,7 +8,7 @@ using log4net;
 namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
 {
     using VELTATIA.DRALEVO.Common.Data.Domain;
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Logging.Timer;
 
     /// <summary>
     /// AddNew, Delete and the two history queries each open their own channel, time the call, and

@@ -9,7 +9,7 @@ using System.Globalization;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
+namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 {
 	/// <summary>

@@ -2,7 +2,7 @@ using System.Data;
 
 
 
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
+namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 {
 	/// <summary>

@@ -5,8 +5,8 @@ using System.Xml;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using Unity;
 

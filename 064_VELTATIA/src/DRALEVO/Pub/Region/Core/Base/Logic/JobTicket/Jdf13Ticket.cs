@@ -6,8 +6,8 @@ using System.IO;
 using System.Reflection;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Win.Base;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.DRALEVO.Job.Logic;
 using VELTATIA.DRALEVO.Job.Interface;
 

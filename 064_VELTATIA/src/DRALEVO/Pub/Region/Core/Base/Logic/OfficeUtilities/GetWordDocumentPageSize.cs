@@ -1,6 +1,6 @@
 using System;
-using VELTATIA.DRALEVO.Common.Office.Interface;
-using VELTATIA.DRALEVO.Common.Office.Interface.Word;
+using VELTATIA.TRS.Common.Office.Interface;
+using VELTATIA.TRS.Common.Office.Interface.Word;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OfficeUtilities
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
-using VELTATIA.DRALEVO.Common.Win.Base;
+using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.DRALEVO.Common.FirstDoc.Services;
 using Unity;
 

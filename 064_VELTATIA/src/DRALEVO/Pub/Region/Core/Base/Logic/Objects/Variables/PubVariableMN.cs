@@ -4,7 +4,7 @@ using System.Reflection;
 using VELTATIA.DRALEVO.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using log4net;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables

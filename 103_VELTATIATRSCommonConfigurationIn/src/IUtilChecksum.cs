@@ -1,0 +1,9 @@
+namespace VELTATIA.TRS.Common.Configuration.Interface
+{
+    public interface IUtilChecksum
+    {
+        string FileName { get; set; }
+
+        string Checksum { get; set; }
+    }
+}

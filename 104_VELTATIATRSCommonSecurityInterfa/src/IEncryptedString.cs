@@ -1,0 +1,7 @@
+namespace VELTATIA.TRS.Common.Security.Interface
+{
+    public interface IEncryptedString
+    {
+        string Value { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VELTATIA.TRS.Common.Security.Interface
+{
+    public interface IGroup : ISecurityObject
+    {
+    }
+}

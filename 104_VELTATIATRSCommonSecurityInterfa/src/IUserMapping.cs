@@ -1,0 +1,26 @@
+using System.Collections;
+using VELTATIA.TRS.DB.WCF.Interface;
+
+namespace VELTATIA.TRS.Common.Security.Interface
+{
+    public interface IUserMapping
+    {
+        long ID { get; set; }
+
+        VelvovoUsermapping DataModel { get; set; }
+
+        IUser User { get; set; }
+
+        IEncodeString UserPassword { get; set; }
+
+        IUserMapping CreateUserMapping();
+
+        CollectionBase GetUserMappingList(IUser user);
+
+        void InsertDb();
+
+        void UpdateDb();
+
+        void DeleteDb();
+    }
+}

@@ -1,0 +1,15 @@
+namespace VELTATIA.TRS.Common.Security.Interface
+{
+    /// <summary>
+    /// How a user signs on: a product account, a Windows domain account, an LDAP account, single
+    /// sign-on, or a content publisher.
+    /// </summary>
+    public enum UserType
+    {
+        Trs,
+        Domain,
+        LDAP,
+        SSO,
+        ContentPublisher
+    }
+}

@@ -1,0 +1,7 @@
+namespace VELTATIA.TRS.Common.Win.Interface
+{
+    public interface IClientIchDtd
+    {
+        string IchDtdVersion { get; }
+    }
+}

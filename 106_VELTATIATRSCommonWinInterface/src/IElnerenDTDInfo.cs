@@ -1,0 +1,11 @@
+namespace VELTATIA.TRS.Common.Win.Interface
+{
+    public interface IElnerenDTDInfo
+    {
+        string ElnerenDTDVersion { get; }
+
+        string FullName { get; }
+
+        bool IsOutDateDtd { get; }
+    }
+}

@@ -1,0 +1,19 @@
+namespace VELTATIA.TRS.Common.Win.Interface
+{
+    public interface IRegionDTDInfo
+    {
+        string RegionName { get; }
+
+        string RegionDescription { get; }
+
+        string RegionDTDVersion { get; }
+
+        string FullName { get; }
+
+        string DTDSchemaChecksum { get; }
+
+        bool DefaultDTDRegion { get; }
+
+        bool IsOutdatedDTD { get; }
+    }
+}

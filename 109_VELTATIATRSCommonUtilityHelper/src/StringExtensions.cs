@@ -1,0 +1,23 @@
+namespace VELTATIA.TRS.Common.Utility.Helper
+{
+    /// <summary>
+    /// The string checks of <see cref="StringHelper"/> as extension methods.
+    /// </summary>
+    public static class StringExtensions
+    {
+        public static bool IsNullOrEmpty(this string value, bool ignoreWhiteSpace)
+        {
+            return StringHelper.IsNullOrEmpty(value, ignoreWhiteSpace);
+        }
+
+        public static bool IsBase64String(this string value)
+        {
+            return StringHelper.IsBase64String(value);
+        }
+
+        public static bool StringContain(this string value, string search)
+        {
+            return StringHelper.StringContain(value, search);
+        }
+    }
+}
