@@ -87,7 +87,7 @@ namespace VELTATIA.DRALEVO.WCF.DMS.Utilities
 				// write time can be set.
 				SetReadOnly(destFileName, false);
 				// The write time is stamped with now instead of keeping the copied file's time.
-				File.SetLastWriteTime(VELTATIA.TRS.Common.Win.IO.Convert.ToLongFileName(destFileName), DateTime.Now);
+				File.SetLastWriteTime(VELTATIA.DRALEVO.Common.Win.IO.Convert.ToLongFileName(destFileName), DateTime.Now);
 			}
 			catch (Exception ex)
 			{

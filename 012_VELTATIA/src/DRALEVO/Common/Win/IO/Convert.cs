@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.ComponentModel;
 
-namespace VELTATIA.TRS.Common.Win.IO
+namespace VELTATIA.DRALEVO.Common.Win.IO
 {
     public class Convert
     {

@@ -1,4 +1,5 @@
 using System;
+using Convert = VELTATIA.DRALEVO.Common.Win.IO.Convert;
 using System.IO;
 using System.Collections;
 using System.Runtime.InteropServices;

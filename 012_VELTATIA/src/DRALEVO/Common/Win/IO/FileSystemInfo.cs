@@ -1,4 +1,5 @@
 using System;
+using Convert = VELTATIA.DRALEVO.Common.Win.IO.Convert;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
