@@ -250,7 +250,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
 
 		/// </summary>
 
-		[FieldOffset(0)]
+		[FieldOffset(8)]
 
 		public byte[] b;
 
@@ -304,7 +304,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
 
 		/// </summary>
 
-		[FieldOffset(0)]
+		[FieldOffset(8)]
 
 		public byte[] b;
 

@@ -1,0 +1,53 @@
+using VELTATIA.TRS.Common.Win.IO;
+using Xunit;
+
+namespace Backend.Tests.Foundation
+{
+    public class PathTests
+    {
+        [Theory]
+        [InlineData("data/a", "b.txt", "data/a/b.txt")]
+        [InlineData("data/a/", "b.txt", "data/a/b.txt")]
+        [InlineData("/data/a", "/b.txt", "/data/a/b.txt")]
+        [InlineData("  ", "b.txt", "b.txt")]
+        [InlineData("data/a", "", "data/a")]
+        public void CombineJoinsWithOneSeparatorAndKeepsTheFirstPart(string path1, string path2, string expected)
+        {
+            Assert.Equal(expected, Path.Combine(path1, path2));
+        }
+
+        [Theory]
+        [InlineData("a/b/../c/./d", "a/c/d")]
+        [InlineData("a/b/", "a/b")]
+        [InlineData("a/..", ".")]
+        [InlineData("../../a", "../../a")]
+        [InlineData("http://host/a/../b", "http://host/b")]
+        [InlineData("", ".")]
+        public void ResolveRelativePathsFoldsDotSegments(string path, string expected)
+        {
+            Assert.Equal(expected, Path.ResolveRelativePaths(path));
+        }
+
+        [Theory]
+        [InlineData("a/./b/../c", "a/c")]
+        [InlineData("a/b/../", "a/")]
+        [InlineData("a/..", ".")]
+        public void CanonicalizeFoldsDotSegmentsAndKeepsATrailingSeparator(string path, string expected)
+        {
+            Assert.Equal(expected, Path.Canonicalize(path, true));
+        }
+
+        [Fact]
+        public void LongPathsAreSplitWithoutTheFrameworkLimit()
+        {
+            string folder = "root/" + new string('d', 300);
+            string path = folder + "/report.final.pdf";
+
+            Assert.Equal(".pdf", Path.GetExtension(path));
+            Assert.Equal("report.final.pdf", Path.GetFileName(path));
+            Assert.Equal("report.final", Path.GetFileNameWithoutExtension(path));
+            Assert.Equal(folder, Path.GetDirectoryName(path));
+            Assert.Equal(string.Empty, Path.GetExtension(folder + "/noext."));
+        }
+    }
+}
