@@ -15,7 +15,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
-using VELTATIA.TRS.eCTD.ICH.Base.Logic.Attribute;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml;
 using VELTATIA.TRS.WCF.DB.Objects.WCF;
 using VELTATIA.TRS.WCF.DB.Objects.WCF.Enums;
@@ -38,6 +37,9 @@ using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -1,15 +1,15 @@
 using System;
 using System.Collections;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Job.Interface;
 
 using log4net;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// 操作LOG 対象クラス

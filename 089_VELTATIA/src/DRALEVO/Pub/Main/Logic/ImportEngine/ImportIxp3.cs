@@ -2,13 +2,13 @@ using System;
 using System.IO;
 using System.Xml;
 using Unity;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
 using Directory = VELTATIA.TRS.Common.Win.IO.Directory;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.Pub.Main.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.ImportEngine
 {

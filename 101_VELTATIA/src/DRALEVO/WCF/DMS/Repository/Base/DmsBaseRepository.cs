@@ -8,9 +8,9 @@ using VELTATIA.TRS.Common.Configuration.Constant;
 using VELTATIA.TRS.Common.Configuration.SectionConfig;
 using VELTATIA.DRALEVO.Common.Core.Configuration;
 using VELTATIA.DRALEVO.Common.Core.Enum;
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Parameter;
-using VELTATIA.DRALEVO.Common.Data.Configuration;
+using VELTATIA.TRS.Common.Data.Configuration;
 using VELTATIA.TRS.Common.Exceptions;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Security.Cryptography;
@@ -23,11 +23,11 @@ using VELTATIA.TRS.Common.Utility.Helper.Exceptions.General;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Parameter;
-using VELTATIA.DRALEVO.DMS.Cache.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.Contract;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects;
+using VELTATIA.TRS.DMS.Cache.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using log4net;
 using System;
 using System.Collections;
@@ -40,14 +40,14 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Check;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Create;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Derive;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Execute;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Get;
-using VELTATIA.DRALEVO.WCF.DMS.Interface;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Modify;
-using VELTATIA.DRALEVO.WCF.DMS.ServiceObjects.Search;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Check;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Create;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Derive;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Execute;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Get;
+using VELTATIA.TRS.WCF.DMS.Interface;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Modify;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects.Search;
 using Convert = System.Convert;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security;
@@ -56,7 +56,7 @@ using Unity;
 using Unity;
 using File = System.IO.File;
 #endregion
-namespace VELTATIA.DRALEVO.WCF.DMS.Repository.Base
+namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
     public abstract partial class DmsBaseRepository<T> : IDmsRepository where T : DmsRepositoryFactory
     {
