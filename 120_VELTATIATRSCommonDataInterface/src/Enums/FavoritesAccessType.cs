@@ -3,9 +3,9 @@ using System;
 namespace VELTATIA.TRS.Common.Data.Interface.Enums
 {
     [Serializable]
-    public enum UserGroupType
+    public enum FavoritesAccessType
     {
-        User,
-        SecuType
+        Private,
+        Public
     }
 }
