@@ -63,7 +63,7 @@ namespace Backend.Tests.Db
         [Fact]
         public void QuestionMarkersBecomeNumberedParameters_ButNotInsideQuotes()
         {
-            var parameters = new List<DbParameter> { new NpgsqlParameter("Key", 1L), new NpgsqlParameter("Deleted", 0) };
+            var parameters = new List<DbParameter> { new NpgsqlParameter("Key", 1L), new NpgsqlParameter("Deleted", (object)0) };
             string sql = TrsDbCommand.ReplaceMarkers("select '?' from t where a = ? and b = ?", parameters);
             Assert.Equal("select '?' from t where a = @p1 and b = @p2", sql);
             Assert.Equal("p2", parameters[1].ParameterName);
