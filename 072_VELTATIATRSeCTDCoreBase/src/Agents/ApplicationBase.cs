@@ -12,10 +12,10 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Constants;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents

@@ -1,12 +1,12 @@
 using Unity;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.DB.WCF.Interface;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// AdminNodeGroup implementation

@@ -8,14 +8,14 @@ using System.Security.Principal;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Domain;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Security.Base;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Package.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.DRALEVO.Common.Win.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
@@ -24,11 +24,11 @@ using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;
 using VELTATIA.DRALEVO.Common.PDF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Win.IO;
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 using Unity;
-using Enums = VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.Commands
