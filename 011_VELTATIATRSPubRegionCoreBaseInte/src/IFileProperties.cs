@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using Common.Logging;
 
 using VELTATIA.TRS.Common.Web.Interface;

@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using log4net;
 using Unity;

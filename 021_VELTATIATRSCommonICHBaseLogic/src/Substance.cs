@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using Unity;
 

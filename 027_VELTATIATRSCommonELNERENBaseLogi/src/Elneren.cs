@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Linq;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic

@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Job.Logic.Automation;

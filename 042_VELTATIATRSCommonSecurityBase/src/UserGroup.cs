@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.At.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.DB.Interface.Tables;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;

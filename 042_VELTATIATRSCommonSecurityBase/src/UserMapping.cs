@@ -11,7 +11,6 @@ using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using Unity;
 using System.Data.SqlClient;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

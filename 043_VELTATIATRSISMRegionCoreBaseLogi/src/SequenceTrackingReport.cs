@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.ISM.Main.Interface;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 
 using TRSOBJ;
-using VELTATIA.TRS.DB.WCF.Interface;
 using Unity;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using System.Data;

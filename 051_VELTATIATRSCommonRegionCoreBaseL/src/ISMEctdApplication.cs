@@ -13,7 +13,6 @@ using PubPublicationCollection = VELTATIA.TRS.Common.Core.Logic.PubPublicationCo
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

@@ -9,7 +9,7 @@ using System.Data;
 using SysStringBuilder = System.Text.StringBuilder;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

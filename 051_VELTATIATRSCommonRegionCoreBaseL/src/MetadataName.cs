@@ -9,7 +9,7 @@ using VELTATIA.TRS.DB.Interface.Tables;
 using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

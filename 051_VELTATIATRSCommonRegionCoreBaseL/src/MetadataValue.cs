@@ -7,7 +7,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
     using VELTATIA.TRS.Common.Utility.Helper.Extensions;
     using Data.Domain;
-    using VELTATIA.TRS.DB.WCF.Interface;
+    using VELTATIA.TRS.Common.Data.Interface;
     using DB.Interface.Tables;
     using VELTATIA.TRS.WCF.DB.Interface;
     using Common.Region.Core.Base.Interface;

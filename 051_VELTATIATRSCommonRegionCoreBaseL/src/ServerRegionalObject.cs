@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;
 

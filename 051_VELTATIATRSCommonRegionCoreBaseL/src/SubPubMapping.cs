@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;

@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using log4net;
 using Unity;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

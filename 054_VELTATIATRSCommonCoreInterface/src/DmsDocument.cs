@@ -4,7 +4,6 @@ using System.Xml;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.Common.Core.Interface

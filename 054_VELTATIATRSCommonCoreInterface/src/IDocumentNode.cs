@@ -1,5 +1,4 @@
 using System;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Interface
 {

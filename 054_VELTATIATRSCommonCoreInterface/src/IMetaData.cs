@@ -5,7 +5,6 @@ using System.Xml;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Interface
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 
 namespace VELTATIA.TRS.Common.Core.Interface

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Interface

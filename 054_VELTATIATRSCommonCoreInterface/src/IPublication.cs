@@ -2,7 +2,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using System;
 using System.Collections;
 

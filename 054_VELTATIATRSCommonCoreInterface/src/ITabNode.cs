@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using System;
 using System.Collections;
 

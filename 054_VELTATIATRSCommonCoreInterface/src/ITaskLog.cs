@@ -5,7 +5,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Job.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.Common.Core.Interface

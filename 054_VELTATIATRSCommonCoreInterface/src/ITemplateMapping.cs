@@ -1,7 +1,7 @@
 using System.Collections;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.Common.Core.Interface

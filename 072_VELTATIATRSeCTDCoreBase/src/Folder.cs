@@ -17,7 +17,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -8,7 +8,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
     using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
     using VELTATIA.TRS.Common.Utility.Helper;
-    using VELTATIA.TRS.DB.WCF.Interface;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.WCF.DMS.Domain;
     using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base;

@@ -19,7 +19,6 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Job.Logic.Automation;
 using VELTATIA.TRS.Job.Logic.Clustering;

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 

@@ -18,7 +18,6 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface

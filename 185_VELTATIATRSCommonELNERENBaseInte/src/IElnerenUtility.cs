@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Core.Interface.Models;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;

@@ -13,7 +13,7 @@ using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.ISM.Admin.Interface;
 
 using Unity;

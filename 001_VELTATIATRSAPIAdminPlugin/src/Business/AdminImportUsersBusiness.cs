@@ -19,7 +19,7 @@ using VELTATIA.TRS.Common.Core.Interface.Models;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using Unity;
 using Unity;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Logic;
 using VELTATIA.TRS.DB.Interface.Tables;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Localization;

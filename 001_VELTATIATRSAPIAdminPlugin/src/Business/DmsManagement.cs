@@ -14,7 +14,6 @@ using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 using VELTATIA.TRS.API.Admin.Plugin.Models;

@@ -46,7 +46,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Logic;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business;
 

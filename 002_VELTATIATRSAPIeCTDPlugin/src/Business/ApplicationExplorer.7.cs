@@ -23,7 +23,7 @@ using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Logic;

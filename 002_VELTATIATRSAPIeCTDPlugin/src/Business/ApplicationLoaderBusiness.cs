@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Enums;

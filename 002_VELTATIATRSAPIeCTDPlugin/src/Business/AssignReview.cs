@@ -18,7 +18,7 @@ using VELTATIA.TRS.DB.WCF.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using log4net;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using Unity;
 using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.Common.AuditTrail.Base;

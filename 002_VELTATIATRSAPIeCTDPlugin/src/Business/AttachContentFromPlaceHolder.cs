@@ -15,7 +15,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Enums;
 using VELTATIA.TRS.Common.AttributeMapping.Base.Domain;
 using VELTATIA.TRS.Common.PDF.Vlm;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -9,7 +9,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;

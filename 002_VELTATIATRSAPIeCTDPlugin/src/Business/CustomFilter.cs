@@ -15,7 +15,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Helper;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -25,7 +25,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.eCTD.ICH.Base.Logic;
     using VELTATIA.TRS.eCTD.Main.Logic;
     using VELTATIA.TRS.eCTD.ELNEREN.Base.Logic;
-    using VELTATIA.TRS.DB.WCF.Interface;
     using VELTATIA.TRS.Common.ICH.Package.Interface;
     using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
     using VELTATIA.TRS.Common.Security.Interface;

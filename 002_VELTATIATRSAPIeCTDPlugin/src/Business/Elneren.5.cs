@@ -15,7 +15,6 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;

@@ -35,7 +35,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Win.Interface.Exceptions.IO;
 using VELTATIA.TRS.Common.Win.Interface.Boxing;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Base.Configuration;

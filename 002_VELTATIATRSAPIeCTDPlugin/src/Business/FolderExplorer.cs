@@ -25,7 +25,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
 using System.Collections.Generic;
 
 

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;

@@ -1,6 +1,6 @@
 #region USING_DIRECTIVES
 
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 using System;
 using System.Collections.Generic;

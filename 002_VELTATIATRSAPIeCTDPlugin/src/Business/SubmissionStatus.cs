@@ -35,7 +35,6 @@ using VELTATIA.TRS.Common.Win.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic;
 using EctdObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

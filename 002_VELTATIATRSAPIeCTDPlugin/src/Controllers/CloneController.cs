@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Comparers;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Job.Interface;
 using log4net;
 using Microsoft.AspNetCore.Http;

@@ -3,7 +3,7 @@ using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.PDF.Vlm.Core;
 using VELTATIA.TRS.Common.PDF.Vlm.Helpers;
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using log4net;
 using System;

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
     using VELTATIA.TRS.Common.Core.Logic.Helper;
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.DB.Interface.Tables;
-    using VELTATIA.TRS.DB.WCF.Interface;
+    using VELTATIA.TRS.Common.Data.Interface;
     using VELTATIA.TRS.ISM.Report.Interface;
     using VELTATIA.TRS.ISM.Report.Interface.Models;
     using VELTATIA.TRS.WCF.DB.Objects;

@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Interface.Services;
 using VELTATIA.TRS.Common.Integration.Core;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using System;
 using System.Collections;

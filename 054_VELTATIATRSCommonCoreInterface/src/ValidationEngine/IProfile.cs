@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Interface.ValidationEngine
 {

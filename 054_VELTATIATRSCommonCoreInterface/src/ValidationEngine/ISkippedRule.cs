@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Interface.ValidationEngine
 {

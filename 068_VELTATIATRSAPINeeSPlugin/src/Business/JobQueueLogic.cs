@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.PDF.Vlm.Business;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Utility.Extension;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.DMS.Cache.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;

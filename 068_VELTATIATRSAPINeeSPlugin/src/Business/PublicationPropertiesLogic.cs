@@ -7,7 +7,7 @@ using System.Drawing.Text;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using System;
 using System.Collections.Generic;
 using JDFPrinterOptionDropDownType = VELTATIA.TRS.API.NeeS.Plugin.Models.PrinterOptionDropDownType;

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.PDF.Vlm;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DataQuery.Interface.Attributes;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Region.Framework.Logic.Objects.Variables.PdfDownload;
 using VELTATIA.TRS.Region.Framework.Logic.Objects.Variables.RenditionLibrary;

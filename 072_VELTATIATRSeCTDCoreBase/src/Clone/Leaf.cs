@@ -14,7 +14,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Clone;

@@ -32,7 +32,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
 using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;

@@ -7,7 +7,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Compile;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using VELTATIA.TRS.eCTD.Core.Interface;

@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Entities;
 using VELTATIA.TRS.Common.Logging.Interface.Entities;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;

@@ -21,7 +21,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Main.Base;
 using VELTATIA.TRS.eCTD.Main.Logic;

@@ -2,7 +2,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Pub.Main.Global.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;

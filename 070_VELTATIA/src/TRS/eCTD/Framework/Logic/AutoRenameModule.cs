@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;

@@ -1,7 +1,7 @@
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;

@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;

@@ -25,7 +25,6 @@ using System.Xml;
 using Typed = VELTATIA.TRS.Common.Configuration.Logic.Typed;
 using System.Security.Cryptography.X509Certificates;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.DMS.Domain;
 using System.IO.Compression;

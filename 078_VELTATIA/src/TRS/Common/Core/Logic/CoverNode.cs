@@ -5,7 +5,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 	using VELTATIA.TRS.Common.Core.Interface;
 	using VELTATIA.TRS.Common.Data.Domain;
 	using VELTATIA.TRS.Common.Data.Interface.Enums;
-	using VELTATIA.TRS.DB.WCF.Interface;
+	using VELTATIA.TRS.Common.Data.Interface;
 	using log4net;
     using global::Unity;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using Unity;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System.Linq;

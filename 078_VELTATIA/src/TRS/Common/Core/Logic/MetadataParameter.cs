@@ -1,5 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

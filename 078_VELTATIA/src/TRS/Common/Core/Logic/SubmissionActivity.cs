@@ -6,7 +6,6 @@ using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Data.Interface;

@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.Logging;
 using VELTATIA.TRS.Common.Logging.Timer;
 //***** Must add Project Reference ***** 
 
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;

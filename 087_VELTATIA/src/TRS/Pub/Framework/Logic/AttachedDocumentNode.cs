@@ -2,7 +2,6 @@ using log4net;
 using Unity;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface;

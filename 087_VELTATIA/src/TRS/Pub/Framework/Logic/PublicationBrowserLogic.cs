@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
     using VELTATIA.TRS.Common.PDF.Interface;
     using VELTATIA.TRS.Common.Region.Core.Base.Interface;
     using VELTATIA.TRS.Common.Utility.Helper;
-    using VELTATIA.TRS.DB.WCF.Interface;
+    using VELTATIA.TRS.Common.Data.Interface;
     using VELTATIA.TRS.Job.Interface;
     using VELTATIA.TRS.Job.Interface.Enums;
     using VELTATIA.TRS.Job.Logic;

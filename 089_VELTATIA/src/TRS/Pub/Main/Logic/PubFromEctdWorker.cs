@@ -28,7 +28,6 @@ using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.DB.Interface.Tables;
 
 using VELTATIA.TRS.Pub.Framework.Interface;

@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;

@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using Unity;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;

@@ -17,7 +17,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.DRALEVO.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;

@@ -16,7 +16,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic.Helper;
 using VELTATIA.TRS.Common.Region.Core.Base.Object.Metric;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Data.Domain.Object;
 using VELTATIA.TRS.Common.Region.Core.Base.Object.Base;

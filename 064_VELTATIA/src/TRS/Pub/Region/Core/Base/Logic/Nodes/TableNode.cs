@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Office.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables;
