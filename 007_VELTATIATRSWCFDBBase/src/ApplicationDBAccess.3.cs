@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Version.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
-using VELTATIA.TRS.WCF.DB.Interface.ConnectionPooling;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Npgsql;

@@ -10,7 +10,6 @@ using System.Data.OleDb;
 using System.Linq;
 using System.Reflection;
 
-using static VELTATIA.TRS.WCF.DB.Base.DBCommon;
 using DbProvider = VELTATIA.TRS.Common.Data.Interface.Enums.DbProvider;
 using VELTATIA.TRS.Common.Logging.Timer;
 

@@ -4,7 +4,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     using VELTATIA.TRS.Common.Core.Logic;
     using VELTATIA.TRS.Common.Core.Logic.Helper;
     using VELTATIA.TRS.Common.Data.Interface;
-    using VELTATIA.TRS.Common.DB.Interface;
     using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
     using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
     using VELTATIA.TRS.Common.Utility.Helper;

@@ -16,8 +16,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml;
-using VELTATIA.TRS.WCF.DB.Objects.WCF;
-using VELTATIA.TRS.WCF.DB.Objects.WCF.Enums;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

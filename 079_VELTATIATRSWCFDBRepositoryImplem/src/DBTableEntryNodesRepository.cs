@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Enum;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.TRS.WCF.DB.Repository.Interface.Cache;
 using System;
 using System.Data;
 using System.Data.SqlClient;

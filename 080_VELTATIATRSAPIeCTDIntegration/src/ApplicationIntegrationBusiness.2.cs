@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using VELTATIA.TRS.DB.WCF.BusinessObject;
-using VELTATIA.TRS.DB.WCF.DBContext;
 using VELTATIA.TRS.Common.Core.Interface;
 using System.Collections;
 using System.Collections.Generic;

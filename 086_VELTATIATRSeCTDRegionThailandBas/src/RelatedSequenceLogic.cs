@@ -2,7 +2,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using System;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.AuditTrail.Base;
-using VELTATIA.TRS.DB.WCF.Interface.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using Unity;
 

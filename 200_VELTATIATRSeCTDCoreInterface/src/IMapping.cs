@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.DB.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;

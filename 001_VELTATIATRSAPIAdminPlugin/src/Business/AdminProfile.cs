@@ -35,7 +35,7 @@ using VELTATIA.TRS.Common.Configuration.Helpers;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.API.Core.Services;
-using VELTATIA.TRS.DB.WCF.Objects;
+using VELTATIA.TRS.API.Core.Models;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

@@ -28,7 +28,6 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Security.Interface.Helper;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Common;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Helpers;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Helper;

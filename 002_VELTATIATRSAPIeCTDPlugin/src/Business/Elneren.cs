@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Core.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Database.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -28,7 +27,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Cache;
 using System.Linq.Expressions;
 using VELTATIA.TRS.WCF.DB.Objects;
-using VELTATIA.TRS.WCF.DB.WCFUtility;
 using VELTATIA.TRS.eCTD.Core.Base;
 using Common = VELTATIA.TRS.Common.Data.Domain;
 

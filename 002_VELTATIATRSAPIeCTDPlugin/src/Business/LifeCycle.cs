@@ -16,7 +16,6 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using System.Linq;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.API.eCTD.Integration.Business;
-using VELTATIA.TRS.Common.DB.Repository.Interface;
 using System.Collections;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

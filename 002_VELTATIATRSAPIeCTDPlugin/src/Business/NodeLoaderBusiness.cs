@@ -18,7 +18,6 @@ using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Interface.Infra;
 using VELTATIA.TRS.Job.Logic.Infra;
-using VELTATIA.TRS.WCF.DB.Interface.Repository;
 using VELTATIA.TRS.WCF.DMS.Domain.Rendering;
 using Newtonsoft.Json;
 using System;

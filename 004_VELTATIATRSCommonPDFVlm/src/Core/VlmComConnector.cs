@@ -30,7 +30,7 @@ using System.Xml;
 using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
-using VELTATIA.TRS.DB.WCF.Interface.Domain;
+using VELTATIA.DRALEVO.Common.PDF.Vlm.Core;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 {

@@ -30,7 +30,7 @@ using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.DB.WCF.Service;
+using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.DB.WCF.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;

@@ -19,7 +19,6 @@ using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
 using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.WCF.DB.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 using Microsoft.AspNetCore.SignalR;

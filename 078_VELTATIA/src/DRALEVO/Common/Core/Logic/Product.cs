@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Objects;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.DB.Object;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;

@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface.DataServices;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;

@@ -32,7 +32,6 @@ using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.IO;
-using VELTATIA.TRS.DB.WCF.Interface.WcfContracts;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.WcfContracts;
 using VELTATIA.TRS.Job.Logic;
