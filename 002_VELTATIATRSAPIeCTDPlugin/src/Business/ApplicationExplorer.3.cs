@@ -20,7 +20,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface.Domains;
 using VELTATIA.TRS.DMS.WCF.Domain;
 using VELTATIA.TRS.Job.Business;
 using VELTATIA.TRS.Job.DomainModels;

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using VELTATIA.TRS.API.Core.DI;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.DB.WCF.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using log4net;

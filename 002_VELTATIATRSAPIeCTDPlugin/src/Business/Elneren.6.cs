@@ -6,7 +6,6 @@ using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.eCTD.Integration;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Configuration.Logic;
-using VELTATIA.TRS.Common.Connection;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;

@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
-using VELTATIA.TRS.DB.WCF.Repository.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.Cache.Interface;

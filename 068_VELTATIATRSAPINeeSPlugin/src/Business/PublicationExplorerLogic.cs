@@ -7,7 +7,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
-using VELTATIA.TRS.DB.WCF.Repository.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Configuration.Interface;

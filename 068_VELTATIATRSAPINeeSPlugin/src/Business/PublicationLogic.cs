@@ -31,7 +31,6 @@ using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
-using VELTATIA.TRS.DB.WCF.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using Microsoft.AspNetCore.Http;
