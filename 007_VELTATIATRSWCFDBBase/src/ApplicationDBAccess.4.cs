@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
-using static VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 
 namespace VELTATIA.TRS.WCF.DB.Base
 {

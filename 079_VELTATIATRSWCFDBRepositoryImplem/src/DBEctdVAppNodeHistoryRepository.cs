@@ -2,7 +2,6 @@ using System.Data;
 using System.Reflection;
 using System;
 using Microsoft.Practices.Unity;
-using VELTATIA.TRS.Common.Caching;
 using VELTATIA.TRS.Common.Configuration;
 using log4net;
 using VELTATIA.TRS.Common.Logging.Timer;

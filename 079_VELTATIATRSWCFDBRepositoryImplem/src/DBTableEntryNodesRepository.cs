@@ -1,6 +1,5 @@
 using log4net;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Enum;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 

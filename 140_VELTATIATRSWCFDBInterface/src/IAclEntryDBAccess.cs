@@ -1,8 +1,5 @@
 using System;
-using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface

@@ -1,22 +1,10 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using System.Linq;
-using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Domain.Compare;
-using VELTATIA.TRS.Common.Data.Domain.FDA;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Version;
-using VELTATIA.TRS.Common.Security.Cryptography;
-using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Utility.Helpers;
-using VELTATIA.TRS.Common.Version.Interface;
-using VELTATIA.TRS.Common.Version.Logic;
-using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface

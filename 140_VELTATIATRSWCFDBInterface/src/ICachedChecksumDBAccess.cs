@@ -1,8 +1,4 @@
 using System;
-using System.Collections;
-using System.Data;
-using System.Linq;
-using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
 using DO = VELTATIA.TRS.Common.Data.Domain;
 

@@ -1,6 +1,4 @@
 using System;
-using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 

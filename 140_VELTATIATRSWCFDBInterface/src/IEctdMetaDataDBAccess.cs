@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface

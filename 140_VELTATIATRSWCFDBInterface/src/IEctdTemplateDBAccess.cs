@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Data;
-using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.WCF.DB.Objects;

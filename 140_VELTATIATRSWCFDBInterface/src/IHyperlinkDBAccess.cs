@@ -1,14 +1,9 @@
 using System;
 using System.Data;
-using System.Linq;
-using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Version;
 using VELTATIA.TRS.WCF.DB.Objects;
-using WCF.DB.Interface;
-using WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface
 {

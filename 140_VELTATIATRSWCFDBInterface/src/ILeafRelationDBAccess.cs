@@ -1,8 +1,5 @@
 using System;
-using System.Collections;
 using System.Data;
-using System.Linq;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.WCF.DB.Interface

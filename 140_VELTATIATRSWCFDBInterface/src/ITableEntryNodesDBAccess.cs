@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Linq;
-using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Interface;
 

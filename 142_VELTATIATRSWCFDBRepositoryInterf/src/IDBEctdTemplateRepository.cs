@@ -1,13 +1,7 @@
 using System;
 using System.Data;
-using System.Linq;
-using VELTATIA.TRS.Common.Caching;
-using VELTATIA.TRS.Common.Configuration;
-using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 

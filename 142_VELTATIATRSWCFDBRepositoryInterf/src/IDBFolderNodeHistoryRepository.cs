@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using VELTATIA.TRS.Common.Core;
-using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;

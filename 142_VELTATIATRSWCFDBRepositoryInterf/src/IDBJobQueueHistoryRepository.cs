@@ -1,7 +1,6 @@
 using System;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.WCF.DB.Interface;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Interface

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.WCF.DB.Interface;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Interface

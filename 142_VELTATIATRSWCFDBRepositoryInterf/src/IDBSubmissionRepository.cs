@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.WCF.DB.Interface;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Interface

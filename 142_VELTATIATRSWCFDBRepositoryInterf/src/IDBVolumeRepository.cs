@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Interface;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Interface

@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 
