@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.DB.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 

@@ -7,6 +7,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using Unity;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
