@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Domain;
 using log4net;
 using Newtonsoft.Json;
 using System;

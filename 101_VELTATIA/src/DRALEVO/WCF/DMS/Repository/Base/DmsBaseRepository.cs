@@ -40,14 +40,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.ServiceModel;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Check;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Create;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Derive;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Execute;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Get;
 using VELTATIA.TRS.WCF.DMS.Interface;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Modify;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Search;
 using Convert = System.Convert;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
 using VELTATIA.DRALEVO.Common.Security;
@@ -698,6 +691,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
         public virtual bool CanSupportBatchTask(string task, string targetFolder)
         {
             return false;
+        }
+
+        public virtual IDictionary<string, object> PerformBatchTask(string task, IDictionary<string, string> parameters)
+        {
+            throw new NotSupportedException("Batch task '" + task + "' is not supported by the driver " + DriverName);
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
+{
+    public enum CreatableStatus
+    {
+        Yes,
+        No,
+        Invalid
+    }
+}

@@ -1,0 +1,9 @@
+using Unity;
+
+namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
+{
+    public interface IDmsUnityRegistration
+    {
+        void FluentUnityRegistration(IUnityContainer container);
+    }
+}

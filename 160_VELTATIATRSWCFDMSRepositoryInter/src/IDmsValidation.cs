@@ -1,0 +1,9 @@
+using VELTATIA.TRS.WCF.DMS.Domain;
+
+namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
+{
+    public interface IDmsValidation
+    {
+        bool IsValidContentType(DmsContent sourceContent, string fileName, string contentType);
+    }
+}
