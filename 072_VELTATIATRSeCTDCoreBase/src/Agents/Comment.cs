@@ -1,12 +1,12 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Enum;
 using System;
 using System.Collections;
 using System.Linq;
 using Unity;
 using IComment = VELTATIA.TRS.eCTD.Core.Interface.Agents.IComment;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -1,9 +1,9 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Collection class for IAttributeMappings objects

@@ -1,17 +1,17 @@
 using System.Collections;
 using System.Data;
 using System;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Interface.Objects;
-using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.DB.Object;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Objects;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.DB.Object;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Product node stored as one explorer record. ID, Name and parent key are read and written

@@ -1,0 +1,14 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.PDF.Interface;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
+{
+    public interface IAnnotation
+    {
+        Interface.Pdf.IPage Page { get; }
+        VELTATIA.TRS.Common.PDF.Interface.IAnnotation Handle { get; }
+        string Text { get; }
+    }
+}
