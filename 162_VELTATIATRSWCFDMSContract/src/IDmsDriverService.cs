@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.WCF.DMS.Contract
         VoidResponse VersionCreatePDFRendition(DmsCredential credential, DmsVersion version);
 
         [OperationContract]
-        VoidResponse VersionCreateRendition(VersionCreateRenditionRequest request);
+        VoidMessageResponse VersionCreateRendition(VersionCreateRenditionRequest request);
 
         [OperationContract]
         DmsRenditionResponse VersionGetRendition(DmsCredential credential, DmsVersion version, ContentType contentType);
@@ -414,10 +414,10 @@ namespace VELTATIA.TRS.WCF.DMS.Contract
         VoidResponse FileCheckIn(DmsCredential credential, DmsFile file, NextVersion nextVersion);
 
         [OperationContract]
-        VoidResponse FileCheckInWithPath(FileCheckInWithPathRequest request);
+        VoidMessageResponse FileCheckInWithPath(FileCheckInWithPathRequest request);
 
         [OperationContract]
-        VoidResponse FileAddRendition(FileAddRenditionRequest request);
+        VoidMessageResponse FileAddRendition(FileAddRenditionRequest request);
 
         [OperationContract]
         SplitFullNameResponse SplitFullName(DmsCredential credential, string name);
@@ -588,7 +588,7 @@ namespace VELTATIA.TRS.WCF.DMS.Contract
         StringResponse VolumeGetRelation(DmsCredential credential, DmsVolume volume);
 
         [OperationContract]
-        DmsFolderResponse VolumeGetDmsFolders(DmsCredential credential, DmsVolume volume, string path);
+        ListDmsFolderResponse VolumeGetDmsFolders(DmsCredential credential, DmsVolume volume, string path);
 
         [OperationContract]
         VoidResponse VolumeDeleteWithCascade(DmsCredential credential, DmsVolume volume, DmsFolder dmsFolder, bool cascade);
