@@ -139,7 +139,7 @@ namespace VELTATIA.TRS.Job.Interface
         bool IncrementalClone { get; set; }
         bool BatchClone { get; set; }
         JobOptions[] BatchCloneJobs { get; set; }
-        List<TRS_Job_Interface.IJobOptions> BatchJobs { get; set; }
+        List<IJobOptions> BatchJobs { get; set; }
         bool SectionClone { get; set; }
         ArrayList ExclusiveLeaves { get; set; }
         string SectionCloneTempFileName { get; set; }
