@@ -18,7 +18,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Interface
 {
-    public interface IClientMefPackage
+    public interface IClientMefPackage : VELTATIA.TRS.Common.Package.Interface.IClientMefPackage
     {
         IRemoveApplicationDlgLogic RemoveApplication { get; set; }
         IPrimarySubmissionLogic EctdPrimarySubmissionLogic { get; set; }

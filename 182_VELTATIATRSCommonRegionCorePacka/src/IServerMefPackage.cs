@@ -16,7 +16,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Interface
 {
-    public interface IServerMefPackage
+    public interface IServerMefPackage : VELTATIA.TRS.Common.Package.Interface.IServerMefPackage
     {
         IServerRegionDtd EctdRegionDtd { get; set; }
         IXmlServices XmlServices { get; set; }

@@ -13,7 +13,7 @@ using VELTATIA.TRS.eCTD.Placeholder.Logic;
 
 namespace VELTATIA.TRS.Common.ICH.Package.Interface
 {
-    public interface IClientMefPackage
+    public interface IClientMefPackage : VELTATIA.TRS.Common.Package.Interface.IClientMefPackage
     {
         Func<IMetaDataService> MetaDataService { get; set; }
         eCTD.ICH.Base.Interface.IClientIchDtd EctdIchDtd { get; set; }

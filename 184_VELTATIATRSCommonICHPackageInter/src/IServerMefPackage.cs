@@ -14,7 +14,7 @@ using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Package.Interface
 {
-    public interface IServerMefPackage
+    public interface IServerMefPackage : VELTATIA.TRS.Common.Package.Interface.IServerMefPackage
     {
         IXmlServices XmlServices { get; set; }
         IServerIchDtd EctdIchDtd { get; set; }

@@ -9,7 +9,7 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
 {
-    public interface IClientMefPackage
+    public interface IClientMefPackage : VELTATIA.TRS.Common.Package.Interface.IClientMefPackage
     {
         IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
         ILeafObject LeafObject { get; set; }

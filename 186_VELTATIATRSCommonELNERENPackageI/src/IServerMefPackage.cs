@@ -10,7 +10,7 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
 {
-    public interface IServerMefPackage
+    public interface IServerMefPackage : VELTATIA.TRS.Common.Package.Interface.IServerMefPackage
     {
         IXmlServices XmlServices { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
