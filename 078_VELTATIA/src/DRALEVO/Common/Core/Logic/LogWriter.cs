@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Job.Interface;
+using VELTATIA.TRS.Job.Interface;
 
 using log4net;
 using Unity;

@@ -21,7 +21,7 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.DRALEVO.Pub.Framework.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;
-using VELTATIA.DRALEVO.Common.PDF.Interface;
+using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;

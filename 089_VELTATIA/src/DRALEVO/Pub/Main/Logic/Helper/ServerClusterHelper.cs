@@ -3,9 +3,9 @@ using System.Reflection;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.DRALEVO.Job.Interface.Enums;
-using VELTATIA.DRALEVO.Job.Logic;
-using VELTATIA.DRALEVO.Job.Logic.Clustering;
+using VELTATIA.TRS.Job.Interface.Enums;
+using VELTATIA.TRS.Job.Logic;
+using VELTATIA.TRS.Job.Logic.Clustering;
 
 namespace VELTATIA.DRALEVO.Pub.Main.Logic.Helper
 {

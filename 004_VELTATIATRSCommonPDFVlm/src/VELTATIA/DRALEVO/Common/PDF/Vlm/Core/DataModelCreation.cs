@@ -15,10 +15,10 @@ using VELTATIA.TRS.Common.Core.Logic.Vlm;
 using VELTATIA.DRALEVO.Common.Security.Base;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.Common.PDF.Logic.Transfer;
+using VELTATIA.TRS.Common.PDF.Logic.Transfer;
 using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.PDF.Vlm.Models;
-namespace VELTATIA.DRALEVO.Common.PDF.Vlm.Core
+using VELTATIA.TRS.Common.PDF.Vlm.Models;
+namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 {
     public class DataModelCreation : IDisposable
     {

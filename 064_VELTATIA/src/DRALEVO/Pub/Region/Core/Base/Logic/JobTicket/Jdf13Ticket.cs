@@ -8,8 +8,8 @@ using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
 using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.DRALEVO.Common.Win.Base;
-using VELTATIA.DRALEVO.Job.Logic;
-using VELTATIA.DRALEVO.Job.Interface;
+using VELTATIA.TRS.Job.Logic;
+using VELTATIA.TRS.Job.Interface;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.JobTicket
 {
@@ -49,7 +49,7 @@ InitializeJdfConfiguration();
 /// <param name="pageSizeX">Page Size X Dimension ( in mm)</param>
 /// <param name="pageSizeY">Page Size Y Dimension (in mm)</param>
 /// <param name="plex">Plex</param>
-public Jdf13Ticket(string jobName, Int32 pageSizeX, Int32 pageSizeY, PlexVersion plex, VELTATIA.DRALEVO.Job.Logic.JobQueue job)
+public Jdf13Ticket(string jobName, Int32 pageSizeX, Int32 pageSizeY, PlexVersion plex, VELTATIA.TRS.Job.Logic.JobQueue job)
 {
 // Configuration is loaded before the reset, so both are in place before any ticket is generated.
 InitializeJdfConfiguration();
@@ -534,7 +534,7 @@ ticketString = ticketString.Replace("a9a996e2-438f-433d-b53d-46e11af6dfc7", stri
 /// <param name="pageSizeY">Size of pages en mm</param>
 /// <param name="plex">Plex version</param>
 /// <returns>Resultant Boolean of region action</returns>
-public bool ResetJobTicket(string jobName, Int32 pageSizeX, Int32 pageSizeY, PlexVersion plex, String unit, VELTATIA.DRALEVO.Job.Interface.IJob job)
+public bool ResetJobTicket(string jobName, Int32 pageSizeX, Int32 pageSizeY, PlexVersion plex, String unit, VELTATIA.TRS.Job.Interface.IJob job)
 {
 _job = job;
 // The cover table is not cleared here, so covers carry over between resets, and the method always
