@@ -1,4 +1,4 @@
-using CRoaring;
+using RoaringBitmap = Roaring.Net.CRoaring.Roaring32Bitmap;
 using System;
 using System.Collections.Generic;
 
