@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Data;
 using System;
-using TRSOBJ;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

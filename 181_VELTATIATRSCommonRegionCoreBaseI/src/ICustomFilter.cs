@@ -2,7 +2,6 @@ using System.Collections;
 using System.Data;
 using System.Xml.Serialization;
 using System;
-using TRSOBJ;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -16,9 +16,9 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
     public interface IISMEctdTemplate
     {
         string Type { get; set; }
-        EctdTemplate DataModel { get; set; }
+        VELTATIA.TRS.Common.Data.Domain.EctdTemplate DataModel { get; set; }
         void Initialize();
-        EctdTemplate Data2Object(DataRow row);
+        VELTATIA.TRS.Common.Data.Domain.EctdTemplate Data2Object(DataRow row);
         IISMEctdTemplate GetRegionTemplateForSubmission(IEctdSubmission subm);
     }
 }

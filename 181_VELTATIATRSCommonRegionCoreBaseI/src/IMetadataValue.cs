@@ -1,6 +1,5 @@
-using Common.Region.Core.Base.Interface;
-using DB.Interface.Tables;
-using Data.Domain;
+using VELTATIA.TRS.DB.Interface.Tables;
+using VELTATIA.TRS.Common.Data.Domain;
 using System.Collections.Generic;
 using System.Collections;
 using System.Data;
