@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.Common.ICH.Package.Logic
         /// <summary>
         /// Virtual, so derived packages can override how the DTD implementation is supplied.
         /// </summary>
-        public virtual IServerIchDtd EctdIchDtd { get; set; }
+        public virtual VELTATIA.TRS.eCTD.ICH.Base.Interface.IServerIchDtd EctdIchDtd { get; set; }
 
         public virtual IIndication Indication { get; set; }
 

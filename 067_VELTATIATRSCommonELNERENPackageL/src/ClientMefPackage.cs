@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Logic
 
         public IDocViewDocument DocViewDocument { get; set; }
 
-        public virtual IClientElnerenDtd EctdElnerenDtd { get; set; }
+        public virtual VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.IClientElnerenDtd EctdElnerenDtd { get; set; }
 
         public IEctdTemplate EctdTemplate { get; set; }
 

@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.Common.ICH.Package.Interface
     public interface IServerMefPackage : VELTATIA.TRS.Common.Package.Interface.IServerMefPackage
     {
         IXmlServices XmlServices { get; set; }
-        IServerIchDtd EctdIchDtd { get; set; }
+        VELTATIA.TRS.eCTD.ICH.Base.Interface.IServerIchDtd EctdIchDtd { get; set; }
         IIndication Indication { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
         ILeafObject LeafObject { get; set; }

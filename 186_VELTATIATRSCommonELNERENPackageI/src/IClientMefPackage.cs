@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
         ILeafObject LeafObject { get; set; }
         IFolderObject FolderObject { get; set; }
         IDocViewDocument DocViewDocument { get; set; }
-        IClientElnerenDtd EctdElnerenDtd { get; set; }
+        VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.IClientElnerenDtd EctdElnerenDtd { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
     }
 }

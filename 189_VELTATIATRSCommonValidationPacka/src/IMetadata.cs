@@ -4,6 +4,8 @@ using VELTATIA.TRS.Common.Validation.Package.Logic;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
 
+using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+
 namespace VELTATIA.TRS.Common.Validation.Package.Interface
 {
     public interface IMetadata

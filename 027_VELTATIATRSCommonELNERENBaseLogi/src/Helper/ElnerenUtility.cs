@@ -17,6 +17,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using Unity;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper

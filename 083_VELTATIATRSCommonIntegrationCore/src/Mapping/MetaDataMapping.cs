@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.Common.Integration.Core.Mapping
             // the raw value.
             set => _cachingKey = "MetaDataMapping-" + value;
         }
-        protected readonly ObjectCache metaDataMappingCaching = MemoryCache.Default;
+        protected readonly System.Runtime.Caching.ObjectCache metaDataMappingCaching = MemoryCache.Default;
 
         public MetaDataMapping(string dtdName,string dtdVersion)
         {
