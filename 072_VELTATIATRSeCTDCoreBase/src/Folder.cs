@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
         protected readonly IXmlElement _element = null;
         protected string _name = null;
-        private Agents.INodeGroup _nodeGroup;
+        private Interface.Agents.INodeGroup _nodeGroup;
         private ISubmissionBase _submission = null;
         private IConfigurationSettings _settings = null;
         private IFolder _parent = null;
@@ -82,16 +82,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         public Func<NodeExtension> NodeExtensionObject { get; set; }
 
         [Dependency]
-        public Func<Agents.ILeaf> LeafObject { get; set; }
+        public Func<Interface.Agents.ILeaf> LeafObject { get; set; }
 
         [Dependency]
-        public Func<ISubmissionBase, ILeafObject, Agents.ILeaf> CreateLeaf2Params { get; set; }
+        public Func<ISubmissionBase, ILeafObject, Interface.Agents.ILeaf> CreateLeaf2Params { get; set; }
 
         [Dependency]
         public Func<IXmlElement, ILeafElement> CreateLeafElement { get; set; }
 
         [Dependency]
-        public Func<ISubmissionBase, VELTATIA.TRS.Common.Core.Interface.INodeGroup, Agents.INodeGroup> CreateAgentNodeGroup { get; set; }
+        public Func<ISubmissionBase, VELTATIA.TRS.Common.Core.Interface.INodeGroup, Interface.Agents.INodeGroup> CreateAgentNodeGroup { get; set; }
 
         [Dependency]
         public Func<ILeafObject> CreateLeafObjectInstance { get; set; }
@@ -132,7 +132,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         /// Created once from the handle's node group and cached, so later changes to
         /// Handle.NodeGroup are not seen.
         /// </summary>
-        public Agents.INodeGroup NodeGroup
+        public Interface.Agents.INodeGroup NodeGroup
         {
             get
             {
@@ -317,12 +317,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         /// Built afresh on each call. GetLeafNodes must return a LeafObjectCollection, otherwise
         /// the null from the "as" cast throws at list.Count.
         /// </summary>
-        public Agents.ILeaf[] Leaves
+        public Interface.Agents.ILeaf[] Leaves
         {
             get
             {
                 LeafObjectCollection list = Handle.GetLeafNodes() as LeafObjectCollection;
-                List<Agents.ILeaf> leaves = new List<Agents.ILeaf>(list.Count);
+                List<Interface.Agents.ILeaf> leaves = new List<Interface.Agents.ILeaf>(list.Count);
 
                 foreach (ILeafObject leaf in list)
                     leaves.Add(CreateLeaf2Params(_submission, leaf));
@@ -343,7 +343,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         /// <summary>
         /// The setter also caches the submission's settings, so a null submission throws here.
         /// </summary>
-        public Agents.ISubmissionBase Submission
+        public Interface.Agents.ISubmissionBase Submission
         {
             get { return _submission; }
             set

@@ -2,6 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

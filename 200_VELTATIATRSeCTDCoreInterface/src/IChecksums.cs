@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using VELTATIA.TRS.Common.Win.IO;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

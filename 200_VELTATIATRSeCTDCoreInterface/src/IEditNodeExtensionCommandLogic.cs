@@ -1,10 +1,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

@@ -6,11 +6,16 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.Base;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
@@ -23,16 +28,16 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
     public interface IFolder
     {
         IFolderObject Handle { get; set; }
-        Agents.INodeGroup NodeGroup { get; }
+        Interface.Agents.INodeGroup NodeGroup { get; }
         ILeafObject CreateLeaf(ILeafElement leaf, DocumentType targetDocumentType, NextVersion targetVersion);
         IFolder ParentFolder { get; }
         IFolder[] SubFolders { get; }
         VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup CreateNodeExtension(INodeExtension nodeExtension);
         VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup OpenNodeExtension(INodeExtension nodeExtension);
         string TemplateNodeId { get; }
-        Agents.ILeaf[] Leaves { get; }
+        Interface.Agents.ILeaf[] Leaves { get; }
         void CopyTo(IFolder folder, DocumentType targetDocumentType);
-        Agents.ISubmissionBase Submission { get; set; }
+        Interface.Agents.ISubmissionBase Submission { get; set; }
         string Title { get; }
         IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
         IFolder CreateInstance(IFolderObject rawFolder, ISubmissionBase submission);

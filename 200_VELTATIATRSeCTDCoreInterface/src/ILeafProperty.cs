@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

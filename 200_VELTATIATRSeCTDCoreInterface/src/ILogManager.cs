@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

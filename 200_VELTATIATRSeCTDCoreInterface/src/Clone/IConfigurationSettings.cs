@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Xml.Serialization;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;

@@ -4,13 +4,16 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile

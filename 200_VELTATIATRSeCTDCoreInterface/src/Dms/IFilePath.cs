@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms

@@ -3,6 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 

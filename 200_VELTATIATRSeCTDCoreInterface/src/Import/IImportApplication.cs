@@ -6,6 +6,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Entities;
 using VELTATIA.TRS.Common.Logging.Interface.Entities;
 using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

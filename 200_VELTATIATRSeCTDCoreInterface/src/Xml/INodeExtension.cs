@@ -4,19 +4,20 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Common;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
-    public interface INodeExtension : IFolder
+    public interface INodeExtension
     {
         bool IsRegional { get; }
         string Title { get; }

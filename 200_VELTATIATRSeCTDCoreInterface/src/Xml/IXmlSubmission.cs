@@ -8,6 +8,7 @@ using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Agent.Interface;

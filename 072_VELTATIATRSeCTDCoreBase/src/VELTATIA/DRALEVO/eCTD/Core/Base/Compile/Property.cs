@@ -11,6 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.Compile.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
