@@ -1,17 +1,17 @@
 using System;
 using System.Collections;
 using System.Data;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Data.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.DB.WCF.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
 using Unity;
-using VELTATIA.DRALEVO.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic.Vlm
+namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 {
     /// <summary>
     /// Bookmark attribute record whose values all live in DataModel; the properties below only

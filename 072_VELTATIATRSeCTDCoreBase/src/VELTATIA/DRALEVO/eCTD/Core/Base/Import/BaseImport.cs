@@ -12,9 +12,9 @@ using log4net;
 using Newtonsoft.Json.Linq;
 using Unity;
 
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
@@ -23,21 +23,21 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.DRALEVO.Common.Security.Interface;
 
-using VELTATIA.DRALEVO.WCF.DMS.Domain;
-using VELTATIA.DRALEVO.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.WCF.DMS.Utilities;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Threading.Tasks;
 using System.Linq;
 using VELTATIA.DRALEVO.Cache;
 
 using System.Threading;
 
-using ILeaf = VELTATIA.DRALEVO.Common.Core.Interface.ILeaf;
+using ILeaf = VELTATIA.TRS.Common.Core.Interface.ILeaf;
 using XmlDocument = System.Xml.XmlDocument;
 using XmlElement = System.Xml.XmlElement;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;

@@ -1,0 +1,13 @@
+using VELTATIA.TRS.Common.Configuration.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+
+namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
+{
+    public interface IServerRegionDtd : IServerRegion
+    {
+        ISchema[] ReadXmlSchema();
+        int GuidanceNumber { get; }
+        string DTDSchemaVersion { get; }
+        string RegionDTDVersion { get; }
+    }
+}
