@@ -9,6 +9,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Unity;
 using System.IO;
+using IImport = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IImport;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

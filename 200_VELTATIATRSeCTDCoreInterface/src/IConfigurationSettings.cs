@@ -26,6 +26,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
+    using IServerRegionDtd = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegionDtd;
+
     public interface IConfigurationSettings : IDisposable
     {
         Hashtable CachedPdfDocuments { get; }

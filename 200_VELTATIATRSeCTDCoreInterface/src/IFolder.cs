@@ -25,6 +25,9 @@ using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
+    using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
+    using ISchemaInfo = VELTATIA.TRS.Common.Core.Interface.ISchemaInfo;
+
     public interface IFolder
     {
         IFolderObject Handle { get; set; }

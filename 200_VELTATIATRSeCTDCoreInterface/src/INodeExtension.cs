@@ -63,6 +63,7 @@ using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
+    using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
     public interface INodeExtension : IFolder

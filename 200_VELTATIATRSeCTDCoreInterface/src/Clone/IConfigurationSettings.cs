@@ -13,6 +13,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
+    using IRegionalObject = VELTATIA.TRS.Common.Core.Interface.IRegionalObject;
+
     public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings
     {
         long ApplicationId { get; }

@@ -38,7 +38,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
     using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+    using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
     using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+    using IRegionalXmlDocument = VELTATIA.TRS.eCTD.Core.Interface.Xml.IRegionalXmlDocument;
 
     public interface IBaseCompiler : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
     {

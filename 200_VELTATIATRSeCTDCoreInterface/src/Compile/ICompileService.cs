@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
@@ -13,6 +13,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
 {
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.Model.IFile;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+    using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
 
     public interface ICompileService
     {

@@ -10,6 +10,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
+    using IServerRegionDtd = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegionDtd;
+
     public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings
     {
         bool SetFinalStatus { get; }

@@ -14,12 +14,14 @@ using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
     using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+    using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
 
     public interface ILeaf
     {
         ILeafElement LeafElement { get; }
         String FileName { get; }
         bool IsNodeExtension { get; }
+        bool CanConvertFromLeafElement { get; }
         IFolder Folder { get; }
         Boolean Validate(ILogger logger);
     }

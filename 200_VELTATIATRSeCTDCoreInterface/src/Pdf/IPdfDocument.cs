@@ -6,8 +6,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
-    using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
-
     public interface IPdfDocument
     {
         void Initialize();

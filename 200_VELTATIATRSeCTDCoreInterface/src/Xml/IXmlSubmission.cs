@@ -25,6 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+    using IServerRegionDtd = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegionDtd;
     using ISubmission = VELTATIA.TRS.Common.Core.Interface.ISubmission;
     using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
