@@ -16,5 +16,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string Dms { get; }
         DocumentType DocumentType { get; }
         int Inherit { get; }
+        IAttributeValueMappingCollection ValueMappings { get; }
     }
 }

@@ -9,6 +9,8 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Configuration;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.Win.IO;
@@ -52,5 +54,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         Common.Data.Interface.Enums.FolderType Type { get; }
         VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
         bool HasAttribute(string name);
+        ILeafElement SelectLeaf(string id);
+        void ReplaceLeaf(ILeafElement newLeaf, ILeafElement refLeaf);
+        void AppendLeaf(ILeafElement leaf);
     }
 }

@@ -31,5 +31,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string SystemId { get; }
         string DocumentTypeName { get; }
         Interface.ILogLevelCollection LogLevels { get; }
+        string InfoTypeName { get; }
     }
 }

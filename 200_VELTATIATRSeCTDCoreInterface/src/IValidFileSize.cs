@@ -1,10 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Xml.Serialization;
+using VELTATIA.DRALEVO.Common.Configuration.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     public interface IValidFileSize
     {
+        string ErrorLevel { get; set; }
     }
 }

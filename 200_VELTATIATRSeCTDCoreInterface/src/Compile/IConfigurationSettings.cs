@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -35,5 +36,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
         bool SupportLanguage { get; }
         bool SendEmailNotification { get; }
         void ResetDmsWorkingSubmissionDirectory();
+        string JobOptionCompiledPDFVersion { get; }
     }
 }

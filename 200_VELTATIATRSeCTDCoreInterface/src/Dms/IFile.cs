@@ -16,6 +16,7 @@ using VELTATIA.TRS.WCF.DMS.ServiceObjects.ServiceObjects;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using Path = System.IO.Path;
 
@@ -56,5 +57,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         string Name { get; }
         IList<DmsAttribute> Attributes { get; }
         IFilePath Path { get; }
+        ContentType RenewContentType();
+        long Id { get; }
     }
 }

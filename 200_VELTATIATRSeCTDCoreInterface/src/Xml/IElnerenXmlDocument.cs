@@ -11,9 +11,12 @@ using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
+    using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+
     public interface IElnerenXmlDocument : IXmlDocument
     {
         string Title { get; }
@@ -21,5 +24,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         IEnumerable<IXmlElement> Categories { get; }
         IEnumerable<IXmlElement> DocContents { get; }
         string FileName { get; }
+        ISchema Schema { get; }
+        void Validate();
+        ILeaf Leaf { get; }
+        ILogger Logger { get; set; }
     }
 }

@@ -33,5 +33,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool Contains(IFile file);
         bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion);
         string GetBackboneFile(IConfigurationSettings settings, string regionalName);
+        bool HasAdminNode { get; }
+        void ImportRegionalNode(global::System.Xml.XmlNode node);
     }
 }
