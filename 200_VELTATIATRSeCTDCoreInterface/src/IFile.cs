@@ -36,6 +36,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IFile Clone( ILeaf leaf, DocumentType targetDocumentType );
         IDmsRendition Handle { get; }
         TempFile CopyTo();
+        TempFile CopyTo(bool exists);
+        DmsRendition CopyTo(IDirectory directory, DocumentType targetDocumentType, NextVersion targetVersion);
+        DmsRendition CopyTo(IFilePath filePath, DocumentType targetDocumentType, NextVersion targetVersion);
+        DmsRendition CopyTo(IFile target, DocumentType targetDocumentType, NextVersion targetVersion);
         IDmsRendition CreateLink();
         void Delete();
         Common.Win.IO.FileInfo LocalCopy { get; }

@@ -23,11 +23,13 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
+    using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using ISchemaInfo = VELTATIA.TRS.Common.Core.Interface.ISchemaInfo;
 
     public interface IFolder
@@ -35,6 +37,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IFolderObject Handle { get; set; }
         Interface.Agents.INodeGroup NodeGroup { get; }
         ILeafObject CreateLeaf(ILeafElement leaf, DocumentType targetDocumentType, NextVersion targetVersion);
+        ILeafObject CreateLeaf(ILeafElement leaf, IDirectory submissionFolder, DocumentType targetDocumentType, NextVersion targetVersion);
         IFolder ParentFolder { get; }
         IFolder[] SubFolders { get; }
         VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup CreateNodeExtension(INodeExtension nodeExtension);
@@ -47,7 +50,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
         IFolder CreateInstance(IFolderObject rawFolder, ISubmissionBase submission);
         IFolderObject Select(IEnumerable<IFolderObject> folders, IFolderObject source, Interface.IConfigurationSettings settings);
+        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile);
         byte Match(IFolderObject folder, StringDictionary values, IConfigurationSettings settings);
+        byte Match(IConfigurationSettings settings, IFolderObject folder, IXmlElement element, bool compile);
+        byte Match(IFolderObject folder, IFolderObject source, IConfigurationSettings settings);
         IXmlElement XmlElement { get; }
         ISchemaInfo SchemaInfo { get; }
         string Name { get; }

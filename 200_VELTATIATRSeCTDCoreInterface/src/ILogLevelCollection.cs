@@ -11,5 +11,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
     public interface ILogLevelCollection
     {
         ErrorType SelectSingleLevel(string resource);
+        ErrorType SelectSingleLevel(string resource, int defaultLevel);
     }
 }

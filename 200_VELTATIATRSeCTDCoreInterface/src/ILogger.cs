@@ -20,6 +20,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         void Initialize(Type type);
         void Warn(string format, params object[] args);
         void Log(string format, params object[] args);
+        void Log(Exception exception, string format, params object[] args);
         ISubmissionBase GetEctdSubmission();
     }
 }

@@ -74,6 +74,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         INode Parent { get; }
         bool IsRegional { get; }
         ILeafObject CreateLeaf(ILeafElement leaf, DocumentType targetDocumentType, NextVersion targetVersion);
+        ILeafObject CreateLeaf(ILeafElement leaf, IDirectory submissionFolder, DocumentType targetDocumentType, NextVersion targetVersion);
         string GetMetadataValue(string name);
         IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
         VELTATIA.TRS.Common.Core.Interface.INodeGroup CreateNodeExtension(IFolderObject parentFolder, bool isNodeExtensionSubfolder, string title, string folderName, string param, double sortOrder = -1);

@@ -22,7 +22,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool IsCompatible( IProperty property );
         bool IsMandatory { get; }
         object GetValue(String name);
+        object GetValue(String name, Object defaultValue);
         void SetValue(String name, Object value);
+        void SetValue(String name, Object value, TypeCode typeCode);
         void Save();
     }
 }

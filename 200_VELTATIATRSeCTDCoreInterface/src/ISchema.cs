@@ -12,6 +12,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool Outdated { get; }
         Common.Configuration.Interface.IUtilChecksum[] UtilChecksums { get; }
         Interface.ISchema Open(global::System.Xml.XmlDocumentType documentType, string version);
+        Interface.ISchema Open(string name, string version);
         Interface.ISchema Create(Common.Core.Interface.IEctdTemplate template);
         string DtdVersion { get; }
         string RootNodeName { get; }

@@ -13,5 +13,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     {
         IMappingCollection Open(ITemplate template);
         string GetElementName(string templateNodeId);
+        IList<string> GetTemplateNodeId(string elementName);
     }
 }

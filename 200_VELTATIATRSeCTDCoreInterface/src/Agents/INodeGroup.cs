@@ -22,6 +22,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     {
         ITemplate Template { get; }
         INodeGroup Create(ISubmissionBase submission, CoreNodeGroup nodeGroup);
+        INodeGroup Create(ISubmissionBase submission);
         INodeGroup CreateNodeExtension(IFolder folder,INodeExtension nodeExtension);
         INodeGroup OpenNodeExtension(INodeExtension nodeExtension);
         bool IsNodeExtension { get; }

@@ -29,6 +29,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         long GetLeafObjectIdFromLeafId(string leafId);
         long GetLeafObjectIdFromLeafIdPreserveLeafID(string leafId);
         AgentInterface::ILeaf SelectSingleLeaf(string leafId);
+        AgentInterface::ILeaf SelectLeaf(string id);
         bool Validate(Interface::ILogger logger);
         string[] RelatedSequenceNumbers { get; }
         AgentInterface::ISubmissionBase Create(AgentInterface::IApplicationBase application, CommonCoreInterface::ISubmission submission, XmlInterface::IXmlSubmission xmlSubmission);

@@ -15,6 +15,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     public interface ITemplate : IDisposable
     {
         ITemplate Create(IConfigurationSettings settings, ISchema regional);
+        ITemplate Create(ISchema schema);
+        ITemplate Create(IConfigurationSettings settings, ISchema regional, IEctdTemplate template);
         IEctdTemplate Handle { get; }
         ITemplate NodeExtension { get; }
         string Type { get; }

@@ -25,5 +25,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Archive
     {
         ILogger Logger { get; }
         DmsAttributeInfo[] AddRange(IDictionary attributes1, DmsAttributeInfo[] attributes2);
+        DmsAttributeInfo[] AddRange(DmsAttributeInfo[] attributes1, DmsAttributeInfo[] attributes2);
     }
 }

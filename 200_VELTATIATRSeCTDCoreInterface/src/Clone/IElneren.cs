@@ -39,6 +39,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         Hashtable ConsolidateTo(ISubmission submission, ref Hashtable consolidatedLeafs, ref Dictionary<long, double> offsetSortOrderDic);
         bool ConsolidateToNodeExtension(ISubmission submission, ref Hashtable consolidatedLeafs, ref Dictionary<long, double> offsetSortOrderDic);
         IElneren CreateElneren(ISubmission submission, IFolderObject folder, Operation operation, double sortOrder = -1);
+        IElneren CreateElneren(ILeaf leaf);
         ILeaf Leaf { get; }
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);

@@ -43,6 +43,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);
         bool IsStandaloneLeaf(Common.Region.Core.Base.Logic.LeafObject leaf, ISubmission submission);
+        bool IsStandaloneLeaf(ILeafObject leaf, ISubmission submission);
         void CopyCommentsTo(ILeafObject target);
         void CloneFile(ILeaf target, DocumentType targetDocumentType);
         string Checksum { get; set; }

@@ -30,8 +30,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
-using XmlElement = System.Xml.XmlElement;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
 {
@@ -54,12 +52,12 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
         IDriver DriverService { get; }
         void CleanupNonCompiledLeaves(IXmlElement parent);
         XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace);
-        XmlElement[] SelectNodes(XmlElement element, INodeGroup nodeGroup);
         ILeafElement CreateLeafElement(IXmlDocument xmlDocument, ILeaf srcLeaf);
         string GetHRef(bool isRegional, ILeaf leaf);
         void SetLeafCompiled(ILeaf leaf);
         void Copy(ILeaf leaf, ILeafElement xmlLeafElement);
         DmsAttributeInfo[] AddRange(IDictionary attributes1, DmsAttributeInfo[] attributes2);
+        DmsAttributeInfo[] AddRange(DmsAttributeInfo[] attributes1, DmsAttributeInfo[] attributes2);
         void ImportAttributes(ILeaf leaf, DmsRendition rendition, IFile source);
         bool IsCompiled(string id);
         bool IsFinalized(string id);

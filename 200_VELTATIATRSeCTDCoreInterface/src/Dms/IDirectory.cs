@@ -21,10 +21,15 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
     {
         IDirectory Create(IConfigurationSettings settings, IDirectoryPath path);
         IDirectory Open(IConfigurationSettings settings, IDirectoryPath path, out Exception exception);
+        IDirectory Open(IConfigurationSettings settings, IDirectoryPath path);
+        IDirectory Open(string name);
+        IDirectory Open(string name, out Exception exception);
         bool Exist(IConfigurationSettings settings, IDirectoryPath path);
         DmsVersion OpenFile(string name, DocumentType documentType, VELTATIA.TRS.WCF.DMS.Domain.Label[] labels);
+        DmsVersion OpenFile(string path, DocumentType documentType, out Exception exception);
         void CopyFrom(VELTATIA.TRS.Common.Win.IO.FileInfo file, DocumentType targetDocumentType, NextVersion targetVersion);
         bool HasFile(IFilePath finding);
+        bool HasFile(string name, DocumentType documentType);
         ICollection GetFiles(string name);
         ICollection GetDirectories(string name);
         void Initialize(ISubmissionBase submission);

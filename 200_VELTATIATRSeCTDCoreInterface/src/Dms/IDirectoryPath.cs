@@ -14,6 +14,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
     {
         IDirectoryPath Create(string driver, string volume, string directory);
         IDirectoryPath Combine(global::System.String path);
+        IFilePath Combine(string path, bool isFile, DocumentType documentType, Label[] labels);
         string FullNameWithoutVolume { get; }
     }
 }

@@ -18,22 +18,37 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using Path = System.IO.Path;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+    using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
     public interface IFile : IFileSystem
     {
         IDmsRendition DmsRenditionService { get; }
         void Initialize();
+        void Initialize(ISubmissionBase submission);
         IFile Open(IConfigurationSettings settings, DmsFile dmsFile, ContentType contentType, Label[] labels);
+        IFile Open(IDirectory parent, DmsFile dmsFile, ContentType contentType, Label[] labels);
+        IFile Open(IConfigurationSettings settings, IFilePath path);
+        IFile Open(IConfigurationSettings settings, IFilePath path, ContentType contentType);
+        IFile Open(IConfigurationSettings settings, IFilePath path, out global::System.Exception exception);
+        IFile Open(IConfigurationSettings settings, IFilePath path, ContentType contentType, out global::System.Exception exception);
+        IFile Open(IConfigurationSettings settings, string driver, string objectId, string extension);
+        IFile Open(IConfigurationSettings settings, VELTATIA.TRS.eCTD.Core.Interface.IFile file);
+        IFile Open(IConfigurationSettings settings, ILeaf leaf);
         string Extension { get; }
         ContentType ContentType { get; }
         DmsFile Handle { get; }
         long Length { get; }
         TempFile CopyTo();
+        TempFile CopyTo(bool exists);
+        DmsRendition CopyTo(IDirectory directory, DocumentType targetDocumentType, NextVersion targetVersion);
+        DmsRendition CopyTo(IFilePath filePath, DocumentType targetDocumentType, NextVersion targetVersion);
+        DmsRendition CopyTo(IFile target, DocumentType targetDocumentType, NextVersion targetVersion);
         string ObjectName { get; }
         StreamWriter CreateText();
         DmsRendition CopyFrom(Common.Win.IO.FileInfo file, DocumentType targetDocumentType, NextVersion targetVersion);
@@ -45,6 +60,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         void Delete();
         IFilePath FilePath { get; }
         bool Exist(IConfigurationSettings settings, IFilePath path);
+        bool Exist(IConfigurationSettings settings, IFilePath path, bool ignoreVersionLabel);
         bool Exists { get; }
         Common.Win.IO.FileInfo LocalCopy { get; }
         bool IsPdf { get; }
@@ -54,6 +70,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         void Purge(bool forcibly);
         string ChronicleId { get; }
         DmsFile GetFile(DmsFile file, Label[] labels);
+        IFile GetFile(Label[] labels);
         string Name { get; }
         IList<DmsAttribute> Attributes { get; }
         IFilePath Path { get; }

@@ -32,12 +32,17 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
     public interface IVolume
     {
         IVolume Open(IConfigurationSettings settings, IPath path);
+        IVolume Open(IConfigurationSettings settings, string driverName, string objectId);
+        IVolume Open(IConfigurationSettings settings, DmsVolume dmsVolume);
         string UserName { get; }
         string Password { get; }
         void Login();
+        void Login(IPath path);
+        void Login(string objId);
         string Name { get; }
         bool IsFile(string objId);
         bool HasFile(string objId);
+        bool HasFile(string objId, bool statusOfFile);
         DmsFile GetFileFromObjectId(string objectId, Label[] labels);
         DmsFile GetFileFromChronicleId(string chronicleId, Label[] labels, string jobID = null);
         IDirectory CreateDirectory(IDirectoryPath path);

@@ -1,10 +1,17 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Enums
 {
     public enum GetDocumentResult
     {
+        Successed,
+        Failed,
+        Cancelled,
+        NotFound,
+        NoRendition,
+        ContentTypeMissing,
+        PermissionsError,
+        VersionError,
+        DmsObjectOrContentMissingError,
+        DmsRenditionRecordError,
+        UnKnown
     }
 }

@@ -1,10 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Enums
 {
     public enum XmlDocType
     {
+        Unknown,
+        Regional,
+        ConfigXml,
+        DefineXml,
+        ViewXL
     }
 }

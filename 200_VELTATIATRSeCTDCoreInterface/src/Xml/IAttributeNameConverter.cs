@@ -1,10 +1,7 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     public interface IAttributeNameConverter
     {
+        string ToString(AttributeName attributeName);
     }
 }

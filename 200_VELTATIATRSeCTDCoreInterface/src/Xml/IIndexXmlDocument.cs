@@ -28,6 +28,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         string Checksum { get; }
         void RemoveEmptyFolder();
         void MergeDuplicateNodes();
+        void MergeDuplicateNodes(string[] templateNodeIds, bool recur);
         bool Contains(IFile file);
     }
 }

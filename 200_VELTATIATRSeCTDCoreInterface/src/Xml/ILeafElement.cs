@@ -51,6 +51,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         string XlinkType { get; set; }
         string DmsFileObjectId { get; }
         bool Validate(IRegional regional, ILogger logger);
+        bool Validate(ILogger logger, ISubmissionBase submission);
         string RegionalName { get; }
         bool IsElneren { get; }
         string Version { get; }
@@ -82,6 +83,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool ReferenceValid { get; set; }
         Label[] Labels { get; }
         string GetModifiedFileIdPath(IApplicationBase application);
+        string GetModifiedFileIdPath(IApplicationBase application, string folderNodeTemplateId = "");
         ISubmission GetModifiedSubmission(IApplicationBase application);
         VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile DmsFile { get; set; }
         VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile OpenDmsFile();

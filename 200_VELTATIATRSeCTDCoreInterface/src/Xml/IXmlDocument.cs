@@ -41,6 +41,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         void Initialize();
         void Load();
         string GetBackboneFile(IConfigurationSettings settings);
+        string GetBackboneFile(IConfigurationSettings settings, string defaultValue);
         XmlNode FindDuplicatedXmlNode(XmlNode newNode, bool compareAttribute = false);
         IXmlFolder GetFolder(IXmlElement element);
         IXmlElement SelectElement(IFolder folder, bool compile);

@@ -1,10 +1,66 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Xml;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
+    using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+    using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+
+    /// <summary>
+    /// An element of a backbone XML document, seen through its document, its template and the DMS.
+    /// </summary>
     public interface IXmlElement
     {
+        global::System.Xml.XmlElement Handle { get; }
+        IXmlDocument Document { get; }
+        global::System.Xml.XmlDocument OwnerDocument { get; }
+        IConfigurationSettings Settings { get; }
+        string Name { get; }
+        int Index { get; }
+        XmlAttributeCollection Attributes { get; }
+        XmlNodeList ChildNodes { get; }
+        IEnumerable<IXmlElement> ChildElements { get; }
+        IXmlElement ParentElement { get; }
+        IXmlElement NextSibling { get; }
+        IXmlElement ParentFolder { get; }
+        bool IsFolder { get; }
+        bool IsRegional { get; }
+        string RegionName { get; }
+        string LeafPath { get; }
+        string[] Aliases { get; }
+        string TemplateNodeId { get; }
+        bool HasTemplateNodeId(string templateNodeId);
+        bool HasNodeType { get; }
+        bool IsTemplateHolder { get; }
+        IEnumerable<XmlAttribute> RecursiveAttribute { get; }
+        Operation Operation { get; set; }
+        string Checksum { get; set; }
+        string ChecksumType { get; set; }
+        DocumentType DmsDocumentType { get; }
+        IFile OpenDmsFile();
+        string GetAttribute(string name);
+        void SetAttribute(string name, string value);
+        bool HasAttribute(string name);
+        void RemoveAttribute(string name);
+        XmlAttribute GetAttributeNode(string name);
+        string GetAttribute(AttributeName name);
+        void SetAttribute(AttributeName name, string value);
+        bool HasAttribute(AttributeName name);
+        XmlAttribute GetAttributeNode(AttributeName name);
+        string GetTextValue(string name);
+        XmlNodeList SelectNodes(string xpath);
+        IEnumerable<IXmlElement> SelectElements(string xpath);
+        IXmlElement SelectSingleElement(string xpath);
+        IEnumerable<IXmlElement> SelectNodeExtensions(string title);
+        IXmlElement AppendChild(IXmlElement newChild);
+        IXmlElement PrependChild(IXmlElement newChild);
+        IXmlElement InsertAfter(IXmlElement newChild, IXmlElement refChild);
+        IXmlElement InsertBefore(IXmlElement newChild, IXmlElement refChild);
+        IXmlElement RemoveChild(IXmlElement oldChild);
+        IXmlElement ReplaceChild(IXmlElement newChild, IXmlElement oldChild);
+        void RemoveEmptyFolder();
     }
 }
