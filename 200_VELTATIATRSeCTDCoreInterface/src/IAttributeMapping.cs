@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
@@ -16,6 +15,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string Dms { get; }
         DocumentType DocumentType { get; }
         int Inherit { get; }
-        IAttributeValueMappingCollection ValueMappings { get; }
     }
 }

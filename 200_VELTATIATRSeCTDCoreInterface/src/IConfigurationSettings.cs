@@ -1,16 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Xml.Serialization;
 using Newtonsoft.Json;
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -23,17 +19,13 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Clone;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    using IRegionalObject = VELTATIA.TRS.Common.Core.Interface.IRegionalObject;
     using IServerRegionDtd = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegionDtd;
 
     public interface IConfigurationSettings : IDisposable
@@ -85,8 +77,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool IsCompileHtmlFile { get; set; }
         Dictionary<string, string> LanguageCodes { get; set; }
         string R022IndexName { get; set; }
-        byte FolderGetMatchScore(IFolderObject folder, StringDictionary values);
-        bool FullPermissions { get; }
-        IRegionalObject GetRegionalObject(long applicationId);
     }
 }

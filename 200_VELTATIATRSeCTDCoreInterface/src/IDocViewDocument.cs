@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
-using System.Net;
 using System.Text;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -25,6 +23,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         DmsFile DmsFile { get; set; }
         VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, ref string sTarget);
         string GetCompiledPath(ILeafObject leaf);
-        void ProcessForXmlLeaves(ILeafObject leaf, string sessionFolder, ref string sTarget);
     }
 }

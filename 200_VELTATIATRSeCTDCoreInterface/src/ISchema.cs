@@ -32,6 +32,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string SystemId { get; }
         string DocumentTypeName { get; }
         Interface.ILogLevelCollection LogLevels { get; }
-        string InfoTypeName { get; }
     }
 }

@@ -1,10 +1,15 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    public interface ISchemaService
+    /// <summary>
+    /// Finds the schemas of one DTD package and opens them as eCTD schemas.
+    /// </summary>
+    public interface ISchemaService : IDisposable
     {
+        VELTATIA.TRS.Common.Configuration.Interface.ISchema GetXmlSchema(string type, string version);
+        string GetAbsolutePathFromRelativePath(string relativePath);
+        ISchema CreateInstance(string type, string version);
+        ISchema CreateInstance(global::System.Xml.XmlDocumentType documentType, string version);
     }
 }

@@ -1,10 +1,11 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    public interface ISummaryNodeList
+    /// <summary>
+    /// The child nodes of a summary node.
+    /// </summary>
+    public interface ISummaryNodeList : IList<ISummaryNode>
     {
     }
 }

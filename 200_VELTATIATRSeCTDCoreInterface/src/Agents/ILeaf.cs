@@ -1,14 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Domain.Dms;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
@@ -22,8 +20,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
@@ -66,7 +62,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         bool IsFinalized { get; }
         string InfoType { get; }
         void InitializeData(ISubmissionBase submission, ILeafObject leaf);
-        bool IsRegional { get; }
-        LeafType LeafType { get; }
     }
 }

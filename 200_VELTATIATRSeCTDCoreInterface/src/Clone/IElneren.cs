@@ -1,13 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Xml;
-using VELTATIA.TRS.Common.AuditTrail.Base;
-using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
@@ -19,18 +14,10 @@ using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
-using VELTATIA.TRS.WCF.DB.Interface;
-using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
-using IElneren = VELTATIA.TRS.eCTD.Core.Interface.Clone.IElneren;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
-using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
-    using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
-
     public interface IElneren
     {
         IConfigurationSettings ConfigurationSettings { get; set; }
@@ -43,8 +30,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         ILeaf Leaf { get; }
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);
-        string StudyID { get; set; }
-        INodeGroup NodeGroup { get; set; }
-        ILeafObject StudyLeaf { get; set; }
     }
 }

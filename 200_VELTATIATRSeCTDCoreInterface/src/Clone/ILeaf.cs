@@ -1,22 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
-using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Search;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
-using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Domain.Dms;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
-using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -25,12 +18,6 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Import;
-using VELTATIA.TRS.eCTD.Core.Interface.Model;
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
-using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
@@ -42,20 +29,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         ILeaf CreateLeaf(ISubmission submission, IFolderObject folder, Operation operation, bool isUpdateHref = false, Dictionary<string, string> languageCodes=null);
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);
-        bool IsStandaloneLeaf(Common.Region.Core.Base.Logic.LeafObject leaf, ISubmission submission);
-        bool IsStandaloneLeaf(ILeafObject leaf, ISubmission submission);
-        void CopyCommentsTo(ILeafObject target);
-        void CloneFile(ILeaf target, DocumentType targetDocumentType);
-        string Checksum { get; set; }
-        string HRef { get; set; }
-        Operation Operation { get; set; }
-        ISubmissionBase Submission { get; }
-        double SortOrder { get; }
-        LeafType LeafType { get; }
-        ILeafObject Handle { get; }
-        bool ReferenceValid { get; set; }
-        void InitializeData(ISubmissionBase submission, ILeafObject leaf);
-        void Save();
-        void SetReference(ILeaf target);
     }
 }

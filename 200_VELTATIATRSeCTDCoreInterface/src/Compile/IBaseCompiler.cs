@@ -19,7 +19,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.WCF.DMS.Domain.Enums;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -27,9 +26,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -15,7 +14,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
 {
@@ -36,6 +34,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
         bool SupportLanguage { get; }
         bool SendEmailNotification { get; }
         void ResetDmsWorkingSubmissionDirectory();
-        string JobOptionCompiledPDFVersion { get; }
     }
 }

@@ -12,13 +12,9 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.ServiceObjects;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Model;
-using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using Path = System.IO.Path;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
@@ -74,7 +70,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         string Name { get; }
         IList<DmsAttribute> Attributes { get; }
         IFilePath Path { get; }
-        ContentType RenewContentType();
-        long Id { get; }
     }
 }

@@ -1,22 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.WCF.DMS.Repository;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.ServiceObjects;
-using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
@@ -34,6 +25,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         bool IsValid { get; }
         string ObjectId { get; }
         IVolume Volume { get; }
-        IList<DmsAttribute> Attributes { get; }
     }
 }

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Runtime.Caching;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -23,7 +21,6 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.TRS.eCTD.Core.Interface;
-using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
@@ -51,6 +48,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         ContentType GetContentType(string extension);
         string GetExtension(ContentType contentType);
         IDriver Driver { get; }
-        void RemoveFromCache(string objId);
     }
 }

@@ -25,7 +25,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using ILeaf = VELTATIA.TRS.Common.Core.Interface.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {

@@ -5,7 +5,6 @@ using System.Collections.Specialized;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using VELTATIA.TRS.Job.Interface.Options;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import

@@ -1,10 +1,10 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
-    public interface IElneren
+    /// <summary>
+    /// An ELNEREN leaf met while importing a backbone.
+    /// </summary>
+    public interface IElneren : ILeaf
     {
+        string InnerTitle { get; }
     }
 }

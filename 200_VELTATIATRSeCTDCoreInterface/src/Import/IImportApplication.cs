@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Entities;
-using VELTATIA.TRS.Common.Logging.Interface.Entities;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;

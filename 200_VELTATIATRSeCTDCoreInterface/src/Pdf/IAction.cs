@@ -1,10 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
+    /// <summary>
+    /// An action of a PDF bookmark or link.
+    /// </summary>
     public interface IAction
     {
+        bool IsValid { get; }
+        string SubType { get; }
+        string Destination { get; }
+        string Location { get; }
+        string FileSpec { get; }
+        bool HasNamedDest { get; }
     }
 }

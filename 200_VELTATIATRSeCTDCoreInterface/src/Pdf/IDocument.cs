@@ -1,10 +1,17 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
-    public interface IDocument
+    using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+
+    /// <summary>
+    /// A PDF document opened from the DMS.
+    /// </summary>
+    public interface IDocument : IDisposable
     {
+        VELTATIA.TRS.Common.PDF.Interface.IDocument Handle { get; }
+        int PageCount { get; }
+        IDocument Open(IConfigurationSettings settings, IFilePath path);
     }
 }

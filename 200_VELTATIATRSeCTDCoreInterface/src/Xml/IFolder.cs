@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Configuration;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

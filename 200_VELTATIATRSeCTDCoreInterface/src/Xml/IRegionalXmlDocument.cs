@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Schema;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Common;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -15,7 +14,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
-using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
@@ -34,7 +32,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion);
         bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion, bool defaultValue);
         string GetBackboneFile(IConfigurationSettings settings, string regionalName);
-        bool HasAdminNode { get; }
-        void ImportRegionalNode(global::System.Xml.XmlNode node);
     }
 }
