@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

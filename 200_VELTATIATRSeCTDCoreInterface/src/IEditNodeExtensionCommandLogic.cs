@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

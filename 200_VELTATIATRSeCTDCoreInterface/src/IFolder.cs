@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
@@ -20,6 +19,9 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

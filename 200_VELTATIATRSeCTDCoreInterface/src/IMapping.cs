@@ -5,12 +5,10 @@ using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.DB.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 

@@ -21,7 +21,6 @@ using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Ich.Package.Interface;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
@@ -36,6 +35,8 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

@@ -13,13 +13,14 @@ using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents

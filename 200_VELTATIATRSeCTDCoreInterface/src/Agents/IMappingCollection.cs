@@ -5,6 +5,7 @@ using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {

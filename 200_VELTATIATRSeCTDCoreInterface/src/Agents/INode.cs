@@ -8,6 +8,8 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {

@@ -6,6 +6,11 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
+using CoreNodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using IProperties = VELTATIA.TRS.eCTD.Core.Interface.Agents.IProperties;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {

@@ -13,8 +13,11 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
+using IElneren = VELTATIA.TRS.eCTD.Core.Interface.Clone.IElneren;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
+using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {

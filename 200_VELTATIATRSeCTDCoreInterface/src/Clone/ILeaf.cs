@@ -14,10 +14,11 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
+using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {

@@ -6,6 +6,7 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
+using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {

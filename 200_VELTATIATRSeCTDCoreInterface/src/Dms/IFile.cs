@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -15,6 +16,8 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using Path = System.IO.Path;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms

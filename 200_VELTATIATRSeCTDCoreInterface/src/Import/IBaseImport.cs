@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using System.Xml;
 using Newtonsoft.Json.Linq;
 using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.Common.Security.Interface;
 using VELTATIA.DRALEVO.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -25,6 +24,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using ILeaf = VELTATIA.TRS.Common.Core.Interface.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {

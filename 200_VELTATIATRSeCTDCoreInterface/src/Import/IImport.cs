@@ -11,6 +11,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import;
+using IElneren = VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import.IElneren;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {

@@ -1,17 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using VELTATIA.TRS.Common.PDF.Interface;
-using VELTATIA.TRS.Common.Utility.Helper;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
     public interface IPdfDocument
     {
         void Initialize();
         string FullName { get; }
-        IDocument Handle { get; }
-        Document Document { get; }
+        VELTATIA.TRS.Common.PDF.Interface.IDocument Handle { get; }
+        IDocument Document { get; }
         Interface.Dms.IFile DmsFile { get; }
     }
 }

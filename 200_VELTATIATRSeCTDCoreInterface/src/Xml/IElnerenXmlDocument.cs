@@ -11,6 +11,7 @@ using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

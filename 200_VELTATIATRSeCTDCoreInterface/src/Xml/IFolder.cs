@@ -7,6 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

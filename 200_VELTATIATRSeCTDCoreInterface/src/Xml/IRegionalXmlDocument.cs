@@ -14,6 +14,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

@@ -8,6 +8,12 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
+using IDirectoryPath = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectoryPath;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

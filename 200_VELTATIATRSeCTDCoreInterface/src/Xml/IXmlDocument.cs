@@ -17,6 +17,15 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
+using IXmlFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

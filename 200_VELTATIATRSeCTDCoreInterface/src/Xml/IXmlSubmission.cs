@@ -15,6 +15,10 @@ using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
+using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
