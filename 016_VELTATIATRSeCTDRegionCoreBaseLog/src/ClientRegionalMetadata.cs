@@ -20,7 +20,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.XML;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.OtherModel;
 using static System.Linq.Enumerable;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.eCTD.Core.Base.WebObjects.WebMetadataModel;
 using Unity;
 using System.ComponentModel.Design;
 

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.eCTD.Core.Base.Dto;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 {

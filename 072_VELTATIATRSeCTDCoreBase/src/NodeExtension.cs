@@ -75,6 +75,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
+using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

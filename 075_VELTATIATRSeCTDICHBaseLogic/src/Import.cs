@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Validation.Domain;
 using VELTATIA.TRS.Common.Validation.Logic;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
-using VELTATIA.TRS.eCTD.Core.Base.Manager.R0XX;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;

@@ -35,6 +35,7 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 

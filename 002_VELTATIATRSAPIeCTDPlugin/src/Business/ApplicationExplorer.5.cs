@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Base.Logic.FirstDoc;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.EctdStandards;
 using VELTATIA.TRS.EctdStandards.File;

@@ -13,7 +13,6 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.API.Core.Extensions;
 using System;
 using VELTATIA.TRS.Common.Security.Base;

@@ -38,8 +38,6 @@ using VELTATIA.TRS.Common.Win.Interface.Boxing;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.eCTD.Core.Base;
-using VELTATIA.TRS.eCTD.Core.Base.Configuration;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Logic.Handler;
 using VELTATIA.TRS.eCTD.Framework.Logic.PDFManager;

@@ -3,7 +3,6 @@ using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;

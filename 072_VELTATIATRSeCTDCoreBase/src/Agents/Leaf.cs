@@ -17,7 +17,6 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Unity;
-using VELTATIA.TRS.eCTD.Core.Base.Exceptions.Validation;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using log4net;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;

@@ -13,7 +13,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using System.Xml.XPath;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging.LogEntry;

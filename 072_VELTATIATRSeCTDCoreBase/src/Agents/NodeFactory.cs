@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using System;

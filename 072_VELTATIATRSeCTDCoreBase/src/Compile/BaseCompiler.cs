@@ -28,7 +28,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using DefaultAttributeNames = VELTATIA.TRS.Common.Data.Interface.Polymorphism.DefaultAttributeNames;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
-using VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
+using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
 using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;

@@ -7,7 +7,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface.Commands;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Base.Data;
 using log4net;
 using System;
 using System.Linq;

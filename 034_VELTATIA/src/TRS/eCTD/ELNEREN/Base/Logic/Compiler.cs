@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Base.Compile;
-using VELTATIA.TRS.eCTD.Core.Base.Elneren.Checker;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
