@@ -13,5 +13,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
         VELTATIA.TRS.Common.PDF.Interface.IDocument Handle { get; }
         int PageCount { get; }
         IDocument Open(IConfigurationSettings settings, IFilePath path);
+        IDocument Open(IFile file);
     }
 }
