@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Xml.Serialization;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -12,6 +13,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
+    using IRegionalObject = VELTATIA.TRS.Common.Core.Interface.IRegionalObject;
+
     public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings
     {
         long ApplicationId { get; }

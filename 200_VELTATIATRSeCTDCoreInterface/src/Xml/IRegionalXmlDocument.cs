@@ -5,9 +5,10 @@ using System.IO;
 using System.Linq;
 using System.Xml.Schema;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Common;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -30,6 +31,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         string Language { get; set; }
         bool Contains(IFile file);
         bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion);
+        bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion, bool defaultValue);
         string GetBackboneFile(IConfigurationSettings settings, string regionalName);
     }
 }
