@@ -24,5 +24,85 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         [EnumMember]
         KeyReferences,
 
+        [EnumMember]
+        Absolute,
+
+        [EnumMember]
+        All,
+
+        [EnumMember]
+        Checkout,
+
+        [EnumMember]
+        DocTOC,
+
+        [EnumMember]
+        FetchLeafInMemory,
+
+        [EnumMember]
+        Full,
+
+        [EnumMember]
+        GetFromCache,
+
+        [EnumMember]
+        GetFromCacheUpdateDB,
+
+        [EnumMember]
+        GetFromDbToCache,
+
+        [EnumMember]
+        GroundInformation,
+
+        [EnumMember]
+        Information,
+
+        [EnumMember]
+        LoadXml,
+
+        [EnumMember]
+        NewDossier,
+
+        [EnumMember]
+        NodePage,
+
+        [EnumMember]
+        Normal,
+
+        [EnumMember]
+        ParseContent,
+
+        [EnumMember]
+        Partial,
+
+        [EnumMember]
+        RefreshCache,
+
+        [EnumMember]
+        Region,
+
+        [EnumMember]
+        Regional,
+
+        [EnumMember]
+        RegionalWithoutAllLeafs,
+
+        [EnumMember]
+        RemoveFileData,
+
+        [EnumMember]
+        Search,
+
+        [EnumMember]
+        Submission,
+
+        [EnumMember]
+        SummaryTOC,
+
+        [EnumMember]
+        View,
+
+        [EnumMember]
+        XmlDocumentBuild
     }
 }

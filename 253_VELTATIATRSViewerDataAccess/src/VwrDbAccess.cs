@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.DataAccess.Interface;
+using DbParameter = VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter;
 
 namespace VELTATIA.TRS.Viewer.DataAccess
 {

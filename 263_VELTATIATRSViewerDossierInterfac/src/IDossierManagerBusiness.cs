@@ -40,6 +40,8 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Interface
 {
+    using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+
     public interface IDossierManagerBusiness
     {
         string GetEctdRegion(List<DmsFolder> dossierSubFolders);

@@ -13,6 +13,8 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface IDossierSearchDBAccess
     {
         List<Dossier> GetDossiersBySearchCriteria(List<DossierSearchCriteria> dossierCriteriaConfig, List<AdvancedSearchCriteria> adavancedSearchCriteria, long userKey);

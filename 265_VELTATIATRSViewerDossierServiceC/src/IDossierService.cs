@@ -21,6 +21,8 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Service.Contract
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface IDossierService
     {
         List<Dossier> GetListDossiers(string dossierName);

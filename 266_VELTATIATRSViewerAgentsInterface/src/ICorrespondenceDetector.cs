@@ -10,6 +10,8 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface ICorrespondenceDetector
     {
         bool HasCorrespondence(List<CorrespondenceSetting> correspondenceSettings);

@@ -56,6 +56,10 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+    using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+    using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+
     public interface IJobDossierManager
     {
         IJobLogger BusinessLogger { get; }

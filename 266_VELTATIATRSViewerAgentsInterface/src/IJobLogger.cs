@@ -16,6 +16,8 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface IJobLogger
     {
         void FixUnfinishedJobs(string machineName, JobType jobType);

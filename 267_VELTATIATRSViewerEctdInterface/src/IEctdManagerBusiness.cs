@@ -28,6 +28,8 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface IEctdManagerBusiness
     {
         void FillEctdApplication(EctdApplication application, string sequenceNumber);
