@@ -14,7 +14,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
     public enum DmsObjectType
     {
         DmsFolder = 1,
-        DmsFile = 2
+        DmsFile = 2,
+        Folder = 3
     }
 
     public interface IDmsAccessIdentity

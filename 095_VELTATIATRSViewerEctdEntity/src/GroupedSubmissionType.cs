@@ -15,6 +15,28 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         Primary,
 
         [EnumMember]
-        NonPrimary
+        NonPrimary,
+        [EnumMember]
+        CLM,
+        [EnumMember]
+        ChildOfGroupedSubmission,
+        [EnumMember]
+        HideInNavigation,
+        [EnumMember]
+        Mixed,
+        [EnumMember]
+        NDA,
+        [EnumMember]
+        None,
+        [EnumMember]
+        NonpriSubmisson,
+        [EnumMember]
+        NotGroupType,
+        [EnumMember]
+        RelatedSubmission,
+        [EnumMember]
+        TapeBackup,
+        [EnumMember]
+        Workspace
     }
 }

@@ -21,6 +21,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         Label=3,
 
         [EnumMember]
-        PlaceHolder=4
+        PlaceHolder=4,
+        [EnumMember]
+        Leaf = 5
     }
 }

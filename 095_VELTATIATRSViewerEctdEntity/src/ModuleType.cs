@@ -5,6 +5,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
     /// </summary>
     public enum ModuleType
     {
-        None, All, M1, M2, M3, M4, M5
+        None, All, M1, M2, M3, M4, M5,
+        Module2
     }
 }

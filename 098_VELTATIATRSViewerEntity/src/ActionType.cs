@@ -21,6 +21,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         Email = 13,
         Scan = 14,
         Favorite = 15,
-        SubmitToESGNextGen = 16
+        SubmitToESGNextGen = 16,
+        ToggleFavorite = 17
     }
 }

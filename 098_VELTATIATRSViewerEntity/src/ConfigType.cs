@@ -10,7 +10,9 @@ namespace VELTATIA.TRS.Viewer.Entity
         GARVANEX_CACHING_SETTING = 2,
         GARVANEX_DOCBASE_SETTING = 3,
         GARVANEX_Submission_Getway = 4,
-        GARVANEX_Task_Management = 5
-
+        GARVANEX_Task_Management = 5,
+        Application = 6,
+        String = 7,
+        XmlString = 8
     }
 }

@@ -10,6 +10,13 @@ namespace VELTATIA.TRS.Viewer.Entity
         /// <summary>
         /// The refresh mode
         /// </summary>
-        RefreshDossier = 2
+        RefreshDossier = 2,
+        DELTA = 3,
+        Entire = 4,
+        Full = 5,
+        Incremental = 6,
+        Normal = 7,
+        Online = 8,
+        Quick = 9
     }
 }

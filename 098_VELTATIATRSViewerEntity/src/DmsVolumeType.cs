@@ -16,6 +16,12 @@ namespace VELTATIA.TRS.Viewer.Entity
         SharePoint2013 = 4,
         TortenexVault = 5,
         AmazonS3 = 6,
-        Cara= 7
+        Cara= 7,
+        ContentService = 9,
+        DmsHitachi = 10,
+        LocalWindows = 13,
+        NA = 14,
+        NONE = 15,
+        SharePoint = 16
     };
 }

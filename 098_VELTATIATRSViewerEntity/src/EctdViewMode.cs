@@ -7,6 +7,7 @@ namespace VELTATIA.TRS.Viewer.Entity
     {
         CumulativeView = 0,
         CurrentView = 1,
-        SingleView = 2
+        SingleView = 2,
+        REVISIONSONLY = 3
     }
 }

@@ -28,6 +28,24 @@ namespace VELTATIA.TRS.Viewer.Entity
         NotIsEmpty = 14,
         IsNull = 15,
         NotIsNull = 16,
-        Custom = 17
+        Custom = 17,
+        After = 18,
+        Attribute = 19,
+        Before = 20,
+        Contain = 21,
+        DoesNotContains = 23,
+        DoesNotEqual = 24,
+        Empty = 25,
+        EndWith = 26,
+        Equal = 27,
+        None = 28,
+        NotContain = 29,
+        NotEmpty = 30,
+        NotEquals = 31,
+        NotNull = 32,
+        Null = 33,
+        OnOrAfter = 34,
+        OnOrBefore = 35,
+        StartWith = 36
     }
 }

@@ -7,6 +7,7 @@ namespace VELTATIA.TRS.Viewer.Entity
     {
         Application = 0,
         Submission = 1,
-        None = 2
+        None = 2,
+        NodeExtension = 3
     };
 }

@@ -7,6 +7,9 @@ namespace VELTATIA.TRS.Viewer.Entity
     {
         Create = 0,
         Update = 1,
-        Delete = 2
+        Delete = 2,
+        Created = 3,
+        Deleted = 4,
+        Updated = 5
     }
 }

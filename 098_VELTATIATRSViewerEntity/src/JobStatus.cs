@@ -8,6 +8,11 @@ namespace VELTATIA.TRS.Viewer.Entity
     {
         Processing = 0,
         Completed = 1,
-        Failed = 3
+        Failed = 3,
+        Completed_With_Error = 4,
+        NotProcessed = 5,
+        Processed = 6,
+        Running = 7,
+        Successful = 8
     }
 }

@@ -19,6 +19,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         DiscoveryAmazonS3 = 10,
         DiscoveryCara = 11,
         SubmissionGateway = 12,
-        TaskAlert = 13
+        TaskAlert = 13,
+        Caching = 14,
+        UpdateDossierName = 15
     }
 }

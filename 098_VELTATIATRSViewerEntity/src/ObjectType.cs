@@ -59,6 +59,24 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         EctdConnectionModule = 207,
         [EnumMember]
-        Task = 209
+        Task = 209,
+        [EnumMember]
+        All = 210,
+        [EnumMember]
+        AppSecObjGroup = 211,
+        [EnumMember]
+        AppSecObjUser = 212,
+        [EnumMember]
+        DossierKey = 214,
+        [EnumMember]
+        File = 215,
+        [EnumMember]
+        ModulePrivilege = 216,
+        [EnumMember]
+        Resource_Submission = 217,
+        [EnumMember]
+        SubmissionKey = 219,
+        [EnumMember]
+        Unknown = 221
     }
 }

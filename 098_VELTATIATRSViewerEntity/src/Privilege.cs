@@ -32,7 +32,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         /// Admin privilege
         /// In Repository management
         /// </summary>
-        DeleteTMFView = 5
+        DeleteTMFView = 5,
+        FULL_CONTROL = 6
     }
 
 }

@@ -8,5 +8,6 @@ namespace VELTATIA.TRS.Viewer.Entity
         Active = 1,
         Disable = 2,
         Freeze = 3,
+        Disabled = 4
     }
 }

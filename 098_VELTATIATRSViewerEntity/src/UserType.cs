@@ -39,6 +39,10 @@ namespace VELTATIA.TRS.Viewer.Entity
         /// Plugin Group.
         /// </summary>
         [EnumMember]
-        Group = 5
+        Group = 5,
+        [EnumMember]
+        Domain = 6,
+        [EnumMember]
+        WindowAdUser = 7
     }
 }

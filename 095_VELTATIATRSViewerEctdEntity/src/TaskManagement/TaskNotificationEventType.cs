@@ -14,6 +14,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement
         ModuleDueSoon = 4,
         ModuleOverDue = 7,
         TaskClosed = 5,
-        NewSubmissionDossier = 6
+        NewSubmissionDossier = 6,
+        Closed = 8,
+        TaskAssigned = 9
     }
 }

@@ -13,6 +13,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement
         Unknown = 3,
         Closed = 4,
         NewSubmission = 5,
+        Alert = 6,
+        Email = 7
     }
 
     /// <summary>

@@ -22,6 +22,12 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         PostgreSql = 2,
 
         [EnumMember]
-        UnKnown = 3
+        UnKnown = 3,
+        [EnumMember]
+        MSSQL = 4,
+        [EnumMember]
+        ORACLE = 5,
+        [EnumMember]
+        POSTGRES = 7
     }
 }

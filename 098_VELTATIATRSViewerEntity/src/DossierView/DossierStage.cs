@@ -14,6 +14,52 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         [EnumMember]
         Archive = 1,
         [EnumMember]
-        UnKnown = 2
+        UnKnown = 2,
+        [EnumMember]
+        Active = 3,
+        [EnumMember]
+        Archived = 4,
+        [EnumMember]
+        Backup = 5,
+        [EnumMember]
+        Cached = 6,
+        [EnumMember]
+        Compilation = 7,
+        [EnumMember]
+        Completed = 8,
+        [EnumMember]
+        Draft = 9,
+        [EnumMember]
+        Ectd = 10,
+        [EnumMember]
+        Final = 11,
+        [EnumMember]
+        Inbox = 12,
+        [EnumMember]
+        Inprogress = 13,
+        [EnumMember]
+        NEE = 14,
+        [EnumMember]
+        NotFound = 15,
+        [EnumMember]
+        Pending = 16,
+        [EnumMember]
+        Preview = 17,
+        [EnumMember]
+        Published = 18,
+        [EnumMember]
+        Publisher = 19,
+        [EnumMember]
+        Publishing = 20,
+        [EnumMember]
+        RecycleBin = 21,
+        [EnumMember]
+        Release = 22,
+        [EnumMember]
+        Reviewer = 23,
+        [EnumMember]
+        Tracking = 24,
+        [EnumMember]
+        Transit = 25
     }
 }

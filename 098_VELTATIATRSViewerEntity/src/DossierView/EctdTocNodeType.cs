@@ -13,6 +13,9 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Description = 1,
         Label = 2,
         FileTag = 3,
-        SiteId = 4
+        SiteId = 4,
+        SectionTitle = 7,
+        SiteTag = 8,
+        StudyTitle = 9
     }
 }

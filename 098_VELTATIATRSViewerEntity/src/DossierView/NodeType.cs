@@ -20,6 +20,16 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         GroupTitle = 11,
         MetadataHolder = 12,
         FileTagFolder = 13,
-        PlaceHolder = 14
+        PlaceHolder = 14,
+        COUNODE = 15,
+        ExtensionFolder = 17,
+        Folder = 18,
+        FolderMetadata = 19,
+        GENERALMETANODE = 20,
+        KeywordType = 21,
+        Leaf = 22,
+        METADATANODE = 23,
+        MODULECODE = 24,
+        NoWhereNodeType = 25
     }
 }

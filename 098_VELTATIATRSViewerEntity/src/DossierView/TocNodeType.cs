@@ -15,5 +15,9 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Duration = 6,
         TypeOfControl = 7,
         Indication = 8,
+        ModuleChapterOrSection = 9,
+        ModuleIndex = 10,
+        OptionalEctdModule = 11,
+        RouteOfAdmin = 12
     }
 }

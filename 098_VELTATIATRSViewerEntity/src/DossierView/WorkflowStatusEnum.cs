@@ -9,6 +9,10 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         InReview = 1,
         OnHold = 2,
         Completed = 3,
-        None = 4
+        None = 4,
+        Complete = 5,
+        Default = 6,
+        InProgress = 7,
+        NoSubStatus = 8
     }
 }

@@ -9,6 +9,18 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Sequence = 1,
         Module = 2,
         Section = 3,
-        Document = 4
+        Document = 4,
+        DOCUMENT = 5,
+        DOSSIER = 6,
+        DSD = 7,
+        EAEUFolder = 8,
+        EAEUModule = 9,
+        EAEUNode = 10,
+        Folder = 11,
+        Leaf = 12,
+        Node = 13,
+        SECTION = 14,
+        SUBMISSION = 15,
+        Submission = 16
     }
 }

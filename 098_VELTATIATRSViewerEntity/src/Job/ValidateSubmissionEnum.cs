@@ -15,6 +15,18 @@ namespace VELTATIA.TRS.Viewer.Entity.Job
         INVALID_SEQUENCE_NUMBER,
         UNKNOW_ERROR,
         CONTAINS_SPECIAL_CHARS,
-        INVALID_LICENSE
+        INVALID_LICENSE,
+        DossierNameContainsSpecialChars,
+        DossierNeedsToBeReCached,
+        GetFileContentError,
+        IsNotEctd,
+        MissingRegionInformation,
+        NotCTDContainer,
+        NotMatchSequenceNumberBackbone,
+        Rejected,
+        StopNotSupportInvalidDtdVersion,
+        Success,
+        Unknown,
+        Valid
     }
 }

@@ -6,6 +6,6 @@ namespace VELTATIA.TRS.Viewer.Entity.RPNModel
         /// Operator takes the implicit value 1.
         /// </summary>
         Property = 0,
-        Operator 
+        Operator
     }
 }
