@@ -62,7 +62,9 @@ namespace VELTATIA.TRS.Viewer.JobView.Service.Impl
         {
             try
             {
+                // The job business splits the logs into files of this many rows; a limit below 1 would never end.
                 var limit = ViewerAppSettings.GetViewerConfigValue(MAX_RECORDS_TO_EXPORT, DEFAULT_MAX_RECORDS_TO_EXPORT);
+                if (limit < 1) limit = DEFAULT_MAX_RECORDS_TO_EXPORT;
                 return CreateJobViewBusiness(isDeleted).ExportAndDeleteCachingJob(condition, exportLocation, limit, headerReportName, reportLogHeaderName,
                     jobViewExportedList, logViewReport, isDeleted);
             }
