@@ -2,7 +2,7 @@ using System.Runtime.Serialization;
 using System;
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 
-namespace VELTATIA.TRS.Viewer.Entity
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
 {
     /// <summary>
     /// Archive repository settings sent over WCF. Only members marked DataMember are serialized, so

@@ -1,6 +1,5 @@
 using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 using System.Runtime.Serialization;
-using Microsoft.Practices.EnterpriseLibrary.Validation;
 
 namespace VELTATIA.TRS.Viewer.Entity.DossierView
 {
