@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.Viewer.DataAccess
 
         protected GeneralDBAccess(bool usingTransaction)
         {
-            _dbAccess = new VwrDbAccess(usingTransaction);
+            _dbAccess = new AccessDal(usingTransaction);
         }
 
         public void HandleTransaction()

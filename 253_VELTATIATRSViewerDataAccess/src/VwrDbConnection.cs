@@ -19,7 +19,7 @@ namespace VELTATIA.TRS.Viewer.DataAccess
             _connectionString = connectionString;
         }
 
-        public string Provider => VwrDbAccess.POSTGRE;
+        public string Provider => AccessDal.POSTGRE;
 
         internal static DbProviderFactory Factory => _factory.Value;
 

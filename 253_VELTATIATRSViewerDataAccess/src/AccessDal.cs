@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Viewer.DataAccess
     /// The connection string is the viewer setting "ConnectionString" (or the program's
     /// connection string "Viewer").
     /// </summary>
-    public class VwrDbAccess : IVwrDbAccess
+    public class AccessDal : IVwrDbAccess
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         public const string POSTGRE = "Postgre";
@@ -30,12 +30,12 @@ namespace VELTATIA.TRS.Viewer.DataAccess
         private DbConnection _connection;
         private DbTransaction _transaction;
 
-        public VwrDbAccess(bool usingTransaction)
+        public AccessDal(bool usingTransaction)
             : this(usingTransaction, DefaultConnectionString())
         {
         }
 
-        public VwrDbAccess(bool usingTransaction, string connectionString)
+        public AccessDal(bool usingTransaction, string connectionString)
         {
             _usingTransaction = usingTransaction;
             _connectionString = connectionString;
