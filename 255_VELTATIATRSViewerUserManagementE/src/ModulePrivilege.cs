@@ -1,4 +1,5 @@
 using System;
+using VELTATIA.TRS.Viewer.Entity;
 
 namespace VELTATIA.TRS.Viewer.UserManagement.Entity
 {
@@ -15,5 +16,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Entity
         public bool M4 { get; set; }
 
         public bool M5 { get; set; }
+
+        public Privilege Privilege { get; set; }
     }
 }

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+
+namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
+{
+    public interface IUserGroupDBAccess
+    {
+        List<TrsVwrUser> GetUsers(bool includeInactive);
+
+        IUserGroup GetUserGroup(long userGroupKey);
+
+        List<TrsVwrGroup> GetGroupsOfUser(long userKey);
+
+        long SaveUserPreference(UserPreference preference);
+    }
+}
