@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.WCF.DMS.Utilities

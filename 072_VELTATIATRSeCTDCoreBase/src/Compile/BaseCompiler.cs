@@ -27,11 +27,11 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
-using VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
+using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
 using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;

@@ -3,7 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Agents;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using CoreNodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
@@ -20,6 +21,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     {
         ITemplate Template { get; }
         INodeGroup Create(ISubmissionBase submission, CoreNodeGroup nodeGroup);
+        INodeGroup Create(ISubmissionBase submission);
         INodeGroup CreateNodeExtension(IFolder folder,INodeExtension nodeExtension);
         INodeGroup OpenNodeExtension(INodeExtension nodeExtension);
         bool IsNodeExtension { get; }

@@ -1,18 +1,11 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using VELTATIA.TRS.Common.PDF.Interface;
-
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
-    using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
-
     public interface IPdfDocument
     {
         void Initialize();
         string FullName { get; }
-        IDocument Handle { get; }
-        Document Document { get; }
+        VELTATIA.TRS.Common.PDF.Interface.IDocument Handle { get; }
+        IDocument Document { get; }
         Interface.Dms.IFile DmsFile { get; }
     }
 }

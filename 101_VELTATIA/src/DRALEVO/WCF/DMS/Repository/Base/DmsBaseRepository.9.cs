@@ -5,7 +5,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
     using System.IO;
     using System.ServiceModel;
 
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Logging.Timer;
     using VELTATIA.TRS.WCF.DMS.Contract;
     using VELTATIA.TRS.WCF.DMS.Domain;
     using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -5,12 +5,13 @@ using System.Reflection;
 using System.Security;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.Compile.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {

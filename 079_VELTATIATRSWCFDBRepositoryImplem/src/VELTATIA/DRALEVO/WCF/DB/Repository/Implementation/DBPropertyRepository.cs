@@ -7,7 +7,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     using VELTATIA.TRS.Common.Data.Domain;
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Logging.Timer;
     using log4net;
 
     /// <summary>
