@@ -12,7 +12,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 	/// Maps DMS attributes to document types. The parameterless overload uses the currently
 	/// selected DMS driver and returns null when none is selected.
 	/// </summary>
-	public interface IAttributeMapping : INamedObject, DB.WCF.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.VelvovoAttrmapping>
+	public interface IAttributeMapping : INamedObject, Common.Data.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.VelvovoAttrmapping>
 	{
 		/// <summary>
 		/// Gets a list of attribute mappings that apply to the currently

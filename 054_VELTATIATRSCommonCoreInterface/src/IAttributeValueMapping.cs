@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 	/// <summary>
 	/// Value mappings, listed in full or for a single map key.
 	/// </summary>
-	public interface IAttributeValueMapping : INamedObject, DB.WCF.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.VelvovoAttrvaluemapping>
+	public interface IAttributeValueMapping : INamedObject, Common.Data.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.VelvovoAttrvaluemapping>
 	{
 		CollectionBase GetAttributeValueMappingList();
 		CollectionBase GetAttributeValueMappingList(long mapKey);

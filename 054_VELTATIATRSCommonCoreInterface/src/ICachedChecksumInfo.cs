@@ -4,7 +4,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 	/// <summary>
 	/// ICachedChecksumInfo object.
 	/// </summary>
-	public interface ICachedChecksumInfo : DB.WCF.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.VelvovoCachedchecksum>
+	public interface ICachedChecksumInfo : Common.Data.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.VelvovoCachedchecksum>
 	{
 		/// <summary>
 		/// Cached checksum with file times and length, looked up by DMS rendition.

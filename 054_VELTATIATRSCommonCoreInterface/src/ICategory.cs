@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 	/// <summary>
 	/// Publication explorer category. It is comparable so that lists can be sorted.
 	/// </summary>
-	public interface ICategory : INamedObject, IComparable, DB.WCF.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.IpubExplorer>
+	public interface ICategory : INamedObject, IComparable, Common.Data.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.IpubExplorer>
 	{
 		CollectionBase Products{get;set;}
 		PubExplorerType PubExplorerType { get; }

@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
     /// <summary>
     /// Comment on a leaf. ParentKey builds threads, and GetChildComments returns the replies.
     /// </summary>
-    public interface IComment : IIdObject, DB.WCF.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.EctdComment>
+    public interface IComment : IIdObject, Common.Data.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.EctdComment>
     {
         /// <summary>
         /// The open-status key is read through this method and cleared by

@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
     /// <summary>
     /// Cover page built from a master page and a DMS document. It is cloneable so it can be copied.
     /// </summary>
-    public interface ICoverPage : INamedObject, ICloneable, DB.WCF.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.IpubCoverpage>
+    public interface ICoverPage : INamedObject, ICloneable, Common.Data.Interface.IWCFObject<global::VELTATIA.TRS.Common.Data.Domain.IpubCoverpage>
     {
         bool CountAsPage { get; set; }
         IMasterPage MasterPage { get; set; }

@@ -1830,7 +1830,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     // Every node group from GetSubstanceNodeGroups must implement this data-model
                     // interface, or the cast throws InvalidCastException.
-                    var wcfNodeGroup = (VELTATIA.TRS.DB.WCF.Interface.IWCFObject<VELTATIA.TRS.Common.Data.Domain.EctdNodegroup>)nodeGroup;
+                    var wcfNodeGroup = (VELTATIA.TRS.Common.Data.Interface.IWCFObject<VELTATIA.TRS.Common.Data.Domain.EctdNodegroup>)nodeGroup;
                     // Groups whose parent template node is the 2.3.S node get the 2.3.S template.
                     // Every other group, including any without a parent id, gets the 3.2.S
                     // template.
