@@ -6,5 +6,6 @@ namespace VELTATIA.TRS.Common.Data.Interface
         bool IsValid { get; }
         int ToInt32();
         ISequenceNumber FromHRef(string href);
+        bool Equals(ISequenceNumber sequence1, ISequenceNumber sequence2);
     }
 }
