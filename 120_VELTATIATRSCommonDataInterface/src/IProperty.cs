@@ -15,7 +15,6 @@ namespace VELTATIA.TRS.Common.Data.Interface
         void SetValue(string name, object value);
         void SetValue(string name, object value, TypeCode typeCode);
         void DeleteValue(string name);
-        object[] GetValues();
         string[] GetValueNames();
         bool HasValueName(string name);
         IProperty CreateSubKey(string subkey);

@@ -215,7 +215,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// </summary>
         /// <param name="product">DralevoProducts</param>
         /// <returns>Returns AttributeMappingCollection<![CDATA[<AttributeMapping>]]></returns>
-        public virtual CollectionBase GetAttributeMappingList(DralevoProducts? product = null)
+        public virtual CollectionBase GetAttributeMappingList(TrsProducts? product = null)
         {
             DataSet ds = DBAttrMappingRepository.GetAllAttributeMappings();
             AttributeMappingCollection attrMappingCollection = new AttributeMappingCollection();
