@@ -121,7 +121,7 @@ namespace VELTATIA.TRS.Common.Data.Domain
 
     [System.CodeDom.Compiler.GeneratedCode("EF.Reverse.POCO.Generator", "2.19.0.0")]
     [System.Runtime.Serialization.DataContract]
-    public class VelvovoUsergroup
+    public partial class VelvovoUsergroup
     {
         public VelvovoUsergroup()
         {

@@ -26,6 +26,8 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         StoredInDms,
         Clob,
         Unmanaged,
-        ExternalFile
+        ExternalFile,
+        XMetaDb,
+        Document
     }
 }

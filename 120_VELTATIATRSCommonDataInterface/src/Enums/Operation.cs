@@ -26,6 +26,14 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         add,
         ADDED,
         UNCHANGED,
-        MODIFIED
+        MODIFIED,
+        LifeCycle_Delete,
+        OPERATION_NONE,
+        NoModification,
+        Reference,
+        Copy,
+        Undefined,
+        DELETE_CHILD,
+        Default
     }
 }
