@@ -76,6 +76,11 @@ namespace VELTATIA.TRS.Common.Data.Interface
                 get { return Columns["ParentId"]; }
             }
 
+            public int Count
+            {
+                get { return Rows.Count; }
+            }
+
             public KeyRow this[int index]
             {
                 get { return (KeyRow)Rows[index]; }

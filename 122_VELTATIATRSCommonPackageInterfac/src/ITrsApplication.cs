@@ -11,13 +11,13 @@ namespace VELTATIA.TRS.Common.Package.Interface
         IEnumerable<IRegionDTDInfo> RegionDtdInfos { get; }
         IEnumerable<IIchDTDInfo> IchDtdInfos { get; }
         IEnumerable<IElnerenDTDInfo> ElnerenDtdInfos { get; }
-        IMefPackage FindRegionMefPackage(string region, string version);
-        IMefPackage FindIchMefPackage(string version);
-        IMefPackage FindElnerenMefPackage(string version);
+        IClientMefPackage FindRegionMefPackage(string region, string version);
+        IClientMefPackage FindIchMefPackage(string version);
+        IClientMefPackage FindElnerenMefPackage(string version);
         /// <summary> The package registered under the DTD's full name. </summary>
-        IMefPackage FindMEFPackage(string fullName);
+        IClientMefPackage FindMEFPackage(string fullName);
         /// <summary> The package holding the schema of the region's DTD version, or null. </summary>
-        IMefPackage FindRegionDTDSchemaMefPackage(string region, string version);
+        IClientMefPackage FindRegionDTDSchemaMefPackage(string region, string version);
         /// <summary> The region DTD version the application knows for the given version text. </summary>
         string FindRegionVersion(string region, string version);
         T GetExportVlue<T>(string contractName);

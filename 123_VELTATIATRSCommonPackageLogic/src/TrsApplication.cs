@@ -46,19 +46,19 @@ namespace VELTATIA.TRS.Common.Package.Logic
         }
 
         /// <summary> Region names compare without case, versions exactly. Null when none matches. </summary>
-        public IMefPackage FindRegionMefPackage(string region, string version)
+        public IClientMefPackage FindRegionMefPackage(string region, string version)
         {
             var info = _regionDtdInfos.FirstOrDefault(r => IsRegion(r, region) && r.RegionDTDVersion == version);
             return info == null ? null : FindMEFPackage(info.FullName);
         }
 
-        public IMefPackage FindIchMefPackage(string version)
+        public IClientMefPackage FindIchMefPackage(string version)
         {
             var info = _ichDtdInfos.FirstOrDefault(i => i.IchDTDVersion == version);
             return info == null ? null : FindMEFPackage(info.FullName);
         }
 
-        public IMefPackage FindElnerenMefPackage(string version)
+        public IClientMefPackage FindElnerenMefPackage(string version)
         {
             var info = _elnerenDtdInfos.FirstOrDefault(e => e.ElnerenDTDVersion == version);
             return info == null ? null : FindMEFPackage(info.FullName);
@@ -68,18 +68,18 @@ namespace VELTATIA.TRS.Common.Package.Logic
         /// The package registered under <paramref name="fullName"/> in its own child container, or
         /// null when no package has that name.
         /// </summary>
-        public IMefPackage FindMEFPackage(string fullName)
+        public IClientMefPackage FindMEFPackage(string fullName)
         {
             if (string.IsNullOrEmpty(fullName) || !_container.IsRegistered<IUnityContainer>(fullName)) return null;
             var child = _container.Resolve<IUnityContainer>(fullName);
             // Region, ICH and ELNEREN packages are registered under their own package interfaces,
-            // all of which extend IMefPackage.
-            var registration = child.Registrations.FirstOrDefault(r => r.Name == fullName && typeof(IMefPackage).IsAssignableFrom(r.RegisteredType));
-            return registration == null ? null : child.Resolve(registration.RegisteredType, fullName) as IMefPackage;
+            // all of which extend IClientMefPackage.
+            var registration = child.Registrations.FirstOrDefault(r => r.Name == fullName && typeof(IClientMefPackage).IsAssignableFrom(r.RegisteredType));
+            return registration == null ? null : child.Resolve(registration.RegisteredType, fullName) as IClientMefPackage;
         }
 
         /// <summary> The package of the region whose DTD schema has this version, or null. </summary>
-        public IMefPackage FindRegionDTDSchemaMefPackage(string region, string version)
+        public IClientMefPackage FindRegionDTDSchemaMefPackage(string region, string version)
         {
             var info = _regionDtdInfos.FirstOrDefault(r => IsRegion(r, region) && r.DTDSchemaVersion == version);
             return info == null ? null : FindMEFPackage(info.FullName);
