@@ -11,6 +11,8 @@ namespace VELTATIA.TRS.Common.Package.Interface
         IEnumerable<IRegionDTDInfo> RegionDtdInfos { get; }
         IEnumerable<IIchDTDInfo> IchDtdInfos { get; }
         IEnumerable<IElnerenDTDInfo> ElnerenDtdInfos { get; }
+        /// <summary> The names of the regions that have a DTD package. </summary>
+        IEnumerable<string> Regions { get; }
         IClientMefPackage FindRegionMefPackage(string region, string version);
         IClientMefPackage FindIchMefPackage(string version);
         IClientMefPackage FindElnerenMefPackage(string version);

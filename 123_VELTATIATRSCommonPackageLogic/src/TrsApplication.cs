@@ -37,6 +37,9 @@ namespace VELTATIA.TRS.Common.Package.Logic
 
         public IEnumerable<IElnerenDTDInfo> ElnerenDtdInfos => _elnerenDtdInfos;
 
+        /// <summary> Each region once (names compared without case), in registration order. </summary>
+        public IEnumerable<string> Regions => _regionDtdInfos.Select(r => r.RegionName).Distinct(StringComparer.OrdinalIgnoreCase).ToList();
+
         /// <summary> Adds the DTD infos a RegisterAll*DTD call returned (null adds nothing). </summary>
         public void AddDtdInfos(IEnumerable<IRegionDTDInfo> regionDtdInfos, IEnumerable<IIchDTDInfo> ichDtdInfos, IEnumerable<IElnerenDTDInfo> elnerenDtdInfos)
         {
