@@ -1,10 +1,11 @@
+using System;
 using System.Collections;
 using System.Data;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.Common.Configuration.Interface
 {
-    public interface IConfig
+    public interface IConfig : IDisposable
     {
         long ID { get; set; }
 

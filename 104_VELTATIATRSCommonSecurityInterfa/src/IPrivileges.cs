@@ -5,7 +5,7 @@ namespace VELTATIA.TRS.Common.Security.Interface
 {
     public interface IPrivileges : IDisposable
     {
-        bool IsLocked { get; }
+        bool IsLocked { get; set; }
 
         bool HasPrivilege(object key);
 

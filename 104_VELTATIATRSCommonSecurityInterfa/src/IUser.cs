@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.Common.Security.Interface
 {
     public interface IUser : ISecurityObject
     {
-        VelvovoTrsuser DataModel { get; set; }
+        VelvovoUsergroup DataModel { get; set; }
 
         string Description { get; set; }
 
