@@ -1,3 +1,5 @@
+using System;
+using System.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
 using Xunit;
@@ -11,6 +13,8 @@ namespace Backend.Tests.Foundation
         [Theory]
         [InlineData(CryptographyAlgorithm.AES)]
         [InlineData(CryptographyAlgorithm.DES)]
+        [InlineData(CryptographyAlgorithm.TripleDES)]
+        [InlineData(CryptographyAlgorithm.Rijndael)]
         public void EncryptedValueDecryptsBackWithTheSameKey(CryptographyAlgorithm algorithm)
         {
             var provider = CryptographyProvider.InitializeFactories();
@@ -55,6 +59,42 @@ namespace Backend.Tests.Foundation
             var decoded = CryptographyProvider.InitializeFactories().ExecuteCreation(CryptographyAlgorithm.DES, "no base64 here", true, Key);
 
             Assert.Null(decoded.DecryptValue);
+        }
+    
+        [Fact]
+        public void OtherSpellingsOfAnAlgorithmReadEachOthersValues()
+        {
+            var provider = CryptographyProvider.InitializeFactories();
+            string encrypted = provider.ExecuteCreation(CryptographyAlgorithm.tripleDES, "secret", false, Key).EncryptValue;
+
+            Assert.Equal("secret", provider.ExecuteCreation(CryptographyAlgorithm.TripleDes, encrypted, true, Key).DecryptValue);
+            Assert.Null(provider.ExecuteCreation(CryptographyAlgorithm.TripleDES, encrypted, true, "another-key").DecryptValue);
+        }
+
+        [Fact]
+        public void RsaDecryptsOnlyWithThePrivateKey()
+        {
+            using var rsa = RSA.Create(2048);
+            string publicKey = rsa.ToXmlString(false);
+            string privateKey = rsa.ToXmlString(true);
+            var provider = CryptographyProvider.InitializeFactories();
+
+            string encrypted = provider.ExecuteCreation(CryptographyAlgorithm.RSA, "agent info", false, publicKey).EncryptValue;
+
+            Assert.Equal("agent info", provider.ExecuteCreation(CryptographyAlgorithm.RSA, encrypted, true, privateKey).DecryptValue);
+            Assert.Null(provider.ExecuteCreation(CryptographyAlgorithm.RSA, encrypted, true, publicKey).DecryptValue);
+        }
+
+        [Fact]
+        public void Sha512IsOneWayAndUnknownSchemesAreRefused()
+        {
+            var provider = CryptographyProvider.InitializeFactories();
+            var hashed = provider.ExecuteCreation(CryptographyAlgorithm.Sha512, "secret", false, Key);
+
+            Assert.False(hashed.CanDecode);
+            Assert.Null(hashed.DecryptValue);
+            Assert.Equal(hashed.EncryptValue, provider.ExecuteCreation(CryptographyAlgorithm.Sha512, "secret", false, Key).EncryptValue);
+            Assert.Throws<NotSupportedException>(() => provider.ExecuteCreation(CryptographyAlgorithm.OriginalHashCrypto, "secret", true, Key));
         }
     }
 }

@@ -1,0 +1,17 @@
+using System;
+using VELTATIA.TRS.Common.Security.Interface;
+
+namespace VELTATIA.TRS.Common.Security.Cryptography
+{
+  /// <summary>
+  /// OriginalHashCrypto is the product's own scheme, whose workings are not known here; asking for it fails
+  /// rather than returning text that was not encrypted that way.
+  /// </summary>
+  public class OriginalHashCryptoCryptoFactory : CryptographyFactory
+  {
+    public override IEncodeString Create(string value, bool isEncrypted, string key = "")
+    {
+      throw new NotSupportedException("The OriginalHashCrypto cryptography algorithm is not available.");
+    }
+  }
+}
