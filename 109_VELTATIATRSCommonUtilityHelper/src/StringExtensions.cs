@@ -15,7 +15,12 @@ namespace VELTATIA.TRS.Common.Utility.Helper
             return StringHelper.IsBase64String(value);
         }
 
-        public static bool StringContain(this string value, string search)
+        public static bool FastEndsWith(this string source, string sub, bool ignoreCase)
+    {
+        return StringHelper.FastEndsWith(source, sub, ignoreCase);
+    }
+
+    public static bool StringContain(this string value, string search)
         {
             return StringHelper.StringContain(value, search);
         }
