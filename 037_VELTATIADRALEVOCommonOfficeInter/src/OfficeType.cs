@@ -13,5 +13,10 @@ namespace VELTATIA.TRS.Common.Office.Interface
         OfficeType2016,
         LibreOffice,
         OpenXml,
+        None,
+        UNKNOWN,
+        Office2003,
+        Word2003,
+        Word2007,
     }
 }

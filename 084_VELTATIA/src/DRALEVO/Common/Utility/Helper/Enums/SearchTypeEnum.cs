@@ -10,6 +10,12 @@ namespace VELTATIA.TRS.Common.Utility.Helper.Enums
 		LISTVIEW,
 		DMS,
 		SHAREPOINT,
-		UNKNOWN
+		UNKNOWN,
+		FullTextSearch,
+		FreeText,
+		Dql,
+		All_DMS,
+		Driver,
+		Both
 	}
 }
