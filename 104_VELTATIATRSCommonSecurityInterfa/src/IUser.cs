@@ -36,7 +36,9 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         bool IsAdmin();
 
-        IPrivileges GetCombinedPrivileges(string section, string name, long productId);
+        IPrivileges GetCombinedPrivileges(string section, string name);
+
+    IPrivileges GetCombinedPrivileges(string section, string name, long productId);
 
         void RefreshPrivileges(long productId);
 
