@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         IPrivileges GetCombinedPrivileges(string section, string name);
 
-    IPrivileges GetCombinedPrivileges(string section, string name, long productId);
+        IPrivileges GetCombinedPrivileges(string section, string name, long productId);
 
         void RefreshPrivileges(long productId);
 
