@@ -2,7 +2,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
 {
     /// <summary>
     /// How a user signs on: a product account, a Windows domain account, an LDAP account, single
-    /// sign-on, or a content publisher.
+    /// sign-on, or a content publisher. Stored as the number in the user row's UserCategory
+    /// column; a new row gets 0, a product account.
     /// </summary>
     public enum UserType
     {
