@@ -168,6 +168,16 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 finally { if (channel != null) channel.Dispose(); }
             }            
         }
+        public DataSet GetApplicationPrivilegeAndDeleted(long userKey, bool isUser, bool combined, object appNameorKey, bool includeDeleted)
+        {
+            IDBAclEntryService channel = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBAclEntryRepository function: GetApplicationPrivilegeAndDeleted"))
+            {
+                try { channel = DBServiceFactory.CreateChannel(); return channel.GetApplicationPrivilegeAndDeleted(userKey, isUser, combined, appNameorKey, includeDeleted); }
+                catch (Exception e) { if (Log.IsErrorEnabled) Log.Error(@"GetApplicationPrivilegeAndDeleted threw exception: ", e); throw; }
+                finally { if (channel != null) channel.Dispose(); }
+            }
+        }
         public DataSet GetApplicationPriv(long userKey, bool combined, long appid)
         {
             IDBAclEntryService channel = null;

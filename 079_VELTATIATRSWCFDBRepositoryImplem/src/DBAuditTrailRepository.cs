@@ -10,7 +10,7 @@ using System.Reflection;
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
     /// <summary>
-    /// Only adds audit rows and reads history; this repository exposes no update or delete.
+    /// Adds, updates and deletes audit rows and reads history.
     /// </summary>
     public class DBAuditTrailRepository : DBBaseRepository<IDBAuditTrailServiceFactory, IDBAuditTrailService>, IDBAuditTrailRepository
     {
@@ -30,6 +30,52 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 catch (Exception ex)
                 {
                     if (Log.IsErrorEnabled) Log.Error("AddNew threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    dBServiceRepository?.Dispose();
+                }
+            }
+        }
+
+        public long? Update(LmHyperlinkAudittrail param)
+        {
+            IDBAuditTrailService dBServiceRepository = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBAuditTrailRepository function: Update"))
+            {
+                try
+                {
+                    dBServiceRepository = DBServiceFactory.CreateChannel();
+
+                    return dBServiceRepository.Update(param);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled) Log.Error("Update threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    dBServiceRepository?.Dispose();
+                }
+            }
+        }
+
+        public long? Delete(long param)
+        {
+            IDBAuditTrailService dBServiceRepository = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBAuditTrailRepository function: Delete"))
+            {
+                try
+                {
+                    dBServiceRepository = DBServiceFactory.CreateChannel();
+
+                    return dBServiceRepository.Delete(param);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled) Log.Error("Delete threw exception: ", ex);
                     throw;
                 }
                 finally

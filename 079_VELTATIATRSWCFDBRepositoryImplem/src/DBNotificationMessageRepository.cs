@@ -38,6 +38,52 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
         }
 
+        public long? Update(NotificationMessage param)
+        {
+            IDBNotificationMessageService channel = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBNotificationMessageRepository function: Update"))
+            {
+                try
+                {
+                    channel = DBServiceFactory.CreateChannel();
+                    return channel.Update(param);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled)
+                        Log.Error("Update threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    if (channel != null) channel.Dispose();
+                }
+            }
+        }
+
+        public long? Delete(long param)
+        {
+            IDBNotificationMessageService channel = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBNotificationMessageRepository function: Delete"))
+            {
+                try
+                {
+                    channel = DBServiceFactory.CreateChannel();
+                    return channel.Delete(param);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled)
+                        Log.Error("Delete threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    if (channel != null) channel.Dispose();
+                }
+            }
+        }
+
         public DataSet GetMessagesNotification(int type, int category , string userName)
         {
             IDBNotificationMessageService channel = null;

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 
@@ -6,5 +7,6 @@ namespace VELTATIA.TRS.WCF.DB.Interface
 {
     public interface IAclEntryDBAccess
     {
+        DataSet GetApplicationPrivilegeAndDeleted(Int64 userKey, bool isUser, bool combined, object appNameorKey, bool includeDeleted);
     }
 }

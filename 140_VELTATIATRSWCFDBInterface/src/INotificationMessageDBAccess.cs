@@ -7,5 +7,7 @@ namespace VELTATIA.TRS.WCF.DB.Interface
     public interface INotificationMessageDBAccess
     {
         Int64? AddNew(NotificationMessage param);
+        Int64? Update(NotificationMessage param);
+        Int64? Delete(Int64 param);
     }
 }

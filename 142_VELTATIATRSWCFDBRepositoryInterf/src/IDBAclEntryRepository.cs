@@ -23,5 +23,6 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Interface
         DataSet GetPubAclEntriesByProduct(long productId);
         DataSet GetPublicationPrivileges(long userId, bool isUser, bool combined);
         DataSet GetExtendedAccessDataSet(long securityId, bool combined, long appid);
+        DataSet GetApplicationPrivilegeAndDeleted(long userKey, bool isUser, bool combined, object appNameorKey, bool includeDeleted);
     }
 }

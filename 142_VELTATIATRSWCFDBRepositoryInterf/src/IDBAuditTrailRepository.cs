@@ -9,5 +9,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Interface
     {
         long? AddNew(LmHyperlinkAudittrail param);
         DataSet GetHistoryInfo(long documentKey, long contentKey, string groupName, long contentType, bool getAllInfo);
+        long? Update(LmHyperlinkAudittrail param);
+        long? Delete(long param);
     }
 }

@@ -15,5 +15,6 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Interface
         bool UpdateBookmarkStatus(long bookmarkKey, long status);
         bool UpdateMigrationStatus(long bookmarkKey, long isMigrate);
         bool UpdateReconcileStatus(long bookmarkKey, long isReconciled);
+        long? Delete(long param);
     }
 }

@@ -12,5 +12,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Interface
         int CountMessagesNotificationByMessageType(int category, string userName);
         bool UpdateNotificationMessages(string keys, string actionType);
         int CountUnReadMessage(string userName);
+        long? Update(NotificationMessage param);
+        long? Delete(long param);
     }
 }

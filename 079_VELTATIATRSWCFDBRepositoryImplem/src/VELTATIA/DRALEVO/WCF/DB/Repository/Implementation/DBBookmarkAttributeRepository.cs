@@ -57,6 +57,29 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
         }
 
+        public long? Delete(long param)
+        {
+            IDBBookmarkAttributeService dbService = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBBookmarkAttributeRepository function: Delete"))
+            {
+                try
+                {
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Delete(param);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled)
+                        Log.Error("Delete threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    if (dbService != null) dbService.Dispose();
+                }
+            }
+        }
+
         public long? Update(LmBookmarkattribute param)
         {
             using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBBookmarkAttributeRepository function: Update"))
