@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Package.Interface.Entity;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using System;
 using System.Collections.Generic;
@@ -71,6 +70,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
+using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

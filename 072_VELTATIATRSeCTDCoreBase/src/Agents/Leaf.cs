@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Data.Interface.Domain.Dms;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
@@ -17,7 +16,6 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Unity;
-using VELTATIA.TRS.eCTD.Core.Base.Exceptions.Validation;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using log4net;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;

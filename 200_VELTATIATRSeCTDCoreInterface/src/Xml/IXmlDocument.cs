@@ -8,9 +8,11 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
@@ -29,7 +31,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
@@ -39,9 +40,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         void Initialize();
         void Load();
         string GetBackboneFile(IConfigurationSettings settings);
+        string GetBackboneFile(IConfigurationSettings settings, string defaultValue);
         XmlNode FindDuplicatedXmlNode(XmlNode newNode, bool compareAttribute = false);
         IXmlFolder GetFolder(IXmlElement element);
-        IXmlElement SelectElement(IFolder folder, bool compile);
+        IXmlElement SelectElement(global::VELTATIA.TRS.eCTD.Core.Interface.IFolder folder, bool compile);
         void AddXmlMainElement(ISchema schema);
         global::System.Xml.XmlDocument Handle { get; }
         IXmlElement LastChild { get; }

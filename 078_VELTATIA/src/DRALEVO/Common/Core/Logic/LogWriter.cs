@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Job.Interface;
+using VELTATIA.TRS.Job.Interface;
 
 using log4net;
 using Unity;

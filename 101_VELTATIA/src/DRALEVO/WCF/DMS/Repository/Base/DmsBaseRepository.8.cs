@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.DMS.Cache.Interface;
 using VELTATIA.TRS.WCF.DMS.Contract;
 using VELTATIA.TRS.WCF.DMS.Domain;
