@@ -18,7 +18,6 @@ using VELTATIA.TRS.Cache.Extensions;
 using System.Reflection;
 using log4net;
 using System.Threading.Tasks;
-using Sequence = VELTATIA.TRS.DB.WCF.Interface.BusinessParamObject.Sequence;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Data;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Configuration.Interface
 {

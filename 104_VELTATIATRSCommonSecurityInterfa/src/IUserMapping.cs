@@ -1,5 +1,5 @@
 using System.Collections;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.Common.Security.Interface
 {

@@ -15,7 +15,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.ISM.Main.Base;
 using VELTATIA.TRS.ISM.Main.Interface;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;

@@ -20,7 +20,6 @@ using VELTATIA.TRS.Common.Message.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DMS.Domain.Objects;
-using ClaimType = VELTATIA.TRS.WCF.DB.Objects.Enums.ClaimType;
 using VELTATIA.TRS.API.Core.Interface;
 using VELTATIA.TRS.API.eCTD.Integration;
 using VELTATIA.TRS.API.eCTD.Plugin.Security;

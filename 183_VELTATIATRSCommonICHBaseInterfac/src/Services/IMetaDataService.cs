@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Logic.Services;
 using VELTATIA.TRS.Common.Integration.Core;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface.Services

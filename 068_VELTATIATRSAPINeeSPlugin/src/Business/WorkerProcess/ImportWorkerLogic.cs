@@ -5,7 +5,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Worker.Core;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Main.Global.Logic;
