@@ -12,8 +12,6 @@ using VELTATIA.TRS.Common.Data.Version;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Utility.Helpers;
-using VELTATIA.TRS.Common.Version.Interface;
 using VELTATIA.TRS.Common.Version.Logic;
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Interface;
@@ -535,7 +533,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                   regionValue += $" \r\n or c.Type = '{strRegion[0].ToUpper().Replace("'", "''")}' and c.Version = '{strRegion[1].Replace("'", "''")}' ";
                }
 
-               var pTypeofDB = DBAccess.GetDbProvider();
+               var pTypeofDB = GetDbProvider();
 
                // A constant zero column named priv. On PostgreSQL the cast makes its type bigint
                // instead of the plain numeric literal type.

@@ -6,6 +6,7 @@ using System.Linq;
 using log4net;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Interface;
+using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Interface;

@@ -155,6 +155,14 @@ namespace VELTATIA.TRS.WCF.DB.Base
         }
 
         /// <summary>
+        /// The values comma-separated, for an IN (...) list of keys.
+        /// </summary>
+        protected static string ToString<T>(IEnumerable<T> values)
+        {
+            return string.Join(",", values);
+        }
+
+        /// <summary>
         /// Sets the parameter to value, or to nullValue when value is null.
         /// </summary>
         public void AssignValue(IDbDataParameter parameter, object value, object nullValue)

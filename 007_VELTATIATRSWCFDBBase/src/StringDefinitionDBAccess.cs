@@ -4,8 +4,6 @@ using System.Dynamic;
 
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Version.Enums;
-using VELTATIA.TRS.Common.Version.Interface;
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;

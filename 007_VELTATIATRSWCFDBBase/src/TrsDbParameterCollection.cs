@@ -22,6 +22,16 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
         public List<DbParameter> Items { get; } = new List<DbParameter>();
 
+        public IDbDataParameter Add(string parameterName, OleDbType type)
+        {
+            return Add(parameterName, type, 0, null);
+        }
+
+        public IDbDataParameter Add(string parameterName, OleDbType type, int size)
+        {
+            return Add(parameterName, type, size, null);
+        }
+
         public IDbDataParameter Add(string parameterName, OleDbType type, int size, string sourceColumn)
         {
             DbParameter parameter;
