@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Data;
-using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Configuration.Interface
 {

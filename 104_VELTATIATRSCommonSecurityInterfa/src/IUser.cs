@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Security.Interface
 {

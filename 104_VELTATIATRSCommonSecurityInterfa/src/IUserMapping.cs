@@ -1,5 +1,5 @@
 using System.Collections;
-using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.Security.Interface
 {
