@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using log4net;
 using VELTATIA.DRALEVO.Common.Win.IO;
-using VELTATIA.DRALEVO.Common.Win.IO.SecurityPermission;
 using File = VELTATIA.DRALEVO.Common.Win.IO.File;
 using FileInfo = VELTATIA.DRALEVO.Common.Win.IO.FileInfo;
 

@@ -1,8 +1,5 @@
-using VELTATIA.TRS.Common.Data.Domain.Request;
-using VELTATIA.TRS.Common.Data.Interface.Configuration;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.Common.Security.Interface.Configuration;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
@@ -12,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.WCF.DMS.Utilities;
-using VELTATIA.TRS.Common.Logging.Timer.Configuration;
 
 namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 {

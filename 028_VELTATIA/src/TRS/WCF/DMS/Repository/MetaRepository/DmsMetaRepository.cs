@@ -8,6 +8,7 @@ using System.ComponentModel.Composition;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Caching;
+using ObjectCache = System.Runtime.Caching.ObjectCache;
 using log4net.Util;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
