@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 		/// This method gets the full name of our temp file where we will store our document.
 		/// </summary>
 		/// <param name="fileName">Pass the document name</param>
-		public string GetTempFileName(string fileName)
+		public string GetTempFileName(string fileName = null)
 		{
 			using (LogTimerFactory.FileSystemTimer(_log, "GetTempFileName"))
 			{

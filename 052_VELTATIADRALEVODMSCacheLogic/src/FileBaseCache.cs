@@ -606,7 +606,7 @@ namespace VELTATIA.TRS.DMS.Cache.Logic
         private long GetDirectorySize(string path)
         {
             long size = 0;
-            DirectoryInfo di = new DirectoryInfo(path);
+            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(path);
 
             if (di.Exists)
             {

@@ -33,7 +33,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool EnableInvalidNameChar(string endpoint);
         Dictionary<string, string> EndPointToDriver { get; }
         IList<string> EndpointNames { get; }
-        void FileCheckIn(DmsFile file, NextVersion nextVersion);
+        void FileCheckIn(DmsFile file, NextVersion nextVersion = NextVersion.Same);
         void FileCheckInWithPath(DmsFile file, string localPath, string contentType, NextVersion nextVersion);
         void FileCheckOut(DmsFile file);
         DmsFile FileCopyTo(DmsFile sourceFile, DmsFolder targetLocation, string objectName, string docType, string initialVersion);
@@ -123,6 +123,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string SetContentType4Counter(string endpoint, Hashtable fileExtLookup, string contentType, string renditionContentType, DmsFile mapFile, DmsVolume mapVol, string key, string rendtionVolume);
         void SetNTFSReadOnlyRecursive(string volume, string endPoint, string folderPath);
         bool ShowFoldersWithPeformace(string endpoint);
+        bool SplitFullName(string endpoint, string fullName, out string driver, out string volume, out string path);
         bool SupportReadOnlyOperation(string endpoint);
         bool TrashErase(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file);
         bool TrashRestore(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file);

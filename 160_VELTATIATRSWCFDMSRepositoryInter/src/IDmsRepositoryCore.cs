@@ -6,7 +6,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
 {
     public interface IDmsRepositoryCore
     {
-        void FileGetFileWithContentType(DmsFile file, string contentType, string localPath, string checkSum);
+        void FileGetFileWithContentType(DmsFile file, string contentType, string localPath, string checkSum = null);
         DmsCredential LoggedOnUser { get; set; }
         IList<ILogEntry> ObjectImport(DmsObject obj, IList<DmsAttributeInfo> attributes);
         DmsVersion RenditionGetVersion(DmsRendition rendition);

@@ -66,10 +66,10 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
             string driverClassName = dmsMetaRepository.EndPointToDriver[dmsRepositoryName];
             if (isFile) {
               FileNameDuplicationCheck actions = dmsMetaRepository.FileNameDuplicationChecks(dmsRepositoryName);
-              bool fileNameCasesensitive = (actions & FileNameDuplicationCheck.CaseSensitive) != 0;
+              bool fileNameCasesensitive = (actions & FileNameDuplicationCheck.CaseInsensitive) == 0;
               // SameName is tested before SameNameSameType, so when both flags are set only the
               // name-only check runs.
-              if ((actions & FileNameDuplicationCheck.SameName) != 0) {
+              if ((actions & FileNameDuplicationCheck.Name) != 0) {
                 // If the backend returns anything other than a List<DmsObject>, the cast gives
                 // null and the scan is skipped, so the result stays Yes.
                 List<DmsObject> fileChildren = dmsMetaRepository.FolderGetChildren(dmsFolder) as List<DmsObject>;
@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
                   } //foreach
                 }
               }
-              else if ((actions & FileNameDuplicationCheck.SameNameSameType) != 0) {
+              else if ((actions & FileNameDuplicationCheck.NameAndContentType) != 0) {
                 // Only the first content type mapped to dosExtension is used. If there is none,
                 // contentType is null and the comparisons below get null.
                 string contentType = dmsMetaRepository.VolumeDosExt2ContentType(dmsFolder.Volume, dosExtension).FirstOrDefault();
@@ -120,8 +120,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
             }
             else {
               FolderNameDuplicationCheck actions = dmsMetaRepository.FolderNameDuplicationChecks(dmsRepositoryName);
-              bool folderNameCasesensitive = (actions & FolderNameDuplicationCheck.CaseSensitive) != 0;
-              if ((actions & FolderNameDuplicationCheck.SameName) != 0) {
+              bool folderNameCasesensitive = (actions & FolderNameDuplicationCheck.CaseInsensitive) == 0;
+              if ((actions & FolderNameDuplicationCheck.Name) != 0) {
                 // Only folders are fetched here, so the IncludeFile skip and the DmsFile branch
                 // below have nothing to act on unless FolderGetFolders returns files.
                 List<DmsFolder> fileChildren = dmsMetaRepository.FolderGetFolders(dmsFolder) as List<DmsFolder>;
@@ -137,7 +137,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
                   } //foreach
                 }
               }
-              else if ((actions & FolderNameDuplicationCheck.SameNameSameType) != 0) {
+              else if ((actions & FolderNameDuplicationCheck.NameAndContentType) != 0) {
                 List<DmsFolder> fileChildren = dmsMetaRepository.FolderGetFolders(dmsFolder) as List<DmsFolder>;
                 if (fileChildren != null) {
                   foreach (DmsObject dmsObject in fileChildren) {

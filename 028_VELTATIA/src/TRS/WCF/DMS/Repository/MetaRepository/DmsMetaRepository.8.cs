@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             }
             // Only names registered in EndPointToDriver are accepted. The same name is then passed
             // to EndPointToRepository, so the two must use the same keys.
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 // The unknown name is added to both the log entry and the exception text, so a bad
                 // configuration shows which store was asked for.
@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
             // The using block disposes the returned repository after the call completes, whether
             // it returns or throws. The result is produced before disposal.
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 // Only the folder is validated here. objectName, documentType and contentType go
                 // to the back-end exactly as given.
@@ -76,7 +76,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleDocument folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderSelectSingleDocument folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleDocument folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
             // The store is chosen only by folder.DmsRepositoryName. The path is never used to
             // choose the store.
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderSelectSingleDocument(folder, path, documentType);
             }
@@ -109,14 +109,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleFolder folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderSelectSingleFolder folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleFolder folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderSelectSingleFolder folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderSelectSingleFolder(folder, path);
             }
@@ -140,14 +140,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleRendition folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderSelectSingleRendition folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleRendition folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderSelectSingleRendition folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderSelectSingleRendition(folder, objectName, documentType, labels, contentType);
             }
@@ -171,14 +171,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRenditionWithContentType folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderCreateRenditionWithContentType folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRenditionWithContentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderCreateRenditionWithContentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderCreateRenditionWithContentType(folder, file, objectName, documentType, nextVersion, contentType);
             }
@@ -201,14 +201,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRendition folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderCreateRendition folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRendition folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderCreateRendition folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderCreateRendition(folder, file, path, documentType, nextVersion);
             }
@@ -232,7 +232,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRenditionWithStream folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderCreateRenditionWithStream folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRenditionWithStream folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
             // The repository is disposed when this block ends. It is not the stream that gets
             // disposed, so the caller's stream stays open after this returns.
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderCreateRenditionWithStream(folder, stream, path, documentType, nextVersion);
             }
@@ -265,14 +265,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRenditionWithAttributes folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderCreateRenditionWithAttributes folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderCreateRenditionWithAttributes folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderCreateRenditionWithAttributes folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderCreateRenditionWithAttributes(folder, path, documentType, attributes, nextVersion, bw, contentType);
             }
@@ -296,14 +296,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleCurrentRenditionWithDocumentType folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderSelectSingleCurrentRenditionWithDocumentType folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleCurrentRenditionWithDocumentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderSelectSingleCurrentRenditionWithDocumentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderSelectSingleCurrentRenditionWithDocumentType(folder, path, documentType);
             }
@@ -326,14 +326,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleCurrentRendition folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderSelectSingleCurrentRendition folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderSelectSingleCurrentRendition folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderSelectSingleCurrentRendition folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderSelectSingleCurrentRendition(folder, path);
             }
@@ -357,14 +357,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderHasChildren folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderHasChildren folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderHasChildren folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderHasChildren folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderHasChildren(folder, includeFiles, includeFolders);
             }
@@ -388,14 +388,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FolderDownloadFileCollection folder.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FolderDownloadFileCollection folder.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(folder.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FolderDownloadFileCollection folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FolderDownloadFileCollection folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(folder.DmsRepositoryName))
+            using (var repo = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return repo.FolderDownloadFileCollection(folder, fileList);
             }
@@ -422,14 +422,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             }
             // Unknown store names fail before any repository is obtained, so nothing needs
             // disposing on this path.
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(file.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(file.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FileGetAttributes file.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FileGetAttributes file.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(file.DmsRepositoryName))
+            using (var repo = EndPointToRepository(file.DmsRepositoryName))
             {
                 return repo.FileGetAttributes(file);
             }
@@ -453,14 +453,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in ObjectGetAttributes objInfo.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in ObjectGetAttributes objInfo.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(objInfo.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(objInfo.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in ObjectGetAttributes objInfo.DmsRepositoryName is unknown: " + objInfo.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in ObjectGetAttributes objInfo.DmsRepositoryName is unknown: " + objInfo.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(objInfo.DmsRepositoryName))
+            using (var repo = EndPointToRepository(objInfo.DmsRepositoryName))
             {
                 return repo.ObjectGetAttributes(objInfo);
             }
@@ -485,14 +485,14 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FileGetCompundChildren file.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FileGetCompundChildren file.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(file.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(file.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FileGetCompundChildren file.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
                 throw new ArgumentException("Argument exception in FileGetCompundChildren file.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
             }
 
-            using (var repo = DmsMetaRepository.EndPointToRepository(file.DmsRepositoryName))
+            using (var repo = EndPointToRepository(file.DmsRepositoryName))
             {
                 return repo.FileGetCompoundChildren(file);
             }
@@ -516,7 +516,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     DmsMetaRepository.Log.Error("Argument exception in FileGetVersion file.DmsRepositoryName is null");
                 throw new ArgumentException("Argument exception in FileGetVersion file.DmsRepositoryName is null");
             }
-            if (!DmsMetaRepository.EndPointToDriver.ContainsKey(file.DmsRepositoryName))
+            if (!EndPointToDriver.ContainsKey(file.DmsRepositoryName))
             {
                 if (DmsMetaRepository.Log.IsErrorEnabled)
                     DmsMetaRepository.Log.Error("Argument exception in FileGetVersion file.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
@@ -525,7 +525,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
             // Disposal happens after the version is obtained, so the value returned must not
             // depend on the repository still being open.
-            using (var repo = DmsMetaRepository.EndPointToRepository(file.DmsRepositoryName))
+            using (var repo = EndPointToRepository(file.DmsRepositoryName))
             {
                 return repo.FileGetVersion(file);
             }

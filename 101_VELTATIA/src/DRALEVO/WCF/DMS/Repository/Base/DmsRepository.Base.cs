@@ -380,7 +380,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     DmsLogEntry dmsLogEntry = dmsLogEntries[i];
                     // Arguments must not be null here, because ToArray on a null list throws and
                     // aborts the whole conversion.
-                    var logEntry = new LogEntry(dmsLogEntry.ResourceName, dmsLogEntry.ResourceValue, (dmsLogEntry.Arguments.ToArray()));
+                    var logEntry = new LogEntry(dmsLogEntry.ResourceName, dmsLogEntry.ResourceValue, dmsLogEntry.Arguments.Select(a => (Common.Data.Interface.INameValueItem)new Common.Data.Logic.NameValueItem(a.Name, a.Value)).ToArray());
                     // The driver entry takes back the name, value and arguments as the LogEntry
                     // holds them, so both sides match after conversion.
                     dmsLogEntry.ResourceName = logEntry.ResourceName;
