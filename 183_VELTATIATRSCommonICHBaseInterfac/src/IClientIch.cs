@@ -12,7 +12,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
     public interface IClientIch
     {
         Func<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
-        Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.IOpen> Open { get; set; }
+        Func<IOpen> Open { get; set; }
         IMetadataVariable MetadataVariable { get; }
         ITemplateNodeId TemplateNodeId { get; }
         bool EnableSelectICH(string ichVersion);
