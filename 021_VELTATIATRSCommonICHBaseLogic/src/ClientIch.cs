@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
 		/// <summary>
 		/// TRS application
 		/// </summary>
-		public Func<Package.Interface.ITrsApplication> TrsApplication { get; set; }
+		public Func<Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
 
 		/// <summary>
 		/// Make a instance of the Open object.

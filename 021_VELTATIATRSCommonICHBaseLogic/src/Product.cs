@@ -13,7 +13,6 @@ using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Common.ICH.Base.Logic.Model.Common;
 
 using Unity;
 using Unity;

@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     public abstract class ClientRegion : IClientRegion
     {
         [Dependency]
-        public Func<Package.Interface.ITrsApplication> GetTrsApplication { get; set; }
+        public Func<Common.Package.Interface.ITrsApplication> GetTrsApplication { get; set; }
         [Dependency]
         public Func<IOpen> Open { get; set; }
         public virtual string FileName

@@ -1,7 +1,6 @@
 using System;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.PDF.Interface.Enums;
-using VELTATIA.TRS.Common.PDF.Interface.UI;
 using VELTATIA.TRS.Common.PDF.Logic;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers

@@ -38,7 +38,6 @@ using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Objects;
 using System.Security;
-using VELTATIA.TRS.Job.Interface.Interfaces;
 using VELTATIA.TRS.WCF.DB.Interface;
 using System.Runtime.Remoting;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -46,7 +45,6 @@ using SN = VELTATIA.TRS.Common.Security.Base.Subnet;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Cache;
-using VELTATIA.TRS.Job.Interface.Interfaces.Implementations;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Enums;
 
