@@ -29,7 +29,6 @@ using DefaultAttributeNames = VELTATIA.TRS.Common.Data.Interface.Polymorphism.De
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
 using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
-using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;
 using VELTATIA.TRS.DB.WCF.Interface;
