@@ -1,6 +1,19 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic.Attributes;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
@@ -16,5 +29,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string Dms { get; }
         DocumentType DocumentType { get; }
         int Inherit { get; }
+        IAttributeValueMappingCollection ValueMappings { get; }
+        VelvovoAttrmapping DataModel { get; set; }
+        CollectionBase GetAttributeMappingList(DralevoProducts? product = null);
+        CollectionBase GetAttributeMappingList(string volume);
     }
 }

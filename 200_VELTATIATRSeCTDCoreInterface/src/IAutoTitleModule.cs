@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.XPath;
@@ -20,5 +21,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string ReplaceVariable(ILeafObject leafObject, string name);
         string CheckNameOccupied(ILeafObject leafObj, string newName, ArrayList leaves, ref IList<long> invalidLeaf);
         String ToTitleCase(String word);
+        void ChangeTitle(ILeafObject leaf, string newName);
+        string GetGuidelineName(ILeafObject leaf);
     }
 }

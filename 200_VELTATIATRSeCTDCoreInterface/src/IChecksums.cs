@@ -15,5 +15,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string GetChecksum( ILeaf leaf );
         void AddRange( IChecksums checksums );
         void Add( string href, string checksum );
+        StringDictionary ChecksumDictionary { get; }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -19,10 +21,12 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
@@ -77,5 +81,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool IsCompileHtmlFile { get; set; }
         Dictionary<string, string> LanguageCodes { get; set; }
         string R022IndexName { get; set; }
+        bool AllowAmpersandInDosageAttributes { get; }
+        bool IsNotOpen { get; set; }
+        bool IsIgnoreOpenApp { get; set; }
+        bool IsSkipUpdateStatus { get; set; }
+        byte FolderGetMatchScore(IFolderObject folder, StringDictionary values);
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -17,11 +19,15 @@ using VELTATIA.TRS.eCTD.Core.Interface.Enums;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
+    using ISubmission = VELTATIA.TRS.Common.Core.Interface.ISubmission;
+
     public interface IDocViewDocument
     {
         IList<string> Messages { get; set; }
         DmsFile DmsFile { get; set; }
         VELTATIA.TRS.eCTD.Core.Interface.Enums.GetDocumentResult GetDocument(VELTATIA.TRS.Common.Core.Interface.ILeafObject leaf, ref string sTarget);
         string GetCompiledPath(ILeafObject leaf);
+        void ProcessForXmlLeaves(ILeafObject leaf, string sessionFolder, ref string sTarget);
+        string GetSubmissionCompiledPath(ISubmission submission);
     }
 }

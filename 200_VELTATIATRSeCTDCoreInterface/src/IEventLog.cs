@@ -33,5 +33,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IProcessLog ProcessLog( IIdObject subject, AgentProcessType processType, ErrorType errorType, Exception exception, string format, string leafID, params object[] args);
         void Log(IIdObject subject, string format, params string[] args);
         string HandleMessageException(string functionName, Exception exception);
+        void ValidationError(IIdObject subject, string format, params object[] args);
+        void ValidationError(IIdObject subject, Exception exception, string format, params object[] args);
     }
 }

@@ -9,6 +9,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.Win.IO;
@@ -20,6 +21,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
@@ -57,5 +59,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         Common.Data.Interface.Enums.FolderType Type { get; }
         VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
         bool HasAttribute(string name);
+        IFolder Open(IXmlElement element);
+        ILeafElement SelectLeaf(string id);
+        void ReplaceLeaf(ILeafElement newLeaf, ILeafElement refLeaf);
+        void AppendLeaf(ILeafElement leaf);
     }
 }

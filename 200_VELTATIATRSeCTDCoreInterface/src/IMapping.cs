@@ -23,5 +23,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string StudyID(Hashtable eCTDMappings);
         string StudyTitle(Hashtable eCTDMappings);
         object Join(object[] values);
+        Hashtable LoadAttributeMappings(CollectionBase aMapList, DmsFile dmsFile);
     }
 }

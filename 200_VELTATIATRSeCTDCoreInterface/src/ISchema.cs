@@ -32,5 +32,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string SystemId { get; }
         string DocumentTypeName { get; }
         Interface.ILogLevelCollection LogLevels { get; }
+        string InfoTypeName { get; }
     }
 }

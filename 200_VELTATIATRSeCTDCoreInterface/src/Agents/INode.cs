@@ -23,5 +23,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         string[] Aliases { get; }
         IPropertyCollection Properties { get; }
         INode Parent { get; }
+        INode SelectNode(INode node);
     }
 }

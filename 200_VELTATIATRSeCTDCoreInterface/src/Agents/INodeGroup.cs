@@ -35,5 +35,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         bool IsCompatible(INodeGroup nodeGroup);
         IProperties Properties { get; }
         INode ParentFolder { get; }
+        INodeGroup SelectSingleNodeGroup(string templateNodeId);
+        INodeGroup[] SelectNodeGroups(string templateNodeId);
     }
 }

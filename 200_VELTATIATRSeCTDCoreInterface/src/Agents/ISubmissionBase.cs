@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using AgentInterface = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using CommonCoreInterface = VELTATIA.TRS.Common.Core.Interface;
 using DataInterface = VELTATIA.TRS.Common.Data.Interface;
+using DmsInterface = VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using Interface = VELTATIA.TRS.eCTD.Core.Interface;
 using RegionalCoreInterface = VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using XmlInterface = VELTATIA.TRS.eCTD.Core.Interface.Xml;
@@ -33,5 +34,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         string[] RelatedSequenceNumbers { get; }
         AgentInterface::ISubmissionBase Create(AgentInterface::IApplicationBase application, CommonCoreInterface::ISubmission submission, XmlInterface::IXmlSubmission xmlSubmission);
         AgentInterface::ISubmissionBase Open(AgentInterface::IApplicationBase application, CommonCoreInterface::ISubmission submission, XmlInterface::IXmlSubmission xmlSubmission);
+        DmsInterface::IDirectory SubmissionFolder { get; }
+        long GetObjectIdFromLeafIdForImpELNEREN(string leafId);
     }
 }

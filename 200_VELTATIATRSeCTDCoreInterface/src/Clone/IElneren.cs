@@ -33,5 +33,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         ILeaf Leaf { get; }
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);
+        bool CopyToNodeExtenstion(ISubmission submission, ref Dictionary<long, double> offsetSortOrderDic);
+        bool ConvertToNodeExtension(ISubmission submission, IFolderObject folder);
     }
 }

@@ -5,7 +5,9 @@ using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -17,6 +19,10 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Model;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
@@ -30,5 +36,11 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         ILeaf CreateLeaf(ISubmission submission, IFolderObject folder, Operation operation, bool isUpdateHref = false, Dictionary<string, string> languageCodes=null);
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);
+        bool IsStandaloneLeaf(Common.Region.Core.Base.Logic.LeafObject leaf, ISubmission submission);
+        bool IsStandaloneLeaf(ILeafObject leaf, ISubmission submission);
+        void CopyCommentsTo(ILeafObject target);
+        void CloneFile(ILeaf target, DocumentType targetDocumentType);
+        void Save();
+        void SetReference(ILeaf target);
     }
 }

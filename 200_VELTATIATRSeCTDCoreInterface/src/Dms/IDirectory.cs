@@ -42,5 +42,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         void Delete();
         IDirectoryPath Path { get; }
         IContext Context { get; }
+        bool IsUtil { get; }
+        void DeleteSubItems(ISubmissionBase submission);
     }
 }

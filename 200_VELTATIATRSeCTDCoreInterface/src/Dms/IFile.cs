@@ -73,5 +73,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         string Name { get; }
         IList<DmsAttribute> Attributes { get; }
         IFilePath Path { get; }
+        ContentType RenewContentType();
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.Caching;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Configuration.Interface;
@@ -49,5 +51,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         ContentType GetContentType(string extension);
         string GetExtension(ContentType contentType);
         IDriver Driver { get; }
+        void LoginDms();
     }
 }

@@ -23,5 +23,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Import
         bool CanConvertFromLeafElement { get; }
         IFolder Folder { get; }
         Boolean Validate(ILogger logger);
+        ILeafObject ImportedLeaf { get; set; }
     }
 }

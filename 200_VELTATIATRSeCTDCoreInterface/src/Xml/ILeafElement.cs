@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -90,5 +91,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool Contained(string[] names);
         string GetHRef(IXmlElement element);
         void InitializeData(ISubmissionBase submission, ILeafObject leaf);
+        ILeafElement ModifiedLeafElement { get; }
+        bool CanConvertToLeaf();
     }
 }

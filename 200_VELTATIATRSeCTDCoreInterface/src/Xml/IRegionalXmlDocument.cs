@@ -33,5 +33,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion);
         bool GetRegionSupported(IConfigurationSettings settings, string regionalName, string schemaVersion, bool defaultValue);
         string GetBackboneFile(IConfigurationSettings settings, string regionalName);
+        bool HasAdminNode { get; }
+        void ImportRegionalNode(global::System.Xml.XmlNode node);
     }
 }

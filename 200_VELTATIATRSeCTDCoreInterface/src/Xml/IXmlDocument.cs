@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -72,5 +73,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         global::System.Xml.XmlElement CreateLeafElement();
         void AppendTitleElement(global::System.Xml.XmlElement leafElement, string leafTitle);
         void SetTypeAttribute(global::System.Xml.XmlElement leafElement);
+        void AddFolder(IXmlFolder folder);
+        IDictionary<string, IDocContentElement> ElnerenDocContentDictionary { get; }
     }
 }

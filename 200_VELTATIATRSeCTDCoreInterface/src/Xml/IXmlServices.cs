@@ -9,10 +9,15 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     public interface IXmlServices
     {
+        IRegionalXmlDocument CreateRegionalXmlDocument(IXmlSubmission xmlSubmission, ISchema schema);
+        IRegionalXmlDocument CreateRegionalXmlDocument(IIndexXmlDocument index);
+        IEnumerable<IElnerenElement> GetElnerenElements(IIndexXmlDocument index);
+        IIndexXmlDocument CreateEmptyIndexXmlDocument(IXmlSubmission xmlSubmission, ISchema regional);
     }
 }
