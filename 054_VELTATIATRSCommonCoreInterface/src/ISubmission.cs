@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.DB.Interface.Tables;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections;
@@ -23,11 +22,11 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// Region, ICH and ELNEREN settings are kept as separate Configuration objects, one for each
         /// template kind.
         /// </summary>
-        Configuration RegionConfiguration { get; set; }
+        System.Configuration.Configuration RegionConfiguration { get; set; }
 
-        Configuration IchConfiguration { get; set; }
+        System.Configuration.Configuration IchConfiguration { get; set; }
 
-        Configuration ElnerenConfiguration { get; set; }
+        System.Configuration.Configuration ElnerenConfiguration { get; set; }
 
         String PrimarySubmissionCompiledPath { get; set; }
 
@@ -245,7 +244,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// </summary>
         bool ValidateCloneRegionVersion(ISubmission selectedSub);
 
-        bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, AccessPrivileges privCode);
+        bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, Common.Data.Interface.Enums.AccessPrivileges privCode);
 
         ArrayList Messages { get; set; }
 

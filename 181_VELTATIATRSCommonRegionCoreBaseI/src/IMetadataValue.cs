@@ -1,6 +1,5 @@
-using Common.Region.Core.Base.Interface;
-using DB.Interface.Tables;
-using Data.Domain;
+using VELTATIA.TRS.DB.Interface.Tables;
+using VELTATIA.TRS.Common.Data.Domain;
 using System.Collections.Generic;
 using System.Collections;
 using System.Data;
@@ -9,7 +8,7 @@ using System;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 

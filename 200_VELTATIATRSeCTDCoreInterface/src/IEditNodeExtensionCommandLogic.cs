@@ -12,6 +12,7 @@ using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {

@@ -22,13 +22,10 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Configuration;
-using VELTATIA.TRS.Common.Package.Interface.MefInterfaces;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface.MefInterface;
-using VELTATIA.TRS.Common.Core.Interface.MefInterfaces.ApplicaitonMefInterfaces;
 using VELTATIA.TRS.Common.Configuration;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Entities;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -8,6 +7,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
+using VELTATIA.TRS.eCTD.Core.Base.Validation;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Logging.Interface.Entities;
 using System.Reflection;

@@ -1,4 +1,5 @@
 using System;
+using Convert = VELTATIA.DRALEVO.Common.Win.IO.Convert;
 using System.IO;
 using System.Collections;
 using System.Runtime.InteropServices;
@@ -6,7 +7,7 @@ using System.Runtime.Serialization;
 using Microsoft.Win32.SafeHandles;
 using log4net;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
 	/// <summary>
 	/// Static directory helpers. Paths under 248 characters go to System.IO, and longer ones go

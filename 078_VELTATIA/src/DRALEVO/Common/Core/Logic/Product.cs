@@ -3,13 +3,12 @@ using System.Data;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Interface.Objects;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.DB.Object;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

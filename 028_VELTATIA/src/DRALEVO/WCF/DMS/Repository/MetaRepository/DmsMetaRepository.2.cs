@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Configuration;
+using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using VELTATIA.DRALEVO.Common.Configuration;
+using VELTATIA.TRS.Common.Configuration;
 using System.ServiceModel.Configuration;
 using log4net;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Contract;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Interface;
 
 namespace VELTATIA.TRS.WCF.DMS.Repository.Base

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Security;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;

@@ -15,7 +15,7 @@ using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -25,15 +25,15 @@ using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Threading.Tasks;
 using System.Linq;
-using VELTATIA.DRALEVO.Cache;
+using VELTATIA.TRS.Cache;
 
 using System.Threading;
 

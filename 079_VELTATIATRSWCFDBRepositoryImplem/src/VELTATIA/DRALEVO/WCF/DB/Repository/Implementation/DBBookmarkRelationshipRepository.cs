@@ -4,8 +4,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
