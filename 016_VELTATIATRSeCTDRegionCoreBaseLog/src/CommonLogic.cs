@@ -185,6 +185,15 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             return newNodeGroup;
         }
 
+        /// <summary>
+        /// Adds an empty child node of the template node under the parent, saved; the parent node
+        /// group builds it. A region with its own node templates overrides this.
+        /// </summary>
+        public virtual INodeGroup AddNewNode(INodeGroup parentNodeGroup, string templateNodeId, double? sortOrder = null)
+        {
+            return parentNodeGroup.AddNewChildNode(templateNodeId, sortOrder);
+        }
+
 
         /// <summary>
         /// This has the same shape as AddNewNode but with no try/catch, so failures reach the

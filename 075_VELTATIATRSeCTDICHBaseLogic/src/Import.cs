@@ -30,7 +30,7 @@ using System.Xml;
 using Unity;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

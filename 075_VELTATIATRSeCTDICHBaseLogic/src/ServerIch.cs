@@ -48,7 +48,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         }
 
         [Dependency]
-        public Func<IImportApplication, IXmlSubmission, IImport> CreateImport { get; set; }
+        public Func<IImportApplication, IXmlSubmission, Interface.IImport> CreateImport { get; set; }
 
         [Dependency]
         public Func<IApplicationBase, ISubmission, IXmlSubmission, ICompiler> CreateCompiler { get; set; }

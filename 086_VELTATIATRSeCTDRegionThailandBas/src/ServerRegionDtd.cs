@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
         }
 
         [Dependency]
-        public override Func<IImportApplication, IXmlSubmission, IImport> CreateImport { get; set; }
+        public override Func<IImportApplication, IXmlSubmission, Core.Base.Interface.IImport> CreateImport { get; set; }
 
         public override string FileNameWithoutExtension
         {

@@ -9,7 +9,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
 {
-    public interface IImport
+    public interface IImport : VELTATIA.TRS.eCTD.Core.Interface.Import.IImport
     {
         string FormatTitle(string title, int maxLength);
         string SetModifiedFileAttribute(bool isValidation, string sequenceNumber, string modifiedFileId, bool isRegional);

@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
     /// Extends the common ELNEREN DTD logic with eCTD dependencies injected by Unity. Func properties
     /// defer resolution until the value is needed.
     /// </summary>
-    public abstract class ClientElnerenDtd : Common.ELNEREN.Base.Logic.ClientElnerenDtd, IClientElnerenDtd
+    public abstract class ClientElnerenDtd : Common.ELNEREN.Base.Logic.ClientElnerenDtd, Interface.IClientElnerenDtd
     {
         [Dependency]
         public Func<IElneren> ElnerenLogic { get; set; }

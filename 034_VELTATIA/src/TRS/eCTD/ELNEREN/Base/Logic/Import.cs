@@ -22,7 +22,7 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import;
 
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf;
 using IElneren = VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import.IElneren;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

@@ -7,6 +7,7 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Enum;
+using Operation = VELTATIA.TRS.eCTD.ICH.Base.Interface.Enum.Operation;
 using System;
 using System.Xml;
 using Unity;
