@@ -11,6 +11,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Timer_ILogTimerService = VELTATIA.TRS.Common.Logging.Timer.ILogTimerService;
+using IImport = VELTATIA.TRS.eCTD.ICH.Base.Interface.IImport;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
@@ -48,7 +49,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         }
 
         [Dependency]
-        public Func<IImportApplication, IXmlSubmission, Interface.IImport> CreateImport { get; set; }
+        public Func<IImportApplication, IXmlSubmission, IImport> CreateImport { get; set; }
 
         [Dependency]
         public Func<IApplicationBase, ISubmission, IXmlSubmission, ICompiler> CreateCompiler { get; set; }

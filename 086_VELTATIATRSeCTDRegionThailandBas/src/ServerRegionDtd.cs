@@ -9,6 +9,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Unity;
 using System.IO;
+using IImport = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IImport;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {
@@ -27,7 +28,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
         }
 
         [Dependency]
-        public override Func<IImportApplication, IXmlSubmission, Core.Base.Interface.IImport> CreateImport { get; set; }
+        public override Func<IImportApplication, IXmlSubmission, IImport> CreateImport { get; set; }
 
         public override string FileNameWithoutExtension
         {

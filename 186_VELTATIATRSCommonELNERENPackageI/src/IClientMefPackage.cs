@@ -9,13 +9,13 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
 {
-    public interface IClientMefPackage
+    public interface IClientMefPackage : VELTATIA.TRS.Common.Package.Interface.IClientMefPackage
     {
         IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
         ILeafObject LeafObject { get; set; }
         IFolderObject FolderObject { get; set; }
         IDocViewDocument DocViewDocument { get; set; }
-        IClientElnerenDtd EctdElnerenDtd { get; set; }
+        VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.IClientElnerenDtd EctdElnerenDtd { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
     }
 }

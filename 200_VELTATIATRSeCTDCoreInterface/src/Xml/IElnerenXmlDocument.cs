@@ -6,13 +6,17 @@ using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
+    using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+
     public interface IElnerenXmlDocument : IXmlDocument
     {
         string Title { get; }
@@ -20,5 +24,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         IEnumerable<IXmlElement> Categories { get; }
         IEnumerable<IXmlElement> DocContents { get; }
         string FileName { get; }
+        ISchema Schema { get; }
+        void Validate();
+        ILeaf Leaf { get; }
+        ILogger Logger { get; set; }
     }
 }

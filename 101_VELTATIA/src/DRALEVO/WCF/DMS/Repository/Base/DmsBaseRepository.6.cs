@@ -5,7 +5,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using System.Collections.Generic;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging.Timer;
 
 namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {

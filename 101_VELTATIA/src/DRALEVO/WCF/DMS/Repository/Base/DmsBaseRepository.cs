@@ -1,28 +1,28 @@
 #region
-using VELTATIA.DRALEVO.Cache;
+using VELTATIA.TRS.Cache;
 using System.Linq.Expressions;
-using VELTATIA.DRALEVO.Cache.Configuration.Services;
-using VELTATIA.DRALEVO.Common.Configuration;
-using VELTATIA.DRALEVO.Common.Configuration.AppSetting;
-using VELTATIA.DRALEVO.Common.Configuration.Constant;
-using VELTATIA.DRALEVO.Common.Configuration.SectionConfig;
+using VELTATIA.TRS.Cache.Configuration.Services;
+using VELTATIA.TRS.Common.Configuration;
+using VELTATIA.TRS.Common.Configuration.AppSetting;
+using VELTATIA.TRS.Common.Configuration.Constant;
+using VELTATIA.TRS.Common.Configuration.SectionConfig;
 using VELTATIA.DRALEVO.Common.Core.Configuration;
 using VELTATIA.DRALEVO.Common.Core.Enum;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.DRALEVO.Common.Core.Parameter;
 using VELTATIA.TRS.Common.Data.Configuration;
-using VELTATIA.DRALEVO.Common.Exceptions;
-using VELTATIA.DRALEVO.Common.Logging.LogEntry;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Constant;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Enums;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Exceptions;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Exceptions.General;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Parameter;
+using VELTATIA.TRS.Common.Exceptions;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper.Constant;
+using VELTATIA.TRS.Common.Utility.Helper.Enums;
+using VELTATIA.TRS.Common.Utility.Helper.Exceptions;
+using VELTATIA.TRS.Common.Utility.Helper.Exceptions.General;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Parameter;
 using VELTATIA.TRS.DMS.Cache.Interface;
 using VELTATIA.TRS.WCF.DMS.Contract;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -40,18 +40,11 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.ServiceModel;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Check;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Create;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Derive;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Execute;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Get;
 using VELTATIA.TRS.WCF.DMS.Interface;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Modify;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.Search;
 using Convert = System.Convert;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Security;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions.NotifyProperties;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Security;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions.NotifyProperties;
 using Unity;
 using Unity;
 using File = System.IO.File;
@@ -698,6 +691,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
         public virtual bool CanSupportBatchTask(string task, string targetFolder)
         {
             return false;
+        }
+
+        public virtual IDictionary<string, object> PerformBatchTask(string task, IDictionary<string, string> parameters)
+        {
+            throw new NotSupportedException("Batch task '" + task + "' is not supported by the driver " + DriverName);
         }
 
         /// <summary>
