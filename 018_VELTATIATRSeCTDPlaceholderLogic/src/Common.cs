@@ -19,6 +19,7 @@ using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
+using IClientIchDtd = VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIchDtd;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Placeholder.Logic

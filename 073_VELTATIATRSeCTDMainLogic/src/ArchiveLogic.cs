@@ -22,6 +22,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 	using VELTATIA.TRS.Job.Logic;
 
 	using global::Unity;
+	using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 
 	public class ArchiveLogic
 	{

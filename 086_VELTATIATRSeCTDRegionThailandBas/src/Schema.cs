@@ -18,6 +18,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
+using IServerMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IServerMefPackage;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

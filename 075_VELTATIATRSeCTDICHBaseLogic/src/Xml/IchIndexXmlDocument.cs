@@ -23,6 +23,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using IM32PDrugProduct = VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml.IM32PDrugProduct;
+using XmlElement = System.Xml.XmlElement;
 using log4net;
 using Newtonsoft.Json;
 using Unity;
