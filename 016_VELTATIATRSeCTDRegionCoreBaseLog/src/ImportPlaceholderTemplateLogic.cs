@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
+using System.Xml;
 
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 
@@ -29,6 +30,24 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         public virtual bool IsSupportCheckPiDocCountryFolder(IFolderObject folder)
         {
             return false;
+        }
+
+        /// <summary>
+        /// The file name a placeholder of the template gets in the folder; the template's own,
+        /// unless a region derives it.
+        /// </summary>
+        public virtual string ImportFileNamePlaceholder(string fileName, XmlNode x, IFolderObject currentfolder, ILoginService loginService)
+        {
+            return fileName;
+        }
+
+        /// <summary>
+        /// The title a placeholder of the template gets in the folder; the template's own, unless a
+        /// region fills in its title variables.
+        /// </summary>
+        public virtual string ImportTitlePlaceholder(string fileName, string title, XmlNode x, IFolderObject currentfolder, ILoginService loginService)
+        {
+            return title;
         }
     }
 }
