@@ -30,6 +30,7 @@ using Unity;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+using IAgentApplication = VELTATIA.TRS.eCTD.Agent.Interface.IAgentApplication;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -7,6 +7,7 @@ using Unity;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
+using IServerElnerenDtd = VELTATIA.TRS.Common.ELNEREN.Base.Interface.IServerElnerenDtd;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {
