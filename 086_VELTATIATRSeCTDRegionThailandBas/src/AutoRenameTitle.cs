@@ -6,6 +6,7 @@ using VELTATIA.TRS.Common.Configuration.Logic.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Logic.Configuration;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using System.Reflection;
 using Unity;
@@ -179,6 +180,36 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                 }
             }
             return strSeq_type;
+        }
+
+        /// <summary>
+        /// The description of the submission's sequence type, in the version of the sequence type
+        /// list the envelope names (the unversioned list without one); the sequence type itself
+        /// when the metadata file does not describe it.
+        /// </summary>
+        /// <param name="submission">The submission</param>
+        /// <returns>The sequence type description</returns>
+        public string GetSequenceTypeDescription(ISubmission submission)
+        {
+            var sequenceType = GetSequenceType(submission);
+            if (string.IsNullOrEmpty(sequenceType))
+            {
+                return sequenceType;
+            }
+
+            var template = submission.RegionalNodeGroup.Template;
+            var metadataFile = MetaDataLogic.GetMetaDataFile(template.Type, template.Version);
+            var envelope = submission.RegionalNodeGroup.NodeGroups.Cast<INodeGroup>().FirstOrDefault(t => t.Template.Name == "th-thenv");
+            var version = (envelope?.Properties as MetaDataCollection)?.GetMetaDataValue(_metadataVariable.SequenceTypeVersion);
+            var descriptions = string.IsNullOrEmpty(version)
+                ? MetaDataLogic.GetDescriptiveMetaData(_metadataVariable.SequenceType, metadataFile)
+                : MetaDataLogic.GetDescriptiveMetaData(_metadataVariable.SequenceType, metadataFile, version);
+            var description = descriptions?.Cast<DescriptiveObject>().FirstOrDefault(t => t.Name == sequenceType);
+            if (description == null)
+            {
+                Log.Info($"No description of sequence type '{sequenceType}' in {metadataFile}");
+            }
+            return description?.ToString() ?? sequenceType;
         }
     }
 }

@@ -9,5 +9,6 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         int GuidanceNumber { get; }
         string DTDSchemaVersion { get; }
         string RegionDTDVersion { get; }
+        System.Func<VELTATIA.TRS.Common.Core.Interface.ITemplate, VELTATIA.TRS.eCTD.Core.Interface.ISchema> CreateTemplateSchema { get; }
     }
 }

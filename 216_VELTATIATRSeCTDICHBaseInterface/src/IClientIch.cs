@@ -12,5 +12,6 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
         IClone Clone { get; }
         ICompiler Compile { get; }
         IImport Import { get; }
+        System.Func<ICreation> Creation { get; }
     }
 }

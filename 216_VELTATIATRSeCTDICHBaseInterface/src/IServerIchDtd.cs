@@ -9,5 +9,6 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
     {
         ISchema[] ReadXmlSchema();
         string IchDtdVersion { get; }
+        System.Func<VELTATIA.TRS.Common.Core.Interface.ITemplate, VELTATIA.TRS.eCTD.Core.Interface.ISchema> CreateTemplateSchema { get; }
     }
 }

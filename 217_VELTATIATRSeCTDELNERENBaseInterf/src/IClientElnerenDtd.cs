@@ -1,11 +1,9 @@
-using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using System;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Interface
 {
     public interface IClientElnerenDtd : VELTATIA.TRS.Common.ELNEREN.Base.Interface.IClientElnerenDtd
     {
-
+        Func<VELTATIA.TRS.Common.ELNEREN.Base.Interface.IElneren> ElnerenLogic { get; set; }
     }
 }
