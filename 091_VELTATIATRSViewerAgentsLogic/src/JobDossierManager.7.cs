@@ -23,7 +23,6 @@ using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
 
 using log4net;
 
-using RolePrivilege = VELTATIA.TRS.Viewer.UserManagement.Entity.RolePrivilege;
 
 using VELTATIA.TRS.Viewer.Utilities;
 

@@ -11,7 +11,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         /// <summary>
         /// UnKnown and None differ: None is for TMF applications that have no PDF and no leaf.
         /// </summary>
-        None = 6 //for TMF application which has no PDF and LEAF,
+        None = 6, //for TMF application which has no PDF and LEAF
         All = 7,
         EaEu = 8,
         Ectd = 9,

@@ -2,10 +2,11 @@ using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
 
 namespace VELTATIA.TRS.Viewer.UserManagement.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     /// <summary>Which dossiers, submissions and modules a user (and the user's groups) is granted.</summary>
     public interface IGrantedObjectBusiness
     {

@@ -4,9 +4,6 @@ using System.Text;
 using System.Xml.Linq;
 using System;
 using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Common.DataAccess;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
 namespace VELTATIA.TRS.Viewer.Administration.Interface
 {

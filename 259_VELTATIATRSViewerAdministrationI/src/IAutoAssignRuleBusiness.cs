@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Administration.Logic;
-using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
 namespace VELTATIA.TRS.Viewer.Administration.Interface
 {

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Common.Security.Cryptography;
-using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using log4net;
 

@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Dossier.Interface;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
 
 namespace VELTATIA.TRS.Viewer.Administration.Interface
 {

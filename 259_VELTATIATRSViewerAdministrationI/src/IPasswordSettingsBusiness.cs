@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using System;
-using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Administration.Interface

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Administration.Logic.Security;
 
 namespace VELTATIA.TRS.Viewer.Administration.Interface
 {

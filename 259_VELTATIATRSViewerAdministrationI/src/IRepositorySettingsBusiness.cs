@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using log4net;
 

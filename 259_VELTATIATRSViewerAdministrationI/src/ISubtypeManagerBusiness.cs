@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using log4net;
 

@@ -3,19 +3,11 @@ using System.Data;
 using System.Linq;
 using System.Xml.Linq;
 using System;
-using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Administration.Interface;
-using VELTATIA.TRS.Viewer.Common.DataAccess;
-using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Entity.TortenexVault;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Interface;
-using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Administration.Service.Contract

@@ -2,12 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Entity.Exceptions;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Interface

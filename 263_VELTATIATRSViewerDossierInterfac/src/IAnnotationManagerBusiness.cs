@@ -1,5 +1,4 @@
 using System.Data;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Interface
 {

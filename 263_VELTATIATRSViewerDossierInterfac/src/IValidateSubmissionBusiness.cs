@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Interface

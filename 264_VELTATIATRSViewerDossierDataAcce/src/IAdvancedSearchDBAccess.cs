@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using System;
 using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
-using VELTATIA.TRS.Viewer.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.DataAccess;
-using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface

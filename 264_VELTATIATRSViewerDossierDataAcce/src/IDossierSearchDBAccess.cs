@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
-using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface

@@ -3,9 +3,7 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System;
-using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Utilities;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
 {

@@ -5,17 +5,11 @@ using System.ServiceModel;
 using System;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
-using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Dossier.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity.Exceptions;
 using VELTATIA.TRS.Viewer.Entity.Job;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 

@@ -3,9 +3,7 @@ using System.Linq;
 using System;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using System;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Region.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Region.US.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface

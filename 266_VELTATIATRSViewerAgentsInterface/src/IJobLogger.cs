@@ -1,17 +1,10 @@
 using System.Collections.Generic;
 using System.Configuration;
 using System;
-using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Region.US.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Logic;
-using VELTATIA.TRS.Viewer.Ectd4.Region.Entity;
-using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.JobView.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface

@@ -5,12 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Region.US.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.Utilities;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Interface
 {

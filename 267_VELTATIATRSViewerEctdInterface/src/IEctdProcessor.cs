@@ -5,14 +5,7 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using System;
-using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.Viewer.Ectd.Core.Logic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.ICH.Interface;
-using VELTATIA.TRS.Viewer.Ectd.Region.Interface;
-using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Interface

@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Cache;
 using ELNEREN = VELTATIA.TRS.Viewer.Ectd.Entity.ELNEREN;
 using System.Collections.Generic;
 using System.Linq;
@@ -5,18 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using System;
-using VELTATIA.TRS.Cache;
-using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.Viewer.Configuration;
-using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Ectd.ELNEREN.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Region.US.Entity;
-using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Interface

@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Viewer.Entity.Report;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.JobView.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.JobView.Interface

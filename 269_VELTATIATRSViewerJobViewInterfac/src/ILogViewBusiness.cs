@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System;
-using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Viewer.Entity.Report;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.JobView.Entity;
 using log4net;
 

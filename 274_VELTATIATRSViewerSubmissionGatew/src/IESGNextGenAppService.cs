@@ -2,11 +2,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using UserManagement = VELTATIA.TRS.Viewer.UserManagement;
-using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionGateway;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.SubmissionGateway.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.SubmissionGateway.ESGNextGen.Interface;
 using log4net;
 using veltatia_SGEntity = VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionGateway;
 

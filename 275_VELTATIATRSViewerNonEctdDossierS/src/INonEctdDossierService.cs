@@ -1,11 +1,6 @@
 using System.Collections.Generic;
 using System;
-using VELTATIA.TRS.Viewer.Common.Service;
-using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.NonEctd.Interface;
-using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 
