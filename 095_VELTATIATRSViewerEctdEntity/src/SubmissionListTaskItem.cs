@@ -1,6 +1,6 @@
 using System;
 using VELTATIA.TRS.Viewer.Entity;
-using static VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Entity
 {

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 
 
 
+using VELTATIA.TRS.Viewer.Entity.DossierView;
+
 namespace VELTATIA.TRS.Viewer.Entity
 {
     /// <summary>

@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
+using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
-namespace VELTATIA.TRS.Viewer.Plugin
+namespace VELTATIA.TRS.Viewer
 {
     /// <summary>
     /// Base of the viewer business classes: holds the user the work is done for and runs short

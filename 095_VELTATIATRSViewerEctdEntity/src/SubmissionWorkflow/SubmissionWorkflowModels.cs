@@ -1,6 +1,6 @@
 using VELTATIA.TRS.Viewer.Entity;
 using System.Collections.Generic;
-using static VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow
 {
