@@ -82,23 +82,23 @@ namespace VELTATIA.TRS.Viewer.Plugin
             return Resolve<T>(null, null);
         }
 
-        public T Resolve<T>(List<object> constructorArgs)
+        public T Resolve<T>(List<object> parameterValues)
         {
-            return Resolve<T>(null, constructorArgs);
+            return Resolve<T>(null, parameterValues);
         }
 
-        public T Resolve<T>(string name, List<object> constructorArgs)
+        public T Resolve<T>(string name, List<object> parameterValues)
         {
             var container = Container;
             var serviceType = typeof(T);
             EnsureRegistration(container, serviceType, name);
-            if (constructorArgs == null || constructorArgs.Count == 0)
+            if (parameterValues == null || parameterValues.Count == 0)
             {
                 return container.Resolve<T>(name);
             }
             var implementation = container.Registrations
                 .FirstOrDefault(r => r.RegisteredType == serviceType && r.Name == name)?.MappedToType ?? serviceType;
-            return container.Resolve<T>(name, BuildOverrides(implementation, constructorArgs));
+            return container.Resolve<T>(name, BuildOverrides(implementation, parameterValues));
         }
 
         public IEnumerable<T> ResolveAll<T>()
