@@ -101,9 +101,9 @@ namespace VELTATIA.TRS.Viewer.Plugin
             return container.Resolve<T>(name, BuildOverrides(implementation, parameterValues));
         }
 
-        public IEnumerable<T> ResolveAll<T>()
+        public List<T> ResolveAll<T>()
         {
-            return Container.ResolveAll<T>();
+            return Container.ResolveAll<T>().ToList();
         }
 
         public TResult ResolveFunc<TService, TResult>(Func<TService, TResult> func)
