@@ -11,6 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using Unity;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.Common.ICH.Package.Logic
 {
@@ -51,7 +52,7 @@ namespace VELTATIA.TRS.Common.ICH.Package.Logic
         /// <summary>
         /// Virtual, so derived packages can override how the DTD implementation is supplied.
         /// </summary>
-        public virtual IServerIchDtd EctdIchDtd { get; set; }
+        public virtual VELTATIA.TRS.eCTD.ICH.Base.Interface.IServerIchDtd EctdIchDtd { get; set; }
 
         public virtual IIndication Indication { get; set; }
 

@@ -1,9 +1,9 @@
 using System;
 using System.Configuration;
 using System.Drawing;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Win.IO;
 
-namespace VELTATIA.DRALEVO.DMS.Cache.Logic
+namespace VELTATIA.TRS.DMS.Cache.Logic
 {
     /// <summary>
     /// Selects which staleness check GetCachePath runs on an existing cache entry before returning

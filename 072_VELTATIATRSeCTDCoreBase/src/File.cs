@@ -8,7 +8,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -21,6 +21,7 @@ using Unity;
 
 using IDmsFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -2,14 +2,11 @@ using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Interface.File;
-using VELTATIA.TRS.DB.WCF.Interface.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using VELTATIA.TRS.eCTD.Core.Interface.Package;
-using VELTATIA.TRS.eCTD.Core.Interface.Logic.Base.Package;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

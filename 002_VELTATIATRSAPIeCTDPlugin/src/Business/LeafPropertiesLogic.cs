@@ -25,7 +25,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -37,6 +36,7 @@ using log4net;
 using Microsoft.Extensions.Localization;
 using Unity;
 using Task = System.Threading.Tasks.Task;
+using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

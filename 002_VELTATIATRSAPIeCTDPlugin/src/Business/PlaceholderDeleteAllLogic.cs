@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.Exceptions;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
@@ -14,10 +13,8 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Core.Interface.Commands;
 using VELTATIA.TRS.Job.Interface.Infra;
 using VELTATIA.TRS.Job.Logic.Infra;
-using VELTATIA.TRS.WCF.DB.Interface.Repository;
 using VELTATIA.TRS.WCF.DMS.Domain.Rendering;
 using Newtonsoft.Json;
 using System;

@@ -1,15 +1,13 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Data.Interface.Domain.Dms;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Extensions;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -18,7 +16,6 @@ using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Unity;
-using VELTATIA.TRS.eCTD.Core.Base.Exceptions.Validation;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using log4net;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
@@ -26,6 +23,7 @@ using IComment = VELTATIA.TRS.eCTD.Core.Interface.Agents.IComment;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 using IDms = VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -1,10 +1,10 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using System;
 using Unity;
 using Unity;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

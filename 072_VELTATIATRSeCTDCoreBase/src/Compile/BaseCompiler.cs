@@ -25,14 +25,13 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
-using DefaultAttributeNames = VELTATIA.TRS.Common.Data.Interface.Polymorphism.DefaultAttributeNames;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
-using VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
+using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
 using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
@@ -49,6 +48,12 @@ using Directory = VELTATIA.TRS.eCTD.Core.Base.Dms.Directory;
 using File = VELTATIA.TRS.eCTD.Core.Base.Dms.File;
 using FileNotFoundException = VELTATIA.TRS.eCTD.Core.Base.Dms.FileNotFoundException;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
+using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {

@@ -13,14 +13,12 @@ using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.ConfigurationSettings.ValidationConfigurationSettings;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Repositories;
-using VELTATIA.TRS.eCTD.Core.Interface.Validations;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 using log4net;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
     /// <summary>This is the xml document for the index.xml</summary>

@@ -3,11 +3,12 @@ using System;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Xml;
+using XmlDocument = System.Xml.XmlDocument;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.TRS.eCTD.Core.Interface.DTD;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
 {

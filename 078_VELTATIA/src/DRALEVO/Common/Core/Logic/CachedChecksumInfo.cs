@@ -1,14 +1,14 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Holds a rendition file's checksum together with its length, creation time and last write

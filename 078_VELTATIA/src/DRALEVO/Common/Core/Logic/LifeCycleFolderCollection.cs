@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using VELTATIA.DRALEVO.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// Typed list of ILifeCycleFolder kept in insertion order, or in the order set by Insert.

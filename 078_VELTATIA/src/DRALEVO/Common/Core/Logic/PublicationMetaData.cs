@@ -1,11 +1,11 @@
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.DB.WCF.Interface;
-using VELTATIA.DRALEVO.WCF.DB.Interface;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.WCF.DB.Interface;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ using System.Security;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Common.Core.Logic
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     [Serializable]
     public class PublicationMetaData : NameObject, IPublicationMetaData

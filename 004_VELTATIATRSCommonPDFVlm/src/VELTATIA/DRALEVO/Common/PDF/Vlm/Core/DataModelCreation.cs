@@ -5,20 +5,20 @@ using log4net;
 using Unity;
 using Newtonsoft.Json.Linq;
 
-using VELTATIA.DRALEVO.Common.Data.Domain;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Core.Logic.Base;
-using VELTATIA.DRALEVO.Common.Core.Logic.Vlm;
-using VELTATIA.DRALEVO.Common.Security.Base;
-using VELTATIA.DRALEVO.Common.Security.Interface;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.Common.PDF.Logic.Transfer;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.PDF.Vlm.Models;
-namespace VELTATIA.DRALEVO.Common.PDF.Vlm.Core
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Core.Logic.Base;
+using VELTATIA.TRS.Common.Core.Logic.Vlm;
+using VELTATIA.TRS.Common.Security.Base;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Security.Cryptography;
+using VELTATIA.TRS.Common.PDF.Logic.Transfer;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.PDF.Vlm.Models;
+namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 {
     public class DataModelCreation : IDisposable
     {

@@ -1,14 +1,14 @@
 using System;
 using System.Data;
 using System.Reflection;
-using VELTATIA.DRALEVO.WCF.DB.Contract;
-using VELTATIA.DRALEVO.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 
-namespace VELTATIA.DRALEVO.WCF.DB.Repository.Implementation
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
-    using VELTATIA.DRALEVO.Common.Data.Domain;
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Data.Domain;
+    using VELTATIA.TRS.Common.Logging.Timer;
 
     /// <summary>
     /// AddNew, Delete and the two history queries each open their own channel, time the call, and

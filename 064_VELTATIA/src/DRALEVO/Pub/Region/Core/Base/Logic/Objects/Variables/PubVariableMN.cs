@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.Reflection;
-using VELTATIA.DRALEVO.Common.Core.Interface;
-using VELTATIA.DRALEVO.Common.Core.Logic;
-using VELTATIA.DRALEVO.Common.Data.Interface.Enums;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Logging.Timer;
 using log4net;
 
 namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables

@@ -1,0 +1,10 @@
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IAclEntryDBAccess
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IAuditTrailDBAccess : IRepository<LmHyperlinkAudittrail>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Objects;
+
+namespace VELTATIA.TRS.WCF.DB.Interface
+{
+    public interface IBookmarkGroupDBAccess
+    {
+        Nullable<long> AddNew(LmBookmarkgroup param);
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using VELTATIA.TRS.Common.Win.IO;
+
+namespace VELTATIA.TRS.eCTD.Core.Interface
+{
+    public interface IDataProcessor : IDisposable
+    {
+    }
+}
