@@ -10,7 +10,6 @@ using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Entity.AdvancedSearchFacet;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.NonEctd.Entity;
 using VELTATIA.TRS.Viewer.Utilities;

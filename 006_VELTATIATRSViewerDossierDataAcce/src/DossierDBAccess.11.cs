@@ -9,16 +9,12 @@ using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Utilities;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Entity.Dossier;
 using log4net;
 using System.IO;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 using VELTATIA.TRS.Viewer.NonEctd.Entity;
-using VELTATIA.TRS.Viewer.NonEctd.Entity.SubmissionUnit;
 using Newtonsoft.Json;
-using VELTATIA.TRS.Viewer.NonEctd.Entity.Metadata;
-using VELTATIA.TRS.Viewer.Entity.Setting.Configuration;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 {

@@ -6,7 +6,6 @@ using System.Text;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity.DossierView.InfoInDossier;
 using VELTATIA.TRS.Viewer.Entity.Report;
 using log4net;
 using VELTATIA.TRS.Viewer.Utilities;
@@ -14,10 +13,6 @@ using Microsoft.CSharp.RuntimeBinder;
 using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Entity.AdvancedSearch;
-using VELTATIA.TRS.Viewer.Entity.CorrespondenceView;
-using VELTATIA.TRS.Viewer.Entity.DossierView.PublishingToolConfiguration;
-using VELTATIA.TRS.Viewer.Entity.Application;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 

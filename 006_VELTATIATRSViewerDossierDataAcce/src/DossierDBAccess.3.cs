@@ -10,7 +10,6 @@ using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Entity.AppSettings;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using log4net;
 using System.Linq;

@@ -8,16 +8,12 @@ using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Entity.Enum;
-using VELTATIA.TRS.Viewer.Entity.IDM;
 using VELTATIA.TRS.Viewer.Entity.Job;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.NonEctd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Entity.SimpleSearch;
 using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.Viewer.Entity.Plugin.BulkDownload;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 
 

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Viewer.Utilities.Log;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
@@ -8,7 +7,6 @@ using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Interface;
-using VELTATIA.TRS.Viewer.Entity.Common;
 using VELTATIA.TRS.Viewer.Agents.Discovery.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using System.Reflection;
@@ -21,7 +19,6 @@ using VELTATIA.TRS.Viewer.Administration.Service.Contract;
 using VELTATIA.TRS.Viewer.Agents.Interface;
 using VELTATIA.TRS.Viewer.Agents.Logic;
 using VELTATIA.TRS.Viewer.Job.Service.Configuration;
-using VELTATIA.TRS.Viewer.Enumerations;
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {

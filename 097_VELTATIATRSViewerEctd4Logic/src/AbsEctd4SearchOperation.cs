@@ -2,7 +2,6 @@ using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd4.Region.Entity;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity.UX;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,3 @@
-using VELTATIA.TRS.Viewer.Entity.Application;
-using VELTATIA.TRS.Viewer.Entity.SchemaManagement;
 
 namespace VELTATIA.TRS.Viewer.Entity
 {
