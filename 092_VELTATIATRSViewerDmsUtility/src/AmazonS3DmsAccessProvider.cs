@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Win.IO;
 using System;
 using System.Data;
 using System.Text.RegularExpressions;
-using VELTATIA.TRS.Viewer.Utilities.Extension;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {

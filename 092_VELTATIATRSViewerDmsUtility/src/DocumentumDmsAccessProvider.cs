@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using VELTATIA.TRS.Viewer.Utilities.Extension;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Win.IO;
 using System;
 using System.Configuration;
 using System.Linq;
-using VELTATIA.TRS.Viewer.Utilities.Extension;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {

@@ -11,7 +11,6 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Text.RegularExpressions;
-using VELTATIA.TRS.Viewer.Utilities.Extension;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 
 
-using VELTATIA.TRS.Viewer.Entity.DossierView;
-
-namespace VELTATIA.TRS.Viewer.Entity
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
 {
     /// <summary>
     /// One search hit. Equality compares title, link, module, section, node path and leaf id. It

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using VELTATIA.DRALEVO.Viewer.Entity;
+using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System.Data;
@@ -11,7 +11,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using System.Configuration;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 
-namespace VELTATIA.DRALEVO.Viewer.DmsUtility
+namespace VELTATIA.TRS.Viewer.DmsUtility
 {
     internal abstract class BaseDmsAccessProvider : IDisposable
     {   
@@ -106,7 +106,7 @@ namespace VELTATIA.DRALEVO.Viewer.DmsUtility
             {
                 // The repository is resolved on each access for the current credential, so calls
                 // made one after another may use separately obtained instances.
-                return VELTATIA.DRALEVO.Viewer.DmsUtility.DmsMetaRepository.GetInstance().GetDmsMetaRepository( DmsCredential );
+                return VELTATIA.TRS.Viewer.DmsUtility.DmsMetaRepository.GetInstance().GetDmsMetaRepository( DmsCredential );
             }
         }
 
@@ -191,10 +191,10 @@ namespace VELTATIA.DRALEVO.Viewer.DmsUtility
             return result;
         }
 
-        internal virtual List<VELTATIA.DRALEVO.Viewer.Entity.DmsVolume> GetVolumes(string dmsDriver)
+        internal virtual List<VELTATIA.TRS.Viewer.Entity.DmsVolume> GetVolumes(string dmsDriver)
         {          
             string clientEndPoint = GetClientEndPoint();
-            List<VELTATIA.DRALEVO.Viewer.Entity.DmsVolume> volumes = new List<VELTATIA.DRALEVO.Viewer.Entity.DmsVolume>();
+            List<VELTATIA.TRS.Viewer.Entity.DmsVolume> volumes = new List<VELTATIA.TRS.Viewer.Entity.DmsVolume>();
             
             List<VELTATIA.TRS.WCF.DMS.Domain.DmsVolume> dmsVolumes = null;
             try
@@ -206,7 +206,7 @@ namespace VELTATIA.DRALEVO.Viewer.DmsUtility
                     foreach (DmsVolume dmsVolume in dmsVolumes)
                     {
                         dmsVolume.RootFolder = this.DmsMetaRepository.VolumeGetRootFolder(dmsVolume);
-                        VELTATIA.DRALEVO.Viewer.Entity.DmsVolume vol = new VELTATIA.DRALEVO.Viewer.Entity.DmsVolume();
+                        VELTATIA.TRS.Viewer.Entity.DmsVolume vol = new VELTATIA.TRS.Viewer.Entity.DmsVolume();
                         vol.Name = dmsVolume.Name;
                         // A volume without a root folder is still listed, with an empty root path.
                         vol.RootFolderPath = (dmsVolume.RootFolder!=null) ? dmsVolume.RootFolder.FullPath : string.Empty;

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace VELTATIA.DRALEVO.Viewer.Ectd.Core.Logic
+namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
 {
     /// <summary>
     /// Define description of sequence, application or submission type

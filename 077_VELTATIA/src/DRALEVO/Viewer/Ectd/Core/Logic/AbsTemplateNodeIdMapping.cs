@@ -1,5 +1,5 @@
-using VELTATIA.DRALEVO.Viewer.Configuration;
-using VELTATIA.DRALEVO.Viewer.Ectd.Entity;
+using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.Ectd.Entity;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,10 +7,10 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using VELTATIA.DRALEVO.Viewer.Utilities;
+using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
-namespace VELTATIA.DRALEVO.Viewer.Ectd.Core.Logic
+namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
 {
     /// <summary>
     /// Class for get data of submission type 
