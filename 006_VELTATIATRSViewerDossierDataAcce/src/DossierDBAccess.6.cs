@@ -1,3 +1,4 @@
+using IDbTransaction = VELTATIA.TRS.Viewer.DataAccess.Interface.IDbTransaction;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using System;

@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 
 namespace VELTATIA.TRS.Viewer.NonEctd.Entity
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     [DataContract]
     public class NonEctdApplication : Dossier
     {

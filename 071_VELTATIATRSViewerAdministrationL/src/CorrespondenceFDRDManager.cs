@@ -1,3 +1,5 @@
+using DmsVolume = VELTATIA.TRS.Viewer.DmsUtility.DmsVolume;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,3 +1,4 @@
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Viewer.Administration.Service.Contract;
 using VELTATIA.TRS.Viewer.Agents.Discovery.Interface;
@@ -21,6 +22,7 @@ using System.Xml.Linq;
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public abstract class ArchiveDiscoveryBase : DiscoveryBase, IDiscoveryAgent
     {
         private static readonly ILog _log = LogManager.GetLogger(typeof(ArchiveDiscoveryBase));

@@ -4,6 +4,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public class CachingCommondOperation
     {
         #region fields

@@ -1,3 +1,4 @@
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Entity.DossierView;

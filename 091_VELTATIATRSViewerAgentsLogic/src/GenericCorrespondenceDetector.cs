@@ -11,6 +11,7 @@ using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     /// <summary>
     /// Reports whether a dossier's archive folder holds a correspondence folder whose name matches
     /// a configured DMS correspondence setting.

@@ -1,5 +1,7 @@
 #region
 
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

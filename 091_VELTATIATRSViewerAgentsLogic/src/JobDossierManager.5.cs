@@ -1,3 +1,4 @@
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
     using VELTATIA.TRS.Viewer.Agents.Interface;

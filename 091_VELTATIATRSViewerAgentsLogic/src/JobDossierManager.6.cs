@@ -1,3 +1,4 @@
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Agents.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;

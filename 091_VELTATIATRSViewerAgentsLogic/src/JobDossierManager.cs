@@ -1,3 +1,4 @@
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -17,6 +17,7 @@ using System.Configuration;
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     /// <summary>
     /// This Job Business class also will provide the common actions for job handling.
     /// </summary>

@@ -35,6 +35,7 @@ using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public class DmsAccessUtil
     {
         private static readonly ILog _log = LogManager.GetLogger(typeof(DmsAccessUtil));

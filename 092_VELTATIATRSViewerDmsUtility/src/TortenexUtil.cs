@@ -8,6 +8,7 @@ using System.Linq;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public static class TortenexUtil
     {
         private const string TortenexVault = "TortenexVault";

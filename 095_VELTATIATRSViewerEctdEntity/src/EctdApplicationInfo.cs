@@ -3,6 +3,7 @@ using VELTATIA.TRS.Viewer.Entity.DossierView;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Entity
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     /// <summary>
     /// Base dossier record for eCTD; it sets its own repository, connection and dossier type.
     /// </summary>

@@ -1,6 +1,7 @@
 
 namespace VELTATIA.TRS.Viewer.Entity
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public class InvalidApplication : Dossier
     {
         public override string DisplayName

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Cache;
-using ELNEREN = VELTATIA.TRS.Viewer.Ectd.Entity.ELNEREN;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -11,6 +10,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Interface
 {
+    using ELNEREN = VELTATIA.TRS.Viewer.Ectd.Entity.ELNEREN;
     public interface IEctdRepository
     {
         object GetIchSource(Submission submission, EctdApplication application);

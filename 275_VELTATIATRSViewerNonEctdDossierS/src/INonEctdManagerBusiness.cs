@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
 
 namespace VELTATIA.TRS.Viewer.NonEctd.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public interface INonEctdManagerBusiness
     {
         /// <summary>The dossiers of that name the user is granted.</summary>
