@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using log4net;
 using Unity;
@@ -183,6 +183,15 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             }
 
             return newNodeGroup;
+        }
+
+        /// <summary>
+        /// Adds an empty child node of the template node under the parent, saved; the parent node
+        /// group builds it. A region with its own node templates overrides this.
+        /// </summary>
+        public virtual INodeGroup AddNewNode(INodeGroup parentNodeGroup, string templateNodeId, double? sortOrder = null)
+        {
+            return parentNodeGroup.AddNewChildNode(templateNodeId, sortOrder);
         }
 
 

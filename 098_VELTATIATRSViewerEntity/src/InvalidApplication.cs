@@ -1,8 +1,7 @@
-using VELTATIA.TRS.Viewer.Entity.Application;
-using VELTATIA.TRS.Viewer.Entity.SchemaManagement;
 
 namespace VELTATIA.TRS.Viewer.Entity
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public class InvalidApplication : Dossier
     {
         public override string DisplayName

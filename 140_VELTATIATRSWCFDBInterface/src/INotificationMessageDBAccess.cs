@@ -1,6 +1,4 @@
 using System;
-using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 
@@ -9,5 +7,7 @@ namespace VELTATIA.TRS.WCF.DB.Interface
     public interface INotificationMessageDBAccess
     {
         Int64? AddNew(NotificationMessage param);
+        Int64? Update(NotificationMessage param);
+        Int64? Delete(Int64 param);
     }
 }

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
@@ -16,9 +16,9 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
     public interface IISMEctdTemplate
     {
         string Type { get; set; }
-        EctdTemplate DataModel { get; set; }
+        VELTATIA.TRS.Common.Data.Domain.EctdTemplate DataModel { get; set; }
         void Initialize();
-        EctdTemplate Data2Object(DataRow row);
+        VELTATIA.TRS.Common.Data.Domain.EctdTemplate Data2Object(DataRow row);
         IISMEctdTemplate GetRegionTemplateForSubmission(IEctdSubmission subm);
     }
 }

@@ -4,42 +4,19 @@ using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System;
-using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.Common.Security.Cryptography;
-using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Administration.Service.Contract;
-using VELTATIA.TRS.Viewer.AuditTrail.Entity;
-using VELTATIA.TRS.Viewer.AuditTrail.Service.Contract;
-using VELTATIA.TRS.Viewer.Cache;
-using VELTATIA.TRS.Viewer.Configuration;
-using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Interface;
-using VELTATIA.TRS.Viewer.Ectd.Region.JP.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Region.Entity;
-using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity.Job;
 using VELTATIA.TRS.Viewer.Entity.TortenexVault;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Interface;
-using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
-using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.Viewer.eCTDXPress.Service.Contract;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Interface
 {
+    using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+
     public interface IDossierManagerBusiness
     {
         string GetEctdRegion(List<DmsFolder> dossierSubFolders);

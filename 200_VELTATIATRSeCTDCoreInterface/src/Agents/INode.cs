@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.XPath;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
@@ -20,5 +23,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         string[] Aliases { get; }
         IPropertyCollection Properties { get; }
         INode Parent { get; }
+        INode SelectNode(INode node);
     }
 }

@@ -2,9 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -17,10 +21,15 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
     {
         IDirectory Create(IConfigurationSettings settings, IDirectoryPath path);
         IDirectory Open(IConfigurationSettings settings, IDirectoryPath path, out Exception exception);
+        IDirectory Open(IConfigurationSettings settings, IDirectoryPath path);
+        IDirectory Open(string name);
+        IDirectory Open(string name, out Exception exception);
         bool Exist(IConfigurationSettings settings, IDirectoryPath path);
         DmsVersion OpenFile(string name, DocumentType documentType, VELTATIA.TRS.WCF.DMS.Domain.Label[] labels);
+        DmsVersion OpenFile(string path, DocumentType documentType, out Exception exception);
         void CopyFrom(VELTATIA.TRS.Common.Win.IO.FileInfo file, DocumentType targetDocumentType, NextVersion targetVersion);
         bool HasFile(IFilePath finding);
+        bool HasFile(string name, DocumentType documentType);
         ICollection GetFiles(string name);
         ICollection GetDirectories(string name);
         void Initialize(ISubmissionBase submission);
@@ -33,5 +42,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         void Delete();
         IDirectoryPath Path { get; }
         IContext Context { get; }
+        bool IsUtil { get; }
+        void DeleteSubItems(ISubmissionBase submission);
     }
 }

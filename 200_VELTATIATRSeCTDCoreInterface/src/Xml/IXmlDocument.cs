@@ -3,14 +3,17 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
@@ -29,7 +32,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-    using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
@@ -39,9 +41,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         void Initialize();
         void Load();
         string GetBackboneFile(IConfigurationSettings settings);
+        string GetBackboneFile(IConfigurationSettings settings, string defaultValue);
         XmlNode FindDuplicatedXmlNode(XmlNode newNode, bool compareAttribute = false);
         IXmlFolder GetFolder(IXmlElement element);
-        IXmlElement SelectElement(IFolder folder, bool compile);
+        IXmlElement SelectElement(global::VELTATIA.TRS.eCTD.Core.Interface.IFolder folder, bool compile);
         void AddXmlMainElement(ISchema schema);
         global::System.Xml.XmlDocument Handle { get; }
         IXmlElement LastChild { get; }
@@ -70,5 +73,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         global::System.Xml.XmlElement CreateLeafElement();
         void AppendTitleElement(global::System.Xml.XmlElement leafElement, string leafTitle);
         void SetTypeAttribute(global::System.Xml.XmlElement leafElement);
+        void AddFolder(IXmlFolder folder);
+        IDictionary<string, IDocContentElement> ElnerenDocContentDictionary { get; }
     }
 }
