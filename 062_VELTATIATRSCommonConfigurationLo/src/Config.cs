@@ -17,7 +17,6 @@ using Unity;
 namespace VELTATIA.TRS.Common.Configuration.Logic
 {
     public class Config : NameObject, IConfig
-        , IConfig
     {
         public Config()
         {
