@@ -10,10 +10,10 @@ namespace VELTATIA.TRS.Common.Win.Interface
     {
         string Name { get; }
 
-        IList<IRegionDTDInfo> RegionDtdInfos { get; }
+        IEnumerable<IRegionDTDInfo> RegionDtdInfos { get; }
 
-        IList<IIchDTDInfo> IchDtdInfos { get; }
+        IEnumerable<IIchDTDInfo> IchDtdInfos { get; }
 
-        IList<IElnerenDTDInfo> ElnerenDtdInfos { get; }
+        IEnumerable<IElnerenDTDInfo> ElnerenDtdInfos { get; }
     }
 }
