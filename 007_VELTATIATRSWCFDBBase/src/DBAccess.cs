@@ -47,7 +47,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 {
                     if (AppSetting.IsConnectionStringEncrypted)
                     {
-                        IEncodeString encodeString = CryptographyProvider.InitializeFactories().ExecuteCreation(CryptographyAlgorithm.Rijndael, AppSetting.ConnectionString);
+                        IEncodeString encodeString = CryptographyProvider.InitializeFactories().ExecuteCreation(CryptographyAlgorithm.Rijndael, AppSetting.ConnectionString, true);
                         _connectionString = encodeString.DecryptValue.Replace("\\\\", "\\");
                     }
                     else
