@@ -4,6 +4,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Version.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;

@@ -10,6 +10,7 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
+using VELTATIA.TRS.Common.Core.Interface;
 
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -1,4 +1,5 @@
 using log4net;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
@@ -8,6 +9,7 @@ using System.Reflection;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation

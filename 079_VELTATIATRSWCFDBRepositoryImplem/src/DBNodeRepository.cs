@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
