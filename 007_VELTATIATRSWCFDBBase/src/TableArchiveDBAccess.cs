@@ -2583,5 +2583,27 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 }
             }
         }
+
+        /// <summary>
+        /// There is no publication archive script: publications keep their hyperlinks, bookmarks
+        /// and annotations, and these calls are refused.
+        /// </summary>
+        [Obsolete]
+        public long ArchivePublicationHyperlinks(string username, long publicationKey)
+        {
+            throw new NotSupportedException("ArchivePublicationHyperlinks");
+        }
+
+        [Obsolete]
+        public long ArchivePublicationBookmarks(string username, long publicationKey)
+        {
+            throw new NotSupportedException("ArchivePublicationBookmarks");
+        }
+
+        [Obsolete]
+        public long ArchivePublicationAnnotations(string username, long publicationKey)
+        {
+            throw new NotSupportedException("ArchivePublicationAnnotations");
+        }
     }
 }

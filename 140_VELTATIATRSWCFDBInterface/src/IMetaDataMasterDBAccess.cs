@@ -10,5 +10,6 @@ namespace VELTATIA.TRS.WCF.DB.Interface
         Int64? Delete(Int64 param);
         MetadataMaster Find(Int64 param);
         Int64? Update(MetadataMaster param);
+        Int64? DeleteIfNotExists(MetadataMaster metadata);
     }
 }

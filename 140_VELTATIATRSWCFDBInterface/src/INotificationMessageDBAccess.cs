@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 
@@ -9,5 +10,9 @@ namespace VELTATIA.TRS.WCF.DB.Interface
         Int64? AddNew(NotificationMessage param);
         Int64? Update(NotificationMessage param);
         Int64? Delete(Int64 param);
+        DataSet GetMessagesNotification(int type, int category, string userName);
+        int CountMessagesNotificationByMessageType(int type, string userName);
+        bool UpdateNotificationMessages(string keys, string actionType);
+        int CountUnReadMessage(string userName);
     }
 }

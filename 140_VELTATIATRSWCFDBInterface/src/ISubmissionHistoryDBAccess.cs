@@ -9,5 +9,6 @@ namespace VELTATIA.TRS.WCF.DB.Interface
     {
         DataSet GetArchivedHistoryBySubmissionKeysAndResourceIds(long[] submissionKeys, string[] stringResourceIds);
         DataSet GetAchiveInformationForAllApplication(string[] stringResourceIds, bool includeDeleted = false);
+        long? AddNew(EctdSubmissionhistory param);
     }
 }
