@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Enums;
@@ -5,7 +6,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
 {
-    public interface IDmsManager
+    public interface IDmsManager : IDisposable
     {
         void AddCachedCredential(DmsVolume dmsVolume, IUser loginUser);
         bool AdjustReferencePathOnDmsDriver(string drivername);
@@ -24,9 +25,12 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string[] GetEndpointNames();
         string GetFullNameWithoutVolume(string fullPath);
         IList<char> GetInvalidNameChars(out string drivername);
+        bool GetNetworkPathToSplitPath(string endpoint);
+        bool GetReferencePathToSplitPath(string endpoint);
         bool GetSearchSetup(string endpoint);
         SearchTypeEnum GetSearchType(string endpoint);
         DmsVolume GetVolume(string endpointName, string name);
+        bool IgnoreCaseComparePath(string endpoint);
         void InitializeService();
         bool IsMidas(string endpoint);
         bool IsSupportedToMove(string drivername);

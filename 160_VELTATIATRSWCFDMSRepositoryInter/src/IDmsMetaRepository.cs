@@ -24,6 +24,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool CanSupportVersion(string endpoint);
         bool CombineFullName(string driver, string volume, string path, out string fullName);
         System.Collections.Generic.List<string> CopyToFolder(string sourceVolume, System.Collections.Generic.List<string> listObjectId, VELTATIA.TRS.WCF.DMS.Domain.DmsFolder desFolder, bool isDeleteSourceObject);
+        string DefaultDriver { get; }
         bool DisplayDriverNameAtNode(string endpoint);
         IList<string> DmsDrivers { get; }
         bool DoInitNativeItems(string endpoint);

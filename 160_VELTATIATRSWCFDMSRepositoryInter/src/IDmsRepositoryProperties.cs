@@ -18,6 +18,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         void DeleteFilesInFolder(DmsFile dmsFile);
         bool DisplayDriverNameAtNode();
         bool DoInitNativeitems { get; }
+        string DriverName { get; }
         bool EnableBindVersion();
         bool EnableDocumenttype { get; }
         bool EnableInvalidNameChar();

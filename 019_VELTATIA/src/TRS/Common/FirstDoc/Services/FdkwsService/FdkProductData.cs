@@ -7,5 +7,11 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.fdk-vendor.example/fdk/common")]
     public partial class FdkProductData {
+        
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true, Order=0)]
+        public string productCode { get; set; }
+        
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true, Order=1)]
+        public string productName { get; set; }
     }
 }
