@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
         [System.Xml.Serialization.XmlElementAttribute(IsNullable=true, Order=3)]
         public string format { get; set; }
         
-        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true, Order=4)]
+        [System.Xml.Serialization.XmlElementAttribute(Order=4)]
         public bool isRendition { get; set; }
     }
 }
