@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Package.Interface.Entity;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using System;
 using System.Collections.Generic;
@@ -28,11 +27,8 @@ using System.Runtime.Caching;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DMS.Domain.Enumeration;
-using VELTATIA.TRS.WCF.DB.ServiceObjects.Helper;
-using VELTATIA.TRS.WCF.DB.ServiceObjects.WCFService;
 using VELTATIA.TRS.Job.Logic.QueueRunner;
 using VELTATIA.TRS.Job.Logic.QueueRunner.Base;
-using VELTATIA.TRS.DB.Objects.Entity;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Team.Core.Logic.MasterData;
 using VELTATIA.TRS.Job.Interface;
@@ -46,7 +42,6 @@ using Path = System.IO.Path;
 using Newtonsoft.Json;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Validation.Core.Interface.Model;
-using VELTATIA.TRS.DB.Objects.Entity.Application.Validation.Action;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
@@ -75,6 +70,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
+using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Validation.Domain;
 using VELTATIA.TRS.Common.Validation.Logic;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
-using VELTATIA.TRS.eCTD.Core.Base.Manager.R0XX;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
@@ -30,7 +29,8 @@ using System.Xml;
 using Unity;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+using IAgentApplication = VELTATIA.TRS.eCTD.Agent.Interface.IAgentApplication;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

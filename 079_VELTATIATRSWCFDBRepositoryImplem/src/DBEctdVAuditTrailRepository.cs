@@ -2,7 +2,6 @@ using System.Data;
 using System.Reflection;
 using System;
 using Microsoft.Practices.Unity;
-using VELTATIA.TRS.Common.Caching;
 using VELTATIA.TRS.Common.Configuration;
 using log4net;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -12,10 +11,8 @@ using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 
-using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {

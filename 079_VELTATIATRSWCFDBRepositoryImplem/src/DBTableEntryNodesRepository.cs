@@ -1,15 +1,12 @@
 using log4net;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Enum;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.TRS.WCF.DB.Repository.Interface.Cache;
 using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Reflection;
 using VELTATIA.TRS.Common.Logging;
-using static VELTATIA.TRS.Common.Utility.Constants.ApplicationConstants;
 using VELTATIA.TRS.Common.Logging.Timer;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation

@@ -1,13 +1,12 @@
 using System;
 using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface
 {
     public interface IAclEntryDBAccess
     {
+        DataSet GetApplicationPrivilegeAndDeleted(Int64 userKey, bool isUser, bool combined, object appNameorKey, bool includeDeleted);
     }
 }

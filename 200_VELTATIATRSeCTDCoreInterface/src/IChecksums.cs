@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
@@ -14,5 +15,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string GetChecksum( ILeaf leaf );
         void AddRange( IChecksums checksums );
         void Add( string href, string checksum );
+        StringDictionary ChecksumDictionary { get; }
     }
 }

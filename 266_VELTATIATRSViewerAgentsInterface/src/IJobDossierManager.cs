@@ -1,6 +1,5 @@
 using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
 using DossierView = VELTATIA.TRS.Viewer.Entity.DossierView;
-using RolePrivilege = VELTATIA.TRS.Viewer.UserManagement.Entity.RolePrivilege;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
@@ -15,47 +14,22 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using System;
-using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.Viewer.Administration.Entity;
-using VELTATIA.TRS.Viewer.Administration.Service.Contract;
-using VELTATIA.TRS.Viewer.Agents.Logic;
-using VELTATIA.TRS.Viewer.Common.Service;
-using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
-using VELTATIA.TRS.Viewer.Ectd.Entity.Acl;
-using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Interface;
-using VELTATIA.TRS.Viewer.Ectd.Region.US.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Region.US.V3_3.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Logic;
-using VELTATIA.TRS.Viewer.Ectd4.Region.EU.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Region.US.Entity;
-using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Entity.Job;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Job.Service.Configuration;
-using VELTATIA.TRS.Viewer.Job.Service.GetIndexCsvConfiguration;
-using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.JobView.Entity;
-using VELTATIA.TRS.Viewer.NonEctd.Entity;
-using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
-using VELTATIA.TRS.Viewer.UserManagement.Interface;
-using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
-using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.Viewer;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using ViewModel.Entity.Dossier;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+    using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+    using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+
     public interface IJobDossierManager
     {
         IJobLogger BusinessLogger { get; }

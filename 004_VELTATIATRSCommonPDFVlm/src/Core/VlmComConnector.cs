@@ -24,13 +24,12 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Cache.Data.Interface.Message;
 using VELTATIA.TRS.Cache.Helper;
 using System.Data;
-using VELTATIA.TRS.Common.Data.Logic.Vlm;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Xml;
 using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
-using VELTATIA.TRS.DB.WCF.Interface.Domain;
+using VELTATIA.DRALEVO.Common.PDF.Vlm.Core;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 {

@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface.Typed;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Data.Base;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -25,7 +24,6 @@ using System.Xml;
 using Typed = VELTATIA.TRS.Common.Configuration.Logic.Typed;
 using System.Security.Cryptography.X509Certificates;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.DMS.Domain;
 using System.IO.Compression;
@@ -38,7 +36,6 @@ using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Objects;
 using System.Security;
-using VELTATIA.TRS.Job.Interface.Interfaces;
 using VELTATIA.TRS.WCF.DB.Interface;
 using System.Runtime.Remoting;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -46,9 +43,7 @@ using SN = VELTATIA.TRS.Common.Security.Base.Subnet;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Cache;
-using VELTATIA.TRS.Job.Interface.Interfaces.Implementations;
 using VELTATIA.TRS.Job.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Enums;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {

@@ -1,6 +1,6 @@
 namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 {
-    using VELTATIA.DRALEVO.Common.Logging.Timer;
+    using VELTATIA.TRS.Common.Logging.Timer;
     using VELTATIA.TRS.WCF.DMS.Contract;
     using VELTATIA.TRS.WCF.DMS.Domain;
     using VELTATIA.TRS.WCF.DMS.Repository.Interface;

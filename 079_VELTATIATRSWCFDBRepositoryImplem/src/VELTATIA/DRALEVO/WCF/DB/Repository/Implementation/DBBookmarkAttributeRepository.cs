@@ -5,8 +5,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Logging;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
@@ -53,6 +53,29 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     // been taken from the service.
                     if (dbService != null)
                         dbService.Dispose();
+                }
+            }
+        }
+
+        public long? Delete(long param)
+        {
+            IDBBookmarkAttributeService dbService = null;
+            using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBBookmarkAttributeRepository function: Delete"))
+            {
+                try
+                {
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Delete(param);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled)
+                        Log.Error("Delete threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    if (dbService != null) dbService.Dispose();
                 }
             }
         }
