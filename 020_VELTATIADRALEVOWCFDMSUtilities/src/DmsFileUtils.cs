@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using log4net;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.Common.Win.IO.SecurityPermission;
 using File = VELTATIA.TRS.Common.Win.IO.File;
 using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
 
