@@ -31,7 +31,6 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             var root = ConfigurationManager.AppSettings[RootSetting];
             var store = new FileSystemDmsStore(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root);
             container.RegisterFactory<IDmsDriverService>(c => FileSystemDmsService.Create(store));
-            container.RegisterType<IDmsRepository, FileSystemDmsRepository>();
         }
 
         public override string VolumeGetNameFromUrl(string txtUrl)
