@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -113,6 +114,36 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
             }
 
             return indications.ToArray();
+        }
+
+        /// <summary>
+        /// Names of the indications of the ICH node group, as strings.
+        /// </summary>
+        public virtual ArrayList GetListIndications(INodeGroup ichNodeGroup)
+        {
+            return new ArrayList(GetIndications(ichNodeGroup).Select(x => x.Name).ToArray());
+        }
+
+        /// <summary>
+        /// Indication folder of a link into the efficacy and safety study reports (m5.3.5): the
+        /// segment after "535-rep-effic-safety-stud/", when a file follows it; otherwise null.
+        /// </summary>
+        public virtual string GetFolderNameByHref(string href)
+        {
+            const string prefix = "m5/53-clin-stud-rep/535-rep-effic-safety-stud/";
+            if (StringHelper.IsNullOrEmpty(href, true))
+            {
+                return null;
+            }
+
+            int start = href.IndexOf(prefix, StringComparison.Ordinal);
+            if (start < 0)
+            {
+                return null;
+            }
+
+            var parts = href.Substring(start + prefix.Length).Split('/');
+            return parts.Length < 2 ? null : parts[0];
         }
 
         public virtual void CreateIndications(IIndication[] indications, INodeGroup ichNodeGroup)

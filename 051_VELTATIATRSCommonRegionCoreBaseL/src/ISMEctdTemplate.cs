@@ -16,7 +16,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     /// <summary>
     /// Summary description for ISMEctdTemplate.
     /// </summary>
-    public partial class ISMEctdTemplate : IdObject, IISMEctdTemplate, IWCFObject<EctdTemplate>
+    public partial class ISMEctdTemplate : IdObject, IISMEctdTemplate, IWCFObject<Data.Domain.EctdTemplate>
     {
         private IDBEctdTemplateRepository _dbEctdTemplateRepository;
 
@@ -57,7 +57,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         [global::Unity.Dependency]
         public Func<IISMEctdTemplate> CreateTemplate { get; set; }
 
-        public EctdTemplate DataModel { get; set; } = new EctdTemplate();
+        public Data.Domain.EctdTemplate DataModel { get; set; } = new Data.Domain.EctdTemplate();
 
 
         [global::Unity.InjectionConstructor]
@@ -72,11 +72,11 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         // PUBLIC METHODS
         //***********************************************
         // Converts the DataRow to the object
-        public EctdTemplate Data2Object(DataRow row)
+        public Data.Domain.EctdTemplate Data2Object(DataRow row)
         {
             // Unlike the application's Data2Object, this also replaces this instance's DataModel
             // with the converted row.
-            return DataModel = row.ConvertToModel<EctdTemplate>();
+            return DataModel = row.ConvertToModel<Data.Domain.EctdTemplate>();
         }
 
         public IISMEctdTemplate GetRegionTemplateForSubmission(IEctdSubmission subm)
@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             // subm must not be null, and only its ID is used for the lookup. A null from the
             // repository means no region template, and the caller gets null. A match is returned
             // as a new factory object, and this instance is left unchanged.
-            EctdTemplate pr = EctdTemplateRepository.GetRegionTemplateForSubmission(subm.ID);
+            Data.Domain.EctdTemplate pr = EctdTemplateRepository.GetRegionTemplateForSubmission(subm.ID);
 
             if (pr != null)
             {

@@ -3,11 +3,12 @@ using System;
 using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Job.Interface.Enums;
+
 using VELTATIA.TRS.Job.Logic.Automation;
 
 namespace VELTATIA.TRS.Job.Interface
 {
-    public interface IAutoXPJobOptions
+    public interface IAutoXPJobOptions : IJobOptions
     {
         ECTDTrackingType TrackingType { get; set; }
         string TrackingFileLocation { get; set; }

@@ -21,6 +21,9 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
+using JobQueueType = VELTATIA.TRS.Job.Interface.Enums.JobQueueType;
+using JobQueueStatus = VELTATIA.TRS.Job.Interface.Enums.JobQueueStatus;
+using JobQueuePriority = VELTATIA.TRS.Job.Interface.Enums.JobQueuePriority;
 using VELTATIA.TRS.Job.Logic.Automation;
 using VELTATIA.TRS.Job.Logic.Clustering;
 using VELTATIA.TRS.Job.Logic;
@@ -30,7 +33,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Job.Interface
 {
-    public interface IJob
+    public interface IJob : IIdObject
     {
         Common.Data.Domain.VelvovoJobqueue DataModel { get; set; }
         JobQueueType JobType { get; set; }

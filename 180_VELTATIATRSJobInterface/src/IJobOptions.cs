@@ -18,6 +18,7 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Interface.Enums;
+
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

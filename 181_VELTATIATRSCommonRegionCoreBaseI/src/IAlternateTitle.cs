@@ -13,7 +13,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IAlternateTitle
+    public interface IAlternateTitle : INamedObject
     {
         EctdAlternatetitle DataModel { get; set; }
         void InsertDb();

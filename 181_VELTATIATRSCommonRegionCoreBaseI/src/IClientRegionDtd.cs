@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IClientRegionDtd
+    public interface IClientRegionDtd : IClientRegion
     {
         string RegionDTDVersion { get; }
         int GuidanceNumber { get; }

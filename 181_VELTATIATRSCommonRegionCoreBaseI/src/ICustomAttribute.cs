@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections;
 using System.Data;
 using System;
@@ -11,7 +12,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface ICustomAttribute
+    public interface ICustomAttribute : IIdObject
     {
         EctdCustomattribute DataModel { get; set; }
         CollectionBase GetCustomAttributeList(long submissionKey);

@@ -14,7 +14,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface ICustomFilter
+    public interface ICustomFilter : INamedObject
     {
         long UserKey { get; set; }
         long ICHKey { get; set; }

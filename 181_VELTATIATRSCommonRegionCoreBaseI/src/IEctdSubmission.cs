@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections.Specialized;
 using System.Collections;
 using System.Data;
@@ -17,7 +18,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IEctdSubmission
+    public interface IEctdSubmission : IIdObject
     {
         long ApplicationKey { get; set; }
         long? SequenceNumber { get; set; }

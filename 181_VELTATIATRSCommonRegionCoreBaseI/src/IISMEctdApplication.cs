@@ -17,7 +17,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IISMEctdApplication
+    public interface IISMEctdApplication : IIdObject
     {
         object Tag { get; set; }
         VELTATIA.TRS.Common.Data.Domain.EctdApplication DataModel { get; set; }

@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using SysStringBuilder = System.Text.StringBuilder;
 using System.Data;
 using System;
@@ -13,7 +14,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IISMEctdTemplate
+    public interface IISMEctdTemplate : IIdObject
     {
         string Type { get; set; }
         VELTATIA.TRS.Common.Data.Domain.EctdTemplate DataModel { get; set; }

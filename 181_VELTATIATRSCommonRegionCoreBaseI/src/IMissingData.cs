@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections;
 using System.Data;
 using System;
@@ -11,7 +12,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IMissingData
+    public interface IMissingData : INamedObject
     {
         IMissingData CreateMissingData();
         VelvovoMissingdata DataModel { get; set; }

@@ -14,7 +14,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IMyReview
+    public interface IMyReview : IIdObject
     {
         VelvovoMyreview DataModel { get; set; }
         IUser User { get; set; }

@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections.Generic;
 using System.Collections;
 using System;
@@ -13,7 +14,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IPubExplorer
+    public interface IPubExplorer : INamedObject
     {
         IpubExplorer DataModel { get; set; }
         void InsertDb();

@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections;
 using System.Data;
 using System;
@@ -12,7 +13,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface ISubPubMapping
+    public interface ISubPubMapping : IIdObject
     {
         ISubPubMapping CreateSubPubMapping();
         Data.Domain.VelvovoSubpubmapping DataModel { get; set; }

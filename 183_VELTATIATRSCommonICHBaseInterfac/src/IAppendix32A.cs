@@ -23,7 +23,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {
-    public interface IAppendix32A
+    public interface IAppendix32A : IAppendix32AExtensionForXmlElement
     {
         void Initialize(string product, string substance, string dosageForm, string dosageStrength, string manufacturer, string folderName, string productSuffixNumber);
         string[] TemplateNodeIds { get; }

@@ -1,3 +1,4 @@
+using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
@@ -10,6 +11,8 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
         object Tag { get; set; }
         string TypeICH { get; set; }
         IIndication[] GetIndications(INodeGroup ichNodeGroup);
+        string GetFolderNameByHref(string href);
+        ArrayList GetListIndications(INodeGroup ichNodeGroup);
         void CreateIndications(IIndication[] indications, INodeGroup ichNodeGroup);
         void CreateIndications(IIndication[] indications, INodeGroup ichNodeGroup, string userName);
         bool IsIndicationExists(IIndication newIndication, INodeGroup ichNodeGroup);

@@ -8,7 +8,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {
-    public interface IServerIchDtd
+    public interface IServerIchDtd : IServerIch
     {
         string IchDtdVersion { get; }
     }

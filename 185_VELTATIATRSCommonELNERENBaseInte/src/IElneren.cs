@@ -24,7 +24,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {
-    public interface IElneren
+    public interface IElneren : IIdObject
     {
         string ElnerenVersion { get; }
         string DefaultTitle { get; }

@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {
-    public interface IServerElnerenDtd
+    public interface IServerElnerenDtd : IServerElneren
     {
         string ElnerenDtdVersion { get; }
     }

@@ -13,6 +13,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {
     public interface IStudyFile
     {
+        Func<string, StudyFileFormat, string, IStudyFile> CreateStudyFile { get; set; }
         DmsFile DmsFile { get; set; }
         String FileName { get; set; }
         String FileTag { get; set; }

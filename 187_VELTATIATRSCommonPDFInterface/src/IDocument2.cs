@@ -1,10 +1,14 @@
+using System;
+using System.IO;
+
 namespace VELTATIA.TRS.Common.PDF.Interface
 {
     /// <summary>
     /// PDF document that also tells whether it holds an XFA form.
     /// </summary>
-    public interface IDocument2 : IDocument
+    public interface IDocument2 : IDocument, IDisposable
     {
         bool containsXFA();
+        void Linearlize(Stream stream, string outputPath, ref bool isLinearlized, ref bool isXFA, bool overwrite);
     }
 }

@@ -47,6 +47,9 @@ namespace VELTATIA.TRS.Job.Interface.Enums
         PDMXAutomation,
         API,
         API_EXPORT_CONFIG,
-        API_EXPORT_CONFIG_BACKGROUND
+        API_EXPORT_CONFIG_BACKGROUND,
+        Validate,
+        CompileHtml,
+        ExportList
     }
 }

@@ -153,6 +153,8 @@ namespace VELTATIA.TRS.Job.Interface.Enums
         VerifyWithDtd,
         VerLabel,
         Volume,
-        WorkingDocumentFolderPath
+        WorkingDocumentFolderPath,
+        DMSUserName,
+        DMSPassword
     }
 }

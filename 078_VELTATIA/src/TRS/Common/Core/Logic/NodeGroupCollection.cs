@@ -8,23 +8,22 @@ namespace VELTATIA.TRS.Common.Core.Logic
 	/// <summary>
 	/// NodeGroupCollection contains the child node groups of a node group, in list order.
 	/// </summary>
-	public class NodeGroupCollection : ArrayList
+	public class NodeGroupCollection : CollectionBase
 	{
-		/// <summary>
-		/// Gets the node group at the specified index.
-		/// </summary>
-		public new INodeGroup this[int index]
+		public INodeGroup this[int index]
 		{
-			get { return (INodeGroup)base[index]; }
-			set { base[index] = value; }
+			get { return (INodeGroup)List[index]; }
+			set { List[index] = value; }
 		}
 
-		/// <summary>
-		/// Adds the specified node group.
-		/// </summary>
 		public int Add(INodeGroup value)
 		{
-			return base.Add(value);
+			return List.Add(value);
+		}
+
+		public void Insert(int index, INodeGroup value)
+		{
+			List.Insert(index, value);
 		}
 
 		/// <summary>
@@ -32,7 +31,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		/// </summary>
 		public void Remove(INodeGroup value)
 		{
-			base.Remove(value);
+			List.Remove(value);
 		}
 
 		/// <summary>
@@ -41,7 +40,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		/// </summary>
 		public IOrderedEnumerable<INodeGroup> GetSortedNodeGroups(Func<INodeGroup, string> keySelector)
 		{
-			return this.Cast<INodeGroup>().OrderBy(keySelector);
+			return List.Cast<INodeGroup>().OrderBy(keySelector);
 		}
 	}
 }
