@@ -77,6 +77,8 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             }
         }
 
+        public string DefaultOutputFolder { get; set; }
+
         public long Status
         {
             get

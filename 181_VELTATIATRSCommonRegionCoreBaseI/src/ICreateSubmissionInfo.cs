@@ -12,6 +12,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
         IApplication Application { get; set; }
         int SequenceNumber { get; set; }
         string DefaultCopyFolder { get; set; }
+        string DefaultOutputFolder { get; set; }
         long Status { get; set; }
         DateTime SubmissionDate { get; set; }
         IEctdTemplate RegionalTemplate { get; set; }

@@ -37,8 +37,6 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
         string TypeICH { get; set; }
         bool IsNew32ATemplate();
         object Parent { get; }
-        IProduct ProductObject { get; set; }
-        ISubstance SubstanceObject { get; set; }
         string GetFolderNameByHref(string href);
         IAppendix32A[] GetAppendixes(INodeGroup ichNodeGroup);
         void CreateAppendixMetadata(string title, INodeGroup IchNodeGroup);

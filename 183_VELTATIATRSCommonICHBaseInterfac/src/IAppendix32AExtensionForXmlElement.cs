@@ -9,6 +9,8 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
     public interface IAppendix32AExtensionForXmlElement
     {
         XmlElement ParentXmlElement { get; set; }
+        IProduct ProductObject { get; set; }
+        ISubstance SubstanceObject { get; set; }
         bool IsCompatible(IEctdTemplate template);
     }
 }
