@@ -46,7 +46,7 @@ using log4net;
 using DomainLabel = VELTATIA.TRS.WCF.DMS.Domain.Label;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 

@@ -36,7 +36,7 @@ using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSe
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

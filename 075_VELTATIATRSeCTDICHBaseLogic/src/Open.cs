@@ -15,7 +15,7 @@ using VELTATIA.TRS.Common.Win.Logic.Helpers;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using System.Data.Common;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -16,7 +16,7 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using Unity;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

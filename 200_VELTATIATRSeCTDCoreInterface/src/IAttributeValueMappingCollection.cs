@@ -9,5 +9,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
     public interface IAttributeValueMappingCollection
     {
         void Add(IAttributeValueMapping mapping);
+        object GetDmsValue(object value);
     }
 }

@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
-    public interface IChecksums
+    public interface IChecksums : IDisposable
     {
         string GetChecksum( ILeaf leaf );
         void AddRange( IChecksums checksums );

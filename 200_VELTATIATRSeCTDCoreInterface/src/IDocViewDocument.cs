@@ -7,14 +7,14 @@ using System.Net;
 using System.Text;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface

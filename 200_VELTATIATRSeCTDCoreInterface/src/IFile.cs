@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
-    public interface IFile
+    public interface IFile : IDisposable
     {
         ILeaf Leaf { get; }
         IDmsFile DmsFile { get; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -59,9 +60,13 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         Common.Data.Interface.Enums.FolderType Type { get; }
         VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
         bool HasAttribute(string name);
+        IEnumerable<T> GetMaxScoreObjects<T>(ILookup<byte, T> scores);
         IFolder Open(IXmlElement element);
         ILeafElement SelectLeaf(string id);
         void ReplaceLeaf(ILeafElement newLeaf, ILeafElement refLeaf);
+        void InsertLeafAfter(ILeafElement newLeaf, IXmlElement refElement);
+        void InsertLeaf(ILeafElement newLeaf);
         void AppendLeaf(ILeafElement leaf);
+        IXmlElement LastElement { get; }
     }
 }

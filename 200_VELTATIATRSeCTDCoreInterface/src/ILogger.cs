@@ -14,7 +14,7 @@ using VELTATIA.TRS.eCTD.Validation.Core.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    public interface ILogger
+    public interface ILogger : VELTATIA.TRS.Common.Logging.Interface.ITrsLogger
     {
         void CreateInstance();
         void Initialize(Type type);

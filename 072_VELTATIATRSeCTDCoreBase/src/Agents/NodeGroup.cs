@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
         public NodeGroup(INodeGroup parent, CoreNodeGroup nodeGroup)
         {
             this._parent = parent;
-            this._submission = this._parent._submission;
+            this._submission = ((NodeGroup)this._parent)._submission;
             this._settings = this._submission.Settings;
             this._nodeGroup = nodeGroup;
         }

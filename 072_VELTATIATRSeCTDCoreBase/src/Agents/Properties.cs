@@ -19,14 +19,14 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
         {
             // A null collection counts as empty, so two empty or null sets are compatible.
             var count1 = this._properties == null ? 0 : this._properties.Count;
-            var count2 = properties == null || properties._properties == null ? 0 : properties._properties.Count;
+            var count2 = properties == null || ((Properties)properties)._properties == null ? 0 : ((Properties)properties)._properties.Count;
             if (count1 != count2)
                 return false;
             if (count1 == 0)
                 return true;
             // Each name on the other side must have an equal value here. Equal counts plus this
             // check make the match hold both ways, unless names repeat.
-            foreach (IMetaData property in properties._properties)
+            foreach (IMetaData property in ((Properties)properties)._properties)
             {
                 if (this._properties is MetaDataCollection metaDatas)
                 {

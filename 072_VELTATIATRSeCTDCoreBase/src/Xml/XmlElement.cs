@@ -286,6 +286,48 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             return child?.InnerText;
         }
 
+        /// <summary>
+        /// The text of every node the XPath selects, in document order.
+        /// </summary>
+        public virtual string[] GetTextValues(string xpath)
+        {
+            return _element.SelectNodes(xpath).Cast<XmlNode>().Select(n => n.InnerText).ToArray();
+        }
+
+        /// <summary>
+        /// The folders at or below this element that hold no leaf at any depth; below such a
+        /// folder nothing more is listed.
+        /// </summary>
+        public virtual IXmlElement[] GetNoneLeafBackboneElements()
+        {
+            var elements = new List<IXmlElement>();
+            if (!IsFolder) return elements.ToArray();
+            if (_element.SelectSingleNode(".//" + LeafName) == null)
+            {
+                elements.Add(this);
+                return elements.ToArray();
+            }
+            foreach (var child in ChildElements.Where(c => c.IsFolder))
+                elements.AddRange(child.GetNoneLeafBackboneElements());
+            return elements.ToArray();
+        }
+
+        /// <summary>
+        /// The folders at or below this element that the template does not know: neither a
+        /// node-extension nor an element mapped to a template node.
+        /// </summary>
+        public virtual IXmlElement[] GetInvalidElements()
+        {
+            var elements = new List<IXmlElement>();
+            if (!IsFolder) return elements.ToArray();
+            bool isRoot = _element == _element.OwnerDocument?.DocumentElement;
+            if (!isRoot && Name != NodeExtensionName && TemplateNodeId == null)
+                elements.Add(this);
+            foreach (var child in ChildElements.Where(c => c.IsFolder))
+                elements.AddRange(child.GetInvalidElements());
+            return elements.ToArray();
+        }
+
         public virtual XmlNodeList SelectNodes(string xpath) => _element.SelectNodes(xpath);
 
         public virtual IEnumerable<IXmlElement> SelectElements(string xpath)

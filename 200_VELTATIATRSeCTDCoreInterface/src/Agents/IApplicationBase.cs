@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IApplicationBase
+    public interface IApplicationBase : IDisposable
     {
         IApplicationBase Create(string name, IConfigurationSettings settings);
         IConfigurationSettings Settings { get; }

@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Logging.LogEntry;

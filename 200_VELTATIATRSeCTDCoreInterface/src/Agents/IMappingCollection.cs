@@ -9,7 +9,7 @@ using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {
-    public interface IMappingCollection
+    public interface IMappingCollection : IDisposable
     {
         IMappingCollection Open(ITemplate template);
         string GetElementName(string templateNodeId);

@@ -18,7 +18,7 @@ using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
-    public interface IApplication : VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase
+    public interface IApplication : VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase, IDisposable
     {
         IConfigurationSettings ConfigurationSettings { get; }
         VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase[] Submissions { get; }

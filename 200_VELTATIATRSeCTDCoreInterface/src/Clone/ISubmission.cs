@@ -15,7 +15,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
-    public interface ISubmission : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
+    public interface ISubmission : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
     {
         IConfigurationSettings ConfigurationSettings { get; }
         ISubmission CopyTo(IApplication application, ICopyLinkInfos copyLinkInfos);

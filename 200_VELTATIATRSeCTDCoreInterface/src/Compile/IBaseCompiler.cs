@@ -14,8 +14,8 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
@@ -37,10 +37,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
     using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
     using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
-    using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+    using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
     using IRegionalXmlDocument = VELTATIA.TRS.eCTD.Core.Interface.Xml.IRegionalXmlDocument;
 
-    public interface IBaseCompiler : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
+    public interface IBaseCompiler : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
     {
         IRegionalXmlDocument RegionalXmlDocument { get; set; }
         ILeaf[] Leaves { get; }

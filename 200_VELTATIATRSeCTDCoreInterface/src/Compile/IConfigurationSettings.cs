@@ -18,7 +18,7 @@ using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigu
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
 {
-    public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings
+    public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings, IDisposable
     {
         bool UpdateChecksum { get; }
         IDirectoryPath ApplicationPath { get; }

@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IDirectory : IFileSystem
+    public interface IDirectory : IFileSystem, IDisposable
     {
         IDirectory Create(IConfigurationSettings settings, IDirectoryPath path);
         IDirectory Open(IConfigurationSettings settings, IDirectoryPath path, out Exception exception);

@@ -11,7 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
-    public interface IDirectoryPath : IPath
+    public interface IDirectoryPath : IPath, IDisposable
     {
         IDirectoryPath Create(string driver, string volume, string directory);
         IDirectoryPath Combine(global::System.String path);

@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
-    public interface IFile : IFileSystem
+    public interface IFile : IFileSystem, IDisposable
     {
         IDmsRendition DmsRenditionService { get; }
         void Initialize();

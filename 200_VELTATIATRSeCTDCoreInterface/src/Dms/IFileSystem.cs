@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IFileSystem
+    public interface IFileSystem : IDisposable
     {
         IDirectory Parent { get; }
         void Initialize(ISubmissionBase submission);

@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IVolume
+    public interface IVolume : IDisposable
     {
         IVolume Open(IConfigurationSettings settings, IPath path);
         IVolume Open(IConfigurationSettings settings, string driverName, string objectId);

@@ -9,17 +9,18 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
+using Newtonsoft.Json.Linq;
+using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using Newtonsoft.Json.Linq;
-using VELTATIA.DRALEVO.Common.Security.Cryptography;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -29,7 +30,7 @@ using ILeaf = VELTATIA.TRS.Common.Core.Interface.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
-    public interface IBaseImport : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
+    public interface IBaseImport : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
     {
         IEnumerable<VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf> Leaves { get; }
         VELTATIA.TRS.eCTD.Core.Interface.Import.IConfigurationSettings ImportSettings { get; }

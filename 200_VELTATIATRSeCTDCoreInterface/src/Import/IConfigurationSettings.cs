@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
     using IServerRegionDtd = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegionDtd;
 
-    public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings
+    public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings, IDisposable
     {
         bool SetFinalStatus { get; }
         VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory DmsWorkingApplicationDirectory { get; }

@@ -11,7 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
-    public interface IImportApplication
+    public interface IImportApplication : IDisposable
     {
         Boolean IsNewlyCreated { get; }
     }

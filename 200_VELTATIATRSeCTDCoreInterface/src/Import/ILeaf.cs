@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Import
     using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
     using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
 
-    public interface ILeaf
+    public interface ILeaf : IDisposable
     {
         ILeafElement LeafElement { get; }
         String FileName { get; }

@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.PDF.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
 {
-    public interface IAnnotation
+    public interface IAnnotation : IDisposable
     {
         Interface.Pdf.IPage Page { get; }
         VELTATIA.TRS.Common.PDF.Interface.IAnnotation Handle { get; }

@@ -8,7 +8,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
-    public interface IDocuments
+    public interface IDocuments : IDisposable
     {
         IIndexXmlDocument Index { get; }
         IRegionalXmlDocument Regional { get; }

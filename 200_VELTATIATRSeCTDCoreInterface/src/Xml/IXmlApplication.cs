@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
     using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase;
 
-    public interface IXmlApplication
+    public interface IXmlApplication : IDisposable
     {
         ISubmission[] Submissions { get; }
         VELTATIA.TRS.Common.Core.Interface.IEctdApplication Handle { get; }

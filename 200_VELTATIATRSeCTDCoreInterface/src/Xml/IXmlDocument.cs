@@ -66,6 +66,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         ISubmissionBase Submission { get; }
         INode Node { get; }
         bool HasLeaf(string href);
+        IXmlElement[] GetNoneLeafBackboneElements();
+        IXmlElement[] GetInvalidElements();
         void ImportNodes(XmlNodeList nodes);
         ILeaf SelectSingleLeaf(string leafId);
         IXmlElement GetXmlElement(global::System.Xml.XmlElement element);

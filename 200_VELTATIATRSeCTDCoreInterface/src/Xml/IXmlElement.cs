@@ -51,6 +51,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool HasAttribute(AttributeName name);
         XmlAttribute GetAttributeNode(AttributeName name);
         string GetTextValue(string name);
+        string[] GetTextValues(string xpath);
+        IXmlElement[] GetNoneLeafBackboneElements();
+        IXmlElement[] GetInvalidElements();
         XmlNodeList SelectNodes(string xpath);
         IEnumerable<IXmlElement> SelectElements(string xpath);
         IXmlElement SelectSingleElement(string xpath);

@@ -13,7 +13,7 @@ using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
-    public interface IXmlServices
+    public interface IXmlServices : IDisposable
     {
         IRegionalXmlDocument CreateRegionalXmlDocument(IXmlSubmission xmlSubmission, ISchema schema);
         IRegionalXmlDocument CreateRegionalXmlDocument(IIndexXmlDocument index);
