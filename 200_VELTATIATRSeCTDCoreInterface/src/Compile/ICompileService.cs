@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;

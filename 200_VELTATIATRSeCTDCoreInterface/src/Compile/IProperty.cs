@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Xml;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
