@@ -294,6 +294,14 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         {
             throw new NotImplementedException();
         }
+        public virtual Task<object> RetrieveDraftMetadataFlag(ISubmission submission)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Task<object> UpdateDraftMetadataFlag(ISubmission submission)
+        {
+            throw new NotImplementedException();
+        }
         public virtual Task<bool> CanUpdateMetaData(ISubmission submission, object model)
         {
             throw new NotImplementedException();

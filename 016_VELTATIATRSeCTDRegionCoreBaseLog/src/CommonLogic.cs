@@ -128,7 +128,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         /// inherited, an is-inherited flag. The new group is saved and audited. On any failure the
         /// error is only logged, and the partly built group, or null, is still returned.
         /// </summary>
-        public virtual INodeGroup AddNewNode(INodeGroup nodeGroup, INodeGroup destEnvelopeNodeGroup, string templateNodeId, string metadataKey, string metadataValue, bool inherited, bool isRelated = false)
+        public virtual INodeGroup AddNewNode(INodeGroup nodeGroup, INodeGroup destEnvelopeNodeGroup, string templateNodeId, string metadataKey, string metadataValue, bool inherited = false, bool isRelated = false)
         {
             INodeGroup newNodeGroup = null;
             try

@@ -238,6 +238,42 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             }
         }
 
+        /// <summary>
+        /// The envelope metadata a new sequence takes over from the given submissions, in a node
+        /// group that is not saved: each metadata with the value of the latest sequence that has
+        /// it, and the new sequence number.
+        /// </summary>
+        public virtual INodeGroup GetCumulativeRegionalMetadata(string sequenceNumber, ISubmission[] submissions)
+        {
+            var envelopes = submissions.OrderByDescending(s => s.SequenceNumber).Select(GetEnvelopeNodeGroup).Where(e => e != null).ToList();
+            var cumulative = CreateNodeGroup();
+            cumulative.Template = envelopes.FirstOrDefault()?.Template;
+            cumulative.OwnerSubmission = this;
+            var properties = cumulative.Properties as MetaDataCollection;
+
+            foreach (var envelope in envelopes)
+            {
+                foreach (IMetaData md in envelope.Properties)
+                {
+                    if (properties.GetMetaData(md.Name) == null)
+                    {
+                        InheritSingleFieldMetadata(cumulative, null, md, true);
+                    }
+                }
+            }
+
+            var sequenceName = MetadataVariable.Value.SequenceNumber;
+            var sequenceMd = properties.GetMetaData(sequenceName);
+            if (sequenceMd == null)
+            {
+                sequenceMd = CreateMetaData();
+                sequenceMd.SetProperties(cumulative, sequenceName, sequenceNumber, MetadataVariable.Value.GetMetadataSortOrder(sequenceName));
+                properties.Add(sequenceMd);
+            }
+            sequenceMd.Value = sequenceNumber;
+            return cumulative;
+        }
+
         #region properties
         public virtual string RegionalVersion { get; set; }
         public virtual string RegionName { get; set; }

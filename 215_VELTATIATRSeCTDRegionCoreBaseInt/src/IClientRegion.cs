@@ -9,5 +9,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         bool OptionToInheritIchMetadata { get; set; }
         IEctdTemplate RegionalTemplate { get; }
         IEctdTemplate ICHTemplate { get; }
+        Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.ICreation> Creation { get; set; }
+        Func<VELTATIA.TRS.eCTD.Core.Interface.IAutoRenameModule> AutoRenameLogic { get; set; }
     }
 }

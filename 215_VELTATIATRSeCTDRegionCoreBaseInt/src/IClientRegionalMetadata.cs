@@ -33,5 +33,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         Task<bool> CheckM11FormContainsLeafs(ISubmission submission, long nodeGroupKey);
         Task<bool> CanUpdateMetaData(ISubmission submission, object model);
         Task<bool> CanAddNewMetaData(ISubmission submission, object model);
+        Task<object> RetrieveDraftMetadataFlag(ISubmission submission);
+        Task<object> UpdateDraftMetadataFlag(ISubmission submission);
     }
 }

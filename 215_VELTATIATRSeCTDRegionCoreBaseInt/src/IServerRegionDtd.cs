@@ -10,5 +10,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         string DTDSchemaVersion { get; }
         string RegionDTDVersion { get; }
         System.Func<VELTATIA.TRS.Common.Core.Interface.ITemplate, VELTATIA.TRS.eCTD.Core.Interface.ISchema> CreateTemplateSchema { get; }
+        System.Func<VELTATIA.TRS.eCTD.Core.Interface.Agents.IAgentsMatchScore> AgentsMatchScore { get; }
+        System.Func<ISchema, VELTATIA.TRS.eCTD.Core.Interface.ISchema> CreateConfigurationSchema { get; }
     }
 }

@@ -10,5 +10,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
         ISchema[] ReadXmlSchema();
         string IchDtdVersion { get; }
         System.Func<VELTATIA.TRS.Common.Core.Interface.ITemplate, VELTATIA.TRS.eCTD.Core.Interface.ISchema> CreateTemplateSchema { get; }
+        System.Func<VELTATIA.TRS.eCTD.Core.Interface.Agents.IAgentsMatchScore> AgentsMatchScore { get; }
+        System.Func<ISchema, VELTATIA.TRS.eCTD.Core.Interface.ISchema> CreateConfigurationSchema { get; }
     }
 }
