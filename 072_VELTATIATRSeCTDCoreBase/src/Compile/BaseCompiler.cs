@@ -28,7 +28,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
 using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
-using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;
 using VELTATIA.TRS.Common.Data.Interface;
