@@ -24,6 +24,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using Unity;
 

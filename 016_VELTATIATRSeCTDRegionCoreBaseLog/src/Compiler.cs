@@ -43,6 +43,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
+using LogManager = log4net.LogManager;
 using DomainLabel = VELTATIA.TRS.WCF.DMS.Domain.Label;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;

@@ -13,6 +13,7 @@ using VELTATIA.TRS.Common.Utility.Utitlity;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
 using System.IO;

@@ -7,6 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -33,6 +33,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Unity;
 using Unity;
 using log4net;
+using LogManager = log4net.LogManager;
 #endregion Using Directives
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic

@@ -17,6 +17,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using log4net;
+using LogManager = log4net.LogManager;
 using Unity;
 
 

@@ -15,6 +15,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using Unity;
 
@@ -494,7 +495,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         /// <param name="operation"></param>
         /// <param name="seletedSubmission"></param>
         /// <returns>The DLL object</returns>
-        public virtual DmsFolder CreateMetadataFolders(DmsFolder copyFolder, IFolderObject targetFolder, ILeafObject leafObject, Operation operation, ISubmission seletedSubmission, bool isPlaceHolderleaf, bool isLabel)
+        public virtual DmsFolder CreateMetadataFolders(DmsFolder copyFolder, IFolderObject targetFolder, ILeafObject leafObject, Operation operation, ISubmission seletedSubmission, bool isPlaceHolderleaf, bool isLabel = false)
         {
             string suffix = string.Empty;
             string nameWithSuffix = string.Empty;

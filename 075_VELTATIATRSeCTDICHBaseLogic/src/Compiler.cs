@@ -21,6 +21,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

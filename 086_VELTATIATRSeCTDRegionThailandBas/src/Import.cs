@@ -40,6 +40,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
     using VELTATIA.TRS.eCTD.Core.Base;
     using VELTATIA.TRS.eCTD.Core.Interface.Xml;
     using log4net;
+    using LogManager = log4net.LogManager;
     using static VELTATIA.TRS.Common.Core.Logic.MetadataVariable;
 
     /// <summary>

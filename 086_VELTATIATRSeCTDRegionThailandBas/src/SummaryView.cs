@@ -6,6 +6,7 @@ using System.Reflection;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
+using LogManager = log4net.LogManager;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Comparers;

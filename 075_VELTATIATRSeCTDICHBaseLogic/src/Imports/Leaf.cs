@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using log4net;
+using LogManager = log4net.LogManager;
 using ILeafObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 

@@ -20,5 +20,6 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml
         IEnumerable<IIndication> Indications { get; }
         IEnumerable<INovelExcipient> NovelExcipients { get; }
         string TypeICH { get; set; }
+        IXmlElement GetLifeCycleElement(IXmlElement element);
     }
 }

@@ -14,6 +14,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Configuration;
 using System.Reflection;

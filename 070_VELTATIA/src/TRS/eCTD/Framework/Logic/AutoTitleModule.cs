@@ -18,6 +18,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
 {

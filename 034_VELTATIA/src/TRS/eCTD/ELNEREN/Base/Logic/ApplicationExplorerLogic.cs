@@ -9,8 +9,10 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Unity;
@@ -363,6 +365,59 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
         public virtual IElneren CreateElneren(IFolderObject folder,string studyId, string studyTitle,bool isByPassNamingConvention = false)
         {
             return null;
+        }
+
+        /// <summary>
+        /// The template ELNEREN categories are created from.
+        /// </summary>
+        public virtual IEctdTemplate GetElnerenCategoryTemplate()
+        {
+            return ElnerenLogic.GetElnerenTemplateByParentTemplateNode(GetElnerenCategory().TemplateNodeId);
+        }
+
+        /// <summary>
+        /// The ELNEREN a study leaf belongs to once it moves into the target folder: the ELNEREN of
+        /// the same study already there, or else a copy of the leaf's ELNEREN made in that folder.
+        /// </summary>
+        public virtual IElneren GetUpdatedElneren(ILeafObject leaf, IFolderObject targetFolder)
+        {
+            IElneren elneren = GetElneren(leaf);
+            foreach (ILeafObject folderLeaf in targetFolder.GetLeafNodes())
+            {
+                if (folderLeaf.LeafType != LeafType.MappingDtd && folderLeaf.LeafType != LeafType.ElnerenDtd)
+                {
+                    continue;
+                }
+                IElneren existing = GetElneren(folderLeaf);
+                if (existing != null && StringHelper.Equals(existing.StudyID, elneren.StudyID, true, true, true))
+                {
+                    return existing;
+                }
+            }
+
+            long elnerenNodeGroupKey;
+            long folderNodeKey;
+            return ElnerenLogic.CreateElneren(targetFolder, elneren.ElnerenVersion, elneren, out elnerenNodeGroupKey, out folderNodeKey);
+        }
+
+        /// <summary>
+        /// Gives the ELNEREN the categories of the one it now appends to: categories the other has
+        /// not are removed, the ones it lacks are added.
+        /// </summary>
+        public virtual void UpdateElnerenCategories(IElneren elneren, IElneren appendedTo)
+        {
+            var target = appendedTo.ElnerenCategories.Cast<IElnerenCategory>().ToList();
+            var current = elneren.ElnerenCategories.Cast<IElnerenCategory>().ToList();
+            foreach (var category in current.Where(c => !target.Any(t => t.Name == c.Name && t.Value == c.Value)))
+            {
+                elneren.RemoveCategory(category.Name, category.Value);
+            }
+
+            var template = GetElnerenCategoryTemplate();
+            foreach (var category in target.Where(t => !current.Any(c => c.Name == t.Name && c.Value == t.Value)))
+            {
+                elneren.AddCategory(category.Name, category.InfoType, category.Value, template);
+            }
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Xml;
 using Unity;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
