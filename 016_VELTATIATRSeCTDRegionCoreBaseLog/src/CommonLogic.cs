@@ -75,6 +75,24 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             return sortOrder;
         }
 
+        /// <summary>
+        /// Sort order of a new child of the node group that holds the metadata: the metadata's own
+        /// order when no child holds it yet, else halfway between the last child that holds it and
+        /// the next order.
+        /// </summary>
+        public virtual double GetNewSortOrder(INodeGroup nodeGroup, string metadataName)
+        {
+            long order = MetadataVariable.GetMetadataSortOrder(metadataName);
+            var holders = nodeGroup.NodeGroups.Cast<INodeGroup>()
+                .Where(ng => (ng.Properties as MetaDataCollection)?.GetMetaData(metadataName) != null)
+                .ToList();
+            if (holders.Count == 0)
+            {
+                return order;
+            }
+            return (holders.Max(ng => ng.SortOrder) + order + 1) / 2;
+        }
+
         public virtual string GetValidationString(string validationResourceId)
         {
             string validate = string.Empty;

@@ -276,6 +276,10 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         }
 
         #region properties
+        /// <summary>
+        /// The template type of the region's envelope node groups: that of the regional template.
+        /// </summary>
+        protected virtual string GetTemplateType => RegionalTemplate?.Type;
         public virtual string RegionalVersion { get; set; }
         public virtual string RegionName { get; set; }
         #endregion properties

@@ -99,6 +99,15 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         {
             return md.Name + " : " + md.Value;
         }
+        /// <summary>
+        /// Text of a metadata node: its name and the description of its value (the value itself
+        /// when the metadata file does not describe it).
+        /// </summary>
+        protected virtual string TitleNodeMetadata(IMetaData metadata, INodeGroup nodeGroup)
+        {
+            return metadata.Name + " : " + GetMetadataDescription(metadata.Name, metadata.Value);
+        }
+
         public virtual string GetEnvelopeNodeTitle()
         {
             return "Envelope";

@@ -247,6 +247,26 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
         }
 
         /// <summary>
+        /// The ELNEREN of the study in the submission; null when the submission has none.
+        /// </summary>
+        protected virtual IElneren SelectElneren(string studyId, ISubmissionBase submission)
+        {
+            foreach (ILeafObject leaf in submission.Handle.Leaves)
+            {
+                if (leaf.LeafType != Common.Data.Interface.Enums.LeafType.ElnerenDtd && leaf.LeafType != Common.Data.Interface.Enums.LeafType.MappingDtd)
+                {
+                    continue;
+                }
+                IElneren elneren = CreateElnerenObject().GetElneren(leaf);
+                if (elneren != null && string.Equals(elneren.StudyID?.Trim(), studyId?.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return elneren;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Builds one doc content per reference leaf key: when a later study holds a leaf with the
         /// same key, the earlier entry is removed and the new one appended, so the last occurrence
         /// wins and moves to the end.

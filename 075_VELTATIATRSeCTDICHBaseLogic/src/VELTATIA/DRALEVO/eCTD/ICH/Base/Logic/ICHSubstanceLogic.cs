@@ -244,6 +244,53 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             if (templateNames.Count > 0) templateNames.Sort();
         }
 
+        /// <summary>
+        /// Pairs the 2.3.S and 3.2.S metadata templates (of the ICH type, when one is given) by the
+        /// alias in their header, "Normal" for a template without one, and keeps each short name.
+        /// Returns the names in the order first met.
+        /// </summary>
+        protected virtual List<string> AddMappingTemplate(IEnumerable<IEctdTemplate> templates, Dictionary<string, SubstanceTemplate> mapping, string typeICH = null)
+        {
+            var templateNodeId = CreateTemplateNodeId.Value;
+            var templateNames = new List<string>();
+            foreach (IEctdTemplate template in templates)
+            {
+                if (!StringHelper.Equals(template.Category, "METADATA", true, true, true)
+                    || (typeICH != null && !StringHelper.Equals(template.Type, typeICH, true, true, true)))
+                {
+                    continue;
+                }
+
+                bool is23S = template.ParentTemplateNodeID == templateNodeId.IchM23S;
+                if (!is23S && template.ParentTemplateNodeID != templateNodeId.IchM32S)
+                {
+                    continue;
+                }
+
+                string alias = template.ReadHeaderTemplateInfo(template.XmlDocument, "alias");
+                string name = string.IsNullOrEmpty(alias) ? "Normal" : alias;
+                SubstanceTemplate substanceTemplate;
+                if (!mapping.TryGetValue(name, out substanceTemplate))
+                {
+                    substanceTemplate = new SubstanceTemplate(name);
+                    mapping.Add(name, substanceTemplate);
+                    templateNames.Add(name);
+                }
+
+                if (is23S)
+                    substanceTemplate.Template23S = template;
+                else
+                    substanceTemplate.Template32S = template;
+
+                string shortName = template.ReadHeaderTemplateInfo(template.XmlDocument, "shortname");
+                if (!string.IsNullOrEmpty(shortName))
+                {
+                    dicShortName[name] = shortName;
+                }
+            }
+            return templateNames;
+        }
+
         public virtual NodeGroupCollection GetNodeGroupCollection(ISubmission currentSubmission)
         {
             return null;
