@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
             foreach (INodeGroup nodeGroup in ngCol)
             {
-                foreach (var leaf in nodeGroup.RootFolder.Leaves)
+                foreach (ILeafObject leaf in nodeGroup.RootFolder.Leaves)
                 {
                     leaves.Add(leaf);
                 }
