@@ -352,45 +352,6 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             return lst;
         }
 
-        private static List<string> ParseRegionList(string regions)
-        {
-            var values = new List<string>();
-            var text = regions.Trim();
-            if (text.StartsWith("(") && text.EndsWith(")"))
-            {
-                text = text.Substring(1, text.Length - 2);
-            }
-            var current = new StringBuilder();
-            var inQuotes = false;
-            for (var i = 0; i < text.Length; i++)
-            {
-                var c = text[i];
-                if (c == '\'')
-                {
-                    if (inQuotes && i + 1 < text.Length && text[i + 1] == '\'')
-                    {
-                        current.Append('\'');
-                        i++;
-                    }
-                    else
-                    {
-                        inQuotes = !inQuotes;
-                    }
-                }
-                else if (c == ',' && !inQuotes)
-                {
-                    values.Add(current.ToString());
-                    current.Clear();
-                }
-                else if (inQuotes || !char.IsWhiteSpace(c))
-                {
-                    current.Append(c);
-                }
-            }
-            values.Add(current.ToString());
-            return values;
-        }
-
         public List<Entity.DossierView.Dossier> GetDossierListFromDBByName(string dossierName)
         {
             if (_dbAccess == null)

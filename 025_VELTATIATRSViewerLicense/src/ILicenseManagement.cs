@@ -30,9 +30,9 @@ namespace VELTATIA.TRS.Viewer.License
         /// </summary>
         int GetFeatureLicenseNumber(string feature, string name);
 
-        bool CheckEnabledLicenseForFeature(string moduleName, string featureName, Common.Core.Interface.ILicenseService _licenseService);
+        bool CheckEnabledLicenseForFeature(string moduleName, string featureName, TRS.Common.Core.Interface.ILicenseService _licenseService);
 
-        bool CheckEnabledLicense(string moduleName, string featureName, Common.Core.Interface.ILicenseService licenseService, bool isSupportModule = false);
+        bool CheckEnabledLicense(string moduleName, string featureName, TRS.Common.Core.Interface.ILicenseService licenseService, bool isSupportModule = false);
         #endregion  Method Interfaces
     }
 }

@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Region.Package
     {
         private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public void Register(Unity.IUnityContainer container, PackageLocator regionDtdLocator)
+        public void Register(global::Unity.IUnityContainer container, PackageLocator regionDtdLocator)
         {
             try
             {

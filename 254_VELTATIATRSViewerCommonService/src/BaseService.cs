@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Viewer.Common.Service
 {
     /// <summary>
     /// Base of the viewer services. CurrentUser is the user of the request the service serves
-    /// (from IAuthenticationService) unless a caller sets it. ProcessServiceOperationCompleted is
+    /// (from IAuthenticationService) unless a caller sets it; without one, ProcessInvalidToken runs. ProcessServiceOperationCompleted is
     /// where a service releases what it held for that user.
     /// </summary>
     public abstract class BaseService
@@ -23,11 +23,23 @@ namespace VELTATIA.TRS.Viewer.Common.Service
                 if (_currentUser == null)
                 {
                     _currentUser = DIContainerAccess.Instance.Resolve<IAuthenticationService>().User as TrsVwrUser;
-                    if (_currentUser == null && Log.IsDebugEnabled) Log.Debug("The service runs without a signed-in viewer user");
+                    if (_currentUser == null)
+                    {
+                        ProcessInvalidToken("No signed-in viewer user");
+                    }
                 }
                 return _currentUser;
             }
             set { _currentUser = value; }
+        }
+
+        /// <summary>
+        /// Called when the request carries no valid token. Services that also serve the
+        /// background jobs (which run without a request) only note it.
+        /// </summary>
+        protected virtual void ProcessInvalidToken(string additionMessage = "")
+        {
+            Log.Warn("Token is invalid. " + additionMessage + ".");
         }
 
         protected virtual void ProcessServiceOperationCompleted()

@@ -191,10 +191,10 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return result;
         }
 
-        internal virtual List<VELTATIA.TRS.Viewer.Entity.DmsVolume> GetVolumes(string dmsDriver)
+        internal virtual List<VELTATIA.TRS.Viewer.DmsUtility.DmsVolume> GetVolumes(string dmsDriver)
         {          
             string clientEndPoint = GetClientEndPoint();
-            List<VELTATIA.TRS.Viewer.Entity.DmsVolume> volumes = new List<VELTATIA.TRS.Viewer.Entity.DmsVolume>();
+            List<VELTATIA.TRS.Viewer.DmsUtility.DmsVolume> volumes = new List<VELTATIA.TRS.Viewer.DmsUtility.DmsVolume>();
             
             List<VELTATIA.TRS.WCF.DMS.Domain.DmsVolume> dmsVolumes = null;
             try
@@ -206,7 +206,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     foreach (DmsVolume dmsVolume in dmsVolumes)
                     {
                         dmsVolume.RootFolder = this.DmsMetaRepository.VolumeGetRootFolder(dmsVolume);
-                        VELTATIA.TRS.Viewer.Entity.DmsVolume vol = new VELTATIA.TRS.Viewer.Entity.DmsVolume();
+                        VELTATIA.TRS.Viewer.DmsUtility.DmsVolume vol = new VELTATIA.TRS.Viewer.DmsUtility.DmsVolume();
                         vol.Name = dmsVolume.Name;
                         // A volume without a root folder is still listed, with an empty root path.
                         vol.RootFolderPath = (dmsVolume.RootFolder!=null) ? dmsVolume.RootFolder.FullPath : string.Empty;
