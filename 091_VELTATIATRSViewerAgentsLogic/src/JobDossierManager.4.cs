@@ -22,7 +22,6 @@ using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Utilities;
-using ViewModel.Entity.Dossier;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 
