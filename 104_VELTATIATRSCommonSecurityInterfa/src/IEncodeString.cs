@@ -1,14 +1,12 @@
 namespace VELTATIA.TRS.Common.Security.Interface
 {
-    public interface IEncodeString
+    public interface IEncodeString : ICryptographyData
     {
         CryptographyAlgorithm Algorithm { get; }
 
         bool CanDecode { get; }
 
         string MD5Value { get; }
-
-        string DecryptValue { get; }
 
         string EncryptValue { get; }
     }
