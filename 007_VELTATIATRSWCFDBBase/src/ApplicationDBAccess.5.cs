@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.Data.Version;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Utility.Helpers;
 using VELTATIA.TRS.Common.Version.Interface;
 using VELTATIA.TRS.Common.Version.Logic;
 using VELTATIA.TRS.DB.Interface.Tables;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.Core.Data;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 

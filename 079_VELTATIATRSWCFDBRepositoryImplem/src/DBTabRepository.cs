@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Reflection;
 using VELTATIA.TRS.Common.Logging;
-using static VELTATIA.TRS.Common.Utility.Constants.ApplicationConstants;
 using VELTATIA.TRS.Common.Logging.Timer;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
