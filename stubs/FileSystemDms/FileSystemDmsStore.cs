@@ -82,6 +82,23 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return VolumeGetDmsObject(credential, volume, objectID);
         }
 
+        public DmsObjectResponse VolumeGetDmsObjectFromLabel(DmsCredential credential, DmsVolume volume, string initialID, string versionLabel)
+        {
+            // A file has only version "1.0"; asking for another label finds nothing.
+            var dmsObject = ToObject(volume, ObjectId(initialID));
+            return new DmsObjectResponse { Result = string.IsNullOrEmpty(versionLabel) || versionLabel == VersionLabel || dmsObject is DmsFolder ? dmsObject : null };
+        }
+
+        public ListStringResponse VolumeDosExt2ContentType(DmsCredential credential, DmsVolume volume, string dosExtension)
+        {
+            return new ListStringResponse { Result = new List<string> { (dosExtension ?? string.Empty).TrimStart('.').ToLowerInvariant() } };
+        }
+
+        public StringResponse VolumeContentType2DosExt(DmsCredential credential, DmsVolume volume, string contentType)
+        {
+            return new StringResponse { Result = (contentType ?? string.Empty).ToLowerInvariant() };
+        }
+
         public DmsFileResponse VolumeGetDmsFileFromPath(DmsCredential credential, DmsVolume volume, string path, string contentType)
         {
             var id = ObjectId(path);
@@ -173,6 +190,27 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return new DmsFileResponse { Result = ToFile(folder.Volume, id) };
         }
 
+        public DmsFolderResponse FolderCreateFolderWithNativeType(DmsCredential credential, DmsFolder folder, string name, string nativeType)
+        {
+            return FolderCreateFolder(credential, folder, name);
+        }
+
+        public CreateRenditionWithResponse FolderCreateRenditionWithStream(FolderCreateRenditionWithStreamRequest request)
+        {
+            var id = Combine(request.Folder.ObjectID, WithExtension(request.Path, request.DmsContentType));
+            var localPath = LocalPath(request.Folder.Volume, id);
+            Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+            using (var file = File.Create(localPath))
+                request.Stream.CopyTo(file);
+            return new CreateRenditionWithResponse { Result = ToRendition(ToFile(request.Folder.Volume, id)) };
+        }
+
+        public DmsObjectResponse ObjectGetParent(DmsCredential credential, DmsObject obj)
+        {
+            var id = ObjectId(obj.ObjectID);
+            return new DmsObjectResponse { Result = id.Length == 0 ? null : ToFolder(obj.Volume, Parent(id)) };
+        }
+
         public DmsFolderResponse FolderRename(DmsCredential credential, DmsFolder folder, string newName)
         {
             var id = Combine(Parent(folder.ObjectID), newName);
@@ -214,6 +252,32 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             }
 
             return new VoidMessageResponse();
+        }
+
+        public DmsFileResponse RenditionGetFile(DmsCredential credential, DmsRendition rendition)
+        {
+            return new DmsFileResponse { Result = ToFile(rendition.Volume, rendition.FileObjectID) };
+        }
+
+        public DmsFileResponse FileGetFileVersionLabel(DmsCredential credential, DmsFile file, string versionLabel)
+        {
+            return new DmsFileResponse { Result = versionLabel == VersionLabel ? ToFile(file.Volume, file.ObjectID) : null };
+        }
+
+        public StringResponse FileGetChecksumNoContentype(DmsCredential credential, DmsFile file)
+        {
+            return FileGetChecksum(credential, file, file.ContentType);
+        }
+
+        // Files are not locked: checking out and undoing it only confirm that the file is there.
+        public VoidResponse FileCheckOut(DmsCredential credential, DmsFile file)
+        {
+            return File.Exists(LocalPath(file.Volume, file.ObjectID)) ? new VoidResponse() : throw new FileNotFoundException("No file " + file.FullPath);
+        }
+
+        public VoidResponse FileUndoCheckOut(DmsCredential credential, DmsFile file)
+        {
+            return FileCheckOut(credential, file);
         }
 
         public StringResponse FileGetChecksum(DmsCredential credential, DmsFile file, string contentType)
@@ -389,6 +453,26 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             };
             Fill(file, volume, id, info.Name, info, "file");
             return file;
+        }
+
+        private DmsRendition ToRendition(DmsFile file)
+        {
+            return new DmsRendition
+            {
+                ContentType = new ContentType(file.ContentType),
+                Length = file.Size,
+                CreationTime = file.CreationTime,
+                LastWriteTime = file.LastWriteTime,
+                DosName = file.Name,
+                DosExtension = file.ContentType,
+                VersionLabel = VersionLabel,
+                FullNames = file.FullNames,
+                IsPrimary = true,
+                FilePath = file.FullPath,
+                FileObjectID = file.ObjectID,
+                IsReadOnly = file.IsReadOnly,
+                Volume = file.Volume
+            };
         }
 
         private static void Fill(DmsObject dmsObject, DmsVolume volume, string id, string name, System.IO.FileSystemInfo info, string nativeType)
