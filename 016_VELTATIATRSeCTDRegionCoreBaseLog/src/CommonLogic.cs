@@ -75,6 +75,24 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             return sortOrder;
         }
 
+        /// <summary>
+        /// Sort order of a new child of the node group that holds the metadata: the metadata's own
+        /// order when no child holds it yet, else halfway between the last child that holds it and
+        /// the next order.
+        /// </summary>
+        public virtual double GetNewSortOrder(INodeGroup nodeGroup, string metadataName)
+        {
+            long order = MetadataVariable.GetMetadataSortOrder(metadataName);
+            var holders = nodeGroup.NodeGroups.Cast<INodeGroup>()
+                .Where(ng => (ng.Properties as MetaDataCollection)?.GetMetaData(metadataName) != null)
+                .ToList();
+            if (holders.Count == 0)
+            {
+                return order;
+            }
+            return (holders.Max(ng => ng.SortOrder) + order + 1) / 2;
+        }
+
         public virtual string GetValidationString(string validationResourceId)
         {
             string validate = string.Empty;
@@ -128,7 +146,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         /// inherited, an is-inherited flag. The new group is saved and audited. On any failure the
         /// error is only logged, and the partly built group, or null, is still returned.
         /// </summary>
-        public virtual INodeGroup AddNewNode(INodeGroup nodeGroup, INodeGroup destEnvelopeNodeGroup, string templateNodeId, string metadataKey, string metadataValue, bool inherited, bool isRelated = false)
+        public virtual INodeGroup AddNewNode(INodeGroup nodeGroup, INodeGroup destEnvelopeNodeGroup, string templateNodeId, string metadataKey, string metadataValue, bool inherited = false, bool isRelated = false)
         {
             INodeGroup newNodeGroup = null;
             try

@@ -22,7 +22,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {
-    public interface IAppendix32A
+    public interface IAppendix32A : IAppendix32AExtensionForXmlElement
     {
         void Initialize(string product, string substance, string dosageForm, string dosageStrength, string manufacturer, string folderName, string productSuffixNumber);
         string[] TemplateNodeIds { get; }
@@ -36,8 +36,6 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
         string TypeICH { get; set; }
         bool IsNew32ATemplate();
         object Parent { get; }
-        IProduct ProductObject { get; set; }
-        ISubstance SubstanceObject { get; set; }
         string GetFolderNameByHref(string href);
         IAppendix32A[] GetAppendixes(INodeGroup ichNodeGroup);
         void CreateAppendixMetadata(string title, INodeGroup IchNodeGroup);
