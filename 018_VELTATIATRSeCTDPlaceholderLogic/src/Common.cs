@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using System.Xml;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -1,10 +1,5 @@
-using System.Xml;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Job.Interface.Enums;
-
-using VELTATIA.TRS.Job.Logic.Automation;
 
 namespace VELTATIA.TRS.Job.Interface
 {

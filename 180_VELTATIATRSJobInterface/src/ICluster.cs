@@ -1,7 +1,5 @@
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Job.Logic.Clustering;
 
 namespace VELTATIA.TRS.Job.Interface
 {

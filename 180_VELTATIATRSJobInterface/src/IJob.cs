@@ -1,21 +1,12 @@
 using System.Collections.Generic;
-using System.Collections;
 using System.Data;
-using System.Linq;
-using System.Net;
 using System.Security.Principal;
-using System.Text.RegularExpressions;
-using System.Text;
-using System.Threading.Tasks;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -24,12 +15,8 @@ using VELTATIA.TRS.Job.Interface.Enums;
 using JobQueueType = VELTATIA.TRS.Job.Interface.Enums.JobQueueType;
 using JobQueueStatus = VELTATIA.TRS.Job.Interface.Enums.JobQueueStatus;
 using JobQueuePriority = VELTATIA.TRS.Job.Interface.Enums.JobQueuePriority;
-using VELTATIA.TRS.Job.Logic.Automation;
-using VELTATIA.TRS.Job.Logic.Clustering;
-using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.Job.Interface
 {

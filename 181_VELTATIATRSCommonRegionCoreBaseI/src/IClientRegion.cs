@@ -1,16 +1,9 @@
-using System.Data;
-using System.Linq;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {

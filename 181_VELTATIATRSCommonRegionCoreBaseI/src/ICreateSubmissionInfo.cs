@@ -1,8 +1,6 @@
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {

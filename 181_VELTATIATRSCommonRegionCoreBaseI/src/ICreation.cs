@@ -1,8 +1,5 @@
 using System.Collections;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface

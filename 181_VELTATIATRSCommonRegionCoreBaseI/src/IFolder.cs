@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
-using System;
 using VELTATIA.TRS.Common.Logging.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {

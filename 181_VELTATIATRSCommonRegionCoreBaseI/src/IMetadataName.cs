@@ -1,10 +1,7 @@
 using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections;
 using System.Data;
-using System;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;

@@ -1,8 +1,5 @@
-using System.Collections;
 using System.Data;
-using System;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.DB.WCF.Interface;

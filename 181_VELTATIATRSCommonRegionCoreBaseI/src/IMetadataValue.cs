@@ -1,11 +1,7 @@
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.Common.Data.Domain;
-using System.Collections.Generic;
-using System.Collections;
 using System.Data;
-using System.Text;
 using System;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.DB.WCF.Interface;

@@ -1,11 +1,7 @@
 using System.Collections;
 using System.Data;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -1,7 +1,4 @@
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface

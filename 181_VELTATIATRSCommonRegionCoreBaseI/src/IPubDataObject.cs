@@ -1,6 +1,4 @@
 using System.Collections;
-using System;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {

@@ -1,6 +1,4 @@
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {

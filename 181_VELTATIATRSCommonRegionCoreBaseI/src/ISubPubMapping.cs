@@ -1,11 +1,5 @@
 using VELTATIA.TRS.Common.Data.Interface;
-using System.Collections;
 using System.Data;
-using System;
-using Unity;
-using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;

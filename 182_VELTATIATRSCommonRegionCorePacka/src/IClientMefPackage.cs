@@ -1,12 +1,6 @@
-using System.Configuration;
-using System.IO;
-using System.Reflection;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Package.Logic;
-using VELTATIA.TRS.Common.Region.Core.Package.Logic;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
@@ -14,7 +8,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Placeholder.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Interface
 {

@@ -1,15 +1,11 @@
 using System.Collections.Generic;
-using System.Collections;
 using System.Data;
-using System.Linq;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
@@ -19,7 +15,6 @@ using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.ISM.Main.Base;
 using VELTATIA.TRS.ISM.Main.Interface;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
-using VELTATIA.TRS.ISM.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 

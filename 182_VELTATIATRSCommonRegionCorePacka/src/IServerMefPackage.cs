@@ -1,18 +1,11 @@
 using System.Collections.Generic;
-using System.Configuration;
-using System.IO;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Package.Logic;
-using VELTATIA.TRS.Common.Region.Core.Package.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Interface
 {

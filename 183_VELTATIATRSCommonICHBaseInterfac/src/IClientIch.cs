@@ -1,7 +1,5 @@
-using System.Linq;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;

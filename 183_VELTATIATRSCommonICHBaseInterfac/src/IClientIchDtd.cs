@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Win.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface

@@ -1,12 +1,5 @@
-using System.Collections.Generic;
 using System.Collections;
-using System.Linq;
-using System.Xml.Serialization;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {

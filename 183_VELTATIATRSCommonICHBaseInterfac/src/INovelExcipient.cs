@@ -1,15 +1,8 @@
-using System.Collections.Generic;
 using System.Collections;
-using System.Linq;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
-using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {

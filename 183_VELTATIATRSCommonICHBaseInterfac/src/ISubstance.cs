@@ -1,20 +1,10 @@
-using System.Collections.Generic;
-using System.Collections;
-using System.Linq;
-using System.Reflection;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.WCF.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {

@@ -1,12 +1,6 @@
-using System.ComponentModel.Composition;
-using System.Configuration;
-using System.IO;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.ICH.Base.Interface.Services;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using VELTATIA.TRS.Common.ICH.Package.Logic;
-using VELTATIA.TRS.Common.Package.Logic;
 using VELTATIA.TRS.Pub.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.Placeholder.Logic;

@@ -1,12 +1,5 @@
-using System.ComponentModel.Composition;
-using System.Configuration;
-using System.IO;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using VELTATIA.TRS.Common.ICH.Package.Logic;
-using VELTATIA.TRS.Common.Package.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;

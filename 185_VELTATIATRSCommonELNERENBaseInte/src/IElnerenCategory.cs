@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {

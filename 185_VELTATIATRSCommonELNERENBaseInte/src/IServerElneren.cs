@@ -1,7 +1,4 @@
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {

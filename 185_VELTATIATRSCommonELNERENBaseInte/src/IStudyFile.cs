@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
-using System.Text;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 

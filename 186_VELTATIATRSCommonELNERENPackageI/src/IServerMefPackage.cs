@@ -1,9 +1,5 @@
-using System.Configuration;
-using System.IO;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Package.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;

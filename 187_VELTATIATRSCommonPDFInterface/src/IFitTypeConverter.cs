@@ -1,7 +1,4 @@
-using System.Runtime.InteropServices;
-using System;
 using VELTATIA.TRS.Common.PDF.Interface.Enums;
-using VELTATIA.TRS.Common.PDF.Logic;
 
 namespace VELTATIA.TRS.Common.PDF.Interface
 {

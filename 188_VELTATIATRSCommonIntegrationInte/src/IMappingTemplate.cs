@@ -1,14 +1,6 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Runtime.Caching;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using System.Xml.XPath;
-using System.Xml;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Integration.Core.Mapping;
 

@@ -1,8 +1,4 @@
-using System.Collections.Generic;
-using System.Linq;
-using System.Runtime.Caching;
 using System.Xml;
-using System;
 using VELTATIA.TRS.Common.Integration.Core.Mapping;
 using VELTATIA.TRS.Common.Integration.Interface.Enum;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -1,6 +1,3 @@
-using System.ComponentModel.Composition;
-using System;
-using VELTATIA.TRS.Common.Validation.Package.Logic;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
 

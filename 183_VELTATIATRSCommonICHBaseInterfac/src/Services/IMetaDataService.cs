@@ -1,17 +1,12 @@
 using System.Collections.Generic;
 using System.Collections;
-using System.Linq;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using VELTATIA.TRS.Common.ICH.Base.Logic.Services;
 using VELTATIA.TRS.Common.Integration.Core;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.DB.WCF.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface.Services
 {
