@@ -535,7 +535,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                   regionValue += $" \r\n or c.Type = '{strRegion[0].ToUpper().Replace("'", "''")}' and c.Version = '{strRegion[1].Replace("'", "''")}' ";
                }
 
-               var pTypeofDB = DBAccess.GetDbProvider();
+               var pTypeofDB = GetDbProvider();
 
                // A constant zero column named priv. On PostgreSQL the cast makes its type bigint
                // instead of the plain numeric literal type.

@@ -20,7 +20,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.XML;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.OtherModel;
 using static System.Linq.Enumerable;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.eCTD.Core.Base.WebObjects.WebMetadataModel;
 using Unity;
 using System.ComponentModel.Design;
 
@@ -292,6 +291,14 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             throw new NotImplementedException();
         }
         public virtual Task<bool> CheckM11FormContainsLeafs(ISubmission submission, long nodeGroupKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Task<object> RetrieveDraftMetadataFlag(ISubmission submission)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Task<object> UpdateDraftMetadataFlag(ISubmission submission)
         {
             throw new NotImplementedException();
         }

@@ -19,13 +19,13 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -33,6 +33,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Unity;
 using Unity;
 using log4net;
+using LogManager = log4net.LogManager;
 #endregion Using Directives
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic

@@ -3,9 +3,9 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Reflection;
 using log4net;
-using VELTATIA.DRALEVO.Common.Logging.Timer;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Win.IO;
+using VELTATIA.TRS.Common.Logging.Timer;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 
 namespace VELTATIA.TRS.WCF.DMS.Utilities
 {
@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 		/// This method gets the full name of our temp file where we will store our document.
 		/// </summary>
 		/// <param name="fileName">Pass the document name</param>
-		public string GetTempFileName(string fileName)
+		public string GetTempFileName(string fileName = null)
 		{
 			using (LogTimerFactory.FileSystemTimer(_log, "GetTempFileName"))
 			{

@@ -8,8 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using VELTATIA.DRALEVO.Common.Configuration.AppSetting;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Configuration.AppSetting;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.DMS.Cache.Logic.Objects;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -606,7 +606,7 @@ namespace VELTATIA.TRS.DMS.Cache.Logic
         private long GetDirectorySize(string path)
         {
             long size = 0;
-            DirectoryInfo di = new DirectoryInfo(path);
+            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(path);
 
             if (di.Exists)
             {

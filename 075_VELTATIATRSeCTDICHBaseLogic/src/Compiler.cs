@@ -16,13 +16,12 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml;
-using VELTATIA.TRS.WCF.DB.Objects.WCF;
-using VELTATIA.TRS.WCF.DB.Objects.WCF.Enums;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,7 +37,7 @@ using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSe
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Interface.TechFile;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -17,7 +16,7 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using Unity;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

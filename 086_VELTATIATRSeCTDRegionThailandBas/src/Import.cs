@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
@@ -17,7 +16,6 @@ using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.PDF.Interface.Helper;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using System.IO;
-using VELTATIA.TRS.Common.Package.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base;
 using IImport = VELTATIA.TRS.eCTD.Core.Interface.Import.IImport;
 using Unity;
@@ -42,6 +40,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
     using VELTATIA.TRS.eCTD.Core.Base;
     using VELTATIA.TRS.eCTD.Core.Interface.Xml;
     using log4net;
+    using LogManager = log4net.LogManager;
     using static VELTATIA.TRS.Common.Core.Logic.MetadataVariable;
 
     /// <summary>

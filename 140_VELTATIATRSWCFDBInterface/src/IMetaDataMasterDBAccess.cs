@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 
@@ -11,5 +10,6 @@ namespace VELTATIA.TRS.WCF.DB.Interface
         Int64? Delete(Int64 param);
         MetadataMaster Find(Int64 param);
         Int64? Update(MetadataMaster param);
+        Int64? DeleteIfNotExists(MetadataMaster metadata);
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
-using System.Linq;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface
@@ -11,5 +9,6 @@ namespace VELTATIA.TRS.WCF.DB.Interface
     {
         DataSet GetArchivedHistoryBySubmissionKeysAndResourceIds(long[] submissionKeys, string[] stringResourceIds);
         DataSet GetAchiveInformationForAllApplication(string[] stringResourceIds, bool includeDeleted = false);
+        long? AddNew(EctdSubmissionhistory param);
     }
 }

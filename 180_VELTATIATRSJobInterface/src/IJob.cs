@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using JobQueueType = VELTATIA.TRS.Job.Interface.Enums.JobQueueType;
 using JobQueueStatus = VELTATIA.TRS.Job.Interface.Enums.JobQueueStatus;

@@ -2,7 +2,6 @@ using IQueryable = VELTATIA.TRS.Common.Utility.Helper.IQueryable;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {

@@ -1,10 +1,10 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {

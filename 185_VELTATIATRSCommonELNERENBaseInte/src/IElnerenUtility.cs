@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface

@@ -1,24 +1,37 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
+using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
+    using IServerRegionDtd = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegionDtd;
+
     public interface IConfigurationSettings : IDisposable
     {
         Hashtable CachedPdfDocuments { get; }
@@ -68,5 +81,10 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool IsCompileHtmlFile { get; set; }
         Dictionary<string, string> LanguageCodes { get; set; }
         string R022IndexName { get; set; }
+        bool AllowAmpersandInDosageAttributes { get; }
+        bool IsNotOpen { get; set; }
+        bool IsIgnoreOpenApp { get; set; }
+        bool IsSkipUpdateStatus { get; set; }
+        byte FolderGetMatchScore(IFolderObject folder, StringDictionary values);
     }
 }

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -17,7 +18,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
-    public interface IFile
+    public interface IFile : IDisposable
     {
         ILeaf Leaf { get; }
         IDmsFile DmsFile { get; }

@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System;
-using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
-using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Utilities;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface IDossierSearchDBAccess
     {
         List<Dossier> GetDossiersBySearchCriteria(List<DossierSearchCriteria> dossierCriteriaConfig, List<AdvancedSearchCriteria> adavancedSearchCriteria, long userKey);

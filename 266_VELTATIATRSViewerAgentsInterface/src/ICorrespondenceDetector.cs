@@ -3,13 +3,13 @@ using System.Linq;
 using System;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.DmsUtility;
-using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.Agents.Interface
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
     public interface ICorrespondenceDetector
     {
         bool HasCorrespondence(List<CorrespondenceSetting> correspondenceSettings);

@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Base.Logic.FirstDoc;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.EctdStandards;
 using VELTATIA.TRS.EctdStandards.File;
@@ -46,7 +45,6 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Logic;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business;
 

@@ -12,11 +12,9 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Attributes;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Package.Interface.Enum;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Data.Interface;
@@ -35,7 +33,6 @@ using VELTATIA.TRS.Common.Win.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic;
 using EctdObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
-using VELTATIA.TRS.DB.WCF.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -6,7 +6,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
     using System.Linq;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Core.Logic;
-    using VELTATIA.TRS.Common.Data.Interface.Agents;
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -81,7 +80,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
         public NodeGroup(INodeGroup parent, CoreNodeGroup nodeGroup)
         {
             this._parent = parent;
-            this._submission = this._parent._submission;
+            this._submission = ((NodeGroup)this._parent)._submission;
             this._settings = this._submission.Settings;
             this._nodeGroup = nodeGroup;
         }

@@ -25,14 +25,12 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
-using DefaultAttributeNames = VELTATIA.TRS.Common.Data.Interface.Polymorphism.DefaultAttributeNames;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
-using VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
-using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
+using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
 
 using System.Xml.Xsl;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
@@ -53,7 +51,7 @@ using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile

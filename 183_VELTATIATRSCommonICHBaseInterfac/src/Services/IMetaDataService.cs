@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections.Generic;
 using System.Collections;
 using System;
@@ -6,7 +7,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Integration.Core;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.DB.WCF.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface.Services
 {

@@ -3,17 +3,21 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IApplicationBase
+    public interface IApplicationBase : IDisposable
     {
         IApplicationBase Create(string name, IConfigurationSettings settings);
         IConfigurationSettings Settings { get; }

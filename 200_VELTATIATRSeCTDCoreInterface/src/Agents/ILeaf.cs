@@ -2,19 +2,25 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Interface.Domain.Dms;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
@@ -56,9 +62,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
         IFile File { get; set; }
         bool IsFinalized { get; }
         string InfoType { get; }
-        void Save();
-        void SetReference(ILeaf target);
-        bool Exists(IConfigurationSettings settings, VELTATIA.TRS.Common.Core.Interface.ILeaf leaf, DocumentType documentType);
         void InitializeData(ISubmissionBase submission, ILeafObject leaf);
     }
 }

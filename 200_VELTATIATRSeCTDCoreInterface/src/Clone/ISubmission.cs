@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -13,7 +15,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
 {
-    public interface ISubmission : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase
+    public interface ISubmission : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
     {
         IConfigurationSettings ConfigurationSettings { get; }
         ISubmission CopyTo(IApplication application, ICopyLinkInfos copyLinkInfos);

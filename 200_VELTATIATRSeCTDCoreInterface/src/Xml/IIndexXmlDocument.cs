@@ -2,10 +2,15 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using VELTATIA.TRS.Common;
+using VELTATIA.TRS.Common.Core;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Logging.LogEntry;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.PDF.Interface;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -23,6 +28,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         string Checksum { get; }
         void RemoveEmptyFolder();
         void MergeDuplicateNodes();
+        void MergeDuplicateNodes(string[] templateNodeIds, bool recur);
         bool Contains(IFile file);
     }
 }

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
@@ -19,7 +22,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
     using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase;
 
-    public interface IXmlApplication
+    public interface IXmlApplication : IDisposable
     {
         ISubmission[] Submissions { get; }
         VELTATIA.TRS.Common.Core.Interface.IEctdApplication Handle { get; }

@@ -5,13 +5,19 @@ using System.Text;
 using System.Xml;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
-    public interface IXmlServices
+    public interface IXmlServices : IDisposable
     {
+        IRegionalXmlDocument CreateRegionalXmlDocument(IXmlSubmission xmlSubmission, ISchema schema);
+        IRegionalXmlDocument CreateRegionalXmlDocument(IIndexXmlDocument index);
+        IEnumerable<IElnerenElement> GetElnerenElements(IIndexXmlDocument index);
+        IIndexXmlDocument CreateEmptyIndexXmlDocument(IXmlSubmission xmlSubmission, ISchema regional);
     }
 }

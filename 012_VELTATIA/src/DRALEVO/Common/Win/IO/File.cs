@@ -1,10 +1,11 @@
 using System;
+using Convert = VELTATIA.DRALEVO.Common.Win.IO.Convert;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Runtime.Serialization;
 using Microsoft.Win32.SafeHandles;
 
-namespace VELTATIA.DRALEVO.Common.Win.IO
+namespace VELTATIA.TRS.Common.Win.IO
 {
 	[DataContract]
 	public class File

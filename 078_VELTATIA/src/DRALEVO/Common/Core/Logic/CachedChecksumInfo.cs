@@ -3,8 +3,8 @@ using System.Diagnostics.CodeAnalysis;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Unity;
 

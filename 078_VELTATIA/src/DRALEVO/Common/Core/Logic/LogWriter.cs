@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.DRALEVO.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Job.Interface;
 

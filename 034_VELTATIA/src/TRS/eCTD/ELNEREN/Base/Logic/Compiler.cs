@@ -5,19 +5,17 @@ using System.Xml;
 using Unity;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Attributes;
-using VELTATIA.TRS.Common.Data.Interface.Xml;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Base.Compile;
-using VELTATIA.TRS.eCTD.Core.Base.Elneren.Checker;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Compile;
@@ -246,6 +244,26 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
             {
                 return new IElneren[] { currentElneren };
             }
+        }
+
+        /// <summary>
+        /// The ELNEREN of the study in the submission; null when the submission has none.
+        /// </summary>
+        protected virtual IElneren SelectElneren(string studyId, ISubmissionBase submission)
+        {
+            foreach (ILeafObject leaf in submission.Handle.Leaves)
+            {
+                if (leaf.LeafType != Common.Data.Interface.Enums.LeafType.ElnerenDtd && leaf.LeafType != Common.Data.Interface.Enums.LeafType.MappingDtd)
+                {
+                    continue;
+                }
+                IElneren elneren = CreateElnerenObject().GetElneren(leaf);
+                if (elneren != null && string.Equals(elneren.StudyID?.Trim(), studyId?.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return elneren;
+                }
+            }
+            return null;
         }
 
         /// <summary>

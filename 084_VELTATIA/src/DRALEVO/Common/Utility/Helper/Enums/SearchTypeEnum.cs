@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Common.Utility.Helper.Enums
+namespace VELTATIA.TRS.Common.Utility.Helper.Enums
 
 {
 	/// <summary>
@@ -10,6 +10,12 @@ namespace VELTATIA.DRALEVO.Common.Utility.Helper.Enums
 		LISTVIEW,
 		DMS,
 		SHAREPOINT,
-		UNKNOWN
+		UNKNOWN,
+		FullTextSearch,
+		FreeText,
+		Dql,
+		All_DMS,
+		Driver,
+		Both
 	}
 }

@@ -1,4 +1,4 @@
-using VELTATIA.DRALEVO.Common.Logging;
+using VELTATIA.TRS.Common.Logging;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
