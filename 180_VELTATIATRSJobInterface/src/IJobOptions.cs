@@ -12,7 +12,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Interface.Enums;
 
-using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
@@ -132,7 +131,6 @@ namespace VELTATIA.TRS.Job.Interface
         bool ConsolidateSequences { get; set; }
         bool IncrementalClone { get; set; }
         bool BatchClone { get; set; }
-        JobOptions[] BatchCloneJobs { get; set; }
         List<IJobOptions> BatchJobs { get; set; }
         bool SectionClone { get; set; }
         ArrayList ExclusiveLeaves { get; set; }
