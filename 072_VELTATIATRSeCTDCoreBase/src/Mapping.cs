@@ -532,6 +532,29 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             return saveStatus;
         }
 
+        /// <summary>
+        /// The ELNEREN form of the mapping: the main leaf is mapped as above; when the file was
+        /// renamed, the study file is parsed again from the new name, and the study takes the
+        /// leaf's title unless it asks for its default one.
+        /// </summary>
+        public virtual bool UpdateFileWithMappedValues(Common.ELNEREN.Base.Interface.IElneren elneren,
+                                   ref ILeafObject mainLeaf,
+                                   Hashtable eCTDMapppings,
+                                   ref Common.ELNEREN.Base.Interface.IStudyFile studyFile,
+                                   Action<ILeafObject, string> MoveFileToHref)
+        {
+            string hrefBefore = mainLeaf?.HRef;
+            bool saveStatus = UpdateFileWithMappedValues(ref mainLeaf, eCTDMapppings, MoveFileToHref);
+            if (!saveStatus || elneren == null) return saveStatus;
+
+            if (studyFile != null && mainLeaf.HRef != hrefBefore)
+            {
+                studyFile = studyFile.GetStudyFile(VELTATIA.TRS.Common.Win.IO.Path.GetFileName(mainLeaf.HRef), studyFile.RegionName) ?? studyFile;
+            }
+            elneren.Title = elneren.IsDefaultTitleRequired ? elneren.DefaultTitle : mainLeaf.Name;
+            return saveStatus;
+        }
+
         #region UTILITY
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     /// </summary>
     public abstract class SchemaService : Interface.ISchemaService
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         [Dependency]
         public Func<ConfigurationSchema, Interface.ISchema> CreateConfigurationSchema { get; set; }

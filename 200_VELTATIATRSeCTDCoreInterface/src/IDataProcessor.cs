@@ -9,5 +9,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     public interface IDataProcessor : IDisposable
     {
+        string GetDtdVersion(XmlDocument xmlDocument);
+        IEnumerable<string> GetElnerenVersions(XmlDocument indexXmlDocument, string indexFilePath, Func<string, XmlDocument> loadElnerenXml);
     }
 }

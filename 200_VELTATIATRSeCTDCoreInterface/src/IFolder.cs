@@ -22,7 +22,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 
@@ -50,7 +49,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
         IFolder CreateInstance(IFolderObject rawFolder, ISubmissionBase submission);
         IFolderObject Select(IEnumerable<IFolderObject> folders, IFolderObject source, Interface.IConfigurationSettings settings);
-        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile);
+        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile = false);
         byte Match(IFolderObject folder, StringDictionary values, IConfigurationSettings settings);
         byte Match(IConfigurationSettings settings, IFolderObject folder, IXmlElement element, bool compile);
         byte Match(IFolderObject folder, IFolderObject source, IConfigurationSettings settings);

@@ -22,6 +22,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         CollectionBase ConfigCollection { get; set; }
         string StudyID(Hashtable eCTDMappings);
         string StudyTitle(Hashtable eCTDMappings);
+        bool UpdateFileWithMappedValues(ref ILeafObject mainLeaf, Hashtable eCTDMapppings, Action<ILeafObject, string> MoveFileToHref);
+        bool UpdateFileWithMappedValues(Common.ELNEREN.Base.Interface.IElneren elneren, ref ILeafObject mainLeaf, Hashtable eCTDMapppings, ref Common.ELNEREN.Base.Interface.IStudyFile studyFile, Action<ILeafObject, string> MoveFileToHref);
         object Join(object[] values);
         Hashtable LoadAttributeMappings(CollectionBase aMapList, DmsFile dmsFile);
     }

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
     /// </summary>
     public class DocumentProcessor : IDocumentProcessor
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         protected readonly IContext _context;
 

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
     /// </summary>
     public class LeafCollection
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private readonly List<ILeaf> _leaves = new List<ILeaf>();
         private readonly List<ILeaf> _deletes = new List<ILeaf>();

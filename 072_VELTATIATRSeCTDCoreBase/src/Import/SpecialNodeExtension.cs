@@ -6,6 +6,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
 	using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 	using System;
 	using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+	using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 	/// <summary>
 	/// Exposes a special folder definition as a node extension under a parent folder. It can only

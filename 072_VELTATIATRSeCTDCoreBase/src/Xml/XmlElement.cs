@@ -11,6 +11,9 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using IPropertyCollection = VELTATIA.TRS.eCTD.Core.Interface.IPropertyCollection;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
@@ -20,7 +23,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
     /// </summary>
     public class XmlElement : IXmlElement
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private const string LeafName = "leaf";
         private const string NodeExtensionName = "node-extension";
@@ -394,6 +397,48 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 if (child.SelectSingleNode(".//" + LeafName) == null) _element.RemoveChild(child);
             }
         }
+
+        #region INode
+
+        ITemplate INode.Template => _document?.Template;
+
+        /// <summary>
+        /// Leaves and node-extensions go into folders only.
+        /// </summary>
+        bool INode.CanHaveLeaf => IsFolder;
+
+        bool INode.CanHaveNodeExtension => IsFolder;
+
+        IEnumerable<INode> INode.Children => ChildElements.Where(e => e.IsFolder).Cast<INode>().ToList();
+
+        /// <summary>
+        /// The attributes of the element.
+        /// </summary>
+        IPropertyCollection INode.Properties
+        {
+            get
+            {
+                var properties = _element.Attributes.Cast<XmlAttribute>().Select(a => (Interface.IProperty)new Property(a));
+                return new PropertyCollection(properties);
+            }
+        }
+
+        INode INode.Parent => ParentElement;
+
+        /// <summary>
+        /// The child folder that shares a name or template node id with the node; among several,
+        /// the first whose attributes are compatible with the node's properties.
+        /// </summary>
+        INode INode.SelectNode(INode node)
+        {
+            var found = ((INode)this).Children
+                .Where(child => child.Aliases.Intersect(node.Aliases, StringComparer.OrdinalIgnoreCase).Any())
+                .ToList();
+            if (found.Count == 1) return found[0];
+            return found.FirstOrDefault(child => child.Properties.IsCompatible(node.Properties));
+        }
+
+        #endregion
 
         public override string ToString() => Name;
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
+using XmlDocument = System.Xml.XmlDocument;
 using VELTATIA.TRS.Common.Win.IO;
 
 using VELTATIA.TRS.eCTD.Core.Interface;

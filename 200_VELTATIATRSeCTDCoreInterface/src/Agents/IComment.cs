@@ -13,6 +13,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     {
         global::VELTATIA.TRS.Common.Core.Interface.IComment Handle { get; }
         ILeaf Leaf { get; }
-        void CopyTo(ILeafObject leaf, global::VELTATIA.TRS.Common.Core.Interface.IComment parent);
+        void CopyTo(ILeafObject leaf, global::VELTATIA.TRS.Common.Core.Interface.IComment parent = null);
     }
 }

@@ -17,12 +17,12 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     {
         ITemplate Template { get; }
         string Name { get; }
+        INode SelectNode(INode node);
         bool CanHaveLeaf { get; }
         bool CanHaveNodeExtension { get; }
         IEnumerable<INode> Children { get; }
         string[] Aliases { get; }
         IPropertyCollection Properties { get; }
         INode Parent { get; }
-        INode SelectNode(INode node);
     }
 }

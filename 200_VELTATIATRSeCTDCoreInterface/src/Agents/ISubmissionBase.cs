@@ -11,7 +11,7 @@ using XmlInterface = VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
 {
-    public interface ISubmissionBase : IDisposable
+    public interface ISubmissionBase : IDisposable, VELTATIA.TRS.Common.Data.Interface.IIdObject
     {
         long ID { get; set; }
         Interface::IConfigurationSettings Settings { get; }

@@ -23,7 +23,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Model;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone

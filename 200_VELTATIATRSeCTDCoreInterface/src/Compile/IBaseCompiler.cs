@@ -30,6 +30,8 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+using XmlElement = System.Xml.XmlElement;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
 {
@@ -52,6 +54,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
         IDriver DriverService { get; }
         void CleanupNonCompiledLeaves(IXmlElement parent);
         XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace);
+        XmlElement[] SelectNodes(XmlElement element, INodeGroup nodeGroup);
         ILeafElement CreateLeafElement(IXmlDocument xmlDocument, ILeaf srcLeaf);
         string GetHRef(bool isRegional, ILeaf leaf);
         void SetLeafCompiled(ILeaf leaf);

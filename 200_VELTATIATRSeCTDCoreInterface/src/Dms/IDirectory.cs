@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         bool HasFile(IFilePath finding);
         bool HasFile(string name, DocumentType documentType);
         ICollection GetFiles(string name);
-        ICollection GetDirectories(string name);
+        ICollection GetDirectories(string name = null);
         void Initialize(ISubmissionBase submission);
         bool IsEmpty { get; }
         IEnumerable<ICollection> GetRecursiveFiles();

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
     {
         IDirectoryPath Create(string driver, string volume, string directory);
         IDirectoryPath Combine(global::System.String path);
-        IFilePath Combine(string path, bool isFile, DocumentType documentType, Label[] labels);
+        IFilePath Combine(string path, bool isFile, DocumentType documentType, Label[] labels = null);
         string FullNameWithoutVolume { get; }
     }
 }

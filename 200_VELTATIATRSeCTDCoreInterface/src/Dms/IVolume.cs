@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         bool IsFile(string objId);
         bool HasFile(string objId);
         bool HasFile(string objId, bool statusOfFile);
-        DmsFile GetFileFromObjectId(string objectId, Label[] labels);
+        DmsFile GetFileFromObjectId(string objectId, Label[] labels = null);
         DmsFile GetFileFromChronicleId(string chronicleId, Label[] labels, string jobID = null);
         IDirectory CreateDirectory(IDirectoryPath path);
         DmsVolume Handle { get; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -40,5 +41,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Import
         string GetHRef(bool isRegional, ILeafObject leaf);
         string ReplaceMetadata(string s, bool escape, Boolean trim, JObject jObject);
         ArrayList SplitTitle(string text);
+        Func<long, IUser, IEctdApplication> OpenEctdApplication { get; set; }
     }
 }

@@ -4,10 +4,11 @@ using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
-    using INode = VELTATIA.TRS.Common.Core.Interface.INode;
+    using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
     public interface ISpecialNodeExtension

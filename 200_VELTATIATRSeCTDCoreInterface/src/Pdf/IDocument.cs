@@ -13,6 +13,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Pdf
         VELTATIA.TRS.Common.PDF.Interface.IDocument Handle { get; }
         int PageCount { get; }
         IDocument Open(IConfigurationSettings settings, IFilePath path);
-        IDocument Open(IFile file);
+        IDocument Open(VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile file);
     }
 }

@@ -21,7 +21,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {

@@ -77,5 +77,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         void SetTypeAttribute(global::System.Xml.XmlElement leafElement);
         void AddFolder(IXmlFolder folder);
         IDictionary<string, IDocContentElement> ElnerenDocContentDictionary { get; }
+        void RemoveUnusedElements();
     }
 }

@@ -11,14 +11,14 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 
     /// <summary>
     /// An element of a backbone XML document, seen through its document, its template and the DMS.
+    /// As a node it can be matched against the nodes of a template.
     /// </summary>
-    public interface IXmlElement
+    public interface IXmlElement : VELTATIA.TRS.eCTD.Core.Interface.Agents.INode
     {
         global::System.Xml.XmlElement Handle { get; }
         IXmlDocument Document { get; }
         global::System.Xml.XmlDocument OwnerDocument { get; }
         IConfigurationSettings Settings { get; }
-        string Name { get; }
         int Index { get; }
         XmlAttributeCollection Attributes { get; }
         XmlNodeList ChildNodes { get; }
@@ -30,7 +30,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         bool IsRegional { get; }
         string RegionName { get; }
         string LeafPath { get; }
-        string[] Aliases { get; }
         string TemplateNodeId { get; }
         bool HasTemplateNodeId(string templateNodeId);
         bool HasNodeType { get; }
