@@ -8,5 +8,6 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Interface
     {
         Func<VELTATIA.TRS.Common.ELNEREN.Base.Interface.IElneren> ElnerenLogic { get; set; }
         Func<LeafType, ILeafObject> CreateLeafObjectWithParam { get; set; }
+        Func<VELTATIA.TRS.Common.ELNEREN.Base.Interface.IOpen> Open { get; set; }
     }
 }
