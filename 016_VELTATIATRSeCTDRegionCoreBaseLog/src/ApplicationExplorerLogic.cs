@@ -295,9 +295,14 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             }
 
             var pending = new Stack<IFolderObject>(submission.Folders.Cast<IFolderObject>());
+            var visited = new HashSet<IFolderObject>();
             while (pending.Count > 0)
             {
                 var folder = pending.Pop();
+                if (!visited.Add(folder))
+                {
+                    continue;
+                }
                 if (folder.Module == module && StringHelper.Equals(folder.LeafPath, leafPath, true, true, true))
                 {
                     folders.Add(folder);
