@@ -20,6 +20,8 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Xml;
+using XmlDocument = System.Xml.XmlDocument;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
