@@ -36,6 +36,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         bool IsAdmin();
 
+        IPrivileges GetCombinedPrivileges(string section, string name);
+
         IPrivileges GetCombinedPrivileges(string section, string name, long productId);
 
         void RefreshPrivileges(long productId);
