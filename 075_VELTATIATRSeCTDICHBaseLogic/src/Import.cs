@@ -28,11 +28,9 @@ using System.Text;
 using System.Xml;
 using Unity;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IAgentApplication = VELTATIA.TRS.eCTD.Agent.Interface.IAgentApplication;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
