@@ -1,6 +1,6 @@
-using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
+    using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
     using VELTATIA.TRS.Viewer.Agents.Interface;
     using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
     using VELTATIA.TRS.Viewer.Dossier.Service.Contract;

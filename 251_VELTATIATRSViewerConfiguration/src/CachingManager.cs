@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using VELTATIA.TRS.Viewer.Configuration;
-using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+
 
 namespace VELTATIA.TRS.Viewer.Cache
 {
+    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     /// <summary>
     /// The dossiers read in this process, by key. An entry asked for with repository
     /// synchronisation counts only while it is younger than the repository refresh time; a file
