@@ -1,4 +1,3 @@
-using VELTATIA.TRS.Validation.Region.Europe.Base.Logic.Model.ValidationService.ValidationMetaData;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
 
