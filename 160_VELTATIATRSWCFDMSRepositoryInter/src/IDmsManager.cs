@@ -23,6 +23,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string GetDrivernameFromFullpath(string fullpath);
         string GetEndPointFromRelativePath(string path);
         string[] GetEndpointNames();
+        string GetFullName(string drivername, string volumename, string pathname);
         string GetFullNameWithoutVolume(string fullPath);
         IList<char> GetInvalidNameChars(out string drivername);
         bool GetNetworkPathToSplitPath(string endpoint);

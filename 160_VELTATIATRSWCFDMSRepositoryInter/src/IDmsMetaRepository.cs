@@ -18,6 +18,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool CanSupportCustomColumn(string endpoint);
         bool CanSupportDirectCopy(string endpoint);
         bool CanSupportDocumentType(string endpoint);
+        bool CanSupportExecute(string endpoint);
         bool CanSupportPageCount(string endpoint);
         bool CanSupportRendition(string endpoint);
         bool CanSupportSearch(string endpoint);
@@ -46,6 +47,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string FileGetChecksumNoContentype(DmsFile file);
         IList<DmsFile> FileGetCompoundChildren(DmsFile file);
         void FileGetFile(DmsFile file, string localPath, string checkSum);
+        void FileGetFileEx(DmsFile file, string localPath, string checkSum);
         DmsFile FileGetFileVersionLabel(DmsFile file, string versionLabel);
         DateTime FileGetModifiedTime(DmsFile file, string contentType);
         StreamMessageResponse FileGetStreamWithContentType(DmsFile file, string contentType, string checkSum);

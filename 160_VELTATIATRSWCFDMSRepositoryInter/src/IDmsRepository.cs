@@ -56,7 +56,6 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         void DocumentRefresh(DmsDocument document);
         ImplicitLabel DocumentToImplicitLabel(DmsDocument document, string value);
         void DocumentUndoCheckOut(DmsDocument document);
-        string EndPointName { get; set; }
         void FileAddRendition(DmsFile file, string localPath, string contentType);
         void FileCheckIn(DmsFile file, NextVersion nextVersion);
         void FileCheckInWithPath(DmsFile file, string localPath, string contentType, NextVersion nextVersion);

@@ -22,6 +22,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool EnableBindVersion();
         bool EnableDocumenttype { get; }
         bool EnableInvalidNameChar();
+        string EndPointName { get; set; }
         bool FillTabPageAfterselect { get; }
         bool FilterWithdescriptor { get; }
         bool FoundNewerVersion(DmsVolume dmsVolume, string dmsDocInitialID, string dmsRenVersionLabel, VersionNumberHelper versionNumberHelper, out DmsFile dmsFile);
