@@ -4,7 +4,6 @@ using System.Collections;
 using System.Xml;
 using System;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.Core.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
