@@ -20,6 +20,7 @@ namespace VELTATIA.TRS.Job.Interface
     {
         IServiceHelper ServiceHelper { get; }
         void Initialize(string options);
+        string ToString(bool renewOptions);
         XmlDocument XmlDocument { get; }
         bool AdditionalValidation { get; set; }
         bool ValidationReport { get; set; }
