@@ -20,7 +20,6 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Newtonsoft.Json.Linq;
 using System.Linq;
-using VELTATIA.TRS.Common.Core.Enums;
 using System.Collections.Specialized;
 
 namespace VELTATIA.TRS.Job.Logic

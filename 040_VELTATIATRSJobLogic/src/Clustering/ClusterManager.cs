@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 
 		public ICluster AddCluster(string clusterName)
 		{
-			ValidationResult result = new ValidationHelper().Validate(clusterName, new string[] { "Cluster Name" });
+			ValidationResults result = new ValidationHelper().Validate(clusterName, new string[] { "Cluster Name" });
 			if (!result.IsValid)
 				throw new Exception("Invalid name");
 
