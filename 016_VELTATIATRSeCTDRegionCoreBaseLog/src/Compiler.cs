@@ -48,6 +48,7 @@ using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic

@@ -17,6 +17,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     using System.Linq;
     using System.Reflection;
     using global::Unity;
+    using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
+    using IAttributeValueMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeValueMapping;
 
     public class Mapping : IMapping
     {

@@ -71,6 +71,7 @@ using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -22,6 +22,8 @@ using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Newtonsoft.Json;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

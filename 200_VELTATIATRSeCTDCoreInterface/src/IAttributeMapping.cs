@@ -31,7 +31,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         int Inherit { get; }
         IAttributeValueMappingCollection ValueMappings { get; }
         VelvovoAttrmapping DataModel { get; set; }
+        CollectionBase ValueMappingList { get; set; }
         CollectionBase GetAttributeMappingList(DralevoProducts? product = null);
         CollectionBase GetAttributeMappingList(string volume);
+        IEnumerable<object> GetValue(IEnumerable<DmsAttributeInfo> attributes);
     }
 }

@@ -24,6 +24,7 @@ using IFile = VELTATIA.TRS.eCTD.Core.Interface.IFile;
 using IModel = VELTATIA.TRS.eCTD.Core.Interface.Model;
 using IDms = VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INode = VELTATIA.TRS.Common.Core.Interface.INode;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

@@ -18,6 +18,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {

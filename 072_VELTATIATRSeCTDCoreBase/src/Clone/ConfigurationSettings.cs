@@ -16,6 +16,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 {
     using VELTATIA.TRS.eCTD.Core.Interface.Clone;
+    using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
     /// <summary>
     /// This class is the clone job's view of its options, with lazy fallbacks and per-job state for

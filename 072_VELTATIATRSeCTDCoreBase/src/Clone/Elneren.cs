@@ -21,6 +21,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Clone.IApplication;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 {

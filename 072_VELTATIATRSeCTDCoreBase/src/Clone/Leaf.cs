@@ -25,6 +25,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Clone.IApplication;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 {

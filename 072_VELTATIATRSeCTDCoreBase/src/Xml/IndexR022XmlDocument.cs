@@ -30,6 +30,8 @@ using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 using File = System.IO.File;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using TempFile = VELTATIA.TRS.WCF.DMS.Utilities.TempFile;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 
 #endregion
 

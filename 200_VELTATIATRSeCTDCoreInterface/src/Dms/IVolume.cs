@@ -51,6 +51,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         ContentType GetContentType(string extension);
         string GetExtension(ContentType contentType);
         IDriver Driver { get; }
+        void RemoveFromCache(string objId);
         void LoginDms();
     }
 }

@@ -21,6 +21,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using Unity;
+using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
 {
