@@ -3,6 +3,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Region.Core.Base.Interface;
     using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
+    using ITemplate = VELTATIA.TRS.Common.Region.Core.Base.Interface.ITemplate;
 
     public class CloneSettingLogic : ICloneSettingLogic
     {

@@ -34,6 +34,7 @@ using Unity;
 using Unity;
 using log4net;
 using LogManager = log4net.LogManager;
+using IGrantedEctdApplication = VELTATIA.TRS.Common.Core.Interface.IGrantedEctdApplication;
 #endregion Using Directives
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic

@@ -18,6 +18,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 	using VELTATIA.TRS.Job.Logic;
 
 	using global::Unity;
+	using IGrantedEctdApplication = VELTATIA.TRS.Common.Core.Interface.IGrantedEctdApplication;
 
 	public class CloneLogic
 	{

@@ -39,6 +39,7 @@ using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
+using ConfigurationSettings = VELTATIA.TRS.eCTD.Core.Base.Compile.ConfigurationSettings;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -22,6 +22,8 @@ using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Newtonsoft.Json;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

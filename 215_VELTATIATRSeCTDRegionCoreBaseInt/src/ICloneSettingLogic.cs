@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
+using ITemplate = VELTATIA.TRS.Common.Region.Core.Base.Interface.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
 {

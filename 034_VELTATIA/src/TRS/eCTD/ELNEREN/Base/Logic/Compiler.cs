@@ -24,6 +24,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

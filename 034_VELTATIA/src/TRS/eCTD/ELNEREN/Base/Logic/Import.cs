@@ -25,6 +25,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf;
 using IElneren = VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import.IElneren;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IImport = VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.IImport;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

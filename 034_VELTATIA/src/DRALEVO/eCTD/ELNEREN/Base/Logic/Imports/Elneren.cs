@@ -13,6 +13,7 @@ using System.Linq;
 using System.Reflection;
 using Unity;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
+using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.Imports
 {
