@@ -32,7 +32,6 @@ using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using Submission = VELTATIA.TRS.Common.Region.Core.Base.Logic.Submission;
 using ClientRegionDtd = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ClientRegionDtd;
-using IRegionDTDInfo = VELTATIA.TRS.Common.Region.Core.Package.Interface.IRegionDTDInfo;
 
 namespace VELTATIA.TRS.eCTD.Main.Logic
 {
