@@ -378,9 +378,10 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             {
                 var name = Path.GetFileName(href);
                 var match = pattern.Match(name);
-                if (match.Success && int.Parse(match.Groups[1].Value) > highest)
+                var number = match.Success ? int.Parse(match.Groups[1].Value) : -1;
+                if (number > highest)
                 {
-                    highest = int.Parse(match.Groups[1].Value);
+                    highest = number;
                     recent = name;
                 }
             }
