@@ -48,7 +48,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             {
                 return dmsCredential;
             }
-            var vwrUser = cache.GetData(cacheID) as Common.Security.Base.TrsUser;
+            var vwrUser = cache.GetData(cacheID) as TRS.Common.Security.Base.TrsUser;
             if (vwrUser != null)
             {
                 var velvovoUser = DIContainerAccess.Instance.ResolveFunc<IUserManagementService, TrsVwrUser>(x => x.GetUserByName(vwrUser.Name));
@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     dmsMapping.EncryptedPassword = new DesEncode(password, false, dmsMapping.MappedUserName).EncryptValue;//encrypted
                     dmsCredential.DmsMappings.Add(dmsMapping);
                 }
-                if (vwrUser.UserType == Common.Security.Interface.UserType.Domain)
+                if (vwrUser.UserType == TRS.Common.Security.Interface.UserType.Domain)
                 {
                     var loggedOnDmsCredential = DIContainerAccess.Instance.ResolveFunc<IServiceHelper, DmsCredential>(e => e.GetDmsMetaRepository().LoggedOnUser);
                     

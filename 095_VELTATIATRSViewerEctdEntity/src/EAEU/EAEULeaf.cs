@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity.EAEU
                 string fullpath = System.IO.Path.Combine(this.Submission.SubmissionPath, xlink);
                 // Resolves ".." segments and changes forward slashes to backslashes, e.g.
                 // "m1/../m2/a.pdf" becomes "...\m2\a.pdf".
-                fullpath = Common.Win.IO.Path.ResolveRelativePaths(fullpath).Replace("/", "\\");
+                fullpath = TRS.Common.Win.IO.Path.ResolveRelativePaths(fullpath).Replace("/", "\\");
                 return fullpath;
             }
         }

@@ -439,8 +439,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
             // template nodes instead of failing construction.
             try
             {
-                templatePath = Common.Win.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, templatePath);
-                var templateFiles = Common.Win.IO.Directory.GetFiles(templatePath, "*.xml");
+                templatePath = TRS.Common.Win.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, templatePath);
+                var templateFiles = TRS.Common.Win.IO.Directory.GetFiles(templatePath, "*.xml");
                 if (templateFiles != null && templateFiles.Length > 0)
                     templatePaths.AddRange(templateFiles);
             }
@@ -459,8 +459,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
         /// <returns></returns>
         private XElement GetTemplateXmlNode(string templatePath)
         {
-            string filePath = Common.Win.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, templatePath);
-            if (Common.Win.IO.File.Exists(filePath))
+            string filePath = TRS.Common.Win.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, templatePath);
+            if (TRS.Common.Win.IO.File.Exists(filePath))
             {
                 XDocument doc = XDocument.Load(filePath);
                 if (doc.Root != null)
@@ -504,7 +504,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
                 {
                     try
                     {
-                        if (Common.Win.IO.File.Exists(langcodesFilePath))
+                        if (TRS.Common.Win.IO.File.Exists(langcodesFilePath))
                         {
                             XDocument xDocument = XDocument.Load(langcodesFilePath);
                             this._regionLocales = new RegionLocaleParser().Parse(xDocument);

@@ -1,0 +1,107 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using VELTATIA.TRS.Viewer.Entity;
+
+namespace VELTATIA.TRS.Viewer.Utilities
+{
+    /// <summary>
+    /// Text helpers of the viewer: the dossier, sequence and module an eCTD path names
+    /// ("...\dossier\0003\m2\..."), and display-text clean-up.
+    /// </summary>
+    public static class StringHelper
+    {
+        private static readonly Regex DossierPattern = new Regex(@"\\(?<dossier>[^\\]+)\\(?<sequence>\d{4})(?=\\|$)(?:\\(?<module>m[1-5])(?=\\|$))?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private static readonly Regex SequencePattern = new Regex(@"(?:^|\\)(?<sequence>\d{4})(?=\\|$)(?:\\(?<module>m[1-5])(?=\\|$))?", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private static readonly Regex ModulePattern = new Regex(@"(?:^|\\)(?<module>m[1-5])(?=\\|$)", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        private static readonly Regex Tags = new Regex("<[^>]*>", RegexOptions.Compiled);
+
+        /// <summary>
+        /// The dossier folder and the four-digit sequence folder under it (and the module folder
+        /// under that, when present), taken from the last such pair in the path. Success is false
+        /// when the path names no dossier before a sequence.
+        /// </summary>
+        public static ParseDossierInformation ParseDossierInformation(string path, bool isEctd4)
+        {
+            var match = LastMatch(DossierPattern, path);
+            return match == null
+                ? new ParseDossierInformation { Success = false }
+                : new ParseDossierInformation
+                {
+                    Success = true,
+                    DossierName = match.Groups["dossier"].Value,
+                    Sequence = match.Groups["sequence"].Value,
+                    Module = match.Groups["module"].Value.ToLowerInvariant()
+                };
+        }
+
+        /// <summary>The four-digit sequence folder a (relative) path names, with its module folder when present.</summary>
+        public static ParseDossierInformation ParseSequenceInformation(string path, bool isEctd4)
+        {
+            var match = LastMatch(SequencePattern, path);
+            return match == null
+                ? new ParseDossierInformation { Success = false }
+                : new ParseDossierInformation
+                {
+                    Success = true,
+                    Sequence = match.Groups["sequence"].Value,
+                    Module = match.Groups["module"].Value.ToLowerInvariant()
+                };
+        }
+
+        /// <summary>The CTD module folder ("m1" to "m5", lower case) a path goes through.</summary>
+        public static ParseDossierInformation ParseModuleInformation(string path)
+        {
+            var match = LastMatch(ModulePattern, path);
+            return match == null
+                ? new ParseDossierInformation { Success = false }
+                : new ParseDossierInformation { Success = true, Module = match.Groups["module"].Value.ToLowerInvariant() };
+        }
+
+        /// <summary>"eCTD" gives "Ectd": the first letter upper case, the rest lower case.</summary>
+        public static string ToSentenceCase(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            return char.ToUpper(value[0], CultureInfo.InvariantCulture) + value.Substring(1).ToLower(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The text of an HTML or XML fragment: tags removed, entities decoded.</summary>
+        public static string GetInnerText(string value)
+        {
+            return value == null ? string.Empty : WebUtility.HtmlDecode(Tags.Replace(value, string.Empty));
+        }
+
+        /// <summary>The part of fullPath below basePath.</summary>
+        public static string GetRelativePath(string fullPath, string basePath)
+        {
+            if (string.IsNullOrEmpty(basePath))
+            {
+                return fullPath;
+            }
+            if (fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+            {
+                return fullPath.Substring(basePath.Length).TrimStart('\\', '/');
+            }
+            return Path.GetRelativePath(basePath, fullPath);
+        }
+
+        private static Match LastMatch(Regex pattern, string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return null;
+            }
+            Match last = null;
+            for (var match = pattern.Match(path.Replace('/', '\\')); match.Success; match = match.NextMatch())
+            {
+                last = match;
+            }
+            return last;
+        }
+    }
+}
