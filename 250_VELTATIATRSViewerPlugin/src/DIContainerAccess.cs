@@ -1,13 +1,14 @@
 using log4net;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Unity;
 using Unity.Resolution;
-using VELTATIA.TRS.Unity.Container;
+using VELTATIA.TRS.Common.Utility.Misc;
 using VELTATIA.TRS.Viewer.Ectd.Region.Package;
 
 namespace VELTATIA.TRS.Viewer.Plugin
