@@ -20,12 +20,13 @@ namespace VELTATIA.TRS.Viewer.Utilities
 
         /// <summary>
         /// The dossier folder and the four-digit sequence folder under it (and the module folder
-        /// under that, when present), taken from the last such pair in the path. Success is false
-        /// when the path names no dossier before a sequence.
+        /// under that, when present), taken from the pair nearest the root, so a four-digit folder
+        /// deep inside a module does not count. Success is false when the path names no dossier
+        /// before a sequence.
         /// </summary>
         public static ParseDossierInformation ParseDossierInformation(string path, bool isEctd4)
         {
-            var match = LastMatch(DossierPattern, path);
+            var match = FirstMatch(DossierPattern, path);
             return match == null
                 ? new ParseDossierInformation { Success = false }
                 : new ParseDossierInformation
@@ -40,7 +41,7 @@ namespace VELTATIA.TRS.Viewer.Utilities
         /// <summary>The four-digit sequence folder a (relative) path names, with its module folder when present.</summary>
         public static ParseDossierInformation ParseSequenceInformation(string path, bool isEctd4)
         {
-            var match = LastMatch(SequencePattern, path);
+            var match = FirstMatch(SequencePattern, path);
             return match == null
                 ? new ParseDossierInformation { Success = false }
                 : new ParseDossierInformation
@@ -54,7 +55,7 @@ namespace VELTATIA.TRS.Viewer.Utilities
         /// <summary>The CTD module folder ("m1" to "m5", lower case) a path goes through.</summary>
         public static ParseDossierInformation ParseModuleInformation(string path)
         {
-            var match = LastMatch(ModulePattern, path);
+            var match = FirstMatch(ModulePattern, path);
             return match == null
                 ? new ParseDossierInformation { Success = false }
                 : new ParseDossierInformation { Success = true, Module = match.Groups["module"].Value.ToLowerInvariant() };
@@ -90,18 +91,14 @@ namespace VELTATIA.TRS.Viewer.Utilities
             return Path.GetRelativePath(basePath, fullPath);
         }
 
-        private static Match LastMatch(Regex pattern, string path)
+        private static Match FirstMatch(Regex pattern, string path)
         {
             if (string.IsNullOrEmpty(path))
             {
                 return null;
             }
-            Match last = null;
-            for (var match = pattern.Match(path.Replace('/', '\\')); match.Success; match = match.NextMatch())
-            {
-                last = match;
-            }
-            return last;
+            var match = pattern.Match(path.Replace('/', '\\'));
+            return match.Success ? match : null;
         }
     }
 }
