@@ -24,6 +24,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool CanSupportVersion(string endpoint);
         bool CombineFullName(string driver, string volume, string path, out string fullName);
         System.Collections.Generic.List<string> CopyToFolder(string sourceVolume, System.Collections.Generic.List<string> listObjectId, VELTATIA.TRS.WCF.DMS.Domain.DmsFolder desFolder, bool isDeleteSourceObject);
+        string DefaultDriver { get; }
         bool DisplayDriverNameAtNode(string endpoint);
         IList<string> DmsDrivers { get; }
         bool DoInitNativeItems(string endpoint);
@@ -33,7 +34,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool EnableInvalidNameChar(string endpoint);
         Dictionary<string, string> EndPointToDriver { get; }
         IList<string> EndpointNames { get; }
-        void FileCheckIn(DmsFile file, NextVersion nextVersion);
+        void FileCheckIn(DmsFile file, NextVersion nextVersion = NextVersion.Same);
         void FileCheckInWithPath(DmsFile file, string localPath, string contentType, NextVersion nextVersion);
         void FileCheckOut(DmsFile file);
         DmsFile FileCopyTo(DmsFile sourceFile, DmsFolder targetLocation, string objectName, string docType, string initialVersion);
@@ -123,6 +124,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string SetContentType4Counter(string endpoint, Hashtable fileExtLookup, string contentType, string renditionContentType, DmsFile mapFile, DmsVolume mapVol, string key, string rendtionVolume);
         void SetNTFSReadOnlyRecursive(string volume, string endPoint, string folderPath);
         bool ShowFoldersWithPeformace(string endpoint);
+        bool SplitFullName(string endpoint, string fullName, out string driver, out string volume, out string path);
         bool SupportReadOnlyOperation(string endpoint);
         bool TrashErase(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file);
         bool TrashRestore(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file);

@@ -1,8 +1,6 @@
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
@@ -12,6 +10,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
         IApplication Application { get; set; }
         int SequenceNumber { get; set; }
         string DefaultCopyFolder { get; set; }
+        string DefaultOutputFolder { get; set; }
         long Status { get; set; }
         DateTime SubmissionDate { get; set; }
         IEctdTemplate RegionalTemplate { get; set; }

@@ -1,23 +1,19 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections.Specialized;
 using System.Collections;
 using System.Data;
-using System.Linq;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IEctdSubmission
+    public interface IEctdSubmission : IIdObject
     {
         long ApplicationKey { get; set; }
         long? SequenceNumber { get; set; }

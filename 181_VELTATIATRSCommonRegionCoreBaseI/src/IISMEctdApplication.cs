@@ -2,12 +2,9 @@ using DataRow = System.Data.DataRow;
 using PubPublicationCollection = VELTATIA.TRS.Common.Core.Logic.PubPublicationCollection;
 using System.Collections;
 using System.Data;
-using System.Linq;
 using System;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
@@ -16,7 +13,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IISMEctdApplication
+    public interface IISMEctdApplication : IIdObject
     {
         object Tag { get; set; }
         VELTATIA.TRS.Common.Data.Domain.EctdApplication DataModel { get; set; }

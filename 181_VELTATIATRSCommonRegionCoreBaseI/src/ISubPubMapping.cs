@@ -1,10 +1,5 @@
-using System.Collections;
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Data;
-using System;
-using Unity;
-using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
@@ -12,7 +7,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface ISubPubMapping
+    public interface ISubPubMapping : IIdObject
     {
         ISubPubMapping CreateSubPubMapping();
         Data.Domain.VelvovoSubpubmapping DataModel { get; set; }

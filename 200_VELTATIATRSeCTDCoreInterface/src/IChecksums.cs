@@ -10,10 +10,11 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 
-    public interface IChecksums
+    public interface IChecksums : IDisposable
     {
         string GetChecksum( ILeaf leaf );
         void AddRange( IChecksums checksums );
         void Add( string href, string checksum );
+        StringDictionary ChecksumDictionary { get; }
     }
 }

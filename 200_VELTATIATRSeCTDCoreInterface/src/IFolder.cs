@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -9,6 +10,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.Win.IO;
@@ -47,7 +49,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
         IFolder CreateInstance(IFolderObject rawFolder, ISubmissionBase submission);
         IFolderObject Select(IEnumerable<IFolderObject> folders, IFolderObject source, Interface.IConfigurationSettings settings);
-        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile);
+        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile = false);
         byte Match(IFolderObject folder, StringDictionary values, IConfigurationSettings settings);
         byte Match(IConfigurationSettings settings, IFolderObject folder, IXmlElement element, bool compile);
         byte Match(IFolderObject folder, IFolderObject source, IConfigurationSettings settings);
@@ -57,5 +59,13 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         Common.Data.Interface.Enums.FolderType Type { get; }
         VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
         bool HasAttribute(string name);
+        IEnumerable<T> GetMaxScoreObjects<T>(ILookup<byte, T> scores);
+        IFolder Open(IXmlElement element);
+        ILeafElement SelectLeaf(string id);
+        void ReplaceLeaf(ILeafElement newLeaf, ILeafElement refLeaf);
+        void InsertLeafAfter(ILeafElement newLeaf, IXmlElement refElement);
+        void InsertLeaf(ILeafElement newLeaf);
+        void AppendLeaf(ILeafElement leaf);
+        IXmlElement LastElement { get; }
     }
 }

@@ -1,11 +1,13 @@
+using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Interface
 {
     public interface IClientElnerenDtd : VELTATIA.TRS.Common.ELNEREN.Base.Interface.IClientElnerenDtd
     {
-
+        Func<VELTATIA.TRS.Common.ELNEREN.Base.Interface.IElneren> ElnerenLogic { get; set; }
+        Func<LeafType, ILeafObject> CreateLeafObjectWithParam { get; set; }
+        Func<VELTATIA.TRS.Common.ELNEREN.Base.Interface.IOpen> Open { get; set; }
     }
 }

@@ -1,17 +1,12 @@
-using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface;
-using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Import;
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Interface
 {
-    public interface IImport
+    /// <summary>
+    /// Imports the study tagging files (ELNEREN) of a submission; they are its only leaves.
+    /// </summary>
+    public interface IImport : VELTATIA.TRS.eCTD.Core.Interface.Import.IImport
     {
-
+        IEnumerable<Import.IElneren> Stfs { get; }
     }
 }

@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IDirectory : IFileSystem
+    public interface IDirectory : IFileSystem, IDisposable
     {
         IDirectory Create(IConfigurationSettings settings, IDirectoryPath path);
         IDirectory Open(IConfigurationSettings settings, IDirectoryPath path, out Exception exception);
@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         bool HasFile(IFilePath finding);
         bool HasFile(string name, DocumentType documentType);
         ICollection GetFiles(string name);
-        ICollection GetDirectories(string name);
+        ICollection GetDirectories(string name = null);
         void Initialize(ISubmissionBase submission);
         bool IsEmpty { get; }
         IEnumerable<ICollection> GetRecursiveFiles();
@@ -42,5 +42,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         void Delete();
         IDirectoryPath Path { get; }
         IContext Context { get; }
+        bool IsUtil { get; }
+        void DeleteSubItems(ISubmissionBase submission);
     }
 }

@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.Caching;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Configuration.Interface;
@@ -27,7 +29,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
 {
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 
-    public interface IVolume
+    public interface IVolume : IDisposable
     {
         IVolume Open(IConfigurationSettings settings, IPath path);
         IVolume Open(IConfigurationSettings settings, string driverName, string objectId);
@@ -41,7 +43,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         bool IsFile(string objId);
         bool HasFile(string objId);
         bool HasFile(string objId, bool statusOfFile);
-        DmsFile GetFileFromObjectId(string objectId, Label[] labels);
+        DmsFile GetFileFromObjectId(string objectId, Label[] labels = null);
         DmsFile GetFileFromChronicleId(string chronicleId, Label[] labels, string jobID = null);
         IDirectory CreateDirectory(IDirectoryPath path);
         DmsVolume Handle { get; }
@@ -49,5 +51,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         ContentType GetContentType(string extension);
         string GetExtension(ContentType contentType);
         IDriver Driver { get; }
+        void LoginDms();
     }
 }

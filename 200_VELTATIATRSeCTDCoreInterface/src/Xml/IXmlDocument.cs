@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -65,6 +66,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         ISubmissionBase Submission { get; }
         INode Node { get; }
         bool HasLeaf(string href);
+        IXmlElement[] GetNoneLeafBackboneElements();
+        IXmlElement[] GetInvalidElements();
         void ImportNodes(XmlNodeList nodes);
         ILeaf SelectSingleLeaf(string leafId);
         IXmlElement GetXmlElement(global::System.Xml.XmlElement element);
@@ -72,5 +75,8 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         global::System.Xml.XmlElement CreateLeafElement();
         void AppendTitleElement(global::System.Xml.XmlElement leafElement, string leafTitle);
         void SetTypeAttribute(global::System.Xml.XmlElement leafElement);
+        void AddFolder(IXmlFolder folder);
+        IDictionary<string, IDocContentElement> ElnerenDocContentDictionary { get; }
+        void RemoveUnusedElements();
     }
 }

@@ -9,10 +9,18 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
+using XmlDocument = System.Xml.XmlDocument;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
-    public interface IXmlServices
+    public interface IXmlServices : IDisposable
     {
+        XmlDocument InitializeXmlTemplate(ISchema schema);
+        IIndexR022XmlDocument CreateIndexR022XmlDocument(XmlDocument xmlTemplate);
+        IRegionalXmlDocument CreateRegionalXmlDocument(IXmlSubmission xmlSubmission, ISchema schema);
+        IRegionalXmlDocument CreateRegionalXmlDocument(IIndexXmlDocument index);
+        IEnumerable<IElnerenElement> GetElnerenElements(IIndexXmlDocument index);
+        IIndexXmlDocument CreateEmptyIndexXmlDocument(IXmlSubmission xmlSubmission, ISchema regional);
     }
 }
