@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         AppSecObjUser = 212,
         [EnumMember]
-        DossierKey = 214,
+        DossierKey = Dossier,
         [EnumMember]
         File = 215,
         [EnumMember]
@@ -75,7 +75,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         Resource_Submission = 217,
         [EnumMember]
-        SubmissionKey = 219,
+        SubmissionKey = Submission,
         [EnumMember]
         Unknown = 221
     }

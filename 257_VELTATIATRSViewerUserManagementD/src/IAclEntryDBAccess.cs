@@ -6,7 +6,10 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
     /// <summary>The access control entries: privileges of users and groups on objects.</summary>
     public interface IAclEntryDBAccess
     {
-        /// <summary>The entries of these users or groups on objects of this type (all types when objectType is null).</summary>
-        List<ObjectAccess> GetAclEntries(IEnumerable<long> userKeys, long? objectType);
+        /// <summary>
+        /// The entries of the user on objects of this type (every type when objectType is null);
+        /// with isCombined also the entries of the groups the user belongs to.
+        /// </summary>
+        List<ObjectAccess> GetAclEntries(long userKey, long? objectType, bool isCombined);
     }
 }

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+using VELTATIA.TRS.Viewer.DataAccess;
+using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+using VELTATIA.TRS.Viewer.Utilities;
+using DbParameter = VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter;
+
+namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
+{
+    /// <summary>
+    /// Reads velvovo_aclentry. A user's groups are the parents of the user in velvovo_objecttree.
+    /// </summary>
+    public class AclEntryDBAccess : GeneralDBAccess, IAclEntryDBAccess
+    {
+        public AclEntryDBAccess()
+        {
+        }
+
+        public AclEntryDBAccess(bool usingTransaction)
+            : base(usingTransaction)
+        {
+        }
+
+        public List<ObjectAccess> GetAclEntries(long userKey, long? objectType, bool isCombined)
+        {
+            var sql = new StringBuilder("SELECT AclEntryKey, UserKey, ObjectKey, ObjectType, Privilege FROM velvovo_aclentry WHERE (UserKey = ?");
+            var parameters = new List<DbParameter> { new DbParameter { Name = "UserKey", Value = userKey } };
+            if (isCombined)
+            {
+                sql.Append(" OR UserKey IN (SELECT ParentKey FROM velvovo_objecttree WHERE ChildKey = ?)");
+                parameters.Add(new DbParameter { Name = "ChildKey", Value = userKey });
+            }
+            sql.Append(")");
+            if (objectType.HasValue)
+            {
+                sql.Append(" AND ObjectType = ?");
+                parameters.Add(new DbParameter { Name = "ObjectType", Value = objectType.Value });
+            }
+            return _dbAccess.ExecuteQuery(sql.ToString(), parameters).Rows.Cast<DataRow>().Select(row => new ObjectAccess
+            {
+                Key = Util.Db2Long(row["AclEntryKey"]),
+                UserKey = Util.Db2Long(row["UserKey"]),
+                ObjectKey = Util.Db2Long(row["ObjectKey"]),
+                TypeCode = Util.Db2Long(row["ObjectType"]),
+                Privilege = Util.Db2Long(row["Privilege"])
+            }).ToList();
+        }
+    }
+}
