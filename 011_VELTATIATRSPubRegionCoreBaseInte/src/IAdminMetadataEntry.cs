@@ -2,7 +2,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using System;
-using System.Windows.Forms;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface
 {

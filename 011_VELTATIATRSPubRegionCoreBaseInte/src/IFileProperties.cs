@@ -1,14 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using Common.Logging;
 
-using VELTATIA.TRS.Common.Web.Interface;
-using VELTATIA.TRS.Common.Constants;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Job.Interface;

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using System.Xml;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface

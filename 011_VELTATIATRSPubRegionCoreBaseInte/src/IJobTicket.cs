@@ -1,6 +1,5 @@
 using System.Collections;
 using VELTATIA.TRS.Job.Interface;
-using System.Windows.Forms;
 using VELTATIA.TRS.Common.Core.Interface;
 
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Windows.Forms;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface

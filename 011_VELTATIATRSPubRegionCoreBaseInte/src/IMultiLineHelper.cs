@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Specialized;
-using System.Windows.Forms;
 using VELTATIA.TRS.Common.PDF.Interface;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface

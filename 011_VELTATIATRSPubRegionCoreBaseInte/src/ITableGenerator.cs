@@ -1,6 +1,7 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.PDF.Interface;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 using System.Xml;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
-using System.Windows.Forms;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface
 {

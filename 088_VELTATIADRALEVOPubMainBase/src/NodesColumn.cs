@@ -1,6 +1,6 @@
 using System;
 
-namespace VELTATIA.DRALEVO.Pub.Main.Base
+namespace VELTATIA.TRS.Pub.Main.Base
 {
     /// <summary>
     /// Class for Nodes Columns

@@ -1,6 +1,6 @@
 using VELTATIA.TRS.Common.Security.Interface;
 
-namespace VELTATIA.DRALEVO.Pub.Main.Base
+namespace VELTATIA.TRS.Pub.Main.Base
 {
 	/// <summary>
 	/// Base component for Privilege Info

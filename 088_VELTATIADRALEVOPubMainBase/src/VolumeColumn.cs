@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Pub.Main.Base
+namespace VELTATIA.TRS.Pub.Main.Base
 {
     /// <summary>
     /// Volume column constant file

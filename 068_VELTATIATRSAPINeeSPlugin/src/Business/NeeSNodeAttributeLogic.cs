@@ -12,7 +12,7 @@ using VELTATIA.TRS.Common.Logging.Parameters;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface.Enums;
-using VELTATIA.DRALEVO.Pub.Framework.Logic;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Enums
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Enums
 {
     /// <summary>
     /// Enumeration to denote to which nodes to apply the autonumbering

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 #endregion
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.WebObjects
+namespace VELTATIA.TRS.Pub.Region.Core.Base.WebObjects
 {
     public class WebPubMetaData
     {

@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using VELTATIA.DRALEVO.Pub.Framework.Interface;
+using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -13,10 +13,10 @@ using VELTATIA.TRS.Common.Data.Domain;
 using Unity;
 using VELTATIA.TRS.Common.Win.Base;
 using System.Linq;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;
+using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers;
 using VELTATIA.TRS.Common.Configuration.Interface;
 
-namespace VELTATIA.DRALEVO.Pub.Framework.Logic
+namespace VELTATIA.TRS.Pub.Framework.Logic
 {
     /// <summary>
     /// Panel logic that binds dropped DMS files to publication nodes, fetches their PDF renditions

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using VELTATIA.DRALEVO.Pub.Framework.Interface;
+using VELTATIA.TRS.Pub.Framework.Interface;
 using Unity;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
-namespace VELTATIA.DRALEVO.Pub.Framework.Logic.Utilities
+namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
 {
 	using log4net;
 

@@ -18,9 +18,9 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.DRALEVO.Pub.Framework.Interface;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Helpers;
+using VELTATIA.TRS.Pub.Framework.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.Common.Win.IO;
@@ -31,7 +31,7 @@ using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 
-namespace VELTATIA.DRALEVO.Pub.Main.Logic.Commands
+namespace VELTATIA.TRS.Pub.Main.Logic.Commands
 {
     /// <summary>
     /// Handles the process of generating Tables.  It has the ability to generate

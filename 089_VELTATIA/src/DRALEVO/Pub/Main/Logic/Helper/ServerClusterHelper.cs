@@ -7,7 +7,7 @@ using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Job.Logic.Clustering;
 
-namespace VELTATIA.DRALEVO.Pub.Main.Logic.Helper
+namespace VELTATIA.TRS.Pub.Main.Logic.Helper
 {
     public class ServerClusterHelper
     {

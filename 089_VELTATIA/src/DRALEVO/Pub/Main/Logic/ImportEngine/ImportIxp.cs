@@ -6,13 +6,13 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Directory = VELTATIA.TRS.Common.Win.IO.Directory;
-using VELTATIA.DRALEVO.Pub.Framework.Interface;
+using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Win.Base;
 
-namespace VELTATIA.DRALEVO.Pub.Main.Logic.ImportEngine
+namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
 {
     /// <summary>
     /// This class represents an IXP1.0 file.

@@ -5,12 +5,12 @@ using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
 using Directory = VELTATIA.TRS.Common.Win.IO.Directory;
-using VELTATIA.DRALEVO.Pub.Framework.Interface;
-using VELTATIA.DRALEVO.Pub.Main.Interface;
+using VELTATIA.TRS.Pub.Framework.Interface;
+using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
-namespace VELTATIA.DRALEVO.Pub.Main.Logic.ImportEngine
+namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
 {
     public class ImportIxp3
     {

@@ -7,10 +7,10 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Import
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Import
 {
     /// <summary>
     ///     IRMU-15380 格式XML的导入处理类

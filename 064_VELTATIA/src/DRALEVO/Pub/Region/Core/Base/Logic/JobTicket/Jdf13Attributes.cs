@@ -1,7 +1,7 @@
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System.Collections;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.JobTicket
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
 {
 /// <summary>
 /// Summary description for Jdf13Attributes.

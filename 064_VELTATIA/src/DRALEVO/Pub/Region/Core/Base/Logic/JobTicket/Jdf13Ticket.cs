@@ -4,14 +4,14 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface.Enums;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Job.Interface;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.JobTicket
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
 {
 /// <summary>
 /// Summary description for Jdf13Ticket.

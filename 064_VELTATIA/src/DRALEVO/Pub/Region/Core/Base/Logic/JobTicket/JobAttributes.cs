@@ -1,8 +1,8 @@
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;
 using System.Collections;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.JobTicket
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
 {
 /// <summary>
 /// Summary description for JobAttributes.

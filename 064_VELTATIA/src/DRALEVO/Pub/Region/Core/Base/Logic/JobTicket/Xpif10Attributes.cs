@@ -1,7 +1,7 @@
 using System.Collections;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.JobTicket
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
 {
 /// <summary>
 /// Summary description for Xpif10Attributes.

@@ -2,7 +2,7 @@ using System;
 using VELTATIA.TRS.Common.Office.Interface;
 using VELTATIA.TRS.Common.Office.Interface.Word;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OfficeUtilities
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OfficeUtilities
 {
 /// <summary>
 /// Opens a Word file through the Office automation layer to read its page dimensions and paper

@@ -4,10 +4,10 @@ using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables;
+using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 {
     /// <summary>
     /// Wraps the main document part; the body is taken to be the first child of the root element.

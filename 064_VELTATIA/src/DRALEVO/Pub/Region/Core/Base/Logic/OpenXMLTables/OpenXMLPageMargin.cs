@@ -1,6 +1,6 @@
 using DocumentFormat.OpenXml.Wordprocessing;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 {
     /// <summary>
     /// Wraps a PageMargin; every property reads and writes the underlying attribute directly and

@@ -1,7 +1,7 @@
 using System.Linq;
 using DocumentFormat.OpenXml.Wordprocessing;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 {
     public class OpenXMLRunProp
     {

@@ -1,6 +1,6 @@
 using DocumentFormat.OpenXml.Wordprocessing;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 {
     /// <summary>
     /// Wraps a style's paragraph properties; Tabs is created when absent and cached.

@@ -2,7 +2,7 @@ using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.OpenXMLTables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 {
     /// <summary>
     /// Wraps a TableCell; cached properties and paragraph are dropped by RemoveChild so they are

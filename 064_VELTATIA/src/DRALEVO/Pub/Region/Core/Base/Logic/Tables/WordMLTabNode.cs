@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Wraps a tab stop node whose attributes are read and written through the owning document.

@@ -1,10 +1,10 @@
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface.Enums;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using System;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Wraps a WordML table row node; height and height rule are read once in Initialize, while cells

@@ -1,9 +1,9 @@
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;
 using System.Xml;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Wraps a row properties node, with lazy lookup of the cell margin child.

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Wraps a tabs node and exposes its first tab child, looked up on first use.

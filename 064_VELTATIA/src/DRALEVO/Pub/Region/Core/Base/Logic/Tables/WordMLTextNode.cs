@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Wraps a text run element; Text maps to the node's inner text.

@@ -1,4 +1,4 @@
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Marks hidden text; only the tag name is defined.

@@ -1,11 +1,11 @@
 using System;
 using System.Xml;
-using VELTATIA.DRALEVO.Pub.Region.Core.Base.Interface;
+using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.FirstDoc.Services;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Tables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 {
 /// <summary>
 /// Holds the current WordML document and the prefixes and namespaces used to build XPath queries

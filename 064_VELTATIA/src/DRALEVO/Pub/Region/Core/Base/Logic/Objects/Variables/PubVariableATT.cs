@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Unity;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 {
     /// <summary>
     /// Evaluates the "ATT" variable by reading a named attribute of the node's file from the

@@ -1,7 +1,7 @@
 using System;
 using VELTATIA.TRS.Common.Core.Logic;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 {
     /// <summary>
     /// Column break variable; always evaluates to the pipe character that marks where a column

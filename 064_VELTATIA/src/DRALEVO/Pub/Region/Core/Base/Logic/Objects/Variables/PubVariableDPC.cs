@@ -4,7 +4,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 {
     /// <summary>
     /// Evaluates "DPC", the page count of the document a node belongs to, formatted by the number

@@ -7,7 +7,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using log4net;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 {
     /// <summary>
     /// Evaluates "MN", the module number, for page stamping, single nodes and volumes; each

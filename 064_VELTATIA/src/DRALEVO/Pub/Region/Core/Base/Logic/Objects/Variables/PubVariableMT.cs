@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using log4net;
 
-namespace VELTATIA.DRALEVO.Pub.Region.Core.Base.Logic.Objects.Variables
+namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 {
     /// <summary>
     /// Evaluates "MT", the name of the node's module node, with the no-value stamp when the node
