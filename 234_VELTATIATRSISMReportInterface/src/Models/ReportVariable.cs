@@ -1,0 +1,35 @@
+namespace VELTATIA.TRS.ISM.Report.Interface.Models
+{
+    /// <summary>
+    /// One criterion of a report. Its ID is also its position in DataRequest.CriteriaValues (ID n
+    /// is read from index n-1).
+    /// </summary>
+    public class ReportVariable
+    {
+        public ReportVariable(object report)
+        {
+            Report = report;
+        }
+
+        /// <summary>
+        /// The report the variable belongs to.
+        /// </summary>
+        public object Report { get; }
+
+        public long ID { get; set; }
+
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public DataType Type { get; set; }
+
+        public object DefaultValue { get; set; }
+
+        /// <summary>
+        /// Names of the variables whose values the list of this variable depends on; the client
+        /// asks for the list again when one of them changes.
+        /// </summary>
+        public string[] DependableColumns { get; set; }
+    }
+}
