@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Data;
 
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.ISM.Main.Interface;
@@ -30,6 +32,20 @@ namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic
         public virtual void AddAncestor(IHierarchOption hierarchyOption, string ancestor, ref Hashtable namesValues)
         {
 
+        }
+
+        /// <summary>
+        /// Adds no columns here; regions with custom metadata tables add theirs.
+        /// </summary>
+        public virtual void SetCustomTable(DataTable table)
+        {
+        }
+
+        /// <summary>
+        /// Fills nothing here; regions fill the columns they added in SetCustomTable.
+        /// </summary>
+        public virtual void AddValueMetaData(DataRow row, SortedList<long, List<IEctdMetadata>> groupMetaData)
+        {
         }
     }
 }

@@ -2,7 +2,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
-using VELTATIA.TRS.ISM.Main.Base.Logic;
 using VELTATIA.TRS.ISM.Main.Interface;
 using VELTATIA.TRS.ISM.Region.Core.Base.Interface;
 using System;

@@ -814,7 +814,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 }
             }
             // ICH columns are always added, whatever region is selected.
-            var list = new VELTATIA.TRS.Common.ICH.Base.Logic.IsmHierarchy().SetCustomTableICH();
+            var list = new VELTATIA.TRS.ISM.ICH.Base.Logic.IsmHierarchy().SetCustomTableICH();
             foreach (string s in list)
             {
                 AddTableColumn(table, s);
