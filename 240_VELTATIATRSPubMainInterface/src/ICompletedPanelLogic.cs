@@ -1,0 +1,23 @@
+using System;
+using System.Collections;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Pub.Framework.Interface;
+
+namespace VELTATIA.TRS.Pub.Main.Interface
+{
+    public interface ICompletedPanelLogic
+    {
+        IVolume Volume { get; set; }
+
+        ICustomObject CustomObject { get; }
+
+        IPublication Publication { get; }
+
+        void CleanUpClone();
+
+        void CreatePubNodes(long templateID);
+
+        void AssignPrivilege();
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Xml;
+using VELTATIA.TRS.Common.Core.Interface;
+using System.IO;
+using System.Data;
+using VELTATIA.TRS.Pub.Framework.Interface.Enums;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using System.Linq;
+
+namespace VELTATIA.TRS.Pub.Main.Interface
+{
+    public interface IImportEngineLogic
+    {
+        IImportIxp3Logic ImportIxp3Logic { get; set; }
+
+        IServiceHelper ServiceHelper { get; set; }
+
+        void SetPublicationRegion(ImportType importType, DmsFile dmsFile, ref IPublication publication);
+
+        bool CheckRegionVersionSupported(ImportType importType, DmsFile dmsFile, out string region, out string version);
+
+        string XmlDecode(string input);
+    }
+}

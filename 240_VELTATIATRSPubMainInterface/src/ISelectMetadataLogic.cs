@@ -1,0 +1,6 @@
+namespace VELTATIA.TRS.Pub.Main.Interface
+{
+    public interface ISelectMetadataLogic
+    {
+    }
+}
