@@ -1,6 +1,6 @@
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.WCF.DB.Repository.Implementation;
+using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Xunit;
 
