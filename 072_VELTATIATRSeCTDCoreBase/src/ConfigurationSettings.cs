@@ -487,6 +487,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 			get { return this.Job.Options.RetainComments; }
 		}
 
+		/// <summary>
+		/// How well a folder matches metadata values. Every folder matches with score 1 here; the
+		/// clone, compile and import settings score through the DTD packages.
+		/// </summary>
+		public virtual byte FolderGetMatchScore(VELTATIA.TRS.Common.Core.Interface.IFolderObject folder, System.Collections.Specialized.StringDictionary values)
+		{
+			return 1;
+		}
+
 		public virtual bool SkipValidationForFinalized
 		{
 			get

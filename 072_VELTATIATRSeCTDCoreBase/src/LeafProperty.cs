@@ -9,7 +9,7 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using Newtonsoft.Json;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

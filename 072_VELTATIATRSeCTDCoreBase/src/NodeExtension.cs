@@ -71,7 +71,7 @@ using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -21,12 +20,10 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
@@ -60,6 +57,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool CopyFile { get; }
         bool NodeExtension { get; }
         bool NodeExtensionRequired { get; }
+        byte FolderGetMatchScore(VELTATIA.TRS.Common.Core.Interface.IFolderObject folder, global::System.Collections.Specialized.StringDictionary values);
         bool SkipValidationForFinalized { get; }
         bool SkipValidationForPDFA { get; }
         bool IncrementalCompilation { get; }
@@ -81,10 +79,11 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool IsCompileHtmlFile { get; set; }
         Dictionary<string, string> LanguageCodes { get; set; }
         string R022IndexName { get; set; }
+        ISequenceNumber TargetSequence { get; }
+        bool IncludeComment { get; }
         bool AllowAmpersandInDosageAttributes { get; }
         bool IsNotOpen { get; set; }
         bool IsIgnoreOpenApp { get; set; }
         bool IsSkipUpdateStatus { get; set; }
-        byte FolderGetMatchScore(IFolderObject folder, StringDictionary values);
     }
 }

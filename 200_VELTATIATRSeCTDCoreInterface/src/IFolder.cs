@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.Common.Win.IO;
@@ -31,7 +30,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using ISchemaInfo = VELTATIA.TRS.Common.Core.Interface.ISchemaInfo;
 
-    public interface IFolder
+    public interface IFolder : VELTATIA.TRS.Common.Core.Interface.IFolderNode
     {
         IFolderObject Handle { get; set; }
         Interface.Agents.INodeGroup NodeGroup { get; }
@@ -60,12 +59,5 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
         bool HasAttribute(string name);
         IEnumerable<T> GetMaxScoreObjects<T>(ILookup<byte, T> scores);
-        IFolder Open(IXmlElement element);
-        ILeafElement SelectLeaf(string id);
-        void ReplaceLeaf(ILeafElement newLeaf, ILeafElement refLeaf);
-        void InsertLeafAfter(ILeafElement newLeaf, IXmlElement refElement);
-        void InsertLeaf(ILeafElement newLeaf);
-        void AppendLeaf(ILeafElement leaf);
-        IXmlElement LastElement { get; }
     }
 }

@@ -6,13 +6,13 @@ using Newtonsoft.Json;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
     public interface ILeafProperty
     {
-        void SaveDocumentDetail(IProperty leafProperty, List<object> docDesc);
-        IList<object> GetDocumentDetail(IProperty leafProperty);
+        void SaveDocumentDetail(global::VELTATIA.TRS.Common.Data.Interface.IProperty leafProperty, List<object> docDesc);
+        IList<object> GetDocumentDetail(global::VELTATIA.TRS.Common.Data.Interface.IProperty leafProperty);
     }
 }

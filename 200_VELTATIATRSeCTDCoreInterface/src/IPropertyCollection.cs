@@ -8,7 +8,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface
 {
-    public interface IPropertyCollection
+    public interface IPropertyCollection : System.Collections.IEnumerable
     {
         void Initialize();
         IEnumerator GetEnumerator();

@@ -36,7 +36,7 @@ using log4net;
 using Microsoft.Extensions.Localization;
 using Unity;
 using Task = System.Threading.Tasks.Task;
-using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
+using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -27,7 +27,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using Directory = VELTATIA.TRS.eCTD.Core.Base.Dms.Directory;
 using Path = System.IO.Path;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Archive.IConfigurationSettings;
-using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
+using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Archive

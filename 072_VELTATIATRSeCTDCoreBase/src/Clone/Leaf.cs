@@ -25,7 +25,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Clone.IApplication;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 {

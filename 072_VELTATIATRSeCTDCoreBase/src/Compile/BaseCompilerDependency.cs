@@ -8,7 +8,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
-using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
+using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;

@@ -16,7 +16,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {

@@ -9,6 +9,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using IAttribute = VELTATIA.TRS.eCTD.Core.Interface.Xml.IAttribute;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
@@ -270,7 +271,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         public virtual void RemoveAttribute(string name) => _element.RemoveAttribute(name);
 
-        public virtual XmlAttribute GetAttributeNode(string name) => _element.GetAttributeNode(name);
+        public virtual IAttribute GetAttributeNode(string name) => Wrap(_element.GetAttributeNode(name));
 
         public virtual string GetAttribute(AttributeName name) => _element.GetAttribute(ToXmlName(name));
 
@@ -278,7 +279,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         public virtual bool HasAttribute(AttributeName name) => _element.HasAttribute(ToXmlName(name));
 
-        public virtual XmlAttribute GetAttributeNode(AttributeName name) => _element.GetAttributeNode(ToXmlName(name));
+        public virtual IAttribute GetAttributeNode(AttributeName name) => Wrap(_element.GetAttributeNode(ToXmlName(name)));
+
+        public virtual void RemoveAttribute(AttributeName name) => _element.RemoveAttribute(ToXmlName(name));
 
         /// <summary>
         /// The text of the first child element with the given name, or null.
@@ -448,6 +451,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             if (element == _element) return this;
             return _document != null ? _document.GetXmlElement(element) : new XmlElement(null, element);
         }
+
+        protected virtual IAttribute Wrap(XmlAttribute attribute) => attribute == null ? null : new Attribute(attribute);
 
         /// <summary>
         /// An element from another document is imported into this one before it is inserted.

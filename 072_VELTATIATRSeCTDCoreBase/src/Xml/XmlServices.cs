@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
-using XmlDocument = System.Xml.XmlDocument;
 using VELTATIA.TRS.Common.Win.IO;
 
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -35,7 +34,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         /// CreateIndexR022XmlDocument fails with NullReferenceException.
         /// </summary>
         [Dependency]
-        public Func<XmlDocument, IIndexR022XmlDocument> CreateIndexR022XmlDocumentInstance { get; set; }
+        public Func<System.Xml.XmlDocument, IIndexR022XmlDocument> CreateIndexR022XmlDocumentInstance { get; set; }
         
         [InjectionConstructor]
         public XmlServices() { }
@@ -109,7 +108,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         /// built. For example, prefix "p" and root "r" give &lt;p:r xmlns:p="ns" xmlns:xlink="xl"
         /// /&gt;.
         /// </summary>
-        public virtual XmlDocument InitializeXmlTemplate(ISchema schema)
+        public virtual System.Xml.XmlDocument InitializeXmlTemplate(ISchema schema)
         {
             string header = schema.Header;
             if (string.IsNullOrEmpty(header))
@@ -137,7 +136,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 header += " />";
             }
 
-            var xd = new XmlDocument();
+            var xd = new System.Xml.XmlDocument();
             xd.LoadXml(header);
             return xd;
         }
@@ -146,7 +145,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         /// A null template is replaced by the fixed R022 template. A non-null template goes to the
         /// injected factory unchanged.
         /// </summary>
-        public virtual IIndexR022XmlDocument CreateIndexR022XmlDocument(XmlDocument xmlTemplate)
+        public virtual IIndexR022XmlDocument CreateIndexR022XmlDocument(System.Xml.XmlDocument xmlTemplate)
         {
             if (xmlTemplate == null)
             {
@@ -159,13 +158,13 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         /// Builds a new document on each call, so changes one caller makes never reach another. The
         /// root has no child elements, only the CRLF whitespace text.
         /// </summary>
-        public virtual XmlDocument InitializeR022XmlTemplate()
+        public virtual System.Xml.XmlDocument InitializeR022XmlTemplate()
         {
             StringBuilder sbHeader = new StringBuilder();
             sbHeader.Append("<doc:DrugRegistrationDocDossierContentDetails xmlns:bdt=\"urn:EEC:M:BaseDataTypes:v0.4.6\" xmlns:ccdo=\"urn:EEC:M:ComplexDataObjects:v0.4.6\" xmlns:csdo=\"urn:EEC:M:SimpleDataObjects:v0.4.6\" xmlns:hcsdo=\"urn:EEC:M:HC:SimpleDataObjects:v1.0.3\" xmlns:hccdo=\"urn:EEC:M:HC:ComplexDataObjects:v1.0.3\" xmlns:doc=\"urn:EEC:R:DrugRegistrationDocDossierContentDetails:v1.0.0\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:schemaLocation=\"urn:EEC:R:DrugRegistrationDocDossierContentDetails:v1.0.0 EEC_R_DrugRegistrationDocDossierContentDetails_v1.0.0.xsd\">");
             sbHeader.Append("\r\n");
             sbHeader.Append("</doc:DrugRegistrationDocDossierContentDetails>");
-            var xd = new XmlDocument();
+            var xd = new System.Xml.XmlDocument();
             xd.LoadXml(sbHeader.ToString());
             return xd;
         }

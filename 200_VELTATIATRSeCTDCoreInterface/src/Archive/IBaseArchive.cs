@@ -21,7 +21,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Archive
 {
-    public interface IBaseArchive : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
+    public interface IBaseArchive : IDisposable
     {
         ILogger Logger { get; }
         DmsAttributeInfo[] AddRange(IDictionary attributes1, DmsAttributeInfo[] attributes2);

@@ -5,9 +5,7 @@ using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
-using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -19,10 +17,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Core.Interface.Model;
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
@@ -40,6 +35,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         void CopyCommentsTo(ILeafObject target);
         void CloneFile(ILeaf target, DocumentType targetDocumentType);
         void Save();
-        void SetReference(ILeaf target);
+        void SetReference(VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf target);
     }
 }

@@ -11,7 +11,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Import
 {
-    public interface IImportApplication : IDisposable
+    public interface IImportApplication : VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase, IDisposable
     {
         Boolean IsNewlyCreated { get; }
     }

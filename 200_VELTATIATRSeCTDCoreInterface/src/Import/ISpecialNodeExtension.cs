@@ -11,7 +11,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Import
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 
-    public interface ISpecialNodeExtension
+    public interface ISpecialNodeExtension : VELTATIA.TRS.eCTD.Core.Interface.INodeExtension
     {
         string FolderName { get; }
         bool IsRegional { get; }

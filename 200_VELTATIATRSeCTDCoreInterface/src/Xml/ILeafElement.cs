@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using IRegional = VELTATIA.TRS.eCTD.Core.Interface.Agents.IRegional;
     using ISubmission = VELTATIA.TRS.Common.Core.Interface.ISubmission;
 
-    public interface ILeafElement
+    public interface ILeafElement : VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf
     {
         string Checksum { get; set; }
         string RegistrationFileIndicator { get; set; }

@@ -11,12 +11,13 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.Xml.INodeExtension;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 
-    public interface INodeExtension
+    public interface INodeExtension : VELTATIA.TRS.eCTD.Core.Interface.INodeExtension
     {
         bool IsRegional { get; }
         string Title { get; }

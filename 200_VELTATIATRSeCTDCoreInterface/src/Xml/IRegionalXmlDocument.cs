@@ -21,7 +21,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
     using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 
-    public interface IRegionalXmlDocument : IXmlDocument
+    public interface IRegionalXmlDocument : IXmlDocument, VELTATIA.TRS.eCTD.Core.Interface.Agents.IRegional
     {
         bool IsRegional { get; }
         IAttribute GetAttribute(string xPath, AttributeName name);

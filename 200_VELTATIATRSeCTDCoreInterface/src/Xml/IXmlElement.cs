@@ -44,11 +44,12 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         void SetAttribute(string name, string value);
         bool HasAttribute(string name);
         void RemoveAttribute(string name);
-        XmlAttribute GetAttributeNode(string name);
+        IAttribute GetAttributeNode(string name);
         string GetAttribute(AttributeName name);
         void SetAttribute(AttributeName name, string value);
         bool HasAttribute(AttributeName name);
-        XmlAttribute GetAttributeNode(AttributeName name);
+        IAttribute GetAttributeNode(AttributeName name);
+        void RemoveAttribute(AttributeName name);
         string GetTextValue(string name);
         string[] GetTextValues(string xpath);
         IXmlElement[] GetNoneLeafBackboneElements();

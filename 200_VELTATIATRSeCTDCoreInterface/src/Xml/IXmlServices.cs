@@ -10,14 +10,13 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
-using XmlDocument = System.Xml.XmlDocument;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
     public interface IXmlServices : IDisposable
     {
-        XmlDocument InitializeXmlTemplate(ISchema schema);
-        IIndexR022XmlDocument CreateIndexR022XmlDocument(XmlDocument xmlTemplate);
+        global::System.Xml.XmlDocument InitializeXmlTemplate(ISchema schema);
+        IIndexR022XmlDocument CreateIndexR022XmlDocument(global::System.Xml.XmlDocument xmlTemplate);
         IRegionalXmlDocument CreateRegionalXmlDocument(IXmlSubmission xmlSubmission, ISchema schema);
         IRegionalXmlDocument CreateRegionalXmlDocument(IIndexXmlDocument index);
         IEnumerable<IElnerenElement> GetElnerenElements(IIndexXmlDocument index);
