@@ -49,7 +49,6 @@ using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
-using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 using ConfigurationSettings = VELTATIA.TRS.eCTD.Core.Base.Compile.ConfigurationSettings;
 using ITemplate = VELTATIA.TRS.Common.Core.Interface.ITemplate;
 

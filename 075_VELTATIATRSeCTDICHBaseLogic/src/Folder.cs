@@ -23,7 +23,6 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Newtonsoft.Json;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

@@ -23,7 +23,6 @@ using System.Xml;
 using XmlDocument = System.Xml.XmlDocument;
 using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 using Unity;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
 {
