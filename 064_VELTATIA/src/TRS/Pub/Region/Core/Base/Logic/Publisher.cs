@@ -35,7 +35,6 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Interop;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Properties;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
@@ -53,6 +52,7 @@ using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
 using IAction = VELTATIA.TRS.Common.PDF.Interface.IAction;
 using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
+using ActionType = VELTATIA.TRS.Common.Data.Interface.Enums.ActionType;
 
 #endregion
 

@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
-using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Dtos;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -37,6 +36,7 @@ using System.ServiceModel;
 using System.Xml;
 using Unity;
 using Enums = VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
+using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

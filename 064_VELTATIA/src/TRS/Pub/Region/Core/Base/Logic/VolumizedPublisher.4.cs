@@ -19,6 +19,8 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Base;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

@@ -22,19 +22,17 @@ using VELTATIA.TRS.Common.Office.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Region.Core.Base;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.IO;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.PubData;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Exceptions;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions;
 using VELTATIA.TRS.Common.PDF.Interface.XtremeOffice;
 using Unity;
 using VELTATIA.TRS.Common.Office.Interface.Word;
 using VELTATIA.TRS.Common.Win.IO;
+using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

@@ -20,6 +20,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

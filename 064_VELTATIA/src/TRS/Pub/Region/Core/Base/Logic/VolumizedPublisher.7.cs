@@ -44,9 +44,10 @@ using System.Diagnostics;
 using Unity;
 using Unity.Resolution;
 using VELTATIA.TRS.Common.Core.Logic.PubMemberClasses;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.PubMemberClasses;
 using VELTATIA.TRS.Common.Win.IO;
 using log4net;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

@@ -13,10 +13,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.InIt;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tools;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 using Unity;
@@ -24,10 +21,11 @@ using VELTATIA.TRS.Common.Core.Logic;
 using MSWord = VELTATIA.TRS.Common.Office.Interface.Word;
 
 using ENUM = VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {
-	public class VolumizedPublisher : Publisher
+	public partial class VolumizedPublisher : Publisher
 	{
         private log4net.ILog Log = log4net.LogManager.GetLogger(typeof(VolumizedPublisher));
 

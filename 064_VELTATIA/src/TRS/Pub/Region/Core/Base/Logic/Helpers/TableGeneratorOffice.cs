@@ -19,6 +19,7 @@ using System.Threading;
 using System.Xml;
 using Unity;
 using MessageSeverity = VELTATIA.TRS.Common.Data.Interface.Enums.MessageSeverity;
+using IDocument = VELTATIA.TRS.Common.Office.Interface.Word.IDocument;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
 {

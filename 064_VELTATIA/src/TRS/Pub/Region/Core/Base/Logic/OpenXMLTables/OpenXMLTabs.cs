@@ -5,10 +5,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 {
     public class OpenXMLTabs
     {
-        public Tabs Handle = null;
+        public DocumentFormat.OpenXml.Wordprocessing.Tabs Handle = null;
         private OpenXMLTabStop[] _tabStops = null;
 
-        public OpenXMLTabs(Tabs tabs)
+        public OpenXMLTabs(DocumentFormat.OpenXml.Wordprocessing.Tabs tabs)
         {
             Handle = tabs;
         }
