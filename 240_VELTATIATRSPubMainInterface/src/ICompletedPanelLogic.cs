@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Pub.Main.Interface
 {
     public interface ICompletedPanelLogic
     {
-        IVolume Volume { get; set; }
+        IVolume Volume { get; }
 
         ICustomObject CustomObject { get; }
 

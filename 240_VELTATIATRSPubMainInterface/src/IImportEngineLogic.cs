@@ -11,9 +11,9 @@ namespace VELTATIA.TRS.Pub.Main.Interface
 {
     public interface IImportEngineLogic
     {
-        IImportIxp3Logic ImportIxp3Logic { get; set; }
+        IImportIxp3Logic ImportIxp3Logic { get; }
 
-        IServiceHelper ServiceHelper { get; set; }
+        IServiceHelper ServiceHelper { get; }
 
         void SetPublicationRegion(ImportType importType, DmsFile dmsFile, ref IPublication publication);
 

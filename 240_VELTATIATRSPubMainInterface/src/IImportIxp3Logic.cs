@@ -9,9 +9,9 @@ namespace VELTATIA.TRS.Pub.Main.Interface
 {
     public interface IImportIxp3Logic
     {
-        IServiceHelper ServiceHelper { get; set; }
+        IServiceHelper ServiceHelper { get; }
 
-        IImportEngineLogic ImportEngineLogic { get; set; }
+        IImportEngineLogic ImportEngineLogic { get; }
 
         bool ImportPublication(XmlDocument xmlDoc, IStandardDoc standardDoc, out string errorString);
 

@@ -32,8 +32,8 @@ namespace VELTATIA.TRS.Pub.Main.Interface
 
         bool HasAdminPrivilege(long productId, AdminPrivileges adminPrivileges);
 
-        IServiceHelper ServiceHelper { get; set; }
+        IServiceHelper ServiceHelper { get; }
 
-        IPublication PublicationService { get; set; }
+        IPublication PublicationService { get; }
     }
 }

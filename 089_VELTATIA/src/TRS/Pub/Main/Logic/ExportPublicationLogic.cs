@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Pub.Framework.Interface.Helper;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Main.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -14,7 +13,6 @@ using System.Xml;
 using Unity;
 using log4net;
 using System.Reflection;
-using VELTATIA.TRS.Pub.Main.Interface.Helper;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 

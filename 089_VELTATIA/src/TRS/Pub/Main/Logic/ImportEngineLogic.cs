@@ -6,7 +6,6 @@ using System.IO;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Data;
-using System.Windows.Forms;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -14,16 +13,14 @@ using System.Reflection;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Pub.Framework.Interface.Exceptions;
-using VELTATIA.TRS.Pub.Ich.Base.Interface;
-using VELTATIA.TRS.Pub.Ich.Base.Logic;
 using VELTATIA.TRS.Pub.Main.Interface;
 using System.Linq;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
+using IImportEctdLogic = VELTATIA.TRS.Pub.Main.Interface.IImportEctdLogic;
+using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using Unity;
 using log4net;
 using System.Xml.Xsl;
-using System.Xml.Xsl.Runtime;
 
 namespace VELTATIA.TRS.Pub.Main.Logic
 {

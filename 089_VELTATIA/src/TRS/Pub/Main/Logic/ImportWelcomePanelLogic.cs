@@ -5,7 +5,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Pub.Main.Interface;
-using System.Windows.Forms;
 using Unity;
 using VELTATIA.TRS.Common.Win.IO;
 

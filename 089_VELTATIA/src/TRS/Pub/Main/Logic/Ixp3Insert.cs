@@ -14,14 +14,12 @@ using VELTATIA.TRS.Job.Interface;
 using System.Security.Permissions;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using System.IO;
-using System.Windows.Forms;
 using System.Security;
 using Unity;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.Linq.Expressions;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using Application = System.Windows.Forms.Application;
 
 
 namespace VELTATIA.TRS.Pub.Main.Logic
@@ -222,7 +220,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     }
                     catch
                     {
-                        MessageBox.Show("Ixp3 content could not be retrieved.  Please ensure that the file is an ixp3 file and that you have proper access to it.", "Publisher");
+                        _log.Error("Ixp3 content could not be retrieved.  Please ensure that the file is an ixp3 file and that you have proper access to it.");
                         return false;
                     }
                     HandleProcessCancellation();
@@ -247,7 +245,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 }
                 catch (Exception e)
                 {
-                    System.Windows.Forms.MessageBox.Show("XML import has failed\r\n" + e.ToString(), "Publisher");
+                    _log.Error("XML import has failed", e);
                     return false;
                 }
 
@@ -256,7 +254,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 {
                     // Writes the parsed standard doc next to the executable. A failure is only
                     // logged and does not stop the import.
-                    string sTmpStdDocFile = System.IO.Path.Combine(Application.StartupPath, "StandardDoc.xml");
+                    string sTmpStdDocFile = System.IO.Path.Combine(AppContext.BaseDirectory, "StandardDoc.xml");
                     StandardDoc.XmlDoc.Save(sTmpStdDocFile);
                 }
                 catch (Exception e)

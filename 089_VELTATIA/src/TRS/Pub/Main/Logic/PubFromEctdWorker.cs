@@ -6,7 +6,6 @@ using System.Configuration;
 using System.Linq;
 using System.Text;
 using System.Data;
-using System.Windows.Forms;
 using Unity;
 using log4net;
 

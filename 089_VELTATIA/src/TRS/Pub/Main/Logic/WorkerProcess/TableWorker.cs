@@ -9,6 +9,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 	using VELTATIA.TRS.Common.Core.Interface;
 	using VELTATIA.TRS.Pub.Main.Logic.Commands;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
+	using VELTATIA.TRS.Pub.Region.Core.Base.Logic;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess;
 	using VELTATIA.TRS.Common.Data.Interface.Enums;
