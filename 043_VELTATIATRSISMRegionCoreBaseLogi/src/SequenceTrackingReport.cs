@@ -22,6 +22,7 @@ using Unity;
 using Unity;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.ISM.Main.Base;
+using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 
 
 namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic

@@ -22,6 +22,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
     using VELTATIA.TRS.Common.Data.Logic;
     using VELTATIA.TRS.Common.Logging.Timer;
     using VELTATIA.TRS.Common.PDF.Interface;
+    using IDocument = VELTATIA.TRS.Common.Core.Interface.IDocument;
     using VELTATIA.TRS.Common.Region.Core.Base.Interface;
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.Common.Data.Interface;
