@@ -7,7 +7,6 @@ using VELTATIA.TRS.API.Core.Controllers;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Pub.Framework.Interface.Entities;
 using VELTATIA.TRS.Pub.Main.Interface;
 using log4net;
 using Microsoft.AspNetCore.Http;
