@@ -19,6 +19,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
@@ -32,6 +33,8 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Unity;
 using Unity;
 using log4net;
+using LogManager = log4net.LogManager;
+using IGrantedEctdApplication = VELTATIA.TRS.Common.Core.Interface.IGrantedEctdApplication;
 #endregion Using Directives
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic

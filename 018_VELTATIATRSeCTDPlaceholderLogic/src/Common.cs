@@ -1,9 +1,7 @@
 using System;
-using System.Linq;
 using System.Xml;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
@@ -19,6 +17,7 @@ using VELTATIA.TRS.eCTD.ICH.Base.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
+using IClientIchDtd = VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIchDtd;
 using Unity;
 
 namespace VELTATIA.TRS.eCTD.Placeholder.Logic

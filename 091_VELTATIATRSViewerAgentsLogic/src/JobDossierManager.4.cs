@@ -15,16 +15,13 @@ using VELTATIA.TRS.Viewer.Administration.Service.Contract;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.Job;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Entity.Acl;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Job.Service.GetIndexCsvConfiguration;
 using VELTATIA.TRS.Viewer.JobView.Entity;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Utilities;
-using ViewModel.Entity.Dossier;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 

@@ -18,9 +18,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         void DeleteFilesInFolder(DmsFile dmsFile);
         bool DisplayDriverNameAtNode();
         bool DoInitNativeitems { get; }
+        string DriverName { get; }
         bool EnableBindVersion();
         bool EnableDocumenttype { get; }
         bool EnableInvalidNameChar();
+        string EndPointName { get; set; }
         bool FillTabPageAfterselect { get; }
         bool FilterWithdescriptor { get; }
         bool FoundNewerVersion(DmsVolume dmsVolume, string dmsDocInitialID, string dmsRenVersionLabel, VersionNumberHelper versionNumberHelper, out DmsFile dmsFile);

@@ -1,24 +1,16 @@
-using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Collections;
-using System.ComponentModel;
-using System.Data;
-using System.Globalization;
-using System.Linq;
 using System.Xml;
 using System;
-using Unity;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.Core.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Job.Interface.Enums;
-using VELTATIA.TRS.Job.Logic;
+
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
@@ -28,6 +20,7 @@ namespace VELTATIA.TRS.Job.Interface
     {
         IServiceHelper ServiceHelper { get; }
         void Initialize(string options);
+        string ToString(bool renewOptions);
         XmlDocument XmlDocument { get; }
         bool AdditionalValidation { get; set; }
         bool ValidationReport { get; set; }
@@ -138,7 +131,6 @@ namespace VELTATIA.TRS.Job.Interface
         bool ConsolidateSequences { get; set; }
         bool IncrementalClone { get; set; }
         bool BatchClone { get; set; }
-        JobOptions[] BatchCloneJobs { get; set; }
         List<IJobOptions> BatchJobs { get; set; }
         bool SectionClone { get; set; }
         ArrayList ExclusiveLeaves { get; set; }

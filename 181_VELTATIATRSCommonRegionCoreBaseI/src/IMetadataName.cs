@@ -1,9 +1,7 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections;
 using System.Data;
-using System;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
@@ -13,7 +11,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IMetadataName
+    public interface IMetadataName : INamedObject
     {
         DataRow DataRow { get; }
         long? MetadataNameKey { get; set; }

@@ -1,17 +1,13 @@
-using System.Collections;
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Data;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IMissingData
+    public interface IMissingData : INamedObject
     {
         IMissingData CreateMissingData();
         VelvovoMissingdata DataModel { get; set; }

@@ -1,11 +1,7 @@
 using System.Collections;
 using System.Data;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -14,7 +10,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IMyReview
+    public interface IMyReview : IIdObject
     {
         VelvovoMyreview DataModel { get; set; }
         IUser User { get; set; }

@@ -1,11 +1,6 @@
-using System.Collections.Generic;
-using System.Collections;
+using VELTATIA.TRS.Common.Data.Interface;
 using System;
-using Unity;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface;
@@ -13,7 +8,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface IPubExplorer
+    public interface IPubExplorer : INamedObject
     {
         IpubExplorer DataModel { get; set; }
         void InsertDb();

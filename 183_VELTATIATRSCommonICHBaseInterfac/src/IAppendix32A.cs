@@ -1,28 +1,15 @@
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Collections;
-using System.Linq;
-using System.Reflection;
-using System.Text.RegularExpressions;
-using System.Xml;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
-using log4net;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {
-    public interface IAppendix32A
+    public interface IAppendix32A : IAppendix32AExtensionForXmlElement
     {
         void Initialize(string product, string substance, string dosageForm, string dosageStrength, string manufacturer, string folderName, string productSuffixNumber);
         string[] TemplateNodeIds { get; }
@@ -36,8 +23,6 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
         string TypeICH { get; set; }
         bool IsNew32ATemplate();
         object Parent { get; }
-        IProduct ProductObject { get; set; }
-        ISubstance SubstanceObject { get; set; }
         string GetFolderNameByHref(string href);
         IAppendix32A[] GetAppendixes(INodeGroup ichNodeGroup);
         void CreateAppendixMetadata(string title, INodeGroup IchNodeGroup);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -56,6 +57,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool CopyFile { get; }
         bool NodeExtension { get; }
         bool NodeExtensionRequired { get; }
+        byte FolderGetMatchScore(VELTATIA.TRS.Common.Core.Interface.IFolderObject folder, global::System.Collections.Specialized.StringDictionary values);
         bool SkipValidationForFinalized { get; }
         bool SkipValidationForPDFA { get; }
         bool IncrementalCompilation { get; }
@@ -77,5 +79,11 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         bool IsCompileHtmlFile { get; set; }
         Dictionary<string, string> LanguageCodes { get; set; }
         string R022IndexName { get; set; }
+        ISequenceNumber TargetSequence { get; }
+        bool IncludeComment { get; }
+        bool AllowAmpersandInDosageAttributes { get; }
+        bool IsNotOpen { get; set; }
+        bool IsIgnoreOpenApp { get; set; }
+        bool IsSkipUpdateStatus { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -29,7 +30,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
     using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
     using ISchemaInfo = VELTATIA.TRS.Common.Core.Interface.ISchemaInfo;
 
-    public interface IFolder
+    public interface IFolder : VELTATIA.TRS.Common.Core.Interface.IFolderNode
     {
         IFolderObject Handle { get; set; }
         Interface.Agents.INodeGroup NodeGroup { get; }
@@ -47,7 +48,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         IFolderObject GetCompatibleNodeFrom(ISubmissionBase submission, ref Dictionary<long, double> offsetSortOrderDic);
         IFolder CreateInstance(IFolderObject rawFolder, ISubmissionBase submission);
         IFolderObject Select(IEnumerable<IFolderObject> folders, IFolderObject source, Interface.IConfigurationSettings settings);
-        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile);
+        IFolderObject Select(IConfigurationSettings settings, IEnumerable<IFolderObject> folders, INode node, bool compile = false);
         byte Match(IFolderObject folder, StringDictionary values, IConfigurationSettings settings);
         byte Match(IConfigurationSettings settings, IFolderObject folder, IXmlElement element, bool compile);
         byte Match(IFolderObject folder, IFolderObject source, IConfigurationSettings settings);
@@ -57,5 +58,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         Common.Data.Interface.Enums.FolderType Type { get; }
         VELTATIA.TRS.Common.Core.Interface.IFolderNode Parent { get; }
         bool HasAttribute(string name);
+        IEnumerable<T> GetMaxScoreObjects<T>(ILookup<byte, T> scores);
     }
 }

@@ -14,5 +14,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface
         string Value { get; }
         string[] Aliases { get; }
         bool IsCompatible( IProperty property );
+        bool IsMandatory { get; }
     }
 }

@@ -28,7 +28,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 using LeafObjectCollection = VELTATIA.TRS.Common.Core.Logic.LeafObjectCollection;
 using static VELTATIA.TRS.eCTD.Core.Base.Model.EntityContainer;
-using VELTATIA.TRS.eCTD.Core.Base.Model.StoredProcedures;
 
 using System.Xml.Xsl;
 using VELTATIA.TRS.Common.Data.Interface;
@@ -48,11 +47,11 @@ using Directory = VELTATIA.TRS.eCTD.Core.Base.Dms.Directory;
 using File = VELTATIA.TRS.eCTD.Core.Base.Dms.File;
 using FileNotFoundException = VELTATIA.TRS.eCTD.Core.Base.Dms.FileNotFoundException;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
-using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
+using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile

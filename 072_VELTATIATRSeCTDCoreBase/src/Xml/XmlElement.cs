@@ -9,8 +9,12 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using IAttribute = VELTATIA.TRS.eCTD.Core.Interface.Xml.IAttribute;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
+using IPropertyCollection = VELTATIA.TRS.eCTD.Core.Interface.IPropertyCollection;
+using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
@@ -20,7 +24,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
     /// </summary>
     public class XmlElement : IXmlElement
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private const string LeafName = "leaf";
         private const string NodeExtensionName = "node-extension";
@@ -267,7 +271,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         public virtual void RemoveAttribute(string name) => _element.RemoveAttribute(name);
 
-        public virtual XmlAttribute GetAttributeNode(string name) => _element.GetAttributeNode(name);
+        public virtual IAttribute GetAttributeNode(string name) => Wrap(_element.GetAttributeNode(name));
 
         public virtual string GetAttribute(AttributeName name) => _element.GetAttribute(ToXmlName(name));
 
@@ -275,7 +279,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         public virtual bool HasAttribute(AttributeName name) => _element.HasAttribute(ToXmlName(name));
 
-        public virtual XmlAttribute GetAttributeNode(AttributeName name) => _element.GetAttributeNode(ToXmlName(name));
+        public virtual IAttribute GetAttributeNode(AttributeName name) => Wrap(_element.GetAttributeNode(ToXmlName(name)));
+
+        public virtual void RemoveAttribute(AttributeName name) => _element.RemoveAttribute(ToXmlName(name));
 
         /// <summary>
         /// The text of the first child element with the given name, or null.
@@ -284,6 +290,48 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         {
             var child = _element.ChildNodes.OfType<global::System.Xml.XmlElement>().FirstOrDefault(e => e.Name == name);
             return child?.InnerText;
+        }
+
+        /// <summary>
+        /// The text of every node the XPath selects, in document order.
+        /// </summary>
+        public virtual string[] GetTextValues(string xpath)
+        {
+            return _element.SelectNodes(xpath).Cast<XmlNode>().Select(n => n.InnerText).ToArray();
+        }
+
+        /// <summary>
+        /// The folders at or below this element that hold no leaf at any depth; below such a
+        /// folder nothing more is listed.
+        /// </summary>
+        public virtual IXmlElement[] GetNoneLeafBackboneElements()
+        {
+            var elements = new List<IXmlElement>();
+            if (!IsFolder) return elements.ToArray();
+            if (_element.SelectSingleNode(".//" + LeafName) == null)
+            {
+                elements.Add(this);
+                return elements.ToArray();
+            }
+            foreach (var child in ChildElements.Where(c => c.IsFolder))
+                elements.AddRange(child.GetNoneLeafBackboneElements());
+            return elements.ToArray();
+        }
+
+        /// <summary>
+        /// The folders at or below this element that the template does not know: neither a
+        /// node-extension nor an element mapped to a template node.
+        /// </summary>
+        public virtual IXmlElement[] GetInvalidElements()
+        {
+            var elements = new List<IXmlElement>();
+            if (!IsFolder) return elements.ToArray();
+            bool isRoot = _element == _element.OwnerDocument?.DocumentElement;
+            if (!isRoot && Name != NodeExtensionName && TemplateNodeId == null)
+                elements.Add(this);
+            foreach (var child in ChildElements.Where(c => c.IsFolder))
+                elements.AddRange(child.GetInvalidElements());
+            return elements.ToArray();
         }
 
         public virtual XmlNodeList SelectNodes(string xpath) => _element.SelectNodes(xpath);
@@ -353,6 +401,48 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             }
         }
 
+        #region INode
+
+        ITemplate INode.Template => _document?.Template;
+
+        /// <summary>
+        /// Leaves and node-extensions go into folders only.
+        /// </summary>
+        bool INode.CanHaveLeaf => IsFolder;
+
+        bool INode.CanHaveNodeExtension => IsFolder;
+
+        IEnumerable<INode> INode.Children => ChildElements.Where(e => e.IsFolder).Cast<INode>().ToList();
+
+        /// <summary>
+        /// The attributes of the element.
+        /// </summary>
+        IPropertyCollection INode.Properties
+        {
+            get
+            {
+                var properties = _element.Attributes.Cast<XmlAttribute>().Select(a => (Interface.IProperty)new Property(a));
+                return new PropertyCollection(properties);
+            }
+        }
+
+        INode INode.Parent => ParentElement;
+
+        /// <summary>
+        /// The child folder that shares a name or template node id with the node; among several,
+        /// the first whose attributes are compatible with the node's properties.
+        /// </summary>
+        INode INode.SelectNode(INode node)
+        {
+            var found = ((INode)this).Children
+                .Where(child => child.Aliases.Intersect(node.Aliases, StringComparer.OrdinalIgnoreCase).Any())
+                .ToList();
+            if (found.Count == 1) return found[0];
+            return found.FirstOrDefault(child => child.Properties.IsCompatible(node.Properties));
+        }
+
+        #endregion
+
         public override string ToString() => Name;
 
         protected virtual IXmlElement Wrap(global::System.Xml.XmlElement element)
@@ -361,6 +451,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             if (element == _element) return this;
             return _document != null ? _document.GetXmlElement(element) : new XmlElement(null, element);
         }
+
+        protected virtual IAttribute Wrap(XmlAttribute attribute) => attribute == null ? null : new Attribute(attribute);
 
         /// <summary>
         /// An element from another document is imported into this one before it is inserted.

@@ -17,6 +17,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Agents
     {
         ITemplate Template { get; }
         string Name { get; }
+        INode SelectNode(INode node);
         bool CanHaveLeaf { get; }
         bool CanHaveNodeExtension { get; }
         IEnumerable<INode> Children { get; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Xml.Serialization;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -39,5 +40,9 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         string Region { get; }
         byte FolderGetMatchScore(VELTATIA.TRS.Common.Core.Interface.IFolderObject folder, StringDictionary values);
         IRegionalObject GetRegionalObject(long applicationId);
+        bool IncludeModule2 { get; }
+        bool IncludeModule3 { get; }
+        bool IncludeModule4 { get; }
+        bool IncludeModule5 { get; }
     }
 }

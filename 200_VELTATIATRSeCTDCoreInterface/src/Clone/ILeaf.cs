@@ -30,5 +30,11 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Clone
         ILeaf CreateLeaf(ISubmission submission, IFolderObject folder, Operation operation, bool isUpdateHref = false, Dictionary<string, string> languageCodes=null);
         bool IsEligibleToClone();
         double GetMaxSortOrder(IFolderObject folder);
+        bool IsStandaloneLeaf(Common.Region.Core.Base.Logic.LeafObject leaf, ISubmission submission);
+        bool IsStandaloneLeaf(ILeafObject leaf, ISubmission submission);
+        void CopyCommentsTo(ILeafObject target);
+        void CloneFile(ILeaf target, DocumentType targetDocumentType);
+        void Save();
+        void SetReference(VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf target);
     }
 }

@@ -11,7 +11,7 @@ using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
-    public interface IFolder
+    public interface IFolder : VELTATIA.TRS.Common.Core.Interface.IFolderNode
     {
         VELTATIA.TRS.Common.Core.Interface.ISchemaInfo SchemaInfo { get; }
         FolderType Type { get; }

@@ -5,6 +5,7 @@ using System.Xml;
 using Unity;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -23,6 +24,7 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {
@@ -243,6 +245,26 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
             {
                 return new IElneren[] { currentElneren };
             }
+        }
+
+        /// <summary>
+        /// The ELNEREN of the study in the submission; null when the submission has none.
+        /// </summary>
+        protected virtual IElneren SelectElneren(string studyId, ISubmissionBase submission)
+        {
+            foreach (ILeafObject leaf in submission.Handle.Leaves)
+            {
+                if (leaf.LeafType != Common.Data.Interface.Enums.LeafType.ElnerenDtd && leaf.LeafType != Common.Data.Interface.Enums.LeafType.MappingDtd)
+                {
+                    continue;
+                }
+                IElneren elneren = CreateElnerenObject().GetElneren(leaf);
+                if (elneren != null && string.Equals(elneren.StudyID?.Trim(), studyId?.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return elneren;
+                }
+            }
+            return null;
         }
 
         /// <summary>

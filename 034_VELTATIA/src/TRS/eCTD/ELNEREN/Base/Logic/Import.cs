@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Unity;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -22,8 +23,9 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import;
 
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf;
 using IElneren = VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import.IElneren;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IImport = VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.IImport;
+using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {
