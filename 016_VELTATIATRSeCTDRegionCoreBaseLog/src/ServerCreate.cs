@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Utitlity;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Configuration.Base;
-using VELTATIA.TRS.Common.Core.Logic.Section;
 using Unity;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;

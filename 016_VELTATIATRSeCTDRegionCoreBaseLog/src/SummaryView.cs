@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic.Configuration;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.WCF.DB.Objects;

@@ -6,8 +6,6 @@ using VELTATIA.TRS.Common.Registry;
 using VELTATIA.TRS.Common.Utility;
 using VELTATIA.TRS.Common.Utility.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Common.Validation.Domain;
-using VELTATIA.TRS.Common.Validation.Logic;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

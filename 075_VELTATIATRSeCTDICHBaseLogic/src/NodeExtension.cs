@@ -3,7 +3,6 @@ using System.IO;
 using System.Reflection;
 using VELTATIA.TRS.Common.Configuration.Base.Enums;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.Core.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;

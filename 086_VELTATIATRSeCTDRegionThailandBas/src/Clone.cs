@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using log4net;
 using System;

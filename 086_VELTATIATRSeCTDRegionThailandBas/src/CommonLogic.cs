@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Domain;

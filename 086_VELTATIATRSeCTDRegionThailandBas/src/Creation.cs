@@ -1,7 +1,6 @@
 using log4net;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logging;
 using VELTATIA.TRS.Common.Data.Domain;
 using System.Reflection;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;

@@ -13,7 +13,6 @@ using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using System;
 using VELTATIA.TRS.Common.PDF.Interface;
-using VELTATIA.TRS.Common.PDF.Interface.Helper;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using System.IO;
 using VELTATIA.TRS.eCTD.Core.Base;

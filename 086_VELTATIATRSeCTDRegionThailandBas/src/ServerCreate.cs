@@ -9,7 +9,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Serializer;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Logic;
 using log4net;

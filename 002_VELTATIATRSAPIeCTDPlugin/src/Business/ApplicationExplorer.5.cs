@@ -38,7 +38,6 @@ using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.API.Core.Extensions;
 using System.Collections;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.ELNEREN.Base.Interface.Repositories;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using Newtonsoft.Json;
 using VELTATIA.TRS.Common.Package.Interface;

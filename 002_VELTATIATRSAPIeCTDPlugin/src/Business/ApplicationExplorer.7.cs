@@ -10,7 +10,6 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.Core.Base.History;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Base;
@@ -44,9 +43,7 @@ using VELTATIA.TRS.Cache.Hybrid.Base;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic.Helper;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
-using VELTATIA.TRS.Common.Region.Base.Interface.Loader;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
-using VELTATIA.TRS.Common.Integration.Interface.Util;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     public partial class ApplicationExplorer : IDisposable

@@ -1,6 +1,4 @@
 using GARVANEX.TrsIntegrator.BusinessLogic.MEF;
-using VELTATIA.TRS.Common.Core.Base.Attributes.ObjectModel;
-using VELTATIA.TRS.Common.Core.Base.ObjectModel;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;

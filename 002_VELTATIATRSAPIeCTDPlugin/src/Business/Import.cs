@@ -5,7 +5,6 @@ using System.ComponentModel.Composition;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Models;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;

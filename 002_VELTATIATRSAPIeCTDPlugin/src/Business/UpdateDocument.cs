@@ -11,7 +11,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Framework;
 using VELTATIA.TRS.eCTD.Main;
-using VELTATIA.TRS.Job.Interface.SummaryReport;
 using VELTATIA.TRS.Main.Win.Presenter;
 using VELTATIA.TRS.Main.Win.Subsystems.eCTD.Properties;
 using VELTATIA.TRS.Main.Win.View;

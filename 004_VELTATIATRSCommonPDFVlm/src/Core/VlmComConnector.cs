@@ -29,7 +29,6 @@ using System.Xml;
 using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
-using VELTATIA.DRALEVO.Common.PDF.Vlm.Core;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using Unity;
-using VELTATIA.TRS.Common.Core.Logic.Thread;
 using VELTATIA.TRS.ISM.Report.Interface;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
 using VELTATIA.TRS.Common.Utility.Helper;

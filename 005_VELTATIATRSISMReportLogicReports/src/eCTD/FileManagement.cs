@@ -3,7 +3,6 @@ using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.ISM.Report.Interface;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
 using VELTATIA.TRS.ISM.Report.Logic.Models;
-using VELTATIA.TRS.Job.Interface.Models.Attributes;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;

@@ -5,7 +5,6 @@ using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Clone;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using VELTATIA.TRS.Job.Interface.Options;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using Unity;
 using System;

@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Configuration.Logic.ConfigExtensions;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.Core.Logic.Validation;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -5,8 +5,6 @@ using VELTATIA.TRS.Common.Configuration.Keys;
 using VELTATIA.TRS.Common.Configuration.Module;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Extensions;
-using VELTATIA.TRS.Common.Core.Logic.Page.Process.EventArgs;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
