@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Runtime.CompilerServices;
 
 using Unity;
 
