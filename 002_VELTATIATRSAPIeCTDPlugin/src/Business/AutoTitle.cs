@@ -23,7 +23,7 @@ using Unity;
 using Unity;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Data.Interface;
-using static VELTATIA.TRS.eCTD.Core.Interface.Commands.IPrimarySubmissionLogic;
+using static VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -438,6 +438,31 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         #endregion
 
+        #region IApplicationBase Members
+
+        VELTATIA.TRS.Common.Core.Interface.IEctdApplication IApplication.Handle
+        {
+            get { return Handle; }
+            set { throw new System.NotSupportedException(); }
+        }
+
+        bool IApplication.Exists(string name)
+        {
+            return Submissions.Any(x => x.Name == name);
+        }
+
+        ISubmission IApplication.Open(ISequenceNumber sequence, ISubmission auxiliarySubmission)
+        {
+            return OpenSubmission(sequence?.ToString(), auxiliarySubmission);
+        }
+
+        ISubmission IApplication.GetSubmission(VELTATIA.TRS.Common.Data.Logic.SequenceNumber sequence)
+        {
+            return OpenSubmission(sequence?.ToString(), null);
+        }
+
+        #endregion
+
         #region IInjectionResolver
 
         /// <summary>

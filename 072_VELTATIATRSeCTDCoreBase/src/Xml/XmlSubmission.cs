@@ -608,6 +608,22 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             get { throw new NotImplementedException(); }
         }
 
+        IApplicationBase ISubmissionBase.Application
+        {
+            get { return Application; }
+            set { throw new NotSupportedException("Not support for XMLSubmission"); }
+        }
+
+        ISubmissionBase ISubmissionBase.Create(IApplicationBase application, VELTATIA.TRS.Common.Core.Interface.ISubmission submission, IXmlSubmission xmlSubmission)
+        {
+            throw new NotSupportedException("Not support for XMLSubmission");
+        }
+
+        ILeaf ISubmissionBase.SelectLeaf(string id)
+        {
+            return SelectSingleLeaf(id);
+        }
+
         public virtual ISubmissionBase Previous
         {
             get { throw new NotImplementedException(); }

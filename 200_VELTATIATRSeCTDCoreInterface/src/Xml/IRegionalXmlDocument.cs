@@ -35,5 +35,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         string GetBackboneFile(IConfigurationSettings settings, string regionalName);
         bool HasAdminNode { get; }
         void ImportRegionalNode(global::System.Xml.XmlNode node);
+        new string RegionalName { get; }
     }
 }

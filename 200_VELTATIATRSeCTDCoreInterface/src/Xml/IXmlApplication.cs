@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
     using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase;
 
-    public interface IXmlApplication : IDisposable
+    public interface IXmlApplication : VELTATIA.TRS.eCTD.Core.Interface.Agents.IApplicationBase, IDisposable
     {
         ISubmission[] Submissions { get; }
         VELTATIA.TRS.Common.Core.Interface.IEctdApplication Handle { get; }

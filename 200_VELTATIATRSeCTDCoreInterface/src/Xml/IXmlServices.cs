@@ -13,12 +13,21 @@ using IXmlSubmission = VELTATIA.TRS.eCTD.Core.Interface.Xml.IXmlSubmission;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
 {
+    using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings;
+
     public interface IXmlServices : IDisposable
     {
         global::System.Xml.XmlDocument InitializeXmlTemplate(ISchema schema);
         IIndexR022XmlDocument CreateIndexR022XmlDocument(global::System.Xml.XmlDocument xmlTemplate);
+        IIndexXmlDocument OpenIndexXmlDocument(IConfigurationSettings settings, IDirectoryPath submissionPath, DocumentType documentType);
+        IIndexXmlDocument OpenIndexXmlDocument(IXmlSubmission xmlSubmission, IDirectoryPath submissionPath);
         IRegionalXmlDocument CreateRegionalXmlDocument(IXmlSubmission xmlSubmission, ISchema schema);
         IRegionalXmlDocument CreateRegionalXmlDocument(IIndexXmlDocument index);
+        IRegionalXmlDocument OpenRegionalXmlDocument(IXmlSubmission xmlSubmission, IDirectoryPath submissionPath, string pathRegionalFromIndexFile);
+        IRegionalXmlDocument OpenRegionalXmlDocument(IConfigurationSettings settings, IDirectoryPath submissionPath, DocumentType documentType);
+        IRegionalXmlDocument OpenRegionalXmlDocument(IXmlSubmission xmlSubmission, IDirectoryPath submissionPath);
+        IRegionalXmlDocument OpenRegionalXmlDocument(IXmlSubmission xmlSubmission);
+        IRegionalXmlDocument OpenRegionalXmlDocument(IXmlSubmission xmlSubmission, out Exception exception);
         IEnumerable<IElnerenElement> GetElnerenElements(IIndexXmlDocument index);
         IIndexXmlDocument CreateEmptyIndexXmlDocument(IXmlSubmission xmlSubmission, ISchema regional);
     }

@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
     using ISubmission = VELTATIA.TRS.Common.Core.Interface.ISubmission;
     using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 
-    public interface IXmlSubmission : IDisposable
+    public interface IXmlSubmission : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
     {
         IFile FileService { get; }
         long ID { get; set; }

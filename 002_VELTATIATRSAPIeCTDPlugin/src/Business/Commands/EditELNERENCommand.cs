@@ -188,7 +188,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 }
 
                 var services = this.GetTrsApplicationFunc.Value.FindRegionMefPackage(selectedSubmission.Region, selectedSubmission.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
-                var primarySubmissionService = services.EctdPrimarySubmissionLogic as VELTATIA.TRS.eCTD.Core.Interface.Commands.IPrimarySubmissionLogic;
+                var primarySubmissionService = services.EctdPrimarySubmissionLogic as VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 
                 // Only an explicit false denies. A null primary-submission service lets this check
                 // pass.

@@ -152,7 +152,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 var regionVersion = folder.Submission.RegionVersion;
                 // The region package is found by the submission's region and region version.
                 var services = getTrsApplicationFunc.Value.FindRegionMefPackage(version, regionVersion) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
-                var primarySubmissionService = services.EctdPrimarySubmissionLogic as VELTATIA.TRS.eCTD.Core.Interface.Commands.IPrimarySubmissionLogic;
+                var primarySubmissionService = services.EctdPrimarySubmissionLogic as VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
                 // Only an explicit false denies. A null primary-submission service lets this check
                 // pass.
                 if (primarySubmissionService?.IsPrimarySubmission(folder.Submission) == false)
