@@ -20,6 +20,7 @@ using VELTATIA.TRS.Viewer.AdvancedSearch.Entity;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 {
+    using ObjectType = VELTATIA.TRS.Viewer.Entity.ObjectType;
 	public partial class DossierDBAccess : GeneralDBAccess, IDossierDBAccess, VELTATIA.TRS.Viewer.DataAccess.Interface.IDbTransaction
 	{
 		private readonly ILog _log = LogManager.GetLogger(typeof(DossierDBAccess));

@@ -37,6 +37,10 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         [EnumMember]
         TapeBackup,
         [EnumMember]
-        Workspace
+        Workspace,
+        [EnumMember]
+        PR,
+        [EnumMember]
+        NPR
     }
 }

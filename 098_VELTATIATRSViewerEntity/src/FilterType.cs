@@ -46,6 +46,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         Null = 33,
         OnOrAfter = 34,
         OnOrBefore = 35,
-        StartWith = 36
+        StartWith = 36,
+        Equals = 37
     }
 }

@@ -1,7 +1,6 @@
 
-namespace VELTATIA.TRS.Viewer.Entity
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
 {
-    using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
     public class InvalidApplication : Dossier
     {
         public override string DisplayName

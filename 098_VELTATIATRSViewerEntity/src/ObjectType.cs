@@ -77,6 +77,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         SubmissionKey = Submission,
         [EnumMember]
-        Unknown = 221
+        Unknown = 221,
+        [EnumMember]
+        ArchiveDossier = 222
     }
 }

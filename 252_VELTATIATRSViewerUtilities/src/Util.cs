@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.Viewer.Utilities
             return value == null || value.Value == DateTime.MinValue ? (object)DBNull.Value : value.Value;
         }
 
-        public static object DotnetNullableDateToSqlDate(DateTime? value)
+        public static object DotnetNullableDateToSqlDate(this DateTime? value)
         {
             return DotnetDateToSqlDate(value);
         }

@@ -93,20 +93,21 @@ namespace VELTATIA.TRS.Viewer.DataAccess
             }
         }
 
-        public int ExecuteNonQuery(string commandText, List<DbParameter> parameters)
+        public int ExecuteNonQuery(string commandText, List<DbParameter> parameters = null)
         {
             return ExecuteNonQuery(ToCommand(commandText, parameters));
         }
 
-        public object ExecuteScalar(IVwrDbCommand command)
+        public int ExecuteScalar(IVwrDbCommand command)
         {
             using (var dbCommand = Prepare((VwrDbCommand)command))
             {
-                return dbCommand.ExecuteScalar();
+                var value = dbCommand.ExecuteScalar();
+                return value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
             }
         }
 
-        public object ExecuteScalar(string commandText, List<DbParameter> parameters)
+        public int ExecuteScalar(string commandText, List<DbParameter> parameters = null)
         {
             return ExecuteScalar(ToCommand(commandText, parameters));
         }

@@ -18,10 +18,11 @@ namespace VELTATIA.TRS.Viewer.DataAccess.Interface
 
         int ExecuteNonQuery(IVwrDbCommand command);
 
-        int ExecuteNonQuery(string commandText, List<DbParameter> parameters);
+        int ExecuteNonQuery(string commandText, List<DbParameter> parameters = null);
 
-        object ExecuteScalar(IVwrDbCommand command);
+        /// <summary>The first column of the first row as a number (0 when there is none).</summary>
+        int ExecuteScalar(IVwrDbCommand command);
 
-        object ExecuteScalar(string commandText, List<DbParameter> parameters);
+        int ExecuteScalar(string commandText, List<DbParameter> parameters = null);
     }
 }

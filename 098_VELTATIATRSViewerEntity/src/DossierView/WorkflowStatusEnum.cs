@@ -13,6 +13,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Complete = 5,
         Default = 6,
         InProgress = 7,
-        NoSubStatus = 8
+        NoSubStatus = 8,
+        Draft = 9,
+        Published = 10
     }
 }

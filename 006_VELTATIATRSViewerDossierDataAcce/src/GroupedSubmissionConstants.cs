@@ -1,0 +1,17 @@
+namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
+{
+    /// <summary>Tables and columns of grouped (primary and non-primary) submissions.</summary>
+    internal static class GroupedSubmissionConstants
+    {
+        public const string TABLE_GROUPEDSUBMISSION = "VWR_GroupedSubmission";
+        public const string TABLE_INDXATTRNAME = "VWR_Indx_AttributeName";
+        public const string COL_GROUPSUB_GSUBKEY = "GroupedSubmissionKey";
+        public const string COL_GROUPSUB_PRDOSSIERKEY = "PrimaryDossierKey";
+        public const string COL_GROUPSUB_PRSUBKEY = "PrimarySubmissionKey";
+        public const string COL_GROUPSUB_NPRDOSSIERKEY = "NonPrimaryDossierKey";
+        public const string COL_GROUPSUB_NPRSUBKEY = "NonPrimarySubmissionKey";
+        public const string COL_GROUPSUB_SEQNO = "SequenceNumber";
+        public const string COL_ATTRINAME_ATTRNAME = "AttrName";
+        public const string COL_ATTRINAME_ATTRNKEY = "AttrNameKey";
+    }
+}
