@@ -13,6 +13,9 @@ namespace VELTATIA.TRS.Viewer.JobView.Entity
 
         public DateTime StartDateTime { get; set; }
 
+        /// <summary>StartDateTime as the report shows it, in the user's time zone.</summary>
+        public string StartDateTimeString { get; set; }
+
         public string Action { get; set; }
 
         public string ObjectType { get; set; }
