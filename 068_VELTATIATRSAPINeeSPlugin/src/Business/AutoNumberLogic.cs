@@ -6,6 +6,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Job.Interface;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.ICH.Base.Logic;

@@ -2,6 +2,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Main.Interface.Enums;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using log4net;
 using Microsoft.AspNetCore.Http;

@@ -7,6 +7,7 @@ using System.Reflection;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Microsoft.AspNetCore.Http;

@@ -11,6 +11,7 @@ using log4net;
 using VELTATIA.TRS.API.Core.Models;
 using Microsoft.Extensions.Configuration;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using Unity;

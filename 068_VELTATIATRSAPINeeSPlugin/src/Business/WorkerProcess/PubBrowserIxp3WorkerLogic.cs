@@ -2,6 +2,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Main.Base;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using System;
