@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         DateTime GetCurrentDBTime();
 
-        bool CheckPassword(string password);
+        bool CheckPassword(IEncodeString password);
 
         void ChangePassword(IEncodeString password);
 
