@@ -38,6 +38,26 @@ namespace VELTATIA.TRS.DB.Interface.Tables
         /// <summary> Region.</summary>
         Region = 101,
         /// <summary> PubExplorer.</summary>
-        PubExplorer = 102
+        PubExplorer = 102,
+        /// <summary> Product (product-wide privileges).</summary>
+        Product = 17,
+        /// <summary> Application library.</summary>
+        Library = 18,
+        /// <summary> Reports.</summary>
+        Reports = 19,
+        /// <summary> Connection.</summary>
+        Connection = 20,
+        /// <summary> Publication type.</summary>
+        tmsPubType = 21,
+
+        // Other names of the types above.
+        UserGroup = Group,
+        TRS_CLASS_USER = User,
+        TRS_CLASS_USERGROUP = Group,
+        TRS_CLASS_PRODUCT = Product,
+        FolderNode = Folder,
+        LeafNode = Leaf,
+        tmsPublication = Publication,
+        PUB_EXPLORER = PubExplorer
     }
 }
