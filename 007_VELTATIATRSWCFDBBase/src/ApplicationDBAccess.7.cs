@@ -2,6 +2,7 @@ using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using ObjectType = VELTATIA.TRS.DB.Interface.Tables.ObjectType;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
