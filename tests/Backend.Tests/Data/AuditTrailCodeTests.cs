@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
 using Xunit;
 
@@ -45,6 +46,14 @@ namespace Backend.Tests.Data
         public void EctdCodesAreBelow3000(string name)
         {
             Assert.InRange((int)Enum.Parse<AuditTrailCode>(name, true), 1001, 2999);
+        }
+
+        [Fact]
+        public void ActionTypesPassedAsSubjectTypesReachTheirHistories()
+        {
+            // Callers hand (int)HistoryActionType.X to TrsHistory as the subject type.
+            Assert.Equal(SubjectType.Submission, (SubjectType)(int)HistoryActionType.NodeGroupModified);
+            Assert.Equal(SubjectType.INT_USER, (SubjectType)(int)HistoryActionType.Modified);
         }
     }
 }
