@@ -54,6 +54,9 @@ namespace Backend.Tests.Data
             // Callers hand (int)HistoryActionType.X to TrsHistory as the subject type.
             Assert.Equal(SubjectType.Submission, (SubjectType)(int)HistoryActionType.NodeGroupModified);
             Assert.Equal(SubjectType.INT_USER, (SubjectType)(int)HistoryActionType.Modified);
+            Assert.Equal(SubjectType.INT_TREENODE, (SubjectType)(int)VELTATIA.TRS.Common.Data.Domain.HistoryType.Project);
+            Assert.Equal(SubjectType.INT_USER, (SubjectType)(int)VELTATIA.TRS.Common.Data.Domain.HistoryType.Update);
+            Assert.Equal(SubjectType.INT_PUBLICATION, (SubjectType)(int)VELTATIA.TRS.Common.Data.Domain.HistoryType.Publication);
         }
     }
 }
