@@ -19,7 +19,10 @@ using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;
 using Unity;
+using Unity.Lifetime;
 using Unity.Microsoft.DependencyInjection;
+using VELTATIA.TRS.Cache;
+using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.Unity.Container;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin
@@ -46,6 +49,10 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             // Registers IMemoryCache for constructor injection in other components.
             services.AddMemoryCache();
             services.AddMvc(options => options.EnableEndpointRouting = false).AddControllersAsServices();
+
+            // The DB services, repositories and caches the packages' classes resolve, served in process.
+            Container.AddNewExtension<DBServiceRegistration>();
+            Container.RegisterType<ICacheFactory, CacheFactory>(new ContainerControlledLifetimeManager());
 
             var apiLocator = new APILocator();
             var assemblies = new[] { typeof(Startup).Assembly };
