@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Unity;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -3,6 +3,7 @@ using System.Data;
 using Unity;
 using System.Collections;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -1,6 +1,7 @@
 using System;
 using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -2,6 +2,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 using VELTATIA.TRS.Common.ICH.Base.Interface.Services;
 using VELTATIA.TRS.Common.Integration.Core;
 using VELTATIA.TRS.Common.Win.Interface;
