@@ -757,7 +757,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
         /// Returns null on a validation failure or any exception, and the exception is discarded.
         /// The folder name defaults to the excipient name.
         /// </summary>
-        private IExcipient CreateExcipientMetadata(Excipient metaDataInfo, string productName)
+        private IExcipient CreateExcipientMetadata(Integration.Core.Model.Excipient metaDataInfo, string productName)
         {
             try
             {
