@@ -106,6 +106,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             }
         }
 
+        public virtual IXmlElement LastChild
+        {
+            get
+            {
+                XmlNode node = _element.LastChild;
+                while (node != null && !(node is global::System.Xml.XmlElement)) node = node.PreviousSibling;
+                return Wrap(node as global::System.Xml.XmlElement);
+            }
+        }
+
         /// <summary>
         /// The nearest ancestor that is a folder; null at the document element.
         /// </summary>

@@ -73,6 +73,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         string Name { get; }
         IList<DmsAttribute> Attributes { get; }
         IFilePath Path { get; }
+        void InitializeLocalCopy();
         ContentType RenewContentType();
     }
 }

@@ -14,5 +14,6 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         IRegionalXmlDocument Regional { get; }
         IChecksums Checksums { get; }
         ILeafElement SelectLeaf(IFilePath filePath);
+        IXmlDocument[] XmlDocuments { get; }
     }
 }

@@ -25,6 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         IEnumerable<IXmlElement> ChildElements { get; }
         IXmlElement ParentElement { get; }
         IXmlElement NextSibling { get; }
+        IXmlElement LastChild { get; }
         IXmlElement ParentFolder { get; }
         bool IsFolder { get; }
         bool IsRegional { get; }

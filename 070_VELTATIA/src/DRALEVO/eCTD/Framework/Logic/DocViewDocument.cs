@@ -21,7 +21,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using Unity;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
 {
