@@ -6,7 +6,6 @@ using System.Text;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity.DossierView.InfoInDossier;
 using VELTATIA.TRS.Viewer.Entity.Report;
 using log4net;
 using VELTATIA.TRS.Viewer.Utilities;
@@ -14,10 +13,6 @@ using Microsoft.CSharp.RuntimeBinder;
 using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.Entity.AdvancedSearch;
-using VELTATIA.TRS.Viewer.Entity.CorrespondenceView;
-using VELTATIA.TRS.Viewer.Entity.DossierView.PublishingToolConfiguration;
-using VELTATIA.TRS.Viewer.Entity.Application;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 
@@ -355,45 +350,6 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                 lst.Add(dossierTemp);
             }
             return lst;
-        }
-
-        private static List<string> ParseRegionList(string regions)
-        {
-            var values = new List<string>();
-            var text = regions.Trim();
-            if (text.StartsWith("(") && text.EndsWith(")"))
-            {
-                text = text.Substring(1, text.Length - 2);
-            }
-            var current = new StringBuilder();
-            var inQuotes = false;
-            for (var i = 0; i < text.Length; i++)
-            {
-                var c = text[i];
-                if (c == '\'')
-                {
-                    if (inQuotes && i + 1 < text.Length && text[i + 1] == '\'')
-                    {
-                        current.Append('\'');
-                        i++;
-                    }
-                    else
-                    {
-                        inQuotes = !inQuotes;
-                    }
-                }
-                else if (c == ',' && !inQuotes)
-                {
-                    values.Add(current.ToString());
-                    current.Clear();
-                }
-                else if (inQuotes || !char.IsWhiteSpace(c))
-                {
-                    current.Append(c);
-                }
-            }
-            values.Add(current.ToString());
-            return values;
         }
 
         public List<Entity.DossierView.Dossier> GetDossierListFromDBByName(string dossierName)

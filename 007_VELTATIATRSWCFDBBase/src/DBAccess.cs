@@ -47,7 +47,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 {
                     if (AppSetting.IsConnectionStringEncrypted)
                     {
-                        IEncodeString encodeString = CryptographyProvider.InitializeFactories().ExecuteCreation(CryptographyAlgorithm.Rijndael, AppSetting.ConnectionString);
+                        IEncodeString encodeString = CryptographyProvider.InitializeFactories().ExecuteCreation(CryptographyAlgorithm.Rijndael, AppSetting.ConnectionString, true);
                         _connectionString = encodeString.DecryptValue.Replace("\\\\", "\\");
                     }
                     else
@@ -152,6 +152,14 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The values comma-separated, for an IN (...) list of keys.
+        /// </summary>
+        protected static string ToString<T>(IEnumerable<T> values)
+        {
+            return string.Join(",", values);
         }
 
         /// <summary>

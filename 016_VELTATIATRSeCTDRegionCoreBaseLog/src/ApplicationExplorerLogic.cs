@@ -24,6 +24,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using Unity;
 
@@ -294,9 +295,14 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             }
 
             var pending = new Stack<IFolderObject>(submission.Folders.Cast<IFolderObject>());
+            var visited = new HashSet<IFolderObject>();
             while (pending.Count > 0)
             {
                 var folder = pending.Pop();
+                if (!visited.Add(folder))
+                {
+                    continue;
+                }
                 if (folder.Module == module && StringHelper.Equals(folder.LeafPath, leafPath, true, true, true))
                 {
                     folders.Add(folder);
@@ -372,9 +378,10 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             {
                 var name = Path.GetFileName(href);
                 var match = pattern.Match(name);
-                if (match.Success && int.Parse(match.Groups[1].Value) > highest)
+                var number = match.Success ? int.Parse(match.Groups[1].Value) : -1;
+                if (number > highest)
                 {
-                    highest = int.Parse(match.Groups[1].Value);
+                    highest = number;
                     recent = name;
                 }
             }

@@ -5,7 +5,6 @@ using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Object;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Object.RequestModel;
-using VELTATIA.TRS.Common.Core.Logic.Object;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using System;
@@ -15,9 +14,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.XML.Filter;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.XML;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic.Object.OtherModel;
 using static System.Linq.Enumerable;
 using VELTATIA.TRS.Common.Win.IO;
 using Unity;
@@ -291,6 +287,14 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             throw new NotImplementedException();
         }
         public virtual Task<bool> CheckM11FormContainsLeafs(ISubmission submission, long nodeGroupKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Task<object> RetrieveDraftMetadataFlag(ISubmission submission)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Task<object> UpdateDraftMetadataFlag(ISubmission submission)
         {
             throw new NotImplementedException();
         }

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Section;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -13,6 +12,7 @@ using VELTATIA.TRS.Common.Utility.Utitlity;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
 using System.IO;

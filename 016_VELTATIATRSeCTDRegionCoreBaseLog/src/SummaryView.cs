@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic.Configuration;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.WCF.DB.Objects;
@@ -99,6 +98,15 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         {
             return md.Name + " : " + md.Value;
         }
+        /// <summary>
+        /// Text of a metadata node: its name and the description of its value (the value itself
+        /// when the metadata file does not describe it).
+        /// </summary>
+        protected virtual string TitleNodeMetadata(IMetaData metadata, INodeGroup nodeGroup)
+        {
+            return metadata.Name + " : " + GetMetadataDescription(metadata.Name, metadata.Value);
+        }
+
         public virtual string GetEnvelopeNodeTitle()
         {
             return "Envelope";

@@ -31,6 +31,7 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using Submission = VELTATIA.TRS.Common.Region.Core.Base.Logic.Submission;
+using ClientRegionDtd = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ClientRegionDtd;
 
 namespace VELTATIA.TRS.eCTD.Main.Logic
 {

@@ -21,6 +21,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using log4net;
+using LogManager = log4net.LogManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,6 +39,7 @@ using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
+using ConfigurationSettings = VELTATIA.TRS.eCTD.Core.Base.Compile.ConfigurationSettings;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

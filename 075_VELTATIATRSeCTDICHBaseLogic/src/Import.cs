@@ -6,8 +6,6 @@ using VELTATIA.TRS.Common.Registry;
 using VELTATIA.TRS.Common.Utility;
 using VELTATIA.TRS.Common.Utility.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Common.Validation.Domain;
-using VELTATIA.TRS.Common.Validation.Logic;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
@@ -28,8 +26,9 @@ using System.Text;
 using System.Xml;
 using Unity;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
+using IAgentApplication = VELTATIA.TRS.eCTD.Agent.Interface.IAgentApplication;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
-using INodeGroup = VELTATIA.TRS.eCTD.Core.Interface.Agents.INodeGroup;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -6,19 +6,16 @@ using System.Collections;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction;
 using System.Collections.Specialized;
-using VELTATIA.TRS.Common.Core.Logic.EctdFiles;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using Unity;
-using VELTATIA.TRS.Common.Region.Core.Package.Interface.Enums;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Win.Interface.APIModels;
 using VELTATIA.TRS.Cache.Extensions;
 using System.Reflection;
 using log4net;
 using System.Threading.Tasks;
-using Sequence = VELTATIA.TRS.DB.WCF.Interface.BusinessParamObject.Sequence;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {

@@ -13,7 +13,6 @@ using VELTATIA.TRS.eCTD.Placeholder.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using System;
 using VELTATIA.TRS.Common.PDF.Interface;
-using VELTATIA.TRS.Common.PDF.Interface.Helper;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using System.IO;
 using VELTATIA.TRS.eCTD.Core.Base;
@@ -40,6 +39,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
     using VELTATIA.TRS.eCTD.Core.Base;
     using VELTATIA.TRS.eCTD.Core.Interface.Xml;
     using log4net;
+    using LogManager = log4net.LogManager;
     using static VELTATIA.TRS.Common.Core.Logic.MetadataVariable;
 
     /// <summary>

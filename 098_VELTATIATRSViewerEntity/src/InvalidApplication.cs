@@ -1,7 +1,5 @@
-using VELTATIA.TRS.Viewer.Entity.Application;
-using VELTATIA.TRS.Viewer.Entity.SchemaManagement;
 
-namespace VELTATIA.TRS.Viewer.Entity
+namespace VELTATIA.TRS.Viewer.Entity.DossierView
 {
     public class InvalidApplication : Dossier
     {

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using VELTATIA.TRS.DB.WCF.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.Common.Security.Interface
 {
     public interface IUser : ISecurityObject
     {
-        VelvovoTrsuser DataModel { get; set; }
+        VelvovoUsergroup DataModel { get; set; }
 
         string Description { get; set; }
 
@@ -36,6 +36,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         bool IsAdmin();
 
+        IPrivileges GetCombinedPrivileges(string section, string name);
+
         IPrivileges GetCombinedPrivileges(string section, string name, long productId);
 
         void RefreshPrivileges(long productId);
@@ -52,7 +54,7 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         DateTime GetCurrentDBTime();
 
-        bool CheckPassword(string password);
+        bool CheckPassword(IEncodeString password);
 
         void ChangePassword(IEncodeString password);
 

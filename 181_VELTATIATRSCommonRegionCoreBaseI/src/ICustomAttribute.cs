@@ -1,17 +1,13 @@
+using VELTATIA.TRS.Common.Data.Interface;
 using System.Collections;
 using System.Data;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
-using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface ICustomAttribute
+    public interface ICustomAttribute : IIdObject
     {
         EctdCustomattribute DataModel { get; set; }
         CollectionBase GetCustomAttributeList(long submissionKey);

@@ -1,19 +1,14 @@
 using System.Collections;
 using System.Data;
-using System.Xml.Serialization;
-using System;
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
-using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface
 {
-    public interface ICustomFilter
+    public interface ICustomFilter : INamedObject
     {
         long UserKey { get; set; }
         long ICHKey { get; set; }

@@ -1,7 +1,5 @@
-using System.Linq;
 using System;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
@@ -12,7 +10,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
     public interface IClientIch
     {
         Func<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
-        Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.IOpen> Open { get; set; }
+        Func<IOpen> Open { get; set; }
         IMetadataVariable MetadataVariable { get; }
         ITemplateNodeId TemplateNodeId { get; }
         bool EnableSelectICH(string ichVersion);

@@ -1,9 +1,8 @@
-using VELTATIA.TRS.Common.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Win.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface
 {
-    public interface IClientIchDtd
+    public interface IClientIchDtd : IClientIch
     {
         string IchDtdVersion { get; }
     }

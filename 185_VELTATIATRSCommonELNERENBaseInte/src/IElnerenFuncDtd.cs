@@ -1,12 +1,11 @@
-using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic.Helper;
-using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Interface
 {
     public interface IElnerenFuncDtd
     {
+        string DefaultSupportedValidValuesXml { get; set; }
+        string DefaultInfoTypeAttributeName { get; set; }
         IEctdTemplate GetElnerenTemplate(string parentTemplateNodeId);
         IElneren CreateElneren(IFolderObject parent);
         bool CanEditElneren { get; }

@@ -20,8 +20,9 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Xml;
-using Unity;
+using XmlDocument = System.Xml.XmlDocument;
 using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
+using Unity;
 
 namespace VELTATIA.TRS.eCTD.Framework.Logic
 {

@@ -5,6 +5,7 @@ using System.Xml;
 using Unity;
 
 using log4net;
+using LogManager = log4net.LogManager;
 
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -244,6 +245,26 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
             {
                 return new IElneren[] { currentElneren };
             }
+        }
+
+        /// <summary>
+        /// The ELNEREN of the study in the submission; null when the submission has none.
+        /// </summary>
+        protected virtual IElneren SelectElneren(string studyId, ISubmissionBase submission)
+        {
+            foreach (ILeafObject leaf in submission.Handle.Leaves)
+            {
+                if (leaf.LeafType != Common.Data.Interface.Enums.LeafType.ElnerenDtd && leaf.LeafType != Common.Data.Interface.Enums.LeafType.MappingDtd)
+                {
+                    continue;
+                }
+                IElneren elneren = CreateElnerenObject().GetElneren(leaf);
+                if (elneren != null && string.Equals(elneren.StudyID?.Trim(), studyId?.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return elneren;
+                }
+            }
+            return null;
         }
 
         /// <summary>

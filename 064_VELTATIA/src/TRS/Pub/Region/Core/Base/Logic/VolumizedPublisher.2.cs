@@ -5,8 +5,6 @@ using VELTATIA.TRS.Common.Configuration.Keys;
 using VELTATIA.TRS.Common.Configuration.Module;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Extensions;
-using VELTATIA.TRS.Common.Core.Logic.Page.Process.EventArgs;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
@@ -17,7 +15,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
-using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Dtos;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -37,6 +34,7 @@ using System.ServiceModel;
 using System.Xml;
 using Unity;
 using Enums = VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
+using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

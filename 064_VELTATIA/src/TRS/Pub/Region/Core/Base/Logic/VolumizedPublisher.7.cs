@@ -15,7 +15,6 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Configuration.Keys;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.RecordEvents;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
@@ -30,7 +29,6 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.IO;
 using VELTATIA.TRS.Job.Interface;
-using VELTATIA.TRS.Job.Interface.WcfContracts;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
@@ -47,6 +45,8 @@ using VELTATIA.TRS.Common.Core.Logic.PubMemberClasses;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.PubMemberClasses;
 using VELTATIA.TRS.Common.Win.IO;
 using log4net;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {
