@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         string Checksum { get; }
         string ApplicationVersion { get; }
         bool HasLocalCopy { get; }
-        void Purge(bool forcibly);
+        void Purge(bool forcibly = false);
         string ChronicleId { get; }
         DmsFile GetFile(DmsFile file, Label[] labels);
         IFile GetFile(Label[] labels);
