@@ -1,4 +1,3 @@
-using System.Data;
 using VELTATIA.TRS.Viewer.AuditTrail.Entity;
 
 namespace VELTATIA.TRS.Viewer.AuditTrail.Service.Contract
@@ -11,9 +10,5 @@ namespace VELTATIA.TRS.Viewer.AuditTrail.Service.Contract
         string GetConfiguration(string action);
 
         AuditTrailReport GetAuditTrailRecordByPaging(AuditTrailReportPagingCondition condition);
-
-        DataTable GetChangeStatusAuditTrail(DataTable auditTrailTable);
-
-        DataTable GetSystemGeneratedAuditTrail(DataTable auditTrailTable);
     }
 }
