@@ -18,22 +18,16 @@ using VELTATIA.TRS.eCTD.Validation.Core.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface.Helper;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects.WCFService;
 using log4net;
-using VELTATIA.TRS.Common.Region.Core.Ich.Package.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Clone;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface.Entity;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface.MultiRegion;
 using System.Reflection;
 using System.Runtime.Caching;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DMS.Domain.Enumeration;
-using VELTATIA.TRS.Job.Logic.QueueRunner;
-using VELTATIA.TRS.Job.Logic.QueueRunner.Base;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Team.Core.Logic.MasterData;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.ICH.Base.Interface.Enum;
 using System.Xml;
 using System.IO;
 using System.Data;
@@ -62,7 +56,6 @@ using VELTATIA.TRS.Common.FirstDoc.Services;
 using System.Xml.Linq;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Dms;
-using VELTATIA.TRS.Common.Region.Core.Base.Interface.Interpretation;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Events;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Activity;
@@ -71,6 +64,7 @@ using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
 using IDirectory = VELTATIA.TRS.eCTD.Core.Interface.Dms.IDirectory;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {
