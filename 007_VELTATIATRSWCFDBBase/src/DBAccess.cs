@@ -114,11 +114,10 @@ namespace VELTATIA.TRS.WCF.DB.Base
         /// </summary>
         protected string CreateDateString(DbProvider provider, DateTime date)
         {
-            string name = provider.ToString().ToUpperInvariant();
             string text = date.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-            if (name.StartsWith("ORA") || name.StartsWith("ORACLE"))
+            if (provider == DbProvider.Oracle)
                 return string.Format("TO_DATE('{0}', 'YYYY-MM-DD HH24:MI:SS')", text);
-            if (name.Contains("POSTGRE") || name.Contains("PGSQL") || name.Contains("NPGSQL"))
+            if (provider == DbProvider.PostgreSQL)
                 return string.Format("TIMESTAMP '{0}'", text);
             return string.Format("CONVERT(datetime, '{0}', 120)", text);
         }

@@ -69,4 +69,23 @@ namespace Backend.Tests.Db
             Assert.Equal("p2", parameters[1].ParameterName);
         }
     }
+
+    public class DateLiteralTests
+    {
+        private class Probe : DBAccess
+        {
+            public override string Name => "PROBE";
+
+            public string Literal(DbProvider provider, DateTime date) => CreateDateString(provider, date);
+        }
+
+        [Theory]
+        [InlineData(DbProvider.PostgreSQL, "TIMESTAMP '2024-03-05 14:07:09'")]
+        [InlineData(DbProvider.Oracle, "TO_DATE('2024-03-05 14:07:09', 'YYYY-MM-DD HH24:MI:SS')")]
+        [InlineData(DbProvider.SqlServer, "CONVERT(datetime, '2024-03-05 14:07:09', 120)")]
+        public void EachProviderGetsItsOwnDateLiteral(DbProvider provider, string expected)
+        {
+            Assert.Equal(expected, new Probe().Literal(provider, new DateTime(2024, 3, 5, 14, 7, 9)));
+        }
+    }
 }
