@@ -35,6 +35,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public override int PageCount => 0;
 
         /// <summary>
+        /// A slip sheet refers to no template or document.
+        /// </summary>
+        public override long ReferenceObjectKey => -1;
+
+        /// <summary>
         /// The sheet colour, kept in the data model (white when none is stored).
         /// </summary>
         public SheetColor SlipSheetColor
