@@ -5,6 +5,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using log4net;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Validation.Region.Core.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Package.Logic
 {

@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Validation.Region.Core.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
 using log4net;
 using System;
