@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     /// Grants, revokes and computes a user's privileges on a submission from ACL rows, group rows
     /// and application rights.
     /// </summary>
-    public class ServerGrantedSubmission : IGrantedSubmission, IGrantedObject, IDisposable
+    public partial class ServerGrantedSubmission : IGrantedSubmission, IGrantedObject, IDisposable
     {
         private IDBAclEntryRepository _dbAclEntryRepository;
         private IPrivileges _privileges;
