@@ -20,6 +20,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         private Hashtable _properties = new Hashtable();
 
+        /// <summary>
+        /// Raised when SetProperty changes a value.
+        /// </summary>
+        public event PropertyEventHandler PropertyChanged;
+
         public ArrayList GetKeys()
         {
             return new ArrayList(_properties.Keys);
@@ -98,7 +103,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public void SetProperty(string key, object val)
         {
+            object oldValue = _properties[key];
+            if (Equals(oldValue, val))
+                return;
+
             _properties[key] = val;
+            PropertyChanged?.Invoke(this, new PropertyEventArgs(this, key, oldValue, val));
         }
 
         /// <summary>
