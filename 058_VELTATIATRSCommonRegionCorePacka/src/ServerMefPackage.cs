@@ -70,6 +70,13 @@ namespace VELTATIA.TRS.Common.Region.Core.Package.Logic
         public VELTATIA.TRS.Pub.Region.Core.Base.Interface.IServerRegionDtd PubRegionDtd { get; set; }
 
         public virtual IProfile Profile { get; set; }
+
+        /// <summary>
+        /// Nothing is registered by default; the regional server packages add their own.
+        /// </summary>
+        public override void FluentUnityRegistration(IUnityContainer container)
+        {
+        }
       
     }
 }
