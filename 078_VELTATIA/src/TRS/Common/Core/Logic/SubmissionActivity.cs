@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     /// <summary>
     /// SubmissionActivity Class
     /// </summary>
-    public class SubmissionActivity : NameObject, ISubmissionActivity
+    public partial class SubmissionActivity : NameObject, ISubmissionActivity
     {
 
         #region Private
