@@ -16,7 +16,7 @@ using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Configuration.Base.eCTD;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
+using ITemplate = VELTATIA.TRS.Common.Core.Interface.ITemplate;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

@@ -313,7 +313,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             get { return BaseCompilerService.Value.CreateDelegateHelperWith2ParamsAppPathLeaf; }
         }
 
-        public Func<IConfigurationSettings, DmsFile, ContentType, IFile> CreateFileWith3Params
+        public Func<VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings, DmsFile, ContentType, IFile> CreateFileWith3Params
         {
             get { return BaseCompilerService.Value.CreateFileWith3Params; }
         }
@@ -566,7 +566,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// </summary>
         private bool IsExtraNodes(IFileSystem node)
         {
-            IFile file = node as File;
+            IFile file = node as Dms.File;
             return (file == null) || (XmlSubmission.Contains(file) == false);
         }
 

@@ -45,7 +45,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         public Func<IDirectoryPath, ILeaf, DelegateHelper> CreateDelegateHelperWith2ParamsAppPathLeaf { get; set; }
 
         [Dependency]
-        public Func<IConfigurationSettings, DmsFile, ContentType, IFile> CreateFileWith3Params { get; set; }
+        public Func<VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings, DmsFile, ContentType, IFile> CreateFileWith3Params { get; set; }
 
         [Dependency]
         public Func<FileRow, VELTATIA.TRS.eCTD.Core.Interface.Model.IFile> CreateModelFile { get; set; }

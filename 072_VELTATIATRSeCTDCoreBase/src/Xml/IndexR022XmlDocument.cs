@@ -31,7 +31,7 @@ using File = System.IO.File;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using TempFile = VELTATIA.TRS.WCF.DMS.Utilities.TempFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 #endregion
 
