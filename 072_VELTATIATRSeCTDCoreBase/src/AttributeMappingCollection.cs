@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     /// </summary>
     public class AttributeMappingCollection : CollectionBase
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         [global::Unity.Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
         [global::Unity.Dependency]

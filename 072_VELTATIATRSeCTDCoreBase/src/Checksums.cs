@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 		/// <summary>
 		///		The logger.
 		/// </summary>
-		private readonly ILog _log = LogManager.GetLogger( typeof(Checksums) );
+		private readonly ILog _log = log4net.LogManager.GetLogger( typeof(Checksums) );
 		/// <summary>
 		///		The checksum infos.
 		/// </summary>

@@ -42,7 +42,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         [global::Unity.Dependency]
         public Func<VELTATIA.TRS.Common.Core.Logic.EctdTemplate> CreateEctdTemplateInstance { get; set; }
 
-        ILog _log = LogManager.GetLogger(typeof(ClientObjectGenerator));
+        ILog _log = log4net.LogManager.GetLogger(typeof(ClientObjectGenerator));
         public virtual VELTATIA.TRS.Common.Core.Interface.ILeafObject GetLeafInfo(long leafId)
         {
             VELTATIA.TRS.Common.Core.Interface.ILeafObject leafObject = null;

@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     {
         #region Members
 
-        private ILog _log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private ILog _log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
         /// Relative to the document element. The first matching leaf's href names the regional
         /// file.

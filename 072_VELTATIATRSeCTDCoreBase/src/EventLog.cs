@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         /// <summary>
         /// Logger used for every message this class writes to the log.
         /// </summary>
-        private readonly ILog _log = LogManager.GetLogger(typeof(EventLog));
+        private readonly ILog _log = log4net.LogManager.GetLogger(typeof(EventLog));
 
         private readonly Job.Interface.IJob _job = null;
         private readonly IConfigurationSettings _settings = null;

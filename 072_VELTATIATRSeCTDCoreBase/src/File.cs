@@ -374,7 +374,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 		/// <summary>
 		///		The logger.
 		/// </summary>
-		private static readonly ILog Log = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
+		private static readonly ILog Log = log4net.LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
 		#endregion
 	}

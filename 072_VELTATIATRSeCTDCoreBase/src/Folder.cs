@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     {
         #region Member fields
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         protected readonly IXmlElement _element = null;
         protected string _name = null;

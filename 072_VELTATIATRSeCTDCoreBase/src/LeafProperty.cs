@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     /// </summary>
     public class LeafProperty : ILeafProperty
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private const string DocumentDescription = "DocumentDescription";
         private const string DocumentDetailTotalChunk = "DocumentDetailTotalChunk";

@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
     public class Mapping : IMapping
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
         /// A new table replaces this one on every LoadAttributeMappings call, and that same table
         /// is returned to the caller.

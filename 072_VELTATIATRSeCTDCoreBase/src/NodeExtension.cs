@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     /// </summary>
     public class NodeExtension : Folder, INodeExtension
     {
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
         /// These are the keys under which values are stored on the leaf property.

@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     {
         #region Fields
 
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         // Lock object
         private object _lockObject = null;

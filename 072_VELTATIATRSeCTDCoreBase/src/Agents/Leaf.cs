@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
         #region Protected Properties & Fields
         protected IFolder _folder = null;
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         protected bool _enabledCached = false;
         protected bool _enabled = true;
         #endregion

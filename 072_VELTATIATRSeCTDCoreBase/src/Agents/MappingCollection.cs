@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 			throw new TemplateMappingNotFoundException(templateNodeId);
 		}
 		#endregion
-		private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
 		public virtual void Dispose()
 		{

@@ -219,7 +219,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 			// nothing is cached, and the next read tries again.
 			get { return _parent ?? (_parent = NodeFactory().Create(_folder.ParentFolder)); }
 		}
-		private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 		#endregion
 	}
 }

@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 {
     public class ServerObjectGenerator : IObjectGenerator
     {
-        private ILog _log = LogManager.GetLogger(typeof(ClientObjectGenerator));
+        private ILog _log = log4net.LogManager.GetLogger(typeof(ClientObjectGenerator));
 
         private IAgentServices _agentServices;
 

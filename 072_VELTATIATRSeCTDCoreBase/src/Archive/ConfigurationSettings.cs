@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive;
 /// </summary>
 public class ConfigurationSettings : VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings, VELTATIA.TRS.eCTD.Core.Interface.Archive.IConfigurationSettings
 {
-    private readonly ILog _log = LogManager.GetLogger(typeof(ConfigurationSettings));
+    private readonly ILog _log = log4net.LogManager.GetLogger(typeof(ConfigurationSettings));
 
     private IDirectory _submissionDirectory = null;
 

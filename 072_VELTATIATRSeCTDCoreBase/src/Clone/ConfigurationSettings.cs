@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
     public class ConfigurationSettings : Base.ConfigurationSettings, IConfigurationSettings
     {
         // Static
-        private static readonly ILog Log=LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log=log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private ISchemas _targetSchemas;
 

@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
     public class BaseCompiler : SubmissionBase, IBaseCompiler
     {
         internal bool _useLocalChecksum;
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
         /// Separates dosage-form values inside filled templates; GetTemplateHolderNode turns it
         /// into spaces or drops it next to quotes.

@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 	/// </summary>
 	public class Directory : FileSystem, IDirectory
 	{
-		private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		#region Properties
 

@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
             }
         }
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private const string DirectoryPathCreateCacheKey = "DirectoryPath - Create: {0} - {1} - {2}";
 
         [InjectionConstructor]

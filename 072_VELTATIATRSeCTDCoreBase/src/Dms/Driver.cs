@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
     public class Driver : IDriver
     {
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         [Dependency]
         public Lazy<IServiceHelper> GetServiceHelper { get; set; }

@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
         public Func<IConfigurationSettings, DmsFolder, IDirectory> CreateDirectoryWith2Params1 { get; set; }
         [Dependency]
         public Func<IDirectory> CreateDirectory { get; set; }
-        private readonly log4net.ILog _log = LogManager.GetLogger(typeof(FileSystem));
+        private readonly log4net.ILog _log = log4net.LogManager.GetLogger(typeof(FileSystem));
 
         protected readonly IConfigurationSettings _settings = null;
         protected IVolume _volume = null;

@@ -100,7 +100,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
         #endregion
 
         #region FileSystemEnumerator
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
         /// Built by the container, which calls GetFileSystemEnumerator after construction to fetch
         /// the children.

@@ -26,7 +26,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
         [Dependency] public Func<string, DocumentType, Label[], IFilePath> CreateFilePathWith3Params { get; set; }
         [Dependency] public Func<string, DocumentType, IFilePath> CreateFilePathWith2Params { get; set; }
         [Dependency] public Func<string, IFilePath> CreateFilePathWith1Params { get; set; }
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         protected readonly string _path = null;
         private string _fullNameWithoutVolume = null;
         private string _volume = null;

@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
         }
         #endregion
         #region Fields
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private readonly IDirectory _baseDirectory = null;
         private readonly string _path = null;

@@ -219,7 +219,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 
         public virtual string Password { get { return _password; } }
 
-        private readonly static ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private readonly static ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
 
         protected virtual bool Login(DmsCredential credential)

@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
     {
         #region Members
 
-        private readonly ILog _log = LogManager.GetLogger(typeof(Action));
+        private readonly ILog _log = log4net.LogManager.GetLogger(typeof(Action));
         private readonly IConfigurationSettings _settings = null;
         private readonly IAction _action = null;
         private readonly Document _document = null;

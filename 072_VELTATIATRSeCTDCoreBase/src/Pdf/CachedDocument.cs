@@ -16,7 +16,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
     /// </summary>
     public class CachedDocument
     {
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         readonly Hashtable _destinations = new Hashtable();
         readonly IFilePath _path = null;

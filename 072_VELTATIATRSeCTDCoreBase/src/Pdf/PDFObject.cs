@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
     {
         public readonly uint Index;
         private string text;
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly object LockedObj = new object();
 
         public Annotation(Page page, VELTATIA.TRS.Common.PDF.Interface.IAnnotation annotation, uint index)

@@ -12,7 +12,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
     /// </summary>
     public class Page : VELTATIA.TRS.eCTD.Core.Interface.Pdf.IPage, IDisposable
     {
-        private readonly ILog log = LogManager.GetLogger(typeof(Page));
+        private readonly ILog log = log4net.LogManager.GetLogger(typeof(Page));
 
         private ArrayList _annotations = null;
 

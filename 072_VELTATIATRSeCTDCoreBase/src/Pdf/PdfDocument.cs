@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
     public class PdfDocument : Interface.Pdf.IPdfDocument
     {
         #region Private Fields
-        private readonly ILog _log = LogManager.GetLogger(typeof(PdfDocument));
+        private readonly ILog _log = log4net.LogManager.GetLogger(typeof(PdfDocument));
         private static readonly object LockedObj = new object();
 
         private Interface.Dms.IFile _file;

@@ -13,7 +13,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.PdfValidation
     /// </summary>
     public class ConfigurationSettings : Base.ConfigurationSettings, VELTATIA.TRS.eCTD.Core.Interface.PdfValidation.IConfigurationSettings
     {
-        private static readonly ILog log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         public ConfigurationSettings()
         {

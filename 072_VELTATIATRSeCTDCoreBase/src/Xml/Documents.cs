@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
     {
         #region Fields
         // Logger
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         // Constructor injection
         private IConfigurationSettings _settings = null;

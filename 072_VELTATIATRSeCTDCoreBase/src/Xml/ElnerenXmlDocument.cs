@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
     /// </summary>
     public class ElnerenXmlDocument : XmlDocument, IElnerenXmlDocument
     {
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
         /// These are set by Unity property injection after construction, so they are still null

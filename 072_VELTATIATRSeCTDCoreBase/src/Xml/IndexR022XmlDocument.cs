@@ -42,7 +42,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         #region Fields
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private IMetaData _metaData;
         private VELTATIA.TRS.eCTD.Core.Interface.Compile.IDocumentProcessor _documentProcessor = null;
 

@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         #region - private -
         /// <summary>Logger</summary>
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         #endregion - private -
 
         /// <summary>Create an instance of this class.</summary>

@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         #endregion
 
         #region Protected Variables
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         [Dependency]
         public Lazy<ILogMessages> GetLogMessages { get; set; }

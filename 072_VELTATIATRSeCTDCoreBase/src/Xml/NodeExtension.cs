@@ -51,7 +51,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 		/// <summary>
 		/// The Logger
 		/// </summary>
-		private readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
 		/// <summary>
 		/// Get the name of node extension metadata name

@@ -482,6 +482,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 		/// <summary>
 		/// The Logger
 		/// </summary>
-		private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 	}
 }

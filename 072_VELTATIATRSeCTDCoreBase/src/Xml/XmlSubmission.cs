@@ -79,7 +79,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             }
         }
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private readonly Regex _regex = new Regex(@"^[/\\]?\d{4}[/\\]((m1[/\\](\w{2}[/\\])?)?util[/\\].+|index\.xml$|index-md5\.txt$)", RegexOptions.IgnoreCase);
 

@@ -51,7 +51,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         private readonly bool RecycleChecksum;
         private readonly bool UseChecksumCache;
 
-        private readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
         /// This is set from a static field, so every CompileService instance shares one container
         /// of submissions, leaves and files.

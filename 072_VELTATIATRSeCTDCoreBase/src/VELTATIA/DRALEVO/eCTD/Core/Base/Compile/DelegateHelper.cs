@@ -425,6 +425,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         }
         public delegate void SetChecksum(string checksum);
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
     }
 }

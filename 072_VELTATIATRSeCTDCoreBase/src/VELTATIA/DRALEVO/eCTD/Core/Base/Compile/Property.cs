@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         #endregion
 
         #region Variables
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         #endregion
     }
 }

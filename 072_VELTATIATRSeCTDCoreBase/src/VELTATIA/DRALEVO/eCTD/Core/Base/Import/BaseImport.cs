@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
     private IObjectGenerator _objectGenerator;
 
 
-    private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+    private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
     protected BaseImport() { }
 
