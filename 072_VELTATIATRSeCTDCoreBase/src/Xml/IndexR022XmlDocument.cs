@@ -32,6 +32,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using TempFile = VELTATIA.TRS.WCF.DMS.Utilities.TempFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 #endregion
 
