@@ -9,10 +9,9 @@ using System.Collections.Generic;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.Import
 {
-    public interface IElneren : VELTATIA.TRS.eCTD.Core.Interface.Import.ILeaf
+    public interface IElneren : VELTATIA.TRS.eCTD.Core.Interface.Import.IElneren
     {
         IElnerenXmlDocument XmlDocument { get; }
-        string InnerTitle { get; }
         string StudyId { get; }
         IEnumerable<IElnerenCategory> Categories { get; }
         IEnumerable<IDocContentElement> DocContents { get; }
