@@ -40,6 +40,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 using ConfigurationSettings = VELTATIA.TRS.eCTD.Core.Base.Compile.ConfigurationSettings;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -13,6 +13,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
     using VELTATIA.TRS.eCTD.ICH.Base.Interface;
     using Unity;
     using global::Unity;
+    using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 
     #endregion
 

@@ -29,6 +29,7 @@ using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IAgentApplication = VELTATIA.TRS.eCTD.Agent.Interface.IAgentApplication;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

@@ -28,6 +28,7 @@ using log4net;
 using Newtonsoft.Json;
 using Unity;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
 {

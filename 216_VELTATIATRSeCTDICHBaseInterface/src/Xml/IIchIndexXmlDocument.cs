@@ -8,6 +8,7 @@ using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface.Xml
 {

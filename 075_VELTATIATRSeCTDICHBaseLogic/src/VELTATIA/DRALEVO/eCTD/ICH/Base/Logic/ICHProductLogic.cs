@@ -11,6 +11,7 @@ using Operation = VELTATIA.TRS.eCTD.ICH.Base.Interface.Enum.Operation;
 using System;
 using System.Xml;
 using Unity;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
