@@ -8,9 +8,5 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
         List<TrsVwrUser> GetUsers(bool includeInactive);
 
         IUserGroup GetUserGroup(long userGroupKey);
-
-        List<TrsVwrGroup> GetGroupsOfUser(long userKey);
-
-        long SaveUserPreference(UserPreference preference);
     }
 }
