@@ -5,7 +5,6 @@ using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Clone;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Logging.Interface;
@@ -25,7 +24,7 @@ using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Clone.ILeaf;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Clone.IApplication;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 {

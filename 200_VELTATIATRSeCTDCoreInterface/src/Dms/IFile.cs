@@ -66,13 +66,14 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Dms
         string Checksum { get; }
         string ApplicationVersion { get; }
         bool HasLocalCopy { get; }
-        void Purge(bool forcibly);
+        void Purge(bool forcibly = false);
         string ChronicleId { get; }
         DmsFile GetFile(DmsFile file, Label[] labels);
         IFile GetFile(Label[] labels);
         string Name { get; }
         IList<DmsAttribute> Attributes { get; }
         IFilePath Path { get; }
+        void InitializeLocalCopy();
         ContentType RenewContentType();
     }
 }

@@ -25,6 +25,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         IEnumerable<IXmlElement> ChildElements { get; }
         IXmlElement ParentElement { get; }
         IXmlElement NextSibling { get; }
+        IXmlElement LastChild { get; }
         IXmlElement ParentFolder { get; }
         bool IsFolder { get; }
         bool IsRegional { get; }
@@ -44,11 +45,12 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Xml
         void SetAttribute(string name, string value);
         bool HasAttribute(string name);
         void RemoveAttribute(string name);
-        XmlAttribute GetAttributeNode(string name);
+        IAttribute GetAttributeNode(string name);
         string GetAttribute(AttributeName name);
         void SetAttribute(AttributeName name, string value);
         bool HasAttribute(AttributeName name);
-        XmlAttribute GetAttributeNode(AttributeName name);
+        IAttribute GetAttributeNode(AttributeName name);
+        void RemoveAttribute(AttributeName name);
         string GetTextValue(string name);
         string[] GetTextValues(string xpath);
         IXmlElement[] GetNoneLeafBackboneElements();
