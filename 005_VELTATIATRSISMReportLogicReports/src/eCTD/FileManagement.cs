@@ -2,7 +2,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.ISM.Report.Interface;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
-using VELTATIA.TRS.ISM.Report.Logic.Models;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;

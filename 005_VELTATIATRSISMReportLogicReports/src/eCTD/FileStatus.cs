@@ -14,7 +14,6 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Unity;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
-using VELTATIA.TRS.ISM.Report.Logic.Helper.eCTD;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
 namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
