@@ -15,7 +15,6 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {

@@ -8,7 +8,6 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
     using System.Reflection;
     using VELTATIA.TRS.Common.Data.Domain;
     using VELTATIA.TRS.Common.Data.Interface;
-    using VELTATIA.TRS.Common.Data.Logic;
     using VELTATIA.TRS.Common.Logging.Timer;
     using VELTATIA.TRS.WCF.DB.Contract;
     using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -1,6 +1,5 @@
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
-    using VELTATIA.TRS.Common.Data.Logic;
     using VELTATIA.TRS.WCF.DB.Contract;
     using VELTATIA.TRS.WCF.DB.Repository.Interface;
     using log4net;

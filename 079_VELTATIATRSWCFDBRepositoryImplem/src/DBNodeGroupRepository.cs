@@ -9,7 +9,6 @@ using System.Reflection;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Data.Domain;
 using System.Data;
-using VELTATIA.TRS.Common.Data.Logic;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
