@@ -28,7 +28,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     /// the shared page counter singleton, so the increments here add to that shared state rather
     /// than to this instance.
     /// </summary>
-    public class PageCounter : IPageCounter
+    public partial class PageCounter : IPageCounter
     {
         protected readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
