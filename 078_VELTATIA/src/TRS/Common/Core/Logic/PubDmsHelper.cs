@@ -26,6 +26,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
+        [Dependency]
+        public Func<IDmsRendition> GetDmsRendition { get; set; }
+
         private IServiceHelper _serviceHelper;
         protected IServiceHelper ServiceHelper
         {
@@ -124,6 +127,21 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
                 return repository.VolumeGetDmsFolder(volume, fullPath) ?? repository.VolumeCreateFolderCascade(volume, fullPath, true, null);
             }
+        }
+
+        /// <summary>
+        /// The database rendition of a file in the DMS (stored with its document and version when
+        /// new), with the page count given when there is one.
+        /// </summary>
+        public IDmsRendition GetDatabaseDmsRenditionFromDms(DmsFile inFile, int pages)
+        {
+            IDmsRendition rendition = GetDmsRendition().GetByDmsFile(inFile, inFile.VersionLabel);
+            if (rendition != null && pages > 0 && rendition.PageCount != pages)
+            {
+                rendition.PageCount = pages;
+                rendition.Save();
+            }
+            return rendition;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ using Unity;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {
-   public class TableNode : PubNode, ITableNode
+   public abstract partial class TableNode : PubNode, ITableNode
    {
       #region Constructor
 
