@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Job.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {
@@ -36,6 +38,26 @@ namespace VELTATIA.TRS.Common.Core.Logic
             pC.ModuleNum = PageCounterSingleton.StaticModuleNumber;
             pC.ModuleVolumeNumber = PageCounterSingleton.ModVolNumStatic;
             return pC;
+        }
+
+        /// <summary>
+        /// Copies the counter's DMS file, in the content type of the document's rendition, to a
+        /// publisher temp file named with the volume's extension for it; empty when the counter has
+        /// no DMS file. The region's counter resolves the file through the user's DMS mapping.
+        /// </summary>
+        protected virtual string GetTempFile(IDocument document)
+        {
+            if (DmsFile == null)
+                return string.Empty;
+
+            string contentType = document.DmsRendition?.ContentType ?? DmsFile.ContentType;
+            using (LogTimerFactory.DMSTimer(Log, "GetTempFile"))
+            using (IDmsMetaRepository dmsMetaRepository = ServiceHelper.GetDmsMetaRepository())
+            {
+                string tempFile = GetPublisherTempFilePath(dmsMetaRepository.VolumeContentType2DosExt(DmsFile.Volume, contentType));
+                dmsMetaRepository.FileGetFileWithContentType(DmsFile, contentType, tempFile);
+                return tempFile;
+            }
         }
     }
 }
