@@ -51,10 +51,5 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return (Left, Top, Right, Bottom).GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return string.Format("{{Left={0}, Top={1}, Right={2}, Bottom={3}}}", Left, Top, Right, Bottom);
-        }
     }
 }
