@@ -5,8 +5,6 @@ using System.Collections;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
-using System.Runtime.Remoting.Contexts;
-using System.Runtime.Remoting.Messaging;
 using VELTATIA.TRS.Common.Core.Interface.EventArgsClasses;
 using VELTATIA.TRS.Common.Core.Interface.BusinessRule;
 using VELTATIA.TRS.Common.Core.Interface.Helper;
