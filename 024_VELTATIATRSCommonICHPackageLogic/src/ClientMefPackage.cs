@@ -18,13 +18,13 @@ namespace VELTATIA.TRS.Common.ICH.Package.Logic
     /// </summary>
     public class ClientMefPackage : global::VELTATIA.TRS.Common.Package.Logic.ClientMefPackage, IClientMefPackage
     {
-        private Configuration configuration = null;
+        private System.Configuration.Configuration configuration = null;
         /// <summary>
         /// Lazily opens the config file that belongs to the concrete package type, not to the host
         /// application. When no file exists, this returns null and checks the disk again on the
         /// next read. Callers must handle null.
         /// </summary>
-        public override Configuration Configuration
+        public override System.Configuration.Configuration Configuration
         {
             get
             {

@@ -23,13 +23,13 @@ namespace VELTATIA.TRS.Common.ICH.Package.Logic
     {
         public IXmlServices XmlServices { get; set; }
 
-        private Configuration configuration = null;
+        private System.Configuration.Configuration configuration = null;
         /// <summary>
         /// Same lazy lookup as the client package. The value is null while no config file exists
         /// next to the package type, and the file is looked for again on each read until one is
         /// found.
         /// </summary>
-        public override Configuration Configuration
+        public override System.Configuration.Configuration Configuration
         {
             get
             {

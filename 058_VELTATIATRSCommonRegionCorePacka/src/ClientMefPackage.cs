@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Package.Logic
 
         public virtual ICloneSettingLogic  CloneSettingLogic { get; set; }
         private System.Configuration.Configuration configuration = null;
-        public override Configuration Configuration
+        public override System.Configuration.Configuration Configuration
         {
             get
             {

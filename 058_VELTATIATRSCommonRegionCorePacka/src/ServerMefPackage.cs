@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Package.Logic
         public virtual IEnumerable<ISpecialFolderDefinition> SpecialFolderDefinitions { get; set; } = new List<ISpecialFolderDefinition>();
 
         private System.Configuration.Configuration configuration = null;
-        public override Configuration Configuration
+        public override System.Configuration.Configuration Configuration
         {
             get
             {

@@ -31,8 +31,8 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Logic
         /// Cached after the first successful open; while the file is missing it stays null, so
         /// every get checks the disk again.
         /// </summary>
-        private Configuration configuration = null;
-        public override Configuration Configuration
+        private System.Configuration.Configuration configuration = null;
+        public override System.Configuration.Configuration Configuration
         {
             get
             {

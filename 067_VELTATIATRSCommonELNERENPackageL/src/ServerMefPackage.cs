@@ -21,8 +21,8 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Logic
         /// Cached only once opened; while the file is absent the check repeats on every get and
         /// null is returned.
         /// </summary>
-        private Configuration configuration = null;
-        public override Configuration Configuration
+        private System.Configuration.Configuration configuration = null;
+        public override System.Configuration.Configuration Configuration
         {
             get
             {
