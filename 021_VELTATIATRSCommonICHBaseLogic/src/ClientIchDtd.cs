@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
+using IClientIchDtd = VELTATIA.TRS.Common.ICH.Base.Interface.IClientIchDtd;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Logic
 {

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     public class FileTag : IFileTag
     {
         [Dependency]
-        public Func<Configuration> GetConfiguration { get; set; }
+        public Func<Common.Configuration.Base.Configuration> GetConfiguration { get; set; }
 
         [Dependency]
         public Lazy<ITrsApplication> TrsApplication { get; set; }

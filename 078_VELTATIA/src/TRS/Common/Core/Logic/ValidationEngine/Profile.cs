@@ -12,6 +12,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
     using Cache;
     using Common.Core.Interface;
     using Common.Core.Interface.ValidationEngine;
+    using ICategory = Common.Core.Interface.ValidationEngine.ICategory;
     using Common.Data.Domain;
     using Common.Data.Logic;
     using Common.Utility.Helper.Extensions;
