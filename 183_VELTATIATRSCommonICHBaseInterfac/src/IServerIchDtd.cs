@@ -1,4 +1,3 @@
-using IQueryable = VELTATIA.TRS.Common.Utility.Helper.IQueryable;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
