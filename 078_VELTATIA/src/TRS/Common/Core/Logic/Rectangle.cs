@@ -1,12 +1,10 @@
 using VELTATIA.TRS.Common.Core.Interface;
 
-namespace VELTATIA.TRS.Common.Core
+namespace VELTATIA.TRS.Common.Core.Logic
 {
     /// <summary>
     /// A rectangle of long coordinates, made from its position and size (or, through FromLTRB, from
-    /// its edges) and not changed afterwards; two are equal when their edges are. It sits in
-    /// Common.Core, seen by the core logic and its Vlm classes, so files that import Common.Core.Logic
-    /// beside System.Drawing keep System.Drawing's Rectangle.
+    /// its edges) and not changed afterwards; two are equal when their edges are.
     /// </summary>
     public class Rectangle : IRectangle
     {
