@@ -11,6 +11,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
+using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using VELTATIA.TRS.Common.Utility.Helper;
 
@@ -756,7 +757,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
         /// Returns null on a validation failure or any exception, and the exception is discarded.
         /// The folder name defaults to the excipient name.
         /// </summary>
-        private IExcipient CreateExcipientMetadata(Excipient metaDataInfo, string productName)
+        private IExcipient CreateExcipientMetadata(Integration.Core.Model.Excipient metaDataInfo, string productName)
         {
             try
             {
