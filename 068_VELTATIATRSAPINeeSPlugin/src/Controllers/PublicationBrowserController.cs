@@ -24,7 +24,6 @@ using log4net.Repository.Hierarchy;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
-using Document = VELTATIA.TRS.Pub.Main.Base.Document;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 {

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Pub.Framework.Interface.Resources;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;
 
