@@ -53,13 +53,14 @@ using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
+using Path = System.IO.Path;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
     public class BaseCompiler : SubmissionBase, IBaseCompiler
     {
         internal bool _useLocalChecksum;
-        private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
         /// Separates dosage-form values inside filled templates; GetTemplateHolderNode turns it
         /// into spaces or drops it next to quotes.
@@ -313,7 +314,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             get { return BaseCompilerService.Value.CreateDelegateHelperWith2ParamsAppPathLeaf; }
         }
 
-        public Func<IConfigurationSettings, DmsFile, ContentType, IFile> CreateFileWith3Params
+        public Func<VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings, DmsFile, ContentType, IFile> CreateFileWith3Params
         {
             get { return BaseCompilerService.Value.CreateFileWith3Params; }
         }
@@ -566,7 +567,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// </summary>
         private bool IsExtraNodes(IFileSystem node)
         {
-            IFile file = node as File;
+            IFile file = node as Dms.File;
             return (file == null) || (XmlSubmission.Contains(file) == false);
         }
 

@@ -31,7 +31,8 @@ using File = System.IO.File;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
 using TempFile = VELTATIA.TRS.WCF.DMS.Utilities.TempFile;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
-using IProperty = VELTATIA.TRS.eCTD.Core.Interface.IProperty;
+using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 #endregion
 
@@ -42,7 +43,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
         #region Fields
 
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        private static readonly ILog Log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private IMetaData _metaData;
         private VELTATIA.TRS.eCTD.Core.Interface.Compile.IDocumentProcessor _documentProcessor = null;
 
