@@ -17,11 +17,13 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Microsoft.AspNetCore.Mvc;
 using System;
+using System.Collections.Specialized;
 using System.Linq;
 using Unity;
 using Unity.Lifetime;
 using Unity.Microsoft.DependencyInjection;
 using VELTATIA.TRS.Cache;
+using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.Unity.Container;
 
@@ -49,6 +51,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             // Registers IMemoryCache for constructor injection in other components.
             services.AddMemoryCache();
             services.AddMvc(options => options.EnableEndpointRouting = false).AddControllersAsServices();
+
+            // The program's settings (the connection string among them) as the classes read them.
+            var settings = new NameValueCollection();
+            foreach (var pair in Configuration.AsEnumerable()) if (pair.Value != null) settings.Add(pair.Key, pair.Value);
+            new AppSetting().Initialize(settings);
 
             // The DB services, repositories and caches the packages' classes resolve, served in process.
             Container.AddNewExtension<DBServiceRegistration>();
