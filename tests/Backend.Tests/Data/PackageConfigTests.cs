@@ -1,12 +1,10 @@
-using System.Diagnostics;
 using Unity;
-using VELTATIA.TRS.Common.Data.Version;
 using VELTATIA.TRS.Common.Package.Logic;
 using Xunit;
 
 namespace Backend.Tests.Data
 {
-    public class PackageAndVersionTests
+    public class PackageConfigTests
     {
         private class TestPackage : ClientMefPackage
         {
@@ -20,16 +18,6 @@ namespace Backend.Tests.Data
             var assembly = typeof(TestPackage).Assembly.Location;
             Assert.Equal(assembly + ".config", TestPackage.ConfigFileOf(typeof(TestPackage)));
             Assert.Equal(System.IO.Path.GetDirectoryName(assembly), new TestPackage().DirectoryPath);
-        }
-
-        [Fact]
-        public void VersionInfoTakesTheFileNameAndVersionsOfTheLibrary()
-        {
-            var file = typeof(TrsVersionInfo).Assembly.Location;
-            var info = new TrsVersionInfo("host", "5000", "API", FileVersionInfo.GetVersionInfo(file));
-            Assert.Equal("Backend.dll", info.FileName);
-            Assert.Equal(FileVersionInfo.GetVersionInfo(file).FileVersion, info.FileVersion);
-            Assert.Equal("host", info.Server);
         }
     }
 }
