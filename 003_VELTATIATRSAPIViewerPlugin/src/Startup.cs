@@ -24,7 +24,10 @@ using Unity.Lifetime;
 using Unity.Microsoft.DependencyInjection;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Utility;
 using VELTATIA.TRS.WCF.DB.Service;
+using VELTATIA.TRS.WCF.DMS.Repository.Package;
 using VELTATIA.TRS.Unity.Container;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin
@@ -60,6 +63,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             // The DB services, repositories and caches the packages' classes resolve, served in process.
             Container.AddNewExtension<DBServiceRegistration>();
             Container.RegisterType<ICacheFactory, CacheFactory>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<ILicenseService, LicenseService>(new ContainerControlledLifetimeManager());
+            // The DMS drivers exported in this program ("File System"), behind the DMS meta repository.
+            Container.RegisterDmsRepositories(new ComposeDriverCollection().Compose(new[] { AppContext.BaseDirectory }, typeof(Startup).Assembly.GetName().Name + ".dll"));
 
             var apiLocator = new APILocator();
             var assemblies = new[] { typeof(Startup).Assembly };

@@ -1,6 +1,9 @@
 using System.Net;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Unity;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using Xunit;
 
@@ -13,6 +16,14 @@ namespace Backend.Tests
         public StartTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory;
+        }
+
+        [Fact]
+        public void TheProgramsContainerServesTheDbAndDmsRepositories()
+        {
+            var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
+            Assert.NotNull(container.Resolve<IDBVolumeRepository>());
+            Assert.NotNull(container.Resolve<IDmsMetaRepository>());
         }
 
         [Fact]
