@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.Common.Logging.Timer
             return new LogTimer(logging, msg, 200, 100, 50, 25, 0);
         }
 
-        public static LogTimer DatabaseRunTimer(ILog logging, string msg)
+        public static LogTimer DatabaseRunTimer(ILog logging, [System.Runtime.CompilerServices.CallerMemberName] string msg = "")
         {
             return new LogTimer(logging, msg, 1000, 500, 250, 100, 0);
         }

@@ -30,7 +30,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		/// <param name="value">A string instance.</param>
 		/// <param name="ignoreWhiteSpace">Ignore the white space when determining whether the string is null or empty.</param>
 		/// <returns>true if the Value parameter is null or empty; otherwise, false.</returns>
-		public static bool IsNullOrEmpty(string value, bool ignoreWhiteSpace)
+		public static bool IsNullOrEmpty(string value, bool ignoreWhiteSpace = false)
 		{
 			if (ignoreWhiteSpace)
 			{
