@@ -7,6 +7,10 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using Xunit;
 
+// The program's settings (AppSetting) are one static collection that the start, the DB and the
+// settings tests all write, so the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Backend.Tests
 {
     public class StartTests : IClassFixture<WebApplicationFactory<Program>>
