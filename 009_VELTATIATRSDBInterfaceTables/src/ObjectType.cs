@@ -58,6 +58,9 @@ namespace VELTATIA.TRS.DB.Interface.Tables
         FolderNode = Folder,
         LeafNode = Leaf,
         tmsPublication = Publication,
-        PUB_EXPLORER = PubExplorer
+        PUB_EXPLORER = PubExplorer,
+        // Rights on the publication tree nodes (category, product, type) and on the publications.
+        pOBJECTGRANTEDPUBLICATIONS = PubExplorer,
+        pOBJECTPUBLISHING = Publication
     }
 }

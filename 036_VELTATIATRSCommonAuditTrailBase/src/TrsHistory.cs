@@ -55,6 +55,22 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
         }
 
         /// <summary>
+        /// The subject type given as a long (callers cast their subject enums to long).
+        /// </summary>
+        public TrsHistory(long subjectId, long subjectType, string resourceId, params string[] resourceArgs)
+            : this(subjectId, (int)subjectType, resourceId, resourceArgs)
+        {
+        }
+
+        /// <summary>
+        /// The user name with the subject type given as a long.
+        /// </summary>
+        public TrsHistory(string userName, long subjectId, long subjectType, string resourceId, params string[] resourceArgs)
+            : this(userName, subjectId, (int)subjectType, resourceId, resourceArgs)
+        {
+        }
+
+        /// <summary>
         /// ZALVOLOR ç° Audit Trail Helper æ©å¶
         /// </summary>
         public TrsHistory(string userName, long subjectId, int subjectType, string resourceId, params string[] resourceArgs)

@@ -635,7 +635,7 @@ namespace VELTATIA.TRS.Common.Security.Base
         {
             // Always false for an object typed UserGroup, because the Type check excludes it. The
             // double negation has no effect.
-            get { return  !!(!IsSystem && DataModel.UserCategory != (int)UserCategories.Local && DataModel.Type != (int)ObjectType.UserGroup && ((DataModel.Status & (long)ObjectStatusCodes.MFARegistered) > 0)); }
+            get { return  !!(!IsSystem && DataModel.UserCategory != (int)VelvovoUsergroup.UserCategories.Local && DataModel.Type != (int)ObjectType.UserGroup && ((DataModel.Status & (long)ObjectStatusCodes.MFARegistered) > 0)); }
         }
 
         #endregion

@@ -9,6 +9,14 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// Selects which ICommonObservers value is read.
         /// </summary>
         LoginService,
-        LoginUser
+        LoginUser,
+        /// <summary>
+        /// Property names read through the property service.
+        /// </summary>
+        DbWCFEndPoint,
+        PdfConverterTuple,
+        DataBase,
+        DatabaseService,
+        UserLogin
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -11,7 +12,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
     /// <summary>
     /// This interface contains information for descriptive meta data file of a submission folder node.
     /// </summary>
-    public interface IMetaData : IIdObject, IUpdatable<IMetaData>, IWCFObject<EctdMetadata>, IEscaped
+    public interface IMetaData : IIdObject, IDisposable, IUpdatable<IMetaData>, IWCFObject<EctdMetadata>, IEscaped
     {
         /// <summary>
         /// Gets or sets the name of the meta data.

@@ -1,5 +1,6 @@
 using System.Collections;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Job.Interface;
@@ -10,7 +11,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
     /// <summary>
     /// Node of the publication tree; children are held in a SortedList keyed for order.
     /// </summary>
-    public interface IPubNode : INode
+    public interface IPubNode : INode, INamedObject, IWCFObject<IpubNode>
     {
         #region properties
         /// <summary>

@@ -1,4 +1,5 @@
 using log4net;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -11,6 +11,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
         Domain,
         LDAP,
         SSO,
-        ContentPublisher
+        ContentPublisher,
+        /// <summary>A user who logs on with the Windows (domain) account.</summary>
+        WindowsAccount = Domain
     }
 }

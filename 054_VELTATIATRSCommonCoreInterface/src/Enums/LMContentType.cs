@@ -21,5 +21,7 @@ namespace VELTATIA.TRS.Common.Core.Interface.Enums
 		/// A modification of a pdf annotation
 		/// </summary>
 		Annotation = 3,
+
+		ContentAnnotation = 4,
 	}
 }

@@ -11,6 +11,18 @@ namespace VELTATIA.TRS.Common.Core.Interface.Enums
 		numberformat,
 		metadata,
 		metadataCategory,
-		unknown
+		unknown,
+		MultiLanguage,
+		UserDefinedMappingPair,
+		PublishTime,
+		// Names the variable definitions and their collection use for the kinds above
+		Identifier = identifier,
+		AttributeIdentifier = attribute,
+		Attribute = attribute,
+		NumberFormat = numberformat,
+		Number = numberformat,
+		Metadata = metadata,
+		MetadataCategory = metadataCategory,
+		MetaData = metadataCategory
 	}
 }

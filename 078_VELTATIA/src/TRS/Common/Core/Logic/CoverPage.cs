@@ -12,7 +12,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     using Data.Interface.Enums;
     using log4net;
     using WCF.DB.Interface;
-    using DB.WCF.Interface;
+    using Data.Interface;
 
     /// <summary>
     /// <see cref="ICoverPage"/> implementation of the ICoverPage interface.

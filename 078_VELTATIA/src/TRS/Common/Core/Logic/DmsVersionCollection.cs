@@ -20,6 +20,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
             return List.Add(value);
         }
 
+        public void Remove(IDmsVersion value)
+        {
+            List.Remove(value);
+        }
+
         /// <summary>
         /// An element of the given name holding each version's element, in order.
         /// </summary>

@@ -51,8 +51,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public IList<KeyValuePair<string, int>> GetMetadadaOptins(string matchValues)
         {
 			IList<KeyValuePair<string, int>> result = new List<KeyValuePair<string, int>>();
-			MatchCollection matchCollection = Regex.Matches(matchValues, MetadataIndexRegex);
-			string[] names = Regex.Split(matchValues, MetadataIndexRegex);
+			MatchCollection matchCollection = System.Text.RegularExpressions.Regex.Matches(matchValues, MetadataIndexRegex);
+			string[] names = System.Text.RegularExpressions.Regex.Split(matchValues, MetadataIndexRegex);
 
 			if (names.Length != matchCollection.Count + 1)
 			{

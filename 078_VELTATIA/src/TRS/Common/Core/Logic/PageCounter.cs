@@ -12,6 +12,8 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
+using Path = System.IO.Path;
+using Directory = System.IO.Directory;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -5,9 +5,6 @@ using System.Collections;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Core.Interface.EventArgsClasses;
-using VELTATIA.TRS.Common.Core.Interface.BusinessRule;
-using VELTATIA.TRS.Common.Core.Interface.Helper;
 using Unity;
 using Unity;
 

@@ -1330,7 +1330,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
         }
 
-        public bool LoginProcedure(DmsVolume dmsVolume, string location)
+        public bool LoginProcedure(DmsVolume dmsVolume, string location = null)
         {
             return LoginProcedure(dmsVolume, location, false);
         }

@@ -1,5 +1,6 @@
 using System.Collections;
 using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using DocumentType = VELTATIA.TRS.WCF.DMS.Domain.DocumentType;
 

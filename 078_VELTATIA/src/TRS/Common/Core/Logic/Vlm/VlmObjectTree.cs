@@ -14,6 +14,7 @@ using log4net;
 using Unity;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.AuditTrail.Base;
+using VELTATIA.TRS.DB.Interface.Tables;
 using VELTATIA.TRS.WCF.DB;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 
