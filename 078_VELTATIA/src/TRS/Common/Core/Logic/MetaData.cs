@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,16 +25,65 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(MetaData));
 
-        public virtual string Name { get; set; }
-        public virtual long Order { get; set; }
+        [InjectionConstructor]
+        public MetaData()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.MetadataKey; }
+            set { DataModel.MetadataKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBEctdMetaDataRepository> GetDBEctdMetaDataRepository { get; set; }
+
+        [Dependency]
+        public Func<IMetaData> CreateMetaDataService { get; set; }
+
+        protected IMetaData CreateMetaData()
+        {
+            return CreateMetaDataService();
+        }
+
+        /// <summary>Metadata variables of the region; set by the region's metadata class.</summary>
+        public virtual Lazy<IMetadataVariable> MetadataVariableObj { get; set; }
+
+        public virtual string Name
+        {
+            get { return DataModel.MetadataName; }
+            set { DataModel.MetadataName = value; }
+        }
+        public virtual long Order
+        {
+            get { return (long)(DataModel.SortOrder ?? 0); }
+            set { DataModel.SortOrder = value; }
+        }
         public virtual INodeGroup NodeGroup { get; set; }
-        public virtual bool IsHidden { get; set; }
-        public virtual string MetaDataFile { get; set; }
-        public virtual string UntrimmedEscapedValue { get; protected set; }
-        public virtual string AttributeName { get; protected set; }
+        public virtual bool IsHidden
+        {
+            get { return (DataModel.IsHidden ?? 0) != 0; }
+            set { DataModel.IsHidden = value ? 1 : 0; }
+        }
+        public virtual string MetaDataFile
+        {
+            get { return DataModel.MetadataFile; }
+            set { DataModel.MetadataFile = value; }
+        }
+        public virtual string UntrimmedEscapedValue
+        {
+            get { return Escape(Value, false); }
+        }
+        public virtual string AttributeName
+        {
+            get { return IsAttribute() ? Name.Substring(Name.IndexOf('@') + 1) : null; }
+        }
         public virtual IMetaData CreateMetaData4Param(INodeGroup nodeGroup, string mdName, string mdValue, long sortOrder)
         {
-            throw new NotImplementedException();
+            IMetaData metaData = CreateMetaData();
+            metaData.SetProperties(nodeGroup, mdName, mdValue, sortOrder);
+            return metaData;
         }
         public virtual CollectionBase GetMetadataCollection(string metaDataName)
         {
@@ -48,27 +99,33 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool IsAttribute()
         {
-            throw new NotImplementedException();
+            return IsAttribute(Name);
         }
         public virtual bool IsAttribute(string value)
         {
-            throw new NotImplementedException();
+            // An attribute of a node is named "element@attribute".
+            return value != null && value.IndexOf('@') > 0;
         }
         public virtual bool ValueEquals(string value, bool ignoreCase)
         {
-            throw new NotImplementedException();
+            return string.Equals(Value, value, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
         }
         public virtual bool ValueEquals(string value)
         {
-            throw new NotImplementedException();
+            return ValueEquals(value, false);
         }
         public virtual bool ValueEquals(IEscaped escaped)
         {
-            throw new NotImplementedException();
+            return escaped != null && ValueEquals(escaped.Value);
         }
         public virtual void SetProperties(INodeGroup nodeGroup, string key, string value, long order)
         {
-            throw new NotImplementedException();
+            NodeGroup = nodeGroup;
+            if (nodeGroup != null)
+                DataModel.NodeGroupKey = nodeGroup.ID;
+            Name = key;
+            Value = value;
+            Order = order;
         }
         public virtual XmlDocument GetMetaDataXmlDocument(string fileName)
         {
@@ -116,7 +173,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string Escape(string value, bool trim)
         {
-            throw new NotImplementedException();
+            if (value == null)
+                return null;
+            return System.Security.SecurityElement.Escape(trim ? value.Trim() : value);
         }
         public virtual string GetLastVersionOfMetaData(string metadataName, string metadataValue, string metadataFile)
         {
@@ -156,30 +215,41 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateWith(IMetaData sibling)
         {
-            throw new NotImplementedException();
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual int InternalGetHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
-        public virtual EctdMetadata DataModel { get; set; }
+        public virtual EctdMetadata DataModel { get; set; } = new EctdMetadata();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBEctdMetaDataRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBEctdMetaDataRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBEctdMetaDataRepository().Delete(ID);
         }
         public virtual EctdMetadata Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            DataModel = ObjectExtension.ConvertToModel<EctdMetadata>(row);
+            return DataModel;
         }
-        public virtual string Value { get; set; }
-        public virtual string EscapedValue { get; protected set; }
+        public virtual string Value
+        {
+            get { return DataModel.MetadataValue; }
+            set { DataModel.MetadataValue = value; }
+        }
+        public virtual string EscapedValue
+        {
+            get { return Escape(Value, true); }
+        }
     }
 }

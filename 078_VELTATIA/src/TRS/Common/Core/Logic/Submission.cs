@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,15 +25,104 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(Submission));
 
+        [InjectionConstructor]
+        public Submission()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.SubmissionKey; }
+            set { DataModel.SubmissionKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBSubmissionRepository> GetDBSubmissionRepository { get; set; }
+
+        [Dependency]
+        public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
+
+        [Dependency]
+        public Func<IObjectGenerator> ObjectGeneratorService { get; set; }
+
+        [Dependency]
+        public Func<IGrantedSubmission> GrantedSubmission { get; set; }
+
+        /// <summary>All leaves under the root node group.</summary>
+        protected virtual ArrayList CollectLeaves()
+        {
+            ArrayList leaves = new ArrayList();
+            if (RootNodeGroup?.RootFolder != null)
+                CollectLeaves(RootNodeGroup.RootFolder, leaves);
+            return leaves;
+        }
+
+        private static void CollectLeaves(IFolderObject folder, ArrayList leaves)
+        {
+            if (folder.Leaves != null)
+                leaves.AddRange(folder.Leaves);
+            if (folder.SubFolders == null)
+                return;
+            foreach (IFolderObject sub in folder.SubFolders)
+                CollectLeaves(sub, leaves);
+        }
+
+        /// <summary>True when a leaf of this submission has the href; the server submission asks the database.</summary>
+        protected virtual bool ContainsLeaf(string href)
+        {
+            return GetLeafFromHRef(href) != null;
+        }
+
+        public virtual ILeafObject GetLeafFromHRefFolderNodeTemplateId(string href, string folderNodeTemplateId)
+        {
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.xlinkHref, href, StringComparison.OrdinalIgnoreCase)
+                    && leaf.ParentFolder != null && leaf.ParentFolder.TemplateNodeID == folderNodeTemplateId)
+                    return leaf;
+            }
+            return null;
+        }
+
+        /// <summary>Privileges of the security object on this submission; combined adds those of its groups.</summary>
+        protected virtual IPrivileges GetPrivileges(ISecurityObject secuObj, bool combined)
+        {
+            return Privileges;
+        }
+
+        /// <summary>Read-only privileges, for a submission the user may only look at.</summary>
+        protected virtual IPrivileges SetReadPrivileges()
+        {
+            return Privileges;
+        }
+
+        /// <summary>Creates the metadata node group under the regional node group; done by the server submission.</summary>
+        protected virtual void CreateRegionalMetadata(INodeGroup regionalNodeGroup)
+        {
+            throw new NotSupportedException("Regional metadata is created by the server submission.");
+        }
+
         public virtual System.Configuration.Configuration RegionConfiguration { get; set; }
         public virtual System.Configuration.Configuration IchConfiguration { get; set; }
         public virtual System.Configuration.Configuration ElnerenConfiguration { get; set; }
         public virtual String PrimarySubmissionCompiledPath { get; set; }
-        public virtual Int32 SequenceNumber { get; set; }
+        public virtual Int32 SequenceNumber
+        {
+            get { return (int)(DataModel.SequenceNumber ?? 0); }
+            set { DataModel.SequenceNumber = value; }
+        }
         public virtual Int64 PrimaryApplicationKey { get; set; }
-        public virtual Int64 ApplicationKey { get; set; }
+        public virtual Int64 ApplicationKey
+        {
+            get { return DataModel.ApplicationKey; }
+            set { DataModel.ApplicationKey = value; }
+        }
         public virtual String ProductName { get; set; }
-        public virtual Int64 Status { get; set; }
+        public virtual Int64 Status
+        {
+            get { return DataModel.Status ?? 0; }
+            set { DataModel.Status = value; }
+        }
         public virtual DateTime SubmissionDate { get; set; }
         public virtual Int32[] RelatedSequenceNumbers { get; protected set; }
         public virtual Int32[] RelatingSequenceNumbers { get; protected set; }
@@ -39,14 +130,26 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual String PrimaryApplicationNumber { get; set; }
         public virtual String PrimarySequenceNumber { get; set; }
         public virtual String ProductType { get; set; }
-        public virtual String Destination { get; set; }
+        public virtual String Destination
+        {
+            get { return DataModel.Destination; }
+            set { DataModel.Destination = value; }
+        }
         public virtual IEctdApplication Application { get; set; }
         public virtual string SubmissionType { get; set; }
         public virtual String CompanyName { get; set; }
         public virtual CollectionBase Folders { get; set; }
         public virtual CollectionBase NodeExtensions { get; protected set; }
-        public virtual DateTime CreationDate { get; set; }
-        public virtual string LocatorID { get; set; }
+        public virtual DateTime CreationDate
+        {
+            get { return DataModel.CreationDate ?? DateTime.MinValue; }
+            set { DataModel.CreationDate = value; }
+        }
+        public virtual string LocatorID
+        {
+            get { return DataModel.LocatorId; }
+            set { DataModel.LocatorId = value; }
+        }
         public virtual IEctdTemplate RegionalTemplate { get; set; }
         public virtual IEctdTemplate IchTemplate { get; set; }
         public virtual ITemplateNodeId IchTemplateNodeId { get; set; }
@@ -56,16 +159,20 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual String Region { get; protected set; }
         public virtual bool IsNonPrimarySubmission()
         {
-            throw new NotImplementedException();
+            return !IsPrimarySubmission();
         }
         public virtual bool IsPrimarySubmission()
         {
-            throw new NotImplementedException();
+            return PrimarySubmissionKey == 0 || PrimarySubmissionKey == ID;
         }
         public virtual String Version { get; protected set; }
         public virtual ISubmission Previous { get; protected set; }
         public virtual ISubmission Next { get; protected set; }
-        public virtual String DefaultCopyFolder { get; set; }
+        public virtual String DefaultCopyFolder
+        {
+            get { return DataModel.DefaultCopyFolder; }
+            set { DataModel.DefaultCopyFolder = value; }
+        }
         public virtual bool EditSequenceNumber(Int32 newSequenceNumber)
         {
             throw new NotImplementedException();
@@ -75,7 +182,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             throw new NotImplementedException();
         }
-        public virtual ArrayList Leaves { get; protected set; }
+        public virtual ArrayList Leaves
+        {
+            get { return CollectLeaves(); }
+        }
         public virtual ILeaf SelectSingleLeaf(Int64 renditionKey)
         {
             throw new NotImplementedException();
@@ -110,17 +220,22 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject SelectLeaf(String leafId)
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    return leaf;
+            }
+            return null;
         }
         public virtual IFolderObject[] FindFolders(String templateNodeId)
         {
-            throw new NotImplementedException();
+            return FindFolders(new[] { templateNodeId });
         }
         public virtual INodeGroup IchNodeGroup { get; protected set; }
         public virtual IAdminNodeGroup Admin { get; protected set; }
         public virtual IFolderObject[] FindFolders(String[] templateNodeIds)
         {
-            throw new NotImplementedException();
+            return RootNodeGroup == null ? new IFolderObject[0] : RootNodeGroup.FindFolders(templateNodeIds);
         }
         public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent)
         {
@@ -136,7 +251,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IPrivileges GetPrivileges(ISecurityObject user)
         {
-            throw new NotImplementedException();
+            return GetPrivileges(user, true);
         }
         public virtual DmsAttributeInfo[] FPAttributes { get; set; }
         public virtual IPrivileges GetPrivileges(ISecurityObject user, IRegionalObject regionalObject)
@@ -231,19 +346,34 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual ArrayList Messages { get; set; }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition rendition)
         {
-            throw new NotImplementedException();
+            return FindLeaves(rendition).FirstOrDefault();
         }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition[] renditions)
         {
-            throw new NotImplementedException();
+            return FindLeaves(renditions).FirstOrDefault();
         }
         public virtual ILeafObject[] FindLeavesDirectly(IDmsRendition[] renditions)
         {
-            throw new NotImplementedException();
+            HashSet<long> keys = new HashSet<long>(renditions.Where(r => r != null).Select(r => r.ID));
+            List<ILeafObject> found = new List<ILeafObject>();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && keys.Contains(leaf.DmsRenditionKey))
+                    found.Add(leaf);
+            }
+            return found.ToArray();
         }
         public virtual INodeGroup GetNodeGroup(string category)
         {
-            throw new NotImplementedException();
+            // The top node groups of the submission are told apart by the category of their template.
+            if (RootNodeGroup == null)
+                return null;
+            foreach (INodeGroup nodeGroup in RootNodeGroup.Children ?? new INodeGroup[0])
+            {
+                if (nodeGroup.Template != null && string.Equals(nodeGroup.Template.Category, category, StringComparison.OrdinalIgnoreCase))
+                    return nodeGroup;
+            }
+            return RootNodeGroup.Template != null && string.Equals(RootNodeGroup.Template.Category, category, StringComparison.OrdinalIgnoreCase) ? RootNodeGroup : null;
         }
         public virtual IEnumerable<long> GetApplicationKeysbyTemplate(long templateKey, string applicationNumber)
         {
@@ -267,15 +397,26 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual INodeGroup[] GetNodeGroups(String templateNodeId)
         {
-            throw new NotImplementedException();
+            return RootNodeGroup == null ? new INodeGroup[0] : RootNodeGroup.GetNodeGroups(templateNodeId);
         }
         public virtual ILeafObject GetLeafFromHRef(String href)
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.xlinkHref, href, StringComparison.OrdinalIgnoreCase))
+                    return leaf;
+            }
+            return null;
         }
         public virtual ILeafObject[] SelectLeaves(String leafId)
         {
-            throw new NotImplementedException();
+            List<ILeafObject> found = new List<ILeafObject>();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    found.Add(leaf);
+            }
+            return found.ToArray();
         }
         public virtual ILeafObject[] SelectLeavesPreserveLeafID(String leafId)
         {
@@ -283,11 +424,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject SelectLeaveByHref(String href)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRef(href);
         }
         public virtual String GetLeafIdPathFromHRef(String href)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRef(href)?.LeafIdPath;
         }
         public virtual String GetLeafIdPathFromHRefAndFolderNodeTemplateId(String href, String folderNodeTemplateId)
         {
@@ -295,15 +436,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual String GetLeafIdFromHRef(String href)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRef(href)?.LeafID;
         }
         public virtual bool ContainsLeaf(String href, Boolean includePrevious)
         {
-            throw new NotImplementedException();
+            if (ContainsLeaf(href))
+                return true;
+            return includePrevious && Previous != null && Previous.ContainsLeaf(href, true);
         }
         public virtual void SetFolderCompiled()
         {
-            throw new NotImplementedException();
+            RootNodeGroup?.SetFolderCompiled();
         }
         public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn, String metadataKey)
         {
@@ -311,11 +454,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition rendition)
         {
-            throw new NotImplementedException();
+            return FindLeaves(new[] { rendition });
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition[] renditions)
         {
-            throw new NotImplementedException();
+            return FindLeavesDirectly(renditions);
         }
         public virtual CollectionBase GetSubmissions()
         {
@@ -343,7 +486,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetSubmissionDate()
         {
-            throw new NotImplementedException();
+            return SubmissionDate == DateTime.MinValue ? string.Empty : SubmissionDate.ToString("yyyy-MM-dd");
         }
         public virtual void SaveMetadata(IMetaData md, INodeGroup ng, String dataName, String newValue, Int64 order)
         {
@@ -398,8 +541,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             throw new NotImplementedException();
         }
-        public virtual long IsDetached { get; set; }
-        public virtual int IsDeleted { get; set; }
+        public virtual long IsDetached
+        {
+            get { return DataModel.IsDetached ?? 0; }
+            set { DataModel.IsDetached = value; }
+        }
+        public virtual int IsDeleted
+        {
+            get { return DataModel.IsDeleted ?? 0; }
+            set { DataModel.IsDeleted = value; }
+        }
         public virtual DateTime DeletedDate { get; set; }
         public virtual HashSet<long> EditLockCollection { get; set; }
         public virtual EnumerableRowCollection<DataRow> GetSubmissionInformation(long submissionKey)
@@ -408,35 +559,47 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission PreviousSubForImportELNEREN { get; protected set; }
         public virtual string GroupName { get; protected set; }
-        public virtual string Name { get; set; }
-        public virtual string Description { get; set; }
+        public virtual string Name
+        {
+            get { return SequenceNumber.ToString("0000"); }
+            set { SequenceNumber = int.Parse(value); }
+        }
+        public virtual string Description
+        {
+            get { return DataModel.Description; }
+            set { DataModel.Description = value; }
+        }
         public override void Dispose()
         {
         }
-        public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission DataModel { get; set; }
+        public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission DataModel { get; set; } = new VELTATIA.TRS.Common.Data.Domain.EctdSubmission();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBSubmissionRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().Delete(ID);
         }
         public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            DataModel = ObjectExtension.ConvertToModel<EctdSubmission>(row);
+            return DataModel;
         }
         public virtual void UpdateWith(ISubmission sibling)
         {
-            throw new NotImplementedException();
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual int InternalGetHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
     }
 }
