@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,9 +25,49 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(FolderObject));
 
+        [InjectionConstructor]
+        public FolderObject()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.FolderNodeKey; }
+            set { DataModel.FolderNodeKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBFolderNodeRepository> GetDBFolderNodeRepository { get; set; }
+
+        private readonly ArrayList _leaves = new ArrayList();
+        private readonly ArrayList _subFolders = new ArrayList();
+        private IFolderObject _parentFolder;
+        private readonly Dictionary<string, string> _attributes = new Dictionary<string, string>();
+
+        [Dependency]
+        public Func<IFolderObject> CreateFolderObjectService { get; set; }
+
+        /// <summary>Hangs the folder under this one.</summary>
+        public virtual void AddSubFolder(IFolderObject folder)
+        {
+            if (folder is FolderObject child)
+                child._parentFolder = this;
+            _subFolders.Add(folder);
+        }
+
+        private static void CollectFolders(IFolderObject folder, string[] templateNodeIds, List<IFolderObject> found)
+        {
+            if (templateNodeIds.Contains(folder.TemplateNodeID))
+                found.Add(folder);
+            if (folder.SubFolders == null)
+                return;
+            foreach (IFolderObject sub in folder.SubFolders)
+                CollectFolders(sub, templateNodeIds, found);
+        }
+
         public virtual IFolderObject CreateFolderObject()
         {
-            throw new NotImplementedException();
+            return CreateFolderObjectService();
         }
         public virtual ILeafObject CreateLeafObject()
         {
@@ -50,65 +92,121 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual bool CustomDraw { get; set; }
         public virtual string AutoRename { get; set; }
         public virtual bool IsZA32RNodeExtensionFolder { get; set; }
-        public virtual string LeafPath { get; set; }
-        public virtual ArrayList Leaves { get; protected set; }
-        public virtual IList SubFolders { get; protected set; }
+        public virtual string LeafPath
+        {
+            get { return DataModel.FolderPath; }
+            set { DataModel.FolderPath = value; }
+        }
+        public virtual ArrayList Leaves
+        {
+            get { return _leaves; }
+        }
+        public virtual IList SubFolders
+        {
+            get { return _subFolders; }
+        }
         public virtual string Title { get; set; }
         public virtual string ExtendedTitle { get; set; }
         public virtual string SectionNumber { get; protected set; }
         public virtual string AutoTitle { get; set; }
-        public virtual long NodeGroupKey { get; set; }
+        public virtual long NodeGroupKey
+        {
+            get { return DataModel.NodeGroupKey; }
+            set { DataModel.NodeGroupKey = value; }
+        }
         public virtual string FullTitle { get; protected set; }
-        public virtual string TemplateNodeID { get; set; }
+        public virtual string TemplateNodeID
+        {
+            get { return DataModel.TemplateNodeId; }
+            set { DataModel.TemplateNodeId = value; }
+        }
         public virtual INodeGroup NodeGroup { get; set; }
-        public virtual ISubmission Submission { get; protected set; }
+        public virtual ISubmission Submission
+        {
+            get { return NodeGroup?.OwnerSubmission; }
+        }
         public virtual Modules Module { get; set; }
-        public virtual IFolderObject ParentFolder { get; protected set; }
+        public virtual IFolderObject ParentFolder
+        {
+            get { return _parentFolder; }
+        }
         public virtual FolderType FolderType { get; set; }
-        public virtual FolderStatus FolderNodeStatus { get; set; }
+        public virtual FolderStatus FolderNodeStatus
+        {
+            get { return (FolderStatus)(DataModel.FolderNodeStatus ?? 0); }
+            set { DataModel.FolderNodeStatus = (long)value; }
+        }
         public virtual string OriginalTitle { get; set; }
         public virtual bool IsPrimaryFolderNode { get; set; }
         public virtual long? PrimaryFolderNodeKey { get; set; }
         public virtual bool EditLocked { get; set; }
         public virtual ArrayList GetLeafNodes()
         {
-            throw new NotImplementedException();
+            return GetLeafNodes(false);
         }
         public virtual ArrayList GetLeafNodes(bool immediateLeafOnly)
         {
-            throw new NotImplementedException();
+            ArrayList leaves = new ArrayList();
+            if (Leaves != null)
+                leaves.AddRange(Leaves);
+            if (!immediateLeafOnly && SubFolders != null)
+            {
+                foreach (IFolderObject sub in SubFolders)
+                    leaves.AddRange(sub.GetLeafNodes(false));
+            }
+            return leaves;
         }
         public virtual void RemoveLeaf(ILeafObject leaf)
         {
-            throw new NotImplementedException();
+            _leaves.Remove(leaf);
         }
         public virtual void SetCompiled()
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in GetLeafNodes(false))
+            {
+                if (leaf.LeafNodeStatus != LeafStatus.Finalized)
+                    leaf.LeafNodeStatus = LeafStatus.Current;
+            }
         }
         public virtual ILeafObject SelectLeaf(string leafId)
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in GetLeafNodes(false))
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    return leaf;
+            }
+            return null;
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition rendition)
         {
-            throw new NotImplementedException();
+            List<ILeafObject> found = new List<ILeafObject>();
+            if (rendition == null)
+                return found.ToArray();
+            foreach (ILeafObject leaf in GetLeafNodes(false))
+            {
+                if (leaf != null && leaf.DmsRenditionKey == rendition.ID)
+                    found.Add(leaf);
+            }
+            return found.ToArray();
         }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition rendition)
         {
-            throw new NotImplementedException();
+            return FindLeaves(rendition).FirstOrDefault();
         }
         public virtual IFolderObject[] FindFolders(string templateNodeId)
         {
-            throw new NotImplementedException();
+            return FindFolders(new[] { templateNodeId });
         }
         public virtual IFolderObject[] FindFolders(string[] templateNodeIds)
         {
-            throw new NotImplementedException();
+            List<IFolderObject> found = new List<IFolderObject>();
+            CollectFolders(this, templateNodeIds, found);
+            return found.ToArray();
         }
         public virtual void SetFinalized()
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in GetLeafNodes(false))
+                leaf.LeafNodeStatus = LeafStatus.Finalized;
         }
         public event EventHandler Updated;
         public event EventHandler ChildFolderUpdated;
@@ -118,7 +216,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void InsertLeaf(ILeafObject leaf)
         {
-            throw new NotImplementedException();
+            leaf.ParentFolder = this;
+            _leaves.Add(leaf);
         }
         public virtual ICollection GetSortedChildren(bool immediateLeafOnly, ISubmission current)
         {
@@ -134,13 +233,37 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IFolderObject[] FindFolders(string templateNodeId, bool forNodeExtensions)
         {
-            throw new NotImplementedException();
+            return FindFolders(new[] { templateNodeId });
         }
         public virtual string AlternateTitle { get; set; }
         public virtual bool SubFolderInitialized { get; set; }
+        /// <summary>
+        /// Takes the folder's properties from the attributes of its template node (visible, can-have-leaf,
+        /// ...); attributes the node does not carry keep their value.
+        /// </summary>
         public virtual void RetsetProperties(XmlNode propertyNode)
         {
-            throw new NotImplementedException();
+            _attributes.Clear();
+            if (propertyNode?.Attributes == null)
+                return;
+            foreach (XmlAttribute attribute in propertyNode.Attributes)
+                _attributes[attribute.Name] = attribute.Value;
+            Visible = GetFlag("visible", Visible);
+            CanHaveLeaf = GetFlag("can-have-leaf", CanHaveLeaf);
+            CanHaveElneren = GetFlag("can-have-elneren", CanHaveElneren);
+            CanHaveNodeExtension = GetFlag("can-have-node-extension", CanHaveNodeExtension);
+            CanHaveCustomFolder = GetFlag("can-have-custom-folder", CanHaveCustomFolder);
+            CanHaveLabel = GetFlag("can-have-label", CanHaveLabel);
+            string autoRename;
+            if (_attributes.TryGetValue("auto-rename", out autoRename))
+                AutoRename = autoRename;
+        }
+
+        private bool GetFlag(string name, bool current)
+        {
+            string value;
+            bool flag;
+            return _attributes.TryGetValue(name, out value) && bool.TryParse(value, out flag) ? flag : current;
         }
         public virtual ArrayList GetLeafNodesOfElnerenFromRootFolder(ILeafObject leaf)
         {
@@ -148,11 +271,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void ClearLeafNodes()
         {
-            throw new NotImplementedException();
+            _leaves.Clear();
         }
         public virtual IFolderObject GetFolderObject(long folderid)
         {
-            throw new NotImplementedException();
+            EctdFoldernode row = GetDBFolderNodeRepository().Find(folderid);
+            if (row == null)
+                return null;
+            IFolderObject folder = CreateFolderObject();
+            folder.DataModel = row;
+            return folder;
         }
         public virtual bool DosageFormEquals(string dosageForm)
         {
@@ -164,15 +292,30 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IFolderObject GetFolderObjectFromNodeGroup(long nodegroupId, string templateNodeId)
         {
-            throw new NotImplementedException();
+            EctdFoldernode row = GetDBFolderNodeRepository().GetFolderNodesByNodeGroupAndTemplateNode(nodegroupId, templateNodeId);
+            if (row == null)
+                return null;
+            IFolderObject folder = CreateFolderObject();
+            folder.DataModel = row;
+            return folder;
         }
         public virtual DataSet GetFolders(long submissionKey)
         {
-            throw new NotImplementedException();
+            return GetDBFolderNodeRepository().GetFolderNodesbySubmission(submissionKey);
         }
         public virtual CollectionBase GetFolderObjects(long submissionKey)
         {
-            throw new NotImplementedException();
+            FolderObjectCollection folders = new FolderObjectCollection();
+            DataSet ds = GetFolders(submissionKey);
+            if (ds == null || ds.Tables.Count == 0)
+                return folders;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                IFolderObject folder = CreateFolderObject();
+                folder.Data2Object(row);
+                folders.Add(folder);
+            }
+            return folders;
         }
         public virtual ArrayList GetLeafNodesInLifeCycleOrder()
         {
@@ -180,7 +323,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool HaveInvisibleChild()
         {
-            throw new NotImplementedException();
+            if (SubFolders == null)
+                return false;
+            foreach (IFolderObject sub in SubFolders)
+            {
+                if (!sub.Visible || sub.HaveInvisibleChild())
+                    return true;
+            }
+            return false;
         }
         public virtual bool KeepOldFileName()
         {
@@ -203,11 +353,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
             throw new NotImplementedException();
         }
         public virtual ISchemaInfo SchemaInfo { get; protected set; }
-        public virtual FolderType Type { get; protected set; }
-        public virtual IFolderNode Parent { get; protected set; }
+        public virtual FolderType Type
+        {
+            get { return FolderType; }
+        }
+        public virtual IFolderNode Parent
+        {
+            get { return ParentFolder; }
+        }
         public virtual bool HasAttribute(string name)
         {
-            throw new NotImplementedException();
+            return _attributes.ContainsKey(name);
         }
         public virtual string Description { get; set; }
         public override void Dispose()
@@ -215,28 +371,32 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateWith(IFolderObject sibling)
         {
-            throw new NotImplementedException();
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual int InternalGetHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
-        public virtual EctdFoldernode DataModel { get; set; }
+        public virtual EctdFoldernode DataModel { get; set; } = new EctdFoldernode();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBFolderNodeRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBFolderNodeRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBFolderNodeRepository().Delete(ID);
         }
         public virtual EctdFoldernode Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            DataModel = ObjectExtension.ConvertToModel<EctdFoldernode>(row);
+            return DataModel;
         }
     }
 }

@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,45 +25,174 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(LeafObject));
 
+        [InjectionConstructor]
+        public LeafObject()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.LeafNodeKey; }
+            set { DataModel.LeafNodeKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
+
+        /// <summary>Longest href a leaf may have.</summary>
+        protected const int MaxHrefLength = 180;
+
+        public LeafObject(LeafType type)
+            : this()
+        {
+            LeafType = type;
+        }
+
+        [Dependency]
+        public Func<ILeafObject> CreateLeafObjectService { get; set; }
+
+        /// <summary>
+        /// Path, relative to a file of another sequence, by which a leaf of this sequence is referred to:
+        /// the leaf in the sequence's index.xml. Regional leaves override it with their regional file.
+        /// </summary>
+        protected virtual string GetLeafPath(Modules module, string region, string subName, string leafId, string href)
+        {
+            return string.Format("../{0}/index.xml#{1}", subName, leafId);
+        }
+
+        private static Operation ParseOperation(string operation)
+        {
+            Operation result;
+            return Enum.TryParse(operation, true, out result) ? result : Operation.New;
+        }
+
+        private ArrayList ToLeafObjects(DataSet ds)
+        {
+            ArrayList leaves = new ArrayList();
+            if (ds == null || ds.Tables.Count == 0)
+                return leaves;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                ILeafObject leaf = CreateLeafObject();
+                leaf.Data2Object(row);
+                leaves.Add(leaf);
+            }
+            return leaves;
+        }
+
         public event EventHandler Updated;
         public virtual IEnumerable Links { get; protected set; }
         public virtual IEnumerable<ILeafHyperLink> HyperLinks { get; protected set; }
-        public virtual long LifeCycleOrigin { get; set; }
-        public virtual string ModifiedFile { get; set; }
+        public virtual long LifeCycleOrigin
+        {
+            get { return DataModel.LifecycleOrigin ?? 0; }
+            set { DataModel.LifecycleOrigin = value; }
+        }
+        public virtual string ModifiedFile
+        {
+            get { return DataModel.ModifiedFile; }
+            set { DataModel.ModifiedFile = value; }
+        }
         public virtual string ModifiedFileID { get; set; }
-        public virtual LeafStatus LeafNodeStatus { get; set; }
+        public virtual LeafStatus LeafNodeStatus
+        {
+            get { return (LeafStatus)(DataModel.LeafNodeStatus ?? 0); }
+            set { DataModel.LeafNodeStatus = (long)value; }
+        }
         public virtual IDmsDocument FileObject { get; protected set; }
         public virtual IDmsRendition DmsRendition { get; set; }
-        public virtual Operation Operation { get; set; }
-        public virtual string Checksum { get; set; }
-        public virtual LeafType LeafType { get; set; }
-        public virtual FileLocator FileLocator { get; set; }
+        public virtual Operation Operation
+        {
+            get { return ParseOperation(DataModel.Operation); }
+            set { DataModel.Operation = value.ToString(); }
+        }
+        public virtual string Checksum
+        {
+            get { return DataModel.Checksum; }
+            set { DataModel.Checksum = value; }
+        }
+        public virtual LeafType LeafType
+        {
+            get { return (LeafType)(DataModel.LeafType ?? 0); }
+            set { DataModel.LeafType = (long)value; }
+        }
+        public virtual FileLocator FileLocator
+        {
+            get { return (FileLocator)(DataModel.FileLocator ?? 0); }
+            set { DataModel.FileLocator = (long)value; }
+        }
         public virtual bool IgnoreUnderscores { get; set; }
         public virtual bool AutoRenameFiles { get; set; }
         public virtual bool HasOpenComments { get; set; }
         public virtual bool HasComments { get; set; }
         public virtual bool IsModifiedFileInPathFormat { get; protected set; }
         public virtual string BindVersion { get; set; }
-        public virtual string xlinkHref { get; set; }
+        public virtual string xlinkHref
+        {
+            get { return DataModel.XlinkHref; }
+            set { DataModel.XlinkHref = value; }
+        }
         public virtual bool IsPrimaryLeaf { get; set; }
         public virtual bool ReplacedByALC { get; set; }
         public virtual ILeafObject ReferenceLeaf { get; protected set; }
         public virtual IFolderObject ParentFolder { get; set; }
-        public virtual long NodeGroupKey { get; set; }
-        public virtual string LeafID { get; set; }
-        public virtual string FileTag { get; set; }
+        public virtual long NodeGroupKey
+        {
+            get { return DataModel.NodeGroupKey ?? 0; }
+            set { DataModel.NodeGroupKey = value; }
+        }
+        public virtual string LeafID
+        {
+            get { return DataModel.LeafId; }
+            set { DataModel.LeafId = value; }
+        }
+        public virtual string FileTag
+        {
+            get { return DataModel.FileTag; }
+            set { DataModel.FileTag = value; }
+        }
         public virtual bool EnableIchNamingCheck { get; set; }
-        public virtual string SiteId { get; set; }
-        public virtual Modules Module { get; protected set; }
-        public virtual double SortOrder { get; set; }
-        public virtual long DmsRenditionKey { get; set; }
+        public virtual string SiteId
+        {
+            get { return DataModel.SiteId; }
+            set { DataModel.SiteId = value; }
+        }
+        public virtual Modules Module
+        {
+            get { return ParentFolder?.Module ?? Modules.None; }
+        }
+        public virtual double SortOrder
+        {
+            get { return DataModel.SortOrder ?? 0; }
+            set { DataModel.SortOrder = value; }
+        }
+        public virtual long DmsRenditionKey
+        {
+            get { return DataModel.DmsRenditionKey ?? 0; }
+            set { DataModel.DmsRenditionKey = value; }
+        }
         public virtual string LeafPrefix { get; protected set; }
-        public virtual long ReferenceLeafNodeKey { get; set; }
-        public virtual string Title { get; set; }
-        public virtual long FolderNodeKey { get; set; }
+        public virtual long ReferenceLeafNodeKey
+        {
+            get { return DataModel.ReferenceLeafNodeKey ?? 0; }
+            set { DataModel.ReferenceLeafNodeKey = value; }
+        }
+        public virtual string Title
+        {
+            get { return DataModel.Title; }
+            set { DataModel.Title = value; }
+        }
+        public virtual long FolderNodeKey
+        {
+            get { return DataModel.FolderNodeKey; }
+            set { DataModel.FolderNodeKey = value; }
+        }
         public virtual ILeafObject ModifiedLeaf { get; protected set; }
         public virtual ILeafObject ModifiedLeafPreserveLeafID { get; protected set; }
-        public virtual string LeafIdPath { get; protected set; }
+        public virtual string LeafIdPath
+        {
+            get { return GetLeafPath(Module, Submission?.Region, Submission?.Name, LeafID, xlinkHref); }
+        }
         public virtual ArrayList ReferencedLeafs { get; protected set; }
         public virtual CollectionBase EctdConfigs { get; set; }
         public virtual string ApplicationVersion { get; set; }
@@ -69,10 +200,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual ISubmission ModifiedSubmission { get; set; }
         public virtual ILeafBookmark[] Bookmarks { get; protected set; }
         public virtual string ModifiedSequence { get; protected set; }
-        public virtual SqlInt64 PropertyKey { get; set; }
+        public virtual SqlInt64 PropertyKey
+        {
+            get { return DataModel.PropertyKey.HasValue ? new SqlInt64(DataModel.PropertyKey.Value) : SqlInt64.Null; }
+            set { DataModel.PropertyKey = value.IsNull ? (long?)null : value.Value; }
+        }
         public virtual string GetOriginalLeafID()
         {
-            throw new NotImplementedException();
+            return LifeCycleOrigin > 0 ? LifeCycleOrigin.ToString() : LeafID;
         }
         public virtual void UpdateDmsRenditionOfReferenceLeafs()
         {
@@ -88,11 +223,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ArrayList GetReferencedLeafs(long leafid)
         {
-            throw new NotImplementedException();
+            return ToLeafObjects(GetDBLeafNodeRepository().GetLeafsbyRefKey(leafid));
         }
         public virtual void PrepareHref(string fileName, bool isByPassNamingConvention = false)
         {
-            throw new NotImplementedException();
+            string folderPath = ParentFolder?.LeafPath;
+            string href = string.IsNullOrEmpty(folderPath) ? fileName : folderPath.TrimEnd('/') + "/" + fileName;
+            xlinkHref = isByPassNamingConvention ? href : GetNewHref(href);
         }
         public virtual void UpdateReferenceLeafName(string contentTitle)
         {
@@ -100,43 +237,61 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool HasDependentLeaf()
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().HasDependentLeaf(Submission?.ApplicationKey ?? 0, DataModel.SubmissionKey ?? 0, ID);
         }
         public virtual string ReplaceInvalidCharacters(string href, string replacement)
         {
-            throw new NotImplementedException();
+            // eCTD file names hold lower-case letters, digits, '-' and '_' ('.' before the extension and '/' between folders).
+            if (string.IsNullOrEmpty(href))
+                return href;
+            System.Text.StringBuilder result = new System.Text.StringBuilder(href.Length);
+            foreach (char c in href)
+            {
+                if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '/')
+                    result.Append(c);
+                else
+                    result.Append(replacement);
+            }
+            return result.ToString();
         }
         public virtual string ReplaceInvalidCharacters(string href)
         {
-            throw new NotImplementedException();
+            return ReplaceInvalidCharacters(href, "-");
         }
         public virtual string GetNewHref(string href)
         {
-            throw new NotImplementedException();
+            return GetNewHref(href, EnableIchNamingCheck);
         }
         public virtual string GetNewHref(string href, bool enableNamingCheck)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(href) || !enableNamingCheck)
+                return href;
+            return ReplaceInvalidCharacters(href.ToLowerInvariant());
         }
         public virtual DataSet GetReferenceLeafNodes(long leafId, long submisionId = 0)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetReferenceLeafNodes(leafId, submisionId);
         }
         public virtual ILeafObject GetLeafObject(long leafid)
         {
-            throw new NotImplementedException();
+            EctdLeafnode row = GetDBLeafNodeRepository().Find(leafid);
+            if (row == null)
+                return null;
+            ILeafObject leaf = CreateLeafObject();
+            leaf.DataModel = row;
+            return leaf;
         }
         public virtual ArrayList GetLeafObjects(long folderId)
         {
-            throw new NotImplementedException();
+            return ToLeafObjects(GetDBLeafNodeRepository().GetLeafNodesbyFolderKey(folderId));
         }
         public virtual ArrayList GetLeafObjects(long submissionKey, LeafStatus[] leafStatus)
         {
-            throw new NotImplementedException();
+            return ToLeafObjects(GetDBLeafNodeRepository().GetLeafsbySubmissionandNodeStatus(submissionKey, leafStatus.Select(s => (long)s)));
         }
         public virtual ArrayList GetLeafObjects(long submissionKey, LeafStatus[] leafStatus, string fileName)
         {
-            throw new NotImplementedException();
+            return ToLeafObjects(GetDBLeafNodeRepository().GetLeafsbySubmissionNodeStatusandHref(submissionKey, leafStatus.Select(s => (long)s), fileName));
         }
         public virtual IDmsRendition GetDmsRenditionWithReference()
         {
@@ -148,16 +303,28 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string DefaultDeletedLeafTitle { get; protected set; }
         public virtual bool AllowPDFVersionChange { get; protected set; }
-        public virtual long LifeCycleOriginValue { get; protected set; }
+        public virtual long LifeCycleOriginValue
+        {
+            get { return DataModel.LifecycleOrigin ?? 0; }
+        }
         public virtual String InfoType { get; protected set; }
         public virtual IComment[] Comments { get; protected set; }
-        public virtual bool CanFireLifeCycleModifiedEvent { get; protected set; }
+        public virtual bool CanFireLifeCycleModifiedEvent
+        {
+            get { return Updated != null; }
+        }
         public virtual bool? HasPdfRendition { get; set; }
         public virtual bool IsCompiled { get; protected set; }
         public virtual bool IsNewVersionAvailable { get; protected set; }
         public virtual bool IsPdfRenditionAvailable { get; protected set; }
-        public virtual bool IsPlaceholder { get; protected set; }
-        public virtual bool IsElneren { get; protected set; }
+        public virtual bool IsPlaceholder
+        {
+            get { return LeafType == LeafType.Placeholder || LeafType == LeafType.PlaceHolder; }
+        }
+        public virtual bool IsElneren
+        {
+            get { return LeafType == LeafType.Elneren || LeafType == LeafType.ELNEREN; }
+        }
         public virtual string LatestVersion { get; set; }
         public virtual void CopyLinksTo(ILeaf targetSourceLeaf, ICopyLinkInfos copyLinkInfos, ITrsLogger logger)
         {
@@ -165,11 +332,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void FireLifeCycleModifiedEvent(ILeafObject leaf)
         {
-            throw new NotImplementedException();
+            if (CanFireLifeCycleModifiedEvent)
+                Updated?.Invoke(leaf, EventArgs.Empty);
         }
         public virtual int GetBaseHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
         public virtual StringCollection GetExistingSourceDocuments(string volume, string initialId, string versionLabel, string contentType, long id, bool application)
         {
@@ -177,11 +345,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetFileNameFromHref(string href)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(href))
+                return href;
+            int slash = href.LastIndexOf('/');
+            return slash < 0 ? href : href.Substring(slash + 1);
         }
         public virtual string GetHRef()
         {
-            throw new NotImplementedException();
+            return xlinkHref;
         }
         public virtual string GetModifiedFile(ILifeCycleFolder parentLCFolder)
         {
@@ -189,28 +360,39 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool IsValidHref(string href)
         {
-            throw new NotImplementedException();
+            return IsValidHref(href, EnableIchNamingCheck);
         }
         public virtual bool IsValidHref(string href, bool enableNamingCheck)
         {
-            throw new NotImplementedException();
+            return IsValidHref(href, MaxHrefLength, enableNamingCheck);
         }
         public virtual bool IsValidHref(string href, int maxLength)
         {
-            throw new NotImplementedException();
+            return IsValidHref(href, maxLength, EnableIchNamingCheck);
         }
         public virtual bool IsValidHref(string href, int maxLength, bool enableNamingCheck)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(href) || href.Length > maxLength)
+                return false;
+            if (!enableNamingCheck)
+                return true;
+            // ICH naming: lower case, and only the characters ReplaceInvalidCharacters keeps.
+            return href == href.ToLowerInvariant() && ReplaceInvalidCharacters(href) == href;
         }
         public virtual bool Parse(string leafId, out long submissionKey, out long leafKey)
         {
-            throw new NotImplementedException();
+            // A leaf id is written "<submission key>-<leaf key>".
+            submissionKey = 0;
+            leafKey = 0;
+            if (string.IsNullOrEmpty(leafId))
+                return false;
+            string[] parts = leafId.Split('-');
+            return parts.Length == 2 && long.TryParse(parts[0], out submissionKey) && long.TryParse(parts[1], out leafKey);
         }
         public virtual IProperty Property { get; set; }
         public virtual ILeafObject CreateLeafObject()
         {
-            throw new NotImplementedException();
+            return CreateLeafObjectService();
         }
         public virtual IFolderObject CreateFolderObject()
         {
@@ -229,8 +411,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             throw new NotImplementedException();
         }
-        public virtual ISubmission Submission { get; protected set; }
-        public virtual string HRef { get; set; }
+        public virtual ISubmission Submission
+        {
+            get { return ParentFolder?.Submission; }
+        }
+        public virtual string HRef
+        {
+            get { return DataModel.XlinkHref; }
+            set { DataModel.XlinkHref = value; }
+        }
         public virtual string GetRelativePath(ILeaf baseLeaf)
         {
             throw new NotImplementedException();
@@ -241,33 +430,40 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeaf ShallowClone()
         {
-            throw new NotImplementedException();
+            return (ILeaf)MemberwiseClone();
         }
-        public virtual INodeContainer NodeContainer { get; protected set; }
-        public virtual EctdLeafnode DataModel { get; set; }
+        public virtual INodeContainer NodeContainer
+        {
+            get { return Submission; }
+        }
+        public virtual EctdLeafnode DataModel { get; set; } = new EctdLeafnode();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBLeafNodeRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBLeafNodeRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBLeafNodeRepository().Delete(ID);
         }
         public virtual EctdLeafnode Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            DataModel = ObjectExtension.ConvertToModel<EctdLeafnode>(row);
+            return DataModel;
         }
         public virtual void UpdateWith(ILeafObject sibling)
         {
-            throw new NotImplementedException();
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual int InternalGetHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
     }
 }
