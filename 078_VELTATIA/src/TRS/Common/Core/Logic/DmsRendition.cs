@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,54 +25,173 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(DmsRendition));
 
-        public virtual System.Data.DataRow DataRow { get; protected set; }
-        public virtual long? DmsVersionKey { get; set; }
-        public virtual string ContentType { get; set; }
-        public virtual bool? IsPrimaryRendition { get; set; }
-        public virtual long? PageCount { get; set; }
-        public virtual string ReferencePath { get; protected set; }
-        public virtual string Name { get; protected set; }
-        public virtual bool IsPdf { get; protected set; }
-        public virtual string Volume { get; protected set; }
-        public virtual string Dms { get; protected set; }
-        public virtual string VersionID { get; protected set; }
-        public virtual string InitialID { get; protected set; }
-        public virtual string VersionLabel { get; protected set; }
-        public virtual string Status { get; set; }
-        public virtual IDmsRendition PdfDmsRendition { get; protected set; }
+        [InjectionConstructor]
+        public DmsRendition()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.DmsRenditionKey; }
+            set { DataModel.DmsRenditionKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBDmsRenditionRepository> GetDBDmsRenditionRepository { get; set; }
+
+        private DataRow _dataRow;
+        private string _fullName;
+
+        [Dependency]
+        public Func<IDmsRendition> GetDmsRenditionService { get; set; }
+
+        [Dependency]
+        public Func<IDmsVersion> GetDmsVersion { get; set; }
+
+        [Dependency]
+        public Func<IDmsDocument> GetDmsDocument { get; set; }
+
+        private IDmsRendition FromModel(VelvovoDmsrendition model)
+        {
+            if (model == null)
+                return null;
+            IDmsRendition rendition = CreateDmsRendition();
+            rendition.DataModel = model;
+            return rendition;
+        }
+
+        public virtual System.Data.DataRow DataRow
+        {
+            get { return _dataRow; }
+        }
+        public virtual long? DmsVersionKey
+        {
+            get { return DataModel.DmsVersionKey; }
+            set { DataModel.DmsVersionKey = value ?? 0; }
+        }
+        public virtual string ContentType
+        {
+            get { return DataModel.ContentType; }
+            set { DataModel.ContentType = value; }
+        }
+        public virtual bool? IsPrimaryRendition
+        {
+            get { return DataModel.IsPrimaryRendition != 0; }
+            set { DataModel.IsPrimaryRendition = value == true ? 1 : 0; }
+        }
+        public virtual long? PageCount
+        {
+            get { return DataModel.PageCount; }
+            set { DataModel.PageCount = value; }
+        }
+        public virtual string ReferencePath
+        {
+            get { return Version?.Document?.ReferencePath; }
+        }
+        public virtual string Name
+        {
+            get { return Version?.Document?.Name; }
+        }
+        public virtual bool IsPdf
+        {
+            get { return string.Equals(ContentType, "pdf", StringComparison.OrdinalIgnoreCase) || string.Equals(ContentType, "application/pdf", StringComparison.OrdinalIgnoreCase); }
+        }
+        public virtual string Volume
+        {
+            get { return Version?.Document?.Volume; }
+        }
+        public virtual string Dms
+        {
+            get { return Version?.Document?.Dms; }
+        }
+        public virtual string VersionID
+        {
+            get { return Version?.VersionId; }
+        }
+        public virtual string InitialID
+        {
+            get { return Version?.Document?.InitialID; }
+        }
+        public virtual string VersionLabel
+        {
+            get { return Version?.VersionLabel; }
+        }
+        public virtual string Status
+        {
+            get { return DataModel.Status; }
+            set { DataModel.Status = value; }
+        }
+        public virtual IDmsRendition PdfDmsRendition
+        {
+            get { return IsPdf ? this : Version?.PdfDmsRendition; }
+        }
         public virtual IDmsVersion Version { get; set; }
-        public virtual string FullName { get; set; }
+        public virtual string FullName
+        {
+            get { return _fullName ?? (Version?.Document == null ? null : Version.Document.FullName + "/" + ContentType); }
+            set { _fullName = value; }
+        }
         public virtual IDmsRendition GetByVersionWithContentType(long dmsVersionKey, string contentType)
         {
-            throw new NotImplementedException();
+            return FromModel(GetDBDmsRenditionRepository().GetDmsRenditionByVersionWithContentType(dmsVersionKey, contentType));
         }
         public virtual CollectionBase GetAllByVersion(long key)
         {
-            throw new NotImplementedException();
+            DmsRenditionCollection renditions = new DmsRenditionCollection();
+            DataSet ds = GetDBDmsRenditionRepository().GetAllDmsRenditionByDmsVersionkey(key);
+            if (ds == null || ds.Tables.Count == 0)
+                return renditions;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                IDmsRendition rendition = CreateDmsRendition();
+                rendition.Data2Object(row);
+                renditions.Add(rendition);
+            }
+            return renditions;
         }
         public virtual IDmsRendition GetByRenditionKey(long dmsRenditionKey)
         {
-            throw new NotImplementedException();
+            return FromModel(GetDBDmsRenditionRepository().Find(dmsRenditionKey));
         }
         public virtual IDmsRendition GetByDmsFile(DmsFile dmsSrc, string versionLabel)
         {
-            throw new NotImplementedException();
+            if (dmsSrc == null)
+                return null;
+            IDmsDocument document = GetDmsDocument().GetDmsDocumentByContent(DmsdriverNames.FileSystem, dmsSrc.Volume?.Name, dmsSrc.InitialID, false);
+            if (document == null)
+                return null;
+            IDmsVersion version = GetDmsVersion().GetByDocumentWithLabel(document.ID, versionLabel ?? dmsSrc.VersionLabel);
+            return version == null ? null : GetByVersionWithContentType(version.ID, dmsSrc.ContentType);
         }
         public virtual IDmsRendition GetByDmsContent(DmsContent dmsContent, string versionLabel)
         {
-            throw new NotImplementedException();
+            if (dmsContent?.DmsFile == null)
+                return null;
+            IDmsDocument document = GetDmsDocument().GetByDmsContent(dmsContent);
+            if (document == null)
+                return null;
+            IDmsVersion version = GetDmsVersion().GetByDocumentWithLabel(document.ID, versionLabel);
+            return version == null ? null : GetByVersionWithContentType(version.ID, dmsContent.ContentType ?? dmsContent.DmsFile.ContentType);
         }
         public virtual IDmsRendition GetByDmsContent(DmsContent dmsContent)
         {
-            throw new NotImplementedException();
+            return GetByDmsContent(dmsContent, dmsContent?.DmsFile?.VersionLabel);
         }
         public virtual XmlElement GetXml(XmlDocument xmlDoc, string elemName)
         {
-            throw new NotImplementedException();
+            XmlElement element = xmlDoc.CreateElement(elemName);
+            element.SetAttribute("id", ID.ToString());
+            element.SetAttribute("contentType", ContentType ?? string.Empty);
+            element.SetAttribute("isPrimary", (IsPrimaryRendition == true).ToString());
+            element.SetAttribute("pageCount", (PageCount ?? 0).ToString());
+            return element;
         }
         public virtual void Save()
         {
-            throw new NotImplementedException();
+            if (ID == 0)
+                InsertDb();
+            else
+                UpdateDb();
         }
         public virtual System.Collections.Generic.IEnumerable<IHyperLink> GetHyperLinks(ISubmission submission, bool includeGeneric)
         {
@@ -82,51 +203,68 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateWith(IDmsRendition sibling)
         {
-            throw new NotImplementedException();
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual IDmsRendition CreateDmsRendition()
         {
-            throw new NotImplementedException();
+            return GetDmsRenditionService();
         }
         public virtual IDmsRendition CreateDmsRendition(IDmsVersion version)
         {
-            throw new NotImplementedException();
+            IDmsRendition rendition = CreateDmsRendition();
+            rendition.Version = version;
+            rendition.DmsVersionKey = version?.ID;
+            return rendition;
         }
         public virtual void InitializeDmsRendition(string contentType, long versionKey, bool isPrimary, int pageCount)
         {
-            throw new NotImplementedException();
+            ContentType = contentType;
+            DmsVersionKey = versionKey;
+            IsPrimaryRendition = isPrimary;
+            PageCount = pageCount;
         }
         public virtual void InitializeInverse()
         {
-            throw new NotImplementedException();
+            if (Version == null && DataModel.DmsVersionKey != 0)
+                Version = GetDmsVersion().GetByVersionKey(DataModel.DmsVersionKey);
         }
         public virtual IDmsRendition ShallowClone()
         {
-            throw new NotImplementedException();
+            return (IDmsRendition)MemberwiseClone();
         }
         public virtual void UpdateStatusByRenditionKey(long dmsRenditionKey, string status)
         {
-            throw new NotImplementedException();
+            VelvovoDmsrendition stored = GetDBDmsRenditionRepository().Find(dmsRenditionKey);
+            if (stored == null)
+                return;
+            stored.Status = status;
+            GetDBDmsRenditionRepository().Update(stored);
+            if (dmsRenditionKey == ID)
+                DataModel.Status = status;
         }
         public override void Dispose()
         {
         }
-        public virtual VelvovoDmsrendition DataModel { get; set; }
+        public virtual VelvovoDmsrendition DataModel { get; set; } = new VelvovoDmsrendition();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBDmsRenditionRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBDmsRenditionRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBDmsRenditionRepository().Delete(ID);
         }
         public virtual VelvovoDmsrendition Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            _dataRow = row;
+            DataModel = ObjectExtension.ConvertToModel<VelvovoDmsrendition>(row);
+            return DataModel;
         }
     }
 }
