@@ -40,6 +40,26 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public Func<IDBSubmissionRepository> GetDBSubmissionRepository { get; set; }
 
         [Dependency]
+        public Func<ISubmission> CreateSubmissionService { get; set; }
+
+        [Dependency]
+        public Func<INodeGroup> CreateNodeGroupService { get; set; }
+
+        private CollectionBase ToSubmissions(DataSet ds)
+        {
+            SubmissionCollection submissions = new SubmissionCollection();
+            if (ds == null || ds.Tables.Count == 0)
+                return submissions;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                ISubmission submission = CreateSubmission();
+                submission.Data2Object(row);
+                submissions.Add(submission);
+            }
+            return submissions;
+        }
+
+        [Dependency]
         public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
 
         [Dependency]
@@ -175,7 +195,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool EditSequenceNumber(Int32 newSequenceNumber)
         {
-            throw new NotImplementedException();
+            if (newSequenceNumber == SequenceNumber)
+                return true;
+            if (!GetDBSubmissionRepository().UpdateSequenceNumber(ID, newSequenceNumber, SequenceNumber))
+                return false;
+            SequenceNumber = newSequenceNumber;
+            return true;
         }
         public virtual IProductName[] ProductNames { get; protected set; }
         public virtual bool IsProduct( bool substance, bool dosageForm, bool dosageStrength, bool product, bool manufacturer)
@@ -188,7 +213,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeaf SelectSingleLeaf(Int64 renditionKey)
         {
-            throw new NotImplementedException();
+            long? leafKey = GetDBSubmissionRepository().SelectSingleLeaf(ID, renditionKey);
+            return leafKey.HasValue ? ObjectGeneratorService().GetLeafInfo(leafKey.Value) : null;
         }
         public virtual INodeGroup RegionalNodeGroup { get; protected set; }
         public virtual INodeGroup RootNodeGroup { get; set; }
@@ -196,15 +222,19 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual String RegionType { get; set; }
         public virtual void GetTemplateInfo(String category, out String type, out String version)
         {
-            throw new NotImplementedException();
+            string name;
+            GetTemplateInfo(category, out type, out version, out name);
         }
         public virtual void GetTemplateInfo(String category, out String type, out String version,out String name)
         {
-            throw new NotImplementedException();
+            IEctdTemplate template = GetNodeGroup(category)?.Template;
+            type = template?.Type;
+            version = template?.Version;
+            name = template?.Name;
         }
         public virtual CollectionBase GetSubmissions(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            return GetSubmissions(app.ID);
         }
         public virtual String RegionVersion { get; set; }
         public virtual String IchVersion { get; set; }
@@ -212,11 +242,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual Int64 PrimarySubmissionKey { get; set; }
         public virtual Int64 GetLeafObjectIdFromLeafId(string leafId)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetLeafKeysBySubmissionAndLeafId(ID, leafId).FirstOrDefault();
         }
         public virtual Int64 GetLeafObjectIdFromLeafIdPreserveLeafID(string leafId)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetLeafKeysBySubmissionAndLeafIdPreserveLeafID(ID, leafId).FirstOrDefault();
         }
         public virtual ILeafObject SelectLeaf(String leafId)
         {
@@ -239,15 +269,25 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent)
         {
-            throw new NotImplementedException();
+            return FindNodeExtensions(parent, false);
         }
         public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent, bool immediateLeafOnly)
         {
-            throw new NotImplementedException();
+            List<IFolderObject> found = new List<IFolderObject>();
+            if (parent?.SubFolders == null)
+                return found.ToArray();
+            foreach (IFolderObject folder in parent.SubFolders)
+            {
+                if (folder.FolderType == FolderType.NodeExtension)
+                    found.Add(folder);
+                if (!immediateLeafOnly)
+                    found.AddRange(FindNodeExtensions(folder, false));
+            }
+            return found.ToArray();
         }
         public virtual void UpdateVLM(Int64 newDocKey, Int64 oldDocKey, Int32 newSeqNumber, Int32 oldSeqNumber)
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().UpdateVLM(newDocKey, oldDocKey, newSeqNumber.ToString("0000"), oldSeqNumber.ToString("0000"));
         }
         public virtual IPrivileges GetPrivileges(ISecurityObject user)
         {
@@ -260,12 +300,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual CollectionBase GetSubmissions(Int64 appID)
         {
-            throw new NotImplementedException();
+            return ToSubmissions(GetDBSubmissionRepository().GetSubmissionByApllicationkey(appID));
         }
         public virtual DmsAttributeInfo[] FDAttributes { get; set; }
         public virtual String GetSubmissionType()
         {
-            throw new NotImplementedException();
+            return SubmissionType;
         }
         public virtual CollectionBase GetReadableSubmissions(IEctdApplication app)
         {
@@ -273,7 +313,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission GetSubmission(Int64 appID, Int32 sequenceNumber)
         {
-            throw new NotImplementedException();
+            foreach (ISubmission submission in GetSubmissions(appID))
+            {
+                if (submission.SequenceNumber == sequenceNumber)
+                    return submission;
+            }
+            return null;
         }
         public virtual ISubmission GetSubmission(string appName, Int32 sequenceNumber)
         {
@@ -281,11 +326,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission CreateSubmission()
         {
-            throw new NotImplementedException();
+            return CreateSubmissionService();
         }
         public virtual INodeGroup CreateNodeGroup()
         {
-            throw new NotImplementedException();
+            return CreateNodeGroupService();
         }
         public virtual ILifeCycleFolder CreateLifeCycleFolderNoParam()
         {
@@ -293,11 +338,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void SetAllLeavesFinal()
         {
-            throw new NotImplementedException();
+            RootNodeGroup?.SetFolderFinalized();
         }
         public virtual bool Exists(string application, Int32 sequence)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().IsSequenceExist(application, sequence);
         }
         public virtual bool IsLabel()
         {
@@ -313,7 +358,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual int GetNumOfSubmission(Int64 appid)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().CountSubmissions(appid);
         }
         public virtual void InheritRegionalMetadata(ISubmission[] inheritingSubmissions)
         {
@@ -333,7 +378,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder)
         {
-            throw new NotImplementedException();
+            if (sequenceNumber != SequenceNumber && !EditSequenceNumber(sequenceNumber))
+                return;
+            DefaultCopyFolder = defaultCopyFolder;
+            UpdateDb();
         }
         public virtual bool ValidateCloneRegionVersion(ISubmission selectedSub)
         {
@@ -377,7 +425,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IEnumerable<long> GetApplicationKeysbyTemplate(long templateKey, string applicationNumber)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().GetApplicationKeysbyTemplateAndApplicationNumber(templateKey, applicationNumber);
         }
         public virtual String[] GetRelatedSequenceNumbers(String templateNodeId)
         {
@@ -420,7 +468,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject[] SelectLeavesPreserveLeafID(String leafId)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetLeafKeysBySubmissionAndLeafIdPreserveLeafID(ID, leafId)
+                .Select(key => ObjectGeneratorService().GetLeafInfo(key)).Where(leaf => leaf != null).ToArray();
         }
         public virtual ILeafObject SelectLeaveByHref(String href)
         {
@@ -432,7 +481,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual String GetLeafIdPathFromHRefAndFolderNodeTemplateId(String href, String folderNodeTemplateId)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRefFolderNodeTemplateId(href, folderNodeTemplateId)?.LeafIdPath;
         }
         public virtual String GetLeafIdFromHRef(String href)
         {
@@ -462,19 +511,24 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual CollectionBase GetSubmissions()
         {
-            throw new NotImplementedException();
+            return ToSubmissions(GetDBSubmissionRepository().GetSubmissions());
         }
         public virtual ISubmission GetSubmission(Int64 submissionid)
         {
-            throw new NotImplementedException();
+            EctdSubmission model = GetDBSubmissionRepository().Find(submissionid);
+            if (model == null)
+                return null;
+            ISubmission submission = CreateSubmission();
+            submission.DataModel = model;
+            return submission;
         }
         public virtual DataSet GetDataSetSubmissions(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().GetSubmissionByApllicationkey(app.ID);
         }
         public virtual void Create()
         {
-            throw new NotImplementedException();
+            InsertDb();
         }
         public virtual void CopyLinksTo(ISubmission targetSubmission, ICopyLinkInfos copyLinkInfos, VELTATIA.TRS.Common.Logging.Interface.ITrsLogger logger)
         {
@@ -490,7 +544,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void SaveMetadata(IMetaData md, INodeGroup ng, String dataName, String newValue, Int64 order)
         {
-            throw new NotImplementedException();
+            if (md == null)
+            {
+                ng.SaveMetadataValue(dataName, newValue, order);
+                return;
+            }
+            md.Value = newValue;
+            md.Order = order;
+            md.UpdateDb();
         }
         public virtual ISubmission GetSubmissionFromPrimaryApplicationNodeGroup(INodeGroup adminPrimaryNodeGroup)
         {
@@ -502,7 +563,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool Exists(string application, Int32 newSeqNum, Int32 oldSeqNum)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().IsSequenceExistWithOldSeqNum(application, newSeqNum, oldSeqNum);
         }
         public virtual bool IsProductNameExists(IProductName newProductName)
         {
@@ -531,11 +592,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual string HashAlgorithmName { get; protected set; }
         public virtual void AttachDetachSubmision(long submissionKey, long isDetached)
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().AttachDetachSubmision(submissionKey, isDetached);
+            if (submissionKey == ID)
+                IsDetached = isDetached;
         }
         public virtual void RetoreDb(long submissionKey)
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().ResoreSubmission(submissionKey);
+            if (submissionKey == ID)
+                IsDeleted = 0;
         }
         public virtual string SubtanceTemplate()
         {
@@ -555,7 +620,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual HashSet<long> EditLockCollection { get; set; }
         public virtual EnumerableRowCollection<DataRow> GetSubmissionInformation(long submissionKey)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().GetSubmissionInformation(submissionKey).AsEnumerable();
         }
         public virtual ISubmission PreviousSubForImportELNEREN { get; protected set; }
         public virtual string GroupName { get; protected set; }
