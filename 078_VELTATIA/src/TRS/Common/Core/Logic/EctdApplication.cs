@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,6 +25,60 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(EctdApplication));
 
+        [InjectionConstructor]
+        public EctdApplication()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.ApplicationKey; }
+            set { DataModel.ApplicationKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
+
+        private CollectionBase _submissions;
+
+        public EctdApplication(string name, string description)
+            : this()
+        {
+            Name = name;
+            Description = description;
+        }
+
+        [Dependency]
+        public Func<IEctdApplication> CreateApplicationService { get; set; }
+
+        [Dependency]
+        public Func<ISubmission> CreateSubmissionService { get; set; }
+
+        [Dependency]
+        public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
+
+        protected IEctdApplication CreateApplication()
+        {
+            return CreateApplicationService();
+        }
+
+        protected ISubmission CreateSubmission()
+        {
+            return CreateSubmissionService();
+        }
+
+        private static IEnumerable<IFolderObject> Flatten(IFolderObject folder)
+        {
+            yield return folder;
+            if (folder.SubFolders == null)
+                yield break;
+            foreach (IFolderObject sub in folder.SubFolders)
+            {
+                foreach (IFolderObject inner in Flatten(sub))
+                    yield return inner;
+            }
+        }
+
         public virtual DataTable AllLeafs { get; set; }
         public virtual Hashtable Leafs { get; protected set; }
         public virtual IPrivileges Privileges { get; set; }
@@ -31,15 +87,25 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual DataTable ProcessList { get; set; }
         public virtual bool IsOpen()
         {
-            throw new NotImplementedException();
+            return _submissions != null;
         }
         public virtual ISubmission GetSubmission(int sequence)
         {
-            throw new NotImplementedException();
+            foreach (ISubmission submission in Submissions)
+            {
+                if (submission.SequenceNumber == sequence)
+                    return submission;
+            }
+            return null;
         }
         public virtual ISubmission GetSubmissionBySubmissionKey(long submissionKey)
         {
-            throw new NotImplementedException();
+            foreach (ISubmission submission in Submissions)
+            {
+                if (submission.ID == submissionKey)
+                    return submission;
+            }
+            return null;
         }
         public virtual ILifeCycleFolder GetRootLifeCycle()
         {
@@ -55,63 +121,120 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IEctdApplication Create()
         {
-            throw new NotImplementedException();
+            InsertDb();
+            return this;
         }
         public virtual IEctdApplication Open(long appid, bool openedFromPrimaryApplication = false)
         {
-            throw new NotImplementedException();
+            return Open(appid, null, openedFromPrimaryApplication);
         }
         public virtual IEctdApplication Open(long appid, long[] submissionList, bool openedFromPrimaryApplication = false, bool isIncludeDeleted = false)
         {
-            throw new NotImplementedException();
+            Data.Domain.EctdApplication model = GetDBApplicationRepository().Find(appid);
+            if (model == null)
+                return null;
+            DataModel = model;
+            CollectionBase submissions = GetSubmissionsbyKey(appid);
+            SubmissionCollection opened = new SubmissionCollection();
+            foreach (ISubmission submission in submissions)
+            {
+                if (submissionList != null && !submissionList.Contains(submission.ID))
+                    continue;
+                if (!isIncludeDeleted && submission.IsDeleted != 0)
+                    continue;
+                submission.Application = this;
+                opened.Add(submission);
+            }
+            _submissions = opened;
+            return this;
         }
         public virtual IEctdApplication Open(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            return app == null ? null : Open(app.ID);
         }
         public virtual CollectionBase GetApplications()
         {
-            throw new NotImplementedException();
+            EctdApplicationCollection applications = new EctdApplicationCollection();
+            DataSet ds = GetDBApplicationRepository().GetAllApplications();
+            if (ds == null || ds.Tables.Count == 0)
+                return applications;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                IEctdApplication app = CreateApplication();
+                app.Data2Object(row);
+                applications.Add(app);
+            }
+            return applications;
         }
         public virtual IEctdApplication GetApplication(long appid)
         {
-            throw new NotImplementedException();
+            Data.Domain.EctdApplication model = GetDBApplicationRepository().Find(appid);
+            if (model == null)
+                return null;
+            IEctdApplication app = CreateApplication();
+            app.DataModel = model;
+            return app;
         }
         public virtual IEctdApplication GetApplication(string applicationName)
         {
-            throw new NotImplementedException();
+            foreach (IEctdApplication app in GetApplications())
+            {
+                if (string.Equals(app.Name, applicationName, StringComparison.OrdinalIgnoreCase))
+                    return app;
+            }
+            return null;
         }
         public virtual List<IEctdApplication> GetApplication(List<string> array)
         {
-            throw new NotImplementedException();
+            List<IEctdApplication> applications = new List<IEctdApplication>();
+            foreach (Data.Domain.EctdApplication model in GetDBApplicationRepository().GetEctdApplicationObjectList(array) ?? new List<Data.Domain.EctdApplication>())
+            {
+                IEctdApplication app = CreateApplication();
+                app.DataModel = model;
+                applications.Add(app);
+            }
+            return applications;
         }
         public virtual bool IsNewSequenceValid(string appName, Func<CollectionBase, bool> predicate)
         {
-            throw new NotImplementedException();
+            return predicate(GetSubmisisons(appName));
         }
         public virtual bool Exists(string applicationName)
         {
-            throw new NotImplementedException();
+            return GetDBApplicationRepository().IsApplicationExist(applicationName);
         }
         public virtual IEctdApplication Open(string applicationName)
         {
-            throw new NotImplementedException();
+            IEctdApplication app = GetApplication(applicationName);
+            return app == null ? null : Open(app.ID);
         }
         public virtual CollectionBase GetSubmisisons(string applicationName)
         {
-            throw new NotImplementedException();
+            IEctdApplication app = GetApplication(applicationName);
+            return app == null ? new SubmissionCollection() : GetSubmissionsbyKey(app.ID);
         }
         public virtual CollectionBase GetSubmissionsbyKey(long applicationKey)
         {
-            throw new NotImplementedException();
+            return CreateSubmission().GetSubmissions(applicationKey);
         }
         public virtual IFolderObject GetFolderObject(ISubmission sub, long folderNodeKey)
         {
-            throw new NotImplementedException();
+            foreach (IFolderObject folder in sub?.RootNodeGroup?.RootFolder == null ? new IFolderObject[0] : Flatten(sub.RootNodeGroup.RootFolder))
+            {
+                if (folder.ID == folderNodeKey)
+                    return folder;
+            }
+            return null;
         }
         public virtual IFolderObject GetFolderObject(IEctdApplication application, long folderNodeKey)
         {
-            throw new NotImplementedException();
+            foreach (ISubmission sub in application.Submissions)
+            {
+                IFolderObject folder = GetFolderObject(sub, folderNodeKey);
+                if (folder != null)
+                    return folder;
+            }
+            return null;
         }
         public virtual IPrivileges GetPrivileges(IUser user)
         {
@@ -135,7 +258,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn)
         {
-            throw new NotImplementedException();
+            return GetDBApplicationRepository().GetEctdApplicationTree(bAllColumn);
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn, bool includeDeletedApp)
         {
@@ -159,15 +282,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual int GetLeafNodeStatus(long leafNodeKey)
         {
-            throw new NotImplementedException();
+            return (int)(GetDBLeafNodeRepository().GetLeafNodeStatus(leafNodeKey) ?? 0);
         }
         public virtual bool IsSequenceExist(string applicationName, int sequence)
         {
-            throw new NotImplementedException();
+            return CreateSubmission().Exists(applicationName, sequence);
         }
         public virtual bool IsSequenceExist(string applicationName, int newSequenceNumber, int oldSequenceNumber)
         {
-            throw new NotImplementedException();
+            return CreateSubmission().Exists(applicationName, newSequenceNumber, oldSequenceNumber);
         }
         public virtual bool HasPrivilege(long applicationKey, long submissionKey, AccessPrivileges privCode)
         {
@@ -175,11 +298,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool Exists(string application, int sequence)
         {
-            throw new NotImplementedException();
+            return IsSequenceExist(application, sequence);
         }
         public virtual string GetStringSubbmissionID()
         {
-            throw new NotImplementedException();
+            return string.Join(",", Submissions.Cast<ISubmission>().Select(s => s.ID.ToString()));
         }
         public virtual void SetFilterDetach(bool isFilterDetach)
         {
@@ -194,17 +317,26 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateWith(IEctdApplication sibling)
         {
-            throw new NotImplementedException();
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual int InternalGetHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
         public virtual void UpdateApplicationInfo(string name, string description)
         {
-            throw new NotImplementedException();
+            Name = name;
+            Description = description;
+            UpdateDb();
         }
-        public virtual System.Collections.CollectionBase Submissions { get; set; }
+        public virtual System.Collections.CollectionBase Submissions
+        {
+            get { return _submissions ?? (_submissions = GetSubmissionsbyKey(ID)); }
+            set { _submissions = value; }
+        }
         public virtual ILeafObject GetModifiedLeaf(ILeafObject leaf, bool isPreserveLeafID = true)
         {
             throw new NotImplementedException();
@@ -215,30 +347,39 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject GetLeaf(long leafNodeKey, ILeafObject refLeaf)
         {
-            throw new NotImplementedException();
+            return refLeaf.GetLeafObject(leafNodeKey);
         }
         public virtual IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves, ILeafObject refLeaf)
         {
-            throw new NotImplementedException();
+            return leaves.Keys.Select(key => refLeaf.GetLeafObject(key)).Where(leaf => leaf != null).ToList();
         }
-        public virtual string Name { get; set; }
-        public virtual string Description { get; set; }
-        public virtual Data.Domain.EctdApplication DataModel { get; set; }
+        public virtual string Name
+        {
+            get { return DataModel.ApplicationName; }
+            set { DataModel.ApplicationName = value; }
+        }
+        public virtual string Description
+        {
+            get { return DataModel.Description; }
+            set { DataModel.Description = value; }
+        }
+        public virtual Data.Domain.EctdApplication DataModel { get; set; } = new Data.Domain.EctdApplication();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBApplicationRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBApplicationRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBApplicationRepository().Delete(ID);
         }
         public virtual Data.Domain.EctdApplication Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            DataModel = ObjectExtension.ConvertToModel<Data.Domain.EctdApplication>(row);
+            return DataModel;
         }
     }
 }
