@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using log4net;
-using IQueryable = VELTATIA.TRS.Common.Utility.Helper.IQueryable;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Logic
 {

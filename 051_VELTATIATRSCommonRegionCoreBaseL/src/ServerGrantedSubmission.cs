@@ -15,7 +15,6 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
     using Data.Interface;
     using Data.Domain;
     using WCF.DB.Repository.Interface;
-    using DB.WCF.Interface;
     using TRS.Common.Security.Base;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Region.Core.Base.Interface;

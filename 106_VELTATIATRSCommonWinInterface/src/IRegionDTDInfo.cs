@@ -12,6 +12,10 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string DTDSchemaChecksum { get; }
 
+        string DTDSchemaVersion { get; }
+
+        int GuidanceNumber { get; }
+
         bool DefaultDTDRegion { get; }
 
         bool IsOutdatedDTD { get; }

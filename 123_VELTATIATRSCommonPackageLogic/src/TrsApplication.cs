@@ -4,10 +4,9 @@ using System.Linq;
 using System.Reflection;
 using log4net;
 using Unity;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
-using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Win.Interface;
+using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 
 namespace VELTATIA.TRS.Common.Package.Logic
 {

@@ -5,7 +5,6 @@ using System.Data;
 using System;
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;

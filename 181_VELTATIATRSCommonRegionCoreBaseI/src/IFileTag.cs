@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Interface

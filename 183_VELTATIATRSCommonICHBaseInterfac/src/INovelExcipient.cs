@@ -21,5 +21,6 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface
         bool IsNovelExcipientExists(INovelExcipient newNovelExcipient, INodeGroup ichNodeGroup);
         void CreateExcipient(Hashtable product, string[] excipients, INodeGroup ng32p);
         string GetNovelExcipientFolderName(string novel, INodeGroup ichNodeGroup);
+        INovelExcipient CreateNovelExcipient(MetaDataGroupAckInfo metaDataInfo, ISubmission submission);
     }
 }

@@ -4,7 +4,6 @@ using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Data.Interface;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Integration.Core.Mapping;
 
 namespace VELTATIA.TRS.Common.Integration.Interface
 {

@@ -1,5 +1,4 @@
 using System.Xml;
-using VELTATIA.TRS.Common.Integration.Core.Mapping;
 using VELTATIA.TRS.Common.Integration.Interface.Enum;
 using VELTATIA.TRS.Common.Utility.Helper;
 
