@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 
-using TRSOBJ;
 using Unity;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
