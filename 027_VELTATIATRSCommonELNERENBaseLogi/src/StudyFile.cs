@@ -8,6 +8,7 @@ using Unity;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Globalization;
 using VELTATIA.TRS.Common.Win.IO;
+using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
 
 namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 {

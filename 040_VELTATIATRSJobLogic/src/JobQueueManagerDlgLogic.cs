@@ -280,7 +280,7 @@ namespace VELTATIA.TRS.Job.Logic
 
             // Fire and forget: the audit task is not awaited, so a failed audit does not stop the
             // update.
-            _ = ServiceHelper.Value.AuditTrailService.AuditAsync(new TrsHistory(
+            ServiceHelper.Value.AuditTrailService.AuditAsync(new TrsHistory(
                 job.UserName,
                 job.ID,
                 JobAuditTarget,
@@ -317,7 +317,7 @@ namespace VELTATIA.TRS.Job.Logic
             string jobType = Enum.GetName(typeof(JobQueueType), job.JobType);
 
             // Audited with the new job's ID, not the ID of the job being requeued.
-            _ = ServiceHelper.Value.AuditTrailService.AuditAsync(new TrsHistory(
+            ServiceHelper.Value.AuditTrailService.AuditAsync(new TrsHistory(
                 job.UserName,
                 job.ID,
                 JobAuditTarget,
@@ -393,7 +393,7 @@ namespace VELTATIA.TRS.Job.Logic
 
             string jobType = Enum.GetName(typeof(JobQueueType), job.JobType);
 
-            _ = ServiceHelper.Value.AuditTrailService.AuditAsync(new TrsHistory(
+            ServiceHelper.Value.AuditTrailService.AuditAsync(new TrsHistory(
                 job.UserName,
                 jobId,
                 JobAuditTarget,

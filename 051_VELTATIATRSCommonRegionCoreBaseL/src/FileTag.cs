@@ -8,6 +8,8 @@ using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
+using IServerMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IServerMefPackage;
+using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
 using Unity;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic

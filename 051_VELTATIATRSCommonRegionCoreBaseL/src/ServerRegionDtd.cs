@@ -24,5 +24,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// The DTD version.
         /// </value>
         public string DTDSchemaVersion => RegionDTDVersion;
+
+        public abstract string RegionDTDVersion { get; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
+using File = System.IO.File;
 using System.Reflection;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands;

@@ -306,7 +306,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 
 			// An existing key with this name makes the add fail with "Duplicated" rather than
 			// silently succeed.
-			IRegistryKey subKey = machineKey.OpenSubKey(machineName, writable: false);
+			IRegistryKey subKey = machineKey.OpenSubKey(machineName, false);
 			if (subKey == null)
 			{
 				machineKey.CreateSubKey(machineName);
@@ -345,7 +345,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 
             var machineKey = Registry.System.CreateSubKey("Clustering Machines");
 
-            IRegistryKey subKey = machineKey.OpenSubKey(machineName, writable: false);
+            IRegistryKey subKey = machineKey.OpenSubKey(machineName, false);
             if (subKey == null)
             {
                 machineKey.CreateSubKey(machineName);

@@ -25,18 +25,18 @@ namespace VELTATIA.TRS.Common.Integration.Core.Model
         /// Each required name counts as missing until a non-blank entry with that MappingName is
         /// found.
         /// </summary>
-        public bool Validate(List<string> requiredMetadataNames, List<string> optionalMetadataNames, string invalidMetaDataErrorMessage)
+        public bool Validate(List<string> requiredRules, List<string> optionalRules, string invalidMetaDataErrorMsg)
         {
             // Copies the list so that removing found names leaves the caller's list untouched.
-            var missingMetadata = new List<string>(requiredMetadataNames);
+            var missingMetadata = new List<string>(requiredRules);
 
             // With no metadata at all, every required name is reported missing and no entry is
             // marked.
             var isContainsRequiredMetaData = MetaData != null && MetaData.Count > 0;
             if (isContainsRequiredMetaData)
             {
-                ValidateRequiredMetadata(requiredMetadataNames, missingMetadata, invalidMetaDataErrorMessage);
-                ValidateOptionalMetadata(optionalMetadataNames, invalidMetaDataErrorMessage);
+                ValidateRequiredMetadata(requiredRules, missingMetadata, invalidMetaDataErrorMsg);
+                ValidateOptionalMetadata(optionalRules, invalidMetaDataErrorMsg);
             }
             var isValid = missingMetadata.Count == 0;
 
