@@ -395,7 +395,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// </summary>
         public INodeGroup GetNodeGroup(string category)
         {
-            foreach (var nodeGroup in this.RootNodeGroup.NodeGroups)
+            foreach (INodeGroup nodeGroup in this.RootNodeGroup.NodeGroups)
             {
                 if (nodeGroup.Template.Category == category)
                     return nodeGroup;

@@ -61,6 +61,12 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Logic
         [Dependency]
         public ISchemaService SchemaServices { get; set; }
 
+        /// <summary>
+        /// The schema configuration file of the package's ELNEREN DTD; null when the DTD does not
+        /// read one.
+        /// </summary>
+        public string SchemaPath => (EctdElnerenDtd as VELTATIA.TRS.eCTD.ELNEREN.Base.Interface.IServerElneren)?.SchemaConfigurationPath;
+
         public override void FluentUnityRegistration(IUnityContainer container)
         {
         }

@@ -11,5 +11,6 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
         IXmlServices XmlServices { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
         IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
+        string SchemaPath { get; }
     }
 }
