@@ -164,7 +164,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
         try
         {
           // The key is formatted into the SQL text, so FindDelegate binds no parameter.
-          string sql = $@"Select * From VelvovoMetadataname Where MetadataNameKey = {param}";
+          string sql = $@"Select * From Velvovo_MetadataName Where MetadataNameKey = {param}";
           return TrsGenericConnectCommand<VelvovoMetadataname>("Find", CommandType.Text, sql, FindDelegate);
         }
         catch (Exception ex)

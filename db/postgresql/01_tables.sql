@@ -205,29 +205,6 @@ CREATE TABLE IF NOT EXISTS ectd_nodegroup (
     isdeleted                integer DEFAULT 0
 );
 
-CREATE TABLE IF NOT EXISTS ectd_nodegroup (
-    text                     varchar,
-    parenttemplatenodeid     varchar,
-    sortorder                double precision,
-    templatecategory         varchar,
-    primarysubmmisionkey     varchar,
-    templatename             varchar,
-    templatetype             varchar,
-    templateversion          varchar,
-    firstchildsortorder      double precision,
-    lastchildsortorder       double precision,
-    submissionname           varchar,
-    submissiondestination    varchar,
-    submissionsequencenumber integer,
-    isbelongtogroupsubmission boolean,
-    isprimarysubmission      boolean,
-    isnonprimarysubmission   boolean,
-    primarysubmissioncompiledpath varchar,
-    primarysequencenumber    varchar,
-    primaryapplicationname   varchar,
-    application              varchar
-);
-
 CREATE TABLE IF NOT EXISTS ectd_submission (
     submissionkey            bigserial PRIMARY KEY,
     applicationkey           bigint,
@@ -409,6 +386,24 @@ CREATE TABLE IF NOT EXISTS ipub_publicationhistory (
     param5                   varchar
 );
 
+CREATE TABLE IF NOT EXISTS ipub_tab (
+    tabkey                   bigserial PRIMARY KEY,
+    tabtemplatekey           bigint,
+    masterpagekey            bigint,
+    isfaceout                bigint,
+    usenodenumber            bigint,
+    isdeleted                integer DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS ipub_tableentrynodes (
+    tableentrynodekey        serial PRIMARY KEY,
+    tablenodeid              bigint,
+    referenceobjectid        bigint,
+    text                     varchar,
+    isomitted                integer,
+    tableentrytype           integer
+);
+
 CREATE TABLE IF NOT EXISTS ipub_template (
     templatekey              bigserial PRIMARY KEY,
     name                     varchar,
@@ -416,6 +411,18 @@ CREATE TABLE IF NOT EXISTS ipub_template (
     dmsrenditionkey          bigint,
     options                  varchar,
     isdeleted                integer DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS ipub_toccontent (
+    toccontentkey            bigserial PRIMARY KEY,
+    tocpdfobjectkey          bigint,
+    tocwordobjectkey         bigint,
+    tockey                   bigint,
+    bookmarklevels           varchar,
+    isdeleted                integer DEFAULT 0,
+    gotolevel                integer,
+    matchrules               varchar,
+    referenceobjectkey       bigint
 );
 
 CREATE TABLE IF NOT EXISTS lm_annotation (
@@ -435,7 +442,7 @@ CREATE TABLE IF NOT EXISTS lm_annotationgroup (
 );
 
 CREATE TABLE IF NOT EXISTS lm_annotationrelationship (
-    annotationgroup_key      bigserial PRIMARY KEY,
+    annotationgroup_key      bigint,
     annotation_key           bigint
 );
 
@@ -484,7 +491,7 @@ CREATE TABLE IF NOT EXISTS lm_bookmarkgroup (
 );
 
 CREATE TABLE IF NOT EXISTS lm_bookmarkrelationship (
-    bookmarkgroup_key        bigserial PRIMARY KEY,
+    bookmarkgroup_key        bigint,
     bookmark_key             bigint
 );
 
@@ -570,7 +577,7 @@ CREATE TABLE IF NOT EXISTS lm_linkgroup (
 );
 
 CREATE TABLE IF NOT EXISTS lm_linkrelationship (
-    linkgroup_key            bigserial PRIMARY KEY,
+    linkgroup_key            bigint,
     hyperlink_key            bigint
 );
 
@@ -629,7 +636,9 @@ CREATE TABLE IF NOT EXISTS velvovo_cachedchecksum (
     checksumkey              bigserial PRIMARY KEY,
     dmsrenditionkey          bigint,
     length                   bigint,
-    checksum                 varchar
+    checksum                 varchar,
+    creationtime             timestamp,
+    lastwritetime            timestamp
 );
 
 CREATE TABLE IF NOT EXISTS velvovo_config (
@@ -652,7 +661,8 @@ CREATE TABLE IF NOT EXISTS velvovo_dmsdocument (
     volume                   varchar,
     initialid                varchar,
     referencepath            varchar,
-    name                     varchar
+    name                     varchar,
+    creationdate             timestamp
 );
 
 CREATE TABLE IF NOT EXISTS velvovo_dmsrendition (
@@ -668,7 +678,8 @@ CREATE TABLE IF NOT EXISTS velvovo_dmsversion (
     dmsversionkey            bigserial PRIMARY KEY,
     dmsdocumentkey           bigint,
     versionid                varchar,
-    versionlabel             varchar
+    versionlabel             varchar,
+    updateddate              timestamp
 );
 
 CREATE TABLE IF NOT EXISTS velvovo_healthmonitor (
@@ -752,6 +763,22 @@ CREATE TABLE IF NOT EXISTS velvovo_missingdata (
     missingdatakey           integer
 );
 
+CREATE TABLE IF NOT EXISTS velvovo_missingdatahistory (
+    historykey               bigserial PRIMARY KEY,
+    missingdatakey           bigint,
+    actioncode               bigint,
+    username                 varchar,
+    actiondate               timestamp,
+    reasonforchange          varchar,
+    stringresourceid         varchar,
+    param0                   varchar,
+    param1                   varchar,
+    param2                   varchar,
+    param3                   varchar,
+    param4                   varchar,
+    param5                   varchar
+);
+
 CREATE TABLE IF NOT EXISTS velvovo_myreview (
     reviewkey                bigserial PRIMARY KEY,
     userkey                  bigint,
@@ -801,6 +828,14 @@ CREATE TABLE IF NOT EXISTS velvovo_processlog (
     param4                   varchar,
     param5                   varchar,
     leafid                   varchar
+);
+
+CREATE TABLE IF NOT EXISTS velvovo_products (
+    productkey               bigserial PRIMARY KEY,
+    productname              varchar,
+    productversion           varchar,
+    lastupdated              timestamp,
+    patchnumber              varchar
 );
 
 CREATE TABLE IF NOT EXISTS velvovo_property (
@@ -885,3 +920,12 @@ CREATE TABLE IF NOT EXISTS velvovo_usermapping (
     encryptedpassword        varchar
 );
 
+-- The missing data rows that MissingDataDBAccess reads and inserts (its own columns, not those
+-- of velvovo_missingdata).
+CREATE TABLE IF NOT EXISTS ism_missingdata (
+    datakey                  bigserial PRIMARY KEY,
+    subpubmappingkey         bigint,
+    nodename                 varchar,
+    filename                 varchar,
+    missingdatakey           integer
+);

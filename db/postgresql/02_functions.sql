@@ -308,6 +308,14 @@ RETURNS integer AS $$
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
 
+CREATE OR REPLACE FUNCTION spipubtableentrydelete(p_tableentrynodekey bigint)
+RETURNS integer AS $$
+    WITH changed AS (
+        DELETE FROM ipub_tableentrynodes WHERE tableentrynodekey = p_tableentrynodekey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;
+
 CREATE OR REPLACE FUNCTION spipubtemplatedelete(p_templatekey bigint)
 RETURNS integer AS $$
     WITH changed AS (
@@ -443,6 +451,15 @@ AS $$
     INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey)
     VALUES (p_objectkey, p_objecttype, p_userkey, p_privilege, p_productkey)
     RETURNING aclentrykey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION spvelvovocachedchecksuminfoupdate(p_checksumkey bigint, p_dmsrenditionkey bigint, p_creationtime timestamp, p_lastwritetime timestamp, p_length bigint, p_checksum varchar)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE velvovo_cachedchecksum SET dmsrenditionkey = p_dmsrenditionkey, creationtime = p_creationtime, lastwritetime = p_lastwritetime, length = p_length, checksum = p_checksum
+        WHERE checksumkey = p_checksumkey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION spvelvovoconfiginsert(p_configname varchar, p_valuename varchar, p_stringvalue varchar, OUT configkey bigint)

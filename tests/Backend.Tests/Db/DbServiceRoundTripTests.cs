@@ -1,0 +1,185 @@
+using System;
+using System.Linq;
+using Unity;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Service;
+using Xunit;
+
+namespace Backend.Tests.Db
+{
+    /// <summary>
+    /// Each DB service as Unity gives it (DBServiceRegistration) writes a row through its insert
+    /// procedure on PostgreSQL (db/postgresql) and, where it has Find, reads the row back.
+    /// </summary>
+    public class DbServiceRoundTripTests
+    {
+        [Fact]
+        public void AclBitmap_AddNew() => AddNew<IDBAclBitmapService, VelvovoAclBitmap>();
+
+        [Fact]
+        public void AclEntry_AddNew() => AddNew<IDBAclEntryService, VelvovoAclentry>();
+
+        [Fact]
+        public void AnnotationGroup_AddNewThenFind() => RoundTrip<IDBAnnotationGroupService, LmAnnotationgroup>(e => e.AnnotationgroupName);
+
+        [Fact]
+        public void AnnotationRelationship_AddNew() => AddNew<IDBAnnotationRelationshipService, LmAnnotationrelationship>();
+
+        [Fact]
+        public void ApplicationHistory_AddNew() => AddNew<IDBApplicationHistoryService, EctdApplicationhistory>();
+
+        [Fact]
+        public void Application_AddNewThenFind() => RoundTrip<IDBApplicationService, EctdApplication>(e => e.ApplicationName);
+
+        [Fact]
+        public void AttrMapping_AddNew() => AddNew<IDBAttrMappingService, VelvovoAttrmapping>();
+
+        [Fact]
+        public void Bookmark_AddNew() => AddNew<IDBBookmarkService, LmBookmark>();
+
+        [Fact]
+        public void CustomFilter_AddNewThenFind() => RoundTrip<IDBCustomFilterService, EctdCustomfilter>(e => e.CustomFilterName);
+
+        [Fact]
+        public void CustomStatus_AddNew() => AddNew<IDBCustomStatusService, VelvovoCustomstatus>();
+
+        [Fact]
+        public void DmsConfig_AddNew() => AddNew<IDBDmsConfigService, LmDmsconfig>();
+
+        [Fact]
+        public void DmsDocument_AddNewThenFind() => RoundTrip<IDBDmsDocumentService, VelvovoDmsdocument>(e => e.Dms);
+
+        [Fact]
+        public void DmsRendition_AddNewThenFind() => RoundTrip<IDBDmsRenditionService, VelvovoDmsrendition>(e => e.ContentType);
+
+        [Fact]
+        public void DmsVersion_AddNewThenFind() => RoundTrip<IDBDmsVersionService, VelvovoDmsversion>(e => e.VersionId);
+
+        [Fact]
+        public void Document_AddNewThenFind() => RoundTrip<IDBDocumentService, IpubDocument>(e => e.Outputpdfversion);
+
+        [Fact]
+        public void EctdMetaData_AddNewThenFind() => RoundTrip<IDBEctdMetaDataService, EctdMetadata>(e => e.MetadataName);
+
+        [Fact]
+        public void EctdTemplate_AddNewThenFind() => RoundTrip<IDBEctdTemplateService, EctdTemplate>(e => e.TemplateName);
+
+        [Fact]
+        public void Hyperlink_AddNewThenFind() => RoundTrip<IDBHyperlinkService, LmHyperlink>(e => e.Linktext);
+
+        [Fact]
+        public void JobQueueHistory_AddNew() => AddNew<IDBJobQueueHistoryService, VelvovoJobqueuehistory>();
+
+        [Fact]
+        public void LeafNodeHistory_AddNew() => AddNew<IDBLeafNodeHistoryService, EctdLeafnodehistory>();
+
+        [Fact]
+        public void LeafRelation_AddNew() => AddNew<IDBLeafRelationService, LmLeafrelation>();
+
+        [Fact]
+        public void LinkAttribute_AddNewThenFind() => RoundTrip<IDBLinkAttributeService, LmLinkattribute>(e => e.Author);
+
+        [Fact]
+        public void LinkGroup_AddNewThenFind() => RoundTrip<IDBLinkGroupService, LmLinkgroup>(e => e.LinkgroupName);
+
+        [Fact]
+        public void LinkRelationship_AddNew() => AddNew<IDBLinkRelationshipService, LmLinkrelationship>();
+
+        [Fact]
+        public void MetaDataEntries_AddNewThenFind() => RoundTrip<IDBMetaDataEntriesService, IpubMetadataentRy>(e => e.Metadataentryname);
+
+        [Fact]
+        public void MetaDataMaster_AddNewThenFind() => RoundTrip<IDBMetaDataMasterService, MetadataMaster>(e => e.MetaDataName);
+
+        [Fact]
+        public void MetaDataName_AddNewThenFind() => RoundTrip<IDBMetaDataNameService, VelvovoMetadataname>(e => e.Name);
+
+        [Fact]
+        public void MissingData_AddNewThenFind() => RoundTrip<IDBMissingDataService, VelvovoMissingdata>(e => e.Nodename);
+
+        [Fact]
+        public void MyReview_AddNewThenFind() => RoundTrip<IDBMyReviewService, VelvovoMyreview>(e => e.Comments);
+
+        [Fact]
+        public void NodeGroup_AddNewThenFind() => RoundTrip<IDBNodeGroupService, EctdNodegroup>(e => e.ParentTemplateNodeId);
+
+        [Fact]
+        public void Node_AddNewThenFind() => RoundTrip<IDBNodeService, IpubNode>(e => e.NodeNumber);
+
+        [Fact]
+        public void ObjectTree_AddNewThenFind() => RoundTrip<IDBObjectTreeService, VelvovoObjecttree>(e => e.Info);
+
+        [Fact]
+        public void ProcessLog_AddNew() => AddNew<IDBProcessLogService, VelvovoProcesslog>();
+
+        [Fact]
+        public void Products_AddNew() => AddNew<IDBProductsService, VelvovoProduct>();
+
+        [Fact]
+        public void Property_AddNew() => AddNew<IDBPropertyService, VelvovoProperty>();
+
+        [Fact]
+        public void PubMetaData_AddNewThenFind() => RoundTrip<IDBPubMetaDataService, IpubMetadata>(e => e.Metadataname);
+
+        [Fact]
+        public void RegistryValue_AddNew() => AddNew<IDBRegistryValueService, VelvovoRegistryValue>();
+
+        [Fact]
+        public void SubmissionHistory_AddNew() => AddNew<IDBSubmissionHistoryService, EctdSubmissionhistory>();
+
+        [Fact]
+        public void SubPubMapping_AddNew() => AddNew<IDBSubPubMappingService, VelvovoSubpubmapping>();
+
+        [Fact]
+        public void TableEntryNodes_AddNew() => AddNew<IDBTableEntryNodesService, IpubTableentrynode>();
+
+        [Fact]
+        public void Tab_AddNew() => AddNew<IDBTabService, IpubTab>();
+
+        [Fact]
+        public void UserMapping_AddNew() => AddNew<IDBUserMappingService, VelvovoUsermapping>();
+
+        [Fact]
+        public void Volume_AddNewThenFind() => RoundTrip<IDBVolumeService, IpubVolume>(e => e.VolumeName);
+
+        private static dynamic Service<TService>()
+        {
+            DbTestSettings.Apply();
+            IUnityContainer container = new UnityContainer();
+            container.AddNewExtension<DBServiceRegistration>();
+            return container.Resolve<TService>();
+        }
+
+        /// <summary>
+        /// An entity whose text properties hold "x" + their name, numbers 1 (deleted marks 0) and dates now.
+        /// </summary>
+        private static T Filled<T>() where T : new()
+        {
+            T entity = new T();
+            foreach (var property in typeof(T).GetProperties().Where(p => p.CanWrite && !p.Name.EndsWith("Deleted", StringComparison.OrdinalIgnoreCase)))
+            {
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                if (type == typeof(string)) property.SetValue(entity, "x" + property.Name);
+                else if (type == typeof(long) || type == typeof(int) || type == typeof(short) || type == typeof(double)) property.SetValue(entity, Convert.ChangeType(1, type));
+                else if (type == typeof(DateTime)) property.SetValue(entity, DateTime.Now);
+            }
+            return entity;
+        }
+
+        private static void AddNew<TService, T>() where T : new()
+        {
+            long? key = Service<TService>().AddNew(Filled<T>());
+            Assert.True(key > 0);
+        }
+
+        private static void RoundTrip<TService, T>(Func<T, string> text) where T : new()
+        {
+            dynamic service = Service<TService>();
+            T entity = Filled<T>();
+            long? key = service.AddNew(entity);
+            T found = service.Find(key.Value);
+            Assert.Equal(text(entity), text(found));
+        }
+    }
+}
