@@ -10,6 +10,8 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string FullName { get; }
 
+        string DTDSchemaVersion { get; }
+
         string DTDSchemaChecksum { get; }
 
         bool DefaultDTDRegion { get; }

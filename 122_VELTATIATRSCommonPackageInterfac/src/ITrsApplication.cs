@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
-using VELTATIA.TRS.Common.ICH.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Win.Interface;
 
 namespace VELTATIA.TRS.Common.Package.Interface
 {

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Reflection;
 using log4net;
 using Unity;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
-using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using VELTATIA.TRS.Common.Win.Interface;
 
 namespace VELTATIA.TRS.Common.Package.Logic
 {

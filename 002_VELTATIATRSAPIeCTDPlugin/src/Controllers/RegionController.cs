@@ -2,6 +2,7 @@ using VELTATIA.TRS.API.Core.Common;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Win.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.eCTD.Main.Logic;
 using log4net;
 using log4net.Repository.Hierarchy;

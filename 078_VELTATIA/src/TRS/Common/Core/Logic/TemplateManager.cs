@@ -4,6 +4,7 @@ using VELTATIA.TRS.Common.PDF.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Win.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;
 using System.Collections.Concurrent;
