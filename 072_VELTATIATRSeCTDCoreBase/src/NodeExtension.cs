@@ -266,7 +266,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 // goes to the parent's compatible node instead.
                 if(Context.CurrentContext.CurrentSettings.Job.JobType == JobQueueType.CloneSubmission)
                 {
-                    if ((Context.CurrentContext.CurrentSettings as ConfigurationSettings).HasNodeExtensionConverted(Handle.ID))
+                    if ((Context.CurrentContext.CurrentSettings as Clone.ConfigurationSettings).HasNodeExtensionConverted(Handle.ID))
                         return ParentFolder.GetCompatibleNodeFrom(submission, ref offsetSortOrderDic);
                 }
             }

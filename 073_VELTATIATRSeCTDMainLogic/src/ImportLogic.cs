@@ -317,7 +317,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
                                 string path = null;
                                 // SplitFullName overwrites volumeName and path by ref. Only the
                                 // path part is used for the lookup.
-                                if (dmsMetaRepository.SplitFullName(dmsPath, ref node, ref volumeName, ref path))
+                                if (dmsMetaRepository.SplitFullName(dmsPath, out node, out volumeName, out path))
                                 {
                                     path = path.TrimEnd(Path.DirectorySeparatorChar);
                                     DmsFile dmsFile = dmsMetaRepository.VolumeGetDmsFileFromPath(dmsVolume, path, extension);

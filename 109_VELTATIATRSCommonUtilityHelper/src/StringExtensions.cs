@@ -5,7 +5,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
     /// </summary>
     public static class StringExtensions
     {
-        public static bool IsNullOrEmpty(this string value, bool ignoreWhiteSpace)
+        public static bool IsNullOrEmpty(this string value, bool ignoreWhiteSpace = false)
         {
             return StringHelper.IsNullOrEmpty(value, ignoreWhiteSpace);
         }

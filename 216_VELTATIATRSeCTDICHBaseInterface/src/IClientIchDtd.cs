@@ -4,8 +4,7 @@ using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
 {
-    public interface IClientIchDtd : IClientIch
+    public interface IClientIchDtd : IClientIch, VELTATIA.TRS.Common.Win.Interface.IClientIchDtd
     {
-        string IchDtdVersion { get; }
     }
 }

@@ -69,16 +69,16 @@ public abstract class Extensions
   }
 
   /// <summary>
-  /// The type comes from the first value only; empty lists and unmapped types are sent as STRING.
+  /// The type comes from the first value only; empty lists and unmapped types are sent as fdString.
   /// </summary>
   public static FdkDataType GetDataType(DmsAttributeInfo attribute)
   {
-    if (attribute.Values.Count == 0) return FdkDataType.STRING;
+    if (attribute.Values.Count == 0) return FdkDataType.fdString;
 
     switch (Convert.GetTypeCode(attribute.Values[0]))
     {
       case TypeCode.Boolean:
-        return FdkDataType.BOOLEAN;
+        return FdkDataType.fdBoolean;
 
       case TypeCode.Char:
       case TypeCode.SByte:
@@ -87,22 +87,22 @@ public abstract class Extensions
       case TypeCode.UInt16:
       case TypeCode.Int32:
       case TypeCode.UInt32:
-        return FdkDataType.INT;
+        return FdkDataType.fdInteger;
 
       case TypeCode.Int64:
       case TypeCode.UInt64:
-        return FdkDataType.LONG;
+        return FdkDataType.fdLong;
 
       case TypeCode.Single:
       case TypeCode.Double:
       case TypeCode.Decimal:
-        return FdkDataType.DOUBLE;
+        return FdkDataType.fdDouble;
 
       case TypeCode.DateTime:
-        return FdkDataType.DATE;
+        return FdkDataType.fdDate;
 
       default:
-        return FdkDataType.STRING;
+        return FdkDataType.fdString;
 
     }
   }

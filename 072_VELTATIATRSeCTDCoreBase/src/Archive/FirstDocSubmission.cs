@@ -23,7 +23,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive;
 public class FirstDocSubmission : IDisposable
 {
     private string url;
-    private readonly FdkCheckinVersion version = FdkCheckinVersion.NEW_VERSION_WITH_LABELS;
+    private readonly FdkCheckinVersion version = FdkCheckinVersion.fdMinorVersion;
     private string backboneId;
     private readonly FdkServiceCredentials credential;
     private readonly FdkServiceProperty[] properties;
@@ -53,14 +53,14 @@ public class FirstDocSubmission : IDisposable
         // Any value not listed keeps the NEW_VERSION_WITH_LABELS default.
         switch (version)
         {
-            case NextVersion.MAJOR:
-                this.version = FdkCheckinVersion.NEW_MAJOR_VERSION;
+            case NextVersion.Major:
+                this.version = FdkCheckinVersion.fdMajorVersion;
                 break;
-            case NextVersion.MINOR:
-                this.version = FdkCheckinVersion.NEW_VERSION_WITH_LABELS;
+            case NextVersion.Minor:
+                this.version = FdkCheckinVersion.fdMinorVersion;
                 break;
-            case NextVersion.NONE:
-                this.version = FdkCheckinVersion.NO_NEW_VERSION;
+            case NextVersion.Same:
+                this.version = FdkCheckinVersion.fdSameVersion;
                 break;
         }
 
@@ -87,7 +87,7 @@ public class FirstDocSubmission : IDisposable
       attributesList.Add(new DmsAttributeInfo("a_content_type", new string[] { Convert(dosExtension) }));
       backboneId = service.FdkSaveEctdBackboneMtom(version
                                                   ,GetProperties((DmsAttributeInfo[])attributesList.ToArray(typeof(DmsAttributeInfo))),
-                                           File.ReadAllBytes(path)
+                                           System.IO.File.ReadAllBytes(path)
                                                   ,credential.docbase
                                                   ,credential
                                                   , null);
@@ -124,7 +124,7 @@ public class FirstDocSubmission : IDisposable
 
         return service.FdkSavePublishedOutputMtom(backboneId, version
                                                  ,GetProperties((DmsAttributeInfo[])attributesList.ToArray(typeof(DmsAttributeInfo))),
-                                          File.ReadAllBytes(path)
+                                          System.IO.File.ReadAllBytes(path)
                                                  ,credential.docbase
                                                  , credential
                                                  ,null);
@@ -227,19 +227,14 @@ public class FirstDocSubmission : IDisposable
         System.ServiceModel.EndpointAddress serviceURL = new System.ServiceModel.EndpointAddress(url);
 
 
-        try
+        // The binding named "FdkEctdConnectorSoapBinding" came from app.config, which this runtime
+        // does not read; the binding it fell back to is built directly.
+        basicHttpBinding = new System.ServiceModel.BasicHttpBinding
         {
-            basicHttpBinding = new System.ServiceModel.BasicHttpBinding("FdkEctdConnectorSoapBinding");
-        }
-        catch (Exception)
-        {
-            basicHttpBinding = new System.ServiceModel.BasicHttpBinding
-            {
-                MaxReceivedMessageSize = 64000000,
-                MaxBufferSize = 64000000,
-                MessageEncoding = System.ServiceModel.WSMessageEncoding.Mtom
-            };
-        }
+            MaxReceivedMessageSize = 64000000,
+            MaxBufferSize = 64000000,
+            MessageEncoding = System.ServiceModel.WSMessageEncoding.Mtom
+        };
 
 
         // HTTPS URLs need transport security on the binding, or the client would not accept an

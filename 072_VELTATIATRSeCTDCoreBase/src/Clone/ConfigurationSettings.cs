@@ -230,7 +230,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                 {
                     using (var dmsMetaRepository = GetServiceHelper().GetDmsMetaRepository())
                     {
-                        dmsMetaRepository.SplitFullName(DmsCopyPath.FullName, ref dmsDriverName, ref prefix, ref path);
+                        dmsMetaRepository.SplitFullName(DmsCopyPath.FullName, out dmsDriverName, out prefix, out path);
                         // For Vault drivers the document type is the DMS path with backslashes
                         // turned into slashes. Otherwise, or when any step here fails, it stays
                         // "xml".

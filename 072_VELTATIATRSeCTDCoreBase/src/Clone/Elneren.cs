@@ -617,7 +617,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
             long groupKey = 0;
             long sid = 0;
 
-            toElneren = toElneren.CreateElneren(folder, toElneren.ElnerenVersion, _elneren, ref groupKey, ref sid, sortOrder);
+            toElneren = toElneren.CreateElneren(folder, toElneren.ElnerenVersion, _elneren, out groupKey, out sid, sortOrder);
 
             ILeafObject toLeafObject = folder.CreateLeafObject();
             ILeaf toLeaf = CloneLeafObject();
@@ -932,7 +932,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
             double sortOrder = 0;
             if (folder.NodeGroup.NodeGroups != null)
             {
-                foreach (var nGroup in folder.NodeGroup.NodeGroups)
+                foreach (INodeGroup nGroup in folder.NodeGroup.NodeGroups)
                 {
                     if (nGroup.ParentTemplateNodeID != folder.TemplateNodeID || !nGroup.IsNodeExtension)
                     {

@@ -405,7 +405,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 				sourceFileName = sourceLeafObject.ReferenceLeaf.HRef;
 			}
 
-			foreach (var targetLeafObject in targetFolder.GetLeafNodes())
+			foreach (ILeafObject targetLeafObject in targetFolder.GetLeafNodes())
 			{
 				string targetFileName = string.Empty;
 				if (targetLeafObject.LeafType == LeafType.Ref)
@@ -812,7 +812,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 			double maxSortOrder = 0;
 			if (folder.NodeGroup.NodeGroups != null)
 			{
-				foreach (var nodeGroup in folder.NodeGroup.NodeGroups)
+				foreach (INodeGroup nodeGroup in folder.NodeGroup.NodeGroups)
 				{
 					// only consider node groups with the folder's template node id that are node extensions
 					if (nodeGroup.ParentTemplateNodeID != folder.TemplateNodeID || !nodeGroup.IsNodeExtension)

@@ -51,6 +51,7 @@ using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IServerRegion = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegion;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 using Path = System.IO.Path;
@@ -575,7 +576,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         {
             Directory directory = node as Directory;
             return (directory == null)
-                       ? Enumerable.Empty<FileSystem>()
+                       ? System.Linq.Enumerable.Empty<FileSystem>()
                        : directory.GetFileSystems().Cast<FileSystem>();
         }
 
@@ -1736,7 +1737,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                     : leaf?.Handle?.ReferenceLeaf?.CompiledPdfVersion;
                 if (string.IsNullOrEmpty(token))
                 {
-                    VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings settings = leaf.Settings as ConfigurationSettings;
+                    ConfigurationSettings settings = leaf.Settings as ConfigurationSettings;
                     if (settings.JobOptionCompiledPDFVersion == "Default")
                     {
                         var tempConfig = new VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings(); //read default PDF version from configuration
@@ -2030,7 +2031,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                                                 if (FileTypeAllowedValidateChecksumArray?.Contains(sourceFile.ContentType.Value) == true)
                                                 {
                                                     string sourceChecksum = sourceFile.LocalCopy.Checksum;
-                                                    string targetChecksum = (targetFile as File).RecalculateChecksum;
+                                                    string targetChecksum = (targetFile as Dms.File).RecalculateChecksum;
                                                     if (!string.Equals(sourceChecksum, targetChecksum))
                                                     {
                                                         CompileSettings.Logger.CompileError(leaf.Handle, string.Format("The checksum for source file and output file does not match. (File Name: {0})", targetFile.FullName));

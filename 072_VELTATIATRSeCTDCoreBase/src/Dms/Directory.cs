@@ -425,7 +425,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 			}
 		}
 
-		public virtual ICollection GetFileSystems(string name)
+		public virtual ICollection GetFileSystems(string name = null)
 		{
 			var path = this.Path;
 			if (name != null && name.Length > 0) path = path.Combine(name);
@@ -473,7 +473,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 								// A top-level instance splits its stored path into repository,
 								// volume and directory name. An empty directory name leaves
 								// _folder null, so Handle returns null.
-								if (getDmsService.SplitFullName(_directoryPath, ref repoName, ref volumeFullName, ref directoryName))
+								if (getDmsService.SplitFullName(_directoryPath, out repoName, out volumeFullName, out directoryName))
 								{
 									var driver = this.Context.GetDmsDriver(repoName);
 									var volume = driver.OpenVolume(_settings, volumeFullName);

@@ -146,7 +146,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
                 string thisDocumentType = (this.DocumentType == null) ? null : this.DocumentType.Value;
                 string inputDocumentType = (file.DocumentType == null) ? null : file.DocumentType.Value;
 
-                if (!StringHelper.Equals(thisDocumentType, inputDocumentType, trim: true, nullToEmpty: true, ignoreCase: true))
+                if (!StringHelper.Equals(thisDocumentType, inputDocumentType, ignoreWhiteSpace: true, ignoreNull: true, ignoreCase: true))
                     return false;
             }
 

@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
                         using (IDmsMetaRepository metaRepository = GetServiceHelper.Invoke().GetDmsMetaRepository())
                         {
                             if (!metaRepository.SplitFullName(FullName, out _driver, out _volume, out _fullNameWithoutVolume) ||
-                                StringHelper.IsNullOrEmpty(_driver, trim: true))
+                                StringHelper.IsNullOrEmpty(_driver, ignoreWhiteSpace: true))
                             {
                                 Log.ErrorFormat("Driver Not Found: {0}", FullName);
                             }

@@ -539,7 +539,7 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// <returns>
         /// 过滤后的路径
         /// </returns>                
-        public static string Canonicalize(string path, bool isAlternate)
+        public static string Canonicalize(string path, bool isAlternate = false)
         {
             if (path == null)
             {

@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		/// <param name="ignoreNull">Treat a null string parameter ("strA" or "strB") as empty string.</param>
 		/// <param name="ignoreWhiteSpace">Ignore the white space when determining whether the string is null or empty.</param>
 		/// <returns>A boolean value.</returns>
-		public static bool Equals(string strA, string strB, bool ignoreCase, bool ignoreNull, bool ignoreWhiteSpace)
+		public static bool Equals(string strA, string strB, bool ignoreCase = false, bool ignoreNull = false, bool ignoreWhiteSpace = false)
 		{
 			// Null is replaced before trimming, so with both flags a null and "  " compare equal.
 			if (ignoreNull)
@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		/// <param name="ignoreNull">Treat a null string parameter ("strA" or "strB") as empty string.</param>
 		/// <param name="ignoreWhiteSpace">Ignore the white space when determining whether the string is null or empty.</param>
 		/// <returns>True if two string arrays are equal.</returns>
-		public static bool EqualsAny(string[] namesA, string[] namesB, bool ignoreCase, bool ignoreNull, bool ignoreWhiteSpace)
+		public static bool EqualsAny(string[] namesA, string[] namesB, bool ignoreCase = false, bool ignoreNull = false, bool ignoreWhiteSpace = false)
 		{
 			// Returns true as soon as any pair matches, so it tests for overlap, not element-wise
 			// equality; a null array throws.
