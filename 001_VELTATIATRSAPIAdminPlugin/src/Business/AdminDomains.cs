@@ -12,6 +12,8 @@ using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
 using Unity;
+using System;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business;
 

@@ -6,6 +6,10 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using System.Text.RegularExpressions;
 using Unity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
+using System.Linq;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

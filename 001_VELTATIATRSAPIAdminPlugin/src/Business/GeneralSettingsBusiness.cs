@@ -16,6 +16,11 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using Microsoft.Extensions.Configuration.Json;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using Microsoft.AspNetCore.Http;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.IO;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

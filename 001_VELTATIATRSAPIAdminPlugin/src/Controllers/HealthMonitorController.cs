@@ -7,6 +7,9 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
 using Unity;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 {

@@ -5,6 +5,9 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System;
+using System.Threading.Tasks;
+using System.IO;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 {

@@ -6,6 +6,9 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 {

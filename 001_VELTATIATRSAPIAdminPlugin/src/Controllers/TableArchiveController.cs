@@ -4,6 +4,8 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 {

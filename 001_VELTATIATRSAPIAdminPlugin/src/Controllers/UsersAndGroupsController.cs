@@ -6,6 +6,7 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers;
 

@@ -8,6 +8,8 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers;
 

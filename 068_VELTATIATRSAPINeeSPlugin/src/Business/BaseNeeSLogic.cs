@@ -17,6 +17,7 @@ using System;
 using System.Threading.Tasks;
 using Unity;
 using Unity;
+using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

@@ -11,6 +11,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
 using Unity;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

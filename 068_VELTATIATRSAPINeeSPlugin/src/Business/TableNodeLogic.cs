@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

@@ -18,6 +18,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
 using Unity;
+using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

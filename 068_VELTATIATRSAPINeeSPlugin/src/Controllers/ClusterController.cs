@@ -8,6 +8,7 @@ using Unity;
 using VELTATIA.TRS.Job.Logic.Clustering;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using System.Linq;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 {

@@ -24,6 +24,7 @@ using log4net.Repository.Hierarchy;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 {

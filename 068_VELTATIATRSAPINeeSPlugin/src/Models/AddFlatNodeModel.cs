@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -1,6 +1,7 @@
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Collections.Generic;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Enums;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -8,6 +8,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic.Clustering;
 using VELTATIA.TRS.Job.Logic;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.Val.Plugin.Business
 {

@@ -8,6 +8,10 @@ using System.Reflection;
 using Unity;
 using VELTATIA.TRS.API.VLM.Plugin.Resources;
 using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
 {
     [Route("api/vlm/[controller]")]

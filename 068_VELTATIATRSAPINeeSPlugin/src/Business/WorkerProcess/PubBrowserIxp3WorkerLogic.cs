@@ -9,6 +9,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Unity;
+using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
 {

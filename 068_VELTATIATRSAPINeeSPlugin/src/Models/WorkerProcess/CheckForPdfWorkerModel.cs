@@ -4,6 +4,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Business.Json;
 using Newtonsoft.Json;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess
 {

@@ -3,6 +3,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Attributes;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Json;
 using Newtonsoft.Json;
 using VELTATIA.TRS.API.Core.Models;
+using System;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess
 {

@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System;
 namespace VELTATIA.TRS.API.VLM.Plugin.Models.Annotation
 {
     /// <summary>

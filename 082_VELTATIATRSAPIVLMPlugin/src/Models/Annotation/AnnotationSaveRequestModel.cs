@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
 using System.ComponentModel.DataAnnotations;
+using System.Collections.Generic;
 namespace VELTATIA.TRS.API.VLM.Plugin.Models.Annotation
 {
     /// <summary>

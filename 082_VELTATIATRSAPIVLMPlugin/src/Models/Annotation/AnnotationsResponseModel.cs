@@ -1,4 +1,5 @@
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
+using System.Collections.Generic;
 namespace VELTATIA.TRS.API.VLM.Plugin.Models.Annotation
 {
     /// <summary>
