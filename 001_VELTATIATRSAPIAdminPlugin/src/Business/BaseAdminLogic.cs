@@ -13,7 +13,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Security.Interface;
 using log4net;
-using System.IO;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

@@ -17,7 +17,6 @@ using System;
 using System.Threading.Tasks;
 using Unity;
 using Unity;
-using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

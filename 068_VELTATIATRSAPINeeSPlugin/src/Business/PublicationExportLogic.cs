@@ -16,7 +16,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
-using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {

@@ -5,7 +5,6 @@ using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.API.NeeS.Plugin.Resources;
-using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 {

@@ -14,7 +14,6 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using System.IO;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using System;
-using System.IO;
 
 namespace VELTATIA.TRS.API.Val.Plugin.Business
 {

@@ -18,7 +18,6 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Comparers;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using IRegionDTDInfo = VELTATIA.TRS.Common.Win.Interface.IRegionDTDInfo;
-using System.IO;
 
 namespace VELTATIA.TRS.API.Val.Plugin.Business
 {

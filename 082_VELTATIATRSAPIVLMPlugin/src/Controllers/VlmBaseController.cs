@@ -11,7 +11,6 @@ using VELTATIA.TRS.API.VLM.Plugin.Resources;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Win.IO;
-using System.IO;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
 {
