@@ -1,5 +1,4 @@
 using log4net;
-using VELTATIA.TRS.API.VLM.Plugin.STARTUP;
 using VELTATIA.TRS.API.VLM.Plugin.Business;
 using VELTATIA.TRS.API.VLM.Plugin.Models.MessageDisplayControl;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -11,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Resources;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.VLM.Plugin.Models.SettingOption;
 using Microsoft.AspNetCore.Http;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Controllers

@@ -1,0 +1,12 @@
+using VELTATIA.TRS.API.Core.Attributes;
+
+namespace VELTATIA.TRS.API.VLM.Plugin.Attributes
+{
+    /// <summary>
+    /// Gives this plugin its own name for the shared authorization behaviour; it adds nothing of
+    /// its own.
+    /// </summary>
+    public class VlmAuthorizationAttribute : TrsAuthorizationAttribute
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using VELTATIA.TRS.Common.PDF.Vlm.Enums;
+using VELTATIA.TRS.Common.PDF.Vlm.Models;
+
+namespace VELTATIA.TRS.API.VLM.Plugin.Models
+{
+    /// <summary>
+    /// Request body selecting the links of one type of a document.
+    /// </summary>
+    public class RetrieveHyperlinkOptions
+    {
+        public LMDmsDocument DmsDocument { get; set; }
+        public LinkType HyperlinkType { get; set; }
+    }
+}
