@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 		[Route("AddNewDomain")]
 		public async Task<IActionResult> AddNewDomain(UserDomainModel domainInfor)
 		{
-			if (!await Plugin.PluginPackage.PluginContainer.Resolve<ICommand>("SecuritySettingsCommandService").HasPrivilege())
+			if (!await PluginPackage.PluginContainer.Resolve<ICommand>("SecuritySettingsCommandService").HasPrivilege())
 			{
 				return Unauthorized();
 			}
@@ -132,7 +132,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 		[Route("EditDomain")]
 		public async Task<IActionResult> EditDomain(UserDomainModel domainInfor)
 		{
-			if (!await Plugin.PluginPackage.PluginContainer.Resolve<ICommand>("SecuritySettingsCommandService").HasPrivilege())
+			if (!await PluginPackage.PluginContainer.Resolve<ICommand>("SecuritySettingsCommandService").HasPrivilege())
 			{
 				return Unauthorized();
 			}
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 		[Route("deleteDomain/{alias}")]
 		public async Task<IActionResult> DeleteDomain(string alias)
 		{
-			if (!await Plugin.PluginPackage.PluginContainer.Resolve<ICommand>("SecuritySettingsCommandService").HasPrivilege())
+			if (!await PluginPackage.PluginContainer.Resolve<ICommand>("SecuritySettingsCommandService").HasPrivilege())
 			{
 				return Unauthorized();
 			}

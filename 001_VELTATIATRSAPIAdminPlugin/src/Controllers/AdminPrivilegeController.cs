@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 
                 try
                 {
-                    var command = Plugin.PluginPackage.PluginContainer.Resolve<ICommand>(privilege.Functionality);
+                    var command = PluginPackage.PluginContainer.Resolve<ICommand>(privilege.Functionality);
                     command.Initialize(privilege.Parameters ?? new string[] { });
                     var hasPrivilege = await command.HasPrivilege();
 
