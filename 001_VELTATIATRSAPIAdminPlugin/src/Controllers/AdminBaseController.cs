@@ -34,7 +34,11 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             }
         }
 
-        protected IPluginPackage PluginPackage { get; }
+        /// <summary>
+        /// Static because the derived controllers' field initializers build their factories on it;
+        /// the package is one registered instance, so every request sets the same value.
+        /// </summary>
+        protected static IPluginPackage PluginPackage { get; private set; }
 
         protected override string PluginConfigPath => Path.GetDirectoryName(GetType().Assembly.Location);
 

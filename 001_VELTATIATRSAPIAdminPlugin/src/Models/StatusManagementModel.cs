@@ -1,0 +1,31 @@
+namespace VELTATIA.TRS.API.Admin.Plugin.Models
+{
+    /// <summary>
+    /// A custom status (a comment type, comment status or submission status): its key and name,
+    /// its type, whether it is a system status, what the client did with it (Action) and what the
+    /// user may do with it (AllowAction, an AllowActionStatusManagementType value).
+    /// OldStatusName is the name the status had when it was read, so a rename can be told apart.
+    /// </summary>
+    public class StatusManagementModel
+    {
+        public long Id { get; set; }
+        public string StatusName { get; set; }
+        public string OldStatusName { get; set; }
+        public string StatusType { get; set; }
+        public int IsSystem { get; set; }
+        public ActionStatusManagement Action { get; set; }
+        public int AllowAction { get; set; }
+
+        public StatusManagementModel()
+        {
+        }
+
+        public StatusManagementModel(string statusName, long id, string oldStatusName, int allowAction)
+        {
+            StatusName = statusName;
+            Id = id;
+            OldStatusName = oldStatusName;
+            AllowAction = allowAction;
+        }
+    }
+}
