@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.Viewer.Plugin
             return Resolve<T>(null, parameterValues);
         }
 
-        public T Resolve<T>(string name, List<object> parameterValues)
+        public T Resolve<T>(string name, List<object> parameterValues = null)
         {
             var container = Container;
             var serviceType = typeof(T);
