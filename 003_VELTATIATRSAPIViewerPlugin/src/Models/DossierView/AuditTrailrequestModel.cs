@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.DossierView

@@ -1,3 +1,4 @@
+using System;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Dossiers

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Dossiers

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.DossierView;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Dossiers

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Dossiers
 {
     /// <summary>

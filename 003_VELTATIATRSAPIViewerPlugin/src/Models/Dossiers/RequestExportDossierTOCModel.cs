@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using System.ComponentModel;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.Common.PDF.Logic;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Download

@@ -1,3 +1,4 @@
+using System;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 

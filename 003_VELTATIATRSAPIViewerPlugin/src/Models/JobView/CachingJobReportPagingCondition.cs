@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data.OleDb;
 using VELTATIA.TRS.Viewer.Entity;
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Entity.EAEU;
 

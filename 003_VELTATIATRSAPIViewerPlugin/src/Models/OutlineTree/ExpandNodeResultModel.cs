@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.WorkflowStatus;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 

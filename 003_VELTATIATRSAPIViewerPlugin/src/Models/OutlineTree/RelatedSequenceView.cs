@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree

@@ -1,3 +1,4 @@
+using System;
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.SubmissionGateway
 {
     public class ESGNextGenRequest

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 
