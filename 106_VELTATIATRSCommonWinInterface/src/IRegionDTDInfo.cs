@@ -14,8 +14,6 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string DTDSchemaChecksum { get; }
 
-        string DTDSchemaVersion { get; }
-
         int GuidanceNumber { get; }
 
         bool DefaultDTDRegion { get; }
