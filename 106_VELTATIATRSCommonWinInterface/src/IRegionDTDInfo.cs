@@ -10,9 +10,9 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string FullName { get; }
 
-        string DTDSchemaChecksum { get; }
-
         string DTDSchemaVersion { get; }
+
+        string DTDSchemaChecksum { get; }
 
         int GuidanceNumber { get; }
 
