@@ -11,13 +11,13 @@ namespace VELTATIA.TRS.Common.Package.Interface
         IEnumerable<IElnerenDTDInfo> ElnerenDtdInfos { get; }
         /// <summary> The names of the regions that have a DTD package. </summary>
         IEnumerable<string> Regions { get; }
-        VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage FindRegionMefPackage(string region, string version);
-        VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage FindIchMefPackage(string version);
-        VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage FindElnerenMefPackage(string version);
+        IClientMefPackage FindRegionMefPackage(string region, string version);
+        IClientMefPackage FindIchMefPackage(string version);
+        IClientMefPackage FindElnerenMefPackage(string version);
         /// <summary> The package registered under the DTD's full name. </summary>
         IClientMefPackage FindMEFPackage(string fullName);
         /// <summary> The package holding the schema of the region's DTD version, or null. </summary>
-        VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage FindRegionDTDSchemaMefPackage(string region, string version);
+        IClientMefPackage FindRegionDTDSchemaMefPackage(string region, string version);
         /// <summary> The region DTD version the application knows for the given version text. </summary>
         string FindRegionVersion(string region, string version);
         T GetExportVlue<T>(string contractName);

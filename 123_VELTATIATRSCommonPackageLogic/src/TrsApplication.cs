@@ -48,22 +48,22 @@ namespace VELTATIA.TRS.Common.Package.Logic
         }
 
         /// <summary> Region names compare without case, versions exactly. Null when none matches. </summary>
-        public VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage FindRegionMefPackage(string region, string version)
+        public IClientMefPackage FindRegionMefPackage(string region, string version)
         {
             var info = _regionDtdInfos.FirstOrDefault(r => IsRegion(r, region) && r.RegionDTDVersion == version);
-            return info == null ? null : FindMEFPackage(info.FullName) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+            return info == null ? null : FindMEFPackage(info.FullName);
         }
 
-        public VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage FindIchMefPackage(string version)
+        public IClientMefPackage FindIchMefPackage(string version)
         {
             var info = _ichDtdInfos.FirstOrDefault(i => i.IchDTDVersion == version);
-            return info == null ? null : FindMEFPackage(info.FullName) as VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+            return info == null ? null : FindMEFPackage(info.FullName);
         }
 
-        public VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage FindElnerenMefPackage(string version)
+        public IClientMefPackage FindElnerenMefPackage(string version)
         {
             var info = _elnerenDtdInfos.FirstOrDefault(e => e.ElnerenDTDVersion == version);
-            return info == null ? null : FindMEFPackage(info.FullName) as VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
+            return info == null ? null : FindMEFPackage(info.FullName);
         }
 
         /// <summary>
@@ -81,10 +81,10 @@ namespace VELTATIA.TRS.Common.Package.Logic
         }
 
         /// <summary> The package of the region whose DTD schema has this version, or null. </summary>
-        public VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage FindRegionDTDSchemaMefPackage(string region, string version)
+        public IClientMefPackage FindRegionDTDSchemaMefPackage(string region, string version)
         {
             var info = _regionDtdInfos.FirstOrDefault(r => IsRegion(r, region) && r.DTDSchemaVersion == version);
-            return info == null ? null : FindMEFPackage(info.FullName) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+            return info == null ? null : FindMEFPackage(info.FullName);
         }
 
         /// <summary>
