@@ -6,7 +6,6 @@ using log4net;
 using Unity;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
-using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 
 namespace VELTATIA.TRS.Common.Package.Logic
 {
