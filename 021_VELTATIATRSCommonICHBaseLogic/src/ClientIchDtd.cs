@@ -1,6 +1,5 @@
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
-using IClientIchDtd = VELTATIA.TRS.Common.ICH.Base.Interface.IClientIchDtd;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Logic
 {

@@ -1,9 +1,0 @@
-using VELTATIA.TRS.Common.Win.Interface;
-
-namespace VELTATIA.TRS.Common.ICH.Base.Interface
-{
-    public interface IClientIchDtd : IClientIch
-    {
-        string IchDtdVersion { get; }
-    }
-}
