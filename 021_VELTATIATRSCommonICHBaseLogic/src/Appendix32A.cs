@@ -1043,7 +1043,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                     {
                         try
                         {
-                            ServiceHelper.AuditTrailService.Audit(new TrsHistory(userName, ichNodeGroup.DataModel.SubmissionKey, AuditOperation.Insert, "AuditTrail.SubmissionMetadata.Created.2", value, metadataList));
+                            ServiceHelper.AuditTrailService.Audit(new TrsHistory(userName, ichNodeGroup.DataModel.SubmissionKey, (int)HistoryActionType.NodeGroupModified, "AuditTrail.SubmissionMetadata.Created.2", value, metadataList));
                         }
                         catch (Exception ex)
                         {
@@ -1051,7 +1051,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                         }
                     }
 
-                    ichNodeGroup.NodeGroups.Add(appendixNodeGroup);
+                    ((NodeGroupCollection)ichNodeGroup.NodeGroups).Add(appendixNodeGroup);
                     appendixNodeGroup.ParentGroup.RefreshRelation();
                 }
             }

@@ -52,8 +52,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
 		public virtual bool EnableSelectICH(string ichVersion)
 		{
 			VersionNumberHelper comparer = new VersionNumberHelper();
-			// TrsApplication must return a Win.Interface.ITrsApplication, or the cast throws.
-			System.Collections.Generic.List<IIchDTDInfo> availableIchDtdVersion = ((Win.Interface.ITrsApplication)TrsApplication()).IchDtdInfos.ToList();
+			System.Collections.Generic.List<IIchDTDInfo> availableIchDtdVersion = TrsApplication().IchDtdInfos.ToList();
 
 			foreach (IIchDTDInfo info in availableIchDtdVersion)
 			{

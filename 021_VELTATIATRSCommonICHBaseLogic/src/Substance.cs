@@ -632,6 +632,26 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
         }
 
         /// <summary>
+        /// The templates without an alias, by the substance node they extend; the first such
+        /// template of a node is kept.
+        /// </summary>
+        private static Dictionary<string, IEctdTemplate> AddToDictionaryTemplate(IEnumerable<IEctdTemplate> templateCol, TemplateNodeId templateNodeId)
+        {
+            var substanceNodeIds = new[] { templateNodeId.IchM23S, templateNodeId.IchM32S, templateNodeId.IchM32A1, templateNodeId.IchM32A2 };
+            var colNormal = new Dictionary<string, IEctdTemplate>();
+            foreach (var template in templateCol)
+            {
+                var nodeId = template.ParentTemplateNodeID;
+                if (!substanceNodeIds.Contains(nodeId) || colNormal.ContainsKey(nodeId)) continue;
+                if (string.IsNullOrEmpty(template.ReadHeaderTemplateInfo(template.XmlDocument, "alias")))
+                {
+                    colNormal.Add(nodeId, template);
+                }
+            }
+            return colNormal;
+        }
+
+        /// <summary>
         /// Reports whether a substance with the same name and manufacturer already has sections.
         /// When one matches but its folder name differs, the stored folder name is updated or added
         /// in place and the substance still counts as present; the loop then carries on over the

@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 // persisted gets audited.
                 mdSeqNumber.UpdateDb();
                 ServiceHelper.AuditTrailService.Audit(
-                    new TrsHistory(ID, (int)HistoryTypeEnum.ModifySubmissionMetadata, "AuditTrail.SubmissionMetadata.Modified.3", new string[] { mdSeqNumber.Name, oldVal, newValue }));
+                    new TrsHistory(ID, (int)HistoryActionType.NodeGroupModified, "AuditTrail.SubmissionMetadata.Modified.3", new string[] { mdSeqNumber.Name, oldVal, newValue }));
             }
         }
     }
