@@ -309,7 +309,7 @@ namespace VELTATIA.TRS.Job.Logic
             // including zero, is kept.
             DataModel.ProductKey = productKey == null ? (int)CurrentUser.ProductId : productKey; 
 
-            if (CurrentUser.UserType == UserType.SsoUser && !string.IsNullOrEmpty(CurrentUser.SsoProfile))
+            if (CurrentUser.UserType == UserType.SSO && !string.IsNullOrEmpty(CurrentUser.SsoProfile))
             {
                 var accessToken = this.GetServiceHelper().LoginService.SsoAccessToken;
                 if (!string.IsNullOrEmpty(accessToken))
