@@ -19,7 +19,6 @@ using Unity;
 using System.IO;
 using System.Text;
 using System.Reflection;
-using VELTATIA.TRS.Cache.Logic;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 

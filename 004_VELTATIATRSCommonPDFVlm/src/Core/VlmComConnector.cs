@@ -21,8 +21,6 @@ using System.Reflection;
 using System.IO;
 using System.Text;
 using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.Cache.Data.Interface.Message;
-using VELTATIA.TRS.Cache.Helper;
 using System.Data;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using System.Xml;
