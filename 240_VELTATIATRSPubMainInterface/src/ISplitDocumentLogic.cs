@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using IPdfDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 
 namespace VELTATIA.TRS.Pub.Main.Interface

@@ -9,6 +9,7 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;

@@ -1,8 +1,6 @@
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
-using VELTATIA.TRS.Common.Configuration.Keys;
-using VELTATIA.TRS.Common.Configuration.Module;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -18,7 +16,6 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.WCF.DMS.Domain.Interfaces;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using log4net;

@@ -4,8 +4,6 @@ using System.Reflection;
 using System.ServiceModel;
 using System.Drawing;
 using System.IO;
-using VELTATIA.TRS.Common.Configuration.Interface.AppSettings;
-using VELTATIA.TRS.Common.Configuration.Interface.Properties;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;

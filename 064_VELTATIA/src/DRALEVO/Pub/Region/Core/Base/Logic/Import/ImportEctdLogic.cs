@@ -51,6 +51,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Import
         }
 
         /// <summary>
+        /// Name of the embedded eCTD XML template; regional logic overrides it with its own file.
+        /// </summary>
+        public virtual string GetXMLFileName()
+        {
+            return "index.xml";
+        }
+
+        /// <summary>
         /// 获取XML文件
         /// </summary>
         /// <returns></returns>

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Drawing;
+using Rectangle = System.Drawing.Rectangle;
 using System.IO;
 using System.Reflection;
 using log4net;

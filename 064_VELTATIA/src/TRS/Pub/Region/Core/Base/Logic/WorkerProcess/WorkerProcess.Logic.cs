@@ -730,6 +730,43 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess
 		}
         #endregion
 
+        #region Progress Dialog
+
+        /// <summary>
+        /// Wires the status, cancellable and progress events to the dialog. A dialog already
+        /// attached is detached first, so progress never goes to two dialogs.
+        /// </summary>
+        public virtual void AttachToProgressDialog(IWorkerStatusDialog dialog)
+        {
+            DetachFromProgressDialog();
+            _dialog = dialog;
+            if (_dialog == null)
+                return;
+
+            SetStatusEvent += _dialog.StatusChanged;
+            SetCancellableEvent += _dialog.CancellableChanged;
+            SetProgressMaxEvent += _dialog.SetProgressBarMax;
+            SetProgressStepEvent += _dialog.SetProgressBarStep;
+            SetProgressValueEvent += _dialog.SetProgressBarValue;
+            PerformProgressStepEvent += _dialog.PerformProgressBarStep;
+        }
+
+        public virtual void DetachFromProgressDialog()
+        {
+            if (_dialog == null)
+                return;
+
+            SetStatusEvent -= _dialog.StatusChanged;
+            SetCancellableEvent -= _dialog.CancellableChanged;
+            SetProgressMaxEvent -= _dialog.SetProgressBarMax;
+            SetProgressStepEvent -= _dialog.SetProgressBarStep;
+            SetProgressValueEvent -= _dialog.SetProgressBarValue;
+            PerformProgressStepEvent -= _dialog.PerformProgressBarStep;
+            _dialog = null;
+        }
+
+        #endregion
+
         #region WorkerHelper Objects
 
         /// <summary>
