@@ -8,6 +8,7 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
     [Flags]
     public enum PubFromEctdOptionBits
     {
+        None = 0,
         /// <summary>
         /// Do not create a top level outline node.
         /// </summary>
@@ -19,6 +20,9 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// NotMigrateLinks
         /// </summary>
-        NotMigrateLinks = 0X00000004
+        NotMigrateLinks = 0X00000004,
+        Trail_Attachments_Outline_Contents = LeaveEmptyOutline,
+        Publish_From_PDF_Only = PdfRenditionOnly,
+        Do_Not_Migrate_Links = NotMigrateLinks
     }
 }
