@@ -14,6 +14,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         LineNumber,
         ColumnNumber,
         TimeStamp,
-        TimeDifference
+        TimeDifference,
+        FileColumnNumber = ColumnNumber,
+        FileLineNumber = LineNumber,
+        FunctionName = MethodName,
+        Time = TimeStamp,
+        TimeSinceLastLog = TimeDifference
     }
 }

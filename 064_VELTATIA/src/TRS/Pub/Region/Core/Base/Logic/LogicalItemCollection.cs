@@ -6,6 +6,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 	using System.Collections;
 	using System.Collections.Generic;
 	using System.Linq;
+	using Activator = System.Activator;
 
 	using VELTATIA.TRS.Common.Utility.Helper;
 	using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
