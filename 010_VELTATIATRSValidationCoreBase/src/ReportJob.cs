@@ -37,6 +37,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 using Unity;
+using IClientMefPackage = VELTATIA.TRS.Common.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.Validation.Core.Base
 {

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using System;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Utility.Utitlity;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Configuration.Base;
 using Unity;
@@ -9,7 +8,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.IO;
-using VELTATIA.TRS.Common.Utility.IO;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;

@@ -75,7 +75,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
                                 object value = null;
 
-                                if (mapping.DmsAttrType == (int)Core.Base.DmsAttributeType.Static)
+                                if (mapping.DmsAttrType == (int)Common.Data.Interface.Enums.DmsAttributeType.Static)
                                 {
                                     #region [Static]
                                     // Static values are read from a leaf or a file, so at least
@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                                     value = mapping.ValueMappings.GetDmsValue(value);
                                     #endregion
                                 }
-                                else if (mapping.DmsAttrType == (int)Core.Base.DmsAttributeType.Dynamic)
+                                else if (mapping.DmsAttrType == (int)Common.Data.Interface.Enums.DmsAttributeType.Dynamic)
                                 {
                                     #region [Dynamic]
                                     // Dynamic values come from querying the endpoint with the

@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         /// </summary>
         private readonly ILog _log = log4net.LogManager.GetLogger(typeof(EventLog));
 
-        private readonly Job.Interface.IJob _job = null;
+        private readonly VELTATIA.TRS.Job.Interface.IJob _job = null;
         private readonly IConfigurationSettings _settings = null;
 
         /// <summary>

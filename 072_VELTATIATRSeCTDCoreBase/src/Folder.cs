@@ -209,7 +209,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             // New leaves start a lifecycle at origin 0. Other operations inherit the origin of the
             // leaf they modify. If that lookup fails, it is only logged, and the leaf is inserted
             // with whatever origin it has.
-            if (leaf.Operation == (VELTATIA.TRS.Common.Data.Interface.Enums.Operation)eCTDOperation.New)
+            if (leaf.Operation == VELTATIA.TRS.Common.Data.Interface.Enums.Operation.New)
                 o.LifeCycleOrigin = 0;
             else
             {

@@ -1,10 +1,7 @@
 namespace VELTATIA.TRS.eCTD.Core.Base
 {
     using VELTATIA.TRS.Common.Core.Interface;
-    using VELTATIA.TRS.Common.Packaging;
-    using VELTATIA.TRS.Common.Packaging.Logic;
     using VELTATIA.TRS.Common.Utility.Helper;
-    using VELTATIA.TRS.Common.Win.Interface.IO;
 
     /// <summary>
     /// This class adds no members. Both constructors only forward to the common LifeCycleFolder

@@ -14,6 +14,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base
     using VELTATIA.TRS.Common.Logging.Timer;
     using VELTATIA.TRS.Common.Package.Interface;
     using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
+    using IServerMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IServerMefPackage;
+    using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
+    using EctdTemplate = VELTATIA.TRS.Common.Core.Logic.EctdTemplate;
     using VELTATIA.TRS.Common.Win.Logic.Helpers;
     using VELTATIA.TRS.eCTD.Agent.Interface;
     using VELTATIA.TRS.WCF.DB.Objects;
@@ -646,7 +649,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     // A folder whose template node ID has no mapping keeps its current Module.
                     if (mappingDic.Contains(currentFolder.TemplateNodeID))
                     {
-                        TemplateMapping map = mappingDic[currentFolder.TemplateNodeID] as TemplateMapping;
+                        ITemplateMapping map = mappingDic[currentFolder.TemplateNodeID] as ITemplateMapping;
                         currentFolder.Module = map.Module;
                     }
 
@@ -806,7 +809,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     }
                     else
                     {
-                        if (leaf.Operation != ActionType.DELETE)
+                        if (leaf.Operation != VELTATIA.TRS.Common.Data.Interface.Enums.Operation.Delete)
                             currentFolder.InsertLeaf(leaf);
                     }
 
@@ -901,7 +904,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     }
                     else
                     {
-                        if (leaf.Operation != ActionType.DELETE)
+                        if (leaf.Operation != VELTATIA.TRS.Common.Data.Interface.Enums.Operation.Delete)
                             folder.InsertLeaf(leaf);
                     }
 

@@ -524,7 +524,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
             if (regionMefPackage?.EctdRegionDtd != null)
             {
                 // Call region DTD Plugin's RegionApplicationIdValidator interface's IsValidApplicationId get format is valid or not.
-                isValid = regionMefPackage.EctdRegionDtd.IsValidApplicationId(applicationName, ref validFormat, seqNumber);
+                isValid = regionMefPackage.EctdRegionDtd.IsValidApplicationId(applicationName, out validFormat, seqNumber);
             }
             return isValid;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using VELTATIA.TRS.Common.Configuration.Base.Enums;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -17,7 +16,6 @@ using Property = VELTATIA.TRS.Common.Core.Logic.Property;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Win.Base;
-using VELTATIA.TRS.Common.Win.Base.Interface.Enums;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;

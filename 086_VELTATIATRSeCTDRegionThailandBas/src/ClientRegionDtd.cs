@@ -1,7 +1,6 @@
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Utility.Interface.File;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Utility.Interface.Helper;
 using Unity.Resolution;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic

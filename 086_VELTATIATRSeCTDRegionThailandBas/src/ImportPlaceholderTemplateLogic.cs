@@ -14,7 +14,6 @@ using Unity;
 using Unity;
 using Unity.Resolution;
 using System.IO;
-using VELTATIA.TRS.Common.Configuration.Interface.BusinessLogic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;

@@ -1,7 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Security.Interface.Enums;
-using VELTATIA.TRS.Common.Utility.Interface.Helper;
 using System;
 using Unity;
 

@@ -5,8 +5,6 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Security.Interface.BusinessLogic;
-using VELTATIA.TRS.Common.Security.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;

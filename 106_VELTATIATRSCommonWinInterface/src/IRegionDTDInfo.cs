@@ -12,6 +12,8 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string DTDSchemaVersion { get; }
 
+        int GuidanceNumber { get; }
+
         string DTDSchemaChecksum { get; }
 
         bool DefaultDTDRegion { get; }

@@ -9,6 +9,8 @@ namespace VELTATIA.TRS.Common.Package.Interface
         System.Configuration.Configuration Configuration { get; }
         /// <summary> The folder the package assembly was loaded from. </summary>
         string DirectoryPath { get; }
+        /// <summary> The string resources of the package. </summary>
+        VELTATIA.TRS.Common.Core.Interface.IPluginResourceService PluginResourceService { get; }
         /// <summary> Registers the package's types in its child container. </summary>
         void FluentUnityRegistration(IUnityContainer container);
     }

@@ -21,6 +21,10 @@ namespace VELTATIA.TRS.Common.Package.Logic
             get { return Path.GetDirectoryName(GetType().Assembly.Location); }
         }
 
+        /// <summary> Set by BuildUp when the package registered a resource service in its container. </summary>
+        [OptionalDependency]
+        public virtual VELTATIA.TRS.Common.Core.Interface.IPluginResourceService PluginResourceService { get; set; }
+
         public abstract void FluentUnityRegistration(IUnityContainer container);
 
         /// <summary> The config file of the assembly that defines <paramref name="type"/>. </summary>

@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool IsMidas(string endpoint);
         bool IsSupportedToMove(string drivername);
         bool LoadAttributes(string endpoint);
-        bool LoginProcedure(DmsVolume dmsVolume, string location);
+        bool LoginProcedure(DmsVolume dmsVolume, string location = null);
         DmsFile Move(DmsFile sourceFile, DmsFolder targetLocation, string objectName, string initialVersion);
         DmsFile Move(DmsFile sourceFile, DmsFolder targetLocation, string initialVersion);
         void RemoveCachedCredential(DmsVolume dmsVolume, IUser loginUser, string mappedUserName);

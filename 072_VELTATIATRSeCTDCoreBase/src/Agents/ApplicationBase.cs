@@ -200,7 +200,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 		/// given, a fresh XML submission is paired instead. Any auxiliary must implement
 		/// IXmlSubmission or the cast throws.
 		/// </summary>
-		public virtual ISubmissionBase Open(ISequenceNumber sequence, ISubmissionBase auxiliarySubmission)
+		public virtual ISubmissionBase Open(ISequenceNumber sequence, ISubmissionBase auxiliarySubmission = null)
 		{
 			var submission = Handle.GetSubmission(sequence.ToInt32());
 			if (submission == null) throw new SubmissionNotFoundException(Handle.Name, sequence);

@@ -14,9 +14,9 @@ using FdkEctdConnectorPortClient = VELTATIA.TRS.Common.FirstDoc.Services.EctdCon
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Archive;
 
-public abstract class Extensions
+public static class Extensions
 {
-    public static FdkServiceCredentials ToCredential(string docbase, string userName, string password)
+    public static FdkServiceCredentials ToCredential(this string docbase, string userName, string password)
   {
     FdkServiceCredentials credentials = new FdkServiceCredentials();
     credentials.docbase = docbase;

@@ -944,7 +944,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                     }
                 }
             }
-            foreach (var leaf in folder.Leaves)
+            foreach (ILeafObject leaf in folder.Leaves)
             {
                 if (leaf.SortOrder > sortOrder)
                 {

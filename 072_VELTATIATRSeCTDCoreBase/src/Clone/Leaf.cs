@@ -812,7 +812,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 			double maxSortOrder = 0;
 			if (folder.NodeGroup.NodeGroups != null)
 			{
-				foreach (INodeGroup nodeGroup in folder.NodeGroup.NodeGroups)
+				foreach (VELTATIA.TRS.Common.Core.Interface.INodeGroup nodeGroup in folder.NodeGroup.NodeGroups)
 				{
 					// only consider node groups with the folder's template node id that are node extensions
 					if (nodeGroup.ParentTemplateNodeID != folder.TemplateNodeID || !nodeGroup.IsNodeExtension)
@@ -826,7 +826,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 				}
 			}
 
-			foreach (var leaf in folder.Leaves)
+			foreach (ILeafObject leaf in folder.Leaves)
 			{
 				if (leaf.SortOrder > maxSortOrder)
 				{

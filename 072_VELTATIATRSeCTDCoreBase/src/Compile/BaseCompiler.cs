@@ -38,7 +38,6 @@ using VELTATIA.TRS.eCTD.Core.Base.Dms;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
-using VELTATIA.TRS.WCF.DMS.Domain.Enums;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using Microsoft.Win32;
 using XmlElement = System.Xml.XmlElement;

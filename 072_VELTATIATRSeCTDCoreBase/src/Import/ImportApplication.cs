@@ -7,7 +7,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
-using VELTATIA.TRS.Common.Logging.Interface.Entities;
 using System.Reflection;
 using log4net;
 using Unity;

@@ -16,6 +16,7 @@ using Unity;
 using System;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IServerMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IServerMefPackage;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 {
@@ -83,7 +84,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                         var mefPackage = agentApplication.FindElnerenMefPackage(version) as IServerMefPackage;
                         // Takes the first ELNEREN template whose stage equals the schema version.
                         var ectdTemplate = mefPackage?.EctdTemplate
-                            ?.GetEctdTemplatesByCategory(category: "ELNEREN", row: "ELNEREN", stage: version)
+                            ?.GetEctdTemplatesByCategory("ELNEREN", "ELNEREN", version)
                             .FirstOrDefault();
 
                         if (ectdTemplate != null)

@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 		/// Create File from DMS
 		/// </summary>
 		[Dependency]
-		public Func<File> CreateFile { get; set; }
+		public Func<Dms.File> CreateFile { get; set; }
 
 		/// <summary>
 		/// Get ServerRegionDtd Object

@@ -95,7 +95,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 
 			// Only references that are not already local files are fetched from the document
 			// store.
-			if (!File.Exists(uri.LocalPath))
+			if (!System.IO.File.Exists(uri.LocalPath))
 			{
 				IFile file = null;
 

@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                     }
                     if (loadedDirectory != null)
                     {
-                        foreach (Directory sub in loadedDirectory.GetDirectories())
+                        foreach (Dms.Directory sub in loadedDirectory.GetDirectories())
                         {
                             string name = sub.Name;
 

@@ -753,7 +753,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         {
             get
             {
-                VELTATIA.TRS.Common.Data.Domain.Checksums checksums = new VELTATIA.TRS.Common.Data.Domain.Checksums();
+                VELTATIA.TRS.eCTD.Core.Base.Checksums checksums = new VELTATIA.TRS.eCTD.Core.Base.Checksums();
                 foreach (ILeafElement leaf in LeafElements)
                 {
                     if (leaf.Operation == Operation.Delete)

@@ -549,12 +549,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         {
             if(schema != null)
             {
-                foreach(FileInfo f in schema.DtdFiles)
+                foreach(VELTATIA.TRS.Common.Win.IO.FileInfo f in schema.DtdFiles)
                 {
                     if (f.Name.Equals(file.Name))
                         return true;
                 }
-                foreach (FileInfo f in schema.StyleSheetFiles)
+                foreach (VELTATIA.TRS.Common.Win.IO.FileInfo f in schema.StyleSheetFiles)
                 {
                     if (f.Name.Equals(file.Name))
                         return true;

@@ -3,10 +3,8 @@ using log4net;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Security.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
-using VELTATIA.TRS.Common.Logging.Enums;
 
 namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 {

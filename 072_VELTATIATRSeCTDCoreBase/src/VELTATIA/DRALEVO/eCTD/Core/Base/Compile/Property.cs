@@ -51,7 +51,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 try
                 {
                     string validValues = _schema.ValidValuesXml;
-                    if (File.Exists(validValues))
+                    if (System.IO.File.Exists(validValues))
                     {
                         XmlDocument xmlDocument = new XmlDocument();
                         xmlDocument.Load(validValues);

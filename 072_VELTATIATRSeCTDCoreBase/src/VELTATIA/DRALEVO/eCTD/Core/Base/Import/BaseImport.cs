@@ -89,9 +89,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       get { return Settings as VELTATIA.TRS.eCTD.Core.Interface.Import.IConfigurationSettings; }
     }
 
-    public virtual VELTATIA.DRALEVO.Validation.Core.Interface.Agent.IConfigurationSettings ValidationSettings
+    public virtual VELTATIA.TRS.Validation.Core.Interface.Agent.IConfigurationSettings ValidationSettings
     {
-      get { return Settings as VELTATIA.DRALEVO.Validation.Core.Interface.Agent.IConfigurationSettings; }
+      get { return Settings as VELTATIA.TRS.Validation.Core.Interface.Agent.IConfigurationSettings; }
     }
 
     /// <summary>
@@ -814,7 +814,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
           {
             string cacheKey = "MetaData-TemplateXml-" + file;
             // improve performance: only created at startup build
-            var cacheManager = CacheFactory().GetCacheManager(typeof(EctdTemplate).FullName);
+            var cacheManager = CacheFactory().GetCacheManager(typeof(VELTATIA.TRS.Common.Core.Logic.EctdTemplate).FullName);
 
             // On a cache miss the file is loaded from disk for this call only; it is not stored in
             // the cache here.
@@ -1014,7 +1014,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
           }
         }
 
-        FileInfo file = new FileInfo(tempFile.FullName);
+        System.IO.FileInfo file = new System.IO.FileInfo(tempFile.FullName);
         leaf.Checksum = new Crypto().GetMD5(file);
 
         //need to do it here because it can't "Add" to 
