@@ -21,7 +21,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using System.Security.Principal;
-using VELTATIA.TRS.Job.Interface;
 
 namespace VELTATIA.TRS.eCTD.Core.Base
 {

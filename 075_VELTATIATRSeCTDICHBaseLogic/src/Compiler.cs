@@ -200,7 +200,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                     var volume = CreateVolume.Value.Open(settings, fileLocation);
                                     // On a file-system location, the volume is told the new
                                     // index.xml exists so the file is loaded into it.
-                                    volume.HasFile(fileLocation.FullNameWithoutVolume, loadFile: true);
+                                    volume.HasFile(fileLocation.FullNameWithoutVolume, statusOfFile: true);
                                 }
                             }
 

@@ -448,7 +448,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
                                     rendition.IsPrimaryRendition = rendition2?.IsPrimary;
                                     rendition.ContentType = contentTypeUtils.ToString(contentType);
-                                    dmsfile.Purge(updatePurgeTimestamp: true);
+                                    dmsfile.Purge(forcibly: true);
                                 }
                             }
 

@@ -477,7 +477,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                && reader.Name == Core.Base.Xml.IndexR022XmlDocument.PropertyNamePrefixNSDict[Core.Base.Xml.IndexR022XmlDocument.DrugRegistrationDocCode] + ":" + Core.Base.Xml.IndexR022XmlDocument.DrugRegistrationDocCode)
                             {
                                 reader.Read();
-                                foreach (var x in R022DocCodes)
+                                foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                 {
                                     if (string.Equals(x.Description, reader.Value, StringComparison.OrdinalIgnoreCase))
                                     {
@@ -1579,7 +1579,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                 if (!string.IsNullOrEmpty(docCode) && !string.IsNullOrEmpty(fileName))
                                 {
                                     var ichPathName = string.Empty;
-                                    foreach (var x in R022DocCodes)
+                                    foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                     {
                                         if (string.Equals(x.Description, docCode, StringComparison.OrdinalIgnoreCase))
                                         {
@@ -1858,7 +1858,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                     if (!string.IsNullOrEmpty(docCode) && (isOperationDelete ||!string.IsNullOrEmpty(fileName)))
                                     {
                                         var ichPathName = string.Empty;
-                                        foreach (var x in R022DocCodes)
+                                        foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                         {
                                             if (string.Equals(x.Description, docCode, StringComparison.OrdinalIgnoreCase))
                                             {
@@ -2201,7 +2201,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                 // ProcessIndexTemplateHolder below build node-group folders only
                                 // for the current deleted document.
                                 listEaeuProperties = new List<Dictionary<string, string>>();
-                                foreach (var x in R022DocCodes)
+                                foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                 {
                                     if (string.Equals(x.Description, itemProperties[Core.Base.Xml.IndexR022XmlDocument.DrugRegistrationDocCode], StringComparison.OrdinalIgnoreCase))
                                     {

@@ -26,6 +26,7 @@ using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.eCTD.Main.Logic.Wizards;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.Job.Interface;
+using IJob = VELTATIA.TRS.Job.Interface.IJob;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Job.Logic.Clustering;

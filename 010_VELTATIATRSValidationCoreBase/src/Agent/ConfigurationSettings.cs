@@ -7,6 +7,7 @@ namespace VELTATIA.TRS.Validation.Core.Base.Agent
     using VELTATIA.TRS.eCTD.Core.Interface.Dms;
     using VELTATIA.TRS.eCTD.Core.Interface.Xml;
     using VELTATIA.TRS.Job.Interface;
+    using IJob = VELTATIA.TRS.Job.Interface.IJob;
     using System;
     using System.Collections.Specialized;
     using global::Unity;

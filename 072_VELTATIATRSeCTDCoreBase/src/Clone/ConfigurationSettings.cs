@@ -3,6 +3,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.Job.Interface;
+using IJob = VELTATIA.TRS.Job.Interface.IJob;
 using log4net;
 using System;
 using System.Collections;

@@ -648,7 +648,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// Returns the children of the template's first body element, which the template must
         /// contain.
         /// </summary>
-        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace)
+        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace = false)
         {
             XmlDocument doc = new XmlDocument();
             string templateXml = template.TemplateXml;
@@ -762,7 +762,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// ordered first, depth first. Example: children "2-1", "1-3", "1-1.5" end up as "1-1.5",
         /// "1-3", "2-1".
         /// </summary>
-        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional)
+        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional = false)
         {
             if (parent == null) return;
 

@@ -3,6 +3,7 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.PdfValidation;
 using VELTATIA.TRS.Job.Interface;
+using IJob = VELTATIA.TRS.Job.Interface.IJob;
 using log4net;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.PdfValidation

@@ -1,16 +1,13 @@
-using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 
 namespace VELTATIA.TRS.Validation.Core.Interface.Agent
 {
     /// <summary>
-    /// Settings of a validation job: the eCTD settings plus the backbones being validated.
+    /// Settings of a validation job: the import settings of the submission being validated, whose
+    /// region is set once the backbone names it.
     /// </summary>
-    public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings
+    public interface IConfigurationSettings : VELTATIA.TRS.eCTD.Core.Interface.Import.IConfigurationSettings
     {
-        IIndexXmlDocument IndexXmlDocument { get; set; }
-        IRegionalXmlDocument RegionalXmlDocument { get; set; }
-        void ResetDmsWorkingSubmissionDirectory();
         void SetRegion(IServerRegionDtd region);
     }
 }
