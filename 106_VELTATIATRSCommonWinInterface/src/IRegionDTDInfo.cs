@@ -16,6 +16,8 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string DTDSchemaChecksum { get; }
 
+        int GuidanceNumber { get; }
+
         bool DefaultDTDRegion { get; }
 
         bool IsOutdatedDTD { get; }
