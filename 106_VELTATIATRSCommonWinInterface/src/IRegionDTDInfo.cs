@@ -12,8 +12,6 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string DTDSchemaVersion { get; }
 
-        int GuidanceNumber { get; }
-
         string DTDSchemaChecksum { get; }
 
         int GuidanceNumber { get; }
