@@ -1,3 +1,4 @@
+using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using VELTATIA.TRS.API.Core.Exceptions;
-using VELTATIA.TRS.API.Core.Interface;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Package;

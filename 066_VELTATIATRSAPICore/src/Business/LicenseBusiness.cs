@@ -1,7 +1,5 @@
 using GARVANEX.License.Interface;
 using VELTATIA.Package.Interface;
-using VELTATIA.TRS.API.Core.Extensions;
-using VELTATIA.TRS.API.Core.Helper;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Resources;
 using VELTATIA.TRS.API.Core.Services;

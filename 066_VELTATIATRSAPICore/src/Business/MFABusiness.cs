@@ -3,7 +3,6 @@ using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Core.Enums;
-using VELTATIA.TRS.API.Core.MFA;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Resources;
 using VELTATIA.TRS.API.Core.Services;

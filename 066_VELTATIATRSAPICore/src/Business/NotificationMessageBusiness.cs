@@ -1,5 +1,4 @@
 using GARVANEX.License.Interface;
-using VELTATIA.TRS.API.Core.Logic;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
@@ -26,7 +25,6 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using VELTATIA.TRS.API.Core.Security;
 using VELTATIA.TRS.API.Core.Services;
 using Microsoft.AspNetCore.Hosting;
 using YamlDotNet.Serialization;

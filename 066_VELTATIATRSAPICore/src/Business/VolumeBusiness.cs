@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
-using VELTATIA.TRS.API.Core.App_Start;
-using VELTATIA.TRS.API.Core.Constants;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.Core.Interface;
-using VELTATIA.TRS.API.Core.Interface.Entities.Models;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;

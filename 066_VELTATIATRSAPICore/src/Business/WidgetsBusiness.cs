@@ -6,7 +6,6 @@ using log4net;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Core.Models.Widgets.JobqueueByType;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;

@@ -8,7 +8,6 @@ using VELTATIA.TRS.API.Core.Resources;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
 using System.Reflection;
-using VELTATIA.TRS.API.Core.Helper;
 using VELTATIA.TRS.WCF.DB.Objects;
 using Microsoft.AspNetCore.Http;
 using VELTATIA.TRS.API.Core.Services;

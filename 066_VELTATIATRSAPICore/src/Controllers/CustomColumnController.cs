@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.BusinessInterface;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -13,6 +13,7 @@ using System.Reflection;
 
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Localization;
 
 namespace VELTATIA.TRS.API.Core.Controllers
 {

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.API.Core.Attributes;
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.Core.Models.DMS;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;

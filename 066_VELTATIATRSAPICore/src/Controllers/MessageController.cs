@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.Models.WebSocketModel;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.Business.Interfaces;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.Models.Widgets.JobqueueByType;
 using VELTATIA.TRS.Common.Data.Domain;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

@@ -1,4 +1,4 @@
-using VELTATIA.TRS.API.Core.Services.UserAuthentication;
+using static VELTATIA.TRS.API.Core.Services.UserAuthentication;
 using VELTATIA.TRS.Common.Data.Domain;
 using System;
 

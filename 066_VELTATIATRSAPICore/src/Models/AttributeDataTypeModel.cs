@@ -1,3 +1,4 @@
+using System;
 namespace VELTATIA.TRS.API.Core.Models
 {
     /// <summary>

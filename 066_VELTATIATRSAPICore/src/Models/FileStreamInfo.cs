@@ -1,3 +1,4 @@
+using System.IO;
 namespace VELTATIA.TRS.API.Core.Models
 {
     /// <summary>

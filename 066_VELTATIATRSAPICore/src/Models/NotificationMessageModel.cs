@@ -1,3 +1,4 @@
+using System;
 using VELTATIA.TRS.Common.Core.Interface.NoticationMessage;
 
 namespace VELTATIA.TRS.API.Core.Models

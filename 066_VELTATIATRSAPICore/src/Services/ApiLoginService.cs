@@ -1,3 +1,4 @@
+using System;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Security.Interface;
@@ -52,7 +53,7 @@ namespace VELTATIA.TRS.API.Core.Services
                             return _loggedInUser;
                         }
                         var ent = _httpContextAccessor?.HttpContext?.Request?.Headers["Authorization"];
-                        if (ent == null) return null;
+                        if (ent is null) return null;
                         var token = ent?.ToString().Replace("Bearer ", "");
                         var _sessionId = _httpContextAccessor?.HttpContext?.User?.FindFirst("sid")?.Value;
                         var name = _httpContextAccessor?.HttpContext?.User?.FindFirst("nameid")?.Value;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.Interfaces;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Models;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.Models.PDF;
 using VELTATIA.TRS.API.Core.Models.Validation;
 using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;

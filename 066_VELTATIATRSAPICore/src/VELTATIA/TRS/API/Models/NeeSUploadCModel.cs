@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using VELTATIA.TRS.API.Core.Models;
 
 namespace VELTATIA.TRS.API.Models

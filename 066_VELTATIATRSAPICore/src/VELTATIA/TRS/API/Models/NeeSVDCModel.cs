@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.API.Models
