@@ -22,6 +22,8 @@ using System.Linq;
 using Unity;
 using Unity.Lifetime;
 using Unity.Microsoft.DependencyInjection;
+using VELTATIA.TRS.API.Core;
+using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -53,6 +55,21 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
            
             // Registers IMemoryCache for constructor injection in other components.
             services.AddMemoryCache();
+            services.AddHttpContextAccessor();
+            services.AddLocalization();
+            // JWTMiddleware reads the session ids from the distributed cache; SignalR names users by their nameid claim.
+            services.AddDistributedMemoryCache();
+            services.AddSignalR();
+            services.AddSingleton<Microsoft.AspNetCore.SignalR.IUserIdProvider, NameIdBasedUserIdProvider>();
+            // The "Bearer" scheme that TrsAuthorization names: tokens signed with Tokens:Key, checked as JWTMiddleware checks them.
+            services.AddAuthentication("Bearer").AddJwtBearer(options => options.TokenValidationParameters = new Microsoft.IdentityModel.Tokens.TokenValidationParameters
+            {
+                ValidateIssuerSigningKey = true,
+                IssuerSigningKey = string.IsNullOrEmpty(Configuration["Tokens:Key"]) ? null : new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(Configuration["Tokens:Key"])),
+                ValidateIssuer = false,
+                ValidateAudience = false,
+                ClockSkew = TimeSpan.Zero
+            });
             services.AddMvc(options => options.EnableEndpointRouting = false).AddControllersAsServices();
 
             // The program's settings (the connection string among them) as the classes read them.
@@ -93,6 +110,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             {
                 app.UseDeveloperExceptionPage();
             }
+
+            app.UseMiddleware<JWTMiddleware>();
+            app.UseRouting();
+            app.UseAuthorization();
+            app.UseEndpoints(endpoints => endpoints.MapHub<MessageHub>("/MessageHub"));
 
                     // MVC is added last so the exception page registered above wraps the
                     // controllers.

@@ -1,0 +1,99 @@
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Http;
+using System.Security.Claims;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.IdentityModel.Tokens;
+using VELTATIA.TRS.API.Viewer.Plugin;
+using Xunit;
+
+namespace Backend.Tests.ApiCore
+{
+    /// <summary>
+    /// API core's controllers answer through the program's own host, behind its JWT session check:
+    /// a caller needs a token signed with Tokens:Key whose session is still in the distributed cache.
+    /// </summary>
+    public class ApiCoreRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    {
+        private const string Key = "api-core-route-tests-signing-key-of-sixty-four-characters-000000";
+        private const string Languages = "/api/language/getSupportedLanguages";
+
+        private readonly WebApplicationFactory<Program> _factory;
+
+        public ApiCoreRouteTests(WebApplicationFactory<Program> factory)
+        {
+            _factory = factory.WithWebHostBuilder(builder => builder
+                .UseSetting("Tokens:Key", Key)
+                .UseSetting("SupportedLanguages:en-US:Text", "English"));
+        }
+
+        private static string Token(string sessionId)
+        {
+            var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
+            var claims = new[] { new Claim("SessionId", sessionId), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
+        }
+
+        private async Task<HttpResponseMessage> GetWithToken(string path, string token)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
+            request.Headers.Add("Authorization", "Bearer " + token);
+            return await _factory.CreateClient().SendAsync(request);
+        }
+
+        [Fact]
+        public async Task UnauthorizedRouteSaysSo()
+        {
+            var response = await _factory.CreateClient().GetAsync("/api/unauthorized");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("You are unauthorized to access resources!", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ProductListIsOpenToAnonymousCallers()
+        {
+            var response = await _factory.CreateClient().GetAsync("/api/trsproduct");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task ProtectedRouteRefusesCallerWithoutToken()
+        {
+            var response = await _factory.CreateClient().GetAsync(Languages);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task TokenWithWrongSignatureIsRefused()
+        {
+            var token = Token("s-forged");
+            var forged = token.Substring(0, token.LastIndexOf('.') + 1) + "AAAA";
+            var response = await GetWithToken(Languages, forged);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task TokenOfEndedSessionIsRefusedAsUnauthorized()
+        {
+            var response = await GetWithToken(Languages, Token("s-ended"));
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.Contains("Unauthorized", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task LiveSessionReadsTheSupportedLanguages()
+        {
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString("s-live", "s-live");
+
+            var response = await GetWithToken(Languages, Token("s-live"));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("English", await response.Content.ReadAsStringAsync());
+        }
+    }
+}
