@@ -11,6 +11,7 @@ using VELTATIA.TRS.DB.Interface.Tables;
 using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Resources;
 using Microsoft.Extensions.Configuration;
+using IConfiguration = Microsoft.Extensions.Configuration.IConfiguration;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.WCF.DB.Objects;
 using Microsoft.Extensions.Configuration.Json;

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Linq;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.Common.Security.Base;
 
@@ -64,6 +66,42 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Models
                 FederatedUser = user.DataModel.FederatedUser,
                 IsSystem = user.IsSystem
             };
+        }
+
+        /// <summary>
+        /// A user as exported: its profile, the groups it belongs to (as members to add) and its
+        /// encrypted password, if one is exported, marked Encrypted so an import can read it back.
+        /// </summary>
+        public UserAndGroupModel Data2ModelExport(TrsUser user, ArrayList groupNames, string encryptedPassword)
+        {
+            var model = Data2Model(user);
+            model.Member = ToMembers(groupNames);
+            model.Password = encryptedPassword;
+            model.Encrypted = !string.IsNullOrEmpty(encryptedPassword);
+            return model;
+        }
+
+        /// <summary>
+        /// A group as exported: its name, description, state and its users (as members to add).
+        /// </summary>
+        public UserAndGroupModel Data2ModelExport(UserGroup group, ArrayList userNames)
+        {
+            return new UserAndGroupModel
+            {
+                UserKey = group.DataModel.UserKey,
+                Type = group.DataModel.Type,
+                UserName = group.DataModel.UserName,
+                Description = group.Description,
+                IsActivated = !group.IsActivated,
+                IsSystem = group.IsSystem,
+                MFARequired = group.MFARequired,
+                Member = ToMembers(userNames)
+            };
+        }
+
+        private static MemberModel[] ToMembers(ArrayList names)
+        {
+            return names.OfType<string>().Select(name => new MemberModel { Key = name, Value = true }).ToArray();
         }
     }
 }

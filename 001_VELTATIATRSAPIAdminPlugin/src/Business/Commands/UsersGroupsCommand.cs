@@ -6,7 +6,6 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.API.Admin.Plugin.Business.Services;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.API.Package.Metadata.Attributes.Classes;
 using VELTATIA.TRS.Common.Core.Logic;
