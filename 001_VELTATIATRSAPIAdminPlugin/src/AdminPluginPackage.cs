@@ -63,7 +63,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<MetadataManagement>()
                      .RegisterType<PasswordSettings>()
                      .RegisterType<PublisherAccessLogic>()
-                     .RegisterType<StatusManagement>();
+                     .RegisterType<StatusManagement>()
+                     .RegisterType<SubmissionStatus>()
+                     .RegisterType<TableArchiveLogic>()
+                     .RegisterType<UsersAndGroups>();
         }
 
         /// <summary>

@@ -8,6 +8,17 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Models
     /// </summary>
     public class StatusManagementModel
     {
+        /// <summary>
+        /// What the user may do with a status, numbered as AllowActionStatusManagementType:
+        /// anything, nothing (a system status), or everything but delete it (a status in use).
+        /// </summary>
+        public enum StatusManagementActions
+        {
+            General = 0,
+            Disabled = 1,
+            Deletion = 2
+        }
+
         public long Id { get; set; }
         public string StatusName { get; set; }
         public string OldStatusName { get; set; }
