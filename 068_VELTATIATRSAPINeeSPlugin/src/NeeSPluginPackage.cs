@@ -1,0 +1,86 @@
+using System.Composition.Convention;
+using System.Composition.Hosting;
+using System.Reflection;
+using log4net;
+using Microsoft.Extensions.Configuration;
+using Unity;
+using VELTATIA.TRS.API.NeeS.Plugin.Business;
+using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
+using VELTATIA.TRS.API.Package;
+
+namespace VELTATIA.TRS.API.NeeS.Plugin
+{
+    /// <summary>
+    /// Wires the publishing (NeeS) business types and the publishing menu commands into the
+    /// plugin's Unity container at startup. With no lifetime manager, every resolve builds a new
+    /// instance.
+    /// </summary>
+    public class NeeSPluginPackage : PluginPackage, IPluginPackage
+    {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        #region Overriden Members
+        /// <summary>
+        /// Name of plugin package
+        /// </summary>
+        public override string PackageName => "NeeS Plugin";
+
+        /// <summary>
+        /// Fluent configuration of unity
+        /// </summary>
+        public override bool FluentConfigurationOfUnity(IUnityContainer container, IConfiguration configuration, string rootPath)
+        {
+            RegisterObjects(container);
+            RegisterCommands(container);
+
+            return true;
+        }
+
+        /// <summary>
+        /// Creates registration object for plugin package
+        /// </summary>
+        private void RegisterObjects(IUnityContainer container)
+        {
+            container.RegisterType<AutoNumberLogic>()
+                     .RegisterType<CheckForPdfAndRenditionLogic>()
+                     .RegisterType<CopyPasteNodeLogic>()
+                     .RegisterType<DocView>()
+                     .RegisterType<JobQueueLogic>()
+                     .RegisterType<LeafObject>()
+                     .RegisterType<NeeSDocumentUpdateLogic>()
+                     .RegisterType<NeeSNodeAttributeLogic>()
+                     .RegisterType<NeeSTableManagerLogic>()
+                     .RegisterType<PublicationCloneLogic>()
+                     .RegisterType<PublicationExplorerLogic>()
+                     .RegisterType<PublicationExportLogic>()
+                     .RegisterType<PublicationImportLogic>()
+                     .RegisterType<PublicationIntegration>()
+                     .RegisterType<PublicationLogic>()
+                     .RegisterType<PublicationPropertiesLogic>()
+                     .RegisterType<PublicationVolumeLogic>()
+                     .RegisterType<SectionMergeLogic>()
+                     .RegisterType<SplitDocumentLogic>()
+                     .RegisterType<TableNodeLogic>()
+                     .RegisterType<TemplateLogic>();
+        }
+
+        /// <summary>
+        /// Registers every ICommand of this plugin under its Name, the key the controllers and
+        /// NeeSCommandConstants use.
+        /// </summary>
+        private void RegisterCommands(IUnityContainer container)
+        {
+            var conventionBuilder = new ConventionBuilder();
+            conventionBuilder.ForTypesDerivedFrom<ICommand>().Export<ICommand>();
+
+            var configuration = new ContainerConfiguration().WithAssembly(GetType().Assembly, conventionBuilder);
+            var commands = configuration.CreateContainer().GetExports<ICommand>();
+
+            foreach (var command in commands)
+            {
+                container.RegisterType(typeof(ICommand), command.GetType(), command.Name);
+            }
+        }
+        #endregion
+    }
+}
