@@ -1,5 +1,5 @@
 using VELTATIA.TRS.API.Client.Publication.Node;
-using VELTATIA.TRS.API.NeeS.Plugin.VELTATIAConfig;
+using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;

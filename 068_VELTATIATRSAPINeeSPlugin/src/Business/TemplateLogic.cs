@@ -201,7 +201,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     // replaced.
                     var content = ReadContent(template.FullPath, template.Driver, template.Volume, template.ObjectID, template.ContentType);
                     ITabTemplate tabTemplate = GetTabTemplateService();
-                    tabTemplate.Name = ((DmsObjectInfo)content.DmsFile).Name;
+                    tabTemplate.Name = content.DmsFile.Name;
                     tabTemplate.Document = GetDmsRenditionService().GetByDmsContent(content);
                     tabTemplate.InsertDb();
                     result.Add(new NeeSTabTemplateModel(tabTemplate.ID, tabTemplate.Name) { Size = tabTemplate.Size, ReferencePath = tabTemplate.Document?.ReferencePath });

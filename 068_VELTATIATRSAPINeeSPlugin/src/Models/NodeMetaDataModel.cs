@@ -1,5 +1,3 @@
-using VELTATIA.TRS.API.NeeS.Plugin.Converters;
-using VELTATIA.TRS.API.NeeS.Plugin.ValidationAttributes;
 using VELTATIA.TRS.Common.Core.Logic;
 using System;
 

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.NeeS.Plugin.RequestModels;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.NeeS.Plugin.ValidationAttributes;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.NeeS.Plugin.ValidationAttributes;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
