@@ -56,6 +56,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
                      .RegisterType<PublicationImportLogic>()
                      .RegisterType<PublicationIntegration>()
                      .RegisterType<PublicationLogic>()
+                     .RegisterType<PublicationPopupCommonLogic>()
+                     .RegisterType<PublicationPrivilegeLogic>()
                      .RegisterType<PublicationPropertiesLogic>()
                      .RegisterType<PublicationVolumeLogic>()
                      .RegisterType<SectionMergeLogic>()
