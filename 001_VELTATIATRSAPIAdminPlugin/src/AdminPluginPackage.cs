@@ -66,7 +66,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<StatusManagement>()
                      .RegisterType<SubmissionStatus>()
                      .RegisterType<TableArchiveLogic>()
-                     .RegisterType<UsersAndGroups>();
+                     .RegisterType<UsersAndGroups>()
+                     .RegisterType<UsersAndGroupsPrivileges>();
         }
 
         /// <summary>
