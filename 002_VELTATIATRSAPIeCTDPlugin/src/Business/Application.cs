@@ -44,6 +44,9 @@ using VELTATIA.TRS.Common.ReferenceDataCatalog.Business;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Util.CommonClasses;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -63,6 +63,12 @@ using VELTATIA.TRS.RealTimeValidation.Models.Responses.XmlValidation;
 using System.Linq;
 using VELTATIA.TRS.Common.Region.Core.Base.Constants;
 using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using VELTATIA.TRS.Common.Integration.Core.Model;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

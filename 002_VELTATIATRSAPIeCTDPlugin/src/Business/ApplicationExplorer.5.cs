@@ -44,6 +44,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Logic;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.Common.Logging.Timer;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business;
 

@@ -26,6 +26,7 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Common.Extensions;
 using log4net;
 using System.Reflection;
+using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

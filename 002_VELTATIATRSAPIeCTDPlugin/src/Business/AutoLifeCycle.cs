@@ -27,6 +27,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using GARVANEX.License.Interface;
 using Unity;
 using log4net;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -36,6 +36,7 @@ using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using WinTrsApplication = VELTATIA.TRS.Common.Win.Interface.ITrsApplication;
 using RegionMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using IchMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+using VELTATIA.TRS.Common.Integration.Core.Model;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -24,6 +24,7 @@ using Unity;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Data.Interface;
 using static VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
+using VELTATIA.TRS.Common.Integration.Core.Model;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

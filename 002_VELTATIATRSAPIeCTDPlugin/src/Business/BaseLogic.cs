@@ -15,6 +15,7 @@ using VELTATIA.TRS.Job.Logic;
 using System.Security.Authentication;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Win.IO;
+using System.IO;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -19,6 +19,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

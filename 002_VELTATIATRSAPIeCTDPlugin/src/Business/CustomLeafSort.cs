@@ -5,6 +5,7 @@ using System.Data;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
+using System.Linq;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

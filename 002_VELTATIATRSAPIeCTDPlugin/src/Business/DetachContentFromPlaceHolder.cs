@@ -16,6 +16,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.eCTD.Core.Base;
+using System.IO;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -10,6 +10,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using VELTATIA.TRS.Common.Core.Interface;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     #region Namespaces

@@ -58,6 +58,7 @@ using VELTATIA.TRS.Common.ICH.Package;
 using VELTATIA.TRS.API.Core;
 using VELTATIA.TRS.API.Package.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

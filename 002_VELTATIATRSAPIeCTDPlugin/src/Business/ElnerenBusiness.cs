@@ -48,6 +48,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface.Model;
 using log4net;
 using Newtonsoft.Json;
 using VelvovoDmsdocument = VELTATIA.TRS.Common.Data.Domain.VelvovoDmsdocument;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using System.Linq;
 using System;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -24,6 +24,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using IEctdApplication = VELTATIA.TRS.Common.Core.Interface.IEctdApplication;
+using VELTATIA.TRS.Common.Integration.Core.Model;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -37,6 +37,7 @@ using Microsoft.Extensions.Localization;
 using Unity;
 using Task = System.Threading.Tasks.Task;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

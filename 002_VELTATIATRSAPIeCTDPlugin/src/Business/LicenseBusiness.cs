@@ -7,6 +7,7 @@ using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
 using log4net;
 using Microsoft.Extensions.Configuration;
+using System;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -28,6 +28,7 @@ using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

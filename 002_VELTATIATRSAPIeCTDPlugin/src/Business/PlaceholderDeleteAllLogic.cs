@@ -32,6 +32,7 @@ using CommandType = System.Data.CommandType;
 
 using Unity;
 using log4net;
+using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

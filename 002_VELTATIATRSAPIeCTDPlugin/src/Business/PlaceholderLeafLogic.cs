@@ -23,6 +23,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Data.Domain;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

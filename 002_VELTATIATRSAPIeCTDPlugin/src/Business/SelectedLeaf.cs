@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.Core.Interface;
+using System.Linq;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

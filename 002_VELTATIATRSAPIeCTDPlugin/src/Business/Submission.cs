@@ -36,6 +36,7 @@ using log4net;
 using Newtonsoft.Json;
 using Unity;
 using Unity.Resolution;
+using DescriptiveObject = VELTATIA.TRS.WCF.DB.Objects.DescriptiveObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

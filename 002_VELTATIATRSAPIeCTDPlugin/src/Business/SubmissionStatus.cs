@@ -34,6 +34,7 @@ using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic;
 using EctdObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -18,6 +18,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using IchClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using RegionClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
+using System.Linq;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

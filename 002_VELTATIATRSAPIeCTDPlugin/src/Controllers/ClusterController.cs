@@ -8,6 +8,8 @@ using log4net;
 using Unity;
 
 using VELTATIA.TRS.Common.Security.Interface;
+using System;
+using System.Linq;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Unity;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

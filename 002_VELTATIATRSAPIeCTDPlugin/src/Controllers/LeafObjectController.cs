@@ -20,6 +20,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
+using VELTATIA.TRS.Common.Integration.Core.Model;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

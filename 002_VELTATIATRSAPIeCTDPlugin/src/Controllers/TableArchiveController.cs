@@ -9,6 +9,7 @@ using System;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

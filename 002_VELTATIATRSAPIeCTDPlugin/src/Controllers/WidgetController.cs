@@ -18,6 +18,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Models.Widgets.NumberOfFilesInSequenceWidget;
 using VELTATIA.TRS.API.eCTD.Plugin.Models.Widgets.AutomationJobTimeTaken;
+using System.Threading;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

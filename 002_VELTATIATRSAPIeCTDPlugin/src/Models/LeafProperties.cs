@@ -1,6 +1,7 @@
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using System.Collections.Generic;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {

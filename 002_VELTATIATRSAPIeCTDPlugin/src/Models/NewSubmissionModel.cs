@@ -1,4 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models;
 
 /// <summary>

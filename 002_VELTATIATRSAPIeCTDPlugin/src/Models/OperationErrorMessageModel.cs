@@ -1,3 +1,5 @@
+using System;
+
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using System.Collections.Generic;
+using System;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {

@@ -1,4 +1,6 @@
 using VELTATIA.TRS.API.Core.Models;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {

@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {

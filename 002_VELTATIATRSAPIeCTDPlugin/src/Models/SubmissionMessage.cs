@@ -1,6 +1,7 @@
 #region
 
 using VELTATIA.TRS.API.Core.Models;
+using System;
 
 #endregion
 

@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Unity;
+using System;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
 {

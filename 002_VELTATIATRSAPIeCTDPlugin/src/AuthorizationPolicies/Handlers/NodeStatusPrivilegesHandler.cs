@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
 using Unity;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
 {

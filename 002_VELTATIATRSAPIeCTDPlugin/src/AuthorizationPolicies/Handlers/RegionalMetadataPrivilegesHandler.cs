@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.Extensions.DependencyInjection;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
 {

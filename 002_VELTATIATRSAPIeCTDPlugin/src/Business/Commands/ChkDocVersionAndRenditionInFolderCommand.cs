@@ -6,6 +6,9 @@ using log4net;
 using System.Reflection;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using Unity;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 
 public class CommentCollapseCommand : CommentCommand

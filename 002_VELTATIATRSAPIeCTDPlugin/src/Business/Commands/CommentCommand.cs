@@ -2,6 +2,8 @@ using GARVANEX.License.Interface;
 using log4net;
 using System.Reflection;
 using Unity;
+using System;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

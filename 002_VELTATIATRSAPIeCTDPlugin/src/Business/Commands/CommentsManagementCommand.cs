@@ -1,6 +1,8 @@
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using log4net;
 using System.Reflection;
+using System;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

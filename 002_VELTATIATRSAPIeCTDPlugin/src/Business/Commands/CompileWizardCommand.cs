@@ -5,6 +5,8 @@ using VELTATIA.TRS.Common.Security.Interface;
 using log4net;
 using System.Reflection;
 using Unity;
+using System;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

@@ -2,6 +2,9 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using log4net;
 using System.Reflection;
 using Unity;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

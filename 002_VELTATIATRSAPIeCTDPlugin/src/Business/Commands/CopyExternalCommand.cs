@@ -3,6 +3,9 @@ using VELTATIA.TRS.Common.Core.Logic;
 using log4net;
 using System.Reflection;
 using Unity;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Collections.Generic;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Pads
 {
     /// <summary>
