@@ -10,6 +10,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 using System;
 using Unity;
+using VELTATIA.TRS.API.eCTD.Plugin.Models;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -44,6 +44,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
+using ValidationEngine = VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
 {
