@@ -10,7 +10,11 @@ namespace VELTATIA.TRS.Common.Win.Interface
 
         string FullName { get; }
 
+        string DTDSchemaVersion { get; }
+
         string DTDSchemaChecksum { get; }
+
+        int GuidanceNumber { get; }
 
         bool DefaultDTDRegion { get; }
 
