@@ -47,6 +47,7 @@ using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using IConfiguration = Microsoft.Extensions.Configuration.IConfiguration;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -25,6 +25,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Caching;
 using System.Threading.Tasks;
+using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -28,6 +28,7 @@ using GARVANEX.License.Interface;
 using Unity;
 using log4net;
 using System.IO;
+using Property = VELTATIA.TRS.Common.Core.Logic.Property;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

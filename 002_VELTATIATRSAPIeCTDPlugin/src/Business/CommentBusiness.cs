@@ -31,6 +31,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Core.Logic.Factories;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.API.Core.Core;
+using NewCommentModel = VELTATIA.TRS.API.eCTD.Plugin.Models.NewCommentModel;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

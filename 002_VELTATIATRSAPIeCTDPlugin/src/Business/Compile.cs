@@ -36,6 +36,7 @@ using Microsoft.AspNetCore.Http;
 using Unity;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 using JobQueue = VELTATIA.TRS.Job.Logic.JobQueue;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

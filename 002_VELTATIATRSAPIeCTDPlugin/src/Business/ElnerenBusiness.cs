@@ -49,6 +49,7 @@ using log4net;
 using Newtonsoft.Json;
 using VelvovoDmsdocument = VELTATIA.TRS.Common.Data.Domain.VelvovoDmsdocument;
 using System.IO;
+using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -22,6 +22,7 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
+using IClientIchDtd = VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIchDtd;
 
 
 #endregion

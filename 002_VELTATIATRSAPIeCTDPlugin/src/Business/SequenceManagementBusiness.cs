@@ -28,6 +28,7 @@ using System.Configuration;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface.MefInterface;
 using VELTATIA.TRS.Common.Configuration;
 using Newtonsoft.Json;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -37,6 +37,8 @@ using Newtonsoft.Json;
 using Unity;
 using Unity.Resolution;
 using DescriptiveObject = VELTATIA.TRS.WCF.DB.Objects.DescriptiveObject;
+using IClientRegion = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IClientRegion;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -5,6 +5,7 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using Unity;
 using System;
 using System.Threading.Tasks;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Localization;
 using Unity;
+using JobQueue = VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

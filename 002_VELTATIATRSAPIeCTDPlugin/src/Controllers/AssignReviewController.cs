@@ -1,3 +1,5 @@
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {
     using System;

@@ -10,6 +10,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using System.Linq;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

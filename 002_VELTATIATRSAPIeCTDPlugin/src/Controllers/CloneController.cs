@@ -19,6 +19,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Unity;
+using JobQueue = VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -10,6 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using NewCommentModel = VELTATIA.TRS.API.eCTD.Plugin.Models.NewCommentModel;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

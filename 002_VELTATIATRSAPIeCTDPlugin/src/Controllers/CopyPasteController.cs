@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Unity;
 using System.Threading.Tasks;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

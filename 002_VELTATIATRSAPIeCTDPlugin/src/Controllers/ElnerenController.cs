@@ -22,6 +22,7 @@ using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using VELTATIA.TRS.Common.Data.Interface;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -21,6 +21,8 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.Common.Integration.Core.Model;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using PropertyBusiness = VELTATIA.TRS.API.eCTD.Plugin.Business.PropertyBusiness;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

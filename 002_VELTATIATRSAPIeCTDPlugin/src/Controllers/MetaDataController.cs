@@ -13,6 +13,7 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

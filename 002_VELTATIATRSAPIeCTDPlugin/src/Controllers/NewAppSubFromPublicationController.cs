@@ -13,6 +13,8 @@ using log4net.Repository.Hierarchy;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using Submission = VELTATIA.TRS.API.eCTD.Plugin.Business.Submission;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

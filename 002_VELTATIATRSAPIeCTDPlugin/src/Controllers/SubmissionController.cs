@@ -25,6 +25,9 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using Submission = VELTATIA.TRS.API.eCTD.Plugin.Business.Submission;
+using SubmissionActivity = VELTATIA.TRS.API.eCTD.Plugin.Business.SubmissionActivity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

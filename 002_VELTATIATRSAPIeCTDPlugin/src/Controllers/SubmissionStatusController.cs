@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using SubmissionStatus = VELTATIA.TRS.API.eCTD.Plugin.Business.SubmissionStatus;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

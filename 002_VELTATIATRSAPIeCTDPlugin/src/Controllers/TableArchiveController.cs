@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
 using System.Collections.Generic;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -45,6 +45,7 @@ using System.Threading.Tasks;
 using Unity;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using ValidationEngine = VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
 {

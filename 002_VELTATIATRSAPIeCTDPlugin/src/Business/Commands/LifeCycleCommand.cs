@@ -20,6 +20,8 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.Common.Integration.Core.Model;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using ApplicationExplorerLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ApplicationExplorerLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {
