@@ -22,7 +22,6 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Unity;
-using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.eCTD.Operation;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -19,7 +18,6 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using log4net;
 using Unity;
 using Unity;
-using EctdAppSubmission = VELTATIA.TRS.Common.Core.Logic.Submission;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {

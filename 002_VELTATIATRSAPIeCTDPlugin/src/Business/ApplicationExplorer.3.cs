@@ -5,11 +5,8 @@ using System.Data.Common;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Core.Logic;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.eCTD.Integration.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
-using VELTATIA.TRS.Cache.Business.Logic.ExplorerCaching;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -20,21 +17,14 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.DMS.WCF.Domain;
-using VELTATIA.TRS.Job.Business;
-using VELTATIA.TRS.Job.DomainModels;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using System.Text;
 using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.WCF.DMS.Domain.Enums;
-using VELTATIA.TRS.Common.Logging.Timer.Interface;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Attributes;
 using System.ComponentModel.Composition.Hosting;
 using System.Reflection;
-using VELTATIA.TRS.Common.Core.Business;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

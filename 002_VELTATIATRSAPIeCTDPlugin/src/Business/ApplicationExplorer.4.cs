@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.eCTD.Integration;
 using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;

@@ -16,7 +16,6 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.eCTD.Core.Base.Model;
 using VELTATIA.TRS.eCTD.Main.Logic;
-using VELTATIA.TRS.eCTD.Main.Logic.ApplicationExplorer;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using log4net;
 using System;

@@ -5,7 +5,6 @@ using System.Security.Policy;
 using System.Threading;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic;
-using VELTATIA.TRS.API.eCTD.Plugin.Integration;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Cache;
@@ -21,8 +20,6 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using log4net;
 using System.Configuration;
-using WCF.DMS.Domain.Entity;
-using VELTATIA.TRS.Common.PDF.Vlm.Base;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

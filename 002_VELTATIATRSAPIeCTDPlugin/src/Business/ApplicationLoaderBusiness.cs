@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic;
-using VELTATIA.TRS.API.eCTD.Plugin.Extensions;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;

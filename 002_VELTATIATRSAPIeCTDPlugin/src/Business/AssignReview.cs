@@ -11,7 +11,6 @@ using IMyReview = VELTATIA.TRS.Common.Region.Core.Base.Interface.IMyReview;
 using VELTATIA.TRS.Common.Security.Base;
 using System.Collections;
 using System.Collections.Generic;
-using VELTATIA.TRS.API.Core.DI;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Security.Interface;
@@ -19,7 +18,6 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using log4net;
 using VELTATIA.TRS.Common.Data.Interface;
 using Unity;
-using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

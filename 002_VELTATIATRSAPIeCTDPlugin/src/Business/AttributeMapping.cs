@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Threading.Tasks;
 using Unity;
-using VELTATIA.TRS.AttributeMapping.WCF.Domain;
-using VELTATIA.TRS.Common.AttributeMapping.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;

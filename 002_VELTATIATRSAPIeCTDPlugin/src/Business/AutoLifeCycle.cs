@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.AuditTrail.Base;

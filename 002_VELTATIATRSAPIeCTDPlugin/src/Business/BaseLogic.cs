@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.Http;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Job.Logic;

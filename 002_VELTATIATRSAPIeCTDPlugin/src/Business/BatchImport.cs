@@ -2,8 +2,6 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Resources;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Logging.Manager;
-using VELTATIA.TRS.Common.Logging.PerfLog;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Win.Base;
 using VELTATIA.TRS.eCTD.Main.Logic;

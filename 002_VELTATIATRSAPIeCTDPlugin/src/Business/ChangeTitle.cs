@@ -1,8 +1,6 @@
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Logging.Manager;
-using VELTATIA.TRS.Common.Logging.PerfLog;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Implementation;
 using log4net;

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Configuration;
 using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.API.eCTD.Integration.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Package.Interface;

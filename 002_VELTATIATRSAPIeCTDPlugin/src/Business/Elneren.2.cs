@@ -10,18 +10,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.Common.AuditTrail.Interface;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Core.Logic;
-    using VELTATIA.TRS.Common.Core.Logic.ExtensionHelper;
     using VELTATIA.TRS.Common.Core.Logic.Helper;
     using VELTATIA.TRS.Common.Data.Interface;
     using VELTATIA.TRS.Common.Data.Interface.Enums;
     using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
     using VELTATIA.TRS.Common.Utility.Helper;
-    using VELTATIA.TRS.Common.Utility.Helper.String;
-    using VELTATIA.TRS.Common.Utility.Interface;
     using VELTATIA.TRS.Common.Configuration.Interface;
     using VELTATIA.TRS.Common.Win.IO;
     using VELTATIA.TRS.Common.Win.Interface;
-    using VELTATIA.TRS.API.eCTD.Core;
     using VELTATIA.TRS.eCTD.Core.Base;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using VELTATIA.TRS.eCTD.ICH.Base.Logic;
@@ -41,8 +37,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using System.Configuration;
     using System.Threading.Tasks;
 
-    using Extensions;
-    using Helpers;
 
     #endregion
 

@@ -1,4 +1,3 @@
-using GARVANEX.TrsIntegrator.BusinessLogic.MEF;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
@@ -16,7 +15,6 @@ using System.IO;
 using System.Security.AccessControl;
 using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
 using System.Xml;
-using VELTATIA.TRS.Workflow.BaseLogic.Workflow.Comparison;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 

@@ -5,7 +5,6 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using VELTATIA.TRS.Common.Core.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
@@ -35,7 +34,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using Microsoft.Extensions.Localization;
     using PluginResource = VELTATIA.TRS.API.eCTD.Plugin.Resources.EctdPluginResource;
     using Models;
-    using VELTATIA.TRS.API.eCTD.Integration.Business;
     using VELTATIA.TRS.eCTD.Placeholder.Interface;
     using VELTATIA.TRS.Common.Configuration.AppSetting;
     using VELTATIA.TRS.eCTD.Core.Interface;

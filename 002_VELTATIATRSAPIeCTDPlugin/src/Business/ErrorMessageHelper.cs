@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.eCTD.Core.Error;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;

@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
-using VELTATIA.TRS.API.eCTD.Plugin.Properties;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -12,7 +11,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
-using VELTATIA.TRS.API.eCTD.Plugin.Comparers;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;

@@ -1,11 +1,9 @@
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using VELTATIA.TRS.API.Core.Models;
-    using VELTATIA.TRS.API.eCTD.Plugin.Common.Logic.Helper;
     using VELTATIA.TRS.API.eCTD.Plugin.Models;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Common.Core.Logic;
-    using VELTATIA.TRS.Common.Core.Logic.eCTD.Helper;
     using VELTATIA.TRS.Common.Data.Interface.Enums;
     using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
     using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
@@ -24,59 +22,30 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
     using VELTATIA.TRS.Common.Utility.Helper;
     using VELTATIA.TRS.eCTD.ICH.Base.Logic;
-    using VELTATIA.TRS.API.eCTD.Plugin.app.DataModel;
-    using VELTATIA.TRS.API.eCTD.Plugin.CacheData.ApplicationViewModels;
     using System.Collections;
     using System.Collections.Generic;
-    using VELTATIA.TRS.Common.Window.Base;
     using System.Runtime.InteropServices.ComTypes;
     using VELTATIA.TRS.Common.ICH.Base.Logic;
-    using VELTATIA.TRS.Common.Window.Base.DocumentContainer;
     using VELTATIA.TRS.eCTD.Core.Interface;
-    using VELTATIA.TRS.Common.Utility.Helper.Diagnostics;
-    using VELTATIA.TRS.Common.Framework.Window.Base.Interface.Document;
     using VELTATIA.TRS.Common.ELNEREN.Base.Logic;
     using VELTATIA.TRS.Common.Core.Logic.Helper;
-    using VELTATIA.TRS.Common.ICH.Base.Logic.Helper;
-    using VELTATIA.TRS.Common.ELNEREN.Package.Logic.Helper;
-    using VELTATIA.TRS.Common.Awe.Base.Interface;
-    using VELTATIA.TRS.Common.Framework.Window.Base.Interface.Topic;
-    using VELTATIA.TRS.Common.Awe.Base.Logic.Helper;
     using System.Data;
-    using VELTATIA.TRS.API.eCTD.Plugin.service;
-    using VELTATIA.TRS.Common.Core.Logic.eCTD;
-    using VELTATIA.TRS.API.eCTD.Plugin.Context;
     using VELTATIA.TRS.WCF.DB.Objects;
     using Microsoft.Extensions.DependencyInjection;
     using VELTATIA.TRS.Common.Data.Domain;
     using GARVANEX.License.Interface;
-    using VELTATIA.TRS.API.eCTD.App.Models;
-    using VELTATIA.TRS.Common.Framework.Window.Base.Interface.Query;
-    using VELTATIA.TRS.Window.Core.Document.Service;
-    using VELTATIA.TRS.eCTD.Framework.EditorManager;
     using System.Linq.Expressions;
     using System.IO;
     using VELTATIA.TRS.API.eCTD.Plugin.Helper;
-    using VELTATIA.TRS.API.eCTD.Plugin.Common.Logic;
-    using VELTATIA.TRS.API.eCTD.Plugin.domain;
-    using VELTATIA.TRS.Common.PromiseToConform.Logic.Helper;
-    using VELTATIA.TRS.Common.Core.Logic.Logging;
-    using VELTATIA.TRS.Common.WCF.DB.Objects.eCTD;
     using VELTATIA.TRS.Common.Region.Core.Package.Logic;
     using VELTATIA.TRS.Common.Region.Core.Package.Interface;
     using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-    using VELTATIA.TRS.Common.Region.Core.Base.Interface.Helper;
-    using VELTATIA.TRS.WindowManager.Window.Base.Models;
     using VELTATIA.TRS.Common.ICH.Package.Logic;
     using VELTATIA.TRS.Common.ICH.Base.Interface;
     using VELTATIA.TRS.Common.ICH.Package.Interface;
     using System.Data.Common;
     using System.Text.Json.Nodes;
-    using VELTATIA.TRS.WindowManager.Window.Logic.Extensions;
-    using VELTATIA.TRS.Common.FirstDoc.Services.Models;
     using VELTATIA.TRS.Common.FirstDoc.Services;
-    using VELTATIA.TRS.Common.FirstDoc.Services.Abstracts;
-    using VELTATIA.TRS.Common.FirstDoc.Services.Utility;
 
     public class FolderView: BaseLogic
     {

@@ -26,7 +26,6 @@ using VELTATIA.TRS.eCTD.Models;
 using VELTATIA.TRS.eCTD.Placeholder.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Base;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Command;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Import;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;

@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using System.Linq;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.API.eCTD.Integration.Business;
 using System.Collections;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;

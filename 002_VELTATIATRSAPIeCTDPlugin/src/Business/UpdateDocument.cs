@@ -11,9 +11,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Framework;
 using VELTATIA.TRS.eCTD.Main;
-using VELTATIA.TRS.Main.Win.Presenter;
-using VELTATIA.TRS.Main.Win.Subsystems.eCTD.Properties;
-using VELTATIA.TRS.Main.Win.View;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
 using Microsoft.Extensions.Localization;
@@ -27,7 +24,6 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.eCTD.Region.Core.Base;
-using VELTATIA.TRS.API.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Enums;
 
 

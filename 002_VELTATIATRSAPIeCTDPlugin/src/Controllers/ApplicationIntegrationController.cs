@@ -10,7 +10,6 @@ using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction;
-using VELTATIA.TRS.API.eCTD.Plugin.Models.Commands;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 using VELTATIA.TRS.API.eCTD.Integration;
 using Unity;

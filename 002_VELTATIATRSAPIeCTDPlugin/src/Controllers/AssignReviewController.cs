@@ -1,5 +1,3 @@
-using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
-
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {
     using System;
@@ -13,6 +11,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
     using Unity;
+    using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
     [Route("api/ectd/[controller]")]
     public class AssignReviewController : EctdBaseController

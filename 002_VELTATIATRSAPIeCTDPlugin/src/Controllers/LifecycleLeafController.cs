@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.Extensions;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;

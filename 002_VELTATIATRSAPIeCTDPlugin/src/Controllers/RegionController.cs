@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.Common;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Win.Interface;

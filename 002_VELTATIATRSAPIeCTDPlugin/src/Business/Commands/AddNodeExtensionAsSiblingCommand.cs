@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.eCTD.Plugin.Business.Repositories;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;

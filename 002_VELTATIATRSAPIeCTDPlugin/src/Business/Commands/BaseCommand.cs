@@ -38,7 +38,7 @@ public abstract class BaseCommand : ICommand, IDisposable
     [Dependency("eCTDXPress")]
     public Func<ILicenseService> LicenseService { get; set; }
 
-    public abstract Task<bool> Run();
+    public virtual Task<bool> Run() => Task.FromResult(true);
 
     public virtual void Initialize(string[] parameters)
     {

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.eCTD.Plugin.Business.Bookmark;
 using VELTATIA.TRS.Common.Core.Interface;
 using log4net;
 using System;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.eCTD.Plugin.Business.Filter;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using log4net;

@@ -1,5 +1,4 @@
 using System;
-using VELTATIA.TRS.API.eCTD.Integration.Engine;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;

@@ -2,7 +2,6 @@ using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.eCTD.Integration.Services;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

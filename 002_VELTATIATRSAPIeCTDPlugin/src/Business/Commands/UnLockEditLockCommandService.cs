@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.eCTD.Framework.Logic;
 using log4net;
 using VELTATIA.TRS.Common.Data.Domain;
-using TrsPrimarySubmissionLogic = VELTATIA.TRS.API.eCTD.Integration.Services.PrimarySubmissionLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

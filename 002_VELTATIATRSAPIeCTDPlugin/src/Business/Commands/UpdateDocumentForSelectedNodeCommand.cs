@@ -11,7 +11,6 @@ using System.Reflection;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.API.eCTD.Integration.Services;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
