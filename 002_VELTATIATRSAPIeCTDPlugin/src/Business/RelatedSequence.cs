@@ -76,7 +76,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <value>
         ///   The plugin's container of Unity
         /// </value>
-        public Unity.IUnityContainer PluginContainer { get; set; }
+        public global::Unity.IUnityContainer PluginContainer { get; set; }
 
         #endregion
 

@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
     public class ApplicationPrivileges
     {
         private EctdPluginPackage _pluginPackage;
-        private Unity.IUnityContainer _unityContainer;
+        private global::Unity.IUnityContainer _unityContainer;
         private readonly Lazy<IGrantedEctdApplication> _grantedApplication;
         private readonly Lazy<IRegionalObject> _regionalObject;
         private readonly Lazy<IGrantedObject> _grantedObject;
