@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.Extensions;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
@@ -17,6 +16,7 @@ using Unity;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {
