@@ -1,21 +1,21 @@
 using log4net;
-using VELTATIA.DRALEVO.API.Viewer.Plugin.Models.Common;
-using VELTATIA.DRALEVO.API.Viewer.Plugin.Models.Download;
-using VELTATIA.DRALEVO.API.Viewer.Plugin.Models.FileHandling;
+using VELTATIA.TRS.API.Viewer.Plugin.Models.Common;
+using VELTATIA.TRS.API.Viewer.Plugin.Models.Download;
+using VELTATIA.TRS.API.Viewer.Plugin.Models.FileHandling;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
-using VELTATIA.DRALEVO.Viewer.AuditTrail.Entity;
-using VELTATIA.DRALEVO.Viewer.Configuration;
-using VELTATIA.DRALEVO.Viewer.DmsUtility;
-using VELTATIA.DRALEVO.Viewer.Dossier.Service.Contract;
-using VELTATIA.DRALEVO.Viewer.EctdDossier.Service.Contract;
-using VELTATIA.DRALEVO.Viewer.Ectd.Entity;
-using VELTATIA.DRALEVO.Viewer.Entity;
-using VELTATIA.DRALEVO.Viewer.Entity.DossierView;
-using VELTATIA.DRALEVO.Viewer.Plugin;
-using VELTATIA.DRALEVO.Viewer.Utilities;
+using VELTATIA.TRS.Viewer.AuditTrail.Entity;
+using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.DmsUtility;
+using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
+using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
+using VELTATIA.TRS.Viewer.Ectd.Entity;
+using VELTATIA.TRS.Viewer.Entity;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.Utilities;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,7 @@ using System.Xml.Linq;
 using System.Xml.Xsl;
 using Unity;
 
-namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
+namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {
     /// <summary>
     /// Implements the DocView operations
@@ -44,12 +44,12 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
         [Dependency]
         public Func<ICacheFactory> GetCacheFactory { get; set; }
-        protected VELTATIA.DRALEVO.Viewer.AuditTrail.Interface.IAuditTrailBusiness AuditTrailBusiness
+        protected VELTATIA.TRS.Viewer.AuditTrail.Interface.IAuditTrailBusiness AuditTrailBusiness
         {
             get
             {
-                var auditTrailDBAccess = DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.AuditTrail.DataAccess.Interface.IAuditTrailDBAccess>(new List<object> { false });
-                return DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.AuditTrail.Interface.IAuditTrailBusiness>(new List<object> { auditTrailDBAccess });
+                var auditTrailDBAccess = DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.AuditTrail.DataAccess.Interface.IAuditTrailDBAccess>(new List<object> { false });
+                return DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.AuditTrail.Interface.IAuditTrailBusiness>(new List<object> { auditTrailDBAccess });
             }
         }
         private const string TORTENEX_VAULT = "TortenexVault";
@@ -61,33 +61,33 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
             _dossierManager = DIContainerAccess.Instance.Resolve<DossierManager>();
         }
 
-        private VELTATIA.DRALEVO.Viewer.UserManagement.Interface.IGrantedObjectBusiness _grantedBusiness;
+        private VELTATIA.TRS.Viewer.UserManagement.Interface.IGrantedObjectBusiness _grantedBusiness;
 
-        private VELTATIA.DRALEVO.Viewer.UserManagement.Interface.IGrantedObjectBusiness GrantedBusiness
+        private VELTATIA.TRS.Viewer.UserManagement.Interface.IGrantedObjectBusiness GrantedBusiness
         {
             get
             {
                 if (_grantedBusiness == null)
                 {
-                    var aclEntryDBAccess = DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.UserManagement.DataAccess.Interface.IAclEntryDBAccess>(new List<object> { false });
-                    _grantedBusiness = DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.UserManagement.Interface.IGrantedObjectBusiness>(new List<object> { aclEntryDBAccess });
+                    var aclEntryDBAccess = DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface.IAclEntryDBAccess>(new List<object> { false });
+                    _grantedBusiness = DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.UserManagement.Interface.IGrantedObjectBusiness>(new List<object> { aclEntryDBAccess });
                 }
                 return _grantedBusiness;
             }
         }
-        protected VELTATIA.DRALEVO.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess GetDossierDBAccess(bool isTransaction = false)
+        protected VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess GetDossierDBAccess(bool isTransaction = false)
         {
             if (isTransaction)
             {
-                return DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess>(new List<object> { true }); ;
+                return DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess>(new List<object> { true }); ;
             }
 
-            return DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess>(new List<object> { false }); ;
+            return DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess>(new List<object> { false }); ;
         }
 
-        protected VELTATIA.DRALEVO.Viewer.Dossier.Interface.IDossierManagerBusiness GetDossierManagerBusiness(bool isTransaction = false)
+        protected VELTATIA.TRS.Viewer.Dossier.Interface.IDossierManagerBusiness GetDossierManagerBusiness(bool isTransaction = false)
         {
-            return DIContainerAccess.Instance.Resolve<VELTATIA.DRALEVO.Viewer.Dossier.Interface.IDossierManagerBusiness>(new List<object> { GetDossierDBAccess(isTransaction), CurrentUser });
+            return DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.Dossier.Interface.IDossierManagerBusiness>(new List<object> { GetDossierDBAccess(isTransaction), CurrentUser });
         }
 
         protected const string VALID_VALUE_FILE_NAME = "valid-values.xml";
@@ -121,7 +121,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                 }
             }
 
-            if (!string.IsNullOrEmpty(openSource) && VELTATIA.DRALEVO.Viewer.Utilities.Util.GetEnumValue<OpenSource>(openSource, OpenSource.OutlineTree) == OpenSource.PdfNavigation
+            if (!string.IsNullOrEmpty(openSource) && VELTATIA.TRS.Viewer.Utilities.Util.GetEnumValue<OpenSource>(openSource, OpenSource.OutlineTree) == OpenSource.PdfNavigation
                   && fileInfo.DossierKey > 0)
             {
                 result = HasPrivilege(fileInfo.Url, fileInfo.DossierKey, stringLocalizer);
@@ -137,14 +137,14 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
         public bool RetrieveFileInfo(FileCopyInfo fileInfo, Dictionary<string, string> stringLocalizer)
         {
             bool operationResult = false;
-            VELTATIA.DRALEVO.Viewer.Ectd.Entity.EctdApplication appEntity = null;
+            VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication appEntity = null;
 
             if (fileInfo == null)
             {
                 return operationResult;
             }
 
-            fileInfo.IsDMSCachePath = VELTATIA.DRALEVO.Viewer.Configuration.CacheConfiguration.Instance.IsDMSCachePath();
+            fileInfo.IsDMSCachePath = VELTATIA.TRS.Viewer.Configuration.CacheConfiguration.Instance.IsDMSCachePath();
 
             // Validate document openSource is PDF Navigation and user allow to navigate
             string openSource = fileInfo.OpenSource;
@@ -165,7 +165,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
             // Get Dossier
 
-            VELTATIA.DRALEVO.Viewer.Entity.DossierView.Dossier currentDossier = _dossierManager.GetDossierEntityByKey(fileInfo.DossierKey);
+            VELTATIA.TRS.Viewer.Entity.DossierView.Dossier currentDossier = _dossierManager.GetDossierEntityByKey(fileInfo.DossierKey);
 
             if (currentDossier == null)
             {
@@ -177,7 +177,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
             if (currentDossier.DossierType != "Non-eCTD")
             {
-                VELTATIA.DRALEVO.Viewer.Ectd.Entity.EctdApplication dbApplication;
+                VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication dbApplication;
                 if (sequenceNumbers == null)
                 {
                     var regex = new Regex(@"(?<Sequence>\d+)/m[1-5]/");
@@ -210,7 +210,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
             }
 
             //Check if Tortenex non-hierarchy
-            if (VELTATIA.DRALEVO.Viewer.DmsUtility.TortenexUtil.IsTortenexNonHierarchy(currentDossier))
+            if (VELTATIA.TRS.Viewer.DmsUtility.TortenexUtil.IsTortenexNonHierarchy(currentDossier))
             {
                 fileInfo.IsNonHeirarchy = true;
             }
@@ -234,7 +234,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                         appName = pathMatch.Groups["AppName"]?.Value;
                         if (string.Compare(appName, currentDossier.Name, true) != 0)
                         {
-                            VELTATIA.DRALEVO.Viewer.Entity.DossierView.Dossier linkedDossier = currentDossier.Stage == DossierStage.Archived
+                            VELTATIA.TRS.Viewer.Entity.DossierView.Dossier linkedDossier = currentDossier.Stage == DossierStage.Archived
                                 ? _dossierManager.GetDossierEntiyByName(currentDossier.Repository, appName)
                                 : _dossierManager.GetDossierEntiyByName(currentDossier.Connection, appName);
                             if (linkedDossier != null)
@@ -260,7 +260,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                     DmsCredential linkCredential = CreateDmsCacheLocationCredential();
                     try
                     {
-                        cachedEaEuFileExist = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetFile(cachedEAEUPath, linkCredential) != null;
+                        cachedEaEuFileExist = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFile(cachedEAEUPath, linkCredential) != null;
                     }
                     catch { }
                 }
@@ -421,12 +421,12 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                             leafUrl = leafUrl.TrimEnd(fileNameInUrl.ToCharArray());
                             var fileName = Path.GetFileName(selectedLeaf.FullPath);
                             var leafPathStartWithSubmission = selectedLeaf.FullPath.TrimEnd(fileName.ToCharArray());
-                            fileInfo.Url = $"{leafPathStartWithSubmission}{VELTATIA.DRALEVO.Viewer.DmsUtility.TortenexUtil.NameContentType2Extension(fileInfo.extension, fileNameInUrl)}?{urlQuery}";
+                            fileInfo.Url = $"{leafPathStartWithSubmission}{VELTATIA.TRS.Viewer.DmsUtility.TortenexUtil.NameContentType2Extension(fileInfo.extension, fileNameInUrl)}?{urlQuery}";
                         }
                     }
                     else
                     {
-                        fileInfo.Url = VELTATIA.DRALEVO.Viewer.DmsUtility.TortenexUtil.GetFullPathWithoutExtension(fileInfo.Url, fileInfo.extension).Replace(":", "-");
+                        fileInfo.Url = VELTATIA.TRS.Viewer.DmsUtility.TortenexUtil.GetFullPathWithoutExtension(fileInfo.Url, fileInfo.extension).Replace(":", "-");
                     }
                 }
             }
@@ -532,7 +532,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                     isExist = ViewerAppSettings.GetViewerConfigValue<bool>(OPEN_FILE_FROM_OUTPUT_LOCATION, true);
                     if (isExist)
                     {
-                        isExist = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetFile(vdSourcePath, dmsCredentials) != null;
+                        isExist = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFile(vdSourcePath, dmsCredentials) != null;
                     }
                 }
             }
@@ -553,7 +553,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                 {
                     string initialId = leaf.EctdAttributes["initial-id"] != null ? leaf.EctdAttributes["initial-id"] : string.Empty;
                     string versionLabel = leaf.EctdAttributes["latest-version-label"] != null ? leaf.EctdAttributes["latest-version-label"] : string.Empty;
-                    DmsFile dmsFile = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.VolumeGetDmsFile(leaf.ReferenceSource.FullPath, initialId, versionLabel, CreateDmsCredential());
+                    DmsFile dmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.VolumeGetDmsFile(leaf.ReferenceSource.FullPath, initialId, versionLabel, CreateDmsCredential());
                     if (dmsFile != null)
                     {
                         leaf.EctdAttributes.Add("dms-object-id", dmsFile.DmsFileObjectId);
@@ -592,7 +592,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                 leafUncPath = Path.Combine(leaf.Submission.SubmissionPath, leaf.ReferenceSource?.FullPath);
                 submissonPath = Path.Combine(submissonPath, leaf.Submission.SequenceNumber);
             }
-            DmsFile selected = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsFileByCheckSum(leafUncPath, submissonPath, leaf.LeafName, leaf.Checksum, DmsCredential);
+            DmsFile selected = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsFileByCheckSum(leafUncPath, submissonPath, leaf.LeafName, leaf.Checksum, DmsCredential);
             if (selected == null) return string.Empty;
             return selected.DmsFileObjectId;
         }
@@ -884,7 +884,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
                     if (fileInfo.IsNonHeirarchy)
                     {
-                        archivelinkFolder = Path.GetDirectoryName(VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(fileInfo.SourceFilePath, fileInfo.ObjectId, DmsCredential).FullPath);
+                        archivelinkFolder = Path.GetDirectoryName(VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(fileInfo.SourceFilePath, fileInfo.ObjectId, DmsCredential).FullPath);
                     }
 
                     item = Path.Combine(archivelinkFolder, item);
@@ -1007,7 +1007,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
             var directoryName = Path.GetDirectoryName(fileInfo.SourceFilePath);
             if (fileInfo.IsNonHeirarchy)
             {
-                directoryName = Path.GetDirectoryName(VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(fileInfo.SourceFilePath, fileInfo.ObjectId, DmsCredential).FullPath);
+                directoryName = Path.GetDirectoryName(VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(fileInfo.SourceFilePath, fileInfo.ObjectId, DmsCredential).FullPath);
             }
             foreach (XElement imageSourceElement in imageSourceElements)
             {
@@ -1058,7 +1058,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                     Directory.CreateDirectory(serverPath);
                 }
 
-                VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.SaveDmsFileToLocal(localFilePath, url, string.Empty, DmsCredential);
+                VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.SaveDmsFileToLocal(localFilePath, url, string.Empty, DmsCredential);
             }
             catch (Exception)
             {
@@ -1082,16 +1082,16 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
             }
             try
             {
-                VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.SaveDmsFileToLocal(xlsPath, url, string.Empty, DmsCredential);
+                VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.SaveDmsFileToLocal(xlsPath, url, string.Empty, DmsCredential);
 
                 if (!File.Exists(xlsPath) & isElnerenLeaf)
                 {
-                    File.Copy(VELTATIA.DRALEVO.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\ich-elneren-stylesheet-2-2a.xsl.xsl", xlsPath);
+                    File.Copy(VELTATIA.TRS.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\ich-elneren-stylesheet-2-2a.xsl.xsl", xlsPath);
                 }
             }
             catch (Exception)
             {
-                File.Copy(VELTATIA.DRALEVO.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\ich-elneren-stylesheet-2-2a.xsl.xsl", xlsPath, true);
+                File.Copy(VELTATIA.TRS.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\ich-elneren-stylesheet-2-2a.xsl.xsl", xlsPath, true);
             }
         }
 
@@ -1104,16 +1104,16 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
             }
             try
             {
-                VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.SaveDmsFileToLocal(digestValuePath, validValue, string.Empty, DmsCredential);
+                VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.SaveDmsFileToLocal(digestValuePath, validValue, string.Empty, DmsCredential);
                 if (!File.Exists(digestValuePath))
                 {
-                    File.Copy(VELTATIA.DRALEVO.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\" + VALID_VALUE_FILE_NAME, digestValuePath);
+                    File.Copy(VELTATIA.TRS.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\" + VALID_VALUE_FILE_NAME, digestValuePath);
                 }
                 XDocument xml = XDocument.Load(digestValuePath);
             }
             catch (Exception)
             {
-                File.Copy(VELTATIA.DRALEVO.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\" + VALID_VALUE_FILE_NAME, digestValuePath, true);
+                File.Copy(VELTATIA.TRS.Viewer.Configuration.TemplatePath.EctdConfigsPath + @"\ELNEREN\" + VALID_VALUE_FILE_NAME, digestValuePath, true);
             }
         }
         /// <summary>
@@ -1236,7 +1236,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                             }
                         }
                     }
-                    xDoc = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsFileContentInXml(url, linkCredential, indexObjectId);
+                    xDoc = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsFileContentInXml(url, linkCredential, indexObjectId);
                     if (xDoc == null)
                     {
                         return null;
@@ -1405,11 +1405,11 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
         /// <returns>Resolved URL</returns>
         public string ResolvedUrl(string path)
         {
-            if (VELTATIA.DRALEVO.Viewer.Configuration.CacheConfiguration.Instance.IsFromCacheUrl(path))
+            if (VELTATIA.TRS.Viewer.Configuration.CacheConfiguration.Instance.IsFromCacheUrl(path))
             {
                 string originalFile = path;
-                string vdPath = VELTATIA.DRALEVO.Viewer.Configuration.CacheConfiguration.Instance.GetCacheUrlTrimStart();
-                string cacheLocation = VELTATIA.DRALEVO.Viewer.Configuration.CacheConfiguration.Instance.GetCacheLocation();
+                string vdPath = VELTATIA.TRS.Viewer.Configuration.CacheConfiguration.Instance.GetCacheUrlTrimStart();
+                string cacheLocation = VELTATIA.TRS.Viewer.Configuration.CacheConfiguration.Instance.GetCacheLocation();
 
                 if (!originalFile.ToLower().Contains(vdPath.ToLower()) || cacheLocation.Length == 0)
                 {
@@ -1486,7 +1486,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                 // For Tortenex
                 if (openSource == OpenSource.Correspondence.ToString() && fileInfo.IsNonHeirarchy)
                 {
-                        url = VELTATIA.DRALEVO.Viewer.DmsUtility.TortenexUtil.FullPathContentType2Extension(fileInfo.extension, url);
+                        url = VELTATIA.TRS.Viewer.DmsUtility.TortenexUtil.FullPathContentType2Extension(fileInfo.extension, url);
                 }
 
                 if (dmsDriver.Equals("Cara", StringComparison.InvariantCultureIgnoreCase) && Path.GetExtension(url) == "")
@@ -1536,11 +1536,11 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                 }
                 else if (string.IsNullOrEmpty(objectId))
                 {
-                    result = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetFileFromFullPath(sourceFile, DmsCredential);
+                    result = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFileFromFullPath(sourceFile, DmsCredential);
                 }
                 else
                 {
-                    IDmsObject selected = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(sourceFile, objectId, DmsCredential);
+                    IDmsObject selected = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(sourceFile, objectId, DmsCredential);
                     if (selected != null && selected is DmsFile)
                     {
                         result = selected as DmsFile;
@@ -1577,10 +1577,10 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
             if (string.IsNullOrEmpty(objectId))
             {
-                return VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetFileFromFullPath(documentPath, DmsCredential); ;
+                return VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFileFromFullPath(documentPath, DmsCredential); ;
             }
 
-            dynamic selected = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(documentPath, objectId, DmsCredential);
+            dynamic selected = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsObjectFromID(documentPath, objectId, DmsCredential);
             if (selected != null && selected is DmsFile)
             {
                 return selected as DmsFile;
@@ -1611,12 +1611,12 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
         {
             try
             {
-                if (!VELTATIA.DRALEVO.Viewer.Configuration.CacheConfiguration.Instance.IsFromCacheUrl(docUrl))
+                if (!VELTATIA.TRS.Viewer.Configuration.CacheConfiguration.Instance.IsFromCacheUrl(docUrl))
                 {
                     return PathUtil.GetUncPath(docUrl);
                 }
 
-                var cacheUrl = VELTATIA.DRALEVO.Viewer.Configuration.CacheConfiguration.Instance.GetCacheUrlTrimStart();
+                var cacheUrl = VELTATIA.TRS.Viewer.Configuration.CacheConfiguration.Instance.GetCacheUrlTrimStart();
 
                 var vdPathPosition = docUrl.ToLower().IndexOf(cacheUrl.ToLower());
                 if (vdPathPosition < 0)
@@ -1680,7 +1680,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
             bool result = false;
             try
             {
-                result = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.CanAccessVolume(DmsCredential, docURl);
+                result = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.CanAccessVolume(DmsCredential, docURl);
             }
             catch (Exception ex)
             {
@@ -1774,8 +1774,8 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
                     if (CurrentUser != null)
                     {
-                        var grantedListDossierRepositories = GrantedBusiness.GetUserGrantedAccess(CurrentUser.ID, (long)VELTATIA.DRALEVO.Viewer.Entity.ObjectType.DossierRepository);
-                        if (GrantedBusiness.HasAccessRight(grantedListDossierRepositories, CurrentUser.ID, searchDossier, VELTATIA.DRALEVO.Viewer.Entity.ObjectType.NonEctdDossier))
+                        var grantedListDossierRepositories = GrantedBusiness.GetUserGrantedAccess(CurrentUser.ID, (long)VELTATIA.TRS.Viewer.Entity.ObjectType.DossierRepository);
+                        if (GrantedBusiness.HasAccessRight(grantedListDossierRepositories, CurrentUser.ID, searchDossier, VELTATIA.TRS.Viewer.Entity.ObjectType.NonEctdDossier))
                         {
                             return true;
                         }
@@ -2019,10 +2019,10 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
         {
             var auditTrailEntity = new AuditTrailEntity()
             {
-                ActionType = VELTATIA.DRALEVO.Viewer.Entity.ActionType.DownloadDocument,
+                ActionType = VELTATIA.TRS.Viewer.Entity.ActionType.DownloadDocument,
                 AuditDateTime = DateTime.Now,
                 Description = "document-download",
-                ObjectType = VELTATIA.DRALEVO.Viewer.Entity.ObjectType.DocumentDownload,
+                ObjectType = VELTATIA.TRS.Viewer.Entity.ObjectType.DocumentDownload,
                 UserName = CurrentUser.Name,
                 Parameters = path + "[_Spt_]",
             };
@@ -2066,7 +2066,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                         dmsCredential = CreateDmsCacheLocationCredential();
                         try
                         {
-                            cachedEaEuFileExist = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetFile(cachedEAEUPath, dmsCredential) != null;
+                            cachedEaEuFileExist = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFile(cachedEAEUPath, dmsCredential) != null;
                         }
                         catch { }
                     }
@@ -2082,7 +2082,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
 
                 if (dossier.DossierType != "Non-eCTD")
                 {
-                    if (VELTATIA.DRALEVO.Viewer.DmsUtility.TortenexUtil.IsTortenexNonHierarchy(dossier))
+                    if (VELTATIA.TRS.Viewer.DmsUtility.TortenexUtil.IsTortenexNonHierarchy(dossier))
                     {
                         fileInfo.IsNonHeirarchy = true;
                     }
@@ -2121,7 +2121,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                     throw new ArgumentNullException("path", "Path cannot be null or empty.");
                 }
 
-                string driverName = VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.GetDmsDriver(path, dmsCredential);
+                string driverName = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetDmsDriver(path, dmsCredential);
                 streamId = new PathHelper().GetStreamId(path, version);
 
                 string destinationDirectory = DIContainerAccess.Instance.ResolveFunc<IServiceHelper, string>(x => x.LoginService.CommonSessionFolder);
@@ -2130,7 +2130,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                 bool fileExist = File.Exists(destinationFilePath);
 
                 //if cache version is supported,check in cache location
-                if (fileExist && !string.IsNullOrEmpty(driverName) && !VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.CanSupportVersion(driverName, dmsCredential))
+                if (fileExist && !string.IsNullOrEmpty(driverName) && !VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.CanSupportVersion(driverName, dmsCredential))
                 {
                     fileExist = false;
                 }
@@ -2144,7 +2144,7 @@ namespace VELTATIA.DRALEVO.API.Viewer.Plugin.Business
                     }
                     else
                     {
-                        VELTATIA.DRALEVO.Viewer.DmsUtility.DmsAccessUtil.DownloadDmsFileToCacheLocation(path, destinationFilePath, version, objectId, dmsCredential);
+                        VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.DownloadDmsFileToCacheLocation(path, destinationFilePath, version, objectId, dmsCredential);
                     }
                 }
                 fileExist = File.Exists(destinationFilePath);
