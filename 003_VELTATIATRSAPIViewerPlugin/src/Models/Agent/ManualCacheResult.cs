@@ -1,0 +1,15 @@
+namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Agent
+{
+    /// <summary>
+    /// Outcome of the manual caching of one sequence.
+    /// </summary>
+    public class ManualCacheResult
+    {
+        public string SubmssionSequence { get; set; }
+        /// <summary>
+        /// A CachingErrorCode value.
+        /// </summary>
+        public int Result { get; set; }
+        public string LastCachedDateFormat { get; set; }
+    }
+}
