@@ -10,7 +10,7 @@ using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
-namespace VELTATIA.TRS.API.Viewer.Plugin.Base
+namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 {
     /// <summary>
     /// Base of the viewer controllers: the viewer resources, the viewer package (its child
