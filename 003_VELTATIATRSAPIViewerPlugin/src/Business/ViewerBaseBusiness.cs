@@ -1,33 +1,17 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Viewer.Plugin.Resources;
-using VELTATIA.TRS.Viewer.AuthToken;
 using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {
     /// <summary>
-    /// Base of the viewer plugin's business classes: the signed-in viewer user of the request and
-    /// the viewer resources, both taken on first use.
+    /// Base of the viewer plugin's business classes that also show the viewer resources (taken on
+    /// first use).
     /// </summary>
-    public abstract class ViewerBaseBusiness
+    public abstract class ViewerBaseBusiness : BaseBusiness
     {
-        private TrsVwrUser _currentUser;
         private IStringLocalizer _viewerLocalizer;
-
-        protected TrsVwrUser CurrentUser
-        {
-            get
-            {
-                if (_currentUser == null)
-                {
-                    _currentUser = DIContainerAccess.Instance.Resolve<IAuthenticationService>().User as TrsVwrUser;
-                }
-
-                return _currentUser;
-            }
-        }
 
         protected IStringLocalizer ViewerLocalizer
         {

@@ -16,6 +16,8 @@ using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Entity;
 using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
+using VELTATIA.TRS.Viewer.Dossier.Interface;
+using VELTATIA.TRS.Viewer.Ectd.Interface;
 using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Ectd4;
