@@ -6,7 +6,6 @@ using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.AdvanceSearch;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.API.Viewer.Plugin.Helpers;
 using log4net;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;

@@ -7,7 +7,6 @@ using VELTATIA.TRS.API.Viewer.Plugin.Models.DossierView;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Viewer.Administration.Entity.DMSEncryption;
 using VELTATIA.TRS.Viewer.AuditTrail.Service.Contract;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;

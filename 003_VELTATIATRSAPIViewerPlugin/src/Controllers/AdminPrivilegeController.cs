@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 using Unity;
-using static VELTATIA.TRS.API.Viewer.Plugin.Business.Commands.AddPermissionCommand;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 {

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.Viewer.Plugin.Attributes;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
-using VELTATIA.TRS.API.Viewer.Plugin.Extensions;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Admin;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Agent;
@@ -10,7 +9,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Viewer.Plugin.Helpers;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Dossiers;
 using Microsoft.AspNetCore.Authorization;
 using VELTATIA.TRS.API.Core.Services;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Net;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Viewer.Plugin.Base;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Viewer.AuditTrail.Entity;

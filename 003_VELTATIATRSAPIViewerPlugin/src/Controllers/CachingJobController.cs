@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Services;
-using VELTATIA.TRS.API.Viewer.Plugin.Base;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.API.Viewer.Plugin.Helper;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.CachingJob;

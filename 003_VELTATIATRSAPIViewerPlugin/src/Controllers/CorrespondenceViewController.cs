@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.Ectd;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

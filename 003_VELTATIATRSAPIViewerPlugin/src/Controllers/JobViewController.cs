@@ -1,7 +1,6 @@
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Services;
-using VELTATIA.TRS.API.Viewer.Plugin.Annotations;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.API.Viewer.Plugin.Filters.CorrespondenceSetting;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.JobView;
@@ -13,7 +12,6 @@ using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Entity.Report;
 using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.JobView.Entity.Exceptions;
 using VELTATIA.TRS.Viewer.JobView.Interface;
 using VELTATIA.TRS.Viewer.Plugin;
 using Microsoft.AspNetCore.Http;

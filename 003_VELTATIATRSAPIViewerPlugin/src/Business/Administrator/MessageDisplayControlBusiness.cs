@@ -9,7 +9,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Utility;
 using VELTATIA.TRS.Viewer.AuditTrail.Entity;
 using VELTATIA.TRS.Viewer.Plugin;
-using VELTATIA.TRS.Viewer.Plugin.Business.AuditTrail;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Admin;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator

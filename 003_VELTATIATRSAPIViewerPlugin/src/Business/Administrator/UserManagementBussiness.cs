@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.Core;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.DossierList;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Utility;

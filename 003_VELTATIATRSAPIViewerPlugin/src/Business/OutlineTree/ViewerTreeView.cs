@@ -1,9 +1,6 @@
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
-using VELTATIA.TRS.Viewer.Entity.Search;
 using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow;
-using VELTATIA.TRS.Viewer.Ectd.Interface.Dossier;
-using VELTATIA.TRS.Viewer.Entity.Dossier;
 using System.Collections.Generic;
 
 

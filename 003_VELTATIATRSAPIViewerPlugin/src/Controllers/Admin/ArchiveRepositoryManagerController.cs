@@ -3,7 +3,6 @@ using VELTATIA.TRS.API.Viewer.Plugin.Attributes;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Admin;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.Dossier.Metadata;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;

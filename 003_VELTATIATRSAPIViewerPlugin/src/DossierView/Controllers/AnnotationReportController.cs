@@ -2,7 +2,6 @@ using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.API.Viewer.Plugin.Controllers;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Annotation;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.AnnotationReport;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Viewer.Dossier.Service.Contract;

@@ -12,15 +12,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Services;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree.Filters;
 using log4net;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.API.Viewer.Plugin.Extensions;
 using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.GroupSubmission;
-using VELTATIA.TRS.API.Viewer.Plugin.Business.GroupSubmission;
 namespace VELTATIA.TRS.API.Main.Controllers.DossierView
 {
     /// <summary>
