@@ -1,0 +1,605 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.SqlTypes;
+using System.Linq;
+using System.Xml;
+using log4net;
+using Unity;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.WCF.DMS.Domain;
+
+namespace VELTATIA.TRS.Common.Core.Logic
+{
+    public class Submission : IdObject, ISubmission
+    {
+        private static readonly ILog Log = LogManager.GetLogger(typeof(Submission));
+
+        [InjectionConstructor]
+        public Submission()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.SubmissionKey; }
+            set { DataModel.SubmissionKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBSubmissionRepository> GetDBSubmissionRepository { get; set; }
+
+        [Dependency]
+        public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
+
+        [Dependency]
+        public Func<IObjectGenerator> ObjectGeneratorService { get; set; }
+
+        [Dependency]
+        public Func<IGrantedSubmission> GrantedSubmission { get; set; }
+
+        /// <summary>All leaves under the root node group.</summary>
+        protected virtual ArrayList CollectLeaves()
+        {
+            ArrayList leaves = new ArrayList();
+            if (RootNodeGroup?.RootFolder != null)
+                CollectLeaves(RootNodeGroup.RootFolder, leaves);
+            return leaves;
+        }
+
+        private static void CollectLeaves(IFolderObject folder, ArrayList leaves)
+        {
+            if (folder.Leaves != null)
+                leaves.AddRange(folder.Leaves);
+            if (folder.SubFolders == null)
+                return;
+            foreach (IFolderObject sub in folder.SubFolders)
+                CollectLeaves(sub, leaves);
+        }
+
+        /// <summary>True when a leaf of this submission has the href; the server submission asks the database.</summary>
+        protected virtual bool ContainsLeaf(string href)
+        {
+            return GetLeafFromHRef(href) != null;
+        }
+
+        public virtual ILeafObject GetLeafFromHRefFolderNodeTemplateId(string href, string folderNodeTemplateId)
+        {
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.xlinkHref, href, StringComparison.OrdinalIgnoreCase)
+                    && leaf.ParentFolder != null && leaf.ParentFolder.TemplateNodeID == folderNodeTemplateId)
+                    return leaf;
+            }
+            return null;
+        }
+
+        /// <summary>Privileges of the security object on this submission; combined adds those of its groups.</summary>
+        protected virtual IPrivileges GetPrivileges(ISecurityObject secuObj, bool combined)
+        {
+            return Privileges;
+        }
+
+        /// <summary>Read-only privileges, for a submission the user may only look at.</summary>
+        protected virtual IPrivileges SetReadPrivileges()
+        {
+            return Privileges;
+        }
+
+        /// <summary>Creates the metadata node group under the regional node group; done by the server submission.</summary>
+        protected virtual void CreateRegionalMetadata(INodeGroup regionalNodeGroup)
+        {
+            throw new NotSupportedException("Regional metadata is created by the server submission.");
+        }
+
+        public virtual System.Configuration.Configuration RegionConfiguration { get; set; }
+        public virtual System.Configuration.Configuration IchConfiguration { get; set; }
+        public virtual System.Configuration.Configuration ElnerenConfiguration { get; set; }
+        public virtual String PrimarySubmissionCompiledPath { get; set; }
+        public virtual Int32 SequenceNumber
+        {
+            get { return (int)(DataModel.SequenceNumber ?? 0); }
+            set { DataModel.SequenceNumber = value; }
+        }
+        public virtual Int64 PrimaryApplicationKey { get; set; }
+        public virtual Int64 ApplicationKey
+        {
+            get { return DataModel.ApplicationKey; }
+            set { DataModel.ApplicationKey = value; }
+        }
+        public virtual String ProductName { get; set; }
+        public virtual Int64 Status
+        {
+            get { return DataModel.Status ?? 0; }
+            set { DataModel.Status = value; }
+        }
+        public virtual DateTime SubmissionDate { get; set; }
+        public virtual Int32[] RelatedSequenceNumbers { get; protected set; }
+        public virtual Int32[] RelatingSequenceNumbers { get; protected set; }
+        public virtual String PrimaryAppTypeDescription { get; set; }
+        public virtual String PrimaryApplicationNumber { get; set; }
+        public virtual String PrimarySequenceNumber { get; set; }
+        public virtual String ProductType { get; set; }
+        public virtual String Destination
+        {
+            get { return DataModel.Destination; }
+            set { DataModel.Destination = value; }
+        }
+        public virtual IEctdApplication Application { get; set; }
+        public virtual string SubmissionType { get; set; }
+        public virtual String CompanyName { get; set; }
+        public virtual CollectionBase Folders { get; set; }
+        public virtual CollectionBase NodeExtensions { get; protected set; }
+        public virtual DateTime CreationDate
+        {
+            get { return DataModel.CreationDate ?? DateTime.MinValue; }
+            set { DataModel.CreationDate = value; }
+        }
+        public virtual string LocatorID
+        {
+            get { return DataModel.LocatorId; }
+            set { DataModel.LocatorId = value; }
+        }
+        public virtual IEctdTemplate RegionalTemplate { get; set; }
+        public virtual IEctdTemplate IchTemplate { get; set; }
+        public virtual ITemplateNodeId IchTemplateNodeId { get; set; }
+        public virtual IMetadataVariable IchMetadataVariable { get; set; }
+        public virtual bool IsBelongToGroupSubmission { get; set; }
+        public virtual IPrivileges Privileges { get; set; }
+        public virtual String Region { get; protected set; }
+        public virtual bool IsNonPrimarySubmission()
+        {
+            return !IsPrimarySubmission();
+        }
+        public virtual bool IsPrimarySubmission()
+        {
+            return PrimarySubmissionKey == 0 || PrimarySubmissionKey == ID;
+        }
+        public virtual String Version { get; protected set; }
+        public virtual ISubmission Previous { get; protected set; }
+        public virtual ISubmission Next { get; protected set; }
+        public virtual String DefaultCopyFolder
+        {
+            get { return DataModel.DefaultCopyFolder; }
+            set { DataModel.DefaultCopyFolder = value; }
+        }
+        public virtual bool EditSequenceNumber(Int32 newSequenceNumber)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual IProductName[] ProductNames { get; protected set; }
+        public virtual bool IsProduct( bool substance, bool dosageForm, bool dosageStrength, bool product, bool manufacturer)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ArrayList Leaves
+        {
+            get { return CollectLeaves(); }
+        }
+        public virtual ILeaf SelectSingleLeaf(Int64 renditionKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual INodeGroup RegionalNodeGroup { get; protected set; }
+        public virtual INodeGroup RootNodeGroup { get; set; }
+        public virtual bool IsLogWarnLevelForPDFCompileFailed { get; protected set; }
+        public virtual String RegionType { get; set; }
+        public virtual void GetTemplateInfo(String category, out String type, out String version)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void GetTemplateInfo(String category, out String type, out String version,out String name)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual CollectionBase GetSubmissions(IEctdApplication app)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual String RegionVersion { get; set; }
+        public virtual String IchVersion { get; set; }
+        public virtual String ElnerenVersion { get; set; }
+        public virtual Int64 PrimarySubmissionKey { get; set; }
+        public virtual Int64 GetLeafObjectIdFromLeafId(string leafId)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Int64 GetLeafObjectIdFromLeafIdPreserveLeafID(string leafId)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ILeafObject SelectLeaf(String leafId)
+        {
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    return leaf;
+            }
+            return null;
+        }
+        public virtual IFolderObject[] FindFolders(String templateNodeId)
+        {
+            return FindFolders(new[] { templateNodeId });
+        }
+        public virtual INodeGroup IchNodeGroup { get; protected set; }
+        public virtual IAdminNodeGroup Admin { get; protected set; }
+        public virtual IFolderObject[] FindFolders(String[] templateNodeIds)
+        {
+            return RootNodeGroup == null ? new IFolderObject[0] : RootNodeGroup.FindFolders(templateNodeIds);
+        }
+        public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent, bool immediateLeafOnly)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void UpdateVLM(Int64 newDocKey, Int64 oldDocKey, Int32 newSeqNumber, Int32 oldSeqNumber)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual IPrivileges GetPrivileges(ISecurityObject user)
+        {
+            return GetPrivileges(user, true);
+        }
+        public virtual DmsAttributeInfo[] FPAttributes { get; set; }
+        public virtual IPrivileges GetPrivileges(ISecurityObject user, IRegionalObject regionalObject)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual CollectionBase GetSubmissions(Int64 appID)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual DmsAttributeInfo[] FDAttributes { get; set; }
+        public virtual String GetSubmissionType()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual CollectionBase GetReadableSubmissions(IEctdApplication app)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ISubmission GetSubmission(Int64 appID, Int32 sequenceNumber)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ISubmission GetSubmission(string appName, Int32 sequenceNumber)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ISubmission CreateSubmission()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual INodeGroup CreateNodeGroup()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ILifeCycleFolder CreateLifeCycleFolderNoParam()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void SetAllLeavesFinal()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual bool Exists(string application, Int32 sequence)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual bool IsLabel()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void InsertDb(IEctdTemplate ichTemplate, IEctdTemplate regionalTemplate)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void UpdateDocumentIdentifier(ISubmission submission)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual int GetNumOfSubmission(Int64 appid)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void InheritRegionalMetadata(ISubmission[] inheritingSubmissions)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void InheritICHMetadata(ISubmission[] inheritingSubmissions)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void CreateSubmissionAdditions(ISubmission[] inheritingSubmissions)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void InheritFirstDocMetadata(ISubmission[] inheritingSubmissions)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual bool ValidateCloneRegionVersion(ISubmission selectedSub)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, Common.Data.Interface.Enums.AccessPrivileges privCode)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ArrayList Messages { get; set; }
+        public virtual ILeafObject FindFirstLeaf(IDmsRendition rendition)
+        {
+            return FindLeaves(rendition).FirstOrDefault();
+        }
+        public virtual ILeafObject FindFirstLeaf(IDmsRendition[] renditions)
+        {
+            return FindLeaves(renditions).FirstOrDefault();
+        }
+        public virtual ILeafObject[] FindLeavesDirectly(IDmsRendition[] renditions)
+        {
+            HashSet<long> keys = new HashSet<long>(renditions.Where(r => r != null).Select(r => r.ID));
+            List<ILeafObject> found = new List<ILeafObject>();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && keys.Contains(leaf.DmsRenditionKey))
+                    found.Add(leaf);
+            }
+            return found.ToArray();
+        }
+        public virtual INodeGroup GetNodeGroup(string category)
+        {
+            // The top node groups of the submission are told apart by the category of their template.
+            if (RootNodeGroup == null)
+                return null;
+            foreach (INodeGroup nodeGroup in RootNodeGroup.Children ?? new INodeGroup[0])
+            {
+                if (nodeGroup.Template != null && string.Equals(nodeGroup.Template.Category, category, StringComparison.OrdinalIgnoreCase))
+                    return nodeGroup;
+            }
+            return RootNodeGroup.Template != null && string.Equals(RootNodeGroup.Template.Category, category, StringComparison.OrdinalIgnoreCase) ? RootNodeGroup : null;
+        }
+        public virtual IEnumerable<long> GetApplicationKeysbyTemplate(long templateKey, string applicationNumber)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual String[] GetRelatedSequenceNumbers(String templateNodeId)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual String[] GetRelatedSequenceNumbers(String templateNodeId, String metadataKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual string GetRelatedSeqString()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual string GetRelatedSeqMetadataKey()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual INodeGroup[] GetNodeGroups(String templateNodeId)
+        {
+            return RootNodeGroup == null ? new INodeGroup[0] : RootNodeGroup.GetNodeGroups(templateNodeId);
+        }
+        public virtual ILeafObject GetLeafFromHRef(String href)
+        {
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.xlinkHref, href, StringComparison.OrdinalIgnoreCase))
+                    return leaf;
+            }
+            return null;
+        }
+        public virtual ILeafObject[] SelectLeaves(String leafId)
+        {
+            List<ILeafObject> found = new List<ILeafObject>();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    found.Add(leaf);
+            }
+            return found.ToArray();
+        }
+        public virtual ILeafObject[] SelectLeavesPreserveLeafID(String leafId)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ILeafObject SelectLeaveByHref(String href)
+        {
+            return GetLeafFromHRef(href);
+        }
+        public virtual String GetLeafIdPathFromHRef(String href)
+        {
+            return GetLeafFromHRef(href)?.LeafIdPath;
+        }
+        public virtual String GetLeafIdPathFromHRefAndFolderNodeTemplateId(String href, String folderNodeTemplateId)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual String GetLeafIdFromHRef(String href)
+        {
+            return GetLeafFromHRef(href)?.LeafID;
+        }
+        public virtual bool ContainsLeaf(String href, Boolean includePrevious)
+        {
+            if (ContainsLeaf(href))
+                return true;
+            return includePrevious && Previous != null && Previous.ContainsLeaf(href, true);
+        }
+        public virtual void SetFolderCompiled()
+        {
+            RootNodeGroup?.SetFolderCompiled();
+        }
+        public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn, String metadataKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ILeafObject[] FindLeaves(IDmsRendition rendition)
+        {
+            return FindLeaves(new[] { rendition });
+        }
+        public virtual ILeafObject[] FindLeaves(IDmsRendition[] renditions)
+        {
+            return FindLeavesDirectly(renditions);
+        }
+        public virtual CollectionBase GetSubmissions()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ISubmission GetSubmission(Int64 submissionid)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual DataSet GetDataSetSubmissions(IEctdApplication app)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void Create()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void CopyLinksTo(ISubmission targetSubmission, ICopyLinkInfos copyLinkInfos, VELTATIA.TRS.Common.Logging.Interface.ITrsLogger logger)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual Boolean Lock()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual string GetSubmissionDate()
+        {
+            return SubmissionDate == DateTime.MinValue ? string.Empty : SubmissionDate.ToString("yyyy-MM-dd");
+        }
+        public virtual void SaveMetadata(IMetaData md, INodeGroup ng, String dataName, String newValue, Int64 order)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ISubmission GetSubmissionFromPrimaryApplicationNodeGroup(INodeGroup adminPrimaryNodeGroup)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual bool Exists(string application, Int32 newSeqNum, Int32 oldSeqNum)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual bool IsProductNameExists(IProductName newProductName)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void CreateProductNames(IProductName[] productNames)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual string GetFirstSequenceNumber(long applicationKey, string applicationType, string submissionType, out int submissionCount)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual IEnumerable<String> GetApplicationNumbers()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual DataSet GetReadableSubmissions(System.Threading.CancellationToken token)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual int isValidEditedSubmission()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual string HashAlgorithmName { get; protected set; }
+        public virtual void AttachDetachSubmision(long submissionKey, long isDetached)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual void RetoreDb(long submissionKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual string SubtanceTemplate()
+        {
+            throw new NotImplementedException();
+        }
+        public virtual long IsDetached
+        {
+            get { return DataModel.IsDetached ?? 0; }
+            set { DataModel.IsDetached = value; }
+        }
+        public virtual int IsDeleted
+        {
+            get { return DataModel.IsDeleted ?? 0; }
+            set { DataModel.IsDeleted = value; }
+        }
+        public virtual DateTime DeletedDate { get; set; }
+        public virtual HashSet<long> EditLockCollection { get; set; }
+        public virtual EnumerableRowCollection<DataRow> GetSubmissionInformation(long submissionKey)
+        {
+            throw new NotImplementedException();
+        }
+        public virtual ISubmission PreviousSubForImportELNEREN { get; protected set; }
+        public virtual string GroupName { get; protected set; }
+        public virtual string Name
+        {
+            get { return SequenceNumber.ToString("0000"); }
+            set { SequenceNumber = int.Parse(value); }
+        }
+        public virtual string Description
+        {
+            get { return DataModel.Description; }
+            set { DataModel.Description = value; }
+        }
+        public override void Dispose()
+        {
+        }
+        public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission DataModel { get; set; } = new VELTATIA.TRS.Common.Data.Domain.EctdSubmission();
+        public virtual void InsertDb()
+        {
+            ID = GetDBSubmissionRepository().AddNew(DataModel).GetValueOrDefault();
+        }
+        public virtual void UpdateDb()
+        {
+            GetDBSubmissionRepository().Update(DataModel);
+        }
+        public virtual void DeleteDb()
+        {
+            GetDBSubmissionRepository().Delete(ID);
+        }
+        public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission Data2Object(DataRow row)
+        {
+            DataModel = ObjectExtension.ConvertToModel<EctdSubmission>(row);
+            return DataModel;
+        }
+        public virtual void UpdateWith(ISubmission sibling)
+        {
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
+        }
+        public virtual int InternalGetHashCode()
+        {
+            return base.GetHashCode();
+        }
+    }
+}
