@@ -315,6 +315,88 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic.Services
         }
 
         /// <summary>
+        /// Lists the appendix 3.2.A products from node groups of the given type and this service's
+        /// Version under the 3.2.A.1 node, each as product, substance, dosage form, strength,
+        /// manufacturer and folder name (missing ones stay null). dicNodeGroupId is filled anew
+        /// with each entry's position and the id of its node group.
+        /// </summary>
+        public virtual List<List<IMetaData>> Load32AProduct(CollectionBase ichNgCollection, string typeICH)
+        {
+            var metadata = new List<List<IMetaData>>();
+            dicNodeGroupId.Clear();
+            var variable = GetMetadataVariable.Value;
+            foreach (INodeGroup ng in ichNgCollection)
+            {
+                if (ng.Template.Type == typeICH && ng.Template.Version == Version && ng.Template.ParentTemplateNodeID == new TemplateNodeId().IchM32A1)
+                {
+                    var listMetadata = ng.Properties as MetaDataCollection;
+                    if (listMetadata == null) continue;
+
+                    dicNodeGroupId[metadata.Count] = ng.ID;
+                    metadata.Add(new List<IMetaData>
+                    {
+                        listMetadata.GetMetaData(variable.Product),
+                        listMetadata.GetMetaData(variable.Substance),
+                        listMetadata.GetMetaData(variable.DosageForm),
+                        listMetadata.GetMetaData(variable.DosageStrength),
+                        listMetadata.GetMetaData(variable.Manufacturer),
+                        listMetadata.GetMetaData(variable.Appendix32AMetadataFolderName)
+                    });
+                }
+            }
+
+            return metadata;
+        }
+
+        /// <summary>
+        /// Lists the excipients (3.2.P.4 node groups) of the product node groups whose ids are
+        /// given, comma separated, each as excipient and folder name. An excipient name is listed
+        /// once; ids that match no node group of the submission add nothing.
+        /// </summary>
+        public virtual List<List<IMetaData>> LoadExcipient(string productId, ISubmission currentSubmission)
+        {
+            var metadata = new List<List<IMetaData>>();
+            if (string.IsNullOrEmpty(productId) || currentSubmission?.IchNodeGroup == null) return metadata;
+
+            var ids = productId.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(id => long.TryParse(id.Trim(), out var value) ? value : -1).ToList();
+            var variable = GetMetadataVariable.Value;
+            var names = new HashSet<string>();
+            foreach (INodeGroup product in currentSubmission.IchNodeGroup.NodeGroups)
+            {
+                if (!ids.Contains(product.ID)) continue;
+                foreach (INodeGroup ng in product.GetNodeGroups(new[] { new TemplateNodeId().IchM32P4 }))
+                {
+                    var listMetadata = ng.Properties as MetaDataCollection;
+                    var excipient = listMetadata?.GetMetaData(variable.Excipient);
+                    if (excipient == null || !names.Add(excipient.Value)) continue;
+
+                    metadata.Add(new List<IMetaData> { excipient, listMetadata.GetMetaData(variable.ExcipientMetadataFolderName) });
+                }
+            }
+
+            return metadata;
+        }
+
+        /// <summary>
+        /// The entries of the named metadata in the EAEU metadata file, each as an object with a
+        /// name (the entry's name attribute, else its element name) and a value (its text).
+        /// </summary>
+        public virtual List<object> GetEAEUMetaDataValues(string metadataName)
+        {
+            var values = new List<object>();
+            var document = GetMetaDataObject.Value.GetMetaDataXmlDocument(EAEUMetaDataFileName());
+            var nodes = document?.SelectNodes("//" + metadataName.ToLower().Replace(' ', '-'));
+            if (nodes == null) return values;
+
+            foreach (System.Xml.XmlNode node in nodes)
+            {
+                values.Add(new { name = node.Attributes?["name"]?.Value ?? node.Name, value = node.InnerText });
+            }
+            return values;
+        }
+
+        /// <summary>
         /// Add substance
         /// </summary>
         /// <param name="substance"></param>

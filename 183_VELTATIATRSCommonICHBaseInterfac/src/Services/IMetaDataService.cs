@@ -22,6 +22,9 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface.Services
         List<List<IMetaData>> LoadRelatedProduct(CollectionBase ichngCollection, List<List<IMetaData>> products, string typeICH);
         List<List<IMetaData>> LoadRelatedProduct32(CollectionBase ichngCollection, List<List<IMetaData>> product32, string typeICH);
         List<List<IMetaData>> LoadNovel(CollectionBase ichNgCollection, string typeICH);
+        List<List<IMetaData>> Load32AProduct(CollectionBase ichNgCollection, string typeICH);
+        List<List<IMetaData>> LoadExcipient(string productId, ISubmission currentSubmission);
+        List<object> GetEAEUMetaDataValues(string metadataName);
         List<string> AddSubstance(string substance, string manufacturer, string folderName,
             ISubmission currentSubmission, string mappingName);
         int CountNg32ax(string substance, string manufacturer, ISubmission currentSubmission);
