@@ -9,6 +9,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
     public interface IServerMefPackage : VELTATIA.TRS.Common.Package.Interface.IServerMefPackage
     {
         IXmlServices XmlServices { get; set; }
+        ISchemaService SchemaServices { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
         IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
         string SchemaPath { get; }
