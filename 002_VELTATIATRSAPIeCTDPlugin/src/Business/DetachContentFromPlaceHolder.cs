@@ -9,13 +9,13 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Configuration;
 using Unity;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.API.eCTD.Integration.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.eCTD.Core.Base;
+using System.IO;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
