@@ -8,6 +8,8 @@ namespace VELTATIA.TRS.Common.PDF.Interface
     /// </summary>
     public interface IDocument2 : IDocument, IDisposable
     {
+        void Open(string path);
+        void Open(Stream stream);
         bool containsXFA();
         void Linearlize(Stream stream, string outputPath, ref bool isLinearlized, ref bool isXFA, bool overwrite);
     }
