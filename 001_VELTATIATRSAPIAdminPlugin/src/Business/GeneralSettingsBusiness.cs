@@ -11,11 +11,17 @@ using VELTATIA.TRS.DB.Interface.Tables;
 using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Resources;
 using Microsoft.Extensions.Configuration;
+using IConfiguration = Microsoft.Extensions.Configuration.IConfiguration;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.WCF.DB.Objects;
 using Microsoft.Extensions.Configuration.Json;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using Microsoft.AspNetCore.Http;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.IO;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Business
 {

@@ -44,6 +44,10 @@ using VELTATIA.TRS.Common.ReferenceDataCatalog.Business;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Util.CommonClasses;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using IConfiguration = Microsoft.Extensions.Configuration.IConfiguration;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

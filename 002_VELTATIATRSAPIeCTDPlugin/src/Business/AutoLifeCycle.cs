@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.AuditTrail.Base;
@@ -27,6 +26,8 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using GARVANEX.License.Interface;
 using Unity;
 using log4net;
+using System.IO;
+using Property = VELTATIA.TRS.Common.Core.Logic.Property;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -8,13 +8,13 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.Http;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Job.Logic;
 using System.Security.Authentication;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Win.IO;
+using System.IO;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -5,6 +5,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
@@ -21,6 +22,7 @@ using VELTATIA.TRS.eCTD.Framework.Logic;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using VELTATIA.TRS.Common.Data.Interface;
+using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {
