@@ -19,6 +19,7 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
+using VELTATIA.TRS.Common.Win.Logic.Helpers;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;

@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                 sortedList.Add(sortOrder, folder);
             }
 
-            foreach (Object item in sortedList.Values)
+            foreach (object item in sortedList.Values)
             {
                 if (item is ILeafObject)
                     leaves.Add(item as ILeafObject);

@@ -604,7 +604,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         /// </summary>
         public virtual bool IsMetadataValueExists(INodeGroup currentEnvelope, string templateNodeId, string metadataKey, string metadataValue)
         {
-            foreach (var childNg in currentEnvelope.FindChildrenByTemplateNodeID(templateNodeId))
+            foreach (INodeGroup childNg in currentEnvelope.FindChildrenByTemplateNodeID(templateNodeId))
             {
                 var lifecyclephase = (childNg.Properties as MetaDataCollection).GetMetaDataValue(metadataKey);
                 // The comparison is case-sensitive. A child without the key yields null and

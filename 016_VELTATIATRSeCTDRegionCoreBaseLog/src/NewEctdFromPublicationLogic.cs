@@ -1536,7 +1536,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 						// it is not doubled when the template extension is added.
 						foreach (IDmsVersion dmsVersion in document.DmsDocument.DmsVersions)
 						{
-							IDmsRendition[] dmsRenditions = dmsVersion.DmsRenditions;
+							IDmsRendition[] dmsRenditions = dmsVersion.DmsRenditions.Cast<IDmsRendition>().ToArray();
 
 							for (int i = 0; i < dmsRenditions.Length; i++)
 							{

@@ -145,7 +145,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 			{
 				Hashtable htbCurrGroups = new Hashtable();
 				var user = ServiceHelper.LoginService.User;
-				foreach (var grpRelObj in user.GetRelations(false))
+				foreach (VELTATIA.TRS.Common.Security.Interface.ISecurityObject grpRelObj in user.GetRelations(false))
 				{
 					// The Hashtable is used as a set of the user's group ids, so the stored values
 					// are irrelevant.
@@ -161,7 +161,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 
 				bool isCurrUserAdmin = false; // current user doesn't belong to admin group by default
 				var userGroups = GetUserGroupService().GetUserGroups();
-				foreach (var userGrp in userGroups)
+				foreach (VELTATIA.TRS.Common.Security.Interface.ISecurityObject userGrp in userGroups)
 				{
 					if (htbCurrGroups.ContainsKey(userGrp.ID))
 					{

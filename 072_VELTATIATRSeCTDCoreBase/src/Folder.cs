@@ -30,6 +30,7 @@ using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
 #endregion
 

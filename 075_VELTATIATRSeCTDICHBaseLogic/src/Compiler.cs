@@ -41,6 +41,7 @@ using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using IVolume = VELTATIA.TRS.eCTD.Core.Interface.Dms.IVolume;
 using ConfigurationSettings = VELTATIA.TRS.eCTD.Core.Base.Compile.ConfigurationSettings;
 using IProduct = VELTATIA.TRS.Common.ICH.Base.Interface.IProduct;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

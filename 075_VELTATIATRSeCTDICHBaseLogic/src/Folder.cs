@@ -24,6 +24,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Newtonsoft.Json;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {

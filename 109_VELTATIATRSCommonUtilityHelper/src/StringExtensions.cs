@@ -10,6 +10,11 @@ namespace VELTATIA.TRS.Common.Utility.Helper
             return StringHelper.IsNullOrEmpty(value, ignoreWhiteSpace);
         }
 
+        public static bool Equals(this string strA, string strB, bool ignoreCase, bool ignoreNull, bool ignoreWhiteSpace)
+        {
+            return StringHelper.Equals(strA, strB, ignoreCase, ignoreNull, ignoreWhiteSpace);
+        }
+
         public static bool IsBase64String(this string value)
         {
             return StringHelper.IsBase64String(value);

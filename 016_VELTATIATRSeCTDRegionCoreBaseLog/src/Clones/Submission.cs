@@ -2,7 +2,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Base.Clone;
 using VELTATIA.TRS.eCTD.Core.Interface.Clone;
 using IApplication = VELTATIA.TRS.eCTD.Core.Interface.Clone.IApplication;
-using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;
+using ISubmission = VELTATIA.TRS.Common.Core.Interface.ISubmission;
 
 namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Clones
 {

@@ -29,6 +29,8 @@ using Path = System.IO.Path;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Archive.IConfigurationSettings;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
+using DmsVersion = VELTATIA.TRS.WCF.DMS.Domain.DmsVersion;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Archive
 {

@@ -54,6 +54,8 @@ using IServerRegion = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegi
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 using Path = System.IO.Path;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
+using DmsVersion = VELTATIA.TRS.WCF.DMS.Domain.DmsVersion;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {

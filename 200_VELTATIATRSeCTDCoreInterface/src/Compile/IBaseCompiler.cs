@@ -41,6 +41,7 @@ namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
     using ILeafElement = VELTATIA.TRS.eCTD.Core.Interface.Xml.ILeafElement;
     using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
     using IRegionalXmlDocument = VELTATIA.TRS.eCTD.Core.Interface.Xml.IRegionalXmlDocument;
+    using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
     public interface IBaseCompiler : VELTATIA.TRS.eCTD.Core.Interface.Agents.ISubmissionBase, IDisposable
     {
