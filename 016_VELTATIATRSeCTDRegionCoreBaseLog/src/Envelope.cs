@@ -155,7 +155,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 			// Removed from the in-memory collection before the database row is deleted, so a
 			// failure in DeleteDb leaves the two out of step.
 			ng.DeleteDb();
-			GetServiceHelper().AuditTrailService.Audit(new TrsHistory(sub.ID, SubjectType.Submission, "AuditTrail.SubmissionMetadata.Removed.1", new String[] { metadataValue }));
+			GetServiceHelper().AuditTrailService.Audit(new TrsHistory(sub.ID, (long)SubjectType.Submission, "AuditTrail.SubmissionMetadata.Removed.1", new String[] { metadataValue }));
 		}
 
 		/// <summary>
@@ -182,7 +182,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 				variable.UpdateDb();
 				nodeGroup.UpdateDb();
 
-				this.AuditTrailService.Audit(new TrsHistory(submission.ID, SubjectType.Submission, "AuditTrail.SubmissionMetadata.Modified.3", new String[] { metadataVariableName, oldValue, newValue }));
+				this.AuditTrailService.Audit(new TrsHistory(submission.ID, (long)SubjectType.Submission, "AuditTrail.SubmissionMetadata.Modified.3", new String[] { metadataVariableName, oldValue, newValue }));
 				return nodeGroup;
 			}
 			catch (Exception ex)

@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                     md = GetMetaDataWith4Params(adminNodeGroup, mdName, mdValue, order);
 
                     md.InsertDb();
-                    ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, AuditTrailObject.Submission, "AuditTrail.SubmissionMetadata.Created.2", mdValue, mdName));
+                    ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, (long)AuditTrailObject.Submission, "AuditTrail.SubmissionMetadata.Created.2", mdValue, mdName));
 
                     (adminNodeGroup.Properties as MetaDataCollection).Add(md);
                 }
@@ -87,14 +87,14 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                         {
                             (md.NodeGroup.Properties as MetaDataCollection).Remove(md);
                         }
-                        ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, AuditTrailObject.Submission, "AuditTrail.SubmissionMetadata.Modified.3", mdName, oldValue, mdValue));
+                        ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, (long)AuditTrailObject.Submission, "AuditTrail.SubmissionMetadata.Modified.3", mdName, oldValue, mdValue));
                     }
                     else
                     {
                         //Update
                         md.Value = mdValue;
                         md.UpdateDb();
-                        ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, AuditTrailObject.Submission, "AuditTrail.SubmissionMetadata.Modified.3", mdName, oldValue, mdValue));
+                        ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, (long)AuditTrailObject.Submission, "AuditTrail.SubmissionMetadata.Modified.3", mdName, oldValue, mdValue));
                     }
                 }
             }

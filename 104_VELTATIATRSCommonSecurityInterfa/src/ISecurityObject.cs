@@ -5,10 +5,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
     /// <summary>
     /// A user or a group: something privileges are granted to.
     /// </summary>
-    public interface ISecurityObject
+    public interface ISecurityObject : VELTATIA.TRS.Common.Data.Interface.IIdObject
     {
-        long ID { get; set; }
-
         string Name { get; set; }
 
         ArrayList GetRelations(bool getFromCached = true);

@@ -17,6 +17,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         CollectionBase GetUserMappingList(IUser user);
 
+        CollectionBase GetUserMappingList(IUser user, string location);
+
         void InsertDb();
 
         void UpdateDb();

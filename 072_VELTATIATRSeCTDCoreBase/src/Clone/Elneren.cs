@@ -770,10 +770,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                         switch (targetLeaf.LeafType)
                         {
                             case LeafType.ELNEREN:
-                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, AuditActionType.Delete, "AuditTrail.Leaf.ElnerenDeleted.1", targetElneren.StudyID));
+                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, (long)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.Leaf.ElnerenDeleted.1", targetElneren.StudyID));
                                 break;
                             case LeafType.ELNERENPlaceholder:
-                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, AuditActionType.Delete, "AuditTrail.PlaceholderLeaf.ElnerenDeleted.2", targetElneren.StudyID, targetElneren.StudyLeaf.ParentFolder.Name));
+                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, (long)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.PlaceholderLeaf.ElnerenDeleted.2", targetElneren.StudyID, targetElneren.StudyLeaf.ParentFolder.Name));
                                 break;
                         }
                     }

@@ -3155,7 +3155,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 if (leafStatus != dmsFileStatus)
                 {
                     DBDmsRenditionRepository.UpdateStatusByDmsRenditionKey(leaf.Handle.DmsRenditionKey, dmsFileStatus);
-                    ServiceHelper.AuditTrailService.AuditAsync(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(leaf.Handle.ID, (int)Common.Data.Interface.Enums.AuditAction.Modify, "AuditTrail.Leaf.Modified.3", new string[] { "Status", leafStatus ?? "None", dmsFileStatus ?? "Unknown" }));
+                    ServiceHelper.AuditTrailService.AuditAsync(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(leaf.Handle.ID, (int)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.Leaf.Modified.3", new string[] { "Status", leafStatus ?? "None", dmsFileStatus ?? "Unknown" }));
                 }
             }
             catch (Exception exception)
