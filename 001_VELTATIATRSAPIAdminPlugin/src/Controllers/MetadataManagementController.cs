@@ -1,5 +1,6 @@
 using VELTATIA.TRS.API.Admin.Plugin.Business;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
+using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
