@@ -5,6 +5,9 @@ using GARVANEX.License.Interface;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.Common.Configuration.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using Xunit;
 using NeeSCommands = VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
@@ -44,6 +47,78 @@ namespace Backend.Tests.Plugins
             };
 
             Assert.False(await command.HasPrivilege());
+        }
+
+        [Theory]
+        [InlineData(AdminPrivileges.AdministratorCreateUsers, true)]
+        [InlineData(AdminPrivileges.AdministratorModifyUsers, true)]
+        [InlineData(AdminPrivileges.DeleteUserGroup, false)]
+        public async Task AddingOrModifyingUsersNeedsTheCreateOrModifyPrivilegeOfIsm(AdminPrivileges granted, bool expected)
+        {
+            var privileges = new Privileges(typeof(AdminPrivileges));
+            privileges.SetPrivilege(granted, true);
+            var command = new AddModifyUserGroupCommandService
+            {
+                LoginService = new Lazy<ILoginService>(() => LoggedOn(privileges, ismId: 7)),
+                GetProducts = () => Products(ismId: 7)
+            };
+
+            Assert.Equal(expected, await command.HasPrivilege());
+        }
+
+        [Fact]
+        public async Task PrivilegesOfAnotherProductDoNotCount()
+        {
+            var privileges = new Privileges(typeof(AdminPrivileges));
+            privileges.SetPrivilege(AdminPrivileges.AdministratorModifyUsers, true);
+            var command = new AddModifyUserGroupCommandService
+            {
+                LoginService = new Lazy<ILoginService>(() => LoggedOn(privileges, ismId: 3)),
+                GetProducts = () => Products(ismId: 7)
+            };
+
+            Assert.False(await command.HasPrivilege());
+        }
+
+        /// <summary>
+        /// A logged-on user holding the privileges for the product with the given id only.
+        /// </summary>
+        private static ILoginService LoggedOn(Privileges privileges, long ismId)
+        {
+            var user = Scripted<IUser>((method, args) =>
+                method.Name == nameof(IUser.GetCombinedPrivileges) && args.Length == 3 && (long)args[2] == ismId ? privileges : null);
+            return Scripted<ILoginService>((method, args) => method.Name == "get_User" ? user : null);
+        }
+
+        private static IProducts Products(long ismId)
+        {
+            var ism = Scripted<IProducts>((method, args) => method.Name == "get_ID" ? (object)ismId : null);
+            return Scripted<IProducts>((method, args) =>
+                method.Name == nameof(IProducts.GetProductByName) && (string)args[0] == "ISM" ? ism : null);
+        }
+
+        private static T Scripted<T>(Func<MethodInfo, object[], object> answer)
+        {
+            var proxy = DispatchProxy.Create<T, ScriptedProxy>();
+            ((ScriptedProxy)(object)proxy).Answer = answer;
+            return proxy;
+        }
+
+        /// <summary>
+        /// Answers each call through a script; what the script leaves null gets the default value
+        /// of the result type.
+        /// </summary>
+        public class ScriptedProxy : DispatchProxy
+        {
+            public Func<MethodInfo, object[], object> Answer { get; set; }
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                return Answer(targetMethod, args)
+                    ?? (targetMethod.ReturnType.IsValueType && targetMethod.ReturnType != typeof(void)
+                        ? Activator.CreateInstance(targetMethod.ReturnType)
+                        : null);
+            }
         }
 
         /// <summary>
