@@ -1,10 +1,10 @@
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.eCTD.Core.Error;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Localization;
 using System.Linq;
 using System;
+using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
