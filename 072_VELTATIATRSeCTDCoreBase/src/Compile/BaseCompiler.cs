@@ -38,7 +38,6 @@ using VELTATIA.TRS.eCTD.Core.Base.Dms;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
-using VELTATIA.TRS.WCF.DMS.Domain.Enums;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using Microsoft.Win32;
 using XmlElement = System.Xml.XmlElement;
@@ -649,7 +648,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// Returns the children of the template's first body element, which the template must
         /// contain.
         /// </summary>
-        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace)
+        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace = false)
         {
             XmlDocument doc = new XmlDocument();
             string templateXml = template.TemplateXml;
@@ -763,7 +762,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// ordered first, depth first. Example: children "2-1", "1-3", "1-1.5" end up as "1-1.5",
         /// "1-3", "2-1".
         /// </summary>
-        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional)
+        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional = false)
         {
             if (parent == null) return;
 
