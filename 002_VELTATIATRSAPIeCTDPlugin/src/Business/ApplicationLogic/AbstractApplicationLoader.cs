@@ -15,6 +15,7 @@ using Unity;
 using VELTATIA.TRS.Common.Security.Interface;
 using System.Collections;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using EctdApplication = VELTATIA.TRS.Common.Data.Domain.EctdApplication;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 {

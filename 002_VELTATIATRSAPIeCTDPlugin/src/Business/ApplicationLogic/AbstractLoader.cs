@@ -13,7 +13,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Logic.Helpers;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using Unity;
-using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 {
