@@ -11,8 +11,6 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using Unity;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.Common.Win.Interface.APIModels;
-using VELTATIA.TRS.Cache.Extensions;
 using System.Reflection;
 using log4net;
 using System.Threading.Tasks;

@@ -1,14 +1,7 @@
-using VELTATIA.TRS.API.Client.Services;
-using VELTATIA.TRS.API.Core.Helper;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.eCTD.GARVANEX.Helper;
-using VELTATIA.TRS.API.eCTD.Helper;
-using VELTATIA.TRS.API.eCTD.ICH.Helper;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic;
 using VELTATIA.TRS.API.eCTD.Plugin.Helper;
-using VELTATIA.TRS.API.eCTD.Plugin.Mapping;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
-using VELTATIA.TRS.API.Package.Helpers;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -24,12 +17,9 @@ using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Security.Interface.Helper;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.eCTD.Core.Base;
-using VELTATIA.TRS.eCTD.ICH.Base.Logic.Helpers;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Helper;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic;
@@ -47,9 +37,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using static VELTATIA.TRS.API.eCTD.Core.Helper.StatusHelper;
-using static VELTATIA.TRS.API.eCTD.GARVANEX.Helper.GarvanexPlSummaryHelper;
-using VELTATIA.TRS.API.eCTD.Plugin.Helper.SubmissionUnit;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -22,7 +22,6 @@ using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.API.Core.Models;
 
 
-using static VELTATIA.TRS.API.eCTD.Plugin.Helper.EctdTrsLoginHelper;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

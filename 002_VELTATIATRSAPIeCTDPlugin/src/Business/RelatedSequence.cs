@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.eCTD.Integration.Common;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
 using VELTATIA.TRS.API.Core.Models;
-using static VELTATIA.TRS.API.eCTD.Plugin.Constants.ALCConstants;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Core.Resources;

@@ -1,15 +1,12 @@
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.Core.Models.Common;
 using VELTATIA.TRS.API.Core.Models.Validation;
-using VELTATIA.TRS.Cache.Business;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Constants;
-using VELTATIA.TRS.Common.Core.Plugin.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

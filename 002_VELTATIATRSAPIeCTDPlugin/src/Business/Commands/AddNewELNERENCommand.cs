@@ -1,6 +1,5 @@
 using GARVANEX.License.Interface;
 
-using VELTATIA.TRS.API.eCTD.Plugin.Business.Repositories;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;

@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Region.Core.Base.Interface.Commands;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Package.Interface;
