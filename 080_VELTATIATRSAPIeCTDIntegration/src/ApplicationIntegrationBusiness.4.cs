@@ -22,6 +22,7 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Unity;
+using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {

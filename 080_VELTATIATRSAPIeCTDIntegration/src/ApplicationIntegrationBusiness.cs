@@ -18,6 +18,7 @@ using VELTATIA.TRS.eCTD.ELNEREN.Base.Interface;
 using log4net;
 using Unity;
 using Unity;
+using EctdAppSubmission = VELTATIA.TRS.Common.Core.Logic.Submission;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {
