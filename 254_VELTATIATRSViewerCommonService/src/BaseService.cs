@@ -1,6 +1,9 @@
 using log4net;
+using System;
 using System.Reflection;
+using System.ServiceModel;
 using VELTATIA.TRS.Viewer.AuthToken;
+using VELTATIA.TRS.Viewer.Entity.Exceptions;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
@@ -40,6 +43,30 @@ namespace VELTATIA.TRS.Viewer.Common.Service
         protected virtual void ProcessInvalidToken(string additionMessage = "")
         {
             Log.Warn("Token is invalid. " + additionMessage + ".");
+        }
+
+        /// <summary>
+        /// The fault a service operation answers an unexpected error with: the error's message,
+        /// no fault code.
+        /// </summary>
+        protected FaultException ProcessException<TFault>(Exception ex, string methodName) where TFault : GenericFault
+        {
+            Log.Error("Cannot process " + methodName + ".", ex);
+            var fault = (TFault)Activator.CreateInstance(typeof(TFault), ex.Message);
+            return new FaultException<TFault>(fault, new FaultReason(ex.Message));
+        }
+
+        /// <summary>
+        /// The fault a service operation answers one of its known errors with: the error's code
+        /// becomes the fault code, so the caller can tell the cases apart.
+        /// </summary>
+        protected FaultException ProcessException<TFault, TException>(TException ex, string methodName)
+            where TFault : GenericFault
+            where TException : BaseException
+        {
+            Log.Error("Cannot process " + methodName + ".", ex);
+            var fault = (TFault)Activator.CreateInstance(typeof(TFault), ex.ExceptionCode, ex.Message);
+            return new FaultException<TFault>(fault, new FaultReason(ex.Message));
         }
 
         protected virtual void ProcessServiceOperationCompleted()
