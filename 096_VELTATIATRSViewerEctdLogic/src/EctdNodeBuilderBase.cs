@@ -15,6 +15,7 @@ using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Logic
 {
+    using ELNEREN = VELTATIA.TRS.Viewer.Ectd.Entity.ELNEREN;
     public class EctdNodeBuilderBase : NodeBuilderBase , IEctdNodeBuilder
     {
         

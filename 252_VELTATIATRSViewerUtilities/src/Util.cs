@@ -242,14 +242,23 @@ namespace VELTATIA.TRS.Viewer.Utilities
 
         #region XML
 
-        public static string GetAttributeValueInXmlNode(XElement element, string attributeName)
+        public static string GetAttributeValueInXmlNode(this XElement element, string attributeName)
         {
             return element?.Attributes().FirstOrDefault(a => a.Name.LocalName == attributeName)?.Value ?? string.Empty;
         }
 
-        public static string GetXmlNodeName(XElement element)
+        public static string GetXmlNodeName(this XElement element)
         {
             return element?.Name.LocalName ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The first element of the document with that local name, whatever its namespace; null
+        /// when there is none.
+        /// </summary>
+        public static XElement GetElement(this XDocument document, string localName)
+        {
+            return document?.Descendants().FirstOrDefault(e => e.Name.LocalName == localName);
         }
 
         public static string GetXmlAttributeName(XElement element, XAttribute attribute)
