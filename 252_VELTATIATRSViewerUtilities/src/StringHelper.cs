@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.Viewer.Utilities
         }
 
         /// <summary>"eCTD" gives "Ectd": the first letter upper case, the rest lower case.</summary>
-        public static string ToSentenceCase(string value)
+        public static string ToSentenceCase(this string value)
         {
             if (string.IsNullOrEmpty(value))
             {
