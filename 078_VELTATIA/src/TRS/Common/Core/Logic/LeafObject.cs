@@ -182,6 +182,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return DataModel.Title; }
             set { DataModel.Title = value; }
         }
+        public virtual string Name { get; set; }
+        public virtual string Description { get; set; }
         public virtual long FolderNodeKey
         {
             get { return DataModel.FolderNodeKey; }
