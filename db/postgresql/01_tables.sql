@@ -929,3 +929,11 @@ CREATE TABLE IF NOT EXISTS ism_missingdata (
     filename                 varchar,
     missingdatakey           integer
 );
+
+-- Archived rows keep the columns of the tables they are moved from.
+CREATE TABLE IF NOT EXISTS lm_hyperlinkarchive (LIKE lm_hyperlink);
+CREATE TABLE IF NOT EXISTS lm_linkattributearchive (LIKE lm_linkattribute);
+CREATE TABLE IF NOT EXISTS lm_leafrelationarchive (LIKE lm_leafrelation);
+CREATE TABLE IF NOT EXISTS lm_bookmarkarchive (LIKE lm_bookmark);
+CREATE TABLE IF NOT EXISTS lm_bookmarkattributearchive (LIKE lm_bookmarkattribute);
+CREATE TABLE IF NOT EXISTS lm_annotationarchive (LIKE lm_annotation);

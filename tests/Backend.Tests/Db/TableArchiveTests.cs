@@ -1,0 +1,33 @@
+using System;
+using Unity;
+using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Service;
+using Xunit;
+
+namespace Backend.Tests.Db
+{
+    /// <summary>
+    /// Archiving deleted hyperlinks moves them out of lm_hyperlink into lm_hyperlinkarchive and
+    /// counts them; a link not marked deleted stays.
+    /// </summary>
+    public class TableArchiveTests
+    {
+        [Fact]
+        public void ArchiveDeletedHyperlinks_MovesOnlyDeletedLinks()
+        {
+            DbTestSettings.Apply();
+            IUnityContainer container = new UnityContainer();
+            container.AddNewExtension<DBServiceRegistration>();
+            IDBHyperlinkService links = container.Resolve<IDBHyperlinkService>();
+            long? kept = links.AddNew(new LmHyperlink { DocumentKey = 1, Linktext = "kept" });
+            long? deleted = links.AddNew(new LmHyperlink { DocumentKey = 1, Linktext = "deleted", Deleted = 1 });
+
+            long archived = container.Resolve<IDBTableArchiveService>().ArchiveDeletedHyperlinks("archivist");
+
+            Assert.True(archived >= 1);
+            Assert.Null(links.Find(deleted.Value));
+            Assert.NotNull(links.Find(kept.Value));
+        }
+    }
+}
