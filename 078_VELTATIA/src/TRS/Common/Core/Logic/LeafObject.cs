@@ -19,7 +19,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {
-    public class LeafObject : IdObject, ILeafObject
+    public class LeafObject : NameObject, ILeafObject
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(LeafObject));
 
