@@ -10,6 +10,8 @@ namespace VELTATIA.TRS.WCF.DMS.Domain
         [EnumMember]
         Minor = 1,
         [EnumMember]
-        Major = 2
+        Major = 2,
+        [EnumMember]
+        NoCheckin = 3
     }
 }
