@@ -12,6 +12,14 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         bool HasNamedDest { get; }
         int OpenInWindow { get; }
         Rect ViewDestinationRectangle { get; }
+        /// <summary>
+        /// The PDF fit name of the destination view (XYZ, Fit, FitH, FitV, FitR, FitB, FitBH).
+        /// </summary>
+        string Magnification { get; }
+        /// <summary>
+        /// Zoom of an XYZ destination; Int32.MinValue when the view keeps the current zoom.
+        /// </summary>
+        int Zoom { get; }
         ICosObject GetCosObj();
     }
 }

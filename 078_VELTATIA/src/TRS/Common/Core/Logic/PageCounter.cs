@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
                                 var doc = CreatePdfDocument.Invoke();
                                 bool error = false;
-                                doc.Open(TempFilePath, ref error);
+                                doc.Open(TempFilePath, out error);
                                 // A file that fails to open counts as 0 pages rather than
                                 // throwing.
                                 pages = error ? 0 : doc.PageCount;
@@ -228,7 +228,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                             {
                                 var doc = CreatePdfDocument.Invoke();
                                 bool error = false;
-                                doc.Open(TempFilePath, ref error);
+                                doc.Open(TempFilePath, out error);
                                 count = error ? 0 : doc.PageCount;
                                 doc.Close();
                                 System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
