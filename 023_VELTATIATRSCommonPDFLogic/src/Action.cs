@@ -8,6 +8,15 @@ namespace VELTATIA.TRS.Common.PDF.Logic
 {
     public class ActionInfo
     {
+        /// <summary>
+        /// Action values that open another document: a go-to into a PDF, or a file launch.
+        /// </summary>
+        public enum ActionValues
+        {
+            OpenDocument = AfcConst.ACT_GOTOR,
+            OpenFile = AfcConst.ACT_OPENFILE
+        }
+
         #region Action Info
         /// <summary>
         /// Default action value 4 is what GetActionValueFromActionTypeName returns for an

@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
 
                 // Privileges are combined for the "DEFAULT" user group and no team, for the VLM
                 // product.
-                var loggedinUsersPrivileges = user.GetCombinedPrivileges(userGroupName: "DEFAULT", teamID: "", productID: LoggedinUser.ProductId) as Privileges;
+                var loggedinUsersPrivileges = user.GetCombinedPrivileges("DEFAULT", "", LoggedinUser.ProductId) as Privileges;
                 if (loggedinUsersPrivileges == null) return false;
 
                 var adminPrivilege = loggedinUsersPrivileges.GetPrivilege(adminPriv);

@@ -21,6 +21,8 @@ using System.Text;
 using System.Reflection;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Business
 {

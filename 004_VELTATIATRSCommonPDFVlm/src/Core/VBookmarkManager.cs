@@ -144,8 +144,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
             // Children are kept unless deleteChild is true.
             if (overWrite)
             {
-                bookmarkData.HistoryAction = (long)Enums.HistoryTypes.HistoryTypeDeleteBookmark; //1003; HistoryType의 enum으로 통일.
-                bookmarkData.Status = (long)StateFlag.StateFlagMarkedForDelete; //3;
+                bookmarkData.HistoryAction = (int)Enums.HistoryTypes.HistoryTypeDeleteBookmark; //1003; HistoryType의 enum으로 통일.
+                bookmarkData.Status = (int)StateFlag.StateFlagMarkedForDelete; //3;
                 bookmarkData.HistoryActionItem = -1;
                 var sDescription = "Deleted by '" + curUser + "'";
                 bookmarkData.HistoryDescription = sDescription;
@@ -155,8 +155,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 
             // These fields switch the record from delete history to insert history. The
             // description is the create script built from bkInfo.
-            bookmarkData.HistoryAction = (long)Enums.HistoryTypes.HistoryTypeInsertBookmark; // 1001; HistoryType의 Enum으로 통일
-            bookmarkData.Status = (long)StateFlag.StateFlagSaved; // 1;
+            bookmarkData.HistoryAction = (int)Enums.HistoryTypes.HistoryTypeInsertBookmark; // 1001; HistoryType의 Enum으로 통일
+            bookmarkData.Status = (int)StateFlag.StateFlagSaved; // 1;
             bookmarkData.HistoryActionItem = -1;
             bookmarkData.HistoryDescription = DiffBuilder.GetBookmarkCreateScript(bkInfo);
 

@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                 linkData.IsDeleted = true;
                 // Link deletions are recorded with the same delete history type that bookmarks
                 // use.
-                linkData.HandlingType = (long) HistoryTypes.HistoryTypeDeleteBookmark;
+                linkData.HandlingType = (int)HistoryTypes.HistoryTypeDeleteBookmark;
                 linkData.ChangedItem = -1;
                 linkData.Author = curUser;
                 linkData.Owner = linkData.Author;
@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                 var sDescription = string.Empty;
                 sDescription = "Deleted by '" + curUser + "'";
                 linkData.HistoryDescription = sDescription;
-                linkData.Status = (long)StateFlag.StateFlagMarkedForDelete;
+                linkData.Status = (int)StateFlag.StateFlagMarkedForDelete;
                 linkData.AppType = appType;
                 linkData.SourceDoc = sourceDocDmsInfo;
 

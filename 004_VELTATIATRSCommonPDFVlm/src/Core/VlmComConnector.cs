@@ -27,6 +27,8 @@ using System.Xml;
 using System.Linq;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
+using PathHelper = VELTATIA.TRS.Common.PDF.Vlm.Helpers.PathHelper;
+using UserMapping = VELTATIA.TRS.Common.PDF.Vlm.Models.UserMapping;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 {
@@ -1716,7 +1718,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			return true;
 		}
 
-		public bool UpdateBookmarkInfo(LMBookmarkInfo info, bool checkDestDms, out long srcDocKey, out long dstDocKey, bool updateHistory, bool updateGroupName)
+		public bool UpdateBookmarkInfo(LMBookmarkInfo info, bool checkDestDms, out long srcDocKey, out long dstDocKey, bool updateHistory, bool updateGroupName = false)
 		{
 			srcDocKey = 0;
 			dstDocKey = 0;
@@ -3498,7 +3500,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 
 					if (dmsFile != null)
 					{
-						StreamMessageResponse streamResponse = repository.FileGetStreamWithContentType(dmsFile, contentType);
+						StreamMessageResponse streamResponse = repository.FileGetStreamWithContentType(dmsFile, contentType, null);
 						if (streamResponse.Success)
 						{
 							stream = streamResponse.Stream;
@@ -3979,7 +3981,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 								string dmsName = string.Empty;
 								string volumeName = string.Empty;
 								string objectName = string.Empty;
-								bool ok = repository.SplitFullName(destRelPath, ref dmsName, ref volumeName, ref objectName);
+								bool ok = repository.SplitFullName(destRelPath, out dmsName, out volumeName, out objectName);
 								if (ok)
 								{
 									if (srcDmsVolume.Name != volumeName)

@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
                     destFile = actionInfo.DestFile;
                     // Store paths are kept as they are, while local relative paths are resolved
                     // against documentFolder.
-                    if (destFile.IsDmsPath())
+                    if (PathHelper.IsDmsPath(destFile))
                         actionInfo.FullDestFile = actionInfo.DestFile;
                     else
                     {
@@ -151,7 +151,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
 
                     actionInfo.DestFile = PathHelper.FormatDestPath(launchFile);
                     launchFile = actionInfo.DestFile;
-                    if (actionInfo.DestFile.IsDmsPath())
+                    if (PathHelper.IsDmsPath(actionInfo.DestFile))
                         actionInfo.FullDestFile = actionInfo.DestFile;
                     else
                     {

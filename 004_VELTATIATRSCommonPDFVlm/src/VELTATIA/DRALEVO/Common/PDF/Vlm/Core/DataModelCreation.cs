@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
         /// function to get the current user
         /// </summary>
         [Dependency]
-        public System.Func<DralevoUser> GetDralevoUser { get; set; }
+        public System.Func<TrsUser> GetTrsUser { get; set; }
 
         [Dependency]
         public System.Func<VlmGroup> CreateVcmGroup { get; set; }
@@ -1337,7 +1337,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
             CreateVcmDmsConfig = null;
             CreateVcmUser = null;
             CreateVcmConfig = null;
-            GetDralevoUser = null;
+            GetTrsUser = null;
             CreateVcmGroup = null;
             CreateVcmObjectTree = null;
             CreateProducts = null;
