@@ -27,7 +27,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 	using System.Configuration;
 	using System.IO;
 	using System.Linq;
-	using DmsFile = VELTATIA.TRS.WCF.DMS.Domain.File;
 	using File = System.IO.File;
 	using VELTATIA.TRS.Common.Utility.Helper;
 	using global::Unity;

@@ -621,7 +621,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 if (_schemaInfo == null)
                 {
                     ISchema schema = XmlElement.Document.Schema;
-                    _schemaInfo = new SchemaInfo(schema.Name, schema.Version);
+                    _schemaInfo = new VELTATIA.TRS.Common.Region.Core.Base.Logic.SchemaInfo(schema.Name, schema.Version);
                 }
                 return _schemaInfo;
             }

@@ -86,7 +86,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 if (this._template == null)
                 {
-                    var schemaInfo = new Common.Core.Logic.SchemaInfo(this.Name, this.Version);
+                    var schemaInfo = new Common.Region.Core.Base.Logic.SchemaInfo(this.Name, this.Version);
                     this._template = Context.CurrentContext.TemplateManager.GetRootTemplate(schemaInfo);
                 }
 

@@ -7,7 +7,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;

@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 if (_schemaInfo == null)
                 {
                     var schema = XmlElement.Document.Schema;
-                    _schemaInfo = new VELTATIA.TRS.Common.Core.Logic.SchemaInfo(schema.Name, schema.Version);
+                    _schemaInfo = new VELTATIA.TRS.Common.Region.Core.Base.Logic.SchemaInfo(schema.Name, schema.Version);
                 }
                 return _schemaInfo;
             }

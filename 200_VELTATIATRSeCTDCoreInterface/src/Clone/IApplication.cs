@@ -11,7 +11,6 @@ using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Clone.IConfigurationSettings;
 using IPermission = VELTATIA.TRS.eCTD.Core.Interface.IPermission;
 using ISubmission = VELTATIA.TRS.eCTD.Core.Interface.Clone.ISubmission;

@@ -13,7 +13,6 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 
 namespace VELTATIA.TRS.eCTD.Core.Interface.Compile
