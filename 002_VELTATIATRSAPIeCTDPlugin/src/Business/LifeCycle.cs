@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using System.Linq;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.API.eCTD.Integration.Business;
 using System.Collections;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -28,6 +27,7 @@ using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

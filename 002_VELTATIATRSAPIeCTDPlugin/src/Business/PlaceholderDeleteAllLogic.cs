@@ -5,17 +5,11 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.eCTD.Interface;
 using VELTATIA.TRS.Common.FirstDoc.Services;
-using VELTATIA.TRS.Common.FirstDoc.Services.LifecycleComparisonEntities;
-using VELTATIA.TRS.Common.ICH.Base.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Job.Interface.Infra;
-using VELTATIA.TRS.Job.Logic.Infra;
-using VELTATIA.TRS.WCF.DMS.Domain.Rendering;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -32,6 +26,7 @@ using CommandType = System.Data.CommandType;
 
 using Unity;
 using log4net;
+using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
