@@ -10,7 +10,6 @@ using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
-using Timer_ILogTimerService = VELTATIA.TRS.Common.Logging.Timer.ILogTimerService;
 using IImport = VELTATIA.TRS.eCTD.ICH.Base.Interface.IImport;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic

@@ -2,7 +2,7 @@ using log4net;
 using System;
 using System.Linq;
 using VELTATIA.TRS.Common.Configuration.Logic;
-using VELTATIA.TRS.Common.Configuration.Logic.Enums;
+using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.Placeholder.Interface;

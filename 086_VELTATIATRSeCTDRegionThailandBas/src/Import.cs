@@ -24,7 +24,6 @@ using VELTATIA.TRS.eCTD.Region.Thailand.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic.Xml;
 using static VELTATIA.TRS.Common.Core.Logic.MetadataVariable;
 using VELTATIA.TRS.Common.AuditTrail.Base;
-using VELTATIA.TRS.Common.Security.Interface.BusinessLogic;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Data.Interface;

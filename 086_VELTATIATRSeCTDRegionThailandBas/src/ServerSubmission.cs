@@ -10,7 +10,6 @@ using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Xml;
-using Metadata = VELTATIA.TRS.Common.Core.Logic.Metadata;
 
 namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 {

@@ -315,6 +315,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 this.InsertLeafAfter(newLeaf, refLeaf.XmlElement);
         }
 
+        /// <summary>
+        /// Cumulative regions replace or drop the reference leaf; by default the deleted leaf is
+        /// placed as <see cref="CreateDeleteLeaf"/> places it.
+        /// </summary>
+        public virtual void CreateDeleteLeafCumulative(ILeafElement newLeaf, ILeafElement refLeaf, IXmlElement lastElement, bool isCurrent)
+        {
+            CreateDeleteLeaf(newLeaf, refLeaf, lastElement, isCurrent);
+        }
+
         /// <summary>Append a leaf element to this folder</summary>
         /// <param name="leaf">The new leaf</param>
         public virtual void AppendLeaf(ILeafElement leaf)

@@ -520,6 +520,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             return converter.ToString(canonical);
         }
 
+        /// <summary>
+        /// The element names a region accepts as content of its backbone; regions with an admin
+        /// root of their own add it.
+        /// </summary>
+        protected virtual List<string> ValidElements => new List<string>() { TitleName, LeafName };
+
         private IList<string> HolderNodeIds => _document?.Template?.Handle?.TemplateHolderNodeIDs;
 
         private static bool IsFolderElement(global::System.Xml.XmlElement element)
