@@ -1,5 +1,4 @@
 using VELTATIA.TRS.Common.Configuration.Logic;
-using VELTATIA.TRS.Common.Configuration.Logic.ConfigExtensions;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
