@@ -1,4 +1,3 @@
-using System;
 namespace VELTATIA.TRS.API.Core.Models
 {
     /// <summary>

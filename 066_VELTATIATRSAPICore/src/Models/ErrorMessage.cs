@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace VELTATIA.TRS.API.Core.Models

@@ -1,4 +1,3 @@
-using System.IO;
 namespace VELTATIA.TRS.API.Core.Models
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using VELTATIA.TRS.Common.Core.Interface.NoticationMessage;
 
 namespace VELTATIA.TRS.API.Core.Models
