@@ -24,6 +24,7 @@ using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Newtonsoft.Json;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using IProperty = VELTATIA.TRS.Common.Data.Interface.IProperty;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
 namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 {
@@ -448,7 +449,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
                                     rendition.IsPrimaryRendition = rendition2?.IsPrimary;
                                     rendition.ContentType = contentTypeUtils.ToString(contentType);
-                                    dmsfile.Purge(updatePurgeTimestamp: true);
+                                    dmsfile.Purge(forcibly: true);
                                 }
                             }
 
