@@ -7,7 +7,6 @@ using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
-using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -38,7 +38,6 @@ using Unity;
 using Task = System.Threading.Tasks.Task;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using System.IO;
-using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
