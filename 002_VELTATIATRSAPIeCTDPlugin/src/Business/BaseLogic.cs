@@ -15,6 +15,7 @@ using System.Security.Authentication;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Win.IO;
 using System.IO;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
