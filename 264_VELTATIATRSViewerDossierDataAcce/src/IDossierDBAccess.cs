@@ -29,7 +29,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
 {
-    public interface IDossierDBAccess
+    public interface IDossierDBAccess : VELTATIA.TRS.Viewer.DataAccess.Interface.IDbTransaction
     {
         List<IchMetaDataInfoModel> GetAllDossierListFromDBWithProductName(List<string> IchColumnDisplay = null, string dossierKeys = null);
         List<IchMetaDataInfoModel> GetDossiersDBMetaData(string dossierKeys);
