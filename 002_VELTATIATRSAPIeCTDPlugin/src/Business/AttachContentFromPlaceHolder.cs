@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Unity;
-using VELTATIA.TRS.API.Core.DI;
 using VELTATIA.TRS.API.Core.Resources;
-using VELTATIA.TRS.API.eCTD.Plugin.Common;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
-using VELTATIA.TRS.AuditTrail.WCF.Domain;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Enums;
-using VELTATIA.TRS.Common.AttributeMapping.Base.Domain;
 using VELTATIA.TRS.Common.PDF.Vlm;
 using VELTATIA.TRS.eCTD.Core.Base;
 using VELTATIA.TRS.Common.Package.Interface;
@@ -21,11 +16,10 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
-using Constant = VELTATIA.TRS.API.eCTD.Plugin.Common.Constant;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
-using VELTATIA.TRS.API.eCTD.Plugin.Common.Extensions;
 using log4net;
 using System.Reflection;
+using VELTATIA.TRS.Common.Security.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -2,13 +2,12 @@ using System;
 using System.Collections;
 using System.Threading.Tasks;
 using Unity;
-using VELTATIA.TRS.AttributeMapping.WCF.Domain;
-using VELTATIA.TRS.Common.AttributeMapping.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
+using IAttributeMapping = VELTATIA.TRS.eCTD.Core.Interface.IAttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -2,7 +2,6 @@ using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.Common.Basic.Helper;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.Helper;
@@ -33,9 +32,10 @@ using System.Threading.Tasks;
 using Unity;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
-using WinTrsApplication = VELTATIA.TRS.Common.Win.Interface.ITrsApplication;
+using WinTrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using RegionMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using IchMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+using VELTATIA.TRS.Common.Integration.Core.Model;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

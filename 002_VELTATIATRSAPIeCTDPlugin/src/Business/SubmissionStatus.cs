@@ -17,7 +17,6 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.Common.Security.Data.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
@@ -25,15 +24,13 @@ using VELTATIA.TRS.eCTD.Main.Logic;
 using Unity;
 using Unity.Resolution;
 using VELTATIA.TRS.API.Package;
-using VELTATIA.TRS.Common.Win.Exception;
-using VELTATIA.TRS.Common.Win.Logging;
-using VELTATIA.TRS.Common.Utility.Extend;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Win.Logic;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Logic;
 using EctdObject = VELTATIA.TRS.Common.Core.Interface.ILeafObject;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
+using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -38,7 +38,6 @@ using VELTATIA.TRS.eCTD.Core.Base.Dms;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
-using VELTATIA.TRS.WCF.DMS.Domain.Enums;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using Microsoft.Win32;
 using XmlElement = System.Xml.XmlElement;
@@ -55,6 +54,8 @@ using IServerRegion = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegi
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 using Path = System.IO.Path;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
+using DmsVersion = VELTATIA.TRS.WCF.DMS.Domain.DmsVersion;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
@@ -649,7 +650,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// Returns the children of the template's first body element, which the template must
         /// contain.
         /// </summary>
-        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace)
+        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace = false)
         {
             XmlDocument doc = new XmlDocument();
             string templateXml = template.TemplateXml;
@@ -763,7 +764,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// ordered first, depth first. Example: children "2-1", "1-3", "1-1.5" end up as "1-1.5",
         /// "1-3", "2-1".
         /// </summary>
-        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional)
+        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional = false)
         {
             if (parent == null) return;
 
@@ -3154,7 +3155,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 if (leafStatus != dmsFileStatus)
                 {
                     DBDmsRenditionRepository.UpdateStatusByDmsRenditionKey(leaf.Handle.DmsRenditionKey, dmsFileStatus);
-                    ServiceHelper.AuditTrailService.AuditAsync(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(leaf.Handle.ID, (int)Common.Data.Interface.Enums.AuditAction.Modify, "AuditTrail.Leaf.Modified.3", new string[] { "Status", leafStatus ?? "None", dmsFileStatus ?? "Unknown" }));
+                    ServiceHelper.AuditTrailService.AuditAsync(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(leaf.Handle.ID, (int)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.Leaf.Modified.3", new string[] { "Status", leafStatus ?? "None", dmsFileStatus ?? "Unknown" }));
                 }
             }
             catch (Exception exception)
