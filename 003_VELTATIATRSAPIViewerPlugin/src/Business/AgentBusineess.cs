@@ -37,6 +37,8 @@ using Unity;
 using log4net;
 using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+using ArchiveRepository = VELTATIA.TRS.Viewer.Entity.DossierView.ArchiveRepository;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

@@ -38,6 +38,7 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using Unity;
 using static VELTATIA.TRS.Viewer.Ectd.Entity.Constant;
+using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

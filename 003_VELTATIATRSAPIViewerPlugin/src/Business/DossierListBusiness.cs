@@ -48,6 +48,7 @@ using System.Xml;
 using Unity;
 using Unity;
 using static VELTATIA.TRS.API.Viewer.Plugin.Helper.ExportHelper;
+using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

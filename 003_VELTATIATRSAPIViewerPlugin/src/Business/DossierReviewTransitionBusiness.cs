@@ -22,6 +22,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Unity;
 using Unity;
+using ActionType = VELTATIA.TRS.Viewer.Entity.ActionType;
 
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -1,6 +1,8 @@
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {
     using VELTATIA.TRS.API.Viewer.Plugin.Business.Outline;
+    using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+    using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
     using VELTATIA.TRS.API.Viewer.Plugin.Models.Common;
     using VELTATIA.TRS.API.Viewer.Plugin.Models.FolderStructure;
     using VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree;

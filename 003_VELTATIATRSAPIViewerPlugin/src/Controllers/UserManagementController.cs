@@ -20,6 +20,7 @@ using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using ModulePrivilege = VELTATIA.TRS.API.Viewer.Plugin.Models.UserManegerment.ModulePrivilege;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 {

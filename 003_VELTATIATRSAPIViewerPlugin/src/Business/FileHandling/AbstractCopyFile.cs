@@ -11,6 +11,7 @@ using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using DmsFile = VELTATIA.TRS.WCF.DMS.Domain.DmsFile;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling
 {

@@ -7,6 +7,7 @@ using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Drawing;
 using System.Linq;
+using DmsFile = VELTATIA.TRS.WCF.DMS.Domain.DmsFile;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling;
 

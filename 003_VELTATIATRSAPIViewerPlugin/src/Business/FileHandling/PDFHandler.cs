@@ -10,6 +10,7 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Configuration;
+using DmsFile = VELTATIA.TRS.WCF.DMS.Domain.DmsFile;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling;
 

@@ -5,6 +5,7 @@ using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.FileHandling;
 using VELTATIA.TRS.Common.Utility.Helper.XptHelper;
 using VELTATIA.TRS.Viewer.Configuration;
+using DmsFile = VELTATIA.TRS.WCF.DMS.Domain.DmsFile;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling;
 

@@ -28,6 +28,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
 {

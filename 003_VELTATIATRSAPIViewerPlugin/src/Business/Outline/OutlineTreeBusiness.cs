@@ -74,6 +74,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Viewer.EctdDossier;
 using VELTATIA.TRS.Viewer.JobView.Entity;
+using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
 {

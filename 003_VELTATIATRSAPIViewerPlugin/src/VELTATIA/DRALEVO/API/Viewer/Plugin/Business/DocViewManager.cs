@@ -27,6 +27,8 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Xsl;
 using Unity;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {
