@@ -75,6 +75,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Viewer.EctdDossier;
 using VELTATIA.TRS.Viewer.JobView.Entity;
 using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
+using ApiResult = VELTATIA.TRS.API.Core.Models.ApiResult;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
 {

@@ -12,7 +12,7 @@ using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
-namespace VELTATIA.TRS.API.Viewer.Plugin.Business
+namespace VELTATIA.TRS.API.Viewer.Plugin
 {
     /// <summary>
     /// The viewer's licence checks. The viewer licence names the dossier kinds the viewer opens
