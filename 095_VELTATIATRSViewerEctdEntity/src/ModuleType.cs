@@ -6,6 +6,9 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
     public enum ModuleType
     {
         None, All, M1, M2, M3, M4, M5,
-        Module2
+        Module2,
+        // Other spellings callers use for All and M1
+        ALL = All,
+        Module1 = M1
     }
 }

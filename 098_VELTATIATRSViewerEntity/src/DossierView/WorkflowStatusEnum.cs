@@ -15,6 +15,15 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         InProgress = 7,
         NoSubStatus = 8,
         Draft = 9,
-        Published = 10
+        Published = 10,
+        Active = 11,
+        All = 12,
+        Available = 13,
+        DeveloperMode = 14,
+        Discard = 15,
+        NA = 16,
+        Undefined = 17,
+        // The report's name for NotStarted
+        NotStart = NotStarted
     }
 }

@@ -22,7 +22,6 @@ using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Ectd4;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Report;
-using VELTATIA.TRS.Viewer.Ectd.Entity.Submission;
 using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow;
 using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow.TransitionRuleInterface;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Worklist.BGrid;
