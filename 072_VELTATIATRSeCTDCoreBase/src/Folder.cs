@@ -30,6 +30,7 @@ using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
 #endregion
 
@@ -209,7 +210,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             // New leaves start a lifecycle at origin 0. Other operations inherit the origin of the
             // leaf they modify. If that lookup fails, it is only logged, and the leaf is inserted
             // with whatever origin it has.
-            if (leaf.Operation == (VELTATIA.TRS.Common.Data.Interface.Enums.Operation)eCTDOperation.New)
+            if (leaf.Operation == VELTATIA.TRS.Common.Data.Interface.Enums.Operation.New)
                 o.LifeCycleOrigin = 0;
             else
             {
@@ -620,7 +621,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 if (_schemaInfo == null)
                 {
                     ISchema schema = XmlElement.Document.Schema;
-                    _schemaInfo = new SchemaInfo(schema.Name, schema.Version);
+                    _schemaInfo = new VELTATIA.TRS.Common.Region.Core.Base.Logic.SchemaInfo(schema.Name, schema.Version);
                 }
                 return _schemaInfo;
             }

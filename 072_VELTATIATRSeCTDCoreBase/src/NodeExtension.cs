@@ -14,18 +14,13 @@ using VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.eCTD.Validation.Core.Interface.Enums;
-using VELTATIA.TRS.WCF.DMS.Repository.Interface.Helper;
-using VELTATIA.TRS.WCF.DMS.ServiceObjects.WCFService;
 using log4net;
 using VELTATIA.TRS.eCTD.Core.Base.Clone;
 using System.Reflection;
 using System.Runtime.Caching;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Objects;
-using VELTATIA.TRS.WCF.DMS.Domain.Enumeration;
 using VELTATIA.TRS.Common.Configuration.Logic;
-using VELTATIA.TRS.Common.Team.Core.Logic.MasterData;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using System.Xml;
@@ -35,31 +30,21 @@ using VELTATIA.TRS.eCTD.Core.Base.Model;
 using Path = System.IO.Path;
 using Newtonsoft.Json;
 using VELTATIA.TRS.Job.Interface.Enums;
-using VELTATIA.TRS.Validation.Core.Interface.Model;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
-using VELTATIA.TRS.Common.Win.Logic.Event;
-using VELTATIA.TRS.Common.Log.Interface.Enums;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
-using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Processing;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 
 using VELTATIA.TRS.WCF.DB.Interface;
-using VELTATIA.TRS.Region.Core.Base.Interface.Processing.Action;
 using VELTATIA.TRS.eCTD.Validation.Core.Interface;
-using VELTATIA.TRS.eCTD.ICH.Base.Interface.Processing.Action;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.Common.FirstDoc.Services;
 using System.Xml.Linq;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Dms;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Events;
 using VELTATIA.TRS.Common.Security.Cryptography;
-using VELTATIA.TRS.WCF.DMS.Domain.Enumeration.Activity;
-using VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Config;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
@@ -266,7 +251,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 // goes to the parent's compatible node instead.
                 if(Context.CurrentContext.CurrentSettings.Job.JobType == JobQueueType.CloneSubmission)
                 {
-                    if ((Context.CurrentContext.CurrentSettings as ConfigurationSettings).HasNodeExtensionConverted(Handle.ID))
+                    if ((Context.CurrentContext.CurrentSettings as Clone.ConfigurationSettings).HasNodeExtensionConverted(Handle.ID))
                         return ParentFolder.GetCompatibleNodeFrom(submission, ref offsetSortOrderDic);
                 }
             }
@@ -406,7 +391,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             nodeGroup.InsertDb();
             // The user name may be null when settings or user are missing.
             string userName = Submission?.Settings?.User?.Name;
-            ServiceHelper.Value.AuditTrailService.Audit(new TrsHistory(userName, parentFolder.ID, (int)AuditTrailArea.Folder, "AuditTrail.Folder.NodeExtensionCreated.2", new string[] { title, parentFolder.FullTitle }));
+            ServiceHelper.Value.AuditTrailService.Audit(new TrsHistory(userName, parentFolder.ID, (int)VELTATIA.TRS.Common.AuditTrail.Interface.Enums.SubjectType.FolderNode, "AuditTrail.Folder.NodeExtensionCreated.2", new string[] { title, parentFolder.FullTitle }));
             var nodeCollection = nodeGroup.ParentGroup.NodeGroups as NodeGroupCollection;
             nodeCollection.Add(nodeGroup);
             nodeGroup.ParentGroup.RefreshRelation();

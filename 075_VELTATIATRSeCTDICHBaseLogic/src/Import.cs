@@ -2,9 +2,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
-using VELTATIA.TRS.Common.Registry;
 using VELTATIA.TRS.Common.Utility;
-using VELTATIA.TRS.Common.Utility.Extensions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.Core.Base.Import;
 using VELTATIA.TRS.eCTD.Core.Interface;
@@ -477,7 +475,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                && reader.Name == Core.Base.Xml.IndexR022XmlDocument.PropertyNamePrefixNSDict[Core.Base.Xml.IndexR022XmlDocument.DrugRegistrationDocCode] + ":" + Core.Base.Xml.IndexR022XmlDocument.DrugRegistrationDocCode)
                             {
                                 reader.Read();
-                                foreach (var x in R022DocCodes)
+                                foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                 {
                                     if (string.Equals(x.Description, reader.Value, StringComparison.OrdinalIgnoreCase))
                                     {
@@ -1579,7 +1577,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                 if (!string.IsNullOrEmpty(docCode) && !string.IsNullOrEmpty(fileName))
                                 {
                                     var ichPathName = string.Empty;
-                                    foreach (var x in R022DocCodes)
+                                    foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                     {
                                         if (string.Equals(x.Description, docCode, StringComparison.OrdinalIgnoreCase))
                                         {
@@ -1858,7 +1856,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                     if (!string.IsNullOrEmpty(docCode) && (isOperationDelete ||!string.IsNullOrEmpty(fileName)))
                                     {
                                         var ichPathName = string.Empty;
-                                        foreach (var x in R022DocCodes)
+                                        foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                         {
                                             if (string.Equals(x.Description, docCode, StringComparison.OrdinalIgnoreCase))
                                             {
@@ -2201,7 +2199,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                 // ProcessIndexTemplateHolder below build node-group folders only
                                 // for the current deleted document.
                                 listEaeuProperties = new List<Dictionary<string, string>>();
-                                foreach (var x in R022DocCodes)
+                                foreach (VELTATIA.TRS.Common.Data.Interface.INamedObject x in R022DocCodes)
                                 {
                                     if (string.Equals(x.Description, itemProperties[Core.Base.Xml.IndexR022XmlDocument.DrugRegistrationDocCode], StringComparison.OrdinalIgnoreCase))
                                     {

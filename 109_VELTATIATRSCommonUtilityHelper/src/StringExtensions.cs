@@ -5,9 +5,14 @@ namespace VELTATIA.TRS.Common.Utility.Helper
     /// </summary>
     public static class StringExtensions
     {
-        public static bool IsNullOrEmpty(this string value, bool ignoreWhiteSpace)
+        public static bool IsNullOrEmpty(this string value, bool ignoreWhiteSpace = false)
         {
             return StringHelper.IsNullOrEmpty(value, ignoreWhiteSpace);
+        }
+
+        public static bool Equals(this string strA, string strB, bool ignoreCase, bool ignoreNull, bool ignoreWhiteSpace)
+        {
+            return StringHelper.Equals(strA, strB, ignoreCase, ignoreNull, ignoreWhiteSpace);
         }
 
         public static bool IsBase64String(this string value)

@@ -1,9 +1,14 @@
 using VELTATIA.TRS.API.Admin.Plugin.Business;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
+using VELTATIA.TRS.WCF.DB.Objects;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Unity;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 {

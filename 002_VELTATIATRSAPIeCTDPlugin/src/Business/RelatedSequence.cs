@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.eCTD.Integration.Common;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -76,7 +75,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <value>
         ///   The plugin's container of Unity
         /// </value>
-        public Unity.IUnityContainer PluginContainer { get; set; }
+        public global::Unity.IUnityContainer PluginContainer { get; set; }
 
         #endregion
 

@@ -19,9 +19,10 @@ using Unity;
 using System.IO;
 using System.Text;
 using System.Reflection;
-using VELTATIA.TRS.Cache.Logic;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 
 namespace VELTATIA.TRS.Common.PDF.Vlm.Business
 {

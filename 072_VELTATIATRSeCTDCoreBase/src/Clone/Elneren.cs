@@ -617,7 +617,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
             long groupKey = 0;
             long sid = 0;
 
-            toElneren = toElneren.CreateElneren(folder, toElneren.ElnerenVersion, _elneren, ref groupKey, ref sid, sortOrder);
+            toElneren = toElneren.CreateElneren(folder, toElneren.ElnerenVersion, _elneren, out groupKey, out sid, sortOrder);
 
             ILeafObject toLeafObject = folder.CreateLeafObject();
             ILeaf toLeaf = CloneLeafObject();
@@ -770,10 +770,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                         switch (targetLeaf.LeafType)
                         {
                             case LeafType.ELNEREN:
-                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, AuditActionType.Delete, "AuditTrail.Leaf.ElnerenDeleted.1", targetElneren.StudyID));
+                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, (long)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.Leaf.ElnerenDeleted.1", targetElneren.StudyID));
                                 break;
                             case LeafType.ELNERENPlaceholder:
-                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, AuditActionType.Delete, "AuditTrail.PlaceholderLeaf.ElnerenDeleted.2", targetElneren.StudyID, targetElneren.StudyLeaf.ParentFolder.Name));
+                                ServiceHelper.AuditTrailService.Audit(new Common.AuditTrail.Base.TrsHistory(userName, targetLeaf.ID, (long)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.PlaceholderLeaf.ElnerenDeleted.2", targetElneren.StudyID, targetElneren.StudyLeaf.ParentFolder.Name));
                                 break;
                         }
                     }
@@ -932,7 +932,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
             double sortOrder = 0;
             if (folder.NodeGroup.NodeGroups != null)
             {
-                foreach (var nGroup in folder.NodeGroup.NodeGroups)
+                foreach (INodeGroup nGroup in folder.NodeGroup.NodeGroups)
                 {
                     if (nGroup.ParentTemplateNodeID != folder.TemplateNodeID || !nGroup.IsNodeExtension)
                     {
@@ -944,7 +944,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                     }
                 }
             }
-            foreach (var leaf in folder.Leaves)
+            foreach (ILeafObject leaf in folder.Leaves)
             {
                 if (leaf.SortOrder > sortOrder)
                 {

@@ -38,7 +38,6 @@ using VELTATIA.TRS.eCTD.Core.Base.Dms;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Enums;
-using VELTATIA.TRS.WCF.DMS.Domain.Enums;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using Microsoft.Win32;
 using XmlElement = System.Xml.XmlElement;
@@ -51,9 +50,12 @@ using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using IConfigurationSettings = VELTATIA.TRS.eCTD.Core.Interface.Compile.IConfigurationSettings;
 using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
 using ILeaf = VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf;
+using IServerRegion = VELTATIA.TRS.Common.Region.Core.Base.Interface.IServerRegion;
 using INodeGroup = VELTATIA.TRS.Common.Core.Interface.INodeGroup;
 using ITemplate = VELTATIA.TRS.eCTD.Core.Interface.Agents.ITemplate;
 using Path = System.IO.Path;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
+using DmsVersion = VELTATIA.TRS.WCF.DMS.Domain.DmsVersion;
 
 namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 {
@@ -575,7 +577,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         {
             Directory directory = node as Directory;
             return (directory == null)
-                       ? Enumerable.Empty<FileSystem>()
+                       ? System.Linq.Enumerable.Empty<FileSystem>()
                        : directory.GetFileSystems().Cast<FileSystem>();
         }
 
@@ -648,7 +650,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// Returns the children of the template's first body element, which the template must
         /// contain.
         /// </summary>
-        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace)
+        public virtual XmlNodeList GetTemplateNode(IEctdTemplate template, bool addDefaultNamespace = false)
         {
             XmlDocument doc = new XmlDocument();
             string templateXml = template.TemplateXml;
@@ -762,7 +764,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// ordered first, depth first. Example: children "2-1", "1-3", "1-1.5" end up as "1-1.5",
         /// "1-3", "2-1".
         /// </summary>
-        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional)
+        protected virtual void AdjustSortOrder(IXmlElement parent, bool isRegional = false)
         {
             if (parent == null) return;
 
@@ -1736,7 +1738,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                     : leaf?.Handle?.ReferenceLeaf?.CompiledPdfVersion;
                 if (string.IsNullOrEmpty(token))
                 {
-                    VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings settings = leaf.Settings as ConfigurationSettings;
+                    ConfigurationSettings settings = leaf.Settings as ConfigurationSettings;
                     if (settings.JobOptionCompiledPDFVersion == "Default")
                     {
                         var tempConfig = new VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings(); //read default PDF version from configuration
@@ -2030,7 +2032,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                                                 if (FileTypeAllowedValidateChecksumArray?.Contains(sourceFile.ContentType.Value) == true)
                                                 {
                                                     string sourceChecksum = sourceFile.LocalCopy.Checksum;
-                                                    string targetChecksum = (targetFile as File).RecalculateChecksum;
+                                                    string targetChecksum = (targetFile as Dms.File).RecalculateChecksum;
                                                     if (!string.Equals(sourceChecksum, targetChecksum))
                                                     {
                                                         CompileSettings.Logger.CompileError(leaf.Handle, string.Format("The checksum for source file and output file does not match. (File Name: {0})", targetFile.FullName));
@@ -3153,7 +3155,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 if (leafStatus != dmsFileStatus)
                 {
                     DBDmsRenditionRepository.UpdateStatusByDmsRenditionKey(leaf.Handle.DmsRenditionKey, dmsFileStatus);
-                    ServiceHelper.AuditTrailService.AuditAsync(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(leaf.Handle.ID, (int)Common.Data.Interface.Enums.AuditAction.Modify, "AuditTrail.Leaf.Modified.3", new string[] { "Status", leafStatus ?? "None", dmsFileStatus ?? "Unknown" }));
+                    ServiceHelper.AuditTrailService.AuditAsync(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(leaf.Handle.ID, (int)Common.AuditTrail.Interface.Enums.SubjectType.LeafNode, "AuditTrail.Leaf.Modified.3", new string[] { "Status", leafStatus ?? "None", dmsFileStatus ?? "Unknown" }));
                 }
             }
             catch (Exception exception)

@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 if (_schemaInfo == null)
                 {
                     var schema = XmlElement.Document.Schema;
-                    _schemaInfo = new VELTATIA.TRS.Common.Core.Logic.SchemaInfo(schema.Name, schema.Version);
+                    _schemaInfo = new VELTATIA.TRS.Common.Region.Core.Base.Logic.SchemaInfo(schema.Name, schema.Version);
                 }
                 return _schemaInfo;
             }
@@ -313,6 +313,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             }//otherwise, insert after the old leaf
             else
                 this.InsertLeafAfter(newLeaf, refLeaf.XmlElement);
+        }
+
+        /// <summary>
+        /// Cumulative regions replace or drop the reference leaf; by default the deleted leaf is
+        /// placed as <see cref="CreateDeleteLeaf"/> places it.
+        /// </summary>
+        public virtual void CreateDeleteLeafCumulative(ILeafElement newLeaf, ILeafElement refLeaf, IXmlElement lastElement, bool isCurrent)
+        {
+            CreateDeleteLeaf(newLeaf, refLeaf, lastElement, isCurrent);
         }
 
         /// <summary>Append a leaf element to this folder</summary>

@@ -21,7 +21,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {
-    public class LeafObject : IdObject, ILeafObject
+    public class LeafObject : NameObject, ILeafObject
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(LeafObject));
 
@@ -182,6 +182,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return DataModel.Title; }
             set { DataModel.Title = value; }
         }
+        public virtual string Name { get; set; }
+        public virtual string Description { get; set; }
         public virtual long FolderNodeKey
         {
             get { return DataModel.FolderNodeKey; }
