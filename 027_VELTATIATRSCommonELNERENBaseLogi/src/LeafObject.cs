@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                 // and that value names both the folder and the file.
                 if (!isByPassNamingConvention)
                 {
-                    fileHrefName = dmsDocHelper.FormatTitle(elneren.StudyID, 64);
+                    fileHrefName = dmsDocHelper.FormatTitle(elneren.StudyID, 64, false);
                 }
                 var parentFolderNodeGroupMetaData = ParentFolder.NodeGroup.Properties as MetaDataCollection;
                 if (parentFolderNodeGroupMetaData != null &&
