@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.Configuration.Base;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System;
 using System.Collections;

@@ -11,7 +11,6 @@ using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Region.Core.Base.Interface;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Unity;
 using VELTATIA.TRS.Common.Data.Logic;

@@ -4,7 +4,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.ELNEREN.Base.Interface;
-using VELTATIA.TRS.Common.ELNEREN.Package.Interface;
 
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 {

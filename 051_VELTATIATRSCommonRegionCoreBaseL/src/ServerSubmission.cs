@@ -252,7 +252,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             // detaches exactly this handler even when UpdateDb or auditing throws.
             EventHandler handler = OnChildNodeUpdated;
             var serviceHelper = GetServiceHelper();
-            foreach (var leaf in Leaves)
+            foreach (ILeafObject leaf in Leaves)
             {
                 try
                 {
