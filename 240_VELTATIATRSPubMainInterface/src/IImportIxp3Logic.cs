@@ -12,6 +12,10 @@ namespace VELTATIA.TRS.Pub.Main.Interface
         IServiceHelper ServiceHelper { get; }
 
         IImportEngineLogic ImportEngineLogic { get; }
+        /// <summary>
+        /// Builds the IXP3 reader of a standard document, its XML and the publication it fills.
+        /// </summary>
+        Func<IStandardDoc, XmlDocument, IPublication, IIxp3Common> CreateIxp3Common { get; }
 
         bool ImportPublication(XmlDocument xmlDoc, IStandardDoc standardDoc, out string errorString);
 

@@ -17,6 +17,12 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         CtdNode,
         CtdVolume,
         HybridNode,
-        Unhandled
+        Unhandled,
+        PageCountMessage,
+        Save,
+        NodePublishing,
+        LinkHandling,
+        General,
+        VolumeLinking
     };
 }

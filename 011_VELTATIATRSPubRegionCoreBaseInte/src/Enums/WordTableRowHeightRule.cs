@@ -5,6 +5,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         /// <summary>
         /// How Word fixes a table row's height.
         /// </summary>
-        Exact, AtLeast, Auto
+        Exact, AtLeast, Auto,
+        wdRowHeightAbsolute = Exact,
+        wdRowHeightAtLeast = AtLeast,
+        wdRowHeightAuto = Auto
     }
 }

@@ -28,6 +28,21 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// Indicates that the import process could not be performed.
         /// </summary>
-        Invalid = 4
+        Invalid = 4,
+        /// <summary>
+        /// The process types by the names the import engine gives them from the file name.
+        /// </summary>
+        XmlImport = Ectd,
+        IxpImport = Ixp,
+        Ixp3Import = Ixp3,
+        None = Invalid,
+        /// <summary>
+        /// How an IXP3 import treats the publication: adds to it, creates it, creates it with new
+        /// version ids and versions, or updates it.
+        /// </summary>
+        Append = 5,
+        Create = 6,
+        Create_New_Version_IDs_And_Versions = 7,
+        Update = 8
     }
 }

@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
                     var tbs = Handle.Tabs;
                     if (tbs == null)
                     {
-                        Handle.Tabs = new Tabs();
+                        Handle.Tabs = new DocumentFormat.OpenXml.Wordprocessing.Tabs();
                         tbs = Handle.Tabs;
                     }
 
