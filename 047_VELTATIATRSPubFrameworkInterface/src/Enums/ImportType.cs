@@ -30,12 +30,17 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// </summary>
         Invalid = 4,
         /// <summary>
-        /// The process types by the names the import engine gives them from the file name.
+        /// The process types by the names the import engine gives them from the file name, and
+        /// by the product release names the import dialog shows.
         /// </summary>
         XmlImport = Ectd,
         IxpImport = Ixp,
         Ixp3Import = Ixp3,
         None = Invalid,
+        eCTD = Ectd,
+        VELVOVO20 = Ixp,
+        VELVOVO30 = Ixp3,
+        VELVOVO30Template = Ixp3Template,
         /// <summary>
         /// How an IXP3 import treats the publication: adds to it, creates it, creates it with new
         /// version ids and versions, or updates it.
