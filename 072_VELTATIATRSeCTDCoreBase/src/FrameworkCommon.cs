@@ -1602,6 +1602,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         }
         #region ELNEREN
         /// <summary>
+        /// Whether one study ID may have a study tagging file in several folders of a submission.
+        /// That depends on the ELNEREN framework; by default a study ID is unique in its submission.
+        /// </summary>
+        public virtual bool IsDuplicateSTFsAllowed()
+        {
+            return false;
+        }
+
+        /// <summary>
         /// Check the lifecycle fro single leaf multiple links is allowed or not.
         /// </summary>
         /// <returns>false</returns>

@@ -12,5 +12,6 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.ICreation> Creation { get; set; }
         Func<VELTATIA.TRS.eCTD.Core.Interface.IAutoRenameModule> AutoRenameLogic { get; set; }
         Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.IOpen> Open { get; set; }
+        Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.IEdit> Edit { get; set; }
     }
 }
