@@ -11,6 +11,8 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         string Location { get; }
         bool HasNamedDest { get; }
         int OpenInWindow { get; }
+        /// <summary> False when the action is broken (no destination it can reach). </summary>
+        bool IsValid { get; }
         Rect ViewDestinationRectangle { get; }
         /// <summary>
         /// The PDF fit name of the destination view (XYZ, Fit, FitH, FitV, FitR, FitB, FitBH).

@@ -9,6 +9,8 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         string FieldType { get; }
         string Text { get; }
         int AnnotationIndex { get; }
+        /// <summary> The index of the page the annotation is on. </summary>
+        int PageIndex { get; }
         int LineStyle { get; set; }
         int LineThickness { get; }
         IAction Action { get; set; }
