@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 using System.Linq;
-using VELTATIA.TRS.Validation.Region.Core.Base.Configuration;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Job.Interface;
