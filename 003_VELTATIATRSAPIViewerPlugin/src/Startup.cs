@@ -23,6 +23,7 @@ using Unity;
 using Unity.Lifetime;
 using Unity.Microsoft.DependencyInjection;
 using VELTATIA.TRS.API.Core;
+using VELTATIA.TRS.API.Core.Exceptions;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
@@ -111,6 +112,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
                 app.UseDeveloperExceptionPage();
             }
 
+            app.UseMiddleware<ErrorHandlingMiddleware>();
             app.UseMiddleware<JWTMiddleware>();
             app.UseRouting();
             app.UseAuthorization();

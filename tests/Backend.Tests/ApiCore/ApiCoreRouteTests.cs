@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http;
@@ -32,10 +33,11 @@ namespace Backend.Tests.ApiCore
                 .UseSetting("SupportedLanguages:en-US:Text", "English"));
         }
 
-        private static string Token(string sessionId)
+        private static string Token(string sessionId, string userCategory = "1")
         {
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", sessionId), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new List<Claim> { new Claim("SessionId", sessionId), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local") };
+            if (userCategory != null) claims.Add(new Claim("typ", userCategory));
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
         }
 
@@ -94,6 +96,18 @@ namespace Backend.Tests.ApiCore
             var response = await GetWithToken(Languages, Token("s-live"));
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("English", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task FailureInsideTheRequestComesBackAsJson500WithAnErrorId()
+        {
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString("s-broken", "s-broken");
+
+            // A token without the user category claim cannot build the controller's current user.
+            var response = await GetWithToken(Languages, Token("s-broken", userCategory: null));
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Matches("^\\{\"Message\":\"\\[TRS-[0-9A-F]+\\] An exception occurred", await response.Content.ReadAsStringAsync());
         }
     }
 }
