@@ -48,6 +48,13 @@ namespace Backend.Tests.ApiCore
             return await _factory.CreateClient().SendAsync(request);
         }
 
+        private string LiveSessionToken(string sessionId)
+        {
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString(sessionId, sessionId);
+            return Token(sessionId);
+        }
+
         [Fact]
         public async Task UnauthorizedRouteSaysSo()
         {
@@ -108,6 +115,34 @@ namespace Backend.Tests.ApiCore
             var response = await GetWithToken(Languages, Token("s-broken", userCategory: null));
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             Assert.Matches("^\\{\"Message\":\"\\[TRS-[0-9A-F]+\\] An exception occurred", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task MessageHubIsMappedBehindTheBearerCheck()
+        {
+            var response = await _factory.CreateClient().PostAsync("/MessageHub/negotiate?negotiateVersion=1", null);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task ClientExceptionIsLoggedAndAcknowledged()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "/api/exception")
+            {
+                Content = new StringContent("{\"Name\":\"TypeError\",\"Message\":\"x is undefined\",\"Stack\":\"at f\"}", Encoding.UTF8, "application/json")
+            };
+            request.Headers.Add("Authorization", "Bearer " + LiveSessionToken("s-exception"));
+            var response = await _factory.CreateClient().SendAsync(request);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task FullNameWithoutAVolumePathIsNotAValidPath()
+        {
+            var response = await GetWithToken("/api/dms/splitfullname?fullPath=nowhere", LiveSessionToken("s-split"));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"isValidPath\":false", await response.Content.ReadAsStringAsync());
         }
     }
 }
