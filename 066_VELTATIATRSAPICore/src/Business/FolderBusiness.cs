@@ -187,7 +187,17 @@ namespace VELTATIA.TRS.API.Core.Business
         private async Task<(DmsVolume, string)> GetVolumeOfPath(string fullPath, bool authRequired)
         {
             string relativePath = null;
-            DmsVolume dmsVolume = await Task.Run(() => DmsManager.GetDmsVolumeFromFullPath(fullPath, out relativePath));
+            DmsVolume dmsVolume;
+            try
+            {
+                dmsVolume = await Task.Run(() => DmsManager.GetDmsVolumeFromFullPath(fullPath, out relativePath));
+            }
+            catch (NotSupportedException)
+            {
+                // The DMS manager throws for a path that no driver endpoint serves.
+                Log.Info($"GetVolumeOfPath - no volume serves [{fullPath}]");
+                return (null, null);
+            }
             if (dmsVolume != null && authRequired && !await IsAuthenticated(dmsVolume))
             {
                 throw new DmsUnauthenticatedException(DmsManager.GetDriverName(dmsVolume.DmsRepositoryName), dmsVolume.Name);
