@@ -4,7 +4,6 @@ using System.Reflection;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
-using VELTATIA.TRS.API.Admin.Plugin.Business;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Package;
 
@@ -15,7 +14,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin
     /// plugin's Unity container at startup. With no lifetime manager, every resolve builds a new
     /// instance.
     /// </summary>
-    public class AdminPluginPackage : PluginPackage, IPluginPackage
+    public partial class AdminPluginPackage : PluginPackage, IPluginPackage
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -37,38 +36,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin
         }
 
         /// <summary>
-        /// Creates registration object for plugin package
+        /// Registers the business types; it is in the second file of this class, which comes in
+        /// with the types it registers.
         /// </summary>
-        private void RegisterObjects(IUnityContainer container)
-        {
-            container.RegisterType<AdminDomains>()
-                     .RegisterType<AdminImportGroupsBusiness>()
-                     .RegisterType<AdminImportUsersBusiness>()
-                     .RegisterType<AdminProfile>()
-                     .RegisterType<AdminReports>()
-                     .RegisterType<AdminSsoProfile>()
-                     .RegisterType<AttributeMappingBusiness>()
-                     .RegisterType<BlockedIPBusiness>()
-                     .RegisterType<ClusterAgentServer>()
-                     .RegisterType<CommentManagement>()
-                     .RegisterType<DmsCredential>()
-                     .RegisterType<DmsManagement>()
-                     .RegisterType<EctdAccessLogic>()
-                     .RegisterType<ExportUsersGroups>()
-                     .RegisterType<FolderManagement>()
-                     .RegisterType<FormattedAttribute>()
-                     .RegisterType<GeneralSettingsBusiness>()
-                     .RegisterType<HealthMonitorBusiness>()
-                     .RegisterType<History>()
-                     .RegisterType<MetadataManagement>()
-                     .RegisterType<PasswordSettings>()
-                     .RegisterType<PublisherAccessLogic>()
-                     .RegisterType<StatusManagement>()
-                     .RegisterType<SubmissionStatus>()
-                     .RegisterType<TableArchiveLogic>()
-                     .RegisterType<UsersAndGroups>()
-                     .RegisterType<UsersAndGroupsPrivileges>();
-        }
+        partial void RegisterObjects(IUnityContainer container);
 
         /// <summary>
         /// Registers every ICommand of this plugin under its Name, the key the controllers and

@@ -4,7 +4,6 @@ using System.Reflection;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
-using VELTATIA.TRS.API.NeeS.Plugin.Business;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Package;
 
@@ -15,7 +14,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
     /// plugin's Unity container at startup. With no lifetime manager, every resolve builds a new
     /// instance.
     /// </summary>
-    public class NeeSPluginPackage : PluginPackage, IPluginPackage
+    public partial class NeeSPluginPackage : PluginPackage, IPluginPackage
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -37,34 +36,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
         }
 
         /// <summary>
-        /// Creates registration object for plugin package
+        /// Registers the business types; it is in the second file of this class, which comes in
+        /// with the types it registers.
         /// </summary>
-        private void RegisterObjects(IUnityContainer container)
-        {
-            container.RegisterType<AutoNumberLogic>()
-                     .RegisterType<CheckForPdfAndRenditionLogic>()
-                     .RegisterType<CopyPasteNodeLogic>()
-                     .RegisterType<DocView>()
-                     .RegisterType<JobQueueLogic>()
-                     .RegisterType<LeafObject>()
-                     .RegisterType<NeeSDocumentUpdateLogic>()
-                     .RegisterType<NeeSNodeAttributeLogic>()
-                     .RegisterType<NeeSTableManagerLogic>()
-                     .RegisterType<PublicationCloneLogic>()
-                     .RegisterType<PublicationExplorerLogic>()
-                     .RegisterType<PublicationExportLogic>()
-                     .RegisterType<PublicationImportLogic>()
-                     .RegisterType<PublicationIntegration>()
-                     .RegisterType<PublicationLogic>()
-                     .RegisterType<PublicationPopupCommonLogic>()
-                     .RegisterType<PublicationPrivilegeLogic>()
-                     .RegisterType<PublicationPropertiesLogic>()
-                     .RegisterType<PublicationVolumeLogic>()
-                     .RegisterType<SectionMergeLogic>()
-                     .RegisterType<SplitDocumentLogic>()
-                     .RegisterType<TableNodeLogic>()
-                     .RegisterType<TemplateLogic>();
-        }
+        partial void RegisterObjects(IUnityContainer container);
 
         /// <summary>
         /// Registers every ICommand of this plugin under its Name, the key the controllers and

@@ -4,13 +4,8 @@ using System.Reflection;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
-using VELTATIA.TRS.API.Core.Business.Validation;
 using VELTATIA.TRS.API.Package;
-using VELTATIA.TRS.API.Val.Plugin.Business;
 using VELTATIA.TRS.API.Val.Plugin.Business.Commands;
-using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Logic.ValidationEngine;
-using VELTATIA.TRS.Job.Logic;
 
 namespace VELTATIA.TRS.API.Val.Plugin
 {
@@ -18,7 +13,7 @@ namespace VELTATIA.TRS.API.Val.Plugin
     /// Wires the validation business types and the validation menu commands into the plugin's
     /// Unity container at startup.
     /// </summary>
-    public class ValPluginPackage : PluginPackage, IPluginPackage
+    public partial class ValPluginPackage : PluginPackage, IPluginPackage
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -40,19 +35,10 @@ namespace VELTATIA.TRS.API.Val.Plugin
         }
 
         /// <summary>
-        /// Creates registration object for plugin package
+        /// Registers the business types; it is in the second file of this class, which comes in
+        /// with the types it registers.
         /// </summary>
-        private void RegisterObjects(IUnityContainer container)
-        {
-            // The profile services that ProfileLogic creates through its Func properties.
-            container.RegisterType<IProfile, Profile>()
-                     .RegisterType<ISkippedRule, SkippedRule>()
-                     .RegisterType<RegionLogic>()
-                     .RegisterType<ValJobManager>()
-                     .RegisterType<ProfileLogic>()
-                     .RegisterType<JobQueueManagerDlgLogic>()
-                     .RegisterType<ValidationProfileOption>();
-        }
+        partial void RegisterObjects(IUnityContainer container);
 
         /// <summary>
         /// Registers every ICommand of this plugin under its Name.

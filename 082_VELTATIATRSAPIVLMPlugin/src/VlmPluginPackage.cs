@@ -3,10 +3,6 @@ using log4net;
 using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.Package;
-using VELTATIA.TRS.API.VLM.Plugin.Business;
-using VELTATIA.TRS.Common.PDF.Vlm.Business;
-using VELTATIA.TRS.Common.PDF.Vlm.Core;
-using VELTATIA.TRS.Common.PDF.Vlm.Helpers;
 
 namespace VELTATIA.TRS.API.VLM.Plugin
 {
@@ -15,7 +11,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin
     /// the plugin's Unity container at startup. With no lifetime manager, every resolve builds a
     /// new instance, which the controllers dispose after each call.
     /// </summary>
-    public class VlmPluginPackage : PluginPackage, IPluginPackage
+    public partial class VlmPluginPackage : PluginPackage, IPluginPackage
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -36,22 +32,10 @@ namespace VELTATIA.TRS.API.VLM.Plugin
         }
 
         /// <summary>
-        /// Creates registration object for plugin package
+        /// Registers the business types; it is in the second file of this class, which comes in
+        /// with the types it registers.
         /// </summary>
-        private void RegisterObjects(IUnityContainer container)
-        {
-            container.RegisterType<AnnotationUtil>()
-                     .RegisterType<AutoReturnBookmark>()
-                     .RegisterType<Bookmark>()
-                     .RegisterType<Destination>()
-                     .RegisterType<UserPrivilege>()
-                     .RegisterType<VManager>()
-                     .RegisterType<DmsHelper>()
-                     .RegisterType<Application>()
-                     .RegisterType<DocView>()
-                     .RegisterType<LeafObject>()
-                     .RegisterType<VlmInitializationBusiness>();
-        }
+        partial void RegisterObjects(IUnityContainer container);
         #endregion
     }
 }

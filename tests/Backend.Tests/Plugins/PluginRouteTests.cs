@@ -1,0 +1,94 @@
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Http;
+using System.Security.Claims;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.IdentityModel.Tokens;
+using Unity;
+using VELTATIA.TRS.API.Viewer.Plugin;
+using Xunit;
+
+namespace Backend.Tests.Plugins
+{
+    /// <summary>
+    /// The Admin, NeeS and Val plugins join the program by themselves: their routes answer through
+    /// the program's host, behind the same session check as API core.
+    /// </summary>
+    public class PluginRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    {
+        private const string Key = "plugin-route-tests-signing-key-of-sixty-four-characters-00000000";
+
+        private readonly WebApplicationFactory<Program> _factory;
+
+        public PluginRouteTests(WebApplicationFactory<Program> factory)
+        {
+            _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
+        }
+
+        private string LiveToken()
+        {
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString("plugin-session", "plugin-session");
+            var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
+            var claims = new[] { new Claim("SessionId", "plugin-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
+        }
+
+        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
+        {
+            var request = new HttpRequestMessage(method, path);
+            request.Headers.Add("Authorization", "Bearer " + LiveToken());
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+
+            return await _factory.CreateClient().SendAsync(request);
+        }
+
+        [Fact]
+        public void EachPluginPackageRegistersItsCommandsInItsOwnContainer()
+        {
+            var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
+
+            Assert.IsType<VELTATIA.TRS.API.Admin.Plugin.Business.Commands.AddModifyUserGroupCommandService>(
+                container.Resolve<IUnityContainer>("Admin Plugin").Resolve<VELTATIA.TRS.API.Admin.Plugin.Business.Commands.ICommand>("AddModifyUserGroupCommandService"));
+            Assert.IsType<VELTATIA.TRS.API.Val.Plugin.Business.Commands.ValNewValidationCommand>(
+                container.Resolve<IUnityContainer>("Val Plugin").Resolve<VELTATIA.TRS.API.Val.Plugin.Business.Commands.ICommand>("ValNewValidationCommandService"));
+            Assert.IsType<VELTATIA.TRS.API.NeeS.Plugin.Business.Commands.CheckProductPermissionCommandService>(
+                container.Resolve<IUnityContainer>("NeeS Plugin").Resolve<VELTATIA.TRS.API.NeeS.Plugin.Business.Commands.ICommand>("CheckProductPermissionCommandService"));
+            Assert.False(container.IsRegistered<VELTATIA.TRS.API.Admin.Plugin.Business.Commands.ICommand>("AddModifyUserGroupCommandService"));
+        }
+
+        [Fact]
+        public async Task ValRoutesRefuseCallersWithoutASession()
+        {
+            var response = await _factory.CreateClient().GetAsync("/api/val/values");
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Theory]
+        [InlineData("/api/val/values", "Val info")]
+        [InlineData("/api/nees/values", "NeeS info")]
+        [InlineData("/api/admin/role", "Admin info")]
+        public async Task PluginRoutesAnswerALiveSession(string path, string expected)
+        {
+            var response = await Send(HttpMethod.Get, path);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains(expected, await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AnUnknownAdminCommandIsLeftOutOfTheAuthorizationAnswer()
+        {
+            var response = await Send(HttpMethod.Post, "/api/admin/adminprivilege/hasAuthorized", "[{\"functionality\":\"NoSuchCommand\"}]");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("{}", await response.Content.ReadAsStringAsync());
+        }
+    }
+}
