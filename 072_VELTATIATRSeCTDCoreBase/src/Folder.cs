@@ -30,6 +30,7 @@ using Agents = VELTATIA.TRS.eCTD.Core.Interface.Agents;
 using IFolder = VELTATIA.TRS.eCTD.Core.Interface.IFolder;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using INodeExtension = VELTATIA.TRS.eCTD.Core.Interface.INodeExtension;
+using DmsRendition = VELTATIA.TRS.WCF.DMS.Domain.DmsRendition;
 
 #endregion
 
@@ -620,7 +621,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 if (_schemaInfo == null)
                 {
                     ISchema schema = XmlElement.Document.Schema;
-                    _schemaInfo = new SchemaInfo(schema.Name, schema.Version);
+                    _schemaInfo = new VELTATIA.TRS.Common.Region.Core.Base.Logic.SchemaInfo(schema.Name, schema.Version);
                 }
                 return _schemaInfo;
             }

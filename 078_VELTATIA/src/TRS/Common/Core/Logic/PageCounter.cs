@@ -12,6 +12,8 @@ using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.IO;
+using Path = System.IO.Path;
+using Directory = System.IO.Directory;
 using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
@@ -194,7 +196,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
                                 var doc = CreatePdfDocument.Invoke();
                                 bool error = false;
-                                doc.Open(TempFilePath, ref error);
+                                doc.Open(TempFilePath, out error);
                                 // A file that fails to open counts as 0 pages rather than
                                 // throwing.
                                 pages = error ? 0 : doc.PageCount;
@@ -228,7 +230,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                             {
                                 var doc = CreatePdfDocument.Invoke();
                                 bool error = false;
-                                doc.Open(TempFilePath, ref error);
+                                doc.Open(TempFilePath, out error);
                                 count = error ? 0 : doc.PageCount;
                                 doc.Close();
                                 System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
