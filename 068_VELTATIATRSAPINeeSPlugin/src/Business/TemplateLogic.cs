@@ -5,6 +5,7 @@ using log4net;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -33,9 +34,6 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
         [Dependency]
         public Func<IPublication> GetPublicationService { get; set; }
-
-        [Dependency]
-        public Func<PublicationImportLogic> GetPubImportLogicService { get; set; }
 
         [Dependency]
         public Func<IDmsRendition> GetDmsRenditionService { get; set; }
@@ -279,29 +277,27 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         #endregion
 
         /// <summary>
-        /// A document given by full path is looked up through its DMS volume; otherwise by its
-        /// DMS, volume and object id.
+        /// A document given by full path is looked up in the DMS volume that path lies in;
+        /// otherwise by its DMS, volume and object id.
         /// </summary>
         private DmsContent ReadContent(string fullPath, string driver, string volume, string objectId, string contentType)
         {
-            DmsFile dmsFile;
-            if (!string.IsNullOrEmpty(fullPath))
+            var dmsManager = ServiceHelper.DmsManager;
+            string relativePath = null;
+            DmsVolume dmsVolume = string.IsNullOrEmpty(fullPath)
+                ? dmsManager.GetVolume(dmsManager.GetDriverServiceEndpoint(driver), volume)
+                : dmsManager.GetDmsVolumeFromFullPath(fullPath.Replace(Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar), out relativePath);
+            if (dmsVolume == null || !dmsManager.LoginProcedure(dmsVolume, null))
             {
-                dmsFile = GetPubImportLogicService().ReadFile(fullPath);
+                throw new InvalidOperationException($"The DMS volume of the template document {fullPath ?? objectId} cannot be opened.");
             }
-            else
-            {
-                var dmsManager = ServiceHelper.DmsManager;
-                var dmsVolume = dmsManager.GetVolume(dmsManager.GetDriverServiceEndpoint(driver), volume);
-                if (dmsVolume == null || !dmsManager.LoginProcedure(dmsVolume, null))
-                {
-                    throw new InvalidOperationException($"The volume {volume} of {driver} cannot be opened.");
-                }
 
-                using (var repository = ServiceHelper.GetDmsMetaRepository())
-                {
-                    dmsFile = repository.VolumeGetDmsObjectFromID(dmsVolume, objectId) as DmsFile;
-                }
+            DmsFile dmsFile;
+            using (var repository = ServiceHelper.GetDmsMetaRepository())
+            {
+                dmsFile = string.IsNullOrEmpty(fullPath)
+                    ? repository.VolumeGetDmsObjectFromID(dmsVolume, objectId) as DmsFile
+                    : repository.VolumeGetDmsFileFromPath(dmsVolume, relativePath, Path.GetExtension(fullPath).TrimStart('.'));
             }
 
             if (dmsFile == null)
