@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        public IJobOptions SetValidationProfileOptions(IJobOptions options, JobQueue jobQueueOptions)
+        public IJobOptions SetValidationProfileOptions(IJobOptions options, Models.JobQueue jobQueueOptions)
         {
             options.ProfileRegion = jobQueueOptions.ProfileRegion;
             options.ProfileVersion = jobQueueOptions.ProfileVersion;

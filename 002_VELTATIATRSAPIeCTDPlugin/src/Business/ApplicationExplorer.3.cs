@@ -25,6 +25,7 @@ using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.API.Core.Business;
 using System.ComponentModel.Composition.Hosting;
 using System.Reflection;
+using FolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

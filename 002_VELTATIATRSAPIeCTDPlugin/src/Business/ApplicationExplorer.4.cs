@@ -25,6 +25,7 @@ using System.Reflection;
 using System.Runtime.Caching;
 using System.Threading.Tasks;
 using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
+using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

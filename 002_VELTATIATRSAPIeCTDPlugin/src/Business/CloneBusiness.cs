@@ -1194,7 +1194,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         /// <param name="jobQueueOptions"></param>
         /// <returns></returns>
-        public async Task<IJobOptions> GetJobOptions(JobQueue jobQueueOptions)
+        public async Task<IJobOptions> GetJobOptions(Models.JobQueue jobQueueOptions)
         {
             // The job type property is stored as the fixed text "Clone".
             IJobOptions options = CreateJobOptions();
@@ -1361,7 +1361,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         /// <param name="jobQueueOptions"></param>
         /// <returns></returns>
-        public async Task CreateJob(JobQueue jobQueueOptions)
+        public async Task CreateJob(Models.JobQueue jobQueueOptions)
         {
             // The source options are built even for a batch clone. In that case they are never
             // queued themselves: only their "Clustering" values are copied onto each batch job, so
@@ -1498,7 +1498,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                );
         }
 
-        public void SetCluster(IJobOptions options, JobQueue jobQueueOptions)
+        public void SetCluster(IJobOptions options, Models.JobQueue jobQueueOptions)
         {
             var presenter = CreateClusterSelectionPresenter();
             presenter.Name = ServiceHelper.LoginService.Service;

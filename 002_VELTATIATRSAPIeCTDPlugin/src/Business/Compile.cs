@@ -37,6 +37,7 @@ using Unity;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 using JobQueue = VELTATIA.TRS.Job.Logic.JobQueue;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using AttributeMapping = VELTATIA.TRS.Common.Core.Logic.AttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

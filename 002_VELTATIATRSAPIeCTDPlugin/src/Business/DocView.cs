@@ -32,6 +32,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using System.IO;
+using DmsRendition = VELTATIA.TRS.Common.Core.Logic.DmsRendition;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -40,6 +40,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         private const string OutdatedDtdSetting = "OutdatedDTD";
         private const string AdditionalRealmSetting = "AdditionalRealm";
         private const string DeletedLeafTitleSetting = "DeletedLeafTitle";
+        private const string ValidFileTypesRequiredSetting = "ValidFileTypesRequired";
+        private const string ValidFileTypesSetting = "ValidFileTypes";
 
         #endregion
 
@@ -103,6 +105,37 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return string.Empty;
             }
             return format.Contains("{0}") ? string.Format(format, title) : format;
+        }
+
+        /// <summary>
+        /// Whether the region limits the file types a leaf may have.
+        /// </summary>
+        public virtual bool IsValidFileTypesRequired(Configuration regionConfiguration)
+        {
+            return GetConfigurationBooleanValue(ValidFileTypesRequiredSetting, regionConfiguration);
+        }
+
+        /// <summary>
+        /// The file types (extensions, comma separated in the setting) the submission's region allows.
+        /// </summary>
+        public virtual IEnumerable<string> ValidFileTypesRegional(ISubmission submission)
+        {
+            return SplitFileTypes(GetConfigurationByKey(submission?.RegionConfiguration, ValidFileTypesSetting));
+        }
+
+        /// <summary>
+        /// The file types the submission's ICH DTD allows.
+        /// </summary>
+        public virtual IEnumerable<string> ValidFileTypesICH(ISubmission submission)
+        {
+            return SplitFileTypes(GetConfigurationByKey(submission?.IchConfiguration, ValidFileTypesSetting));
+        }
+
+        private static IEnumerable<string> SplitFileTypes(string setting)
+        {
+            return string.IsNullOrWhiteSpace(setting)
+                ? Array.Empty<string>()
+                : setting.Split(',').Select(type => type.Trim().TrimStart('.').ToLowerInvariant()).Where(type => type.Length > 0).ToArray();
         }
 
         #endregion

@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// queued from the index file. Every batch entry is built before the first insert, so a
         /// failure while building queues none of them.
         /// </summary>
-        public void CreateJob(JobQueue jobQueueOptions)
+        public void CreateJob(Models.JobQueue jobQueueOptions)
         {
             IJobOptions jobOptions = null;
             if (jobQueueOptions.SelectedSequences != null && jobQueueOptions.SelectedSequences.Count > 0)
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        public IJobOptions GetJobOptionsForTortenex(JobQueue jobQueueOptions)
+        public IJobOptions GetJobOptionsForTortenex(Models.JobQueue jobQueueOptions)
         {
             IJobOptions options = CreateJobOptions();
             options.Property.SetValue("Job Type", "Import");
@@ -253,7 +253,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             options.BatchJobs = jobOptionsList;
             return options;
         }
-        public IJobOptions GetJobOptions(JobQueue jobQueueOptions)
+        public IJobOptions GetJobOptions(Models.JobQueue jobQueueOptions)
         {
             IJobOptions options = CreateJobOptions();
             options.Property.SetValue("Job Type", "Import");
@@ -303,7 +303,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// otherwise each flag is copied from the request. The skip flags, report and notification
         /// setting apply in both cases.
         /// </summary>
-        public void SetValidationOptions(IJobOptions options, JobQueue jobQueueOptions)
+        public void SetValidationOptions(IJobOptions options, Models.JobQueue jobQueueOptions)
         {
 
             if (jobQueueOptions.ValidatedCategories != null)
@@ -359,7 +359,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// 3.0". The match is exact and case-sensitive. When no entry matches, Value is null and
         /// the options keep what they had.
         /// </summary>
-        public void SetRegionInfoOptions(IJobOptions options, string indexXml, JobQueue jobQueueOptions)
+        public void SetRegionInfoOptions(IJobOptions options, string indexXml, Models.JobQueue jobQueueOptions)
         {
             var target = jobQueueOptions.Region + " " + jobQueueOptions.RegionalDtd;
             var isExisted = ImportLogic().CheckElementContentDetails(indexXml);
@@ -385,7 +385,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 }
             }
         }
-        public void SetCluster(IJobOptions options, JobQueue jobQueueOptions)
+        public void SetCluster(IJobOptions options, Models.JobQueue jobQueueOptions)
         {
             ClusterSelectionPresenter presenter = CreateClusterSelectionPresenter();
             presenter.Name = ServiceHelper.LoginService.Service;

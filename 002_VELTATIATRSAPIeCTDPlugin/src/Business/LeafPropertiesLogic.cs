@@ -38,6 +38,7 @@ using Unity;
 using Task = System.Threading.Tasks.Task;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using System.IO;
+using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

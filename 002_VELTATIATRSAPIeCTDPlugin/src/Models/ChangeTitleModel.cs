@@ -5,6 +5,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Models
     /// </summary>
     public class ChangeTitleModel
     {
+        public long ApplicationId { get; set; }
         public long Id { get; set; }
         public string NewName { get; set; }
     }
