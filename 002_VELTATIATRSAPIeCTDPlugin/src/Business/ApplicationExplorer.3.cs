@@ -25,10 +25,10 @@ using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.API.Core.Business;
 using System.ComponentModel.Composition.Hosting;
 using System.Reflection;
-using FolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using FolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
     public partial class ApplicationExplorer : IDisposable
     {
         public virtual List<ModelBase> GetChildren(EctdTreeNode root, ref int leafCount, CancellationToken token, long parentId = 0,

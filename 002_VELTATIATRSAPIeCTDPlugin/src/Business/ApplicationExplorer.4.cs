@@ -25,10 +25,10 @@ using System.Reflection;
 using System.Runtime.Caching;
 using System.Threading.Tasks;
 using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
-using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     public partial class ApplicationExplorer : IDisposable
     {
         /// <summary>

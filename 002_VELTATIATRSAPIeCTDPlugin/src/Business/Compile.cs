@@ -37,10 +37,10 @@ using Unity;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
 using JobQueue = VELTATIA.TRS.Job.Logic.JobQueue;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
-using AttributeMapping = VELTATIA.TRS.Common.Core.Logic.AttributeMapping;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using AttributeMapping = VELTATIA.TRS.Common.Core.Logic.AttributeMapping;
     public class Compile : AgentBaseLogic
     {
         private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

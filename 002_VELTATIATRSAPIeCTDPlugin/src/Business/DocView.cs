@@ -32,10 +32,10 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.Common.Region.Core.Base.Logic;
 using System.IO;
-using DmsRendition = VELTATIA.TRS.Common.Core.Logic.DmsRendition;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using DmsRendition = VELTATIA.TRS.Common.Core.Logic.DmsRendition;
     public class DocView: IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

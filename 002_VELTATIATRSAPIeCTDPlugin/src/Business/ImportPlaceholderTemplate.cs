@@ -46,10 +46,10 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using Unity.Lifetime;
 using static VELTATIA.TRS.API.eCTD.Plugin.Business.ImportPlaceholderTemplate;
-using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     public class ImportPlaceholderTemplate
     {
         private ImportPlaceholderTemplateLogic _importPlaceholderTemplateLogic;

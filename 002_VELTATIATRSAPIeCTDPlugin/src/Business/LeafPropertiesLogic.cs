@@ -38,10 +38,10 @@ using Unity;
 using Task = System.Threading.Tasks.Task;
 using IAttributeMapping = VELTATIA.TRS.Common.Core.Interface.IAttributeMapping;
 using System.IO;
-using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     /// <summary>
     /// Builds the properties view of one leaf and applies edits, checks and audit entries to it.
     /// LeafObject, SelectedSubmission and RootLifeCycleFolder must be set before use.
