@@ -84,11 +84,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             jobQueue.DataModel.SubItemName = options.DestinationSequenceNumber.ToString("0000");
             jobQueue.InsertDb();
 
-            ServiceHelper.AuditTrailService.Audit(new TrsHistory(
-                _objectId: jobQueue.ID,
-                _modifiedType: (int)JobEnums.Add,
-                _sMessage: "AuditTrail.Job.Queued.3",
-                _sArgument: new string[] { Enum.GetName(typeof(JobQueueType), jobQueue.JobType), jobQueue.DataModel.ItemName, jobQueue.DataModel.SubItemName }));
+            ServiceHelper.AuditTrailService.Audit(new TrsHistory(jobQueue.ID, (int)JobEnums.Add, "AuditTrail.Job.Queued.3",
+                Enum.GetName(typeof(JobQueueType), jobQueue.JobType), jobQueue.DataModel.ItemName, jobQueue.DataModel.SubItemName));
         }
 
         #endregion
@@ -115,7 +112,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             using (var repo = ServiceHelper.GetDmsMetaRepository())
             {
                 var volume = repo.GetVolume(repository, volumeName);
-                var types = volume == null ? new List<string>() : repo.VolumeGetDocumentTypes(volume).Select(type => type.Name).ToList();
+                var types = volume == null ? new List<string>() : repo.VolumeGetDocumentTypes(volume).Select(type => type.Value).ToList();
                 return Task.FromResult(types);
             }
         }

@@ -20,6 +20,8 @@ using log4net;
 using Unity;
 using Configuration = System.Configuration.Configuration;
 using ErrorMessage = VELTATIA.TRS.API.Core.Models.ErrorMessage;
+using LogManager = log4net.LogManager;
+using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -348,7 +350,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     && StringHelper.Equals(sourceFolder.FullTitle, folder.FullTitle, true));
         }
 
-        private static IFolderObject FindNodeExtension(IFolderObject parentFolder, string title, string folderName)
+        private IFolderObject FindNodeExtension(IFolderObject parentFolder, string title, string folderName)
         {
             foreach (IFolderObject subFolder in parentFolder.SubFolders)
             {
@@ -661,7 +663,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                     leaf.ParentFolder?.RemoveLeaf(leaf);
                     leaf.DeleteDb();
-                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)AuditTrailType.LeafAction, "AuditTrail.Leaf.Deleted.1", new[] { leaf.Title }));
+                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)AuditTrailSubjectType.LeafNode, "AuditTrail.Leaf.Deleted.1", new[] { leaf.Title }));
                     removed.Add(leaf.ID);
                 }
 
@@ -669,7 +671,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 if (!rootNode.IsLeaf && folder != null)
                 {
                     folder.NodeGroup.DeleteDb();
-                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(folder.ID, (int)AuditTrailType.FolderAction, "AuditTrail.Folder.Removed.1", new[] { folder.FullTitle }));
+                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(folder.ID, (int)AuditTrailSubjectType.FolderNode, "AuditTrail.Folder.Removed.1", new[] { folder.FullTitle }));
                 }
 
                 result.IsSuccess = true;
