@@ -436,7 +436,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <returns>
         /// the i leaf object node
         /// </returns>
-        public EctdTreeNode CopyLeaf(EctdTreeNode selectedNode, ISubmission selectedSubmission, bool showOptions, EAEUPropertyLeaf? eAEUProperties = null, bool isReactive = false)
+        public EctdTreeNode CopyLeaf(EctdTreeNode selectedNode, ISubmission selectedSubmission, bool showOptions = false, EAEUPropertyLeaf? eAEUProperties = null, bool isReactive = false)
         {
             try
             {

@@ -564,6 +564,24 @@ public partial class ApplicationExplorer : IDisposable
         return LogicIchInstance(selectedSubmission).CreateMetadataFolders(copyFolder, targetFolder, leafObject, operation, selectedSubmission, false);
     }
 
+    /// <summary>
+    /// Creates the metadata folders of the leaf's output location in the given copy folder (the
+    /// submission's own copy folder when none is given); the full path of the folder the leaf's file
+    /// goes to, or null when the leaf or the copy folder is not found.
+    /// </summary>
+    public Task<string> CreateMetadataFolders(Models.CreateMetadataFolderRequestModel model)
+    {
+        var leaf = GetEctdNode(model.ApplicationKey, model.SubmissionKey, model.LeafKey)?.LeafObject;
+        if (leaf == null)
+        {
+            return Task.FromResult<string>(null);
+        }
+        var submission = leaf.Submission;
+        var copyFolder = CopyFolder(submission, string.IsNullOrEmpty(model.CopyFolder) ? GetCopyFolder(leaf, submission) : model.CopyFolder);
+        var folder = copyFolder == null ? null : CreateMetadataFolders(submission, copyFolder, leaf.ParentFolder, leaf, leaf.Operation);
+        return Task.FromResult(folder?.FullPath);
+    }
+
     public bool FileExistsInOutputFolder(ISubmission submision, string newFileName, DmsFolder copyFolder)
     {
         return LogicRegionalInstance(submision).FileExistsInOutputFolder(newFileName, copyFolder);

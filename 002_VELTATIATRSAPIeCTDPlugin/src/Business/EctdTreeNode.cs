@@ -217,7 +217,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             RefreshNodeText(showCustomFolder);
         }
 
-        public void RefreshNodeText(bool showCustomFolder)
+        public void RefreshNodeText(bool showCustomFolder = false)
         {
             var node = Tag as INodeObject;
 
@@ -277,7 +277,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
-        public virtual void Refresh(ISubmission selectedSubmission, bool showCustomFolder)
+        public virtual void Refresh(ISubmission selectedSubmission, bool showCustomFolder = false)
         {
             // Children are rebuilt from scratch, so a node whose Tag is not a folder ends with no
             // children. Nodes that are neither leaf nor folder are skipped.

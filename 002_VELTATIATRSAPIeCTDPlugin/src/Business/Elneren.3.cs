@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// Returns null without looking up any studies when no framework logic is available for the
         /// study version. The out flag from the framework call is not used.
         /// </summary>
-        public Common.Core.Interface.ILeafObject DocContentInElneren(FrameworkCommon elnerenFrameworkCommon, Common.Core.Interface.ILeafObject leaf, bool delete)
+        public Common.Core.Interface.ILeafObject DocContentInElneren(FrameworkCommon elnerenFrameworkCommon, Common.Core.Interface.ILeafObject leaf, bool delete = false)
         {
             if (elnerenFrameworkCommon != null)
             {

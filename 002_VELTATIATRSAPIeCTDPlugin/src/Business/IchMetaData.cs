@@ -1408,7 +1408,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// returns -1 as SubmissionId and leaves ApplicationId at its default. Callers tell the
         /// cases apart by these values.
         /// </summary>
-        public async Task<InfApp> GetInfApplication(long applicationKey, long submissionId, string selectedMappingName)
+        public async Task<InfApp> GetInfApplication(long applicationKey, long submissionId, string selectedMappingName = null)
         {
             InfApp infApplication = new InfApp();
             if (applicationKey <= 0)
