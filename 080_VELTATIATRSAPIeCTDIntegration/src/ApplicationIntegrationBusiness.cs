@@ -19,6 +19,7 @@ using log4net;
 using Unity;
 using Unity;
 using EctdAppSubmission = VELTATIA.TRS.Common.Core.Logic.Submission;
+using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Integration
 {
