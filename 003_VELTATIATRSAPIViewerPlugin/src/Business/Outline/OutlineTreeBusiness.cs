@@ -22,7 +22,6 @@ using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Ectd4;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Report;
-using VELTATIA.TRS.Viewer.Ectd.Entity.Submission;
 using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow;
 using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow.TransitionRuleInterface;
 using VELTATIA.TRS.Viewer.Ectd.Entity.Worklist.BGrid;
@@ -74,6 +73,8 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.Viewer.EctdDossier;
 using VELTATIA.TRS.Viewer.JobView.Entity;
+using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
+using ApiResult = VELTATIA.TRS.API.Core.Models.ApiResult;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
 {

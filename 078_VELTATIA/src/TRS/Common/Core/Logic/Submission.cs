@@ -13,6 +13,8 @@ using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -23,15 +25,124 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(Submission));
 
+        [InjectionConstructor]
+        public Submission()
+        {
+        }
+
+        public override long ID
+        {
+            get { return DataModel.SubmissionKey; }
+            set { DataModel.SubmissionKey = value; }
+        }
+
+        [Dependency]
+        public Func<IDBSubmissionRepository> GetDBSubmissionRepository { get; set; }
+
+        [Dependency]
+        public Func<ISubmission> CreateSubmissionService { get; set; }
+
+        [Dependency]
+        public Func<INodeGroup> CreateNodeGroupService { get; set; }
+
+        private CollectionBase ToSubmissions(DataSet ds)
+        {
+            SubmissionCollection submissions = new SubmissionCollection();
+            if (ds == null || ds.Tables.Count == 0)
+                return submissions;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                ISubmission submission = CreateSubmission();
+                submission.Data2Object(row);
+                submissions.Add(submission);
+            }
+            return submissions;
+        }
+
+        [Dependency]
+        public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
+
+        [Dependency]
+        public Func<IObjectGenerator> ObjectGeneratorService { get; set; }
+
+        [Dependency]
+        public Func<IGrantedSubmission> GrantedSubmission { get; set; }
+
+        /// <summary>All leaves under the root node group.</summary>
+        protected virtual ArrayList CollectLeaves()
+        {
+            ArrayList leaves = new ArrayList();
+            if (RootNodeGroup?.RootFolder != null)
+                CollectLeaves(RootNodeGroup.RootFolder, leaves);
+            return leaves;
+        }
+
+        private static void CollectLeaves(IFolderObject folder, ArrayList leaves)
+        {
+            if (folder.Leaves != null)
+                leaves.AddRange(folder.Leaves);
+            if (folder.SubFolders == null)
+                return;
+            foreach (IFolderObject sub in folder.SubFolders)
+                CollectLeaves(sub, leaves);
+        }
+
+        /// <summary>True when a leaf of this submission has the href; the server submission asks the database.</summary>
+        protected virtual bool ContainsLeaf(string href)
+        {
+            return GetLeafFromHRef(href) != null;
+        }
+
+        public virtual ILeafObject GetLeafFromHRefFolderNodeTemplateId(string href, string folderNodeTemplateId)
+        {
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.xlinkHref, href, StringComparison.OrdinalIgnoreCase)
+                    && leaf.ParentFolder != null && leaf.ParentFolder.TemplateNodeID == folderNodeTemplateId)
+                    return leaf;
+            }
+            return null;
+        }
+
+        /// <summary>Privileges of the security object on this submission; combined adds those of its groups.</summary>
+        protected virtual IPrivileges GetPrivileges(ISecurityObject secuObj, bool combined)
+        {
+            return Privileges;
+        }
+
+        /// <summary>Read-only privileges, for a submission the user may only look at.</summary>
+        protected virtual IPrivileges SetReadPrivileges()
+        {
+            return Privileges;
+        }
+
+        /// <summary>Creates the metadata node group under the regional node group; done by the server submission.</summary>
+        protected virtual void CreateRegionalMetadata(INodeGroup regionalNodeGroup)
+        {
+            throw new NotSupportedException("Regional metadata is created by the server submission.");
+        }
+
         public virtual System.Configuration.Configuration RegionConfiguration { get; set; }
         public virtual System.Configuration.Configuration IchConfiguration { get; set; }
         public virtual System.Configuration.Configuration ElnerenConfiguration { get; set; }
         public virtual String PrimarySubmissionCompiledPath { get; set; }
-        public virtual Int32 SequenceNumber { get; set; }
+        public virtual Int32 SequenceNumber
+        {
+            get { return (int)(DataModel.SequenceNumber ?? 0); }
+            set { DataModel.SequenceNumber = value; }
+        }
         public virtual Int64 PrimaryApplicationKey { get; set; }
-        public virtual Int64 ApplicationKey { get; set; }
+        public virtual Int64 ApplicationKey
+        {
+            get { return DataModel.ApplicationKey; }
+            set { DataModel.ApplicationKey = value; }
+        }
         public virtual String ProductName { get; set; }
-        public virtual Int64 Status { get; set; }
+        public virtual Int64 Status
+        {
+            get { return DataModel.Status ?? 0; }
+            set { DataModel.Status = value; }
+        }
         public virtual DateTime SubmissionDate { get; set; }
         public virtual Int32[] RelatedSequenceNumbers { get; protected set; }
         public virtual Int32[] RelatingSequenceNumbers { get; protected set; }
@@ -39,14 +150,26 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual String PrimaryApplicationNumber { get; set; }
         public virtual String PrimarySequenceNumber { get; set; }
         public virtual String ProductType { get; set; }
-        public virtual String Destination { get; set; }
+        public virtual String Destination
+        {
+            get { return DataModel.Destination; }
+            set { DataModel.Destination = value; }
+        }
         public virtual IEctdApplication Application { get; set; }
         public virtual string SubmissionType { get; set; }
         public virtual String CompanyName { get; set; }
         public virtual CollectionBase Folders { get; set; }
         public virtual CollectionBase NodeExtensions { get; protected set; }
-        public virtual DateTime CreationDate { get; set; }
-        public virtual string LocatorID { get; set; }
+        public virtual DateTime CreationDate
+        {
+            get { return DataModel.CreationDate ?? DateTime.MinValue; }
+            set { DataModel.CreationDate = value; }
+        }
+        public virtual string LocatorID
+        {
+            get { return DataModel.LocatorId; }
+            set { DataModel.LocatorId = value; }
+        }
         public virtual IEctdTemplate RegionalTemplate { get; set; }
         public virtual IEctdTemplate IchTemplate { get; set; }
         public virtual ITemplateNodeId IchTemplateNodeId { get; set; }
@@ -56,29 +179,42 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual String Region { get; protected set; }
         public virtual bool IsNonPrimarySubmission()
         {
-            throw new NotImplementedException();
+            return !IsPrimarySubmission();
         }
         public virtual bool IsPrimarySubmission()
         {
-            throw new NotImplementedException();
+            return PrimarySubmissionKey == 0 || PrimarySubmissionKey == ID;
         }
         public virtual String Version { get; protected set; }
         public virtual ISubmission Previous { get; protected set; }
         public virtual ISubmission Next { get; protected set; }
-        public virtual String DefaultCopyFolder { get; set; }
+        public virtual String DefaultCopyFolder
+        {
+            get { return DataModel.DefaultCopyFolder; }
+            set { DataModel.DefaultCopyFolder = value; }
+        }
         public virtual bool EditSequenceNumber(Int32 newSequenceNumber)
         {
-            throw new NotImplementedException();
+            if (newSequenceNumber == SequenceNumber)
+                return true;
+            if (!GetDBSubmissionRepository().UpdateSequenceNumber(ID, newSequenceNumber, SequenceNumber))
+                return false;
+            SequenceNumber = newSequenceNumber;
+            return true;
         }
         public virtual IProductName[] ProductNames { get; protected set; }
         public virtual bool IsProduct( bool substance, bool dosageForm, bool dosageStrength, bool product, bool manufacturer)
         {
             throw new NotImplementedException();
         }
-        public virtual ArrayList Leaves { get; protected set; }
+        public virtual ArrayList Leaves
+        {
+            get { return CollectLeaves(); }
+        }
         public virtual ILeaf SelectSingleLeaf(Int64 renditionKey)
         {
-            throw new NotImplementedException();
+            long? leafKey = GetDBSubmissionRepository().SelectSingleLeaf(ID, renditionKey);
+            return leafKey.HasValue ? ObjectGeneratorService().GetLeafInfo(leafKey.Value) : null;
         }
         public virtual INodeGroup RegionalNodeGroup { get; protected set; }
         public virtual INodeGroup RootNodeGroup { get; set; }
@@ -86,15 +222,19 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual String RegionType { get; set; }
         public virtual void GetTemplateInfo(String category, out String type, out String version)
         {
-            throw new NotImplementedException();
+            string name;
+            GetTemplateInfo(category, out type, out version, out name);
         }
         public virtual void GetTemplateInfo(String category, out String type, out String version,out String name)
         {
-            throw new NotImplementedException();
+            IEctdTemplate template = GetNodeGroup(category)?.Template;
+            type = template?.Type;
+            version = template?.Version;
+            name = template?.Name;
         }
         public virtual CollectionBase GetSubmissions(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            return GetSubmissions(app.ID);
         }
         public virtual String RegionVersion { get; set; }
         public virtual String IchVersion { get; set; }
@@ -102,41 +242,56 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual Int64 PrimarySubmissionKey { get; set; }
         public virtual Int64 GetLeafObjectIdFromLeafId(string leafId)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetLeafKeysBySubmissionAndLeafId(ID, leafId).FirstOrDefault();
         }
         public virtual Int64 GetLeafObjectIdFromLeafIdPreserveLeafID(string leafId)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetLeafKeysBySubmissionAndLeafIdPreserveLeafID(ID, leafId).FirstOrDefault();
         }
         public virtual ILeafObject SelectLeaf(String leafId)
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    return leaf;
+            }
+            return null;
         }
         public virtual IFolderObject[] FindFolders(String templateNodeId)
         {
-            throw new NotImplementedException();
+            return FindFolders(new[] { templateNodeId });
         }
         public virtual INodeGroup IchNodeGroup { get; protected set; }
         public virtual IAdminNodeGroup Admin { get; protected set; }
         public virtual IFolderObject[] FindFolders(String[] templateNodeIds)
         {
-            throw new NotImplementedException();
+            return RootNodeGroup == null ? new IFolderObject[0] : RootNodeGroup.FindFolders(templateNodeIds);
         }
         public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent)
         {
-            throw new NotImplementedException();
+            return FindNodeExtensions(parent, false);
         }
         public virtual IFolderObject[] FindNodeExtensions(IFolderObject parent, bool immediateLeafOnly)
         {
-            throw new NotImplementedException();
+            List<IFolderObject> found = new List<IFolderObject>();
+            if (parent?.SubFolders == null)
+                return found.ToArray();
+            foreach (IFolderObject folder in parent.SubFolders)
+            {
+                if (folder.FolderType == FolderType.NodeExtension)
+                    found.Add(folder);
+                if (!immediateLeafOnly)
+                    found.AddRange(FindNodeExtensions(folder, false));
+            }
+            return found.ToArray();
         }
         public virtual void UpdateVLM(Int64 newDocKey, Int64 oldDocKey, Int32 newSeqNumber, Int32 oldSeqNumber)
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().UpdateVLM(newDocKey, oldDocKey, newSeqNumber.ToString("0000"), oldSeqNumber.ToString("0000"));
         }
         public virtual IPrivileges GetPrivileges(ISecurityObject user)
         {
-            throw new NotImplementedException();
+            return GetPrivileges(user, true);
         }
         public virtual DmsAttributeInfo[] FPAttributes { get; set; }
         public virtual IPrivileges GetPrivileges(ISecurityObject user, IRegionalObject regionalObject)
@@ -145,12 +300,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual CollectionBase GetSubmissions(Int64 appID)
         {
-            throw new NotImplementedException();
+            return ToSubmissions(GetDBSubmissionRepository().GetSubmissionByApllicationkey(appID));
         }
         public virtual DmsAttributeInfo[] FDAttributes { get; set; }
         public virtual String GetSubmissionType()
         {
-            throw new NotImplementedException();
+            return SubmissionType;
         }
         public virtual CollectionBase GetReadableSubmissions(IEctdApplication app)
         {
@@ -158,7 +313,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission GetSubmission(Int64 appID, Int32 sequenceNumber)
         {
-            throw new NotImplementedException();
+            foreach (ISubmission submission in GetSubmissions(appID))
+            {
+                if (submission.SequenceNumber == sequenceNumber)
+                    return submission;
+            }
+            return null;
         }
         public virtual ISubmission GetSubmission(string appName, Int32 sequenceNumber)
         {
@@ -166,11 +326,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission CreateSubmission()
         {
-            throw new NotImplementedException();
+            return CreateSubmissionService();
         }
         public virtual INodeGroup CreateNodeGroup()
         {
-            throw new NotImplementedException();
+            return CreateNodeGroupService();
         }
         public virtual ILifeCycleFolder CreateLifeCycleFolderNoParam()
         {
@@ -178,11 +338,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void SetAllLeavesFinal()
         {
-            throw new NotImplementedException();
+            RootNodeGroup?.SetFolderFinalized();
         }
         public virtual bool Exists(string application, Int32 sequence)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().IsSequenceExist(application, sequence);
         }
         public virtual bool IsLabel()
         {
@@ -198,7 +358,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual int GetNumOfSubmission(Int64 appid)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().CountSubmissions(appid);
         }
         public virtual void InheritRegionalMetadata(ISubmission[] inheritingSubmissions)
         {
@@ -218,7 +378,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder)
         {
-            throw new NotImplementedException();
+            if (sequenceNumber != SequenceNumber && !EditSequenceNumber(sequenceNumber))
+                return;
+            DefaultCopyFolder = defaultCopyFolder;
+            UpdateDb();
         }
         public virtual bool ValidateCloneRegionVersion(ISubmission selectedSub)
         {
@@ -231,23 +394,38 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual ArrayList Messages { get; set; }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition rendition)
         {
-            throw new NotImplementedException();
+            return FindLeaves(rendition).FirstOrDefault();
         }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition[] renditions)
         {
-            throw new NotImplementedException();
+            return FindLeaves(renditions).FirstOrDefault();
         }
         public virtual ILeafObject[] FindLeavesDirectly(IDmsRendition[] renditions)
         {
-            throw new NotImplementedException();
+            HashSet<long> keys = new HashSet<long>(renditions.Where(r => r != null).Select(r => r.ID));
+            List<ILeafObject> found = new List<ILeafObject>();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && keys.Contains(leaf.DmsRenditionKey))
+                    found.Add(leaf);
+            }
+            return found.ToArray();
         }
         public virtual INodeGroup GetNodeGroup(string category)
         {
-            throw new NotImplementedException();
+            // The top node groups of the submission are told apart by the category of their template.
+            if (RootNodeGroup == null)
+                return null;
+            foreach (INodeGroup nodeGroup in RootNodeGroup.Children ?? new INodeGroup[0])
+            {
+                if (nodeGroup.Template != null && string.Equals(nodeGroup.Template.Category, category, StringComparison.OrdinalIgnoreCase))
+                    return nodeGroup;
+            }
+            return RootNodeGroup.Template != null && string.Equals(RootNodeGroup.Template.Category, category, StringComparison.OrdinalIgnoreCase) ? RootNodeGroup : null;
         }
         public virtual IEnumerable<long> GetApplicationKeysbyTemplate(long templateKey, string applicationNumber)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().GetApplicationKeysbyTemplateAndApplicationNumber(templateKey, applicationNumber);
         }
         public virtual String[] GetRelatedSequenceNumbers(String templateNodeId)
         {
@@ -267,43 +445,57 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual INodeGroup[] GetNodeGroups(String templateNodeId)
         {
-            throw new NotImplementedException();
+            return RootNodeGroup == null ? new INodeGroup[0] : RootNodeGroup.GetNodeGroups(templateNodeId);
         }
         public virtual ILeafObject GetLeafFromHRef(String href)
         {
-            throw new NotImplementedException();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.xlinkHref, href, StringComparison.OrdinalIgnoreCase))
+                    return leaf;
+            }
+            return null;
         }
         public virtual ILeafObject[] SelectLeaves(String leafId)
         {
-            throw new NotImplementedException();
+            List<ILeafObject> found = new List<ILeafObject>();
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf != null && string.Equals(leaf.LeafID, leafId, StringComparison.Ordinal))
+                    found.Add(leaf);
+            }
+            return found.ToArray();
         }
         public virtual ILeafObject[] SelectLeavesPreserveLeafID(String leafId)
         {
-            throw new NotImplementedException();
+            return GetDBLeafNodeRepository().GetLeafKeysBySubmissionAndLeafIdPreserveLeafID(ID, leafId)
+                .Select(key => ObjectGeneratorService().GetLeafInfo(key)).Where(leaf => leaf != null).ToArray();
         }
         public virtual ILeafObject SelectLeaveByHref(String href)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRef(href);
         }
         public virtual String GetLeafIdPathFromHRef(String href)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRef(href)?.LeafIdPath;
         }
         public virtual String GetLeafIdPathFromHRefAndFolderNodeTemplateId(String href, String folderNodeTemplateId)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRefFolderNodeTemplateId(href, folderNodeTemplateId)?.LeafIdPath;
         }
         public virtual String GetLeafIdFromHRef(String href)
         {
-            throw new NotImplementedException();
+            return GetLeafFromHRef(href)?.LeafID;
         }
         public virtual bool ContainsLeaf(String href, Boolean includePrevious)
         {
-            throw new NotImplementedException();
+            if (ContainsLeaf(href))
+                return true;
+            return includePrevious && Previous != null && Previous.ContainsLeaf(href, true);
         }
         public virtual void SetFolderCompiled()
         {
-            throw new NotImplementedException();
+            RootNodeGroup?.SetFolderCompiled();
         }
         public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn, String metadataKey)
         {
@@ -311,27 +503,32 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition rendition)
         {
-            throw new NotImplementedException();
+            return FindLeaves(new[] { rendition });
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition[] renditions)
         {
-            throw new NotImplementedException();
+            return FindLeavesDirectly(renditions);
         }
         public virtual CollectionBase GetSubmissions()
         {
-            throw new NotImplementedException();
+            return ToSubmissions(GetDBSubmissionRepository().GetSubmissions());
         }
         public virtual ISubmission GetSubmission(Int64 submissionid)
         {
-            throw new NotImplementedException();
+            EctdSubmission model = GetDBSubmissionRepository().Find(submissionid);
+            if (model == null)
+                return null;
+            ISubmission submission = CreateSubmission();
+            submission.DataModel = model;
+            return submission;
         }
         public virtual DataSet GetDataSetSubmissions(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().GetSubmissionByApllicationkey(app.ID);
         }
         public virtual void Create()
         {
-            throw new NotImplementedException();
+            InsertDb();
         }
         public virtual void CopyLinksTo(ISubmission targetSubmission, ICopyLinkInfos copyLinkInfos, VELTATIA.TRS.Common.Logging.Interface.ITrsLogger logger)
         {
@@ -343,11 +540,18 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetSubmissionDate()
         {
-            throw new NotImplementedException();
+            return SubmissionDate == DateTime.MinValue ? string.Empty : SubmissionDate.ToString("yyyy-MM-dd");
         }
         public virtual void SaveMetadata(IMetaData md, INodeGroup ng, String dataName, String newValue, Int64 order)
         {
-            throw new NotImplementedException();
+            if (md == null)
+            {
+                ng.SaveMetadataValue(dataName, newValue, order);
+                return;
+            }
+            md.Value = newValue;
+            md.Order = order;
+            md.UpdateDb();
         }
         public virtual ISubmission GetSubmissionFromPrimaryApplicationNodeGroup(INodeGroup adminPrimaryNodeGroup)
         {
@@ -359,7 +563,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool Exists(string application, Int32 newSeqNum, Int32 oldSeqNum)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().IsSequenceExistWithOldSeqNum(application, newSeqNum, oldSeqNum);
         }
         public virtual bool IsProductNameExists(IProductName newProductName)
         {
@@ -388,55 +592,79 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual string HashAlgorithmName { get; protected set; }
         public virtual void AttachDetachSubmision(long submissionKey, long isDetached)
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().AttachDetachSubmision(submissionKey, isDetached);
+            if (submissionKey == ID)
+                IsDetached = isDetached;
         }
         public virtual void RetoreDb(long submissionKey)
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().ResoreSubmission(submissionKey);
+            if (submissionKey == ID)
+                IsDeleted = 0;
         }
         public virtual string SubtanceTemplate()
         {
             throw new NotImplementedException();
         }
-        public virtual long IsDetached { get; set; }
-        public virtual int IsDeleted { get; set; }
+        public virtual long IsDetached
+        {
+            get { return DataModel.IsDetached ?? 0; }
+            set { DataModel.IsDetached = value; }
+        }
+        public virtual int IsDeleted
+        {
+            get { return DataModel.IsDeleted ?? 0; }
+            set { DataModel.IsDeleted = value; }
+        }
         public virtual DateTime DeletedDate { get; set; }
         public virtual HashSet<long> EditLockCollection { get; set; }
         public virtual EnumerableRowCollection<DataRow> GetSubmissionInformation(long submissionKey)
         {
-            throw new NotImplementedException();
+            return GetDBSubmissionRepository().GetSubmissionInformation(submissionKey).AsEnumerable();
         }
         public virtual ISubmission PreviousSubForImportELNEREN { get; protected set; }
         public virtual string GroupName { get; protected set; }
-        public virtual string Name { get; set; }
-        public virtual string Description { get; set; }
+        public virtual string Name
+        {
+            get { return SequenceNumber.ToString("0000"); }
+            set { SequenceNumber = int.Parse(value); }
+        }
+        public virtual string Description
+        {
+            get { return DataModel.Description; }
+            set { DataModel.Description = value; }
+        }
         public override void Dispose()
         {
         }
-        public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission DataModel { get; set; }
+        public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission DataModel { get; set; } = new VELTATIA.TRS.Common.Data.Domain.EctdSubmission();
         public virtual void InsertDb()
         {
-            throw new NotImplementedException();
+            ID = GetDBSubmissionRepository().AddNew(DataModel).GetValueOrDefault();
         }
         public virtual void UpdateDb()
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().Update(DataModel);
         }
         public virtual void DeleteDb()
         {
-            throw new NotImplementedException();
+            GetDBSubmissionRepository().Delete(ID);
         }
         public virtual VELTATIA.TRS.Common.Data.Domain.EctdSubmission Data2Object(DataRow row)
         {
-            throw new NotImplementedException();
+            DataModel = ObjectExtension.ConvertToModel<EctdSubmission>(row);
+            return DataModel;
         }
         public virtual void UpdateWith(ISubmission sibling)
         {
-            throw new NotImplementedException();
+            // Takes over the sibling's stored state; applying the same sibling again changes nothing.
+            if (sibling == null || ReferenceEquals(sibling, this))
+                return;
+            DataModel = sibling.DataModel;
         }
         public virtual int InternalGetHashCode()
         {
-            throw new NotImplementedException();
+            return base.GetHashCode();
         }
     }
 }
