@@ -40,6 +40,7 @@ using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.ICli
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using AttributeMapping = VELTATIA.TRS.Common.Core.Logic.AttributeMapping;
     public class Compile : AgentBaseLogic
     {
         private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

@@ -41,6 +41,7 @@ using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     /// <summary>
     /// Builds the properties view of one leaf and applies edits, checks and audit entries to it.
     /// LeafObject, SelectedSubmission and RootLifeCycleFolder must be set before use.
