@@ -14,6 +14,8 @@ using VELTATIA.TRS.Viewer.Utilities;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 using PathUtility = VELTATIA.TRS.Common.Win.IO.Path;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 
 
 namespace VELTATIA.TRS.Viewer.Administration.Logic

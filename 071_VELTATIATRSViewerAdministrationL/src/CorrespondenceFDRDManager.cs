@@ -21,6 +21,7 @@ using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.WCF.DMS.Domain;
 
 using PathUtility = VELTATIA.TRS.Common.Win.IO.Path;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
 
 
 namespace VELTATIA.TRS.Viewer.Administration.Logic

@@ -20,6 +20,8 @@ using VELTATIA.TRS.Viewer.Utilities;
 
 using CorrespondenceTortenex = VELTATIA.TRS.Viewer.Administration.Entity.CorrespondenceTortenex;
 using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
 
 namespace GARVANEX.TRS.Viewer.Administration.Logic
 {
