@@ -6,6 +6,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
     using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
     using VELTATIA.TRS.Viewer.Administration.Interface;
     using VELTATIA.TRS.Viewer.DmsUtility;
+    using VELTATIA.TRS.Viewer.Entity;
     using VELTATIA.TRS.Viewer.Entity.DossierView;
     using log4net;
 
