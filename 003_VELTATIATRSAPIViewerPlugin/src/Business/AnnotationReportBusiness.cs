@@ -1,25 +1,19 @@
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Annotation;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.AnnotationReport;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Ectd.Logic;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
-using VELTATIA.TRS.Viewer.DossierView.Business;
-using VELTATIA.TRS.Viewer.DossierView.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Interface;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.Report;
-using VELTATIA.TRS.Viewer.Management.Business;
-using VELTATIA.TRS.Viewer.Management.Interface;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
@@ -37,7 +31,6 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Xml;
 using Unity;
-using static VELTATIA.TRS.Viewer.Ectd.Entity.Constant;
 using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -9,7 +9,6 @@ using VELTATIA.TRS.Viewer.Plugin;
 using System.Linq;
 using System.IO;
 using VELTATIA.TRS.Viewer.JobView.Entity;
-using VELTATIA.TRS.Viewer.JobView.Entity.Exceptions;
 using VELTATIA.TRS.Viewer.JobView.Service.Contract;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Utilities;

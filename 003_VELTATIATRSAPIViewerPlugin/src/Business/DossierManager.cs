@@ -4,13 +4,9 @@ using VELTATIA.TRS.Viewer.Administration.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.Administration.Interface;
 using VELTATIA.TRS.Viewer.AuditTrail.DataAccess.Interface;
-using VELTATIA.TRS.Viewer.ContentTransformer.Interface;
-using VELTATIA.TRS.Viewer.DmsUtility.Entity;
-using VELTATIA.TRS.Viewer.DmsUtility.Service;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
-using VELTATIA.TRS.Viewer.Ectd.Core.Logic.ModuleValidator;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Interface;
 using VELTATIA.TRS.Viewer.Entity;
@@ -23,8 +19,6 @@ using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VELTATIA.TRS.Viewer.Common.DataAccess.Services.Interfaces;
-using VELTATIA.TRS.Viewer.Dossier.Service.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator;
@@ -34,7 +28,6 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
-using VELTATIA.TRS.Viewer.DashBoard.Services.Contracts;
 
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Admin;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.UserManegerment;
-using VELTATIA.TRS.API.Viewer.Plugin.Utils;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -11,9 +10,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Viewer.AuditTrail.Entity;
-using VELTATIA.TRS.Viewer.Common.DataAccess.Constants;
 using VELTATIA.TRS.Viewer.Entity;
-using VELTATIA.TRS.Viewer.Entity.Administration;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Interface;

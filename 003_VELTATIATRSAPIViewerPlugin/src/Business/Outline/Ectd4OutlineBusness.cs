@@ -1,6 +1,4 @@
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.Dossier;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.LifeCycle;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.NodeAttribute;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.WorkflowStatus;
