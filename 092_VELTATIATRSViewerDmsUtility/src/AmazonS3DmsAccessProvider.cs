@@ -28,20 +28,20 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
         }
 
-        internal override DmsFile GetDmsFile(DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
+        internal override WCF.DMS.Domain.DmsFile GetDmsFile(WCF.DMS.Domain.DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
         {
             // The multiContentType flag is not passed on to the base lookup.
             return base.GetDmsFile(dmsVolume, relativePath.TrimStart('\\'), contenType);
         }
 
-        internal override DmsVolumeType GetVolumeType(DmsVolume dmsVolume)
+        internal override DmsVolumeType GetVolumeType(WCF.DMS.Domain.DmsVolume dmsVolume)
         {
             return DmsVolumeType.AmazonS3;
         }
 
-        internal override DmsVolume GetDmsVolume(string fullPath)
+        internal override WCF.DMS.Domain.DmsVolume GetDmsVolume(string fullPath)
         {
-            DmsVolume volume = null;
+            WCF.DMS.Domain.DmsVolume volume = null;
             try
             {
                 fullPath = GetRealFullPath(fullPath);
@@ -89,7 +89,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return volumeName;
         }
 
-        internal override DmsFolder GetDmsFolder(DmsVolume dmsVolume, string relativeFolderPath)
+        internal override WCF.DMS.Domain.DmsFolder GetDmsFolder(WCF.DMS.Domain.DmsVolume dmsVolume, string relativeFolderPath)
         {
             return base.GetDmsFolder(dmsVolume, relativeFolderPath.TrimStart('\\'));
         }
@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
         }
 
-        internal override DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString)
+        internal override DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
         {
             throw new NotSupportedException();
         }

@@ -32,7 +32,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// <param name="contenType"></param>
         /// <param name="multiContentType"></param>
         /// <returns>DmsFile</returns>
-        internal override  DmsFile GetDmsFile(DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType=false)
+        internal override  WCF.DMS.Domain.DmsFile GetDmsFile(WCF.DMS.Domain.DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType=false)
         {
             // Leading backslashes are stripped so the path is always relative to the volume before
             // the base lookup.
@@ -45,7 +45,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// </summary>
         /// <param name="dmsVolume"></param>
         /// <returns>type</returns>
-        internal override DmsVolumeType GetVolumeType(DmsVolume dmsVolume)
+        internal override DmsVolumeType GetVolumeType(WCF.DMS.Domain.DmsVolume dmsVolume)
         {
             return DmsVolumeType.ContentService;
         }
@@ -54,9 +54,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// </summary>
         /// <param name="fullPath"></param>
         /// <returns>DMS volume</returns>
-        internal override  DmsVolume GetDmsVolume(string fullPath)
+        internal override  WCF.DMS.Domain.DmsVolume GetDmsVolume(string fullPath)
         {
-            DmsVolume dmsVolume = null;
+            WCF.DMS.Domain.DmsVolume dmsVolume = null;
             try
             {
                 // Normalised first so that SplitFullName and the volume-name fallback both see the
@@ -116,7 +116,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// <param name="dmsVolume"></param>
         /// <param name="relativeFolderPath"></param>
         /// <returns>Folder</returns>
-        internal override DmsFolder GetDmsFolder(DmsVolume dmsVolume, string relativeFolderPath)
+        internal override WCF.DMS.Domain.DmsFolder GetDmsFolder(WCF.DMS.Domain.DmsVolume dmsVolume, string relativeFolderPath)
         {
             relativeFolderPath = relativeFolderPath.TrimStart('\\');
             return base.GetDmsFolder(dmsVolume, relativeFolderPath);
@@ -158,7 +158,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             // gives "Legacy\Doc".
             return System.Text.RegularExpressions.Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), System.Text.RegularExpressions.Regex.Escape(parentPath), string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase)?.TrimStart(Path.DirectorySeparatorChar);
         }
-        internal override DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString)
+        internal override DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
         {
             // Queries are not available through this provider, so callers must not call
             // ExecuteQuery.

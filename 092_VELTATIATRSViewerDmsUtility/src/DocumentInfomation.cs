@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 {
     public class DocumentInfomation
     {
-        DmsFile _dmsFile;
+        WCF.DMS.Domain.DmsFile _dmsFile;
         List<Property> _properties;
         DmsCredential _dmsCredential;
         string _driver;
@@ -129,7 +129,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 return _properties != null ? _properties : new List<Property>();
             }
         }
-        public DocumentInfomation(DmsFile dmsFile, DmsCredential dmsCredential, string dmsDriver, List<Property> properties)
+        public DocumentInfomation(WCF.DMS.Domain.DmsFile dmsFile, DmsCredential dmsCredential, string dmsDriver, List<Property> properties)
         {
             this.InitialID = dmsFile.InitialID;
             VersionLabel = dmsFile.VersionLabel;
@@ -230,7 +230,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             }
             return properties;
         }
-        private List<Property> GetProperties(DmsFile dmsFile)
+        private List<Property> GetProperties(WCF.DMS.Domain.DmsFile dmsFile)
         {
             var properties = new List<Property>();
             var dmsAttributes = new List<DmsAttribute>();

@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// Reports FirstDoc when the identify table returns at least one row; an empty table or any
         /// query failure means plain Documentum.
         /// </summary>
-        internal override DmsVolumeType GetVolumeType(DmsVolume dmsVolume)
+        internal override DmsVolumeType GetVolumeType(WCF.DMS.Domain.DmsVolume dmsVolume)
         {
             string tableName = ViewerAppSettings.GetViewerConfigValue<string>("FirstDoc.IdentifyTable", "fdk_app_config");// determine if has FirstDoc IdentifyTable
 
@@ -68,12 +68,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// Looks up a folder by path through a query and returns null when no folder matches or the
         /// object found is not a folder.
         /// </summary>
-        internal override DmsFolder GetDmsFolder(DmsVolume dmsVolume, string relativeFolderPath)
+        internal override WCF.DMS.Domain.DmsFolder GetDmsFolder(WCF.DMS.Domain.DmsVolume dmsVolume, string relativeFolderPath)
         {
             string queryString = string.Empty;
             DataTable result = null;
             DataRowCollection rows = null;
-            DmsFolder item = null;
+            WCF.DMS.Domain.DmsFolder item = null;
 
             string clientEndPoint = GetClientEndPoint();
 
@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 if (rows.Count >= 1)
                 {
                     DmsObject dmsObject = this.DmsMetaRepository.VolumeGetDmsObjectFromID(dmsVolume, Convert.ToString(rows[0]["r_object_id"]));
-                    if (dmsObject is DmsFolder) item = dmsObject as DmsFolder;
+                    if (dmsObject is WCF.DMS.Domain.DmsFolder) item = dmsObject as WCF.DMS.Domain.DmsFolder;
                 }
                 return item;
             }
@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// With no content type given, every content type mapped to the file's extension is tried
         /// in turn, and the first file found is returned.
         /// </summary>
-        internal override DmsFile GetDmsFile(DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
+        internal override WCF.DMS.Domain.DmsFile GetDmsFile(WCF.DMS.Domain.DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
         {
             try
             {
@@ -125,7 +125,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         // When the extension maps to more than one content type, the base lookup
                         // is told so.
                         bool hasMultiContentType = (contentTypes.Count > 1);
-                        DmsFile file = null;
+                        WCF.DMS.Domain.DmsFile file = null;
                         foreach (string contentTypeItem in contentTypes)
                         {
                             file = base.GetDmsFile(dmsVolume, relativePath, contentTypeItem, hasMultiContentType);
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// Returns every folder below the path, at any depth; an empty or slash-only path returns
         /// an empty table without querying.
         /// </summary>
-        internal DataTable GetFirstDocFoldersByFolderPath(DmsVolume dmsVolume, string path)
+        internal DataTable GetFirstDocFoldersByFolderPath(WCF.DMS.Domain.DmsVolume dmsVolume, string path)
         {
             DataTable table = new DataTable();
 
@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return table;
         }
 
-        internal override DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString)
+        internal override DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
         {
             DataTable table = new DataTable();
 

@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
         }
 
-        internal override DmsVolumeType GetVolumeType(DmsVolume dmsVolume)
+        internal override DmsVolumeType GetVolumeType(WCF.DMS.Domain.DmsVolume dmsVolume)
         {
             // Always retrun the LocalWindows
             return DmsVolumeType.LocalWindows;
@@ -37,12 +37,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// For the "File System" type, a volume name with more than one backslash-separated part,
         /// such as "\\srv\share", is rejected even after a volume was found.
         /// </summary>
-        protected override DmsVolume GetDmsVolumeByVolumeName(string volumeName)
+        protected override WCF.DMS.Domain.DmsVolume GetDmsVolumeByVolumeName(string volumeName)
         {
             string retType, neteworkName, volumName;
             this.DmsMetaRepository.SplitFullName(volumeName, out retType, out neteworkName, out volumName);
 
-            DmsVolume result = base.GetDmsVolumeByVolumeName(volumeName);
+            WCF.DMS.Domain.DmsVolume result = base.GetDmsVolumeByVolumeName(volumeName);
             if (result != null)
             {
                 if (retType == "File System")
@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         internal override bool IsPathAccessible(string fullPath)
         {
             bool result = false;
-            DmsFolder item = null;
+            WCF.DMS.Domain.DmsFolder item = null;
             try
             {
                 item = GetDmsFolder(fullPath, string.Empty);
@@ -81,12 +81,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
 
-        internal override DmsFolder GetDmsFolder(DmsVolume dmsVolume, string fullPath)
+        internal override WCF.DMS.Domain.DmsFolder GetDmsFolder(WCF.DMS.Domain.DmsVolume dmsVolume, string fullPath)
         {
             return base.GetDmsFolder(dmsVolume, fullPath);
         }
 
-        internal override string GetParentInitialID(DmsFile dmsFile)
+        internal override string GetParentInitialID(WCF.DMS.Domain.DmsFile dmsFile)
         {
             DmsObject parentObj = null;
             string parentInitID = string.Empty;
@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// <summary>
         /// This store does not support queries.
         /// </summary>
-        internal override System.Data.DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString)
+        internal override System.Data.DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
         {
             throw new NotSupportedException();
         }

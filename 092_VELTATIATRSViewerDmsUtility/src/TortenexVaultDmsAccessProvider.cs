@@ -47,7 +47,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// Every volume is reported as DmsHitachi, which GetArchiveType maps back to the default
         /// volume name.
         /// </summary>
-        internal override DmsVolumeType GetVolumeType(DmsVolume dmsVolume)
+        internal override DmsVolumeType GetVolumeType(WCF.DMS.Domain.DmsVolume dmsVolume)
         {
             return DmsVolumeType.DmsHitachi;
         }
@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return childPath;
         }
 
-        internal override DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString)
+        internal override DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
         {
             DataTable result = new DataTable();
             string endPoint = GetClientEndPoint();
@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// When the path has no extension, one is derived from the file's content type and appended
         /// with a dot.
         /// </summary>
-        internal override string GetFullPathByDmsProvider(DmsFile dmsFile, string dmsDriver, DmsCredential dmsCredential)
+        internal override string GetFullPathByDmsProvider(WCF.DMS.Domain.DmsFile dmsFile, string dmsDriver, DmsCredential dmsCredential)
         {
             if (dmsFile == null)
                 return string.Empty;
@@ -117,7 +117,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return value?.Replace("\\", "\\\\").Replace("'", "\\'");
         }
 
-        private DmsFile GetFileByTortenexQuery(DmsVolume dmsVolume, DmsFolder parentFolder,string checksum)
+        private WCF.DMS.Domain.DmsFile GetFileByTortenexQuery(WCF.DMS.Domain.DmsVolume dmsVolume, WCF.DMS.Domain.DmsFolder parentFolder,string checksum)
         {
             try
             {
@@ -144,7 +144,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         string Major = dr["document__sysr.major_version_number__v"].ToString();
                         string Minor = dr["document__sysr.minor_version_number__v"].ToString();
                         string initialID = "DO" + Id + "@" + Major + "." + Minor + ";" + InitialID;
-                        DmsFile dmsFile = this.DmsMetaRepository.VolumeGetDmsObjectFromID(dmsVolume, initialID) as DmsFile;
+                        WCF.DMS.Domain.DmsFile dmsFile = this.DmsMetaRepository.VolumeGetDmsObjectFromID(dmsVolume, initialID) as WCF.DMS.Domain.DmsFile;
                         if (dmsFile != null)
                         {
                             // A row only counts as found when the repository returns an object
@@ -173,20 +173,20 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// depth reached, then any same-named siblings. level is shared with the caller through ref
         /// and grows with each step up.
         /// </summary>
-        private DmsFile GetFileByScanFolderRecursive(string checksum, string parentPath, int maximumParentLevel, string[] folderNames, ref int level)
+        private WCF.DMS.Domain.DmsFile GetFileByScanFolderRecursive(string checksum, string parentPath, int maximumParentLevel, string[] folderNames, ref int level)
         {
             try
             {
-                DmsFolder parentFolder = TryToGetParentFolder(parentPath, maximumParentLevel, folderNames, ref level);
+                WCF.DMS.Domain.DmsFolder parentFolder = TryToGetParentFolder(parentPath, maximumParentLevel, folderNames, ref level);
                 // Searches inside the found folder.
-                DmsFile dmsFile = GetDmsFileByLevelAndChecksum(parentFolder, level, checksum);//Tim trong thanh phan
+                WCF.DMS.Domain.DmsFile dmsFile = GetDmsFileByLevelAndChecksum(parentFolder, level, checksum);//Tim trong thanh phan
                 // Then searches the folders that share this folder's path.
                 if (dmsFile == null && parentFolder != null) // Tim trong trung Folder name
                 {
-                    IEnumerable<DmsFolder> folderD = GetFolderByPathInCaseDuplicateFolderName(parentFolder);
+                    IEnumerable<WCF.DMS.Domain.DmsFolder> folderD = GetFolderByPathInCaseDuplicateFolderName(parentFolder);
                     if (folderD != null)
                     {
-                        foreach (DmsFolder item in folderD)
+                        foreach (WCF.DMS.Domain.DmsFolder item in folderD)
                         {
                             if (item.ObjectID == parentFolder.ObjectID) continue;
                             else
@@ -215,11 +215,11 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// resulting folder and its same-named siblings, and then descending into siblings along
         /// the remaining names.
         /// </summary>
-        private DmsFile GetFileWithDuplicateFolders(DmsVolume dmsVolume, string checksum, string parentPath, List<string> rootFolderNames)
+        private WCF.DMS.Domain.DmsFile GetFileWithDuplicateFolders(WCF.DMS.Domain.DmsVolume dmsVolume, string checksum, string parentPath, List<string> rootFolderNames)
         {
             try
             {
-                DmsFile dmsFile = null;
+                WCF.DMS.Domain.DmsFile dmsFile = null;
 
                 //Copy List<string> rootFolderNames
                 List<string> list = rootFolderNames.Select(item => (string)item.Clone()).ToList();
@@ -230,14 +230,14 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     // TrimEnd removes any trailing characters found in the name, not the name as a
                     // suffix, so path segments sharing those letters are cut as well.
                     parentPath = parentPath.TrimEnd(folderName.ToCharArray()).TrimEnd('\\');
-                    DmsFolder parentFolder = GetDmsFolder(parentPath, ""); //Get Raw folder
+                    WCF.DMS.Domain.DmsFolder parentFolder = GetDmsFolder(parentPath, ""); //Get Raw folder
                     dmsFile = GetFileByTortenexQuery(dmsVolume, parentFolder, checksum); //Search file in raw folder (new version)
                     if (dmsFile == null && parentFolder != null)
                     {
-                        IEnumerable<DmsFolder> folderD = GetFolderByPathInCaseDuplicateFolderName(parentFolder); //Folder trung ten
+                        IEnumerable<WCF.DMS.Domain.DmsFolder> folderD = GetFolderByPathInCaseDuplicateFolderName(parentFolder); //Folder trung ten
                         if (folderD != null)
                         {
-                            foreach (DmsFolder item in folderD)
+                            foreach (WCF.DMS.Domain.DmsFolder item in folderD)
                             {
                                 if (item.ObjectID == parentFolder.ObjectID) continue; //Bo qua, da tim (new version)
                                 else
@@ -266,8 +266,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                                             // removed.
                                             list.RemoveRange(0, index + 1);
                                             var child = this.DmsMetaRepository.FolderGetChildren(item)
-                                     .Where(c => c is DmsFolder)
-                                     .Select(c => c as DmsFolder).ToList();
+                                     .Where(c => c is WCF.DMS.Domain.DmsFolder)
+                                     .Select(c => c as WCF.DMS.Domain.DmsFolder).ToList();
                                             dmsFile = GetFileWithDuplicateFoldersRecursive(dmsVolume, checksum, child, list);
                                             if (dmsFile != null)
                                             {
@@ -293,12 +293,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// Depth-first search that only enters folders whose name is in folderNames, querying each
         /// one before descending into its subfolders.
         /// </summary>
-        private DmsFile GetFileWithDuplicateFoldersRecursive(DmsVolume dmsVolume, string checksum, List<DmsFolder> folders, List<string> folderNames)
+        private WCF.DMS.Domain.DmsFile GetFileWithDuplicateFoldersRecursive(WCF.DMS.Domain.DmsVolume dmsVolume, string checksum, List<WCF.DMS.Domain.DmsFolder> folders, List<string> folderNames)
         {
             try
             {
-                DmsFile dmsFile = null; //ket qua tra ve = null neu k thay
-                foreach (DmsFolder item in folders)
+                WCF.DMS.Domain.DmsFile dmsFile = null; //ket qua tra ve = null neu k thay
+                foreach (WCF.DMS.Domain.DmsFolder item in folders)
                 {
                     string pathHandle = item.FullPath.TrimEnd('\\');
                     DirectoryInfo directoryInfo = new DirectoryInfo(pathHandle);
@@ -314,8 +314,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         {
                             //Get Children
                             var child = this.DmsMetaRepository.FolderGetChildren(item)
-                                .Where(c => c is DmsFolder)
-                                .Select(c => c as DmsFolder).ToList();
+                                .Where(c => c is WCF.DMS.Domain.DmsFolder)
+                                .Select(c => c as WCF.DMS.Domain.DmsFolder).ToList();
                             dmsFile = GetFileWithDuplicateFoldersRecursive(dmsVolume, checksum, child, folderNames); //Get child
                             if (dmsFile != null)
                             {
@@ -337,18 +337,18 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// Returns the children of the folder's parent that have the same full path as the folder,
         /// the folder itself included, or null when there are none or the parent cannot be loaded.
         /// </summary>
-        private IEnumerable<DmsFolder> GetFolderByPathInCaseDuplicateFolderName(DmsFolder folder)
+        private IEnumerable<WCF.DMS.Domain.DmsFolder> GetFolderByPathInCaseDuplicateFolderName(WCF.DMS.Domain.DmsFolder folder)
         {
             if (folder != null)
             {
-                DmsVolume dmsVolume = GetDmsVolume(folder.FullPath);
-                var result = this.DmsMetaRepository.VolumeGetDmsObjectFromID(dmsVolume, folder.ParentObjectId) as DmsFolder;
+                WCF.DMS.Domain.DmsVolume dmsVolume = GetDmsVolume(folder.FullPath);
+                var result = this.DmsMetaRepository.VolumeGetDmsObjectFromID(dmsVolume, folder.ParentObjectId) as WCF.DMS.Domain.DmsFolder;
                 if (result != null)
                 {
                     var myListOfDirectories = this.DmsMetaRepository.FolderGetChildren(result);
                     var duplicateNamedFolders = myListOfDirectories
-                                           .Where(c => c is DmsFolder && c.FullPath == folder.FullPath)
-                                           .Select(c => c as DmsFolder);
+                                           .Where(c => c is WCF.DMS.Domain.DmsFolder && c.FullPath == folder.FullPath)
+                                           .Select(c => c as WCF.DMS.Domain.DmsFolder);
                     return duplicateNamedFolders.Count() > 0 ? duplicateNamedFolders : null;
                 }
             }
@@ -360,7 +360,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// entered while level stays at zero or above, and once it drops below zero all children
         /// are treated as files, so subfolders are no longer entered.
         /// </summary>
-        private DmsFile GetDmsFileByLevelAndChecksum(DmsFolder parentFolder, int level, string checksum)
+        private WCF.DMS.Domain.DmsFile GetDmsFileByLevelAndChecksum(WCF.DMS.Domain.DmsFolder parentFolder, int level, string checksum)
         {
             if (!string.IsNullOrEmpty(checksum))
             {
@@ -372,15 +372,15 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     level--;
                     foreach (var chil in child)
                     {
-                        if (chil is DmsFile || level < 0)
+                        if (chil is WCF.DMS.Domain.DmsFile || level < 0)
                         {
-                            var c = chil as DmsFile;
+                            var c = chil as WCF.DMS.Domain.DmsFile;
                             if (c != null && this.DmsMetaRepository.FileGetChecksumNoContentype(c) == checksum)
                                 return c;
                         }
-                        else if (chil is DmsFolder)
+                        else if (chil is WCF.DMS.Domain.DmsFolder)
                         {
-                            var fol = chil as DmsFolder;
+                            var fol = chil as WCF.DMS.Domain.DmsFolder;
                             if (fol != null)
                             {
                                 var dmsFile = GetDmsFileByLevelAndChecksum(fol, level, checksum);
@@ -399,7 +399,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// name backwards: with folder names "a","b","c" and level 0, "\\root\\a\\b\\c" becomes
         /// "\\root\\a\\b".
         /// </summary>
-        private DmsFolder TryToGetParentFolder(string path, int maximumParentLevel, string[] folderNames, ref int level)
+        private WCF.DMS.Domain.DmsFolder TryToGetParentFolder(string path, int maximumParentLevel, string[] folderNames, ref int level)
         {
             //Tinh tu sau qua truoc
             int i = path.Length - folderNames[folderNames.Length - 1 - level].Length;
@@ -420,13 +420,13 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// relative path below rootPath. When the folder exists and nothing is found, each
         /// same-path folder is queried and then scanned in full.
         /// </summary>
-        internal override DmsFile GetDmsFileByCheckSum(string fileName, string checksum, string parentPath, string rootPath)
+        internal override WCF.DMS.Domain.DmsFile GetDmsFileByCheckSum(string fileName, string checksum, string parentPath, string rootPath)
         {
             try
             {
-                DmsVolume dmsVolume = GetDmsVolume(parentPath);
-                DmsFile dmsFile = null;
-                DmsFolder parentFolder = GetDmsFolder(parentPath, "");
+                WCF.DMS.Domain.DmsVolume dmsVolume = GetDmsVolume(parentPath);
+                WCF.DMS.Domain.DmsFile dmsFile = null;
+                WCF.DMS.Domain.DmsFolder parentFolder = GetDmsFolder(parentPath, "");
                 if (parentFolder == null)
                 {
                     string relativePath = GetRelativePath(parentPath, rootPath);
@@ -444,10 +444,10 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 }
                 if (dmsFile == null && parentFolder != null)
                 {
-                    IEnumerable<DmsFolder> folderD = GetFolderByPathInCaseDuplicateFolderName(parentFolder);
+                    IEnumerable<WCF.DMS.Domain.DmsFolder> folderD = GetFolderByPathInCaseDuplicateFolderName(parentFolder);
                     if (folderD != null)
                     {
-                        foreach (DmsFolder folder in folderD)
+                        foreach (WCF.DMS.Domain.DmsFolder folder in folderD)
                         {
                             dmsFile = GetFileByTortenexQuery(dmsVolume, folder, checksum);
                             if (dmsFile == null)
@@ -475,9 +475,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// ignoring case or contains it in parentheses, and matches by file name and checksum at
         /// the end.
         /// </summary>
-        private DmsFile GetDmsFileByScanningParentFolders(DmsFolder targetFolder, string fileName, string checksum, string relativePath)
+        private WCF.DMS.Domain.DmsFile GetDmsFileByScanningParentFolders(WCF.DMS.Domain.DmsFolder targetFolder, string fileName, string checksum, string relativePath)
         {
-            DmsFile dmsFile = null;
+            WCF.DMS.Domain.DmsFile dmsFile = null;
             if (string.IsNullOrEmpty(relativePath))
             {
                 dmsFile = GetDmsFileUnderParentByChecksum(targetFolder, fileName, checksum);
@@ -491,7 +491,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 if (children != null && children.Count > 0)
                 {
                     List<DmsObject> childFolders = children.ToList()
-                        .Where(child => (child is DmsFolder && (folderNames[0].Equals(child.Name, StringComparison.CurrentCultureIgnoreCase) || child.Name.Contains("(" + folderNames[0] + ")"))))
+                        .Where(child => (child is WCF.DMS.Domain.DmsFolder && (folderNames[0].Equals(child.Name, StringComparison.CurrentCultureIgnoreCase) || child.Name.Contains("(" + folderNames[0] + ")"))))
                         .ToList();
 
                     foreach (DmsObject childFolder in childFolders)
@@ -504,7 +504,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                             string.Empty,
                             RegexOptions.IgnoreCase)
                             .TrimStart(Path.DirectorySeparatorChar);
-                        dmsFile = GetDmsFileByScanningParentFolders(childFolder as DmsFolder, fileName, checksum, newRelativePath);
+                        dmsFile = GetDmsFileByScanningParentFolders(childFolder as WCF.DMS.Domain.DmsFolder, fileName, checksum, newRelativePath);
                         if (dmsFile != null)
                         {
                             return dmsFile;
@@ -515,20 +515,20 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return dmsFile;
         }
 
-        private DmsFile GetDmsFileUnderParentByChecksum(DmsFolder targetFolder, string fileName, string checksum)
+        private WCF.DMS.Domain.DmsFile GetDmsFileUnderParentByChecksum(WCF.DMS.Domain.DmsFolder targetFolder, string fileName, string checksum)
         {
             if (targetFolder == null) return null;
 
-            DmsFile result = null;
+            WCF.DMS.Domain.DmsFile result = null;
             List<DmsObject> children = this.DmsMetaRepository.FolderGetChildren(targetFolder)?.ToList();
             if (children == null || children.Count() == 0) return null;
 
             // Keeps scanning after a match, so the last matching child wins.
             foreach (object child in children)
             {
-                if (child is DmsFile)
+                if (child is WCF.DMS.Domain.DmsFile)
                 {
-                    var childFile = child as DmsFile;
+                    var childFile = child as WCF.DMS.Domain.DmsFile;
                     if (Path.GetFileName(childFile.FullPath).Equals(Path.GetFileName(fileName), StringComparison.CurrentCultureIgnoreCase)
                         && checksum == this.DmsMetaRepository.FileGetChecksumNoContentype(childFile))
                     {
@@ -543,27 +543,27 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// <summary>
         /// Depth-first scan of all subfolders; the first file whose checksum matches is returned.
         /// </summary>
-        private DmsFile GetDmsFileByScanningAllChildrenFolders(DmsFolder folder, string checksum)
+        private WCF.DMS.Domain.DmsFile GetDmsFileByScanningAllChildrenFolders(WCF.DMS.Domain.DmsFolder folder, string checksum)
         {
             if (folder == null || string.IsNullOrEmpty(checksum))
                 return null;
 
-            DmsFile dmsFile = null;
+            WCF.DMS.Domain.DmsFile dmsFile = null;
             IList<DmsObject> children = this.DmsMetaRepository.FolderGetChildren(folder);
 
             if (children != null && children.Count > 0)
             {
                 foreach (DmsObject child in children)
                 {
-                    if (child is DmsFile)
+                    if (child is WCF.DMS.Domain.DmsFile)
                     {
-                        var childFile = child as DmsFile;
+                        var childFile = child as WCF.DMS.Domain.DmsFile;
                         if (childFile != null && this.DmsMetaRepository.FileGetChecksumNoContentype(childFile) == checksum)
                             return childFile;
                     }
-                    else if (child is DmsFolder)
+                    else if (child is WCF.DMS.Domain.DmsFolder)
                     {
-                        dmsFile = GetDmsFileByScanningAllChildrenFolders(child as DmsFolder, checksum);
+                        dmsFile = GetDmsFileByScanningAllChildrenFolders(child as WCF.DMS.Domain.DmsFolder, checksum);
                     }
                     if (dmsFile != null)
                     {

@@ -28,10 +28,10 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
         protected abstract string GetRealFullPath(string fullPath);
-        internal abstract DmsVolumeType GetVolumeType(DmsVolume dmsVolume);
+        internal abstract DmsVolumeType GetVolumeType(WCF.DMS.Domain.DmsVolume dmsVolume);
         internal abstract string GetArchiveType(DmsVolumeType volumeType);
         internal abstract string GetClientEndPoint();
-        internal abstract DataTable ExecuteQuery(DmsVolume dmsVolume, string queryString); 
+        internal abstract DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString); 
 
         #region Properties
 
@@ -45,9 +45,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             }
         }
 
-        internal virtual DmsVolume GetDmsVolume(string fullPath)
+        internal virtual WCF.DMS.Domain.DmsVolume GetDmsVolume(string fullPath)
         {
-            DmsVolume volume = null;
+            WCF.DMS.Domain.DmsVolume volume = null;
             try
             {
                 fullPath = GetRealFullPath(fullPath);
@@ -136,10 +136,10 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         #endregion
 
       
-        protected virtual DmsVolume GetDmsVolumeByVolumeName(string volumeName)
+        protected virtual WCF.DMS.Domain.DmsVolume GetDmsVolumeByVolumeName(string volumeName)
         {
             string clientEndPoint = GetClientEndPoint();
-            DmsVolume volume = this.DmsMetaRepository.GetVolume(clientEndPoint, volumeName);
+            WCF.DMS.Domain.DmsVolume volume = this.DmsMetaRepository.GetVolume(clientEndPoint, volumeName);
             // The root folder is attached here, so every volume returned by this method carries
             // its RootFolder.
             volume.RootFolder = this.DmsMetaRepository.VolumeGetRootFolder(volume);
@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
 
-        internal bool LoginDmsVolumeWithoutSecurity(DmsVolume dmsVolume, string fullName, string password)
+        internal bool LoginDmsVolumeWithoutSecurity(WCF.DMS.Domain.DmsVolume dmsVolume, string fullName, string password)
         {
             bool result = false;
             try
@@ -164,7 +164,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return result;
         }
 
-        internal  bool LoginDmsVolumeWithSecurity(DmsVolume dmsVolume)
+        internal  bool LoginDmsVolumeWithSecurity(WCF.DMS.Domain.DmsVolume dmsVolume)
         {
             bool result = false;
             try
@@ -203,7 +203,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             
                 if (dmsVolumes != null && dmsVolumes.Count > 0)
                 {
-                    foreach (DmsVolume dmsVolume in dmsVolumes)
+                    foreach (WCF.DMS.Domain.DmsVolume dmsVolume in dmsVolumes)
                     {
                         dmsVolume.RootFolder = this.DmsMetaRepository.VolumeGetRootFolder(dmsVolume);
                         VELTATIA.TRS.Viewer.DmsUtility.DmsVolume vol = new VELTATIA.TRS.Viewer.DmsUtility.DmsVolume();
@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
         internal virtual bool IsPathAccessible(string fullPath)
         {
-            DmsFolder dmsFolder = null;
+            WCF.DMS.Domain.DmsFolder dmsFolder = null;
             try
             {
                 dmsFolder = GetDmsFolder(fullPath);
@@ -251,9 +251,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
         }     
 
-        internal virtual DmsFolder GetDmsFolder(DmsVolume dmsVolume, string relativeFolderPath)
+        internal virtual WCF.DMS.Domain.DmsFolder GetDmsFolder(WCF.DMS.Domain.DmsVolume dmsVolume, string relativeFolderPath)
         {
-            DmsFolder dmsFolder = null;
+            WCF.DMS.Domain.DmsFolder dmsFolder = null;
             try
             {           
                 dmsFolder =  this.DmsMetaRepository.VolumeGetDmsFolder(dmsVolume, relativeFolderPath);                
@@ -266,9 +266,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             }
         }            
 
-        internal virtual IList<DmsFolder> GetDmsFolders(DmsFolder dmsFolder)
+        internal virtual IList<WCF.DMS.Domain.DmsFolder> GetDmsFolders(WCF.DMS.Domain.DmsFolder dmsFolder)
         {
-            IList<DmsFolder> subFolders = new List<DmsFolder>();
+            IList<WCF.DMS.Domain.DmsFolder> subFolders = new List<WCF.DMS.Domain.DmsFolder>();
 
             try
             {
@@ -291,18 +291,18 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
         internal virtual string GetRootPath(string archivedLocation)
         {
-            DmsVolume dmsVolne = GetDmsVolume(archivedLocation);
+            WCF.DMS.Domain.DmsVolume dmsVolne = GetDmsVolume(archivedLocation);
             dmsVolne.RootFolder = this.DmsMetaRepository.VolumeGetRootFolder(dmsVolne);
             return dmsVolne.RootFolder.FullPath;
         }
 
 
-        internal virtual DmsFolder GetDmsFolder(string fullPath, string dmsObjId = "" )
+        internal virtual WCF.DMS.Domain.DmsFolder GetDmsFolder(string fullPath, string dmsObjId = "" )
         {
             try
             {
 
-                DmsVolume volume = GetDmsVolume(fullPath);
+                WCF.DMS.Domain.DmsVolume volume = GetDmsVolume(fullPath);
 
                 string relativePath = GetRelativePath(fullPath);
 
@@ -317,7 +317,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 // a folder, the "as" cast yields null instead of throwing.
                 if (!string.IsNullOrEmpty(dmsObjId))
                 {                    
-                    return this.DmsMetaRepository.VolumeGetDmsObjectFromID(volume, dmsObjId) as DmsFolder;
+                    return this.DmsMetaRepository.VolumeGetDmsObjectFromID(volume, dmsObjId) as WCF.DMS.Domain.DmsFolder;
                 }
 
                 return GetDmsFolder(volume, relativePath);
@@ -328,7 +328,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             }
         }
 
-        internal virtual string GetNativeUrlRepository(DmsFile dmsFile)
+        internal virtual string GetNativeUrlRepository(WCF.DMS.Domain.DmsFile dmsFile)
         {
             string url = "";
             try
@@ -343,7 +343,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
         }
 
-        internal virtual string GetParentInitialID(DmsFile dmsFile)
+        internal virtual string GetParentInitialID(WCF.DMS.Domain.DmsFile dmsFile)
         {
             DmsObject dmsObjParent = null;
             string parentInitialID = string.Empty;
@@ -361,7 +361,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return parentInitialID;
         }        
 
-        protected IList<DmsFolder> SortListDmsFolder(IList<DmsFolder> subFolders)
+        protected IList<WCF.DMS.Domain.DmsFolder> SortListDmsFolder(IList<WCF.DMS.Domain.DmsFolder> subFolders)
         {       
             OrdinalStringComparer sort = new OrdinalStringComparer();
             
@@ -372,7 +372,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return subFolders.OrderBy(f => f.Name, sort).ToList();
         }
 
-        internal virtual DmsFile GetDmsFile(string fullPath, string contenType = "")
+        internal virtual WCF.DMS.Domain.DmsFile GetDmsFile(string fullPath, string contenType = "")
         {
             try
             {
@@ -385,7 +385,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     contenType = System.IO.Path.GetExtension(fullPath).Replace(".", "");
                 }
 
-                DmsVolume volume = GetDmsVolume(fullPath);
+                WCF.DMS.Domain.DmsVolume volume = GetDmsVolume(fullPath);
 
                 string relativePath = GetRelativePath(fullPath);
 
@@ -409,9 +409,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             }
         }
 
-        internal virtual DmsFile GetDmsFile(DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
+        internal virtual WCF.DMS.Domain.DmsFile GetDmsFile(WCF.DMS.Domain.DmsVolume dmsVolume, string relativePath, string contenType = "", bool multiContentType = false)
         {
-            DmsFile dmsFile = null;
+            WCF.DMS.Domain.DmsFile dmsFile = null;
             try
             {   
 
@@ -451,7 +451,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return dmsFile;
         }
 
-        internal virtual DmsObject GetDmsObject(DmsVolume dmsVolume, string objectId)
+        internal virtual DmsObject GetDmsObject(WCF.DMS.Domain.DmsVolume dmsVolume, string objectId)
         {
             DmsObject dmsObject = null;
 
@@ -474,22 +474,22 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
 
-        internal virtual DmsFile GetDmsFileWithObjectId(string fullPath, string objectId)
+        internal virtual WCF.DMS.Domain.DmsFile GetDmsFileWithObjectId(string fullPath, string objectId)
         {
             try
             {
-                DmsVolume volume = GetDmsVolume(fullPath);
+                WCF.DMS.Domain.DmsVolume volume = GetDmsVolume(fullPath);
 
-                DmsFile dmsFile = null;
+                WCF.DMS.Domain.DmsFile dmsFile = null;
                                 
                 if (!string.IsNullOrEmpty(objectId))
                 {
                     DmsObject dmsObj = this.GetDmsObject(volume, objectId);
                     // The object ID is the only lookup key. The full path serves only to pick the
                     // volume, and a non-file object yields null.
-                    if (dmsObj is DmsFile)
+                    if (dmsObj is WCF.DMS.Domain.DmsFile)
                     {
-                        dmsFile = dmsObj as DmsFile;
+                        dmsFile = dmsObj as WCF.DMS.Domain.DmsFile;
                     }
                 }
 
@@ -512,19 +512,19 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             }
         }
 
-        internal virtual DmsFile GetDmsFile(string fullPath, string versionLabel, string objectId)
+        internal virtual WCF.DMS.Domain.DmsFile GetDmsFile(string fullPath, string versionLabel, string objectId)
         {
-            DmsFile dmsFile = null;
+            WCF.DMS.Domain.DmsFile dmsFile = null;
             try
             {
-                DmsVolume volume = GetDmsVolume(fullPath);
+                WCF.DMS.Domain.DmsVolume volume = GetDmsVolume(fullPath);
 
                 DmsObject dmsObj = this.GetDmsObject(volume, objectId);
                 // If the ID resolves to something other than a file, the method returns null
                 // without throwing.
-                if (dmsObj is DmsFile)
+                if (dmsObj is WCF.DMS.Domain.DmsFile)
                 {
-                    dmsFile = dmsObj as DmsFile;
+                    dmsFile = dmsObj as WCF.DMS.Domain.DmsFile;
 
                     // Another version is fetched only when the object's own label differs from the
                     // one requested. Otherwise the object found by ID is returned as it is.
@@ -542,12 +542,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return dmsFile;
         }
 
-        internal virtual DmsFile GetDmsFileByCheckSum(string fileName, string checksum, string parentPath, string rootPath)
+        internal virtual WCF.DMS.Domain.DmsFile GetDmsFileByCheckSum(string fileName, string checksum, string parentPath, string rootPath)
         {
-            DmsFile dmsfile = null;
+            WCF.DMS.Domain.DmsFile dmsfile = null;
             try
             {
-                DmsFolder parentFolder = this.GetDmsFolder(parentPath, "");
+                WCF.DMS.Domain.DmsFolder parentFolder = this.GetDmsFolder(parentPath, "");
                 // A missing parent folder gives null rather than an exception.
                 if (parentFolder == null)
                 {
@@ -556,9 +556,9 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 var children = this.GetFolderChildren(parentFolder) as List<DmsObject>;
                 foreach (var dmsObj in children)
                 {
-                    if (dmsObj is DmsFile)
+                    if (dmsObj is WCF.DMS.Domain.DmsFile)
                     {
-                        DmsFile file = dmsObj as DmsFile;
+                        WCF.DMS.Domain.DmsFile file = dmsObj as WCF.DMS.Domain.DmsFile;
 
                         string extension = System.IO.Path.GetExtension(fileName);
 
@@ -583,24 +583,24 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return dmsfile;
         }
 
-        internal virtual DmsFile GetDmsFileWithVersionLabel(string fullPath, string versionLabel)
+        internal virtual WCF.DMS.Domain.DmsFile GetDmsFileWithVersionLabel(string fullPath, string versionLabel)
         {
             // This goes through the path-based GetDmsFile, so a missing file surfaces as a
             // "FileNotFound|" exception before any version lookup.
-            DmsFile dmsFile  = GetDmsFile(fullPath, "");
-            DmsFile dmsFileV = this.DmsMetaRepository.FileGetFileVersionLabel(dmsFile, versionLabel);
+            WCF.DMS.Domain.DmsFile dmsFile  = GetDmsFile(fullPath, "");
+            WCF.DMS.Domain.DmsFile dmsFileV = this.DmsMetaRepository.FileGetFileVersionLabel(dmsFile, versionLabel);
             return dmsFileV;
         }
 
-        internal virtual DmsFile VolumeGetDmsFile(string filePath, string initailId, string versionLabel)
+        internal virtual WCF.DMS.Domain.DmsFile VolumeGetDmsFile(string filePath, string initailId, string versionLabel)
         {
-            DmsFile dmsFile = null;
+            WCF.DMS.Domain.DmsFile dmsFile = null;
             try
             {
-                DmsVolume volume = GetDmsVolume(filePath);
+                WCF.DMS.Domain.DmsVolume volume = GetDmsVolume(filePath);
                 // If the object matching the initial ID and label is not a file, the result is
                 // null.
-                dmsFile = this.DmsMetaRepository.VolumeGetDmsObjectFromLabel(volume, initailId, versionLabel) as DmsFile;
+                dmsFile = this.DmsMetaRepository.VolumeGetDmsObjectFromLabel(volume, initailId, versionLabel) as WCF.DMS.Domain.DmsFile;
             }
             catch (Exception ex)
             {
@@ -628,7 +628,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
 
-        internal virtual IList<DmsObject> GetFolderChildren(DmsFolder dmsFolder)
+        internal virtual IList<DmsObject> GetFolderChildren(WCF.DMS.Domain.DmsFolder dmsFolder)
         {
             IList<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> folderChildren = new List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject>();
 
@@ -656,7 +656,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         { 
             // Only folders whose name is exactly two characters and ends in '$' (for example "C$")
             // are dropped. Files, and longer names such as "AB$", are kept.
-            return children.Where(child => !((child is DmsFolder) && (child.Name.EndsWith("$")) && (child.Name.Length == 2))).ToList();
+            return children.Where(child => !((child is WCF.DMS.Domain.DmsFolder) && (child.Name.EndsWith("$")) && (child.Name.Length == 2))).ToList();
 
         }
 
@@ -669,16 +669,16 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             // OrderBy is stable, so this first pass sets a case-insensitive order that the
             // OrdinalStringComparer pass below keeps for names it treats as equal. Ordering by "is
             // DmsFolder" puts false before true, so files come ahead of folders.
-            sortDmsObjects = sortDmsObjects.OrderBy(f => f is DmsFolder)
+            sortDmsObjects = sortDmsObjects.OrderBy(f => f is WCF.DMS.Domain.DmsFolder)
                                .ThenBy(f => f.Name, StringComparer.OrdinalIgnoreCase)
-                               .ThenBy(f => f is DmsFile)
+                               .ThenBy(f => f is WCF.DMS.Domain.DmsFile)
                                .ThenBy(f => f.Name, StringComparer.OrdinalIgnoreCase).ToList();
 
             // This second pass decides the final order. Its type keys match the first pass, so
             // only the name tie-breaking changes.
-            return sortDmsObjects.OrderBy(f => f is DmsFolder)
+            return sortDmsObjects.OrderBy(f => f is WCF.DMS.Domain.DmsFolder)
                                .ThenBy(f => f.Name, sort)
-                               .ThenBy(f => f is DmsFile)
+                               .ThenBy(f => f is WCF.DMS.Domain.DmsFile)
                                .ThenBy(f => f.Name, sort).ToList();
         }
 
@@ -732,7 +732,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return path;
         }
 
-        internal virtual string GetFullPathByDmsProvider(DmsFile dmsFile, string dmsDriver, DmsCredential dmsCredential = null)
+        internal virtual string GetFullPathByDmsProvider(WCF.DMS.Domain.DmsFile dmsFile, string dmsDriver, DmsCredential dmsCredential = null)
         {
             // A null file maps to an empty path instead of throwing.
             return (dmsFile != null) ? dmsFile.FullPath : string.Empty;
@@ -744,7 +744,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             return this.DmsMetaRepository.IsCaseSensitive(this.GetClientEndPoint());
         }
 
-        public string VolumeContentType2DosExt(DmsVolume volume, string contentType)
+        public string VolumeContentType2DosExt(WCF.DMS.Domain.DmsVolume volume, string contentType)
         {
             return DmsMetaRepository.VolumeContentType2DosExt(volume, contentType);
         }
