@@ -286,7 +286,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
 
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder)?.ToList();
                     foreach (var subFolderChild in subFolderOfTarget)
                     {
                         if (!((subFolderChild.Name.EndsWith("$")) && (subFolderChild.Name.Length == 2)) && !subFolderChild.Name.EndsWith("$"))
@@ -333,7 +333,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug($"Obtained target folder:{targetFolder.FullPath}");
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder)?.ToList();
                     foreach (var subFolderChild in subFolderOfTarget)
                     {
                         if (!((subFolderChild.Name.EndsWith("$")) && (subFolderChild.Name.Length == 2)) && !subFolderChild.Name.EndsWith("$"))
@@ -673,7 +673,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder)?.ToList();
                     foreach (var childItem in childItems)
                     {
                         if (childItem is VELTATIA.TRS.WCF.DMS.Domain.DmsFolder)
@@ -717,7 +717,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder)?.ToList();
                     foreach (var childItem in childItems)
                     {
                         if (childItem is VELTATIA.TRS.WCF.DMS.Domain.DmsFolder)
@@ -764,7 +764,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> childItems = dmsAccessProvider.GetDmsFolders(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> childItems = dmsAccessProvider.GetDmsFolders(targetFolder)?.ToList();
                     foreach (var childItem in childItems)
                     {
                         if (childItem is VELTATIA.TRS.WCF.DMS.Domain.DmsFolder)

@@ -22,6 +22,9 @@ namespace VELTATIA.TRS.Viewer.Entity
         LocalWindows = 13,
         NA = 14,
         NONE = 15,
-        SharePoint = 16
+        SharePoint = 16,
+        Electronic = 17,
+        ArchiveVolume = 18,
+        Unsupported = 19
     };
 }

@@ -35,6 +35,9 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Entity
 
         public List<string> Passwords { get; set; }
 
+        /// <summary>The user's own DMS accounts; without them the DMS credential comes from the user's mappings.</summary>
+        public List<VELTATIA.TRS.WCF.DMS.Domain.DmsMapping> DmsMappings { get; set; }
+
         /// <summary>"First M. Last" from the parts that are set; the login name when none is.</summary>
         public string FullName
         {

@@ -10,6 +10,7 @@ using System.Data;
 using VELTATIA.TRS.Common.Win.IO;
 using System.Configuration;
 using DmsVolume = VELTATIA.TRS.WCF.DMS.Domain.DmsVolume;
+using Directory = System.IO.Directory;
 
 namespace VELTATIA.TRS.Viewer.DmsUtility
 {
