@@ -235,6 +235,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
             // A part that is not a "${name}" field stays as it is.
             if (s == null || s.IndexOf("${", StringComparison.Ordinal) < 0)
                 return s;
+            return RemoveUnresolvedFields(ReplaceFields(s, escape, trim));
+        }
+
+        /// <summary>Puts the values of the group's metadata (and its parents') in for their "${name}" fields.</summary>
+        private string ReplaceFields(string s, bool escape, bool trim)
+        {
+            if (s == null || s.IndexOf("${", StringComparison.Ordinal) < 0)
+                return s;
             string replaced = s;
             foreach (IMetaData metaData in RecursiveProperties)
             {
@@ -247,16 +255,21 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     value = System.Security.SecurityElement.Escape(value);
                 replaced = replaced.Replace("${" + metaData.Name + "}", value);
             }
-            // Attributes whose field has no value are dropped; other fields without a value show as [NULL].
-            replaced = Regex.Replace(replaced, @"\s[\w-:]+\s*=\s*\""\$\{[^\""]+\}\""", "");
-            return Regex.Replace(replaced, @"\$\{[^\""]+\}", "[NULL]");
+            return replaced;
+        }
+
+        /// <summary>Attributes whose field has no value are dropped; other fields without a value show as [NULL].</summary>
+        private static string RemoveUnresolvedFields(string s)
+        {
+            string replaced = Regex.Replace(s, @"\s[\w-:]+\s*=\s*\""\$\{[^\""]+\}\""", "");
+            return Regex.Replace(replaced, @"\$\{[^\""]+?\}", "[NULL]");
         }
         public virtual string ReplaceMetadata(string s, bool escape, bool trim)
         {
             System.Text.StringBuilder result = new System.Text.StringBuilder();
             foreach (string part in SplitTitle(s))
-                result.Append(ReplaceMetadataDetail(part, escape, trim));
-            return result.ToString();
+                result.Append(ReplaceFields(part, escape, trim));
+            return RemoveUnresolvedFields(result.ToString());
         }
         public virtual ArrayList SplitTitle(string text)
         {
