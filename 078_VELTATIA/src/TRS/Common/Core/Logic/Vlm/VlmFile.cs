@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Linq;
 using log4net;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -40,6 +42,24 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 
         [Dependency]
         public Func<IDBDmsRenditionRepository> GetDBDmsRenditionRepository { get; set; }
+
+        [Dependency]
+        public Func<IDBSubmissionRepository> GetDBSubmissionRepository { get; set; }
+
+        [Dependency]
+        public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
+
+        /// <summary>
+        /// The identity of the file CreateDmsDocument stores, set one by one instead of through
+        /// SetData.
+        /// </summary>
+        public string Dms { get { return _dms; } set { _dms = value; } }
+        public string Volume { get { return _volume; } set { _volume = value; } }
+        public string InitialID { get { return _initialId; } set { _initialId = value; } }
+        public string ContentType { get { return _contentType; } set { _contentType = value; } }
+        public string CurrentVersionLabel { get { return _version; } set { _version = value; } }
+        public string ReferencePath { get { return _referencePath; } set { _referencePath = value; } }
+        public string FileName { get { return _fileName; } set { _fileName = value; } }
 
         /// <summary>
         /// Sets what identifies the file: the DMS document (dms, volume, initial ID), its version
@@ -156,6 +176,97 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
                 Log.Error("Could not store the DMS document of " + _referencePath, ex);
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// The document of a document key, with the DMS id, label and date of its version and the
+        /// content type, page count and primary flag of its rendition. Throws when the key is not
+        /// stored.
+        /// </summary>
+        public VelvovoDmsdocument GetDmsDocumentInfo(long documentKey, out string objectID, out string versionLabel, out string contentType,
+            out DateTime? modifiedDate, out int pageCount, out int isPrimaryRendition)
+        {
+            VelvovoDmsrendition rendition = GetDBDmsRenditionRepository().Find(documentKey);
+            if (rendition == null)
+                throw new ArgumentException("Document key " + documentKey + " is not stored.", nameof(documentKey));
+            VelvovoDmsversion dmsVersion = GetDBDmsVersionRepository().Find(rendition.DmsVersionKey);
+            VelvovoDmsdocument document = GetDBDmsDocumentRepository().Find(dmsVersion.DmsDocumentKey.GetValueOrDefault());
+
+            objectID = dmsVersion.VersionId;
+            versionLabel = dmsVersion.VersionLabel;
+            contentType = rendition.ContentType;
+            modifiedDate = dmsVersion.UpdatedDate;
+            pageCount = (int)rendition.PageCount.GetValueOrDefault();
+            isPrimaryRendition = rendition.IsPrimaryRendition;
+            return document;
+        }
+
+        /// <summary>
+        /// { found, dms, volume, DMS id, initial id, version label, content type } of a destination
+        /// document key; found is false and the strings empty when it is not stored.
+        /// </summary>
+        public object[] GetDestDocDmsInfoFromDB(long destDocKey)
+        {
+            try
+            {
+                VelvovoDmsdocument document = GetDmsDocumentInfo(destDocKey, out string objectID, out string versionLabel,
+                    out string contentType, out _, out _, out _);
+                return new object[] { true, document.Dms, document.Volume, objectID, document.InitialId, versionLabel, contentType };
+            }
+            catch (Exception ex)
+            {
+                Log.Debug("Destination document " + destDocKey + " not found.", ex);
+                return new object[] { false, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty };
+            }
+        }
+
+        /// <summary>
+        /// The DMS id of a version of a document; empty when either is not stored.
+        /// </summary>
+        public string GetObjectID(string dms, string volume, string initialID, string version)
+        {
+            VelvovoDmsdocument document = GetDBDmsDocumentRepository().FindDmsDocumenByContent(dms, volume, initialID);
+            if (document == null)
+                return string.Empty;
+            return GetDBDmsVersionRepository().GetDmsVersionByDocumentWithLabel(document.DmsDocumentKey, version)?.VersionId ?? string.Empty;
+        }
+
+        /// <summary>
+        /// The stored version rows of a document; null when it is not stored.
+        /// </summary>
+        public DataRowCollection GetVersionLabels(string dms, string volume, string initialID)
+        {
+            VelvovoDmsdocument document = GetDBDmsDocumentRepository().FindDmsDocumenByContent(dms, volume, initialID);
+            if (document == null)
+                return null;
+            DataSet ds = GetDBDmsVersionRepository().GetAllDmsVersionByDocumentKey(document.DmsDocumentKey);
+            return (ds?.Tables.Count ?? 0) == 0 ? null : ds.Tables[0].Rows;
+        }
+
+        /// <summary>
+        /// The latest submission of the application, up to the given sequence, that holds the
+        /// rendition; otherwise the submission where the leaf's lifecycle began.
+        /// </summary>
+        public long GetSubmissionKeyContainsGivenRendition(long applicationKey, int sequenceNumber, long renditionKey, long leafNodeKey)
+        {
+            IDBSubmissionRepository submissions = GetDBSubmissionRepository();
+            var candidates = submissions.GetSubmissionsbyApplicationkeyToList(applicationKey)
+                .Where(s => s.IsDeleted.GetValueOrDefault() == 0 && s.SequenceNumber.GetValueOrDefault(long.MaxValue) <= sequenceNumber)
+                .OrderByDescending(s => s.SequenceNumber);
+            foreach (EctdSubmission submission in candidates)
+            {
+                if (submissions.SelectSingleLeaf(submission.SubmissionKey, renditionKey).HasValue)
+                    return submission.SubmissionKey;
+            }
+            return GetDBLeafNodeRepository().GetLifeCycleOriginSubmissionKey(applicationKey, renditionKey, leafNodeKey);
+        }
+
+        /// <summary>
+        /// The leaf of the submission that shows the rendition; null when there is none.
+        /// </summary>
+        public long? GetLeafNodeKeyFromRenditionKey(long submissionKey, long renditionKey)
+        {
+            return GetDBSubmissionRepository().SelectSingleLeaf(submissionKey, renditionKey);
         }
     }
 }
