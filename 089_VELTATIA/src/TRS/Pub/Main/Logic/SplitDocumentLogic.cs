@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 							tempFileName = Path.Combine(temporaryFolder, Guid.NewGuid().ToString());
 							repository.FileGetFileWithContentType(file, pdfCType, tempFileName);
 							pdfDoc = CreatePdfDocument();
-							pdfDoc.Open(tempFileName, ref dummy);
+							pdfDoc.Open(tempFileName, out dummy);
 						}
 						else
 						{
@@ -230,7 +230,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 							tempFileName = Path.Combine(temporaryFolder, Guid.NewGuid().ToString());
 							repository.FileGetFileWithContentType(file, pdfCType, tempFileName);
 							pdfDoc = CreatePdfDocument();
-							pdfDoc.Open(tempFileName, ref dummy);
+							pdfDoc.Open(tempFileName, out dummy);
 
 							var pubBookmarkCol = docNode.GetBookmarksFromPubClient(true, pdfDoc) as PubBookmarkCollection;
 
@@ -632,7 +632,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 							tempFileName = Path.Combine(temporaryFolder, Guid.NewGuid().ToString());
 							repository.FileGetFileWithContentType(file, pdfCType, tempFileName);
 							pdfDoc = CreatePdfDocument();
-							pdfDoc.Open(tempFileName, ref dummy);
+							pdfDoc.Open(tempFileName, out dummy);
 						}
 					}
 				}

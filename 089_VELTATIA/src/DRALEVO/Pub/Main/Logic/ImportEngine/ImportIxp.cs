@@ -702,7 +702,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
                             string networkPath = new FileSystemUtil().ConvertToNetworkPath(volume + docId);
                             // SplitFullName overwrites dms, volume and docId with parts of the
                             // network path.
-                            dmsMetaRepository.SplitFullName(networkPath, ref dms, ref volume, ref docId);
+                            dmsMetaRepository.SplitFullName(networkPath, out dms, out volume, out docId);
                             //using NetworkPath instead of display text for linking
                             displayText = networkPath;
                         }
