@@ -1611,6 +1611,71 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         }
 
         /// <summary>
+        /// The document-content entry of one of the given studies that refers to the leaf, or
+        /// null; the flag tells whether one was found. With delete the entry is taken out of its
+        /// study.
+        /// </summary>
+        public virtual ILeafObject DocContentInElneren(ILeafObject leaf, bool delete, List<IElneren> listOfElneren, out bool elnerenFlag)
+        {
+            return DocContentInElneren(leaf, delete, listOfElneren, out elnerenFlag, out IElneren _);
+        }
+
+        /// <summary>
+        /// As the overload above; also gives the study that holds the entry.
+        /// </summary>
+        public virtual ILeafObject DocContentInElneren(ILeafObject leaf, bool delete, List<IElneren> listOfElneren, out bool elnerenFlag, out IElneren elnerenLeafContainsDocContent)
+        {
+            elnerenFlag = false;
+            elnerenLeafContainsDocContent = null;
+            if (leaf == null || listOfElneren == null)
+                return null;
+
+            foreach (IElneren elneren in listOfElneren)
+            {
+                ILeafObject docContent = DocContents(elneren?.NodeGroup).FirstOrDefault(d => d.ReferenceLeafNodeKey == leaf.ID);
+                if (docContent == null)
+                    continue;
+
+                elnerenFlag = true;
+                elnerenLeafContainsDocContent = elneren;
+                if (delete)
+                    elneren.RemoveDocContent(docContent);
+                return docContent;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The document-content entries of the study whose study leaf this is: the study is the
+        /// node group under the leaf's folder that the leaf names as its own.
+        /// </summary>
+        public virtual System.Collections.IList GetElnerenDocContents(ILeafObject studyLeaf)
+        {
+            INodeGroup study = null;
+            var studies = studyLeaf?.ParentFolder?.NodeGroup?.NodeGroups;
+            if (studies != null)
+            {
+                foreach (INodeGroup nodeGroup in studies)
+                {
+                    if (nodeGroup.ID == studyLeaf.NodeGroupKey)
+                    {
+                        study = nodeGroup;
+                        break;
+                    }
+                }
+            }
+            return new System.Collections.ArrayList(DocContents(study).ToList());
+        }
+
+        private static IEnumerable<ILeafObject> DocContents(INodeGroup study)
+        {
+            var leaves = study?.RootFolder?.GetLeafNodes();
+            return leaves == null
+                ? Enumerable.Empty<ILeafObject>()
+                : leaves.Cast<ILeafObject>().Where(l => l.LeafType == LeafType.DocContent);
+        }
+
+        /// <summary>
         /// Check the lifecycle fro single leaf multiple links is allowed or not.
         /// </summary>
         /// <returns>false</returns>
