@@ -455,7 +455,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             // Placeholder and deleted leaves are not disposed here.
                             if (leaf != null &&
                                 !leaf.Handle.IsPlaceholder &&
-                                !((leaf.Handle.LeafType & LeafExtensionTypes.Deleted) == LeafExtensionTypes.Deleted))
+                                leaf.Handle.LeafType != VELTATIA.TRS.Common.Data.Interface.Enums.LeafType.Deleted)
                             {
                                 leaf.File?.DmsFile?.Dispose();
                             }
