@@ -285,7 +285,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                     }
                 }
 
-                foreach (var _leaf in excipNodeGroup.RootFolder.Leaves)
+                foreach (ILeafObject _leaf in excipNodeGroup.RootFolder.Leaves)
                 {
                     if (_leaf.LeafNodeStatus != NodeStatus.Unchanged) return false;
                 }
