@@ -1,4 +1,3 @@
-using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
