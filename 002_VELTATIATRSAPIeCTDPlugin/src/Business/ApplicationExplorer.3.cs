@@ -28,6 +28,7 @@ using System.Reflection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using FolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
     public partial class ApplicationExplorer : IDisposable
     {
         public virtual List<ModelBase> GetChildren(EctdTreeNode root, ref int leafCount, CancellationToken token, long parentId = 0,

@@ -28,6 +28,7 @@ using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     public partial class ApplicationExplorer : IDisposable
     {
         /// <summary>
