@@ -90,5 +90,30 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("{}", await response.Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public async Task ACustomPageSizeInCentimetresConvertsToInches()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/publicationpopupcommon/ConverDataCustomSize/2.54/29.7/true");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.Contains("\"width\":1", body, StringComparison.OrdinalIgnoreCase);
+            Assert.Contains("\"height\":11.69", body, StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
+        public async Task VlmMessageDisplayChoicesStartFromTheDefaults()
+        {
+            var response = await Send(HttpMethod.Get, "/api/vlm/messagedisplaycontrol");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("vlm_prompt_load_virtual_bookmark", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AVlmMessageWithoutChoiceOrDefaultIsNotFound()
+        {
+            var response = await Send(HttpMethod.Get, "/api/vlm/messagedisplaycontrol/no_such_message");
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+        }
     }
 }
