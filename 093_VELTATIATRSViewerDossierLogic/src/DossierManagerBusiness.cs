@@ -39,6 +39,8 @@ using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Utilities;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using DirectoryInfo = VELTATIA.TRS.Common.Win.IO.DirectoryInfo;
 
 namespace VELTATIA.TRS.Viewer.Dossier.Logic
 {
