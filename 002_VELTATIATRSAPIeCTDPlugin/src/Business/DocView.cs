@@ -35,6 +35,7 @@ using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using DmsRendition = VELTATIA.TRS.Common.Core.Logic.DmsRendition;
     public class DocView: IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
