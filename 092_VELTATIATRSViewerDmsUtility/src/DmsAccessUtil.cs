@@ -817,7 +817,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         private static void CopyDmsFileToLocal(string dmsFilefullPath, string localFilePath, DmsCredential dmsCredential, string objectId = null)
         {
             _log.InfoFormat("START - Getting file from its local cache path '{0}'.", localFilePath);
-            var localFolderPath = localFilePath.GetDirectoryName();
+            var localFolderPath = GetDirectoryName(localFilePath);
             var dmsDriver = GetDmsDriver(dmsFilefullPath, dmsCredential);
 
             if (!Directory.Exists(localFolderPath))
@@ -1082,8 +1082,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         {
             localFilePath = localFilePath.Replace("/", @"\");
             VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile;
-            var localFolderPath = localFilePath.GetDirectoryName();
-            var extension = localFilePath.GetExtension().TrimStart('.');
+            var localFolderPath = GetDirectoryName(localFilePath);
+            var extension = GetExtension(localFilePath).TrimStart('.');
             var dmsDriver = GetDmsDriver(fullPath, dmsCredential);
             if (!Directory.Exists(localFolderPath))
             {

@@ -94,6 +94,12 @@ namespace VELTATIA.TRS.Viewer.Utilities
             return text.Equals("Y", StringComparison.OrdinalIgnoreCase) || text.Equals("YES", StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>A UTC time in the server's local time; Local and Unspecified times unchanged.</summary>
+        public static DateTime GetLocalDateTime(this DateTime dateTime)
+        {
+            return dateTime.Kind == DateTimeKind.Utc ? dateTime.ToLocalTime() : dateTime;
+        }
+
         public static DateTime Db2Date(object value)
         {
             return DbDateToNullableDate(value) ?? DateTime.MinValue;
