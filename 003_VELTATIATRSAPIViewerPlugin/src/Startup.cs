@@ -29,6 +29,7 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Utility;
+using VELTATIA.TRS.Unity.Container;
 using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.WCF.DMS.Repository.Package;
 using VELTATIA.TRS.Unity.Container;
@@ -84,6 +85,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             Container.RegisterType<ILicenseService, LicenseService>(new ContainerControlledLifetimeManager());
             // The DMS drivers exported in this program ("File System"), behind the DMS meta repository.
             Container.RegisterDmsRepositories(new ComposeDriverCollection().Compose(new[] { AppContext.BaseDirectory }, typeof(Startup).Assembly.GetName().Name + ".dll"));
+            // The registrations of the application configuration's "unity" section (App.config).
+            UnityContainerConfig.GetUnityContainerViaConfig(Container);
 
             var apiLocator = new APILocator();
             var assemblies = new[] { typeof(Startup).Assembly };

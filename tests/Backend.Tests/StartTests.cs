@@ -31,6 +31,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TheProgramsContainerServesTheClassesOfItsUnityConfiguration()
+        {
+            var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
+            Assert.IsType<VELTATIA.TRS.Common.Core.Logic.TableArchiveService>(container.Resolve<VELTATIA.TRS.Common.Core.Interface.ITableArchiveService>());
+        }
+
+        [Fact]
         public async Task UnknownRouteAnswersNotFound()
         {
             var response = await _factory.CreateClient().GetAsync("/no/such/route");
