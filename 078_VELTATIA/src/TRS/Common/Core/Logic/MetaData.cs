@@ -42,6 +42,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<IMetaData> CreateMetaDataService { get; set; }
 
+        [Dependency]
+        public Func<IDBMetaDataMasterRepository> GetDBMetaDataMasterRepository { get; set; }
+
         protected IMetaData CreateMetaData()
         {
             return CreateMetaDataService();
@@ -87,7 +90,22 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual CollectionBase GetMetadataCollection(string metaDataName)
         {
-            throw new NotImplementedException();
+            // The values kept for the metadata name in the metadata master table.
+            MetaDataCollection values = new MetaDataCollection();
+            DataSet ds = GetDBMetaDataMasterRepository().RetrieveMetadatabyName(metaDataName);
+            if (ds == null || ds.Tables.Count == 0)
+                return values;
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                MetadataMaster master = ObjectExtension.ConvertToModel<MetadataMaster>(row);
+                IMetaData value = CreateMetaData();
+                value.ID = master.MetaDataKey;
+                value.Name = master.MetaDataName;
+                value.Value = master.MetaDataValue;
+                value.IsHidden = (master.IsHidden ?? 0) != 0;
+                values.Add(value);
+            }
+            return values;
         }
         public virtual CollectionBase GetMetadataCollection(string metaDataName, string fileName)
         {
@@ -165,7 +183,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual StringCollection GetMetaDataList(string metadataName)
         {
-            throw new NotImplementedException();
+            StringCollection values = new StringCollection();
+            foreach (string value in GetDBEctdMetaDataRepository().GetMetaDataList(metadataName) ?? new List<string>())
+                values.Add(value);
+            return values;
         }
         public virtual string GetMetaDataXml(string fileName)
         {
@@ -195,19 +216,19 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateMetadataValueById(bool isHidden, string metadataValue, long metadataKey)
         {
-            throw new NotImplementedException();
+            GetDBMetaDataMasterRepository().UpdateMetadataById(isHidden, metadataValue, metadataKey);
         }
         public virtual void DeleteMetadataValue(long metadataKey)
         {
-            throw new NotImplementedException();
+            GetDBMetaDataMasterRepository().Delete(metadataKey);
         }
         public virtual long? AddNewMetadataValue(MetadataMaster newMetadataMaster)
         {
-            throw new NotImplementedException();
+            return GetDBMetaDataMasterRepository().AddNew(newMetadataMaster);
         }
         public virtual MetadataMaster GetMetadataValueById(long id)
         {
-            throw new NotImplementedException();
+            return GetDBMetaDataMasterRepository().Find(id);
         }
         public virtual string ExtractMetdataDataFromTitle(string title, string metadataConst)
         {
