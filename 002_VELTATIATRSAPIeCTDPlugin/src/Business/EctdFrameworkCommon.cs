@@ -20,6 +20,8 @@ using log4net;
 using Unity;
 using Configuration = System.Configuration.Configuration;
 using ErrorMessage = VELTATIA.TRS.API.Core.Models.ErrorMessage;
+using LogManager = log4net.LogManager;
+using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -40,6 +42,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         private const string OutdatedDtdSetting = "OutdatedDTD";
         private const string AdditionalRealmSetting = "AdditionalRealm";
         private const string DeletedLeafTitleSetting = "DeletedLeafTitle";
+        private const string ValidFileTypesRequiredSetting = "ValidFileTypesRequired";
+        private const string ValidFileTypesSetting = "ValidFileTypes";
 
         #endregion
 
@@ -103,6 +107,37 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return string.Empty;
             }
             return format.Contains("{0}") ? string.Format(format, title) : format;
+        }
+
+        /// <summary>
+        /// Whether the region limits the file types a leaf may have.
+        /// </summary>
+        public virtual bool IsValidFileTypesRequired(Configuration regionConfiguration)
+        {
+            return GetConfigurationBooleanValue(ValidFileTypesRequiredSetting, regionConfiguration);
+        }
+
+        /// <summary>
+        /// The file types (extensions, comma separated in the setting) the submission's region allows.
+        /// </summary>
+        public virtual IEnumerable<string> ValidFileTypesRegional(ISubmission submission)
+        {
+            return SplitFileTypes(GetConfigurationByKey(submission?.RegionConfiguration, ValidFileTypesSetting));
+        }
+
+        /// <summary>
+        /// The file types the submission's ICH DTD allows.
+        /// </summary>
+        public virtual IEnumerable<string> ValidFileTypesICH(ISubmission submission)
+        {
+            return SplitFileTypes(GetConfigurationByKey(submission?.IchConfiguration, ValidFileTypesSetting));
+        }
+
+        private static IEnumerable<string> SplitFileTypes(string setting)
+        {
+            return string.IsNullOrWhiteSpace(setting)
+                ? Array.Empty<string>()
+                : setting.Split(',').Select(type => type.Trim().TrimStart('.').ToLowerInvariant()).Where(type => type.Length > 0).ToArray();
         }
 
         #endregion
@@ -315,7 +350,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     && StringHelper.Equals(sourceFolder.FullTitle, folder.FullTitle, true));
         }
 
-        private static IFolderObject FindNodeExtension(IFolderObject parentFolder, string title, string folderName)
+        private IFolderObject FindNodeExtension(IFolderObject parentFolder, string title, string folderName)
         {
             foreach (IFolderObject subFolder in parentFolder.SubFolders)
             {
@@ -628,7 +663,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                     leaf.ParentFolder?.RemoveLeaf(leaf);
                     leaf.DeleteDb();
-                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)AuditTrailType.LeafAction, "AuditTrail.Leaf.Deleted.1", new[] { leaf.Title }));
+                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)AuditTrailSubjectType.LeafNode, "AuditTrail.Leaf.Deleted.1", new[] { leaf.Title }));
                     removed.Add(leaf.ID);
                 }
 
@@ -636,7 +671,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 if (!rootNode.IsLeaf && folder != null)
                 {
                     folder.NodeGroup.DeleteDb();
-                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(folder.ID, (int)AuditTrailType.FolderAction, "AuditTrail.Folder.Removed.1", new[] { folder.FullTitle }));
+                    GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(folder.ID, (int)AuditTrailSubjectType.FolderNode, "AuditTrail.Folder.Removed.1", new[] { folder.FullTitle }));
                 }
 
                 result.IsSuccess = true;
