@@ -47,6 +47,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<IFolderObject> CreateFolderObjectService { get; set; }
 
+        [Dependency]
+        public Func<ILeafObject> CreateLeafObjectService { get; set; }
+
+        [Dependency]
+        public Func<ISubmission> CreateSubmissionService { get; set; }
+
         /// <summary>Hangs the folder under this one.</summary>
         public virtual void AddSubFolder(IFolderObject folder)
         {
@@ -71,11 +77,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject CreateLeafObject()
         {
-            throw new NotImplementedException();
+            return CreateLeafObjectService();
         }
         public virtual ISubmission CreateSubmission()
         {
-            throw new NotImplementedException();
+            return CreateSubmissionService();
         }
         public virtual bool LeafNodeInitialized { get; set; }
         /// <summary>True when a newer copy of this folder exists.</summary>
@@ -319,7 +325,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ArrayList GetLeafNodesInLifeCycleOrder()
         {
-            throw new NotImplementedException();
+            // Leaves in the order of their life cycle: by the leaf they continue, then by sort order.
+            return new ArrayList(GetLeafNodes(false).Cast<ILeafObject>().OrderBy(l => l.LifeCycleOriginValue).ThenBy(l => l.SortOrder).ToArray());
         }
         public virtual bool HaveInvisibleChild()
         {

@@ -51,6 +51,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<ILeafObject> CreateLeafObjectService { get; set; }
 
+        [Dependency]
+        public Func<IFolderObject> CreateFolderObjectService { get; set; }
+
+        /// <summary>Raised when the life cycle of the leaf changes.</summary>
+        public event LeafLifeCycleModifiedDelegate LifeCycleModified;
+
         /// <summary>
         /// Path, relative to a file of another sequence, by which a leaf of this sequence is referred to:
         /// the leaf in the sequence's index.xml. Regional leaves override it with their regional file.
@@ -313,7 +319,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual IComment[] Comments { get; protected set; }
         public virtual bool CanFireLifeCycleModifiedEvent
         {
-            get { return Updated != null; }
+            get { return LifeCycleModified != null; }
         }
         public virtual bool? HasPdfRendition { get; set; }
         public virtual bool IsCompiled { get; protected set; }
@@ -335,7 +341,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual void FireLifeCycleModifiedEvent(ILeafObject leaf)
         {
             if (CanFireLifeCycleModifiedEvent)
-                Updated?.Invoke(leaf, EventArgs.Empty);
+                LifeCycleModified?.Invoke(leaf);
         }
         public virtual int GetBaseHashCode()
         {
@@ -398,20 +404,29 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IFolderObject CreateFolderObject()
         {
-            throw new NotImplementedException();
+            return CreateFolderObjectService();
         }
         public virtual void RemoveLifeCycleModifiedWatcher(ILeafObject leaf, LeafLifeCycleModifiedDelegate handler)
         {
-            throw new NotImplementedException();
+            if (leaf is LeafObject target)
+                target.LifeCycleModified -= handler;
         }
         public virtual void AddLifeCycleModifiedWatcher(ILeafObject leaf, LeafLifeCycleModifiedDelegate handler)
         {
-            throw new NotImplementedException();
+            if (leaf is LeafObject target)
+                target.LifeCycleModified += handler;
         }
         public virtual string XlinkType { get; set; }
         public virtual IFolderObject GetExtentionParentFolder()
         {
-            throw new NotImplementedException();
+            // The outermost node extension folder the leaf is in; its own folder when it is in none.
+            IFolderObject found = ParentFolder;
+            for (IFolderObject folder = ParentFolder; folder != null; folder = folder.ParentFolder)
+            {
+                if (folder.FolderType == FolderType.NodeExtension)
+                    found = folder;
+            }
+            return found;
         }
         public virtual ISubmission Submission
         {
@@ -424,11 +439,23 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetRelativePath(ILeaf baseLeaf)
         {
-            throw new NotImplementedException();
+            return GetRelativePath(baseLeaf, null);
         }
         public virtual string GetRelativePath(ILeaf baseLeaf, string applicationPrefix)
         {
-            throw new NotImplementedException();
+            // The href of this leaf as seen from the folder of the base leaf's href ("../" for each folder up).
+            string target = (applicationPrefix ?? string.Empty) + (HRef ?? string.Empty);
+            string from = baseLeaf?.HRef ?? string.Empty;
+            string[] fromParts = from.Split('/');
+            string[] targetParts = target.Split('/');
+            int common = 0;
+            while (common < fromParts.Length - 1 && common < targetParts.Length - 1 && string.Equals(fromParts[common], targetParts[common], StringComparison.OrdinalIgnoreCase))
+                common++;
+            System.Text.StringBuilder path = new System.Text.StringBuilder();
+            for (int i = common; i < fromParts.Length - 1; i++)
+                path.Append("../");
+            path.Append(string.Join("/", targetParts.Skip(common)));
+            return path.ToString();
         }
         public virtual ILeaf ShallowClone()
         {
