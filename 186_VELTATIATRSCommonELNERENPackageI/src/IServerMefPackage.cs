@@ -10,6 +10,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Interface
     {
         IXmlServices XmlServices { get; set; }
         ISchemaService SchemaServices { get; set; }
+        VELTATIA.TRS.Common.Core.Interface.ILeafObject LeafObject { get; set; }
         IEctdTemplate EctdTemplate { get; set; }
         IElnerenFuncDtd CommonElnerenFuncDtd { get; set; }
         string SchemaPath { get; }
