@@ -7,6 +7,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
 		/// </summary>
 		Simplex,
 		Duplex,
-		DuplexTumble
+		DuplexTumble,
+		/// <summary>
+		/// The job tickets' names: long edge (JDF flip Y) is Duplex, short edge (JDF flip X) is DuplexTumble.
+		/// </summary>
+		DuplexLong = Duplex,
+		DuplexShort = DuplexTumble,
+		DuplexMirrorXFlipped = Duplex,
+		DuplexMirrorYFlipped = DuplexTumble
 	}
 }
