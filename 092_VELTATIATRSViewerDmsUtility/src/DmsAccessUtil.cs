@@ -286,7 +286,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
 
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder)?.ToList();
                     foreach (var subFolderChild in subFolderOfTarget)
                     {
                         if (!((subFolderChild.Name.EndsWith("$")) && (subFolderChild.Name.Length == 2)) && !subFolderChild.Name.EndsWith("$"))
@@ -333,7 +333,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug($"Obtained target folder:{targetFolder.FullPath}");
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> subFolderOfTarget = dmsAccessProvider.GetDmsFolders(targetFolder)?.ToList();
                     foreach (var subFolderChild in subFolderOfTarget)
                     {
                         if (!((subFolderChild.Name.EndsWith("$")) && (subFolderChild.Name.Length == 2)) && !subFolderChild.Name.EndsWith("$"))
@@ -673,7 +673,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder)?.ToList();
                     foreach (var childItem in childItems)
                     {
                         if (childItem is VELTATIA.TRS.WCF.DMS.Domain.DmsFolder)
@@ -717,7 +717,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsObject> childItems = dmsAccessProvider.GetFolderChildren(targetFolder)?.ToList();
                     foreach (var childItem in childItems)
                     {
                         if (childItem is VELTATIA.TRS.WCF.DMS.Domain.DmsFolder)
@@ -764,7 +764,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         return subFolders;
                     }
                     _log.Debug(string.Format("Obtained target folder:{0}", targetFolder.FullPath));
-                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> childItems = dmsAccessProvider.GetDmsFolders(targetFolder);
+                    List<VELTATIA.TRS.WCF.DMS.Domain.DmsFolder> childItems = dmsAccessProvider.GetDmsFolders(targetFolder)?.ToList();
                     foreach (var childItem in childItems)
                     {
                         if (childItem is VELTATIA.TRS.WCF.DMS.Domain.DmsFolder)
@@ -817,7 +817,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         private static void CopyDmsFileToLocal(string dmsFilefullPath, string localFilePath, DmsCredential dmsCredential, string objectId = null)
         {
             _log.InfoFormat("START - Getting file from its local cache path '{0}'.", localFilePath);
-            var localFolderPath = localFilePath.GetDirectoryName();
+            var localFolderPath = GetDirectoryName(localFilePath);
             var dmsDriver = GetDmsDriver(dmsFilefullPath, dmsCredential);
 
             if (!Directory.Exists(localFolderPath))
@@ -1082,8 +1082,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         {
             localFilePath = localFilePath.Replace("/", @"\");
             VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile;
-            var localFolderPath = localFilePath.GetDirectoryName();
-            var extension = localFilePath.GetExtension().TrimStart('.');
+            var localFolderPath = GetDirectoryName(localFilePath);
+            var extension = GetExtension(localFilePath).TrimStart('.');
             var dmsDriver = GetDmsDriver(fullPath, dmsCredential);
             if (!Directory.Exists(localFolderPath))
             {

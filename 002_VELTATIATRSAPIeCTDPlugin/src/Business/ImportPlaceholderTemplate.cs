@@ -49,6 +49,7 @@ using static VELTATIA.TRS.API.eCTD.Plugin.Business.ImportPlaceholderTemplate;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
+    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     public class ImportPlaceholderTemplate
     {
         private ImportPlaceholderTemplateLogic _importPlaceholderTemplateLogic;
