@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
+using VELTATIA.TRS.Viewer.Entity;
 
 namespace VELTATIA.TRS.Viewer.Ectd4.Region.Entity
 {
@@ -27,5 +29,8 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Region.Entity
         public Submission PrimarySubmission { get; set; }
 
         public Submission NonPrimarySubmission { get; set; }
+
+        /// <summary>The keyword references (codes and display names) the sequence's submission unit declares.</summary>
+        public List<Ectd4ReferenceObject> KeyReferences { get; set; }
     }
 }
