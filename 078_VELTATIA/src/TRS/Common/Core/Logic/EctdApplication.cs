@@ -40,6 +40,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
 
         private CollectionBase _submissions;
+        // Detached submissions are left out when an application is opened.
+        private bool _filterDetach;
 
         public EctdApplication(string name, string description)
             : this()
@@ -141,6 +143,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 if (submissionList != null && !submissionList.Contains(submission.ID))
                     continue;
                 if (!isIncludeDeleted && submission.IsDeleted != 0)
+                    continue;
+                if (_filterDetach && submission.IsDetached != 0)
                     continue;
                 submission.Application = this;
                 opened.Add(submission);
@@ -266,7 +270,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn, params string[] regionNames)
         {
-            throw new NotImplementedException();
+            return GetDBApplicationRepository().GetEctdApplicationTreeByRegional(bAllColumn, regionNames.ToList());
         }
         public virtual DataSet GetGrantedApplicationDataSet(ISecurityObject user, bool combined, bool bAllColumn, IRegionalObject regionalObjectService = null)
         {
@@ -306,11 +310,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void SetFilterDetach(bool isFilterDetach)
         {
-            throw new NotImplementedException();
+            _filterDetach = isFilterDetach;
         }
         public virtual IEctdApplication LoadSimpleAppIncludeDeletedApp(long appID, bool isIncludeDeleted)
         {
-            throw new NotImplementedException();
+            DataSet ds = isIncludeDeleted ? GetDBApplicationRepository().GetSimpleApplicationIncludeDeletedAppByKey(appID) : GetDBApplicationRepository().GetSimpleApplicationByKey(appID);
+            if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
+                return null;
+            Data2Object(ds.Tables[0].Rows[0]);
+            return this;
         }
         public override void Dispose()
         {
@@ -343,7 +351,22 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject GetModifiedLeafByHref(ILeafObject leaf)
         {
-            throw new NotImplementedException();
+            // The leaf that the modified-file path names: "../0000/m2/file.pdf" is the leaf with href
+            // "m2/file.pdf" in sequence 0000.
+            string modified = leaf?.ModifiedFile;
+            if (string.IsNullOrEmpty(modified))
+                return null;
+            string[] parts = modified.Split('#')[0].Split('/');
+            foreach (ISubmission submission in Submissions)
+            {
+                int at = Array.IndexOf(parts, submission.Name);
+                if (at < 0)
+                    continue;
+                ILeafObject found = submission.GetLeafFromHRef(string.Join("/", parts.Skip(at + 1)));
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
         public virtual ILeafObject GetLeaf(long leafNodeKey, ILeafObject refLeaf)
         {
