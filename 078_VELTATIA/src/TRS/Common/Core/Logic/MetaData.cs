@@ -30,6 +30,20 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
         }
 
+        /// <summary>Metadata of the node group with the name, value and sort order.</summary>
+        public MetaData(INodeGroup nodeGroup, string key, string value, long order)
+            : this()
+        {
+            SetProperties(nodeGroup, key, value, order);
+        }
+
+        /// <summary>As above, from the metadata file (a regional XML file such as eu-regional.xml).</summary>
+        public MetaData(INodeGroup nodeGroup, string key, string value, long order, string fileName)
+            : this(nodeGroup, key, value, order)
+        {
+            MetaDataFile = fileName;
+        }
+
         public override long ID
         {
             get { return DataModel.MetadataKey; }
