@@ -1,15 +1,13 @@
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Models
 {
     /// <summary>
     /// Tree node for one folder of a submission view, sent to the client as JSON beside LeafNode.
     /// </summary>
-    public class FolderNode : ModelBase
+    public partial class FolderNode : ModelBase
     {
         public string Key { get; set; }
         public long ParentId { get; set; }
@@ -54,37 +52,5 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Models
         /// Typed as ModelBase so folder and leaf nodes can be mixed in one list.
         /// </summary>
         public IList<ModelBase> Children { get; set; }
-
-        /// <summary>
-        /// The folder node of an explorer tree node, from the node and its folder; children are not
-        /// converted.
-        /// </summary>
-        public static Task<FolderNode> CreateAsync(Business.EctdTreeNode node)
-        {
-            var folder = node.FolderObject;
-            var model = new FolderNode
-            {
-                Id = node.ID,
-                Key = node.Key,
-                FullTitle = node.Text,
-                IsLeaf = false,
-                IsCurrent = node.IsCurrentSubmission,
-                IsLoaded = node.ChildInitialized(),
-                HasLeaf = node.Nodes != null && node.Nodes.Any(child => child.IsLeaf)
-            };
-            if (folder != null)
-            {
-                model.ParentId = folder.ParentFolder?.ID ?? 0;
-                model.NodeGroupKey = folder.NodeGroupKey;
-                model.TemplateNodeID = folder.TemplateNodeID;
-                model.Title = folder.Title;
-                model.Name = folder.Name;
-                model.FolderNodeStatus = folder.FolderNodeStatus.ToString();
-                model.FolderType = folder.FolderType;
-                model.FolderPath = folder.LeafPath;
-                model.CanHaveLeaf = folder.CanHaveLeaf;
-            }
-            return Task.FromResult(model);
-        }
     }
 }
