@@ -11,6 +11,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 		String,
 		DateTime,
 		Numeral,
-		Custom
+		Custom,
+		SortSequencing
 	}
 }
