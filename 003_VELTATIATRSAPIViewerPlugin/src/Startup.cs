@@ -29,7 +29,6 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Utility;
-using VELTATIA.TRS.Unity.Container;
 using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.WCF.DMS.Repository.Package;
 using VELTATIA.TRS.Unity.Container;
@@ -64,10 +63,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             services.AddSignalR();
             services.AddSingleton<Microsoft.AspNetCore.SignalR.IUserIdProvider, NameIdBasedUserIdProvider>();
             // The "Bearer" scheme that TrsAuthorization names: tokens signed with Tokens:Key, checked as JWTMiddleware checks them.
+            string tokenKey = Configuration["Tokens:Key"];
             services.AddAuthentication("Bearer").AddJwtBearer(options => options.TokenValidationParameters = new Microsoft.IdentityModel.Tokens.TokenValidationParameters
             {
                 ValidateIssuerSigningKey = true,
-                IssuerSigningKey = string.IsNullOrEmpty(Configuration["Tokens:Key"]) ? null : new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(Configuration["Tokens:Key"])),
+                IssuerSigningKey = string.IsNullOrEmpty(tokenKey) ? null : new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(tokenKey)),
                 ValidateIssuer = false,
                 ValidateAudience = false,
                 ClockSkew = TimeSpan.Zero

@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Xml;
-using VELTATIA.TRS.Common.Core.Interface;
 
 namespace VELTATIA.TRS.Pub.Main.Interface
 {
