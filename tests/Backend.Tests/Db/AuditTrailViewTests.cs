@@ -4,7 +4,6 @@ using System.Linq;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Contract;
-using VELTATIA.TRS.WCF.DB.Service;
 using Xunit;
 
 namespace Backend.Tests.Db
@@ -18,9 +17,7 @@ namespace Backend.Tests.Db
         [Fact]
         public void ApplicationHistory_ShowsInTheAuditTrailReport()
         {
-            DbTestSettings.Apply();
-            IUnityContainer container = new UnityContainer();
-            container.AddNewExtension<DBServiceRegistration>();
+            IUnityContainer container = DbTestSettings.ServiceContainer();
             string name = "Audited " + Guid.NewGuid().ToString("N");
 
             long? applicationKey = container.Resolve<IDBApplicationService>().AddNew(new EctdApplication { ApplicationName = name, ApplicationNumber = 1, ApplicationType = "NDA", CreationDate = DateTime.Now });

@@ -3,7 +3,6 @@ using System.Linq;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Contract;
-using VELTATIA.TRS.WCF.DB.Service;
 using Xunit;
 
 namespace Backend.Tests.Db
@@ -145,10 +144,7 @@ namespace Backend.Tests.Db
 
         private static dynamic Service<TService>()
         {
-            DbTestSettings.Apply();
-            IUnityContainer container = new UnityContainer();
-            container.AddNewExtension<DBServiceRegistration>();
-            return container.Resolve<TService>();
+            return DbTestSettings.ServiceContainer().Resolve<TService>();
         }
 
         /// <summary>

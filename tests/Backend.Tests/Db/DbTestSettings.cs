@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Specialized;
+using Unity;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
+using VELTATIA.TRS.WCF.DB.Service;
 
 namespace Backend.Tests.Db
 {
@@ -25,6 +27,17 @@ namespace Backend.Tests.Db
                 new AppSetting().Initialize(new NameValueCollection { { "ConnectionStrings:TRS50", connectionString } });
                 _done = true;
             }
+        }
+
+        /// <summary>
+        /// A container serving the DB services and repositories in process, as the program's start does.
+        /// </summary>
+        public static IUnityContainer ServiceContainer()
+        {
+            Apply();
+            IUnityContainer container = new UnityContainer();
+            container.AddNewExtension<DBServiceRegistration>();
+            return container;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Contract;
-using VELTATIA.TRS.WCF.DB.Service;
 using Xunit;
 
 namespace Backend.Tests.Db
@@ -16,9 +15,7 @@ namespace Backend.Tests.Db
         [Fact]
         public void ArchiveDeletedHyperlinks_MovesOnlyDeletedLinks()
         {
-            DbTestSettings.Apply();
-            IUnityContainer container = new UnityContainer();
-            container.AddNewExtension<DBServiceRegistration>();
+            IUnityContainer container = DbTestSettings.ServiceContainer();
             IDBHyperlinkService links = container.Resolve<IDBHyperlinkService>();
             long? kept = links.AddNew(new LmHyperlink { DocumentKey = 1, Linktext = "kept" });
             long? deleted = links.AddNew(new LmHyperlink { DocumentKey = 1, Linktext = "deleted", Deleted = 1 });

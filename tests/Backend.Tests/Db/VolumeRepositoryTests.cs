@@ -1,6 +1,5 @@
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Xunit;
 
@@ -14,9 +13,7 @@ namespace Backend.Tests.Db
     {
         private static IDBVolumeRepository CreateRepository()
         {
-            DbTestSettings.Apply();
-            IUnityContainer container = new UnityContainer();
-            container.AddNewExtension<DBServiceRegistration>();
+            IUnityContainer container = DbTestSettings.ServiceContainer();
             return container.Resolve<IDBVolumeRepository>();
         }
 

@@ -1,7 +1,6 @@
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Contract;
-using VELTATIA.TRS.WCF.DB.Service;
 using Xunit;
 
 namespace Backend.Tests.Db
@@ -15,9 +14,7 @@ namespace Backend.Tests.Db
         [Fact]
         public void AddFindUpdateDelete_OnPostgreSql()
         {
-            DbTestSettings.Apply();
-            IUnityContainer container = new UnityContainer();
-            container.AddNewExtension<DBServiceRegistration>();
+            IUnityContainer container = DbTestSettings.ServiceContainer();
 
             using (IDBVolumeService service = container.Resolve<IDBVolumeService>())
             {
