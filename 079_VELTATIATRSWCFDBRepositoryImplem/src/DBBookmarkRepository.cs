@@ -433,7 +433,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 try
                 {
                     client = DBServiceFactory.CreateChannel();
-                    return client.Query2DataSet("GetReconciledBookmarkInfo", documentKey);
+                    return client.Query3DataSet("GetReconciledBookmarkInfo", documentKey, bookmarkGrounname);
                 }
                 catch (Exception ex)
                 {

@@ -23,5 +23,10 @@ namespace VELTATIA.TRS.Common.Core.Interface.Enums
 		Annotation = 3,
 
 		ContentAnnotation = 4,
+
+		Hyperlink = Link,
+		LMCT_Link = Link,
+		LMCT_Bookmark = Bookmark,
+		LMCT_Content = ContentAnnotation,
 	}
 }

@@ -15,6 +15,10 @@ namespace VELTATIA.TRS.Common.Core.Interface.Enums
         Migrate = 1004,
         Reconciled = 1005,
         Unreconciled = 1006,
-        ReconcileFailed = 1007
+        ReconcileFailed = 1007,
+        // 1008 to 1012 are the link manager's export, import, convert, take-owner and archive codes.
+        Copy = 1013,
+        LinkCopy = 1014,
+        CreatedWithSourceApp = 1015
     }
 }
