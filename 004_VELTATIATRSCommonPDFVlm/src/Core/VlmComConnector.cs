@@ -1,4 +1,5 @@
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic.Base;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -49,6 +49,18 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
             set { DataModel.Deleted = value; }
         }
 
+        public long DestinationDocumentKey
+        {
+            get { return DataModel.DestdocKey; }
+            set { TargetRenditionKey = value; }
+        }
+
+        public string DestinationDocumentName
+        {
+            get { return DataModel.Destdocname; }
+            set { DataModel.Destdocname = value; }
+        }
+
         [Dependency]
         public Func<IDBHyperlinkRepository> GetDBHyperlinkRepository { get; set; }
 
@@ -165,6 +177,14 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
         public bool IsRelated(INodeContainer nodeContainer)
         {
             return CreateVcmLinkGroup().IsRelated(nodeContainer, this);
+        }
+
+        /// <summary>
+        /// Records (or moves) the leaf the link leads to from its source leaf.
+        /// </summary>
+        public void Relate(INode sourceNode, INode targetNode)
+        {
+            CreateVcmLeafRelation().Relate(this, sourceNode, targetNode);
         }
 
         #endregion ILink
@@ -506,6 +526,20 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
                 return rename
                     ? repository.UpdateHyperLinkByDestDocKeyAndName(orgDestDocKey, newDestDocKey, destDocName)
                     : repository.UpdateHyperLinkByDestDocKey(orgDestDocKey, newDestDocKey);
+            }
+        }
+
+        /// <summary>
+        /// Moves the links of one source document to another; with a leaf and a group only those
+        /// of the group drawn from the leaf.
+        /// </summary>
+        public bool UpdateDocumentKey(long orgDocKey, long newDocKey, long leafKey, string groupName)
+        {
+            using (IDBHyperlinkRepository repository = GetDBHyperlinkRepository())
+            {
+                return leafKey > 0 && !string.IsNullOrEmpty(groupName)
+                    ? repository.UpdateDocumentKeyByKeysAndName(orgDocKey, newDocKey, leafKey, groupName)
+                    : repository.UpdateDocumentKeyByKeys(orgDocKey, newDocKey);
             }
         }
 
