@@ -722,26 +722,25 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
         /// </summary>
         public bool ReOrderBookmark(long documentKey, int increase)
         {
-            long step = Math.Max(1, increase);
-            using (IDBBookmarkRepository repository = GetDBBookmarkRepository())
-            {
-                DataSet ds = repository.GetAllBookmarkInfo(documentKey);
-                if ((ds?.Tables.Count ?? 0) == 0) return true;
-
-                var positions = new Dictionary<long, long>();
-                var rows = new List<DataRow>();
-                foreach (DataRow row in ds.Tables[0].Rows) rows.Add(row);
-                rows.Sort((a, b) => GetLong(a, "SORTORDER").CompareTo(GetLong(b, "SORTORDER")));
-
-                foreach (DataRow row in rows)
-                {
-                    long parentKey = row["PARENTKEY"] == DBNull.Value ? RootParentKey : Convert.ToInt64(row["PARENTKEY"]);
-                    positions.TryGetValue(parentKey, out long position);
-                    positions[parentKey] = ++position;
-                    repository.UpdateSortOrder(documentKey, GetLong(row, "BOOKMARK_KEY"), position * step);
-                }
-            }
+            ReOrderChildren(documentKey, RootParentKey, Math.Max(1, increase));
             return true;
+        }
+
+        private void ReOrderChildren(long documentKey, long parentKey, long step)
+        {
+            if (!(GetChildBookmarks(documentKey, parentKey, null) is DataRowCollection children)) return;
+
+            long position = 0;
+            foreach (DataRow child in children)
+            {
+                long childKey = GetLong(child, "BOOKMARK_KEY");
+                position += step;
+                using (IDBBookmarkRepository repository = GetDBBookmarkRepository())
+                {
+                    repository.UpdateSortOrder(documentKey, childKey, position);
+                }
+                ReOrderChildren(documentKey, childKey, step);
+            }
         }
 
         /// <summary>
