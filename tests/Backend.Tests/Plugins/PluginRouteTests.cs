@@ -11,6 +11,8 @@ using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.IdentityModel.Tokens;
 using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Common.Core.Logic.Vlm;
+using VELTATIA.TRS.Common.Data.Domain;
 using Xunit;
 
 namespace Backend.Tests.Plugins
@@ -115,5 +117,69 @@ namespace Backend.Tests.Plugins
             var response = await Send(HttpMethod.Get, "/api/vlm/messagedisplaycontrol/no_such_message");
             Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
         }
+        #region VLM plugin
+
+        private const string UnstoredDocument = "{\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialId\":\"%ID%\",\"version\":\"1.0\",\"contentType\":\"pdf\"}";
+
+        [Fact]
+        public async Task VlmRoutesRefuseCallersWithoutASession()
+        {
+            var response = await _factory.CreateClient().PostAsync("/api/vlm/autoreturnbookmark/UpdateRootBookmarkSortOrder/1",
+                new StringContent(UnstoredDocument.Replace("%ID%", "no-session"), Encoding.UTF8, "application/json"));
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task TheVlmFeatureIsRefusedWithoutALicence()
+        {
+            var response = await Send(HttpMethod.Get, "/api/vlm/adminprivilege/vlm");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("false", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task PreOpeningADocumentWithItsDmsIdentityLeavesItAsItIs()
+        {
+            var response = await Send(HttpMethod.Post, "/api/vlm/vlminitialization/preOpenDocument", UnstoredDocument.Replace("%ID%", "known-id"));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"initialId\":\"known-id\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task TheRootBookmarksOfADocumentMoveDownByTheIncrease()
+        {
+            string initialId = "root-order-" + Guid.NewGuid().ToString("N");
+            string document = UnstoredDocument.Replace("%ID%", initialId);
+
+            // The first call stores the document (it has no bookmarks to move yet).
+            var first = await Send(HttpMethod.Post, "/api/vlm/autoreturnbookmark/UpdateRootBookmarkSortOrder/10", document);
+            Assert.Equal(HttpStatusCode.OK, first.StatusCode);
+            Assert.Equal("false", await first.Content.ReadAsStringAsync());
+
+            IUnityContainer db = Backend.Tests.Db.DbTestSettings.ServiceContainer();
+            long documentKey = db.Resolve<VlmFile>().GetDocumentKey("File System", "vlm-tests", initialId, "1.0", "pdf");
+            Assert.True(documentKey > 0);
+            foreach (var (title, order) in new[] { ("Cover", 1L), ("Module 1", 2L) })
+            {
+                Assert.True(db.Resolve<VlmBookmark>().InsertBookmarkInfoIntoDB(new LmBookmark { DocumentKey = documentKey, Title = title, Parentkey = VlmBookmark.RootParentKey, Sortorder = order }));
+            }
+
+            var second = await Send(HttpMethod.Post, "/api/vlm/autoreturnbookmark/UpdateRootBookmarkSortOrder/10", document);
+            Assert.Equal("true", await second.Content.ReadAsStringAsync());
+            var roots = (System.Data.DataRowCollection)db.Resolve<VlmBookmark>().GetChildBookmarks(documentKey, VlmBookmark.RootParentKey, null);
+            Assert.Equal(new[] { 11L, 12L }, new[] { Convert.ToInt64(roots[0]["SORTORDER"]), Convert.ToInt64(roots[1]["SORTORDER"]) });
+        }
+
+        [Fact]
+        public async Task AnAutoReturnBookmarkWithoutItsDocumentIsABadRequest()
+        {
+            var response = await Send(HttpMethod.Post, "/api/vlm/autoreturnbookmark/CreateBookmark", "{}");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.Contains("DmsInfo", body);
+            Assert.Contains("BookmarkInfo", body);
+        }
+
+        #endregion VLM plugin
     }
 }

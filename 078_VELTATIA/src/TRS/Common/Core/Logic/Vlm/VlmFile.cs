@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
                         InitialId = _initialId,
                         ReferencePath = _referencePath,
                         Name = _fileName,
-                        CreationDate = _createdDate
+                        CreationDate = _createdDate ?? DateTime.Now
                     };
                     documentKey = documents.AddNew(document).GetValueOrDefault();
                 }
@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
                         DmsDocumentKey = documentKey,
                         VersionId = StringHelper.IsNullOrEmpty(_objectId) ? _initialId : _objectId,
                         VersionLabel = _version,
-                        UpdatedDate = _modifiedDate
+                        UpdatedDate = _modifiedDate ?? _createdDate ?? DateTime.Now
                     };
                     versionKey = versions.AddNew(dmsVersion).GetValueOrDefault();
                 }
