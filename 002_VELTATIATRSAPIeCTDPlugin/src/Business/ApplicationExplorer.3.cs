@@ -28,7 +28,7 @@ using System.Reflection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
-    using FolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
+    using CoreFolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
     public partial class ApplicationExplorer : IDisposable
     {
         public virtual List<ModelBase> GetChildren(EctdTreeNode root, ref int leafCount, CancellationToken token, long parentId = 0,
@@ -402,7 +402,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 }
                             }
 
-                            var treeNodeOutdated = node.Tag as FolderObject;
+                            var treeNodeOutdated = node.Tag as CoreFolderObject;
                             // OutDated is false whenever the Tag is not a FolderObject.
                             folderNode.OutDated = treeNodeOutdated != null ? treeNodeOutdated.OutDated : false;
                             result.Add(folderNode);

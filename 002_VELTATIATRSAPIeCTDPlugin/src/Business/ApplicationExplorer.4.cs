@@ -28,7 +28,7 @@ using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
-    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     public partial class ApplicationExplorer : IDisposable
     {
         /// <summary>
@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 retVal.IsCompiled = leafObject.IsCompiled;
                 // Property is filled only for leaves that have a property key and were replaced by
                 // ALC. It holds JSON of the form {"CompiledByAlc":true}.
-                if (leafObject != null && leafObject.PropertyKey.HasValue && (leafObject as LeafObject).ReplacedByALC)
+                if (leafObject != null && leafObject.PropertyKey.HasValue && (leafObject as CoreLeafObject).ReplacedByALC)
                 {
                     var render = new { CompiledByAlc = leafObject.ReplacedByALC };
                     retVal.Property = JsonConvert.SerializeObject(render);
@@ -163,7 +163,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 if (configShowConnectingReport)
                 {
                     var checkManualEntry = false;
-                    LeafObject leafMO = leafObject as LeafObject;
+                    CoreLeafObject leafMO = leafObject as CoreLeafObject;
                     if (leafObject != null && leafObject.PropertyKey.HasValue)
                     {
                         if (leafMO != null)

@@ -1,14 +1,8 @@
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.API.Core.Models.Tree;
-using VELTATIA.TRS.API.Core.Utility;
-using VELTATIA.TRS.API.eCTD.Integration.Helpers;
-using VELTATIA.TRS.API.eCTD.Integration.Interfaces;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic;
-using VELTATIA.TRS.API.eCTD.Plugin.Business.eCtdFramework;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using GARVANEX.License.Interface;
-using VELTATIA.TRS.API.Package.Base;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Interface;

@@ -12,12 +12,10 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
-using VELTATIA.TRS.API.Core.Extensions;
 using System;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.API.Core.Models;
-using VELTATIA.TRS.WCF.Services.Message;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 
 using System.Net.Mail;
@@ -28,9 +26,7 @@ using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using VELTATIA.TRS.Common.Core.Logic.Factories;
 using VELTATIA.TRS.Cache;
-using VELTATIA.TRS.API.Core.Core;
 using NewCommentModel = VELTATIA.TRS.API.eCTD.Plugin.Models.NewCommentModel;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -28,7 +28,6 @@ using VELTATIA.TRS.Job.Interface;
 using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Job.Logic.Clustering;
-using VELTATIA.TRS.Job.Logic.ContentIdentifier;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Microsoft.AspNetCore.Hosting;
@@ -40,7 +39,7 @@ using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.ICli
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
-    using AttributeMapping = VELTATIA.TRS.Common.Core.Logic.AttributeMapping;
+    using CoreAttributeMapping = VELTATIA.TRS.Common.Core.Logic.AttributeMapping;
     public class Compile : AgentBaseLogic
     {
         private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
@@ -85,7 +84,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public Func<IProfile> ProfileService { get; set; }
 
         [Dependency]
-        public Lazy<VELTATIA.TRS.API.Core.Business.Application> GetApplication { get; set; }
+        public Lazy<Application> GetApplication { get; set; }
 
         [Dependency]
         public Func<VELTATIA.TRS.Common.Core.Interface.IServiceHelper> GetServiceHelper { get; set; }
@@ -567,9 +566,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <param name="compileOutputLocation">Output Folder path</param>
         /// <param name="dmsDocumentType">current document type</param>
         /// <returns></returns>
-        public async Task<List<AttributeMapping>> GetDmsAttributesByOutput(string compileOutputLocation, string dmsDocumentType)
+        public async Task<List<CoreAttributeMapping>> GetDmsAttributesByOutput(string compileOutputLocation, string dmsDocumentType)
         {
-            List<AttributeMapping> customattributes = new List<AttributeMapping>();
+            List<CoreAttributeMapping> customattributes = new List<CoreAttributeMapping>();
             var volume = GetVolume(compileOutputLocation);
             if (volume == null)
             {
@@ -583,7 +582,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 dms = repo.EndPointToDriver.Where(x => string.Compare(x.Key, volume.DmsRepositoryName, true) == 0).Select(x => x.Value).FirstOrDefault();
             }
 
-            foreach (AttributeMapping item in CreateAttributeMapping().GetAttributeMappingList(TrsProducts.REGION) as AttributeMappingCollection)
+            foreach (CoreAttributeMapping item in CreateAttributeMapping().GetAttributeMappingList(TrsProducts.REGION) as AttributeMappingCollection)
             {
                 if (item.DataModel.ProductKey == 1L &&
                     StringHelper.Equals(item.DataModel.VelvovoAttr, "custom-attribute",
@@ -613,7 +612,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             return await Task.FromResult(customattributes);
         }
 
-        public List<string> GetDmsAttributeValues(AttributeMapping selectedDmsCustomAttribute)
+        public List<string> GetDmsAttributeValues(CoreAttributeMapping selectedDmsCustomAttribute)
         {
             List<string> dmsAttributeValues = new List<string>();
             foreach (AttributeValueMapping item in selectedDmsCustomAttribute.ValueMappingList)

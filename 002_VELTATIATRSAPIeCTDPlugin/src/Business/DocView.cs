@@ -35,7 +35,7 @@ using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
-    using DmsRendition = VELTATIA.TRS.Common.Core.Logic.DmsRendition;
+    using CoreDmsRendition = VELTATIA.TRS.Common.Core.Logic.DmsRendition;
     public class DocView: IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
@@ -611,7 +611,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             // Stays empty in compiled mode, where leaves are matched by path instead of by
             // rendition.
-            var rends = new DmsRendition[] { };
+            var rends = new CoreDmsRendition[] { };
             if (compiledPath == null)
             {
                 //2. give session doc info and menu version. (S11 in earlier flow => not compiled mode)
@@ -638,7 +638,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     return null;
                 }
-                rends = vers.ToArray(typeof(DmsRendition)) as DmsRendition[];
+                rends = vers.ToArray(typeof(CoreDmsRendition)) as CoreDmsRendition[];
             }
 
             ArrayList foundLeafArray = new ArrayList();

@@ -47,10 +47,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
 
         [Dependency]
-        public Lazy<VELTATIA.TRS.Common.Core.Logic.Application> ApplicationLogic { get; set; }
+        public Lazy<Application> ApplicationLogic { get; set; }
 
         [Dependency]
-        public Lazy<VELTATIA.TRS.Common.Core.Logic.ApplicationExplorer> ApplicationExplorerLogic { get; set; }
+        public Lazy<ApplicationExplorer> ApplicationExplorerLogic { get; set; }
 
         #endregion
 
@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public async Task<IFolderObject> GetCurrentFolderObjectByFolderKey(long applicationKey, long submissionKey, long folderNodeKey)
         {
 
-            var app = await ApplicationLogic.Value.GetApplication(applicationKey: applicationKey);
+            var app = await ApplicationLogic.Value.GetApplication(applicationKey);
             // The search covers only the root's subfolders, never the root folder itself.
             ILifeCycleFolder rootFolder = app.GetRootLifeCycle();
             
@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public async Task<IFolderObject> GetFolderObjectByFolderKey(long applicationKey, long folderNodeKey)
         {
 
-            var app = await ApplicationLogic.Value.GetApplication(applicationKey: applicationKey);
+            var app = await ApplicationLogic.Value.GetApplication(applicationKey);
 
             IEctdApplication ectdApp = app;
 
@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             IFolderObject folderObject = null;
 
-            var app = await ApplicationLogic.Value.GetApplication(applicationKey: applicationKey);
+            var app = await ApplicationLogic.Value.GetApplication(applicationKey);
 
             IEctdApplication ectdApp = app;
             folderObject = null;

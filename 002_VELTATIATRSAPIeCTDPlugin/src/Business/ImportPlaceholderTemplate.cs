@@ -49,7 +49,7 @@ using static VELTATIA.TRS.API.eCTD.Plugin.Business.ImportPlaceholderTemplate;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
-    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     public class ImportPlaceholderTemplate
     {
         private ImportPlaceholderTemplateLogic _importPlaceholderTemplateLogic;
@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         [global::Unity.Dependency]
         public Lazy<EctdFrameworkCommon> ectdFrameworkCommonLogic { get; set; }
         [global::Unity.Dependency]
-        public Func<LeafObject> CreateLeafObject { get; set; }
+        public Func<CoreLeafObject> CreateLeafObject { get; set; }
         [global::Unity.Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
         [global::Unity.Dependency]

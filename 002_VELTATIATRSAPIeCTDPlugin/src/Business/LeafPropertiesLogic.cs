@@ -41,7 +41,7 @@ using System.IO;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
-    using LeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
     /// <summary>
     /// Builds the properties view of one leaf and applies edits, checks and audit entries to it.
     /// LeafObject, SelectedSubmission and RootLifeCycleFolder must be set before use.
@@ -348,7 +348,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
 
             LeafProperties.ManuallyValidated = false;
-            var leafObj = LeafObject as LeafObject;
+            var leafObj = LeafObject as CoreLeafObject;
 
             // The validated flag is read only for a leaf with a property key that is a concrete
             // LeafObject. Otherwise it stays false.

@@ -25,7 +25,6 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Configuration;
-using VELTATIA.TRS.Common.Region.Core.Base.Interface.MefInterface;
 using VELTATIA.TRS.Common.Configuration;
 using Newtonsoft.Json;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
