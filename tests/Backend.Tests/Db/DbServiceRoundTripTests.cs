@@ -38,6 +38,9 @@ namespace Backend.Tests.Db
         public void Bookmark_AddNew() => AddNew<IDBBookmarkService, LmBookmark>();
 
         [Fact]
+        public void Comment_AddNewThenFind() => RoundTrip<IDBCommentService, EctdComment>(e => e.Subject);
+
+        [Fact]
         public void CustomFilter_AddNewThenFind() => RoundTrip<IDBCustomFilterService, EctdCustomfilter>(e => e.CustomFilterName);
 
         [Fact]
