@@ -140,10 +140,23 @@ namespace Backend.Tests.Db
         public void Tab_AddNew() => AddNew<IDBTabService, IpubTab>();
 
         [Fact]
+        public void Profile_AddNewThenFind() => RoundTrip<IDBProfileService, ValProfile>(e => e.Name);
+
+        [Fact]
         public void UserMapping_AddNew() => AddNew<IDBUserMappingService, VelvovoUsermapping>();
 
         [Fact]
         public void Volume_AddNewThenFind() => RoundTrip<IDBVolumeService, IpubVolume>(e => e.VolumeName);
+
+        [Fact]
+        public void LeafNodeHistory_RepositoryReadsBackTheHistoryOfOneLeaf()
+        {
+            var repository = DbTestSettings.ServiceContainer().Resolve<VELTATIA.TRS.WCF.DB.Repository.Interface.IDBLeafNodeHistoryRepository>();
+            EctdLeafnodehistory entry = Filled<EctdLeafnodehistory>();
+            entry.LeafNodeKey = DateTime.Now.Ticks;
+            repository.AddNew(entry);
+            Assert.Single(repository.GetLeafNodesHistory(entry.LeafNodeKey).Tables[0].Rows);
+        }
 
         private static dynamic Service<TService>()
         {
