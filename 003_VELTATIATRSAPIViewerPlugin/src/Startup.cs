@@ -87,6 +87,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             Container.RegisterDmsRepositories(new ComposeDriverCollection().Compose(new[] { AppContext.BaseDirectory }, typeof(Startup).Assembly.GetName().Name + ".dll"));
             // The registrations of the application configuration's "unity" section (App.config).
             UnityContainerConfig.GetUnityContainerViaConfig(Container);
+            // RegistryFactory's registry by name (the configured IRegistry takes the name).
+            Container.RegisterInstance<Func<string, IRegistry>>(name => Container.Resolve<IRegistry>(new global::Unity.Resolution.ParameterOverride("name", name)));
 
             var apiLocator = new APILocator();
             var assemblies = new[] { typeof(Startup).Assembly };

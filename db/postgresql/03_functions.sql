@@ -447,3 +447,45 @@ RETURNS integer AS $$
         RETURNING 1)
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
+
+-- The registry as RegistryDBAccess and RegistryValueDBAccess read and write it: keys (Id, ParentId,
+-- Name) and values (Id, KeyId, Name, TypeCode, Value). Deleting a key drops its values.
+CREATE OR REPLACE FUNCTION openregistry()
+RETURNS TABLE (id bigint, parentid bigint, name varchar)
+AS $$
+    SELECT registrykey, parentkey, name FROM velvovo_registry ORDER BY registrykey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION updateregistry(p_registrykey bigint, p_parentkey bigint, p_name varchar)
+RETURNS void
+AS $$
+    UPDATE velvovo_registry SET parentkey = p_parentkey, name = p_name WHERE registrykey = p_registrykey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION deleteregistry(p_registrykey bigint, p_parentkey bigint, p_name varchar)
+RETURNS void
+AS $$
+    DELETE FROM velvovo_registryvalue WHERE registrykey = p_registrykey;
+    DELETE FROM velvovo_registry WHERE registrykey = p_registrykey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION openregistryvalue()
+RETURNS TABLE (id bigint, keyid bigint, name varchar, typecode bigint, value varchar)
+AS $$
+    SELECT registryvaluekey, registrykey, name, typecode, value FROM velvovo_registryvalue ORDER BY registryvaluekey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION updateregistryvalue(p_registryvaluekey bigint, p_registrykey bigint, p_name varchar,
+    p_typecode bigint, p_value varchar)
+RETURNS void
+AS $$
+    UPDATE velvovo_registryvalue SET registrykey = p_registrykey, name = p_name, typecode = p_typecode, value = p_value
+    WHERE registryvaluekey = p_registryvaluekey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION deleteregistryvalue(p_registryvaluekey bigint, p_registrykey bigint, p_name bigint,
+    p_typecode bigint, p_value varchar)
+RETURNS void
+AS $$
+    DELETE FROM velvovo_registryvalue WHERE registryvaluekey = p_registryvaluekey;
+$$ LANGUAGE sql;
