@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
 using System.Linq;
 using System.Reflection;
 using log4net;
@@ -47,22 +46,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
             return Enumerable.Repeat((object)key, !isUser ? 1 : isCombined ? 3 : 2).ToArray();
         }
 
-        /// <summary>
-        /// Runs a text query with "?" markers, the values bound in order, into a table ectd_comment.
-        /// </summary>
-        protected DataTable QueryComments(string methodName, string sql, params object[] values)
-        {
-            return TrsGenericConnectCommand1Param<DataTable, object[]>(methodName, CommandType.Text, sql, (cmd, param) =>
-            {
-                for (int i = 0; i < param.Length; i++)
-                {
-                    OleDbType type = param[i] is string ? OleDbType.VarWChar : param[i] is DateTime ? OleDbType.Date : OleDbType.BigInt;
-                    cmd.Parameters.Add("p" + i, type).Value = param[i] ?? DBNull.Value;
-                }
-                return QueryTableDelegate(cmd, "ectd_comment");
-            }, values);
-        }
-
         private DataSet ToDataSet(string methodName, string sql, params object[] values)
         {
             using (LogTimerFactory.DatabaseRunTimer(Log, methodName))
@@ -70,7 +53,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     DataSet ds = new DataSet();
-                    ds.Tables.Add(QueryComments(methodName, sql, values));
+                    ds.Tables.Add(QueryTable(methodName, sql, "ectd_comment", values));
                     return ds;
                 }
                 catch (Exception ex)

@@ -170,6 +170,23 @@ namespace VELTATIA.TRS.WCF.DB.Base
         }
 
         /// <summary>
+        /// Runs a text command whose "?" markers take the values in order (text as text, dates as
+        /// timestamps, the rest as numbers) and reads its rows into a table of the given name.
+        /// </summary>
+        protected DataTable QueryTable(string methodName, string sql, string tableName, params object[] values)
+        {
+            return TrsGenericConnectCommand1Param<DataTable, object[]>(methodName, CommandType.Text, sql, (cmd, param) =>
+            {
+                for (int i = 0; i < param.Length; i++)
+                {
+                    OleDbType type = param[i] is string ? OleDbType.VarWChar : param[i] is DateTime ? OleDbType.Date : OleDbType.BigInt;
+                    cmd.Parameters.Add("p" + i, type).Value = param[i] ?? DBNull.Value;
+                }
+                return QueryTableDelegate(cmd, tableName);
+            }, values);
+        }
+
+        /// <summary>
         /// Reads the command's rows into a table of the given name.
         /// </summary>
         protected DataTable QueryTableDelegate(ITrsDbCommand cmd, string tableName)

@@ -591,6 +591,12 @@ CREATE TABLE IF NOT EXISTS val_profile (
     description              varchar
 );
 
+CREATE TABLE IF NOT EXISTS val_skippedrule (
+    skippedrulekey           bigserial PRIMARY KEY,
+    profilekey               bigint,
+    rulename                 varchar
+);
+
 CREATE TABLE IF NOT EXISTS velvovo_aclbitmap (
     aclbitmapkey             bigserial PRIMARY KEY,
     objectkey                bigint,

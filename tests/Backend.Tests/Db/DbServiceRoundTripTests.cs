@@ -143,6 +143,9 @@ namespace Backend.Tests.Db
         public void Profile_AddNewThenFind() => RoundTrip<IDBProfileService, ValProfile>(e => e.Name);
 
         [Fact]
+        public void SkippedRule_AddNewThenFind() => RoundTrip<IDBSkippedRuleService, ValSkippedRule>(e => e.RuleName);
+
+        [Fact]
         public void UserMapping_AddNew() => AddNew<IDBUserMappingService, VelvovoUsermapping>();
 
         [Fact]

@@ -1,21 +1,24 @@
 using System;
+using System.Linq;
 using Microsoft.AspNetCore.Mvc.Testing;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using VELTATIA.TRS.Common.Core.Logic;
 using Xunit;
 
 namespace Backend.Tests.Logic
 {
     /// <summary>
-    /// The settings registry as the program's container gives it (RegistryFactory): keys and typed
-    /// values saved to PostgreSQL read back in a fresh registry; a deleted key tree leaves nothing.
+    /// Common settings kept in PostgreSQL as the program's container gives them: the registry
+    /// (RegistryFactory), whose keys and typed values read back in a fresh registry and whose
+    /// deleted key tree leaves nothing, and a validation profile's skipped rules.
     /// </summary>
-    public class RegistryTests : IClassFixture<WebApplicationFactory<Program>>
+    public class StoredSettingsTests : IClassFixture<WebApplicationFactory<Program>>
     {
         private readonly WebApplicationFactory<Program> _factory;
 
-        public RegistryTests(WebApplicationFactory<Program> factory)
+        public StoredSettingsTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory;
         }
@@ -40,6 +43,23 @@ namespace Backend.Tests.Logic
             Assert.Equal(3, read.GetValue("Count"));
             Assert.Equal(TypeCode.DateTime, read.GetValueTypeCode("Since"));
             Assert.Equal("fallback", read.GetValue("Missing", "fallback"));
+        }
+
+        [Fact]
+        public void AProfilesSkippedRulesReadBackByNameWithoutTheDeletedOne()
+        {
+            long profileKey = DateTime.Now.Ticks;
+            foreach (string rule in new[] { "Rule B", "Rule A", "Rule C" })
+            {
+                var skipped = (ISkippedRule)_factory.Services.GetService(typeof(ISkippedRule));
+                skipped.ProfileKey = profileKey;
+                skipped.RuleName = rule;
+                skipped.InsertDb();
+            }
+            var service = (ISkippedRule)_factory.Services.GetService(typeof(ISkippedRule));
+            service.GetSkippedRules(profileKey)[2].DeleteDb();
+
+            Assert.Equal(new[] { "Rule A", "Rule B" }, service.GetSkippedRules(profileKey).Select(r => r.RuleName).ToArray());
         }
 
         [Fact]

@@ -1,0 +1,9 @@
+using VELTATIA.TRS.WCF.DB.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
+{
+    public class DBSkippedRuleServiceFactory : DBBaseFactory<IDBSkippedRuleService>, IDBSkippedRuleServiceFactory
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Contract
+{
+    public interface IDBSkippedRuleService : IDBService, ISkippedRuleDBAccess
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using VELTATIA.TRS.WCF.DB.Interface;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBSkippedRuleRepository : ISkippedRuleDBAccess, IDisposable
+    {
+    }
+}

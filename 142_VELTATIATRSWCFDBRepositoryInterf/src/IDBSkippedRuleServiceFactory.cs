@@ -1,0 +1,8 @@
+using VELTATIA.TRS.WCF.DB.Contract;
+
+namespace VELTATIA.TRS.WCF.DB.Repository.Interface
+{
+    public interface IDBSkippedRuleServiceFactory : IDBServiceFactory<IDBSkippedRuleService>
+    {
+    }
+}
