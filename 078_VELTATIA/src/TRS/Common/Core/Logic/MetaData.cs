@@ -18,6 +18,7 @@ using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.Common.Core.Logic
 {
@@ -123,11 +124,102 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual CollectionBase GetMetadataCollection(string metaDataName, string fileName)
         {
-            throw new NotImplementedException();
+            // The elements of the name in the file: the value is the text, sortorder and ishidden come from attributes.
+            MetaDataCollection values = new MetaDataCollection();
+            foreach (XmlNode node in SelectMetaDataNodes(metaDataName, fileName))
+            {
+                IMetaData value = CreateMetaData();
+                value.Name = node.Name;
+                value.Value = node.InnerText;
+                value.Order = (long)ReadNumber(node, "sortorder");
+                value.IsHidden = ReadNumber(node, "ishidden") != 0;
+                value.MetaDataFile = fileName;
+                values.Add(value);
+            }
+            return values;
         }
         public virtual List<object> GetEAEUXMLMetadata(string metaDataName, string fileName)
         {
-            throw new NotImplementedException();
+            List<object> values = new List<object>();
+            foreach (XmlNode node in SelectMetaDataNodes(metaDataName, fileName))
+                values.Add(new { name = node.Attributes?["name"]?.Value ?? node.Name, value = node.InnerText });
+            return values;
+        }
+
+        /// <summary>Folder of the metadata files named without a path.</summary>
+        protected const string MetaDataFolder = "MetaData";
+
+        protected virtual string GetMetaDataFilePath(string fileName)
+        {
+            return System.IO.Path.IsPathRooted(fileName) ? fileName : System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MetaDataFolder, fileName);
+        }
+
+        /// <summary>The elements of a metadata name: "Submission Type" is the element submission-type.</summary>
+        protected virtual XmlNode[] SelectMetaDataNodes(string metaDataName, string fileName)
+        {
+            if (string.IsNullOrWhiteSpace(metaDataName))
+                return new XmlNode[0];
+            string elementName = metaDataName.Trim().ToLowerInvariant().Replace(' ', '-');
+            try
+            {
+                XmlConvert.VerifyName(elementName);
+            }
+            catch (XmlException)
+            {
+                return new XmlNode[0];
+            }
+            XmlNodeList nodes = GetMetaDataXmlDocument(fileName).SelectNodes("//" + elementName);
+            return nodes == null ? new XmlNode[0] : nodes.Cast<XmlNode>().ToArray();
+        }
+
+        private static double ReadNumber(XmlNode node, string attribute)
+        {
+            double number;
+            string text = node.Attributes?[attribute]?.Value;
+            return double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number) ? number : 0;
+        }
+
+        /// <summary>
+        /// The entries of a descriptive metadata: the code in the value attribute, the text shown in the
+        /// title attribute (else the element text), with the version and old-type attributes. The element is
+        /// kept in Tag.
+        /// </summary>
+        protected virtual List<DescriptiveObject> ReadDescriptiveMetaData(string metadataName, string fileName)
+        {
+            List<DescriptiveObject> entries = new List<DescriptiveObject>();
+            foreach (XmlNode node in SelectMetaDataNodes(metadataName, fileName))
+            {
+                string text = node.InnerText.Trim();
+                entries.Add(new DescriptiveObject
+                {
+                    Name = node.Attributes?["value"]?.Value ?? node.Attributes?["name"]?.Value ?? text,
+                    Description = node.Attributes?["title"]?.Value ?? text,
+                    Version = node.Attributes?["version"]?.Value,
+                    OldType = node.Attributes?["old-type"]?.Value,
+                    Tag = node
+                });
+            }
+            return entries;
+        }
+
+        /// <summary>Compares versions by their numbers ("1.10" after "1.9"), others as text.</summary>
+        protected static int CompareVersions(string left, string right)
+        {
+            VELTATIA.TRS.Common.Utility.Helper.VersionNumberHelper helper = new VELTATIA.TRS.Common.Utility.Helper.VersionNumberHelper();
+            if (!string.IsNullOrEmpty(left) && !string.IsNullOrEmpty(right) && helper.IsVersionNumberFormat(left) && helper.IsVersionNumberFormat(right))
+                return helper.Compare(left, right);
+            return string.CompareOrdinal(left ?? string.Empty, right ?? string.Empty);
+        }
+
+        private static string LatestVersion(IEnumerable<DescriptiveObject> entries)
+        {
+            string latest = null;
+            foreach (DescriptiveObject entry in entries)
+            {
+                if (!string.IsNullOrEmpty(entry.Version) && (latest == null || CompareVersions(entry.Version, latest) > 0))
+                    latest = entry.Version;
+            }
+            return latest;
         }
         public virtual bool IsAttribute()
         {
@@ -161,39 +253,97 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual XmlDocument GetMetaDataXmlDocument(string fileName)
         {
-            throw new NotImplementedException();
+            // Several files may be named, separated by ';': their entries are read as one document.
+            XmlDocument document = new XmlDocument { XmlResolver = null };
+            foreach (string name in (fileName ?? string.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string path = GetMetaDataFilePath(name.Trim());
+                if (!System.IO.File.Exists(path))
+                {
+                    Log.Warn("Metadata file not found: " + path);
+                    continue;
+                }
+                XmlDocument part = new XmlDocument { XmlResolver = null };
+                part.Load(path);
+                if (part.DocumentElement == null)
+                    continue;
+                if (document.DocumentElement == null)
+                {
+                    document = part;
+                    continue;
+                }
+                foreach (XmlNode child in part.DocumentElement.ChildNodes)
+                    document.DocumentElement.AppendChild(document.ImportNode(child, true));
+            }
+            if (document.DocumentElement == null)
+                document.AppendChild(document.CreateElement("metadata"));
+            return document;
         }
         public virtual ArrayList GetDescriptiveMetaData(string metadataName)
         {
-            throw new NotImplementedException();
+            return GetDescriptiveMetaData(metadataName, MetaDataFile);
         }
         public virtual ArrayList GetDescriptiveMetaData(string metadataName, string fileName)
         {
-            throw new NotImplementedException();
+            return GetDescriptiveMetaData(metadataName, fileName, true);
         }
         public virtual ArrayList GetDescriptiveMetaData(string metadataName, string fileName, bool latestVersion)
         {
-            throw new NotImplementedException();
+            // Entries without a version belong to every version; the latest keeps only those of the highest one.
+            List<DescriptiveObject> entries = ReadDescriptiveMetaData(metadataName, fileName);
+            string latest = latestVersion ? LatestVersion(entries) : null;
+            return new ArrayList(entries.Where(e => latest == null || string.IsNullOrEmpty(e.Version) || e.Version == latest).ToArray());
         }
         public virtual ArrayList GetDescriptiveMetaData(string metadataName, string fileName, string attrVersion)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(attrVersion))
+                return GetDescriptiveMetaData(metadataName, fileName, true);
+            return new ArrayList(ReadDescriptiveMetaData(metadataName, fileName).Where(e => string.IsNullOrEmpty(e.Version) || e.Version == attrVersion).ToArray());
         }
         public virtual ArrayList GetDescriptiveMetaData(string metadataName, string fileName, bool latestVersion, string[] parmeters)
         {
-            throw new NotImplementedException();
+            // With parameters: the entries of those codes, each saying whether it is enabled (attribute enabled, default true).
+            ArrayList entries = GetDescriptiveMetaData(metadataName, fileName, latestVersion);
+            if (parmeters == null || parmeters.Length == 0)
+                return entries;
+            ArrayList result = new ArrayList();
+            foreach (string code in parmeters)
+            {
+                foreach (DescriptiveObject entry in entries)
+                {
+                    if (!string.Equals(entry.Name, code, StringComparison.Ordinal))
+                        continue;
+                    bool enabled;
+                    string flag = (entry.Tag as XmlNode)?.Attributes?["enabled"]?.Value;
+                    result.Add(new EnabledDescriptiveObject(entry.Name, entry.Description, !bool.TryParse(flag, out enabled) || enabled) { Version = entry.Version, OldType = entry.OldType });
+                }
+            }
+            return result;
         }
         public virtual List<Dictionary<string, object>> GetSequenceTypeForMatrix(string region, string version, bool latestVersion)
         {
-            throw new NotImplementedException();
+            // One row a sequence type of the region's metadata file: its code, text, version and the other attributes.
+            List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
+            foreach (DescriptiveObject entry in GetDescriptiveMetaData("sequence-type", GetMetaDataFile(region, version), latestVersion))
+            {
+                Dictionary<string, object> row = new Dictionary<string, object> { { "name", entry.Name }, { "description", entry.Description }, { "version", entry.Version } };
+                foreach (XmlAttribute attribute in (entry.Tag as XmlNode)?.Attributes?.Cast<XmlAttribute>() ?? new XmlAttribute[0])
+                {
+                    if (!row.ContainsKey(attribute.Name) && attribute.Name != "value" && attribute.Name != "title")
+                        row[attribute.Name] = attribute.Value;
+                }
+                rows.Add(row);
+            }
+            return rows;
         }
         public virtual string GetMetaDataFile(string region, string version)
         {
-            throw new NotImplementedException();
+            // For example eu-md-3.0.4.xml.
+            return string.Format("{0}-md-{1}.xml", (region ?? string.Empty).ToLowerInvariant(), version);
         }
         public virtual string GetEAEUMetaDataFile(string region, string version)
         {
-            throw new NotImplementedException();
+            return string.Format("{0}-eaeu-md-{1}.xml", (region ?? string.Empty).ToLowerInvariant(), version);
         }
         public virtual StringCollection GetMetaDataList(string metadataName)
         {
@@ -204,7 +354,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetMetaDataXml(string fileName)
         {
-            throw new NotImplementedException();
+            return GetMetaDataXmlDocument(fileName).OuterXml;
         }
         public virtual string Escape(string value, bool trim)
         {
@@ -214,19 +364,24 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetLastVersionOfMetaData(string metadataName, string metadataValue, string metadataFile)
         {
-            throw new NotImplementedException();
+            // The highest version listing the value (as code or as text); empty when none does.
+            return LatestVersion(ReadDescriptiveMetaData(metadataName, metadataFile)
+                .Where(e => string.Equals(e.Name, metadataValue, StringComparison.Ordinal) || string.Equals(e.Description, metadataValue, StringComparison.Ordinal))) ?? string.Empty;
         }
         public virtual bool IsCustomized(string value)
         {
-            throw new NotImplementedException();
+            // A value the metadata file of this metadata does not list is one the user entered.
+            if (string.IsNullOrEmpty(value))
+                return false;
+            return !ReadDescriptiveMetaData(Name, MetaDataFile).Any(e => string.Equals(e.Name, value, StringComparison.Ordinal) || string.Equals(e.Description, value, StringComparison.Ordinal));
         }
         public virtual void InitialCustomizedMetadata()
         {
-            throw new NotImplementedException();
+            // The core metadata has no customized names; the ICH metadata lists its folder names.
         }
         public virtual void InitialMapsMetadata()
         {
-            throw new NotImplementedException();
+            // The core metadata maps no names to attributes; the ICH metadata does.
         }
         public virtual void UpdateMetadataValueById(bool isHidden, string metadataValue, long metadataKey)
         {
@@ -246,7 +401,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string ExtractMetdataDataFromTitle(string title, string metadataConst)
         {
-            throw new NotImplementedException();
+            // "Product: Tablets" with the key "product" gives "Tablets".
+            if (string.IsNullOrWhiteSpace(title) || string.IsNullOrWhiteSpace(metadataConst))
+                return string.Empty;
+            int start = title.IndexOf(metadataConst, StringComparison.OrdinalIgnoreCase);
+            if (start < 0)
+                return string.Empty;
+            string rest = title.Substring(start + metadataConst.Length).TrimStart();
+            if (rest.StartsWith(":", StringComparison.Ordinal))
+                rest = rest.Substring(1);
+            return rest.Trim();
         }
         public virtual void UpdateWith(IMetaData sibling)
         {
