@@ -193,13 +193,21 @@ namespace VELTATIA.TRS.Common.Core.Logic
             else
                 UpdateDb();
         }
+        [Dependency]
+        public Func<LinkFactory> GetLinkFactory { get; set; }
+
+        /// <summary>The link factory in use: the link manager's when one is set up, else the plain one (no links).</summary>
+        protected virtual LinkFactory LinkFactory
+        {
+            get { return GetLinkFactory?.Invoke() ?? new LinkFactory(); }
+        }
         public virtual System.Collections.Generic.IEnumerable<IHyperLink> GetHyperLinks(ISubmission submission, bool includeGeneric)
         {
-            throw new NotImplementedException();
+            return LinkFactory.GetHyperLinks(this, submission, includeGeneric);
         }
         public virtual IBookmark[] GetBookmarks(ISubmission submission, bool includeGeneric)
         {
-            throw new NotImplementedException();
+            return LinkFactory.GetBookmarks(this, submission, includeGeneric);
         }
         public virtual void UpdateWith(IDmsRendition sibling)
         {

@@ -109,17 +109,58 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             return null;
         }
+        [Dependency]
+        public Func<IFolderObject, ILifeCycleFolder> CreateLifeCycleFolderWithParam { get; set; }
+
         public virtual ILifeCycleFolder GetRootLifeCycle()
         {
-            throw new NotImplementedException();
+            return GetRootLifeCycle(null);
         }
         public virtual ILifeCycleFolder GetRootLifeCycle(ISubmission submission)
         {
-            throw new NotImplementedException();
+            // The root folders of the sequences (up to the given one) as the versions of one folder tree.
+            ILifeCycleFolder root = null;
+            foreach (ISubmission sequence in Submissions.Cast<ISubmission>().OrderBy(s => s.SequenceNumber))
+            {
+                if (submission != null && sequence.SequenceNumber > submission.SequenceNumber)
+                    break;
+                IFolderObject folder = sequence.RootNodeGroup?.RootFolder;
+                if (folder == null)
+                    continue;
+                if (root == null)
+                    root = CreateLifeCycleFolderWithParam(folder);
+                else
+                    ((FolderObjectCollection)root.FolderVersions).Add(folder);
+                BuildLifeCycleFolder(root, folder);
+            }
+            return root;
         }
         public virtual void BuildLifeCycleFolder(ILifeCycleFolder lifeCycleFolder, IFolderObject parent)
         {
-            throw new NotImplementedException();
+            // The leaves of the version go into the life cycles of the folder, the sub-folders into the life cycle
+            // sub-folder they are a version of (a new one when there is none yet), and so on down.
+            ArrayList leaves = new ArrayList(parent.Leaves);
+            parent.ClearLeafNodes();
+            foreach (ILeafObject leaf in leaves)
+            {
+                lifeCycleFolder.InsertLeaf(leaf);
+                if (!parent.Leaves.Contains(leaf))
+                    parent.InsertLeaf(leaf);
+            }
+            foreach (IFolderObject sub in parent.SubFolders)
+            {
+                ILifeCycleFolder subLifeCycle = lifeCycleFolder.SubFolders.Cast<ILifeCycleFolder>().FirstOrDefault(lc => lc.CanAdded(sub));
+                if (subLifeCycle == null)
+                {
+                    subLifeCycle = CreateLifeCycleFolderWithParam(sub);
+                    lifeCycleFolder.SubFolders.Add(subLifeCycle);
+                }
+                else if (!subLifeCycle.FolderVersions.Cast<IFolderObject>().Contains(sub))
+                {
+                    ((FolderObjectCollection)subLifeCycle.FolderVersions).Add(sub);
+                }
+                BuildLifeCycleFolder(subLifeCycle, sub);
+            }
         }
         public virtual IEctdApplication Create()
         {
@@ -240,25 +281,59 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             return null;
         }
+        [Dependency]
+        public Func<IDBAclEntryRepository> GetDBAclEntryRepository { get; set; }
+
+        [Dependency]
+        public Func<ILoginService> GetLoginService { get; set; }
+
+        [Dependency]
+        public Func<IObjectGenerator> ObjectGeneratorService { get; set; }
+
+        /// <summary>The privileges of access entry rows taken together; null when there are none.</summary>
+        private static IPrivileges GetGrantedPrivilege(DataSet dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType objectType, long objectKey, long userKey)
+        {
+            if (dsPriv == null || dsPriv.Tables.Count == 0)
+                return null;
+            DataRow[] rows = dsPriv.Tables[0].Select(string.Format("objecttype = {0} and objectkey = {1} and userkey = {2}", (int)objectType, objectKey, userKey));
+            return new GrantedObject().GetGrantedPrivilege(rows);
+        }
+
         public virtual IPrivileges GetPrivileges(IUser user)
         {
-            throw new NotImplementedException();
+            return GetPrivileges(user, null);
         }
         public virtual IPrivileges GetPrivileges(IUser user, IRegionalObject regionalObject)
         {
-            throw new NotImplementedException();
+            // The user's rights on this application, with those of its groups; none granted is the empty set.
+            DataSet dsPriv = GetDBAclEntryRepository().GetApplicationPriv(user.ID, true, ID);
+            return GetCombinedApplicationUserPrivilege(regionalObject, dsPriv, ID, user)
+                ?? new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), 0);
         }
         public virtual IPrivileges GetCombinedApplicationUserPrivilege(IRegionalObject regional, DataSet dsPriv, long appid, ISecurityObject user)
         {
-            throw new NotImplementedException();
+            // The user's own rights, merged with those of each of its groups; null when nothing is granted to any.
+            IPrivileges privileges = GetApplicationUserPrivilege(regional, dsPriv, appid, user.ID);
+            if (!(user is IUser))
+                return privileges;
+            VELTATIA.TRS.Common.Security.Base.Privileges combiner = new VELTATIA.TRS.Common.Security.Base.Privileges();
+            foreach (ISecurityObject group in user.GetRelations(true) ?? new ArrayList())
+            {
+                IPrivileges groupPrivileges = GetApplicationUserPrivilege(regional, dsPriv, appid, group.ID);
+                if (groupPrivileges == null)
+                    continue;
+                privileges = privileges == null ? groupPrivileges : combiner.CombinePrivilege(typeof(AccessPrivileges), privileges, groupPrivileges);
+            }
+            return privileges;
         }
         public virtual IPrivileges IsNonePrivilegeUser(DataSet dsPriv, ISecurityObject user)
         {
-            throw new NotImplementedException();
+            return IsNonePrivilege(dsPriv, user.ID);
         }
         public virtual IPrivileges IsNonePrivilege(DataSet dsPriv, long secu)
         {
-            throw new NotImplementedException();
+            // The entry on the security object itself (Disabled refuses it everything); null when it has none.
+            return GetGrantedPrivilege(dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType.User, secu, secu);
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn)
         {
@@ -266,7 +341,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn, bool includeDeletedApp)
         {
-            throw new NotImplementedException();
+            if (!includeDeletedApp)
+                return GetEctdApplicationTree(bAllColumn);
+            // Every region and version the program knows, as "REGION;version".
+            List<string> regions = new List<string>();
+            foreach (KeyValuePair<string, IList<string>> region in ObjectGeneratorService().GetRegionDtdInfos() ?? new Dictionary<string, IList<string>>())
+                regions.AddRange(region.Value.Select(version => region.Key + ";" + version));
+            return GetDBApplicationRepository().GetEctdApplicationTreeByRegional(bAllColumn, regions, true);
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn, params string[] regionNames)
         {
@@ -274,15 +355,46 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual DataSet GetGrantedApplicationDataSet(ISecurityObject user, bool combined, bool bAllColumn, IRegionalObject regionalObjectService = null)
         {
-            throw new NotImplementedException();
+            return GetGrantedAndDeletedApplicationDataSet(user, combined, bAllColumn, regionalObjectService, false);
         }
         public virtual DataSet GetGrantedAndDeletedApplicationDataSet(ISecurityObject user, bool combined, bool bAllColumn, IRegionalObject regionalObjectService = null, bool includeDeletedApp = false)
         {
-            throw new NotImplementedException();
+            // The application rows the user is granted, each with its rights in the "priv" column. A user
+            // refused everything (Disabled on the user) gets none.
+            DataSet tree = GetEctdApplicationTree(bAllColumn, includeDeletedApp);
+            DataSet granted = tree.Clone();
+            if (tree.Tables.Count == 0)
+                return granted;
+            DataTable table = granted.Tables[0];
+            if (!table.Columns.Contains("priv"))
+                table.Columns.Add("priv", typeof(long));
+            long productId = (user as IUser)?.ProductId ?? 0;
+            DataSet dsPriv = GetDBAclEntryRepository().GetPrivilegeDataSet(user.ID, user is IUser, combined, productId,
+                new[] { (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.User, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Application, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Region });
+            IPrivileges none = IsNonePrivilegeUser(dsPriv, user);
+            if (none != null && none.GetPrivilegeFlag(typeof(AccessPrivileges)) == (long)AccessPrivileges.Disabled)
+                return granted;
+            foreach (DataRow row in tree.Tables[0].Rows)
+            {
+                long appKey = row["applicationkey"] == DBNull.Value ? 0 : Convert.ToInt64(row["applicationkey"]);
+                string region = tree.Tables[0].Columns.Contains("region") && row["region"] != DBNull.Value ? row["region"].ToString() : null;
+                IRegionalObject regional = region == null ? null : regionalObjectService?.GetRegionalByName(region);
+                IPrivileges privileges = combined ? GetCombinedApplicationUserPrivilege(regional, dsPriv, appKey, user) : GetApplicationUserPrivilege(regional, dsPriv, appKey, user.ID);
+                long flags = privileges?.GetPrivilegeFlag(typeof(AccessPrivileges)) ?? 0;
+                if (privileges == null || flags == (long)AccessPrivileges.Disabled)
+                    continue;
+                table.ImportRow(row);
+                table.Rows[table.Rows.Count - 1]["priv"] = flags;
+            }
+            return granted;
         }
         public virtual IPrivileges GetApplicationUserPrivilege(IRegionalObject regional, DataSet dsPriv, long appID, long secu)
         {
-            throw new NotImplementedException();
+            // Rights set on the application win; else those on its region.
+            IPrivileges privileges = GetGrantedPrivilege(dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType.Application, appID, secu);
+            if (privileges == null && regional != null)
+                privileges = GetGrantedPrivilege(dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType.Region, regional.ID, secu);
+            return privileges;
         }
         public virtual int GetLeafNodeStatus(long leafNodeKey)
         {
@@ -298,7 +410,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool HasPrivilege(long applicationKey, long submissionKey, AccessPrivileges privCode)
         {
-            throw new NotImplementedException();
+            // A sequence is checked by the sequence; the application alone by the logged-in user's rights on it.
+            if (submissionKey > 0)
+                return CreateSubmission().HasPrivilege(applicationKey, submissionKey, privCode);
+            IUser user = GetLoginService?.Invoke()?.User;
+            if (user == null)
+                return false;
+            IEctdApplication application = applicationKey == ID ? this : GetApplication(applicationKey);
+            return application != null && application.GetPrivileges(user).GetPrivilege(privCode);
         }
         public virtual bool Exists(string application, int sequence)
         {
@@ -347,7 +466,20 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeafObject GetModifiedLeaf(ILeafObject leaf, bool isPreserveLeafID = true)
         {
-            throw new NotImplementedException();
+            // The leaf of an earlier sequence whose id the leaf names as the one it modifies; else the one its
+            // modified-file path names.
+            if (leaf == null)
+                return null;
+            if (string.IsNullOrEmpty(leaf.ModifiedFileID))
+                return GetModifiedLeafByHref(leaf);
+            int sequence = leaf.Submission?.SequenceNumber ?? int.MaxValue;
+            foreach (ISubmission submission in Submissions.Cast<ISubmission>().Where(s => s.SequenceNumber < sequence).OrderByDescending(s => s.SequenceNumber))
+            {
+                ILeafObject found = isPreserveLeafID ? submission.SelectLeavesPreserveLeafID(leaf.ModifiedFileID).FirstOrDefault() : submission.SelectLeaf(leaf.ModifiedFileID);
+                if (found != null)
+                    return found;
+            }
+            return GetModifiedLeafByHref(leaf);
         }
         public virtual ILeafObject GetModifiedLeafByHref(ILeafObject leaf)
         {

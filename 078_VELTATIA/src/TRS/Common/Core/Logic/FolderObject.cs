@@ -218,7 +218,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public event EventHandler ChildFolderUpdated;
         public virtual string GetMetadataFolderName(string metadataTitle)
         {
-            throw new NotImplementedException();
+            // A title starting with a placeholder ("${Substance} ...") names its folder after that metadata of the group.
+            if (string.IsNullOrEmpty(metadataTitle) || !metadataTitle.StartsWith("${", StringComparison.Ordinal) || NodeGroup == null)
+                return string.Empty;
+            int end = metadataTitle.IndexOf('}');
+            if (end < 0)
+                return string.Empty;
+            return NodeGroup.SelectSinglePropertyValue(metadataTitle.Substring(2, end - 2)) ?? string.Empty;
         }
         public virtual void InsertLeaf(ILeafObject leaf)
         {
@@ -227,15 +233,43 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ICollection GetSortedChildren(bool immediateLeafOnly, ISubmission current)
         {
-            throw new NotImplementedException();
+            // Leaves (with those of custom sub-folders unless immediate only) and custom sub-folders by sort order,
+            // then the template's sub-folders in their order.
+            ArrayList sorted = new ArrayList();
+            ArrayList fixedFolders = new ArrayList();
+            List<KeyValuePair<double, object>> ordered = new List<KeyValuePair<double, object>>();
+            foreach (ILeafObject leaf in Leaves)
+                ordered.Add(new KeyValuePair<double, object>(leaf.SortOrder, leaf));
+            foreach (IFolderObject sub in SubFolders)
+            {
+                if (sub.FolderType != FolderType.Custom)
+                {
+                    fixedFolders.Add(sub);
+                    continue;
+                }
+                ordered.Add(new KeyValuePair<double, object>(sub.NodeGroup?.SortOrder ?? 0, sub));
+                if (!immediateLeafOnly)
+                {
+                    foreach (ILeafObject leaf in sub.GetLeafNodes(false))
+                        ordered.Add(new KeyValuePair<double, object>(leaf.SortOrder, leaf));
+                }
+            }
+            sorted.AddRange(ordered.OrderBy(p => p.Key).Select(p => p.Value).ToArray());
+            sorted.AddRange(fixedFolders);
+            return sorted;
         }
         public virtual IFolderObject GetCurrentFolder(ISubmission submission)
         {
-            throw new NotImplementedException();
+            // A folder is one sequence's version of itself: the current one for its own sequence (or none given).
+            if (submission == null || NodeGroup == null)
+                return this;
+            long submissionKey = NodeGroup.DataModel.SubmissionKey != 0 ? NodeGroup.DataModel.SubmissionKey : (DataModel.SubmissionKey ?? 0);
+            return submissionKey == submission.ID ? this : null;
         }
         public virtual bool HasMetadataFolderName(string region, string regionDTDVersion)
         {
-            throw new NotImplementedException();
+            // Only the ICH folders named after metadata (substance, product, ...) need a name; the others have theirs.
+            return true;
         }
         public virtual IFolderObject[] FindFolders(string templateNodeId, bool forNodeExtensions)
         {
@@ -273,7 +307,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ArrayList GetLeafNodesOfElnerenFromRootFolder(ILeafObject leaf)
         {
-            throw new NotImplementedException();
+            // The leaves under the root folder of the ELNEREN's node group the leaf is in.
+            IFolderObject root = leaf?.ParentFolder?.NodeGroup?.RootFolder ?? leaf?.ParentFolder;
+            return root == null ? new ArrayList() : root.GetLeafNodes();
         }
         public virtual void ClearLeafNodes()
         {
@@ -290,11 +326,19 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool DosageFormEquals(string dosageForm)
         {
-            throw new NotImplementedException();
+            return DosageFormEquals(dosageForm, null);
         }
         public virtual bool DosageFormEquals(string dosageForm, string dosageStrength)
         {
-            throw new NotImplementedException();
+            // The dosage form and strength of the folder's group (or its parents), as one text, against the given ones.
+            string folderForm = NodeGroup?.SelectSinglePropertyValue("Dosage Form");
+            string folderStrength = NodeGroup?.SelectSinglePropertyValue("Dosage Strength");
+            return string.Equals(JoinDosage(dosageForm, dosageStrength), JoinDosage(folderForm, folderStrength), StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static string JoinDosage(string form, string strength)
+        {
+            return string.Join(" ", new[] { form, strength }.Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));
         }
         public virtual IFolderObject GetFolderObjectFromNodeGroup(long nodegroupId, string templateNodeId)
         {
@@ -341,23 +385,30 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool KeepOldFileName()
         {
-            throw new NotImplementedException();
+            return GetFlag("keep-old-file-name", false);
         }
         public virtual bool ShowNameInFolder()
         {
-            throw new NotImplementedException();
+            return GetFlag("show-name-in-folder", false);
         }
         public virtual string GetSpecialParam()
         {
-            throw new NotImplementedException();
+            // The parameter of a node extension (JPParam, kept with its metadata), else the template node's.
+            string param = (NodeGroup?.Properties as MetaDataCollection)?.GetMetaDataValue("JPParam");
+            string templateParam;
+            if (string.IsNullOrEmpty(param) && _attributes.TryGetValue("special-param", out templateParam))
+                param = templateParam;
+            return param ?? string.Empty;
         }
         public virtual bool IsSpecialParam()
         {
-            throw new NotImplementedException();
+            return !string.IsNullOrEmpty(GetSpecialParam());
         }
         public virtual string GetLeafPathOrigin()
         {
-            throw new NotImplementedException();
+            // The leaf path a node extension was created with; other folders have their own.
+            string origin = (NodeGroup?.Properties as MetaDataCollection)?.GetMetaDataValue("LeafPath");
+            return string.IsNullOrEmpty(origin) ? LeafPath : origin;
         }
         public virtual ISchemaInfo SchemaInfo { get; protected set; }
         public virtual FolderType Type

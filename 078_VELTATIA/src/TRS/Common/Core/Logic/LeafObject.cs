@@ -217,17 +217,48 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return LifeCycleOrigin > 0 ? LifeCycleOrigin.ToString() : LeafID;
         }
+        /// <summary>True for the leaf types that only point at another leaf.</summary>
+        protected virtual bool IsReferenceType(LeafType type)
+        {
+            return type == LeafType.Reference || type == LeafType.Ref || type == LeafType.ReferenceLeaf;
+        }
         public virtual void UpdateDmsRenditionOfReferenceLeafs()
         {
-            throw new NotImplementedException();
+            // The leaves referring to this one show the same document.
+            if (IsReferenceType(LeafType))
+                return;
+            foreach (ILeafObject referenceLeaf in GetReferencedLeafs(ID))
+            {
+                if (referenceLeaf.DmsRenditionKey == DmsRenditionKey)
+                    continue;
+                referenceLeaf.DmsRenditionKey = DmsRenditionKey;
+                referenceLeaf.DmsRendition = DmsRendition;
+                referenceLeaf.UpdateDb();
+            }
         }
         public virtual void UpdateHrefOfReferenceLeafs()
         {
-            throw new NotImplementedException();
+            if (IsReferenceType(LeafType))
+                return;
+            foreach (ILeafObject referenceLeaf in GetReferencedLeafs(ID))
+            {
+                string href = GetNewHrefForReferenceLeafs(this, referenceLeaf);
+                if (string.IsNullOrEmpty(referenceLeaf.HRef) || referenceLeaf.HRef == href)
+                    continue;
+                referenceLeaf.HRef = href;
+                referenceLeaf.UpdateDb();
+            }
         }
         public virtual string GetNewHrefForReferenceLeafs(ILeafObject mainLeaf, ILeafObject referencedLeaf)
         {
-            throw new NotImplementedException();
+            // Hrefs are relative to the sequence folder: a reference in another sequence goes up to the main leaf's one.
+            if (mainLeaf == null)
+                return referencedLeaf?.HRef;
+            ISubmission mainSubmission = mainLeaf.Submission;
+            ISubmission referenceSubmission = referencedLeaf?.Submission;
+            if (mainSubmission == null || referenceSubmission == null || mainSubmission.ID == referenceSubmission.ID)
+                return mainLeaf.HRef;
+            return string.Format("../{0}/{1}", mainSubmission.Name, mainLeaf.HRef);
         }
         public virtual ArrayList GetReferencedLeafs(long leafid)
         {
@@ -241,7 +272,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void UpdateReferenceLeafName(string contentTitle)
         {
-            throw new NotImplementedException();
+            // The leaves referring to this document take its content title.
+            foreach (ILeafObject referenceLeaf in GetReferencedLeafs(ID))
+            {
+                if (referenceLeaf.Title == contentTitle)
+                    continue;
+                referenceLeaf.Title = contentTitle;
+                referenceLeaf.UpdateDb();
+            }
         }
         public virtual bool HasDependentLeaf()
         {
@@ -303,11 +341,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IDmsRendition GetDmsRenditionWithReference()
         {
-            throw new NotImplementedException();
+            // A reference leaf shows the document of the leaf it refers to.
+            if (DmsRendition != null || !IsReferenceType(LeafType) || ReferenceLeafNodeKey == 0)
+                return DmsRendition;
+            return GetLeafObject(ReferenceLeafNodeKey)?.DmsRendition;
         }
         public virtual bool IsDraftDocument(string InitialID)
         {
-            throw new NotImplementedException();
+            IDmsRendition rendition = GetDmsRenditionWithReference();
+            return rendition != null && string.Equals(rendition.InitialID, InitialID, StringComparison.Ordinal)
+                && string.Equals(rendition.Status, "Draft", StringComparison.OrdinalIgnoreCase);
         }
         public virtual string DefaultDeletedLeafTitle { get; protected set; }
         public virtual bool AllowPDFVersionChange { get; protected set; }
@@ -336,7 +379,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual string LatestVersion { get; set; }
         public virtual void CopyLinksTo(ILeaf targetSourceLeaf, ICopyLinkInfos copyLinkInfos, ITrsLogger logger)
         {
-            throw new NotImplementedException();
+            // Pairs the leaf with its copy once, so that links pointing at it are led to the copy; the links
+            // themselves are kept by the link manager with the document.
+            ILeafObject target = targetSourceLeaf as ILeafObject;
+            if (target == null || copyLinkInfos == null || copyLinkInfos.IsProcessed(this))
+                return;
+            copyLinkInfos.AddLeaf(this, target);
+            copyLinkInfos.SetProcessed(this);
+            Log.Debug(string.Format("Links of leaf {0} go to leaf {1}", ID, target.ID));
         }
         public virtual void FireLifeCycleModifiedEvent(ILeafObject leaf)
         {
@@ -349,7 +399,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual StringCollection GetExistingSourceDocuments(string volume, string initialId, string versionLabel, string contentType, long id, bool application)
         {
-            throw new NotImplementedException();
+            // "<sequence>/<href>" of every leaf of the submission (or of the whole application) using the document.
+            DataSet ds = application
+                ? GetDBLeafNodeRepository().GetSequenceandXlinkhrefforApplication(volume, initialId, versionLabel, contentType, id)
+                : GetDBLeafNodeRepository().GetSequenceandXlinkhrefforSubmission(volume, initialId, versionLabel, contentType, id);
+            StringCollection documents = new StringCollection();
+            if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Columns.Count < 2)
+                return documents;
+            foreach (DataRow row in ds.Tables[0].Rows)
+                documents.Add(string.Format("{0}/{1}", row[0], row[1]));
+            return documents;
         }
         public virtual string GetFileNameFromHref(string href)
         {
@@ -364,7 +423,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string GetModifiedFile(ILifeCycleFolder parentLCFolder)
         {
-            throw new NotImplementedException();
+            // The path of the leaf this one modifies, found in the life cycle of its folder; empty when none.
+            ILeafObject ancestor = parentLCFolder?.GetFirstAncestor(this);
+            return ancestor?.LeafIdPath ?? string.Empty;
         }
         public virtual bool IsValidHref(string href)
         {

@@ -205,7 +205,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual IProductName[] ProductNames { get; protected set; }
         public virtual bool IsProduct( bool substance, bool dosageForm, bool dosageStrength, bool product, bool manufacturer)
         {
-            throw new NotImplementedException();
+            // Without a substance anything is a product; with one, a product name, dosage form or strength must be given.
+            return !substance || product || dosageForm || dosageStrength;
         }
         public virtual ArrayList Leaves
         {
@@ -296,7 +297,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual DmsAttributeInfo[] FPAttributes { get; set; }
         public virtual IPrivileges GetPrivileges(ISecurityObject user, IRegionalObject regionalObject)
         {
-            throw new NotImplementedException();
+            // The user's rights on this sequence, with those of its groups; none granted is the empty set.
+            IGrantedSubmission granted = GrantedSubmission();
+            DataSet grantedDataSet = granted.GetAllPrivilgeDataSet(user, !(user is IGroup), ApplicationKey, ID);
+            return granted.GetCombinedSubmissionPrivilege(regionalObject, grantedDataSet, ApplicationKey, ID, user)
+                ?? new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), 0);
         }
         public virtual CollectionBase GetSubmissions(Int64 appID)
         {
@@ -307,9 +312,31 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return SubmissionType;
         }
+        [Dependency]
+        public Func<ILoginService> GetLoginService { get; set; }
+
+        [Dependency]
+        public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
+
+        /// <summary>The user logged in, or null.</summary>
+        protected virtual IUser CurrentUser
+        {
+            get { return GetLoginService?.Invoke()?.User; }
+        }
+
         public virtual CollectionBase GetReadableSubmissions(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            // The sequences of the application the logged-in user may read.
+            SubmissionCollection readable = new SubmissionCollection();
+            foreach (ISubmission submission in GetSubmissions(app))
+            {
+                if (HasPrivilege(app.ID, submission.ID, AccessPrivileges.Read))
+                {
+                    submission.Application = app;
+                    readable.Add(submission);
+                }
+            }
+            return readable;
         }
         public virtual ISubmission GetSubmission(Int64 appID, Int32 sequenceNumber)
         {
@@ -322,7 +349,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission GetSubmission(string appName, Int32 sequenceNumber)
         {
-            throw new NotImplementedException();
+            DataSet ds = GetDBApplicationRepository().GetSimpleApplicationByName(appName);
+            if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
+                return null;
+            return GetSubmission(ObjectExtension.ConvertToModel<Data.Domain.EctdApplication>(ds.Tables[0].Rows[0]).ApplicationKey, sequenceNumber);
         }
         public virtual ISubmission CreateSubmission()
         {
@@ -332,9 +362,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return CreateNodeGroupService();
         }
+        [Dependency]
+        public Func<ILifeCycleFolder> CreateLifeCycleFolderService { get; set; }
+
         public virtual ILifeCycleFolder CreateLifeCycleFolderNoParam()
         {
-            throw new NotImplementedException();
+            return CreateLifeCycleFolderService();
         }
         public virtual void SetAllLeavesFinal()
         {
@@ -346,15 +379,42 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool IsLabel()
         {
-            throw new NotImplementedException();
+            // A labeling sequence (its submission type names labeling) may hold labels in module 1.
+            return !string.IsNullOrEmpty(SubmissionType) && SubmissionType.IndexOf("label", StringComparison.OrdinalIgnoreCase) >= 0;
         }
         public virtual void InsertDb(IEctdTemplate ichTemplate, IEctdTemplate regionalTemplate)
         {
-            throw new NotImplementedException();
+            // The sequence, then its two top node groups: the regional one first, the ICH one second.
+            InsertDb();
+            INodeGroup regionalNodeGroup = InsertTopNodeGroup(regionalTemplate, 1);
+            INodeGroup ichNodeGroup = InsertTopNodeGroup(ichTemplate, 2);
+            if (RootNodeGroup == null)
+                RootNodeGroup = CreateNodeGroup();
+            NodeGroupCollection nodeGroups = RootNodeGroup.NodeGroups as NodeGroupCollection ?? new NodeGroupCollection();
+            nodeGroups.Add(regionalNodeGroup);
+            nodeGroups.Add(ichNodeGroup);
+            RootNodeGroup.NodeGroups = nodeGroups;
+            RegionalNodeGroup = regionalNodeGroup;
+            IchNodeGroup = ichNodeGroup;
+        }
+
+        private INodeGroup InsertTopNodeGroup(IEctdTemplate template, double sortOrder)
+        {
+            INodeGroup nodeGroup = CreateNodeGroup();
+            nodeGroup.OwnerSubmission = this;
+            nodeGroup.DataModel.SubmissionKey = ID;
+            nodeGroup.DataModel.ParentKey = -1;
+            nodeGroup.DataModel.ParentTemplateNodeId = string.Empty;
+            nodeGroup.Template = template;
+            nodeGroup.DataModel.TemplateKey = template?.ID ?? 0;
+            nodeGroup.DataModel.SortOrder = sortOrder;
+            nodeGroup.InsertDb();
+            return nodeGroup;
         }
         public virtual void UpdateDocumentIdentifier(ISubmission submission)
         {
-            throw new NotImplementedException();
+            // The core sequence keeps no identifier of its own documents: its leaf ids ("<sequence key>-<leaf key>")
+            // do not hold the sequence number. Regions whose envelope holds one override.
         }
         public virtual int GetNumOfSubmission(Int64 appid)
         {
@@ -362,19 +422,44 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void InheritRegionalMetadata(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            InheritMetadata(RegionalNodeGroup, inheritingSubmissions, s => s.RegionalNodeGroup);
         }
         public virtual void InheritICHMetadata(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            InheritMetadata(GetNodeGroup("ICH"), inheritingSubmissions, s => s.GetNodeGroup("ICH"));
+        }
+
+        /// <summary>
+        /// Takes into the group the metadata values it does not have yet from the same group of the inheriting
+        /// sequences, the latest sequence first; values already set are kept.
+        /// </summary>
+        protected virtual void InheritMetadata(INodeGroup target, ISubmission[] inheritingSubmissions, Func<ISubmission, INodeGroup> source)
+        {
+            if (target == null || inheritingSubmissions == null)
+                return;
+            foreach (ISubmission inherited in inheritingSubmissions.Where(s => s != null).OrderByDescending(s => s.SequenceNumber))
+            {
+                INodeGroup sourceGroup = source(inherited);
+                if (sourceGroup?.Properties == null)
+                    continue;
+                foreach (IMetaData metaData in sourceGroup.Properties)
+                {
+                    if (string.IsNullOrEmpty(metaData.Value))
+                        continue;
+                    IMetaData existing = (target.Properties as MetaDataCollection)?.GetMetaData(metaData.Name);
+                    if (existing != null && !string.IsNullOrEmpty(existing.Value))
+                        continue;
+                    SaveMetadata(existing, target, metaData.Name, metaData.Value, metaData.Order);
+                }
+            }
         }
         public virtual void CreateSubmissionAdditions(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            // The core sequence has no additions (first documents and the like) to carry over; regions that do override.
         }
         public virtual void InheritFirstDocMetadata(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            // FirstDoc metadata belongs to the regions kept in FirstDoc; the core sequence has none.
         }
         public virtual void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder)
         {
@@ -385,11 +470,18 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool ValidateCloneRegionVersion(ISubmission selectedSub)
         {
-            throw new NotImplementedException();
+            // A sequence of a primary application's other application takes clones only in its primary's regional version.
+            if (selectedSub == null || selectedSub.IsPrimarySubmission())
+                return true;
+            ISubmission primary = GetSubmission(selectedSub.PrimarySubmissionKey);
+            return string.IsNullOrEmpty(primary?.RegionVersion) || string.IsNullOrEmpty(selectedSub.RegionVersion)
+                || string.Equals(primary.RegionVersion, selectedSub.RegionVersion, StringComparison.Ordinal);
         }
         public virtual bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, Common.Data.Interface.Enums.AccessPrivileges privCode)
         {
-            throw new NotImplementedException();
+            // Refused without a logged-in user.
+            IUser user = CurrentUser;
+            return user != null && GrantedSubmission().HasPrivilege(user, applicationKey, submissionKey, privCode);
         }
         public virtual ArrayList Messages { get; set; }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition rendition)
@@ -429,19 +521,30 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual String[] GetRelatedSequenceNumbers(String templateNodeId)
         {
-            throw new NotImplementedException();
+            return GetRelatedSequenceNumbers(templateNodeId, GetRelatedSeqMetadataKey());
         }
         public virtual String[] GetRelatedSequenceNumbers(String templateNodeId, String metadataKey)
         {
-            throw new NotImplementedException();
+            // The values of the key in the related-sequence groups; empty, never null.
+            List<string> related = new List<string>();
+            if (RootNodeGroup == null || string.IsNullOrEmpty(metadataKey))
+                return related.ToArray();
+            foreach (INodeGroup nodeGroup in RootNodeGroup.GetRelatedSequenceNodeGroups(templateNodeId) ?? new INodeGroup[0])
+            {
+                string value = (nodeGroup.Properties as MetaDataCollection)?.GetMetaDataValue(metadataKey);
+                if (!string.IsNullOrEmpty(value))
+                    related.Add(value);
+            }
+            return related.ToArray();
         }
         public virtual string GetRelatedSeqString()
         {
-            throw new NotImplementedException();
+            // The template node of the related-sequence groups.
+            return IchTemplateNodeId?.RelatedSequenceNumber ?? string.Empty;
         }
         public virtual string GetRelatedSeqMetadataKey()
         {
-            throw new NotImplementedException();
+            return IchMetadataVariable?.RelatedSequence;
         }
         public virtual INodeGroup[] GetNodeGroups(String templateNodeId)
         {
@@ -499,7 +602,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn, String metadataKey)
         {
-            throw new NotImplementedException();
+            // A new related-sequence group after the regional group's children, holding the number.
+            INodeGroup nodeGroup = RegionalNodeGroup.AddNewChildNode(templateNodeId, RegionalNodeGroup.LastChildSortOrder + 1);
+            nodeGroup.SaveMetadataValue(metadataKey, rsn, 1);
+            RegionalNodeGroup.RefreshRelation();
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition rendition)
         {
@@ -532,11 +638,25 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void CopyLinksTo(ISubmission targetSubmission, ICopyLinkInfos copyLinkInfos, VELTATIA.TRS.Common.Logging.Interface.ITrsLogger logger)
         {
-            throw new NotImplementedException();
+            // Each leaf's links go to its copy in the target; ELNEREN leaves and leaves without a copy are skipped.
+            Dictionary<long, ILeafObject> targets = new Dictionary<long, ILeafObject>();
+            foreach (ILeafObject leaf in targetSubmission.Leaves)
+                targets[leaf.ID] = leaf;
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf.IsElneren)
+                    continue;
+                long targetKey = copyLinkInfos.GetTargetLeafKey(leaf);
+                ILeafObject target;
+                if (targetKey != long.MaxValue && targets.TryGetValue(targetKey, out target))
+                    leaf.CopyLinksTo(target, copyLinkInfos, logger);
+            }
         }
         public virtual Boolean Lock()
         {
-            throw new NotImplementedException();
+            // From now on the sequence may only be read.
+            Privileges = SetReadPrivileges();
+            return Privileges != null;
         }
         public virtual string GetSubmissionDate()
         {
@@ -555,39 +675,95 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission GetSubmissionFromPrimaryApplicationNodeGroup(INodeGroup adminPrimaryNodeGroup)
         {
-            throw new NotImplementedException();
+            // The primary application's group names its sequence by the "Submission Key" metadata.
+            long submissionKey;
+            string value = adminPrimaryNodeGroup?.SelectSinglePropertyValue("Submission Key");
+            return long.TryParse(value, out submissionKey) ? GetSubmission(submissionKey) : null;
         }
         public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn)
         {
-            throw new NotImplementedException();
+            CreateRelatedSequenceNumber(templateNodeId, rsn, GetRelatedSeqMetadataKey());
         }
         public virtual bool Exists(string application, Int32 newSeqNum, Int32 oldSeqNum)
         {
             return GetDBSubmissionRepository().IsSequenceExistWithOldSeqNum(application, newSeqNum, oldSeqNum);
         }
+        /// <summary>Metadata of a product name group: the name, and its type as the attribute product-name-type.</summary>
+        protected const string ProductNameMetadata = "product-name";
+        protected const string ProductNameTypeMetadata = "product-name@product-name-type";
+
         public virtual bool IsProductNameExists(IProductName newProductName)
         {
-            throw new NotImplementedException();
+            if (newProductName == null || RootNodeGroup == null)
+                return false;
+            return RootNodeGroup.GetNodeGroups(newProductName.TemplateNodeId).Any(ng =>
+                string.Equals((ng.Properties as MetaDataCollection)?.GetMetaDataValue(ProductNameMetadata), newProductName.Name, StringComparison.OrdinalIgnoreCase));
         }
         public virtual void CreateProductNames(IProductName[] productNames)
         {
-            throw new NotImplementedException();
+            // One group under the regional group for each valid name not listed yet.
+            foreach (IProductName productName in productNames ?? new IProductName[0])
+            {
+                if (!productName.IsValid || IsProductNameExists(productName))
+                    continue;
+                INodeGroup nodeGroup = RegionalNodeGroup.AddNewChildNode(productName.TemplateNodeId, null);
+                nodeGroup.SaveMetadataValue(ProductNameMetadata, productName.Name, 1);
+                if (!string.IsNullOrEmpty(productName.Type))
+                    nodeGroup.SaveMetadataValue(ProductNameTypeMetadata, productName.Type.ToLowerInvariant(), 2);
+            }
         }
         public virtual string GetFirstSequenceNumber(long applicationKey, string applicationType, string submissionType, out int submissionCount)
         {
-            throw new NotImplementedException();
+            // The lowest sequence number among the application's sequences of that application (and submission) type.
+            IDBSubmissionRepository repository = GetDBSubmissionRepository();
+            List<long> keys = (repository.GetSubmissionsbyApplication(applicationKey, "application-type", applicationType) ?? new long[0]).ToList();
+            if (!string.IsNullOrEmpty(submissionType) && keys.Count > 0)
+                keys = (repository.GetSubmissionKeysWithSubmissionType(keys, "submission-type", submissionType) ?? new long[0]).ToList();
+            submissionCount = keys.Count;
+            List<long?> numbers = (repository.GetSubmissionsbyApplicationkeyToList(applicationKey) ?? new EctdSubmission[0])
+                .Where(s => keys.Contains(s.SubmissionKey)).Select(s => s.SequenceNumber).ToList();
+            return numbers.Count == 0 ? string.Empty : ((int)(numbers.Min() ?? 0)).ToString("0000");
         }
         public virtual IEnumerable<String> GetApplicationNumbers()
         {
-            throw new NotImplementedException();
+            // The application numbers the sequence's regional metadata lists.
+            if (RegionalNodeGroup == null)
+                return new string[0];
+            return AllNodeGroups(RegionalNodeGroup).SelectMany(ng => (ng.Properties ?? new MetaDataCollection()).Cast<IMetaData>())
+                .Where(md => string.Equals(md.Name, "application-number", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(md.Value))
+                .Select(md => md.Value).Distinct().ToArray();
+        }
+
+        private static IEnumerable<INodeGroup> AllNodeGroups(INodeGroup nodeGroup)
+        {
+            yield return nodeGroup;
+            foreach (INodeGroup child in nodeGroup.Children ?? new INodeGroup[0])
+            {
+                foreach (INodeGroup inner in AllNodeGroups(child))
+                    yield return inner;
+            }
         }
         public virtual DataSet GetReadableSubmissions(System.Threading.CancellationToken token)
         {
-            throw new NotImplementedException();
+            // The rows of every sequence the logged-in user may read.
+            DataSet all = GetDBSubmissionRepository().GetSubmissions();
+            DataSet readable = all.Clone();
+            if (all.Tables.Count == 0)
+                return readable;
+            foreach (DataRow row in all.Tables[0].Rows)
+            {
+                token.ThrowIfCancellationRequested();
+                EctdSubmission model = ObjectExtension.ConvertToModel<EctdSubmission>(row);
+                if (HasPrivilege(model.ApplicationKey, model.SubmissionKey, AccessPrivileges.Read))
+                    readable.Tables[0].ImportRow(row);
+            }
+            return readable;
         }
         public virtual int isValidEditedSubmission()
         {
-            throw new NotImplementedException();
+            // 0: the sequence may be edited; 1: it is an other application's sequence of a primary application,
+            // edited through the primary one.
+            return IsNonPrimarySubmission() ? 1 : 0;
         }
         public virtual string HashAlgorithmName { get; protected set; }
         public virtual void AttachDetachSubmision(long submissionKey, long isDetached)
@@ -604,7 +780,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string SubtanceTemplate()
         {
-            throw new NotImplementedException();
+            // The substance templates the region offers, comma separated, from its "SubstanceTemplate" setting.
+            return RegionConfiguration?.AppSettings.Settings["SubstanceTemplate"]?.Value ?? string.Empty;
         }
         public virtual long IsDetached
         {
