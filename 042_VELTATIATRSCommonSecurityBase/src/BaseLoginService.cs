@@ -61,5 +61,12 @@ namespace VELTATIA.TRS.Common.Security.Base
         /// Occurs when a user logged on.
         /// </summary>
         public event EventHandler LoggedOn;
+
+        /// <summary>
+        /// A service without a window has no title to show the user in.
+        /// </summary>
+        public virtual void UpdateTitle()
+        {
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
         }
 
-        public DataSet GetRelatedDmsRenditionsOfTemplatesByTemplateType(int type)
+        public DataSet GetRelatedDmsRenditionsOfTemplatesByTemplateType(long type)
         {
             IDBPubTemplateService client = null;
             using (LogTimerFactory.DatabaseRunTimer(Log, "Class: DBPubTemplateRepository function: " + "GetRelatedDmsRenditionsOfTemplatesByTemplateType"))
@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 try
                 {
                     client = DBServiceFactory.CreateChannel();
-                    return client.Query1DataSet(type);
+                    return client.Query1DataSet((int)type);
                 }
                 catch (Exception e)
                 {
@@ -125,7 +125,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
         }
 
-        public DataSet GetTemplateAndRenditionByIds(long[] keys, int type = 1)
+        public DataSet GetTemplateAndRenditionByIds(long[] keys, long type = 1)
         {
             IDBPubTemplateService client = null;
             using (LogTimerFactory.DatabaseRunTimer(Log,
@@ -134,7 +134,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 try
                 {
                     client = DBServiceFactory.CreateChannel();
-                    return client.GetTemplateAndRenditionByIds(keys, type);
+                    return client.GetTemplateAndRenditionByIds(keys, (int)type);
                 }
                 catch (Exception e)
                 {

@@ -21,5 +21,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
         event EventHandler LoggedOff;
 
         event EventHandler LoggedOn;
+
+        /// <summary>Shows the logged-on user and service where the program shows them.</summary>
+        void UpdateTitle();
     }
 }

@@ -9,10 +9,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Interface
     {
         long? AddNew(IpubTemplate param);
         long? Delete(long param);
-        DataSet GetRelatedDmsRenditionsOfTemplatesByTemplateType(int type);
+        DataSet GetRelatedDmsRenditionsOfTemplatesByTemplateType(long type);
         long? Update(IpubTemplate param);
         DataSet GetTemplateByIds(long[] keys);
-        DataSet GetTemplateAndRenditionByIds(long[] keys, int type = 1);
+        DataSet GetTemplateAndRenditionByIds(long[] keys, long type = 1);
         bool Remove(long param);
     }
 }

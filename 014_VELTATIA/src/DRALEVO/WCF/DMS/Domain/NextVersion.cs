@@ -12,6 +12,9 @@ namespace VELTATIA.TRS.WCF.DMS.Domain
         [EnumMember]
         Major = 2,
         [EnumMember]
-        NoCheckin = 3
+        NoCheckin = 3,
+        /// <summary>Other names of Minor and Same.</summary>
+        MinorVersion = Minor,
+        NoVersionChange = Same
     }
 }

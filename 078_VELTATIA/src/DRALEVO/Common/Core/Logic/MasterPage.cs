@@ -144,9 +144,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             MasterPageCollection masterPageList = new MasterPageCollection();
 
-            // The repository must also implement IPubTemplateDBAccess, or this cast throws
-            // InvalidCastException.
-            var pubTemplateDataSet = ((IPubTemplateDBAccess)DBPubTemplateRepository).GetTemplateAndRenditionByIds(keys, (long)TemplateType.MasterPage);
+            var pubTemplateDataSet = DBPubTemplateRepository.GetTemplateAndRenditionByIds(keys, (long)TemplateType.MasterPage);
             if (pubTemplateDataSet.Tables[0].Rows.Count == 0)
             {
                 return masterPageList;

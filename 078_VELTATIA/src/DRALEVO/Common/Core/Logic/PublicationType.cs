@@ -140,9 +140,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// <returns></returns>
         public IPublicationType GetPublicationType(string pubTypeName, string prodName, string ctgName)
         {
-            // This loads the whole explorer table and filters it in memory. The repository must
-            // implement IExplorerDBAccess, or the cast throws InvalidCastException.
-            DataSet ds = ((IExplorerDBAccess)DBExplorerRepository).RetrieveAll();
+            // This loads the whole explorer table and filters it in memory.
+            DataSet ds = DBExplorerRepository.RetrieveAll();
             if (ds.Tables["ipub_explorer"].Rows.Count == 0)
                 return null;
 

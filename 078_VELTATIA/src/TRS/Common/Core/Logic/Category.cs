@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 	/// </summary>
 	public virtual ICategory GetCategory(string ctgName)
 	{
-		DataSet objDS = ((IExplorerDBAccess)this.DBExplorerRepository).GetPubExplorersbyTypeandName(Convert.ToInt64(PubExplorerType.Category), ctgName);
+		DataSet objDS = this.DBExplorerRepository.GetPubExplorersbyTypeandName(Convert.ToInt64(PubExplorerType.Category), ctgName);
 
 		if (objDS.Tables["ipub_explorer"].Rows.Count == 0)
 			return null;
@@ -196,7 +196,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
 	public virtual ICategory GetCategoryByName(string ctgName)
 	{
-		DataSet objDS = ((IExplorerDBAccess)this.DBExplorerRepository).GetPubExplorersbyTypeandName(Convert.ToInt64(PubExplorerType.Category), ctgName);
+		DataSet objDS = this.DBExplorerRepository.GetPubExplorersbyTypeandName(Convert.ToInt64(PubExplorerType.Category), ctgName);
 
 		if (objDS.Tables["tbIpubExplorer"].Rows.Count == 0)
 			return null;

@@ -11,6 +11,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 	using VELTATIA.TRS.Common.Data.Interface;
 	using VELTATIA.TRS.Common.Logging.Timer;
 	using VELTATIA.TRS.Common.Security.Interface;
+	using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 	using log4net;
 
 	/// <summary>

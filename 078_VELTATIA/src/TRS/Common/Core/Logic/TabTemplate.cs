@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public System.Collections.CollectionBase AllPublicationsUsingThisTab()
         {
             //Set pub relation IDs
-            DataSet objDataSet = ((IPublicationDBAccess)this.DBPublicationRepository).GetAllPublicationsUsingTabTemplate(this.ID);
+            DataSet objDataSet = this.DBPublicationRepository.GetAllPublicationsUsingTabTemplate(this.ID);
 
             PublicationCollection publications = new PublicationCollection();
 
@@ -212,7 +212,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public System.Collections.CollectionBase AllPublicationsUsingTab(long tabId)
         {
             //Set pub relation IDs
-            DataSet objDataSet = ((IPublicationDBAccess)this.DBPublicationRepository).GetAllPublicationsUsingTabTemplate(tabId);
+            DataSet objDataSet = this.DBPublicationRepository.GetAllPublicationsUsingTabTemplate(tabId);
 
             PublicationCollection publications = new PublicationCollection();
 

@@ -60,6 +60,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
         }
 
+        [Dependency]
+        public Func<IDBTocRepository> GetDBTocRepository { get; set; }
+
+        /// <summary>The table of contents repository, from the injected factory.</summary>
+        protected IDBTocRepository DBTocRepository
+        {
+            get { return GetDBTocRepository(); }
+        }
+
         #endregion
 
         #region Constructor(s)
@@ -153,7 +162,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public System.Collections.CollectionBase AllPublicationsUsingThisTable()
         {
             //Set pub relation IDs
-            DataSet objDataSet = ((IPublicationDBAccess)this.DBPublicationRepository).GetAllPublicationsUsingTocTemplate(this.ID);
+            DataSet objDataSet = this.DBPublicationRepository.GetAllPublicationsUsingTocTemplate(this.ID);
 
             PublicationCollection publications = new PublicationCollection();
 

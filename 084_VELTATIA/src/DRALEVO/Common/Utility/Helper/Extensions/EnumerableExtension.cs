@@ -13,6 +13,12 @@ namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 
 	{
 
+		/// <summary>The items of an untyped collection (ArrayList, CollectionBase, ...) as an array of T.</summary>
+		public static T[] ToArray<T>(this System.Collections.IEnumerable source)
+		{
+			return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<T>(source));
+		}
+
 		public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
 
 		{
