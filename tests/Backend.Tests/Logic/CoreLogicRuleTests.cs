@@ -3,6 +3,7 @@ using System.Xml;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Core.Logic.ValidationEngine;
 using Xunit;
+using Category = VELTATIA.TRS.Common.Core.Logic.ValidationEngine.Category;
 
 namespace Backend.Tests.Logic
 {
