@@ -139,6 +139,41 @@ namespace Backend.Tests.Logic
             Assert.Equal("m2/23-qos/quality-overall-summary.pdf", main.GetNewHrefForReferenceLeafs(main, sameSequence));
         }
 
+        private static LeafObject LeafOfSequence(Submission sequence, string leafId, string href, string modifiedFileId, string modifiedFile)
+        {
+            var group = new NodeGroup { OwnerSubmission = sequence };
+            group.DataModel.SubmissionKey = sequence.ID;
+            var folder = new FolderObject { NodeGroup = group, TemplateNodeID = "m2-3" };
+            group.RootFolder = folder;
+            sequence.RootNodeGroup = group;
+            var leaf = new LeafObject { LeafID = leafId, HRef = href, LifeCycleOrigin = 100, ModifiedFileID = modifiedFileId, ModifiedFile = modifiedFile };
+            folder.InsertLeaf(leaf);
+            return leaf;
+        }
+
+        [Fact]
+        public void LifeCycle_JoinsTheSequencesFoldersAndLeadsAReplacementToTheLeafItModifies()
+        {
+            var first = new Submission { ID = 10, SequenceNumber = 0 };
+            var second = new Submission { ID = 11, SequenceNumber = 1 };
+            LeafObject original = LeafOfSequence(first, "a", "m2/23-qos/qos.pdf", null, string.Empty);
+            LeafObject replacement = LeafOfSequence(second, "b", "m2/23-qos/qos-v2.pdf", "a", "../0000/index.xml#a");
+            var app = new EctdApplication
+            {
+                Submissions = new SubmissionCollection { first, second },
+                CreateLifeCycleFolderWithParam = folder => new LifeCycleFolder(folder)
+            };
+
+            ILifeCycleFolder root = app.GetRootLifeCycle();
+
+            Assert.Equal(2, root.FolderVersions.Count);
+            Assert.Same(original, root.GetFirstAncestor(replacement));
+            Assert.Equal("../0000/index.xml#a", replacement.GetModifiedFile(root));
+            Assert.Equal(string.Empty, original.GetModifiedFile(root));
+            Assert.Same(original, app.GetModifiedLeaf(replacement, false));
+            Assert.Single(app.GetRootLifeCycle(first).FolderVersions.Cast<object>());
+        }
+
         [Fact]
         public void DescriptiveMetadata_TakesTheLatestVersionOrTheOneAskedFor()
         {

@@ -379,14 +379,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual string LatestVersion { get; set; }
         public virtual void CopyLinksTo(ILeaf targetSourceLeaf, ICopyLinkInfos copyLinkInfos, ITrsLogger logger)
         {
-            // Pairs the leaf with its copy once, so that links pointing at it are led to the copy; the links
-            // themselves are kept by the link manager with the document.
-            ILeafObject target = targetSourceLeaf as ILeafObject;
-            if (target == null || copyLinkInfos == null || copyLinkInfos.IsProcessed(this))
+            // Each link of the leaf is made again from its copy (to the copy of its target, where there is
+            // one); the leaf is paired with its copy once, so that links pointing at it are led to the copy.
+            if (copyLinkInfos == null || copyLinkInfos.IsProcessed(this))
                 return;
-            copyLinkInfos.AddLeaf(this, target);
+            ILeafObject target = targetSourceLeaf as ILeafObject;
+            if (target != null)
+                copyLinkInfos.AddLeaf(this, target);
+            foreach (ILeafLink link in Links ?? new ILeafLink[0])
+                link.CopyTo(targetSourceLeaf, copyLinkInfos, logger);
             copyLinkInfos.SetProcessed(this);
-            Log.Debug(string.Format("Links of leaf {0} go to leaf {1}", ID, target.ID));
         }
         public virtual void FireLifeCycleModifiedEvent(ILeafObject leaf)
         {

@@ -107,13 +107,19 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// <summary>Privileges of the security object on this submission; combined adds those of its groups.</summary>
         protected virtual IPrivileges GetPrivileges(ISecurityObject secuObj, bool combined)
         {
-            return Privileges;
+            if (combined)
+                return GetPrivileges(secuObj, (IRegionalObject)null);
+            // Only the entries of the security object itself on this sequence.
+            DataSet grantedDataSet = GrantedSubmission().GetAllPrivilgeDataSet(secuObj, false, ApplicationKey, ID);
+            DataRow[] rows = grantedDataSet == null || grantedDataSet.Tables.Count == 0 ? new DataRow[0]
+                : grantedDataSet.Tables[0].Select(string.Format("objecttype = {0} and objectkey = {1} and userkey = {2}", (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Submission, ID, secuObj.ID));
+            return new GrantedObject().GetGrantedPrivilege(rows) ?? new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), 0);
         }
 
         /// <summary>Read-only privileges, for a submission the user may only look at.</summary>
         protected virtual IPrivileges SetReadPrivileges()
         {
-            return Privileges;
+            return new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), (long)AccessPrivileges.Read);
         }
 
         /// <summary>Creates the metadata node group under the regional node group; done by the server submission.</summary>
@@ -654,9 +660,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual Boolean Lock()
         {
-            // From now on the sequence may only be read.
+            // From now on the sequence may only be read here; the server submission also takes the other users' rights.
             Privileges = SetReadPrivileges();
-            return Privileges != null;
+            return true;
         }
         public virtual string GetSubmissionDate()
         {
