@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 
         [Dependency] public Func<IEctdApplication, IPrivileges, IGrantedEctdApplication> CreateGrantedEctdApplication { get; set; }
 
-        [Dependency] public Func<Products> GetProductsService { get; set; }
+        [Dependency] public Func<IProducts> GetProductsService { get; set; }
 
         [Dependency] public Func<VELTATIA.TRS.Common.Core.Logic.CustomStatus> GetCustomStatusService { get; set; }
 

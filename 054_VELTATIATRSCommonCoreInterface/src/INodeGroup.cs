@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 	/// <summary>
 	/// Interface definition for object node group.
 	/// </summary>
-	public interface INodeGroup : IIdObject, IWCFObject<EctdNodegroup>, IUpdatable<INodeGroup>
+	public interface INodeGroup : IIdObject, IWCFObject<EctdNodegroup>, IUpdatable<INodeGroup>, IDisposable
 	{
 		#region properties
         /// <summary>

@@ -148,6 +148,10 @@ namespace VELTATIA.TRS.Common.Core.Interface
 
         String IchVersion { get; set; }
 
+        String IchRegion { get; }
+
+        IEctdTemplate GetTemplate(string name, string category, string templateName);
+
         String ElnerenVersion { get; set; }
 
         Int64 PrimarySubmissionKey { get; set; }

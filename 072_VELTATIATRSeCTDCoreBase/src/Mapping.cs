@@ -502,7 +502,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                                     // The whole file name is limited to 64 characters including
                                     // the dot and extension. For example, "pdf" leaves 60
                                     // characters for the name.
-                                    val = new DmsDocumentHelper().FormatTitle(val.ToString(), 64 - (dosExtension.Length + 1), isAddingStudyId: false, isIgnoreUnderscore: IgnoreUnderscores, ConfigCollection: ConfigCollection as VELTATIA.TRS.Common.Configuration.Logic.ConfigCollection , isAppendComplianceKeywordWithDelimiter:!this.BypassICHNamingChecking);
+                                    val = new DmsDocumentHelper().FormatTitle(val.ToString(), 64 - (dosExtension.Length + 1), hasExtension: false, ignoreUnderscores: IgnoreUnderscores, configs: ConfigCollection as VELTATIA.TRS.Common.Configuration.Logic.ConfigCollection , enableNamingCheck: !this.BypassICHNamingChecking);
                                     
                                     var newHref = origHRef.Replace(filename, val.ToString() + "." + dosExtension);
                                     // The href is rewritten only when it changes or the leaf has

@@ -75,8 +75,8 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                 // Sequence numbers are zero-padded to four digits, so 7 is stored as "0007" and
                 // 123 as "0123".
                 string value = submission.SequenceNumber.ToString("0000");
-                submission.SaveMetadata(null, envelopeNodeGroup, metadataVariable.SequenceNumber, escapedNewValue: value,
-                    originalSortOrder: metadataSortOrder);
+                submission.SaveMetadata(null, envelopeNodeGroup, metadataVariable.SequenceNumber, value,
+                    metadataSortOrder);
             }
             catch (System.Exception ex)
             {

@@ -169,7 +169,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                             CommonLogic.Value.AddNewNode(envelopeNodeGroup, templateNodeId, sortOrder);
 
                         this.SaveMetadata(null, newNodeGroup, metadata.Name, metadata.Value,
-                            originalSortOrder: metadataSortOrder);
+                            metadataSortOrder);
                         existedMetadatas.Add(metadata.Value);
                     }
                 }

@@ -121,7 +121,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
           
         public bool IsPdfAndNotReference(ILeafObject leaf)
         {
-            if (leaf == null || leaf.LeafNodeStatus != LeafNodeStatus.Normal)
+            if (leaf == null || leaf.LeafNodeStatus != LeafStatus.Normal)
             {
                 return false;
             }

@@ -536,5 +536,72 @@ namespace VELTATIA.TRS.Common.Core.Logic
             DataModel = ObjectExtension.ConvertToModel<Data.Domain.EctdApplication>(row);
             return DataModel;
         }
+            #region Granted submissions and applications by region
+        [Dependency]
+        public Func<IGrantedSubmission> CreateGrantedSubmission { get; set; }
+
+        [Dependency]
+        public Func<IServiceHelper> GetServiceHelper { get; set; }
+
+        /// <summary>
+        /// The submission of this application with the sequence number, when the logged-in user is
+        /// granted it (combined: with the privileges of the user's groups); null otherwise.
+        /// </summary>
+        public virtual ISubmission GetGrantedSubmission(int sequenceNumber, bool combined)
+        {
+            var user = GetServiceHelper().LoginService.User as ISecurityObject;
+            foreach (IGrantedSubmission granted in CreateGrantedSubmission().GetGrantedSubmissions(this, user, combined))
+            {
+                if (granted.Submission != null && granted.Submission.SequenceNumber == sequenceNumber)
+                    return granted.Submission;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The applications granted to the logged-in user, with the privileges of the user's groups.
+        /// </summary>
+        public virtual DataSet GetGrantedApplicationDataSet()
+        {
+            return GetGrantedApplicationDataSet(GetServiceHelper().LoginService.User as ISecurityObject, true, true);
+        }
+
+        /// <summary>
+        /// The granted applications that have a submission in one of the regions. regions is a
+        /// comma-separated list of region types ("us,eu"); with includedVersion each entry is
+        /// "type;version" ("us;2.01"). The rows keep the columns of the granted data set.
+        /// </summary>
+        public virtual DataSet GetGrantedApplicationDataSetByRegion(ISecurityObject user, bool combined, bool bAllColumn, string regions, IRegionalObject regionalObjectService = null, bool includedVersion = false)
+        {
+            DataSet granted = GetGrantedApplicationDataSet(user, combined, bAllColumn, regionalObjectService);
+            if (granted == null || granted.Tables.Count == 0 || string.IsNullOrEmpty(regions))
+                return granted;
+
+            var regionList = regions.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToList();
+            var applicationKeys = new HashSet<long>();
+            if (includedVersion)
+            {
+                DataSet tree = GetDBApplicationRepository().GetEctdApplicationTreeByRegional(false, regionList);
+                foreach (DataRow row in tree.Tables[0].Rows)
+                    applicationKeys.Add(Convert.ToInt64(row["applicationkey"]));
+            }
+            else
+            {
+                foreach (string region in regionList)
+                {
+                    foreach (DataRow row in GetDBApplicationRepository().GetApplicationByRegional(region).Rows)
+                        applicationKeys.Add(Convert.ToInt64(row["applicationkey"]));
+                }
+            }
+
+            DataTable table = granted.Tables[0];
+            foreach (DataRow row in table.Select())
+            {
+                if (!applicationKeys.Contains(Convert.ToInt64(row["applicationkey"])))
+                    table.Rows.Remove(row);
+            }
+            return granted;
+        }
+        #endregion
     }
 }

@@ -456,5 +456,25 @@ namespace VELTATIA.TRS.Common.Core.Logic
             DataModel = ObjectExtension.ConvertToModel<EctdFoldernode>(row);
             return DataModel;
         }
+            /// <summary>
+        /// The folder's auto titles by language code, from the template attributes named "autotitle"
+        /// followed by the code ("autotitle-fr", "autotitle_de"); the code is matched ignoring case.
+        /// </summary>
+        public virtual Dictionary<string, string> AutoTitleByLanguages
+        {
+            get
+            {
+                var titles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (KeyValuePair<string, string> attribute in _attributes)
+                {
+                    if (!attribute.Key.StartsWith("autotitle", StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    string language = attribute.Key.Substring("autotitle".Length).TrimStart('-', '_', ':');
+                    if (language.Length > 0)
+                        titles[language] = attribute.Value;
+                }
+                return titles;
+            }
+        }
     }
 }

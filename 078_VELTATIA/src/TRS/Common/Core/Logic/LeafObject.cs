@@ -555,5 +555,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return base.GetHashCode();
         }
+            /// <summary>
+        /// True when a user marked the leaf as validated by hand: the leaf property "ManuallyValidated".
+        /// </summary>
+        public virtual bool ManuallyValidated
+        {
+            get
+            {
+                object value = Property?.GetValue("ManuallyValidated", false);
+                bool flag;
+                return value is bool ? (bool)value : value != null && bool.TryParse(value.ToString(), out flag) && flag;
+            }
+        }
     }
 }

@@ -450,5 +450,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             get { return Escape(Value, true); }
         }
+            /// <summary>
+        /// Metadata names and the attribute names they are written as; InitialMapsMetadata of a
+        /// package's metadata fills it.
+        /// </summary>
+        protected Dictionary<string, string> Maps { get; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Names of the metadata folders whose values the user may enter freely; InitialCustomizedMetadata
+        /// of a package's metadata fills it.
+        /// </summary>
+        protected StringCollection CustomizedMetadata { get; } = new StringCollection();
     }
 }

@@ -531,5 +531,44 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return base.GetHashCode();
         }
+            /// <summary>
+        /// Builds the folders of this node group from its template instead of the database: each
+        /// element of the template's body that carries a templatenodeid is a folder, titled by its
+        /// title attribute, with its flags from its attributes, nested as the elements are.
+        /// </summary>
+        public virtual void BuildFolderTreeByTemplateXml()
+        {
+            if (RootFolder == null)
+                RootFolder = FolderObjectInstance();
+            RootFolder.NodeGroup = this;
+            if (string.IsNullOrEmpty(Template?.TemplateXml))
+                return;
+            var document = new XmlDocument();
+            document.LoadXml(Template.TemplateXml);
+            XmlNode body = document.GetElementsByTagName("body").Cast<XmlNode>().FirstOrDefault();
+            if (body != null)
+                AddTemplateFolders(RootFolder, body);
+            RootFolder.SubFolderInitialized = true;
+        }
+
+        private void AddTemplateFolders(IFolderObject parent, XmlNode element)
+        {
+            foreach (XmlElement child in element.ChildNodes.OfType<XmlElement>())
+            {
+                IFolderObject target = parent;
+                if (child.HasAttribute("templatenodeid"))
+                {
+                    IFolderObject folder = FolderObjectInstance();
+                    folder.NodeGroup = this;
+                    folder.Name = child.Name;
+                    folder.Title = child.GetAttribute("title");
+                    folder.TemplateNodeID = child.GetAttribute("templatenodeid");
+                    (folder as FolderObject)?.RetsetProperties(child);
+                    (parent as FolderObject)?.AddSubFolder(folder);
+                    target = folder;
+                }
+                AddTemplateFolders(target, child);
+            }
+        }
     }
 }

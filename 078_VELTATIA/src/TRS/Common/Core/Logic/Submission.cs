@@ -155,7 +155,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return DataModel.Destination; }
             set { DataModel.Destination = value; }
         }
-        public virtual IEctdApplication Application { get; set; }
+        public virtual IEctdApplication Application
+        {
+            get { return application; }
+            set { application = value; }
+        }
         public virtual string SubmissionType { get; set; }
         public virtual String CompanyName { get; set; }
         public virtual CollectionBase Folders { get; set; }
@@ -175,7 +179,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual ITemplateNodeId IchTemplateNodeId { get; set; }
         public virtual IMetadataVariable IchMetadataVariable { get; set; }
         public virtual bool IsBelongToGroupSubmission { get; set; }
-        public virtual IPrivileges Privileges { get; set; }
+        public virtual IPrivileges Privileges
+        {
+            get { return _privileges; }
+            set { _privileges = value; }
+        }
         public virtual String Region { get; protected set; }
         public virtual bool IsNonPrimarySubmission()
         {
@@ -307,7 +315,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return ToSubmissions(GetDBSubmissionRepository().GetSubmissionByApllicationkey(appID));
         }
-        public virtual DmsAttributeInfo[] FDAttributes { get; set; }
+        public virtual DmsAttributeInfo[] FDAttributes
+        {
+            get { return fdAttributes; }
+            set { fdAttributes = value; }
+        }
         public virtual String GetSubmissionType()
         {
             return SubmissionType;
@@ -843,5 +855,69 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return base.GetHashCode();
         }
+            #region Factories and state of the region submissions
+        protected IEctdApplication application;
+        protected IPrivileges _privileges;
+        protected DmsAttributeInfo[] fdAttributes;
+
+        [Dependency]
+        public Func<IEctdApplication> CreateEctdApplication { get; set; }
+
+        [Dependency]
+        public Func<IMetaData> CreateMetaData { get; set; }
+
+        [Dependency]
+        public Func<IMetadataVariable> CreateMetaDataVariable { get; set; }
+
+        [Dependency]
+        public Func<IFdrdMetadataVariable> CreateFdrdMetadataVariable { get; set; }
+
+        [Dependency]
+        public Func<IRegionalObject> CreateRegionalObject { get; set; }
+
+        [Dependency]
+        public Func<IServiceHelper> GetServiceHelper { get; set; }
+
+        [Dependency]
+        public Func<VELTATIA.TRS.Common.Security.Base.TrsUser> CreateTrsUser { get; set; }
+
+        [Dependency]
+        public Func<IEctdTemplate> CreateEctdTemplateService { get; set; }
+
+        /// <summary>
+        /// Template type of the ICH node group, for example "ich"; null when the submission has no ICH group.
+        /// </summary>
+        public virtual String IchRegion
+        {
+            get { return GetNodeGroup("ICH")?.Template?.Type; }
+        }
+
+        /// <summary>
+        /// The template named templateName in the category, for the type and version that name
+        /// gives as "type-version" (for example "us-3.3"); null when there is none.
+        /// </summary>
+        public virtual IEctdTemplate GetTemplate(string name, string category, string templateName)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            int dash = name.LastIndexOf('-');
+            string type = dash > 0 ? name.Substring(0, dash) : name;
+            string version = dash > 0 ? name.Substring(dash + 1) : string.Empty;
+            return CreateEctdTemplateService().GetEctdTemplate(category, templateName, type, version);
+        }
+
+        /// <summary>
+        /// Writes to the change history a folder of this submission whose status was saved outside
+        /// edit mode (finalizing, compiling); leaves audit their own changes.
+        /// </summary>
+        protected virtual void OnChildNodeUpdated(object sender, EventArgs e)
+        {
+            var folder = sender as IFolderObject;
+            if (folder == null)
+                return;
+            GetServiceHelper().AuditTrailService.Audit(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(folder.ID, (int)VELTATIA.TRS.Common.AuditTrail.Interface.Enums.SubjectType.FolderNode,
+                "AuditTrail.Folder.StatusModified.3", folder.Title, folder.FolderNodeStatus.ToString(), Name));
+        }
+        #endregion
     }
 }

@@ -451,7 +451,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
         {
             if (!isELNERENRequired ||
                 leaf == null ||
-                leaf.LeafNodeStatus != LeafNodeStatus.Existing)
+                leaf.LeafNodeStatus != LeafStatus.Normal)
             {
                 return false;
             }

@@ -125,6 +125,27 @@ namespace VELTATIA.TRS.Common.Core.Logic.Helper
             return newTitle.ToLower();
         }
 
+        /// <summary>
+        /// As the three-argument form, but with ignoreUnderscores the underscores of the title are
+        /// kept rather than turned into "-".
+        /// </summary>
+        public string FormatTitle(string title, int maxLength, bool hasExtension, bool ignoreUnderscores)
+        {
+            if (!ignoreUnderscores)
+                return FormatTitle(title, maxLength, hasExtension);
+            string newTitle = _regex1.Replace(title.ToLower(), "-");
+            int extensionIndex = title.LastIndexOf(".");
+            string ext = string.Empty;
+            if (hasExtension && extensionIndex > -1)
+            {
+                ext = "." + newTitle.Substring(extensionIndex + 1);
+                newTitle = newTitle.Substring(0, extensionIndex);
+            }
+            if (newTitle.Length + ext.Length > maxLength)
+                newTitle = newTitle.Substring(0, Math.Max(0, maxLength - ext.Length));
+            return newTitle + ext;
+        }
+
         public string FormatTitle(string title, int maxLength, bool hasExtension, bool ignoreUnderscores, ConfigCollection configs)
         {
             // remove bad URL chars

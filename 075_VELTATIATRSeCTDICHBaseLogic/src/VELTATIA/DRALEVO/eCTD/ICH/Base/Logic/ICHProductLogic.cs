@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                 var productFolders = ng32p.FindFolders(CreateProduct().TemplateNodeIds);
                 foreach (var _productFolder in productFolders)
                 {
-                    if (_productFolder.FolderNodeStatus != NodeStatus.Unchanged)
+                    if (_productFolder.FolderNodeStatus != FolderStatus.Normal)
                     {
                         return false;
                     }
@@ -207,7 +207,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                         continue;
                     }
 
-                    if (excipientFolder.FolderNodeStatus != NodeStatus.Unchanged)
+                    if (excipientFolder.FolderNodeStatus != FolderStatus.Normal)
                     {
                         return false;
                     }
@@ -263,7 +263,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                 var excipientFolders = excipNodeGroup.FindFolders(CreateExcipient().TemplateNodeIds);
                 foreach (var excipientFolder in excipientFolders)
                 {
-                    if (excipientFolder.FolderNodeStatus != NodeStatus.Unchanged)
+                    if (excipientFolder.FolderNodeStatus != FolderStatus.Normal)
                     {
                         return false;
                     }
@@ -287,7 +287,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
                 foreach (ILeafObject _leaf in excipNodeGroup.RootFolder.Leaves)
                 {
-                    if (_leaf.LeafNodeStatus != NodeStatus.Unchanged) return false;
+                    if (_leaf.LeafNodeStatus != LeafStatus.Normal) return false;
                 }
             }
 
