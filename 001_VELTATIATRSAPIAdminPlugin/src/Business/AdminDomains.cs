@@ -19,6 +19,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business;
 
 public class AdminDomains : BaseAdminLogic
 {
+    private static readonly ILog Log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+
     private const string UserLogonFactoryKey = "User Logon";
 
     public AdminDomains(Func<RegistryFactory> registryFactory)

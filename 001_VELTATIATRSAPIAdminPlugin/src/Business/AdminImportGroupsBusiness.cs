@@ -14,7 +14,6 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.ISM.Admin.Interface;
 
 using Unity;
 using VELTATIA.TRS.Common.Security.Interface;

@@ -5,7 +5,6 @@ using VELTATIA.TRS.Common.Core.Interface.Models;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.Common.Security.Interface.Licensing;
 using VELTATIA.TRS.Common.Data.Interface;
 using log4net;
 using System;

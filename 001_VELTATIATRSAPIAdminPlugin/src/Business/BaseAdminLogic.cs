@@ -1,5 +1,4 @@
 using VELTATIA.TRS.API.Core.Business;
-using VELTATIA.TRS.API.Core.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Utility.Helper;

@@ -1,11 +1,12 @@
 using System.Configuration;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System.Runtime.InteropServices.JavaScript;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
+using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
 using Microsoft.AspNetCore.Hosting;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Utility.Config;
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.DB.Interface.Tables;
 using Unity;

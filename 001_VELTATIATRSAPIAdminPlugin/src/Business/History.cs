@@ -11,9 +11,7 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.Core.Services;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.Common.Utility.Config;
 using VELTATIA.TRS.Common.Utility.Helper;
 using log4net;
 

@@ -9,6 +9,7 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
+using MetaData = VELTATIA.TRS.Common.Core.Logic.MetaData;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Package.Interface;
 using Unity;

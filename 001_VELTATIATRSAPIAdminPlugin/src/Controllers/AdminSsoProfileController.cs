@@ -13,7 +13,6 @@ using VELTATIA.TRS.Common.Core.Logic;
 using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.Core;
-using VELTATIA.TRS.API.Core.Settings;
 using Microsoft.AspNetCore.Http.Features;
 using log4net;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Commands;

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.API.Admin.Plugin.Business;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.Common.Security.Interface;
-using VELTATIA.TRS.ISM.Admin.Interface;
 using VELTATIA.TRS.ISM.Admin.Interface.Enums;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;

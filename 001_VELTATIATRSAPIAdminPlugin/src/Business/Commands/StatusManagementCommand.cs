@@ -1,11 +1,9 @@
 using System;
 using System.Reflection;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Package.Metadata.Attributes.Classes;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.Common.Collections;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Logic;
