@@ -6,6 +6,16 @@ using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Package;
+using GARVANEX.License.Interface;
+using VELTATIA.TRS.Common.Configuration.Logic;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.Common.Package.Logic;
+using VELTATIA.TRS.Common.Security.Base;
+using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.Job.Interface;
+using VELTATIA.TRS.Job.Logic;
 
 namespace VELTATIA.TRS.API.Admin.Plugin
 {
@@ -30,6 +40,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin
         public override bool FluentConfigurationOfUnity(IUnityContainer container, IConfiguration configuration, string rootPath)
         {
             RegisterObjects(container);
+            RegisterServices(container);
             RegisterCommands(container);
 
             return true;
@@ -40,6 +51,26 @@ namespace VELTATIA.TRS.API.Admin.Plugin
         /// with the types it registers.
         /// </summary>
         partial void RegisterObjects(IUnityContainer container);
+
+        /// <summary>
+        /// Registers the services the business types and commands resolve that have an
+        /// implementation here. The licence checks ("ISM" for the administration, "Viewer") go to
+        /// the GARVANEX licence, which refuses.
+        /// </summary>
+        private void RegisterServices(IUnityContainer container)
+        {
+            container.RegisterType<ICSCLicense, GARVANEXLicense>()
+                     .RegisterType<ICSCLicense, GARVANEXLicense>("ISM")
+                     .RegisterType<ICSCLicense, GARVANEXLicense>("Viewer")
+                     .RegisterType<Common.Configuration.Interface.IConfig, Config>()
+                     .RegisterType<ICustomStatus, CustomStatus>()
+                     .RegisterType<IMetaData, MetaData>()
+                     .RegisterType<ISsoProfileService, SsoProfileService>()
+                     .RegisterType<ITableArchiveService, TableArchiveService>()
+                     .RegisterType<IUserMapping, UserMapping>()
+                     .RegisterType<ITrsApplication, TrsApplication>()
+                     .RegisterType<IJob, JobQueue>();
+        }
 
         /// <summary>
         /// Registers every ICommand of this plugin under its Name, the key the controllers and
