@@ -35,5 +35,13 @@ namespace VELTATIA.TRS.Pub.Main.Interface
         IServiceHelper ServiceHelper { get; }
 
         IPublication PublicationService { get; }
+
+        Func<IPublication> GetPublicationService { get; }
+
+        Func<IProduct> GetProductService { get; }
+
+        Func<IPublicationType> GetPublicationTypeService { get; }
+
+        Func<ICategory> GetCategoryService { get; }
     }
 }

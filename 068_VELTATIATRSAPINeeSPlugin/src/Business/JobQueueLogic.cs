@@ -10,7 +10,6 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Logging.LogEntry.Helper;
 using VELTATIA.TRS.Common.PDF.Vlm.Business;
 using VELTATIA.TRS.Common.Security.Base;
-using VELTATIA.TRS.Common.Utility.Extension;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.DMS.Cache.Logic;

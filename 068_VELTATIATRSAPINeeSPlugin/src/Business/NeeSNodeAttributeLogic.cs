@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Client.Publication.Node;
 using VELTATIA.TRS.Common.Configuration.Interface;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Cache;
@@ -8,12 +7,11 @@ using VELTATIA.TRS.Common.Core.Logic.Helper;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Logging.Parameters;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Common.Win.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Framework.Interface;
+using VELTATIA.TRS.Common.Win.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Main.Logic;

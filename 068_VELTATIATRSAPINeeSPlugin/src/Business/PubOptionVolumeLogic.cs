@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.DB.WCF.Service;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
 using Microsoft.AspNetCore.Http;

@@ -2,7 +2,6 @@ using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Interface.Enums;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Exceptions;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;

@@ -1,14 +1,9 @@
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
-using VELTATIA.TRS.Api.Win.NeeS.Plugin.Common.Business;
-using VELTATIA.TRS.Api.Win.NeeS.Plugin.Common.Models;
-using VELTATIA.TRS.Api.Win.NeeS.Plugin.Common.Models.TransferSubmission;
-using VELTATIA.TRS.Api.Win.NeeS.Plugin.Common.Models.Utilities;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Pub.Main.Base;
 using VELTATIA.TRS.Pub.Main.Logic;
-using VELTATIA.TRS.Pub.Main.Logic.Utilities.Objects.StaticVariables;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PublicationIntegration;
 using log4net;
 using System;

@@ -7,13 +7,10 @@ using System.Collections.Generic;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables;
 using VELTATIA.TRS.Cache;
-using VELTATIA.TRS.Domain;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
-using VELTATIA.TRS.NeeSTableManagers.Framework.Interface.Constants;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.WCF.DMS.Utilities.Constants;
 using VELTATIA.TRS.Pub.Main.Base;
 using VELTATIA.TRS.API.NeeS.Plugin.Models.RecentDossier;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -25,12 +22,10 @@ using System.Threading.Tasks;
 using System;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Win.Interface;
-using VELTATIA.TRS.NeeS.Plugin;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
-using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using Microsoft.AspNetCore.Http;
@@ -342,7 +337,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         }
 
         [Dependency]
-        public Lazy<VELTATIA.TRS.Common.Core.Logic.Publication> PublicationSercice { get; set; }
+        public Lazy<dynamic> PublicationSercice { get; set; }
 
         private string StatusNone => "[None]";
 

@@ -1,7 +1,6 @@
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
-using VELTATIA.TRS.Common.Core.Logic.Finders;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.WebCore;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

@@ -12,7 +12,6 @@ using VELTATIA.TRS.API.NeeS.Plugin.Business;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using Microsoft.AspNetCore.Http;
-using VELTATIA.TRS.Common.Utilities;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using System.Threading;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
-using VELTATIA.TRS.Common.Utilities;
 using log4net;
 using System.Reflection;
 using Unity;

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using VELTATIA.TRS.API.Core.Controllers;
-using VELTATIA.TRS.Common.Core.Models;
 using VELTATIA.TRS.API.Core.Models;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;

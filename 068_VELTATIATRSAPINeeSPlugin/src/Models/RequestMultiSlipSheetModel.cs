@@ -1,5 +1,3 @@
-using VELTATIA.TRS.Pub.Framework.Logic.Configuration.Nodes.Types;
-using VELTATIA.TRS.Pub.Main.Logic.Configuration;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 {

@@ -13,6 +13,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Enums
         /// <summary>
         /// Numbers the selected nodes only, treated as one level.
         /// </summary>
-        SelectedNodesOnlyAsOneLevel
+        SelectedNodesOnlyAsOneLevel,
+        /// <summary>
+        /// Numbers no node.
+        /// </summary>
+        None,
+        /// <summary>
+        /// The whole publication, as the API's autonumber model names EntirePublication.
+        /// </summary>
+        Publication = EntirePublication
     }
 }

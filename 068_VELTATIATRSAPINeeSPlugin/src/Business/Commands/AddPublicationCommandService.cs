@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands
                 }
 
                 // Privileges are refreshed first so changes made since login take effect.
-                user.RefreshPrivileges();
+                user.RefreshPrivileges(products.ID);
                 var privileges = user.GetCombinedPrivileges(StringEnum.GetStringValue(SystemProfile.Default), "", products.ID) as Privileges;
                 if (privileges == null) isUserHadPrivileges = false;
                 else

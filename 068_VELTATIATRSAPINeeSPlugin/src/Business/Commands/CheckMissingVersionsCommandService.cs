@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands
                     productBase = productBase.GetProductByName(prodName);
                 }
                 // Reloads privileges so that a change made since sign-in is seen here.
-                user.RefreshPrivileges();
+                user.RefreshPrivileges(productBase.ID);
                 Privileges privileges = user.GetCombinedPrivileges("DEFAULT", "", productBase.ID) as Privileges;
                 // A result that is null or not a Privileges object means no right.
                 if (privileges == null)

@@ -42,7 +42,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands
                     productBase = productBase.GetProductByName(prodName);
                 }
                 // Reloads privileges so that a change made since sign-in is seen.
-                user.RefreshPrivileges();
+                user.RefreshPrivileges(productBase.ID);
                 Privileges privileges = user.GetCombinedPrivileges("DEFAULT", "", productBase.ID) as Privileges;
                 if (privileges == null)
                 {

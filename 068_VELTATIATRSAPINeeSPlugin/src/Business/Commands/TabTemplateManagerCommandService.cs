@@ -47,7 +47,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business.Commands
 				}
 				// Reloads privileges before combining them, so recent changes to the user's rights
 				// are used.
-				user.RefreshPrivileges();
+				user.RefreshPrivileges(currentProduct.ID);
 				// A result that is null or not a Privileges instance is treated as no privilege.
 				Privileges privileges = user.GetCombinedPrivileges("DEFAULT", "", currentProduct.ID) as Privileges;
 				if (privileges == null)

@@ -8,7 +8,6 @@ using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Main.Base;
-using VELTATIA.TRS.Pub.Main.Global.Logic;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using System;
 using System.Drawing;

@@ -3,7 +3,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Interface;
-using VELTATIA.TRS.Pub.Main.Global.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;
 using System.Threading;

@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Pub.Main.Global.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using System;
 using System.Threading;

@@ -5,16 +5,11 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Common.Data.Worker.Core;
 using VELTATIA.TRS.Pub.Framework.Interface;
-using VELTATIA.TRS.Pub.Main.Global.Logic;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.ImportExport;
-using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PdfDownload;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PublicationIntegration;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Main.Logic;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
-using VELTATIA.TRS.Region.Framework.Interface.Objects.Variables.RenditionLibrary;
 using System;
 using System.Drawing;
 using System.Threading;
@@ -84,7 +79,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
         public Func<ICustomObject, ImportWorker> CreateImportWorker { set; get; }
 
         [Dependency]
-        public Func<Pub.Main.Global.Logic.PublicationLogic> CreatePublicationLogic { set; get; }
+        public Func<PublicationLogic> CreatePublicationLogic { set; get; }
         public override async Task<IWorkerProcess> CreateWorkerProcess(WorkerProcessModel model, CancellationToken cancelToken)
         {
             if (model is ImportWorkerModel objectModel)

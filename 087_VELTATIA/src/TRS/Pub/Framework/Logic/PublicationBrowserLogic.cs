@@ -42,7 +42,6 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
     using IDmsHelperUtilities = VELTATIA.TRS.Pub.Framework.Interface.IDmsHelperUtilities;
     using IFileSystemUtilities = VELTATIA.TRS.Pub.Framework.Interface.IFileSystemUtilities;
     using IPublicationBrowserLogic = VELTATIA.TRS.Pub.Framework.Interface.IPublicationBrowserLogic;
-    using MasterPage = VELTATIA.TRS.Common.Core.Logic.MasterPage;
     using StringParser = VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities.StringParser;
     using TabProcessor = VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tabs.TabProcessor;
     using TrsHistory = VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory;
