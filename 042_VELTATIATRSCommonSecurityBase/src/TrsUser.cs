@@ -293,6 +293,14 @@ namespace VELTATIA.TRS.Common.Security.Base
             return Wrap(DBUserGroupRepository.FindUserByName(name));
         }
 
+        /// <summary>
+        /// The user of a data model: the model itself when getFromCached is set, else its row read again by key.
+        /// </summary>
+        public IUser GetUser(VelvovoUsergroup user, bool getFromCached)
+        {
+            return getFromCached ? Wrap(user) : GetUser(user.UserKey, false);
+        }
+
         public IUser GetUserById(long id)
         {
             return GetUser(id, false);

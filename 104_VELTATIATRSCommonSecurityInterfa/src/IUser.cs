@@ -48,6 +48,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         IUser GetUser(string name, bool getFromCached);
 
+        IUser GetUser(VelvovoUsergroup user, bool getFromCached);
+
         List<IUser> GetUsers(bool @private);
 
         IUser getDMSofGroupforUserByUserID(long userId);

@@ -23,6 +23,7 @@ namespace VELTATIA.TRS.API.Core.Services
         ILanguageService _languageService;
         IResourceService _resourceService;
         IConfigService _configService;
+        IFileUtilityService _fileUtilityService;
         IStringParserService _stringParserService;
         IAuditTrailManager _auditTrailService;
         ITemplateManager _templateManager;
@@ -126,6 +127,21 @@ namespace VELTATIA.TRS.API.Core.Services
         }
         [Dependency]
         public virtual Func<IConfigService> GetConfigService { get; set; }
+
+        public IFileUtilityService FileUtilityService
+        {
+            get
+            {
+                if (_fileUtilityService == null && GetFileUtilityService != null)
+                {
+                    _fileUtilityService = GetFileUtilityService();
+                    _serviceList.Add(_fileUtilityService);
+                }
+                return _fileUtilityService;
+            }
+        }
+        [Dependency]
+        public Func<IFileUtilityService> GetFileUtilityService { get; set; }
 
         public IStringParserService StringParserService
         {

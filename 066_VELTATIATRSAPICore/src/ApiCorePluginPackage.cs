@@ -1,0 +1,49 @@
+using System.Reflection;
+using log4net;
+using Microsoft.Extensions.Configuration;
+using Unity;
+using VELTATIA.TRS.API.Core.Services;
+using VELTATIA.TRS.API.Package;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Security.Base;
+using VELTATIA.TRS.Common.Security.Interface;
+
+namespace VELTATIA.TRS.API.Core
+{
+    /// <summary>
+    /// Wires the API core services that every plugin's controllers and business types use. They go
+    /// into the parent of the package's container, the root that serves the controllers, so that
+    /// every plugin's container sees them. With no lifetime manager, every resolve builds a new
+    /// instance.
+    /// </summary>
+    public class ApiCorePluginPackage : PluginPackage, IPluginPackage
+    {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        #region Overriden Members
+        /// <summary>
+        /// Name of plugin package
+        /// </summary>
+        public override string PackageName => "API Core";
+
+        /// <summary>
+        /// Fluent configuration of unity
+        /// </summary>
+        public override bool FluentConfigurationOfUnity(IUnityContainer container, IConfiguration configuration, string rootPath)
+        {
+            var root = container.Parent ?? container;
+
+            root.RegisterType<IUser, TrsUser>()
+                .RegisterType<ILoginService, ApiLoginService>()
+                .RegisterType<IServiceHelper, ApiServiceHelper>();
+
+            if (Log.IsDebugEnabled)
+            {
+                Log.Debug($"{PackageName}: core services registered.");
+            }
+
+            return true;
+        }
+        #endregion
+    }
+}
