@@ -9,7 +9,6 @@ using System.Collections;
 using VELTATIA.TRS.API.Core.Attributes;
 using Microsoft.Extensions.Localization;
 using System.Threading.Tasks;
-using VELTATIA.TRS.Common.Core.Logic.Param;
 
 namespace VELTATIA.TRS.API.Core.Business
 {

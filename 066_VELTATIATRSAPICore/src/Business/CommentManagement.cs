@@ -11,7 +11,6 @@ using log4net;
 using log4net.Config;
 using Microsoft.Extensions.Localization;
 using Unity;
-using VELTATIA.TRS.Common.Core.Logic.Param;
 
 namespace VELTATIA.TRS.API.Core.Business
 {
