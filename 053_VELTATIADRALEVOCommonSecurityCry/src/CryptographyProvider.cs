@@ -24,6 +24,14 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
       return new CryptographyProvider();
     }
 
+    /// <summary>
+    /// A stored (encrypted) value, read through DecryptValue.
+    /// </summary>
+    public IEncodeString ExecuteCreation(CryptographyAlgorithm algo, string value)
+    {
+      return ExecuteCreation(algo, value, true);
+    }
+
     public IEncodeString ExecuteCreation(CryptographyAlgorithm algo, string value, bool isEncrypted)
     {
       var camParser = _cryptoFactories[algo];
