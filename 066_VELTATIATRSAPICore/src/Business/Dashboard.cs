@@ -18,7 +18,6 @@ using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.API.Core.Models.Widgets;
 using System.Text.RegularExpressions;
-using VELTATIA.TRS.Common.Security.Helper;
 using Unity;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Security.Interface;
