@@ -42,6 +42,18 @@ namespace VELTATIA.TRS.API.Core.Attributes
 		}
 
 		/// <summary>
+		/// With expiresOnSpecifiedDateTime, the client cache ends at the date time set in
+		/// Cache:Response:ExpiresOn when that is still ahead; otherwise maxAge applies.
+		/// </summary>
+		public TrsResponseCacheAttribute(int maxAge, bool expiresOnSpecifiedDateTime) : this(maxAge)
+		{
+			if (expiresOnSpecifiedDateTime && !NoStore && DateTime.TryParse(Configuration["Cache:Response:ExpiresOn"], out var expiresOn) && expiresOn > DateTime.Now)
+			{
+				Duration = (int)Math.Min(maxAge, (expiresOn - DateTime.Now).TotalSeconds);
+			}
+		}
+
+		/// <summary>
 		/// Read once per process from appsettings.json in the current directory. A missing file
 		/// throws when the type is first used.
 		/// </summary>

@@ -1,9 +1,9 @@
 using GARVANEX.License.Interface;
-using VELTATIA.Package.Interface;
+//DEAD2
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Resources;
 using VELTATIA.TRS.API.Core.Services;
-using VELTATIA.TRS.Cache.Constans;
+//DEAD1
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Models;

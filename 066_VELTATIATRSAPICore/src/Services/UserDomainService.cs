@@ -2,8 +2,6 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Models;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
-using VELTATIA.TRS.Common.Utility.Helper.Utility;
-using VELTATIA.TRS.Common.Utility.Helper.Wrapper;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -36,7 +34,7 @@ namespace VELTATIA.TRS.API.Core.Services
         private T GetObject<T>(Dictionary<string, object> dict)
         {
             var type = typeof(T);
-            var obj = Activator.CreateInstance(type);
+            var obj = System.Activator.CreateInstance(type);
 
             foreach (var kv in dict)
             {
