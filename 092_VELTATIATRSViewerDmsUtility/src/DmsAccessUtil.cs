@@ -932,7 +932,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         var dmsFolder = targetDmsAccessProvider.DmsMetaRepository.VolumeCreateFolder(targetVolume, folderPath, string.Empty);
                         targetDmsFile = targetDmsAccessProvider.DmsMetaRepository.FolderCreateFile(dmsFolder, fileName, contentType, string.Empty, "1.0");
                         targetDmsAccessProvider.DmsMetaRepository.FileCheckOut(targetDmsFile);
-                        CheckInFileToDestination(targetDmsAccessProvider, tempFile.FullName, targetDmsFile, contentType, NextVersion.NONE);
+                        CheckInFileToDestination(targetDmsAccessProvider, tempFile.FullName, targetDmsFile, contentType, NextVersion.Same);
 
                         _log.InfoFormat("END - Copying file from '{0} to '{1}'.", sourceFilePath, targetPath);
                         return true;
@@ -1004,7 +1004,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                         var dmsFolder = targetDmsAccessProvider.DmsMetaRepository.VolumeCreateFolder(targetVolume, folderPath, string.Empty);
                         targetDmsFile = targetDmsAccessProvider.DmsMetaRepository.FolderCreateFile(dmsFolder, fileName, contentType, string.Empty, "1.0");
                         targetDmsAccessProvider.DmsMetaRepository.FileCheckOut(targetDmsFile);
-                        CheckInFileToDestination(targetDmsAccessProvider, tempFile.FullName, targetDmsFile, contentType, NextVersion.NONE);
+                        CheckInFileToDestination(targetDmsAccessProvider, tempFile.FullName, targetDmsFile, contentType, NextVersion.Same);
 
                         _log.InfoFormat("END - Copying file from '{0} to '{1}'.", sourceFilePath, targetPath);
                         return true;
@@ -2258,7 +2258,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     }
                     destFile = dmsAccessProvider.DmsMetaRepository.FolderCreateFile(destFolder, fileName, null, string.Empty, "1.0");
                     dmsAccessProvider.DmsMetaRepository.FileCheckOut(destFile);
-                    CheckInFileToDestination(dmsAccessProvider, localPath, destFile, null, NextVersion.NONE);
+                    CheckInFileToDestination(dmsAccessProvider, localPath, destFile, null, NextVersion.Same);
                 }
                 fileStream?.Close();
             }
@@ -2346,8 +2346,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                             foreach (UserMapping userMap in listUserMappings)
                             {
                                 string userName = group.Name;
-                                var decryptPassword = new DesEncode(userMap.EncryptedPassword, true, userName).DecryptValue;
-                                var temDMSMapping = CreateDmsMapping(userMap.Dms, userMap.Volume, userMap.MappedUserName, decryptPassword, false);
+                                var decryptPassword = new DesEncode(userMap.DataModel.EncryptedPassword, true, userName).DecryptValue;
+                                var temDMSMapping = CreateDmsMapping(userMap.DataModel.Dms, userMap.DataModel.Volume, userMap.DataModel.MappedUserName, decryptPassword, false);
                                 dmsMapping.Add(temDMSMapping);
                             }
                         }
@@ -2430,8 +2430,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 foreach (var uMap in userMappings)
                 {
                     var userName = user.UserType == UserType.WindowAdUser ? user.Name : user.FullName;
-                    var decryptPassword = new DesEncode(uMap.EncryptedPassword, true, userName).DecryptValue;
-                    dmsMapping = CreateDmsMapping(uMap.Dms, uMap.Volume, uMap.MappedUserName, decryptPassword, false);
+                    var decryptPassword = new DesEncode(uMap.DataModel.EncryptedPassword, true, userName).DecryptValue;
+                    dmsMapping = CreateDmsMapping(uMap.DataModel.Dms, uMap.DataModel.Volume, uMap.DataModel.MappedUserName, decryptPassword, false);
                     dmsMappings.Add(dmsMapping);
                 }
             }

@@ -91,6 +91,25 @@ namespace VELTATIA.TRS.Viewer.Utilities
             return Path.GetRelativePath(basePath, fullPath);
         }
 
+        /// <summary>
+        /// A folder path in the form the DMS providers look folders up by: both separators become
+        /// the system's, repeated separators after a UNC prefix fold into one, and a trailing
+        /// separator goes (a bare root stays).
+        /// </summary>
+        public static string FormatPathString(this string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            var sep = Path.DirectorySeparatorChar;
+            var normalized = path.Replace('\\', sep).Replace('/', sep);
+            var prefix = normalized.Length > 1 && normalized[0] == sep && normalized[1] == sep ? new string(sep, 2) : string.Empty;
+            var rest = Regex.Replace(normalized.Substring(prefix.Length), Regex.Escape(sep.ToString()) + "{2,}", sep.ToString());
+            if (rest.Length > 1) rest = rest.TrimEnd(sep);
+            return prefix + rest;
+        }
+
         private static Match FirstMatch(Regex pattern, string path)
         {
             if (string.IsNullOrEmpty(path))
