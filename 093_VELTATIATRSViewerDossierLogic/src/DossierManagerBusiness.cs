@@ -1020,8 +1020,8 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
                                 // The mapped password is decrypted with the group name as key
                                 // input, so renaming a group affects decryption of existing
                                 // mappings.
-                                var decryptedPass = new DesEncode(userGroupMapping.EncryptedPassword, true, groupName).DecryptValue;
-                                var dmsMappingGroup = DmsAccessUtil.CreateDmsMapping(userGroupMapping.Dms, userGroupMapping.Volume, userGroupMapping.MappedUserName, decryptedPass);
+                                var decryptedPass = new DesEncode(userGroupMapping.DataModel.EncryptedPassword, true, groupName).DecryptValue;
+                                var dmsMappingGroup = DmsAccessUtil.CreateDmsMapping(userGroupMapping.DataModel.Dms, userGroupMapping.DataModel.Volume, userGroupMapping.DataModel.MappedUserName, decryptedPass);
                                 rels.Add(dmsMappingGroup);
                             }
                         }
@@ -2149,7 +2149,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
             {
                 // Only the first returned application is read. The name filter in the query
                 // targets a single active application.
-                result.AddRange(((query.Data.FirstOrDefault() as Application)).Document_applications__vr.Data);
+                result.AddRange(((query.Data.FirstOrDefault() as VELTATIA.TRS.Viewer.Entity.TortenexVault.Application)).Document_applications__vr.Data);
             }
             return result;
         }

@@ -115,6 +115,15 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             return highest >= (long)Privilege.Read ? highest : 0;
         }
 
+        public bool SaveViewerAccessPrivilege(long objectKey, ObjectType objectType, long userKey, long privilegeFlag)
+        {
+            if (objectKey <= 0 || userKey <= 0)
+            {
+                return false;
+            }
+            return _aclEntryDBAccess.SaveAclEntry(userKey, objectKey, (long)objectType, privilegeFlag);
+        }
+
         private bool? DossierDecision(List<ObjectAccess> accesses, long userKey, Dossier dossier, bool isCombined)
         {
             if (dossier == null)

@@ -28,5 +28,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Interface
 
         /// <summary>The privilege flags of the grants, combined; 0 means no access.</summary>
         long LoadViewerAccessPrivileges(List<ObjectAccess> accesses);
+
+        /// <summary>The user's privilege flags on the object, replacing what the user had on it.</summary>
+        bool SaveViewerAccessPrivilege(long objectKey, ObjectType objectType, long userKey, long privilegeFlag);
     }
 }

@@ -48,5 +48,21 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
                 Privilege = Util.Db2Long(row["Privilege"])
             }).ToList();
         }
+
+        public bool SaveAclEntry(long userKey, long objectKey, long objectType, long privilege)
+        {
+            var parameters = new List<DbParameter>
+            {
+                new DbParameter { Name = "Privilege", Value = privilege },
+                new DbParameter { Name = "UserKey", Value = userKey },
+                new DbParameter { Name = "ObjectKey", Value = objectKey },
+                new DbParameter { Name = "ObjectType", Value = objectType }
+            };
+            if (_dbAccess.ExecuteNonQuery("UPDATE velvovo_aclentry SET Privilege = ? WHERE UserKey = ? AND ObjectKey = ? AND ObjectType = ?", parameters) > 0)
+            {
+                return true;
+            }
+            return _dbAccess.ExecuteNonQuery("INSERT INTO velvovo_aclentry (Privilege, UserKey, ObjectKey, ObjectType) VALUES (?, ?, ?, ?)", parameters) > 0;
+        }
     }
 }

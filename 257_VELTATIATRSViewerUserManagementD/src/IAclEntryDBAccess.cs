@@ -11,5 +11,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
         /// with isCombined also the entries of the groups the user belongs to.
         /// </summary>
         List<ObjectAccess> GetAclEntries(long userKey, long? objectType, bool isCombined);
+
+        /// <summary>
+        /// Sets the user's privilege on the object: the user's entry on it is updated, or added
+        /// when there is none. False when no row was written.
+        /// </summary>
+        bool SaveAclEntry(long userKey, long objectKey, long objectType, long privilege);
     }
 }

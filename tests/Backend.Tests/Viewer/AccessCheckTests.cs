@@ -27,6 +27,13 @@ namespace Backend.Tests.Viewer
                 return Entries.Where(e => (e.UserKey == userKey || (isCombined && e.UserKey == Group))
                                           && (objectType == null || e.TypeCode == objectType)).ToList();
             }
+
+            public bool SaveAclEntry(long userKey, long objectKey, long objectType, long privilege)
+            {
+                Entries.RemoveAll(e => e.UserKey == userKey && e.ObjectKey == objectKey && e.TypeCode == objectType);
+                Entries.Add(new ObjectAccess { UserKey = userKey, ObjectKey = objectKey, TypeCode = objectType, Privilege = privilege });
+                return true;
+            }
         }
 
         private static ObjectAccess Grant(long user, ObjectType type, long key, Privilege privilege)
