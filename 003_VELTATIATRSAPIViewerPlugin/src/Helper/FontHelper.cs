@@ -35,13 +35,13 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
         {
             if (familyName.Equals("Arial-UnicodeMS", System.StringComparison.OrdinalIgnoreCase))
             {
-                return new FontResolverInfo("Arial-UnicodeMS-Regular", bold: false, italic: isItalic);
+                return new FontResolverInfo("Arial-UnicodeMS-Regular", false, isItalic);
             }
             if (familyName.Equals("SimSun", System.StringComparison.OrdinalIgnoreCase))
             {
-                return new FontResolverInfo("SimSun-Regular", bold: false, italic: isItalic);
+                return new FontResolverInfo("SimSun-Regular", false, isItalic);
             }
-            return new FontResolverInfo("Tinos-Regular", bold: false, italic: isItalic);
+            return new FontResolverInfo("Tinos-Regular", false, isItalic);
         }
 
         public byte[] GetFont(string faceName)

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Admin;

@@ -14,7 +14,7 @@ using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Linq;
 
-namespace VELTATIA.TRS.API.Viewer.Plugin.DossierView.Controllers
+namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
 {
     [Route("api/viewer/[controller]")]
     public class AnnotationReportController : ViewerBaseController
