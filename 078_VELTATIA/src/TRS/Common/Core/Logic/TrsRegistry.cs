@@ -75,11 +75,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         private IRegistryKey Root(string name)
         {
-            DataRow row = Keys.Rows.Cast<DataRow>().FirstOrDefault(r => r.RowState != DataRowState.Deleted && RegistryKey.IsRoot(r)
+            DataRow row = Keys.Rows.Cast<DataRow>().FirstOrDefault(r => r.RowState != DataRowState.Deleted && TrsRegistryKey.IsRoot(r)
                 && string.Equals((string)r["Name"], name, StringComparison.OrdinalIgnoreCase));
             if (row == null)
                 row = Keys.Rows.Add(NewId(), 0L, name);
-            return new RegistryKey(this, row);
+            return new TrsRegistryKey(this, row);
         }
 
         /// <summary>

@@ -11,12 +11,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
     /// A key of a TrsRegistry: one row of its key table. Values are stored as invariant text with
     /// the TypeCode they are read back as; a path of subkeys is separated by backslashes.
     /// </summary>
-    public class RegistryKey : IRegistryKey
+    public class TrsRegistryKey : IRegistryKey
     {
         private readonly TrsRegistry _registry;
         private readonly DataRow _row;
 
-        public RegistryKey(TrsRegistry registry, DataRow row)
+        public TrsRegistryKey(TrsRegistry registry, DataRow row)
         {
             _registry = registry;
             _row = row;
@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get
             {
                 DataRow parent = Live(_registry.Keys).FirstOrDefault(r => (long)r["Id"] == _row.Field<long?>("ParentId"));
-                return parent == null ? null : new RegistryKey(_registry, parent);
+                return parent == null ? null : new TrsRegistryKey(_registry, parent);
             }
         }
 
@@ -68,13 +68,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IRegistryKey OpenSubKey(string name, bool ignoreCase = false)
         {
-            RegistryKey key = this;
+            TrsRegistryKey key = this;
             foreach (string part in name.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 DataRow row = key.SubKeyRow(part, ignoreCase);
                 if (row == null)
                     return null;
-                key = new RegistryKey(_registry, row);
+                key = new TrsRegistryKey(_registry, row);
             }
             return key;
         }
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public string[] GetSubKeyNames() => SubKeyRows.Select(r => (string)r["Name"]).ToArray();
 
-        public IRegistryKey[] GetSubKeys() => SubKeyRows.Select(r => (IRegistryKey)new RegistryKey(_registry, r)).ToArray();
+        public IRegistryKey[] GetSubKeys() => SubKeyRows.Select(r => (IRegistryKey)new TrsRegistryKey(_registry, r)).ToArray();
 
         public void Import(IRegistryKey registryKey)
         {
@@ -124,31 +124,31 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IRegistryKey CreateSubKey(string subkey)
         {
-            RegistryKey key = this;
+            TrsRegistryKey key = this;
             foreach (string part in subkey.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 DataRow row = key.SubKeyRow(part) ?? _registry.Keys.Rows.Add(_registry.NewId(), key.Id, part);
-                key = new RegistryKey(_registry, row);
+                key = new TrsRegistryKey(_registry, row);
             }
             return key;
         }
 
         public void DeleteSubKey(string subkey)
         {
-            if (OpenSubKey(subkey, true) is RegistryKey key)
+            if (OpenSubKey(subkey, true) is TrsRegistryKey key)
                 key.Delete(false);
         }
 
         public void DeleteSubKeyTree(string subkey)
         {
-            if (OpenSubKey(subkey, true) is RegistryKey key)
+            if (OpenSubKey(subkey, true) is TrsRegistryKey key)
                 key.Delete(true);
         }
 
         private void Delete(bool tree)
         {
             if (tree)
-                foreach (RegistryKey child in GetSubKeys().Cast<RegistryKey>())
+                foreach (TrsRegistryKey child in GetSubKeys().Cast<TrsRegistryKey>())
                     child.Delete(true);
             DeleteAllValues();
             _row.Delete();
