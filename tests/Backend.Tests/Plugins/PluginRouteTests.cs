@@ -180,6 +180,31 @@ namespace Backend.Tests.Plugins
             Assert.Contains("BookmarkInfo", body);
         }
 
+        [Fact]
+        public async Task TheVirtualBookmarksOfADocumentAreLoadedWithTheirTitles()
+        {
+            string initialId = "load-" + Guid.NewGuid().ToString("N");
+            IUnityContainer db = Backend.Tests.Db.DbTestSettings.ServiceContainer();
+            VlmFile file = db.Resolve<VlmFile>();
+            file.SetData("File System", "vlm-tests", initialId, null, "1.0", "pdf", null, null, 1, 0, null, null);
+            long documentKey = file.CreateDmsDocument();
+            var bookmark = db.Resolve<VlmBookmark>();
+            Assert.True(bookmark.InsertBookmarkInfoIntoDB(new LmBookmark { DocumentKey = documentKey, Title = "Quality Overall Summary", Parentkey = VlmBookmark.RootParentKey, Sortorder = 1 }));
+            Assert.True(db.Resolve<VlmBookmarkAttribute>().InsertBookmarkAttrInfo(new LmBookmarkattribute { BookmarkKey = bookmark.ID, Author = "tester", Owner = "tester" }) > 0);
+
+            var response = await Send(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", UnstoredDocument.Replace("%ID%", initialId));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("Quality Overall Summary", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ADocumentWithoutVirtualBookmarksLoadsNone()
+        {
+            var response = await Send(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", UnstoredDocument.Replace("%ID%", "none-" + Guid.NewGuid().ToString("N")));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("{\"virtualBookmarks\":null}", await response.Content.ReadAsStringAsync());
+        }
+
         #endregion VLM plugin
     }
 }
