@@ -338,15 +338,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 if (_xmlElement.HasAttribute(AttributeName.Operation))
                 {
                     var value = _xmlElement.GetAttribute(AttributeName.Operation);
-                    // Any value that does not match an Operation name falls back to NotSpecified.
-                    if (!Enum.TryParse(value, out operation))
+                    // The backbone writes the operation in lower case ("append"); a value that matches
+                    // no Operation name in any case falls back to NotSpecified.
+                    if (!Enum.TryParse(value, true, out operation))
                     {
                         operation = Operation.NotSpecified;
                     }
                 }
                 return operation;
             }
-            set { _xmlElement.SetAttribute(AttributeName.Operation, value.ToString()); }
+            set { _xmlElement.SetAttribute(AttributeName.Operation, value.ToString().ToLowerInvariant()); }
         }
 
         public virtual string ApplicationVersion

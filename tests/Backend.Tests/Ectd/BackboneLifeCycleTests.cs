@@ -1,0 +1,75 @@
+using System.Linq;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.eCTD.Core.Base.Xml;
+using Xunit;
+using SystemXml = System.Xml;
+
+namespace Backend.Tests.Ectd
+{
+    public class BackboneLifeCycleTests
+    {
+        // A small index.xml of sequence 0002: one new leaf, one that appends to and one that
+        // replaces a leaf of sequence 0001, and one that deletes a leaf of sequence 0000.
+        private const string Backbone =
+            "<ectd:ectd xmlns:ectd=\"http://www.ich.org/ectd\" xmlns:xlink=\"http://www.w3c.org/1999/xlink\">" +
+            "<m1-administrative-information-and-prescribing-information>" +
+            "<leaf ID=\"id-new\" operation=\"new\" xlink:href=\"m1/eu/cover.pdf\" checksum=\"aa\" checksum-type=\"md5\"><title>Cover</title></leaf>" +
+            "<leaf ID=\"id-app\" operation=\"append\" xlink:href=\"m1/eu/form.pdf\" modified-file=\"../0001/index.xml#id-form\"><title>Form</title></leaf>" +
+            "<leaf ID=\"id-rep\" operation=\"replace\" xlink:href=\"m1/eu/pi.pdf\" modified-file=\"../0001/index.xml#id-pi\"><title>PI</title></leaf>" +
+            "<leaf ID=\"id-del\" operation=\"delete\" modified-file=\"../0000/index.xml#id-old\"><title>Old</title></leaf>" +
+            "</m1-administrative-information-and-prescribing-information></ectd:ectd>";
+
+        private static (SystemXml.XmlDocument, LeafElement[]) Read(string xml)
+        {
+            var document = new SystemXml.XmlDocument();
+            document.LoadXml(xml);
+            var leaves = document.GetElementsByTagName("leaf").Cast<SystemXml.XmlElement>()
+                .Select(e => new LeafElement(new XmlElement(null, e))).ToArray();
+            return (document, leaves);
+        }
+
+        [Fact]
+        public void LeavesAreReadWithTheirOperationHrefAndTitle()
+        {
+            var (_, leaves) = Read(Backbone);
+
+            Assert.Equal(new[] { Operation.New, Operation.Append, Operation.Replace, Operation.Delete }, leaves.Select(l => l.Operation).ToArray());
+            Assert.Equal("m1/eu/cover.pdf", leaves[0].HRef);
+            Assert.Equal("Cover", leaves[0].Title);
+            Assert.Equal("id-new", leaves[0].Id);
+        }
+
+        [Fact]
+        public void ModifiedLeafIsFoundBySequenceAndLeafId()
+        {
+            var (_, leaves) = Read(Backbone);
+
+            Assert.Null(leaves[0].GetModifiedSequence());
+            Assert.Equal("0001", leaves[1].GetModifiedSequence());
+            Assert.Equal("id-pi", leaves[2].GetModifiedFileId(null));
+            Assert.Equal("0000", leaves[3].GetModifiedSequence());
+        }
+
+        [Fact]
+        public void LifeCycleChangeIsWrittenBackToTheBackbone()
+        {
+            var (document, leaves) = Read(Backbone);
+
+            leaves[0].Operation = Operation.Replace;
+            leaves[0].ModifiedFile = "../0001/index.xml#id-cover";
+
+            var (_, reread) = Read(document.OuterXml);
+            Assert.Contains("operation=\"replace\"", document.OuterXml);
+            Assert.Equal(Operation.Replace, reread[0].Operation);
+            Assert.Equal("0001", reread[0].GetModifiedSequence());
+        }
+
+        [Fact]
+        public void UnknownOperationIsNotSpecified()
+        {
+            var (_, leaves) = Read("<ectd><leaf operation=\"rename\"/><leaf/></ectd>");
+
+            Assert.All(leaves, l => Assert.Equal(Operation.NotSpecified, l.Operation));
+        }
+    }
+}
