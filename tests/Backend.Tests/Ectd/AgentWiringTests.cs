@@ -1,10 +1,14 @@
+using System.Collections.Generic;
 using System.IO;
 using Unity;
 using Unity.Lifetime;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Utility;
 using VELTATIA.TRS.Common.ELNEREN.Package.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Package.Logic;
+using VELTATIA.TRS.Common.Region.Core.Package.Logic;
 using VELTATIA.TRS.eCTD.Agent;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using Xunit;
@@ -13,27 +17,33 @@ namespace Backend.Tests.Ectd
 {
     public class AgentWiringTests
     {
-        // The registrations the start makes: the application fed with the DTDs that the ICH and
-        // ELNEREN packages exported in the program register, and the agent over it.
+        // The registrations the start makes: the application fed with the DTDs that the region,
+        // ICH and ELNEREN packages exported in the program register, the regional validation
+        // packages, and the agent over the application.
         [Fact]
         public void AgentServicesResolveOverTheApplicationOfTheStart()
         {
-            IUnityContainer container = new UnityContainer();
+            IUnityContainer Container = new UnityContainer();
             string program = typeof(TrsApplication).Assembly.Location;
-            var pluginDirs = new[] { Path.GetDirectoryName(program) };
-            string pattern = Path.GetFileName(program);
+            var pluginDirs = new List<string> { Path.GetDirectoryName(program) };
+            string programDll = Path.GetFileName(program);
 
-            var application = new TrsApplication(container);
-            container.RegisterInstance<ITrsApplication>(application);
-            application.AddDtdInfos(null,
-                new RegisterAllIchDTD().Register(container, new ComposeIchDTDLocator().Compose(pluginDirs, pattern)),
-                new RegisterAllElnerenDTD().Register(container, new ComposeElnerenDTDLocator().Compose(pluginDirs, pattern)));
-            container.RegisterType<IAgentApplication, AgentApplication>(new ContainerControlledLifetimeManager());
-            container.RegisterType<IAgentServices, AgentServices>();
+            Container.RegisterType<ILicenseService, LicenseService>("Regional", new ContainerControlledLifetimeManager());
+            var trsApplication = new TrsApplication(Container);
+            Container.RegisterInstance<ITrsApplication>(trsApplication);
+            var regionDtds = Container.Resolve<RegisterAllRegionDTD>();
+            trsApplication.AddDtdInfos(
+                regionDtds.Register(Container, regionDtds.GetQualifiedClientMefPackages(pluginDirs, programDll)),
+                new RegisterAllIchDTD().Register(Container, new ComposeIchDTDLocator().Compose(pluginDirs, programDll)),
+                new RegisterAllElnerenDTD().Register(Container, new ComposeElnerenDTDLocator().Compose(pluginDirs, programDll)));
+            var validationDtds = Container.Resolve<VELTATIA.TRS.Validation.Region.Core.Base.RegisterAllRegionDTD>();
+            validationDtds.RegisterValidation(Container, validationDtds.GetQualifiedValidationClientMefPackages(pluginDirs, programDll));
+            Container.RegisterType<IAgentApplication, AgentApplication>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<IAgentServices, AgentServices>();
 
-            var services = container.Resolve<IAgentServices>();
+            var services = Container.Resolve<IAgentServices>();
 
-            Assert.Same(container.Resolve<IAgentApplication>(), services.AgentApplication);
+            Assert.Same(Container.Resolve<IAgentApplication>(), services.AgentApplication);
             Assert.Empty(services.AgentApplication.RegionDtdInfos);
             Assert.Null(services.AgentApplication.FindIchMefPackage("3.2"));
         }
