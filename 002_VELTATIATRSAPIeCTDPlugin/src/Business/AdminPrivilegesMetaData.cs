@@ -10,6 +10,7 @@ using Unity;
 using Unity;
 using Unity.Lifetime;
 using Unity.Injection;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -40,6 +40,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Integration.Core.Model;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -25,10 +25,12 @@ using System.Reflection;
 using System.Runtime.Caching;
 using System.Threading.Tasks;
 using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
     public partial class ApplicationExplorer : IDisposable
     {
         /// <summary>

@@ -38,6 +38,8 @@ using VELTATIA.TRS.Common.Package.Interface;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.Common.Logging.Timer;
 using System.IO;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business;
 

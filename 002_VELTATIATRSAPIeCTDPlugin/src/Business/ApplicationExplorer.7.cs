@@ -34,6 +34,7 @@ using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.Common.ICH.Base.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Vlm;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     public partial class ApplicationExplorer : IDisposable

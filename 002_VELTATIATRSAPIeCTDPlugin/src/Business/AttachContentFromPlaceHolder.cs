@@ -20,6 +20,8 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using log4net;
 using System.Reflection;
 using VELTATIA.TRS.Common.Security.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

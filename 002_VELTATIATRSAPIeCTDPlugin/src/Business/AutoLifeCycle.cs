@@ -28,6 +28,7 @@ using Unity;
 using log4net;
 using System.IO;
 using Property = VELTATIA.TRS.Common.Core.Logic.Property;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -25,6 +25,8 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.Common.Data.Interface;
 using static VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 using VELTATIA.TRS.Common.Integration.Core.Model;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using LogManager = log4net.LogManager;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

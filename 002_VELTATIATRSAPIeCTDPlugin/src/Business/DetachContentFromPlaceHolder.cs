@@ -16,6 +16,8 @@ using VELTATIA.TRS.Common.FirstDoc.Services;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.eCTD.Core.Base;
 using System.IO;
+using LogManager = log4net.LogManager;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

@@ -20,6 +20,7 @@ using VELTATIA.TRS.Common.Configuration.Interface;
 using log4net;
 using System.Reflection;
 using System.Configuration;
+using LogManager = log4net.LogManager;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

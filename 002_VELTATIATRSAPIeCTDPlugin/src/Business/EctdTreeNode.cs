@@ -22,6 +22,7 @@ using log4net;
 using Microsoft.Extensions.Localization;
 using Unity;
 using ILifeCycleFolder = VELTATIA.TRS.Common.Core.Interface.ILifeCycleFolder;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -22,6 +22,7 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.IO;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -44,6 +44,7 @@ using VELTATIA.TRS.Common.ICH.Package;
 using VELTATIA.TRS.API.Core;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using System.IO;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

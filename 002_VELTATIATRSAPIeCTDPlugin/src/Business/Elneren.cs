@@ -28,6 +28,7 @@ using System.Linq.Expressions;
 using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.eCTD.Core.Base;
 using Common = VELTATIA.TRS.Common.Data.Domain;
+using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -37,6 +38,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.eCTD.Placeholder.Interface;
     using VELTATIA.TRS.Common.Configuration.AppSetting;
     using VELTATIA.TRS.eCTD.Core.Interface;
+    using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
 
     /// <summary>
     ///     Utility call for create, etc. ELNEREN

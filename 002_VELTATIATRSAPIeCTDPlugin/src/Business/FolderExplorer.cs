@@ -24,6 +24,8 @@ using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using System.Collections.Generic;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+using LogManager = log4net.LogManager;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

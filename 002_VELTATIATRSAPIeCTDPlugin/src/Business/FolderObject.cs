@@ -23,6 +23,8 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
 using IClientIchDtd = VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIchDtd;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+using LogManager = log4net.LogManager;
 
 
 #endregion

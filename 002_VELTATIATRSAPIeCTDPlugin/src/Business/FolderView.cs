@@ -46,6 +46,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using System.Data.Common;
     using System.Text.Json.Nodes;
     using VELTATIA.TRS.Common.FirstDoc.Services;
+    using LogManager = log4net.LogManager;
 
     public class FolderView: BaseLogic
     {

@@ -21,6 +21,8 @@ using VELTATIA.TRS.Common.ICH.Base.Logic.Services;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.eCTD.Core.Base;
 using Unity;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

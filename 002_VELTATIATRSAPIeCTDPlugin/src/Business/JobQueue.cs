@@ -29,6 +29,7 @@ using System.Threading.Tasks;
 using Unity;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 #endregion
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

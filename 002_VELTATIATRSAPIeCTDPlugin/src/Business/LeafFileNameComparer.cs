@@ -3,6 +3,7 @@ using VELTATIA.TRS.Common.Win.IO;
 
 using System.Collections;
 using System.IO;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

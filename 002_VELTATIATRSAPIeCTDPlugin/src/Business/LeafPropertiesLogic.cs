@@ -42,6 +42,8 @@ using System.IO;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using ErrorMessage = VELTATIA.TRS.API.Core.Models.ErrorMessage;
+    using LogManager = log4net.LogManager;
     /// <summary>
     /// Builds the properties view of one leaf and applies edits, checks and audit entries to it.
     /// LeafObject, SelectedSubmission and RootLifeCycleFolder must be set before use.

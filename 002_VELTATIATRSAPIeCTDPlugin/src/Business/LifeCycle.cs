@@ -28,6 +28,8 @@ using VELTATIA.TRS.eCTD.ICH.Base.Logic;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System.IO;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -27,6 +27,7 @@ using CommandType = System.Data.CommandType;
 using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Security.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -24,6 +24,8 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Data.Domain;
 using System.IO;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

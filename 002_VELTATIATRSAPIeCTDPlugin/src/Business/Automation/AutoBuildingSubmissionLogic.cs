@@ -43,6 +43,7 @@ using Unity;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using ValidationEngine = VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
 {

@@ -22,6 +22,7 @@ using Unity;
 using VELTATIA.TRS.Common.Integration.Core.Model;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using ApplicationExplorerLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ApplicationExplorerLogic;
+using LogManager = log4net.LogManager;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

@@ -7,6 +7,7 @@ using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using Unity;
 using VELTATIA.TRS.Common.Core.Logic;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {
