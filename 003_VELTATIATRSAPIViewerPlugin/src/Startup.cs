@@ -17,6 +17,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Microsoft.AspNetCore.Mvc;
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using Unity;
@@ -29,6 +30,13 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Utility;
+using VELTATIA.TRS.Common.ELNEREN.Package.Logic;
+using VELTATIA.TRS.Common.ICH.Package.Logic;
+using VELTATIA.TRS.Common.Package.Interface;
+using VELTATIA.TRS.Common.Package.Logic;
+using VELTATIA.TRS.Common.Region.Core.Package.Logic;
+using VELTATIA.TRS.eCTD.Agent;
+using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.WCF.DB.Service;
 using VELTATIA.TRS.WCF.DMS.Repository.Package;
 using VELTATIA.TRS.Unity.Container;
@@ -89,6 +97,23 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             UnityContainerConfig.GetUnityContainerViaConfig(Container);
             // RegistryFactory's registry by name (the configured IRegistry takes the name).
             Container.RegisterInstance<Func<string, IRegistry>>(name => Container.Resolve<IRegistry>(new global::Unity.Resolution.ParameterOverride("name", name)));
+            // The application over the region, ICH and ELNEREN DTDs that the program's exported packages
+            // register (each behind the licence check), the regional validation packages, and the agent.
+            var pluginDirs = new List<string> { AppContext.BaseDirectory };
+            var programDll = typeof(Startup).Assembly.GetName().Name + ".dll";
+            Container.RegisterType<ILicenseService, LicenseService>("Regional", new ContainerControlledLifetimeManager());
+            var trsApplication = new TrsApplication(Container);
+            Container.RegisterInstance<ITrsApplication>(trsApplication);
+            var regionDtds = Container.Resolve<RegisterAllRegionDTD>();
+            trsApplication.AddDtdInfos(
+                regionDtds.Register(Container, regionDtds.GetQualifiedClientMefPackages(pluginDirs, programDll)),
+                new RegisterAllIchDTD().Register(Container, new ComposeIchDTDLocator().Compose(pluginDirs, programDll)),
+                new RegisterAllElnerenDTD().Register(Container, new ComposeElnerenDTDLocator().Compose(pluginDirs, programDll)));
+            var validationDtds = Container.Resolve<VELTATIA.TRS.Validation.Region.Core.Base.RegisterAllRegionDTD>();
+            validationDtds.RegisterValidation(Container, validationDtds.GetQualifiedValidationClientMefPackages(pluginDirs, programDll));
+            Container.RegisterType<IAgentApplication, AgentApplication>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<IAgentServices, AgentServices>();
+            Container.RegisterType<IFdrdMetadataVariable, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.FdrdMetadataVariable>();
 
             var apiLocator = new APILocator();
             var assemblies = new[] { typeof(Startup).Assembly };
