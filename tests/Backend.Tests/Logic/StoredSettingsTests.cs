@@ -12,7 +12,8 @@ namespace Backend.Tests.Logic
     /// <summary>
     /// Common settings kept in PostgreSQL as the program's container gives them: the registry
     /// (RegistryFactory), whose keys and typed values read back in a fresh registry and whose
-    /// deleted key tree leaves nothing, and a validation profile's skipped rules.
+    /// deleted key tree leaves nothing, the installed products, and a validation profile's skipped
+    /// rules.
     /// </summary>
     public class StoredSettingsTests : IClassFixture<WebApplicationFactory<Program>>
     {
@@ -60,6 +61,22 @@ namespace Backend.Tests.Logic
             service.GetSkippedRules(profileKey)[2].DeleteDb();
 
             Assert.Equal(new[] { "Rule A", "Rule B" }, service.GetSkippedRules(profileKey).Select(r => r.RuleName).ToArray());
+        }
+
+        [Fact]
+        public void AnInstalledProductIsFoundByNameIgnoringCaseAndAnUnknownOneIsNot()
+        {
+            string name = "Product" + DateTime.Now.Ticks;
+            var product = (IProducts)_factory.Services.GetService(typeof(IProducts));
+            product.Name = name;
+            product.Version = "5.0";
+            product.InsertDb();
+
+            var products = (IProducts)_factory.Services.GetService(typeof(IProducts));
+
+            Assert.Equal(product.ID, products.GetProductByName(name.ToUpperInvariant()).ID);
+            Assert.Equal("5.0", products.GetProductById(product.ID).Version);
+            Assert.Null(products.GetProductByName(name + "x"));
         }
 
         [Fact]
