@@ -91,6 +91,36 @@ namespace Backend.Tests.Logic
         }
 
         [Fact]
+        public void ApplicationRights_AreReadFromTheAccessEntriesInTheDatabase_AndRefusedWithoutOne()
+        {
+            IUnityContainer container = DbTestSettings.ServiceContainer();
+            IDBAclEntryRepository entries = container.Resolve<IDBAclEntryRepository>();
+            var random = new Random();
+            var user = container.Resolve<VELTATIA.TRS.Common.Security.Base.TrsUser>();
+            user.ID = 880000 + random.Next(100000);
+            var app = container.Resolve<EctdApplication>();
+            app.ID = 770000 + random.Next(100000);
+
+            Assert.False(app.GetPrivileges(user).GetPrivilege(AccessPrivileges.Read));
+
+            entries.AddNew(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry
+            {
+                ProductKey = 1, ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID, Privilege = (long)AccessPrivileges.Read
+            });
+            try
+            {
+                IPrivileges granted = app.GetPrivileges(user);
+                Assert.True(granted.GetPrivilege(AccessPrivileges.Read));
+                Assert.False(granted.GetPrivilege(AccessPrivileges.Update));
+            }
+            finally
+            {
+                entries.DeleteDbObject(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry { ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID });
+            }
+            Assert.False(app.GetPrivileges(user).GetPrivilege(AccessPrivileges.Read));
+        }
+
+        [Fact]
         public void UserRefusedEverything_IsFoundByTheEntryOnTheUserItself()
         {
             var app = new EctdApplication();
@@ -161,7 +191,7 @@ namespace Backend.Tests.Logic
             var app = new EctdApplication
             {
                 Submissions = new SubmissionCollection { first, second },
-                CreateLifeCycleFolderWithParam = folder => new LifeCycleFolder(folder)
+                CreateLifeCycleFolderService = () => new LifeCycleFolder()
             };
 
             ILifeCycleFolder root = app.GetRootLifeCycle();

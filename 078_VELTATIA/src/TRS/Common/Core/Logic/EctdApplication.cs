@@ -110,7 +110,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
             return null;
         }
         [Dependency]
-        public Func<IFolderObject, ILifeCycleFolder> CreateLifeCycleFolderWithParam { get; set; }
+        public Func<ILifeCycleFolder> CreateLifeCycleFolderService { get; set; }
+
+        /// <summary>A life cycle folder whose first version is the folder.</summary>
+        protected virtual ILifeCycleFolder CreateLifeCycleFolder(IFolderObject folder)
+        {
+            ILifeCycleFolder lifeCycleFolder = CreateLifeCycleFolderService();
+            ((FolderObjectCollection)lifeCycleFolder.FolderVersions).Add(folder);
+            lifeCycleFolder.NodeGroup = folder.NodeGroup;
+            lifeCycleFolder.NodeGroupKey = folder.NodeGroupKey;
+            return lifeCycleFolder;
+        }
 
         public virtual ILifeCycleFolder GetRootLifeCycle()
         {
@@ -128,7 +138,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 if (folder == null)
                     continue;
                 if (root == null)
-                    root = CreateLifeCycleFolderWithParam(folder);
+                    root = CreateLifeCycleFolder(folder);
                 else
                     ((FolderObjectCollection)root.FolderVersions).Add(folder);
                 BuildLifeCycleFolder(root, folder);
@@ -152,7 +162,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 ILifeCycleFolder subLifeCycle = lifeCycleFolder.SubFolders.Cast<ILifeCycleFolder>().FirstOrDefault(lc => lc.CanAdded(sub));
                 if (subLifeCycle == null)
                 {
-                    subLifeCycle = CreateLifeCycleFolderWithParam(sub);
+                    subLifeCycle = CreateLifeCycleFolder(sub);
                     lifeCycleFolder.SubFolders.Add(subLifeCycle);
                 }
                 else if (!subLifeCycle.FolderVersions.Cast<IFolderObject>().Contains(sub))
@@ -290,13 +300,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<IObjectGenerator> ObjectGeneratorService { get; set; }
 
-        /// <summary>The privileges of access entry rows taken together; null when there are none.</summary>
-        private static IPrivileges GetGrantedPrivilege(DataSet dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType objectType, long objectKey, long userKey)
+        /// <summary>The privileges of access entry rows taken together (any object of the type when no key); null when there are none.</summary>
+        private static IPrivileges GetGrantedPrivilege(DataSet dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType objectType, long? objectKey, long userKey)
         {
             if (dsPriv == null || dsPriv.Tables.Count == 0)
                 return null;
-            DataRow[] rows = dsPriv.Tables[0].Select(string.Format("objecttype = {0} and objectkey = {1} and userkey = {2}", (int)objectType, objectKey, userKey));
-            return new GrantedObject().GetGrantedPrivilege(rows);
+            string filter = objectKey.HasValue
+                ? string.Format("objecttype = {0} and objectkey = {1} and userkey = {2}", (int)objectType, objectKey.Value, userKey)
+                : string.Format("objecttype = {0} and userkey = {1}", (int)objectType, userKey);
+            return new GrantedObject().GetGrantedPrivilege(dsPriv.Tables[0].Select(filter));
         }
 
         public virtual IPrivileges GetPrivileges(IUser user)
@@ -390,11 +402,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IPrivileges GetApplicationUserPrivilege(IRegionalObject regional, DataSet dsPriv, long appID, long secu)
         {
-            // Rights set on the application win; else those on its region.
+            // Rights set on the application win; else those on its region; else those on the whole library.
             IPrivileges privileges = GetGrantedPrivilege(dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType.Application, appID, secu);
             if (privileges == null && regional != null)
                 privileges = GetGrantedPrivilege(dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType.Region, regional.ID, secu);
-            return privileges;
+            return privileges ?? GetGrantedPrivilege(dsPriv, VELTATIA.TRS.DB.Interface.Tables.ObjectType.Library, null, secu);
         }
         public virtual int GetLeafNodeStatus(long leafNodeKey)
         {
