@@ -121,6 +121,43 @@ namespace Backend.Tests.Logic
         }
 
         [Fact]
+        public void GrantedApplications_ListOnlyTheApplicationsAUserHasRightsOn_WithThoseRights()
+        {
+            IUnityContainer container = DbTestSettings.ServiceContainer();
+            IDBAclEntryRepository entries = container.Resolve<IDBAclEntryRepository>();
+            var user = container.Resolve<VELTATIA.TRS.Common.Security.Base.TrsUser>();
+            user.ID = 880000 + new Random().Next(100000);
+            var app = container.Resolve<EctdApplication>();
+            app.Name = "core078-" + Guid.NewGuid().ToString("N");
+            app.DataModel.IsDeleted = 0;
+            app.InsertDb();
+            try
+            {
+                bool Listed(DataSet ds, out long privileges)
+                {
+                    DataRow row = ds.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToInt64(r["applicationkey"]) == app.ID);
+                    privileges = row == null ? 0 : Convert.ToInt64(row["priv"]);
+                    return row != null;
+                }
+                long granted;
+
+                Assert.False(Listed(app.GetGrantedApplicationDataSet(user, true, true), out granted));
+
+                entries.AddNew(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry
+                {
+                    ProductKey = 1, ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID, Privilege = (long)(AccessPrivileges.Read | AccessPrivileges.Update)
+                });
+                Assert.True(Listed(app.GetGrantedApplicationDataSet(user, true, true), out granted));
+                Assert.Equal((long)(AccessPrivileges.Read | AccessPrivileges.Update), granted);
+            }
+            finally
+            {
+                entries.DeleteDbObject(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry { ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID });
+                app.DeleteDb();
+            }
+        }
+
+        [Fact]
         public void UserRefusedEverything_IsFoundByTheEntryOnTheUserItself()
         {
             var app = new EctdApplication();

@@ -380,8 +380,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
             DataTable table = granted.Tables[0];
             if (!table.Columns.Contains("priv"))
                 table.Columns.Add("priv", typeof(long));
-            long productId = (user as IUser)?.ProductId ?? 0;
-            DataSet dsPriv = GetDBAclEntryRepository().GetPrivilegeDataSet(user.ID, user is IUser, combined, productId,
+            else
+            {
+                // The tree reads it as a constant column; here it carries each application's rights.
+                table.Columns["priv"].ReadOnly = false;
+                table.Columns["priv"].DataType = typeof(long);
+            }
+            // Entries on applications are kept for the eCTD product (1), as granting them stores them.
+            DataSet dsPriv = GetDBAclEntryRepository().GetPrivilegeDataSet(user.ID, user is IUser, combined, 1,
                 new[] { (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.User, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Application, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Region });
             IPrivileges none = IsNonePrivilegeUser(dsPriv, user);
             if (none != null && none.GetPrivilegeFlag(typeof(AccessPrivileges)) == (long)AccessPrivileges.Disabled)
