@@ -370,10 +370,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool IsCustomized(string value)
         {
-            // A value the metadata file of this metadata does not list is one the user entered.
-            if (string.IsNullOrEmpty(value))
-                return false;
-            return !ReadDescriptiveMetaData(Name, MetaDataFile).Any(e => string.Equals(e.Name, value, StringComparison.Ordinal) || string.Equals(e.Description, value, StringComparison.Ordinal));
+            // One of the metadata (folder names and the like) whose values the user enters freely, as
+            // InitialCustomizedMetadata lists them.
+            return !string.IsNullOrEmpty(value) && CustomizedMetadata.Contains(value);
         }
         public virtual void InitialCustomizedMetadata()
         {
