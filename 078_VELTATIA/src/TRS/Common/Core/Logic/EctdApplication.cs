@@ -388,7 +388,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             // Entries on applications are kept for the eCTD product (1), as granting them stores them.
             DataSet dsPriv = GetDBAclEntryRepository().GetPrivilegeDataSet(user.ID, user is IUser, combined, 1,
-                new[] { (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.User, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Application, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Region });
+                new[] { (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.User, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Application, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Region, (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Library });
             IPrivileges none = IsNonePrivilegeUser(dsPriv, user);
             if (none != null && none.GetPrivilegeFlag(typeof(AccessPrivileges)) == (long)AccessPrivileges.Disabled)
                 return granted;
