@@ -192,6 +192,23 @@ namespace Backend.Tests.Logic
         }
 
         [Fact]
+        public void FolderProperties_ComeFromTheTemplateNode()
+        {
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<m1-eu templatenodeid='eu-m1' title='Regional' show='false' leafnode='1' nodeextension='true' keep-old-file-name='true'/>");
+            var folder = new FolderObject { Visible = true, CanHaveLabel = true };
+
+            folder.RetsetProperties(doc.DocumentElement);
+
+            Assert.False(folder.Visible);
+            Assert.True(folder.CanHaveLeaf);
+            Assert.True(folder.CanHaveNodeExtension);
+            Assert.True(folder.CanHaveLabel);
+            Assert.True(folder.KeepOldFileName());
+            Assert.False(folder.ShowNameInFolder());
+        }
+
+        [Fact]
         public void LeafPath_ComesFromItsFolderAndReferencesFromOtherSequencesGoUpToTheirs()
         {
             var first = new Submission { ID = 10, SequenceNumber = 0 };

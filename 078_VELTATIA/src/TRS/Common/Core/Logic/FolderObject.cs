@@ -288,12 +288,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 return;
             foreach (XmlAttribute attribute in propertyNode.Attributes)
                 _attributes[attribute.Name] = attribute.Value;
-            Visible = GetFlag("visible", Visible);
-            CanHaveLeaf = GetFlag("can-have-leaf", CanHaveLeaf);
-            CanHaveElneren = GetFlag("can-have-elneren", CanHaveElneren);
-            CanHaveNodeExtension = GetFlag("can-have-node-extension", CanHaveNodeExtension);
-            CanHaveCustomFolder = GetFlag("can-have-custom-folder", CanHaveCustomFolder);
-            CanHaveLabel = GetFlag("can-have-label", CanHaveLabel);
+            // The template's own names (show, leafnode, ... as the compiler strips them), else the long ones.
+            Visible = GetFlag("show", GetFlag("visible", Visible));
+            CanHaveLeaf = GetFlag("leafnode", GetFlag("can-have-leaf", CanHaveLeaf));
+            CanHaveElneren = GetFlag("elneren", GetFlag("can-have-elneren", CanHaveElneren));
+            CanHaveNodeExtension = GetFlag("nodeextension", GetFlag("can-have-node-extension", CanHaveNodeExtension));
+            CanHaveCustomFolder = GetFlag("customfolder", GetFlag("can-have-custom-folder", CanHaveCustomFolder));
+            CanHaveLabel = GetFlag("label", GetFlag("can-have-label", CanHaveLabel));
             string autoRename;
             if (_attributes.TryGetValue("auto-rename", out autoRename))
                 AutoRename = autoRename;
@@ -303,7 +304,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             string value;
             bool flag;
-            return _attributes.TryGetValue(name, out value) && bool.TryParse(value, out flag) ? flag : current;
+            if (!_attributes.TryGetValue(name, out value))
+                return current;
+            // "true"/"false" in any case, and "1"/"0" as the templates also write them.
+            return bool.TryParse(value, out flag) ? flag : value == "1" ? true : value == "0" ? false : current;
         }
         public virtual ArrayList GetLeafNodesOfElnerenFromRootFolder(ILeafObject leaf)
         {
