@@ -91,6 +91,73 @@ namespace Backend.Tests.Logic
         }
 
         [Fact]
+        public void ApplicationRights_AreReadFromTheAccessEntriesInTheDatabase_AndRefusedWithoutOne()
+        {
+            IUnityContainer container = DbTestSettings.ServiceContainer();
+            IDBAclEntryRepository entries = container.Resolve<IDBAclEntryRepository>();
+            var random = new Random();
+            var user = container.Resolve<VELTATIA.TRS.Common.Security.Base.TrsUser>();
+            user.ID = 880000 + random.Next(100000);
+            var app = container.Resolve<EctdApplication>();
+            app.ID = 770000 + random.Next(100000);
+
+            Assert.False(app.GetPrivileges(user).GetPrivilege(AccessPrivileges.Read));
+
+            entries.AddNew(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry
+            {
+                ProductKey = 1, ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID, Privilege = (long)AccessPrivileges.Read
+            });
+            try
+            {
+                IPrivileges granted = app.GetPrivileges(user);
+                Assert.True(granted.GetPrivilege(AccessPrivileges.Read));
+                Assert.False(granted.GetPrivilege(AccessPrivileges.Update));
+            }
+            finally
+            {
+                entries.DeleteDbObject(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry { ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID });
+            }
+            Assert.False(app.GetPrivileges(user).GetPrivilege(AccessPrivileges.Read));
+        }
+
+        [Fact]
+        public void GrantedApplications_ListOnlyTheApplicationsAUserHasRightsOn_WithThoseRights()
+        {
+            IUnityContainer container = DbTestSettings.ServiceContainer();
+            IDBAclEntryRepository entries = container.Resolve<IDBAclEntryRepository>();
+            var user = container.Resolve<VELTATIA.TRS.Common.Security.Base.TrsUser>();
+            user.ID = 880000 + new Random().Next(100000);
+            var app = container.Resolve<EctdApplication>();
+            app.Name = "core078-" + Guid.NewGuid().ToString("N");
+            app.DataModel.IsDeleted = 0;
+            app.InsertDb();
+            try
+            {
+                bool Listed(DataSet ds, out long privileges)
+                {
+                    DataRow row = ds.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToInt64(r["applicationkey"]) == app.ID);
+                    privileges = row == null ? 0 : Convert.ToInt64(row["priv"]);
+                    return row != null;
+                }
+                long granted;
+
+                Assert.False(Listed(app.GetGrantedApplicationDataSet(user, true, true), out granted));
+
+                entries.AddNew(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry
+                {
+                    ProductKey = 1, ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID, Privilege = (long)(AccessPrivileges.Read | AccessPrivileges.Update)
+                });
+                Assert.True(Listed(app.GetGrantedApplicationDataSet(user, true, true), out granted));
+                Assert.Equal((long)(AccessPrivileges.Read | AccessPrivileges.Update), granted);
+            }
+            finally
+            {
+                entries.DeleteDbObject(new VELTATIA.TRS.Common.Data.Domain.VelvovoAclentry { ObjectType = (int)ObjectType.Application, ObjectKey = app.ID, UserKey = user.ID });
+                app.DeleteDb();
+            }
+        }
+
+        [Fact]
         public void UserRefusedEverything_IsFoundByTheEntryOnTheUserItself()
         {
             var app = new EctdApplication();
@@ -122,6 +189,23 @@ namespace Backend.Tests.Logic
             Assert.False(folder.DosageFormEquals("Tablet"));
             Assert.Equal("aspirin", folder.GetMetadataFolderName("${Substance} (drug substance)"));
             Assert.Equal(string.Empty, folder.GetMetadataFolderName("Quality"));
+        }
+
+        [Fact]
+        public void FolderProperties_ComeFromTheTemplateNode()
+        {
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<m1-eu templatenodeid='eu-m1' title='Regional' show='false' leafnode='1' nodeextension='true' keep-old-file-name='true'/>");
+            var folder = new FolderObject { Visible = true, CanHaveLabel = true };
+
+            folder.RetsetProperties(doc.DocumentElement);
+
+            Assert.False(folder.Visible);
+            Assert.True(folder.CanHaveLeaf);
+            Assert.True(folder.CanHaveNodeExtension);
+            Assert.True(folder.CanHaveLabel);
+            Assert.True(folder.KeepOldFileName());
+            Assert.False(folder.ShowNameInFolder());
         }
 
         [Fact]
@@ -161,7 +245,7 @@ namespace Backend.Tests.Logic
             var app = new EctdApplication
             {
                 Submissions = new SubmissionCollection { first, second },
-                CreateLifeCycleFolderWithParam = folder => new LifeCycleFolder(folder)
+                CreateLifeCycleFolderService = () => new LifeCycleFolder()
             };
 
             ILifeCycleFolder root = app.GetRootLifeCycle();
