@@ -733,7 +733,7 @@ CREATE TABLE IF NOT EXISTS velvovo_metadatamaster (
     metadatakey              bigserial PRIMARY KEY,
     metadataname             varchar,
     metadatavalue            varchar,
-    ishidden                 integer,
+    ishidden                 integer DEFAULT 0,
     isdeleted                integer DEFAULT 0
 );
 

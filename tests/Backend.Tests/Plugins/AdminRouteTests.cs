@@ -96,6 +96,32 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Metadata and statuses
+        [Fact]
+        public async Task AMetadataValueIsCreatedListedHiddenAndDeleted()
+        {
+            string name = "Dosage Form " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var created = await (await Send(HttpMethod.Post, "/api/admin/metadatamanagement/CreateMetadataValue", $"{{\"metadataName\":\"{name}\",\"metadataValue\":\"tablet\"}}")).Content.ReadAsStringAsync();
+            long id = Newtonsoft.Json.Linq.JObject.Parse(created).Value<long>("id");
+            Assert.True(id > 0);
+
+            await Send(HttpMethod.Post, "/api/admin/metadatamanagement/UpdateMetadataValue", $"{{\"id\":{id},\"metadataName\":\"{name}\",\"metadataValue\":\"capsule\",\"isHidden\":true}}");
+            var listed = await (await Send(HttpMethod.Get, "/api/admin/metadatamanagement/" + Uri.EscapeDataString(name))).Content.ReadAsStringAsync();
+            Assert.Contains("\"metadataValue\":\"capsule\",\"isHidden\":true", listed);
+
+            await Send(HttpMethod.Post, $"/api/admin/metadatamanagement/DeleteMetadataValue/{id}");
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/admin/metadatamanagement/" + Uri.EscapeDataString(name))).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task TheSubmissionStatusListAnswersFromTheDatabase()
+        {
+            var response = await Send(HttpMethod.Get, "/api/admin/submissionstatus/GetStatusManagementList");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
         #region Privileges and licence
         [Theory]
         [InlineData("GET", "/api/admin/healthmonitor")]
