@@ -107,13 +107,19 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// <summary>Privileges of the security object on this submission; combined adds those of its groups.</summary>
         protected virtual IPrivileges GetPrivileges(ISecurityObject secuObj, bool combined)
         {
-            return Privileges;
+            if (combined)
+                return GetPrivileges(secuObj, (IRegionalObject)null);
+            // Only the entries of the security object itself on this sequence.
+            DataSet grantedDataSet = GrantedSubmission().GetAllPrivilgeDataSet(secuObj, false, ApplicationKey, ID);
+            DataRow[] rows = grantedDataSet == null || grantedDataSet.Tables.Count == 0 ? new DataRow[0]
+                : grantedDataSet.Tables[0].Select(string.Format("objecttype = {0} and objectkey = {1} and userkey = {2}", (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.Submission, ID, secuObj.ID));
+            return new GrantedObject().GetGrantedPrivilege(rows) ?? new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), 0);
         }
 
         /// <summary>Read-only privileges, for a submission the user may only look at.</summary>
         protected virtual IPrivileges SetReadPrivileges()
         {
-            return Privileges;
+            return new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), (long)AccessPrivileges.Read);
         }
 
         /// <summary>Creates the metadata node group under the regional node group; done by the server submission.</summary>
@@ -155,7 +161,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return DataModel.Destination; }
             set { DataModel.Destination = value; }
         }
-        public virtual IEctdApplication Application { get; set; }
+        public virtual IEctdApplication Application
+        {
+            get { return application; }
+            set { application = value; }
+        }
         public virtual string SubmissionType { get; set; }
         public virtual String CompanyName { get; set; }
         public virtual CollectionBase Folders { get; set; }
@@ -175,7 +185,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual ITemplateNodeId IchTemplateNodeId { get; set; }
         public virtual IMetadataVariable IchMetadataVariable { get; set; }
         public virtual bool IsBelongToGroupSubmission { get; set; }
-        public virtual IPrivileges Privileges { get; set; }
+        public virtual IPrivileges Privileges
+        {
+            get { return _privileges; }
+            set { _privileges = value; }
+        }
         public virtual String Region { get; protected set; }
         public virtual bool IsNonPrimarySubmission()
         {
@@ -205,7 +219,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual IProductName[] ProductNames { get; protected set; }
         public virtual bool IsProduct( bool substance, bool dosageForm, bool dosageStrength, bool product, bool manufacturer)
         {
-            throw new NotImplementedException();
+            // Without a substance anything is a product; with one, a product name, dosage form or strength must be given.
+            return !substance || product || dosageForm || dosageStrength;
         }
         public virtual ArrayList Leaves
         {
@@ -296,20 +311,50 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual DmsAttributeInfo[] FPAttributes { get; set; }
         public virtual IPrivileges GetPrivileges(ISecurityObject user, IRegionalObject regionalObject)
         {
-            throw new NotImplementedException();
+            // The user's rights on this sequence, with those of its groups; none granted is the empty set.
+            IGrantedSubmission granted = GrantedSubmission();
+            DataSet grantedDataSet = granted.GetAllPrivilgeDataSet(user, !(user is IGroup), ApplicationKey, ID);
+            return granted.GetCombinedSubmissionPrivilege(regionalObject, grantedDataSet, ApplicationKey, ID, user)
+                ?? new VELTATIA.TRS.Common.Security.Base.Privileges(typeof(AccessPrivileges), 0);
         }
         public virtual CollectionBase GetSubmissions(Int64 appID)
         {
             return ToSubmissions(GetDBSubmissionRepository().GetSubmissionByApllicationkey(appID));
         }
-        public virtual DmsAttributeInfo[] FDAttributes { get; set; }
+        public virtual DmsAttributeInfo[] FDAttributes
+        {
+            get { return fdAttributes; }
+            set { fdAttributes = value; }
+        }
         public virtual String GetSubmissionType()
         {
             return SubmissionType;
         }
+        [Dependency]
+        public Func<ILoginService> GetLoginService { get; set; }
+
+        [Dependency]
+        public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
+
+        /// <summary>The user logged in, or null.</summary>
+        protected virtual IUser CurrentUser
+        {
+            get { return GetLoginService?.Invoke()?.User; }
+        }
+
         public virtual CollectionBase GetReadableSubmissions(IEctdApplication app)
         {
-            throw new NotImplementedException();
+            // The sequences of the application the logged-in user may read.
+            SubmissionCollection readable = new SubmissionCollection();
+            foreach (ISubmission submission in GetSubmissions(app))
+            {
+                if (HasPrivilege(app.ID, submission.ID, AccessPrivileges.Read))
+                {
+                    submission.Application = app;
+                    readable.Add(submission);
+                }
+            }
+            return readable;
         }
         public virtual ISubmission GetSubmission(Int64 appID, Int32 sequenceNumber)
         {
@@ -322,7 +367,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission GetSubmission(string appName, Int32 sequenceNumber)
         {
-            throw new NotImplementedException();
+            DataSet ds = GetDBApplicationRepository().GetSimpleApplicationByName(appName);
+            if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
+                return null;
+            return GetSubmission(ObjectExtension.ConvertToModel<Data.Domain.EctdApplication>(ds.Tables[0].Rows[0]).ApplicationKey, sequenceNumber);
         }
         public virtual ISubmission CreateSubmission()
         {
@@ -332,9 +380,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return CreateNodeGroupService();
         }
+        [Dependency]
+        public Func<ILifeCycleFolder> CreateLifeCycleFolderService { get; set; }
+
         public virtual ILifeCycleFolder CreateLifeCycleFolderNoParam()
         {
-            throw new NotImplementedException();
+            return CreateLifeCycleFolderService();
         }
         public virtual void SetAllLeavesFinal()
         {
@@ -346,15 +397,42 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool IsLabel()
         {
-            throw new NotImplementedException();
+            // A labeling sequence (its submission type names labeling) may hold labels in module 1.
+            return !string.IsNullOrEmpty(SubmissionType) && SubmissionType.IndexOf("label", StringComparison.OrdinalIgnoreCase) >= 0;
         }
         public virtual void InsertDb(IEctdTemplate ichTemplate, IEctdTemplate regionalTemplate)
         {
-            throw new NotImplementedException();
+            // The sequence, then its two top node groups: the regional one first, the ICH one second.
+            InsertDb();
+            INodeGroup regionalNodeGroup = InsertTopNodeGroup(regionalTemplate, 1);
+            INodeGroup ichNodeGroup = InsertTopNodeGroup(ichTemplate, 2);
+            if (RootNodeGroup == null)
+                RootNodeGroup = CreateNodeGroup();
+            NodeGroupCollection nodeGroups = RootNodeGroup.NodeGroups as NodeGroupCollection ?? new NodeGroupCollection();
+            nodeGroups.Add(regionalNodeGroup);
+            nodeGroups.Add(ichNodeGroup);
+            RootNodeGroup.NodeGroups = nodeGroups;
+            RegionalNodeGroup = regionalNodeGroup;
+            IchNodeGroup = ichNodeGroup;
+        }
+
+        private INodeGroup InsertTopNodeGroup(IEctdTemplate template, double sortOrder)
+        {
+            INodeGroup nodeGroup = CreateNodeGroup();
+            nodeGroup.OwnerSubmission = this;
+            nodeGroup.DataModel.SubmissionKey = ID;
+            nodeGroup.DataModel.ParentKey = -1;
+            nodeGroup.DataModel.ParentTemplateNodeId = string.Empty;
+            nodeGroup.Template = template;
+            nodeGroup.DataModel.TemplateKey = template?.ID ?? 0;
+            nodeGroup.DataModel.SortOrder = sortOrder;
+            nodeGroup.InsertDb();
+            return nodeGroup;
         }
         public virtual void UpdateDocumentIdentifier(ISubmission submission)
         {
-            throw new NotImplementedException();
+            // The core sequence keeps no identifier of its own documents: its leaf ids ("<sequence key>-<leaf key>")
+            // do not hold the sequence number. Regions whose envelope holds one override.
         }
         public virtual int GetNumOfSubmission(Int64 appid)
         {
@@ -362,19 +440,44 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void InheritRegionalMetadata(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            InheritMetadata(RegionalNodeGroup, inheritingSubmissions, s => s.RegionalNodeGroup);
         }
         public virtual void InheritICHMetadata(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            InheritMetadata(GetNodeGroup("ICH"), inheritingSubmissions, s => s.GetNodeGroup("ICH"));
+        }
+
+        /// <summary>
+        /// Takes into the group the metadata values it does not have yet from the same group of the inheriting
+        /// sequences, the latest sequence first; values already set are kept.
+        /// </summary>
+        protected virtual void InheritMetadata(INodeGroup target, ISubmission[] inheritingSubmissions, Func<ISubmission, INodeGroup> source)
+        {
+            if (target == null || inheritingSubmissions == null)
+                return;
+            foreach (ISubmission inherited in inheritingSubmissions.Where(s => s != null).OrderByDescending(s => s.SequenceNumber))
+            {
+                INodeGroup sourceGroup = source(inherited);
+                if (sourceGroup?.Properties == null)
+                    continue;
+                foreach (IMetaData metaData in sourceGroup.Properties)
+                {
+                    if (string.IsNullOrEmpty(metaData.Value))
+                        continue;
+                    IMetaData existing = (target.Properties as MetaDataCollection)?.GetMetaData(metaData.Name);
+                    if (existing != null && !string.IsNullOrEmpty(existing.Value))
+                        continue;
+                    SaveMetadata(existing, target, metaData.Name, metaData.Value, metaData.Order);
+                }
+            }
         }
         public virtual void CreateSubmissionAdditions(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            // The core sequence has no additions (first documents and the like) to carry over; regions that do override.
         }
         public virtual void InheritFirstDocMetadata(ISubmission[] inheritingSubmissions)
         {
-            throw new NotImplementedException();
+            // FirstDoc metadata belongs to the regions kept in FirstDoc; the core sequence has none.
         }
         public virtual void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder)
         {
@@ -385,11 +488,18 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool ValidateCloneRegionVersion(ISubmission selectedSub)
         {
-            throw new NotImplementedException();
+            // A sequence of a primary application's other application takes clones only in its primary's regional version.
+            if (selectedSub == null || selectedSub.IsPrimarySubmission())
+                return true;
+            ISubmission primary = GetSubmission(selectedSub.PrimarySubmissionKey);
+            return string.IsNullOrEmpty(primary?.RegionVersion) || string.IsNullOrEmpty(selectedSub.RegionVersion)
+                || string.Equals(primary.RegionVersion, selectedSub.RegionVersion, StringComparison.Ordinal);
         }
         public virtual bool HasPrivilege(Int64 applicationKey, Int64 submissionKey, Common.Data.Interface.Enums.AccessPrivileges privCode)
         {
-            throw new NotImplementedException();
+            // Refused without a logged-in user.
+            IUser user = CurrentUser;
+            return user != null && GrantedSubmission().HasPrivilege(user, applicationKey, submissionKey, privCode);
         }
         public virtual ArrayList Messages { get; set; }
         public virtual ILeafObject FindFirstLeaf(IDmsRendition rendition)
@@ -429,19 +539,30 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual String[] GetRelatedSequenceNumbers(String templateNodeId)
         {
-            throw new NotImplementedException();
+            return GetRelatedSequenceNumbers(templateNodeId, GetRelatedSeqMetadataKey());
         }
         public virtual String[] GetRelatedSequenceNumbers(String templateNodeId, String metadataKey)
         {
-            throw new NotImplementedException();
+            // The values of the key in the related-sequence groups; empty, never null.
+            List<string> related = new List<string>();
+            if (RootNodeGroup == null || string.IsNullOrEmpty(metadataKey))
+                return related.ToArray();
+            foreach (INodeGroup nodeGroup in RootNodeGroup.GetRelatedSequenceNodeGroups(templateNodeId) ?? new INodeGroup[0])
+            {
+                string value = (nodeGroup.Properties as MetaDataCollection)?.GetMetaDataValue(metadataKey);
+                if (!string.IsNullOrEmpty(value))
+                    related.Add(value);
+            }
+            return related.ToArray();
         }
         public virtual string GetRelatedSeqString()
         {
-            throw new NotImplementedException();
+            // The template node of the related-sequence groups.
+            return IchTemplateNodeId?.RelatedSequenceNumber ?? string.Empty;
         }
         public virtual string GetRelatedSeqMetadataKey()
         {
-            throw new NotImplementedException();
+            return IchMetadataVariable?.RelatedSequence;
         }
         public virtual INodeGroup[] GetNodeGroups(String templateNodeId)
         {
@@ -499,7 +620,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn, String metadataKey)
         {
-            throw new NotImplementedException();
+            // A new related-sequence group after the regional group's children, holding the number.
+            INodeGroup nodeGroup = RegionalNodeGroup.AddNewChildNode(templateNodeId, RegionalNodeGroup.LastChildSortOrder + 1);
+            nodeGroup.SaveMetadataValue(metadataKey, rsn, 1);
+            RegionalNodeGroup.RefreshRelation();
         }
         public virtual ILeafObject[] FindLeaves(IDmsRendition rendition)
         {
@@ -532,11 +656,25 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual void CopyLinksTo(ISubmission targetSubmission, ICopyLinkInfos copyLinkInfos, VELTATIA.TRS.Common.Logging.Interface.ITrsLogger logger)
         {
-            throw new NotImplementedException();
+            // Each leaf's links go to its copy in the target; ELNEREN leaves and leaves without a copy are skipped.
+            Dictionary<long, ILeafObject> targets = new Dictionary<long, ILeafObject>();
+            foreach (ILeafObject leaf in targetSubmission.Leaves)
+                targets[leaf.ID] = leaf;
+            foreach (ILeafObject leaf in Leaves)
+            {
+                if (leaf.IsElneren)
+                    continue;
+                long targetKey = copyLinkInfos.GetTargetLeafKey(leaf);
+                ILeafObject target;
+                if (targetKey != long.MaxValue && targets.TryGetValue(targetKey, out target))
+                    leaf.CopyLinksTo(target, copyLinkInfos, logger);
+            }
         }
         public virtual Boolean Lock()
         {
-            throw new NotImplementedException();
+            // From now on the sequence may only be read here; the server submission also takes the other users' rights.
+            Privileges = SetReadPrivileges();
+            return true;
         }
         public virtual string GetSubmissionDate()
         {
@@ -555,39 +693,95 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission GetSubmissionFromPrimaryApplicationNodeGroup(INodeGroup adminPrimaryNodeGroup)
         {
-            throw new NotImplementedException();
+            // The primary application's group names its sequence by the "Submission Key" metadata.
+            long submissionKey;
+            string value = adminPrimaryNodeGroup?.SelectSinglePropertyValue("Submission Key");
+            return long.TryParse(value, out submissionKey) ? GetSubmission(submissionKey) : null;
         }
         public virtual void CreateRelatedSequenceNumber(String templateNodeId, String rsn)
         {
-            throw new NotImplementedException();
+            CreateRelatedSequenceNumber(templateNodeId, rsn, GetRelatedSeqMetadataKey());
         }
         public virtual bool Exists(string application, Int32 newSeqNum, Int32 oldSeqNum)
         {
             return GetDBSubmissionRepository().IsSequenceExistWithOldSeqNum(application, newSeqNum, oldSeqNum);
         }
+        /// <summary>Metadata of a product name group: the name, and its type as the attribute product-name-type.</summary>
+        protected const string ProductNameMetadata = "product-name";
+        protected const string ProductNameTypeMetadata = "product-name@product-name-type";
+
         public virtual bool IsProductNameExists(IProductName newProductName)
         {
-            throw new NotImplementedException();
+            if (newProductName == null || RootNodeGroup == null)
+                return false;
+            return RootNodeGroup.GetNodeGroups(newProductName.TemplateNodeId).Any(ng =>
+                string.Equals((ng.Properties as MetaDataCollection)?.GetMetaDataValue(ProductNameMetadata), newProductName.Name, StringComparison.OrdinalIgnoreCase));
         }
         public virtual void CreateProductNames(IProductName[] productNames)
         {
-            throw new NotImplementedException();
+            // One group under the regional group for each valid name not listed yet.
+            foreach (IProductName productName in productNames ?? new IProductName[0])
+            {
+                if (!productName.IsValid || IsProductNameExists(productName))
+                    continue;
+                INodeGroup nodeGroup = RegionalNodeGroup.AddNewChildNode(productName.TemplateNodeId, null);
+                nodeGroup.SaveMetadataValue(ProductNameMetadata, productName.Name, 1);
+                if (!string.IsNullOrEmpty(productName.Type))
+                    nodeGroup.SaveMetadataValue(ProductNameTypeMetadata, productName.Type.ToLowerInvariant(), 2);
+            }
         }
         public virtual string GetFirstSequenceNumber(long applicationKey, string applicationType, string submissionType, out int submissionCount)
         {
-            throw new NotImplementedException();
+            // The lowest sequence number among the application's sequences of that application (and submission) type.
+            IDBSubmissionRepository repository = GetDBSubmissionRepository();
+            List<long> keys = (repository.GetSubmissionsbyApplication(applicationKey, "application-type", applicationType) ?? new long[0]).ToList();
+            if (!string.IsNullOrEmpty(submissionType) && keys.Count > 0)
+                keys = (repository.GetSubmissionKeysWithSubmissionType(keys, "submission-type", submissionType) ?? new long[0]).ToList();
+            submissionCount = keys.Count;
+            List<long?> numbers = (repository.GetSubmissionsbyApplicationkeyToList(applicationKey) ?? new EctdSubmission[0])
+                .Where(s => keys.Contains(s.SubmissionKey)).Select(s => s.SequenceNumber).ToList();
+            return numbers.Count == 0 ? string.Empty : ((int)(numbers.Min() ?? 0)).ToString("0000");
         }
         public virtual IEnumerable<String> GetApplicationNumbers()
         {
-            throw new NotImplementedException();
+            // The application numbers the sequence's regional metadata lists.
+            if (RegionalNodeGroup == null)
+                return new string[0];
+            return AllNodeGroups(RegionalNodeGroup).SelectMany(ng => (ng.Properties ?? new MetaDataCollection()).Cast<IMetaData>())
+                .Where(md => string.Equals(md.Name, "application-number", StringComparison.OrdinalIgnoreCase) && !string.IsNullOrEmpty(md.Value))
+                .Select(md => md.Value).Distinct().ToArray();
+        }
+
+        private static IEnumerable<INodeGroup> AllNodeGroups(INodeGroup nodeGroup)
+        {
+            yield return nodeGroup;
+            foreach (INodeGroup child in nodeGroup.Children ?? new INodeGroup[0])
+            {
+                foreach (INodeGroup inner in AllNodeGroups(child))
+                    yield return inner;
+            }
         }
         public virtual DataSet GetReadableSubmissions(System.Threading.CancellationToken token)
         {
-            throw new NotImplementedException();
+            // The rows of every sequence the logged-in user may read.
+            DataSet all = GetDBSubmissionRepository().GetSubmissions();
+            DataSet readable = all.Clone();
+            if (all.Tables.Count == 0)
+                return readable;
+            foreach (DataRow row in all.Tables[0].Rows)
+            {
+                token.ThrowIfCancellationRequested();
+                EctdSubmission model = ObjectExtension.ConvertToModel<EctdSubmission>(row);
+                if (HasPrivilege(model.ApplicationKey, model.SubmissionKey, AccessPrivileges.Read))
+                    readable.Tables[0].ImportRow(row);
+            }
+            return readable;
         }
         public virtual int isValidEditedSubmission()
         {
-            throw new NotImplementedException();
+            // 0: the sequence may be edited; 1: it is an other application's sequence of a primary application,
+            // edited through the primary one.
+            return IsNonPrimarySubmission() ? 1 : 0;
         }
         public virtual string HashAlgorithmName { get; protected set; }
         public virtual void AttachDetachSubmision(long submissionKey, long isDetached)
@@ -604,7 +798,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual string SubtanceTemplate()
         {
-            throw new NotImplementedException();
+            // The substance templates the region offers, comma separated, from its "SubstanceTemplate" setting.
+            return RegionConfiguration?.AppSettings.Settings["SubstanceTemplate"]?.Value ?? string.Empty;
         }
         public virtual long IsDetached
         {
@@ -666,5 +861,69 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return base.GetHashCode();
         }
+            #region Factories and state of the region submissions
+        protected IEctdApplication application;
+        protected IPrivileges _privileges;
+        protected DmsAttributeInfo[] fdAttributes;
+
+        [Dependency]
+        public Func<IEctdApplication> CreateEctdApplication { get; set; }
+
+        [Dependency]
+        public Func<IMetaData> CreateMetaData { get; set; }
+
+        [Dependency]
+        public Func<IMetadataVariable> CreateMetaDataVariable { get; set; }
+
+        [Dependency]
+        public Func<IFdrdMetadataVariable> CreateFdrdMetadataVariable { get; set; }
+
+        [Dependency]
+        public Func<IRegionalObject> CreateRegionalObject { get; set; }
+
+        [Dependency]
+        public Func<IServiceHelper> GetServiceHelper { get; set; }
+
+        [Dependency]
+        public Func<VELTATIA.TRS.Common.Security.Base.TrsUser> CreateTrsUser { get; set; }
+
+        [Dependency]
+        public Func<IEctdTemplate> CreateEctdTemplateService { get; set; }
+
+        /// <summary>
+        /// Template type of the ICH node group, for example "ich"; null when the submission has no ICH group.
+        /// </summary>
+        public virtual String IchRegion
+        {
+            get { return GetNodeGroup("ICH")?.Template?.Type; }
+        }
+
+        /// <summary>
+        /// The template named templateName in the category, for the type and version that name
+        /// gives as "type-version" (for example "us-3.3"); null when there is none.
+        /// </summary>
+        public virtual IEctdTemplate GetTemplate(string name, string category, string templateName)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            int dash = name.LastIndexOf('-');
+            string type = dash > 0 ? name.Substring(0, dash) : name;
+            string version = dash > 0 ? name.Substring(dash + 1) : string.Empty;
+            return CreateEctdTemplateService().GetEctdTemplate(category, templateName, type, version);
+        }
+
+        /// <summary>
+        /// Writes to the change history a folder of this submission whose status was saved outside
+        /// edit mode (finalizing, compiling); leaves audit their own changes.
+        /// </summary>
+        protected virtual void OnChildNodeUpdated(object sender, EventArgs e)
+        {
+            var folder = sender as IFolderObject;
+            if (folder == null)
+                return;
+            GetServiceHelper().AuditTrailService.Audit(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(folder.ID, (int)VELTATIA.TRS.Common.AuditTrail.Interface.Enums.SubjectType.FolderNode,
+                "AuditTrail.Folder.StatusModified.3", folder.Title, folder.FolderNodeStatus.ToString(), Name));
+        }
+        #endregion
     }
 }
