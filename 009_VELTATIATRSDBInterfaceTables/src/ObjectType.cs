@@ -59,6 +59,10 @@ namespace VELTATIA.TRS.DB.Interface.Tables
         LeafNode = Leaf,
         tmsPublication = Publication,
         PUB_EXPLORER = PubExplorer,
+        // The eCTD access panel's names of the region, application and sequence.
+        BASEREGIONAL = Region,
+        EFILING = Application,
+        SUBMISSION = Submission,
         // Rights on the publication tree nodes (category, product, type) and on the publications.
         pOBJECTGRANTEDPUBLICATIONS = PubExplorer,
         pOBJECTPUBLISHING = Publication

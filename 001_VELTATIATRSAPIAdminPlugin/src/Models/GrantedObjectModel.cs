@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Models
         public long ProductID { get; set; }
 
         [JsonConverter(typeof(ObjectModelConverter))]
-        public object Object { get; set; }
+        public dynamic Object { get; set; }
 
         public ObjectType TargetObjectType { get; set; }
         public string Region { get; set; }
