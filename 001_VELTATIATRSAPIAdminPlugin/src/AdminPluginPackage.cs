@@ -63,10 +63,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<ICSCLicense, GARVANEXLicense>("ISM")
                      .RegisterType<ICSCLicense, GARVANEXLicense>("Viewer")
                      .RegisterType<Common.Configuration.Interface.IConfig, Config>()
-                     .RegisterType<ICustomStatus, CustomStatus>()
                      .RegisterType<IMetaData, MetaData>()
                      .RegisterType<ISsoProfileService, SsoProfileService>()
-                     .RegisterType<ITableArchiveService, TableArchiveService>()
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>();
