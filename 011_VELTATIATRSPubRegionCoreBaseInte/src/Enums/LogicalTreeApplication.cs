@@ -4,6 +4,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
 	{
 		All,
 		FirstLevel,
-		SpecificLevels
+		SpecificLevels,
+		AllLevels = All,
+		CurrentLevelOnly = FirstLevel
 	}
 }

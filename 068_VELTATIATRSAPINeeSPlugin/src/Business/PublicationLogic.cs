@@ -337,7 +337,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         }
 
         [Dependency]
-        public Lazy<dynamic> PublicationSercice { get; set; }
+        public Lazy<VELTATIA.TRS.Common.Core.Logic.Publication> PublicationSercice { get; set; }
 
         private string StatusNone => "[None]";
 

@@ -12,6 +12,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Business;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using Microsoft.AspNetCore.Http;
+using VELTATIA.TRS.Common.Security.Interface;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using System.Threading;

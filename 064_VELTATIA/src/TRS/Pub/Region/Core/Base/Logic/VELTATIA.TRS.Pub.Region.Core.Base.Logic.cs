@@ -9,6 +9,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic {
     using System.Collections.Generic;
     using System.Drawing;
     using System.Reflection;
+    using Activator = System.Activator;
     using System.Runtime.CompilerServices;
     using VELTATIA.TRS.Common.Region.Core.Base.Interface;
     using VELTATIA.TRS.Common.Region.Core.Base.Logic;

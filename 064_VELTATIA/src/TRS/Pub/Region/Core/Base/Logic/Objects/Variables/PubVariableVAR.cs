@@ -99,7 +99,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
                         message += "must be defined in the custom variables tab in the publication options.";
                         message = string.Format(message, attributeValue);
 
-                        logger.Write(message, MessageSeverity.Warning);
+                        logger.Write(message, MessageSeverity.Warning, string.Empty);
 
                         // An unknown custom variable never stops publishing; it logs a warning and
                         // yields the no value stamp instead.
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
                 {
                     string message = "Custom Variable attribute was improperly formatted.  Custom Variable attributes ";
                     message += "must contain at least one ':', with the attribute name following it.";
-                    logger.Write(message, MessageSeverity.Warning);
+                    logger.Write(message, MessageSeverity.Warning, string.Empty);
                     return pub.PubOptions.NoValueStamp;
                 }
 			}
@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 				string longmsg = "There was an error retrieving Publisher Custom Variable {0}";
 				longmsg=string.Format(longmsg,attributeValue);
 				
-				logger.Write(longmsg,ex, MessageSeverity.Warning);
+				logger.Write(longmsg,ex, MessageSeverity.Warning, string.Empty);
 
 				return pub.PubOptions.NoValueStamp;
 			}

@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 				string message="There was an error retrieving Publisher variable volume ";
 				message+="count for publication {0}";
 				message=string.Format(message,pub.Name);
-				logger.Write(message,e,MessageSeverity.Warning);
+				logger.Write(message,e,MessageSeverity.Warning, string.Empty);
 
 				return pub.PubOptions.NoValueStamp;
 			}

@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 				{
 					string message="Variable VNNR for volume {0} could not be calculated.  There are no volumes in a hybrid publication.";
 					message=string.Format(message,counter.PubNode.Volume.Name);
-					logger.Write(message, MessageSeverity.Warning);
+					logger.Write(message, MessageSeverity.Warning, string.Empty);
 					return pubOptions.NoValueStamp;
 				}
 				// A node with no volume cannot give a range, so it is logged and stamped instead
@@ -77,7 +77,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 				IVolume v=counter.PubNode.Volume;
 				if(v == null)
 				{
-					logger.Write("There was an error retrieving Publisher variable volume node number range. Volume cannot be null.",MessageSeverity.Warning);
+					logger.Write("There was an error retrieving Publisher variable volume node number range. Volume cannot be null.",MessageSeverity.Warning, string.Empty);
 					return pub.PubOptions.NoValueStamp;
 				}
 				string startNode=v.StartNode.NodeNumber;
@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 			}
 			catch (Exception e)
 			{
-				logger.Write("There was an error retrieving Publisher variable volume node number range.",e,MessageSeverity.Warning);
+				logger.Write("There was an error retrieving Publisher variable volume node number range.",e,MessageSeverity.Warning, string.Empty);
 
 				return pub.PubOptions.NoValueStamp;
 			}

@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 			{
 				string message="There was an error retrieving Publisher variable volume title for node {0}";
 				message=string.Format(message,counter.PubNode.Name);
-				logger.Write(message,e,MessageSeverity.Warning);
+				logger.Write(message,e,MessageSeverity.Warning, string.Empty);
 
 				return pub.PubOptions.NoValueStamp;
 			}

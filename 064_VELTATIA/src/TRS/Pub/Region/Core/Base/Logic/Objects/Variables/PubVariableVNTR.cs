@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
           // This line reads counter.PubNode.Volume before the null check below. A null volume here
           // throws, and the catch block then returns the no-value stamp.
           message = string.Format(message, counter.PubNode.Volume.Name);
-          logger.Write(message, MessageSeverity.Warning);
+          logger.Write(message, MessageSeverity.Warning, string.Empty);
           return pubOptions.NoValueStamp;
         }
 
@@ -77,7 +77,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
 
         if (volume == null)
         {
-          logger.Write("There was an error retrieving Publisher variable volume node title range. Volume cannot be null.", MessageSeverity.Warning);
+          logger.Write("There was an error retrieving Publisher variable volume node title range. Volume cannot be null.", MessageSeverity.Warning, string.Empty);
           return pub.PubOptions.NoValueStamp;
         }
 
@@ -117,7 +117,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
       }
       catch (Exception ex)
       {
-        logger.Write("There was an error retrieving Publisher variable volume node title range.", ex, MessageSeverity.Warning);
+        logger.Write("There was an error retrieving Publisher variable volume node title range.", ex, MessageSeverity.Warning, string.Empty);
         return pub.PubOptions.NoValueStamp;
       }
     }

@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.VariableDefi
     /// A "Join" match value always replaces the caller's separator. Null entries in varsToJoin
     /// become empty strings, so the output is always values.Length − 1 separators long.
     /// </summary>
-    public string Join(Hashtable matchValues, string joinString, string[] varsToJoin)
+    public string Join(Hashtable matchValues, string joinString, params string[] varsToJoin)
     {
       if (matchValues.ContainsKey(JoinVarName))
       {
