@@ -1,3 +1,4 @@
+using System;
 using System.Composition.Convention;
 using System.Composition.Hosting;
 using System.Reflection;
@@ -6,6 +7,9 @@ using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Package;
+using GARVANEX.License.Interface;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Configuration.Logic;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin
 {
@@ -31,6 +35,12 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
         {
             RegisterObjects(container);
             RegisterCommands(container);
+            // The publisher's product licence (AdminPrivilegeController), checked as the ISM one.
+            container.RegisterType<ICSCLicense, GARVANEXLicense>("ISM");
+            // The publisher variable helper builds each variable class it finds through this factory.
+            container.RegisterInstance<Func<Type, object>>(type => container.Resolve(type));
+            // The settings the publishing logic reads (variables, document binding, volumes).
+            container.RegisterType<Common.Configuration.Interface.IConfig, Config>();
 
             return true;
         }
