@@ -4,6 +4,7 @@ using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Package;
+using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
@@ -35,7 +36,9 @@ namespace VELTATIA.TRS.API.Core
 
             root.RegisterType<IUser, TrsUser>()
                 .RegisterType<ILoginService, ApiLoginService>()
-                .RegisterType<IServiceHelper, ApiServiceHelper>();
+                .RegisterType<IServiceHelper, ApiServiceHelper>()
+                .RegisterType<IUserDomainService, UserDomainService>()
+                .RegisterType<Common.Configuration.Interface.IConfig, Config>();
 
             if (Log.IsDebugEnabled)
             {

@@ -107,6 +107,26 @@ namespace VELTATIA.TRS.API.Core.Business
         }
 
         ///<summary>
+        ///Gets a setting of a package: the value stored for its region and dtd first
+        ///("valueName.region.dtd"), then the stored value, then the package's own default
+        ///</summary>
+        ///<param name="configName"></param>
+        ///<param name="valueName"></param>
+        ///<param name="customSettings">the package's defaults, with its "region" and "dtd"</param>
+        public ConfigModel GetConfig(string configName, string valueName, IDictionary<string, string> customSettings)
+        {
+            customSettings.TryGetValue("region", out var region);
+            customSettings.TryGetValue("dtd", out var dtd);
+
+            var result = GetConfig(configName, $"{valueName}.{region}.{dtd}") ?? GetConfig(configName, valueName);
+            if (result == null && customSettings.TryGetValue(valueName, out var defaultValue))
+            {
+                result = new ConfigModel { ConfigName = configName, ValueName = valueName, StringValue = defaultValue };
+            }
+            return result;
+        }
+
+        ///<summary>
         ///Sets and saves the configuration to the db
         ///</summary>
         ///<returns></returns>

@@ -13,6 +13,11 @@ namespace VELTATIA.TRS.API.Core.Models
         public string StringValue { get; set; }
 
         /// <summary>
+        /// The setting's text, as the MEF setting reader reads it.
+        /// </summary>
+        public string Value => StringValue;
+
+        /// <summary>
         /// Builds a new model from the given data; this instance's own values are not used, and a
         /// null data argument throws.
         /// </summary>

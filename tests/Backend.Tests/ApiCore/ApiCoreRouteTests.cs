@@ -48,6 +48,14 @@ namespace Backend.Tests.ApiCore
             return await _factory.CreateClient().SendAsync(request);
         }
 
+        private async Task<HttpResponseMessage> SendWithToken(HttpMethod method, string path, string json, string sessionId)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            request.Headers.Add("Authorization", "Bearer " + LiveSessionToken(sessionId));
+            return await _factory.CreateClient().SendAsync(request);
+        }
+
         private string LiveSessionToken(string sessionId)
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
@@ -144,5 +152,21 @@ namespace Backend.Tests.ApiCore
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("\"isValidPath\":false", await response.Content.ReadAsStringAsync());
         }
+
+        #region Jobs of the core controllers
+
+        [Fact]
+        public async Task SettingSavedThroughConfigIsReadBack()
+        {
+            string valueName = "Value-" + Guid.NewGuid().ToString("N");
+            var saved = await SendWithToken(HttpMethod.Put, "/api/config/set-config", "{\"ConfigName\":\"ApiCoreTests\",\"ValueName\":\"" + valueName + "\",\"StringValue\":\"on\"}", "s-config-set");
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+
+            var read = await SendWithToken(HttpMethod.Get, "/api/config/get-config/ApiCoreTests/" + valueName, null, "s-config-get");
+            Assert.Equal(HttpStatusCode.OK, read.StatusCode);
+            Assert.Contains("\"stringValue\":\"on\"", await read.Content.ReadAsStringAsync());
+        }
+
+        #endregion
     }
 }
