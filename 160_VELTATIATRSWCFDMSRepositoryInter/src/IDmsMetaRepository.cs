@@ -130,6 +130,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool SupportReadOnlyOperation(string endpoint);
         bool TrashErase(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file);
         bool TrashRestore(VELTATIA.TRS.WCF.DMS.Domain.DmsFile file);
+        IList<DmsObject> TrashRetrieve(DmsFolder folder, string type);
         bool ValidDosExtension(string endpoint, string dosExtension);
         bool VerifyVolumeLogin(DmsCredential credential, DmsVolume volume, string username, string password);
         DocumentType VersionGetDocumentType(DmsVersion version);
