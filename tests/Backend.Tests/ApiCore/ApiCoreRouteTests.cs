@@ -167,6 +167,29 @@ namespace Backend.Tests.ApiCore
             Assert.Contains("\"stringValue\":\"on\"", await read.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task ListViewNamesTheVolumesOfTheFileSystemDriver()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/volumes?driver=File%20System", null, "s-volumes");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ListViewGivesItsVirtualScrollingSettings()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/virtualscrolling/configurations", null, "s-scrolling");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("{", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task FolderOfAnUnknownDriverListsNothing()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview?fullPath=Nowhere:none:x&displayMode=0", null, "s-nowhere");
+            Assert.Equal("[]", await response.Content.ReadAsStringAsync());
+        }
+
         #endregion
     }
 }
