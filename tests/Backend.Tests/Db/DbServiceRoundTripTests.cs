@@ -38,6 +38,9 @@ namespace Backend.Tests.Db
         public void Bookmark_AddNew() => AddNew<IDBBookmarkService, LmBookmark>();
 
         [Fact]
+        public void Comment_AddNewThenFind() => RoundTrip<IDBCommentService, EctdComment>(e => e.Subject);
+
+        [Fact]
         public void CustomFilter_AddNewThenFind() => RoundTrip<IDBCustomFilterService, EctdCustomfilter>(e => e.CustomFilterName);
 
         [Fact]
@@ -137,10 +140,26 @@ namespace Backend.Tests.Db
         public void Tab_AddNew() => AddNew<IDBTabService, IpubTab>();
 
         [Fact]
+        public void Profile_AddNewThenFind() => RoundTrip<IDBProfileService, ValProfile>(e => e.Name);
+
+        [Fact]
+        public void SkippedRule_AddNewThenFind() => RoundTrip<IDBSkippedRuleService, ValSkippedRule>(e => e.RuleName);
+
+        [Fact]
         public void UserMapping_AddNew() => AddNew<IDBUserMappingService, VelvovoUsermapping>();
 
         [Fact]
         public void Volume_AddNewThenFind() => RoundTrip<IDBVolumeService, IpubVolume>(e => e.VolumeName);
+
+        [Fact]
+        public void LeafNodeHistory_RepositoryReadsBackTheHistoryOfOneLeaf()
+        {
+            var repository = DbTestSettings.ServiceContainer().Resolve<VELTATIA.TRS.WCF.DB.Repository.Interface.IDBLeafNodeHistoryRepository>();
+            EctdLeafnodehistory entry = Filled<EctdLeafnodehistory>();
+            entry.LeafNodeKey = DateTime.Now.Ticks;
+            repository.AddNew(entry);
+            Assert.Single(repository.GetLeafNodesHistory(entry.LeafNodeKey).Tables[0].Rows);
+        }
 
         private static dynamic Service<TService>()
         {
