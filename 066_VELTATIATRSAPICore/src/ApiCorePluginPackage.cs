@@ -4,6 +4,8 @@ using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Package;
+using VELTATIA.TRS.Common.AuditTrail.Base;
+using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Security.Base;
@@ -38,6 +40,7 @@ namespace VELTATIA.TRS.API.Core
                 .RegisterType<ILoginService, ApiLoginService>()
                 .RegisterType<IServiceHelper, ApiServiceHelper>()
                 .RegisterType<IUserDomainService, UserDomainService>()
+                .RegisterType<IAuditTrailManager, AuditTrailManager>()
                 .RegisterType<Common.Configuration.Interface.IConfig, Config>();
 
             if (Log.IsDebugEnabled)

@@ -190,6 +190,36 @@ namespace Backend.Tests.ApiCore
             Assert.Equal("[]", await response.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task CommentManagementListsTheCommentTypesAndStatuses()
+        {
+            var types = await SendWithToken(HttpMethod.Get, "/api/commentmanagement/type-list", null, "s-comment-types-list");
+            var statuses = await SendWithToken(HttpMethod.Get, "/api/commentmanagement/status-list", null, "s-comment-status-list");
+            Assert.Equal(HttpStatusCode.OK, types.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, statuses.StatusCode);
+        }
+
+        [Fact]
+        public async Task CommentRoutesGiveTheCommentTypes()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/comment/comment-types", null, "s-comment-types");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task AppConfigGivesTheWildcards()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/appconfig/initial-wildcards", null, "s-wildcards");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task VolumeRoutesListTheFileSystemVolumes()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/volume/list?driverName=File%20System", null, "s-volume-list");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
         #endregion
     }
 }
