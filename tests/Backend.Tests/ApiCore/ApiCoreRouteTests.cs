@@ -221,5 +221,43 @@ namespace Backend.Tests.ApiCore
         }
 
         #endregion
+
+        #region Error paths of the core controllers
+
+        [Theory]
+        [InlineData("/api/config/get-configs/ApiCoreTests")]
+        [InlineData("/api/dms/dmslistview/volumes?driver=File%20System")]
+        [InlineData("/api/commentmanagement/type-list")]
+        [InlineData("/api/report/previewJob/1")]
+        public async Task CoreRoutesRefuseCallersWithoutAToken(string path)
+        {
+            var response = await _factory.CreateClient().GetAsync(path);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task UnknownSettingIsReadAsAnUnsavedOne()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/config/get-config/ApiCoreTests/NoSuchValue", null, "s-config-none");
+            Assert.True(response.IsSuccessStatusCode);
+            Assert.Contains("\"configKey\":0", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CompoundOfAnUnknownVolumeIsAVolumeNotFoundFault()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/dmscompound?dmsName=File%20System&volumeName=NoSuchVolume&objectId=1&displayMode=0", null, "s-compound-none");
+            Assert.False(response.IsSuccessStatusCode);
+            Assert.Contains("VolumeNotFound", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task NegativeJobKeyIsABadRequest()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/report/previewJob/-1", null, "s-report-negative");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+
+        #endregion
     }
 }
