@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         {
         }
 
-        public Leaf(Submission sub, bool isRegional, bool isInprogress)
+        public Leaf(Submission sub, bool isRegional, bool isInprogress = false)
             : base(sub)
         {
             EctdAttributes = new Dictionary<string, string>();

@@ -427,7 +427,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
                 var elnerenFilePath = Path.Combine(elnerenContent.Submission.SubmissionPath, elnerenContent.ReferenceSource?.FullPath);
                 var applicationPath = Path.Combine(elnerenContent.Submission.SubmissionPath, elnerenContent.Submission.SequenceNumber);
 
-                DmsFile _file = DmsAccessUtil.GetDmsFileByCheckSum(elnerenFilePath, applicationPath, elnerenContent.LeafName, elnerenContent.Checksum, _credential);
+                VELTATIA.TRS.Viewer.DmsUtility.DmsFile _file = DmsAccessUtil.GetDmsFileByCheckSum(elnerenFilePath, applicationPath, elnerenContent.LeafName, elnerenContent.Checksum, _credential);
                 if (_file != null)
                 {
                     cachedFolderPath = _file.DmsFileObjectId;

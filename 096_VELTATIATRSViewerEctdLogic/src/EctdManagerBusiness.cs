@@ -324,9 +324,9 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             return CreateDossierManager().GetGrantedAccessSubmissions(dossierId, user);
         }
 
-        public virtual List<SubmissionValidation> GetGrantedAccessSubmissionsWithDtdVersion(long dossierId, TrsVwrUser user)
+        public virtual List<SubmissionValidation> GetGrantedAccessSubmissionsWithDtdVersion(EctdApplication eCTDApplication, long dossierId, TrsVwrUser user, string dossierType)
         {
-            return CreateDossierManager().GetGrantedAccessSubmissionsWithDtdVersion(dossierId, user);
+            return CreateDossierManager().GetGrantedAccessSubmissionsWithDtdVersion(eCTDApplication, dossierId, user, dossierType);
         }
 
         public virtual List<string> GetNonPRSequenceNumberNotCached(long dossierKey, List<string> appNums)
@@ -1066,7 +1066,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             return GetDossierDBAccess().RestoreComment(listchild, dossierStage, isInteration);
         }
 
-        public DataTable FilterLeavesHaveComment(List<string> leafIDs, EctdApplication eCTDApp, bool isIntegration)
+        public List<CommentViewer> FilterLeavesHaveComment(List<string> leafIDs, EctdApplication eCTDApp, bool isIntegration)
         {
             return GetDossierDBAccess().FilterLeavesHaveComment(leafIDs, eCTDApp, isIntegration);
         }

@@ -139,6 +139,17 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
         int InsertUpdateWorkflowStatus(WorkflowStatusInsertUpdate workflowStatus, long userId);
         Dictionary<string, Entity.DossierView.WorkflowStatus> GetWorkflowStatusForReport(long dossierKey);
         List<Entity.DossierView.WorkflowStatus> GetListWorkflowStatusByDossier(long dossierKey);
+        List<LeafNode> GetWorkflowStatusForNodes(List<LeafNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, bool isPrimaryStatus = false, string dossierType = "");
+        List<LeafNode> GetWorkflowStatusInheritNodes(List<LeafNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, bool isPrimaryStatus = false);
+        bool CheckWorkflowStatusForNodes(List<WorkflowStatusForNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, WorkflowStatusEnum checkStatus);
+        Dictionary<string, WorkflowStatusEnum> GetWorkflowStatusForReport(long dossierKey, string submissionNumber);
+        WorkflowStatusForDossier GetWorkflowStatusForDossier(long dossierKey);
+        WorkflowStatusForDossier GetWorkflowStatusForSubmission(long dossierKey, string submissionKey);
+        int InsertUpdateWorkflowStatusForNode(WorkflowStatusInsertUpdate workflowStatus, long userId);
+        int InsertUpdateWorkflowStatusForDossier(long dossierKey, WorkflowType type, WorkflowStatusEnum status, string comment, long userId);
+        int InsertUpdateWorkflowStatusForSubmission(long dossierKey, string submissionNumber, WorkflowType type, WorkflowStatusEnum status, string comment, long userId);
+        List<WorkflowHistory> GetWorkflowHistory(long workflowId);
+        List<WorkflowHistory> GetWorkflowHistoryWithReviewSequence(long workflowId, List<string> sequenceNumbers);
         long InsertComment(NewCommentViewerModel input, DossierStage dossierStage, bool isInteration);
         int UpdateComment(NewCommentViewerModel input, DossierStage dossierStage, bool isInteration);
         DataTable GetComments(long userid, long dossierKey, bool isUser, bool combined, DossierStage dossierStage, bool isInteration, string appName, bool isDeleted);

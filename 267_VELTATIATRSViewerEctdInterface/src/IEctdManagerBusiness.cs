@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Interface
         EctdApplicationInfo GetEctdDossierInfoByDossierKey(long dossierKey);
         bool IsDossierCached(EctdApplicationInfo ectdApplicationInfo);
         List<Submission> GetGrantedAccessSubmissions(long dossierId, TrsVwrUser user);
-        List<SubmissionValidation> GetGrantedAccessSubmissionsWithDtdVersion(long dossierId, TrsVwrUser user);
+        List<SubmissionValidation> GetGrantedAccessSubmissionsWithDtdVersion(EctdApplication eCTDApplication, long dossierId, TrsVwrUser user, string dossierType);
         List<string> GetNonPRSequenceNumberNotCached(long dossierKey, List<string> appNums);
         int UpdateDossierLastOpenedDate(long dossierKey, DateTime lastOpenDate);
         Dictionary<string, Submission> BuildSubmissionsFromCache(EctdApplication ectdApplication);
@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Interface
         DataTable GetHistory(long historyKey, DossierStage dossierStage, bool isInteration);
         DataTable GetDeletedComments(long userid, long dossierKey, bool isUser, bool combined, DossierStage dossierStage, bool isInteration, string appName);
         bool RestoreComment(List<long> listchild, DossierStage dossierStage, bool isInteration);
-        DataTable FilterLeavesHaveComment(List<string> leafIDs, EctdApplication eCTDApp, bool isIntegration);
+        List<CommentViewer> FilterLeavesHaveComment(List<string> leafIDs, EctdApplication eCTDApp, bool isIntegration);
         EctdApplication GetEctdApplicationByName(ArchiveRepository repository, string name, string[] submissions = null);
     }
 }

@@ -13,7 +13,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Interface
     public interface IEctdProcessor
     {
         string GetSubmissionName(object source);
-        bool Process(Entity.EctdApplication ectd, IEctdRepository repository, Entity.EctdProcessMode mode = EctdProcessMode.Full, string langCode = "", string expandNodeId = "", string module = "", ReadModeType readMode = ReadModeType.Full, int nextLeaf = -1, bool runPostApp = true);
+        bool Process(Entity.EctdApplication ectd, IEctdRepository repository, Entity.EctdProcessMode mode = EctdProcessMode.Full, string langCode = "", string expandNodeId = "", string module = "", ReadModeType readMode = ReadModeType.Full, int subTopRecord = -1, bool processLeafId = true);
         bool ProcessGetDtdVersion(Entity.EctdApplication ectd, IEctdRepository repository, bool ignoreError);
     }
 }

@@ -57,6 +57,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
     /// </summary>
     public class WorkflowStatus
     {
+        public const WorkflowStatusEnum NoWhereWorkflowStatus = WorkflowStatusEnum.NotStarted;
         public int WorkflowStatusId { get; set; }
         public string DossierId { get; set; }
         public string ReviewSequence { get; set; }
