@@ -23,7 +23,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.Viewer.Administration.Service.Impl
 {
-    public class AdministrationService : BaseService, IAdministrationService
+    public partial class AdministrationService : BaseService, IAdministrationService
     {
         private static ILog _log = LogManager.GetLogger(typeof(AdministrationService));
 

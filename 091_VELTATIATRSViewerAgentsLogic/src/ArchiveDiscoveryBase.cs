@@ -4,7 +4,6 @@ using VELTATIA.TRS.Viewer.Administration.Service.Contract;
 using VELTATIA.TRS.Viewer.Agents.Discovery.Interface;
 using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using VELTATIA.TRS.Viewer.Ectd4.Logic.BusinessExtensions;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Job.Service.Configuration;
@@ -331,7 +330,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                         // The status can be set to Disabled during the scan (see
                         // CheckLastestStatusRepoIsFreeze), which stops the walk between child
                         // folders.
-                        if (archivedRep.Status == RepositoryStatus.Disabled)
+                        if (archivedRep.Status == (int)RepositoryStatus.Disabled)
                         {
                             RemoveRepositoryFromCheckedList(archivedRep);
                             return false;
@@ -359,7 +358,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
                 // Deletion is skipped when the scan was cancelled, because DBDossiers would still
                 // hold dossiers that were never visited.
-                if (archivedRep.Status != RepositoryStatus.Disabled)
+                if (archivedRep.Status != (int)RepositoryStatus.Disabled)
                 {
                     ProccessDeleteDossiers(DBDossiers, IsFirstTimeDiscovery(archivedRep), JobType);
                 }
@@ -392,7 +391,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 // Recursion stops below the repository's SearchingLevel. Folders that failed once
                 // are keyed by full path in failDossiers and are not tried again for the life of
                 // this instance.
-                if (searchLevel > archivedRep.SearchingLevel || archivedRep.Status == RepositoryStatus.Disabled || failDossiers.ContainsKey(dmsFolder.FullPath))
+                if (searchLevel > archivedRep.SearchingLevel || archivedRep.Status == (int)RepositoryStatus.Disabled || failDossiers.ContainsKey(dmsFolder.FullPath))
                 {
                     return;
                 }
@@ -402,7 +401,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 if (CheckLastestStatusRepoIsFreeze(archivedRep))
                 {
                     // cancel job by user
-                    archivedRep.Status = RepositoryStatus.Disabled;
+                    archivedRep.Status = (int)RepositoryStatus.Disabled;
                     return;
                 }
 
@@ -820,7 +819,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             var repository = DIContainerAccess.Instance.ResolveFunc<IAdministrationService, ArchiveRepository>(e => e.GetArchiveRepository(archiveRepository.Key));
             return repository != null
                    && (repository.Status.HasValue
-                       && repository.Status.Value == RepositoryStatus.Disabled);
+                       && repository.Status.Value == (int)RepositoryStatus.Disabled);
         }
 
         protected bool InsertOrUpdateArchivedDossier(Dossier dbDossier, Dossier dmsDossier, ArchiveRepository archiveRepository, JobType jobType, bool isManual, int MaxTryFailByConfig = 0)

@@ -26,6 +26,7 @@ using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
 using System.IO;
 using VELTATIA.TRS.Common.Win.IO;
+using Path = System.IO.Path;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic
@@ -380,8 +381,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                                                                                         updatedSub.LastModifiedDate = newSubFile.ModifiedDateTime;
                                                                                         UpdateSubmissionLastModifiedDate(dbAccess, updatedSub, ectdApplication, job);
                                                                                     });
-                                                                                },
-                                                                                addJobLogAfterTransaction: false);
+                                                                                });
 
                                     _log.InfoFormat("**END: Update submission '{0}' of dossier '{1}'.", submissionNumber, archiveLocation);
                                 }
@@ -439,7 +439,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                                     // before the database delete. If the delete throws, the entry
                                     // is already gone and the method returns false.
                                     dossier.Submissions.Remove(submissionNumber);
-                                    DeleteSubmission(submission, dossier, jobType, addCachingLogCompleted: false);
+                                    DeleteSubmission(submission, dossier, jobType);
                                     // True means the delete path ran. Failures inside it surface
                                     // as exceptions and end in the catch below.
                                     return true;

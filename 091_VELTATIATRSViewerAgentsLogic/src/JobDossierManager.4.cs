@@ -23,6 +23,8 @@ using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Utilities;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
 
 
 namespace VELTATIA.TRS.Viewer.Agents.Logic

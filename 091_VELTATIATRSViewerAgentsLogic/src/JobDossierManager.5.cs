@@ -1,6 +1,7 @@
 namespace VELTATIA.TRS.Viewer.Agents.Logic
 {
     using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+    using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
     using VELTATIA.TRS.Viewer.Agents.Interface;
     using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
     using VELTATIA.TRS.Viewer.Dossier.Service.Contract;

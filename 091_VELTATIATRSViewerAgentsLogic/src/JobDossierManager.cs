@@ -1,4 +1,6 @@
 using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using Path = System.IO.Path;
 using System;
 using System.Linq;
 using System.Collections.Generic;

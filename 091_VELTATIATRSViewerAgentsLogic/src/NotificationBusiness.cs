@@ -34,7 +34,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             Push(message, subject);
         }
 
-        public void NotifySubmissionRegistered(EctdApplication dossier, Submission submission, TrsVwrUser trsVwrUser, bool notifywithemail=false)
+        public void NotifySubmissionRegistered(EctdApplication dossier, Submission submission, TrsVwrUser trsVwrUser, bool isCachingAction=false)
         {
             EnqueueNewSubmissionDossierNotification(dossier, new[] { submission.SequenceNumber }, trsVwrUser);
         }

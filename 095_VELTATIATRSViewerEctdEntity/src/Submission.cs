@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
     /// </summary>
     [DataContract(IsReference = true)]
     [KnownType(typeof(InvalidRegion))]
-    public class Submission
+    public partial class Submission
     {
         [DataMember(EmitDefaultValue = true)]
         public string Description { get; set; }

@@ -33,7 +33,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
 {
     using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
 
-    public class EctdManagerBusiness : BaseBusiness, IEctdManagerBusiness
+    public partial class EctdManagerBusiness : BaseBusiness, IEctdManagerBusiness
     {
         private static ILog _log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         protected ILog Log { get { return _log; } }

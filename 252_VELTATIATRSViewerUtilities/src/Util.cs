@@ -141,7 +141,7 @@ namespace VELTATIA.TRS.Viewer.Utilities
         }
 
         /// <summary>Copies the public properties that both types share into a new TTarget.</summary>
-        public static TTarget CopyTo<TSource, TTarget>(TSource source) where TTarget : new()
+        public static TTarget CopyTo<TSource, TTarget>(this TSource source) where TTarget : new()
         {
             if (source == null) return default(TTarget);
             var target = new TTarget();

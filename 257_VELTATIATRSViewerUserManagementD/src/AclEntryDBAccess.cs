@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
+using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.Viewer.Utilities;
 using DbParameter = VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter;
@@ -63,6 +64,18 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
                 return true;
             }
             return _dbAccess.ExecuteNonQuery("INSERT INTO velvovo_aclentry (Privilege, UserKey, ObjectKey, ObjectType) VALUES (?, ?, ?, ?)", parameters) > 0;
+        }
+
+        public int RevokeUserGrantAccess(long objectKey, ObjectType objectType, int permissionType)
+        {
+            // The kind names the object type its grants are stored under (PermissionType's values are object types).
+            var parameters = new List<DbParameter>
+            {
+                new DbParameter { Name = "ObjectKey", Value = objectKey },
+                new DbParameter { Name = "ObjectType", Value = (long)objectType },
+                new DbParameter { Name = "PermissionType", Value = (long)permissionType }
+            };
+            return _dbAccess.ExecuteNonQuery("DELETE FROM velvovo_aclentry WHERE ObjectKey = ? AND (ObjectType = ? OR ObjectType = ?)", parameters);
         }
     }
 }

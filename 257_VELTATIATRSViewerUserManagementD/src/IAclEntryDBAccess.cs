@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 
 namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
@@ -17,5 +18,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
         /// when there is none. False when no row was written.
         /// </summary>
         bool SaveAclEntry(long userKey, long objectKey, long objectType, long privilege);
+
+        /// <summary>
+        /// Removes every user's and group's grant of the kind on the object (a deleted submission,
+        /// say). The number of entries removed.
+        /// </summary>
+        int RevokeUserGrantAccess(long objectKey, ObjectType objectType, int permissionType);
     }
 }

@@ -16,6 +16,8 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Contract
     {
         PasswordSettings GetPasswordSettings();
         bool UpdateVELVOVOConfigs(List<VELVOVOConfig> velvovoConfigs);
+
+        ConfigEntity GetConfigsByKeyName(string keyName);
         bool CheckPreviousPassword(TrsVwrUser user, PasswordSettings passwordSettings, string password);
         List<string> GetErrorMessageFromPasswordValidation(TrsVwrUser user, PasswordSettings passwordSettings, string password, string errorMsg);
         PasswordExpiration GetsPasswordExpirationInfo(DateTime lastPasswordChangeDate, int passwordExpirationDays, int passwordExpiryWarning);

@@ -40,6 +40,8 @@ namespace VELTATIA.TRS.Viewer.Agents.Interface
         DossierView.Dossier GetArchivedDossierInformation(DmsFolder dossierFolder, ArchiveRepository repository, int currentSearcingLevel, DiscoveryMode discoveryMode = DiscoveryMode.Entire);
         DossierView.Dossier GetFullEctdArchivedDossierInformation(DmsFolder dossierFolder, ArchiveRepository repository, int currentSearcingLevel, DiscoveryMode discoveryMode = DiscoveryMode.Entire, EctdApplication dbDossier = null);
         DossierView.Dossier GetNoneEctdArchivedDossierInformation(DmsFolder dossierFolder, ArchiveRepository repository, int currentSearcingLevel);
+        DmsCredential CreateDmsCredential(TrsVwrUser user);
+
         ValidateSubmissionEnum ValidateSubmission(Submission submission, EctdApplication app, bool isManual = false);
         DossierView.Dossier GetPartialEctdArchivedDossierInformation(DossierView.Dossier dbDossier, DmsFolder dmsFolder, ArchiveRepository repository, int maximumFailDiscovery = 2);
         DossierView.Dossier GetDmsDossierFromDBDossier(DossierView.Dossier dbDossier);

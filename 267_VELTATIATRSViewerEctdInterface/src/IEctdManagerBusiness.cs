@@ -49,6 +49,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Interface
         List<LeafNode> GetWorkflowStatusInheritNodes(List<LeafNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, bool isPrimaryStatus = false);
         bool CheckWorkflowStatusForNodes(List<WorkflowStatusForNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, WorkflowStatusEnum checkStatus);
         Dictionary<string, WorkflowStatusEnum> GetWorkflowStatusForReport(long dossierKey, string submissionNumber);
+        Dictionary<string, WorkflowStatus> GetWorkflowStatusForReport(long dossierKey);
+        int InsertUpdateWorkflowStatus(WorkflowStatusInsertUpdate workflowStatus, long userId);
         WorkflowStatusForDossier GetWorkflowStatusForDossier(long dossierKey);
         WorkflowStatusForDossier GetWorkflowStatusForSubmission(long dossierKey, string submissionKey);
         int InsertUpdateWorkflowStatusForNode(WorkflowStatusInsertUpdate workflowStatus, long userId);

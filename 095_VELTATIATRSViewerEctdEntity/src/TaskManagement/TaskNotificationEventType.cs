@@ -16,6 +16,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement
         TaskClosed = 5,
         NewSubmissionDossier = 6,
         Closed = 8,
-        TaskAssigned = 9
+        TaskAssigned = 9,
+        NewSubmission = 10
     }
 }

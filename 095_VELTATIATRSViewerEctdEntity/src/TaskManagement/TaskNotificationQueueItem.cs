@@ -14,7 +14,9 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement
         Closed = 4,
         NewSubmission = 5,
         Alert = 6,
-        Email = 7
+        Email = 7,
+        EcoGroup = 8,
+        Notification = 9
     }
 
     /// <summary>

@@ -34,6 +34,11 @@ namespace Backend.Tests.Viewer
                 Entries.Add(new ObjectAccess { UserKey = userKey, ObjectKey = objectKey, TypeCode = objectType, Privilege = privilege });
                 return true;
             }
+
+            public int RevokeUserGrantAccess(long objectKey, ObjectType objectType, int permissionType)
+            {
+                return Entries.RemoveAll(e => e.ObjectKey == objectKey && (e.TypeCode == (long)objectType || e.TypeCode == permissionType));
+            }
         }
 
         private static ObjectAccess Grant(long user, ObjectType type, long key, Privilege privilege)

@@ -1,0 +1,6 @@
+namespace VELTATIA.TRS.Viewer.Ectd4.Region.EU.Entity
+{
+    public static class Enums
+    {
+    }
+}
