@@ -28,7 +28,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Service.Impl
     /// container and delegates to it. Data-access objects are cached per instance, while business
     /// objects are resolved again on every call and receive the current user.
     /// </summary>
-    public class DossierService : BaseService, IDossierService
+    public partial class DossierService : BaseService, IDossierService
     {
         private readonly ILog _log = LogManager.GetLogger(typeof(DossierService));
         /// <summary>

@@ -73,7 +73,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             }
             else
             {
-                Dossier ectdDossierFromCTD = GetArchivedDossierInformation(archivedDossierFolder, dbDossier.Repository);
+                Dossier ectdDossierFromCTD = GetArchivedDossierInformation(archivedDossierFolder, dbDossier.Repository, GetSearchingLevel(dbDossier.Repository?.ArchivePath, archiveFolder));
                 return ectdDossierFromCTD;
             }
         }

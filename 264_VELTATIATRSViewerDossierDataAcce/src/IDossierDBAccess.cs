@@ -139,6 +139,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
         int InsertUpdateWorkflowStatus(WorkflowStatusInsertUpdate workflowStatus, long userId);
         Dictionary<string, Entity.DossierView.WorkflowStatus> GetWorkflowStatusForReport(long dossierKey);
         List<Entity.DossierView.WorkflowStatus> GetListWorkflowStatusByDossier(long dossierKey);
+        (DateTime eCopy, DateTime eStar) GetECopyAndEStarLastModifiedDate(ArchiveRepository repository);
         List<LeafNode> GetWorkflowStatusForNodes(List<LeafNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, bool isPrimaryStatus = false, string dossierType = "");
         List<LeafNode> GetWorkflowStatusInheritNodes(List<LeafNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, bool isPrimaryStatus = false);
         bool CheckWorkflowStatusForNodes(List<WorkflowStatusForNode> nodes, long dossierKey, string workflowKeys, string submissionNumber, WorkflowStatusEnum checkStatus);

@@ -119,5 +119,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Service.Contract
         TaskModel GetTask(long taskId);
         string GenerateStringHistoryCreate(TaskSaveModel saveModel);
         string GenerateStringHistoryUpdate(TaskSaveModel saveModel);
+
+        void CreateApprovedLetterRelatedFiles(DmsFile indexFile);
     }
 }
