@@ -2,6 +2,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
 {
     /// <summary>
     /// Explicit codes identify the level a workflow is attached to and must stay stable.
+    /// The upper-case names and Submission, Folder and Leaf are other callers' names for the same
+    /// levels (the dossier searches read the dossier's status as Type 0).
     /// </summary>
     public enum WorkflowType
     {
@@ -10,17 +12,19 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Module = 2,
         Section = 3,
         Document = 4,
-        DOCUMENT = 5,
-        DOSSIER = 6,
         DSD = 7,
         EAEUFolder = 8,
         EAEUModule = 9,
         EAEUNode = 10,
-        Folder = 11,
-        Leaf = 12,
         Node = 13,
-        SECTION = 14,
-        SUBMISSION = 15,
-        Submission = 16
+        AdditionalDocument = 17,
+        PrimaryDocument = 18,
+        DOSSIER = Dossier,
+        SUBMISSION = Sequence,
+        Submission = Sequence,
+        SECTION = Section,
+        Folder = Section,
+        DOCUMENT = Document,
+        Leaf = Document
     }
 }

@@ -133,5 +133,20 @@ namespace Backend.Tests.Viewer
             Assert.True(modules.M3);
             Assert.False(modules.M4);
         }
+
+        [Fact]
+        public void SavedPrivilegeReplacesTheUsersEarlierGrantOnTheObject()
+        {
+            var acl = new Acl();
+            acl.Entries.Add(Grant(User, ObjectType.Dossier, 3, Privilege.None));
+            var business = new GrantedObjectBusiness(acl);
+
+            Assert.True(business.SaveViewerAccessPrivilege(3, ObjectType.Dossier, User, (long)ViewerAccessPrivilege.Read));
+            var accesses = business.GetUserGrantedAccess(User, (long)ObjectType.All, true);
+
+            Assert.Single(accesses);
+            Assert.True(business.HasAccessRight(accesses, User, DossierInRepository(3, 5), ObjectType.Dossier, true));
+            Assert.False(business.SaveViewerAccessPrivilege(0, ObjectType.Dossier, User, (long)ViewerAccessPrivilege.Read));
+        }
     }
 }

@@ -1,0 +1,76 @@
+-- The viewer's own tables that its data access reads and writes: the settings rows (VWR_Config)
+-- and the review workflow of a dossier (VWR_INDX_WORKFLOW_STATUS, one row a level, and
+-- VWR_INDX_WORKFLOW_HISTORY, one row a change), with the procedure that writes a status.
+
+CREATE TABLE IF NOT EXISTS vwr_config (
+    configkey                serial PRIMARY KEY,
+    configentry              varchar NOT NULL UNIQUE,
+    configvalue              text,
+    configtype               integer NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS vwr_indx_workflow_status (
+    id                       bigserial PRIMARY KEY,
+    dossierkey               bigint NOT NULL,
+    reviewsequence           varchar,
+    sectionpath              varchar,
+    type                     integer NOT NULL,
+    status                   integer NOT NULL,
+    manualstatus             varchar,
+    sequencestatus           integer,
+    modulestatus             integer,
+    sectionstatus            integer,
+    documentstatus           integer,
+    isautotransition         integer NOT NULL DEFAULT 0,
+    updatedby                bigint,
+    updateddate              timestamp
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_indx_workflow_status_dossier ON vwr_indx_workflow_status (dossierkey, type);
+
+CREATE TABLE IF NOT EXISTS vwr_indx_workflow_history (
+    id                       bigserial PRIMARY KEY,
+    workflowstatusid         bigint NOT NULL,
+    reviewsequence           varchar,
+    status                   integer NOT NULL,
+    comment                  varchar,
+    userid                   bigint,
+    updateddate              timestamp
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_indx_workflow_history_status ON vwr_indx_workflow_history (workflowstatusid);
+
+-- Writes the status of one level (the dossier: no review sequence and no section path; a
+-- sequence: no section path) and records the change in the history. Returns 1.
+CREATE OR REPLACE FUNCTION spvwrupsertworkflowstatus(
+    p_dossierkey bigint, p_reviewsequence varchar, p_sectionpath varchar, p_type integer,
+    p_status integer, p_manualstatus varchar, p_sequencestatus integer, p_modulestatus integer,
+    p_sectionstatus integer, p_documentstatus integer, p_isautotransition integer,
+    p_userid bigint, p_updateddate timestamp)
+RETURNS integer AS $$
+DECLARE
+    v_id bigint;
+BEGIN
+    SELECT id INTO v_id FROM vwr_indx_workflow_status
+    WHERE dossierkey = p_dossierkey AND type = p_type
+      AND reviewsequence IS NOT DISTINCT FROM p_reviewsequence
+      AND sectionpath IS NOT DISTINCT FROM p_sectionpath
+    ORDER BY id DESC LIMIT 1;
+
+    IF v_id IS NULL THEN
+        INSERT INTO vwr_indx_workflow_status (dossierkey, reviewsequence, sectionpath, type, status, manualstatus,
+            sequencestatus, modulestatus, sectionstatus, documentstatus, isautotransition, updatedby, updateddate)
+        VALUES (p_dossierkey, p_reviewsequence, p_sectionpath, p_type, p_status, p_manualstatus,
+            p_sequencestatus, p_modulestatus, p_sectionstatus, p_documentstatus, COALESCE(p_isautotransition, 0), p_userid, p_updateddate)
+        RETURNING id INTO v_id;
+    ELSE
+        UPDATE vwr_indx_workflow_status
+        SET status = p_status, manualstatus = p_manualstatus, sequencestatus = p_sequencestatus,
+            modulestatus = p_modulestatus, sectionstatus = p_sectionstatus, documentstatus = p_documentstatus,
+            isautotransition = COALESCE(p_isautotransition, 0), updatedby = p_userid, updateddate = p_updateddate
+        WHERE id = v_id;
+    END IF;
+
+    INSERT INTO vwr_indx_workflow_history (workflowstatusid, reviewsequence, status, userid, updateddate)
+    VALUES (v_id, p_reviewsequence, p_status, p_userid, p_updateddate);
+    RETURN 1;
+END;
+$$ LANGUAGE plpgsql;

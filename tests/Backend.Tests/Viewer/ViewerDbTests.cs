@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using VELTATIA.TRS.Viewer.Administration.Logic;
+using VELTATIA.TRS.Viewer.Common.DataAccess;
+using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.Dossier.DataAccess;
+using VELTATIA.TRS.Viewer.Entity;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+using Xunit;
+
+namespace Backend.Tests.Viewer
+{
+    /// <summary>
+    /// The review workflow and the auto-assign rules kept in the viewer's tables (db/postgresql/05_viewer.sql),
+    /// on the database setup.sh made (or the one in ConnectionStrings__TRS50).
+    /// </summary>
+    public class ViewerDbTests
+    {
+        private static readonly object Gate = new object();
+        private static bool _configured;
+
+        private static void UseTestDatabase()
+        {
+            lock (Gate)
+            {
+                if (_configured) return;
+                var connectionString = Environment.GetEnvironmentVariable("ConnectionStrings__TRS50")
+                                       ?? "Host=127.0.0.1;Port=5432;Database=trs;Username=trs;Password=trs";
+                var appPath = Path.Combine(Path.GetTempPath(), "viewer-tests-" + Guid.NewGuid().ToString("N"), "Viewer.dll");
+                Directory.CreateDirectory(Path.GetDirectoryName(appPath));
+                File.WriteAllText(appPath, string.Empty);
+                File.WriteAllText(appPath + ".config",
+                    "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"ConnectionString\" value=\"" + connectionString + "\" /></appSettings></configuration>");
+                ViewerAppSettings.AppPath = appPath;
+                _configured = true;
+            }
+        }
+
+        [Fact]
+        public void SectionStatusIsReadBackAndInheritedByTheLeavesBelowIt()
+        {
+            UseTestDatabase();
+            long dossierKey = 900000000 + new Random().Next(1, 99999999);
+            using (var db = new DossierDBAccess(false))
+            {
+                var section = new WorkflowStatusInsertUpdate(dossierKey, "m1/m1-2", WorkflowStatusEnum.Completed, WorkflowType.SECTION, "0003", "checked");
+                Assert.True(db.InsertUpdateWorkflowStatusForNode(section, 1) > 0);
+                Assert.True(db.InsertUpdateWorkflowStatusForSubmission(dossierKey, "0003", WorkflowType.SUBMISSION, WorkflowStatusEnum.InReview, "", 1) > 0);
+
+                var nodes = new List<LeafNode>
+                {
+                    new LeafNode { WorkflowKey = "m1/m1-2", Submission = "0003" },
+                    new LeafNode { WorkflowKey = "m1/m1-2/cover.pdf", Submission = "0003" },
+                    new LeafNode { WorkflowKey = "m2/a.pdf", Submission = "0003" }
+                };
+                db.GetWorkflowStatusInheritNodes(nodes, dossierKey, "'m1/m1-2','m1/m1-2/cover.pdf','m2/a.pdf'", "0003");
+
+                Assert.Equal(WorkflowStatusEnum.Completed, nodes[0].WorkflowStatus);
+                Assert.False(nodes[0].IsInheritWorkflow);
+                Assert.Equal(WorkflowStatusEnum.Completed, nodes[1].WorkflowStatus);
+                Assert.True(nodes[1].IsInheritWorkflow);
+                Assert.Equal(WorkflowStatusEnum.InReview, nodes[2].WorkflowStatus);
+                Assert.Equal(WorkflowStatusEnum.InReview, db.GetWorkflowStatusForSubmission(dossierKey, "0003").Status);
+                Assert.Equal(WorkflowStatusEnum.NotStarted, db.GetWorkflowStatusForDossier(dossierKey).Status);
+
+                var history = db.GetWorkflowHistory(nodes[0].WorkflowStatusId);
+                Assert.Equal("checked", history.Single().Comment);
+            }
+        }
+
+        [Fact]
+        public void AutoAssignRuleNamesAreUniqueAndRulesComeBackByPriority()
+        {
+            UseTestDatabase();
+            var prefix = Guid.NewGuid().ToString("N").Substring(0, 8);
+            var business = new AutoAssignRuleBusiness(new ConfigDBAccess(false), new TrsVwrUser { ID = 1, Name = "admin" });
+            try
+            {
+                Assert.True(business.AddAutoAssignRules(new AutoAssignRule { RuleName = prefix + "-b", FieldName = "region", Value = "US", Priority = 2 }));
+                Assert.True(business.AddAutoAssignRules(new AutoAssignRule { RuleName = prefix + "-a", FieldName = "region", Value = "EU", Priority = 1 }));
+                Assert.False(business.AddAutoAssignRules(new AutoAssignRule { RuleName = prefix + "-a", Priority = 3 }));
+
+                var mine = business.GetAutoAssignRulesLists().Where(r => r.RuleName.StartsWith(prefix)).ToList();
+                Assert.Equal(new[] { prefix + "-a", prefix + "-b" }, mine.Select(r => r.RuleName));
+                Assert.Equal("admin", mine[0].UpdatedBy);
+
+                var renamed = mine[1];
+                renamed.RuleName = prefix + "-a";
+                Assert.False(business.UpdateAutoAssignRules(renamed));
+            }
+            finally
+            {
+                foreach (var rule in business.GetAutoAssignRulesLists().Where(r => r.RuleName.StartsWith(prefix)))
+                {
+                    business.DeleteAutoAssignRules(rule);
+                }
+            }
+        }
+    }
+}
