@@ -74,3 +74,98 @@ BEGIN
     RETURN 1;
 END;
 $$ LANGUAGE plpgsql;
+
+-- The archive repositories (folders in a DMS) the discovery agents search for dossiers; flags are 0/1.
+CREATE TABLE IF NOT EXISTS vwr_archiverepository (
+    repositorykey            serial PRIMARY KEY,
+    archivename              varchar NOT NULL,
+    archivetype              varchar,
+    archivepath              varchar,
+    imageurl                 varchar,
+    searchinglevel           integer NOT NULL DEFAULT 1,
+    nonhierarchystructure    integer,
+    isdeleted                integer NOT NULL DEFAULT 0,
+    status                   integer,
+    isfortmf                 integer NOT NULL DEFAULT 0,
+    autovalidation           integer NOT NULL DEFAULT 0,
+    exportxmlreporttype      integer,
+    validatefromdate         timestamp,
+    issupported              integer NOT NULL DEFAULT 1,
+    lastmodifydate           timestamp,
+    updatingby               varchar
+);
+
+-- The eCTD publishing systems the viewer reads in-progress dossiers from.
+CREATE TABLE IF NOT EXISTS vwr_ectd_connection (
+    ectdconnectionkey        serial PRIMARY KEY,
+    connectionname           varchar NOT NULL,
+    datasource               varchar,
+    dbtype                   varchar,
+    dbuser                   varchar,
+    dbpassword               varchar,
+    sqlcatalog               varchar,
+    ectduser                 varchar,
+    ectdpassword             varchar,
+    apiaddressurl            varchar,
+    status                   integer,
+    isdeleted                integer NOT NULL DEFAULT 0,
+    updatingby               varchar
+);
+
+-- The dossiers the discovery found, in a repository or an eCTD connection.
+CREATE TABLE IF NOT EXISTS vwr_archivedossier (
+    dossierkey               bigserial PRIMARY KEY,
+    dossiername              varchar NOT NULL,
+    dossiertype              varchar,
+    dossiersubtype           varchar,
+    repositorykey            integer,
+    ectdconnectionkey        integer,
+    region                   varchar,
+    product                  varchar,
+    relativepath             varchar,
+    sequencecount            integer,
+    iscontainscorrespondence integer NOT NULL DEFAULT 0,
+    ismanualclassify         integer NOT NULL DEFAULT 0,
+    inactive                 integer NOT NULL DEFAULT 0,
+    lastcachingdate          timestamp,
+    lastopeneddate           timestamp,
+    modifieddate             timestamp,
+    updateddate              timestamp,
+    updatingby               varchar
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_archivedossier_repository ON vwr_archivedossier (repositorykey);
+
+-- The caching jobs of the agents and the steps each one logged.
+CREATE TABLE IF NOT EXISTS vwr_cachingjob (
+    id                       bigserial PRIMARY KEY,
+    jobid                    bigint,
+    startdatetime            timestamp,
+    enddatetime              timestamp,
+    statusflag               integer NOT NULL,
+    jobtype                  integer NOT NULL,
+    updatingby               varchar,
+    foldername               varchar,
+    dossiertype              integer,
+    region                   varchar,
+    repositorykey            integer,
+    isarchivedrepository     boolean NOT NULL DEFAULT false,
+    ismanual                 boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE IF NOT EXISTS vwr_cachinglog (
+    id                       bigserial PRIMARY KEY,
+    cachingjobid             bigint NOT NULL,
+    startdatetime            timestamp,
+    action                   varchar,
+    objecttype               varchar,
+    objectname               varchar,
+    addtionalinfo            varchar,
+    status                   integer NOT NULL,
+    errormessage             varchar,
+    stringresourceid         varchar,
+    param0                   varchar,
+    param1                   varchar,
+    param2                   varchar,
+    param3                   varchar
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_cachinglog_job ON vwr_cachinglog (cachingjobid);

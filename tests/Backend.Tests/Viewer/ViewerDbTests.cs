@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using VELTATIA.TRS.Viewer.Administration.DataAccess;
 using VELTATIA.TRS.Viewer.Administration.Logic;
 using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.Configuration;
@@ -96,6 +97,36 @@ namespace Backend.Tests.Viewer
                 foreach (var rule in business.GetAutoAssignRulesLists().Where(r => r.RuleName.StartsWith(prefix)))
                 {
                     business.DeleteAutoAssignRules(rule);
+                }
+            }
+        }
+
+        [Fact]
+        public void RepositoriesAreFilteredByTypeAndNameAndADeletedOneIsLeftOut()
+        {
+            UseTestDatabase();
+            var name = "repo-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var db = new RepositorySettingsDBAccess(false))
+            {
+                var repository = new ArchiveRepository { ArchiveName = name, ArchiveType = "File System", ArchivePath = "/data/" + name, SearchingLevel = 2, IsSupported = true };
+                Assert.True(db.InsertArchiveRepository(repository));
+                try
+                {
+                    Assert.Single(db.GetArchiveRepositories("File System, Documentum", name, false));
+                    Assert.Empty(db.GetArchiveRepositories("Documentum", name, false));
+
+                    db.UpdateRepositoryUpdatingBy(repository.Key, "agent-1");
+                    Assert.Equal("agent-1", db.GetRepositoryUpdatingBy(repository.Key));
+                    db.ResetRepositoriesAndConnectionsUpdatingBy("agent-1");
+                    Assert.True(string.IsNullOrEmpty(db.GetRepositoryUpdatingBy(repository.Key)));
+
+                    Assert.Equal(1, db.DeleteArchiveRepository(repository.Key));
+                    Assert.Empty(db.GetArchiveRepositories(null, name, false));
+                    Assert.True(db.GetArchiveRepositories(null, name, true).Single().IsDeleted);
+                }
+                finally
+                {
+                    db.DeleteArchiveRepositoryByPhysics(repository.Key);
                 }
             }
         }
