@@ -6,6 +6,9 @@ using VELTATIA.TRS.Viewer.Administration.DataAccess;
 using VELTATIA.TRS.Viewer.Administration.Logic;
 using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.DataAccess;
+using VELTATIA.TRS.Viewer.UserManagement.DataAccess;
+using VELTATIA.TRS.Viewer.UserManagement.Logic;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
@@ -127,6 +130,43 @@ namespace Backend.Tests.Viewer
                 finally
                 {
                     db.DeleteArchiveRepositoryByPhysics(repository.Key);
+                }
+            }
+        }
+
+        [Fact]
+        public void UserMappingsAreReadForTheUserOrGroupOnly()
+        {
+            UseTestDatabase();
+            long userKey = 800000000 + new Random().Next(1, 99999999);
+            using (var dal = new AccessDal(false))
+            {
+                foreach (var (user, volume) in new[] { (userKey, "vol-b"), (userKey, "vol-a"), (userKey + 1, "vol-c") })
+                {
+                    dal.ExecuteNonQuery("INSERT INTO velvovo_usermapping (UserKey, Dms, Volume, MappedUserName, EncryptedPassword) VALUES (?, ?, ?, ?, ?)",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = user },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = "File System" },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = volume },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = "svc" },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = "x" }
+                        });
+                }
+                try
+                {
+                    var mappings = new UserMappingControlBusiness(new UserMappingControlDBAccess(false)).GetUserMappings(userKey);
+                    Assert.Equal(new[] { "vol-a", "vol-b" }, mappings.Select(m => m.DataModel.Volume));
+                    Assert.All(mappings, m => Assert.Equal(userKey, m.DataModel.UserKey));
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM velvovo_usermapping WHERE UserKey IN (?, ?)",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey + 1 }
+                        });
                 }
             }
         }
