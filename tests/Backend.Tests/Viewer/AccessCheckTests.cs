@@ -34,6 +34,11 @@ namespace Backend.Tests.Viewer
                 Entries.Add(new ObjectAccess { UserKey = userKey, ObjectKey = objectKey, TypeCode = objectType, Privilege = privilege });
                 return true;
             }
+
+            public int RevokeUserGrantAccess(long objectKey, ObjectType objectType, int permissionType)
+            {
+                return Entries.RemoveAll(e => e.ObjectKey == objectKey && (e.TypeCode == (long)objectType || e.TypeCode == permissionType));
+            }
         }
 
         private static ObjectAccess Grant(long user, ObjectType type, long key, Privilege privilege)
@@ -127,6 +132,21 @@ namespace Backend.Tests.Viewer
             Assert.False(modules.M2);
             Assert.True(modules.M3);
             Assert.False(modules.M4);
+        }
+
+        [Fact]
+        public void SavedPrivilegeReplacesTheUsersEarlierGrantOnTheObject()
+        {
+            var acl = new Acl();
+            acl.Entries.Add(Grant(User, ObjectType.Dossier, 3, Privilege.None));
+            var business = new GrantedObjectBusiness(acl);
+
+            Assert.True(business.SaveViewerAccessPrivilege(3, ObjectType.Dossier, User, (long)ViewerAccessPrivilege.Read));
+            var accesses = business.GetUserGrantedAccess(User, (long)ObjectType.All, true);
+
+            Assert.Single(accesses);
+            Assert.True(business.HasAccessRight(accesses, User, DossierInRepository(3, 5), ObjectType.Dossier, true));
+            Assert.False(business.SaveViewerAccessPrivilege(0, ObjectType.Dossier, User, (long)ViewerAccessPrivilege.Read));
         }
     }
 }
