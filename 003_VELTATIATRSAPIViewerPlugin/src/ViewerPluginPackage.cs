@@ -4,8 +4,6 @@ using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Outline;
-using VELTATIA.TRS.API.Viewer.Plugin.Business.PagingViewNode;
-using VELTATIA.TRS.API.Viewer.Plugin.Business.Schema;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;

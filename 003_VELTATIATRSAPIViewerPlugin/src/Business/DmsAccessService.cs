@@ -183,6 +183,15 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         }
 
         /// <summary>
+        /// The volumes of the DMS driver that the credential reaches; null when the driver cannot
+        /// list them.
+        /// </summary>
+        public List<VELTATIA.TRS.Viewer.DmsUtility.DmsVolume> GetVolumes(string dmsDriver, DmsCredential dmsCredential)
+        {
+            return VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetVolumes(dmsDriver, dmsCredential);
+        }
+
+        /// <summary>
         /// True only when the logged-on user has a mapping for the store and logging in to the
         /// volume returns zero or more; a negative result means the login failed.
         /// </summary>
