@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         /// <param name="dossierKey"></param>
         /// <param name="submissionNumbers"></param>
         /// <returns></returns>
-        public EctdApplication GetDBEctdApplication(long dossierKey, string[] submissionNumbers, Boolean useCache, string dossierType)
+        public EctdApplication GetDBEctdApplication(long dossierKey, string[] submissionNumbers = null, Boolean useCache = false, string dossierType = null)
         {
 
             string cacheKey = $"{LoginSection}_Viewer_GetDBEctdApplication_{dossierKey}_{dossierType}";

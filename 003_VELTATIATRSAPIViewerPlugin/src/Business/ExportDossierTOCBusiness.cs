@@ -13,6 +13,7 @@ using VELTATIA.TRS.Viewer.AuditTrail.Interface;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Core.Logic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
+using Metadata = VELTATIA.TRS.Viewer.Ectd.Entity.Metadata;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Plugin;

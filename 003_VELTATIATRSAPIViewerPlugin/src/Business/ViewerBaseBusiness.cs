@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Viewer.Plugin.Resources;
+using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Plugin;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
@@ -27,5 +28,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 return _viewerLocalizer;
             }
         }
+
+        /// <summary>
+        /// How many submissions (or dossiers) one page of the paged loads takes; the viewer setting
+        /// "MaxProccesingSubmission", 10 when unset.
+        /// </summary>
+        protected int MaxProccesingSubmission => ViewerAppSettings.GetViewerConfigValue("MaxProccesingSubmission", 10);
     }
 }
