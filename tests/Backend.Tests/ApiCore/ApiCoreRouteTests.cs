@@ -48,6 +48,14 @@ namespace Backend.Tests.ApiCore
             return await _factory.CreateClient().SendAsync(request);
         }
 
+        private async Task<HttpResponseMessage> SendWithToken(HttpMethod method, string path, string json, string sessionId)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            request.Headers.Add("Authorization", "Bearer " + LiveSessionToken(sessionId));
+            return await _factory.CreateClient().SendAsync(request);
+        }
+
         private string LiveSessionToken(string sessionId)
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
@@ -144,5 +152,44 @@ namespace Backend.Tests.ApiCore
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("\"isValidPath\":false", await response.Content.ReadAsStringAsync());
         }
+
+        #region Jobs of the core controllers
+
+        [Fact]
+        public async Task SettingSavedThroughConfigIsReadBack()
+        {
+            string valueName = "Value-" + Guid.NewGuid().ToString("N");
+            var saved = await SendWithToken(HttpMethod.Put, "/api/config/set-config", "{\"ConfigName\":\"ApiCoreTests\",\"ValueName\":\"" + valueName + "\",\"StringValue\":\"on\"}", "s-config-set");
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+
+            var read = await SendWithToken(HttpMethod.Get, "/api/config/get-config/ApiCoreTests/" + valueName, null, "s-config-get");
+            Assert.Equal(HttpStatusCode.OK, read.StatusCode);
+            Assert.Contains("\"stringValue\":\"on\"", await read.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ListViewNamesTheVolumesOfTheFileSystemDriver()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/volumes?driver=File%20System", null, "s-volumes");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ListViewGivesItsVirtualScrollingSettings()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/virtualscrolling/configurations", null, "s-scrolling");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("{", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task FolderOfAnUnknownDriverListsNothing()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview?fullPath=Nowhere:none:x&displayMode=0", null, "s-nowhere");
+            Assert.Equal("[]", await response.Content.ReadAsStringAsync());
+        }
+
+        #endregion
     }
 }
