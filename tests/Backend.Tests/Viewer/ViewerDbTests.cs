@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using VELTATIA.TRS.Viewer.Administration.DataAccess;
 using VELTATIA.TRS.Viewer.Administration.Logic;
 using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.DataAccess;
+using VELTATIA.TRS.Viewer.UserManagement.DataAccess;
+using VELTATIA.TRS.Viewer.UserManagement.Logic;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
@@ -96,6 +100,73 @@ namespace Backend.Tests.Viewer
                 foreach (var rule in business.GetAutoAssignRulesLists().Where(r => r.RuleName.StartsWith(prefix)))
                 {
                     business.DeleteAutoAssignRules(rule);
+                }
+            }
+        }
+
+        [Fact]
+        public void RepositoriesAreFilteredByTypeAndNameAndADeletedOneIsLeftOut()
+        {
+            UseTestDatabase();
+            var name = "repo-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var db = new RepositorySettingsDBAccess(false))
+            {
+                var repository = new ArchiveRepository { ArchiveName = name, ArchiveType = "File System", ArchivePath = "/data/" + name, SearchingLevel = 2, IsSupported = true };
+                Assert.True(db.InsertArchiveRepository(repository));
+                try
+                {
+                    Assert.Single(db.GetArchiveRepositories("File System, Documentum", name, false));
+                    Assert.Empty(db.GetArchiveRepositories("Documentum", name, false));
+
+                    db.UpdateRepositoryUpdatingBy(repository.Key, "agent-1");
+                    Assert.Equal("agent-1", db.GetRepositoryUpdatingBy(repository.Key));
+                    db.ResetRepositoriesAndConnectionsUpdatingBy("agent-1");
+                    Assert.True(string.IsNullOrEmpty(db.GetRepositoryUpdatingBy(repository.Key)));
+
+                    Assert.Equal(1, db.DeleteArchiveRepository(repository.Key));
+                    Assert.Empty(db.GetArchiveRepositories(null, name, false));
+                    Assert.True(db.GetArchiveRepositories(null, name, true).Single().IsDeleted);
+                }
+                finally
+                {
+                    db.DeleteArchiveRepositoryByPhysics(repository.Key);
+                }
+            }
+        }
+
+        [Fact]
+        public void UserMappingsAreReadForTheUserOrGroupOnly()
+        {
+            UseTestDatabase();
+            long userKey = 800000000 + new Random().Next(1, 99999999);
+            using (var dal = new AccessDal(false))
+            {
+                foreach (var (user, volume) in new[] { (userKey, "vol-b"), (userKey, "vol-a"), (userKey + 1, "vol-c") })
+                {
+                    dal.ExecuteNonQuery("INSERT INTO velvovo_usermapping (UserKey, Dms, Volume, MappedUserName, EncryptedPassword) VALUES (?, ?, ?, ?, ?)",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = user },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = "File System" },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = volume },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = "svc" },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = "x" }
+                        });
+                }
+                try
+                {
+                    var mappings = new UserMappingControlBusiness(new UserMappingControlDBAccess(false)).GetUserMappings(userKey);
+                    Assert.Equal(new[] { "vol-a", "vol-b" }, mappings.Select(m => m.DataModel.Volume));
+                    Assert.All(mappings, m => Assert.Equal(userKey, m.DataModel.UserKey));
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM velvovo_usermapping WHERE UserKey IN (?, ?)",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey + 1 }
+                        });
                 }
             }
         }
