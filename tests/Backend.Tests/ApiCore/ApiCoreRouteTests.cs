@@ -48,6 +48,14 @@ namespace Backend.Tests.ApiCore
             return await _factory.CreateClient().SendAsync(request);
         }
 
+        private async Task<HttpResponseMessage> SendWithToken(HttpMethod method, string path, string json, string sessionId)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            request.Headers.Add("Authorization", "Bearer " + LiveSessionToken(sessionId));
+            return await _factory.CreateClient().SendAsync(request);
+        }
+
         private string LiveSessionToken(string sessionId)
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
@@ -144,5 +152,112 @@ namespace Backend.Tests.ApiCore
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("\"isValidPath\":false", await response.Content.ReadAsStringAsync());
         }
+
+        #region Jobs of the core controllers
+
+        [Fact]
+        public async Task SettingSavedThroughConfigIsReadBack()
+        {
+            string valueName = "Value-" + Guid.NewGuid().ToString("N");
+            var saved = await SendWithToken(HttpMethod.Put, "/api/config/set-config", "{\"ConfigName\":\"ApiCoreTests\",\"ValueName\":\"" + valueName + "\",\"StringValue\":\"on\"}", "s-config-set");
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+
+            var read = await SendWithToken(HttpMethod.Get, "/api/config/get-config/ApiCoreTests/" + valueName, null, "s-config-get");
+            Assert.Equal(HttpStatusCode.OK, read.StatusCode);
+            Assert.Contains("\"stringValue\":\"on\"", await read.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ListViewNamesTheVolumesOfTheFileSystemDriver()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/volumes?driver=File%20System", null, "s-volumes");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ListViewGivesItsVirtualScrollingSettings()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/virtualscrolling/configurations", null, "s-scrolling");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("{", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task FolderOfAnUnknownDriverListsNothing()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview?fullPath=Nowhere:none:x&displayMode=0", null, "s-nowhere");
+            Assert.Equal("[]", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CommentManagementListsTheCommentTypesAndStatuses()
+        {
+            var types = await SendWithToken(HttpMethod.Get, "/api/commentmanagement/type-list", null, "s-comment-types-list");
+            var statuses = await SendWithToken(HttpMethod.Get, "/api/commentmanagement/status-list", null, "s-comment-status-list");
+            Assert.Equal(HttpStatusCode.OK, types.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, statuses.StatusCode);
+        }
+
+        [Fact]
+        public async Task CommentRoutesGiveTheCommentTypes()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/comment/comment-types", null, "s-comment-types");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task AppConfigGivesTheWildcards()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/appconfig/initial-wildcards", null, "s-wildcards");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task VolumeRoutesListTheFileSystemVolumes()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/volume/list?driverName=File%20System", null, "s-volume-list");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        #endregion
+
+        #region Error paths of the core controllers
+
+        [Theory]
+        [InlineData("/api/config/get-configs/ApiCoreTests")]
+        [InlineData("/api/dms/dmslistview/volumes?driver=File%20System")]
+        [InlineData("/api/commentmanagement/type-list")]
+        [InlineData("/api/report/previewJob/1")]
+        public async Task CoreRoutesRefuseCallersWithoutAToken(string path)
+        {
+            var response = await _factory.CreateClient().GetAsync(path);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task UnknownSettingIsReadAsAnUnsavedOne()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/config/get-config/ApiCoreTests/NoSuchValue", null, "s-config-none");
+            Assert.True(response.IsSuccessStatusCode);
+            Assert.Contains("\"configKey\":0", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CompoundOfAnUnknownVolumeIsAVolumeNotFoundFault()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/dmscompound?dmsName=File%20System&volumeName=NoSuchVolume&objectId=1&displayMode=0", null, "s-compound-none");
+            Assert.False(response.IsSuccessStatusCode);
+            Assert.Contains("VolumeNotFound", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task NegativeJobKeyIsABadRequest()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/report/previewJob/-1", null, "s-report-negative");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+
+        #endregion
     }
 }
