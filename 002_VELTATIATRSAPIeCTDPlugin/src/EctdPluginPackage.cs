@@ -113,6 +113,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
                      .RegisterType<Application>()
                      .RegisterType<ApplicationExplorer>()
                      .RegisterType<StatusUtility>()
+                     .RegisterType<VELTATIA.TRS.eCTD.Core.Interface.IApplicationControllerService, ApplicationControllerService>()
                      ;
         }
 

@@ -39,6 +39,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using IConfiguration = Microsoft.Extensions.Configuration.IConfiguration;
+using IClientRegionDtd = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IClientRegionDtd;
+using IClientRegion = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IClientRegion;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -422,7 +422,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return false;
             }
 
-            return node.FolderObject.FolderNodeStatus != FolderNodeStatus.Unlocked;
+            return node.FolderObject.FolderNodeStatus != FolderStatus.Unlocked;
         }
 
 

@@ -25,6 +25,8 @@ using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.API.Core.Business;
 using System.ComponentModel.Composition.Hosting;
 using System.Reflection;
+using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
+using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

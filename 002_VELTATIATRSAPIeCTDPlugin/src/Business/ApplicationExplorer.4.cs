@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 retVal.IsCompiled = leafObject.IsCompiled;
                 // Property is filled only for leaves that have a property key and were replaced by
                 // ALC. It holds JSON of the form {"CompiledByAlc":true}.
-                if (leafObject != null && leafObject.PropertyKey.HasValue && (leafObject as CoreLeafObject).ReplacedByALC)
+                if (leafObject != null && !leafObject.PropertyKey.IsNull && (leafObject as CoreLeafObject).ReplacedByALC)
                 {
                     var render = new { CompiledByAlc = leafObject.ReplacedByALC };
                     retVal.Property = JsonConvert.SerializeObject(render);
@@ -166,7 +166,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     var checkManualEntry = false;
                     CoreLeafObject leafMO = leafObject as CoreLeafObject;
-                    if (leafObject != null && leafObject.PropertyKey.HasValue)
+                    if (leafObject != null && !leafObject.PropertyKey.IsNull)
                     {
                         if (leafMO != null)
                         {
@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         string leafId = applicationExplorerLogic?.GetIdForLeaf(leafObject);
                         if (!string.IsNullOrEmpty(leafId))
                         {
-                            var oProcess = listProcess.Where(p => p.LeafID == leafId && p.ErrorType.Value != (int)SubmissionView.ErrorTypes.Warnings)?.FirstOrDefault();
+                            var oProcess = listProcess.Where(p => p.LeafID == leafId && p.ErrorType.Value != (int)ErrorType.Warning)?.FirstOrDefault();
                             if (oProcess != null)
                             {
                                 retVal.IsErrorLeaf = true;

@@ -216,5 +216,27 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             folderLoader.Dispose();
             return await Task.FromResult<FolderNode>(folderNodeModel);
         }
+
+        /// <summary>
+        /// Loads the node's folders, leaves and their views from the database on the calling thread; the loader is disposed afterwards.
+        /// </summary>
+        private void LoadFolderAndViews(FolderObjectLoader folderLoader)
+        {
+            using (folderLoader)
+            {
+                folderLoader.Open();
+            }
+        }
+
+        /// <summary>
+        /// Loads the application through the application logic (from the cache when useCache is set).
+        /// </summary>
+        public async Task<IEctdApplication> GetApplication(long applicationKey, bool useCache = true)
+        {
+            using (var applicationLogic = GetApplicationFunc())
+            {
+                return await applicationLogic.GetApplication(applicationKey, useCache);
+            }
+        }
     }
 }

@@ -68,13 +68,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
 
             var jobQueue = CreateJobQueue();
-            jobQueue.DataModel.JobStatus = Convert.ToInt64(JobStatus.New);
+            jobQueue.DataModel.JobStatus = (long)VELTATIA.TRS.Job.Interface.Enums.JobQueueStatus.Wait;
             jobQueue.DataModel.CreationDate = DateTime.MaxValue;
             jobQueue.DataModel.StartDate = DateTime.MaxValue;
             jobQueue.DataModel.EndDate = DateTime.MaxValue;
             jobQueue.DataModel.ItemKey = jobQueueOptions.ApplicationId;
             jobQueue.DataModel.SubItemKey = jobQueueOptions.SubmissionId;
-            jobQueue.DataModel.Priority = (long)PriorityEnumeration.Normal;
+            jobQueue.DataModel.Priority = (long)VELTATIA.TRS.Job.Interface.Enums.JobQueuePriority.Normal;
             jobQueue.DataModel.ServerName = string.Empty;
             jobQueue.DataModel.Parameter = string.Empty;
             jobQueue.Options = options;

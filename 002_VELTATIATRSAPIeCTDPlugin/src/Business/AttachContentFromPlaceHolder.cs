@@ -134,7 +134,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 if (selectedLeaf.Submission.ID != submission.ID)
                     return false;
 
-                if (selectedLeaf.LeafNodeStatus != LeafNodeStatusTypes.Normal)
+                if (selectedLeaf.LeafNodeStatus != LeafStatus.Normal)
                     return false;
 
                 // With no primary-submission logic, the lifted comparison is null == false, which

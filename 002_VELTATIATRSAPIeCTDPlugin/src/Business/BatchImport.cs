@@ -137,13 +137,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 import.SetCluster(options, jobQueueOptions);
 
                 var jobQueue = CreateJobQueue();
-                jobQueue.DataModel.JobStatus = Convert.ToInt64(JobStatus.New);
+                jobQueue.DataModel.JobStatus = (long)VELTATIA.TRS.Job.Interface.Enums.JobQueueStatus.Wait;
                 jobQueue.DataModel.CreationDate = DateTime.MaxValue;
                 jobQueue.DataModel.StartDate = DateTime.MaxValue;
                 jobQueue.DataModel.EndDate = DateTime.MaxValue;
                 jobQueue.DataModel.ItemKey = 0;
                 jobQueue.DataModel.SubItemKey = 0;
-                jobQueue.DataModel.Priority = (long)PriorityEnumeration.Normal;
+                jobQueue.DataModel.Priority = (long)VELTATIA.TRS.Job.Interface.Enums.JobQueuePriority.Normal;
                 jobQueue.DataModel.ServerName = string.Empty;
                 jobQueue.DataModel.Parameter = string.Empty;
                 jobQueue.Options = options;
@@ -229,7 +229,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
             catch (Exception ex)
             {
-                Log.ErrorIfEnabled(() => "ValidateFolderPath throws exception", ex);
+                if (Log.IsErrorEnabled) Log.Error("ValidateFolderPath throws exception", ex);
                 // Any other failure, including from GetFolder, is logged and reported as an
                 // invalid folder.
                 return await Task.FromResult(new KeyValuePair<string, string[]>("BatchImport.InvalidFolderPath", null));
@@ -286,7 +286,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
             catch (Exception ex)
             {
-                Log.ErrorIfEnabled(() => "ValidateFormatApplicationName throws exception", ex);
+                if (Log.IsErrorEnabled) Log.Error("ValidateFormatApplicationName throws exception", ex);
                 return await Task.FromResult(EctdLocalizer["BatchImport.InvalidApplicationName"].Value);
             }
         }

@@ -45,6 +45,7 @@ using Unity;
 using ITemplate = VELTATIA.TRS.Common.Region.Core.Base.Interface.ITemplate;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
+using Submission = VELTATIA.TRS.API.eCTD.Plugin.Models.Submission;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

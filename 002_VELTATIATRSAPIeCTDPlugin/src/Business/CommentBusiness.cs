@@ -28,6 +28,7 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using VELTATIA.TRS.Cache;
 using NewCommentModel = VELTATIA.TRS.API.eCTD.Plugin.Models.NewCommentModel;
+using EctdApplication = VELTATIA.TRS.Common.Core.Logic.EctdApplication;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     return false;
                 }
 
-                if (selLeaf.LeafNodeStatus != LeafNodeStatus.eCurrent)
+                if (selLeaf.LeafNodeStatus != LeafStatus.Current)
                 {
                     return false;
                 }

@@ -762,7 +762,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             if (sourceSub == null)
             {
-                return new LeafObject[] { };
+                return new ILeafObject[] { };
             }
 
             var root = leafToFind ?? GetLeafObjectDocument(sourceSub.Region, sourceSub.Version);//should not be null. submission should be found by Region/version.
@@ -772,7 +772,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var outputLocation = GetDocViewDocument.Value.GetSubmissionCompiledPath(sourceSub);
                 if (string.IsNullOrWhiteSpace(outputLocation))
                 {
-                    return new LeafObject[] { };
+                    return new ILeafObject[] { };
                 }
 
                 var qlt = root.GetLeafObjects(sourceSub.ID,
@@ -797,7 +797,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 return sourceSub.FindLeavesDirectly(rends);
             }
-            return new LeafObject[] { };
+            return new ILeafObject[] { };
         }
 
         private ILeafObject GetLeafObjectDocument(string region, string version)

@@ -21,6 +21,7 @@ using log4net;
 using System.Reflection;
 using System.Configuration;
 using LogManager = log4net.LogManager;
+using PathHelper = VELTATIA.TRS.Common.PDF.Vlm.Helpers.PathHelper;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business

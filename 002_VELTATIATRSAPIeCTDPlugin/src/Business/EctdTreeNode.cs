@@ -203,7 +203,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 ((ILifeCycleFolder)node).CurrentSubmission = null;
         }
 
-        public void Initialize(INodeObject node, ISubmission selectedSubmission, bool showCustomFolder)
+        public void Initialize(INodeObject node, ISubmission selectedSubmission, bool showCustomFolder = false)
         {
             // _currentSubmission is set before RefreshNodeText because folder text is read through
             // GetCurrentFolder(_currentSubmission). Swapping these steps would show the version

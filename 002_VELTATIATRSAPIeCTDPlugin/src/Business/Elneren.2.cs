@@ -1,4 +1,5 @@
 using System.IO;
+using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -466,7 +466,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             // Only documents whose referenced leaf is in Normal status can be tagged. A null
             // ReferenceLeaf here throws rather than returning false.
-            if (docContentLeaf == null || docContentLeaf.ReferenceLeaf.LeafNodeStatus != LeafNodeStatus.Normal)
+            if (docContentLeaf == null || docContentLeaf.ReferenceLeaf.LeafNodeStatus != LeafStatus.Normal)
             {
                 return false;
             }

@@ -17,6 +17,7 @@ using VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper;
 using System.Xml;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
+using ClientElnerenDtd = VELTATIA.TRS.eCTD.ELNEREN.Base.Logic.ClientElnerenDtd;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

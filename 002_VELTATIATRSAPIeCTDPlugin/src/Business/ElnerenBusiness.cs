@@ -93,7 +93,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 if (oldHrefPath.IndexOf(elneren.StudyID) != -1)
                                 {
                                     //If not active, then ignore
-                                    if (referenceLeaf.LeafNodeStatus != LifeCycleState.Active)
+                                    if (referenceLeaf.LeafNodeStatus != LeafStatus.Normal)
                                     {
                                         // This continue also skips the RemoveDocContent call
                                         // below, so an inactive reference leaf keeps its document
@@ -680,7 +680,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         foreach (IElneren elneren in elnerenList)
                         {
                             // Only active study leaves are listed.
-                            if (elneren.StudyLeaf.LeafNodeStatus == LifeCycleState.Active)
+                            if (elneren.StudyLeaf.LeafNodeStatus == LeafStatus.Normal)
                             {
                                 ElnerenViewModel model = new ElnerenViewModel
                                 {

@@ -47,6 +47,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using System.Text.Json.Nodes;
     using VELTATIA.TRS.Common.FirstDoc.Services;
     using LogManager = log4net.LogManager;
+    using ClientIchDtd = VELTATIA.TRS.eCTD.ICH.Base.Logic.ClientIchDtd;
 
     public class FolderView: BaseLogic
     {
@@ -445,7 +446,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
 
             // LeafNodeStatus should be Pending only
-            if (leaf.LeafNodeStatus != LeafNodeStatus.Pending)
+            if (leaf.LeafNodeStatus != LeafStatus.Pending)
             {
                 warnInfo = string.Format("'{0}' cannot be deleted, because its current status is '{1}'. \r\n",
                     leaf.Name, leaf.LeafNodeStatus.ToString());

@@ -23,6 +23,9 @@ using VELTATIA.TRS.eCTD.Core.Base;
 using Unity;
 using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using LogManager = log4net.LogManager;
+using MetaDataCollection = VELTATIA.TRS.API.eCTD.Plugin.Models.MetaDataCollection;
+using EctdTemplate = VELTATIA.TRS.Common.Core.Logic.EctdTemplate;
+using TemplateNodeId = VELTATIA.TRS.eCTD.ICH.Base.Logic.TemplateNodeId;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

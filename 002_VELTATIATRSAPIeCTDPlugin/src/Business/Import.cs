@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         private void AddNewJobQueue(IJobOptions options)
         {
             var jobQueue = CreateJobQueue();
-            jobQueue.DataModel.JobStatus = (long)JobStatusEnum.Pending;
+            jobQueue.DataModel.JobStatus = (long)VELTATIA.TRS.Job.Interface.Enums.JobQueueStatus.Pending;
             jobQueue.DataModel.CreationDate = DateTime.MaxValue;
             jobQueue.DataModel.StartDate = DateTime.MaxValue;
             jobQueue.DataModel.EndDate = DateTime.MaxValue;

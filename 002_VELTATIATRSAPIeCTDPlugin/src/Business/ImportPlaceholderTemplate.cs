@@ -46,6 +46,7 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using Unity.Lifetime;
 using static VELTATIA.TRS.API.eCTD.Plugin.Business.ImportPlaceholderTemplate;
+using FileInfo = System.IO.FileInfo;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -404,7 +404,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = await ApplicationLogic.Value.GetApplication(applicationKey);
                 var leaf = application.GetLeaf(leafNodeKey);
-                if (leaf != null && leaf.LeafNodeStatus == LeafNodeStatus.Editable && leaf.Submission != null)
+                if (leaf != null && leaf.LeafNodeStatus == LeafStatus.Normal && leaf.Submission != null)
                 {
                     var privileges = leaf.Submission.Privileges;
                     switch (leaf.Module)

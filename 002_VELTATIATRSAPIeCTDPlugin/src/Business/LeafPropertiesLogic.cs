@@ -523,7 +523,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return;
             }
             // Titles and hrefs are editable only in DEFAULT status.
-            if (baseLeaf.LeafNodeStatus != EctdLeafStatus.DEFAULT)
+            if (baseLeaf.LeafNodeStatus != LeafStatus.DEFAULT)
             {
                 LeafProperties.XlinkHrefControlReadonly = true;
                 LeafProperties.LeafTitleControlReadonly = true;
@@ -1193,7 +1193,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             if (leaf.Operation == Operation.None ||
                 leaf.Operation == Operation.Delete ||
                 leaf.Operation == Operation.Reference ||
-                leaf.LeafNodeStatus != EctdLeafStatus.DEFAULT ||
+                leaf.LeafNodeStatus != LeafStatus.DEFAULT ||
                 leaf.Submission.ID != SelectedSubmissionId)
             {
                 LeafProperties.LifeCycleOperationsControlEnable = false;

@@ -30,6 +30,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using System.IO;
 using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
+using DmsDocument = VELTATIA.TRS.Common.Core.Logic.DmsDocument;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -26,6 +26,7 @@ using System.Threading.Tasks;
 using Unity;
 using Unity.Resolution;
 using VELTATIA.TRS.eCTD.Main.Logic;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -39,6 +39,8 @@ using Unity.Resolution;
 using DescriptiveObject = VELTATIA.TRS.WCF.DB.Objects.DescriptiveObject;
 using IClientRegion = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.IClientRegion;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
+using DmsVersion = VELTATIA.TRS.Common.Core.Logic.DmsVersion;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

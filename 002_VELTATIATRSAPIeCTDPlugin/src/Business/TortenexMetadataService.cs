@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Xml;
 using Unity;
+using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -20,6 +20,7 @@ using IchClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMef
 using RegionClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using System.IO;
 using Path = VELTATIA.TRS.Common.Win.IO.Path;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

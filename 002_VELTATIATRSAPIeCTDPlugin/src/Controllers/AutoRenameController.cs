@@ -12,6 +12,7 @@ using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using System.Linq;
 using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

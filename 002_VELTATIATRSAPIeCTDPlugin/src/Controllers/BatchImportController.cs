@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using JobQueue = VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -11,6 +11,7 @@ using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.API.eCTD.Plugin.Models;
 using System.Linq;
 using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

@@ -23,6 +23,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using log4net;
 using VELTATIA.TRS.Common.Data.Interface;
 using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

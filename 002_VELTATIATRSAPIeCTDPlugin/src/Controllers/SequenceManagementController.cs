@@ -11,6 +11,7 @@ using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
+using Unity;
 
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers

@@ -28,6 +28,7 @@ using System.Threading.Tasks;
 using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 using Submission = VELTATIA.TRS.API.eCTD.Plugin.Business.Submission;
 using SubmissionActivity = VELTATIA.TRS.API.eCTD.Plugin.Business.SubmissionActivity;
+using Unity;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {

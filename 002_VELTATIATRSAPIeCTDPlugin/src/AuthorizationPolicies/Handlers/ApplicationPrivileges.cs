@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
                 // Group grants are merged into the user's own grants one group at a time. A
                 // missing side is replaced by an empty set so that the combine call always
                 // receives two sets.
-                foreach (var groups in objUser.GetRelations(true))
+                foreach (ISecurityObject groups in objUser.GetRelations(true))
                 {
                     var groupPriv = GetApplicationUserPrivilege(regional, dsPriv, appid, groups.ID);
                     userPri = _privilegeService.Value.CombinePrivilege(typeof(AccessPrivileges), userPri ?? _privilegeService.Value.LoadPrivileges(typeof(AccessPrivileges), 0), groupPriv ?? _privilegeService.Value.LoadPrivileges(typeof(AccessPrivileges), 0));

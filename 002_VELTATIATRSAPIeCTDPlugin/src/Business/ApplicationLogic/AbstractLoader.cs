@@ -13,6 +13,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Win.Logic.Helpers;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Interface;
 using Unity;
+using EctdTemplate = VELTATIA.TRS.Common.Core.Logic.EctdTemplate;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 {

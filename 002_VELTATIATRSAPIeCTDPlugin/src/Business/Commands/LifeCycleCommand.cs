@@ -23,6 +23,8 @@ using VELTATIA.TRS.Common.Integration.Core.Model;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using ApplicationExplorerLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ApplicationExplorerLogic;
 using LogManager = log4net.LogManager;
+using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
+using ClientRegionDtd = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ClientRegionDtd;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

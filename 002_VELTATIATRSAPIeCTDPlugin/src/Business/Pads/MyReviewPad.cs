@@ -34,7 +34,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Pads
         public Func<IMyReview> MyReviewService { get; set; }
 
         [Dependency]
-        public Func<LeafObject> LeafObject { get; set; }
+        public Func<VELTATIA.TRS.Common.Core.Logic.LeafObject> LeafObject { get; set; }
 
         [Dependency]
         public Func<IDmsVersion> DmsVersion { get; set; }
