@@ -25,12 +25,12 @@ using VELTATIA.TRS.eCTD.Main.Logic;
 using VELTATIA.TRS.API.Core.Business;
 using System.ComponentModel.Composition.Hosting;
 using System.Reflection;
-using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
-using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using CoreFolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
+    using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
+    using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
     public partial class ApplicationExplorer : IDisposable
     {
         public virtual List<ModelBase> GetChildren(EctdTreeNode root, ref int leafCount, CancellationToken token, long parentId = 0,

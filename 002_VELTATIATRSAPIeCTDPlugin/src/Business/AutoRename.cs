@@ -36,6 +36,7 @@ using WinTrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
 using RegionMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using IchMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.Common.Integration.Core.Model;
+using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {

@@ -1,5 +1,4 @@
 using System.IO;
-using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -37,6 +36,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using System.Linq;
     using System.Configuration;
     using System.Threading.Tasks;
+    using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 
     #endregion

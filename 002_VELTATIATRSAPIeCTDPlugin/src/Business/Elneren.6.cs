@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             dtd = ectdMainApp.ElnerenDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.ElnerenDTDVersion;
                         }
 
-                        var packageInfo = ectdMainApp.FindElnerenMefPackage(dtd);
+                        var packageInfo = (ectdMainApp.FindElnerenMefPackage(dtd) as VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage);
                         var elneren = packageInfo.EctdElnerenDtd.ElnerenLogic().GetElneren(leaf);
                         // Studies belonging to a non-primary submission are dropped, and the
                         // search stops at this node either way.
@@ -389,7 +389,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     elneren.IsByPassNamingConvention = model.IsByPassNamingConvention;
                     elneren.StudyID = model.StudyID;
 
-                    ILeafObject lf = ectdMainApp.FindElnerenMefPackage(dtd).EctdElnerenDtd.CreateLeafObjectWithParam(LeafType.Placeholder);
+                    ILeafObject lf = (ectdMainApp.FindElnerenMefPackage(dtd) as VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage).EctdElnerenDtd.CreateLeafObjectWithParam(LeafType.Placeholder);
                     lf.Name = model.Title;
                     lf.Description = model.Title;
                     lf.Operation = Operation.Default;

@@ -29,7 +29,6 @@ using VELTATIA.TRS.WCF.DB.Objects;
 using VELTATIA.TRS.eCTD.Core.Base;
 using Common = VELTATIA.TRS.Common.Data.Domain;
 using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
-using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -40,6 +39,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.Common.Configuration.AppSetting;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
+    using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
     /// <summary>
     ///     Utility call for create, etc. ELNEREN

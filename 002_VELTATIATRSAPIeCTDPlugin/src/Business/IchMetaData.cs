@@ -1439,7 +1439,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // throws and the catch below handles it.
                 var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().FirstOrDefault(sub => ((IIdObject)sub).ID == submissionId);
                 var version = currentSubmission.IchVersion;
-                ((VELTATIA.TRS.Common.Win.Interface.ITrsApplication)ites).IchDtdInfos.FirstOrDefault(r => r.IchDTDVersion == version);
+                ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)ites).IchDtdInfos.FirstOrDefault(r => r.IchDTDVersion == version);
                 IClientMefPackage currentMEPACkge = ites.FindIchMefPackage(version) as IClientMefPackage;
                 IMetaDataService metaDataService = currentMEPACkge.MetaDataService();
                 infApplication.CurrenSubmission = currentSubmission;

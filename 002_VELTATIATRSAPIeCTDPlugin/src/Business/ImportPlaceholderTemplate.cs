@@ -46,11 +46,12 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using Unity.Lifetime;
 using static VELTATIA.TRS.API.eCTD.Plugin.Business.ImportPlaceholderTemplate;
-using FileInfo = System.IO.FileInfo;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using FileInfo = System.IO.FileInfo;
+    using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
     public class ImportPlaceholderTemplate
     {
         private ImportPlaceholderTemplateLogic _importPlaceholderTemplateLogic;

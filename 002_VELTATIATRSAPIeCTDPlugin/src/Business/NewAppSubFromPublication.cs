@@ -17,6 +17,7 @@ using VELTATIA.TRS.Common.ICH.Package.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.eCTD.Region.Core.Base.Logic;
+using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -114,9 +115,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 long appID = -1;
                 IEctdApplication newEctdApplication = null;
-                switch ((Enums.ApplicationProcessType)appModel.ApplicationProcess)
+                switch ((ApplicationProcessType)appModel.ApplicationProcess)
                 {
-                    case Enums.ApplicationProcessType.New:
+                    case ApplicationProcessType.New:
                         var data = GetCreateApplicationInfo(appModel, regionTemplate, ichTemplate);
                         newEctdApplication = region.CreateApplication(data) as IEctdApplication;
                         // The submission info is built before the application exists, so the
@@ -131,7 +132,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // the submission ID.
                         appID = newEctdApplication.ID;
                         break;
-                    case Enums.ApplicationProcessType.Existing:
+                    case ApplicationProcessType.Existing:
                         newEctdApplication = GetEctdApplicationFunc().Open(appModel.ApplicationName);
                         var submissionInfo = GetCreateSubmissionInfo(appModel, regionTemplate, ichTemplate);
                         regionMefPackage.RegisterInstance(typeof(ICreateSubmissionInfo), submissionInfo);

@@ -28,6 +28,7 @@ using Unity;
 using log4net;
 using VELTATIA.TRS.Common.Security.Interface;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -310,7 +311,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             switch (module == Modules.REGIONAL ? "REGIONAL" : "ICH")
             {
                 case "REGIONAL":
-                    var regionDtdInfo = ((VELTATIA.TRS.Common.Win.Interface.ITrsApplication)TrsApplication.Value).RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
+                    var regionDtdInfo = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Value).RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
                     if (regionDtdInfo == null)
                     {
                         return false;
@@ -318,7 +319,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                     return regionDtdInfo.IsOutdatedDTD;
                 case "ICH":
-                    var ichDTDInfo = ((VELTATIA.TRS.Common.Win.Interface.ITrsApplication)TrsApplication.Value).IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
+                    var ichDTDInfo = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Value).IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
                     if (ichDTDInfo == null)
                     {
                         return false;

@@ -44,5 +44,15 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             // The package is registered once, at start; it is taken from the request's services.
             PluginPackage = httpContextAccessor.HttpContext.RequestServices.GetService(typeof(EctdPluginPackage)) as EctdPluginPackage ?? PluginPackage;
         }
+
+        /// <summary>
+        /// Text of a message the business logic returns by resource key: from the common resources when its scope is
+        /// "Common", else from the eCTD plugin's; the parameters fill the placeholders. An unknown key gives the key.
+        /// </summary>
+        protected string GetResourceMessage(string scope, string messageCode, string[] messageParams)
+        {
+            var localizer = string.Equals(scope, "Common", System.StringComparison.OrdinalIgnoreCase) ? CommonLocalizer : EctdLocalizer;
+            return localizer[messageCode, messageParams ?? new string[0]].Value;
+        }
     }
 }

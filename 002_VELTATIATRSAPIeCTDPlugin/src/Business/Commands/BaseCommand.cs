@@ -40,7 +40,7 @@ public abstract class BaseCommand : ICommand, IDisposable
 
     public virtual Task<bool> Run() => Task.FromResult(true);
 
-    public virtual void Initialize(string[] parameters)
+    public virtual void Initialize(params string[] parameters)
     {
         Parameters = parameters;
         var trsProduct = Enum.GetName(TrsProducts.ectd);
@@ -78,6 +78,21 @@ public abstract class BaseCommand : ICommand, IDisposable
 
         var loginService = ServiceHelper().LoginService;
         return (loginService.User.IsAdmin() || loginService.User.IsSystem) && submission.Status == 107L;
+    }
+
+    /// <summary>
+    /// The user may compile the submission when its privileges grant the compile privilege of at least one module.
+    /// </summary>
+    protected virtual bool HasCompilePrivilege(ISubmission submission)
+    {
+        var privileges = submission?.Privileges;
+        if (privileges == null)
+            return false;
+        return privileges.GetPrivilege(AccessPrivileges.S4_3_COMPILE) ||
+               privileges.GetPrivilege(AccessPrivileges.S4_3_COMPILE_M2) ||
+               privileges.GetPrivilege(AccessPrivileges.S4_3_COMPILE_M3) ||
+               privileges.GetPrivilege(AccessPrivileges.S4_3_COMPILE_M4) ||
+               privileges.GetPrivilege(AccessPrivileges.S4_3_COMPILE_M5);
     }
 
     public virtual void Dispose()

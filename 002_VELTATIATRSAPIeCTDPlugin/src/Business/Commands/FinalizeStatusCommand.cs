@@ -7,6 +7,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Unity;
+using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {
@@ -137,7 +138,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 return false;
             }
 
-            var clientPackage = TrsApplication.Value.FindRegionMefPackage(submission.Region, submission.Version);
+            var clientPackage = (TrsApplication.Value.FindRegionMefPackage(submission.Region, submission.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage);
 
             // The primary-submission rule applies only when the region package supplies that
             // logic. Without it, this check is skipped.

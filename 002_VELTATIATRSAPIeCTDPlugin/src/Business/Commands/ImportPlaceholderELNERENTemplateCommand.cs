@@ -8,6 +8,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {
@@ -260,7 +261,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     // This runs only when the node has a current submission. It tests the node's
                     // current submission rather than the selected one, and only if the region
                     // package supplies primary-submission logic.
-                    var clientPackage = GetTrsApplicationFunc.Value.FindRegionMefPackage(submission.Region, submission.Version);
+                    var clientPackage = (GetTrsApplicationFunc.Value.FindRegionMefPackage(submission.Region, submission.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage);
                     if (clientPackage.EctdPrimarySubmissionLogic is IPrimarySubmissionLogic primarySubmissionLogic &&
                         primarySubmissionLogic.IsPrimarySubmission(node.CurrentSubmission) == false)
                     {

@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     // DTD not marked outdated.
                     if (string.IsNullOrEmpty(versionIch))
                     {
-                        versionIch = ((VELTATIA.TRS.Common.Win.Interface.ITrsApplication)TrsApplication.Invoke()).IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
+                        versionIch = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Invoke()).IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
                     }
                     var ichMefPackage = TrsApplication.Invoke().FindIchMefPackage(versionIch) as VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
                     if (ichMefPackage?.EctdIchDtd is ClientIchDtd clientDtd)

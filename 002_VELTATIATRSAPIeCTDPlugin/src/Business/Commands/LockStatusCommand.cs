@@ -14,6 +14,7 @@ using VELTATIA.TRS.Common.Region.Core.Package.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
+using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {

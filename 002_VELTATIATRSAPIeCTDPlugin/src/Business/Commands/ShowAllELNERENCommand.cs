@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 
                 if (selectedNode?.CurrentSubmission != null)
                 {
-                    var primaryLogic = GetTrsApplicationFunc.Value.FindRegionMefPackage(submission.Region, submission.Version)
+                    var primaryLogic = (GetTrsApplicationFunc.Value.FindRegionMefPackage(submission.Region, submission.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage)
                         .EctdPrimarySubmissionLogic;
                     if (primaryLogic?.IsPrimarySubmission(selectedNode.CurrentSubmission) == false)
                     {
