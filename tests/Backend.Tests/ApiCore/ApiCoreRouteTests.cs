@@ -190,6 +190,74 @@ namespace Backend.Tests.ApiCore
             Assert.Equal("[]", await response.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task CommentManagementListsTheCommentTypesAndStatuses()
+        {
+            var types = await SendWithToken(HttpMethod.Get, "/api/commentmanagement/type-list", null, "s-comment-types-list");
+            var statuses = await SendWithToken(HttpMethod.Get, "/api/commentmanagement/status-list", null, "s-comment-status-list");
+            Assert.Equal(HttpStatusCode.OK, types.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, statuses.StatusCode);
+        }
+
+        [Fact]
+        public async Task CommentRoutesGiveTheCommentTypes()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/comment/comment-types", null, "s-comment-types");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task AppConfigGivesTheWildcards()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/appconfig/initial-wildcards", null, "s-wildcards");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task VolumeRoutesListTheFileSystemVolumes()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/volume/list?driverName=File%20System", null, "s-volume-list");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        }
+
+        #endregion
+
+        #region Error paths of the core controllers
+
+        [Theory]
+        [InlineData("/api/config/get-configs/ApiCoreTests")]
+        [InlineData("/api/dms/dmslistview/volumes?driver=File%20System")]
+        [InlineData("/api/commentmanagement/type-list")]
+        [InlineData("/api/report/previewJob/1")]
+        public async Task CoreRoutesRefuseCallersWithoutAToken(string path)
+        {
+            var response = await _factory.CreateClient().GetAsync(path);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task UnknownSettingIsReadAsAnUnsavedOne()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/config/get-config/ApiCoreTests/NoSuchValue", null, "s-config-none");
+            Assert.True(response.IsSuccessStatusCode);
+            Assert.Contains("\"configKey\":0", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CompoundOfAnUnknownVolumeIsAVolumeNotFoundFault()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/dmscompound?dmsName=File%20System&volumeName=NoSuchVolume&objectId=1&displayMode=0", null, "s-compound-none");
+            Assert.False(response.IsSuccessStatusCode);
+            Assert.Contains("VolumeNotFound", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task NegativeJobKeyIsABadRequest()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/report/previewJob/-1", null, "s-report-negative");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+
         #endregion
     }
 }
