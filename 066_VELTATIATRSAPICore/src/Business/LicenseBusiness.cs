@@ -1,9 +1,7 @@
 using GARVANEX.License.Interface;
-//DEAD2
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Resources;
 using VELTATIA.TRS.API.Core.Services;
-//DEAD1
 using VELTATIA.TRS.Common.Configuration.AppSetting;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Interface.Models;
