@@ -158,10 +158,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 string jobType = Enum.GetName(typeof(JobQueueType), jobQueue.JobType);
                 // One audit entry per queued job, written after its insert.
                 ServiceHelper.AuditTrailService.Audit(new TrsHistory(
-                    _objectId: jobQueue.ID,
-                    _modifiedType: (int)JobEnums.Add,
-                    _sMessage: "AuditTrail.Job.Queued.3",
-                    _sArgument: new string[] {
+                    subjectId: jobQueue.ID,
+                    subjectType: (int)JobEnums.Add,
+                    resourceId: "AuditTrail.Job.Queued.3",
+                    resourceArgs: new string[] {
                                     jobType,
                                     jobQueue.DataModel.ItemName,
                                     jobQueue.DataModel.SubItemName

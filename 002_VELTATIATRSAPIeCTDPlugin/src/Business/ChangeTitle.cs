@@ -48,10 +48,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // AuditAsync is started but not awaited, so the returned task does not wait for
                 // the audit.
                 ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(
-                     _objectId: leaf.ID,
-                     _modifiedType: (int)LeafEnums.Modify,
-                     _sMessage: "AuditTrail.Leaf.Modified.6",
-                         _sArgument: new string[] {
+                     subjectId: leaf.ID,
+                     subjectType: (int)LeafEnums.Modify,
+                     resourceId: "AuditTrail.Leaf.Modified.6",
+                         resourceArgs: new string[] {
                                  "Leaf Title",
                                  "Title: " + name,
                                  "Title: " + leaf.Name,
@@ -122,10 +122,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             fileName = leaf.FileObject.Name;
                         }
                         ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(
-                             _objectId: leaf.ID,
-                             _modifiedType: (int)LeafEnums.Modify,
-                             _sMessage: "AuditTrail.Leaf.Modified.6",
-                                 _sArgument: new string[] {
+                             subjectId: leaf.ID,
+                             subjectType: (int)LeafEnums.Modify,
+                             resourceId: "AuditTrail.Leaf.Modified.6",
+                                 resourceArgs: new string[] {
                                  "Leaf Title",
                                  "Title: " + oldTitle,
                                  "Title: " + leaf.Name,

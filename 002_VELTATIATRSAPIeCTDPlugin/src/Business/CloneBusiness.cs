@@ -45,7 +45,6 @@ using Unity;
 using ITemplate = VELTATIA.TRS.Common.Region.Core.Base.Interface.ITemplate;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
-using Submission = VELTATIA.TRS.API.eCTD.Plugin.Models.Submission;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
@@ -324,9 +323,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             return null;
         }
 
-        public async Task<Submission> GetPreviousSubmissionFromSubmissionCached()
+        public async Task<Models.Submission> GetPreviousSubmissionFromSubmissionCached()
         {
-            Submission mySub = null;
+            Models.Submission mySub = null;
             try
             {
                 // GetPreviousSubmissionFromSubmissionCached() model is effected by GetSpecificSubmissionFromApplication()
@@ -371,9 +370,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <param name="appID">application ID</param>
         /// <param name="sequence">submission sequence</param>
         /// <returns></returns>
-        public async Task<Submission> GetSpecificSubmissionFromApplication(long appID, int sequence)
+        public async Task<Models.Submission> GetSpecificSubmissionFromApplication(long appID, int sequence)
         {
-            Submission mySub = null;
+            Models.Submission mySub = null;
             try
             {
                 // cache current selected Submission to avoid call multiple back and forth times which slows the performance
@@ -723,7 +722,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         /// <param name="submission">Submission data model</param>
         /// <returns>Submission model</returns>
-        public async Task<Submission> ToSummisionModel(ISubmission submission)
+        public async Task<Models.Submission> ToSummisionModel(ISubmission submission)
         {
             // A null submission maps to null.
             return await Task.Run(() =>
@@ -733,7 +732,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     return null;
                 }
 
-                Submission mySub = new Submission
+                Models.Submission mySub = new Models.Submission
                 {
                     Id = submission.ID,
                     SequenceNumber = submission.SequenceNumber.ToString("0000"),

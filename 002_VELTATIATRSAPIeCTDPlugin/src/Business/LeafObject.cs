@@ -478,16 +478,16 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         return null;
                     }
 
-                    var volume = Business.ServiceHelper.DmsManager.GetDmsVolumeFromFullPath(model.dmsContent.DmsFile.FullPath);
+                    var volume = ServiceHelper.DmsManager.GetDmsVolumeFromFullPath(model.dmsContent.DmsFile.FullPath);
                     DmsFile sourceDmsFile = null;
-                    using (var dmsmeta = Business.ServiceHelper.GetDmsMetaRepository())
+                    using (var dmsmeta = ServiceHelper.GetDmsMetaRepository())
                     {
                         dmsmeta.VolumeTryLogin(dmsmeta.LoggedOnUser, volume);
                         sourceDmsFile = dmsmeta.VolumeGetDmsObjectFromID(volume, model.dmsContent.DmsFile.NativeObjectID) as DmsFile;
                     }
                     DmsContent sourceContent = new DmsContent(sourceDmsFile, model.dmsContent.ContentType);
                     string sourceExt = string.Empty;
-                    using (var dmsmeta = Business.ServiceHelper.GetDmsMetaRepository())
+                    using (var dmsmeta = ServiceHelper.GetDmsMetaRepository())
                     {
                         sourceExt = dmsmeta.VolumeContentType2DosExt(sourceDmsFile.Volume, model.dmsContent.ContentType);
                     }

@@ -1,6 +1,7 @@
 using System;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic

@@ -1,3 +1,4 @@
+using IFolderObject = VELTATIA.TRS.Common.Core.Interface.IFolderObject;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
