@@ -29,6 +29,8 @@ using System.Reflection;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using CoreFolderObject = VELTATIA.TRS.Common.Core.Logic.FolderObject;
+    using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
+    using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
     public partial class ApplicationExplorer : IDisposable
     {
         public virtual List<ModelBase> GetChildren(EctdTreeNode root, ref int leafCount, CancellationToken token, long parentId = 0,

@@ -36,6 +36,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using System.Linq;
     using System.Configuration;
     using System.Threading.Tasks;
+    using MetaDataCollection = VELTATIA.TRS.Common.Core.Logic.MetaDataCollection;
 
 
     #endregion

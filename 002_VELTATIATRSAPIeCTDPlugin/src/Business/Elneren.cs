@@ -39,6 +39,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     using VELTATIA.TRS.Common.Configuration.AppSetting;
     using VELTATIA.TRS.eCTD.Core.Interface;
     using IClientMefPackage = VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage;
+    using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
 
     /// <summary>
     ///     Utility call for create, etc. ELNEREN

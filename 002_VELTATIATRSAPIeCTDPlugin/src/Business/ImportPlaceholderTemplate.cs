@@ -50,6 +50,8 @@ using static VELTATIA.TRS.API.eCTD.Plugin.Business.ImportPlaceholderTemplate;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 {
     using CoreLeafObject = VELTATIA.TRS.Common.Core.Logic.LeafObject;
+    using FileInfo = System.IO.FileInfo;
+    using IPrimarySubmissionLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Interface.Commands.IPrimarySubmissionLogic;
     public class ImportPlaceholderTemplate
     {
         private ImportPlaceholderTemplateLogic _importPlaceholderTemplateLogic;

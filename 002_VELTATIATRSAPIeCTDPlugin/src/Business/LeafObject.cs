@@ -404,7 +404,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = await ApplicationLogic.Value.GetApplication(applicationKey);
                 var leaf = application.GetLeaf(leafNodeKey);
-                if (leaf != null && leaf.LeafNodeStatus == LeafNodeStatus.Editable && leaf.Submission != null)
+                if (leaf != null && leaf.LeafNodeStatus == LeafStatus.Normal && leaf.Submission != null)
                 {
                     var privileges = leaf.Submission.Privileges;
                     switch (leaf.Module)
@@ -478,16 +478,16 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         return null;
                     }
 
-                    var volume = Business.ServiceHelper.DmsManager.GetDmsVolumeFromFullPath(model.dmsContent.DmsFile.FullPath);
+                    var volume = ServiceHelper.DmsManager.GetDmsVolumeFromFullPath(model.dmsContent.DmsFile.FullPath);
                     DmsFile sourceDmsFile = null;
-                    using (var dmsmeta = Business.ServiceHelper.GetDmsMetaRepository())
+                    using (var dmsmeta = ServiceHelper.GetDmsMetaRepository())
                     {
                         dmsmeta.VolumeTryLogin(dmsmeta.LoggedOnUser, volume);
                         sourceDmsFile = dmsmeta.VolumeGetDmsObjectFromID(volume, model.dmsContent.DmsFile.NativeObjectID) as DmsFile;
                     }
                     DmsContent sourceContent = new DmsContent(sourceDmsFile, model.dmsContent.ContentType);
                     string sourceExt = string.Empty;
-                    using (var dmsmeta = Business.ServiceHelper.GetDmsMetaRepository())
+                    using (var dmsmeta = ServiceHelper.GetDmsMetaRepository())
                     {
                         sourceExt = dmsmeta.VolumeContentType2DosExt(sourceDmsFile.Volume, model.dmsContent.ContentType);
                     }

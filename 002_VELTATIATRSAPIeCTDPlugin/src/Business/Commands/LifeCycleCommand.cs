@@ -23,6 +23,8 @@ using VELTATIA.TRS.Common.Integration.Core.Model;
 using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using ApplicationExplorerLogic = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ApplicationExplorerLogic;
 using LogManager = log4net.LogManager;
+using LifeCycleFolder = VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder;
+using ClientRegionDtd = VELTATIA.TRS.eCTD.Region.Core.Base.Logic.ClientRegionDtd;
 
 namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
 {
@@ -89,7 +91,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     // DTD not marked outdated.
                     if (string.IsNullOrEmpty(versionIch))
                     {
-                        versionIch = ((VELTATIA.TRS.Common.Win.Interface.ITrsApplication)TrsApplication.Invoke()).IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
+                        versionIch = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Invoke()).IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
                     }
                     var ichMefPackage = TrsApplication.Invoke().FindIchMefPackage(versionIch) as VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
                     if (ichMefPackage?.EctdIchDtd is ClientIchDtd clientDtd)
