@@ -170,5 +170,40 @@ namespace Backend.Tests.Viewer
                 }
             }
         }
+
+        [Fact]
+        public void InactiveUsersAreListedOnlyWhenAskedForAndAGroupIsReadAsAGroup()
+        {
+            UseTestDatabase();
+            var name = "u-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var dal = new AccessDal(false))
+            {
+                foreach (var (suffix, type, status) in new[] { ("active", 1, 0L), ("inactive", 1, 256L), ("group", 2, 0L) })
+                {
+                    dal.ExecuteNonQuery("INSERT INTO velvovo_usergroup (UserName, Type, Status, IsDeleted) VALUES (?, ?, ?, 0)",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = name + "-" + suffix },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = type },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = status }
+                        });
+                }
+                try
+                {
+                    var db = new UserGroupDBAccess(false);
+                    Assert.Equal(new[] { name + "-active" }, db.GetUsers(false).Where(u => u.Name.StartsWith(name)).Select(u => u.Name));
+                    Assert.Equal(2, db.GetUsers(true).Count(u => u.Name.StartsWith(name)));
+
+                    var groupKey = Convert.ToInt64(dal.ExecuteQuery("SELECT UserKey FROM velvovo_usergroup WHERE UserName = ?",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = name + "-group" } }).Rows[0][0]);
+                    Assert.IsType<TrsVwrGroup>(db.GetUserGroup(groupKey));
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM velvovo_usergroup WHERE UserName LIKE ?",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = name + "-%" } });
+                }
+            }
+        }
     }
 }
