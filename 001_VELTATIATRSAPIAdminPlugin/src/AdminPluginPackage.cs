@@ -9,6 +9,8 @@ using VELTATIA.TRS.API.Package;
 using GARVANEX.License.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.AuditTrail.Base;
+using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Package.Logic;
@@ -67,7 +69,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<ISsoProfileService, SsoProfileService>()
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
-                     .RegisterType<IJob, JobQueue>();
+                     .RegisterType<IJob, JobQueue>()
+                     .RegisterType<IAuditTrailManager, AuditTrailManager>();
         }
 
         /// <summary>

@@ -122,6 +122,16 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Clusters
+        [Fact]
+        public async Task TheClusterListAnswersFromTheRegistry()
+        {
+            var response = await Send(HttpMethod.Get, "/api/admin/clusteragentserver/GetClusterAll");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
         #region Privileges and licence
         [Theory]
         [InlineData("GET", "/api/admin/healthmonitor")]

@@ -1,0 +1,10 @@
+-- Rows the back end expects its installation to have made: the registry's System root key and,
+-- under it, the TrsClusters key that the cluster management keeps its clusters under.
+INSERT INTO velvovo_registry (parentkey, name)
+SELECT 0, 'System'
+WHERE NOT EXISTS (SELECT 1 FROM velvovo_registry WHERE parentkey = 0 AND lower(name) = 'system');
+
+INSERT INTO velvovo_registry (parentkey, name)
+SELECT r.registrykey, 'TrsClusters' FROM velvovo_registry r
+WHERE r.parentkey = 0 AND lower(r.name) = 'system'
+  AND NOT EXISTS (SELECT 1 FROM velvovo_registry c WHERE c.parentkey = r.registrykey AND lower(c.name) = 'trsclusters');
