@@ -1,39 +1,30 @@
-using System.IO;
-using Unity;
-using Unity.Lifetime;
-using VELTATIA.TRS.Common.ELNEREN.Package.Logic;
-using VELTATIA.TRS.Common.ICH.Package.Logic;
+using Microsoft.AspNetCore.Mvc.Testing;
+using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Package.Interface;
-using VELTATIA.TRS.Common.Package.Logic;
-using VELTATIA.TRS.eCTD.Agent;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using Xunit;
 
 namespace Backend.Tests.Ectd
 {
-    public class AgentWiringTests
+    public class AgentWiringTests : IClassFixture<WebApplicationFactory<Program>>
     {
-        // The registrations the start makes: the application fed with the DTDs that the ICH and
-        // ELNEREN packages exported in the program register, and the agent over it.
+        private readonly WebApplicationFactory<Program> _factory;
+
+        public AgentWiringTests(WebApplicationFactory<Program> factory)
+        {
+            _factory = factory;
+        }
+
+        // The start registers the application fed with the DTDs of the region, ICH and ELNEREN
+        // packages the program exports (the licence stand-in refuses the regional ones), the
+        // regional validation packages, and the agent over the application.
         [Fact]
         public void AgentServicesResolveOverTheApplicationOfTheStart()
         {
-            IUnityContainer container = new UnityContainer();
-            string program = typeof(TrsApplication).Assembly.Location;
-            var pluginDirs = new[] { Path.GetDirectoryName(program) };
-            string pattern = Path.GetFileName(program);
+            var services = (IAgentServices)_factory.Services.GetService(typeof(IAgentServices));
 
-            var application = new TrsApplication(container);
-            container.RegisterInstance<ITrsApplication>(application);
-            application.AddDtdInfos(null,
-                new RegisterAllIchDTD().Register(container, new ComposeIchDTDLocator().Compose(pluginDirs, pattern)),
-                new RegisterAllElnerenDTD().Register(container, new ComposeElnerenDTDLocator().Compose(pluginDirs, pattern)));
-            container.RegisterType<IAgentApplication, AgentApplication>(new ContainerControlledLifetimeManager());
-            container.RegisterType<IAgentServices, AgentServices>();
-
-            var services = container.Resolve<IAgentServices>();
-
-            Assert.Same(container.Resolve<IAgentApplication>(), services.AgentApplication);
+            Assert.Same(_factory.Services.GetService(typeof(IAgentApplication)), services.AgentApplication);
+            Assert.NotNull(_factory.Services.GetService(typeof(ITrsApplication)));
             Assert.Empty(services.AgentApplication.RegionDtdInfos);
             Assert.Null(services.AgentApplication.FindIchMefPackage("3.2"));
         }
