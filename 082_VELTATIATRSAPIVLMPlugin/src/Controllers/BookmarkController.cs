@@ -15,6 +15,7 @@ using VELTATIA.TRS.API.VLM.Plugin.Models;
 using Microsoft.Extensions.Configuration;
 using VELTATIA.TRS.Common.Logging.Timer;
 using System.Configuration;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Reflection;
