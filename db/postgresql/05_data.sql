@@ -8,3 +8,9 @@ INSERT INTO velvovo_registry (parentkey, name)
 SELECT r.registrykey, 'TrsClusters' FROM velvovo_registry r
 WHERE r.parentkey = 0 AND lower(r.name) = 'system'
   AND NOT EXISTS (SELECT 1 FROM velvovo_registry c WHERE c.parentkey = r.registrykey AND lower(c.name) = 'trsclusters');
+
+-- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
+-- them in velvovo_products.
+INSERT INTO velvovo_products (productname)
+SELECT p.name FROM (VALUES ('ISM'), ('eCTDXPress'), ('Viewer'), ('Publisher'), ('iSight'), ('Security')) AS p(name)
+WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name));
