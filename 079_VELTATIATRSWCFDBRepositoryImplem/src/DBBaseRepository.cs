@@ -42,6 +42,33 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
         }
 
+        /// <summary>
+        /// Runs the call on a new channel of the service, timed and logged under the repository's
+        /// class name, and disposes the channel; a failure is logged and rethrown.
+        /// </summary>
+        protected R CallService<R>(string name, Func<U, R> call)
+        {
+            U dbService = default(U);
+            using (LogTimerFactory.DatabaseRunTimer(Log, $"Class: {GetType().Name} function: {name}"))
+            {
+                try
+                {
+                    dbService = DBServiceFactory.CreateChannel();
+                    return call(dbService);
+                }
+                catch (Exception ex)
+                {
+                    if (Log.IsErrorEnabled) Log.Error(name + " threw exception: ", ex);
+                    throw;
+                }
+                finally
+                {
+                    if (dbService != null)
+                        ((IDisposable)dbService).Dispose();
+                }
+            }
+        }
+
         public DateTime GetCurrentDateTime()
         {
             U proxy = default(U);

@@ -1,12 +1,8 @@
-using System;
 using System.Data;
-using System.Reflection;
 using VELTATIA.TRS.Common.Data.Domain;
-using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.WCF.DB.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
-using log4net;
 
 namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 {
@@ -15,41 +11,17 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
     /// </summary>
     public class DBProfileRepository : DBBaseRepository<IDBProfileServiceFactory, IDBProfileService>, IDBProfileRepository
     {
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+        public long? AddNew(ValProfile param) => CallService(nameof(AddNew), service => service.AddNew(param));
 
-        private T Call<T>(string name, Func<IDBProfileService, T> call)
-        {
-            IDBProfileService dbService = null;
-            using (LogTimerFactory.DatabaseRunTimer(Log, $"Class: {nameof(DBProfileRepository)} function: {name}"))
-            {
-                try
-                {
-                    dbService = ((IDBServiceFactory<IDBProfileService>) DBServiceFactory).CreateChannel();
-                    return call(dbService);
-                }
-                catch (Exception ex)
-                {
-                    if (Log.IsErrorEnabled) Log.Error(name + " threw exception: ", ex);
-                    throw;
-                }
-                finally
-                {
-                    dbService?.Dispose();
-                }
-            }
-        }
+        public ValProfile Find(long param) => CallService(nameof(Find), service => service.Find(param));
 
-        public long? AddNew(ValProfile param) => Call(nameof(AddNew), service => service.AddNew(param));
+        public long? Update(ValProfile param) => CallService(nameof(Update), service => service.Update(param));
 
-        public ValProfile Find(long param) => Call(nameof(Find), service => service.Find(param));
+        public long? Delete(long param) => CallService(nameof(Delete), service => service.Delete(param));
 
-        public long? Update(ValProfile param) => Call(nameof(Update), service => service.Update(param));
-
-        public long? Delete(long param) => Call(nameof(Delete), service => service.Delete(param));
-
-        public DataSet GetProfileByRegion(string region) => Call(nameof(GetProfileByRegion), service => service.GetProfileByRegion(region));
+        public DataSet GetProfileByRegion(string region) => CallService(nameof(GetProfileByRegion), service => service.GetProfileByRegion(region));
 
         public DataSet GetProfileByRegionAndVersion(string region, string version) =>
-            Call(nameof(GetProfileByRegionAndVersion), service => service.GetProfileByRegionAndVersion(region, version));
+            CallService(nameof(GetProfileByRegionAndVersion), service => service.GetProfileByRegionAndVersion(region, version));
     }
 }
