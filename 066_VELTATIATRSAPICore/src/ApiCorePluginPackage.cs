@@ -1,3 +1,4 @@
+using System;
 using System.Reflection;
 using log4net;
 using Microsoft.Extensions.Configuration;
@@ -8,8 +9,10 @@ using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 namespace VELTATIA.TRS.API.Core
 {
@@ -35,13 +38,25 @@ namespace VELTATIA.TRS.API.Core
         public override bool FluentConfigurationOfUnity(IUnityContainer container, IConfiguration configuration, string rootPath)
         {
             var root = container.Parent ?? container;
+            // The API's classes read the bearer token's claims by their own short names (sid, nameid, website, typ).
+            System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler.DefaultMapInboundClaims = false;
 
             root.RegisterType<IUser, TrsUser>()
                 .RegisterType<ILoginService, ApiLoginService>()
                 .RegisterType<IServiceHelper, ApiServiceHelper>()
                 .RegisterType<IUserDomainService, UserDomainService>()
                 .RegisterType<IAuditTrailManager, AuditTrailManager>()
-                .RegisterType<Common.Configuration.Interface.IConfig, Config>();
+                .RegisterType<Common.Configuration.Interface.IConfig, Config>()
+                .RegisterType<Common.Data.Interface.IProperty, Property>()
+                .RegisterType<IUserMapping, UserMapping>()
+                .RegisterType<IDmsCredentialProvider, DmsCredentialProvider>()
+                // Every DMS meta repository the API's classes create carries the logged-on user's DMS credential.
+                .RegisterFactory<Func<IDmsMetaRepository>>(c => new Func<IDmsMetaRepository>(() =>
+                {
+                    var repository = c.Resolve<IDmsMetaRepository>();
+                    repository.LoggedOnUser = c.Resolve<IDmsCredentialProvider>().GetDmsCredential();
+                    return repository;
+                }));
 
             if (Log.IsDebugEnabled)
             {

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
+using ConfigurationUserLevel = System.Configuration.ConfigurationUserLevel;
 using System.IdentityModel.Tokens.Jwt;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
@@ -9,8 +12,13 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
+using Npgsql;
 using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Cache;
+using VELTATIA.TRS.WCF.DMS.Implementation.FileSystem;
+using VELTATIA.TRS.WCF.DMS.Repository.MetaRepository;
 using Xunit;
 
 namespace Backend.Tests.ApiCore
@@ -26,17 +34,34 @@ namespace Backend.Tests.ApiCore
 
         private readonly WebApplicationFactory<Program> _factory;
 
+        /// <summary>
+        /// The "File System" DMS endpoint the program's host composes, over a root with one volume.
+        /// </summary>
+        static ApiCoreRouteTests()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "api-core-dms-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "Submissions"));
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("File System Endpoints");
+            config.AppSettings.Settings.Add("File System Endpoints", "File System");
+            config.AppSettings.Settings.Remove(FileSystemDmsRepository.RootSetting);
+            config.AppSettings.Settings.Add(FileSystemDmsRepository.RootSetting, root);
+            config.Save();
+            ConfigurationManager.RefreshSection("appSettings");
+        }
+
         public ApiCoreRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder
                 .UseSetting("Tokens:Key", Key)
-                .UseSetting("SupportedLanguages:en-US:Text", "English"));
+                .UseSetting("SupportedLanguages:en-US:Text", "English")
+                .UseSetting("Cryptography:DBAlgorithm", "AES"));
         }
 
-        private static string Token(string sessionId, string userCategory = "1")
+        private static string Token(string sessionId, string userCategory = "1", string userKey = "1", string userName = "tester")
         {
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new List<Claim> { new Claim("SessionId", sessionId), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local") };
+            var claims = new List<Claim> { new Claim("SessionId", sessionId), new Claim("sid", userKey), new Claim("nameid", userName), new Claim("website", "local") };
             if (userCategory != null) claims.Add(new Claim("typ", userCategory));
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
         }
@@ -61,6 +86,33 @@ namespace Backend.Tests.ApiCore
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString(sessionId, sessionId);
             return Token(sessionId);
+        }
+
+        /// <summary>
+        /// GET as a user saved in velvovo_usergroup, with one DMS mapping in velvovo_usermapping.
+        /// </summary>
+        private async Task<HttpResponseMessage> GetAsStoredUser(string path)
+        {
+            string name = "apicore" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var configuration = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            long userKey;
+            using (var connection = new NpgsqlConnection(configuration["ConnectionStrings:TRS50"]))
+            {
+                connection.Open();
+                using var user = new NpgsqlCommand("SELECT spvelvovousergroupinsert(1, @name, null, 0, null, 0, null, null, null, null, 1::smallint)", connection);
+                user.Parameters.AddWithValue("name", name);
+                userKey = (long)user.ExecuteScalar();
+                using var mapping = new NpgsqlCommand("SELECT spvelvovousermappinginsert(@key, 'File System', 'Submissions', @name, null)", connection);
+                mapping.Parameters.AddWithValue("key", userKey);
+                mapping.Parameters.AddWithValue("name", name);
+                mapping.ExecuteScalar();
+            }
+            // The endpoints a host of an earlier test class found stay cached for the process.
+            ((ICacheFactory)_factory.Services.GetService(typeof(ICacheFactory))).GetCacheManager(typeof(DmsManager).FullName).RemoveData("EndPointToDriver");
+
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString(name, name);
+            return await GetWithToken(path, Token(name, userKey: userKey.ToString(), userName: name));
         }
 
         [Fact]
@@ -167,12 +219,12 @@ namespace Backend.Tests.ApiCore
             Assert.Contains("\"stringValue\":\"on\"", await read.Content.ReadAsStringAsync());
         }
 
-        [Fact(Skip = "Open gap: the DMS credential of the logged-on user never reaches the meta repository (IDmsCredentialProvider has no implementation), so listing a driver's volumes fails")]
+        [Fact]
         public async Task ListViewNamesTheVolumesOfTheFileSystemDriver()
         {
-            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/volumes?driver=File%20System", null, "s-volumes");
+            var response = await GetAsStoredUser("/api/dms/dmslistview/volumes?driver=File%20System");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+            Assert.Contains("Submissions", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]
@@ -213,11 +265,12 @@ namespace Backend.Tests.ApiCore
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         }
 
-        [Fact(Skip = "Open gap: the DMS credential of the logged-on user never reaches the meta repository (IDmsCredentialProvider has no implementation), so listing a driver's volumes fails")]
+        [Fact]
         public async Task VolumeRoutesListTheFileSystemVolumes()
         {
-            var response = await SendWithToken(HttpMethod.Get, "/api/dms/volume/list?driverName=File%20System", null, "s-volume-list");
+            var response = await GetAsStoredUser("/api/dms/volume/list?driverName=File%20System");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("Submissions", await response.Content.ReadAsStringAsync());
         }
 
         #endregion
