@@ -70,7 +70,9 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>()
-                     .RegisterType<IAuditTrailManager, AuditTrailManager>();
+                     .RegisterType<IAuditTrailManager, AuditTrailManager>()
+                     .RegisterType<IHealthMonitorService, HealthMonitorService>()
+                     .RegisterType<WCF.DB.Interface.IHealthMonitorDBAccess, WCF.DB.Base.HealthMonitorDBAccess>();
         }
 
         /// <summary>

@@ -12,6 +12,10 @@ namespace VELTATIA.TRS.Common.Security.Interface
         LDAP,
         SSO,
         ContentPublisher,
+        /// <summary>Accounts of the Castle and Ninesoft products: their stored (encrypted) password is
+        /// exported with them.</summary>
+        Castle,
+        Ninesoft,
         /// <summary>A user who logs on with the Windows (domain) account.</summary>
         WindowsAccount = Domain
     }
