@@ -71,6 +71,9 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>()
                      .RegisterType<IAuditTrailManager, AuditTrailManager>()
+                     .RegisterType<IAttributeMapping, AttributeMapping>()
+                     .RegisterType<IAttributeValueMapping, AttributeValueMapping>()
+                     .RegisterType<Common.Data.Interface.IProperty, Property>()
                      .RegisterType<IHealthMonitorService, HealthMonitorService>()
                      .RegisterType<WCF.DB.Interface.IHealthMonitorDBAccess, WCF.DB.Base.HealthMonitorDBAccess>();
         }

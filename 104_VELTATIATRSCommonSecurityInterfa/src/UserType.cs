@@ -16,7 +16,15 @@ namespace VELTATIA.TRS.Common.Security.Interface
         /// exported with them.</summary>
         Castle,
         Ninesoft,
+        /// <summary>A product account made by the user import.</summary>
+        Standard,
         /// <summary>A user who logs on with the Windows (domain) account.</summary>
-        WindowsAccount = Domain
+        WindowsAccount = Domain,
+        /// <summary>The names the logon and the user import give the product (and built-in system),
+        /// domain and single sign-on accounts.</summary>
+        InternalAccount = Trs,
+        Anonymous = Trs,
+        DomainAccount = Domain,
+        SsoAccount = SSO
     }
 }
