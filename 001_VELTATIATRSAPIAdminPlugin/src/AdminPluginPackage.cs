@@ -70,7 +70,12 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>()
-                     .RegisterType<IAuditTrailManager, AuditTrailManager>();
+                     .RegisterType<IAuditTrailManager, AuditTrailManager>()
+                     .RegisterType<IAttributeMapping, AttributeMapping>()
+                     .RegisterType<IAttributeValueMapping, AttributeValueMapping>()
+                     .RegisterType<Common.Data.Interface.IProperty, Property>()
+                     .RegisterType<IHealthMonitorService, HealthMonitorService>()
+                     .RegisterType<WCF.DB.Interface.IHealthMonitorDBAccess, WCF.DB.Base.HealthMonitorDBAccess>();
         }
 
         /// <summary>
