@@ -1,6 +1,7 @@
 #nullable disable
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.API.Core.Models;
+using VELTATIA.TRS.API.Admin.Plugin.Models;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
