@@ -49,6 +49,7 @@ namespace VELTATIA.TRS.API.Core
                 .RegisterType<Common.Configuration.Interface.IConfig, Config>()
                 .RegisterType<Common.Data.Interface.IProperty, Property>()
                 .RegisterType<IUserMapping, UserMapping>()
+                .RegisterType<Common.Core.Interface.NoticationMessage.INotificationMessage, Common.Core.Logic.NoticationMessage.NotificationMessage>()
                 .RegisterType<IDmsCredentialProvider, DmsCredentialProvider>()
                 // Every DMS meta repository the API's classes create carries the logged-on user's DMS credential.
                 .RegisterFactory<Func<IDmsMetaRepository>>(c => new Func<IDmsMetaRepository>(() =>
@@ -56,7 +57,9 @@ namespace VELTATIA.TRS.API.Core
                     var repository = c.Resolve<IDmsMetaRepository>();
                     repository.LoggedOnUser = c.Resolve<IDmsCredentialProvider>().GetDmsCredential();
                     return repository;
-                }));
+                }))
+                // The properties of one user or group by name (the notification settings' per-user properties).
+                .RegisterInstance<Func<string, IPropertyService>>(name => root.BuildUp(new PropertyService(name)));
 
             if (Log.IsDebugEnabled)
             {

@@ -89,11 +89,11 @@ namespace Backend.Tests.ApiCore
         }
 
         /// <summary>
-        /// GET as a user saved in velvovo_usergroup, with one DMS mapping in velvovo_usermapping.
+        /// A live session token of a user saved in velvovo_usergroup, with one DMS mapping in velvovo_usermapping.
         /// </summary>
-        private async Task<HttpResponseMessage> GetAsStoredUser(string path)
+        private string StoredUserToken(out string name)
         {
-            string name = "apicore" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            name = "apicore" + Guid.NewGuid().ToString("N").Substring(0, 12);
             var configuration = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
             long userKey;
             using (var connection = new NpgsqlConnection(configuration["ConnectionStrings:TRS50"]))
@@ -112,7 +112,15 @@ namespace Backend.Tests.ApiCore
 
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString(name, name);
-            return await GetWithToken(path, Token(name, userKey: userKey.ToString(), userName: name));
+            return Token(name, userKey: userKey.ToString(), userName: name);
+        }
+
+        private async Task<HttpResponseMessage> SendAsStoredUser(HttpMethod method, string path, string json = null)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            request.Headers.Add("Authorization", "Bearer " + StoredUserToken(out _));
+            return await _factory.CreateClient().SendAsync(request);
         }
 
         [Fact]
@@ -222,7 +230,7 @@ namespace Backend.Tests.ApiCore
         [Fact]
         public async Task ListViewNamesTheVolumesOfTheFileSystemDriver()
         {
-            var response = await GetAsStoredUser("/api/dms/dmslistview/volumes?driver=File%20System");
+            var response = await SendAsStoredUser(HttpMethod.Get, "/api/dms/dmslistview/volumes?driver=File%20System");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("Submissions", await response.Content.ReadAsStringAsync());
         }
@@ -268,20 +276,43 @@ namespace Backend.Tests.ApiCore
         [Fact]
         public async Task VolumeRoutesListTheFileSystemVolumes()
         {
-            var response = await GetAsStoredUser("/api/dms/volume/list?driverName=File%20System");
+            var response = await SendAsStoredUser(HttpMethod.Get, "/api/dms/volume/list?driverName=File%20System");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("Submissions", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task NotifiedMessageIsCountedUnread()
+        {
+            string token = StoredUserToken(out string name);
+            var notify = new HttpRequestMessage(HttpMethod.Put, "/api/notification/Notify")
+            {
+                Content = new StringContent("{\"AccessType\":0,\"UserName\":\"" + name + "\",\"Message\":\"Job done\",\"NotificationType\":1}", Encoding.UTF8, "application/json")
+            };
+            notify.Headers.Add("Authorization", "Bearer " + token);
+            Assert.Equal(HttpStatusCode.OK, (await _factory.CreateClient().SendAsync(notify)).StatusCode);
+
+            var count = await GetWithToken("/api/notification/countUnReadMessage?userName=" + name, token);
+            Assert.Equal("true", await count.Content.ReadAsStringAsync());
         }
 
         #endregion
 
         #region Error paths of the core controllers
 
+        [Fact]
+        public async Task UserWithoutMessagesHasNoneUnread()
+        {
+            var response = await SendAsStoredUser(HttpMethod.Get, "/api/notification/countUnReadMessage?userName=nobody-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal("false", await response.Content.ReadAsStringAsync());
+        }
+
         [Theory]
         [InlineData("/api/config/get-configs/ApiCoreTests")]
         [InlineData("/api/dms/dmslistview/volumes?driver=File%20System")]
         [InlineData("/api/commentmanagement/type-list")]
         [InlineData("/api/report/previewJob/1")]
+        [InlineData("/api/notification/countUnReadMessage?userName=tester")]
         public async Task CoreRoutesRefuseCallersWithoutAToken(string path)
         {
             var response = await _factory.CreateClient().GetAsync(path);
