@@ -16,6 +16,8 @@ namespace VELTATIA.TRS.API.Core.Business
         private const string LOGONAME = ":LogoName:";
         private const string LOGOBINARY = "Logo Binary";
         private const string LOGOINFO = "Logo Info";
+        private const string REBRANDINGDATA = "Re-Branding Data";
+        private const string REBRANDINGDATABINARY = "Re-Branding Data Binary";
         protected readonly string ConfigName = "Custom Logo";
 
         [Dependency]
@@ -82,6 +84,27 @@ namespace VELTATIA.TRS.API.Core.Business
             // Later calls are served from this cache and skip the registry.
             cacheManager.AddOrUpdate(ConfigName, models);
             return Task.FromResult(models);
+        }
+
+        /// <summary>
+        /// The re-branding data saved under "Common/Re-Branding Data": its value of that name holds
+        /// the chunk count, the chunks "Re-Branding Data Binary0" onward are joined in order. Nothing
+        /// saved gives a model with an empty StringValue; the registry is not written.
+        /// </summary>
+        public GeneralSettingsModel GetReBrandingData()
+        {
+            var model = new GeneralSettingsModel { ValueName = REBRANDINGDATA, StringValue = string.Empty };
+            IRegistryKey key = GetRegistryFactory().CreateRegistry("UserLogonFactoryKey").System.OpenSubKey("Common")?.OpenSubKey(REBRANDINGDATA);
+            if (key == null || !int.TryParse(key.GetValue(REBRANDINGDATA)?.ToString(), out int count))
+            {
+                return model;
+            }
+            for (int i = 0; i < count; ++i)
+            {
+                model.StringValue += key.GetValue(REBRANDINGDATABINARY + i.ToString())?.ToString() ?? string.Empty;
+            }
+            model.IsUpload = !string.IsNullOrEmpty(model.StringValue);
+            return model;
         }
     }
 }
