@@ -296,9 +296,25 @@ namespace Backend.Tests.ApiCore
             Assert.Equal("true", await count.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task CustomColumnsAreListed()
+        {
+            var response = await SendAsStoredUser(HttpMethod.Get, "/api/dms/CustomColumn");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
         #endregion
 
         #region Error paths of the core controllers
+
+        [Fact]
+        public async Task CustomColumnChangesOfANonAdministratorAreNotApplied()
+        {
+            var response = await SendAsStoredUser(HttpMethod.Post, "/api/dms/CustomColumn", "[{\"ColumnID\":\"c1\",\"Title\":\"Owner\",\"DMS\":\"File System\",\"Volume\":\"[All]\",\"Attribute\":\"owner\"}]");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("[]", await response.Content.ReadAsStringAsync());
+        }
 
         [Fact]
         public async Task UserWithoutMessagesHasNoneUnread()
