@@ -51,6 +51,7 @@ namespace VELTATIA.TRS.API.Core
                 .RegisterType<IUserMapping, UserMapping>()
                 .RegisterType<Common.Core.Interface.NoticationMessage.INotificationMessage, Common.Core.Logic.NoticationMessage.NotificationMessage>()
                 .RegisterType<IDmsCredentialProvider, DmsCredentialProvider>()
+                .RegisterType<IUserService, UserService>()
                 // Every DMS meta repository the API's classes create carries the logged-on user's DMS credential.
                 .RegisterFactory<Func<IDmsMetaRepository>>(c => new Func<IDmsMetaRepository>(() =>
                 {

@@ -282,7 +282,7 @@ namespace Backend.Tests.ApiCore
         }
 
         [Fact]
-        public async Task NotifiedMessageIsCountedUnread()
+        public async Task NotifiedMessageIsListedAndCountedUnread()
         {
             string token = StoredUserToken(out string name);
             var notify = new HttpRequestMessage(HttpMethod.Put, "/api/notification/Notify")
@@ -292,6 +292,8 @@ namespace Backend.Tests.ApiCore
             notify.Headers.Add("Authorization", "Bearer " + token);
             Assert.Equal(HttpStatusCode.OK, (await _factory.CreateClient().SendAsync(notify)).StatusCode);
 
+            var list = await GetWithToken("/api/notification/notificationmessage?type=1&category=-1&actionType=false&userName=" + name, token);
+            Assert.Contains("Job done", await list.Content.ReadAsStringAsync());
             var count = await GetWithToken("/api/notification/countUnReadMessage?userName=" + name, token);
             Assert.Equal("true", await count.Content.ReadAsStringAsync());
         }
