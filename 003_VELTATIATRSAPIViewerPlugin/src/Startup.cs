@@ -80,7 +80,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
                 ValidateAudience = false,
                 ClockSkew = TimeSpan.Zero
             });
-            services.AddMvc(options => options.EnableEndpointRouting = false).AddControllersAsServices();
+            // Bodies go through Newtonsoft.Json, whose converters the models name (JsonCreationConverter).
+            services.AddMvc(options => options.EnableEndpointRouting = false).AddNewtonsoftJson().AddControllersAsServices();
 
             // The program's settings (the connection string among them) as the classes read them.
             var settings = new NameValueCollection();
