@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -35,6 +36,21 @@ namespace Backend.Tests
         {
             var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
             Assert.IsType<VELTATIA.TRS.Common.Core.Logic.TableArchiveService>(container.Resolve<VELTATIA.TRS.Common.Core.Interface.ITableArchiveService>());
+        }
+
+        [Fact]
+        public void AJobsLoggerSavesItsLinesIntoTheJobsTaskLog()
+        {
+            var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
+            var job = new VELTATIA.TRS.Job.Logic.JobQueue { ID = System.DateTime.Now.Ticks % 1000000000 };
+            var logger = container.BuildUp(new VELTATIA.TRS.Job.Logic.JobLogger(job));
+            logger.Error(new VELTATIA.TRS.Common.Logging.LogEntry.LogEntry((string)null, "compile failed"), new System.Exception("disk full"));
+            logger.Save();
+            var lines = container.Resolve<System.Func<VELTATIA.TRS.Job.Interface.IJob, VELTATIA.TRS.Common.Core.Interface.ITaskLog>>()(job).GetTaskLogs(job)
+                .Cast<VELTATIA.TRS.Common.Core.Interface.ITaskLog>().ToList();
+            var line = Assert.Single(lines);
+            Assert.Equal(VELTATIA.TRS.Common.Data.Interface.Enums.ErrorType.Error, line.Type);
+            Assert.Equal("compile failed", line.Text);
         }
 
         [Fact]
