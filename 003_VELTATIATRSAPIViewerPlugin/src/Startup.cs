@@ -89,6 +89,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             new AppSetting().Initialize(settings);
 
             // The DB services, repositories and caches the packages' classes resolve, served in process.
+            // The factories with arguments that the classes take and no package registers by name.
+            Container.RegisterParameterizedFactories();
             Container.AddNewExtension<DBServiceRegistration>();
             Container.RegisterType<ICacheFactory, CacheFactory>(new ContainerControlledLifetimeManager());
             Container.RegisterType<ILicenseService, LicenseService>(new ContainerControlledLifetimeManager());

@@ -39,6 +39,18 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void FactoriesWithArgumentsBuildTheRegisteredTypeThroughItsMatchingConstructor()
+        {
+            var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
+            var path = container.Resolve<System.Func<string, VELTATIA.TRS.eCTD.Core.Interface.Dms.IFilePath>>()("File System/Vol1/m1/index.xml");
+            Assert.IsType<VELTATIA.TRS.eCTD.Core.Base.Dms.FilePath>(path);
+            Assert.Equal("File System/Vol1/m1/index.xml", path.FullName);
+            var lifeCycle = container.Resolve<VELTATIA.TRS.Common.Core.Interface.ILifeCycleFolder>();
+            Assert.IsType<VELTATIA.TRS.Common.Core.Logic.LifeCycleFolder>(lifeCycle.CreateLifeCycleFolderWithParam(null));
+            Assert.Throws<System.InvalidOperationException>(() => container.Resolve<System.Func<int, VELTATIA.TRS.eCTD.Core.Interface.Dms.IFilePath>>()(7));
+        }
+
+        [Fact]
         public void AJobsLoggerSavesItsLinesIntoTheJobsTaskLog()
         {
             var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
