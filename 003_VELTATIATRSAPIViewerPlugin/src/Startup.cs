@@ -98,10 +98,6 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             Container.RegisterDmsRepositories(new ComposeDriverCollection().Compose(new[] { AppContext.BaseDirectory }, typeof(Startup).Assembly.GetName().Name + ".dll"));
             // The registrations of the application configuration's "unity" section (App.config).
             UnityContainerConfig.GetUnityContainerViaConfig(Container);
-            // RegistryFactory's registry by name (the configured IRegistry takes the name).
-            Container.RegisterInstance<Func<string, IRegistry>>(name => Container.Resolve<IRegistry>(new global::Unity.Resolution.ParameterOverride("name", name)));
-            // A job's task log line (JobLogger, LogWriter and the publisher write one through it).
-            Container.RegisterInstance<Func<VELTATIA.TRS.Job.Interface.IJob, ITaskLog>>(job => Container.BuildUp(new VELTATIA.TRS.Common.Core.Logic.TaskLog(job)));
             // The application over the region, ICH and ELNEREN DTDs that the program's exported packages
             // register (each behind the licence check), the regional validation packages, and the agent.
             var pluginDirs = new List<string> { AppContext.BaseDirectory };
