@@ -73,8 +73,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IAuditTrailManager, AuditTrailManager>()
                      .RegisterType<IAttributeMapping, AttributeMapping>()
                      .RegisterType<IAttributeValueMapping, AttributeValueMapping>()
-                     .RegisterType<Common.Data.Interface.IProperty, Property>()
-                     .RegisterType<IHealthMonitorService, HealthMonitorService>()
+                     .RegisterType<Common.Data.Interface.IProperty, Property>();
+
+            // The health monitor controller gets its business type from the root container.
+            (container.Parent ?? container).RegisterType<IHealthMonitorService, HealthMonitorService>()
                      .RegisterType<WCF.DB.Interface.IHealthMonitorDBAccess, WCF.DB.Base.HealthMonitorDBAccess>();
         }
 

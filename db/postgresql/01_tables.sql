@@ -689,7 +689,7 @@ CREATE TABLE IF NOT EXISTS velvovo_dmsversion (
 );
 
 CREATE TABLE IF NOT EXISTS velvovo_healthmonitor (
-    id                       bigint,
+    id                       bigserial PRIMARY KEY,
     instancename             varchar,
     alias                    varchar,
     type                     integer,

@@ -12,5 +12,5 @@ WHERE r.parentkey = 0 AND lower(r.name) = 'system'
 -- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
 -- them in velvovo_products.
 INSERT INTO velvovo_products (productname)
-SELECT p.name FROM (VALUES ('ISM'), ('eCTDXPress'), ('Viewer'), ('Publisher'), ('iSight'), ('Security')) AS p(name)
+SELECT p.name FROM (VALUES ('ISM'), ('eCTDXPress'), ('Viewer'), ('Publisher'), ('iSight'), ('Security'), ('Ectd')) AS p(name)
 WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name));
