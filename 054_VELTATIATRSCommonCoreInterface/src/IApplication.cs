@@ -17,6 +17,10 @@ namespace VELTATIA.TRS.Common.Core.Interface
 		ILeafObject GetModifiedLeaf(ILeafObject leaf, bool isPreserveLeafID = true);
 		ILeafObject GetModifiedLeafByHref(ILeafObject leaf);
 		ILeafObject GetLeaf(long leafNodeKey, ILeafObject refLeaf);
+		/// <summary>
+		/// The leaf with that key in the opened submissions, or null.
+		/// </summary>
+		ILeafObject GetLeaf(long leafNodeKey);
 		IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves, ILeafObject refLeaf);
 	}
 }

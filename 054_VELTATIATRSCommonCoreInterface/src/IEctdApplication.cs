@@ -41,6 +41,14 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// so deleted ones stay out unless asked for.
         /// </summary>
         IEctdApplication Open(long appid, long[] submissionList, bool openedFromPrimaryApplication = false, bool isIncludeDeleted = false);
+        /// <summary>
+        /// useOptimized asks for the submissions without their folder trees (the trees load by node group on use).
+        /// </summary>
+        IEctdApplication Open(long appid, bool openedFromPrimaryApplication, bool useOptimized);
+        /// <summary>
+        /// bypassCheckPrivileges opens every listed submission whatever the user's privileges (admin use).
+        /// </summary>
+        IEctdApplication Open(long appid, long[] submissionList, bool openedFromPrimaryApplication, bool isIncludeDeleted, bool bypassCheckPrivileges);
         IEctdApplication Open(IEctdApplication app);
         CollectionBase GetApplications();
         IEctdApplication GetApplication(long appid);
@@ -56,7 +64,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// <summary>
         /// The name is spelled as shown; implementations must match it exactly.
         /// </summary>
-        CollectionBase GetSubmisisons(string applicationName);
+        IEnumerable<ISubmission> GetSubmisisons(string applicationName);
         CollectionBase GetSubmissionsbyKey(long applicationKey);
         IFolderObject GetFolderObject(ISubmission sub, long folderNodeKey);
         IFolderObject GetFolderObject(IEctdApplication application, long folderNodeKey);
@@ -99,5 +107,23 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// The flag decides whether a deleted application can still be loaded.
         /// </summary>
         IEctdApplication LoadSimpleAppIncludeDeletedApp(long appID, bool isIncludeDeleted);
+
+        /// <summary>
+        /// Sections of the application locked by users, as the lock section rows read when it was opened.
+        /// </summary>
+        DataTable LockSectionList { get; set; }
+
+        /// <summary>
+        /// The folder and leaf keys hidden from the security object by extended access. aclEntries are ACL bitmap
+        /// rows (user and group rows); null reuses the rows last given, or reads the user's own rows.
+        /// With isCombined a node hidden by every one of the numberOfGroups groups is hidden too.
+        /// </summary>
+        (List<long>, List<long>) GetExtendedAccess(long securityKey, bool isCombined, int numberOfGroups, DataTable aclEntries = null);
+
+        /// <summary>
+        /// Stores the extended access of the security object on the submission: denied nodes are hidden, allowed ones
+        /// shown again. The two dictionaries give the titles of the listed leaves and folders by key, for the log.
+        /// </summary>
+        bool SaveExtendedAccessPrivileges(ISecurityObject security, IEctdApplication ectdApp, ISubmission submission, string[] allowAddedNode, string[] denyAddedNode, string[] allowAddedFolder, string[] denyAddedFolder, Dictionary<string, string> addedParentNodeIdDictionary, Dictionary<string, string> nodeParentIdDictionary);
     }
 }

@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
     using log4net;
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
-    using Unity;
+    using global::Unity;
     using Application = VELTATIA.TRS.API.eCTD.Plugin.Business.Application;
 
     [Route("api/ectd/[controller]")]

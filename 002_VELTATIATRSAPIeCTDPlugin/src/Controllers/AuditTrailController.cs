@@ -10,7 +10,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
     using System;
     using System.IO;
     using System.Text;
-    using Unity;
+    using global::Unity;
 
     [Route("api/ectd/[controller]")]
     public class AuditTrailController : EctdBaseController

@@ -14,6 +14,7 @@ using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Data.Logic;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using VELTATIA.TRS.WCF.DB.Contract;
 using VELTATIA.TRS.Common.Utility.Helper.Extensions;
 using VELTATIA.TRS.Common.Logging.Interface;
 using VELTATIA.TRS.Common.Security.Interface;
@@ -203,6 +204,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
             _submissions = opened;
             return this;
         }
+        /// <summary>Submissions open as rows and their folder trees load on use, so every open here is the optimized one.</summary>
+        public virtual IEctdApplication Open(long appid, bool openedFromPrimaryApplication, bool useOptimized)
+        {
+            return Open(appid, null, openedFromPrimaryApplication);
+        }
+        /// <summary>Open reads the submissions without a privilege check, so bypassCheckPrivileges changes nothing here.</summary>
+        public virtual IEctdApplication Open(long appid, long[] submissionList, bool openedFromPrimaryApplication, bool isIncludeDeleted, bool bypassCheckPrivileges)
+        {
+            return Open(appid, submissionList, openedFromPrimaryApplication, isIncludeDeleted);
+        }
         public virtual IEctdApplication Open(IEctdApplication app)
         {
             return app == null ? null : Open(app.ID);
@@ -252,7 +263,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual bool IsNewSequenceValid(string appName, Func<CollectionBase, bool> predicate)
         {
-            return predicate(GetSubmisisons(appName));
+            return predicate((CollectionBase)GetSubmisisons(appName));
         }
         public virtual bool Exists(string applicationName)
         {
@@ -263,10 +274,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IEctdApplication app = GetApplication(applicationName);
             return app == null ? null : Open(app.ID);
         }
-        public virtual CollectionBase GetSubmisisons(string applicationName)
+        public virtual IEnumerable<ISubmission> GetSubmisisons(string applicationName)
         {
             IEctdApplication app = GetApplication(applicationName);
-            return app == null ? new SubmissionCollection() : GetSubmissionsbyKey(app.ID);
+            return app == null ? new SubmissionCollection() : (SubmissionCollection)GetSubmissionsbyKey(app.ID);
         }
         public virtual CollectionBase GetSubmissionsbyKey(long applicationKey)
         {
@@ -522,6 +533,18 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             return refLeaf.GetLeafObject(leafNodeKey);
         }
+        public virtual ILeafObject GetLeaf(long leafNodeKey)
+        {
+            foreach (ISubmission submission in Submissions ?? new SubmissionCollection())
+            {
+                foreach (object item in submission.Leaves)
+                {
+                    if (item is ILeafObject leaf && leaf.ID == leafNodeKey)
+                        return leaf;
+                }
+            }
+            return null;
+        }
         public virtual IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves, ILeafObject refLeaf)
         {
             return leaves.Keys.Select(key => refLeaf.GetLeafObject(key)).Where(leaf => leaf != null).ToList();
@@ -619,6 +642,145 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     table.Rows.Remove(row);
             }
             return granted;
+        }
+        #endregion
+            #region Extended access
+        // Extended access is kept in the ACL bitmap table, one row per security object, submission, node kind
+        // (ObjectType.FolderNode or LeafNode) and privilege (1 denies: the nodes are hidden; 0 allows them again);
+        // BitmapData holds the node keys, eight bytes each.
+        private const long ExtendedAccessDeny = 1;
+        private const long ExtendedAccessAllow = 0;
+        private DataTable _extendedAccess;
+
+        [Dependency]
+        public Func<IDBAclBitmapServiceFactory> GetDBAclBitmapServiceFactory { get; set; }
+
+        public virtual DataTable LockSectionList { get; set; }
+
+        private static long[] ReadNodeKeys(object bitmapData)
+        {
+            byte[] bytes = bitmapData as byte[] ?? new byte[0];
+            return Enumerable.Range(0, bytes.Length / 8).Select(i => BitConverter.ToInt64(bytes, i * 8)).ToArray();
+        }
+
+        private static byte[] WriteNodeKeys(IEnumerable<long> keys)
+        {
+            return keys.SelectMany(BitConverter.GetBytes).ToArray();
+        }
+
+        public virtual (List<long>, List<long>) GetExtendedAccess(long securityKey, bool isCombined, int numberOfGroups, DataTable aclEntries = null)
+        {
+            if (aclEntries != null)
+                _extendedAccess = aclEntries;
+            else if (_extendedAccess == null)
+                _extendedAccess = ReadExtendedAccess(securityKey);
+            return (HiddenNodes(_extendedAccess, (int)DB.Interface.Tables.ObjectType.FolderNode, securityKey, isCombined, numberOfGroups),
+                HiddenNodes(_extendedAccess, (int)DB.Interface.Tables.ObjectType.LeafNode, securityKey, isCombined, numberOfGroups));
+        }
+
+        /// <summary>The nodes the security object denies, and with isCombined those every group denies, less the ones it allows.</summary>
+        private static List<long> HiddenNodes(DataTable entries, int objectType, long securityKey, bool isCombined, int numberOfGroups)
+        {
+            var denied = new HashSet<long>();
+            var allowed = new HashSet<long>();
+            var groupDenials = new Dictionary<long, HashSet<long>>();
+            foreach (DataRow row in entries.Rows)
+            {
+                if (Convert.ToInt32(row["ObjectType"]) != objectType)
+                    continue;
+                long principal = Convert.ToInt64(row["UserKey"]);
+                bool deny = Convert.ToInt64(row["Privilege"]) == ExtendedAccessDeny;
+                foreach (long key in ReadNodeKeys(row["BitmapData"]))
+                {
+                    if (principal == securityKey)
+                        (deny ? denied : allowed).Add(key);
+                    else if (deny)
+                    {
+                        if (!groupDenials.ContainsKey(key))
+                            groupDenials[key] = new HashSet<long>();
+                        groupDenials[key].Add(principal);
+                    }
+                }
+            }
+            if (isCombined && numberOfGroups > 0)
+                denied.UnionWith(groupDenials.Where(g => g.Value.Count >= numberOfGroups).Select(g => g.Key));
+            denied.ExceptWith(allowed);
+            return denied.ToList();
+        }
+
+        /// <summary>The security object's own extended access rows for the opened submissions.</summary>
+        private DataTable ReadExtendedAccess(long securityKey)
+        {
+            string objectTypes = $"{(int)DB.Interface.Tables.ObjectType.FolderNode},{(int)DB.Interface.Tables.ObjectType.LeafNode}";
+            var service = GetDBAclBitmapServiceFactory().CreateChannel();
+            try
+            {
+                DataTable result = null;
+                foreach (ISubmission submission in Submissions ?? new SubmissionCollection())
+                {
+                    DataTable rows = service.GetAclBitmapByUserAndSubmission(securityKey.ToString(), submission.ID, objectTypes);
+                    if (result == null)
+                        result = rows;
+                    else if (rows != null)
+                        result.Merge(rows);
+                }
+                return result ?? new DataTable();
+            }
+            finally
+            {
+                (service as IDisposable)?.Dispose();
+            }
+        }
+
+        public virtual bool SaveExtendedAccessPrivileges(ISecurityObject security, IEctdApplication ectdApp, ISubmission submission, string[] allowAddedNode, string[] denyAddedNode, string[] allowAddedFolder, string[] denyAddedFolder, Dictionary<string, string> addedParentNodeIdDictionary, Dictionary<string, string> nodeParentIdDictionary)
+        {
+            if (security == null || submission == null)
+                return false;
+            var service = GetDBAclBitmapServiceFactory().CreateChannel();
+            try
+            {
+                SaveExtendedAccess(service, security.ID, submission.ID, (int)DB.Interface.Tables.ObjectType.LeafNode, allowAddedNode, denyAddedNode);
+                SaveExtendedAccess(service, security.ID, submission.ID, (int)DB.Interface.Tables.ObjectType.FolderNode, allowAddedFolder, denyAddedFolder);
+                _extendedAccess = null;
+                if (ectdApp is EctdApplication opened)
+                    opened._extendedAccess = null;
+                if (Log.IsInfoEnabled)
+                    Log.Info($"Extended access of {security.ID} on submission {submission.ID} saved: leaves {string.Join(", ", addedParentNodeIdDictionary?.Values ?? Enumerable.Empty<string>())}; folders {string.Join(", ", nodeParentIdDictionary?.Values ?? Enumerable.Empty<string>())}");
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.Error("SaveExtendedAccessPrivileges threw exception", ex);
+                return false;
+            }
+            finally
+            {
+                (service as IDisposable)?.Dispose();
+            }
+        }
+
+        /// <summary>Merges the added keys into the stored deny and allow rows of one node kind and writes them back.</summary>
+        private static void SaveExtendedAccess(IDBAclBitmapService service, long securityKey, long submissionKey, int objectType, string[] allowAdded, string[] denyAdded)
+        {
+            var denied = new HashSet<long>();
+            var allowed = new HashSet<long>();
+            DataTable stored = service.GetAclBitmapByUserAndSubmission(securityKey.ToString(), submissionKey, objectType.ToString());
+            foreach (DataRow row in stored?.Rows.Cast<DataRow>() ?? new DataRow[0])
+                (Convert.ToInt64(row["Privilege"]) == ExtendedAccessDeny ? denied : allowed).UnionWith(ReadNodeKeys(row["BitmapData"]));
+            var allowKeys = (allowAdded ?? new string[0]).Select(long.Parse).ToList();
+            var denyKeys = (denyAdded ?? new string[0]).Select(long.Parse).ToList();
+            denied.ExceptWith(allowKeys);
+            denied.UnionWith(denyKeys);
+            allowed.ExceptWith(denyKeys);
+            allowed.UnionWith(allowKeys);
+
+            service.DeleteByUserAndSubmission(securityKey, submissionKey, objectType);
+            foreach (var (privilege, keys) in new[] { (ExtendedAccessDeny, denied), (ExtendedAccessAllow, allowed) })
+            {
+                if (keys.Count == 0)
+                    continue;
+                service.AddNew(new VelvovoAclBitmap { UserKey = securityKey, ObjectKey = submissionKey, ObjectType = objectType, Privilege = privilege, BitmapData = WriteNodeKeys(keys) });
+            }
         }
         #endregion
     }

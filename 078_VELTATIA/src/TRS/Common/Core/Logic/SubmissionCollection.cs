@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
 
@@ -7,8 +9,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
     /// <summary>
     /// Collection of submissions
     /// </summary>
-    public class SubmissionCollection : CollectionBase
+    public class SubmissionCollection : CollectionBase, IEnumerable<ISubmission>
     {
+        // Explicit, so foreach over a SubmissionCollection keeps CollectionBase's enumerator.
+        IEnumerator<ISubmission> IEnumerable<ISubmission>.GetEnumerator()
+        {
+            return InnerList.Cast<ISubmission>().GetEnumerator();
+        }
+
         /// <summary>
         /// Gets or sets the <see cref="ISubmission"/> at the specified index.
         /// </summary>
