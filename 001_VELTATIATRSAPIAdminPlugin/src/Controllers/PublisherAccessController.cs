@@ -1,6 +1,7 @@
 using VELTATIA.TRS.API.Admin.Plugin.Business;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Admin.Plugin.Models;
+using static VELTATIA.TRS.API.Admin.Plugin.Attributes.AdminCommandConstants;
 using VELTATIA.TRS.ISM.Admin.Interface.Enums;
 using log4net;
 using Microsoft.AspNetCore.Http;
