@@ -14,6 +14,8 @@ namespace VELTATIA.TRS.Pub.Main.Interface
 
         IPublication Publication { get; }
 
+        Func<IOutlineNode> GetOutlineNodeService { get; set; }
+
         void CleanUpClone();
 
         void CreatePubNodes(long templateID);

@@ -11,6 +11,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         Globally,
         Yes,
         No,
-        NotSet
+        NotSet,
+        // The table entries' names of the same values: omitted with its children is omitted
+        // globally, omitted without them is omitted itself only.
+        NotOmitted = No,
+        OmittedWithChildren = Globally,
+        OmittedWithoutChildren = Yes,
+        True = Yes,
+        False = No
     }
 }

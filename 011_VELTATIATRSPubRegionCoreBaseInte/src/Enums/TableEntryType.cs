@@ -8,6 +8,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
 		Outline,
 		Table,
 		Document,
-		Bookmark
+		Bookmark,
+		ActivityNode,
+		LinkNode,
+		XRefNode,
+		// An entry for a node of the tree (an outline node).
+		Node = Outline
 	}
 }

@@ -28,6 +28,13 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         ///     Update currently bound document to the latest version and Update metadata
         /// </summary>
-        UpdateCurrentVersionandMeta = 4
+        UpdateCurrentVersionandMeta = 4,
+        ContentChanged = 5,
+        MetaDataAndContentChanged = 6,
+        PDFRendition = 7,
+        // The update documents dialog's names of the first three.
+        Timestamp = UpdateTSandPC,
+        BindVersion = UpdateToCurrentVersion,
+        MetaData = UpdateMeta
     }
 }

@@ -13,6 +13,11 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// Flat View (ListView).
         /// </summary>
-        FlatView = 1
+        FlatView = 1,
+
+        /// <summary>
+        /// Documents View (the nodes grouped by their document).
+        /// </summary>
+        ByDocument = 2
     }
 }

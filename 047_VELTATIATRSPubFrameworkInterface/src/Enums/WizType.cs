@@ -39,5 +39,15 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// Instructs a action to create a pub actions for a copied publication.
         /// </summary>
         ClonedPub, // 6
+
+        /// <summary>
+        /// The wizard kinds of the publication explorer's completion: a publication from a
+        /// template, a basic phase, a COA, a standalone building block, a work in progress.
+        /// </summary>
+        WIZTYPE_PUBLICATION, // 7
+        WIZTYPE_BASIC_PHASE, // 8
+        WIZTYPE_COA, // 9
+        WIZTYPE_BB_STANDALONE, // 10
+        WIZTYPE_WIP, // 11
     }
 }

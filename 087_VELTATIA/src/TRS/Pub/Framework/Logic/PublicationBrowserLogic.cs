@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
         public Func<IMultiLineHelper> CreateMultiLineHelper { get; set; }
 
         [Dependency]
-        public Func<IDocument> CreatePdfDocument { get; set; }
+        public Func<VELTATIA.TRS.Common.PDF.Interface.IDocument> CreatePdfDocument { get; set; }
 
         [Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
@@ -436,7 +436,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             var nodes = new ArrayList();
             foreach (var id in pubDataObject.AlSelNodesKey)
             {
-                var node = pub.RootNode.GetNodeByID(id);
+                var node = pub.RootNode.GetNodeByID(Convert.ToInt64(id));
                 if (node == null)
                 {
                     continue;
@@ -474,7 +474,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             // only when no local setting exists.
             if (configRetrieval.HasConfig("Allow All PDF Types"))
             {
-                allowAllPdf = configRetrieval.GetBooleanConfig("Allow All PDF Types");
+                allowAllPdf = configRetrieval.GetBooleanConfig("Allow All PDF Types", false);
             }
             else
             {
@@ -2448,7 +2448,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             if (tabProcessor.Document == null)
                 return null;
 
-            IDocument outDoc = this.CreatePdfDocument();
+            VELTATIA.TRS.Common.PDF.Interface.IDocument outDoc = this.CreatePdfDocument();
 
             if (tabProcessor != null)
             {

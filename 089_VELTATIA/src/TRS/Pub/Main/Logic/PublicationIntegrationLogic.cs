@@ -15,6 +15,8 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PublicationIntegration;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
+using Submission = VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PublicationIntegration.Submission;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using System;
 using System.Collections;
 using System.Collections.Generic;
