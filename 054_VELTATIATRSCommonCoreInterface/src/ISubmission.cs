@@ -106,6 +106,8 @@ namespace VELTATIA.TRS.Common.Core.Interface
 
         String DefaultCopyFolder { get; set; }
 
+        String DefaultOutputFolder { get; set; }
+
         /// <summary>
         /// Returns false when the new number cannot be used.
         /// </summary>
@@ -242,6 +244,11 @@ namespace VELTATIA.TRS.Common.Core.Interface
         void InheritFirstDocMetadata(ISubmission[] inheritingSubmissions);
 
         void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder);
+
+        /// <summary>
+        /// Also sets the output folder; a status of 0 keeps the submission's status.
+        /// </summary>
+        void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder, String defaultOutputFolder, Int64 status);
 
         /// <summary>
         /// Checks whether the region version of the selected submission allows it to be cloned.

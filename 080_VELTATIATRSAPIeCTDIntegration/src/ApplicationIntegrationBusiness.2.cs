@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                     && l.Title.IndexOf(content, StringComparison.CurrentCultureIgnoreCase) >= 0
                     || ((!String.IsNullOrEmpty(l.HRef) && Path.GetFileName(l.HRef).IndexOf(content, StringComparison.CurrentCultureIgnoreCase) >= 0)
                         || IsParentFolderMatchContent(l, content)
-                        || (l as ILeaf)?.IsElneren == true)
+                        || (l as ILeafObject)?.IsElneren == true)
                     )
                     && modules.Contains(Enum.GetName(typeof(Modules), l.Module)));
 

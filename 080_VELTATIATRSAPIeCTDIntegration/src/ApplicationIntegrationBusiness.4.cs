@@ -601,6 +601,51 @@ namespace VELTATIA.TRS.API.eCTD.Integration
             }
             return sequenceDescription;
         }
+
+        /// <summary>
+        /// The description on the region's envelope: the envelopeTemplateNodeId child of the region's METADATA node
+        /// group (the METADATA node group itself when none is named), its Sequence Description, else its Submission
+        /// Description. Empty when the node or both values are missing.
+        /// </summary>
+        private string GetEnvelopeDescription(ISubmission ectdSubmission, string region, string envelopeTemplateNodeId = null)
+        {
+            var metaDataNodeGroup = GetChildNodeGroups(ectdSubmission.RegionalNodeGroup, METADATA, string.Empty, region).FirstOrDefault();
+            var envelope = metaDataNodeGroup == null || string.IsNullOrEmpty(envelopeTemplateNodeId) ? metaDataNodeGroup
+                : metaDataNodeGroup.FindChildrenByTemplateNodeID(envelopeTemplateNodeId).Cast<INodeGroup>().FirstOrDefault();
+            var description = GetMetadataValue(envelope, SEQUENCE_DESCRIPTION, "");
+            return string.IsNullOrEmpty(description) ? GetMetadataValue(envelope, SUBMISSION_DESCRIPTION, "") : description;
+        }
+
+        private string GetCHSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "CH", CH_CHENV_ENV);
+        private string GetGCSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "GC", GC_ENVELOPE_TEMPLATE_ENV);
+        private string GetZASequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "ZA", SUBMISSION_TEMPLATE);
+        private string GetJOSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "JO", JO_ENVELOPE_TEMPLATE_ENV);
+        private string GetCNSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "CN");
+        private string GetUSSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "US", US_ADMIN_SUBMISSION);
+        private string GetCASequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "CA");
+        private string GetTWSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "TW", TW_ENVELOPE_TEMPLATE_ENV);
+        private string GetWHOQPTSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "WHOPQT");
+        private string GetUASequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "UA");
+        private string GetWASequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "WA");
+        private string GetSGSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "SG");
+        private string GetTNSequenceDescription(ISubmission ectdSubmission) => GetEnvelopeDescription(ectdSubmission, "TN");
+
+        /// <summary>
+        /// AU codes the description: the Sequence Description code (with its version) on the sequence-type node
+        /// gives the text from the region's metadata file, followed by the free text of the description-data nodes.
+        /// </summary>
+        private string GetAUSequenceDescription(ISubmission ectdSubmission)
+        {
+            var metaDataNodeGroup = GetChildNodeGroups(ectdSubmission.RegionalNodeGroup, METADATA, string.Empty, "AU").FirstOrDefault();
+            if (metaDataNodeGroup == null)
+                return string.Empty;
+            var sequenceType = metaDataNodeGroup.FindChildrenByTemplateNodeID(SEQUENCE_TYPE_TEMPLATE).Cast<INodeGroup>().FirstOrDefault() ?? metaDataNodeGroup;
+            var code = GetMetadataValue(sequenceType, SEQUENCE_DESCRIPTION_CODE, "");
+            var description = string.IsNullOrEmpty(code) ? string.Empty
+                : GetMetadataDescription("AU", ectdSubmission.RegionVersion, SEQUENCE_DESCRIPTION_CODE, code, GetMetadataValue(sequenceType, SEQUENCE_DESCRIPTION_CODE_VERSION, ""));
+            var data = metaDataNodeGroup.FindChildrenByTemplateNodeID(DATA_TEMPLATE).Cast<INodeGroup>().Select(n => GetMetadataValue(n, DATA, ""));
+            return string.Join(" ", new[] { description }.Concat(data).Where(v => !string.IsNullOrEmpty(v)));
+        }
         #endregion
     }
 }

@@ -166,7 +166,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                 {
                     if (cacheManager == null)
                     {
-                        cacheManager = GetCacheFactory().GetCacheManager(cacheManagerName: nameof(ApplicationIntegrationBusiness), instanceName: typeof(ApplicationIntegrationBusiness).FullName);
+                        cacheManager = GetCacheFactory().GetCacheManager(sessionName: typeof(ApplicationIntegrationBusiness).FullName, cacheManagerName: nameof(ApplicationIntegrationBusiness));
                     }
                     return cacheManager;
                 }
@@ -445,6 +445,78 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                     };
                 }
             }
+        }
+
+        /// <summary>
+        /// The submissions named in sequences (names separated by commas; all when empty).
+        /// </summary>
+        private static IEnumerable<ISubmission> FilterSubmissions(IEctdApplication ectdApp, string sequences)
+        {
+            var names = string.IsNullOrEmpty(sequences) ? null : sequences.Split(',').Select(s => s.Trim()).ToArray();
+            return ectdApp.Submissions.Cast<ISubmission>().Where(s => names == null || names.Contains(s.Name));
+        }
+
+        /// <summary>
+        /// The submissions with only their lock sections, each named by its folder's path. The locks are also kept
+        /// for ProcessLockSectionsFirstNode.
+        /// </summary>
+        private void ProcessGetLockSections(ApplicationInteraction app, IEctdApplication ectdApp, string sequences, string readMode, CancellationToken token)
+        {
+            LockSections = new List<LockSection>();
+            var submissions = new List<SubmissionInteraction>();
+            foreach (ISubmission submission in FilterSubmissions(ectdApp, sequences))
+            {
+                if (token.IsCancellationRequested)
+                    break;
+                var subInteraction = Convert2SubmissionModelViewer(submission, false);
+                subInteraction.LockSections = ReadLockSections(ectdApp, submission);
+                submissions.Add(subInteraction);
+            }
+            app.Submissions = submissions;
+        }
+
+        private List<LockSectionInteraction> ReadLockSections(IEctdApplication ectdApp, ISubmission submission)
+        {
+            var result = new List<LockSectionInteraction>();
+            foreach (var lockSection in GetLockSectionList(submission.ID))
+            {
+                var names = new List<string>();
+                for (var folder = ectdApp.GetFolderObject(submission, lockSection.FolderNodeKey); folder != null; folder = folder.ParentFolder)
+                    names.Insert(0, folder.Name);
+                lockSection.NodeName = string.Join("/", names);
+                LockSections.Add(lockSection);
+                result.Add(new LockSectionInteraction { NodeName = ReplaceTreeFullPath($"/{lockSection.NodeName}/").Trim('/'), LockedBy = lockSection.LockedBy });
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Every leaf of the asked modules ("M1".."M5") of the chosen submissions, under their node groups, with the
+        /// special and extension folders: the content search with no search text. With getLockSection the lock
+        /// sections too.
+        /// </summary>
+        private async Task ProcessExpandNodesAll(string[] modules, bool getLockSection, ApplicationInteraction app, IEctdApplication ectdApp, string sequences, string readMode, CancellationToken token)
+        {
+            await Task.Run(() => ProcessContentSearch(app, ectdApp, sequences, string.Empty, string.Join(",", modules)), token);
+            if (!getLockSection || token.IsCancellationRequested)
+                return;
+            LockSections = new List<LockSection>();
+            foreach (var subInteraction in app.Submissions)
+            {
+                var submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(s => s.Name == subInteraction.Name);
+                if (submission != null)
+                    subInteraction.LockSections = ReadLockSections(ectdApp, submission);
+            }
+        }
+
+        /// <summary>
+        /// The application as read (its submissions already limited to the sequences and modules asked), the
+        /// submissions in sequence order.
+        /// </summary>
+        private ApplicationInteraction GetApplication(ApplicationInteraction app, string sequences, string[] modules, string readMode)
+        {
+            app.Submissions = app.Submissions?.OrderBy(s => s.SequenceNumber, StringComparer.Ordinal).ToList();
+            return app;
         }
 
         private void ProcessContentSearch(ApplicationInteraction app, IEctdApplication ectdApp, string sequences, string content, string modules)

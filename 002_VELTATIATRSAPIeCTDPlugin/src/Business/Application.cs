@@ -1123,7 +1123,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         var lstBookmarks = leaf.Bookmarks;
                         var bmCachedKeys = new List<long>();
                         var bmDestinationPaths = new List<string>();
-                        foreach (LeafBookmark auxBookmark in lstBookmarks)
+                        foreach (ILeafBookmark auxBookmark in lstBookmarks)
                         {
                             VlmBookmark auxLink = (VlmBookmark)auxBookmark.Bookmark;
 

@@ -604,14 +604,14 @@ public partial class ApplicationExplorer : IDisposable
         var applicationLogic = LogicRegionalInstance(submission);
         // RootNode contains all groups TOC information.
         // looping through each root nodes, retrieve all regional nodes
-        foreach (var tocNode in submission.RootNodeGroup.NodeGroups)
+        foreach (INodeGroup tocNode in submission.RootNodeGroup.NodeGroups)
         {
             // Only REGIONAL groups hold country information.
             if (!string.Equals(tocNode.Template.Category, "REGIONAL", System.StringComparison.OrdinalIgnoreCase))
             {
                 continue;
             }
-            foreach (var ttNode in tocNode.NodeGroups)
+            foreach (INodeGroup ttNode in tocNode.NodeGroups)
             {
                 string tocTemplateID = string.Empty;
                 string regionInfoTag = string.Empty;

@@ -29,6 +29,7 @@ using log4net;
 using System.Data;
 using System.Runtime.CompilerServices;
 using VELTATIA.TRS.Common.Core.Interface.Models;
+using VELTATIA.TRS.Common.Core.Interface.Enums;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.eCTD.ICH.Base.Logic;

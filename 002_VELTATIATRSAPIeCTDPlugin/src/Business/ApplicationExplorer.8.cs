@@ -381,12 +381,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     var user = VELVOVOUser.GetUser(userKey.Value, true);
 
                     isSystem = user.IsSystem;
-                    foreach (var g in user.GetRelations(false))
+                    foreach (ISecurityObject g in user.GetRelations(false))
                     {
                         adminUserGroupIDs[g.ID] = null;
                     }
                 }
-                foreach (var userGroup in GetUserGroupService().GetUserGroups())
+                foreach (UserGroup userGroup in GetUserGroupService().GetUserGroups())
                 {
                     isActivated = false;
 

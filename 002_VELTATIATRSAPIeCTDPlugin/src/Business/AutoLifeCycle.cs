@@ -602,7 +602,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 {
                                     continue;
                                 }
-                                foreach (var old in lcFolder.GetDependentLeafs(targetLeaf))
+                                foreach (ILeafObject old in lcFolder.GetDependentLeafs(targetLeaf))
                                 {
                                     if (old.Operation == Operation.Modify
                                         && old.Submission.SequenceNumber == seletedSubmission.SequenceNumber

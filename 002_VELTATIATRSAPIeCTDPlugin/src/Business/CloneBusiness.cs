@@ -547,7 +547,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
             if (application != null && application.Submissions != null)
             {
-                foreach (var sub in application.Submissions)
+                foreach (ISubmission sub in application.Submissions)
                 {
                     // A sequence is kept only when the user holds Write on it and its template
                     // passes FilterSequence against the source template.
@@ -567,7 +567,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             if (application != null && application.Submissions != null)
             {
-                foreach (var sub in application.Submissions)
+                foreach (ISubmission sub in application.Submissions)
                 {
                     if (CreateGrantedSubmission().HasPrivilege(ServiceHelper.LoginService.User, sub.Application.ID, sub.ID, AccessPrivileges.Read))
                     {

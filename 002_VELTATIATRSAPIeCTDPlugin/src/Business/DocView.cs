@@ -532,7 +532,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return null;
             }
 
-            foreach (var submission in currentApp.Submissions)
+            foreach (ISubmission submission in currentApp.Submissions)
             {
                 string elnerenDir = submission.Destination;
                 if (!StringHelper.IsNullOrEmpty(elnerenDir, true))
@@ -628,7 +628,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Collects, from every version of the document, the rendition that has the
                 // requested content type. If no version has one, there is nothing to match and the
                 // method returns null.
-                foreach (var version in dmsDocument.DmsVersions)
+                foreach (IDmsVersion version in dmsDocument.DmsVersions)
                 {
                     var rend = GetDmsRendition.Value.GetByVersionWithContentType(version.ID, contentType);
                     if (rend != null)
@@ -782,7 +782,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         LeafStatus.STORED_UNREFERENCED
                     }, Path.GetFileName(compiledPath));
 
-                foreach (var q in qlt)
+                foreach (ILeafObject q in qlt)
                 {
                     // The leaf href is resolved against the submission's output location, so that
                     // it can be compared with the full compiled path.
@@ -958,7 +958,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         }
                         var filePath = Path.Combine(imagePath, Guid.NewGuid().ToString());
 
-                        foreach (var leafObj in rsHRef.Leaves)
+                        foreach (ILeafObject leafObj in rsHRef.Leaves)
                         {
                             var leafQHRef = leafObj.HRef.ToLower();
                             // For Spl ,it could not check out before

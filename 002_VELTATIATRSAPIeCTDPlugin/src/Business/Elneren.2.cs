@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         var title = sourceNodeExtension.GetMetaDataValue(GetNodeExtensionVariable.Value.Title);
                         var folderName = sourceNodeExtension.GetMetaDataValue(GetNodeExtensionVariable.Value.FolderName);
                         var level = sourceNodeExtension.GetMetaDataValue(GetNodeExtensionVariable.Value.Level);
-                        foreach (var subFolder in folder.SubFolders)
+                        foreach (IFolderObject subFolder in folder.SubFolders)
                         {
                             var targetNodeExtension = (subFolder.NodeGroup.Properties as MetaDataCollection);
                             var targetLevel = targetNodeExtension.GetMetaDataValue(GetNodeExtensionVariable.Value.Level);

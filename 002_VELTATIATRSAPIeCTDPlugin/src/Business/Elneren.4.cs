@@ -514,7 +514,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 var elneren = ((IClientMefPackage)trsApplicationLogic.FindElnerenMefPackage(cElnerenVersion)).EctdElnerenDtd.ElnerenLogic().GetElneren(leafObject);
 
-                foreach (var item in elneren.ElnerenCategories)
+                foreach (IElnerenCategory item in elneren.ElnerenCategories)
                 {
                     var elnerenCategory = new ElnerenCategoryViewModel()
                     {

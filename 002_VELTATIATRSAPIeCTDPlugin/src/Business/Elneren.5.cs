@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     {
                         // An existing category with the same name and value blocks the add. In
                         // that case nothing is added and the method returns false.
-                        foreach (var item in elneren.ElnerenCategories)
+                        foreach (IElnerenCategory item in elneren.ElnerenCategories)
                         {
                             if (item.Name == categories[0].Name && item.Value == categories[0].Value)
                             {
@@ -188,7 +188,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     {
                         // Only the first category's name and value are checked against the ELNEREN. An
                         // ELNEREN with no categories always reports false.
-                        foreach (var item in elneren.ElnerenCategories)
+                        foreach (IElnerenCategory item in elneren.ElnerenCategories)
                         {
                             if (item.Name == categories[0].Name && item.Value == categories[0].Value)
                             {

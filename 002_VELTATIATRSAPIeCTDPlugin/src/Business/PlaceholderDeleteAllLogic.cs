@@ -212,7 +212,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             if (elneren != null)
                             {
                                 var isNested = false;
-                                foreach (var item in elneren.NodeGroup.RootFolder.GetLeafNodes())
+                                foreach (ILeafObject item in elneren.NodeGroup.RootFolder.GetLeafNodes())
                                 {
                                     if (item.LeafType == LeafType.ElementCopiedForward || item.LeafType == LeafType.Element || !item.IsPlaceholder)
                                     {

@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         private bool IsDuplicateFileName(EctdTreeNode node)
         {
-            foreach (var objLeaf in node.FolderObject.Leaves)
+            foreach (ILeafObject objLeaf in node.FolderObject.Leaves)
             {
                 if ((objLeaf.LeafType == LeafType.PLACEHOLDER || objLeaf.LeafType == LeafType.REFACTOR) && Path.GetFileName(objLeaf.HRef) == _fileName)
                 {

@@ -1157,7 +1157,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         List<string> bmLeafPaths = new List<string>();
                         foreach (var bookmark in bookmarks)
                         {
-                            VlmBookmark vlmBm = (bookmark as LeafBookmark).Bookmark as VlmBookmark;
+                            VlmBookmark vlmBm = (bookmark as ILeafBookmark).Bookmark as VlmBookmark;
                             var OldBmDestName = vlmBm.DataModel.Destdocname;
                             vlmBm.DataModel.Destdocname = vlmBm.DataModel.Destdocname.Replace(oldPath, copyNewFolder.FullPath);
 

@@ -599,7 +599,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                         // Referenced leaves get the same version and are saved here; the leaf
                         // itself is saved by the caller.
-                        foreach (var item in leaf.ReferencedLeafs)
+                        foreach (ILeafObject item in leaf.ReferencedLeafs)
                         {
                             item.BindVersion = latestDmsFile.VersionLabel;
                             item.UpdateDb();
@@ -731,7 +731,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         if (leaf.DmsRendition != null)
                         {
                             leaf.DmsRendition.Status = latestDmsStatusLabel;
-                            foreach (var item in leaf.ReferencedLeafs)
+                            foreach (ILeafObject item in leaf.ReferencedLeafs)
                             {
                                 if (item.DmsRendition != null)
                                 {

@@ -12,7 +12,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Models
         public string ParentId { get; set; }
         public string Key { get; set; }
         public string Name { get; set; }
-        public object Tag { get; set; }
+        public string Tag { get; set; }
         public string Href { get; set; }
         public string FileTypeImage { get; set; }
         public string LeafNodeStatus { get; set; }

@@ -330,7 +330,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
         /// that key and update them instead of appending duplicates. With no such table or a null
         /// key name, the merge runs unchanged.
         /// </summary>
-        protected void MergeDataSet(DataSet target, DataSet source, string tablename, string primarykey)
+        protected static void MergeDataSet(DataSet target, DataSet source, string tablename, string primarykey)
         {
             var tb = target.Tables[tablename];
             if (tb != null)

@@ -335,7 +335,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
             var metadatarows = _metadataTable.DefaultView.FindRows(nodeGroup.DataModel.NodeGroupKey);
 
             Db2MetaDataObj(nodeGroup, metadatarows);
-            foreach (var child in nodeGroup.NodeGroups)
+            foreach (INodeGroup child in nodeGroup.NodeGroups)
             {
                 AttachMetaData(child);
             }

@@ -150,7 +150,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     var submission = this.SelectedSubmission;
                     while (submission != null)
                     {
-                        foreach (var item in submission.Leaves)
+                        foreach (ILeafObject item in submission.Leaves)
                         {
                             if (this.SelectedNode.LeafObject.LeafID.Equals(item.ModifiedFileID))
                             {

@@ -68,6 +68,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public long LockedBy { get => DataModel.LockBy; set { DataModel.LockBy = value; } }
 
+        /// <summary>
+        /// Path of the locked folder ("m1/eu/..."), set by whoever reads the locks with their folders.
+        /// </summary>
+        public string NodeName { get; set; } = string.Empty;
+
         public DateTime LockedDate { get => DataModel.LockDate; set { DataModel.LockDate = value; } }
 
         public bool IsOwner { get; set; }

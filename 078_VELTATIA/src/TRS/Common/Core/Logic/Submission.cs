@@ -207,6 +207,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return DataModel.DefaultCopyFolder; }
             set { DataModel.DefaultCopyFolder = value; }
         }
+        public virtual String DefaultOutputFolder
+        {
+            get { return DataModel.DefaultOutputFolder; }
+            set { DataModel.DefaultOutputFolder = value; }
+        }
         public virtual bool EditSequenceNumber(Int32 newSequenceNumber)
         {
             if (newSequenceNumber == SequenceNumber)
@@ -484,6 +489,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
             if (sequenceNumber != SequenceNumber && !EditSequenceNumber(sequenceNumber))
                 return;
             DefaultCopyFolder = defaultCopyFolder;
+            UpdateDb();
+        }
+        public virtual void UpdateSubmissionInfo(Int32 sequenceNumber, String defaultCopyFolder, String defaultOutputFolder, Int64 status)
+        {
+            UpdateSubmissionInfo(sequenceNumber, defaultCopyFolder);
+            // The two-argument update saves only when the number or the copy folder changed.
+            DefaultOutputFolder = defaultOutputFolder;
+            if (status != 0)
+                Status = status;
             UpdateDb();
         }
         public virtual bool ValidateCloneRegionVersion(ISubmission selectedSub)
