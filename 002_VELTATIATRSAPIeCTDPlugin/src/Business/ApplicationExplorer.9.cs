@@ -238,5 +238,65 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return await applicationLogic.GetApplication(applicationKey, useCache);
             }
         }
+
+        /// <summary>
+        /// The life cycle tree of the application shown for the submission: the cached one unless refresh is asked,
+        /// else built from the application's root life cycle and cached. onDemandChildren builds only the first
+        /// level (the rest loads on expansion); prepareSequenceCache also builds and caches the tree of every other
+        /// opened submission.
+        /// </summary>
+        public EctdTreeNode GetRootLifeCycle(IEctdApplication application, long submissionId, bool refresh, bool onDemandChildren, bool prepareSequenceCache)
+        {
+            EctdTreeNode root = refresh ? null : GetRootCache(application.ID, submissionId);
+            if (root != null)
+                return root;
+            ISubmission submission = application.GetSubmissionBySubmissionKey(submissionId);
+            root = CreateEctdTreeNode();
+            root.Initialize(application.GetRootLifeCycle(), false);
+            RefreshTree(root, submission, !onDemandChildren);
+            SaveRootCache(application.ID, submissionId, root);
+            if (prepareSequenceCache)
+            {
+                foreach (ISubmission other in application.Submissions)
+                {
+                    if (other.ID != submissionId)
+                        RefreshLifeCycleApplicationExplorerCache(application, other.ID);
+                }
+            }
+            return root;
+        }
+
+        private static void RefreshTree(EctdTreeNode node, ISubmission submission, bool recursive)
+        {
+            node.Refresh(submission, true);
+            if (!recursive)
+                return;
+            foreach (EctdTreeNode child in node.Nodes)
+            {
+                if (!child.IsLeaf)
+                    RefreshTree(child, submission, true);
+            }
+        }
+
+        /// <summary>
+        /// The sequence numbers of the later submissions with a leaf that modifies (replaces, appends to or deletes)
+        /// a leaf of sequence seqNumber, in submission order, once per such leaf.
+        /// </summary>
+        public System.Collections.ArrayList GetDependentSequences(long applicationID, long seletedSubmissionID, int seqNumber)
+        {
+            var result = new System.Collections.ArrayList();
+            IEctdApplication application = GetApplication(applicationID).Result;
+            foreach (ISubmission submission in application?.Submissions ?? new SubmissionCollection())
+            {
+                if (submission.SequenceNumber <= seqNumber)
+                    continue;
+                foreach (object item in submission.Leaves)
+                {
+                    if (item is ILeafObject leaf && leaf.ModifiedLeaf?.Submission?.SequenceNumber == seqNumber)
+                        result.Add(submission.SequenceNumber);
+                }
+            }
+            return result;
+        }
     }
 }

@@ -564,7 +564,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     {
                         // This reload replaces the instance created above, so the ID set on it two
                         // lines earlier has no effect on the result.
-                        app = (GetEctdApplication() as Application).LoadSimpleAppAndCheckLicense(applicationKey, out isLicenseAvailable, loadRegionSubmissions: true);
+                        app = (GetEctdApplication() as VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication).LoadSimpleAppAndCheckLicense(applicationKey, out isLicenseAvailable, loadRegionSubmissions: true);
                     }
                     // View privilege on any single submission is enough to grant access to the
                     // application. With no submissions the result is false.

@@ -1025,7 +1025,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             List<DeletedComment> deletedComments = new List<DeletedComment>();
             IEctdApplication appTemp = GetEctdApplicationFunc();
-            IEctdApplication application = (appTemp as EctdApplication).LoadSimpleApp(applicationKey, false);
+            IEctdApplication application = (appTemp as VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication).LoadSimpleApp(applicationKey, false);
             if (application == null)
             {
                 return await Task.FromResult(deletedComments);
