@@ -7,6 +7,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Viewer.Ectd.Core.Logic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Ectd.XP.Logic;
+using Modules = VELTATIA.TRS.Common.Data.Interface.Enums.Modules;
 using log4net;
 using System.Text.RegularExpressions;
 

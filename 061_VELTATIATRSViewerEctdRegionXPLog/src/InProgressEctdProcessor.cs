@@ -10,6 +10,7 @@ using log4net;
 
 namespace VELTATIA.TRS.Viewer.Ectd.Region.XP.Logic
 {
+    using ELNEREN = VELTATIA.TRS.Viewer.Ectd.Entity.ELNEREN;
     /// <summary>
     /// Processor for submissions still in progress, whose source must be an EctdNodeGroup.
     /// </summary>
@@ -65,6 +66,14 @@ namespace VELTATIA.TRS.Viewer.Ectd.Region.XP.Logic
                 _log.Error("There is an error of GetRegionDTDVersion.", ex);
             }
             return version;
+        }
+
+        /// <summary>
+        /// The name travels on the node group; other sources give an empty string.
+        /// </summary>
+        public override string GetSubmissionName(object source)
+        {
+            return ValidateSource(source) ? ((EctdNodeGroup)source).SubmissionName ?? string.Empty : string.Empty;
         }
 
         protected override bool ValidateSource(object source)

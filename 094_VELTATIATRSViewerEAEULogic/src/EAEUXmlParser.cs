@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
         protected virtual EAEULeaf CreateEAEULeaf(XElement registrationDossierDocDetails, Submission submission, string module, string codeValue)
         {
 
-            var leaf = new EAEULeaf(submission, module == "M1", hotfixEnabled: false);
+            var leaf = new EAEULeaf(submission, module == "M1", false);
             leaf.SequenceNumber = submission.SequenceNumber;
             leaf.TreeParentFullPath = codeValue;
             leaf.EctdAttributes.Add("ID", GetXmlNodeText(registrationDossierDocDetails, EAEUConstants.DocId)); ;

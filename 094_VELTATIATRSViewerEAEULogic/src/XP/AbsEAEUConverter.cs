@@ -1,18 +1,18 @@
 using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
-using VELTATIA.TRS.Viewer.Ectd.Logic.XP;
 using VELTATIA.TRS.Viewer.Ectd.Region.XP.Logic;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Entity.EAEU;
 using VELTATIA.TRS.Viewer.Utilities;
-using VELTATIA.TRS.Viewer.Ectd.Logic.Template;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.EAEU.Interface;
+using Modules = VELTATIA.TRS.Common.Data.Interface.Enums.Modules;
+using FolderType = VELTATIA.TRS.Common.Data.Interface.Enums.FolderType;
 using log4net;
 
 namespace VELTATIA.TRS.Viewer.EAEU.Logic.XP
