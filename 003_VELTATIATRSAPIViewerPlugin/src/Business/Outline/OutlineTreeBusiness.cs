@@ -11,7 +11,6 @@ using VELTATIA.TRS.Common.Security.Cryptography;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.Agents.Interface;
-using VELTATIA.TRS.Viewer.Common.Logic;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Entity;
@@ -27,7 +26,6 @@ using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow.TransitionRuleInterface
 using VELTATIA.TRS.Viewer.Ectd.Entity.Worklist.BGrid;
 using VELTATIA.TRS.Viewer.Ectd.Region.DossierView.Logic;
 using VELTATIA.TRS.Viewer.Ectd.Region.DossierView.Logic.ContentSearch;
-using VELTATIA.TRS.Viewer.Ectd.Region.Logic;
 using VELTATIA.TRS.Viewer.EctdDossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
