@@ -88,15 +88,26 @@ namespace VELTATIA.TRS.WCF.DB.Service
         /// </summary>
         public DataSet GetFolderNodes(bool includeParent, long applicationId)
         {
-            return Set("GetFolderNodes", OfApplication + " AND (COALESCE(ng.parentkey, -1) <> -1) = CAST(? AS boolean) ORDER BY f.foldernodekey", applicationId, includeParent ? "true" : "false");
+            return FolderNodes("GetFolderNodes", includeParent, applicationId, false);
         }
 
         /// <summary>
-        /// The schema keeps no link to primary submissions, so these are the application's own folders.
+        /// Also the folders of the primary submissions that the application's submissions name
+        /// (IsPrimaryFolderNode 1).
         /// </summary>
         public DataSet GetFolderNodesIncludePrimary(bool includeParent, long applicationId)
         {
-            return GetFolderNodes(includeParent, applicationId);
+            return FolderNodes("GetFolderNodesIncludePrimary", includeParent, applicationId, true);
+        }
+
+        private DataSet FolderNodes(string method, bool includeParent, long applicationId, bool includePrimary)
+        {
+            var values = new List<object> { applicationId, includeParent ? "true" : "false", applicationId };
+            if (includePrimary) values.Add(applicationId);
+            return Set(method, $@"SELECT f.*, CASE WHEN s.applicationkey = ? THEN 0 ELSE 1 END AS IsPrimaryFolderNode FROM ectd_foldernode f
+                JOIN ectd_nodegroup ng ON ng.nodegroupkey = f.nodegroupkey AND COALESCE(ng.isdeleted, 0) = 0 AND (COALESCE(ng.parentkey, -1) <> -1) = CAST(? AS boolean)
+                JOIN ectd_submission s ON s.submissionkey = ng.submissionkey AND COALESCE(s.isdeleted, 0) = 0
+                WHERE (s.applicationkey = ?{(includePrimary ? $" OR s.submissionkey IN ({DBLeafNodeService.PrimarySubmissions})" : string.Empty)}) AND {Active} ORDER BY f.foldernodekey", values.ToArray());
         }
 
         public DataSet GetFolderNodesbyTemplate(long applicationId, string templateNodeId)

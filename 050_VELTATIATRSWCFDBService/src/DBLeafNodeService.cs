@@ -23,6 +23,16 @@ namespace VELTATIA.TRS.WCF.DB.Service
         private const string Active = "COALESCE(l.isdeleted, 0) = 0";
         private const string StudyLeaves = "SELECT count(*) FROM ectd_leafnode l JOIN ectd_metadata m ON m.nodegroupkey = l.nodegroupkey AND m.metadataname = 'Study ID' AND m.metadatavalue = ?";
 
+        /// <summary>
+        /// The primary submissions the application's submissions name: the "Primary Submission Key"
+        /// metadata of their us-admin-primary node groups.
+        /// </summary>
+        internal const string PrimarySubmissions = @"SELECT CAST(pm.metadatavalue AS bigint) FROM ectd_nodegroup png
+            JOIN ectd_submission ps ON ps.submissionkey = png.submissionkey AND COALESCE(ps.isdeleted, 0) = 0
+            JOIN ectd_template pt ON pt.templatekey = png.templatekey AND pt.templatename = 'us-admin-primary'
+            JOIN ectd_metadata pm ON pm.nodegroupkey = png.nodegroupkey AND pm.metadataname = 'Primary Submission Key'
+            WHERE ps.applicationkey = ? AND COALESCE(png.isdeleted, 0) = 0 AND pm.metadatavalue ~ '^[0-9]+$'";
+
         public override string Name => "LEAFNODE";
 
         private static object[] ValuesOf(EctdLeafnode p, params object[] more)
@@ -156,28 +166,39 @@ namespace VELTATIA.TRS.WCF.DB.Service
         /// </summary>
         public DataSet GetLeafNodes(bool includeParent, long applicationId)
         {
-            return Set("GetLeafNodes", $@"SELECT l.* FROM ectd_leafnode l JOIN ectd_submission s ON s.submissionkey = l.submissionkey AND COALESCE(s.isdeleted, 0) = 0
-                JOIN ectd_foldernode f ON f.foldernodekey = l.foldernodekey AND COALESCE(f.isdeleted, 0) = 0
-                JOIN ectd_nodegroup ng ON ng.nodegroupkey = f.nodegroupkey AND COALESCE(ng.isdeleted, 0) = 0 AND (COALESCE(ng.parentkey, -1) <> -1) = CAST(? AS boolean)
-                WHERE s.applicationkey = ? AND {Active} ORDER BY l.foldernodekey, l.sortorder", includeParent ? "true" : "false", applicationId);
+            return LeafNodes("GetLeafNodes", includeParent, applicationId, false);
         }
 
         /// <summary>
-        /// The schema keeps no link to primary submissions, so these are the application's own leaves.
+        /// Also the leaves of the primary submissions that the application's submissions name
+        /// (IsPrimaryLeaf 1).
         /// </summary>
         public DataSet GetLeafNodesIncludePrimary(bool includeParent, long applicationId)
         {
-            return GetLeafNodes(includeParent, applicationId);
+            return LeafNodes("GetLeafNodesIncludePrimary", includeParent, applicationId, true);
         }
 
         public DataSet GetLeafNodesByApplicationIncludePrimary(long applicationId)
         {
-            return GetLeafNodesbyApplication(applicationId);
+            return LeafNodes("GetLeafNodesByApplicationIncludePrimary", null, applicationId, true);
         }
 
         public DataSet GetLeafNodesbyApplication(long applicationId)
         {
-            return Set("GetLeafNodesbyApplication", $"SELECT l.* FROM ectd_leafnode l JOIN ectd_submission s ON s.submissionkey = l.submissionkey WHERE s.applicationkey = ? AND {Active} ORDER BY l.submissionkey, l.sortorder", applicationId);
+            return LeafNodes("GetLeafNodesbyApplication", null, applicationId, false);
+        }
+
+        private DataSet LeafNodes(string method, bool? includeParent, long applicationId, bool includePrimary)
+        {
+            var values = new List<object> { applicationId };
+            if (includeParent.HasValue) values.Add(includeParent.Value ? "true" : "false");
+            values.Add(applicationId);
+            if (includePrimary) values.Add(applicationId);
+            return Set(method, $@"SELECT l.*, CASE WHEN s.applicationkey = ? THEN 0 ELSE 1 END AS IsPrimaryLeaf FROM ectd_leafnode l
+                JOIN ectd_submission s ON s.submissionkey = l.submissionkey AND COALESCE(s.isdeleted, 0) = 0
+                JOIN ectd_foldernode f ON f.foldernodekey = l.foldernodekey AND COALESCE(f.isdeleted, 0) = 0
+                JOIN ectd_nodegroup ng ON ng.nodegroupkey = f.nodegroupkey AND COALESCE(ng.isdeleted, 0) = 0{(includeParent.HasValue ? " AND (COALESCE(ng.parentkey, -1) <> -1) = CAST(? AS boolean)" : string.Empty)}
+                WHERE (s.applicationkey = ?{(includePrimary ? $" OR s.submissionkey IN ({PrimarySubmissions})" : string.Empty)}) AND {Active} ORDER BY l.submissionkey, l.foldernodekey, l.sortorder", values.ToArray());
         }
 
         public DataSet GetLeafNodesbyFolderKey(long folderNodeKey)

@@ -115,6 +115,25 @@ namespace Backend.Tests.Db
         }
 
         [Fact]
+        public void IncludePrimary_AddsTheLeavesAndFoldersOfTheNamedPrimarySubmission()
+        {
+            var primary = Dossier();
+            var nonPrimary = Dossier();
+            long adminTemplate = Insert("INSERT INTO ectd_template (templatename, category) VALUES ('us-admin-primary', 'METADATA') RETURNING templatekey");
+            long adminGroup = Insert("INSERT INTO ectd_nodegroup (submissionkey, templatekey, parentkey) VALUES ($1, $2, -1) RETURNING nodegroupkey", nonPrimary.sub, adminTemplate);
+            Insert("INSERT INTO ectd_metadata (nodegroupkey, metadataname, metadatavalue) VALUES ($1, 'Primary Submission Key', $2) RETURNING metadatakey", adminGroup, primary.sub.ToString());
+            var leaves = _container.Resolve<IDBLeafNodeRepository>();
+            leaves.AddNew(Leaf(Folder(primary.topGroup, primary.sub, "m1-us"), primary.sub, "primary.pdf"));
+            leaves.AddNew(Leaf(Folder(nonPrimary.topGroup, nonPrimary.sub, "m1-us"), nonPrimary.sub, "own.pdf"));
+
+            DataTable withPrimary = leaves.GetLeafNodesIncludePrimary(false, nonPrimary.app).Tables[0];
+            Assert.Equal(new[] { "own.pdf:0", "primary.pdf:1" }, withPrimary.Rows.Cast<DataRow>().Select(r => r["xlinkhref"] + ":" + r["IsPrimaryLeaf"]).OrderBy(x => x));
+            Assert.Equal(new[] { "own.pdf" }, leaves.GetLeafNodes(false, nonPrimary.app).Tables[0].Rows.Cast<DataRow>().Select(r => (string)r["xlinkhref"]));
+            Assert.Equal(2, _container.Resolve<IDBFolderNodeRepository>().GetFolderNodesIncludePrimary(false, nonPrimary.app).Tables[0].Rows.Cast<DataRow>()
+                .Count(r => (string)r["templatenodeid"] == "m1-us"));
+        }
+
+        [Fact]
         public void Leaf_StudyCountsAndInfo_ReadTheNodeGroupMetadataAndTemplate()
         {
             var d = Dossier("ELNEREN");
