@@ -45,7 +45,53 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
             var row = _dbAccess.ExecuteQuery(SELECT + " AND UserKey = ?", new List<DbParameter> { new DbParameter { Name = "UserKey", Value = userGroupKey } })
                 .Rows.Cast<DataRow>().FirstOrDefault();
             if (row == null) return null;
-            if (Util.Db2Int(row["Type"]) == USER) return ToUser(row);
+            return Util.Db2Int(row["Type"]) == USER ? ToUser(row) : ToGroup(row);
+        }
+
+        /// <summary>The enabled groups the user belongs to (the user's parents in velvovo_objecttree).</summary>
+        public List<TrsVwrGroup> GetGroupsOfUser(long userKey)
+        {
+            var sql = SELECT + " AND Type <> ? AND UserKey IN (SELECT ParentKey FROM velvovo_objecttree WHERE ChildKey = ?) ORDER BY UserName";
+            var parameters = new List<DbParameter> { new DbParameter { Name = "Type", Value = USER }, new DbParameter { Name = "ChildKey", Value = userKey } };
+            return _dbAccess.ExecuteQuery(sql, parameters).Rows.Cast<DataRow>().Select(ToGroup).ToList();
+        }
+
+        /// <summary>The users of the group (its children in velvovo_objecttree).</summary>
+        public List<TrsVwrUser> GetUsersOfGroup(long groupKey)
+        {
+            var sql = SELECT + " AND Type = ? AND UserKey IN (SELECT ChildKey FROM velvovo_objecttree WHERE ParentKey = ?) ORDER BY UserName";
+            var parameters = new List<DbParameter> { new DbParameter { Name = "Type", Value = USER }, new DbParameter { Name = "ParentKey", Value = groupKey } };
+            return _dbAccess.ExecuteQuery(sql, parameters).Rows.Cast<DataRow>().Select(ToUser).ToList();
+        }
+
+        public List<UserPreference> GetUserPreferences(long userKey)
+        {
+            return _dbAccess.ExecuteQuery("SELECT Id, UserKey, ConfigName, ConfigValue FROM vwr_userpreference WHERE UserKey = ? ORDER BY ConfigName",
+                    new List<DbParameter> { new DbParameter { Name = "UserKey", Value = userKey } })
+                .Rows.Cast<DataRow>().Select(row => new UserPreference
+                {
+                    Id = Util.Db2Long(row["Id"]),
+                    UserKey = Util.Db2Long(row["UserKey"]),
+                    ConfigName = Util.Db2String(row["ConfigName"]),
+                    ConfigValue = Util.Db2String(row["ConfigValue"])
+                }).ToList();
+        }
+
+        public long SaveUserPreference(UserPreference userPreference)
+        {
+            var parameters = new List<DbParameter>
+            {
+                new DbParameter { Name = "ConfigValue", Value = userPreference.ConfigValue },
+                new DbParameter { Name = "UserKey", Value = userPreference.UserKey },
+                new DbParameter { Name = "ConfigName", Value = userPreference.ConfigName }
+            };
+            var row = _dbAccess.ExecuteQuery("UPDATE vwr_userpreference SET ConfigValue = ? WHERE UserKey = ? AND ConfigName = ? RETURNING Id", parameters).Rows.Cast<DataRow>().FirstOrDefault()
+                      ?? _dbAccess.ExecuteQuery("INSERT INTO vwr_userpreference (ConfigValue, UserKey, ConfigName) VALUES (?, ?, ?) RETURNING Id", parameters).Rows.Cast<DataRow>().FirstOrDefault();
+            return row == null ? 0 : Util.Db2Long(row["Id"]);
+        }
+
+        private static TrsVwrGroup ToGroup(DataRow row)
+        {
             return new TrsVwrGroup
             {
                 ID = Util.Db2Long(row["UserKey"]),

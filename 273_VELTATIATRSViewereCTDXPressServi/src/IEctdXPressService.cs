@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using VELTATIA.TRS.Common.Data.Domain.EctdApplicationInteraction;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 
@@ -10,5 +12,7 @@ namespace VELTATIA.TRS.Viewer.eCTDXPress.Service.Contract
 
         EctdApplication GetApplication(EctdConnection connection, EctdApplication application, EctdProcessMode mode, string leafId, string langCode,
             string expandNodeName, bool useCache, ReadModeType readMode = ReadModeType.Full);
+
+        bool UpdateLeavesStatus(EctdConnection connection, long applicationKey, long submissionKey, List<UpdateLeafStatus> leaves);
     }
 }

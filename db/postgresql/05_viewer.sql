@@ -169,3 +169,12 @@ CREATE TABLE IF NOT EXISTS vwr_cachinglog (
     param3                   varchar
 );
 CREATE INDEX IF NOT EXISTS ix_vwr_cachinglog_job ON vwr_cachinglog (cachingjobid);
+
+-- The named settings each viewer user keeps (IUserManagementService user preferences).
+CREATE TABLE IF NOT EXISTS vwr_userpreference (
+    id                       bigserial PRIMARY KEY,
+    userkey                  bigint NOT NULL,
+    configname               varchar NOT NULL,
+    configvalue              text,
+    UNIQUE (userkey, configname)
+);

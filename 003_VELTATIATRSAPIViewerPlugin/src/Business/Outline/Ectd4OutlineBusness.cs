@@ -2,7 +2,6 @@ using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.NodeAttribute;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.WorkflowStatus;
-using VELTATIA.TRS.Common.ContextParameter.Public.Utility;
 using VELTATIA.TRS.Viewer.AuditTrail.Entity;
 using VELTATIA.TRS.Viewer.AuditTrail.Service.Contract;
 using VELTATIA.TRS.Viewer.Common.DataAccess;

@@ -17,7 +17,6 @@ using VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionWorkflow;
 using VELTATIA.TRS.Viewer.Ectd.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Region.US.Entity;
 using VELTATIA.TRS.Viewer.Ectd.Region.US.V3_3.Entity;
-using VELTATIA.TRS.Viewer.Ectd.Region.US.V3_3.Logic;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.eCTDXPress.Service.Contract;
