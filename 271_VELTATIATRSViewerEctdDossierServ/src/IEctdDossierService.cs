@@ -33,5 +33,12 @@ namespace VELTATIA.TRS.Viewer.EctdDossier.Service.Contract
         void InsertDocumentReferenceDossier(DocumentReference documentReference);
 
         void UpdateDocumentReferenceDossier(DocumentReference documentReference);
+
+        List<DocumentReference> GetListDocumentReference(long dossierKey);
+
+        List<Viewer.Entity.DossierView.Dossier> GetDossierListByIDs(long[] dossierKeys, string hostName);
+
+        /// <summary>The other dossiers of the repository; with forCurrentUser the signed-in user's favourites are marked.</summary>
+        List<Viewer.Entity.DossierView.Dossier> GetDossierListSameRepository(bool forCurrentUser, long dossierKey, long repositoryKey);
     }
 }

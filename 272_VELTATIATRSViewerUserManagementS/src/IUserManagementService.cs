@@ -28,6 +28,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Service.Contract
 
         long GetUserViewerAdminPrivileges(long userKey, long module, bool isCombined);
 
+        long GetUserVELVOVOAdminPrivileges(long userKey, long module, bool isCombined);
+
         bool HasAdminPrivilege(long userKey, long module, bool isCombined, ViewerAdminPrivileges privilege);
 
         bool HasISMAdminPrivilege(long userKey, long module, bool isCombined, VELVOVOAdminPrivileges privilege);

@@ -117,6 +117,21 @@ namespace VELTATIA.TRS.Viewer.EctdDossier.Service.Impl
             GetDossierDBAccess().UpdateDocumentReferenceDossier(documentReference);
         }
 
+        public List<DocumentReference> GetListDocumentReference(long dossierKey)
+        {
+            return GetDossierDBAccess().GetListDocumentReference(dossierKey);
+        }
+
+        public List<Viewer.Entity.DossierView.Dossier> GetDossierListByIDs(long[] dossierKeys, string hostName)
+        {
+            return GetDossierDBAccess().GetDossierListByIDs(dossierKeys, hostName);
+        }
+
+        public List<Viewer.Entity.DossierView.Dossier> GetDossierListSameRepository(bool forCurrentUser, long dossierKey, long repositoryKey)
+        {
+            return GetDossierDBAccess().GetDossierListSameRepository(forCurrentUser ? CurrentUser?.ID ?? 0 : 0, dossierKey, repositoryKey);
+        }
+
         private static IDossierDBAccess GetDossierDBAccess()
         {
             return DIContainerAccess.Instance.Resolve<IDossierDBAccess>(new List<object> { false });

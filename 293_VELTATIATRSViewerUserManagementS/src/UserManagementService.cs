@@ -88,6 +88,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Service.Impl
             return GetUserPrivilegesBusiness().GetUserViewerAdminPrivileges(userKey, module, isCombined);
         }
 
+        public long GetUserVELVOVOAdminPrivileges(long userKey, long module, bool isCombined)
+        {
+            return GetUserPrivilegesBusiness().GetUserVELVOVOAdminPrivileges(userKey, module, isCombined);
+        }
+
         public bool HasAdminPrivilege(long userKey, long module, bool isCombined, ViewerAdminPrivileges privilege)
         {
             return GetUserPrivilegesBusiness().HasAdminPrivilege(userKey, module, isCombined, privilege);
