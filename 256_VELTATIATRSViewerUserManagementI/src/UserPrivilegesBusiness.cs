@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 
         public bool SaveUserViewerAdminPrivileges(long userKey, long module, long privilegeFlag)
         {
-            return _aclEntryDBAccess.SaveAclEntry(userKey, module, ViewerAdmin, privilegeFlag);
+            return _aclEntryDBAccess.SaveUserViewerAdminPrivileges(userKey, module, privilegeFlag);
         }
 
         public bool SaveUserVELVOVOAdminPrivileges(long userKey, long module, long privilegeFlag)

@@ -19,6 +19,9 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
         /// </summary>
         bool SaveAclEntry(long userKey, long objectKey, long objectType, long privilege);
 
+        /// <summary>Sets the user's viewer administration privileges on the module (product key).</summary>
+        bool SaveUserViewerAdminPrivileges(long userKey, long module, long privilegeFlag) => SaveAclEntry(userKey, module, (long)ObjectType.Administration, privilegeFlag);
+
         /// <summary>
         /// Removes every user's and group's grant of the kind on the object (a deleted submission,
         /// say). The number of entries removed.

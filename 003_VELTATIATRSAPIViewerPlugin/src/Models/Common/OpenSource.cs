@@ -11,6 +11,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Common
         Elneren,
         Correspondence,
         ViewVersions,
-        PdfNavigation
+        PdfNavigation,
+        ReviewTemplate
     }
 }

@@ -29,6 +29,8 @@ using System.Xml.Xsl;
 using Unity;
 using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
 using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+using StringHelper = VELTATIA.TRS.Viewer.Utilities.StringHelper;
+using Util = VELTATIA.TRS.Viewer.Utilities.Util;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

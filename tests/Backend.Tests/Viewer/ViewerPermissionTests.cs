@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Claims;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Routing;
+using Npgsql;
+using VELTATIA.TRS.API.Viewer.Plugin.Attributes;
+using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.eCTDXPress.Service.Impl;
+using VELTATIA.TRS.Viewer.Ectd.Entity;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
+using VELTATIA.TRS.Viewer.UserManagement.DataAccess;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+using VELTATIA.TRS.Viewer.UserManagement.Logic;
+using VELTATIA.TRS.Viewer.UserManagement.Service.Impl;
+using Xunit;
+
+namespace Backend.Tests.Viewer
+{
+    /// <summary>
+    /// The viewer's permission checks (IUserManagementService and the admin privilege filter) on the
+    /// users, groups and ACL entries of the database setup.sh made, and the eCTDXPress service's
+    /// refusals.
+    /// </summary>
+    public class ViewerPermissionTests
+    {
+        private static readonly string ConnectionString = Environment.GetEnvironmentVariable("ConnectionStrings__TRS50")
+                                                          ?? "Host=127.0.0.1;Port=5432;Database=trs;Username=trs;Password=trs";
+        private static readonly object Gate = new object();
+        private static bool _configured;
+        private readonly UserManagementService _service = new UserManagementService();
+
+        public ViewerPermissionTests()
+        {
+            lock (Gate)
+            {
+                if (_configured) return;
+                var appPath = Path.Combine(Path.GetTempPath(), "viewer-permission-tests-" + Guid.NewGuid().ToString("N"), "Viewer.dll");
+                Directory.CreateDirectory(Path.GetDirectoryName(appPath));
+                File.WriteAllText(appPath, string.Empty);
+                File.WriteAllText(appPath + ".config",
+                    "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"ConnectionString\" value=\"" + ConnectionString + "\" /></appSettings></configuration>");
+                ViewerAppSettings.AppPath = appPath;
+                _configured = true;
+            }
+        }
+
+        /// <summary>A new account (type 1 a user, 2 a group); the user is put in the group when one is given.</summary>
+        private static long NewAccount(int type, string name, long status = 0, long? groupKey = null)
+        {
+            using (var connection = new NpgsqlConnection(ConnectionString))
+            {
+                connection.Open();
+                var insert = new NpgsqlCommand("INSERT INTO velvovo_usergroup (type, username, status, issystem, isdeleted) VALUES (@t, @n, @s, 0, 0) RETURNING userkey", connection);
+                insert.Parameters.AddWithValue("t", type);
+                insert.Parameters.AddWithValue("n", name);
+                insert.Parameters.AddWithValue("s", status);
+                long key = (long)insert.ExecuteScalar();
+                if (groupKey.HasValue)
+                {
+                    var member = new NpgsqlCommand("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@g, 2, @u, 1)", connection);
+                    member.Parameters.AddWithValue("g", groupKey.Value);
+                    member.Parameters.AddWithValue("u", key);
+                    member.ExecuteNonQuery();
+                }
+                return key;
+            }
+        }
+
+        private static string Unique(string prefix) => prefix + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        private static AuthorizationFilterContext Request(long? userKey)
+        {
+            var identity = userKey.HasValue ? new ClaimsIdentity(new[] { new Claim("sid", userKey.Value.ToString()) }, "Bearer") : new ClaimsIdentity();
+            var http = new DefaultHttpContext { User = new ClaimsPrincipal(identity) };
+            return new AuthorizationFilterContext(new ActionContext(http, new RouteData(), new ActionDescriptor()), new List<IFilterMetadata>());
+        }
+
+        #region Administration privileges
+        [Fact]
+        public void AViewerAdminPrivilegeOfTheUsersGroupCountsOnlyWhenCombinedAndOnlyForItsModule()
+        {
+            long group = NewAccount(2, Unique("reviewers"));
+            long user = NewAccount(1, Unique("reviewer"), groupKey: group);
+            Assert.True(new UserPrivilegesBusiness(new AclEntryDBAccess()).SaveUserViewerAdminPrivileges(group, (long)AdminCategory.Administration,
+                (long)(ViewerAdminPrivileges.ViewJobs | ViewerAdminPrivileges.Viewer)));
+
+            Assert.True(_service.HasAdminPrivilege(user, (long)AdminCategory.Administration, true, ViewerAdminPrivileges.ViewJobs));
+            Assert.False(_service.HasAdminPrivilege(user, (long)AdminCategory.Administration, false, ViewerAdminPrivileges.ViewJobs));
+            Assert.False(_service.HasAdminPrivilege(user, (long)AdminCategory.Administration, true, ViewerAdminPrivileges.ViewCorrespondenceSettings));
+            Assert.False(_service.HasAdminPrivilege(user, (long)AdminCategory.Administration + 1, true, ViewerAdminPrivileges.ViewJobs));
+            Assert.False(_service.HasISMAdminPrivilege(user, (long)AdminCategory.Administration, true, VELVOVOAdminPrivileges.ViewPasswordSettings));
+        }
+
+        [Fact]
+        public void TheAdminPrivilegeFilterRefusesASignedInUserWithoutThePrivilegeAndLetsTheOthersThrough()
+        {
+            long user = NewAccount(1, Unique("admin"));
+            var filter = new ViewerAdminPrivilegeAttribute(ViewerAdminPrivileges.ViewAdministration);
+
+            var refused = Request(user);
+            filter.OnAuthorization(refused);
+            Assert.IsType<UnauthorizedResult>(refused.Result);
+
+            new UserPrivilegesBusiness(new AclEntryDBAccess()).SaveUserViewerAdminPrivileges(user, 6, (long)ViewerAdminPrivileges.ViewAdministration);
+            var allowed = Request(user);
+            filter.OnAuthorization(allowed);
+            Assert.Null(allowed.Result);
+
+            var anonymous = Request(null);
+            filter.OnAuthorization(anonymous);
+            Assert.Null(anonymous.Result);
+        }
+        #endregion
+
+        #region Users, groups and preferences
+        [Fact]
+        public void AccountsAreFoundByNameAndTheirStateAndAdministratorsMembershipAreRead()
+        {
+            string name = Unique("Reader");
+            long inactive = NewAccount(1, Unique("gone"), status: 256);
+            long administrators = NewAccount(2, "ADMINISTRATORS");
+            long user = NewAccount(1, name, groupKey: administrators);
+
+            Assert.Equal(user, _service.GetUserByName(name.ToUpperInvariant()).ID);
+            Assert.True(_service.IsDeActiveUser(inactive));
+            Assert.True(_service.IsDeActiveUser(-1));
+            Assert.False(_service.IsDeActiveUser(user));
+            Assert.True(_service.IsUserInAdminGroup(user));
+            Assert.False(_service.IsUserInAdminGroup(inactive));
+            Assert.Contains(_service.GetUserofGroup(administrators), u => u.ID == user);
+        }
+
+        [Fact]
+        public void APreferenceIsSavedOnceAUserAndNameAndUpdatedInPlace()
+        {
+            long user = NewAccount(1, Unique("prefs"));
+            long id = _service.SaveUserPreference(new UserPreference { UserKey = user, ConfigName = "DossierListColumns", ConfigValue = "name" });
+            Assert.True(id > 0);
+            Assert.Equal(id, _service.SaveUserPreference(new UserPreference { UserKey = user, ConfigName = "DossierListColumns", ConfigValue = "name,region" }));
+
+            Assert.Equal("name,region", _service.GetUserPreference(user, "dossierlistcolumns").ConfigValue);
+            Assert.Single(_service.GetUserPreferences(user));
+            Assert.Null(_service.GetUserPreference(user, "Other"));
+        }
+        #endregion
+
+        #region eCTDXPress
+        [Fact]
+        public void AConnectionWithoutAnApiAddressIsNotIntegratedAndCannotBeRead()
+        {
+            var service = new EctdXPressService();
+            var local = new EctdConnection { Name = "local" };
+            Assert.False(service.IsIntegrationMode(local));
+            Assert.True(service.IsIntegrationMode(new EctdConnection { ApiAddressUrl = "https://ectd.example/" }));
+            Assert.Throws<InvalidOperationException>(() => service.GetApplication(local, new EctdApplication(), EctdProcessMode.Full, "", "", "", false));
+        }
+        #endregion
+    }
+}
