@@ -19,6 +19,9 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Entity
 
         public int Status { get; set; }
 
+        /// <summary>False when the status has the inactive bit (256).</summary>
+        public bool IsActivated => (Status & 256) == 0;
+
         public int UserGroupType { get; set; }
 
         public string FirstName { get; set; }

@@ -9,6 +9,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Interface
 
         List<TrsVwrGroup> GetGroupofUser(long userKey);
 
+        List<TrsVwrUser> GetUserofGroup(long groupKey);
+
         /// <summary>Saves each preference; the returned ones carry their stored Id (0 or less when not saved).</summary>
         List<UserPreference> SaveUserPreferences(List<UserPreference> preferences);
     }

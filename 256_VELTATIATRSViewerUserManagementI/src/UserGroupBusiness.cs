@@ -26,6 +26,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             return _userGroupDBAccess.GetGroupsOfUser(userKey);
         }
 
+        public List<TrsVwrUser> GetUserofGroup(long groupKey)
+        {
+            return _userGroupDBAccess.GetUsersOfGroup(groupKey);
+        }
+
         public List<UserPreference> SaveUserPreferences(List<UserPreference> preferences)
         {
             foreach (var preference in preferences ?? Enumerable.Empty<UserPreference>())

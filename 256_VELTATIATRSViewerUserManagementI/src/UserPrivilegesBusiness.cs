@@ -8,13 +8,14 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 {
     /// <summary>
     /// Administration privileges are ACL entries on the module (product key) under an object type
-    /// a kind: the viewer's (Administration), the platform's (its product type, 17, the rows the
-    /// platform's own administration reads) and VLM's (18). A user's flags combined with those of
-    /// the user's groups are the bitwise OR of all of them.
+    /// a kind: the viewer's (Administration; the VLM privileges are the viewer's of the VLM
+    /// section's module) and the platform's (its product type, 17, the rows the platform's own
+    /// administration reads). A user's flags combined with those of the user's groups are the
+    /// bitwise OR of all of them.
     /// </summary>
     public class UserPrivilegesBusiness : IUserPrivilegesBusiness
     {
-        private const long ViewerAdmin = (long)ObjectType.Administration, PlatformAdmin = 17, Vlm = 18;
+        private const long ViewerAdmin = (long)ObjectType.Administration, PlatformAdmin = 17;
         private readonly IAclEntryDBAccess _aclEntryDBAccess;
 
         public UserPrivilegesBusiness(IAclEntryDBAccess aclEntryDBAccess)
@@ -34,7 +35,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 
         public long GetVLMPrivileges(long userKey, long module, bool isCombined)
         {
-            return GetFlags(userKey, module, Vlm, isCombined);
+            return GetUserViewerAdminPrivileges(userKey, module, isCombined);
         }
 
         public bool SaveUserViewerAdminPrivileges(long userKey, long module, long privilegeFlag)
@@ -49,7 +50,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 
         public bool SaveVLMPrivileges(long userKey, long module, long privilegeFlag)
         {
-            return _aclEntryDBAccess.SaveAclEntry(userKey, module, Vlm, privilegeFlag);
+            return SaveUserViewerAdminPrivileges(userKey, module, privilegeFlag);
         }
 
         /// <summary>True when the user holds every flag of the privilege.</summary>

@@ -94,7 +94,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Service.Contract
         List<Dossier> GetAllDossiers(bool checkRight);
         List<Dossier> GetDossiersByApplicationNumber(string applicationNumber, string regionName, string dossierType, string sequenceNumber);
         List<Dossier> GetDossiersByApplicationName(string applicationName, string regionName, string submissionNumber);
-        Dossier GetDossierByDocumentPath(string documentPath, bool checkPrivilege);
+        Dossier GetDossierByDocumentPath(string documentPath, bool checkPrivilege = true);
         Dossier GetDossierByRfmPath(string documentPath);
         List<Leaf> GetLeafByFullPath(string fullPath, string dmsSource, string dmsObjectId);
         EctdApplication GetEctdApplicationByName(ArchiveRepository repository, string name, string[] submissions = null);

@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Service.Impl
 
         public List<TrsVwrUser> GetUserofGroup(long groupKey)
         {
-            return GetUserGroupDBAccess().GetUsersOfGroup(groupKey);
+            return GetUserGroupBusiness().GetUserofGroup(groupKey);
         }
 
         public List<UserMapping> GetUserMappings(long userGroupKey)

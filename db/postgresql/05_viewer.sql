@@ -178,3 +178,19 @@ CREATE TABLE IF NOT EXISTS vwr_userpreference (
     configvalue              text,
     UNIQUE (userkey, configname)
 );
+
+-- The cross-dossier document references of a submission's leaves (eCTD 4 reuse of a document of
+-- another dossier): one row a source leaf and referenced leaf.
+CREATE TABLE IF NOT EXISTS vwr_documentreference (
+    id                       bigserial PRIMARY KEY,
+    sourceleafid             varchar,
+    referenceleafid          varchar,
+    sourcesubmissionid       bigint,
+    coucode                  varchar,
+    referencedossiername     varchar,
+    referencesequencenumber  varchar,
+    referencetitle           varchar,
+    referencexlinkhref       varchar,
+    referencecouleafid       varchar
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_documentreference_source ON vwr_documentreference (sourcesubmissionid, sourceleafid);

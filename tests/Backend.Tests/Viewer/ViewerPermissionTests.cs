@@ -11,6 +11,7 @@ using Npgsql;
 using VELTATIA.TRS.API.Viewer.Plugin.Attributes;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.eCTDXPress.Service.Impl;
+using VELTATIA.TRS.Viewer.EctdDossier.Service.Impl;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess;
@@ -146,6 +147,25 @@ namespace Backend.Tests.Viewer
             Assert.Equal("name,region", _service.GetUserPreference(user, "dossierlistcolumns").ConfigValue);
             Assert.Single(_service.GetUserPreferences(user));
             Assert.Null(_service.GetUserPreference(user, "Other"));
+        }
+        #endregion
+
+        #region Document references
+        [Fact]
+        public void ADocumentReferenceIsStoredOnceAndUpdatedThroughTheDossierService()
+        {
+            var service = new EctdDossierService();
+            long submission = 900000000 + new Random().Next(1, 99999999);
+            var reference = new DocumentReference { SourceLeafId = "src-1", ReferenceLeafId = "ref-1", SourceSubmissionId = submission, ReferenceDossierName = "Other", ReferenceSequenceNumber = "0002", ReferenceTitle = "Cover" };
+            service.InsertDocumentReferenceDossier(reference);
+            service.InsertDocumentReferenceDossier(reference);
+
+            reference.ReferenceTitle = "Cover letter";
+            service.UpdateDocumentReferenceDossier(reference);
+            var stored = service.GetDocumentReferenceInfo("ref-1", "src-1", submission);
+            Assert.Equal("Cover letter", stored.ReferenceTitle);
+            Assert.Equal("0002", stored.ReferenceSequenceNumber);
+            Assert.Null(service.GetDocumentReferenceInfo("ref-2", "src-1", submission));
         }
         #endregion
 
