@@ -16,6 +16,7 @@ using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Framework.Logic;
+using PublicationBrowserLogic = VELTATIA.TRS.API.NeeS.Plugin.Business.PublicationBrowserLogic;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic.Objects;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;

@@ -12,6 +12,7 @@ using VELTATIA.TRS.API.Core.Models;
 using Microsoft.Extensions.Configuration;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;
+using PublicationBrowserLogic = VELTATIA.TRS.API.NeeS.Plugin.Business.PublicationBrowserLogic;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using Unity;

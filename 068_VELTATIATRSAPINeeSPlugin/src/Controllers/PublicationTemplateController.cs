@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Pub.Framework.Logic;
+using PublicationBrowserLogic = VELTATIA.TRS.API.NeeS.Plugin.Business.PublicationBrowserLogic;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
