@@ -332,7 +332,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 if (publication.Volumes != null)
                 {
                     volumes = new List<VolumeObjectModel>();
-                    foreach (var volume in publication.Volumes)
+                    foreach (IVolume volume in publication.Volumes)
                     {
                         volumes.Add(new VolumeObjectModel(volume));
                     }
@@ -414,7 +414,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 if (publication.Volumes != null)
                 {
                     volumes = new List<VolumeObjectModel>();
-                    foreach (var volume in publication.Volumes)
+                    foreach (IVolume volume in publication.Volumes)
                     {
                         volumes.Add(new VolumeObjectModel(volume));
                     }
@@ -455,7 +455,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             try
             {
                 List<PublicationNodeModel> pubNodes = new List<PublicationNodeModel>();
-                foreach (var currEntry in TableEntryCollection)
+                foreach (Pub.Region.Core.Base.Interface.ITableEntry currEntry in TableEntryCollection)
                 {
                     if (currEntry.EntryObject is IPubNode)
                     {

@@ -262,7 +262,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 return await Task.FromResult(children.Select(c => new FolderInforModel
                 {
                     Type = c is DmsFolder ? "Folder" : "File",
-                    NativeObjectID = c.ID,
+                    NativeObjectID = c.NativeObjectID,
                     Name = c.Name,
                     Driver = folderInfor.Driver,
                     Volume = folderInfor.Volume,
@@ -284,13 +284,24 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         }
 
         /// <summary>
-        /// Attaches the first DMS file of the request to the selected outline or placeholder.
+        /// Attaches the first DMS file of the request to the selected outline or placeholder; the
+        /// message names the version bound.
         /// </summary>
-        public async Task<string> AttachDocument(long pubId, PublicationNodeModel selectedNode, IList<DmsListViewItemModel> dmsFiles, CancellationToken cancellationToken)
+        public async Task<ApiResult> AttachDocument(long pubId, PublicationNodeModel selectedNode, IList<DmsListViewItemModel> dmsFiles, CancellationToken cancellationToken)
         {
-            var file = dmsFiles?.FirstOrDefault() ?? throw new ArgumentException("No DMS file is given.", nameof(dmsFiles));
-            var publication = await OpenPublication(pubId);
-            return PublicationBrowserService.AttachFile(ReadContent(file.Driver, file.Volume, file.NativeObjectID, null), FindNode(publication, selectedNode.ID));
+            var result = new ApiResult();
+            var title = NeeSLocalizer["NeeSPlugin.ProductName"].Value;
+            var file = dmsFiles?.FirstOrDefault();
+            var node = file == null ? null : FindNode(await OpenPublication(pubId), selectedNode.ID);
+            if (!(node is IOutlineNode || node is IPlaceholderNode))
+            {
+                result.Messages.Add(new ErrorMessage().Create(title, "A document is attached to one outline or placeholder node, from one DMS file.", MessageType.Error));
+                return result;
+            }
+            var bindVersion = PublicationBrowserService.AttachFile(ReadContent(file.Driver, file.Volume, file.NativeObjectID, null), node);
+            result.Success = true;
+            result.Messages.Add(new ErrorMessage().Create(title, $"{file.Name} attached (version {bindVersion}).", MessageType.Success));
+            return result;
         }
 
         /// <summary>

@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.ICH.Package.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.Pub.ICH.Base.Interface;
 using VELTATIA.TRS.Pub.ICH.Base.Logic;
 using Unity;

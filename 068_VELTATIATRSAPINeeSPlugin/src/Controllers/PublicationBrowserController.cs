@@ -11,6 +11,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.API.NeeS.Plugin.Models.WorkerProcess;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.Enums;
+using TypeFilter = VELTATIA.TRS.Common.Core.Logic.Enums.TypeFilter;
 using VELTATIA.TRS.Common.Data.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.PDF.Logic;

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using VELTATIA.TRS.API.NeeS.Plugin.Business.Commands;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Reflection;
+using Unity;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 {

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
 using VELTATIA.TRS.Common.Region.Core.Package.Interface;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 using VELTATIA.TRS.Pub.Region.Core.Base.Interface;
 using VELTATIA.TRS.Pub.Region.Core.Base.WebObjects;
 using Microsoft.AspNetCore.Http;

@@ -135,7 +135,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
                 if (publication.Tables != null)
                 {
                     this.Tables = new List<TableObjectModel>();
-                    foreach (var tableObj in publication.Tables)
+                    foreach (ITable tableObj in publication.Tables)
                     {
                         this.Tables.Add(new TableObjectModel(tableObj));
                     }
@@ -152,7 +152,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
                     if (publication.Volumes != null)
                     {
                         this.Volumes = new List<VolumeObjectModel>();
-                        foreach (var volumeObj in publication.Volumes)
+                        foreach (IVolume volumeObj in publication.Volumes)
                         {
                             Volumes.Add(new VolumeObjectModel(volumeObj));
                         }
