@@ -85,11 +85,11 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             ArrayList ar = null;
             if (selectedNode == null)
             {
-                ar = publication.RootNode.GetFlatNodes();
+                ar = ((IOutlineNode)publication.RootNode).GetFlatNodes();
             }
             else
             {
-                ar = selectedNode.GetFlatNodes();
+                ar = ((IOutlineNode)selectedNode).GetFlatNodes();
             }
 
             foreach (IPubNode pubNode in ar)

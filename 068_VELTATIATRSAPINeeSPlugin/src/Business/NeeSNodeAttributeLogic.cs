@@ -295,7 +295,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             List<BookmarkNodeModel> ListBookMark = new List<BookmarkNodeModel>();
             try
             {
-                IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+                IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
                 // SingleOrDefault returns null for an unknown node ID, and the next line then
                 // throws. The throw is logged and rethrown.
                 IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
@@ -331,7 +331,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <returns><see cref="PublicationNodeModel"/>.</returns>
         public async Task<PublicationNodeModel> GetNodeAttribute(long pubId, long selectedNodeId, bool isEnablePageCount, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             if (cancellationToken.IsCancellationRequested)
                 return null;
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
@@ -362,7 +362,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <returns></returns>
         public async Task<IList<string>> GetDmsFileVersions(long pubId, long selectedNodeId, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
             return await Task.FromResult(DmsHelperUtilities.GetDmsFileVersions(node));
         }
@@ -375,7 +375,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <returns><see cref="PublicationNodeModel"/>.</returns>
         public async Task<PublicationNodeModel> SaveNodeAttribute(long pubId, PublicationNodeModel selectedNode, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
 
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNode.ID }, cancellationToken).SingleOrDefault(); ;
             try
@@ -1416,21 +1416,21 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
         public async Task<bool> UpdatePageCount(long pubId, long selectedNodeId, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
             return NodeAttributePadLogicService.UpdatePageCount(pub, node);
         }
 
         public async Task<bool> UpdateDocVersion(long pubId, long selectedNodeId, bool isDmsFileContentType, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
             return NodeAttributePadLogicService.UpdateDocVersion(pub, node, isDmsFileContentType, UpdateDocumentBindVersionType());
         }
 
         public async Task<(bool isUpdated, string message)> UpdateMetaData(long pubId, long selectedNodeId, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
             return NodeAttributePadLogicService.UpdateMetaData(pub, node);
         }
@@ -1441,7 +1441,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// </summary>
         public async Task<bool> SaveReplacedNode(long pubId, long selectedNodeId, ReplaceNodeAttributeModel replaceModel, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
 
             try
@@ -1482,7 +1482,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// </summary>
         public async Task<bool> SaveReplacedNodes(long pubId, List<ReplaceNodeAttributeModel> request, CancellationToken cancellationToken)
         {
-            IPublication pub = await GetPublicationLogicService.GetPublication(pubId: pubId, fullyLoaded: true);
+            IPublication pub = await GetPublicationLogicService.GetPublication(pubId, true);
             IPubNode node = null;
 
             ///This holds the NodeKey to NodeName text mapping

@@ -5,6 +5,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 using VELTATIA.TRS.Pub.Main.Base;
 using VELTATIA.TRS.Pub.Main.Logic;
 using VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PublicationIntegration;
+using Submission = VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables.PublicationIntegration.Submission;
 using log4net;
 using System;
 using System.Collections;
