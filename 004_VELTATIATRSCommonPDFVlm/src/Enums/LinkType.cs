@@ -7,6 +7,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Enums
         /// </summary>
         ALL_LINK = 0,
         LOCKED_LINK,
-        UNLOCKED_LINK
+        UNLOCKED_LINK,
+        Hyperlink = ALL_LINK
     }
 }

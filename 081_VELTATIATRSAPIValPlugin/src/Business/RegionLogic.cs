@@ -11,8 +11,8 @@ using VELTATIA.TRS.Validation.Region.Core.Interface;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Win.IO;
 using VELTATIA.TRS.Common.Win.Base;
-using VELTATIA.TRS.API.Core.Enum;
-using VELTATIA.TRS.API.Core.Helpers;
+using VELTATIA.TRS.API.Core.Enums;
+//Y
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.Common.Utility.Helper.Comparers;
@@ -303,7 +303,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business
 
                                 // SplitFullName fills in the path inside the volume; the trailing
                                 // separator is trimmed before lookup.
-                                if (repository.SplitFullName(debugFullPath, ref path, ref volumeName, ref tempName))
+                                if (repository.SplitFullName(debugFullPath, out path, out volumeName, out tempName))
                                 {
                                     tempName = tempName.TrimEnd(Path.DirectorySeparatorChar);
 

@@ -1,4 +1,4 @@
-using VELTATIA.TRS.API.Core.Extensions;
+using Unity;
 using VELTATIA.TRS.API.VLM.Plugin.Models;
 using VELTATIA.TRS.Common.Configuration;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -100,8 +100,8 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             // The setting is used as a regular expression. If any of the four SourceDoc fields
             // below matches it, the request is rejected. When the setting is missing or empty, no
             // check is made.
-            string allowСhars = !string.IsNullOrEmpty(ConfigurationManager.AppSettings["PatternValidateSpecialChars"])
-                ? $"{ConfigurationManager.AppSettings["PatternValidateSpecialChars"]}" : string.Empty;
+            string allowСhars = !string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["PatternValidateSpecialChars"])
+                ? $"{System.Configuration.ConfigurationManager.AppSettings["PatternValidateSpecialChars"]}" : string.Empty;
             if (model.SourceDoc is not null && !string.IsNullOrEmpty(allowСhars))
             {
                 // A new Regex is compiled on every request from the current app setting.

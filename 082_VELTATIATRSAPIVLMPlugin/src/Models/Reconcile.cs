@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VELTATIA.TRS.Common.PDF.Logic;
-using VELTATIA.TRS.Common.PDF.Vlm.Models;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Models
 {
@@ -10,7 +9,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Models
     /// </summary>
     public class Reconcile
     {
-        public DmsVlmInfo DmsInfo { get; set; }
+        public DmsInfo DmsInfo { get; set; }
         public List<LinkAnnotInfo> LinkAnnotInfos { get; set; }
         public int AppType { get; set; }
     }

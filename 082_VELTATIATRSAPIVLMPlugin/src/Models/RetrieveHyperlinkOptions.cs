@@ -1,5 +1,5 @@
 using VELTATIA.TRS.Common.PDF.Vlm.Enums;
-using VELTATIA.TRS.Common.PDF.Vlm.Models;
+using VELTATIA.TRS.Common.PDF.Logic;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Models
 {
@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Models
     /// </summary>
     public class RetrieveHyperlinkOptions
     {
-        public LMDmsDocument DmsDocument { get; set; }
+        public DmsInfo DmsDocument { get; set; }
         public LinkType HyperlinkType { get; set; }
     }
 }

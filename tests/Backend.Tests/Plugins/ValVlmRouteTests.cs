@@ -1,0 +1,81 @@
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Net;
+using System.Net.Http;
+using System.Security.Claims;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json.Linq;
+using VELTATIA.TRS.API.Viewer.Plugin;
+using Xunit;
+
+namespace Backend.Tests.Plugins
+{
+    /// <summary>
+    /// The Val and VLM controllers that came in last answer through the program's host on the
+    /// PostgreSQL DB that db/postgresql/setup.sh made.
+    /// </summary>
+    public class ValVlmRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    {
+        private const string Key = "valvlm-route-tests-signing-key-of-sixty-four-characters-00000000";
+
+        private readonly WebApplicationFactory<Program> _factory;
+
+        public ValVlmRouteTests(WebApplicationFactory<Program> factory)
+        {
+            _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
+        }
+
+        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
+        {
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString("valvlm-session", "valvlm-session");
+            var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
+            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var request = new HttpRequestMessage(method, path);
+            request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
+                new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+
+            return await _factory.CreateClient().SendAsync(request);
+        }
+
+        private static string Document(string initialId) =>
+            $"{{\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialId\":\"{initialId}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
+
+        #region Hyperlinks
+        [Fact]
+        public async Task ASavedHyperlinkIsListedForItsDocument()
+        {
+            string initialId = "link-" + Guid.NewGuid().ToString("N");
+            var saved = await Send(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink",
+                $"{{\"sourcePage\":1,\"destPage\":3,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(initialId + "-dest")}}}");
+            Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
+            Assert.True(JObject.Parse(await saved.Content.ReadAsStringAsync()).Value<long>("hyperlinkKey") > 0);
+
+            var listed = await Send(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document(initialId)},\"hyperlinkType\":0}}");
+            Assert.Equal(HttpStatusCode.OK, listed.StatusCode);
+            var links = JArray.Parse(await listed.Content.ReadAsStringAsync());
+            Assert.Single(links);
+            Assert.Equal(3, links[0].Value<int>("destPage"));
+        }
+
+        [Fact]
+        public async Task OnlyTheHyperlinkTypeListsLinksAndADocumentWithoutLinksListsNone()
+        {
+            var locked = await Send(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document("none")},\"hyperlinkType\":1}}");
+            Assert.Equal(HttpStatusCode.NoContent, locked.StatusCode);
+
+            var none = await Send(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document("none-" + Guid.NewGuid().ToString("N"))},\"hyperlinkType\":0}}");
+            Assert.Equal("[]", await none.Content.ReadAsStringAsync());
+        }
+        #endregion
+    }
+}
