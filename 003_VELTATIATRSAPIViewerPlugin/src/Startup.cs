@@ -80,7 +80,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
                 ValidateAudience = false,
                 ClockSkew = TimeSpan.Zero
             });
-            services.AddMvc(options => options.EnableEndpointRouting = false).AddControllersAsServices();
+            // Bodies go through Newtonsoft.Json, whose converters the models name (JsonCreationConverter).
+            services.AddMvc(options => options.EnableEndpointRouting = false).AddNewtonsoftJson().AddControllersAsServices();
 
             // The program's settings (the connection string among them) as the classes read them.
             var settings = new NameValueCollection();
@@ -88,6 +89,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             new AppSetting().Initialize(settings);
 
             // The DB services, repositories and caches the packages' classes resolve, served in process.
+            // The factories with arguments that the classes take and no package registers by name.
+            Container.RegisterParameterizedFactories();
             Container.AddNewExtension<DBServiceRegistration>();
             Container.RegisterType<ICacheFactory, CacheFactory>(new ContainerControlledLifetimeManager());
             Container.RegisterType<ILicenseService, LicenseService>(new ContainerControlledLifetimeManager());
@@ -95,8 +98,6 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             Container.RegisterDmsRepositories(new ComposeDriverCollection().Compose(new[] { AppContext.BaseDirectory }, typeof(Startup).Assembly.GetName().Name + ".dll"));
             // The registrations of the application configuration's "unity" section (App.config).
             UnityContainerConfig.GetUnityContainerViaConfig(Container);
-            // RegistryFactory's registry by name (the configured IRegistry takes the name).
-            Container.RegisterInstance<Func<string, IRegistry>>(name => Container.Resolve<IRegistry>(new global::Unity.Resolution.ParameterOverride("name", name)));
             // The application over the region, ICH and ELNEREN DTDs that the program's exported packages
             // register (each behind the licence check), the regional validation packages, and the agent.
             var pluginDirs = new List<string> { AppContext.BaseDirectory };
