@@ -1,3 +1,4 @@
+using System;
 using System.Composition.Convention;
 using System.Composition.Hosting;
 using System.Reflection;
@@ -73,7 +74,11 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IAuditTrailManager, AuditTrailManager>()
                      .RegisterType<IAttributeMapping, AttributeMapping>()
                      .RegisterType<IAttributeValueMapping, AttributeValueMapping>()
-                     .RegisterType<Common.Data.Interface.IProperty, Property>();
+                     .RegisterType<Common.Data.Interface.IProperty, Property>()
+                     .RegisterType<IEctdApplication, EctdApplication>(new global::Unity.Injection.InjectionConstructor())
+                     .RegisterType<IRegionalObject, Common.Region.Core.Base.Logic.RegionalObject>(new global::Unity.Injection.InjectionConstructor())
+                     .RegisterInstance<Func<int, string, string, IRegionalObject>>((id, name, description) => container.BuildUp(new Common.Region.Core.Base.Logic.RegionalObject(id, name, description)))
+                     .RegisterInstance<Func<Type, object>>(type => container.Resolve(type));
 
             // The health monitor controller gets its business type from the root container.
             (container.Parent ?? container).RegisterType<IHealthMonitorService, HealthMonitorService>()

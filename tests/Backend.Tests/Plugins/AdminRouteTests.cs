@@ -31,17 +31,60 @@ namespace Backend.Tests.Plugins
         public AdminRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
+            // The code reads the token's claims by their JWT names ("sid", "nameid"); until Startup's
+            // AddJwtBearer sets MapInboundClaims = false, the handlers would rename them.
+            Microsoft.IdentityModel.JsonWebTokens.JsonWebTokenHandler.DefaultMapInboundClaims = false;
+            JwtSecurityTokenHandler.DefaultMapInboundClaims = false;
         }
 
         private IUnityContainer AdminContainer =>
             ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Admin Plugin");
+
+        private string _sid = "1";
+
+        /// <summary>
+        /// A user row of its own (no privileges); the later calls of the test send its key as their sid.
+        /// </summary>
+        private object Sql(string sql, params (string, object)[] parameters)
+        {
+            var settings = (Microsoft.Extensions.Configuration.IConfiguration)_factory.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration));
+            using (var connection = new Npgsql.NpgsqlConnection(settings["ConnectionStrings:TRS50"]))
+            {
+                connection.Open();
+                var command = new Npgsql.NpgsqlCommand(sql, connection);
+                foreach (var (name, value) in parameters)
+                {
+                    command.Parameters.AddWithValue(name, value);
+                }
+
+                return command.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// A user row of its own, with every administration privilege (on ISM and eCTD) or with none; the later
+        /// calls of the test send its key as their sid.
+        /// </summary>
+        private long AsNewUser(bool admin = false)
+        {
+            long key = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey",
+                ("name", "admin-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            if (admin)
+            {
+                Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @key, @all, productkey FROM velvovo_products WHERE productname IN ('ISM', 'Ectd')",
+                    ("key", key), ("all", long.MaxValue));
+            }
+
+            _sid = key.ToString();
+            return key;
+        }
 
         private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("admin-session", "admin-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "admin-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "admin-session"), new Claim("sid", _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             var request = new HttpRequestMessage(method, path);
             request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
                 new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
@@ -139,6 +182,10 @@ namespace Backend.Tests.Plugins
         [InlineData("GET", "/api/admin/usersandgroups/0/1/false")]
         [InlineData("POST", "/api/admin/admindomains/AddNewDomain", "{}")]
         [InlineData("POST", "/api/admin/clusteragentserver/DeleteAgentServer", "[\"agent\"]")]
+        [InlineData("POST", "/api/admin/passwordsettings/savePasswordSetting", "[]")]
+        [InlineData("GET", "/api/admin/adminexportusersgroups/getExportUsersGroups/0/false/0/false")]
+        [InlineData("PUT", "/api/admin/ectdaccess/privilege/Allow/1/0/1", "{}")]
+        [InlineData("PUT", "/api/admin/publisheraccess/privilege/Allow/4/0/1", "{}")]
         public async Task AdministrationRoutesRefuseAUserWithoutTheAdministrationPrivilege(string method, string path, string body = null)
         {
             var response = await Send(new HttpMethod(method), path, body);
@@ -161,6 +208,142 @@ namespace Backend.Tests.Plugins
             Assert.NotNull(AdminContainer.Resolve<UsersAndGroupsPrivileges>());
             Assert.False(AdminContainer.Resolve<ICSCLicense>("ISM").IsValidProductLicense(null));
             Assert.False(AdminContainer.Resolve<ICSCLicense>("Viewer").IsValidNumberOfLicense());
+        }
+        #endregion
+
+        #region Settings
+        [Fact]
+        public async Task APasswordRuleSavedByAnAdministratorIsListed()
+        {
+            AsNewUser(admin: true);
+            string length = new Random().Next(6, 30).ToString();
+            var saved = await Send(HttpMethod.Post, "/api/admin/passwordsettings/savePasswordSetting", $"[{{\"valueName\":\"Minimum Password\",\"stringValue\":\"{length}\",\"checked\":true}}]");
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+
+            var listed = await (await Send(HttpMethod.Get, "/api/admin/passwordsettings/passwordsettings")).Content.ReadAsStringAsync();
+            Assert.Contains($"{{\"valueName\":\"Minimum Password\",\"stringValue\":\"{length}\",\"checked\":true}}", listed);
+        }
+
+        [Fact]
+        public async Task AnAttributeMappingIsAddedListedAndDeleted()
+        {
+            AsNewUser();
+            string attribute = "attr-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var added = await (await Send(HttpMethod.Post, "/api/admin/attributemapping/add-attribute-mapping",
+                $"{{\"productKey\":1,\"velvovoAttr\":\"{attribute}\",\"dmsAttr\":\"title\",\"dms\":\"File System\",\"volume\":\"vol\",\"docType\":\"doc\",\"label\":\"\"}}")).Content.ReadAsStringAsync();
+            long mapKey = Newtonsoft.Json.Linq.JObject.Parse(added).Value<long>("mapKey");
+
+            Assert.Contains(attribute, await (await Send(HttpMethod.Get, "/api/admin/attributemapping/getAttributeMappingsByProduct/1")).Content.ReadAsStringAsync());
+            Assert.Equal("true", await (await Send(HttpMethod.Delete, $"/api/admin/attributemapping/delete-attribute-mapping?mapKey={mapKey}")).Content.ReadAsStringAsync());
+            Assert.DoesNotContain(attribute, await (await Send(HttpMethod.Get, "/api/admin/attributemapping/getAttributeMappingsByProduct/1")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task DeletingAnUnknownAttributeMappingAnswersFalse()
+        {
+            var response = await Send(HttpMethod.Delete, "/api/admin/attributemapping/delete-attribute-mapping?mapKey=999999999");
+            Assert.Equal("false", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task DmsVolumeOptionsAreSavedAndAnUnknownWebtopAddressIsEmpty()
+        {
+            AsNewUser();
+            var saved = await Send(HttpMethod.Put, "/api/admin/admindmsmanagement/DmsManagement", "{\"dms\":\"File System\"}");
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+
+            var webtop = await Send(HttpMethod.Get, "/api/admin/admindmsmanagement/GetWebtopUrlDocumentum/no-such-volume");
+            Assert.Equal("{\"content\":null}", await webtop.Content.ReadAsStringAsync());
+        }
+        #endregion
+
+        #region DMS credentials and user export
+        [Fact]
+        public async Task AUserWithoutPrivilegeSeesOnlyItsOwnDmsCredentials()
+        {
+            long me = AsNewUser();
+            var own = await Send(HttpMethod.Post, "/api/admin/dmscredential/GetDmsCredential", $"[{me}]");
+            Assert.Equal("[]", await own.Content.ReadAsStringAsync());
+            var other = await Send(HttpMethod.Post, "/api/admin/dmscredential/GetDmsCredential", $"[{me},1]");
+            Assert.Equal("[]", await other.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task DeletingADmsCredentialOfAnUnknownUserFails()
+        {
+            AsNewUser();
+            var response = await Send(HttpMethod.Delete, "/api/admin/dmscredential/DeleteDmsCredential/999999999/1");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task AnAdministratorExportsTheUsers()
+        {
+            AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Get, "/api/admin/adminexportusersgroups/getExportUsersGroups/0/false/0/false");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("admin-tests-", await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
+        #region Health monitor
+        [Fact]
+        public async Task AMonitoredInstanceIsRenamedAndDeleted()
+        {
+            AsNewUser(admin: true);
+            long id = (long)Sql("SELECT sphealthmonitorinsert(@name, 1, CAST(now() AT TIME ZONE 'utc' AS timestamp))", ("name", "node-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Put, $"/api/admin/healthmonitor/{id}/alias", "{\"alias\":\"primary\"}")).StatusCode);
+            Assert.Equal("primary", Sql("SELECT alias FROM velvovo_healthmonitor WHERE id = @id", ("id", id)));
+
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, $"/api/admin/healthmonitor/{id}")).StatusCode);
+            Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Delete, $"/api/admin/healthmonitor/{id}")).StatusCode);
+        }
+
+        [Fact]
+        public async Task RenamingAnUnknownInstanceFails()
+        {
+            AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Put, "/api/admin/healthmonitor/999999999/alias", "{\"alias\":\"x\"}");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+        #endregion
+
+        #region eCTD and publisher access
+        [Fact]
+        public async Task TheEctdAccessFiltersListStatusesRegionsAndPrivilegeLevels()
+        {
+            AsNewUser(admin: true);
+            var filters = await (await Send(HttpMethod.Get, "/api/admin/ectdaccess/filter-list")).Content.ReadAsStringAsync();
+            Assert.Equal(3, Newtonsoft.Json.Linq.JArray.Parse(filters).Count);
+            Assert.Contains("{\"key\":10000,\"value\":\"Unknown\"}", filters);
+            Assert.Contains("{\"key\":6,\"value\":\"Deny\"}", filters);
+        }
+
+        [Fact]
+        public async Task TheEctdAccessTreeOfAUserStartsAtAllRegions()
+        {
+            long me = AsNewUser(admin: true);
+            var root = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/ectdaccess/nodes/regional/1/0/{me}")).Content.ReadAsStringAsync());
+            Assert.Equal("All", root.Value<string>("name"));
+            Assert.Contains(root["nodes"], n => n.Value<string>("name") == "Unknown");
+        }
+
+        [Fact]
+        public async Task ThePublisherAccessTreeOfAUserStartsAtAllCategories()
+        {
+            long me = AsNewUser(admin: true);
+            Assert.Contains("{\"key\":8,\"value\":\"Owner\"}", await (await Send(HttpMethod.Get, "/api/admin/publisheraccess/privilege/list")).Content.ReadAsStringAsync());
+            var root = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/publisheraccess/nodes/publication/4/0/{me}")).Content.ReadAsStringAsync());
+            Assert.Equal("All", root.Value<string>("name"));
+        }
+
+        [Fact]
+        public async Task APublisherAccessUpdateWithoutItsObjectsFails()
+        {
+            long me = AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Put, $"/api/admin/publisheraccess/privilege/Allow/4/0/{me}", "{}");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
         }
         #endregion
     }
