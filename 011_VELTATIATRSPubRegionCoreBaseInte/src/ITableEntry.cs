@@ -124,5 +124,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface
         /// child bookmarks are added.
         /// </summary>
         void InitializeTableEntry6Params(ITableEntry parent, IPubBookmark bookmark, ArrayList allTableNodes, bool addChildren, bool doNotAddChildren, ITableEntryCollectionState state);
+    
+        void InsertDb();
+
+        void UpdateDb();
+
+        void DeleteDb();
     }
 }

@@ -28,6 +28,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using Unity;
 using Unity;
 using Enums = VELTATIA.TRS.Common.Data.Interface.Enums;
+using Path = VELTATIA.TRS.Common.Win.IO.Path;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 

@@ -508,7 +508,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             }
          }
 
-        public void UpdateStatusAndLog(string message, Common.Data.Interface.Enums.MessageSeverity severity, bool createTaskLog)
+        public void UpdateStatusAndLog(string message, Common.Data.Interface.Enums.MessageSeverity severity, bool createTaskLog = false)
         {
             if (LogWriter == null)
             {
