@@ -23,6 +23,7 @@ using Unity;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using VELTATIA.TRS.ISM.Main.Base;
 using ITrsApplication = VELTATIA.TRS.Common.Package.Interface.ITrsApplication;
+using IClientMefPackage = VELTATIA.TRS.Common.Package.Interface.IClientMefPackage;
 
 
 namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic

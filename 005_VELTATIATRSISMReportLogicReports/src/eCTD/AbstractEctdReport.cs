@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 
@@ -16,6 +17,12 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
     public abstract class AbstractEctdReport : AbstractReportItem
     {
         private IEctdApplication _ectdApplication;
+
+        [global::Unity.Dependency]
+        public ITrsApplication TrsApplication { get; set; }
+
+        [global::Unity.Dependency]
+        public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         protected IEctdApplication EctdApplication
         {

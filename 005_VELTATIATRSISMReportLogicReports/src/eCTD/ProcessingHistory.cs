@@ -360,7 +360,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 // The setting is a DataView sort expression over the parent column names, for
                 // example "Application ID ASC". A blank setting leaves rows in query order.
                 var sortApplicationNode = System.Configuration.ConfigurationManager.AppSettings.Get("ApplicationNodeHistoryReportSort");
-                if (!StringHelper.IsNullOrEmpty(sortApplicationNode, trim: true))
+                if (!StringHelper.IsNullOrEmpty(sortApplicationNode, true))
                     _ptable.DefaultView.Sort = sortApplicationNode;
             }
             // Copying the rows in DefaultView order writes the sort into the table itself. Merging
