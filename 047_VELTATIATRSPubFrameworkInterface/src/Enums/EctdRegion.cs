@@ -57,6 +57,9 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// Unknown eCTD domain.
         /// </summary>
         [TrsLocalization(nameKey: "lblUnknown")]
-        Unknown = 9
+        Unknown = 9,
+        // No region found in an imported eCTD's regional folder.
+        [TrsLocalization(nameKey: "lblNA")]
+        NA = 10
     }
 }

@@ -61,6 +61,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 		#endregion
 
 		#region Properties
+		private IPublication Publication { get { return (_tableNode ?? _rootNode)?.Publication; } }
 
 		public override bool SupportsProgressBar { get { return true; } }
 
