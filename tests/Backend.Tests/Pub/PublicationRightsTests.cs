@@ -82,9 +82,9 @@ namespace Backend.Tests.Pub
             _entries.AddNew(new VelvovoAclentry { ProductKey = (int)_productKey, ObjectType = (int)type, ObjectKey = key, UserKey = _user.ID, Privilege = (long)privileges });
         }
 
-        private IGrantedPublications GrantedFor(bool combined)
+        private IGrantedPublications GrantedFor(bool combined, bool coreColumnOnly = true)
         {
-            return _container.Resolve<IGrantedPublications>().GetGrantedPublications(_user, combined, true)
+            return _container.Resolve<IGrantedPublications>().GetGrantedPublications(_user, combined, coreColumnOnly)
                 .Cast<IGrantedPublications>().FirstOrDefault(g => g.Publication.ID == _publication.ID);
         }
 
@@ -133,8 +133,9 @@ namespace Backend.Tests.Pub
         {
             Grant(ObjectType.pOBJECTGRANTEDPUBLICATIONS, _nodes[0], Read | Modify);
 
-            IGrantedPublications granted = GrantedFor(false);
+            IGrantedPublications granted = GrantedFor(false, false);
             Assert.NotNull(granted);
+            Assert.Equal("EU", granted.Publication.PubOptions.Region);
             Assert.True(granted.Privileges.GetPrivilege(Modify));
             Assert.Equal(_nodes[2], granted.Publication.PublicationType.ID);
             Assert.True(_container.Resolve<IGrantedPublications>().GetGrantedPrivilege(_user, granted.Publication, true).GetPrivilege(Read));
