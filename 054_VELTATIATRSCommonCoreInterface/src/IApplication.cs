@@ -22,5 +22,9 @@ namespace VELTATIA.TRS.Common.Core.Interface
 		/// </summary>
 		ILeafObject GetLeaf(long leafNodeKey);
 		IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves, ILeafObject refLeaf);
+		/// <summary>
+		/// The leaves with those keys in the opened submissions; keys of no leaf are left out.
+		/// </summary>
+		IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves);
 	}
 }

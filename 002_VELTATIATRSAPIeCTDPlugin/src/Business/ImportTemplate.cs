@@ -192,7 +192,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 ectdTemplate.DataModel.TemplateKey = tempalte.DataModel.TemplateKey;
                 if (isUpdate)
                 {
-                    ectdTemplate.UpdateDb();
+                    ((VELTATIA.TRS.Common.Security.Interface.IDbObject)ectdTemplate).UpdateDb();
                 }
                 isInsert = false;
             }
@@ -204,7 +204,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 if (result11 == null)
                 {
-                    ectdTemplate.InsertDb();
+                    ((VELTATIA.TRS.Common.Security.Interface.IDbObject)ectdTemplate).InsertDb();
                 }
             }
         }

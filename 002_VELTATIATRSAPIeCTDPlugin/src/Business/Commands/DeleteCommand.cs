@@ -152,7 +152,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     var submission = SelectedSubmission;
                     while (submission != null)
                     {
-                        foreach (ILeafObject tmpleaf in submission.Leaves)
+                        foreach (VELTATIA.TRS.Common.Core.Interface.ILeafObject tmpleaf in submission.Leaves)
                         {
                             // Refused if any leaf in that chain modifies the selected leaf, or if
                             // any leaf's parent folder is locked by another user.

@@ -545,6 +545,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             return null;
         }
+        public virtual IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves)
+        {
+            return leaves.Keys.Select(key => GetLeaf(key)).Where(leaf => leaf != null).ToList();
+        }
         public virtual IList<ILeafObject> GetLeaves(Dictionary<long, string> leaves, ILeafObject refLeaf)
         {
             return leaves.Keys.Select(key => refLeaf.GetLeafObject(key)).Where(leaf => leaf != null).ToList();
@@ -645,11 +649,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         #endregion
             #region Extended access
-        // Extended access is kept in the ACL bitmap table, one row per security object, submission, node kind
-        // (ObjectType.FolderNode or LeafNode) and privilege (1 denies: the nodes are hidden; 0 allows them again);
-        // BitmapData holds the node keys, eight bytes each.
-        private const long ExtendedAccessDeny = 1;
-        private const long ExtendedAccessAllow = 0;
+        // Extended access is kept in the ACL bitmap table, one row per security object, submission (ObjectKey) and node
+        // kind (ObjectType.FolderNode or LeafNode); BitmapData holds the node keys, eight bytes each: a denied (hidden)
+        // node as its key, an allowed one (shown again although a group hides it) as its key negated.
         private DataTable _extendedAccess;
 
         [Dependency]
@@ -689,12 +691,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 if (Convert.ToInt32(row["ObjectType"]) != objectType)
                     continue;
                 long principal = Convert.ToInt64(row["UserKey"]);
-                bool deny = Convert.ToInt64(row["Privilege"]) == ExtendedAccessDeny;
-                foreach (long key in ReadNodeKeys(row["BitmapData"]))
+                foreach (long entry in ReadNodeKeys(row["BitmapData"]))
                 {
+                    long key = Math.Abs(entry);
                     if (principal == securityKey)
-                        (deny ? denied : allowed).Add(key);
-                    else if (deny)
+                        (entry > 0 ? denied : allowed).Add(key);
+                    else if (entry > 0)
                     {
                         if (!groupDenials.ContainsKey(key))
                             groupDenials[key] = new HashSet<long>();
@@ -759,14 +761,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
         }
 
-        /// <summary>Merges the added keys into the stored deny and allow rows of one node kind and writes them back.</summary>
+        /// <summary>Merges the added keys into the stored row of one node kind and writes it back.</summary>
         private static void SaveExtendedAccess(IDBAclBitmapService service, long securityKey, long submissionKey, int objectType, string[] allowAdded, string[] denyAdded)
         {
             var denied = new HashSet<long>();
             var allowed = new HashSet<long>();
             DataTable stored = service.GetAclBitmapByUserAndSubmission(securityKey.ToString(), submissionKey, objectType.ToString());
             foreach (DataRow row in stored?.Rows.Cast<DataRow>() ?? new DataRow[0])
-                (Convert.ToInt64(row["Privilege"]) == ExtendedAccessDeny ? denied : allowed).UnionWith(ReadNodeKeys(row["BitmapData"]));
+            {
+                foreach (long entry in ReadNodeKeys(row["BitmapData"]))
+                    (entry > 0 ? denied : allowed).Add(Math.Abs(entry));
+            }
             var allowKeys = (allowAdded ?? new string[0]).Select(long.Parse).ToList();
             var denyKeys = (denyAdded ?? new string[0]).Select(long.Parse).ToList();
             denied.ExceptWith(allowKeys);
@@ -775,12 +780,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             allowed.UnionWith(allowKeys);
 
             service.DeleteByUserAndSubmission(securityKey, submissionKey, objectType);
-            foreach (var (privilege, keys) in new[] { (ExtendedAccessDeny, denied), (ExtendedAccessAllow, allowed) })
-            {
-                if (keys.Count == 0)
-                    continue;
-                service.AddNew(new VelvovoAclBitmap { UserKey = securityKey, ObjectKey = submissionKey, ObjectType = objectType, Privilege = privilege, BitmapData = WriteNodeKeys(keys) });
-            }
+            if (denied.Count + allowed.Count > 0)
+                service.AddNew(new VelvovoAclBitmap { UserKey = securityKey, ObjectKey = submissionKey, ObjectType = objectType, BitmapData = WriteNodeKeys(denied.Concat(allowed.Select(k => -k))) });
         }
         #endregion
     }
