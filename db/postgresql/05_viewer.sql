@@ -169,3 +169,28 @@ CREATE TABLE IF NOT EXISTS vwr_cachinglog (
     param3                   varchar
 );
 CREATE INDEX IF NOT EXISTS ix_vwr_cachinglog_job ON vwr_cachinglog (cachingjobid);
+
+-- The named settings each viewer user keeps (IUserManagementService user preferences).
+CREATE TABLE IF NOT EXISTS vwr_userpreference (
+    id                       bigserial PRIMARY KEY,
+    userkey                  bigint NOT NULL,
+    configname               varchar NOT NULL,
+    configvalue              text,
+    UNIQUE (userkey, configname)
+);
+
+-- The cross-dossier document references of a submission's leaves (eCTD 4 reuse of a document of
+-- another dossier): one row a source leaf and referenced leaf.
+CREATE TABLE IF NOT EXISTS vwr_documentreference (
+    id                       bigserial PRIMARY KEY,
+    sourceleafid             varchar,
+    referenceleafid          varchar,
+    sourcesubmissionid       bigint,
+    coucode                  varchar,
+    referencedossiername     varchar,
+    referencesequencenumber  varchar,
+    referencetitle           varchar,
+    referencexlinkhref       varchar,
+    referencecouleafid       varchar
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_documentreference_source ON vwr_documentreference (sourcesubmissionid, sourceleafid);
