@@ -1299,7 +1299,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     if (jobQueueOptions.MultipleSequences != null)
                     {
                         options.IsCloneMultipleNormalSequence = jobQueueOptions.IsCloneMultipleNormalSequence;
-                        VELTATIA.TRS.API.eCTD.Plugin.Models.CloneMultipleSequence[] sequences = jobQueueOptions.MultipleSequences;
+                        VELTATIA.TRS.API.eCTD.Plugin.Models.CloneMultipleSequence[] sequences = jobQueueOptions.MultipleSequences?.ToArray();
                         System.Collections.Specialized.OrderedDictionary multipleSequencesList = new System.Collections.Specialized.OrderedDictionary();
 
                         foreach (var sequence in sequences)

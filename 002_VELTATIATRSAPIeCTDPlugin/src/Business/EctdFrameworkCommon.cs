@@ -631,7 +631,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// leaf leaves its study and is deleted. A file that cannot be moved stops the removal unless
         /// continueIfUnableToMoveFile. An emptied node extension or custom folder is deleted as well.
         /// </summary>
-        public virtual RemoveNodeResult RemoveSelectedNode(ISubmission submission, EctdTreeNode rootNode, Func<long, EctdTreeNode> getNode, bool continueIfUnableToMoveFile)
+        public virtual RemoveNodeResult RemoveSelectedNode(ISubmission submission, EctdTreeNode rootNode, Func<long, EctdTreeNode> getNode, bool? continueIfUnableToMoveFile)
         {
             var result = new RemoveNodeResult { IsSuccess = false };
             var removed = new List<long>();
@@ -651,7 +651,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     {
                         continue;
                     }
-                    if (!MoveFileToConfiguredLocation(leaf, out string errorMessage) && !string.IsNullOrEmpty(errorMessage) && !continueIfUnableToMoveFile)
+                    if (!MoveFileToConfiguredLocation(leaf, out string errorMessage) && !string.IsNullOrEmpty(errorMessage) && continueIfUnableToMoveFile != true)
                     {
                         result.ErrorMessage = new ErrorMessage { Message = errorMessage, Type = MessageType.Error, Params = new List<string>() };
                         result.RemovedLeafs = removed;

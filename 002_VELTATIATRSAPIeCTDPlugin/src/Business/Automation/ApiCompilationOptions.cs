@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
     /// </summary>
     public class AutoBuildException : Exception
     {
-        public AutoBuildException(string MessageKey, string[] MessageParams)
+        public AutoBuildException(string MessageKey, params string[] MessageParams)
         {
             this.MessageKey = MessageKey;
             this.MessageParams = MessageParams;
