@@ -155,6 +155,42 @@ namespace Backend.Tests.Db
         }
 
         [Fact]
+        public void Leaf_Lifecycle_LaterSequenceLeafDependsOnTheOrigin()
+        {
+            var d = Dossier();
+            long laterSub = Insert("INSERT INTO ectd_submission (applicationkey, sequencenumber) VALUES ($1, 4) RETURNING submissionkey", d.app);
+            var leaves = _container.Resolve<IDBLeafNodeRepository>();
+            long folder = Folder(d.topGroup, d.sub, "m1-0-cover");
+            long origin = leaves.AddNew(Leaf(folder, d.sub, "m1/eu/cover.pdf")).Value;
+            var replacing = Leaf(folder, laterSub, "m1/eu/cover-v2.pdf");
+            replacing.Operation = "replace";
+            replacing.LifecycleOrigin = origin;
+            replacing.ReferenceLeafNodeKey = origin;
+            long later = leaves.AddNew(replacing).Value;
+
+            Assert.True(leaves.HasDependentLeaf(d.app, d.sub, origin));
+            Assert.False(leaves.HasDependentLeaf(d.app, laterSub, later));
+            Assert.Equal(later, Convert.ToInt64(leaves.GetLeafNodeByLifeCycleOrigin(origin, laterSub).Tables[0].Rows[0]["leafnodekey"]));
+            Assert.Equal(1, leaves.GetReferencedLeafCount(origin));
+            Assert.Equal(d.sub, leaves.GetLifeCycleOriginSubmissionKey(d.app, 0, later));
+        }
+
+        [Fact]
+        public void Leaf_ReplaceLeafNodes_SetsTextColumnsOnlyAndRejectsOthers()
+        {
+            var d = Dossier();
+            var leaves = _container.Resolve<IDBLeafNodeRepository>();
+            long folder = Folder(d.topGroup, d.sub, "m1-0-cover");
+            long first = leaves.AddNew(Leaf(folder, d.sub, "a.pdf", 1)).Value;
+            long second = leaves.AddNew(Leaf(folder, d.sub, "b.pdf", 2)).Value;
+
+            Assert.Equal(2, leaves.ReplaceLeafNodes(new Dictionary<long, string> { [first] = "A", [second] = "B" }, "Title"));
+            Assert.Equal("B", leaves.Find(second).Title);
+            Assert.ThrowsAny<Exception>(() => leaves.ReplaceLeafNodes(new Dictionary<long, string> { [first] = "1" }, "submissionkey; DROP TABLE ectd_leafnode"));
+            Assert.Equal(d.sub, leaves.Find(first).SubmissionKey);
+        }
+
+        [Fact]
         public void Folder_AddFolderNodesAndLookups_KeepOrderAndNodeGroup()
         {
             var d = Dossier();
