@@ -70,7 +70,14 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>()
-                     .RegisterType<IAuditTrailManager, AuditTrailManager>();
+                     .RegisterType<IAuditTrailManager, AuditTrailManager>()
+                     .RegisterType<IAttributeMapping, AttributeMapping>()
+                     .RegisterType<IAttributeValueMapping, AttributeValueMapping>()
+                     .RegisterType<Common.Data.Interface.IProperty, Property>();
+
+            // The health monitor controller gets its business type from the root container.
+            (container.Parent ?? container).RegisterType<IHealthMonitorService, HealthMonitorService>()
+                     .RegisterType<WCF.DB.Interface.IHealthMonitorDBAccess, WCF.DB.Base.HealthMonitorDBAccess>();
         }
 
         /// <summary>
