@@ -27,13 +27,15 @@ namespace Backend.Tests.Viewer
     /// users, groups and ACL entries of the database setup.sh made, and the eCTDXPress service's
     /// refusals.
     /// </summary>
-    public class ViewerPermissionTests
+    public class ViewerPermissionTests : IDisposable
     {
         private static readonly string ConnectionString = Environment.GetEnvironmentVariable("ConnectionStrings__TRS50")
                                                           ?? "Host=127.0.0.1;Port=5432;Database=trs;Username=trs;Password=trs";
         private static readonly object Gate = new object();
         private static bool _configured;
         private readonly UserManagementService _service = new UserManagementService();
+        private readonly List<long> _accounts = new List<long>();
+        private long _referenceSubmission;
 
         public ViewerPermissionTests()
         {
@@ -50,8 +52,29 @@ namespace Backend.Tests.Viewer
             }
         }
 
+        /// <summary>Removes the accounts the test made, with their memberships, grants and preferences.</summary>
+        public void Dispose()
+        {
+            using (var connection = new NpgsqlConnection(ConnectionString))
+            {
+                connection.Open();
+                foreach (var sql in new[]
+                         {
+                             "DELETE FROM velvovo_objecttree WHERE childkey = ANY(@k) OR parentkey = ANY(@k)", "DELETE FROM velvovo_aclentry WHERE userkey = ANY(@k)",
+                             "DELETE FROM vwr_userpreference WHERE userkey = ANY(@k)", "DELETE FROM velvovo_usergroup WHERE userkey = ANY(@k)",
+                             "DELETE FROM vwr_documentreference WHERE sourcesubmissionid = @s"
+                         })
+                {
+                    var command = new NpgsqlCommand(sql, connection);
+                    command.Parameters.AddWithValue("k", _accounts.ToArray());
+                    command.Parameters.AddWithValue("s", _referenceSubmission);
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
         /// <summary>A new account (type 1 a user, 2 a group); the user is put in the group when one is given.</summary>
-        private static long NewAccount(int type, string name, long status = 0, long? groupKey = null)
+        private long NewAccount(int type, string name, long status = 0, long? groupKey = null)
         {
             using (var connection = new NpgsqlConnection(ConnectionString))
             {
@@ -61,6 +84,7 @@ namespace Backend.Tests.Viewer
                 insert.Parameters.AddWithValue("n", name);
                 insert.Parameters.AddWithValue("s", status);
                 long key = (long)insert.ExecuteScalar();
+                _accounts.Add(key);
                 if (groupKey.HasValue)
                 {
                     var member = new NpgsqlCommand("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@g, 2, @u, 1)", connection);
@@ -69,6 +93,16 @@ namespace Backend.Tests.Viewer
                     member.ExecuteNonQuery();
                 }
                 return key;
+            }
+        }
+
+        /// <summary>The installation's ADMINISTRATORS group, when it has one.</summary>
+        private static long? ExistingAdministrators()
+        {
+            using (var connection = new NpgsqlConnection(ConnectionString))
+            {
+                connection.Open();
+                return (long?)new NpgsqlCommand("SELECT userkey FROM velvovo_usergroup WHERE type = 2 AND upper(username) = 'ADMINISTRATORS' AND COALESCE(isdeleted, 0) = 0 ORDER BY userkey LIMIT 1", connection).ExecuteScalar();
             }
         }
 
@@ -124,7 +158,7 @@ namespace Backend.Tests.Viewer
         {
             string name = Unique("Reader");
             long inactive = NewAccount(1, Unique("gone"), status: 256);
-            long administrators = NewAccount(2, "ADMINISTRATORS");
+            long administrators = ExistingAdministrators() ?? NewAccount(2, "ADMINISTRATORS");
             long user = NewAccount(1, name, groupKey: administrators);
 
             Assert.Equal(user, _service.GetUserByName(name.ToUpperInvariant()).ID);
@@ -155,7 +189,7 @@ namespace Backend.Tests.Viewer
         public void ADocumentReferenceIsStoredOnceAndUpdatedThroughTheDossierService()
         {
             var service = new EctdDossierService();
-            long submission = 900000000 + new Random().Next(1, 99999999);
+            long submission = _referenceSubmission = 900000000 + new Random().Next(1, 99999999);
             var reference = new DocumentReference { SourceLeafId = "src-1", ReferenceLeafId = "ref-1", SourceSubmissionId = submission, ReferenceDossierName = "Other", ReferenceSequenceNumber = "0002", ReferenceTitle = "Cover" };
             service.InsertDocumentReferenceDossier(reference);
             service.InsertDocumentReferenceDossier(reference);
