@@ -45,6 +45,8 @@ using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Localization;
+using VELTATIA.TRS.Viewer.Plugin;
+using DossierView = VELTATIA.TRS.Viewer.Entity.DossierView;
 using System;
 using System.Collections;
 using System.Collections.Generic;
