@@ -1,5 +1,11 @@
+using System;
+using System.Collections;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Pub.Framework.Interface;
+using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
+using VELTATIA.TRS.WCF.DMS.Domain;
 
 namespace VELTATIA.TRS.API.NeeS.Plugin
 {
@@ -19,6 +25,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
                      .RegisterType<NeeSDocumentUpdateLogic>()
                      .RegisterType<NeeSNodeAttributeLogic>()
                      .RegisterType<NeeSTableManagerLogic>()
+                     .RegisterType<PublicationBrowserLogic>()
                      .RegisterType<PublicationCloneLogic>()
                      .RegisterType<PublicationExplorerLogic>()
                      .RegisterType<PublicationExportLogic>()
@@ -32,7 +39,19 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
                      .RegisterType<SectionMergeLogic>()
                      .RegisterType<SplitDocumentLogic>()
                      .RegisterType<TableNodeLogic>()
-                     .RegisterType<TemplateLogic>();
+                     .RegisterType<TemplateLogic>()
+                     .RegisterType<IPublicationBrowserLogic, Pub.Framework.Logic.PublicationBrowserLogic>()
+                     .RegisterType<Pub.Main.Interface.IPublicationExplorerLogic, Pub.Main.Logic.PublicationExplorerLogic>();
+
+            // The worker logics build their workers from the request's arguments; each worker
+            // gets its dependencies from this container.
+            container.RegisterInstance<Func<DmsFile, IPubNode, bool, PubBrowserIxp3Worker>>((file, node, addAsChild) => container.BuildUp(new PubBrowserIxp3Worker(file, node, addAsChild)))
+                     .RegisterInstance<Func<bool, IPublication, CheckForPdfWorker>>((update, publication) => container.BuildUp(new CheckForPdfWorker(update, publication)))
+                     .RegisterInstance<Func<bool, IPubNode, IPublication, CheckForPdfWorker>>((update, node, publication) => container.BuildUp(new CheckForPdfWorker(update, node, publication)))
+                     .RegisterInstance<Func<Pub.Main.Logic.Commands.TableCommand, Hashtable, IPubNode, TableWorker>>((command, nodes, root) => container.BuildUp(new TableWorker(command, nodes, root)))
+                     .RegisterInstance<Func<IPublication, bool, Pub.Region.Core.Base.Interface.ICloneWorker>>((publication, migrateVlm) => container.BuildUp(new Pub.Region.Core.Base.Logic.WorkerProcess.CloneWorker(publication, migrateVlm)))
+                     .RegisterInstance<Func<ICustomObject, ImportWorker>>(customObject => container.BuildUp(new ImportWorker(customObject)))
+                     .RegisterInstance<Func<ICustomObject, Pub.Main.Logic.PubFromEctdWorker>>(customObject => container.BuildUp(new Pub.Main.Logic.PubFromEctdWorker(customObject)));
         }
     }
 }

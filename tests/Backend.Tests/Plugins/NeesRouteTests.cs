@@ -93,6 +93,14 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheClusterNamesOfAJobTypeAnswerAsAList()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/cluster/PUBLISH");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task NeesRoutesRefuseCallersWithoutASession()
         {
             var response = await _factory.CreateClient().GetAsync("/api/nees/publicationpopupcommon/GetVariables/false/IsVolumeNamingVariable");
