@@ -1,12 +1,12 @@
 namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 {
     /// <summary>
-    /// Outcome of loading the split-by-bookmark dialog; sent to the client by name.
+    /// Outcome of loading the split-by-bookmark dialog, the Status number of its answer.
     /// </summary>
-    public enum DropMenuLoadSplitDocumentBookmarkResult
+    public static class DropMenuLoadSplitDocumentBookmarkResult
     {
-        CannotSplitBookmarkNoSubBookmark,
-        Success,
-        Exception
+        public const int CannotSplitBookmarkNoSubBookmark = 0;
+        public const int Success = 1;
+        public const int Exception = 2;
     }
 }

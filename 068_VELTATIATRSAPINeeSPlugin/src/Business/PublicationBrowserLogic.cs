@@ -103,7 +103,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         public async Task<PublicationNodeModel> OpenPublicationNode(long pubId, long selectedNodeId, CancellationToken cancellationToken)
         {
             var node = FindNode(await OpenPublication(pubId), selectedNodeId);
-            return new PublicationNodeModel(node) { Icons = null, NodeAttribute = node.Document?.DmsRendition };
+            var model = ToModel(node, null, ViewMode.Default, cancellationToken);
+            // The client opens the node's document from its rendition.
+            model.NodeAttribute = node.Document?.DmsRendition;
+            return model;
         }
 
         public async Task<VolumeObjectModel> GetVolumeInfo(long pubId, long selectedNodeId, CancellationToken cancellationToken)
