@@ -162,7 +162,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             
             return await Task.FromResult(new PubOptionTableModel(
                 tableLocation: tableLocation,
-                suppressFirstTable: publication.PubOptions.SupressFirstTable,
+                supressFirstTable: publication.PubOptions.SupressFirstTable,
                 countTablePage: publication.PubOptions.CountTablePage,
                 tableTocVisible,
                 tableTofVisible,
