@@ -17,6 +17,7 @@ using System.Xml.Linq;
 using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.API.Core.Models.Widgets;
+using VELTATIA.TRS.API.Viewer.Plugin.Models.Widgets;
 using System.Text.RegularExpressions;
 using Unity;
 using VELTATIA.TRS.Cache;

@@ -1,4 +1,5 @@
 using System;
+using JobqueueByTypeViewModel = VELTATIA.TRS.API.eCTD.Plugin.Models.JobqueueByTypeViewModel;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;

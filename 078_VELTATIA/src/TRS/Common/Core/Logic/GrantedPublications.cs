@@ -34,6 +34,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
             TargetObjectType = ObjectType.pOBJECTPUBLISHING;
         }
 
+        public GrantedPublications(IPublication publication, IPrivileges privileges) : this()
+        {
+            Publication = publication;
+            Privileges = privileges;
+        }
+
         #region Dependencies
 
         [Dependency]
