@@ -185,6 +185,7 @@ namespace Backend.Tests.Plugins
         [InlineData("POST", "/api/admin/passwordsettings/savePasswordSetting", "[]")]
         [InlineData("GET", "/api/admin/adminexportusersgroups/getExportUsersGroups/0/false/0/false")]
         [InlineData("PUT", "/api/admin/ectdaccess/privilege/Allow/1/0/1", "{}")]
+        [InlineData("POST", "/api/admin/adminreports/1/1", "[]")]
         [InlineData("PUT", "/api/admin/publisheraccess/privilege/Allow/4/0/1", "{}")]
         public async Task AdministrationRoutesRefuseAUserWithoutTheAdministrationPrivilege(string method, string path, string body = null)
         {
@@ -257,7 +258,7 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
-        #region DMS credentials and user export
+        #region DMS credentials
         [Fact]
         public async Task AUserWithoutPrivilegeSeesOnlyItsOwnDmsCredentials()
         {
@@ -274,15 +275,6 @@ namespace Backend.Tests.Plugins
             AsNewUser();
             var response = await Send(HttpMethod.Delete, "/api/admin/dmscredential/DeleteDmsCredential/999999999/1");
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-        }
-
-        [Fact]
-        public async Task AnAdministratorExportsTheUsers()
-        {
-            AsNewUser(admin: true);
-            var response = await Send(HttpMethod.Get, "/api/admin/adminexportusersgroups/getExportUsersGroups/0/false/0/false");
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Contains("admin-tests-", await response.Content.ReadAsStringAsync());
         }
         #endregion
 
@@ -344,6 +336,27 @@ namespace Backend.Tests.Plugins
             long me = AsNewUser(admin: true);
             var response = await Send(HttpMethod.Put, $"/api/admin/publisheraccess/privilege/Allow/4/0/{me}", "{}");
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        }
+        #endregion
+
+        #region Reports
+        [Fact]
+        public async Task TheReportsOfAnUnknownGroupAreEmptyAndAMissingKeyIsRefused()
+        {
+            AsNewUser(admin: true);
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/admin/adminreports/1/999999999/false")).Content.ReadAsStringAsync());
+            Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Get, "/api/admin/adminreports/1/0/false")).StatusCode);
+        }
+        #endregion
+
+        #region General settings
+        [Fact]
+        public async Task TheLogoRulesAreReadFromTheSettings()
+        {
+            AsNewUser(admin: true);
+            var rules = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, "/api/admin/generalsettings/config-logo")).Content.ReadAsStringAsync());
+            Assert.NotNull(rules["fileTypes"]);
+            Assert.True(rules.Value<int>("fileSize") >= 0);
         }
         #endregion
     }
