@@ -280,13 +280,14 @@ namespace Backend.Tests.Plugins
 
         #region Health monitor
         [Fact]
-        public async Task AMonitoredInstanceIsRenamedAndDeleted()
+        public async Task AMonitoredInstanceIsListedRenamedAndDeleted()
         {
             AsNewUser(admin: true);
-            long id = (long)Sql("SELECT sphealthmonitorinsert(@name, 1, CAST(now() AT TIME ZONE 'utc' AS timestamp))", ("name", "node-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            string instance = "node-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long id = (long)Sql("SELECT sphealthmonitorinsert(@name, 1, CAST(now() AT TIME ZONE 'utc' AS timestamp))", ("name", instance));
 
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Put, $"/api/admin/healthmonitor/{id}/alias", "{\"alias\":\"primary\"}")).StatusCode);
-            Assert.Equal("primary", Sql("SELECT alias FROM velvovo_healthmonitor WHERE id = @id", ("id", id)));
+            Assert.Contains($"\"instanceName\":\"{instance}\",\"alias\":\"primary\"", await (await Send(HttpMethod.Get, "/api/admin/healthmonitor")).Content.ReadAsStringAsync());
 
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Delete, $"/api/admin/healthmonitor/{id}")).StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Delete, $"/api/admin/healthmonitor/{id}")).StatusCode);
