@@ -3,6 +3,7 @@ using VELTATIA.TRS.API.Core.Business.Validation;
 using VELTATIA.TRS.API.Val.Plugin.Business;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic.ValidationEngine;
+using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using VELTATIA.TRS.Job.Logic;
 
 namespace VELTATIA.TRS.API.Val.Plugin

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
     using log4net;
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
-    using Unity;
+    using global::Unity;
 
     /// <summary>
     /// For Job manager task

@@ -11,7 +11,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
     using log4net;
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Mvc;
-    using Unity;
+    using global::Unity;
 
     [Route("api/val/[controller]")]
     public class NewValidationController : ValBaseController

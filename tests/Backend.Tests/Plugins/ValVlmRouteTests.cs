@@ -50,6 +50,36 @@ namespace Backend.Tests.Plugins
         private static string Document(string initialId) =>
             $"{{\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialId\":\"{initialId}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
 
+        #region Validation jobs
+        [Theory]
+        [InlineData("GET", "/api/val/newvalidation")]
+        [InlineData("POST", "/api/val/newvalidation", "{\"submissionLocation\":\"FS:\\\\vol\\\\index.xml\"}")]
+        [InlineData("GET", "/api/val/newvalidation/GetDisplayValidationReport/eu/3.0")]
+        [InlineData("GET", "/api/val/profile/allProfiles")]
+        [InlineData("GET", "/api/val/profile/GetXmlProfiles/eu/3.0")]
+        [InlineData("PUT", "/api/val/profile", "{\"id\":1,\"name\":\"strict\"}")]
+        public async Task ValidationJobRoutesRefuseAUserWithoutTheValidationPrivileges(string method, string path, string body = null)
+        {
+            var response = await Send(new HttpMethod(method), path, body);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task AJobPreviewWithoutAJobKeyIsEmpty()
+        {
+            var response = await Send(HttpMethod.Get, "/api/val/newvalidation/previewJob/0");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"value\":\"\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AProfileBodyThatIsNotAProfileIsABadRequest()
+        {
+            var response = await Send(HttpMethod.Post, "/api/val/profile", "[1,2]");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+        #endregion
+
         #region Hyperlinks
         [Fact]
         public async Task ASavedHyperlinkIsListedForItsDocument()
