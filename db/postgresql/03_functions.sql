@@ -146,6 +146,15 @@ AS $$
     RETURNING dmsconfigkey;
 $$ LANGUAGE sql;
 
+CREATE OR REPLACE FUNCTION prlmdmsconfigupdate(p_applicationname varchar, INOUT p_dmsrenditionkey bigint, p_userid varchar,
+    p_valuename varchar, p_stringvalue varchar, p_actiondate timestamp)
+AS $$
+    UPDATE lm_dmsconfig SET applicationname = p_applicationname, user_id = p_userid, stringvalue = p_stringvalue,
+        action_date = p_actiondate
+    WHERE dmsrenditionkey = p_dmsrenditionkey AND valuename = p_valuename
+    RETURNING dmsrenditionkey;
+$$ LANGUAGE sql;
+
 CREATE OR REPLACE FUNCTION spvelvovocachedchecksuminfoinsert(p_dmsrenditionkey bigint, p_creationtime timestamp,
     p_lastwritetime timestamp, p_length bigint, p_checksum varchar, OUT checksumkey bigint)
 AS $$

@@ -1,4 +1,3 @@
-using VELTATIA.TRS.API.Core.Extension.Formats;
 using VELTATIA.TRS.API.VLM.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
@@ -18,8 +17,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using System.Threading.Tasks;
-using static VELTATIA.TRS.API.Core.Formatters.XodFormatterApproach;
-using static VELTATIA.TRS.Common.PDF.Vlm.Models.Constant;
+using Unity;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
 {

@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Models
@@ -12,8 +13,8 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Models
         public int nNamedDestMagnification { get; set; }
         public string namedDest { get; set; }
         public int nDestPage { get; set; }
-        public string zoomRect { get; set; }
-        public double zoom { get; set; }
-        public int nCurAudit { get; set; }
+        public FixedRect zoomRect { get; set; }
+        public int zoom { get; set; }
+        public AuditResult nCurAudit { get; set; }
     }
 }

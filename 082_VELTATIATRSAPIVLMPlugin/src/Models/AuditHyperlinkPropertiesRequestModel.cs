@@ -1,3 +1,4 @@
+using VELTATIA.TRS.Common.PDF.Logic;
 using VELTATIA.TRS.Common.PDF.Vlm.Models;
 
 namespace VELTATIA.TRS.API.VLM.Plugin.Models
@@ -9,7 +10,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Models
     {
         public DmsVlmInfo DmsInfo { get; set; }
         public int nSourcePage { get; set; }
-        public string linkRect { get; set; }
-        public int nCurAudit { get; set; }
+        public FixedRect linkRect { get; set; }
+        public AuditResult nCurAudit { get; set; }
     }
 }

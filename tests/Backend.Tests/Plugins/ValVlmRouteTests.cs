@@ -107,5 +107,41 @@ namespace Backend.Tests.Plugins
             Assert.Equal("[]", await none.Content.ReadAsStringAsync());
         }
         #endregion
+        #region Document states
+        [Fact]
+        public async Task ADocumentWithoutALockIsReportedUnlockedWithoutExplanation()
+        {
+            var state = JObject.Parse(await (await Send(HttpMethod.Post, "/api/vlm/dmsdocument/DocIsLocked/Bookmark%20Lock", Document("free-" + Guid.NewGuid().ToString("N")))).Content.ReadAsStringAsync());
+            Assert.False(state.Value<bool>("isLocked"));
+            Assert.Equal(string.Empty, state.Value<string>("explanation"));
+        }
+
+        [Fact]
+        public async Task TheViewersBookmarkLocksAreListedAndReleasedByRenditionKey()
+        {
+            string initialId = "state-" + Guid.NewGuid().ToString("N");
+            await Send(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/true/5", Document(initialId));
+            var info = JObject.Parse(await (await Send(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}")).Content.ReadAsStringAsync());
+            long key = info.Value<long>("documentKey");
+            Assert.True(key > 0);
+
+            var states = await (await Send(HttpMethod.Get, "/api/vlm/dmsdocument/getDocStateInfoFromDB/1/5")).Content.ReadAsStringAsync();
+            Assert.Contains($"\"documentKey\":{key},", states);
+
+            var released = await Send(HttpMethod.Patch, $"/api/vlm/dmsdocument/updateDocStateToDB/{key}/tester/Bookmark%20Lock/false");
+            Assert.Equal("true", await released.Content.ReadAsStringAsync());
+            Assert.DoesNotContain($"\"documentKey\":{key},", await (await Send(HttpMethod.Get, "/api/vlm/dmsdocument/getDocStateInfoFromDB/1/5")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AStateThatIsNotStoredIsNotReleasedAndAnUnstoredDocumentHasNoInfo()
+        {
+            string initialId = "other-" + Guid.NewGuid().ToString("N");
+            Assert.Equal("false", await (await Send(HttpMethod.Patch, "/api/vlm/dmsdocument/updateDocStateToDB/999999999/tester/Bookmark%20Lock/false")).Content.ReadAsStringAsync());
+            Assert.Equal("false", await (await Send(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/false/5", Document(initialId))).Content.ReadAsStringAsync());
+            var info = await Send(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}");
+            Assert.Equal(HttpStatusCode.NoContent, info.StatusCode);
+        }
+        #endregion
     }
 }
