@@ -58,11 +58,11 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Business
             // Requirement: reviewer have ability to access application that don't have permission DMS (Reviewer don't have permission application data). 
             // So need to loop through all submissions and get Leaf information. If compare document information not match => exit.
             // Check Application -> Submission -> Leaf
-            foreach (var submissionObj in ectdApp.AllSubmissions)
+            foreach (ISubmission submissionObj in ectdApp.AllSubmissions)
             {
                 // Returns the first matching leaf in submission order, so duplicates resolve to
                 // the earliest.
-                foreach (var leafObj in submissionObj.Leaves)
+                foreach (ILeafObject leafObj in submissionObj.Leaves)
                 {
                     var ableFetching = await CompareLeafInfo(leafObj, applicationKey, dmsInfo, docView);
                     if (ableFetching > 0)
