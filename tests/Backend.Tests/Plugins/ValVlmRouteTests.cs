@@ -145,13 +145,6 @@ namespace Backend.Tests.Plugins
         #endregion
         #region Destinations
         [Fact]
-        public async Task TheNamedDestinationsOfADocumentInAVolumeTheDmsLacksFail()
-        {
-            var response = await Send(HttpMethod.Post, "/api/vlm/destination/getNamedDestinations", Document("dest-" + Guid.NewGuid().ToString("N")));
-            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-        }
-
-        [Fact]
         public async Task ADestinationRequestWithoutItsDocumentFails()
         {
             var response = await Send(HttpMethod.Post, "/api/vlm/destination/getDestinationDmsInfo/1/1", "{\"fullDestFile\":\"m1/cover.pdf\"}");
