@@ -50,6 +50,36 @@ namespace Backend.Tests.Plugins
         private static string Document(string initialId) =>
             $"{{\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialId\":\"{initialId}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
 
+        #region Validation jobs
+        [Theory]
+        [InlineData("GET", "/api/val/newvalidation")]
+        [InlineData("POST", "/api/val/newvalidation", "{\"submissionLocation\":\"FS:\\\\vol\\\\index.xml\"}")]
+        [InlineData("GET", "/api/val/newvalidation/GetDisplayValidationReport/eu/3.0")]
+        [InlineData("GET", "/api/val/profile/allProfiles")]
+        [InlineData("GET", "/api/val/profile/GetXmlProfiles/eu/3.0")]
+        [InlineData("PUT", "/api/val/profile", "{\"id\":1,\"name\":\"strict\"}")]
+        public async Task ValidationJobRoutesRefuseAUserWithoutTheValidationPrivileges(string method, string path, string body = null)
+        {
+            var response = await Send(new HttpMethod(method), path, body);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task AJobPreviewWithoutAJobKeyIsEmpty()
+        {
+            var response = await Send(HttpMethod.Get, "/api/val/newvalidation/previewJob/0");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"value\":\"\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AProfileBodyThatIsNotAProfileIsABadRequest()
+        {
+            var response = await Send(HttpMethod.Post, "/api/val/profile", "[1,2]");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        }
+        #endregion
+
         #region Hyperlinks
         [Fact]
         public async Task ASavedHyperlinkIsListedForItsDocument()
@@ -75,6 +105,50 @@ namespace Backend.Tests.Plugins
 
             var none = await Send(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document("none-" + Guid.NewGuid().ToString("N"))},\"hyperlinkType\":0}}");
             Assert.Equal("[]", await none.Content.ReadAsStringAsync());
+        }
+        #endregion
+        #region Document states
+        [Fact]
+        public async Task ADocumentWithoutALockIsReportedUnlockedWithoutExplanation()
+        {
+            var state = JObject.Parse(await (await Send(HttpMethod.Post, "/api/vlm/dmsdocument/DocIsLocked/Bookmark%20Lock", Document("free-" + Guid.NewGuid().ToString("N")))).Content.ReadAsStringAsync());
+            Assert.False(state.Value<bool>("isLocked"));
+            Assert.Equal(string.Empty, state.Value<string>("explanation"));
+        }
+
+        [Fact]
+        public async Task TheViewersBookmarkLocksAreListedAndReleasedByRenditionKey()
+        {
+            string initialId = "state-" + Guid.NewGuid().ToString("N");
+            await Send(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/true/5", Document(initialId));
+            var info = JObject.Parse(await (await Send(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}")).Content.ReadAsStringAsync());
+            long key = info.Value<long>("documentKey");
+            Assert.True(key > 0);
+
+            var states = await (await Send(HttpMethod.Get, "/api/vlm/dmsdocument/getDocStateInfoFromDB/1/5")).Content.ReadAsStringAsync();
+            Assert.Contains($"\"documentKey\":{key},", states);
+
+            var released = await Send(HttpMethod.Patch, $"/api/vlm/dmsdocument/updateDocStateToDB/{key}/tester/Bookmark%20Lock/false");
+            Assert.Equal("true", await released.Content.ReadAsStringAsync());
+            Assert.DoesNotContain($"\"documentKey\":{key},", await (await Send(HttpMethod.Get, "/api/vlm/dmsdocument/getDocStateInfoFromDB/1/5")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AStateThatIsNotStoredIsNotReleasedAndAnUnstoredDocumentHasNoInfo()
+        {
+            string initialId = "other-" + Guid.NewGuid().ToString("N");
+            Assert.Equal("false", await (await Send(HttpMethod.Patch, "/api/vlm/dmsdocument/updateDocStateToDB/999999999/tester/Bookmark%20Lock/false")).Content.ReadAsStringAsync());
+            Assert.Equal("false", await (await Send(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/false/5", Document(initialId))).Content.ReadAsStringAsync());
+            var info = await Send(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}");
+            Assert.Equal(HttpStatusCode.NoContent, info.StatusCode);
+        }
+        #endregion
+        #region Destinations
+        [Fact]
+        public async Task ADestinationRequestWithoutItsDocumentFails()
+        {
+            var response = await Send(HttpMethod.Post, "/api/vlm/destination/getDestinationDmsInfo/1/1", "{\"fullDestFile\":\"m1/cover.pdf\"}");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
         }
         #endregion
     }
