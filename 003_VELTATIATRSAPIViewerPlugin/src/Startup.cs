@@ -70,15 +70,20 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             services.AddDistributedMemoryCache();
             services.AddSignalR();
             services.AddSingleton<Microsoft.AspNetCore.SignalR.IUserIdProvider, NameIdBasedUserIdProvider>();
-            // The "Bearer" scheme that TrsAuthorization names: tokens signed with Tokens:Key, checked as JWTMiddleware checks them.
+            // The "Bearer" scheme that TrsAuthorization names: tokens signed with Tokens:Key, checked as JWTMiddleware checks them;
+            // the claims keep their token names (sid, nameid), which the API's classes read.
             string tokenKey = Configuration["Tokens:Key"];
-            services.AddAuthentication("Bearer").AddJwtBearer(options => options.TokenValidationParameters = new Microsoft.IdentityModel.Tokens.TokenValidationParameters
+            services.AddAuthentication("Bearer").AddJwtBearer(options =>
             {
-                ValidateIssuerSigningKey = true,
-                IssuerSigningKey = string.IsNullOrEmpty(tokenKey) ? null : new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(tokenKey)),
-                ValidateIssuer = false,
-                ValidateAudience = false,
-                ClockSkew = TimeSpan.Zero
+                options.MapInboundClaims = false;
+                options.TokenValidationParameters = new Microsoft.IdentityModel.Tokens.TokenValidationParameters
+                {
+                    ValidateIssuerSigningKey = true,
+                    IssuerSigningKey = string.IsNullOrEmpty(tokenKey) ? null : new Microsoft.IdentityModel.Tokens.SymmetricSecurityKey(System.Text.Encoding.UTF8.GetBytes(tokenKey)),
+                    ValidateIssuer = false,
+                    ValidateAudience = false,
+                    ClockSkew = TimeSpan.Zero
+                };
             });
             // Bodies go through Newtonsoft.Json, whose converters the models name (JsonCreationConverter).
             services.AddMvc(options => options.EnableEndpointRouting = false).AddNewtonsoftJson().AddControllersAsServices();

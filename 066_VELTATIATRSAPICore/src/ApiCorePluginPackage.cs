@@ -38,8 +38,6 @@ namespace VELTATIA.TRS.API.Core
         public override bool FluentConfigurationOfUnity(IUnityContainer container, IConfiguration configuration, string rootPath)
         {
             var root = container.Parent ?? container;
-            // The API's classes read the bearer token's claims by their own short names (sid, nameid, website, typ).
-            System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler.DefaultMapInboundClaims = false;
 
             root.RegisterType<IUser, TrsUser>()
                 .RegisterType<ILoginService, ApiLoginService>()

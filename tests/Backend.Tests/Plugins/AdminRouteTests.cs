@@ -31,10 +31,6 @@ namespace Backend.Tests.Plugins
         public AdminRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
-            // The code reads the token's claims by their JWT names ("sid", "nameid"); until Startup's
-            // AddJwtBearer sets MapInboundClaims = false, the handlers would rename them.
-            Microsoft.IdentityModel.JsonWebTokens.JsonWebTokenHandler.DefaultMapInboundClaims = false;
-            JwtSecurityTokenHandler.DefaultMapInboundClaims = false;
         }
 
         private IUnityContainer AdminContainer =>
