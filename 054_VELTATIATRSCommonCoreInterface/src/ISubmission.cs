@@ -322,6 +322,11 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// </summary>
         Boolean Lock();
 
+        /// <summary>
+        /// Grants every user read-only access to this submission.
+        /// </summary>
+        void SetAllUsersReadAccessForSubmission();
+
         string GetSubmissionDate();
 
         /// <summary>

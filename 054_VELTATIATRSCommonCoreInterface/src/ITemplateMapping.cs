@@ -27,6 +27,9 @@ namespace VELTATIA.TRS.Common.Core.Interface
 		/// Gives every mapping for one DTD type and version as a hash table.
 		/// </summary>
 		Hashtable GetTemplateMappings(string dtdType, string dtdVersion);
-		ITemplateMapping FromTemplateNodeID(string templateNodeId, string DtdType, string DtdVersion);
+		/// <summary>
+		/// The mapping of a template node id; without DTD type and version, the node id's mapping under any DTD.
+		/// </summary>
+		ITemplateMapping FromTemplateNodeID(string templateNodeId, string DtdType = null, string DtdVersion = null);
 	}
 }

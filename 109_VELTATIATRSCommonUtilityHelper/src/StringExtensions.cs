@@ -10,9 +10,10 @@ namespace VELTATIA.TRS.Common.Utility.Helper
             return StringHelper.IsNullOrEmpty(value, ignoreWhiteSpace);
         }
 
-        public static bool Equals(this string strA, string strB, bool ignoreCase, bool ignoreNull, bool ignoreWhiteSpace)
+        /// <param name="tryTrim">Same as ignoreWhiteSpace: non-null strings are trimmed before comparing.</param>
+        public static bool Equals(this string strA, string strB, bool ignoreCase = false, bool ignoreNull = false, bool ignoreWhiteSpace = false, bool tryTrim = false)
         {
-            return StringHelper.Equals(strA, strB, ignoreCase, ignoreNull, ignoreWhiteSpace);
+            return StringHelper.Equals(strA, strB, ignoreCase, ignoreNull, ignoreWhiteSpace || tryTrim);
         }
 
         public static bool IsBase64String(this string value)

@@ -13,5 +13,7 @@ namespace VELTATIA.TRS.Common.Package.Interface
         VELTATIA.TRS.Common.Core.Interface.IPluginResourceService PluginResourceService { get; }
         /// <summary> Registers the package's types in its child container. </summary>
         void FluentUnityRegistration(IUnityContainer container);
+        /// <summary> Registers an instance in the package's child container (e.g. the submission info the package's creation code resolves). </summary>
+        void RegisterInstance(System.Type type, object instance);
     }
 }

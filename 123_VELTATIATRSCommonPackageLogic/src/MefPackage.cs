@@ -27,6 +27,17 @@ namespace VELTATIA.TRS.Common.Package.Logic
 
         public abstract void FluentUnityRegistration(IUnityContainer container);
 
+        /// <summary> The package's child container; set by BuildUp once the package has registered in it. </summary>
+        [OptionalDependency]
+        public virtual IUnityContainer PackageContainer { get; set; }
+
+        public virtual void RegisterInstance(Type type, object instance)
+        {
+            if (PackageContainer == null)
+                throw new InvalidOperationException(GetType().FullName + " has no container yet: it was not registered.");
+            PackageContainer.RegisterInstance(type, instance);
+        }
+
         /// <summary> The config file of the assembly that defines <paramref name="type"/>. </summary>
         protected static string TypeToAppConfigFile(Type type)
         {

@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool FolderContainsWithLabels(DmsFolder folder, string path, DocumentType documentType, IList<Label> labels);
         DmsFile FolderCreateFile(DmsFolder folder, string name, string contentType, string nativeType, string initialVersion);
         VELTATIA.TRS.WCF.DMS.Domain.DmsFolder FolderCreateFolder(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string path);
-        VELTATIA.TRS.WCF.DMS.Domain.DmsFolder FolderCreateFolderWithNativeType(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string name, string nativeType);
+        VELTATIA.TRS.WCF.DMS.Domain.DmsFolder FolderCreateFolderWithNativeType(VELTATIA.TRS.WCF.DMS.Domain.DmsFolder folder, string name, string nativeType = null);
         DmsRendition FolderCreateRenditionWithStream(DmsFolder folder, Stream stream, string path, DocumentType documentType, NextVersion nextVersion);
         void FolderDelete(DmsFolder folder, bool recursive);
         string FolderDownloadFileCollection(DmsFolder folder, Dictionary<string, string> fileList);

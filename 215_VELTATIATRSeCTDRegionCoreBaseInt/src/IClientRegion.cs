@@ -11,6 +11,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Interface
         IEctdTemplate ICHTemplate { get; }
         Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.ICreation> Creation { get; set; }
         Func<VELTATIA.TRS.eCTD.Core.Interface.IAutoRenameModule> AutoRenameLogic { get; set; }
+        Func<VELTATIA.TRS.eCTD.Core.Interface.IAutoTitleModule> AutoTitleLogic { get; set; }
+        Func<ISubmission> Submission { get; set; }
         Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.IOpen> Open { get; set; }
         Func<VELTATIA.TRS.Common.Region.Core.Base.Interface.IEdit> Edit { get; set; }
     }

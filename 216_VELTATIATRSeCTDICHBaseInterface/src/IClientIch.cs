@@ -13,5 +13,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Interface
         ICompiler Compile { get; }
         IImport Import { get; }
         System.Func<ICreation> Creation { get; }
+        System.Func<IAutoRenameModule> AutoRenameLogic { get; set; }
+        System.Func<IAutoTitleModule> AutoTitleLogic { get; set; }
     }
 }

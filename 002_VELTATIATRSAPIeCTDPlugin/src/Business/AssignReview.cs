@@ -161,8 +161,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var assignReviewModel = this.AddListViewItem(velvovoUser);
                 var submissionCollection = ectdApp.Submissions as SubmissionCollection;
-                var grantedSubmissions = this.GetGrantedEctdApplication().GetGrantedSubmissions(velvovoUser.UserGroup as UserGroup);
-                foreach (var grantedSubmission in grantedSubmissions)
+                // The user's own grants on the application's submissions, without its groups'.
+                var grantedSubmissions = this.GetGrantedSubmission().GetGrantedSubmissions(ectdApp, velvovoUser, false);
+                foreach (IGrantedSubmission grantedSubmission in grantedSubmissions)
                 {
                     // Enabled only becomes true here. Without a matching granted submission it
                     // keeps the model's default.

@@ -359,7 +359,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public void SaveSelectedPdfOptions(VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue jobQueueOptions)
         {
             IUser user = ServiceHelper.LoginService.User;
-            IPrivilege privileges = user.GetCombinedPrivileges("DEFAULT", string.Empty, user.ProductId);
+            IPrivileges privileges = user.GetCombinedPrivileges("DEFAULT", string.Empty, user.ProductId);
             if (privileges.GetPrivilege(AdminPrivileges.SetPDFOptionAsDefault))
             {
                 IProperties properties = (IProperties)this.ServiceHelper.PropertyService.GetProperty(this.GetType().ToString(), new DefaultProperties());
@@ -593,7 +593,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     if (StringHelper.Equals(item.DataModel.Volume, "[All]", true, true, true) ||
                         StringHelper.Equals(item.DataModel.Volume, volume.Name, true, true, true))
                     {
-                        if (item.DataModel.DmsAttrType == (Int64)AttributeType.DmsValue)
+                        if (item.DataModel.DmsAttrType == (Int64)DmsAttributeType.DmsValue)
                         {
                             DocumentType type = this.CreateDocumentTypeEx().Parse(dmsDocumentType);
                             DocumentType type2 = this.CreateDocumentTypeEx().Parse(item.DataModel.DocType);

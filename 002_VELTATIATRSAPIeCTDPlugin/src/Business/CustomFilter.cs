@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             try
             {
-                IEctdTemplateManager templateManager = GetServiceHelper().TemplateManager;
+                ITemplateManager templateManager = GetServiceHelper().TemplateManager;
                 var ectdTemplateModelList = new List<EctdTemplateModel>();
                 foreach (var ectdTemplate in templateManager.GetAllEctdTemplates())
                 {

@@ -375,7 +375,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
 
                     var elnerenFuncDtd = submission != null ?
-                        ectdMainApp.FindElnerenMefPackage(dtd).CommonElnerenFuncDtd : null;
+                        (ectdMainApp.FindElnerenMefPackage(dtd) as VELTATIA.TRS.Common.ELNEREN.Package.Interface.IClientMefPackage).CommonElnerenFuncDtd : null;
 
                     IElneren elneren = null;
 

@@ -255,7 +255,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             // The login service's user is replaced with LoggedinUser, so the lookup below and
             // later calls through ServiceHelper use that user.
             ServiceHelper.Value.LoginService.User = LoggedinUser;
-            FavoriteCollection coll = FavoritesService().GetFavorites(ServiceHelper.Value.LoginService.User, true) as FavoriteCollection;
+            System.Collections.CollectionBase coll = FavoritesService().GetFavorites(ServiceHelper.Value.LoginService.User, true);
             var allModel = new List<FavoriteModel>();
             FavoriteModel model = null;
             foreach (IFavorite fav in coll)

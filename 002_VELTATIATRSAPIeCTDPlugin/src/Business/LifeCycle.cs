@@ -422,10 +422,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // until the client sets append or replace.
                         leafObj.Operation = Operation.Undefined;
 
-                        DmsRendition iDmsRen = leafObj.DmsRendition as DmsRendition;
+                        IDmsRendition iDmsRen = leafObj.DmsRendition;
                         if (leafObj.LeafType == LeafType.Reference)
                         {
-                            iDmsRen = leafObj.ReferenceLeaf.DmsRendition as DmsRendition;
+                            iDmsRen = leafObj.ReferenceLeaf.DmsRendition;
                         }
 
                         var renVersion = iDmsRen.Version.VersionLabel;
@@ -462,9 +462,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 {
                                     using (var metaService = ServiceHelper.GetDmsMetaRepository())
                                     {
-                                        // FoundNewerVersion fills dmsFile through ref, and that
+                                        // FoundNewerVersion fills dmsFile through out, and that
                                         // file becomes the candidate's repository copy.
-                                        foundNewerVersion = metaService.FoundNewerVersion(dmsRepositoryEndpoint, dmsVolume, dmsDocument.InitialID, iDmsRen.Version.VersionLabel, helper, ref dmsFile);
+                                        foundNewerVersion = metaService.FoundNewerVersion(dmsRepositoryEndpoint, dmsVolume, dmsDocument.InitialID, iDmsRen.Version.VersionLabel, helper, out dmsFile);
                                     }
                                 }
                             }
@@ -582,10 +582,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             continue;
                         }
 
-                        DmsRendition iDmsRen = leaf.DmsRendition as DmsRendition;
+                        IDmsRendition iDmsRen = leaf.DmsRendition;
                         if (leaf.LeafType == LeafType.Reference)
                         {
-                            iDmsRen = leaf.ReferenceLeaf.DmsRendition as DmsRendition;
+                            iDmsRen = leaf.ReferenceLeaf.DmsRendition;
                         }
 
                         string renVersion = iDmsRen.Version.VersionLabel;
@@ -615,7 +615,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 using (LogTimerFactory.DMSTimer(Log, "InheritNodeExtensionsForLifecycleCandidates"))
                                 using (var metaService = ServiceHelper.GetDmsMetaRepository())
                                 {
-                                    foundNewerVersion = metaService.FoundNewerVersion(dmsRepositoryEndpoint, dmsVolume, dmsDocument.InitialID, iDmsRen.Version.VersionLabel, helper, ref dmsFile);
+                                    foundNewerVersion = metaService.FoundNewerVersion(dmsRepositoryEndpoint, dmsVolume, dmsDocument.InitialID, iDmsRen.Version.VersionLabel, helper, out dmsFile);
                                 }
                             }
                         }

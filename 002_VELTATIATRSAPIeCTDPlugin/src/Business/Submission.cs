@@ -704,7 +704,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             bool result = false;
             try
             {
-                ITrsProduct reviewProduct = CreateProducts().GetProductByName(Enum.GetName(typeof(Common.Data.Interface.Enums.TrsProducts), Common.Data.Interface.Enums.TrsProducts.REVIEW));
+                IProducts reviewProduct = CreateProducts().GetProductByName(Enum.GetName(typeof(Common.Data.Interface.Enums.TrsProducts), Common.Data.Interface.Enums.TrsProducts.REVIEW));
                 // Lock privileges are checked against the REVIEW product, not the logged-in user's
                 // product.
                 result = UserHasPrivileges(reviewProduct.ID, AdminPrivileges.LockSubmission);

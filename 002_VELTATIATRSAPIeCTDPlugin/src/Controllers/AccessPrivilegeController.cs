@@ -129,7 +129,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 {
                     if (openedApp != null)
                     {
-                        var subPrivilegeFlag = openedApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub.ID == subId)?.Privileges?.GetPrivilegeFlag();
+                        var subPrivilegeFlag = openedApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub.ID == subId)?.Privileges?.GetPrivilegeFlag(typeof(VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges));
                         foreach (var i in privs)
                         {                            
                             result.Add((subPrivilegeFlag & i) == i ? 1 : 0);

@@ -148,7 +148,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 try
                 {
                     var productKey = PluginPackage.PluginContainer.Resolve<IProducts>().GetProductByName(product).ID;
-                    var privilegeFlag = (user.GetCombinedPrivileges("DEFAULT", "", productKey) as Privileges).GetPrivilegeFlag();
+                    var privilegeFlag = (user.GetCombinedPrivileges("DEFAULT", "", productKey) as Privileges).GetPrivilegeFlag(typeof(AdminPrivileges));
                     var allowFuncFlags = new List<int>();
                     foreach (var f in privs)
                     {

@@ -379,13 +379,27 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic.Services
         }
 
         /// <summary>
+        /// The entries of the named metadata in the ICH metadata file of this Region and Version,
+        /// read as GetEAEUMetaDataValues reads the EAEU file.
+        /// </summary>
+        public virtual List<object> GetMetaDataValues(string metadataName)
+        {
+            return ReadMetaDataValues(MetaDataFileName(), metadataName);
+        }
+
+        /// <summary>
         /// The entries of the named metadata in the EAEU metadata file, each as an object with a
         /// name (the entry's name attribute, else its element name) and a value (its text).
         /// </summary>
         public virtual List<object> GetEAEUMetaDataValues(string metadataName)
         {
+            return ReadMetaDataValues(EAEUMetaDataFileName(), metadataName);
+        }
+
+        private List<object> ReadMetaDataValues(string fileName, string metadataName)
+        {
             var values = new List<object>();
-            var document = GetMetaDataObject.Value.GetMetaDataXmlDocument(EAEUMetaDataFileName());
+            var document = GetMetaDataObject.Value.GetMetaDataXmlDocument(fileName);
             var nodes = document?.SelectNodes("//" + metadataName.ToLower().Replace(' ', '-'));
             if (nodes == null) return values;
 

@@ -8,6 +8,8 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
     {
         Static = 0,
         Single = Static,
+        // The value is the DMS attribute's own (the eCTD plugin's name for Static).
+        DmsValue = Static,
         Dynamic = 1
     }
 }

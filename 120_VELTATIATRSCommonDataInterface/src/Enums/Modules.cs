@@ -116,6 +116,9 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         LeafRegion,
         m1,
         NoModule,
-        EctdSubmission
+        EctdSubmission,
+        // A range (the eCTD plugin grants module rights from Resources through RegionalDataSpecificToModule).
+        Resources,
+        RegionalDataSpecificToModule
     }
 }

@@ -10,7 +10,7 @@ using VELTATIA.TRS.Common.Win.Interface;
 
 namespace VELTATIA.TRS.Common.ICH.Base.Interface.Services
 {
-    public interface IMetaDataService
+    public interface IMetaDataService : IDisposable
     {
         string Region { get; set; }
         string Version { get; set; }
@@ -24,6 +24,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Interface.Services
         List<List<IMetaData>> LoadNovel(CollectionBase ichNgCollection, string typeICH);
         List<List<IMetaData>> Load32AProduct(CollectionBase ichNgCollection, string typeICH);
         List<List<IMetaData>> LoadExcipient(string productId, ISubmission currentSubmission);
+        List<object> GetMetaDataValues(string metadataName);
         List<object> GetEAEUMetaDataValues(string metadataName);
         List<string> AddSubstance(string substance, string manufacturer, string folderName,
             ISubmission currentSubmission, string mappingName);

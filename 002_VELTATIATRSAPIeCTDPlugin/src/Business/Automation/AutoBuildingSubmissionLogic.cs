@@ -850,7 +850,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
     /// </summary>
     public async Task<object> GetVLMPrivileges()
     {
-      ServiceHelper.LoginService.User?.RefreshPrivileges();
+      ServiceHelper.LoginService.User?.RefreshPrivileges(ServiceHelper.LoginService.User.ProductId);
       IProducts vlmProduct = this.GetProducts().GetProductByName("VLM");
       IPrivileges combinedPrivileges = ServiceHelper.LoginService.User?.GetCombinedPrivileges("DEFAULT", "", vlmProduct.ID);
       if (combinedPrivileges != null)

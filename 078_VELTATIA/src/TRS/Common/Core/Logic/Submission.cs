@@ -690,6 +690,23 @@ namespace VELTATIA.TRS.Common.Core.Logic
             Privileges = SetReadPrivileges();
             return true;
         }
+        /// <summary>
+        /// Grants every user the read-only set of SetReadPrivileges on this submission (the eCTD
+        /// plugin does so once a sequence is set to a sent or closed status). Each grant is audited.
+        /// </summary>
+        public virtual void SetAllUsersReadAccessForSubmission()
+        {
+            var granted = GrantedSubmission();
+            var privilege = SetReadPrivileges();
+            var serviceHelper = GetServiceHelper();
+            foreach (IUser user in CreateTrsUser().GetUsers(false))
+            {
+                var grantedObj = granted.CreateGrantedSubmission(this, privilege);
+                grantedObj.Privileges = privilege; // only for audit trail and history. not saved.
+                grantedObj.Grant(user);
+                serviceHelper.AuditTrailService.Audit(new VELTATIA.TRS.Common.AuditTrail.Base.TrsHistory(user.ID, 7, "AuditTrail.User.SubmissionPrivilegesModified.4", new[] { "READ", user.Name, Name, Application?.Name }));
+            }
+        }
         public virtual string GetSubmissionDate()
         {
             return SubmissionDate == DateTime.MinValue ? string.Empty : SubmissionDate.ToString("yyyy-MM-dd");

@@ -29,10 +29,12 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		/// </summary>
 		/// <param name="value">A string instance.</param>
 		/// <param name="ignoreWhiteSpace">Ignore the white space when determining whether the string is null or empty.</param>
+		/// <param name="trim">Same as ignoreWhiteSpace (the name the eCTD callers use).</param>
+		/// <param name="tryTrim">Same as ignoreWhiteSpace: a non-null value is trimmed first.</param>
 		/// <returns>true if the Value parameter is null or empty; otherwise, false.</returns>
-		public static bool IsNullOrEmpty(string value, bool ignoreWhiteSpace = false)
+		public static bool IsNullOrEmpty(string value, bool ignoreWhiteSpace = false, bool trim = false, bool tryTrim = false)
 		{
-			if (ignoreWhiteSpace)
+			if (ignoreWhiteSpace || trim || tryTrim)
 			{
 				if (value != null)
 					value = value.Trim();
@@ -49,9 +51,13 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		/// <param name="ignoreCase">Ignore case when comparing.</param>
 		/// <param name="ignoreNull">Treat a null string parameter ("strA" or "strB") as empty string.</param>
 		/// <param name="ignoreWhiteSpace">Ignore the white space when determining whether the string is null or empty.</param>
+		/// <param name="ignoreSpaces">Same as ignoreWhiteSpace (the name the eCTD callers use).</param>
+		/// <param name="ignoreCasing">Same as ignoreCase (the name the eCTD callers use).</param>
 		/// <returns>A boolean value.</returns>
-		public static bool Equals(string strA, string strB, bool ignoreCase = false, bool ignoreNull = false, bool ignoreWhiteSpace = false)
+		public static bool Equals(string strA, string strB, bool ignoreCase = false, bool ignoreNull = false, bool ignoreWhiteSpace = false, bool ignoreSpaces = false, bool ignoreCasing = false)
 		{
+			ignoreCase |= ignoreCasing;
+			ignoreWhiteSpace |= ignoreSpaces;
 			// Null is replaced before trimming, so with both flags a null and "  " compare equal.
 			if (ignoreNull)
 			{
