@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public Func<IJobOptions> CreateJobOptions { get; set; }
 
         [global::Unity.Dependency]
-        public Func<JobQueue> CreateJobQueue { get; set; }
+        public Func<VELTATIA.TRS.Job.Logic.JobQueue> CreateJobQueue { get; set; }
 
         [global::Unity.Dependency]
         public Func<VELTATIA.TRS.eCTD.Main.Base.CompileJobViewModel> CreateCompileJobViewModel
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             IJobOptions options = GetJobOptions(jobQueueOptions);
 
-            JobQueue jobQueue = CreateJobQueue();
+            VELTATIA.TRS.Job.Logic.JobQueue jobQueue = CreateJobQueue();
 
             jobQueue.DataModel.JobStatus = ((Int64)0);
             jobQueue.DataModel.CreationDate = System.DateTime.MaxValue;
@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             IJobOptions options = GetJobOptions(jobQueueOptions);
 
-            JobQueue jobQueue = CreateJobQueue();
+            VELTATIA.TRS.Job.Logic.JobQueue jobQueue = CreateJobQueue();
 
             jobQueue.DataModel.JobStatus = (Int64)0;
             jobQueue.DataModel.CreationDate = System.DateTime.MaxValue;

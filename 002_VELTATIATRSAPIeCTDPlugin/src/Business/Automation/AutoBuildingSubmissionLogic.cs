@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
     public Func<DmsBusiness> DmsBusiness { get; set; }
 
     [Dependency]
-    public Func<JobQueue> CreateJobQueue { get; set; }
+    public Func<VELTATIA.TRS.Job.Logic.JobQueue> CreateJobQueue { get; set; }
 
     [Dependency]
     public Func<IJob> CreateJobFunc { get; set; }
@@ -367,7 +367,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
     public void CreateAutoBuildJob(Plugin.Models.AutoJobQueue jobQueueOptions)
     {
       IAutoXPJobOptions jobOptions = this.GetJobOptions(jobQueueOptions);
-      JobQueue job = CreateJobQueue();
+      VELTATIA.TRS.Job.Logic.JobQueue job = CreateJobQueue();
       // CreationDate, StartDate and EndDate start at DateTime.MaxValue, and only the Automation365
       // branch overwrites StartDate and EndDate.
       job.DataModel.JobStatus = new long?(0L);
