@@ -322,7 +322,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 using (var xmlNode = regionMef.XMLNode())
                 {
-                    var finalXml = xmlNode.BuildXml(document.DmsFile, leaf.ParentFolder.SectionNumber, ref reverseAnalysisSucceeded, tempFullFilename);
+                    var finalXml = xmlNode.BuildXml(document.DmsFile, leaf.ParentFolder.SectionNumber, out reverseAnalysisSucceeded, tempFullFilename);
                     if (!string.IsNullOrEmpty(finalXml))
                     {
                         return Tuple.Create(finalXml, reverseAnalysisSucceeded, messages);

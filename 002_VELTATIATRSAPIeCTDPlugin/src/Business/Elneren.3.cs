@@ -224,7 +224,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             // A null submission passes a null region configuration to the realm lookup. The region
             // must not be null, because it is lowercased before the tag lookup.
             var realm = FrameworkCommonLogic.GetAdditionalRealmValue(submission?.RegionConfiguration);
-            return Task.FromResult(ElnerenUtility.Value.GetFileTags(region.ToLower(), realm).Cast<WCF.DB.Objects.DescriptiveObject>());
+            return Task.FromResult(ElnerenUtility.Value.GetFileTags(region.ToLower(), string.IsNullOrEmpty(realm) ? null : new List<string> { realm }).Cast<WCF.DB.Objects.DescriptiveObject>());
         }
 
         public ErrorMessage ValidateDocContentLeafAlreadyAddToElneren(IElneren currentElneren, Common.Core.Interface.ILeafObject docContentLeaf, IElneren elnerenWithDocContent, bool allowSameFile)

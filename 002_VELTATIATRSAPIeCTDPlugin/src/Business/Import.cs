@@ -486,7 +486,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 });
                 result.Success = false;
             }
-            else if (!ImportLogic().VerifyTargetApplicationIsHigherDtdVersion(appName, region, dtdVersion, ref higherVersion))
+            else if (!ImportLogic().VerifyTargetApplicationIsHigherDtdVersion(appName, region, dtdVersion, out higherVersion))
             {
                 result.Messages.Add(new ErrorMessage()
                 {

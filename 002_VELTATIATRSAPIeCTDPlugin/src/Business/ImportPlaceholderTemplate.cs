@@ -171,7 +171,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             ArrayList templateFilenames = new ArrayList();
             if (ischeckPlaceholder)
             {
-                ImportPlaceholderTemplateLogic.CombineFilePath(submission, ref templateFilename, ref templateFilenames);
+                ImportPlaceholderTemplateLogic.CombineFilePath(submission, out templateFilename, ref templateFilenames);
             }
             else
             {
