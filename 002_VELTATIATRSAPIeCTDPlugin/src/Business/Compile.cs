@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public Func<IJobOptions> CreateJobOptions { get; set; }
 
         [global::Unity.Dependency]
-        public Func<JobQueue> CreateJobQueue { get; set; }
+        public Func<VELTATIA.TRS.Job.Logic.JobQueue> CreateJobQueue { get; set; }
 
         [global::Unity.Dependency]
         public Func<VELTATIA.TRS.eCTD.Main.Base.CompileJobViewModel> CreateCompileJobViewModel
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             IJobOptions options = GetJobOptions(jobQueueOptions);
 
-            JobQueue jobQueue = CreateJobQueue();
+            VELTATIA.TRS.Job.Logic.JobQueue jobQueue = CreateJobQueue();
 
             jobQueue.DataModel.JobStatus = ((Int64)0);
             jobQueue.DataModel.CreationDate = System.DateTime.MaxValue;
@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             IJobOptions options = GetJobOptions(jobQueueOptions);
 
-            JobQueue jobQueue = CreateJobQueue();
+            VELTATIA.TRS.Job.Logic.JobQueue jobQueue = CreateJobQueue();
 
             jobQueue.DataModel.JobStatus = (Int64)0;
             jobQueue.DataModel.CreationDate = System.DateTime.MaxValue;
@@ -359,7 +359,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public void SaveSelectedPdfOptions(VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue jobQueueOptions)
         {
             IUser user = ServiceHelper.LoginService.User;
-            IPrivilege privileges = user.GetCombinedPrivileges("DEFAULT", string.Empty, user.ProductId);
+            IPrivileges privileges = user.GetCombinedPrivileges("DEFAULT", string.Empty, user.ProductId);
             if (privileges.GetPrivilege(AdminPrivileges.SetPDFOptionAsDefault))
             {
                 IProperties properties = (IProperties)this.ServiceHelper.PropertyService.GetProperty(this.GetType().ToString(), new DefaultProperties());
@@ -593,7 +593,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     if (StringHelper.Equals(item.DataModel.Volume, "[All]", true, true, true) ||
                         StringHelper.Equals(item.DataModel.Volume, volume.Name, true, true, true))
                     {
-                        if (item.DataModel.DmsAttrType == (Int64)AttributeType.DmsValue)
+                        if (item.DataModel.DmsAttrType == (Int64)DmsAttributeType.DmsValue)
                         {
                             DocumentType type = this.CreateDocumentTypeEx().Parse(dmsDocumentType);
                             DocumentType type2 = this.CreateDocumentTypeEx().Parse(item.DataModel.DocType);
