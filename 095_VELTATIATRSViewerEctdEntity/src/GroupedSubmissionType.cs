@@ -41,6 +41,20 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         [EnumMember]
         PR,
         [EnumMember]
-        NPR
+        NPR,
+        [EnumMember]
+        LitigationCategory,
+        [EnumMember]
+        GroupedChild,
+        [EnumMember]
+        GroupingGroup,
+        [EnumMember]
+        ChildSubmission,
+        [EnumMember]
+        Grouped,
+        [EnumMember]
+        BodStudy,
+        [EnumMember]
+        NonPrimarySubmission
     }
 }

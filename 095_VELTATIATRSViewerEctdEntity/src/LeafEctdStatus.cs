@@ -21,6 +21,12 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         Finalized,
 
         [EnumMember]
-        Archived
+        Archived,
+
+        [EnumMember]
+        Current,
+
+        [EnumMember]
+        Amendment
     }
 }

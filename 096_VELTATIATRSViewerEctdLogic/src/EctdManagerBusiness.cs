@@ -104,6 +104,11 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             dossierManager.FillEctdApplication(application, sequenceNumber);
         }
 
+        public virtual EctdApplication GetEctdDossierByDossierKey(long dossierKey)
+        {
+            return GetEctdDossierByDossierKey(dossierKey, null);
+        }
+
         public virtual EctdApplication GetEctdDossierByDossierKey(long dossierKey, string[] submissionNumbers)
         {
             return GetEctdDossierByDossierKey(dossierKey, submissionNumbers, true);

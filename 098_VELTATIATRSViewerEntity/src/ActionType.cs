@@ -22,6 +22,10 @@ namespace VELTATIA.TRS.Viewer.Entity
         Scan = 14,
         Favorite = 15,
         SubmitToESGNextGen = 16,
-        ToggleFavorite = 17
+        ToggleFavorite = 17,
+        Create = 18,
+        Update = 19,
+        View = 20,
+        IntegrationWorkflow = 21
     }
 }

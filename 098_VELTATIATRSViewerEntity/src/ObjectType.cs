@@ -79,6 +79,26 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         Unknown = 221,
         [EnumMember]
-        ArchiveDossier = 222
+        ArchiveDossier = 222,
+        [EnumMember]
+        ChapterTransitionStatus = 223,
+        [EnumMember]
+        DocumentTransitionStatus = 224,
+        [EnumMember]
+        SequenceTransitionStatus = 225,
+        [EnumMember]
+        ExportDossierAttribute = 226,
+        [EnumMember]
+        FunctionCall = 227,
+        [EnumMember]
+        WorkflowFile = 228,
+        [EnumMember]
+        CachingJob = 229,
+        [EnumMember]
+        CachingDocument = 230,
+        [EnumMember]
+        CachingFolder = 231,
+        [EnumMember]
+        CachingLog = 232
     }
 }

@@ -19,6 +19,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Interface
     public interface IEctdManagerBusiness
     {
         void FillEctdApplication(EctdApplication application, string sequenceNumber);
+        EctdApplication GetEctdDossierByDossierKey(long dossierKey);
         EctdApplication GetEctdDossierByDossierKey(long dossierKey, string[] submissionNumbers);
         EctdApplication GetEctdDossierByDossierKey(long dossierKey, string[] submissionNumbers, bool buildPriviledge);
         EctdApplication GetEctdDossierForCaching(Dossier dossier, int topSubmissionRecord = 0);

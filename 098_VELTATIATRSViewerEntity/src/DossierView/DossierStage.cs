@@ -60,6 +60,20 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         [EnumMember]
         Tracking = 24,
         [EnumMember]
-        Transit = 25
+        Transit = 25,
+        [EnumMember]
+        Dossier = 26,
+        [EnumMember]
+        Working = 27,
+        [EnumMember]
+        InProcess = 28,
+        [EnumMember]
+        AfterProcess = 29,
+        [EnumMember]
+        Viewer = 30,
+        [EnumMember]
+        Production = 31,
+        [EnumMember]
+        Current = 32
     }
 }

@@ -6,6 +6,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
     public enum WorkflowUpdateType
     {
         Manually = 0,
-        Automatically = 1
+        Automatically = 1,
+        Automatic = 2,
+        System = 3
     }
 }
