@@ -23,6 +23,17 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         /// <summary>
         /// You does not have privileges to access document (dmObject)
         /// </summary>
-        NotHavePriviledge = 3
+        NotHavePriviledge = 3,
+
+        /// <summary>
+        /// The leaf has no error yet: the same value as None.
+        /// </summary>
+        Default = None,
+        DuplicateFile = 4,
+        InvalidLifeCycleDocument = 5,
+        LCLeafNoPriviledge = 6,
+        UndefinedDocument = 7,
+        CannotAccessModule = 8,
+        LifeCycleInvalid = 9
     }
 }

@@ -16,6 +16,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         SiteId = 4,
         SectionTitle = 7,
         SiteTag = 8,
-        StudyTitle = 9
+        StudyTitle = 9,
+        leaf = 10,
+        Leaf = 11
     }
 }

@@ -8,6 +8,9 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         OneToOne = 0,
         OneToMany = 1,
         ManytoOne = 2,
-        Reactive = 3
+        Reactive = 3,
+        DELETEANDREPLACE = 4,
+        DELETE = 5,
+        REACTIVE = 6
     }
 }

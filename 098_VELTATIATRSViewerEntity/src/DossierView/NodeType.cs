@@ -30,6 +30,17 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Leaf = 22,
         METADATANODE = 23,
         MODULECODE = 24,
-        NoWhereNodeType = 25
+        NoWhereNodeType = 25,
+        File = 26,
+        ModuleRoot = 27,
+        ModuleHeadingFolder = 28,
+        CustomFolder = 29,
+        CustomLeaf = 30,
+        CustomPDF = 31,
+        leaf = 32,
+        folder = 33,
+        module = 34,
+        LifecycleLeaf = 35,
+        Module = 36
     }
 }
