@@ -26,6 +26,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         Create = 18,
         Update = 19,
         View = 20,
-        IntegrationWorkflow = 21
+        IntegrationWorkflow = 21,
+        ViewerEvent = 22
     }
 }
