@@ -10,8 +10,6 @@ using VELTATIA.TRS.API.Package;
 using GARVANEX.License.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
-using VELTATIA.TRS.Common.AuditTrail.Base;
-using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Package.Interface;
 using VELTATIA.TRS.Common.Package.Logic;
@@ -71,13 +69,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>()
-                     .RegisterType<IAuditTrailManager, AuditTrailManager>()
-                     .RegisterType<IAttributeMapping, AttributeMapping>()
-                     .RegisterType<IAttributeValueMapping, AttributeValueMapping>()
-                     .RegisterType<Common.Data.Interface.IProperty, Property>()
                      .RegisterType<IEctdApplication, EctdApplication>(new global::Unity.Injection.InjectionConstructor())
                      .RegisterType<IRegionalObject, Common.Region.Core.Base.Logic.RegionalObject>(new global::Unity.Injection.InjectionConstructor())
-                     .RegisterInstance<Func<int, string, string, IRegionalObject>>((id, name, description) => container.BuildUp(new Common.Region.Core.Base.Logic.RegionalObject(id, name, description)))
                      .RegisterInstance<Func<Type, object>>(type => container.Resolve(type));
 
             // The health monitor controller gets its business type from the root container.

@@ -46,6 +46,7 @@ namespace VELTATIA.TRS.Unity.Container
         {
             private readonly IUnityContainer _container;
             private readonly Type _resultType;
+            private Type _type;
 
             public Builder(IUnityContainer container, Type resultType)
             {
@@ -55,7 +56,8 @@ namespace VELTATIA.TRS.Unity.Container
 
             public object Build(object[] arguments)
             {
-                var type = _container.Registrations.LastOrDefault(r => r.RegisteredType == _resultType && r.Name == null)?.MappedToType ?? _resultType;
+                // The registered type is looked up once a factory, not at every call.
+                var type = _type ?? (_type = _container.Registrations.LastOrDefault(r => r.RegisteredType == _resultType && r.Name == null)?.MappedToType ?? _resultType);
                 var constructor = type.GetConstructors().FirstOrDefault(c =>
                 {
                     var parameters = c.GetParameters();

@@ -46,7 +46,6 @@ namespace VELTATIA.TRS.API.Core
                 .RegisterType<IAuditTrailManager, AuditTrailManager>()
                 .RegisterType<Common.Configuration.Interface.IConfig, Config>()
                 .RegisterType<Common.Data.Interface.IProperty, Property>()
-                .RegisterType<IUserMapping, UserMapping>()
                 .RegisterType<Common.Core.Interface.NoticationMessage.INotificationMessage, Common.Core.Logic.NoticationMessage.NotificationMessage>()
                 .RegisterType<IDmsCredentialProvider, DmsCredentialProvider>()
                 .RegisterType<IUserService, UserService>()
