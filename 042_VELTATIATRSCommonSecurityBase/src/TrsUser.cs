@@ -415,6 +415,29 @@ namespace VELTATIA.TRS.Common.Security.Base
             return !string.IsNullOrWhiteSpace(email) && Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         }
 
+        /// <summary>
+        /// A user name may be given for a new account: not blank, at most 100 characters and none
+        /// of the characters an account name cannot hold (" / \ [ ] : ; | = , + * ? &lt; &gt;).
+        /// </summary>
+        public bool IsValid(string name)
+        {
+            return !string.IsNullOrWhiteSpace(name) && name.Length <= 100 && name.IndexOfAny("\"/\\[]:;|=,+*?<>".ToCharArray()) < 0;
+        }
+
+        /// <summary>
+        /// A name to log on with: a valid user name, optionally after "domain\", or an email
+        /// address.
+        /// </summary>
+        public bool IsValidLogin(string name)
+        {
+            if (string.IsNullOrWhiteSpace(name))
+            {
+                return false;
+            }
+            int domainSeparatorIndex = name.IndexOf('\\');
+            return IsValid(domainSeparatorIndex < 0 ? name : name.Substring(domainSeparatorIndex + 1)) || IsEmailValid(name);
+        }
+
         #endregion
 
         #region Privileges

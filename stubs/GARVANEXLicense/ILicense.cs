@@ -24,6 +24,8 @@ namespace GARVANEX.License.Interface
 
         bool IsValid();
 
+        bool IsValid(bool checkExpiration);
+
         void GetExpirationDateInfo(out DateTime startDate, out DateTime endDate);
 
         ILicenseFeature FeatureSupported(string module, string feature);

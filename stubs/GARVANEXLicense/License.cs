@@ -43,6 +43,11 @@ namespace GARVANEX.License.Implementation
             return false;
         }
 
+        public bool IsValid(bool checkExpiration)
+        {
+            return false;
+        }
+
         public void GetExpirationDateInfo(out DateTime startDate, out DateTime endDate)
         {
             startDate = DateTime.MinValue;

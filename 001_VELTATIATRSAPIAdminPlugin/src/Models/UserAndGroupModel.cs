@@ -31,6 +31,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Models
         public bool MD5Value { get; set; }
         public int CountPassword { get; set; }
         public string TimeZone { get; set; }
+        public string DateTimeFormat { get; set; }
+        public ArrayList UserGroup { get; set; }
         public string Domain { get; set; }
         public string SsoProfile { get; set; }
         public string FederatedUser { get; set; }

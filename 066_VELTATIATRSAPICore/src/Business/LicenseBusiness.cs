@@ -20,6 +20,7 @@ using Microsoft.Extensions.Localization;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;

@@ -22,6 +22,7 @@ using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using log4net;
 using System;
 using System.Configuration;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
