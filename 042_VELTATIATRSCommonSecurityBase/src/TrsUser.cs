@@ -416,12 +416,13 @@ namespace VELTATIA.TRS.Common.Security.Base
         }
 
         /// <summary>
-        /// A user name may be given for a new account: not blank, at most 100 characters and none
-        /// of the characters an account name cannot hold (" / \ [ ] : ; | = , + * ? &lt; &gt;).
+        /// A name may be given to a new account (user or group): not blank and none of the characters
+        /// an account name cannot hold (" / \ [ ] : ; | = , + * ? &lt; &gt;). Its maximum length is a
+        /// setting that the callers check.
         /// </summary>
         public bool IsValid(string name)
         {
-            return !string.IsNullOrWhiteSpace(name) && name.Length <= 100 && name.IndexOfAny("\"/\\[]:;|=,+*?<>".ToCharArray()) < 0;
+            return !string.IsNullOrWhiteSpace(name) && name.IndexOfAny("\"/\\[]:;|=,+*?<>".ToCharArray()) < 0;
         }
 
         /// <summary>

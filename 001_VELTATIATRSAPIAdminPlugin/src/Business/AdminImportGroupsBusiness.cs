@@ -399,7 +399,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
 
                     // Active current members missing from the import are marked for removal
                     Hashtable htDbUsers = new Hashtable();
-                    foreach (var relUser in group.GetRelations())
+                    foreach (IUser relUser in group.GetRelations())
                     {
                         htDbUsers[relUser.ID] = null;
                     }

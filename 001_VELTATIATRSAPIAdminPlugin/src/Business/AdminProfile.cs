@@ -22,6 +22,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;

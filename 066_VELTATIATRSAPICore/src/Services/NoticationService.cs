@@ -144,6 +144,15 @@ namespace VELTATIA.TRS.API.Core.Services
             await HubContext.Clients.User(username).SendAsync("PrivilegesChanges", productId, user.Name);
         }
 
+        /// <summary>
+        /// A change of group membership, which may change the user's privileges on every product,
+        /// so none is named (0).
+        /// </summary>
+        public Task NotifyPrivilegesChange(string username)
+        {
+            return NotifyPrivilegesChange(username, 0);
+        }
+
         public async Task NotifyReportPrivilegesChange(string username)
         {
             IUser user = ServiceHelper.LoginService.User;

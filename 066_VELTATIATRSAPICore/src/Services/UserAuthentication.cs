@@ -36,7 +36,7 @@ using VELTATIA.TRS.Common.Configuration.AppSetting;
 
 namespace VELTATIA.TRS.API.Core.Services
 {
-    public class UserAuthentication : IDisposable
+    public partial class UserAuthentication : IDisposable
     {
         private readonly AppSetting _appSetting;
 
