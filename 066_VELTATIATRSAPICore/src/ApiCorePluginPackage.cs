@@ -2,7 +2,9 @@ using System;
 using System.Reflection;
 using log4net;
 using Microsoft.Extensions.Configuration;
+using GARVANEX.License.Interface;
 using Unity;
+using Unity.Lifetime;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Common.AuditTrail.Base;
@@ -10,6 +12,8 @@ using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Core.Utility;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Base;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
@@ -58,6 +62,16 @@ namespace VELTATIA.TRS.API.Core
                 }))
                 // The properties of one user or group by name (the notification settings' per-user properties).
                 .RegisterInstance<Func<string, IPropertyService>>(name => root.BuildUp(new PropertyService(name)));
+
+            // The licence of each product that LicenseBusiness asks (all read from the LicenseFile setting,
+            // as AppSetting's License...ConfigPath say), the ISM licence itself, and the licence count check.
+            foreach (var product in new[] { TrsProducts.ISM, TrsProducts.Viewer, TrsProducts.eCTDXPress, TrsProducts.RPS })
+            {
+                root.RegisterType<ILicenseService, LicenseService>(product.ToString(), new ContainerControlledLifetimeManager());
+            }
+            root.RegisterFactory<ILicense>(nameof(TrsProducts.ISM), c => c.Resolve<ILicenseService>(nameof(TrsProducts.ISM)).License)
+                .RegisterType<ICSCLicense, GARVANEXLicense>(nameof(TrsProducts.ISM))
+                .RegisterType<ICSCLicense, GARVANEXLicense>(nameof(TrsProducts.Viewer));
 
             if (Log.IsDebugEnabled)
             {
