@@ -1,7 +1,8 @@
 namespace VELTATIA.TRS.API.Core.Models
 {
 	/// <summary>
-	/// Implicit values follow declaration order, starting with Confirm at 0.
+	/// Implicit values follow declaration order, starting with Confirm at 0. Info, Warn and
+	/// Confirmation are other names of Information, Warning and Confirm.
 	/// </summary>
 	public enum MessageType
 	{
@@ -11,5 +12,14 @@ namespace VELTATIA.TRS.API.Core.Models
 		Warning,
 		Error,
 		Success,
+		Failed,
+		NeedToAccept,
+		Validation,
+		Fatal,
+		Negative,
+		Unrelated,
+		Info = Information,
+		Warn = Warning,
+		Confirmation = Confirm,
 	}
 }
