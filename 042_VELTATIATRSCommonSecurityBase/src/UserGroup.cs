@@ -484,7 +484,8 @@ namespace VELTATIA.TRS.Common.Security.Base
             var groupArray = new ArrayList();
             // Each group row is wrapped in a new UserGroup that carries its own injected
             // dependencies.
-            var groups = DBUserGroupRepository.FindAllGroups();
+            // The DB access gives null, not an empty list, when there is no group.
+            var groups = DBUserGroupRepository.FindAllGroups() ?? new List<VelvovoUsergroup>();
             foreach (var group in groups)
             {
                 // The system flag is applied by the factory and then replaced along with the whole

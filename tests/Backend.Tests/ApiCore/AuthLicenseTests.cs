@@ -128,6 +128,13 @@ namespace Backend.Tests.ApiCore
         }
 
         [Fact]
+        public async Task TheGroupsAUserMayJoinAreListed()
+        {
+            long key = AsNewAdmin();
+            Assert.Contains("\"userName\":\"ADMINISTRATORS\"", await Text(HttpMethod.Get, $"/api/admin/adminprofile/1/{key}/loadListUserGroup"));
+        }
+
+        [Fact]
         public async Task SsoProfilesAreListed()
         {
             AsNewAdmin();
@@ -222,6 +229,22 @@ namespace Backend.Tests.ApiCore
                 config.StringValue = "0";
                 config.Save();
             }
+        }
+
+        [Fact]
+        public async Task AnAddressBlockedForRepeatedClicksIsListedUntilTheAdministratorUnblocksIt()
+        {
+            AsNewAdmin();
+            var auth = Root.Resolve<UserAuthentication>();
+            string ip = "10.9." + new Random().Next(0, 255) + "." + new Random().Next(1, 255);
+
+            await auth.ResetPasswordIpBlockAsync(ip, "forgot password");
+            Assert.True(await auth.ValidateLockIp(ip));
+            Assert.Contains($"\"ipAddress\":\"{ip}\"", await Text(HttpMethod.Get, "/api/admin/blockedip/get-blocked-ip-address"));
+
+            Assert.Contains("\"success\":true", await Text(HttpMethod.Patch, $"/api/admin/blockedip/unblock-ip?ip={ip}"));
+            Assert.False(await Root.Resolve<UserAuthentication>().ValidateLockIp(ip));
+            Assert.DoesNotContain(ip, await Text(HttpMethod.Get, "/api/admin/blockedip/get-blocked-ip-address"));
         }
 
         [Fact]
