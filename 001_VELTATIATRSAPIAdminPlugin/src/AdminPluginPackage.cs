@@ -7,7 +7,6 @@ using Microsoft.Extensions.Configuration;
 using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Package;
-using GARVANEX.License.Interface;
 using VELTATIA.TRS.Common.Configuration.Logic;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -56,14 +55,11 @@ namespace VELTATIA.TRS.API.Admin.Plugin
         /// <summary>
         /// Registers the services the business types and commands resolve that have an
         /// implementation here. The licence checks ("ISM" for the administration, "Viewer") go to
-        /// the GARVANEX licence, which refuses.
+        /// the GARVANEX licence, which refuses, as the root container's application configuration maps it.
         /// </summary>
         private void RegisterServices(IUnityContainer container)
         {
-            container.RegisterType<ICSCLicense, GARVANEXLicense>()
-                     .RegisterType<ICSCLicense, GARVANEXLicense>("ISM")
-                     .RegisterType<ICSCLicense, GARVANEXLicense>("Viewer")
-                     .RegisterType<Common.Configuration.Interface.IConfig, Config>()
+            container.RegisterType<Common.Configuration.Interface.IConfig, Config>()
                      .RegisterType<IMetaData, MetaData>()
                      .RegisterType<ISsoProfileService, SsoProfileService>()
                      .RegisterType<IUserMapping, UserMapping>()
