@@ -346,6 +346,17 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Formatted attributes
+        [Fact]
+        public async Task TheFormattedAttributesAreListedFromTheRegistry()
+        {
+            AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Get, "/api/admin/formattedattribute/getFormattedAttribute");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
         #region General settings
         [Fact]
         public async Task TheLogoRulesAreReadFromTheSettings()

@@ -79,6 +79,14 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task ThePublisherFeatureIsRefusedByTheLicence()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/adminprivilege/Publication");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("false", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task PrivilegesFromTheDbNeedOptions()
         {
             var response = await Send(HttpMethod.Post, "/api/nees/adminprivilege/Publication/privilegesfromdb", "[]");

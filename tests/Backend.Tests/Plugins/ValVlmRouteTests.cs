@@ -30,12 +30,12 @@ namespace Backend.Tests.Plugins
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
-        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
+        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null, string sid = "1")
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("valvlm-session", "valvlm-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             var request = new HttpRequestMessage(method, path);
             request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
                 new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
@@ -70,6 +70,28 @@ namespace Backend.Tests.Plugins
             var response = await Send(HttpMethod.Get, "/api/val/newvalidation/previewJob/0");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("\"value\":\"\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AUserWithTheIsmPrivilegesReadsTheXmlProfilesOfARegion()
+        {
+            var settings = (Microsoft.Extensions.Configuration.IConfiguration)_factory.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration));
+            long key;
+            using (var connection = new Npgsql.NpgsqlConnection(settings["ConnectionStrings:TRS50"]))
+            {
+                connection.Open();
+                var user = new Npgsql.NpgsqlCommand("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey", connection);
+                user.Parameters.AddWithValue("name", "val-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+                key = (long)user.ExecuteScalar();
+                var acl = new Npgsql.NpgsqlCommand("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @key, @all, productkey FROM velvovo_products WHERE productname = 'ISM'", connection);
+                acl.Parameters.AddWithValue("key", key);
+                acl.Parameters.AddWithValue("all", long.MaxValue);
+                acl.ExecuteNonQuery();
+            }
+
+            var response = await Send(HttpMethod.Get, "/api/val/profile/GetXmlProfilesByRegion?region=eu", sid: key.ToString());
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]
