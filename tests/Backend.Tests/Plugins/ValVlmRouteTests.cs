@@ -128,6 +128,13 @@ namespace Backend.Tests.Plugins
             var none = await Send(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document("none-" + Guid.NewGuid().ToString("N"))},\"hyperlinkType\":0}}");
             Assert.Equal("[]", await none.Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public async Task ADocumentWhoseStreamIsNotOpenHasNoAcrobatHyperlink()
+        {
+            var response = await Send(HttpMethod.Post, "/api/vlm/hyperlink/getAcrobatHyperlink/no-such-stream/1/0", Document("closed"));
+            Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
+        }
         #endregion
         #region Document states
         [Fact]
