@@ -42,6 +42,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
 
         void RefreshPrivileges(long productId);
 
+        void RefreshPrivileges() => RefreshPrivileges(ProductId);
+
         IUser GetUser(long id);
 
         IUser GetUser(long id, bool getFromCached);

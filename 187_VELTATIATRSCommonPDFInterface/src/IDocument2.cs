@@ -12,5 +12,6 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         void Open(Stream stream);
         bool containsXFA();
         void Linearlize(Stream stream, string outputPath, ref bool isLinearlized, ref bool isXFA, bool overwrite);
+        void ToXod(string pdfPath, string xodPath);
     }
 }

@@ -3,10 +3,7 @@ using VELTATIA.TRS.API.Core.Exceptions;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Models;
-using VELTATIA.TRS.Cache.Base;
-using VELTATIA.TRS.Cache.Interface;
 using VELTATIA.TRS.DMS.Cache.Logic;
-using VELTATIA.TRS.Cache.ServiceObjects.Request;
 using VELTATIA.TRS.Common.AuditTrail.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -49,9 +46,10 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Unity;
 using static VELTATIA.TRS.Common.Utility.Helper.StringHelper;
-using VELTATIA.TRS.Common.PDF.Logic.Helpers;
 using DirectoryInfo = VELTATIA.TRS.Common.Win.IO.DirectoryInfo;
 using FileInfo = VELTATIA.TRS.Common.Win.IO.FileInfo;
+using PathHelper = VELTATIA.TRS.Common.Utility.Helper.PathHelper;
+using ConfigurationManager = System.Configuration.ConfigurationManager;
 
 namespace VELTATIA.TRS.API.Core.Business
 {
@@ -378,7 +376,7 @@ namespace VELTATIA.TRS.API.Core.Business
 
             var driverServiceEndpoint = DmsManager.GetDriverServiceEndpoint(dmsInfo.Dms);
             string driverName = ""; string volumeName = ""; string fullPath = "";
-            DmsRepo.SplitFullName(driverServiceEndpoint, dmsInfo.FilePath, ref driverName, ref volumeName, ref fullPath);
+            DmsRepo.SplitFullName(driverServiceEndpoint, dmsInfo.FilePath, out driverName, out volumeName, out fullPath);
             int lastBackslashIndex = fullPath.LastIndexOf('\\');
             string parentFolder = fullPath.Substring(0, lastBackslashIndex + 1);
             string folderName = fullPath.Substring(lastBackslashIndex + 1);

@@ -16,6 +16,7 @@ using log4net;
 using VELTATIA.TRS.Job.Logic.Automation;
 using VELTATIA.TRS.Common.Core.Interface.ValidationEngine;
 using Unity;
+using ICategory = VELTATIA.TRS.Common.Core.Interface.ValidationEngine.ICategory;
 
 namespace VELTATIA.TRS.API.Core.Business
 {

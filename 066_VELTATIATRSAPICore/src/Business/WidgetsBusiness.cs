@@ -1,5 +1,6 @@
 using System;
 using JobqueueByTypeViewModel = VELTATIA.TRS.API.eCTD.Plugin.Models.JobqueueByTypeViewModel;
+using JobqueueByTypeDbModel = VELTATIA.TRS.API.eCTD.Plugin.Models.JobqueueByTypeDbModel;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -46,7 +47,7 @@ namespace VELTATIA.TRS.API.Core.Business
         public Func<IDBJobQueueRepository> GetDBJobQueueRepository { get; set; }
         
         [global::Unity.Dependency]
-        public Func<JobQueue> CreateJobQueue { get; set; }
+        public Func<Job.Logic.JobQueue> CreateJobQueue { get; set; }
         
         [global::Unity.Dependency]
         public Func<IEctdApplication> GetEctdApplication { get; set; }
@@ -378,7 +379,7 @@ namespace VELTATIA.TRS.API.Core.Business
             
             foreach (var pubkey in publicationKeys)
             {
-                System.Data.DataSet dsObj = ((IPublicationDBAccess) DBPublicationRepository).LoadPublication(pubkey);
+                System.Data.DataSet dsObj = DBPublicationRepository.LoadPublication(pubkey);
                 // A publication whose load returns null or no tables is skipped and counts as not
                 // granted.
                 if (dsObj?.Tables.Count > 0)

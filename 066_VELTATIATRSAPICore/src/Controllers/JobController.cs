@@ -16,6 +16,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Core.Business;
 using VELTATIA.TRS.Job.Interface;
+using JobOptions = VELTATIA.TRS.Common.Core.Interface.Models.JobOptions;
 
 namespace VELTATIA.TRS.API.Core.Controllers
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using JobqueueByTypeViewModel = VELTATIA.TRS.API.eCTD.Plugin.Models.JobqueueByTypeViewModel;
 
 
 namespace VELTATIA.TRS.API.Core.Controllers

@@ -15,6 +15,7 @@ namespace VELTATIA.TRS.WCF.DMS.Domain
         NoCheckin = 3,
         /// <summary>Other names of Minor and Same.</summary>
         MinorVersion = Minor,
-        NoVersionChange = Same
+        NoVersionChange = Same,
+        Current = Same
     }
 }
