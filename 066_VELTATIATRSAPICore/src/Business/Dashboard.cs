@@ -58,7 +58,9 @@ namespace VELTATIA.TRS.API.Core.Business
         public Func<IProducts> GetProducts { get; set; }
         [Dependency]
         public Func<string, WidgetSettingModel> GetWidgetsetingModel { get; set; }
-        public IEnumerable<Lazy<Models.Widgets.WidgetItem, Models.Widgets.IWidgetItemInfo>> WidgetItemsMetadata { get; set; }
+        private static readonly Lazy<IEnumerable<Lazy<Models.Widgets.WidgetItem, Models.Widgets.IWidgetItemInfo>>> ExportedWidgets = new Lazy<IEnumerable<Lazy<Models.Widgets.WidgetItem, Models.Widgets.IWidgetItemInfo>>>(() =>
+            new System.ComponentModel.Composition.Hosting.CompositionContainer(new System.ComponentModel.Composition.Hosting.AssemblyCatalog(typeof(Dashboard).Assembly)).GetExports<Models.Widgets.WidgetItem, Models.Widgets.IWidgetItemInfo>().ToList());
+        public IEnumerable<Lazy<Models.Widgets.WidgetItem, Models.Widgets.IWidgetItemInfo>> WidgetItemsMetadata { get; set; } = ExportedWidgets.Value;
         public IEnumerable<Models.Widgets.WidgetItem> WidgetItems { get; set; }
 
         public IEnumerable<WidgetSettingModel> WidgetSettings { get; set; }
