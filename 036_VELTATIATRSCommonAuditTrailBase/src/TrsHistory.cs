@@ -33,8 +33,8 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
         /// <summary>
         /// ZALVOLOR ç° Audit Trail Helper æ©å¶
         /// </summary>
-        public TrsHistory(int subjectType, string resourceId, params string[] resourceArgs)
-            : base(string.Empty, default(long), subjectType)
+        public TrsHistory(int? subjectType, string resourceId, params string[] resourceArgs)
+            : base(string.Empty, default(long), subjectType ?? 0)
         {
             this.AdditionalInfo = resourceId;
             // Null and empty arguments are dropped; a null resourceArgs array throws here.

@@ -37,6 +37,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         bool IsSupportedToMove(string drivername);
         bool LoadAttributes(string endpoint);
         bool LoginProcedure(DmsVolume dmsVolume, string location = null);
+        bool LogOnProcedure(DmsVolume dmsVolume, string location, string userID, string password, bool applyMapping);
+        void LogOffProcedure(DmsVolume dmsVolume);
+        bool GetIsCachedCredential(DmsVolume dmsVolume);
         DmsFile Move(DmsFile sourceFile, DmsFolder targetLocation, string objectName, string initialVersion);
         DmsFile Move(DmsFile sourceFile, DmsFolder targetLocation, string initialVersion);
         void RemoveCachedCredential(DmsVolume dmsVolume, IUser loginUser, string mappedUserName);

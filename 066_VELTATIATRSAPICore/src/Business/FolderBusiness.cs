@@ -16,7 +16,7 @@ namespace VELTATIA.TRS.API.Core.Business
     /// volume, so the volume is found first and the folder looked up inside it. Where
     /// authRequired is set, a user not logged on to the volume gets DmsUnauthenticatedException.
     /// </summary>
-    public class FolderBusiness : BaseDmsBusiness
+    public partial class FolderBusiness : BaseDmsBusiness
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
