@@ -219,6 +219,16 @@ namespace VELTATIA.TRS.API.Core.Business
             return item;
         }
 
+        public Task<DmsListViewItemModel> ToListViewModel(DmsFolder folder, string driver, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(ToListViewModel(folder, driver));
+        }
+
+        public Task<DmsListViewItemModel> ToListViewModel(DmsFile file, string driver, IList<DmsCustomColumnModel> customColumns, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(ToListViewModel(file, driver, customColumns));
+        }
+
         /// <summary>
         /// The custom columns configured for the driver and volume.
         /// </summary>

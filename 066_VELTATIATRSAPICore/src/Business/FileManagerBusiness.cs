@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.API.Core.Business
 
                     var customCols = DmsRepo.CanSupportCustomColumn(parentFolder.DmsRepositoryName)
                         ? DmsListViewBusiness.GetCustomColumns(requestModel.Driver, parentFolder.Volume.Name)
-                        : new List<DmsCustomColumn>().ToList();
+                        : new List<DmsCustomColumnModel>();
 
                     var fileModel = await DmsListViewBusiness.ToListViewModel(newfile, requestModel.Driver, customCols, cancellationToken);
                     // convert the modified time to the user's time zone
@@ -254,7 +254,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 {
                     var customCols = DmsRepo.CanSupportCustomColumn(renamedFolder.DmsRepositoryName)
                         ? DmsListViewBusiness.GetCustomColumns(requestModel.Driver, renamedFolder.Volume.Name)
-                        : new List<DmsCustomColumn>().ToList();
+                        : new List<DmsCustomColumnModel>();
 
                     var listViewItem = await DmsListViewBusiness.ToListViewModel(renamedFolder, requestModel.Driver, cancellationToken);
                     var requestFullPathArray = requestModel.FullPath.TrimEnd('\\').Substring(requestModel.FullPath.TrimEnd('\\').LastIndexOf(@"\")).Trim('\\');
@@ -939,7 +939,7 @@ namespace VELTATIA.TRS.API.Core.Business
                     continue;
                 }
                 var driver = DmsListViewBusiness.DmsManager.GetDriverName(destFolder.DmsRepositoryName);
-                existingFiles = (await DmsListViewBusiness.RetrieveDmsListViewModels(destFolder, DmsDisplayMode.ShowAllDocumentTypes, driver, isGetAstr: true, isGetMLog: true, cancellationToken)).ToList();
+                existingFiles = (await DmsListViewBusiness.RetrieveDmsListViewModels(destFolder, DmsDisplayMode.ShowAllDocumentTypes, driver, true, true, cancellationToken)).ToList();
                 foreach (var file in uploadModel.Files)
                 {
                     if (existingFiles.Any(x => x.Name.Equals(file.Name))) uids.Add(file.Uid);
