@@ -8,6 +8,10 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Enums
         ALL_LINK = 0,
         LOCKED_LINK,
         UNLOCKED_LINK,
-        Hyperlink = ALL_LINK
+        Hyperlink = ALL_LINK,
+        /// <summary>
+        /// The links already on a migration's destination document: all of them.
+        /// </summary>
+        Destination = ALL_LINK
     }
 }
