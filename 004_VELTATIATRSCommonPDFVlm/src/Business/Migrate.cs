@@ -212,9 +212,19 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
             return Task.FromResult<object>(new { count, key = docKey });
         }
 
+        /// <summary>
+        /// Whether an undeleted migrated link of the document is generic or in its group. The links
+        /// are read here: VlmLink.IsExistMigratedLink takes the one-row count table of its query
+        /// for a found link.
+        /// </summary>
         public Task<bool> IsExistMigratedLink(DmsInfo dmsInfo)
         {
-            return Task.FromResult(VLinkManager.IsExistMigratedLink(VLinkManager.GetLMDmsDocument(dmsInfo), dmsInfo.GroupName ?? string.Empty));
+            string group = dmsInfo.GroupName ?? string.Empty;
+            using (var hyperlink = GetHyperlink())
+            {
+                return Task.FromResult(hyperlink.GetAllHyperlinks(LinkType.ALL_LINK, dmsInfo, CurrentUser)
+                    .Any(l => l.IsMigrated && !l.IsDeleted && (string.IsNullOrEmpty(l.GroupName) || (group.Length > 0 && l.GroupName == group))));
+            }
         }
 
         public Task<bool> IsExistMigratedBookmark(DmsInfo dmsInfo)
@@ -401,7 +411,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 var keyMap = new Dictionary<long, long>();
                 foreach (var bookmark in bookmarks.Where(b => b.Deleted == 0))
                 {
-                    long parentKey = 0;
+                    // A root keeps its parent key of -1.
+                    long parentKey = bookmark.ParentBookmarkKey;
                     if (bookmark.ParentBookmarkKey > 0 && !keyMap.TryGetValue(bookmark.ParentBookmarkKey, out parentKey))
                     {
                         // The parent was not copied, so neither is its subtree.

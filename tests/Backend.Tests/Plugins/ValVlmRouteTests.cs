@@ -1,5 +1,6 @@
 using System;
 using System.IdentityModel.Tokens.Jwt;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
@@ -8,8 +9,10 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json.Linq;
+using Npgsql;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using Xunit;
 
@@ -49,6 +52,25 @@ namespace Backend.Tests.Plugins
 
         private static string Document(string initialId) =>
             $"{{\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialId\":\"{initialId}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
+
+        private static string Version(string initialId, string version) => Document(initialId).Replace("\"1.0\"", $"\"{version}\"");
+
+        private async Task<string> Body(HttpMethod method, string path, string json = null) =>
+            await (await Send(method, path, json)).Content.ReadAsStringAsync();
+
+        /// <summary>
+        /// A document whose version 1.0 holds one link to page 3 and whose version 2.0 is stored
+        /// without links.
+        /// </summary>
+        private async Task<string> TwoVersionsWithALink()
+        {
+            string initialId = "migrate-" + Guid.NewGuid().ToString("N");
+            var saved = await Send(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink",
+                $"{{\"sourcePage\":1,\"destPage\":3,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(initialId + "-dest")}}}");
+            Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
+            Assert.True(long.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/insertNewDocument", Version(initialId, "2.0"))) > 0);
+            return initialId;
+        }
 
         #region Validation jobs
         [Theory]
@@ -141,6 +163,200 @@ namespace Backend.Tests.Plugins
             Assert.Equal("false", await (await Send(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/false/5", Document(initialId))).Content.ReadAsStringAsync());
             var info = await Send(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}");
             Assert.Equal(HttpStatusCode.NoContent, info.StatusCode);
+        }
+        #endregion
+        #region Migration
+        [Fact]
+        public async Task TheStoredVersionsAreListedAndTheEarlierOnesWithLinksAreMigrationSources()
+        {
+            string initialId = await TwoVersionsWithALink();
+
+            var list = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getMigrateLinkVersionList", Version(initialId, "2.0")));
+            Assert.Equal(new[] { "1.0", "2.0" }, list["arrVersionList"].Select(v => v.Value<string>("version")));
+            Assert.Equal("2.0", list.Value<string>("currentVersion"));
+
+            var sources = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/migrateLinkCommand", Version(initialId, "2.0")));
+            Assert.Equal("1.0", sources.Single().Value<string>("version"));
+
+            var lower = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/removeHigherVersion/1.0", list.ToString()));
+            Assert.Equal("1.0", lower["arrVersionList"].Single().Value<string>("version"));
+
+            Assert.Equal("1", await Body(HttpMethod.Post, "/api/vlm/migrate/getVersionIndex/1.0", list["arrVersionList"].ToString()));
+            Assert.Equal("-1", await Body(HttpMethod.Post, "/api/vlm/migrate/getVersionIndex/2.0", list["arrVersionList"].ToString()));
+        }
+
+        [Fact]
+        public async Task AMigratedLinkIsCopiedOntoTheNewVersionAndMarkedMigrated()
+        {
+            string initialId = await TwoVersionsWithALink();
+            Assert.Equal("false", await Body(HttpMethod.Post, "/api/vlm/migrate/isExistMigratedLink", Version(initialId, "2.0")));
+
+            var migrated = await Send(HttpMethod.Post, "/api/vlm/migrate/migrateLink",
+                $"{{\"dmsInfo\":{Version(initialId, "2.0")},\"preDmsInfo\":{Document(initialId)},\"createVirtualLink\":true,\"appType\":5}}");
+            Assert.Equal("true", await migrated.Content.ReadAsStringAsync());
+
+            var links = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Version(initialId, "2.0")},\"hyperlinkType\":0}}"));
+            Assert.Equal(3, links.Single().Value<int>("destPage"));
+            Assert.True(links.Single().Value<bool>("isMigrated"));
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/isExistMigratedLink", Version(initialId, "2.0")));
+            Assert.Equal(1, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getLinkCountFromDB/0", Version(initialId, "2.0"))).Value<long>("count"));
+            Assert.Equal(1, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getLinkIsExist", $"{{\"dmsInfo\":{Version(initialId, "2.0")}}}")).Value<long>("count"));
+        }
+
+        [Fact]
+        public async Task ALinkDeletedThroughTheMigrationRoutesIsNoLongerCounted()
+        {
+            string initialId = await TwoVersionsWithALink();
+            var link = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document(initialId)},\"hyperlinkType\":0}}")).Single();
+
+            Assert.Equal("true", await Body(HttpMethod.Post, $"/api/vlm/migrate/deleteLinkFromDB/{link.Value<long>("hyperlinkKey")}/false/Viewer", Document(initialId)));
+            Assert.Equal(0, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getLinkCountFromDB/0", Document(initialId))).Value<long>("count"));
+        }
+
+        [Fact]
+        public async Task AMigratedBookmarkTreeKeepsItsParentsOnTheNewVersion()
+        {
+            string initialId = await TwoVersionsWithALink();
+            var saved = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/saveBookmark",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"title\":\"Parent\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":1}},{{\"title\":\"Child\",\"parentBookmarkKey\":-1,\"parentIndex\":0,\"levelIndent\":1,\"destPage\":2}}]}}"));
+            Assert.Equal(2, saved["bookmarkKeys"].Count());
+
+            var migrated = await Body(HttpMethod.Post, "/api/vlm/migrate/migrateBookmark",
+                $"{{\"dmsInfo\":{Version(initialId, "2.0")},\"preDmsInfo\":{Document(initialId)},\"createBookmark\":true,\"appType\":5}}");
+            Assert.Equal("true", migrated);
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/isExistMigratedBookmark", Version(initialId, "2.0")));
+            Assert.Equal(2, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getBookmarkCountByGroupName", Version(initialId, "2.0"))).Value<long>("count"));
+            var bookmarks = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Version(initialId, "2.0")))["virtualBookmarks"];
+            var parent = bookmarks.Single(b => b.Value<string>("title") == "Parent");
+            Assert.Equal(parent.Value<long>("bookmarkKey"), bookmarks.Single(b => b.Value<string>("title") == "Child").Value<long>("parentBookmarkKey"));
+        }
+
+        [Fact]
+        public async Task AStoredDocumentIsReadBackByItsKey()
+        {
+            string initialId = "stored-" + Guid.NewGuid().ToString("N");
+            long key = long.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/insertNewDocument", Document(initialId)));
+
+            var document = JObject.Parse(await Body(HttpMethod.Get, $"/api/vlm/migrate/getDmsDocumentInfo?dmsRenditionKey={key}"));
+            Assert.Equal(initialId, document.Value<string>("initialId"));
+            Assert.Equal("1.0", document.Value<string>("version"));
+            Assert.Equal(initialId, JObject.Parse(await Body(HttpMethod.Get, $"/api/vlm/migrate/getFileIDFromInitialID?dms=File%20System&volume=vlm-tests&initialID={initialId}&version=1.0")).Value<string>("fileID"));
+        }
+
+        [Fact]
+        public async Task TheMigrationSettingsAreRead()
+        {
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Get, "/api/vlm/migrate/isIgnoreMigrateGenericDestUpdate")).StatusCode);
+            var config = JObject.Parse(await Body(HttpMethod.Get, "/api/vlm/migrate/getConfigValueFromDB?configName=none&valueName=none"));
+            Assert.False(config.Value<bool>("status"));
+        }
+
+        [Fact]
+        public async Task ADocumentThatIsNotStoredHasNoSubmissionNorMigrationSources()
+        {
+            string initialId = "unstored-" + Guid.NewGuid().ToString("N");
+            Assert.Equal("0", await Body(HttpMethod.Post, "/api/vlm/migrate/getSubmissionKeyContainsPrevDocument",
+                $"{{\"dmsInfo\":{Document(initialId)},\"applicationKey\":1,\"submissionNumber\":\"0001\",\"leafNodeKey\":1}}"));
+            Assert.Equal("[]", await Body(HttpMethod.Post, "/api/vlm/migrate/migrateLinkCommand", Version(initialId, "2.0")));
+            Assert.Equal("false", await Body(HttpMethod.Post, "/api/vlm/migrate/migrateLink",
+                $"{{\"dmsInfo\":{Version(initialId, "2.0")},\"preDmsInfo\":{Document(initialId)},\"createVirtualLink\":true}}"));
+        }
+
+        [Theory]
+        [InlineData("/api/vlm/migrate/migrateLink", "{\"dmsInfo\":{\"initialId\":\"a\",\"version\":\"1.0\"},\"preDmsInfo\":{\"initialId\":\"a\",\"version\":\"2.0\"}}")]
+        [InlineData("/api/vlm/migrate/migrateBookmark", "{\"dmsInfo\":{\"initialId\":\"a\",\"version\":\"2.0\"}}")]
+        [InlineData("/api/vlm/migrate/removeHigherVersion/latest", "{\"arrVersionList\":[]}")]
+        [InlineData("/api/vlm/migrate/getVersionIndex/latest", "[]")]
+        [InlineData("/api/vlm/migrate/getSubmissionKeyContainsPrevDocument", "{\"dmsInfo\":{\"initialId\":\"a\"},\"submissionNumber\":\"first\"}")]
+        public async Task AMigrationWithoutAnEarlierVersionOrAVersionNumberFails(string path, string body)
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Post, path, body)).StatusCode);
+        }
+        #endregion
+        #region Annotations
+        private static string AnnotDocument(string initialId, string version = "1.0") =>
+            $"\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialID\":\"{initialId}\",\"version\":\"{version}\",\"contentType\":\"pdf\"";
+
+        /// <summary>
+        /// Version 1.0 of a new document holding one empty annotation set of the tester in a new
+        /// group, stored as a viewer save stores it; returns the group name.
+        /// </summary>
+        private async Task<(string group, long annotKey, long documentKey)> StoredAnnotation(string initialId)
+        {
+            long documentKey = long.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/insertNewDocument", Document(initialId)));
+            string group = "g-" + Guid.NewGuid().ToString("N");
+            var configuration = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using var connection = new NpgsqlConnection(configuration["ConnectionStrings:TRS50"]);
+            connection.Open();
+            using var command = new NpgsqlCommand(
+                "WITH a AS (INSERT INTO lm_annotation (document_key, author, owner, annotation_data, private_annot_data, ismigrate, deleted) VALUES (@key, 'tester', 'tester', ''::bytea, ''::bytea, 0, 0) RETURNING annotation_key), " +
+                "g AS (INSERT INTO lm_annotationgroup (annotationgroup_name) VALUES (@group) RETURNING annotationgroup_key) " +
+                "INSERT INTO lm_annotationrelationship (annotationgroup_key, annotation_key) SELECT g.annotationgroup_key, a.annotation_key FROM a, g RETURNING annotation_key", connection);
+            command.Parameters.AddWithValue("key", documentKey);
+            command.Parameters.AddWithValue("group", group);
+            return (group, (long)command.ExecuteScalar(), documentKey);
+        }
+
+        [Fact]
+        public async Task StoredAnnotationsAreCountedListedByUserAndRead()
+        {
+            string initialId = "annot-" + Guid.NewGuid().ToString("N");
+            var (group, _, _) = await StoredAnnotation(initialId);
+
+            Assert.Equal("1", await Body(HttpMethod.Post, "/api/vlm/annotation/getAnnotCount", $"{{\"dmsInfo\":{Document(initialId)},\"groupName\":\"{group}\"}}"));
+            var users = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/annotation/getAnnotUsers", $"{{{AnnotDocument(initialId)},\"groupName\":\"{group}\",\"currentUser\":\"tester\"}}"));
+            Assert.Equal("tester", users.Single().Value<string>("author"));
+            var annots = await Send(HttpMethod.Post, "/api/vlm/annotation/getAnnotsFromDB", $"{{{AnnotDocument(initialId)},\"owner\":\"tester\",\"groupName\":\"{group}\"}}");
+            Assert.Equal(HttpStatusCode.OK, annots.StatusCode);
+        }
+
+        [Fact]
+        public async Task MigratedAnnotationsReachTheNewVersion()
+        {
+            string initialId = "annot-" + Guid.NewGuid().ToString("N");
+            var (group, _, _) = await StoredAnnotation(initialId);
+            string isMigrated = $"{{{AnnotDocument(initialId, "2.0")},\"groupName\":\"{group}\"}}";
+            Assert.Equal("false", await Body(HttpMethod.Post, "/api/vlm/annotation/isExistMigratedAnnot", isMigrated));
+
+            var migrated = await Body(HttpMethod.Post, "/api/vlm/annotation/migrateAnno",
+                $"{{\"preDmsInfo\":{Document(initialId)},\"preObjectID\":\"{initialId}\",\"curDmsDoc\":{{{AnnotDocument(initialId, "2.0")},\"objectID\":\"{initialId}-2\",\"fileName\":\"a.pdf\"}},\"groupName\":\"{group}\",\"author\":\"tester\",\"owner\":\"tester\",\"appType\":5,\"curleafNodeKey\":0}}");
+            Assert.Equal("true", migrated);
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/annotation/isExistMigratedAnnot", isMigrated));
+        }
+
+        [Fact]
+        public async Task DeletedAnnotationsAreNoLongerCounted()
+        {
+            string initialId = "annot-" + Guid.NewGuid().ToString("N");
+            var (group, annotKey, documentKey) = await StoredAnnotation(initialId);
+            string history = $"\"contentHis\":{{\"annotKey\":{annotKey},\"documentKey\":{documentKey},\"nAppType\":5}}";
+
+            Assert.Equal("true", await Body(HttpMethod.Put, "/api/vlm/annotation/updateAnnotDeleteColumn", $"{{{history},\"leafNodeKey\":0,\"isDeleted\":0}}"));
+            var deleted = await Send(HttpMethod.Delete, $"/api/vlm/annotation/deleteAnnot?dms=File%20System&volume=vlm-tests&initialID={initialId}&version=1.0&contentType=pdf&author=tester&owner=tester&groupName={group}&leafNodeKey=0&contentHis.annotKey={annotKey}&contentHis.documentKey={documentKey}&contentHis.nAppType=5");
+            Assert.Equal("true", await deleted.Content.ReadAsStringAsync());
+            Assert.Equal("0", await Body(HttpMethod.Post, "/api/vlm/annotation/getAnnotCount", $"{{\"dmsInfo\":{Document(initialId)},\"groupName\":\"{group}\"}}"));
+        }
+
+        [Theory]
+        [InlineData("/api/vlm/annotation/getAnnotCount")]
+        [InlineData("/api/vlm/annotation/migrateAnno")]
+        [InlineData("/api/vlm/annotation/saveAnnotToDB")]
+        [InlineData("/api/vlm/migrate/getLinkIsExist")]
+        public async Task ARequestWithoutItsDocumentIsABadRequest(string path)
+        {
+            Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, path, "{\"groupName\":\"g\"}")).StatusCode);
+        }
+
+        [Fact]
+        public async Task AnnotationsOfADocumentThatIsNotStoredCannotBeMigratedNorRead()
+        {
+            string initialId = "annot-none-" + Guid.NewGuid().ToString("N");
+            var migrated = await Body(HttpMethod.Post, "/api/vlm/annotation/migrateAnno",
+                $"{{\"preDmsInfo\":{Document(initialId)},\"preObjectID\":\"x\",\"curDmsDoc\":{{{AnnotDocument(initialId, "2.0")}}},\"groupName\":\"g\",\"author\":\"tester\",\"owner\":\"tester\",\"appType\":5,\"curleafNodeKey\":0}}");
+            Assert.Equal("false", migrated);
+            var annots = await Send(HttpMethod.Post, "/api/vlm/annotation/getAnnotsFromDB", $"{{{AnnotDocument(initialId)},\"owner\":\"tester\",\"groupName\":\"g\"}}");
+            Assert.Equal(HttpStatusCode.InternalServerError, annots.StatusCode);
         }
         #endregion
         #region Destinations
