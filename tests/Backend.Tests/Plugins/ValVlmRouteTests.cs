@@ -204,6 +204,33 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AMigrationThatDiscardsGenericLinksReplacesTheEarlierCopies()
+        {
+            string initialId = await TwoVersionsWithALink();
+            string migrate = $"{{\"dmsInfo\":{Version(initialId, "2.0")},\"preDmsInfo\":{Document(initialId)},\"createVirtualLink\":true,\"appType\":5,\"discardGeneric\":true}}";
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/migrateLink", migrate));
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/migrateLink", migrate));
+
+            Assert.Equal(1, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getLinkCountFromDB/0", Version(initialId, "2.0"))).Value<long>("count"));
+        }
+
+        [Fact]
+        public async Task LinksIntoAMigratedDocumentPointAtItsNewVersion()
+        {
+            string initialId = "source-" + Guid.NewGuid().ToString("N");
+            string destination = "target-" + Guid.NewGuid().ToString("N");
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink",
+                $"{{\"sourcePage\":1,\"destPage\":3,\"actionType\":1,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(destination)}}}")).StatusCode);
+            long newDestKey = long.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/insertNewDocument", Version(destination, "2.0")));
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/migrateLink",
+                $"{{\"dmsInfo\":{Version(destination, "2.0")},\"preDmsInfo\":{Document(destination)},\"updateDestDocKey\":true,\"appType\":5}}"));
+
+            var link = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document(initialId)},\"hyperlinkType\":0}}")).Single();
+            Assert.Equal(newDestKey, link.Value<long>("destDocKey"));
+        }
+
+        [Fact]
         public async Task ALinkDeletedThroughTheMigrationRoutesIsNoLongerCounted()
         {
             string initialId = await TwoVersionsWithALink();
@@ -227,6 +254,8 @@ namespace Backend.Tests.Plugins
 
             Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/isExistMigratedBookmark", Version(initialId, "2.0")));
             Assert.Equal(2, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getBookmarkCountByGroupName", Version(initialId, "2.0"))).Value<long>("count"));
+            var exists = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getBookmarkIsExist", $"{{\"dmsInfo\":{Version(initialId, "2.0")}}}"));
+            Assert.True(exists.Value<long>("count") > 0);
             var bookmarks = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Version(initialId, "2.0")))["virtualBookmarks"];
             var parent = bookmarks.Single(b => b.Value<string>("title") == "Parent");
             Assert.Equal(parent.Value<long>("bookmarkKey"), bookmarks.Single(b => b.Value<string>("title") == "Child").Value<long>("parentBookmarkKey"));
