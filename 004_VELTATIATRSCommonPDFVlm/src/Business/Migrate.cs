@@ -194,11 +194,11 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         /// <summary>
         /// The number of bookmarks of the document's group and the document key, as { count, key }.
         /// </summary>
-        public async Task<object> GetBookmarkCountByGroupName(DmsInfo dmsInfo)
+        public Task<object> GetBookmarkCountByGroupName(DmsInfo dmsInfo)
         {
             long docKey;
             long count = VBookmarkManager.GetBookmarkCountByGroupName(VBookmarkManager.GetLMDmsDocument(dmsInfo), dmsInfo.GroupName, CurrentUser, out docKey);
-            return await Task.FromResult(new { count, key = docKey });
+            return Task.FromResult<object>(new { count, key = docKey });
         }
 
         /// <summary>
