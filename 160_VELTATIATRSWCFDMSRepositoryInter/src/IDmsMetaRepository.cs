@@ -46,6 +46,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string FileGetChecksum(DmsFile file, string contentType);
         string FileGetChecksumNoContentype(DmsFile file);
         IList<DmsFile> FileGetCompoundChildren(DmsFile file);
+        void FileGetFile(DmsFile file, string localPath);
         void FileGetFile(DmsFile file, string localPath, string checkSum);
         void FileGetFileEx(DmsFile file, string localPath, string checkSum);
         DmsFile FileGetFileVersionLabel(DmsFile file, string versionLabel);

@@ -34,6 +34,7 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         IAnnotation GetAnnotation(int index);
         void InitializeAnnotations();
         void SetInfo(string key, string value);
+        string GetDocInfoProperty(string key);
         void SetMagnification(string fitType, int zoom, int page);
         void SetMetaData(string nameSpace, string xml);
         string GetMetaData(string nameSpace);

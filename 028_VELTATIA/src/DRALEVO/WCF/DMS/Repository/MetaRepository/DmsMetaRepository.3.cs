@@ -229,6 +229,16 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
         } 
 
         /// <summary>
+        /// Downloads the specified file from DMS without a known checksum
+        /// </summary>
+        /// <param name="file"></param>
+        /// <param name="localPath"></param>
+        public void FileGetFile(DmsFile file, string localPath)
+        {
+            FileGetFile(file, localPath, null);
+        }
+
+        /// <summary>
         /// Downloads the specified file from DMS
         /// </summary>
         /// <param name="file"></param>
