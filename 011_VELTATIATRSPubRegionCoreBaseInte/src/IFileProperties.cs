@@ -27,6 +27,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface
         /// <param name="logger">The logger.</param>
         /// <returns></returns>
         void SetDmsProperties(SortedList propertiesList, DmsFile pdfFile, IVolume vol, IPageCounter counter, ILogWriter logger, IJob job);
+        void SetDmsProperties(SortedList propertiesList, DmsFile pdfFile, IVolume vol);
 
         /// <summary>
         /// Sets the PDF properties.

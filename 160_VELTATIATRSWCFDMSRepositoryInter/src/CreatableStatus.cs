@@ -4,6 +4,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
     {
         Yes,
         No,
-        Invalid
+        Invalid,
+        /// <summary>Other names: the name is taken in the folder; the name or folder cannot take an object.</summary>
+        Occupied = No,
+        Restricted = Invalid
     }
 }

@@ -37,6 +37,7 @@ namespace VELTATIA.TRS.Common.Office.Interface.Word
     {
         Auto = 0,
         AtLeast = 1,
-        Exactly = 2
+        Exactly = 2,
+        Exact = Exactly
     }
 }

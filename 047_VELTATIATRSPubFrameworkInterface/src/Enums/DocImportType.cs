@@ -18,6 +18,16 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// Indicates that all available document renditions are an input for the import process.
         /// </summary>
-        All = 2
+        All = 2,
+
+        /// <summary>
+        /// Indicates a document level import: every rendition is an input, as with All.
+        /// </summary>
+        DOC = All,
+
+        /// <summary>
+        /// Indicates that only renditions that are PDF already are an input for the import process.
+        /// </summary>
+        ORIGINAL = 3
     }
 }

@@ -60,6 +60,9 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         Unknown = 9,
         // No region found in an imported eCTD's regional folder.
         [TrsLocalization(nameKey: "lblNA")]
-        NA = 10
+        NA = 10,
+        // A regional file that only holds the schema, with no region of its own.
+        [TrsLocalization(nameKey: "lblNA")]
+        X_Schema = 11
     }
 }

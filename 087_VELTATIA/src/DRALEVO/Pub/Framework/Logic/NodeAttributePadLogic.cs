@@ -480,7 +480,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             {
                 if (AllowAttributeMapping())
                 {
-                    INode selectedDocumentNode = selectedNode as IDocumentNode;
+                    IDocumentNode selectedDocumentNode = selectedNode as IDocumentNode;
                     Hashtable mappedAttributeList = CreateAttributeMappingUtilities().GetMappedAttributes(dmsFile);
 
                     IDictionaryEnumerator enumerator = mappedAttributeList.GetEnumerator();
@@ -840,7 +840,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
                 {
                     // Null for outline nodes, so a mapped attribute on such a node throws and is
                     // reported as not updated.
-                    INode selectedNode = selectedPubNode as IDocumentNode;
+                    IDocumentNode selectedNode = selectedPubNode as IDocumentNode;
                     IDocument selectedDocument = selectedPubNode.GetDocument();
 
                     string propertyName = string.Empty;

@@ -1,5 +1,6 @@
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Pub.Main.Interface;
 using VELTATIA.TRS.Pub.Main.Interface.Enums;
@@ -360,7 +361,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 {
                     TableCollection tblColl = publication.Tables as TableCollection;
 
-                    foreach (Table table in tblColl)
+                    foreach (ITable table in tblColl)
                     {
                         AssignTableElement(table, publication);
                     }
@@ -727,7 +728,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                         //This is the entire path file name of the General Publication XML that we will save on the DMS
                         string outputFile = VELTATIA.TRS.Common.Win.IO.Path.GetFileName(Path);
 
-                        var dms = dmsMetaRepository.FolderCreateRenditionWithStream(dmsFolder, memoryStream, outputFile);
+                        var dms = dmsMetaRepository.FolderCreateRenditionWithStream(dmsFolder, memoryStream, outputFile, null, NextVersion.Current);
                         dmsMetaRepository.RenditionGetFile(dms);
 
                     }

@@ -19,6 +19,7 @@ using VELTATIA.TRS.WCF.DMS.Utilities;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using IODirectory = VELTATIA.TRS.Common.Win.IO.Directory;
 using IOPath = VELTATIA.TRS.Common.Win.IO.Path;
+using IClientMefPackage = VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage;
 
 namespace VELTATIA.TRS.Pub.Main.Logic
 {
@@ -389,7 +390,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 // The href is relative to the folder that holds index.xml, so the regional file is
                 // resolved from the index file's parent folder.
                 var copyParentFolder = dmsServices.ObjectGetParent(fileDms) as DmsFolder;
-                var regionalFileDms = dmsServices.FolderGetDmsFileFromPath(copyParentFolder, FormatUriPath(href));
+                var regionalFileDms = dmsServices.FolderGetDmsFileFromPath(copyParentFolder, FormatUriPath(href), string.Empty);
                 var contentType = new ContentTypeUtils().DosExtToContentTypes("xml")[0].Value;
 
                 dmsServices.FileGetFileWithContentType(regionalFileDms, contentType, dtdVersion);
@@ -486,7 +487,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 using (var dmsServices = ServiceHelper.GetDmsMetaRepository())
                 {
                     var copyParentFolder = dmsServices.ObjectGetParent(fileDms) as DmsFolder;
-                    var regionalFileDms = dmsServices.FolderGetDmsFileFromPath(copyParentFolder, FormatUriPath(href));
+                    var regionalFileDms = dmsServices.FolderGetDmsFileFromPath(copyParentFolder, FormatUriPath(href), string.Empty);
                     var contentType = new ContentTypeUtils().DosExtToContentTypes("xml")[0].Value;
 
                     dmsServices.FileGetFileWithContentType(regionalFileDms, contentType, dtdVersion);

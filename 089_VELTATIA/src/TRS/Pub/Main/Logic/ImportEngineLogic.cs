@@ -721,7 +721,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
         /// </summary>
         public void ImportTablesForImportedPublication(IPublication publication)
         {
-            foreach (var table in publication.Tables)
+            foreach (ITable table in publication.Tables)
             {
                 table.Publication = publication;
                 table.UpdateDb();

@@ -197,7 +197,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
                         {
                             var p = ServiceHelper.DmsManager.GetFullNameWithoutVolume(path);
 
-                            dmsFolder = dr.VolumeCreateFolderCascade(dmsVol, p, true);
+                            dmsFolder = dr.VolumeCreateFolderCascade(dmsVol, p, true, null);
                             return dmsFolder;
                         }
                     }

@@ -89,6 +89,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         /// <param name="counter">page counter</param>
         /// <param name="logger">log writer</param>
         /// <param name="job">job</param>
+        public void SetDmsProperties(SortedList propertiesList, DmsFile pdfFile, IVolume vol)
+        {
+            // Outside a job (a table generated on its own) the variables are evaluated from the
+            // volume alone.
+            SetDmsProperties(propertiesList, pdfFile, vol, null, null, null);
+        }
+
         public void SetDmsProperties(SortedList propertiesList, DmsFile pdfFile, IVolume vol, IPageCounter counter, ILogWriter logger, IJob job)
         {
             try

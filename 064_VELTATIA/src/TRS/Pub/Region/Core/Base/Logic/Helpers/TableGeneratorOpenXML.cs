@@ -88,14 +88,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
         {
             try
             {
-                var outputDoc = openXmlDoc.Handle.Clone(this.TableGenerator.WordFilePath);
+                var outputDoc = openXmlDoc.Handle.Clone(TableGenerator.WordFilePath);
                 outputDoc.Save();
                 outputDoc.Dispose();
             }
             catch (Exception e)
             {
                 const string errMsg = "An unknown exception occurred while trying to save file to {0}.\n\nException:{1}";
-                string msg = string.Format(errMsg, this.TableGenerator.WordFilePath, e.ToString());
+                string msg = string.Format(errMsg, TableGenerator.WordFilePath, e.ToString());
                 this.UpdateStatusAndLog(msg, MessageSeverity.Error);
                 throw;
             }
@@ -301,7 +301,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
         private void StoreXmlInTable(XmlDocument xDoc)
         {
             using (var tempDoc =
-                new VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLWordDocument(this.TableGenerator.WordFilePath, true))
+                new VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLWordDocument(TableGenerator.WordFilePath, true))
             {
                 VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLMainPart tableMainPart = tempDoc.MainPart;
 
@@ -609,11 +609,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
             {
                 //// Generate the Word Table from the Template
                 this.UpdateStatusAndLog("Opening Word Template", MessageSeverity.Info);
-                this.OpenTemplate(this.TableGenerator.TemplatePath);
+                this.OpenTemplate(TableGenerator.TemplatePath);
                 this.HandleProcessCancellation();
 
                 this.UpdateStatusAndLog("Validating Template and Table Settings", MessageSeverity.Info);
-                this.ValidateTableSettings(this.TableGenerator.CurrentNode.TableContent.BookmarkLevels, entries);
+                this.ValidateTableSettings(TableGenerator.CurrentNode.TableContent.BookmarkLevels, entries);
                 this.HandleProcessCancellation();
 
                 this.UpdateStatusAndLog("Normalizing Word Template options", MessageSeverity.Info);
@@ -626,7 +626,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                 this.UpdateStatusAndLog("Retrieving all levels for fonts", MessageSeverity.Info);
                 // Font levels must be read while the template is still open, before the rows are
                 // added.
-                this.TableGenerator._fontLevels = this.GetFontLevelsFromTemplate();
+                TableGenerator._fontLevels = this.GetFontLevelsFromTemplate();
                 this.HandleProcessCancellation();
 
                 this.UpdateStatusAndLog("Setting Tab Stops for Template", MessageSeverity.Info);
@@ -651,13 +651,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                 this.UpdateStatusAndLog("Saving Word Table", MessageSeverity.Info);
                 // The file written through Open XML is reopened in Word and normalized again,
                 // because the row copies may bring back settings that Publisher cannot use.
-                this.OpenTemplate(this.TableGenerator.WordFilePath);
+                this.OpenTemplate(TableGenerator.WordFilePath);
                 this.NormalizeWordTemplate(false);
-                this.SaveTemplate(this.TableGenerator.WordFilePath);
+                this.SaveTemplate(TableGenerator.WordFilePath);
                 this.UpdateStatusAndLog("Word Table Saved", MessageSeverity.Info);
 
                 //// Continue to convert the Word Document into a PDF, if a PDF name is passed in.
-                if (this.TableGenerator.PdfFilePath.Length > 0)
+                if (TableGenerator.PdfFilePath.Length > 0)
                 {
                     // The Word template must be released before PDF conversion reopens the same
                     // file.
@@ -716,21 +716,21 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
             // start the process.
             try
             {
-                if (!File.Exists(this.TableGenerator.WordFilePath))
+                if (!File.Exists(TableGenerator.WordFilePath))
                 {
                     msg =
                         "Word file {0} specified for conversion to PDF was not found. " +
                         "Please re-generate the word table and try again.";
-                    this.UpdateStatusAndLog(string.Format(msg, this.TableGenerator.WordFilePath), MessageSeverity.Error);
+                    this.UpdateStatusAndLog(string.Format(msg, TableGenerator.WordFilePath), MessageSeverity.Error);
                     return false;
                 }
 
                 this.UpdateStatusAndLog("Retrieving XML formatted Word Document", MessageSeverity.Info);
-                var wordMLDoc = this.GetWordMLDocFromPath(this.TableGenerator.WordFilePath);
+                var wordMLDoc = this.GetWordMLDocFromPath(TableGenerator.WordFilePath);
 
                 //// Open the Document
                 this.UpdateStatusAndLog("Opening Word Table", MessageSeverity.Info);
-                doc = this.OpenDocument(this.TableGenerator.WordFilePath, false);
+                doc = this.OpenDocument(TableGenerator.WordFilePath, false);
                 if (doc == null)
                 {
                     return false;
@@ -751,14 +751,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                 }
                 this.UpdateStatusAndLog("Printing Word Table to PDF", MessageSeverity.Info);
 
-                if (!this.ConvertToPdf(doc, this.TableGenerator.PdfFilePath))
+                if (!this.ConvertToPdf(doc, TableGenerator.PdfFilePath))
                 {
                     return false;
                 }
 
                 //// Save the XML information to our PDF document.
                 this.UpdateStatusAndLog("Saving Table Information", MessageSeverity.Info);
-                this.SetXrefAsDocInfo(this.TableGenerator.PdfFilePath, tableInfo);
+                this.SetXrefAsDocInfo(TableGenerator.PdfFilePath, tableInfo);
             }
             catch (ThreadAbortException)
             {
@@ -821,7 +821,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                     MarkupCompatibilityProcessSettings = new MarkupCompatibilityProcessSettings(MarkupCompatibilityProcessMode.ProcessAllParts, DocumentFormat.OpenXml.FileFormatVersions.Office2007),
                 };
 
-                using (var tempDoc = new VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLWordDocument(this.TableGenerator.TemplatePath, true, openSettings))
+                using (var tempDoc = new VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLWordDocument(TableGenerator.TemplatePath, true, openSettings))
                 {
                     VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLMainPart tableMainPart = tempDoc.MainPart;
                     this.UpdateStatusAndLog("Word Template converted to XML. Populating Table.", MessageSeverity.Info);
