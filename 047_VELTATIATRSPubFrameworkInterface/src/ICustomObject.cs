@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.Pub.Framework.Interface
         /// <summary>
         /// Property to hold the list of submissions used for successive submissions.
         /// </summary>
-        ArrayList SubmissionInfos { get; set; }
+        SubmissionInfoCollection SubmissionInfos { get; set; }
 
         /// <summary>
         /// Bit flags containing specific options when using the New Pub from eCTD wizard.

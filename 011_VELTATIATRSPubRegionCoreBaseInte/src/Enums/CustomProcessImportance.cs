@@ -18,6 +18,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         Low,
         Normal,
         High,
-        Essential
+        Essential,
+
+        // Other names the post publishing processes use.
+        NotImportant = Low,
+        Important = Normal,
+        VeryImportant = High
     }
 }

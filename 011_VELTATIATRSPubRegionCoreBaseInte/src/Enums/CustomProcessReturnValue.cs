@@ -48,6 +48,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         /// return value is indicated.  The main process ignores this return value
         /// and continue running the next tool.
         /// </summary>
-        Unspecified
+        Unspecified,
+
+        // Other names the post publishing processes use.
+        Completed = Success,
+        Cancel = Cancelled,
+        StopProcesses = CancelAllProcesses,
+        Failure = Failed,
+        FailureStopProcesses = FailAllProcesses,
+        FailJob = CriticalFailure
     }
 }

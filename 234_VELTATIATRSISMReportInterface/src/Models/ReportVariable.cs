@@ -31,5 +31,16 @@ namespace VELTATIA.TRS.ISM.Report.Interface.Models
         /// asks for the list again when one of them changes.
         /// </summary>
         public string[] DependableColumns { get; set; }
+
+        /// <summary>
+        /// The values of this variable that enable the variables depending on it; any other value
+        /// disables them.
+        /// </summary>
+        public string[] ValueExecuteEnableEvent { get; set; }
+
+        /// <summary>
+        /// Whether the client shows the variable disabled until a variable it depends on enables it.
+        /// </summary>
+        public bool IsDisable { get; set; }
     }
 }

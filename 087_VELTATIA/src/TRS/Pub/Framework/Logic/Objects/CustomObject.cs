@@ -34,7 +34,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic.Objects
 		private IPublication _templatePublication;
 		private WizType _wizType;
 		private XmlDocument _xmlDocStandard;
-		private ArrayList _submissionInfos = new ArrayList();
+		private SubmissionInfoCollection _submissionInfos = new SubmissionInfoCollection();
 		private PubFromEctdOptionBits _pubFromEctdOptionBits = PubFromEctdOptionBits.None;
 		private SortedList _origTemplateCustomVars = new SortedList();
 
@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic.Objects
 			set { _xmlDocStandard = value; }
 		}
 
-		public ArrayList SubmissionInfos
+		public SubmissionInfoCollection SubmissionInfos
 		{
 			get { return _submissionInfos; }
 			set { _submissionInfos = value; }
