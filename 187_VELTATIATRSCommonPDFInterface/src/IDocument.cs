@@ -21,6 +21,8 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         void SaveAs(string path);
         void SaveExVersion(string path, int majorVersion, int minorVersion);
         void SaveExLinearize(string path, int majorVersion, int minorVersion, bool linearize);
+        void SaveEx(string path);
+        void ProducePostScript(string path, int paperWidth, int paperHeight, string level);
         IPage GetPage(int index);
         IPage CreateNewPage(int width, int height, int index);
         void DeletePage(int index);
@@ -30,6 +32,8 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         IAction CreateActionByName(string actionType, string name, string file, int openInWindow);
         IAction CreateActionByWebUri(string uri);
         INamedDestination GetNamedDestination(int index);
+        INamedDestination AddNamedDestination(string name, int page, string actionType, int left, int right, int top, int bottom, int zoom, bool replace);
+        void InsertPages(IDocument source, bool insertBookmarks, bool insertAnnotations, int sourceStartPage, int pageCount, int afterPage);
         int ResolveName(string name);
         IAnnotation GetAnnotation(int index);
         void InitializeAnnotations();
