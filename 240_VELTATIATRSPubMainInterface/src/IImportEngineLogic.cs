@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace VELTATIA.TRS.Pub.Main.Interface
 {
-    public interface IImportEngineLogic
+    public interface IImportEngineLogic : IWorkerProcessHelper
     {
         IImportIxp3Logic ImportIxp3Logic { get; }
 
