@@ -122,7 +122,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// <param name="templateName"></param>
         /// <returns></returns>
         bool TemplateExists(string templateName);
-        CollectionBase GetTemplates(bool includeDeleted, bool coreColumnOnly = false);
+        CollectionBase GetTemplates(bool includeDeleted = false, bool coreColumnOnly = false);
         void CreatePubObjectTree(System.Data.DataTable dt, 
             out CollectionBase ctgs, 
             out CollectionBase products, 
@@ -136,8 +136,8 @@ namespace VELTATIA.TRS.Common.Core.Interface
         /// Unlike GetPublications this overload takes the privilege level as an argument and
         /// returns no category, product or type lists.
         /// </summary>
-        CollectionBase GetPublicationsOptimize(bool includeDeleted,
-            bool hasFullPrivilege, bool coreColumnOnly = false, bool ignorePrivilege = false);
+        CollectionBase GetPublicationsOptimize(bool includeDeleted = false,
+            bool hasFullPrivilege = false, bool coreColumnOnly = false, bool ignorePrivilege = false);
         void DeleteVolumesDb();
         bool HasPrivilege(AccessPrivileges pubAccessPriv);
         ILoginService LoginService { get; }

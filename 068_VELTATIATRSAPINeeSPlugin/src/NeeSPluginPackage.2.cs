@@ -50,6 +50,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
                      .RegisterInstance<Func<bool, IPubNode, IPublication, CheckForPdfWorker>>((update, node, publication) => container.BuildUp(new CheckForPdfWorker(update, node, publication)))
                      .RegisterInstance<Func<Pub.Main.Logic.Commands.TableCommand, Hashtable, IPubNode, TableWorker>>((command, nodes, root) => container.BuildUp(new TableWorker(command, nodes, root)))
                      .RegisterInstance<Func<IPublication, bool, Pub.Region.Core.Base.Interface.ICloneWorker>>((publication, migrateVlm) => container.BuildUp(new Pub.Region.Core.Base.Logic.WorkerProcess.CloneWorker(publication, migrateVlm)))
+                     .RegisterInstance<Func<Hashtable, Pub.Framework.Interface.Enums.DocumentUpdateTypes, bool, UpdateDocumentWorker>>((nodes, updateType, force) => container.BuildUp(new UpdateDocumentWorker(nodes, updateType, force)))
                      .RegisterInstance<Func<ICustomObject, ImportWorker>>(customObject => container.BuildUp(new ImportWorker(customObject)))
                      .RegisterInstance<Func<ICustomObject, Pub.Main.Logic.PubFromEctdWorker>>(customObject => container.BuildUp(new Pub.Main.Logic.PubFromEctdWorker(customObject)));
         }

@@ -18,6 +18,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
         OmittedWithChildren = Globally,
         OmittedWithoutChildren = Yes,
         True = Yes,
-        False = No
+        False = No,
+        // The web table entry model's names: omitted itself only, and omitted with none of its
+        // children left in.
+        OmitSelf = OmittedWithoutChildren,
+        None = OmittedWithChildren
     }
 }

@@ -195,6 +195,41 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// The draft indicator.
         /// </summary>
-        DraftIndicator
+        DraftIndicator,
+        // The web publication tree's icons, in the order the node model first names them.
+        BookstackIcon,
+        Merge,
+        Split,
+        DocumentIcon,
+        V1LockedThreshExceeded,
+        V1GroupedThreshExceeded,
+        V1ThreshExceeded,
+        VolumeMine,
+        VolumeExceeds20,
+        V1Locked,
+        V1Grouped,
+        V1YellowClosed,
+        Outline,
+        Customdocument,
+        SimpleTable,
+        TableHorizontalHeader,
+        TableBoth,
+        TableVerticleHeader,
+        TableFooter,
+        /// <summary>
+        /// No icon: the node model leaves it out of a node's icons where it checks for it.
+        /// </summary>
+        NullImage,
+        Locked,
+        Grouped,
+        SharePoint,
+        OpenText,
+        TortenexVault,
+        AmazonS3,
+        Cara,
+        AcrobatImage,
+        NewerVersionAvailable,
+        DraftDocument,
+        OmitFromToc
     }
 }

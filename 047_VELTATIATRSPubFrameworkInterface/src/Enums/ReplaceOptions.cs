@@ -8,7 +8,7 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// Replace node title and short title.
         /// </summary>
-        NodeTitle,
+        Name,
 
         /// <summary>
         /// Replace node numbers.
@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// Replace node short title.
         /// </summary>
-        ShortNodeTitle,
+        ShortName,
 
         /// <summary>
         /// Replace output locations.

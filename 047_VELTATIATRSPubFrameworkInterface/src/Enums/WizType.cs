@@ -49,5 +49,14 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         WIZTYPE_COA, // 9
         WIZTYPE_BB_STANDALONE, // 10
         WIZTYPE_WIP, // 11
+
+        /// <summary>
+        /// The web publication wizard's kinds: a template, a publication from eCTD submissions,
+        /// one from a template, one of the original publication type.
+        /// </summary>
+        Template, // 12
+        Submission, // 13
+        SubmissionTemplate, // 14
+        SubmissionOriginal, // 15
     }
 }
