@@ -43,5 +43,7 @@ namespace VELTATIA.TRS.Pub.Main.Interface
         Func<IPublicationType> GetPublicationTypeService { get; }
 
         Func<ICategory> GetCategoryService { get; }
+
+        Func<ICustomObject> GetCustomObject { get; }
     }
 }

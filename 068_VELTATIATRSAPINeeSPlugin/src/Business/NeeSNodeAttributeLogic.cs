@@ -749,7 +749,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
                                                 if (pdfRendition.PageCount == null || pdfRendition.PageCount == 0)
                                                 {
-                                                    pdfRendition.PageCount = PubDragDrop.GetPageCount(new DmsContent(dmsFile, pdfRendition.ContentType));
+                                                    pdfRendition.PageCount = NodeAttributePadLogicService.PubDragDrop.GetPageCount(new DmsContent(dmsFile, pdfRendition.ContentType));
                                                     pdfRendition.UpdateDb();
                                                 }
                                             }
@@ -1128,9 +1128,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 // RTS-9301: If that option is checked, the prompt message will not be displayed.
                 nodeAttributeDocument.AllowDocumentBindVersionDisableMessagePrompt = UpdateDocumentBindVersionDisableMessagePrompt();
 
-                nodeAttributeDocument.AllowUpdatePageCountandTimeStamp = NodeAttributePadLogicService.CheckPageCountandTimeStamp(node: node, dmsFile: dmsFile, doc: doc);
-                nodeAttributeDocument.AllowUpdateDocumentMetaData = NodeAttributePadLogicService.CheckMetaData(node: node, dmsFile: dmsFile);
-                nodeAttributeDocument.AllowUpdateDocumentBindingVersion = NodeAttributePadLogicService.CheckBindVersion(node: node, dmsFile: dmsFile, UpdateDocumentBindVersionType());
+                nodeAttributeDocument.AllowUpdatePageCountandTimeStamp = NodeAttributePadLogicService.CheckPageCountandTimeStamp(selectedNode: node, dms: dmsFile, document: doc);
+                nodeAttributeDocument.AllowUpdateDocumentMetaData = NodeAttributePadLogicService.CheckMetaData(selectedNode: node, dmsFile: dmsFile);
+                nodeAttributeDocument.AllowUpdateDocumentBindingVersion = NodeAttributePadLogicService.CheckBindVersion(selectedNode: node, dmsFile: dmsFile, UpdateDocumentBindVersionType());
 
                 LoadDmsAttributes(node, dmsFile, ref nodeAttributeDocument);
                 nodeAttributeDocument.ShowDraftWarning = dmsFile.IsDraft;
@@ -1169,7 +1169,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 // is harmless here because both operands are plain bools.
                 if (dmsManagerLoginProcedure & isEnablePageCount)
                 {
-                    nodeAttributeDocument.PageCount = PubDragDrop.GetPageCount(doc);
+                    nodeAttributeDocument.PageCount = NodeAttributePadLogicService.PubDragDrop.GetPageCount(doc);
                 }
                 else
                 {

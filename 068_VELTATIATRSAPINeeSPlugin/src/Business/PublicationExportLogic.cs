@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 }
 
                 exportService.ExportPublicationToFile(publicationToexport, outFolder);
-                _ = ServiceHelper.AuditTrailService.AuditAsync(
+                ServiceHelper.AuditTrailService.AuditAsync(
                        new TrsHistory(
                            publicationToexport.ID, //entityID
                            8,

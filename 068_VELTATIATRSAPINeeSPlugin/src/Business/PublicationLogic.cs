@@ -947,13 +947,13 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             read = false;
             modify = false;
             delete = false;
-            bool hasNewPubType = PublicationExplorerService.GetPrivilegesForObject(publication.PublicationType, ref read, ref modify, ref delete);
+            bool hasNewPubType = PublicationExplorerService.GetPrivilegesForObject(publication.PublicationType, out read, out modify, out delete);
             var hasModifyPriOnPublicationType = info.HasModifyPrivilege || modify || delete;
             //03.check privilege user has for template manager.
             read = false;
             modify = false;
             delete = false;
-            bool hasTemplateManager = PublicationExplorerService.GetPrivilegesForObject(publicationTypeObj, ref read, ref modify, ref delete);
+            bool hasTemplateManager = PublicationExplorerService.GetPrivilegesForObject(publicationTypeObj, out read, out modify, out delete);
             var hasModifyPriOnTemplateManager = info.HasModifyPrivilege || modify || delete;
 
             return (hasModifyPriOnPublication && hasModifyPriOnPublicationType && hasModifyPriOnTemplateManager) ? await Task.FromResult(true) : await Task.FromResult(false);
@@ -1017,7 +1017,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 return false;
             }
 
-            return PublicationExplorerService.GetPrivilegesForObject(objectChange, ref read, ref modify, ref delete);
+            return PublicationExplorerService.GetPrivilegesForObject(objectChange, out read, out modify, out delete);
         }
 
         /// <summary>

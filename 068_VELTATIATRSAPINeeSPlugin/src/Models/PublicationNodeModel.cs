@@ -28,6 +28,11 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
 
         public String DocumentExtension { get; set; }
 
+        /// <summary>
+        /// Set when the tree could not be built; the template controller answers it as a bad request.
+        /// </summary>
+        public string ErrorMsg { get; set; }
+
         public string DriverName { get; set; }
 
         public NodeType NodeType { get; set; }
