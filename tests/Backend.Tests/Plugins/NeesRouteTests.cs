@@ -29,12 +29,39 @@ namespace Backend.Tests.Plugins
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
+        private string _sid = "1";
+
+        private object Sql(string sql, params (string, object)[] parameters)
+        {
+            var settings = (Microsoft.Extensions.Configuration.IConfiguration)_factory.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration));
+            using (var connection = new Npgsql.NpgsqlConnection(settings["ConnectionStrings:TRS50"]))
+            {
+                connection.Open();
+                var command = new Npgsql.NpgsqlCommand(sql, connection);
+                foreach (var (name, value) in parameters)
+                {
+                    command.Parameters.AddWithValue(name, value);
+                }
+
+                return command.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
+        /// A user row of its own, holding no privilege; the later calls of the test send its key as their sid.
+        /// </summary>
+        private void AsUserWithoutPrivileges()
+        {
+            _sid = Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey",
+                ("name", "nees-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8))).ToString();
+        }
+
         private string LiveToken()
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("nees-session", "nees-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "nees-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "nees-session"), new Claim("sid", _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
         }
 
@@ -99,6 +126,37 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
         }
+
+        #region Templates
+        [Fact]
+        public async Task AMasterPageIsListedWithAndWithoutItsDocument()
+        {
+            string name = "master-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (contenttype, isprimaryrendition, pagecount) VALUES ('application/pdf', 1, 2) RETURNING dmsrenditionkey");
+            Sql("INSERT INTO ipub_template (name, type, dmsrenditionkey, isdeleted) VALUES (@name, 2, @rendition, 0)", ("name", name), ("rendition", rendition));
+
+            var plain = await Send(HttpMethod.Get, "/api/nees/template/getMasterPageWithoutRendition");
+            var plainBody = await plain.Content.ReadAsStringAsync();
+            Assert.True(plain.StatusCode == HttpStatusCode.OK, plainBody);
+            Assert.Contains(name, plainBody);
+
+            var full = await Send(HttpMethod.Get, "/api/nees/template/getMasterPage");
+            Assert.Equal(HttpStatusCode.OK, full.StatusCode);
+            Assert.Contains(name, await full.Content.ReadAsStringAsync());
+        }
+
+        [Theory]
+        [InlineData("GET", "/api/nees/template/GetTableTemplate", null)]
+        [InlineData("GET", "/api/nees/template/GetTabTemplates", null)]
+        [InlineData("POST", "/api/nees/template/master-page-template", "[]")]
+        [InlineData("PATCH", "/api/nees/template/master-page-template/delete", "{\"publicationId\":0,\"templateKeys\":[]}")]
+        public async Task TemplateManagementRefusesAUserWithoutTheTemplatePrivilege(string method, string path, string body)
+        {
+            AsUserWithoutPrivileges();
+            var response = await Send(new HttpMethod(method), path, body);
+            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+        #endregion
 
         [Fact]
         public async Task NeesRoutesRefuseCallersWithoutASession()
