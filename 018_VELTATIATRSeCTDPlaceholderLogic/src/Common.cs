@@ -69,6 +69,9 @@ namespace VELTATIA.TRS.eCTD.Placeholder.Logic
         [Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
 
+        [Dependency]
+        public Func<SubmissionCommonService> SubmissionCommonService { get; set; }
+
         #endregion
         #region public fuction
         public ILeafObject AddNewleaf(string title, string leafPath, string fileName, IFolderObject folder)

@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
     /// Summary description for ILeafObject.
     /// </summary>
     [ComVisible(false)]
-    public interface ILeafObject : ILeaf, IWCFObject<EctdLeafnode>, IUpdatable<ILeafObject>, INodeObject
+    public interface ILeafObject : ILeaf, IWCFObject<EctdLeafnode>, IUpdatable<ILeafObject>, INodeObject, IDisposable
     {
         /// <summary>
         /// Raised after the leaf has been updated.

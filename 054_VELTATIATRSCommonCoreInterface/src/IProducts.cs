@@ -13,7 +13,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
     /// framework. Users will be able to add or remove new products
     /// to and from the list when they need.
     /// </summary>
-    public interface IProducts : INamedObject, IWCFObject<VelvovoProduct>
+    public interface IProducts : INamedObject, IWCFObject<VelvovoProduct>, IDisposable
     {
         /// <summary>
         /// DateTime value representing the last time the products list was updated.

@@ -20,5 +20,6 @@ namespace VELTATIA.TRS.eCTD.Placeholder.Interface
         string GetFileNameFromHref(string href);
         ILeafObject ValidateFolders(IFolderObject folder, string fileName, LeafType leafType);
         bool SavePlaceHolderLeaves(XmlNode elnerenXmlNode, IFolderObject folder, ISubmission sub, IElneren newElneren);
+        System.Func<VELTATIA.TRS.eCTD.Placeholder.Logic.SubmissionCommonService> SubmissionCommonService { get; }
     }
 }

@@ -61,11 +61,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // after a logged exception.
                 if (folderNode is not null)
                 {
-                    var submission = DeserializeOrGetTrsModel<IEctdSubmission>(folderNode.Submission);
                     // The isRefreshFromDB flag is passed through, so the caller decides whether
                     // the node is reloaded from the database or served from the cache.
-                    await RefreshNode(null, folderNode, submission, showCustomFolder, true, false, false, isRefreshFromDB);
-                    FolderViewModel = await FolderNode.CreateAsync(folderNode).ConfigureAwait(false);
+                    FolderViewModel = await RefreshFolder(folderNode, isFilterDetach, isRefreshFromDB, showCustomFolder, token).ConfigureAwait(false);
                 }
                 return FolderViewModel;
             }
@@ -83,19 +81,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var FolderViewModel = new FolderNode();
                 if (folderNode is not null)
                 {
-                    var submission = DeserializeOrGetTrsModel<IEctdSubmission>(folderNode.Submission);
-                    // This refresh never reloads from the database, unlike RefreshFolderFromDB.
-                    await RefreshNode(null, folderNode, submission, showCustomFolder, true, false, true, false);
-
-                    ////In case of Add/Remove custom view and isFilterDetach is false
-                    if (showCustomFolder && !isFilterDetach)
-                    {
-                        // The custom-folder hierarchy is rebuilt only after the tree is refreshed,
-                        // because it works on the reloaded nodes.
-                        RebuildHierarchyAfterLoadTree(folderNode);
-                    }
-
-                    FolderViewModel = await FolderNode.CreateAsync(folderNode).ConfigureAwait(false);
+                    // This refresh never reloads from the database, unlike RefreshFolderFromDB;
+                    // the tree node's Refresh builds the custom-folder hierarchy when showCustomFolder is set.
+                    FolderViewModel = await RefreshFolder(folderNode, isFilterDetach, false, showCustomFolder, token).ConfigureAwait(false);
                 }
                 return FolderViewModel;
             }

@@ -304,6 +304,28 @@ public partial class ApplicationExplorer : IDisposable
         }
     }
 
+    /// <summary>
+    /// Adds the document of a study folder's file (the leaf studyFileModel.Id, put in folder ParentID) to its
+    /// study through AddStudy: the ELNEREN of the file's study id is found or created and the document becomes
+    /// its content. Returns AddStudy's message (the ELNEREN was appended elsewhere), else null.
+    /// </summary>
+    public async Task<ErrorMessage> AddStudyFolderNew(Models.ElnerenContentViewModel studyFileModel, StudyFileFormat studyFileFormat, System.Threading.CancellationToken token)
+    {
+        var ectdApp = await GetApplication(studyFileModel.ApplicationID);
+        var sub = ectdApp?.GetSubmissionBySubmissionKey(studyFileModel.SubmissionID);
+        var folder = sub == null ? null : ectdApp.GetFolderObject(ectdApp, studyFileModel.ParentID);
+        var mainLeaf = folder == null ? null : ectdApp.GetLeaf(studyFileModel.Id);
+        if (mainLeaf == null || token.IsCancellationRequested)
+            return null;
+        IStudyFile studyFile;
+        using (var elnerenLogic = GetELNERENFunc())
+        {
+            studyFile = elnerenLogic.CreateStudyFileWithFormat(studyFileModel, studyFileFormat);
+        }
+        AddStudy(sub, ectdApp, folder, studyFile, mainLeaf, studyFileModel.SortOrder, new Hashtable(), false, false, new Hashtable(), out ErrorMessage msg);
+        return msg;
+    }
+
     public VELTATIA.TRS.Common.Core.Interface.ILeafObject GetStudyLeaf(IFolderObject folder, string studyId,
         ISubmission submission, IEctdApplication application)
     {
@@ -635,6 +657,57 @@ public partial class ApplicationExplorer : IDisposable
             }
         }
         return indications;
+    }
+
+    /// <summary>
+    /// The submission's folder that the mapped folder-element-name names (by element name, else template node
+    /// id); of several, the first whose full title holds every other mapped value (substance, product, ...),
+    /// else the first. Null when nothing is mapped or no folder matches.
+    /// </summary>
+    public IFolderObject GetFolderFromAttributeMapping(IEnumerable<Models.NameValueModel> ectdMappings, ISubmission submission)
+    {
+        var elementName = ectdMappings?.FirstOrDefault(m => StringHelper.Equals(m.Name, FORM_ELEMENT_NAME_ATTR, true))?.Value;
+        if (submission?.Application == null || string.IsNullOrEmpty(elementName))
+            return null;
+        var values = ectdMappings.Where(m => !StringHelper.Equals(m.Name, FORM_ELEMENT_NAME_ATTR, true) && !string.IsNullOrEmpty(m.Value)).Select(m => m.Value).ToList();
+        var matches = new List<IFolderObject>();
+        CollectMappedFolders(submission.Application.GetRootLifeCycle(submission), submission, elementName, matches);
+        return matches.FirstOrDefault(f => values.All(v => (f.FullTitle ?? string.Empty).IndexOf(v, StringComparison.OrdinalIgnoreCase) >= 0)) ?? matches.FirstOrDefault();
+    }
+
+    private static void CollectMappedFolders(ILifeCycleFolder lifeCycleFolder, ISubmission submission, string elementName, List<IFolderObject> matches)
+    {
+        foreach (ILifeCycleFolder subFolder in lifeCycleFolder?.SubFolders ?? new ArrayList())
+        {
+            var folder = subFolder.GetCurrentFolder(submission);
+            if (folder != null && string.Equals(folder.ElementName ?? folder.TemplateNodeID, elementName, StringComparison.OrdinalIgnoreCase))
+                matches.Add(folder);
+            CollectMappedFolders(subFolder, submission, elementName, matches);
+        }
+    }
+
+    /// <summary>
+    /// The languages the submission's region offers for an upload ("SupportLanguageCode"; null when it lists
+    /// none). With valueCheck, none when the region limits languages to sections and the target folder's
+    /// section (node extensions skipped) is not one of them.
+    /// </summary>
+    public async Task<List<VELTATIA.TRS.eCTD.Core.Base.Model.Language>> GetLanguages(long applicationId, long submissionId, bool valueCheck, long targetNodeId)
+    {
+        var ectdApp = await GetApplication(applicationId);
+        var sub = ectdApp?.GetSubmissionBySubmissionKey(submissionId);
+        if (sub == null)
+            return null;
+        var frameworkCommon = GetEctdFrameworkCommon();
+        var sections = frameworkCommon.GetSupportLanguageCodeForSection(sub.RegionConfiguration);
+        if (valueCheck && sections != null && sections.Count > 0)
+        {
+            var folder = ectdApp.GetFolderObject(sub, targetNodeId);
+            while (folder != null && folder.ElementName == "node-extension")
+                folder = folder.ParentFolder;
+            if (!sections.Contains(folder?.ElementName ?? folder?.TemplateNodeID))
+                return new List<VELTATIA.TRS.eCTD.Core.Base.Model.Language>();
+        }
+        return frameworkCommon.GetSupportLanguageCode(sub.RegionConfiguration);
     }
 
     public async Task<(List<long>, List<long>)> GetExtendedAccess(IEctdApplication ectdApp, long securityKey, bool isCombined = false)

@@ -216,7 +216,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     leaf.NodeGroupKey = targetElneren.ID;
                     // PrepareHref runs after ParentFolder and NodeGroupKey change, so the
                     // generated href reflects the new location.
-                    leaf.PrepareHref();
+                    leaf.PrepareHref(string.Empty);
                     leaf.HRef = leaf.xlinkHref;
 
                     if (model.TargetElnerenLeafKey != null)

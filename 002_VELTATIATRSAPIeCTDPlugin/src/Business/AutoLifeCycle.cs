@@ -364,7 +364,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         IFolderObject rootParent = selectedLeaf.Leaf.ParentFolder;
                         if (!refreshedFolderIds.Contains(rootParent.ID))
                         {
-                            EctdTreeNode rootNode = GetApplicationExplorer.Value.GetRootCache(applicationKey: openedSubmission.Application.ID, submissionKey: openedSubmission.ID);
+                            EctdTreeNode rootNode = GetApplicationExplorer.Value.GetRootCache(openedSubmission.Application.ID, openedSubmission.ID);
                             ILifeCycleFolder lcFolder = GetApplicationExplorer.Value.GetLCFolderbyTemplate(GetApplicationExplorer.Value.LogicRegionalInstance(openedSubmission).GetTemplateNodeIdForLifeCycle(rootParent), rootNode);
                             if (lcFolder != null)
                             {

@@ -49,14 +49,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             bool copyEnabled = false;
             // The application is loaded on every call. A missing application or submission list
             // leaves copy disabled.
-            IEctdApplication ectdApp = await this.GetApplication().GetEctdApplicationThroughWcfSproc(applicationKey);
+            IEctdApplication ectdApp = await this.GetApplication().GetApplication(applicationKey);
             if (ectdApp != null && ectdApp.Submissions != null)
             {
                 // No submission with this sequence number gives null, which AreNodesValidToCopy
                 // rejects.
-                ISubmission submission = ectdApp.Submissions.FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
+                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
                 List<EctdTreeNode> selectedNodes = selectedEctdNodeObjects.Select(x => x.LeafId).ToList().Select(this.GetFrameworkCommon().GetEctdTreeNodeFromProjectExplorer).ToList();
-                copyEnabled = AreNodesValidToCopy(submission, selectedNodes, this.GetApplication().IsCopyPasteAllowedM1toM5);
+                copyEnabled = AreNodesValidToCopy(submission, selectedNodes, this.GetFrameworkCommon().IsCopyPasteAllowedM1toM5);
             }
             return copyEnabled;
         }
@@ -179,10 +179,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             bool cutEnabled = false;
 
-            IEctdApplication ectdApp = await this.GetApplication().GetEctdApplicationThroughWcfSproc(applicationKey);
+            IEctdApplication ectdApp = await this.GetApplication().GetApplication(applicationKey);
             if (ectdApp != null && ectdApp.Submissions != null)
             {
-                ISubmission submission = ectdApp.Submissions.FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
+                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
                 // Leaf IDs that resolve to no tree node are dropped, so a selection made only of
                 // such IDs leaves cut disabled.
                 List<EctdTreeNode> selectedNodes = selectedEctdNodeObjects.Select(x => x.LeafId).ToList().Select(this.GetFrameworkCommon().GetEctdTreeNodeFromProjectExplorer).Where(x => x != null).ToList();
@@ -204,7 +204,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                     else
                     {
-                        cutEnabled = AreNodesValidToCut(submission, selectedNodes, this.GetApplication().IsCopyPasteAllowedM1toM5);
+                        cutEnabled = AreNodesValidToCut(submission, selectedNodes, this.GetFrameworkCommon().IsCopyPasteAllowedM1toM5);
                     }
                 }
             }
@@ -346,10 +346,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public async Task<bool> IsEnabledPaste(long applicationKey, long submissionNumber, EctdNodeDataObject targetEctdNodeObject, List<EctdNodeDataObject> copiedEctdNodeObjects)
         {
             bool pasteEnabled = false;
-            IEctdApplication ectdApp = await this.GetApplication().GetEctdApplicationThroughWcfSproc(applicationKey);
+            IEctdApplication ectdApp = await this.GetApplication().GetApplication(applicationKey);
             if (ectdApp != null && ectdApp.Submissions != null)
             {
-                ISubmission submission = ectdApp.Submissions.FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
+                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
                 // If any copied item comes from another application or submission, paste is
                 // enabled with no target checks.
                 if (copiedEctdNodeObjects.Any(x => x.ApplicationKey != applicationKey || x.SubmissionKey != submissionNumber))
@@ -366,7 +366,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         selectedNodes.Add(this.GetFrameworkCommon().GetEctdTreeNodeFromProjectExplorer(copiedObj.LeafId));
                     }
 
-                    pasteEnabled = IsTargetFolderValidForCopiedLeaves(submission, targetNode, selectedNodes, this.GetApplication().IsCopyPasteAllowedM1toM5);
+                    pasteEnabled = IsTargetFolderValidForCopiedLeaves(submission, targetNode, selectedNodes, this.GetFrameworkCommon().IsCopyPasteAllowedM1toM5);
                 }
             }
 

@@ -1114,7 +1114,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Reached on a cache miss or when there is no user name. Without a user name there
                 // is no cache manager, so the privilege is fetched again on every call and never
                 // stored.
-                model = ApplicationExplorerFunc.Invoke().GetExtendedAccessPrivilege(submissionKey, userKey, userJustExtented: true);
+                model = ApplicationExplorerFunc.Invoke().GetExtendedAccessPrivilege(submissionKey, userKey, true);
 
                 if (manager != null && model != null)
                 {

@@ -363,7 +363,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var ectdMainApp = TrsApplication.Value;
                 var serviceHelperLogic = GetServiceHelperFunc();
-                IApplication appLogic = await this.GetApplicationFunc.Value.GetApplication(model.ApplicationID);
+                IEctdApplication appLogic = await this.GetApplicationFunc.Value.GetApplication(model.ApplicationID);
                 ISubmission submission = appLogic.Submissions.Cast<ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
                 EctdTreeNode parentEctdNode = GetApplicationExplorer.Value.GetEctdNode(model.ApplicationID, model.SubmissionID, model.FolderObjectID, false);
                 if (parentEctdNode != null && parentEctdNode.FolderObject != null)

@@ -183,7 +183,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             ((ILifeCycleFolder)ectdNode.Tag).Refresh();
                         }
                         var folderObjectInstance = GetFolderObjectInstance(submission);
-                        newFolder = folderObjectInstance.GetFolderObjectFromNodeGroup(iNodeGroup.ID);
+                        newFolder = folderObjectInstance.GetFolderObjectFromNodeGroup(iNodeGroup.ID, string.Empty);
                         // There is one possibility no ELNEREN created, return empty back. 
                         if (newFolder == null)
                         {
@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             // For applications titled exactly API, MHRA or Health Canada (case-sensitive), files
             // are moved back to the module folder. All other applications have the contents
             // removed.
-            if (submission.ParentApplication.Title == "API" || submission.ParentApplication.Title == "MHRA" || submission.ParentApplication.Title == "Health Canada")
+            if (submission.Application.Name == "API" || submission.Application.Name == "MHRA" || submission.Application.Name == "Health Canada")
             {
                 return await CommonService.SubmissionCommonService().MoveBackFilesToModuleFolder(submission, lstLeafKeys);
             }

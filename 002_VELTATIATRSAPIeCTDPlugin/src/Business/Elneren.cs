@@ -625,7 +625,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             // The study ID is trimmed first, then passed to FormatTitle with a limit of 56. A null
             // studyId throws.
-            return await Task.FromResult(new DmsDocumentHelper().FormatTitle(studyId.Trim(), 56));
+            return await Task.FromResult(new DmsDocumentHelper().FormatTitle(studyId.Trim(), 56, false));
         }
 
         /// <summary>
@@ -637,7 +637,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public async Task<string> FormatFolderName(string studyId)
         {
             // Same as FormatStudyId, but with a limit of 64.
-            return await Task.FromResult(new DmsDocumentHelper().FormatTitle(studyId.Trim(), 64));
+            return await Task.FromResult(new DmsDocumentHelper().FormatTitle(studyId.Trim(), 64, false));
         }
 
         /// <summary>

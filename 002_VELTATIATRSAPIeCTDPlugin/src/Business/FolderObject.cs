@@ -74,9 +74,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             if (targetLifeCycleFolder == null) return await Task.FromResult<IFolderObject>(null);
             // If several versions carry the same submission ID, the first one in FolderVersions
             // order wins.
-            return await Task.FromResult<IFolderObject>(from x in targetLifeCycleFolder.FolderVersions.Cast<IFolderObject>()
+            return await Task.FromResult<IFolderObject>((from x in targetLifeCycleFolder.FolderVersions.Cast<IFolderObject>()
                                                         where x.Submission.ID == submissionKey
-                                                        select x).FirstOrDefault();
+                                                        select x).FirstOrDefault());
         }
 
 

@@ -1433,7 +1433,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 // Null becomes an empty string, so MappingName is never null on success.
                 selectedMappingName = string.IsNullOrEmpty(selectedMappingName) ? "" : selectedMappingName;
-                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey, cascade: true);
+                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
                 var ites = TrsApplication();
                 // FirstOrDefault gives null when no submission has the id; the next line then
                 // throws and the catch below handles it.
@@ -1606,7 +1606,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             try
             {
                 var application = TrsApplication();
-                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey, cascade: true);
+                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
                 var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
                 string nodeGroupPrimaryId = currentSubmission.RegionConfiguration.AppSettings.Settings["SpecificICHNodeGroup"]?.Value;
                 string defaultSpecificIchNodeGroup = String.IsNullOrEmpty(nodeGroupPrimaryId) ? "ICH" : nodeGroupPrimaryId.ToString();
@@ -1672,7 +1672,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             try
             {
                 var application = TrsApplication();
-                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey, cascade: true);
+                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
                 var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
                 result.Add(DoesSubstanceTemplateAllowChange(currentSubmission.RegionConfiguration));
                 result.Add(DoesIsAPIMFDocuments(currentSubmission.RegionConfiguration));
@@ -1722,7 +1722,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             try
             {
                 var application = TrsApplication();
-                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey, cascade: true);
+                var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
                 var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
                 //may be the root nodegroup vs ich is the substance
                 var substanceNodeGroup = FindNodeGroup(currentSubmission.IchNodeGroup, nodeGroupKey);

@@ -209,6 +209,44 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
         }
 
+        /// <summary>
+        /// Stores the template-node-to-element mappings of an ectdxpress-mapping file for its DTD type and
+        /// version: a mapping already stored for the template node is updated, others are added.
+        /// </summary>
+        private async Task ImportMappingAsync(string filePath, ApiResult result)
+        {
+            try
+            {
+                var xmlDoc = await LoadTemplate(filePath);
+                string dtdType = string.Empty, dtdVersion = string.Empty;
+                foreach (XmlNode node in xmlDoc.SelectSingleNode("/ectdxpress-mapping").ChildNodes)
+                {
+                    if (node is XmlElement && !string.IsNullOrEmpty(GetAttributeValue(node, "dtd-type")))
+                    {
+                        dtdType = GetAttributeValue(node, "dtd-type");
+                        dtdVersion = GetAttributeValue(node, "dtd-version");
+                    }
+                }
+                foreach (XmlNode node in xmlDoc.SelectNodes("/ectdxpress-mapping/mappings/*"))
+                {
+                    var templateNodeId = GetAttributeValue(node, "templatenodeid");
+                    var mapping = CreateTemplateMapping().FromTemplateNodeID(templateNodeId, dtdType, dtdVersion) ?? CreateTemplateMapping();
+                    mapping.DtdType = dtdType;
+                    mapping.DtdVersion = dtdVersion;
+                    mapping.TemplateNodeId = templateNodeId;
+                    mapping.ElementName = GetAttributeValue(node, "element");
+                    if (Enum.TryParse(GetAttributeValue(node, "module"), true, out VELTATIA.TRS.Common.Data.Interface.Enums.Modules module))
+                        mapping.Module = module;
+                    mapping.Save();
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Error("ImportMappingAsync throw exception", ex);
+                result.Messages.Add(new ErrorMessage() { Message = ex.Message + " in file " + filePath, Type = MessageType.Error });
+            }
+        }
+
         public new Task<XmlDocument> LoadTemplate(string elnerenTemplate, string contentTypeFile = null)
         {
             try

@@ -2215,7 +2215,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 if (eaeuProperties != null)
                 {
-                    leaf = LogicRegionalInstance.SetEAEUProperties(leaf, eaeuProperties);
+                    leaf = LogicRegionalInstance.SetEAEUProperties(leaf, new VELTATIA.TRS.eCTD.Core.Base.Model.EAEUProperties { DocId = eaeuProperties.DocId, DocName = eaeuProperties.DocName, RegDocName = eaeuProperties.RegDocName,
+                        RegDocCode = eaeuProperties.RegDocCode, CreationDate = eaeuProperties.CreationDate, FileIndicator = eaeuProperties.FileIndicator });
                 }
 
                 // Virtual links and bookmarks are re-keyed only when the bind version and
@@ -2459,7 +2460,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 var leafObject = leaf as VELTATIA.TRS.Common.Core.Logic.LeafObject;
 
-                if (leaf != null && leaf.PropertyKey != null)
+                if (leaf != null && !leaf.PropertyKey.IsNull)
                 {
                     if (leafObject != null)
                     {

@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                     else
                     {
-                        folder = (node.ParentNode.Tag as LifeCycleFolder).FolderVersions[0];
+                        folder = (node.ParentNode.Tag as LifeCycleFolder).FolderVersions.Cast<IFolderObject>().First();
                         string templateNodeId = folder.TemplateNodeID;
 
                         lifecycleFolder = GetApplicationExplorer.Value.GetLCFolderbyTemplate(node, templateNodeId);

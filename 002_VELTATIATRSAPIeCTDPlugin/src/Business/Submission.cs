@@ -629,7 +629,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 using (var _dmsMetaRepository = GetServiceHelperFunc.Invoke().GetDmsMetaRepository())
                 {
                     ArrayList list = new ArrayList();
-                    ArrayList children = _dmsMetaRepository.FolderGetChildren(rootFolder);
+                    var children = _dmsMetaRepository.FolderGetChildren(rootFolder);
                     // Files are collected recursively through subfolders; children of any other
                     // type are ignored. Each level opens its own repository.
                     foreach (var child in children)
@@ -1375,7 +1375,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 // A missing sequence is logged and reported as false; any exception also gives
                 // false.
-                var submission = (await GetApplicationFunc.Invoke().GetApplication(applicationID, fullView: true)).GetSubmission(sequenceNumber);
+                var submission = (await GetApplicationFunc.Invoke().GetApplication(applicationID)).GetSubmission(sequenceNumber);
                 if (submission == null)
                 {
                     Log.Error($"{nameof(SetAllUsersReadAccessForSubmission)}: Submission not found for applicationID={applicationID}, sequenceNumber={sequenceNumber}");

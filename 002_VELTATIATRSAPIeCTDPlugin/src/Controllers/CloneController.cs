@@ -506,11 +506,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     string message = string.Empty;
                     var clone = CloneBusiness.Invoke();
                     var mefPackage = clone.GetRegionMefPackage(regionType, regionDTDVersion);
-                    ay<string> applicationIdError = new ay<string>(string.Empty);
+                    ResultMessage<string> applicationIdError = new ResultMessage<string>(string.Empty);
 
                     if (mefPackage != null && !mefPackage.EctdRegionDtd.IsValidApplicationId(applicationName, out message, seqNumber))
                     {
-                        applicationIdError = new ay<string>(string.Format(message, "Application Name"));
+                        applicationIdError = new ResultMessage<string>(string.Format(message, "Application Name"));
                     }
 
                     clone.Dispose();
@@ -592,12 +592,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 try
                 {
-                    ay<string> versionCheckError = new ay<string>(string.Empty);
+                    ResultMessage<string> versionCheckError = new ResultMessage<string>(string.Empty);
 
                     StringVersionNumberComparer<string> comparer = new StringVersionNumberComparer<string>();
                     if (StringHelper.Equals(regionalType, templateType) && comparer.Compare(regionalVersion, templateVersion) < 0)
                     {
-                        versionCheckError = new ay<string>("Regional version cannot be downgraded for Clone.");
+                        versionCheckError = new ResultMessage<string>("Regional version cannot be downgraded for Clone.");
                     }
 
                     return this.Ok(versionCheckError);

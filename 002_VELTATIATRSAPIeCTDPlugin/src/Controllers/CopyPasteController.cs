@@ -57,7 +57,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 // copy has finished.
                 using (ApplicationExplorer appExplorerBusiness = this.applicationExplorerBusiness())
                 {
-                    await appExplorerBusiness.CopyLeaves(application, submission, copiedLeavesObj, targetleafId);
+                    await appExplorerBusiness.CopyLeaves(application, submission, copiedLeavesObj, targetleafId, false);
                 }
 
                 // This is always true on success; a failed copy reaches the caller only as an

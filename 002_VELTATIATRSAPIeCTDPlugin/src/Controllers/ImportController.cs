@@ -1,3 +1,4 @@
+using VELTATIA.TRS.API.Core;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
@@ -91,7 +92,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 message = indexXmlPathMessage.Value != null ? string.Format(EctdLocalizer[indexXmlPathMessage.Key].Value, indexXmlPathMessage.Value) : EctdLocalizer[indexXmlPathMessage.Key].Value;
             }
-            return Ok(new Success<string>(message));
+            return Ok(new ResultMessage<string>(message));
         }
 
         [HttpGet]
@@ -106,7 +107,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 {
                     message = application.Value != null ? string.Format(EctdLocalizer[application.Key].Value, application.Value) : EctdLocalizer[application.Key].Value;
                 }
-                return Ok(new Success<string>(message));
+                return Ok(new ResultMessage<string>(message));
             }
             catch (Exception ex)
             {
@@ -137,7 +138,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     if (!ImportLogic().IsApplicationNameFormatValid(applicationName, region, dtdVersion, out res, seqNumber))
                         message = string.Format(res, "Application Name");
                 }
-                var result = await Task.FromResult(new Success<string>(message));
+                var result = await Task.FromResult(new ResultMessage<string>(message));
                 return Ok(result);
             }
             catch (Exception ex)
@@ -157,7 +158,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 if (ImportLogic().IsEAEUApplication(region, dtdVersion))
                     result = "true";
 
-                var ret = await Task.FromResult(new Success<string>(result));
+                var ret = await Task.FromResult(new ResultMessage<string>(result));
                 return Ok(ret);
             }
             catch (Exception ex)
@@ -180,7 +181,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     message = valSequence.Value != null ? string.Format(EctdLocalizer[valSequence.Key].Value,
                         valSequence.Value) : EctdLocalizer[valSequence.Key].Value;
                 }
-                return Ok(new Success<string>(message));
+                return Ok(new ResultMessage<string>(message));
             }
             catch (Exception ex)
             {
@@ -196,7 +197,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             try
             {
                 var volumns = await ImportBusiness().GetVolumns();
-                return Ok(new Data<object>(volumns));
+                return Ok(new DataResult<object>(volumns));
             }
             catch (Exception ex)
             {
@@ -255,7 +256,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                         break;
                     }
                 }
-                return Ok(new Success<object>(message));
+                return Ok(new ResultMessage<object>(message));
             }
             catch (Exception ex)
             {

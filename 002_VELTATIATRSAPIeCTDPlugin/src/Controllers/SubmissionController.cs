@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     IList<string> resultList = new List<string>();
                     IEctdApplication ectdApplicationLogic = _getEctdApplicationFunc();
                     ectdApplicationLogic.ID = applicationKey;
-                    IList<ISubmission> submissions = ectdApplicationLogic.GetSubmissionsbyKey(applicationKey);
+                    var submissions = ectdApplicationLogic.GetSubmissionsbyKey(applicationKey);
 
                     foreach (ISubmission i in submissions)
                     {

@@ -393,7 +393,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                         {
                             if (parentFolder.GetCurrentFolder(SelectedSubmission) == null)
                             {
-                                if (parentFolder.FolderType == FolderType.NullFolder && IsAllowDoLifeCycleLeaf(SelectedNode.ParentNode, SelectedSubmission as Submission))
+                                if (parentFolder.FolderType == FolderType.NullFolder && IsAllowDoLifeCycleLeaf(SelectedNode.ParentNode, SelectedSubmission as VELTATIA.TRS.Common.Core.Logic.Submission))
                                     return true;
                                 return false;
                             }
@@ -591,7 +591,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// with a template or of type M1 decides: it must exist in the submission and accept
         /// leaves. Reaching a node without a Tag, or passing the root, allows.
         /// </summary>
-        private bool IsAllowDoLifeCycleLeaf(EctdTreeNode parentFolder, Submission selectedSubmission)
+        private bool IsAllowDoLifeCycleLeaf(EctdTreeNode parentFolder, VELTATIA.TRS.Common.Core.Logic.Submission selectedSubmission)
         {
             if (parentFolder != null && parentFolder.Tag != null)
             {

@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return DataModel.NodeGroupKey; }
             set { DataModel.NodeGroupKey = value; }
         }
-        public virtual string FullTitle { get; protected set; }
+        public virtual string FullTitle { get; set; }
         public virtual string TemplateNodeID
         {
             get { return DataModel.TemplateNodeId; }
@@ -394,6 +394,18 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual bool ShowNameInFolder()
         {
             return GetFlag("show-name-in-folder", false);
+        }
+        /// <summary>
+        /// The only lifecycle operation the template node allows in the folder ("delete", ...), from its
+        /// supported-lifecycle attribute; null when the node names none.
+        /// </summary>
+        public virtual string SupportedLifecycle
+        {
+            get
+            {
+                string value;
+                return _attributes.TryGetValue("supported-lifecycle", out value) ? value : null;
+            }
         }
         public virtual string GetSpecialParam()
         {

@@ -568,6 +568,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 bool flag;
                 return value is bool ? (bool)value : value != null && bool.TryParse(value.ToString(), out flag) && flag;
             }
+            set { Property?.SetValue("ManuallyValidated", value); }
         }
     }
 }

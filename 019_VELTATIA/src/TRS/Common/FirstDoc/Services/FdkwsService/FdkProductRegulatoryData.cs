@@ -7,5 +7,8 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.fdk-vendor.example/fdk/common")]
     public partial class FdkProductRegulatoryData {
+        
+        [System.Xml.Serialization.XmlElementAttribute("applications", IsNullable=true, Order=0)]
+        public FdkProductRegulatoryApplicationData[] applications { get; set; }
     }
 }

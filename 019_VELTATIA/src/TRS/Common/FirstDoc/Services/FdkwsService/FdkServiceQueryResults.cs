@@ -7,5 +7,8 @@ namespace VELTATIA.TRS.Common.FirstDoc.Services.FdkwsService {
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.fdk-vendor.example/fdk/common")]
     public partial class FdkServiceQueryResults {
+        
+        [System.Xml.Serialization.XmlElementAttribute("rows", IsNullable=true, Order=0)]
+        public FdkServiceQueryRow[] rows { get; set; }
     }
 }
