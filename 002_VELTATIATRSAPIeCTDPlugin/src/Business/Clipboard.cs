@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 // No submission with this sequence number gives null, which AreNodesValidToCopy
                 // rejects.
-                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
+                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNumber == submissionNumber);
                 List<EctdTreeNode> selectedNodes = selectedEctdNodeObjects.Select(x => x.LeafId).ToList().Select(this.GetFrameworkCommon().GetEctdTreeNodeFromProjectExplorer).ToList();
                 copyEnabled = AreNodesValidToCopy(submission, selectedNodes, this.GetFrameworkCommon().IsCopyPasteAllowedM1toM5);
             }
@@ -182,7 +182,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             IEctdApplication ectdApp = await this.GetApplication().GetApplication(applicationKey);
             if (ectdApp != null && ectdApp.Submissions != null)
             {
-                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
+                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNumber == submissionNumber);
                 // Leaf IDs that resolve to no tree node are dropped, so a selection made only of
                 // such IDs leaves cut disabled.
                 List<EctdTreeNode> selectedNodes = selectedEctdNodeObjects.Select(x => x.LeafId).ToList().Select(this.GetFrameworkCommon().GetEctdTreeNodeFromProjectExplorer).Where(x => x != null).ToList();
@@ -349,7 +349,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             IEctdApplication ectdApp = await this.GetApplication().GetApplication(applicationKey);
             if (ectdApp != null && ectdApp.Submissions != null)
             {
-                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNo == submissionNumber);
+                ISubmission submission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub != null && sub.SequenceNumber == submissionNumber);
                 // If any copied item comes from another application or submission, paste is
                 // enabled with no target checks.
                 if (copiedEctdNodeObjects.Any(x => x.ApplicationKey != applicationKey || x.SubmissionKey != submissionNumber))

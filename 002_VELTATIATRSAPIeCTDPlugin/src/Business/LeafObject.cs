@@ -251,7 +251,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         var sub = subCollection.GetSubmission(submissionKey);
                         var node = CreateEctdTreeNode();
                         var rootLifeCycle = app.GetRootLifeCycle();
-                        node.Initialize(rootLifeCycle);
+                        node.Initialize(rootLifeCycle, true);
                         node.Refresh(sub, true);
                         GetApplicationExplorer.Value.SaveRootCache(app.ID, submissionKey, node);
                     }

@@ -1,3 +1,4 @@
+using VELTATIA.TRS.API.Core;
 using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.eCTD.Plugin.Business;
 using VELTATIA.TRS.API.eCTD.Plugin.Business.Commands;
