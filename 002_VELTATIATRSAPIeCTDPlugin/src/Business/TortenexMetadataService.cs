@@ -276,7 +276,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     var data = result[key] as IEnumerable<dynamic>;
                     // Every value becomes an array of string ValueItems, so each key must hold a
                     // sequence.
-                    result[key] = data.Select(x => new ValueItem<object>(Convert.ToString(x))).ToArray();
+                    result[key] = data.Select(x => new VELTATIA.TRS.API.Core.Models.ValueResponse<object>(Convert.ToString(x))).ToArray();
                 }
 
                 return result;

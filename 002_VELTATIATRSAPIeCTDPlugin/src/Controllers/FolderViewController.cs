@@ -257,7 +257,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 // A bare string passed to Ok is written as plain text by ASP.NET Core's string
                 // formatter. The wrapper keeps this response an object.
                 // CheckMoveFileToConfiguredLocation below returns the bare string.
-                return Ok(new SingleValueResult<string>(result));
+                return Ok(new ValueResponse<string>(result));
             }
             catch (Exception e)
             {
