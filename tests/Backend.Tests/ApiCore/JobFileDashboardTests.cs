@@ -60,6 +60,10 @@ namespace Backend.Tests.ApiCore
             {
                 user.Parameters.AddWithValue("name", name);
                 userKey = (long)user.ExecuteScalar();
+                using var mapping = new NpgsqlCommand("SELECT spvelvovousermappinginsert(@key, 'File System', 'Submissions', @name, null)", connection);
+                mapping.Parameters.AddWithValue("key", userKey);
+                mapping.Parameters.AddWithValue("name", name);
+                mapping.ExecuteScalar();
             }
             ((IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache))).SetString(name, name);
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
@@ -198,6 +202,7 @@ namespace Backend.Tests.ApiCore
         [InlineData("GET", "/api/job/1")]
         [InlineData("GET", "/api/widget/my-job-queue")]
         [InlineData("GET", "/api/dashboard/default-setting")]
+        [InlineData("GET", "/api/dms/folder/isCachedCredential?driverName=x&volumeName=y")]
         public async Task CallerWithoutTokenIsRefused(string method, string path)
         {
             var response = await Send(new HttpMethod(method), path, withToken: false);
