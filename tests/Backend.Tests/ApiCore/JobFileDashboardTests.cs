@@ -31,13 +31,22 @@ namespace Backend.Tests.ApiCore
     {
         private const string Key = "job-file-dashboard-tests-signing-key-of-sixty-four-characters-00";
 
+        private static readonly object Gate = new object();
+        private static WebApplicationFactory<Program> _shared;
+
         private readonly WebApplicationFactory<Program> _factory;
 
+        /// <summary>
+        /// One host for the whole class (the fixture disposes it), not one a test.
+        /// </summary>
         public JobFileDashboardTests(WebApplicationFactory<Program> factory)
         {
-            _factory = factory.WithWebHostBuilder(builder => builder
-                .UseSetting("Tokens:Key", Key)
-                .UseSetting("Cryptography:DBAlgorithm", "AES"));
+            lock (Gate)
+            {
+                _factory = _shared ??= factory.WithWebHostBuilder(builder => builder
+                    .UseSetting("Tokens:Key", Key)
+                    .UseSetting("Cryptography:DBAlgorithm", "AES"));
+            }
         }
 
         #region Helpers
