@@ -31,13 +31,22 @@ namespace Backend.Tests.ApiCore
     {
         private const string Key = "job-file-dashboard-tests-signing-key-of-sixty-four-characters-00";
 
+        private static readonly object Gate = new object();
+        private static WebApplicationFactory<Program> _shared;
+
         private readonly WebApplicationFactory<Program> _factory;
 
+        /// <summary>
+        /// One host for the whole class (the fixture disposes it), not one a test.
+        /// </summary>
         public JobFileDashboardTests(WebApplicationFactory<Program> factory)
         {
-            _factory = factory.WithWebHostBuilder(builder => builder
-                .UseSetting("Tokens:Key", Key)
-                .UseSetting("Cryptography:DBAlgorithm", "AES"));
+            lock (Gate)
+            {
+                _factory = _shared ??= factory.WithWebHostBuilder(builder => builder
+                    .UseSetting("Tokens:Key", Key)
+                    .UseSetting("Cryptography:DBAlgorithm", "AES"));
+            }
         }
 
         #region Helpers
@@ -60,6 +69,10 @@ namespace Backend.Tests.ApiCore
             {
                 user.Parameters.AddWithValue("name", name);
                 userKey = (long)user.ExecuteScalar();
+                using var mapping = new NpgsqlCommand("SELECT spvelvovousermappinginsert(@key, 'File System', 'Submissions', @name, null)", connection);
+                mapping.Parameters.AddWithValue("key", userKey);
+                mapping.Parameters.AddWithValue("name", name);
+                mapping.ExecuteScalar();
             }
             ((IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache))).SetString(name, name);
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
@@ -198,6 +211,7 @@ namespace Backend.Tests.ApiCore
         [InlineData("GET", "/api/job/1")]
         [InlineData("GET", "/api/widget/my-job-queue")]
         [InlineData("GET", "/api/dashboard/default-setting")]
+        [InlineData("GET", "/api/dms/folder/isCachedCredential?driverName=x&volumeName=y")]
         public async Task CallerWithoutTokenIsRefused(string method, string path)
         {
             var response = await Send(new HttpMethod(method), path, withToken: false);
