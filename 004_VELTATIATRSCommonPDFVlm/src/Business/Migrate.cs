@@ -128,11 +128,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 foreach (DataRow row in rows)
                 {
                     string version = Convert.ToString(row["VersionLabel"]);
-                    if (!IsVersion(version) || versions.Any(v => v.Version == version))
-                    {
-                        continue;
-                    }
-                    if (VLinkManager.GetDocumentKey(dmsInfo.Dms, dmsInfo.Volume, dmsInfo.InitialId, version, dmsInfo.ContentType) > 0)
+                    if (IsVersion(version) && Convert.ToString(row["ContentType"]) == dmsInfo.ContentType)
                     {
                         versions.Add(new VersionRendition { Version = version, Rendition = dmsInfo.ContentType });
                     }

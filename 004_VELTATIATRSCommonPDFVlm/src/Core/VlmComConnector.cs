@@ -4679,13 +4679,35 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			return getValue;
 		}
 
+		/// <summary>
+		/// One row a stored rendition of the document: its VersionLabel and ContentType; null when
+		/// the document is not stored.
+		/// </summary>
 		public DataRowCollection GetListObjectVersionLabels(string dms, string volume, string initialID)
 		{
 			DataRowCollection rows = null;
 			try
 			{
 				VlmFile vlmFile = DataModelCreation.CreateVcmFile();
-				rows = vlmFile.GetVersionLabels(dms, volume, initialID);
+				DataRowCollection versions = vlmFile.GetVersionLabels(dms, volume, initialID);
+				if (versions == null) return null;
+
+				DataTable labels = new DataTable("VersionLabels");
+				labels.Columns.Add("VersionLabel", typeof(string));
+				labels.Columns.Add("ContentType", typeof(string));
+				using (VELTATIA.TRS.WCF.DB.Repository.Interface.IDBDmsRenditionRepository renditions = vlmFile.GetDBDmsRenditionRepository())
+				{
+					foreach (DataRow version in versions)
+					{
+						DataSet ds = renditions.GetAllDmsRenditionByDmsVersionkey(Convert.ToInt64(version["DmsVersionKey"]));
+						if ((ds?.Tables.Count ?? 0) == 0) continue;
+						foreach (DataRow rendition in ds.Tables[0].Rows)
+						{
+							labels.Rows.Add(Convert.ToString(version["VersionLabel"]), Convert.ToString(rendition["ContentType"]));
+						}
+					}
+				}
+				rows = labels.Rows;
 			}
 			catch (Exception ex)
 			{

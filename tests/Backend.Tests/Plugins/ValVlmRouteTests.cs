@@ -181,6 +181,10 @@ namespace Backend.Tests.Plugins
             var lower = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/removeHigherVersion/1.0", list.ToString()));
             Assert.Equal("1.0", lower["arrVersionList"].Single().Value<string>("version"));
 
+            var labels = JObject.Parse(await Body(HttpMethod.Get, $"/api/vlm/dmsdocument/getVersionLabels?dms=File%20System&volume=vlm-tests&initialID={initialId}&version=2.0"));
+            Assert.Equal("1.0", labels.Value<string>("version"));
+            Assert.Equal("pdf", labels["versionRenditions"].Single().Value<string>("rendition"));
+
             Assert.Equal("1", await Body(HttpMethod.Post, "/api/vlm/migrate/getVersionIndex/1.0", list["arrVersionList"].ToString()));
             Assert.Equal("-1", await Body(HttpMethod.Post, "/api/vlm/migrate/getVersionIndex/2.0", list["arrVersionList"].ToString()));
         }
