@@ -54,6 +54,10 @@ using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
 using IAction = VELTATIA.TRS.Common.PDF.Interface.IAction;
 using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
 using ActionType = VELTATIA.TRS.Common.Data.Interface.Enums.ActionType;
+using File = System.IO.File;
+using Path = System.IO.Path;
+using Directory = System.IO.Directory;
+using DirectoryInfo = System.IO.DirectoryInfo;
 
 #endregion
 

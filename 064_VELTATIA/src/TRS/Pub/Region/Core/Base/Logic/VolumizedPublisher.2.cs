@@ -32,6 +32,10 @@ using System.Xml;
 using Unity;
 using Enums = VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums;
 using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
+using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
+using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+using IAction = VELTATIA.TRS.Common.PDF.Interface.IAction;
+using Path = System.IO.Path;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

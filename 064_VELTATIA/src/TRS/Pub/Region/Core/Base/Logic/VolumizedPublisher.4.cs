@@ -21,6 +21,7 @@ using VELTATIA.TRS.Common.PDF.Interface;
 using VELTATIA.TRS.Common.AuditTrail.Base;
 using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
+using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

@@ -28,6 +28,7 @@ using Unity;
 using VELTATIA.TRS.Common.Office.Interface.Word;
 using VELTATIA.TRS.Common.Win.IO;
 using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
+using Path = System.IO.Path;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

@@ -21,6 +21,9 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 
 using log4net;
 using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
+using File = System.IO.File;
+using Path = System.IO.Path;
+using Directory = System.IO.Directory;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {

@@ -42,6 +42,7 @@ using VELTATIA.TRS.Common.Win.IO;
 using log4net;
 using IDocument = VELTATIA.TRS.Common.PDF.Interface.IDocument;
 using IBookmark = VELTATIA.TRS.Common.PDF.Interface.IBookmark;
+using IAnnotation = VELTATIA.TRS.Common.PDF.Interface.IAnnotation;
 
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 {
