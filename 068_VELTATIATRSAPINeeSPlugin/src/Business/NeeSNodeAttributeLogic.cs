@@ -301,7 +301,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 IPubNode node = PublicationBrowserService.FilterPubNodes(pub.RootNode.ChildNodes, new long[] { selectedNodeId }, cancellationToken).SingleOrDefault();
                 if (node.GetDocument() != null)
                 {
-                    var nodeBookmarks = (PubBookmarkCollection)node.GetBookmarksFromPubClient(ignoreDetail: true);
+                    var nodeBookmarks = (PubBookmarkCollection)node.GetBookmarksFromPubClient(refreshFromDBorDoc: true);
                     if (nodeBookmarks == null)
                     {
                         return await Task.FromResult(ListBookMark);

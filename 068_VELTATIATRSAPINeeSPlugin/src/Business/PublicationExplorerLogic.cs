@@ -563,15 +563,14 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         {
             try
             {
-                // Lock checking is skipped and only publications that have a publication type are
-                // requested. The document, topic and topic-type out lists are discarded.
+                // Every publication is read, whatever the user's rights on it; the category,
+                // product and type out lists are discarded.
                 var publicationCollection = this.PublicationExplorerService.GetPublicationService().GetPublications(
-                                            checkLock: false,
-                                            outDocList: out CollectionBase unused,
-                                            outTopicList: out CollectionBase unused1,
-                                            outTopicTypeList: out CollectionBase unused2,
-                                            addHomeProject: true,
-                                            onlyWithPubType: true
+                                            includeDeleted: false,
+                                            ctgs: out CollectionBase unused,
+                                            products: out CollectionBase unused1,
+                                            pubTypes: out CollectionBase unused2,
+                                            ignorePrivilege: true
                                             ) as PublicationCollection;
                 // Returns true when at least one publication still references this type, meaning
                 // it is in use. Entries with a null type are skipped.

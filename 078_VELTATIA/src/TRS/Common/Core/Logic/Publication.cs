@@ -410,6 +410,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
 
         /// <summary>
+        /// The publication's own row only (core columns, no nodes, volumes or options), or null.
+        /// </summary>
+        public IPublication GetInforPublicationSimple(long pubId)
+        {
+            return ToPublications(DBPublicationRepository.LoadPublication(pubId), true, null).Cast<IPublication>().FirstOrDefault();
+        }
+
+        /// <summary>
         /// The categories, products and publication types of the explorer rows, each linked to the
         /// one above it.
         /// </summary>
