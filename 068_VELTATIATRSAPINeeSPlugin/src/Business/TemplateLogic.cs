@@ -2,6 +2,7 @@ using VELTATIA.TRS.API.NeeS.Plugin.Models;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using log4net;
+using Microsoft.AspNetCore.Http;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +38,13 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
         [Dependency]
         public Func<IDmsRendition> GetDmsRenditionService { get; set; }
+
+        /// <summary>
+        /// The request's package, which the admin privilege check resolves its command from.
+        /// </summary>
+        public TemplateLogic(IHttpContextAccessor httpContextAccessor) : base(httpContextAccessor)
+        {
+        }
 
         #region Master pages
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http;
@@ -10,7 +12,10 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.IdentityModel.Tokens;
 using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using Xunit;
+using DocumentUpdateTypes = VELTATIA.TRS.Pub.Framework.Interface.Enums.DocumentUpdateTypes;
 
 namespace Backend.Tests.Plugins
 {
@@ -154,7 +159,7 @@ namespace Backend.Tests.Plugins
         {
             AsUserWithoutPrivileges();
             var response = await Send(new HttpMethod(method), path, body);
-            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+            Assert.True(response.StatusCode == HttpStatusCode.Unauthorized, await response.Content.ReadAsStringAsync());
         }
         #endregion
 
@@ -163,6 +168,40 @@ namespace Backend.Tests.Plugins
         {
             var response = await _factory.CreateClient().GetAsync("/api/nees/publicationpopupcommon/GetVariables/false/IsVolumeNamingVariable");
             Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+        }
+    }
+
+    /// <summary>
+    /// The update-documents worker the NeeS worker logic builds: the caller's post-processing runs
+    /// once the work is over, and a node whose update fails is reported, not counted as updated.
+    /// </summary>
+    public class UpdateDocumentWorkerTests
+    {
+        [Fact]
+        public void ThePostProcessRunsOnceTheWorkIsOver()
+        {
+            var worker = new UpdateDocumentWorker(new Hashtable(), DocumentUpdateTypes.MetaData, false) { CreateNodeAttributePadLogic = () => null };
+            int runs = 0;
+            worker.postProcess = () => runs++;
+
+            worker.DoWork();
+
+            Assert.Equal(1, runs);
+            Assert.Equal(0, worker.WarningCounter);
+        }
+
+        [Fact]
+        public void ANodeTheUpdateDoesNotReachIsReportedAsNotUpdated()
+        {
+            var node = DispatchProxy.Create<IPubNode, PluginCommandTests.DefaultsProxy>();
+            var nodes = new Hashtable { { node, null } };
+            var worker = new UpdateDocumentWorker(nodes, DocumentUpdateTypes.BindVersion, true) { CreateNodeAttributePadLogic = () => null };
+
+            worker.DoWork();
+
+            // One warning for the node (no store file to rebind to), one for the summary.
+            Assert.Equal(2, worker.WarningCounter);
+            Assert.Equal(0, worker.ErrorCounter);
         }
     }
 }
