@@ -27,6 +27,9 @@ namespace VELTATIA.TRS.Viewer.Entity
         Update = 19,
         View = 20,
         IntegrationWorkflow = 21,
-        ViewerEvent = 22
+        ViewerEvent = 22,
+        ManualDiscoverDossier = 23,
+        FLAG = 24,
+        DownloadDocument = 25
     }
 }

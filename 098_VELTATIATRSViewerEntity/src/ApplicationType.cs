@@ -17,6 +17,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         Ectd = 9,
         Ectd4 = 10,
         NonEctd = 11,
-        Undefined = 12
+        Undefined = 12,
+        ECTD = 13
     }
 }

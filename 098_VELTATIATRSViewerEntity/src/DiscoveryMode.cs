@@ -17,6 +17,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         Incremental = 6,
         Normal = 7,
         Online = 8,
-        Quick = 9
+        Quick = 9,
+        Manual = ManualDiscovery,
+        Refresh = RefreshDossier
     }
 }

@@ -47,6 +47,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         OnOrAfter = 34,
         OnOrBefore = 35,
         StartWith = 36,
-        Equals = 37
+        Equals = 37,
+        ShowAll = 38,
+        IsNotEmpty = NotIsEmpty
     }
 }

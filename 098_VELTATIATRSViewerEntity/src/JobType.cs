@@ -21,6 +21,20 @@ namespace VELTATIA.TRS.Viewer.Entity
         SubmissionGateway = 12,
         TaskAlert = 13,
         Caching = 14,
-        UpdateDossierName = 15
+        UpdateDossierName = 15,
+        /// <summary>
+        /// The discovery job of each DMS driver, by the driver's name.
+        /// </summary>
+        FileSystem = DiscoveryFS,
+        Documentum = DiscoveryDctm,
+        FirstDoc = DiscoveryFD,
+        SharePoint2013 = DiscoverySP,
+        TortenexVault = DiscoveryTortenex,
+        AmazonS3 = DiscoveryAmazonS3,
+        Cara = DiscoveryCara,
+        /// <summary>
+        /// An entry no job wrote (a user's own change).
+        /// </summary>
+        None = -1
     }
 }

@@ -99,6 +99,19 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         CachingFolder = 231,
         [EnumMember]
-        CachingLog = 232
+        CachingLog = 232,
+        [EnumMember]
+        DossierRepository = 233,
+        [EnumMember]
+        NonEctdDossier = 234,
+        [EnumMember]
+        DocumentDownload = 235,
+        /// <summary>
+        /// The download kinds of a dossier's submissions (all of them, or one).
+        /// </summary>
+        [EnumMember]
+        ALLSUBMISSIONS = 236,
+        [EnumMember]
+        SUBMISSION = 237
     }
 }

@@ -11,6 +11,6 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         void Open(string path);
         void Open(Stream stream);
         bool containsXFA();
-        void Linearlize(Stream stream, string outputPath, ref bool isLinearlized, ref bool isXFA, bool overwrite);
+        void Linearlize(Stream stream, string outputPath, ref bool isLinearlized, ref bool isXFA, bool overwrite = false);
     }
 }

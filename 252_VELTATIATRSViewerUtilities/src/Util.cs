@@ -274,6 +274,20 @@ namespace VELTATIA.TRS.Viewer.Utilities
             return string.IsNullOrEmpty(prefix) ? attribute.Name.LocalName : prefix + ":" + attribute.Name.LocalName;
         }
 
+        /// <summary>
+        /// Declares the document's default namespace under the prefix "ns" on its root, so that
+        /// GetXmlNodes can resolve "ns:" paths into it; a document without one is left as it is.
+        /// </summary>
+        public static void InitializeNamespace(XDocument xmlDoc)
+        {
+            var root = xmlDoc?.Root;
+            if (root == null || string.IsNullOrEmpty(root.Name.NamespaceName) || root.Attribute(XNamespace.Xmlns + "ns") != null)
+            {
+                return;
+            }
+            root.SetAttributeValue(XNamespace.Xmlns + "ns", root.Name.NamespaceName);
+        }
+
         public static System.Collections.Generic.IEnumerable<XElement> GetXmlNodes(XElement element, string xpath)
         {
             if (element == null) return Enumerable.Empty<XElement>();

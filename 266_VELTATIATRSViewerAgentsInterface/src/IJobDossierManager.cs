@@ -70,7 +70,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Interface
         int UpdateSubmissionLastModifiedDateAndRegionalObjectId(Submission dbSubmission);
         bool HasCorrespondenceVV(string dossierName, string archivePath, TrsVwrUser currentUser = null);
         void FillArchivedSubmisionInfo(EctdApplication dmsDossier, List<DmsFolder> sequenceFolders, DiscoveryMode discoveryMode = DiscoveryMode.Normal, EctdApplication dbDossier = null);
-        DateTime GetSubmissionLastModifiedDate(EctdApplication dossier, DmsFile indexXmlFile, DmsFile indexTxtFile);
+        DateTime GetSubmissionLastModifiedDate(EctdApplication dossier, DmsFile indexXmlFile, DmsFile indexTxtFile = null);
         string GetEctd4Region(DmsFolder submissionFolder);
         string GetEctdRegion(DmsFolder submissionFolder);
         List<DmsFolder> GetSequenceFolders(List<DmsFolder> dmsFolders, DiscoveryMode discoveryMode = DiscoveryMode.Normal);

@@ -36,6 +36,9 @@ using log4net;
 using VELTATIA.TRS.Viewer.Common.Service;
 using VELTATIA.TRS.Viewer.Ectd.Entity.TaskManagement;
 using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
+using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
+using StringHelper = VELTATIA.TRS.Viewer.Utilities.StringHelper;
+using Util = VELTATIA.TRS.Viewer.Utilities.Util;
 using ArchiveRepository = VELTATIA.TRS.Viewer.Entity.DossierView.ArchiveRepository;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business

@@ -32,6 +32,12 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using Unity;
 using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
+using StringHelper = VELTATIA.TRS.Viewer.Utilities.StringHelper;
+using Util = VELTATIA.TRS.Viewer.Utilities.Util;
+using AnnotationMode = VELTATIA.TRS.Viewer.Entity.DossierView.NodeType;
+using DmsSource = VELTATIA.TRS.Viewer.Entity.DmsVolumeType;
+using DossierStage = VELTATIA.TRS.Viewer.Entity.DossierView.DossierStage;
+using Module = VELTATIA.TRS.Viewer.Entity.Modules;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

@@ -32,7 +32,7 @@ using VELTATIA.TRS.API.Viewer.Plugin.Models;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {
-    public class DossierManager : ViewerBaseBusiness
+    public partial class DossierManager : ViewerBaseBusiness
     {
         private const string M32A3_EXCIPIENT_PATH = "ich-m3/ich-m3-2/ich-m3-2-a/ich-m3-2-a-3";
         private IHttpContextAccessor _httpContextAccessor;

@@ -27,6 +27,7 @@ namespace VELTATIA.TRS.Viewer.Entity.Job
         StopNotSupportInvalidDtdVersion,
         Success,
         Unknown,
-        Valid
+        Valid,
+        Updated
     }
 }

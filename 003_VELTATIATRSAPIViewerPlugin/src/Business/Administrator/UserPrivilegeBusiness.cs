@@ -249,7 +249,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
                     }
                         
                 }
-                if (_dbAccess.SaveUserViewerAdminPrivileges(userId, (long)ProductDataAccess.ViewerProductId, viewerAdminPrivileges))
+                if (_dbAccess.SaveUserViewerAdminPrivileges(userId, (long)ProductDataAccess.ViewerProductId, viewerAdminPrivileges.GetPrivilegeFlag(typeof(ViewerAdminPrivileges))))
                 {
                     return viewerAdminPrivileges;
                 }

@@ -31,7 +31,7 @@ using EctdApplication = VELTATIA.TRS.Viewer.Ectd.Entity.EctdApplication;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
 {
-    public class EctdOutlineBusness : ViewerBaseBusiness
+    public class EctdOutlineBusness : ViewerBaseBusiness, IOutlineBusiness
     {
         private static log4net.ILog _log = log4net.LogManager.GetLogger(typeof(OutlineTreeBusiness));
         

@@ -1,3 +1,5 @@
+using System;
+
 namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Agent
 {
     /// <summary>
@@ -10,6 +12,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Models.Agent
         /// A CachingErrorCode value.
         /// </summary>
         public int Result { get; set; }
-        public string LastCachedDateFormat { get; set; }
+        /// <summary>
+        /// When the sequence was last cached, in the user's time zone.
+        /// </summary>
+        public DateTime LastCachedDateFormat { get; set; }
     }
 }
