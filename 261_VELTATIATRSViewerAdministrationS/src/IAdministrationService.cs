@@ -18,6 +18,19 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Contract
         bool UpdateVELVOVOConfigs(List<VELVOVOConfig> velvovoConfigs);
 
         ConfigEntity GetConfigsByKeyName(string keyName);
+        List<AutoAssignRule> GetAutoAssignRulesLists();
+        AutoAssignRule GetAutoAssignRuleByRuleId(long ruleId);
+        bool SaveAutoAssignRule(AutoAssignRule item);
+        bool UpdateAutoAssignRules(AutoAssignRule item);
+        bool DeleteAutoAssignRules(AutoAssignRule item);
+        List<ConfigEntity> GetConfigsBelongAutoAssignmentByPrefixs(string prefix);
+        bool SaveTaskManagementStatusConfig(ConfigEntity config);
+        bool SaveAlertSettingConfig(List<ConfigEntity> configs);
+        bool SaveStatusConfig(ConfigEntity item);
+        bool UpdateStatusConfig(ConfigEntity item);
+        bool DeleteConfigStatus(ConfigEntity item);
+        ConfigEntity GetConfigEntityById(int configKeyId);
+        string GetUserNameByUserKey(long userKey);
         bool CheckPreviousPassword(TrsVwrUser user, PasswordSettings passwordSettings, string password);
         List<string> GetErrorMessageFromPasswordValidation(TrsVwrUser user, PasswordSettings passwordSettings, string password, string errorMsg);
         PasswordExpiration GetsPasswordExpirationInfo(DateTime lastPasswordChangeDate, int passwordExpirationDays, int passwordExpiryWarning);
