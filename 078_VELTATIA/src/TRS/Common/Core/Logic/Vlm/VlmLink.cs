@@ -567,7 +567,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
                 DataSet ds = string.IsNullOrEmpty(groupName)
                     ? repository.IsExistMigratedLinkByKey(documentKey)
                     : repository.IsExistMigratedLinkByKeyAndGroupName(documentKey, groupName);
-                return (bool)Found(ds)[0];
+                return Counted(ds) > 0;
             }
         }
 
@@ -581,7 +581,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
                 DataSet ds = string.IsNullOrEmpty(groupName)
                     ? repository.IsExistHyperlinkByKeysAndPageAndLinkRects(documentKey, sourcePage, linkRectLeft, linkRectRight, linkRectTop, linkRectBottom)
                     : repository.IsExistHyperlinkByKeysAndPageAndLinkRectsAndGroupName(documentKey, sourcePage, linkRectLeft, linkRectRight, linkRectTop, linkRectBottom, groupName);
-                return (bool)Found(ds)[0];
+                return Counted(ds) > 0;
             }
         }
 
@@ -684,6 +684,14 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
             if ((ds?.Tables.Count ?? 0) == 0) return new object[] { false, null };
             DataRowCollection rows = ds.Tables[0].Rows;
             return new object[] { rows.Count > 0, rows };
+        }
+
+        /// <summary>
+        /// The TOTAL_CNT of a one-row count query; 0 when it returned no row.
+        /// </summary>
+        private static long Counted(DataSet ds)
+        {
+            return (bool)Found(ds)[0] ? GetLong(ds.Tables[0].Rows[0], "TOTAL_CNT") : 0;
         }
 
         private static long GetLong(DataRow row, string column)
