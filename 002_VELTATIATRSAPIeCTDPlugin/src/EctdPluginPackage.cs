@@ -114,6 +114,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
                      .RegisterType<ApplicationExplorer>()
                      .RegisterType<StatusUtility>()
                      .RegisterType<VELTATIA.TRS.eCTD.Core.Interface.IApplicationControllerService, ApplicationControllerService>()
+                     .RegisterType<IEctdApplication, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication>(new InjectionConstructor())
+                     .RegisterType<VELTATIA.TRS.Common.Region.Core.Base.Interface.IMyReview, VELTATIA.TRS.Common.Region.Core.Base.Logic.MyReview>(new InjectionConstructor())
                      ;
         }
 
