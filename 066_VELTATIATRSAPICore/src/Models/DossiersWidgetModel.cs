@@ -38,5 +38,7 @@ namespace VELTATIA.TRS.API.Core.Models
         public string PinIconClass { get; set; }
 
         public string RepositoryType { get; set; }
+
+        public string LatestSubmissionStatus { get; set; }
     }
 }

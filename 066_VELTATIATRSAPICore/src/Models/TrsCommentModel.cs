@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.API.Core.Models
     /// </summary>
     public class TrsCommentModel
     {
-        public long CommentKey { get; set; }
+        public long ID { get; set; }
         public long LeafNodeKey { get; set; }
         public long ParentKey { get; set; }
         public string Subject { get; set; }
@@ -23,10 +23,12 @@ namespace VELTATIA.TRS.API.Core.Models
         public DateTime UpdatedDate { get; set; }
         public string Author { get; set; }
         public string AssignedTo { get; set; }
+        public string Module { get; set; }
+        public long ApplicationId { get; set; }
 
         public TrsCommentModel(IComment comment)
         {
-            CommentKey = comment.ID;
+            ID = comment.ID;
             LeafNodeKey = comment.LeafNodeKey;
             ParentKey = comment.ParentKey;
             Subject = comment.Subject;

@@ -1,5 +1,3 @@
-// The eCTD plugin's controllers come into the build with the lump of group 13 (Backend.csproj); until then ECTD_LUMP is not defined.
-#if ECTD_LUMP
 using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
@@ -225,4 +223,3 @@ namespace Backend.Tests.Plugins
         #endregion
     }
 }
-#endif
