@@ -30,6 +30,14 @@ namespace VELTATIA.TRS.Viewer.Entity
         ViewerEvent = 22,
         ManualDiscoverDossier = 23,
         FLAG = 24,
-        DownloadDocument = 25
+        DownloadDocument = 25,
+        /// <summary>
+        /// The past-tense names the subtype configuration's audit entries use, the same actions.
+        /// </summary>
+        Deleted = Delete,
+        Modified = Modify,
+        Added = Add,
+        Enabled = Enable,
+        Disabled = Disable
     }
 }

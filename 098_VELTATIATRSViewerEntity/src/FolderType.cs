@@ -8,6 +8,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         Application = 0,
         Submission = 1,
         None = 2,
-        NodeExtension = 3
+        NodeExtension = 3,
+        Backbone = 4,
+        Folder = 5
     };
 }

@@ -42,6 +42,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         DossierClassification = 201,
         [EnumMember]
         SubtypeConfiguration = 202,
+        [EnumMember]
+        Subtype = SubtypeConfiguration,
         /// <summary>
         /// UserPreference and DossierTypeModule share the value 203, so a 203 read back converts to
         /// one name only and the two cannot be told apart.

@@ -1,12 +1,12 @@
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {
     using VELTATIA.TRS.API.Viewer.Plugin.Business.Outline;
+    using VELTATIA.TRS.API.eCTD.Plugin.Business.Comparers;
     using DmsFile = VELTATIA.TRS.Viewer.DmsUtility.DmsFile;
     using DmsFolder = VELTATIA.TRS.Viewer.DmsUtility.DmsFolder;
     using VELTATIA.TRS.API.Viewer.Plugin.Models.Common;
     using VELTATIA.TRS.API.Viewer.Plugin.Models.FolderStructure;
     using VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree;
-    using VELTATIA.TRS.API.Viewer.Plugin.Models.Shared;
     using VELTATIA.TRS.Cache;
     using VELTATIA.TRS.Common.Core.Interface;
     using VELTATIA.TRS.Viewer.Administration.Entity;

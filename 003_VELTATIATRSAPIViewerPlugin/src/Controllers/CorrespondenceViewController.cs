@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.CorrespondenceView;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers

@@ -5,6 +5,8 @@ using Microsoft.Extensions.Localization;
 using VELTATIA.TRS.API.Core.Controllers;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.API.Viewer.Plugin.Resources;
+using VELTATIA.TRS.Viewer.AuditTrail.Entity;
+using VELTATIA.TRS.Viewer.AuditTrail.Service.Contract;
 using VELTATIA.TRS.Viewer.AuthToken;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
@@ -67,6 +69,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             : base(httpContextAccessor, dmsMetaRepositoryFunc)
         {
             PluginPackage = GetViewerPackage(httpContextAccessor);
+        }
+
+        /// <summary>
+        /// Writes an entry to the viewer audit trail; the entry's key.
+        /// </summary>
+        protected int Add(AuditTrailEntity auditTrail)
+        {
+            return DIContainerAccess.Instance.ResolveFunc<IAuditTrailService, int>(e => e.Add(auditTrail));
         }
 
         private static IPluginPackage GetViewerPackage(IHttpContextAccessor httpContextAccessor)

@@ -14,6 +14,7 @@ using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using log4net;
 using Microsoft.IdentityModel.Tokens;
+using VELTATIA.TRS.Common.Utility.Helper;
 using System.Collections;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator

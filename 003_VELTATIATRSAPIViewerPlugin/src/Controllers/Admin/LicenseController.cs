@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator;
 using Microsoft.AspNetCore.Http;

@@ -6,6 +6,7 @@ using VELTATIA.TRS.API.Viewer.Plugin.Models.NodeAttribute;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.OutlineTree;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Localization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
