@@ -159,7 +159,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             List<string> viewerRegions = directoryUtilities.GetPluginDirectories(viewerPackagePath, "VELTATIA.TRS.Viewer.Ectd.Region.*.MEF", "");
             List<string> viewerEctd4Regions = directoryUtilities.GetPluginDirectories(viewerPackagePath, "VELTATIA.TRS.Viewer.Ectd4.Region.*.MEF", "");
             List<string> viewerEAEURegions = directoryUtilities.GetPluginDirectories(viewerPackagePath, "VELTATIA.TRS.Viewer.EAEU.MEF", "");
-            if (viewerRegions.Count > 0)
+            if (viewerRegions?.Count > 0)
             {
                 // The dots in the pattern are unescaped, so they match any character. The lazy
                 // group takes the region code, e.g. "VELTATIA.TRS.Viewer.Ectd.Region.EU.MEF" gives
@@ -167,12 +167,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
                 dtd.EctdRegions = viewerRegions.Select(d => Regex.Match(d, "VELTATIA.TRS.Viewer.Ectd.Region.(.*?).MEF").Groups[1].Value).ToList();
             }
 
-            if (viewerEctd4Regions.Count > 0)
+            if (viewerEctd4Regions?.Count > 0)
             {
                 dtd.Ectd4Regions = viewerEctd4Regions.Select(d => Regex.Match(d, "VELTATIA.TRS.Viewer.Ectd4.Region.(.*?).MEF").Groups[1].Value).ToList();
             }
 
-            if (viewerEAEURegions.Count > 0)
+            if (viewerEAEURegions?.Count > 0)
             {
                 // Only one EAEU module folder is matched, so the region is the fixed name "EAEU"
                 // whenever that folder exists.
