@@ -9,6 +9,12 @@ SELECT r.registrykey, 'TrsClusters' FROM velvovo_registry r
 WHERE r.parentkey = 0 AND lower(r.name) = 'system'
   AND NOT EXISTS (SELECT 1 FROM velvovo_registry c WHERE c.parentkey = r.registrykey AND lower(c.name) = 'trsclusters');
 
+-- The other root keys the registry opens (IRegistry.Users, Domains, SsoProfile, Local), made here
+-- once rather than by whichever request first opens them.
+INSERT INTO velvovo_registry (parentkey, name)
+SELECT 0, k.name FROM (VALUES ('Users'), ('Domains'), ('SsoProfile'), ('Local')) AS k(name)
+WHERE NOT EXISTS (SELECT 1 FROM velvovo_registry r WHERE r.parentkey = 0 AND lower(r.name) = lower(k.name));
+
 -- The key the formatted attributes are kept under (FormattedAttributeManager opens it under System).
 INSERT INTO velvovo_registry (parentkey, name)
 SELECT r.registrykey, 'Formatted Attributes' FROM velvovo_registry r

@@ -37,7 +37,7 @@ namespace Backend.Tests.ApiCore
 
         private readonly WebApplicationFactory<Program> _factory;
 
-        private string _sid = "1";
+        private string _sid = Db.DbTestSettings.NewUser();
 
         public AuthLicenseTests(WebApplicationFactory<Program> factory)
         {

@@ -30,6 +30,21 @@ namespace Backend.Tests.Db
         }
 
         /// <summary>
+        /// The key of a new user row without privileges, for a test's token to name (the installation's
+        /// first rows are its system group and user, no account to sign in with).
+        /// </summary>
+        public static string NewUser()
+        {
+            using (var connection = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("ConnectionStrings__TRS50") ?? DefaultConnectionString))
+            {
+                connection.Open();
+                var command = new Npgsql.NpgsqlCommand("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey", connection);
+                command.Parameters.AddWithValue("name", "tests-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+                return command.ExecuteScalar().ToString();
+            }
+        }
+
+        /// <summary>
         /// A container serving the DB services and repositories in process, as the program's start does.
         /// </summary>
         public static IUnityContainer ServiceContainer()

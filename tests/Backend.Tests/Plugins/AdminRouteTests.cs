@@ -36,7 +36,7 @@ namespace Backend.Tests.Plugins
         private IUnityContainer AdminContainer =>
             ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Admin Plugin");
 
-        private string _sid = "1";
+        private string _sid = Db.DbTestSettings.NewUser();
 
         /// <summary>
         /// A user row of its own (no privileges); the later calls of the test send its key as their sid.

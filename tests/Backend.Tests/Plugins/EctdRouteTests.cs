@@ -30,12 +30,13 @@ namespace Backend.Tests.Plugins
         public EctdRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
+            AsNewUser();
         }
 
         private IUnityContainer AdminContainer =>
             ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Admin Plugin");
 
-        private string _sid = "1";
+        private string _sid;
 
         /// <summary>
         /// A user row of its own (no privileges); the later calls of the test send its key as their sid.

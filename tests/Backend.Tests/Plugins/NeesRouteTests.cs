@@ -34,7 +34,7 @@ namespace Backend.Tests.Plugins
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
-        private string _sid = "1";
+        private string _sid = Db.DbTestSettings.NewUser();
 
         private object Sql(string sql, params (string, object)[] parameters)
         {

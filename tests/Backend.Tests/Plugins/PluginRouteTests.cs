@@ -37,7 +37,7 @@ namespace Backend.Tests.Plugins
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("plugin-session", "plugin-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "plugin-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "plugin-session"), new Claim("sid", Db.DbTestSettings.NewUser()), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
         }
 

@@ -28,17 +28,19 @@ namespace Backend.Tests.Plugins
 
         private readonly WebApplicationFactory<Program> _factory;
 
+        private readonly string _sid = Db.DbTestSettings.NewUser();
+
         public ValVlmRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
-        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null, string sid = "1")
+        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null, string sid = null)
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("valvlm-session", "valvlm-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", sid ?? _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             var request = new HttpRequestMessage(method, path);
             request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
                 new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
