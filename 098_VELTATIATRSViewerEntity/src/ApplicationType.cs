@@ -18,6 +18,18 @@ namespace VELTATIA.TRS.Viewer.Entity
         Ectd4 = 10,
         NonEctd = 11,
         Undefined = 12,
-        ECTD = 13
+        ECTD = 13,
+        Link11 = eCTD,
+        Link13 = NoneCTD,
+        Link14 = eCTD4,
+        VTMF = TMF,
+        UniversalFile = EAEU,
+        Unknow = UnKnown,
+        EctdApplication = eCTD,
+        NonEctdApplication = NoneCTD,
+        eCTD4Application = eCTD4,
+        EAEUApplication = EAEU,
+        Tmf = TMF,
+        Unknown = UnKnown
     }
 }

@@ -49,6 +49,12 @@ namespace VELTATIA.TRS.Viewer.Entity
         StartWith = 36,
         Equals = 37,
         ShowAll = 38,
+        IsSelected = 39,
+        IsNotLike = 40,
+        IsEqual = 41,
+        IsNotEqual = 42,
+        IsEmptyForText = 43,
+        IsNotEmptyForText = 44,
         IsNotEmpty = NotIsEmpty
     }
 }

@@ -8,6 +8,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         Active = 1,
         Disable = 2,
         Freeze = 3,
-        Disabled = 4
+        Disabled = 4,
+        Frozen = Freeze
     }
 }

@@ -56,6 +56,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Entity
         RunValidationJob = 1L << 42,
         Configuration = 1L << 43,
         System = 1L << 44,
+        ActionT4ExporterAs = 1L << 45,
         // Names the license checks use for the privileges above
         ViewerVlmPrivilege = ViewerVLM,
         ViewerEctdValidationPrivilege = ViewerValidation,

@@ -11,6 +11,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Interface
 
         List<TrsVwrUser> GetUserofGroup(long groupKey);
 
+        List<UserPreference> GetUserPreferences(long userKey);
+
         /// <summary>Saves each preference; the returned ones carry their stored Id (0 or less when not saved).</summary>
         List<UserPreference> SaveUserPreferences(List<UserPreference> preferences);
     }

@@ -31,6 +31,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             return _userGroupDBAccess.GetUsersOfGroup(groupKey);
         }
 
+        public List<UserPreference> GetUserPreferences(long userKey)
+        {
+            return _userGroupDBAccess.GetUserPreferences(userKey);
+        }
+
         public List<UserPreference> SaveUserPreferences(List<UserPreference> preferences)
         {
             foreach (var preference in preferences ?? Enumerable.Empty<UserPreference>())

@@ -29,12 +29,12 @@ using VELTATIA.TRS.Common.Core;
 using VELTATIA.TRS.Common.Core.Interface;
 using Microsoft.Extensions.Localization;
 using System.Xml.XPath;
-using VELTATIA.TRS.API.Viewer.Plugin.Models.Default;
 using VELTATIA.TRS.Viewer.Ectd.Logic;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using log4net;
 using Microsoft.Extensions.Primitives;
 using DossierView = VELTATIA.TRS.Viewer.Entity.DossierView;
+using Util = VELTATIA.TRS.Viewer.Utilities.Util;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

@@ -425,7 +425,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 #pragma warning disable CS1998
             return await Task.FromResult(
                 DIContainerAccess.Instance.ResolveFunc<IUserManagementService, Common.Security.Base.Privileges>(
-                    e => PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), e.GetUserViewerAdminPrivileges(this.CurrentUser.ID, (long)UserManagement.Entity.ViewerModules.AdminTool, true)))
+                    e => PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), e.GetUserViewerAdminPrivileges(this.CurrentUser.ID, (long)ViewerModules.AdminTool, true)))
                 .GetPrivilege(ViewerAdminPrivileges.CacheConfiguration));
 #pragma warning restore CS1998
         }

@@ -131,7 +131,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             Dictionary<string, bool> leafExisted = new Dictionary<string, bool>();
             List<ExportDossierTOCModel> exportReportData = new List<ExportDossierTOCModel>();
             List<Leaf> modifiedLeaves = new List<Leaf>();
-            var dbEctd = _dossierManager.GetDBEctdApplication(ectdApplication: ectdApp.DossierKey, isAbsenceMode: false, dossierType: model.DossierType);
+            var dbEctd = _dossierManager.GetDBEctdApplication(ectdApp.DossierKey, dossierType: model.DossierType);
             var summarries = model.IsOrderDescending ? ectdApp.Submissions.Values.Reverse().ToList() : ectdApp.Submissions.Values.ToList();
             List<Submission> listSequence = new List<Submission>();
             if (model.TreeView == "Single")
@@ -277,7 +277,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         public async Task<FileNameInfo> GetExportDossierTOCSelectedNode(RequestExportDossierTOCModel model)
         {
             FileNameInfo exportSubmisisonByTreenFileName = new FileNameInfo();
-            var dbEctdApp = _dossierManager.GetDBEctdApplication(ectdApplication: model.DossierKey, isAbsenceMode: false, dossierType: model.DossierType);
+            var dbEctdApp = _dossierManager.GetDBEctdApplication(model.DossierKey, dossierType: model.DossierType);
             ExpandTOCModel expandTOCModel = GetExportDossierTOC(model);
             exportSubmisisonByTreenFileName.NextLeaf = expandTOCModel.NextLeaf;
             exportSubmisisonByTreenFileName.NextPage = expandTOCModel.NextPage;

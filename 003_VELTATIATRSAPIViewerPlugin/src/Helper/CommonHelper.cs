@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                     using (IDocument2 document = dmsHelper.GetDocument())
                     {
                         // A null document skips linearisation, leaving both flags false.
-                        document?.Linearlize(fileStream, destinationFile, out isLinerlized, out hasXFAForms);
+                        document?.Linearlize(fileStream, destinationFile, ref isLinerlized, ref hasXFAForms);
                     }
 
                     // Second check for XFA on the original stream when linearisation did not

@@ -28,6 +28,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         [EnumMember]
         ORACLE = 5,
         [EnumMember]
-        POSTGRES = 7
+        POSTGRES = 7,
+        [EnumMember]
+        SQLServer = SqlServer
     }
 }

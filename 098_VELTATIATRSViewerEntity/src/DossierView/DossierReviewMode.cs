@@ -6,6 +6,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
     public enum DossierReviewMode
     {
         Individual = 0,
-        Accumulative
+        Accumulative,
+        Cascading
     }
 }

@@ -19,6 +19,7 @@ using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Admin;
+using VELTATIA.TRS.Viewer.Dossier.Logic;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
 {

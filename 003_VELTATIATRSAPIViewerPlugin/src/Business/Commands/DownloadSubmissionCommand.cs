@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Commands
             var hasDownloadSubmissionAdminPrivilege = false;
             // Uses the user's combined privileges rather than the user management service. Access
             // is denied when they are not a Privileges instance.
-            if (LoginService.Value.User.GetCombinedPrivileges() is Privileges accessRight1)
+            if (LoginService.Value.User.GetCombinedPrivileges("DEFAULT", "") is Privileges accessRight1)
                 hasDownloadSubmissionAdminPrivilege =
                     accessRight1.GetPrivilege(AdminPrivileges.ViewDownloadSubmissions);
                 return await Task.FromResult(hasDownloadSubmissionAdminPrivilege);
