@@ -77,6 +77,13 @@ namespace VELTATIA.TRS.Common.Core.Interface
 		void CreateOverallTableNode(IPublication publication, TableContentType conType, bool onlyCreateMissing);
 
 		/// <summary>
+		/// As above; an error is given to the caller only with showMessageIfError set, else it is
+		/// logged and the creation goes on.
+		/// </summary>
+		void CreateAllVolumeTableNodeWithType(IPublication pub, TableContentType conType, bool onlyCreateMissing = true, bool showMessageIfError = false);
+		void CreateOverallTableNode(IPublication publication, TableContentType conType, bool onlyCreateMissing = true, bool showMessageIfError = false);
+
+		/// <summary>
 		/// Removes only the table nodes that match both the table type and the content type.
 		/// </summary>
 		void RemoveAllTableNodes(IPublication pub, TableType tableType, TableContentType conType);

@@ -167,6 +167,7 @@ namespace VELTATIA.TRS.Common.Core.Interface
 		/// TOC and the cover.
 		/// </summary>
 		void CreateVolumeTable();
+		void CreateVolumeTable(bool createOverAllToc);
 		void CreateVolumeTable(bool createOverAllToc, bool createCover);
 
 		/// <summary>

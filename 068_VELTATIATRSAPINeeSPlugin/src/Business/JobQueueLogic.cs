@@ -497,7 +497,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                             // no history stamp.
                             if (pubNode.NodeType != NodeType.TableFilter)
                             {
-                                var doc = pubNode.GetDocument() as VELTATIA.TRS.Common.Core.Logic.Document;
+                                var doc = pubNode.GetDocument();
 
                                 // Nodes without a Document get the job ID in place of a rendition
                                 // path, so the audit text always has six arguments.
@@ -529,7 +529,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     // This status change runs only after the loop has stamped every non-filter
                     // node. Moving it above the loop would let the job start before the node
                     // history records it.
-                    job.UpdateDb(JobQueueStatus.Waiting);
+                    job.UpdateDb(JobQueueStatus.Waiting, true);
                     message = "Publishing jobs for " + publication.Name + " have been sent to the server.";
                 }
             }

@@ -54,9 +54,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
         /// </summary>
         public PubOptionTableModel(string tableLocation, bool supressFirstTable, bool countTablePage, bool overall, bool allPurpose,
             bool module, bool volume, bool section, bool document, bool isModuleTocRanges, bool neesOverallTOC,
-            bool generateTableBookmarks, int tableBookmarkOptions,
+            bool enableGenerateTableBookmarks, int tableBookmarkOptions,
             bool isEnableOverall, bool isEnableAllPurpose, bool isEnableModule, bool isEnableVolume, bool isEnableSection, bool isEnableDocument,
-            bool isEnableSuppress, bool isEnableNeesOverallTOC, bool isEnableModuleTocRanges, List<ModuleRangeModel> moduleRanges, string unlockText,
+            bool isEnableSuppress, bool isEnableNeesOverallTOC, bool isEnableModuleTocRanges, List<ModuleRangeModel> moduleRanges, string warningMessage,
             TableOptionModel tableOption) {
             TableLocation = tableLocation;
             SupressFirstTable = supressFirstTable;
@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
             Document = document;
             IsModuleTocRanges = isModuleTocRanges;
             NeesOverallTOC = neesOverallTOC;
-            GenerateTableBookmarks = generateTableBookmarks;
+            GenerateTableBookmarks = enableGenerateTableBookmarks;
             TableBookmarkOptions = tableBookmarkOptions;
             IsEnableOverall = isEnableOverall;
             IsEnableAllPurpose = isEnableAllPurpose;
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
             IsEnableNeesOverallTOC = isEnableNeesOverallTOC;
             IsEnableModuleTocRanges = isEnableModuleTocRanges;
             ModuleRanges = moduleRanges;
-            UnlockText = unlockText;
+            UnlockText = warningMessage;
             TableOption = tableOption;
         }
 

@@ -31,5 +31,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             return null;
         }
+
+        /// <summary>
+        /// Orders the statuses by their own comparison (ICustomStatus is IComparable).
+        /// </summary>
+        public void Sort()
+        {
+            InnerList.Sort();
+        }
     }
 }

@@ -31,6 +31,42 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		}
 
 		/// <summary>
+		/// True when a table of the type exists.
+		/// </summary>
+		public bool Contains(TableType tableType)
+		{
+			return GetTablesWithType(tableType).Count > 0;
+		}
+
+		/// <summary>
+		/// True when a table of the type with the content type exists.
+		/// </summary>
+		public bool Contains(TableType tableType, TableContentType contentType)
+		{
+			return GetSingleTableWithTypes(tableType, contentType) != null;
+		}
+
+		/// <summary>
+		/// Removes every table of the type.
+		/// </summary>
+		public void Remove(TableType tableType)
+		{
+			foreach (ITable table in GetTablesWithType(tableType))
+				List.Remove(table);
+		}
+
+		/// <summary>
+		/// A shallow copy: the new collection holds the same table instances.
+		/// </summary>
+		public object Clone()
+		{
+			TableCollection tables = new TableCollection();
+			foreach (ITable table in List)
+				tables.Add(table);
+			return tables;
+		}
+
+		/// <summary>
 		/// The table with the key; null when there is none.
 		/// </summary>
 		public ITable GetTable(long key)

@@ -490,6 +490,28 @@ namespace VELTATIA.TRS.Common.Core.Logic
          }
       }
 
+      public void CreateAllVolumeTableNodeWithType(IPublication pub, TableContentType conType, bool onlyCreateMissing = true, bool showMessageIfError = false)
+      {
+         foreach (IVolume vol in pub.Volumes)
+         {
+            if (vol.IsLocked || vol.IsGrouped)
+            {
+               continue;
+            }
+            try
+            {
+               vol.TableNodes = CreateVolumeTableNode(vol, conType, onlyCreateMissing);
+            }
+            catch (Exception ex)
+            {
+               if (showMessageIfError)
+                  throw;
+               if (Log.IsErrorEnabled)
+                  Log.Error("CreateAllVolumeTableNodeWithType threw exception: ", ex);
+            }
+         }
+      }
+
       public ArrayList CreateVolumeTableNodes(IVolume volume, bool onlyCreateMissing)
       {
          ArrayList tableNodes = new ArrayList();
@@ -785,6 +807,21 @@ namespace VELTATIA.TRS.Common.Core.Logic
          }
          (volume.Publication.Volumes as VolumeCollection).Compress();
          return;
+      }
+
+      public void CreateOverallTableNode(IPublication publication, TableContentType conType, bool onlyCreateMissing = true, bool showMessageIfError = false)
+      {
+         try
+         {
+            CreateOverallTableNode(publication, conType, onlyCreateMissing);
+         }
+         catch (Exception ex)
+         {
+            if (showMessageIfError)
+               throw;
+            if (Log.IsErrorEnabled)
+               Log.Error("CreateOverallTableNode threw exception: ", ex);
+         }
       }
 
       public void CreateOverallTableNode(IPublication publication, TableContentType conType, bool onlyCreateMissing)

@@ -530,6 +530,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public void CreateVolumeTable() => CreateVolumeTable(true, true);
 
+        public void CreateVolumeTable(bool createOverAllToc) => CreateVolumeTable(createOverAllToc, true);
+
 
         /// <summary>
         /// Locked or grouped volumes are left unchanged. The first volume gets its table nodes only
