@@ -28,6 +28,14 @@ namespace VELTATIA.TRS.Pub.Framework.Interface.Enums
         /// <summary>
         /// Indicates that only renditions that are PDF already are an input for the import process.
         /// </summary>
-        ORIGINAL = 3
+        ORIGINAL = 3,
+
+        /// <summary>
+        /// Where the import dialog takes the documents from: the sequence, the file itself, or the
+        /// sequence's XML. None of them filters renditions.
+        /// </summary>
+        ImportDocFromSequence = 4,
+        ImportDocFromFile = 5,
+        ImportDocFromSequenceXML = 6
     }
 }
