@@ -55,6 +55,23 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
         }
 
         /// <summary>
+        /// The kind of message of a record about a user's own action.
+        /// </summary>
+        public enum MessageType
+        {
+            INFORMATION = 0
+        }
+
+        /// <summary>
+        /// A record about a user's own action: the subject is the user, the code the message kind.
+        /// </summary>
+        public TrsHistory(long userId, MessageType messageType, string resourceId, params string[] resourceArgs)
+            : this(userId, (int)VELTATIA.TRS.Common.AuditTrail.Interface.Enums.SubjectType.INT_USER, resourceId, resourceArgs)
+        {
+            this.Code = messageType.ToString();
+        }
+
+        /// <summary>
         /// The subject type given as a long (callers cast their subject enums to long).
         /// </summary>
         public TrsHistory(long subjectId, long subjectType, string resourceId, params string[] resourceArgs)

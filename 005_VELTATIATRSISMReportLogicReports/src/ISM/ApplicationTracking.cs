@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 {
                     // The granted applications for the logged-in user are loaded once per instance
                     // and shared by the choice list and the report body.
-                    _dsGrantedAppDS = EctdApplication.GetGrantedApplicationDataSet(ServiceHelper.LoginService.User);
+                    _dsGrantedAppDS = EctdApplication.GetGrantedApplicationDataSet(ServiceHelper.LoginService.User, true, false);
                 }
                 return _dsGrantedAppDS;
             }
@@ -136,7 +136,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
             {
                 if (_dsPubMetadataNameValue == null)
                 {
-                    _dsPubMetadataNameValue = MetadataNameValue.GetAllActiveDataSet();
+                    _dsPubMetadataNameValue = MetadataNameValue.GetAllActiveDataSet((IPubPublication)null);
                     // The sort key must stay "publicationkey", because FindRows in
                     // FormatPublication searches on the DefaultView sort column.
                     _dsPubMetadataNameValue.Tables[0].DefaultView.Sort = "publicationkey";

@@ -25,6 +25,8 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         Global = 13,
         Implicit = 14,
         Local = 15,
-        LEFT = 16
+        LEFT = 16,
+        // A master page merged onto the document before publishing (an exported publication keeps it)
+        PreMaster = 17
     }
 }
