@@ -28,6 +28,6 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface
         /// <param name="node">Node  object</param>
         /// <param name="volName">The volume name</param>
         /// <returns></returns>
-        Boolean ProcessCOMException(COMException comEx, ILog logger, ITaskLog taskLogger, PdfErrorMessageType msgType, IPubNode node, String volName);
+        Boolean ProcessCOMException(COMException comEx, ILog logger, ITaskLog taskLogger, PdfErrorMessageType msgType, IPubNode node, String volName = null);
     }
 }

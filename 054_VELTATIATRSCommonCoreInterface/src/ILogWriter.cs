@@ -33,6 +33,8 @@ namespace VELTATIA.TRS.Common.Core.Interface
 
         void Write(string msg, MessageSeverity severity, string taskLogMessage);
 
+        void Write(string msg, MessageSeverity severity);
+
         /// <summary>
         /// The severity comes from msg.
         /// </summary>

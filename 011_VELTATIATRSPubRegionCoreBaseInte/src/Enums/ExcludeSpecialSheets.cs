@@ -13,6 +13,18 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Interface.Enums
 		CoverPages,
 		CoverPagesAndSlipsheets,
 		CoverPagesAndTabs,
-		CoverPagesTabsAndSlipsheets
+		CoverPagesTabsAndSlipsheets,
+		/// <summary>
+		/// The exclusions a publish job's options name: inserts and placeholders, tabs, subsections,
+		/// all special sheets (inserts, placeholders and tabs), and their combinations.
+		/// </summary>
+		EXCLUDE_NONE = None,
+		EXCLUDE_INSERTS_AND_PLACEHOLDER = 8,
+		EXCLUDE_TABS,
+		EXCLUDE_SUBSECTIONS,
+		EXCLUDE_SPECIAL_SHEETS,
+		EXCLUDE_TABS_AND_SUBSECTIONS,
+		EXCLUDE_IPS,
+		EXCLUDE_SPECALSHEETS_TAB_SUBSECTIONS
 	}
 }

@@ -123,6 +123,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// <summary>
         /// Same layout as the exception overload, with message text only and no stack trace.
         /// </summary>
+        /// <summary>
+        /// Logs the message only; nothing goes to the job's task log.
+        /// </summary>
+        public void Write(string msg, MessageSeverity severity)
+        {
+            Write(msg, severity, string.Empty);
+        }
+
         public void Write(string msg, MessageSeverity severity, string taskLogMessage)
         {
             switch (severity)

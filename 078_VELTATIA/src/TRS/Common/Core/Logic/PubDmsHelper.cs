@@ -61,6 +61,23 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
 
         /// <summary>
+        /// The DMS file of a document at the version the node binds (a label such as CURRENT);
+        /// null when the volume refuses the login or the file is not found.
+        /// </summary>
+        public DmsFile GetUserMappingDmsFile(IJob job, string dms, string volume, string initialId, string versionLabel)
+        {
+            try
+            {
+                return GetDmsObject(dms, volume, initialId, versionLabel) as DmsFile;
+            }
+            catch (Exception ex)
+            {
+                Log.Error(string.Format("GetUserMappingDmsFile: file {0} for user {1}", initialId, job?.UserName), ex);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The rendition's own content type when it is a PDF; otherwise the file's pdf content type:
         /// its primary type when that mentions pdf, an exact "pdf", then the first type mentioning
         /// pdf, ignoring case. With none, defaultValue.

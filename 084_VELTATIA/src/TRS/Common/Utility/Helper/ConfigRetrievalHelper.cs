@@ -32,7 +32,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 		/// <param name="config">Key to search for.</param>
 		/// <param name="trueOnNullOrErr">Return value if the entry is missing or of incorrect format.</param>
 		/// <returns>True\false</returns>
-		public bool GetBooleanConfig(string config, bool trueOnNullOrErr)
+		public bool GetBooleanConfig(string config, bool trueOnNullOrErr = false)
 		{
 			var strConfig = ConfigurationManager.AppSettings[config];
 			// Both a missing key and an empty value fall back to the default.

@@ -3398,7 +3398,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         /// <param name="s">The string you dont know if its a number or not</param>
         /// <param name="numStyle">The numeric style you want to check for</param>
         /// <returns>True if the string is a number false if it is not.</returns>
-        protected bool StringIsNumeric(string s, NumberStyles numStyle)
+        protected static bool StringIsNumeric(string s, NumberStyles numStyle)
         {
             double numVal = -1;
 
@@ -4699,7 +4699,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                             var c = System.Convert.ToChar(ConfigurationManager.AppSettings["InvalidPathReplacmentCharacter"]);
                             var invalidChars = new ArrayList();
                             string provider = null;
-                            IList<char> chars = ServiceHelper.DmsManager.GetInvalidNameChars(ref provider);
+                            IList<char> chars = ServiceHelper.DmsManager.GetInvalidNameChars(out provider);
                             if (chars != null) invalidChars = new ArrayList(chars.ToArray());
                             // A replacement character that is itself invalid for the DMS is
                             // rejected, and '-' is used.

@@ -286,7 +286,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                     text = string.Format(text, this._targetPub.OutPutLocation);
                 }
                 this._logWriter.Write(text, MessageSeverity.Debug, text);
-                base.SaveTempVolumeOutput();
+                SaveTempVolumeOutput();
                 DmsFolder dmsFolder = this.OutputFolder;
                 string sanitizedVolNameForSaving = this.GetSanitizedVolNameForSaving(dmsFolder);
                 ArrayList outputFolderStructure = this.GetOutputFolderStructure(dmsFolder, this._targetVol);
@@ -500,28 +500,28 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         {
             switch (this._ssExclude)
             {
-                case Enums.ExcludeSpecialSheets.EXCLUDE_INSERTS_AND_PLACEHOLDER:
+                case ExcludeSpecialSheets.EXCLUDE_INSERTS_AND_PLACEHOLDER:
                     return type == NodeType.Insert || type == NodeType.Placeholder;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_TABS:
+                case ExcludeSpecialSheets.EXCLUDE_TABS:
                     return type == NodeType.Tab;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_SUBSECTIONS:
+                case ExcludeSpecialSheets.EXCLUDE_SUBSECTIONS:
                     return type == NodeType.SubSection;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_SPECIAL_SHEETS:
+                case ExcludeSpecialSheets.EXCLUDE_SPECIAL_SHEETS:
                     return type == NodeType.Insert || type == NodeType.Placeholder || type == NodeType.Tab;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_TABS_AND_SUBSECTIONS:
+                case ExcludeSpecialSheets.EXCLUDE_TABS_AND_SUBSECTIONS:
                     return type == NodeType.Insert || type == NodeType.Placeholder || type == NodeType.SubSection;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_IPS:
+                case ExcludeSpecialSheets.EXCLUDE_IPS:
                     return type == NodeType.SubSection || type == NodeType.Tab;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_SPECALSHEETS_TAB_SUBSECTIONS:
+                case ExcludeSpecialSheets.EXCLUDE_SPECALSHEETS_TAB_SUBSECTIONS:
                     return type == NodeType.SubSection || type == NodeType.Tab || type == NodeType.Insert || type == NodeType.Placeholder;
 
-                case Enums.ExcludeSpecialSheets.EXCLUDE_NONE:
+                case ExcludeSpecialSheets.EXCLUDE_NONE:
                     return false;
 
                 default:

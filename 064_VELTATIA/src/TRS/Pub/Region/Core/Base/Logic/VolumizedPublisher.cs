@@ -443,7 +443,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             }
 
 			// The five-module check only applies to PDF_ONLY output.
-			if (_targetPub.PubOptions.OutputType != ENUM.PdfOptionOutputType.PDF_ONLY)
+			if (_targetPub.PubOptions.OutputType != OutputType.Plain_PDF)
 			{
 				return; // No need to check for 5 modules since we don't have to worry about the AccuHit stuff.
 			}

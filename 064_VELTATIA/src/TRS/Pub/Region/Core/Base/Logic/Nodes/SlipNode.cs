@@ -20,6 +20,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
     {
         private IPublicationController _publicationController;
 
+        [Dependency]
         public Func<IPublicationController> GetPublicationController { get; set; }
 
         protected IPublicationController PublicationController
