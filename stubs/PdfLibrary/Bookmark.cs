@@ -6,7 +6,7 @@ using VELTATIA.TRS.Common.PDF.Interface;
 namespace VELTATIA.TRS.Common.PDF.Library
 {
     /// <summary>
-    /// An outline item, or the outline root (Document.Bookmark: no title, indent -1, no parent).
+    /// An outline item, or the outline root (Document.Bookmark: no title, indent 0, no parent).
     /// Items are linked in the file's own way (/First, /Last, /Next, /Prev, /Parent); the open
     /// counts are set when the document is saved.
     /// </summary>
@@ -58,13 +58,13 @@ namespace VELTATIA.TRS.Common.PDF.Library
             set { if (!IsRoot) _item.Elements.SetInteger("/F", value); }
         }
 
-        /// <summary> The level below the root: 0 for a top-level item. </summary>
+        /// <summary> The level in the outline: the root is 0, a top-level item 1. </summary>
         public int Indent
         {
             get
             {
-                int indent = -1;
-                for (PdfDictionary item = _item; item != null && !IsOutlineRoot(item); item = item.Elements.GetDictionary("/Parent")) indent++;
+                int indent = 0;
+                for (PdfDictionary item = _item; item != null && !IsOutlineRoot(item) && indent < 64; item = item.Elements.GetDictionary("/Parent")) indent++;
                 return indent;
             }
         }

@@ -25,6 +25,7 @@ namespace VELTATIA.TRS.Common.PDF.Library
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly string[] PageModes = { "/UseNone", null, "/UseThumbs", "/UseOutlines", "/FullScreen", "/UseAttachments", "/UseOC" };
         private const string RdfNamespace = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
+        private const string PieceName = "/VELVOVO";
 
         private string _path;
         private List<Annotation> _annotations;
@@ -641,8 +642,10 @@ namespace VELTATIA.TRS.Common.PDF.Library
         }
 
         /// <summary>
-        /// Keeps the XML in the document's XMP metadata, in an rdf:Description of its own for the
-        /// namespace; a second call for the namespace replaces it.
+        /// Keeps the XML in an XMP packet of the program's own, in an rdf:Description per
+        /// namespace (a second call for a namespace replaces it). PDFsharp writes the catalog's
+        /// /Metadata itself on every save, so the packet is the private data of the program's
+        /// page-piece entry (/PieceInfo /VELVOVO /Private).
         /// </summary>
         public void SetMetaData(string nameSpace, string xml)
         {
@@ -660,7 +663,16 @@ namespace VELTATIA.TRS.Common.PDF.Library
             stream.Elements.SetName("/Type", "/Metadata");
             stream.Elements.SetName("/Subtype", "/XML");
             stream.CreateStream(new UTF8Encoding(false).GetBytes("<?xpacket begin=\"\uFEFF\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>" + packet.DocumentElement.OuterXml + "<?xpacket end=\"w\"?>"));
-            Catalog.Elements.SetReference("/Metadata", stream);
+            PdfDictionary pieces = Catalog.Elements.GetDictionary("/PieceInfo");
+            if (pieces == null)
+            {
+                pieces = new PdfDictionary(Opened);
+                Catalog.Elements["/PieceInfo"] = pieces;
+            }
+            var piece = new PdfDictionary(Opened);
+            piece.Elements.SetDateTime("/LastModified", DateTime.Now);
+            piece.Elements.SetReference("/Private", stream);
+            pieces.Elements[PieceName] = piece;
         }
 
         public string GetMetaData(string nameSpace)
@@ -677,7 +689,7 @@ namespace VELTATIA.TRS.Common.PDF.Library
         private XmlDocument MetadataPacket()
         {
             var packet = new XmlDocument();
-            PdfDictionary stream = Catalog.Elements.GetDictionary("/Metadata");
+            PdfDictionary stream = Catalog.Elements.GetDictionary("/PieceInfo")?.Elements.GetDictionary(PieceName)?.Elements.GetDictionary("/Private");
             try
             {
                 if (stream?.Stream != null)
@@ -691,7 +703,7 @@ namespace VELTATIA.TRS.Common.PDF.Library
             }
             catch (XmlException exception)
             {
-                Log.Warn("The document's XMP metadata cannot be read; it is written anew.", exception);
+                Log.Warn("The program's metadata packet of the document cannot be read; it is written anew.", exception);
                 packet = new XmlDocument();
             }
             if (packet.GetElementsByTagName("RDF", RdfNamespace).Count == 0)

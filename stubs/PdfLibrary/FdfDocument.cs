@@ -160,7 +160,6 @@ namespace VELTATIA.TRS.Common.PDF.Library
             var document = new XmlDocument();
             XmlElement root = document.CreateElement("xfdf", XfdfNamespace);
             root.SetAttribute("xml:space", "preserve");
-            document.AppendChild(document.CreateXmlDeclaration("1.0", "UTF-8", null));
             document.AppendChild(root);
             XmlElement annots = document.CreateElement("annots", XfdfNamespace);
             root.AppendChild(annots);
@@ -177,11 +176,7 @@ namespace VELTATIA.TRS.Common.PDF.Library
                 f.SetAttribute("href", href);
                 root.AppendChild(f);
             }
-            using (var writer = new StringWriter())
-            {
-                document.Save(writer);
-                return writer.ToString();
-            }
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + root.OuterXml;
         }
 
         private XmlElement ToElement(XmlDocument document, Dictionary<string, object> annotation, Dictionary<int, string> names)

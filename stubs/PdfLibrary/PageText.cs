@@ -51,19 +51,19 @@ namespace VELTATIA.TRS.Common.PDF.Library
                     int code = twoByte && index + 1 < value.Length ? (value[index] << 8) | value[index + 1] : value[index];
                     string glyph = map != null && map.TryGetValue(code, out string mapped) ? mapped : twoByte ? string.Empty : ((char)code).ToString();
                     double width = GlyphWidth(font, code) * fontSize;
-                    XMatrix render = new XMatrix(fontSize * scale / fontSize, 0, 0, 1, 0, rise) * tm * ctm;
+                    XMatrix render = new XMatrix(1, 0, 0, 1, 0, rise) * tm * ctm;
                     XPoint origin = render.Transform(new XPoint(0, 0));
                     if (origin.X >= rect.X1 - 0.5 && origin.X <= rect.X2 + 0.5 && origin.Y >= rect.Y1 - 0.5 && origin.Y <= rect.Y2 + 0.5 && glyph.Length > 0)
                     {
-                        if (text.Length > 0 && (Math.Abs(origin.Y - lastY) > fontSize / 2 || origin.X - lastEnd > fontSize * 0.25) && text[text.Length - 1] != ' ' && glyph != " ")
+                        if (text.Length > 0 && (Math.Abs(origin.Y - lastY) > Math.Abs(fontSize) / 2 || Math.Abs(origin.X - lastEnd) > Math.Abs(fontSize) * 0.25) && text[text.Length - 1] != ' ' && glyph != " ")
                             text.Append(' ');
                         text.Append(glyph);
                         minX = Math.Min(minX, origin.X);
                         minY = Math.Min(minY, origin.Y);
-                        maxX = Math.Max(maxX, origin.X + width);
-                        maxY = Math.Max(maxY, origin.Y + fontSize);
+                        maxX = Math.Max(maxX, origin.X + Math.Abs(width));
+                        maxY = Math.Max(maxY, origin.Y + Math.Abs(fontSize));
                         lastY = origin.Y;
-                        lastEnd = origin.X + width;
+                        lastEnd = render.Transform(new XPoint(width, 0)).X;
                         if (!colorTaken)
                         {
                             color = fill;
