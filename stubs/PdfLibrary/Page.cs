@@ -99,16 +99,16 @@ namespace VELTATIA.TRS.Common.PDF.Library
             return new PageText(Pdf).Read(Rectangle(left, top, right, bottom));
         }
 
-        /// <summary> Not done by this stand-in: removing shown text needs rewriting the content's text operators. </summary>
+        /// <summary> Takes the text shown in the rectangle out of the page content. </summary>
         public void RemoveText(int left, int top, int right, int bottom)
         {
-            throw new NotSupportedException("Removing text from a page is not supported by the PDFsharp PDF library stand-in.");
+            new PageText(Pdf).Remove(Rectangle(left, top, right, bottom));
         }
 
-        /// <summary> Not done by this stand-in: recolouring shown text needs rewriting the content's text operators. </summary>
+        /// <summary> Shows the text in the rectangle in the colour given (COLORREF). </summary>
         public void SetTextColor(int left, int bottom, int right, int top, int color)
         {
-            throw new NotSupportedException("Recolouring text on a page is not supported by the PDFsharp PDF library stand-in.");
+            new PageText(Pdf).Recolour(Rectangle(left, top, right, bottom), color);
         }
 
         public void StampText(int x, int y, int width, int height, IText text)

@@ -33,14 +33,88 @@ namespace VELTATIA.TRS.Common.PDF.Library
             var text = new StringBuilder();
             double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
             int color = 0;
-            bool colorTaken = false;
             double lastY = double.NaN, lastEnd = double.NaN;
+            Walk(rect, (glyph, origin, end, size, fill) =>
+            {
+                if (text.Length == 0) color = fill;
+                else if ((Math.Abs(origin.Y - lastY) > size / 2 || Math.Abs(origin.X - lastEnd) > size * 0.25) && text[text.Length - 1] != ' ' && glyph != " ")
+                    text.Append(' ');
+                text.Append(glyph);
+                minX = Math.Min(minX, Math.Min(origin.X, end));
+                minY = Math.Min(minY, origin.Y);
+                maxX = Math.Max(maxX, Math.Max(origin.X, end));
+                maxY = Math.Max(maxY, origin.Y + size);
+                lastY = origin.Y;
+                lastEnd = end;
+            }, null);
+            if (text.Length == 0) return new PdfText();
+            return new PdfText(text.ToString().Trim(), Annotation.Fixed(minX), Annotation.Fixed(minY), Annotation.Fixed(maxX - minX), Annotation.Fixed(maxY - minY), color);
+        }
 
-            var ctmStack = new Stack<(XMatrix ctm, int fill)>();
+        /// <summary>
+        /// Rewrites the page content: each text-showing operator whose glyphs start in the
+        /// rectangle is given to replace (the operator, its displacement in thousandths of the
+        /// text size, the colour operator in force) for the content to write in its place.
+        /// </summary>
+        public void Rewrite(PdfRectangle rect, Func<COperator, double, string, string> replace)
+        {
+            var content = new StringBuilder();
+            Walk(rect, null, (op, inside, displacement, fillOperator) =>
+                content.Append(inside ? replace(op, displacement, fillOperator) : Content(op)).Append('\n'));
+            _page.Contents.ReplaceContent(ContentReader.ReadContent(Encoding.Latin1.GetBytes(content.ToString())));
+        }
+
+        /// <summary>
+        /// Takes out the text shown in the rectangle; each operator is replaced by the move it
+        /// made, so the text after it stays in place.
+        /// </summary>
+        public void Remove(PdfRectangle rect)
+        {
+            Rewrite(rect, (op, displacement, fill) =>
+            {
+                string move = "[" + (-displacement).ToString("0.###", CultureInfo.InvariantCulture) + "] TJ";
+                switch (op.Name)
+                {
+                    case "'": return "T* " + move;
+                    case "\"": return Number(op.Operands[0]).ToString(CultureInfo.InvariantCulture) + " Tw " + Number(op.Operands[1]).ToString(CultureInfo.InvariantCulture) + " Tc T* " + move;
+                    default: return move;
+                }
+            });
+        }
+
+        /// <summary> Shows the text in the rectangle in the colour (COLORREF), the colour before it coming back after. </summary>
+        public void Recolour(PdfRectangle rect, int color)
+        {
+            string rgb = string.Join(" ", new[] { color & 0xFF, (color >> 8) & 0xFF, (color >> 16) & 0xFF }.Select(channel => (channel / 255.0).ToString("0.###", CultureInfo.InvariantCulture)));
+            Rewrite(rect, (op, displacement, fill) => rgb + " rg\n" + Content(op) + "\n" + fill);
+        }
+
+        internal static string Content(COperator op)
+        {
+            var single = new CSequence();
+            single.Add(op);
+            return Encoding.Latin1.GetString(single.ToContent()).Trim();
+        }
+
+        /// <summary>
+        /// Follows the text state through the content: glyph gets each glyph that starts in the
+        /// rectangle (text, origin, end of its advance, size, fill colour); shown gets every
+        /// operator with whether it showed glyphs there, its displacement in thousandths of the
+        /// text size and the fill colour operator in force.
+        /// </summary>
+        private void Walk(PdfRectangle rect, Action<string, XPoint, double, double, int> glyph, Action<COperator, bool, double, string> shown)
+        {
+            var stack = new Stack<(XMatrix ctm, int fill, string fillOperator)>();
             XMatrix ctm = XMatrix.Identity, tm = XMatrix.Identity, tlm = XMatrix.Identity;
             double fontSize = 12, leading = 0, charSpacing = 0, wordSpacing = 0, scale = 1, rise = 0;
-            string font = null;
+            string font = null, fillOperator = "0 g";
             int fill = 0;
+            bool inside = false;
+
+            void Move(double advance)
+            {
+                tm = new XMatrix(1, 0, 0, 1, advance, 0) * tm;
+            }
 
             void Show(string value)
             {
@@ -49,39 +123,28 @@ namespace VELTATIA.TRS.Common.PDF.Library
                 for (int index = 0; index < value.Length; index += twoByte ? 2 : 1)
                 {
                     int code = twoByte && index + 1 < value.Length ? (value[index] << 8) | value[index + 1] : value[index];
-                    string glyph = map != null && map.TryGetValue(code, out string mapped) ? mapped : twoByte ? string.Empty : ((char)code).ToString();
+                    string text = map != null && map.TryGetValue(code, out string mapped) ? mapped : twoByte ? string.Empty : ((char)code).ToString();
                     double width = GlyphWidth(font, code) * fontSize;
                     XMatrix render = new XMatrix(1, 0, 0, 1, 0, rise) * tm * ctm;
                     XPoint origin = render.Transform(new XPoint(0, 0));
-                    if (origin.X >= rect.X1 - 0.5 && origin.X <= rect.X2 + 0.5 && origin.Y >= rect.Y1 - 0.5 && origin.Y <= rect.Y2 + 0.5 && glyph.Length > 0)
+                    if (origin.X >= rect.X1 - 0.5 && origin.X <= rect.X2 + 0.5 && origin.Y >= rect.Y1 - 0.5 && origin.Y <= rect.Y2 + 0.5 && text.Length > 0)
                     {
-                        if (text.Length > 0 && (Math.Abs(origin.Y - lastY) > Math.Abs(fontSize) / 2 || Math.Abs(origin.X - lastEnd) > Math.Abs(fontSize) * 0.25) && text[text.Length - 1] != ' ' && glyph != " ")
-                            text.Append(' ');
-                        text.Append(glyph);
-                        minX = Math.Min(minX, origin.X);
-                        minY = Math.Min(minY, origin.Y);
-                        maxX = Math.Max(maxX, origin.X + Math.Abs(width));
-                        maxY = Math.Max(maxY, origin.Y + Math.Abs(fontSize));
-                        lastY = origin.Y;
-                        lastEnd = render.Transform(new XPoint(width, 0)).X;
-                        if (!colorTaken)
-                        {
-                            color = fill;
-                            colorTaken = true;
-                        }
+                        inside = true;
+                        glyph?.Invoke(text, origin, render.Transform(new XPoint(width, 0)).X, Math.Abs(fontSize), fill);
                     }
-                    double advance = (width + charSpacing + (!twoByte && code == 32 ? wordSpacing : 0)) * scale;
-                    tm = new XMatrix(1, 0, 0, 1, advance, 0) * tm;
+                    Move((width + charSpacing + (!twoByte && code == 32 ? wordSpacing : 0)) * scale);
                 }
             }
 
             foreach (COperator op in Operators(ContentReader.ReadContent(_page)))
             {
                 double N(int index) => Number(op.Operands[index]);
+                inside = false;
+                XMatrix before = tm;
                 switch (op.Name)
                 {
-                    case "q": ctmStack.Push((ctm, fill)); break;
-                    case "Q": if (ctmStack.Count > 0) (ctm, fill) = ctmStack.Pop(); break;
+                    case "q": stack.Push((ctm, fill, fillOperator)); break;
+                    case "Q": if (stack.Count > 0) (ctm, fill, fillOperator) = stack.Pop(); break;
                     case "cm": ctm = new XMatrix(N(0), N(1), N(2), N(3), N(4), N(5)) * ctm; break;
                     case "BT": tm = tlm = XMatrix.Identity; break;
                     case "Tf": font = (op.Operands[0] as CName)?.Name; fontSize = N(1); break;
@@ -95,23 +158,30 @@ namespace VELTATIA.TRS.Common.PDF.Library
                     case "Tm": tm = tlm = new XMatrix(N(0), N(1), N(2), N(3), N(4), N(5)); break;
                     case "T*": tm = tlm = new XMatrix(1, 0, 0, 1, 0, -leading) * tlm; break;
                     case "Tj": Show(Str(op.Operands[0])); break;
-                    case "'": tm = tlm = new XMatrix(1, 0, 0, 1, 0, -leading) * tlm; Show(Str(op.Operands[0])); break;
-                    case "\"": wordSpacing = N(0); charSpacing = N(1); tm = tlm = new XMatrix(1, 0, 0, 1, 0, -leading) * tlm; Show(Str(op.Operands[2])); break;
+                    case "'": tm = tlm = new XMatrix(1, 0, 0, 1, 0, -leading) * tlm; before = tm; Show(Str(op.Operands[0])); break;
+                    case "\"": wordSpacing = N(0); charSpacing = N(1); tm = tlm = new XMatrix(1, 0, 0, 1, 0, -leading) * tlm; before = tm; Show(Str(op.Operands[2])); break;
                     case "TJ":
                         foreach (CObject item in (CSequence)op.Operands[0])
                         {
                             if (item is CString part) Show(part.Value);
-                            else tm = new XMatrix(1, 0, 0, 1, -Number(item) / 1000 * fontSize * scale, 0) * tm;
+                            else Move(-Number(item) / 1000 * fontSize * scale);
                         }
                         break;
-                    case "g": fill = Gray(N(0)); break;
-                    case "rg": fill = Rgb(N(0), N(1), N(2)); break;
-                    case "k": fill = Rgb((1 - N(0)) * (1 - N(3)), (1 - N(1)) * (1 - N(3)), (1 - N(2)) * (1 - N(3))); break;
+                    case "g": fill = Gray(N(0)); fillOperator = Content(op); break;
+                    case "rg": fill = Rgb(N(0), N(1), N(2)); fillOperator = Content(op); break;
+                    case "k": fill = Rgb((1 - N(0)) * (1 - N(3)), (1 - N(1)) * (1 - N(3)), (1 - N(2)) * (1 - N(3))); fillOperator = Content(op); break;
+                    case "sc":
+                    case "scn":
+                    case "cs": fillOperator = Content(op); break;
                 }
+                // The displacement in text space (tm's own x axis) in thousandths of the text size,
+                // as a TJ number moves: -n / 1000 * size * scale.
+                double moved = before.M11 != 0 || before.M12 != 0
+                    ? ((tm.OffsetX - before.OffsetX) * before.M11 + (tm.OffsetY - before.OffsetY) * before.M12) / (before.M11 * before.M11 + before.M12 * before.M12)
+                    : 0;
+                double unit = fontSize * scale;
+                shown?.Invoke(op, inside, unit == 0 ? 0 : moved / unit * 1000, fillOperator);
             }
-
-            if (text.Length == 0) return new PdfText();
-            return new PdfText(text.ToString().Trim(), Annotation.Fixed(minX), Annotation.Fixed(minY), Annotation.Fixed(maxX - minX), Annotation.Fixed(maxY - minY), color);
         }
 
         private static IEnumerable<COperator> Operators(CSequence sequence)

@@ -188,6 +188,28 @@ namespace Backend.Tests.Pdf
             Assert.Equal(("Module 2.3", 0x0000FF), (read.Text, read.StrokeColor));
             reread.Close();
         }
+
+        [Fact]
+        public void TextInARectangle_IsRecolouredOrTakenOut_AndTheTextAroundItStays()
+        {
+            string path = PdfFiles.Write(_folder, 4, true);
+            IDocument document = Open(path);
+            IPage page = document.GetPage(0);
+            // "Page 1" sits on the baseline 720 points up, "Results" on 648, "Summary" on 576.
+            page.SetTextColor(700000, 7100000, 1500000, 7300000, 0x00FF00);
+            page.RemoveText(700000, 6600000, 1500000, 6400000);
+            document.Save();
+            document.Close();
+
+            IDocument reread = Open(path);
+            page = reread.GetPage(0);
+            Assert.Equal(("Page 1", 0x00FF00), (page.GetText(700000, 7300000, 1500000, 7100000).Text, page.GetText(700000, 7300000, 1500000, 7100000).StrokeColor));
+            Assert.Equal("", page.GetText(700000, 6600000, 1500000, 6400000).Text);
+            IText summary = page.GetText(700000, 5850000, 1500000, 5700000);
+            Assert.Equal(("Summary", 0), (summary.Text, summary.StrokeColor));
+            Assert.InRange(summary.X, 715000, 725000);
+            reread.Close();
+        }
         #endregion
 
         #region FDF
