@@ -213,6 +213,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             }
             else if (dbProvider == DbProvider.PostgreSQL)
             {
+                sLimitedLockDate = CreateDateString(dbProvider, limitedLockDate);
             }
 
             // The comparison is strict, so a lock whose LockDate equals the cut-off is not
@@ -261,6 +262,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             }
             else if (dbProvider == DbProvider.PostgreSQL)
             {
+                sLimitedLockDate = CreateDateString(dbProvider, limitedLockDate);
             }
 
             string sqlQuery =
@@ -430,6 +432,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             }
             else if (dbProvider == DbProvider.PostgreSQL)
             {
+                sLimitedLockDate = CreateDateString(dbProvider, limitedLockDate);
             }
 
             string sqlQuery =

@@ -17,8 +17,10 @@ WHERE r.parentkey = 0 AND lower(r.name) = 'system'
 
 -- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
 -- them in velvovo_products (the VLM privileges look up ectdXpresso, the validation plugin TradeSecret,
--- the NeeS plugin VELVOVOPublisher).
+-- the NeeS plugin VELVOVOPublisher). The eCTD product comes first and Publisher second: the code
+-- knows them by key 1 and 2 (the reviews of MyReview, the attribute mappings of Compile and Publisher).
 INSERT INTO velvovo_products (productname)
-SELECT p.name FROM (VALUES ('ISM'), ('eCTDXPress'), ('Viewer'), ('Publisher'), ('iSight'), ('Security'), ('Ectd'),
-    ('ectdXpresso'), ('TradeSecret'), ('VELVOVOPublisher')) AS p(name)
-WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name));
+SELECT p.name FROM (VALUES (1, 'Ectd'), (2, 'Publisher'), (3, 'ISM'), (4, 'eCTDXPress'), (5, 'Viewer'), (6, 'iSight'),
+    (7, 'Security'), (8, 'ectdXpresso'), (9, 'TradeSecret'), (10, 'VELVOVOPublisher')) AS p(n, name)
+WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name))
+ORDER BY p.n;

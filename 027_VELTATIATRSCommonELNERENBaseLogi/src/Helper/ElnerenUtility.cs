@@ -53,13 +53,15 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper
         {
             // Both values come from the package of the first non-outdated DTD version; the file
             // name is resolved relative to that package's directory.
+            // The document is assigned before loading, so a failed load is never retried for the
+            // life of this instance; without an ELNEREN DTD package it stays empty (no file tags).
+            _xmlDocFT = new XmlDocument();
+            if (GetMefPackage() == null)
+                return;
             string defaultSupportedValidValuesXml = GetMefPackage().CommonElnerenFuncDtd.DefaultSupportedValidValuesXml;
             string directoryPath =  ((IMefPackage)GetMefPackage()).DirectoryPath;
 
             string fileTagXmlFilePath = System.IO.Path.Combine(directoryPath, defaultSupportedValidValuesXml);
-            // The document is assigned before loading, so a failed load is never retried for the
-            // life of this instance.
-            _xmlDocFT = new XmlDocument();
             try
             {
                 // A missing or malformed file leaves an empty document, so every lookup returns

@@ -35,7 +35,11 @@ namespace Backend.Tests.Plugins
         private IUnityContainer AdminContainer =>
             ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Admin Plugin");
 
-        private string _sid = "1";
+        /// <summary>
+        /// The user key the calls send as their sid: a user of the test's own (see AsNewUser), made at
+        /// the first call when the test made none.
+        /// </summary>
+        private string _sid;
 
         /// <summary>
         /// A user row of its own (no privileges); the later calls of the test send its key as their sid.
@@ -76,6 +80,11 @@ namespace Backend.Tests.Plugins
 
         private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
         {
+            if (_sid == null)
+            {
+                AsNewUser();
+            }
+
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("ectd-session", "ectd-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
@@ -127,6 +136,108 @@ namespace Backend.Tests.Plugins
             long user = AsNewUser();
             Assert.Equal("true", await (await Send(HttpMethod.Get, $"/api/ectd/comment/has-comment-edit-priv/{user}")).Content.ReadAsStringAsync());
             Assert.Equal("false", await (await Send(HttpMethod.Get, $"/api/ectd/comment/has-comment-edit-priv/{user + 1}")).Content.ReadAsStringAsync());
+        }
+        #endregion
+
+        #region Favorites, template mapping, reviews, ELNEREN folder mapping, integration
+        [Fact]
+        public async Task AFavoriteIsSavedListedChangedAndDeleted()
+        {
+            AsNewUser();
+            long ectd = (long)Sql("SELECT productkey FROM velvovo_products WHERE productname = 'Ectd'");
+            Assert.Equal("true", await (await Send(HttpMethod.Post, "/api/ectd/favorites",
+                $"{{\"title\":\"Dossier A\",\"link\":\"/ectd/a\",\"accessType\":0,\"productKey\":{ectd}}}")).Content.ReadAsStringAsync());
+            var list = await (await Send(HttpMethod.Get, "/api/ectd/favorites/favoritesList")).Content.ReadAsStringAsync();
+            Assert.Contains("\"title\":\"Dossier A\"", list);
+            long key = (long)Sql("SELECT favoritekey FROM velvovo_favorite WHERE userkey = @user", ("user", long.Parse(_sid)));
+
+            await Send(HttpMethod.Put, $"/api/ectd/favorites/{key}", $"{{\"title\":\"Dossier B\",\"link\":\"/ectd/b\",\"accessType\":1,\"productKey\":{ectd}}}");
+            list = await (await Send(HttpMethod.Get, "/api/ectd/favorites/favoritesListByProduct")).Content.ReadAsStringAsync();
+            Assert.Contains("\"title\":\"Dossier B\",\"link\":\"/ectd/b\"", list);
+
+            await Send(HttpMethod.Delete, $"/api/ectd/favorites/{key}");
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/favorites/favoritesList")).Content.ReadAsStringAsync());
+            Assert.Equal(1, Sql("SELECT isdeleted FROM velvovo_favorite WHERE favoritekey = @key", ("key", key)));
+        }
+
+        [Fact]
+        public async Task TheFavoritesOfAnotherUserAreNeitherListedNorDeleted()
+        {
+            long owner = AsNewUser();
+            long ectd = (long)Sql("SELECT productkey FROM velvovo_products WHERE productname = 'Ectd'");
+            await Send(HttpMethod.Post, "/api/ectd/favorites", $"{{\"title\":\"Shared\",\"link\":\"/s\",\"accessType\":1,\"productKey\":{ectd}}}");
+            long key = (long)Sql("SELECT favoritekey FROM velvovo_favorite WHERE userkey = @user", ("user", owner));
+
+            AsNewUser();
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/favorites/favoritesList")).Content.ReadAsStringAsync());
+            await Send(HttpMethod.Delete, $"/api/ectd/favorites/{key}");
+            Assert.Equal(0, Sql("SELECT isdeleted FROM velvovo_favorite WHERE favoritekey = @key", ("key", key)));
+        }
+
+        [Fact]
+        public void ATemplateMappingIsFoundByNodeIdUnderItsDtdOnly()
+        {
+            var container = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Ectd Plugin");
+            string dtd = "test-" + Guid.NewGuid().ToString("N").Substring(0, 8), node = "node-" + dtd;
+            ITemplateMapping mapping = container.Resolve<ITemplateMapping>();
+            mapping.DtdType = dtd;
+            mapping.DtdVersion = "1.0";
+            mapping.TemplateNodeId = node;
+            mapping.ElementName = "m2-summary";
+            mapping.Module = VELTATIA.TRS.Common.Data.Interface.Enums.Modules.M2;
+            Assert.True(mapping.Save());
+            try
+            {
+                mapping.ElementName = "m2-overview";
+                mapping.Save();
+                ITemplateMapping found = container.Resolve<ITemplateMapping>().FromTemplateNodeID(node);
+                Assert.Equal("m2-overview", found.ElementName);
+                Assert.Equal(VELTATIA.TRS.Common.Data.Interface.Enums.Modules.M2, found.Module);
+                Assert.Null(container.Resolve<ITemplateMapping>().FromTemplateNodeID(node, dtd, "9.9"));
+                Assert.Equal("m2-overview", ((ITemplateMapping)container.Resolve<ITemplateMapping>().GetTemplateMappings(dtd, "1.0")[node]).ElementName);
+                Assert.Equal("m2-overview", container.Resolve<ITemplateMapping>().GetMappedElement(dtd, "1.0", node));
+            }
+            finally
+            {
+                Sql("DELETE FROM ectd_templatemapping WHERE dtdtype = @dtd", ("dtd", dtd));
+            }
+        }
+
+        [Fact]
+        public async Task AUserWithoutReviewsHasAnEmptyReviewList()
+        {
+            AsNewUser();
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/myreview/my-review-list")).Content.ReadAsStringAsync());
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Get, "/api/ectd/myreview/tree")).StatusCode);
+        }
+
+        [Fact]
+        public async Task AnElnerenFolderMappingIsAddedListedAndRemoved()
+        {
+            string tag = "tag-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var response = await Send(HttpMethod.Post, "/api/ectd/elnerenfoldermapping", $"{{\"valueName\":\"{tag}\",\"stringValue\":\" ${{STUDYID}}/{tag} \"}}");
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+            Assert.Contains($"\"valueName\":\"{tag}\",\"stringValue\":\"${{STUDYID}}/{tag}\"",
+                await (await Send(HttpMethod.Get, "/api/ectd/elnerenfoldermapping")).Content.ReadAsStringAsync());
+
+            Assert.Equal("true", await (await Send(HttpMethod.Delete, $"/api/ectd/elnerenfoldermapping/{tag}")).Content.ReadAsStringAsync());
+            Assert.DoesNotContain(tag, await (await Send(HttpMethod.Get, "/api/ectd/elnerenfoldermapping")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task NoFileTagIsKnownWithoutAnElnerenPackage()
+        {
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/elnerenfoldermapping/file-tags")).Content.ReadAsStringAsync());
+            var response = await Send(HttpMethod.Get, "/api/ectd/elnerenfoldermapping/invalid-file-tag-name/Synopsis");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("", (await response.Content.ReadAsStringAsync()).Trim('"'));
+        }
+
+        [Fact]
+        public async Task OpeningAnUnknownApplicationThroughTheIntegrationGivesNothing()
+        {
+            var response = await Send(HttpMethod.Post, "/api/ectd/applicationintegration/OpenEctdApplication", "{\"sessionId\":\"s\",\"applicationName\":\"no-such-application\"}");
+            Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
         }
         #endregion
 

@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         private IDBCustomStatusRepository _dbCustomStatusRepository;
 
-        [Dependency]
+        [Dependency, Newtonsoft.Json.JsonIgnore]
         public Func<IDBCustomStatusRepository> GetDBCustomStatusRepository { get; set; }
 
         protected IDBCustomStatusRepository DBCustomStatusRepository
@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// <summary>
         /// Factory of a new status for each row read
         /// </summary>
-        [Dependency]
+        [Dependency, Newtonsoft.Json.JsonIgnore]
         public Func<ICustomStatus> CreateCustomStatus { get; set; }
 
         public VelvovoCustomstatus DataModel { get; set; } = new VelvovoCustomstatus();
