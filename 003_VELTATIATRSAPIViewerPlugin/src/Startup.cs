@@ -120,6 +120,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             Container.RegisterType<IAgentApplication, AgentApplication>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IAgentServices, AgentServices>();
             Container.RegisterType<IFdrdMetadataVariable, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.FdrdMetadataVariable>();
+            // The client packages' default MEF settings (ConfigController adds the region and dtd to a fresh copy): none beyond the stored ones.
+            Container.RegisterFactory<IDictionary<string, string>>("CustomMEFConfigSetting", c => new Dictionary<string, string>());
 
             var apiLocator = new APILocator();
             var assemblies = new[] { typeof(Startup).Assembly };

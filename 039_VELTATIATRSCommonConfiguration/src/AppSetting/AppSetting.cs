@@ -246,10 +246,10 @@ public class AppSetting
 
     public AppSetting()
     {
-        // Every instance merges appSettings again into the shared static collection.
-        // NameValueCollection.Add appends to existing keys, so a key added twice reads back as a
-        // comma-joined value, for example "a,a".
-        if (ConfigurationManager.GetSection("appSettings") is NameValueCollection section) AppSettingSection.Add(section);
+        // Every instance merges appSettings into the shared static collection: keys not set yet
+        // only, so settings given through Initialize keep their value and none reads back twice.
+        if (ConfigurationManager.GetSection("appSettings") is NameValueCollection section)
+            lock (AppSettingSection) foreach (string key in section) if (AppSettingSection[key] == null) AppSettingSection[key] = section[key];
     }
 
 
@@ -263,10 +263,8 @@ public class AppSetting
         if (appendNodes == null || appendNodes.Count < 1)
             return;
 
-        if (AppSettingSection is null)
-            AppSettingSection = appendNodes;
-        else
-            AppSettingSection.Add(appendNodes);
+        // A key given again (each host of one process initializes) replaces its value.
+        lock (AppSettingSection) foreach (string key in appendNodes) AppSettingSection[key] = appendNodes[key];
     }
 
 
