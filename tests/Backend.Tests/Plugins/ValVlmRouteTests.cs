@@ -50,6 +50,28 @@ namespace Backend.Tests.Plugins
             return await _factory.CreateClient().SendAsync(request);
         }
 
+        /// <summary>
+        /// A user row of its own holding the given administration privileges on the named products; returns its key.
+        /// </summary>
+        private long UserWith(string products, long privilege)
+        {
+            var settings = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using var connection = new NpgsqlConnection(settings["ConnectionStrings:TRS50"]);
+            connection.Open();
+            using var user = new NpgsqlCommand("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey", connection);
+            user.Parameters.AddWithValue("name", "valvlm-" + Guid.NewGuid().ToString("N").Substring(0, 10));
+            long key = (long)user.ExecuteScalar();
+            using var acl = new NpgsqlCommand("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @key, @privilege, productkey FROM velvovo_products WHERE productname = ANY(@products)", connection);
+            acl.Parameters.AddWithValue("key", key);
+            acl.Parameters.AddWithValue("privilege", privilege);
+            acl.Parameters.AddWithValue("products", products.Split(','));
+            acl.ExecuteNonQuery();
+            return key;
+        }
+
+        private async Task<string> Body(HttpMethod method, string path, string json, long sid) =>
+            await (await Send(method, path, json, sid.ToString())).Content.ReadAsStringAsync();
+
         private static string Document(string initialId) =>
             $"{{\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialId\":\"{initialId}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
 
@@ -419,6 +441,97 @@ namespace Backend.Tests.Plugins
             Assert.Equal("false", migrated);
             var annots = await Send(HttpMethod.Post, "/api/vlm/annotation/getAnnotsFromDB", $"{{{AnnotDocument(initialId)},\"owner\":\"tester\",\"groupName\":\"g\"}}");
             Assert.Equal(HttpStatusCode.InternalServerError, annots.StatusCode);
+        }
+        #endregion
+        #region Validation profiles and jobs
+        [Fact]
+        public async Task AProfileIsCreatedReadUpdatedAndDeletedWithItsSkippedRules()
+        {
+            long sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            string name = "profile-" + Guid.NewGuid().ToString("N");
+            long id = long.Parse(await Body(HttpMethod.Post, "/api/val/profile",
+                $"{{\"name\":\"{name}\",\"region\":\"eu\",\"version\":\"3.0\",\"description\":\"first\",\"owner\":\"tester\",\"skippedRules\":[{{\"ruleName\":\"R1\"}}]}}", sid));
+            Assert.True(id > 0);
+
+            var read = JObject.Parse(await Body(HttpMethod.Get, $"/api/val/profile/GetProfileById/{id}", null, sid));
+            Assert.Equal(name, read.Value<string>("name"));
+            Assert.Equal("R1", read["skippedRules"].Single().Value<string>("ruleName"));
+
+            Assert.Equal("true", await Body(HttpMethod.Put, "/api/val/profile",
+                $"{{\"id\":{id},\"name\":\"{name}\",\"region\":\"eu\",\"version\":\"3.0\",\"description\":\"second\",\"owner\":\"tester\",\"skippedRules\":[]}}", sid));
+            Assert.Equal("second", JObject.Parse(await Body(HttpMethod.Get, $"/api/val/profile/GetProfileById/{id}", null, sid)).Value<string>("description"));
+
+            Assert.Equal("true", await Body(HttpMethod.Delete, $"/api/val/profile/DeleteProfileByKey/{id}", null, sid));
+            Assert.DoesNotContain(name, await Body(HttpMethod.Get, "/api/val/profile/GetAllProfilesByCriteriaVersion?region=eu&version=3.0", null, sid));
+        }
+
+        [Fact]
+        public async Task AUserWithTheValidationPrivilegesListsTheValidationJobsAndProfiles()
+        {
+            long sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            Assert.StartsWith("[", await Body(HttpMethod.Get, "/api/val/newvalidation", null, sid));
+            Assert.StartsWith("[", await Body(HttpMethod.Get, "/api/val/jobmanager/jobs/1", null, sid));
+            Assert.Equal("[]", await Body(HttpMethod.Get, "/api/val/profile/GetXmlProfiles/xx/0.0", null, sid));
+        }
+
+        [Theory]
+        [InlineData("GET", "/api/val/profile/GetAllCriteriaVersionsByRegionName")]
+        [InlineData("GET", "/api/val/profile/GetProfileCategoriesByProfileId")]
+        [InlineData("GET", "/api/val/profile/getProfileByName")]
+        [InlineData("GET", "/api/val/newvalidation/1")]
+        public async Task AValidationRequestWithoutItsArgumentsIsABadRequest(string method, string path)
+        {
+            long sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            Assert.Equal(HttpStatusCode.BadRequest, (await Send(new HttpMethod(method), path, null, sid.ToString())).StatusCode);
+        }
+        #endregion
+        #region VLM privileges and messages
+        [Fact]
+        public async Task TheVlmPrivilegesNameEachPrivilegeOnceAndGrantOnlyTheStoredOnes()
+        {
+            long sid = UserWith("ectdXpresso", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges.MOVE_CHECKINCHECKOUT);
+
+            var privileges = JArray.Parse(await Body(HttpMethod.Get, "/api/vlm/adminprivilege", null, sid));
+            Assert.Equal(20, privileges.Select(p => p.Value<string>("key")).Distinct().Count());
+            Assert.Equal(new[] { "MOVE_CHECKINCHECKOUT" }, privileges.Where(p => p.Value<bool>("value")).Select(p => p.Value<string>("key")));
+            Assert.Equal("true", await Body(HttpMethod.Get, "/api/vlm/adminprivilege/hasPrivilege/MOVE_CHECKINCHECKOUT", null, sid));
+            Assert.Equal("false", await Body(HttpMethod.Get, "/api/vlm/adminprivilege/hasPrivilege/ALTER_ACLS", null, sid));
+        }
+
+        [Fact]
+        public async Task TheVlmModuleIsNotLicensed()
+        {
+            Assert.Equal("false", await Body(HttpMethod.Get, "/api/vlm/adminprivilege/PolicyManage"));
+        }
+
+        [Fact]
+        public async Task ASavedMessageChoiceIsReadBackAndListed()
+        {
+            string key = "valvlm-message-" + Guid.NewGuid().ToString("N");
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/messagedisplaycontrol", $"[{{\"messageKey\":\"{key}\",\"selection\":2}}]"));
+
+            Assert.Equal(2, JObject.Parse(await Body(HttpMethod.Get, "/api/vlm/messagedisplaycontrol/" + key)).Value<int>("selection"));
+            var listed = JArray.Parse(await Body(HttpMethod.Get, "/api/vlm/messagedisplaycontrol"));
+            Assert.Contains(listed, m => m.Value<string>("messageKey") == "vlm_prompt_load_virtual_bookmark");
+            Assert.Contains(listed, m => m.Value<string>("messageKey") == key);
+            Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, "/api/vlm/messagedisplaycontrol/none-" + key)).StatusCode);
+        }
+        #endregion
+        #region Documents in the DMS
+        [Fact]
+        public async Task ADocumentMissingFromTheFileSystemDmsHasNoDestinationsNorCropBox()
+        {
+            string document = Document("missing-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal("false", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/isExisting", document));
+            Assert.Equal("[]", await Body(HttpMethod.Post, "/api/vlm/destination/getNamedDestinations", document));
+            Assert.Equal(HttpStatusCode.NoContent, (await Send(HttpMethod.Post, "/api/vlm/dmsdocument/getCropBox", document.Replace("}", ",\"pageNum\":1}"))).StatusCode);
+        }
+
+        [Fact]
+        public async Task AnExternalDocumentTheDmsDoesNotHoldAuditsAsAnInvalidFile()
+        {
+            string document = Document("external-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal("32", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/auditExternalDoc", $"{{\"dmsInfo\":{document},\"magnification\":1}}"));
         }
         #endregion
         #region Destinations
