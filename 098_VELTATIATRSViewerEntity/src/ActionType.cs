@@ -38,6 +38,10 @@ namespace VELTATIA.TRS.Viewer.Entity
         Modified = Modify,
         Added = Add,
         Enabled = Enable,
-        Disabled = Disable
+        Disabled = Disable,
+        /// <summary>
+        /// Sending dossier links by mail.
+        /// </summary>
+        SendEmailDossier = Email
     }
 }

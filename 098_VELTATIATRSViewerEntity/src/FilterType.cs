@@ -55,6 +55,7 @@ namespace VELTATIA.TRS.Viewer.Entity
         IsNotEqual = 42,
         IsEmptyForText = 43,
         IsNotEmptyForText = 44,
-        IsNotEmpty = NotIsEmpty
+        IsNotEmpty = NotIsEmpty,
+        DoesnotContain = DoesNotContain
     }
 }

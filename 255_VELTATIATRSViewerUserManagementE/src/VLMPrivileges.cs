@@ -7,6 +7,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Entity
     [Flags]
     public enum VLMPrivileges : long
     {
-        None = 0
+        None = 0,
+        PRIV_VIEW_ANNOTATION_REPORT = 1L << 0
     }
 }

@@ -31,6 +31,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Unity;
+using UserPrivilegeOption = VELTATIA.TRS.API.Viewer.Plugin.Models.Admin.ReviewAndEditWorkflow;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 {

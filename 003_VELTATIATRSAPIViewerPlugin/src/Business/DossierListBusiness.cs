@@ -26,6 +26,7 @@ using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
 using VELTATIA.TRS.Viewer.Utilities;
 using VELTATIA.TRS.Viewer.Plugin;
+using EmailUtilities = VELTATIA.TRS.API.Viewer.Plugin.Helper.SendEmailHelper;
 using log4net;
 using Microsoft.Extensions.Localization;
 using Newtonsoft.Json;
@@ -356,7 +357,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
     {
       var user = this._apiLoginService.User;
       var timeZoneOfUser = this._apiUserService.GetCurrentTimeZoneUser(user);
-      var dateTimeFormatOfUser = this._apiUserService.GetUserDateTimeFormat(user: user, registryKey: null);
+      var dateTimeFormatOfUser = this._apiUserService.GetUserDateTimeFormat(user: user, key: null);
       var submissions = dossier.Submissions.Values.Where(s => s.CanAccess);
       var result = new List<SubmissionModel>();
       foreach (var subItem in submissions)
@@ -741,7 +742,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
     private bool IsHaveWorkflowPrivilege()
     {
-      return _privBusiness.GetReviewAndEditWorkflow() != UserPrivilegeBusiness.WorkflowPrivilegeOption.None;
+      return _privBusiness.GetReviewAndEditWorkflow() != Models.Admin.ReviewAndEditWorkflow.None;
     }
 
     private List<string> ExportDossierToExcelCsvFile<T>(List<Models.Dossiers.DossierByRegionModel> dossierList, string sessionTempPath, List<T> regionType, string exportType, string fileName, List<string> headers, Dictionary<int, Func<Models.Dossiers.DossierByRegionModel, string>> dataMapping, Dictionary<int, Func<T, string>> totaDataMapping, Dictionary<string, string> ViewerLocalizer)

@@ -17,10 +17,12 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Localization;
 using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using FileFormat = VELTATIA.TRS.API.Viewer.Plugin.Business.FileFormat;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 {
@@ -158,7 +160,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                     var preparedResult = ProcessPreparation(fileInformation);
                     if (!preparedResult.Success && preparedResult.Messages.Count == 0)
                     {
-                        System.Collections.Generic.IList<ErrorMessage> errors = new System.Collections.Generic.List<ErrorMessage>();
+                        System.Collections.Generic.List<ErrorMessage> errors = new System.Collections.Generic.List<ErrorMessage>();
 						if (!string.IsNullOrEmpty(fileInformation.NotificationMessage))
 						{
 							errors.Add(new ErrorMessage {
@@ -318,12 +320,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 						object xmlObjectMetadata = null;
 						object elnerenPagination = null;
 						bool isClinicalAssessment;
-						var elnerenObject = _docViewManager.TransformElnerenContent(fileInformation, out isClinicalAssessment);
+						dynamic elnerenObject = _docViewManager.TransformElnerenContent(fileInformation, out isClinicalAssessment);
 						if (elnerenObject != null)
 						{
-							xmlObject = elnerenObject.content;
-							xmlObjectMetadata = elnerenObject.xmlObject;
-							elnerenPagination = elnerenObject.elnerenPagination;
+							xmlObject = elnerenObject.StrConents;
+							xmlObjectMetadata = elnerenObject.XmlObjects;
+							elnerenPagination = elnerenObject.PaginationInfo;
 						}
 
 						var returnModel = new

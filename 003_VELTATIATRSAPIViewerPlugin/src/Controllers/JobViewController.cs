@@ -387,7 +387,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 IActionResult result = null;
                 await Task.Factory.StartNew(() =>
                 {
-                    result = Ok(new aw<string, List<string>>(strResult, filePaths));
+                    result = Ok(new Tuple<string, List<string>>(strResult, filePaths));
                 });
 
                 return result;
@@ -569,7 +569,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 cachingLogReportPagingCondition.PageIndex = condition.PageIndex;
                 cachingLogReportPagingCondition.SortColumn = condition.SortColumn;
                 cachingLogReportPagingCondition.SortType = condition.SortType;
-                cachingLogReportPagingCondition.JobId = condition.JobId;
+                cachingLogReportPagingCondition.CachingJobId = condition.JobId;
                 condition.FilterObjectList.ForEach(item => cachingLogReportPagingCondition.FilterObjectList.Add(new VELTATIA.TRS.Viewer.Entity.Report.FilterObject
                 {
                     ColumnName = item.ColumnName,

@@ -74,6 +74,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         [EnumMember]
         Production = 31,
         [EnumMember]
-        Current = 32
+        Current = 32,
+        [EnumMember]
+        NA = 33
     }
 }
