@@ -2,7 +2,6 @@ using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Viewer.Plugin.Business;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Widgets;
-using VELTATIA.TRS.Viewer.Entity.Ectd;
 
 using log4net;
 
