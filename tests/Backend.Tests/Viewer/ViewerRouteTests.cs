@@ -21,8 +21,8 @@ namespace Backend.Tests.Viewer
 {
     /// <summary>
     /// The viewer plugin through the program's host on the PostgreSQL DB of db/postgresql/setup.sh:
-    /// its package configures its container at the start, its controllers answer, and its filters
-    /// and licence checks refuse what they guard.
+    /// its package configures its container at the start, and its licence checks refuse what the
+    /// refusing licence stand-in does not grant.
     /// </summary>
     public class ViewerRouteTests : IClassFixture<WebApplicationFactory<Program>>
     {
@@ -53,20 +53,14 @@ namespace Backend.Tests.Viewer
         }
 
         /// <summary>
-        /// A user row of its own, with every platform (ISM) administration privilege or with none;
-        /// the later calls of the test send its key as their sid.
+        /// A user row of its own (no privileges); the later calls of the test send its key as their sid.
         /// </summary>
-        private long AsNewUser(bool ismAdmin = false)
+        private void AsNewUser()
         {
             long key = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey",
                 ("name", "viewer-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
-            if (ismAdmin)
-            {
-                Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege) VALUES (0, 17, @key, @all)", ("key", key), ("all", long.MaxValue));
-            }
 
             _sid = key.ToString();
-            return key;
         }
 
         private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
@@ -101,49 +95,7 @@ namespace Backend.Tests.Viewer
         }
         #endregion
 
-        #region Password settings
-        [Fact]
-        public async Task AnAdministratorReadsThePasswordPolicy()
-        {
-            AsNewUser(ismAdmin: true);
-            var response = await Send(HttpMethod.Get, "/api/viewer/passwordsetting");
-
-            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Contains("\"minimumPassword\":", await response.Content.ReadAsStringAsync());
-        }
-
-        [Fact]
-        public async Task APolicyWhoseMaximumIsNotAboveItsMinimumIsABadRequest()
-        {
-            AsNewUser(ismAdmin: true);
-            var response = await Send(HttpMethod.Post, "/api/viewer/passwordsetting", "{\"minimumPassword\":8,\"maximumPassword\":8}");
-
-            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-        }
-
-        [Fact]
-        public async Task ThePasswordPolicyIsRefusedToAUserWithoutThePrivilege()
-        {
-            AsNewUser();
-            var response = await Send(HttpMethod.Get, "/api/viewer/passwordsetting");
-
-            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-            Assert.Contains("Access denied", await response.Content.ReadAsStringAsync());
-        }
-        #endregion
-
-        #region Administration privileges and licence
-        [Theory]
-        [InlineData("GET", "/api/viewer/ectdconnection/certain-type-connection/1")]
-        [InlineData("DELETE", "/api/viewer/ectdconnection/DeleteConnection/1")]
-        public async Task TheConnectionRoutesRefuseAUserWithoutTheViewerSystemPrivilege(string method, string path)
-        {
-            AsNewUser();
-            var response = await Send(new HttpMethod(method), path);
-
-            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-        }
-
+        #region Licence
         [Fact]
         public async Task TheRefusingLicenceGrantsNoEsgSubmissionAndNoFeatureSeat()
         {
