@@ -56,6 +56,8 @@ namespace VELTATIA.TRS.Viewer.Entity
         IsEmptyForText = 43,
         IsNotEmptyForText = 44,
         IsNotEmpty = NotIsEmpty,
-        DoesnotContain = DoesNotContain
+        DoesnotContain = DoesNotContain,
+        NotContains = DoesNotContain,
+        NotEqual = NotEqualTo
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using VELTATIA.TRS.API.Viewer.Plugin.Base;
 using VELTATIA.TRS.Common.Security.Base;
 using log4net;
 using Microsoft.AspNetCore.Http;
@@ -13,7 +12,6 @@ using System.Linq;
 using VELTATIA.TRS.Viewer.Entity;
 using System.ComponentModel;
 using Microsoft.Extensions.Localization;
-using VELTATIA.TRS.Common.Core.Base;
 
 namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 {

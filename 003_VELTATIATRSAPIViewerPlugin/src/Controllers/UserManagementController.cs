@@ -1,6 +1,5 @@
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.UserManegerment;
-using VELTATIA.TRS.Common.Domain;
 using VELTATIA.TRS.Viewer.Administration.Entity;
 using VELTATIA.TRS.Viewer.Administration.Interface;
 using VELTATIA.TRS.Viewer.Common.DataAccess;
