@@ -3,6 +3,7 @@ using System.Collections;
 using Unity;
 using VELTATIA.TRS.API.NeeS.Plugin.Business;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Pub.Framework.Interface;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using VELTATIA.TRS.WCF.DMS.Domain;
@@ -41,7 +42,15 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
                      .RegisterType<TableNodeLogic>()
                      .RegisterType<TemplateLogic>()
                      .RegisterType<IPublicationBrowserLogic, Pub.Framework.Logic.PublicationBrowserLogic>()
-                     .RegisterType<Pub.Main.Interface.IPublicationExplorerLogic, Pub.Main.Logic.PublicationExplorerLogic>();
+                     .RegisterType<Pub.Main.Interface.IPublicationExplorerLogic, Pub.Main.Logic.PublicationExplorerLogic>()
+                     .RegisterType<ICustomObject, Pub.Framework.Logic.Objects.CustomObject>()
+                     .RegisterType<Pub.Main.Interface.ISplitDocumentLogic, Pub.Main.Logic.SplitDocumentLogic>()
+                     .RegisterType<ITemplateManager, Common.Core.Logic.ServerTemplateManager>()
+                     .RegisterType<IEctdApplication, Common.Region.Core.Base.Logic.EctdApplication>(new global::Unity.Injection.InjectionConstructor());
+
+            // The explorer grants the user access to the category, product or publication type it adds.
+            container.RegisterInstance<Func<long, DB.Interface.Tables.ObjectType, Common.Data.Interface.IIdObject, IPrivileges, IGrantedObject>>((productId, objectType, target, privileges) =>
+                container.BuildUp(new Common.Core.Logic.GrantedObject { ProductID = productId, TargetObjectType = objectType, Object = target, Privileges = privileges }));
 
             // The worker logics build their workers from the request's arguments; each worker
             // gets its dependencies from this container.

@@ -17,8 +17,8 @@ WHERE r.parentkey = 0 AND lower(r.name) = 'system'
 
 -- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
 -- them in velvovo_products (the VLM privileges look up ectdXpresso, the validation plugin TradeSecret,
--- the NeeS plugin VELVOVOPublisher).
+-- the NeeS plugin VELVOVOPublisher, its publishing logics Publication and its recent dossiers Pub).
 INSERT INTO velvovo_products (productname)
 SELECT p.name FROM (VALUES ('ISM'), ('eCTDXPress'), ('Viewer'), ('Publisher'), ('iSight'), ('Security'), ('Ectd'),
-    ('ectdXpresso'), ('TradeSecret'), ('VELVOVOPublisher')) AS p(name)
+    ('ectdXpresso'), ('TradeSecret'), ('VELVOVOPublisher'), ('Publication'), ('Pub')) AS p(name)
 WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name));

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using System.Threading.Tasks;
 
@@ -8,6 +9,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
     /// </summary>
     public class PublicationPrivilegeLogic : BaseNeeSLogic
     {
+        public PublicationPrivilegeLogic(IHttpContextAccessor httpContextAccessor) : base(httpContextAccessor)
+        {
+        }
+
         /// <summary>
         /// True when the logged-in user may modify the publication (its PublicationModify access
         /// privilege), as checked by CheckPublicationAccessPrivilegeCommandService.
