@@ -171,6 +171,59 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Publications
+        [Fact]
+        public async Task ThePublicationTemplateListStartsWithNone()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/Publication/GetPublicationTemplate");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.StartsWith("[{\"name\":\"<None>\"", body);
+        }
+
+        [Fact]
+        public async Task TheApplicationsOfAProductAnswerAsAList()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/Publication/GetApplication/1");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Contains("\"listApplication\":[", body);
+        }
+
+        [Fact]
+        public async Task ThePublicationStatusesStartWithNone()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/PublicationProperties/GetPublicationStatus");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.StartsWith("[{\"name\":\"[None]\"", body);
+        }
+
+        [Fact]
+        public async Task AnAddedCategoryIsGrantedToItsMaker()
+        {
+            long before = (long)Sql("SELECT count(*) FROM velvovo_aclentry");
+            var response = await Send(HttpMethod.Post, "/api/nees/PublicationExplorer/AddCategory", "{\"name\":\"category-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "\"}");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Equal("true", body);
+            Assert.True((long)Sql("SELECT count(*) FROM velvovo_aclentry") > before);
+        }
+
+        [Theory]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/promote")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/delete-nodes")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/omit-from-table")]
+        [InlineData("POST", "/api/nees/PublicationProperties/SavePublicationProperties")]
+        [InlineData("POST", "/api/nees/Job/QueueTables")]
+        public async Task PublicationChangesRefuseAUserWithoutAccessToThePublication(string method, string path)
+        {
+            AsUserWithoutPrivileges();
+            var response = await Send(new HttpMethod(method), path, "{}");
+            Assert.True(response.StatusCode == HttpStatusCode.Unauthorized, await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
         [Fact]
         public async Task NeesRoutesRefuseCallersWithoutASession()
         {
