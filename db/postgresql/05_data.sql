@@ -17,8 +17,9 @@ WHERE r.parentkey = 0 AND lower(r.name) = 'system'
 
 -- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
 -- them in velvovo_products (the VLM privileges look up ectdXpresso, the validation plugin TradeSecret,
--- the NeeS plugin VELVOVOPublisher, its publishing logics Publication and its recent dossiers Pub).
+-- the NeeS plugin VELVOVOPublisher, its publishing logics Publication and its recent dossiers Pub; the
+-- VLM logics, which the NeeS job logic derives from, VLM).
 INSERT INTO velvovo_products (productname)
 SELECT p.name FROM (VALUES ('ISM'), ('eCTDXPress'), ('Viewer'), ('Publisher'), ('iSight'), ('Security'), ('Ectd'),
-    ('ectdXpresso'), ('TradeSecret'), ('VELVOVOPublisher'), ('Publication'), ('Pub')) AS p(name)
+    ('ectdXpresso'), ('TradeSecret'), ('VELVOVOPublisher'), ('Publication'), ('Pub'), ('VLM')) AS p(name)
 WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name));
