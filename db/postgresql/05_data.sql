@@ -23,10 +23,12 @@ WHERE r.parentkey = 0 AND lower(r.name) = 'system'
 
 -- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
 -- them in velvovo_products (the VLM privileges look up ectdXpresso, the validation plugin TradeSecret,
--- the NeeS plugin VELVOVOPublisher). The eCTD product comes first and Publisher second: the code
--- knows them by key 1 and 2 (the reviews of MyReview, the attribute mappings of Compile and Publisher).
+-- the NeeS plugin VELVOVOPublisher, its publishing logics Publication and its recent dossiers Pub). The
+-- code knows some by key: eCTD 1 and Publisher 2 (the reviews of MyReview, the attribute mappings of
+-- Compile and Publisher), and the viewer's ProductKey VLM 3, ISM 4, Global 5, Viewer 6; so these come first.
 INSERT INTO velvovo_products (productname)
-SELECT p.name FROM (VALUES (1, 'Ectd'), (2, 'Publisher'), (3, 'ISM'), (4, 'eCTDXPress'), (5, 'Viewer'), (6, 'iSight'),
-    (7, 'Security'), (8, 'ectdXpresso'), (9, 'TradeSecret'), (10, 'VELVOVOPublisher')) AS p(n, name)
+SELECT p.name FROM (VALUES (1, 'Ectd'), (2, 'Publisher'), (3, 'VLM'), (4, 'ISM'), (5, 'Global'), (6, 'Viewer'),
+    (7, 'eCTDXPress'), (8, 'iSight'), (9, 'Security'), (10, 'ectdXpresso'), (11, 'TradeSecret'), (12, 'VELVOVOPublisher'),
+    (13, 'Publication'), (14, 'Pub')) AS p(n, name)
 WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name))
 ORDER BY p.n;
