@@ -84,7 +84,9 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 
 		protected override void HandleError(Exception ex)
 		{
-			
+			// The import logic reports the failure to the user and deletes the publication; the
+			// cause goes to the log.
+			Logger.Error("The import failed.", ex);
 		}
 
 
