@@ -43,6 +43,8 @@ namespace Backend.Tests.Pub
         private readonly long[] _nodes = new long[3];
         private readonly string[] _names = new string[3];
         private readonly Publication _publication;
+        // The DMS caches its volume lists by user, so this test's volumes stay its own.
+        private readonly string _dmsUser = "importer-" + Guid.NewGuid().ToString("N");
 
         public ImportRunTests(WebApplicationFactory<Program> factory)
         {
@@ -66,7 +68,7 @@ namespace Backend.Tests.Pub
             _container.RegisterFactory<IDmsMetaRepository>(c =>
             {
                 var meta = dms.Resolve<IDmsMetaRepository>();
-                meta.LoggedOnUser = new DmsCredential { UserName = "tester" };
+                meta.LoggedOnUser = new DmsCredential { UserName = _dmsUser };
                 return meta;
             });
             _container.RegisterInstance<ILoginService>(new BaseLoginService { SessionFolder = Path.Combine(_root, "session") });
