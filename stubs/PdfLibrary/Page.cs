@@ -117,27 +117,29 @@ namespace VELTATIA.TRS.Common.PDF.Library
         }
 
         /// <summary>
-        /// Draws the text in the box whose bottom left corner is (x, y), line by line from the top,
-        /// turned by the text's angle about that corner.
+        /// Draws the text in the box whose bottom left corner is (x, y), line by line from the top;
+        /// a box of no height puts the first baseline at y. The text turns by its angle
+        /// (counter-clockwise) about (x, y).
         /// </summary>
         public void StampTextEx(int x, int y, int width, int height, int color, IText text)
         {
             var run = text as PdfText ?? new PdfText { Text = text.Text, FontFamily = text.FontFamily, FontSize = text.FontSize, Alignment = text.Alignment, Angle = text.Angle, LineSpacing = text.LineSpacing };
             run.StrokeColor = color;
             XFont font = run.Font;
-            using (XGraphics graphics = XGraphics.FromPdfPage(Pdf, XGraphicsPdfPageOptions.Append, XGraphicsUnit.Point, XPageDirection.Upwards))
+            using (XGraphics graphics = XGraphics.FromPdfPage(Pdf, XGraphicsPdfPageOptions.Append))
             {
-                double originX = x / 10000.0, originY = y / 10000.0, boxWidth = width / 10000.0, boxHeight = height / 10000.0;
-                graphics.RotateAtTransform(run.Angle, new XPoint(originX, originY));
+                // XGraphics runs downwards from the top of the media box.
+                double pageHeight = Pdf.Elements.GetRectangle("/MediaBox").Y2;
+                double originX = x / 10000.0, originY = pageHeight - y / 10000.0, boxWidth = width / 10000.0, boxHeight = height / 10000.0;
+                graphics.RotateAtTransform(-run.Angle, new XPoint(originX, originY));
                 double lineHeight = run.LineSpacing > 0 ? run.LineSpacing / 10000.0 : font.GetHeight();
-                string[] lines = (run.Text ?? string.Empty).Replace("\r\n", "\n").Split('\n');
                 var format = new XStringFormat { LineAlignment = XLineAlignment.BaseLine, Alignment = run.Alignment == 1 ? XStringAlignment.Center : run.Alignment == 2 ? XStringAlignment.Far : XStringAlignment.Near };
                 double lineX = run.Alignment == 1 ? originX + boxWidth / 2 : run.Alignment == 2 ? originX + boxWidth : originX;
-                double baseline = originY + boxHeight - font.GetHeight() * 0.8;
-                foreach (string line in lines)
+                double baseline = boxHeight > 0 ? originY - boxHeight + font.GetHeight() * 0.8 : originY;
+                foreach (string line in (run.Text ?? string.Empty).Replace("\r\n", "\n").Split('\n'))
                 {
                     graphics.DrawString(line, font, new XSolidBrush(run.Color), lineX, baseline, format);
-                    baseline -= lineHeight;
+                    baseline += lineHeight;
                 }
             }
         }

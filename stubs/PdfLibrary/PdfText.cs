@@ -17,13 +17,16 @@ namespace VELTATIA.TRS.Common.PDF.Library
 
         public PdfText(string text, int x, int y, int width, int height, int strokeColor)
         {
-            this.Text = text;
+            Text = text;
             X = x;
             Y = y;
-            Width = width;
-            Height = height;
+            _width = width;
+            _height = height;
             StrokeColor = strokeColor;
         }
+
+        private readonly int? _width;
+        private readonly int? _height;
 
         public string Text { get; set; } = string.Empty;
 
@@ -31,9 +34,11 @@ namespace VELTATIA.TRS.Common.PDF.Library
 
         public int Y { get; }
 
-        public int Width { get; }
+        /// <summary> The width of the run read, or of the text in this run's font. </summary>
+        public int Width => _width ?? GetWidthOfText(Text);
 
-        public int Height { get; }
+        /// <summary> The height of the run read, or the line height of this run's font. </summary>
+        public int Height => _height ?? (int)Math.Round(Font.GetHeight() * 10000);
 
         /// <summary> Degrees, counter-clockwise. </summary>
         public int Angle { get; set; }
