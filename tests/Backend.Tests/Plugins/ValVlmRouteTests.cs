@@ -528,6 +528,24 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task APdfOfTheFileSystemDmsIsReadThroughThePdfLibrary()
+        {
+            Assert.NotNull(_factory.Services);
+            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
+            string volume = "vlm-pdf-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string folder = System.IO.Path.Combine(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(AppContext.BaseDirectory, "dms") : root, volume);
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.Copy(Backend.Tests.Pdf.PdfFiles.Write(Backend.Tests.Pdf.PdfFiles.Folder(), 4, true), System.IO.Path.Combine(folder, "doc.pdf"));
+            string document = $"{{\"dms\":\"File System\",\"volume\":\"{volume}\",\"initialId\":\"doc.pdf\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/isExisting", document));
+            Assert.Equal("4", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/getPageCount", document));
+            Assert.Contains("Summary", await Body(HttpMethod.Post, "/api/vlm/destination/getNamedDestinations", document));
+            Assert.NotEmpty(JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/getAcrobatBookmarks", document))["acrobatBookmarks"]);
+            Assert.NotEmpty(JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/getAcrobatHyperlinks", document)));
+        }
+
+        [Fact]
         public async Task AnExternalDocumentTheDmsDoesNotHoldAuditsAsAnInvalidFile()
         {
             string document = Document("external-" + Guid.NewGuid().ToString("N"));
