@@ -70,10 +70,11 @@ namespace VELTATIA.TRS.Common.Configuration.Logic
         {
             get
             {
-                ConfigCollection configs = null;
-                if (CacheManager.Contains(AllConfigsCacheKey))
+                // One read of the cache: a Contains then GetData pair could see the list cleared
+                // by another thread (a Save) in between and hand back null.
+                ConfigCollection configs = CacheManager.GetData(AllConfigsCacheKey) as ConfigCollection;
+                if (configs != null)
                 {
-                    configs = (ConfigCollection)CacheManager.GetData(AllConfigsCacheKey);
                     return configs;
                 }
                 // The cached list is shared by every instance, so only one thread reloads it; the
@@ -81,9 +82,9 @@ namespace VELTATIA.TRS.Common.Configuration.Logic
                 // database again.
                 lock (LockedObj)
                 {
-                    if (CacheManager.Contains(AllConfigsCacheKey))
+                    configs = CacheManager.GetData(AllConfigsCacheKey) as ConfigCollection;
+                    if (configs != null)
                     {
-                        configs = (ConfigCollection)CacheManager.GetData(AllConfigsCacheKey);
                         return configs;
                     }
                     // Only the first table of the result is read; each row becomes its own config
