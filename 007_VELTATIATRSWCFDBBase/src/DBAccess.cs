@@ -196,6 +196,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 table.Load(reader);
             }
+            // Npgsql reports the columns of expressions (sub-selects) read-only, and Load keeps that;
+            // callers fill such columns in (SubmissionDBAccess defaults the Primary* ones).
+            foreach (DataColumn column in table.Columns) column.ReadOnly = false;
 
             return table;
         }
