@@ -116,16 +116,19 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
                      .RegisterType<VELTATIA.TRS.eCTD.Core.Interface.IApplicationControllerService, ApplicationControllerService>()
                      .RegisterType<IEctdApplication, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication>(new InjectionConstructor())
                      .RegisterType<VELTATIA.TRS.Common.Region.Core.Base.Interface.IMyReview, VELTATIA.TRS.Common.Region.Core.Base.Logic.MyReview>(new InjectionConstructor())
-                     .RegisterType<VELTATIA.TRS.Common.Region.Core.Base.Interface.IPreferenceSettings, VELTATIA.TRS.Common.Region.Core.Base.Logic.PreferenceSettings>()
-                     .RegisterType<IFavorite, Favorite>()
-                     .RegisterType<ITemplateMapping, TemplateMapping>()
-                     .RegisterType<ITemplateManager, ServerTemplateManager>()
-                     .RegisterType<ILockSection, LockSection>()
-                     .RegisterType<ISubmission, VELTATIA.TRS.Common.Core.Logic.Submission>()
                      // The eCTD licence the business asks for, unnamed and by product name.
                      .RegisterFactory<GARVANEX.License.Interface.ILicense>(c => c.Resolve<ILicenseService>(nameof(TrsProducts.eCTDXPress)).License)
                      .RegisterFactory<GARVANEX.License.Interface.ILicense>(nameof(TrsProducts.eCTDXPress), c => c.Resolve<ILicenseService>(nameof(TrsProducts.eCTDXPress)).License)
                      ;
+
+            // Common services no package registered; in the root container, as the explorer
+            // controller, which the root builds, takes the preference settings.
+            (container.Parent ?? container).RegisterType<VELTATIA.TRS.Common.Region.Core.Base.Interface.IPreferenceSettings, VELTATIA.TRS.Common.Region.Core.Base.Logic.PreferenceSettings>()
+                     .RegisterType<IFavorite, Favorite>()
+                     .RegisterType<ITemplateMapping, TemplateMapping>()
+                     .RegisterType<ITemplateManager, ServerTemplateManager>()
+                     .RegisterType<ILockSection, LockSection>()
+                     .RegisterType<ISubmission, VELTATIA.TRS.Common.Core.Logic.Submission>();
         }
 
         /// <summary>

@@ -170,8 +170,10 @@ namespace Backend.Tests.Plugins
 
             AsNewUser();
             Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/favorites/favoritesList")).Content.ReadAsStringAsync());
+            await Send(HttpMethod.Put, $"/api/ectd/favorites/{key}", $"{{\"title\":\"Taken\",\"link\":\"/t\",\"accessType\":0,\"productKey\":{ectd}}}");
             await Send(HttpMethod.Delete, $"/api/ectd/favorites/{key}");
             Assert.Equal(0, Sql("SELECT isdeleted FROM velvovo_favorite WHERE favoritekey = @key", ("key", key)));
+            Assert.Equal("Shared", Sql("SELECT title FROM velvovo_favorite WHERE favoritekey = @key", ("key", key)));
         }
 
         [Fact]
@@ -312,6 +314,43 @@ namespace Backend.Tests.Plugins
         public async Task ALicenceCheckWithoutFeaturesIsABadRequest()
         {
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/ectd/adminprivilege/hasLicense", "[]")).StatusCode);
+        }
+
+        [Theory]
+        [InlineData("plain/folder")]
+        [InlineData("${MODULE}/a,b")]
+        [InlineData("")]
+        public async Task AnElnerenFolderMappingValueOutsideTheVariablesIsRefused(string value)
+        {
+            string tag = "tag-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var response = await Send(HttpMethod.Post, "/api/ectd/elnerenfoldermapping", $"{{\"valueName\":\"{tag}\",\"stringValue\":\"{value}\"}}");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.DoesNotContain(tag, await (await Send(HttpMethod.Get, "/api/ectd/elnerenfoldermapping")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AnElnerenFolderMappingOfATakenTagIsRefused()
+        {
+            string tag = "tag-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string body = $"{{\"valueName\":\"{tag}\",\"stringValue\":\"${{STUDYPATH}}/x\"}}";
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/ectd/elnerenfoldermapping", body)).StatusCode);
+            try
+            {
+                Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/ectd/elnerenfoldermapping", body)).StatusCode);
+            }
+            finally
+            {
+                await Send(HttpMethod.Delete, $"/api/ectd/elnerenfoldermapping/{tag}");
+            }
+        }
+
+        [Fact]
+        public async Task ChangingOrDeletingAFavoriteThatIsNotThereChangesNothing()
+        {
+            AsNewUser();
+            Assert.Equal("true", await (await Send(HttpMethod.Put, "/api/ectd/favorites/987654321", "{\"title\":\"x\",\"productKey\":1}")).Content.ReadAsStringAsync());
+            Assert.Equal("true", await (await Send(HttpMethod.Delete, "/api/ectd/favorites/987654321")).Content.ReadAsStringAsync());
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/favorites/favoritesList")).Content.ReadAsStringAsync());
         }
 
         [Fact]
