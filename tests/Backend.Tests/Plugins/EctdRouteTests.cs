@@ -354,6 +354,14 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheExplorerRefusesAnUnknownApplication()
+        {
+            var response = await Send(HttpMethod.Get, "/api/ectd/explorer/checkFileExists/987654321/1/1");
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Contains("Message.Error.Invalid", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task ARequestWithoutATokenIsRefused()
         {
             Assert.Equal(HttpStatusCode.Unauthorized, (await _factory.CreateClient().GetAsync("/api/ectd/region")).StatusCode);
