@@ -53,6 +53,8 @@ namespace VELTATIA.TRS.API.Core
                 .RegisterType<Common.Core.Interface.NoticationMessage.INotificationMessage, Common.Core.Logic.NoticationMessage.NotificationMessage>()
                 .RegisterType<IDmsCredentialProvider, DmsCredentialProvider>()
                 .RegisterType<IUserService, UserService>()
+                // One resource table, loaded when the service is built, serves every caller.
+                .RegisterType<IResourceService, ApiResourcesService>(new ContainerControlledLifetimeManager())
                 // Every DMS meta repository the API's classes create carries the logged-on user's DMS credential.
                 .RegisterFactory<Func<IDmsMetaRepository>>(c => new Func<IDmsMetaRepository>(() =>
                 {

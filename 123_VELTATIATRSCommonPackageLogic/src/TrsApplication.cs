@@ -29,6 +29,9 @@ namespace VELTATIA.TRS.Common.Package.Logic
             _container = container ?? throw new ArgumentNullException(nameof(container));
         }
 
+        /// <summary> The application's name (the program assembly's); its settings are keyed by it. </summary>
+        public string Name => typeof(TrsApplication).Assembly.GetName().Name;
+
         public IEnumerable<IRegionDTDInfo> RegionDtdInfos => _regionDtdInfos;
 
         public IEnumerable<IIchDTDInfo> IchDtdInfos => _ichDtdInfos;

@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.API.Core.Services
         public virtual Hashtable Resources => resources;
 
         #endregion
-        public string UILanguageProperty => $"{((VELTATIA.TRS.Common.Win.Interface.ITrsApplication)GetTrsApplication.Value).Name}.UILanguage";
+        public string UILanguageProperty => $"{((VELTATIA.TRS.Common.Package.Logic.TrsApplication)GetTrsApplication.Value).Name}.UILanguage";
 
         [InjectionMethod]
         public override void InitializeService()
@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.API.Core.Services
             var loadedPaths = loadedAssemblies.Select(a => a.Location).ToArray();
 
             // Load from DLL File
-            VELTATIA.TRS.Common.Win.IO.Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.Resource.dll")
+            System.IO.Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.Resource.dll")
                 .ToList()
                 .Where(r => !loadedPaths.Contains(r, StringComparer.InvariantCultureIgnoreCase))
                 .ToList()

@@ -490,7 +490,7 @@ namespace VELTATIA.TRS.API.Core.Services
             standardName = GetCurrentTimeZoneUser(_serviceHelper.LoginService.User);
 
             // Find the timezone id
-            timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById((TimeZoneInfo.GetSystemTimeZones().ToArray().Where(x => x.Id.Equals(standardName)).First()).Id.ToString());
+            timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(standardName);
 
             if (hasDaylight == true)
             {
