@@ -230,6 +230,46 @@ namespace VELTATIA.TRS.API.Core.Business
         }
 
         /// <summary>
+        /// A document a DMS search found, as its row; the descriptor's attributes fill the custom
+        /// columns.
+        /// </summary>
+        public Task<DmsListViewItemModel> ToListViewModel(DmsObjectDescriptor descriptor, IList<DmsCustomColumnModel> customColumns, string driver, DmsVolume volume, CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            var item = new DmsListViewItemModel
+            {
+                Driver = driver,
+                Volume = volume?.Name ?? descriptor.Volume,
+                NativeObjectID = descriptor.NativeObjectID,
+                GlobalID = descriptor.GlobalID,
+                GlobalVersionID = descriptor.GlobalVersionID,
+                InitialID = descriptor.InitialID,
+                FullPath = descriptor.FullPath,
+                Version = descriptor.Version,
+                Name = descriptor.Name,
+                Title = descriptor.Title,
+                ContentType = descriptor.ContentType,
+                DosExtension = descriptor.DosContentType,
+                Extension = string.IsNullOrEmpty(descriptor.DosContentType) ? System.IO.Path.GetExtension(descriptor.Name) : "." + descriptor.DosContentType,
+                LastWriteTime = descriptor.LastWriteTime,
+                Size = descriptor.Size,
+                DocumentType = descriptor.DocumentType,
+                IsFolder = descriptor.IsFolder,
+                IsVirtualDocument = descriptor.IsVirtualDocument,
+                Status = descriptor.Status
+            };
+
+            if (customColumns != null && customColumns.Count > 0 && descriptor.Attributes != null)
+            {
+                item.Attributes = customColumns
+                    .Where(column => !string.IsNullOrEmpty(column.Attribute))
+                    .GroupBy(column => column.Attribute)
+                    .ToDictionary(group => group.Key, group => Convert.ToString(descriptor.Attributes[group.Key]));
+            }
+            return Task.FromResult(item);
+        }
+
+        /// <summary>
         /// The custom columns configured for the driver and volume.
         /// </summary>
         public IList<DmsCustomColumnModel> GetCustomColumns(string driver, string volume)

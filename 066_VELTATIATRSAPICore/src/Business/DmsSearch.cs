@@ -422,7 +422,7 @@ namespace VELTATIA.TRS.API.Core.Business
             return result;
         }
 
-        private async Task SearchListView(DmsSearchInfo searchInfo, ApiResult result, IList<DmsCustomColumn> customColumns, string dmsName, CancellationToken cancellationToken)
+        private async Task SearchListView(DmsSearchInfo searchInfo, ApiResult result, IList<DmsCustomColumnModel> customColumns, string dmsName, CancellationToken cancellationToken)
         {
             try
             {
@@ -445,7 +445,7 @@ namespace VELTATIA.TRS.API.Core.Business
             }
         }
 
-        public async Task Search(DmsSearchInfo searchInfo, ApiResult result, IList<DmsCustomColumn> customColumns, string dmsName, CancellationToken cancellationToken)
+        public async Task Search(DmsSearchInfo searchInfo, ApiResult result, IList<DmsCustomColumnModel> customColumns, string dmsName, CancellationToken cancellationToken)
         {
             var documentumQuery = CreateDocumentumQuery();
             try
@@ -541,7 +541,7 @@ namespace VELTATIA.TRS.API.Core.Business
             }
         }
 
-        private async Task<ArrayList> RetrieveFilteredDocumentumFiles(DmsVolume vol, DataRow row, DisplayMode displayMode, string DMS, IList<DmsCustomColumn> customColumns, CancellationToken cancellationToken)
+        private async Task<ArrayList> RetrieveFilteredDocumentumFiles(DmsVolume vol, DataRow row, DisplayMode displayMode, string DMS, IList<DmsCustomColumnModel> customColumns, CancellationToken cancellationToken)
         {
             string type = string.Empty;
             DmsListViewItemModel lvi = null;
@@ -643,7 +643,7 @@ namespace VELTATIA.TRS.API.Core.Business
             return itemsToAdd;
         }
 
-        private async Task<DmsListViewItemModel> RetrieveDms2File(DmsDocumentInfo documentInfo, DmsVolume volume,string documentType, IList<DmsCustomColumn> customColumns, string dmsName, CancellationToken cancellationToken)
+        private async Task<DmsListViewItemModel> RetrieveDms2File(DmsDocumentInfo documentInfo, DmsVolume volume,string documentType, IList<DmsCustomColumnModel> customColumns, string dmsName, CancellationToken cancellationToken)
         {
             try
             {

@@ -12,42 +12,42 @@ namespace VELTATIA.TRS.WCF.DMS.Domain {
         /// =
         /// </summary>
         [EnumMember]
-        Equal,
+        Eq,
         /// <summary>
         /// &gt;
         /// </summary>
         [EnumMember]
-        GreaterThan,
+        Gt,
         /// <summary>
         /// &gt;=
         /// </summary>
         [EnumMember]
-        GreaterThanEqual,
+        Ge,
         /// <summary>
         /// &lt;
         /// </summary>
         [EnumMember]
-        LessThan,
+        Lt,
         /// <summary>
         /// &lt;=
         /// </summary>
         [EnumMember]
-        LessThanEqual,
+        Le,
         /// <summary>
         /// !
         /// </summary>
         [EnumMember]
-        NotEqual,
+        Ne,
         /// <summary>
         /// contains
         /// </summary>
         [EnumMember]
-        Contains,
+        Cnt,
         /// <summary>
         /// !contains
         /// </summary>
         [EnumMember]
-        NotContains
+        Ncnt
     }
 
     /// <summary>
@@ -60,32 +60,32 @@ namespace VELTATIA.TRS.WCF.DMS.Domain {
         /// Only the current version, only its primary rendition.
         /// </summary>
         [EnumMember]
-        CurrentVersionPrimaryRenditionOnly,
+        ShowCurrentVersion,
         /// <summary>
         /// Current version with every rendition.
         /// </summary>
         [EnumMember]
-        CurrentVersionAllRenditions,
+        ShowCurrentVersionAndRenditions,
         /// <summary>
         /// Every version, primary rendition each.
         /// </summary>
         [EnumMember]
-        AllVersionsPrimaryRenditionOnly,
+        ShowAllVersions,
         /// <summary>
         /// Every version with every rendition.
         /// </summary>
         [EnumMember]
-        AllVersionsAllRenditions,
+        ShowAllVersionsAndRenditions,
         /// <summary>
         /// Current version, PDF rendition only.
         /// </summary>
         [EnumMember]
-        CurrentVersionPdfRenditionOnly,
+        ShowCurrentPdfRendition,
         /// <summary>
         /// Every version, PDF rendition only.
         /// </summary>
         [EnumMember]
-        AllVersionsPdfRenditionOnly
+        ShowAllPdfVersions
     };
 
     /// <summary>
