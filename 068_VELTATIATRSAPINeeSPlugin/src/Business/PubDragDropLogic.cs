@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 }
                 finally
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(doc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
                     doc = null;
                 }
 
@@ -216,7 +216,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 }
                 finally
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(doc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
                     doc = null;
                 }
 

@@ -203,7 +203,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                                 doc.Close();
                                 // The PDF document is a COM object. Releasing it here frees the
                                 // file handle so that the temp file can later be moved or deleted.
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(doc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
                                 doc = null;
 
                                 var dmsRend = PubNode.PDFDmsRendition;
@@ -233,7 +233,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                                 doc.Open(TempFilePath, out error);
                                 count = error ? 0 : doc.PageCount;
                                 doc.Close();
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(doc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
                                 doc = null;
 
                                 var dmsRend = ((ITableNode)PubNode).TableContent.PdfDocument;

@@ -589,7 +589,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 				{
 					// The PDF object is released as COM in finally, so it is freed even if Close
 					// throws.
-					Marshal.ReleaseComObject(pdf);
+					if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 					pdf = null;
 				}
 			}
@@ -759,7 +759,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 					}
 					finally
 					{
-						Marshal.ReleaseComObject(pdf);
+						if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 						pdf = null;
 					}
 
@@ -840,7 +840,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 					}
 					finally
 					{
-						Marshal.ReleaseComObject(pdf);
+						if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 						pdf = null;
 					}
 
@@ -920,7 +920,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 				}
 				finally
 				{
-					Marshal.ReleaseComObject(pdf);
+					if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 					pdf = null;
 					GC.Collect();
 				}
@@ -963,7 +963,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 				}
 				finally
 				{
-					Marshal.ReleaseComObject(pdf);
+					if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 					pdf = null;
 				}
 
@@ -1035,7 +1035,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 					}
 					finally
 					{
-						Marshal.ReleaseComObject(pdf);
+						if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 						pdf = null;
 					}
 
@@ -1102,7 +1102,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 					}
 					finally
 					{
-						Marshal.ReleaseComObject(pdf);
+						if (Marshal.IsComObject(pdf)) Marshal.ReleaseComObject(pdf);
 						pdf = null;
 					}
 

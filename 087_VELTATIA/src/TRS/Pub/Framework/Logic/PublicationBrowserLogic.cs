@@ -2621,7 +2621,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 
                     if (outDoc != null)
                     {
-                        Marshal.ReleaseComObject(outDoc);
+                        if (Marshal.IsComObject(outDoc)) Marshal.ReleaseComObject(outDoc);
                     }
 
                     outDoc = null;

@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                 if (pdfDoc != null)
                 {
                     pdfDoc.Close();
-                    Marshal.ReleaseComObject(pdfDoc);
+                    if (Marshal.IsComObject(pdfDoc)) Marshal.ReleaseComObject(pdfDoc);
                     pdfDoc = null;
                 }
             }
