@@ -14,6 +14,12 @@ namespace VELTATIA.TRS.Common.PDF.Interface
         int LineStyle { get; set; }
         int LineThickness { get; }
         IAction Action { get; set; }
+        /// <summary> The text field's font, size (fixed units, 0 for automatic), alignment (0 near, 1 centred, 2 far) and colour. </summary>
+        string FontFamily { get; }
+        int FontSize { get; }
+        bool IsMultiline { get; }
+        int Alignment { get; }
+        int TextColor { get; }
         void GetRect(out int left, out int bottom, out int right, out int top);
         string GetHashValue(string key);
         void PutHashValue(string key, string value);

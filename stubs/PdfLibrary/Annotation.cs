@@ -1,5 +1,6 @@
 // Part of the PDF library stand-in (see Library.cs).
 using System;
+using System.Globalization;
 using PdfSharp.Pdf;
 using VELTATIA.TRS.Common.PDF.Interface;
 
@@ -144,6 +145,64 @@ namespace VELTATIA.TRS.Common.PDF.Library
                 }
                 return style;
             }
+        }
+
+        /// <summary> The font resource named by the field's default appearance (/DA), as "Helv" in "/Helv 12 Tf 0 g". </summary>
+        public string FontFamily
+        {
+            get
+            {
+                string[] tokens = Appearance();
+                int tf = Array.IndexOf(tokens, "Tf");
+                return tf >= 2 ? tokens[tf - 2].TrimStart('/') : string.Empty;
+            }
+        }
+
+        public int FontSize
+        {
+            get
+            {
+                string[] tokens = Appearance();
+                int tf = Array.IndexOf(tokens, "Tf");
+                return tf >= 1 && double.TryParse(tokens[tf - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out double size) ? Fixed(size) : 0;
+            }
+        }
+
+        /// <summary> Field flag bit 13 (Multiline) of the field or its parent. </summary>
+        public bool IsMultiline => Inherited("/Ff") is PdfInteger flags && (flags.Value & (1 << 12)) != 0;
+
+        public int Alignment => Inherited("/Q") is PdfInteger quadding ? quadding.Value : 0;
+
+        /// <summary> The fill colour of the default appearance ("g" grey or "rg"), as red | green &lt;&lt; 8 | blue &lt;&lt; 16. </summary>
+        public int TextColor
+        {
+            get
+            {
+                string[] tokens = Appearance();
+                double Value(int index) => double.TryParse(tokens[index], NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? Math.Max(0, Math.Min(1, v)) : 0;
+                int Channel(double v) => (int)Math.Round(v * 255);
+                int rg = Array.LastIndexOf(tokens, "rg"), g = Array.LastIndexOf(tokens, "g");
+                if (rg >= 3) return Channel(Value(rg - 3)) | (Channel(Value(rg - 2)) << 8) | (Channel(Value(rg - 1)) << 16);
+                if (g >= 1) return Channel(Value(g - 1)) * 0x010101;
+                return 0;
+            }
+        }
+
+        private string[] Appearance()
+        {
+            return ((Inherited("/DA") as PdfString)?.Value ?? string.Empty).Split(new[] { ' ', '\r', '\n', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary> An entry of the widget, or of its field when the widget has a parent. </summary>
+        private PdfItem Inherited(string key)
+        {
+            for (PdfDictionary field = Item; field != null; field = field.Elements.GetDictionary("/Parent"))
+            {
+                PdfItem item = field.Elements[key];
+                if (item is PdfSharp.Pdf.Advanced.PdfReference reference) item = reference.Value;
+                if (item != null) return item;
+            }
+            return null;
         }
 
         private string Name(string key)

@@ -2723,7 +2723,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                 finally
                 {
                     //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                    int count = Marshal.ReleaseComObject(doc);
+                    int count = Marshal.IsComObject(doc) ? Marshal.ReleaseComObject(doc) : 0;
                     if (count == 0)
                     {
                         Log.Debug("Possible hanging reference to pdf document!");
@@ -2745,7 +2745,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             {
                 text.ReleaseFontFamily();
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(text);
+                int count = Marshal.IsComObject(text) ? Marshal.ReleaseComObject(text) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging reference to pdf text object!");
@@ -2763,7 +2763,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             if (annot != null)
             {
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(annot);
+                int count = Marshal.IsComObject(annot) ? Marshal.ReleaseComObject(annot) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging reference to pdf annotation object!");
@@ -2781,7 +2781,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             if (action != null)
             {
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(action);
+                int count = Marshal.IsComObject(action) ? Marshal.ReleaseComObject(action) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging refereence to pdf action object!");
@@ -2800,7 +2800,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             {
                 page.Close();
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(page);
+                int count = Marshal.IsComObject(page) ? Marshal.ReleaseComObject(page) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging refereence to pdf page object!");
@@ -2818,7 +2818,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             if (obj != null)
             {
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(obj);
+                int count = Marshal.IsComObject(obj) ? Marshal.ReleaseComObject(obj) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging refereence to com object!");
@@ -2836,7 +2836,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             if (dest != null)
             {
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(dest);
+                int count = Marshal.IsComObject(dest) ? Marshal.ReleaseComObject(dest) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging reference to pdf named destination object!");
@@ -2854,7 +2854,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             if (bkmk != null)
             {
                 //clean up the com object, count=0 is garbage collected, anything greater is hanging
-                int count = Marshal.ReleaseComObject(bkmk);
+                int count = Marshal.IsComObject(bkmk) ? Marshal.ReleaseComObject(bkmk) : 0;
                 if (count == 0)
                 {
                     Log.Debug("Possible hanging reference to pdf bookmark object!");

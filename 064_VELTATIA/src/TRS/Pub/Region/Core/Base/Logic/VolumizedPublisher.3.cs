@@ -165,7 +165,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                             dpdfDoc.Close();
                             // The PDF document is a COM object, so it is released explicitly
                             // rather than left to garbage collection.
-                            System.Runtime.InteropServices.Marshal.ReleaseComObject(dpdfDoc);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(dpdfDoc)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dpdfDoc);
                             dpdfDoc = null;
 
                             var dmsRendition = counter.PubNode.PDFDmsRendition;
