@@ -8,8 +8,10 @@ using Microsoft.AspNetCore.Mvc.Abstractions;
 using Microsoft.AspNetCore.Mvc.Filters;
 using Microsoft.AspNetCore.Routing;
 using Npgsql;
+using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin.Attributes;
 using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.eCTDXPress.Service.Impl;
 using VELTATIA.TRS.Viewer.EctdDossier.Service.Impl;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
@@ -27,6 +29,7 @@ namespace Backend.Tests.Viewer
     /// users, groups and ACL entries of the database setup.sh made, and the eCTDXPress service's
     /// refusals.
     /// </summary>
+    [Collection(nameof(ViewerPermissionTests))]
     public class ViewerPermissionTests : IDisposable
     {
         private static readonly string ConnectionString = Environment.GetEnvironmentVariable("ConnectionStrings__TRS50")
@@ -42,6 +45,9 @@ namespace Backend.Tests.Viewer
             lock (Gate)
             {
                 if (_configured) return;
+                // The viewer services resolve through the process-wide DIContainerAccess; a test host's viewer
+                // package left its own (by now disposed) container there, so these tests give it a container of their own.
+                DIContainerAccess.Instance.RegisterInstance(new UnityContainer());
                 var appPath = Path.Combine(Path.GetTempPath(), "viewer-permission-tests-" + Guid.NewGuid().ToString("N"), "Viewer.dll");
                 Directory.CreateDirectory(Path.GetDirectoryName(appPath));
                 File.WriteAllText(appPath, string.Empty);
@@ -214,5 +220,11 @@ namespace Backend.Tests.Viewer
             Assert.Throws<InvalidOperationException>(() => service.GetApplication(local, new EctdApplication(), EctdProcessMode.Full, "", "", "", false));
         }
         #endregion
+    }
+
+    /// <summary>Runs after the parallel test classes, whose hosts register the viewer container.</summary>
+    [CollectionDefinition(nameof(ViewerPermissionTests), DisableParallelization = true)]
+    public class ViewerPermissionTestsCollection
+    {
     }
 }
