@@ -2,11 +2,16 @@
 // volumes are the sub-folders of one root folder of this machine, a DMS folder is a folder below a
 // volume, a DMS file is a file. Object IDs are the paths inside the volume, with '\' between the
 // names (the volume's root folder is "\"). There are no versions: every file is its own current
-// and latest version "1.0", and its content type is its extension.
+// and latest version "1.0", and its content type is its extension. A full path is the volume's
+// full name and the path, "\\volume\path". A volume asks for no password of its own: a user logs
+// on with a DMS mapping to this driver and volume. The search looks through the volume's files
+// (document type "file") by name, path, content type, size and times.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Implementation.MD5;
 using VELTATIA.TRS.WCF.DMS.ServiceObjects;
@@ -18,6 +23,18 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
         public const string DriverName = "File System";
         private const char Separator = '\\';
         private const string VersionLabel = "1.0";
+        private const string FileType = "file";
+
+        // The attributes a search can ask for, with the value of a file each reads.
+        private static readonly (string Name, TypeCode Type, Func<System.IO.FileInfo, string, object> Value)[] SearchAttributes =
+        {
+            ("Name", TypeCode.String, (info, id) => info.Name),
+            ("Path", TypeCode.String, (info, id) => id),
+            ("ContentType", TypeCode.String, (info, id) => info.Extension.TrimStart('.').ToLowerInvariant()),
+            ("Size", TypeCode.Int64, (info, id) => info.Length),
+            ("CreationTime", TypeCode.DateTime, (info, id) => info.CreationTime),
+            ("LastWriteTime", TypeCode.DateTime, (info, id) => info.LastWriteTime)
+        };
 
         public FileSystemDmsStore(string rootPath)
         {
@@ -46,6 +63,16 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             volume.IsLoggedOn = true;
             volume.LogOnName = username;
             return new VoidResponse();
+        }
+
+        public IntResponse VolumeTryLogin(DmsCredential credential, DmsVolume volume, string objectId)
+        {
+            VolumeDirectory(volume.Name, false);
+            var name = VolumeName(volume.Name);
+            var mapped = credential?.DmsMappings != null && credential.DmsMappings.Any(m =>
+                (string.IsNullOrEmpty(m.Dms) || string.Equals(m.Dms, DriverName, StringComparison.OrdinalIgnoreCase))
+                && (m.Volume == "*" || string.Equals(VolumeName(m.Volume), name, StringComparison.OrdinalIgnoreCase)));
+            return new IntResponse(mapped ? 0 : -1);
         }
 
         public VoidResponse VolumeLogout(DmsCredential credential, DmsVolume volume)
@@ -133,6 +160,84 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
         {
             Directory.Delete(LocalPath(volume, dmsFolder.ObjectID), cascade);
             return new VoidResponse();
+        }
+
+        #endregion
+
+        #region Search
+
+        public NativeDocTypesResponse VolumeGetNativeDocTypes(DmsCredential credential, DmsVolume volume)
+        {
+            return new NativeDocTypesResponse(new List<string> { FileType });
+        }
+
+        public ListAttributeTypeResponse VolumeGetSearchCriteria(DmsCredential credential, DmsVolume volume)
+        {
+            return new ListAttributeTypeResponse(SearchAttributes.Select(a => new AttributeType { Name = a.Name, KnownName = a.Name, ValueType = a.Type }).ToList());
+        }
+
+        public ListStringResponse GetSearchCriteria(DmsCredential credential) => new ListStringResponse { Result = SearchAttributes.Select(a => a.Name).ToList() };
+
+        /// <summary>
+        /// The files of the volume (all its folders) that meet the conditions, read left to right
+        /// (each condition joins the ones before it with its And / Or). The PDF display modes keep
+        /// only PDF files; a file has one version, so the other modes show each file once.
+        /// </summary>
+        public ListDmsDocumentInfoResponse VolumeSearch(DmsCredential credential, DmsVolume volume, string nativeDocType, IList<SearchCondition> searchConditions, DisplayMode displayMode)
+        {
+            var directory = VolumeDirectory(volume.Name, false);
+            var pdfOnly = displayMode == DisplayMode.ShowCurrentPdfRendition || displayMode == DisplayMode.ShowAllPdfVersions;
+            var found = new List<DmsDocumentInfo>();
+            if (!string.IsNullOrEmpty(nativeDocType) && !string.Equals(nativeDocType, FileType, StringComparison.OrdinalIgnoreCase))
+                return new ListDmsDocumentInfoResponse(found);
+
+            foreach (var path in Directory.EnumerateFiles(directory, "*", SearchOption.AllDirectories).OrderBy(p => p, StringComparer.Ordinal))
+            {
+                var info = new System.IO.FileInfo(path);
+                var id = ObjectId(Path.GetRelativePath(directory, path).Replace(Path.DirectorySeparatorChar, Separator));
+                if (pdfOnly && !info.Extension.Equals(".pdf", StringComparison.OrdinalIgnoreCase))
+                    continue;
+
+                bool? match = null;
+                foreach (var condition in searchConditions ?? new List<SearchCondition>())
+                {
+                    var attribute = SearchAttributes.FirstOrDefault(a => string.Equals(a.Name, condition.AttributeType?.Name, StringComparison.OrdinalIgnoreCase));
+                    if (attribute.Name == null)
+                        throw new ArgumentException("The File System DMS has no attribute " + condition.AttributeType?.Name);
+                    var meets = Meets(attribute.Value(info, id), condition.ComparisonOperator, condition.AttributeValue);
+                    match = match == null ? meets : condition.Logic == LogicOperator.Or ? match.Value || meets : match.Value && meets;
+                }
+
+                if (match != false)
+                    found.Add(ToDocumentInfo(volume, id, info));
+            }
+
+            return new ListDmsDocumentInfoResponse(found);
+        }
+
+        private static bool Meets(object value, ComparisonOperator comparison, string searchValue)
+        {
+            if (comparison == ComparisonOperator.Cnt || comparison == ComparisonOperator.Ncnt)
+            {
+                // "LIKE": '%' and '*' stand for any text; without them the value is looked for anywhere.
+                var escaped = Regex.Escape(searchValue ?? string.Empty);
+                var wildcards = escaped.Replace("%", ".*").Replace(@"\*", ".*");
+                var like = Regex.IsMatch(Convert.ToString(value, CultureInfo.InvariantCulture), wildcards == escaped ? escaped : "^" + wildcards + "$", RegexOptions.IgnoreCase);
+                return comparison == ComparisonOperator.Cnt ? like : !like;
+            }
+
+            int order = value is string text
+                ? string.Compare(text, searchValue, StringComparison.OrdinalIgnoreCase)
+                : Comparer<object>.Default.Compare(value, Convert.ChangeType(searchValue, value.GetType(), CultureInfo.InvariantCulture));
+            switch (comparison)
+            {
+                case ComparisonOperator.Eq: return order == 0;
+                case ComparisonOperator.Ne: return order != 0;
+                case ComparisonOperator.Gt: return order > 0;
+                case ComparisonOperator.Ge: return order >= 0;
+                case ComparisonOperator.Lt: return order < 0;
+                default: return order <= 0;
+            }
         }
 
         #endregion
@@ -352,7 +457,7 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
         public BoolResponse GetCanSupportDirectCopy(DmsCredential credential) => new BoolResponse { Result = true };
         public BoolResponse GetCanSupportSearchFreeText(DmsCredential credential) => new BoolResponse { Result = false };
         public BoolResponse GetCanSupportCustomColumn(DmsCredential credential) => new BoolResponse { Result = false };
-        public BoolResponse GetIsVolumeSearchCriteria(DmsCredential credential) => new BoolResponse { Result = false };
+        public BoolResponse GetIsVolumeSearchCriteria(DmsCredential credential) => new BoolResponse { Result = true };
         public BoolResponse GetVersioningControllable(DmsCredential credential) => new BoolResponse { Result = false };
         public BoolResponse GetWindowsAuthEnabled(DmsCredential credential) => new BoolResponse { Result = false };
         public BoolResponse GetIsRequiredLoginLocation(DmsCredential credential) => new BoolResponse { Result = false };
@@ -455,6 +560,28 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return file;
         }
 
+        private DmsDocumentInfo ToDocumentInfo(DmsVolume volume, string id, System.IO.FileInfo info)
+        {
+            var contentType = info.Extension.TrimStart('.').ToLowerInvariant();
+            return new DmsDocumentInfo
+            {
+                ObjectID = Separator + id,
+                InitialID = Separator + id,
+                Name = info.Name,
+                NativeType = FileType,
+                CreationTime = info.CreationTime,
+                LastWriteTime = info.LastWriteTime,
+                FullNames = new List<string> { new string(Separator, 2) + volume.Name + Separator + id },
+                ContentType = new ContentType(contentType),
+                DosExtension = contentType,
+                Length = info.Length,
+                Labels = new List<Label> { new Label { Value = VersionLabel } },
+                Attributes = SearchAttributes.Select(a => new DmsAttributeInfo(a.Name, new List<object> { a.Value(info, id) })
+                    { AttributeType = new AttributeType { Name = a.Name, KnownName = a.Name, ValueType = a.Type } }).ToList<DmsAttributeInfo>(),
+                Volume = volume
+            };
+        }
+
         private DmsRendition ToRendition(DmsFile file)
         {
             return new DmsRendition
@@ -480,8 +607,8 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             dmsObject.ObjectID = Separator + id;
             dmsObject.NativeObjectID = dmsObject.ObjectID;
             dmsObject.InitialID = dmsObject.ObjectID;
-            dmsObject.FullPath = Separator + id;
-            dmsObject.FullNames = new List<string> { new string(Separator, 2) + volume.Name + (id.Length == 0 ? string.Empty : Separator + id) };
+            dmsObject.FullPath = new string(Separator, 2) + volume.Name + (id.Length == 0 ? string.Empty : Separator + id);
+            dmsObject.FullNames = new List<string> { dmsObject.FullPath };
             dmsObject.Name = name;
             dmsObject.NativeType = nativeType;
             dmsObject.CreationTime = info.CreationTime;

@@ -11,7 +11,8 @@ namespace VELTATIA.TRS.Common.Win.IO
 {
 	/// <summary>
 	/// Static directory helpers. Paths under 248 characters go to System.IO, and longer ones go
-	/// through Win32Native with the extended-length prefix from Convert.ToLongFileName.
+	/// through Win32Native with the extended-length prefix from Convert.ToLongFileName (on Windows;
+	/// elsewhere System.IO serves every path).
 	/// </summary>
 	[DataContract]
 	public class Directory
@@ -20,7 +21,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 		{
 			// 248 is the boundary at which Convert.ToLongFileName starts adding a prefix, so the
 			// two stay in step.
-			if(path.Length < 248) return new DirectoryInfo(System.IO.Directory.CreateDirectory(path));
+			if(path.Length < 248 || !OperatingSystem.IsWindows()) return new DirectoryInfo(System.IO.Directory.CreateDirectory(path));
 
 			DirectoryInfo info = new DirectoryInfo(path);
 			if(!info.Exists)
@@ -42,7 +43,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static void Delete(string path)
 		{
-			if(path.Length < 248)
+			if(path.Length < 248 || !OperatingSystem.IsWindows())
 			{
 				System.IO.Directory.Delete(path);
 			}
@@ -55,7 +56,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static bool Exists(string path)
 		{
-			if(path.Length < 248) {
+			if(path.Length < 248 || !OperatingSystem.IsWindows()) {
 				return System.IO.Directory.Exists(path);
 			}
 			// The long branch only checks that a FindFirstFile match exists. A plain file with
@@ -155,6 +156,10 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static string[] GetDirectories(string path, out int lastError)
 		{
+			// Without kernel32 (not Windows) System.IO lists the folder; a missing folder is error 3.
+			lastError = System.IO.Directory.Exists(path) ? 0 : 3;
+			if(!OperatingSystem.IsWindows()) return lastError == 0 ? System.IO.Directory.GetDirectories(path) : new string[0];
+
 			Win32Native.WIN32_FIND_DATA findData = new Win32Native.WIN32_FIND_DATA();
 			ArrayList directories = new ArrayList();
 
@@ -214,6 +219,9 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static string[] GetFiles(string path, string searchPattern, out int lastError)
 		{
+			lastError = System.IO.Directory.Exists(path) ? 0 : 3;
+			if(!OperatingSystem.IsWindows()) return lastError == 0 ? System.IO.Directory.GetFiles(path, searchPattern) : new string[0];
+
 			Win32Native.WIN32_FIND_DATA findData = new Win32Native.WIN32_FIND_DATA();
 			ArrayList files = new ArrayList();
 

@@ -15,7 +15,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 		private readonly ILog _log = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		public DirectoryInfo(string path)
-			: this(path.Length < 248 ? new System.IO.DirectoryInfo(path) : null, path)
+			: this(path.Length < 248 || !OperatingSystem.IsWindows() ? new System.IO.DirectoryInfo(path) : null, path)
 		{
 		}
 

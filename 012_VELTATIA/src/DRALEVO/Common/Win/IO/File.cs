@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 		{
 			// 260 is the boundary here, while ToLongFileName adds a prefix from 248. Paths of 248
 			// to 259 characters still go through System.IO.
-			if(sourceFileName.Length < 260 && destFileName.Length < 260)
+			if((sourceFileName.Length < 260 && destFileName.Length < 260) || !OperatingSystem.IsWindows())
 			{
 				System.IO.File.Copy(sourceFileName, destFileName);
 			}
@@ -34,7 +34,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static void Copy(string sourceFileName, string destFileName, bool overwrite)
 		{
-			if(sourceFileName.Length < 260 && destFileName.Length < 260)
+			if((sourceFileName.Length < 260 && destFileName.Length < 260) || !OperatingSystem.IsWindows())
 			{
 				System.IO.File.Copy(sourceFileName, destFileName, overwrite);
 			}
@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 			if(!Directory.Exists(dir))
 				Directory.CreateDirectory(dir);	
 
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.Create(path);
 			else
 				return Create(path, DefaultBufferSize);
@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 			if(!Directory.Exists(dir))
 				Directory.CreateDirectory(dir);	
 
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.Create(path, bufferSize);
 			else
 				return Open(path, FileMode.Create, FileAccess.ReadWrite, FileShare.None, bufferSize);
@@ -75,7 +75,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static StreamWriter CreateText(string path)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.CreateText(path);
 			else
 				return new StreamWriter(Open(path, FileMode.Create, FileAccess.Write, FileShare.Read));
@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static void Delete(string path)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 			{
 				System.IO.File.Delete(path);
 			}
@@ -128,7 +128,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static bool Exists(string path)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 			{
 				return System.IO.File.Exists(path);
 			}
@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static FileStream Open(string path, FileMode mode)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.Open(path, mode);
 			else
 				return Open(path, mode, (mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite));
@@ -185,7 +185,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 		
 		public static FileStream Open(string path, FileMode mode, FileAccess access)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.Open(path, mode, access);
 			else
 				return Open(path, mode, access, FileShare.None);
@@ -193,7 +193,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 		
 		public static FileStream Open(string path, FileMode mode, FileAccess access, FileShare share)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.Open(path, mode, access, share);
 			else
 				return Open(path, mode, access, share, DefaultBufferSize);
@@ -238,7 +238,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static FileStream OpenRead(string path)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.OpenRead(path);
 			else
 				return Open(path, FileMode.Open, FileAccess.Read, FileShare.Read);
@@ -246,7 +246,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 
 		public static StreamReader OpenText(string path)
 		{
-			if(path.Length < 260)
+			if(path.Length < 260 || !OperatingSystem.IsWindows())
 				return System.IO.File.OpenText(path);
 			else
 				// return StreamReader on a file that has been opened for read with read sharing.

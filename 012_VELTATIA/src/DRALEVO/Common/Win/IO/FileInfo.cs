@@ -8,13 +8,13 @@ using VELTATIA.TRS.Common.Security.Cryptography;
 namespace VELTATIA.TRS.Common.Win.IO
 {
     /// <summary>
-    /// File wrapper. The public string constructor always passes a null handle, so every path goes
-    /// through the long-path helpers.
+    /// File wrapper. On Windows the public string constructor passes a null handle, so every path goes
+    /// through the long-path helpers; elsewhere (no kernel32) System.IO serves every path.
     /// </summary>
     [DataContract]
     public class FileInfo : FileSystemInfo
     {
-        public FileInfo(string path) : this(null, path)
+        public FileInfo(string path) : this(OperatingSystem.IsWindows() ? null : new System.IO.FileInfo(path), path)
         {
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Threading;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -30,31 +31,29 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		}
 
         /// <summary>
-        /// Registries are cached by name and managed thread id, giving each thread its own instance
-        /// per name, e.g. key "Name: Main, ThreadId: 7". A reused thread id gets the instance
-        /// already cached for it.
+        /// Registries are cached by name for the logical call flow (one request, one job), which
+        /// follows the flow across awaits and thread switches: the steps of one operation get the
+        /// same instance, two requests never share one. (Keyed by managed thread id, async requests
+        /// that hop threads used, changed and saved one registry at once.)
         /// </summary>
         public IRegistry CreateRegistry(string name)
         {
-			var cacheManager = GetCacheFactory().GetCacheManager(typeof(RegistryFactory).FullName);
-			var key = string.Format("Name: {0}, ThreadId: {1}", name, Thread.CurrentThread.ManagedThreadId);
-			var registry = (IRegistry)cacheManager.GetData(key);
-
-			if (registry == null)
+			if (Registries.Value == null) Registries.Value = new ConcurrentDictionary<string, IRegistry>();
+			return Registries.Value.GetOrAdd(name, key =>
 			{
-				registry = CreateTrsRegistry(name);
-				cacheManager.AddOrUpdate(key, registry);
 				Log.DebugFormat("GARVANEX.IRegistry: {0}", key);
-			}
-			return registry;
+				return CreateTrsRegistry(key);
+			});
 		}
 
+		private static readonly AsyncLocal<ConcurrentDictionary<string, IRegistry>> Registries = new AsyncLocal<ConcurrentDictionary<string, IRegistry>>();
+
 		/// <summary>
-		/// Clears the whole cache manager, dropping cached registries for every name and thread.
+		/// Drops the registries cached for this call flow.
 		/// </summary>
 		internal void Flush()
 		{
-			GetCacheFactory().GetCacheManager(typeof(RegistryFactory).FullName).ClearCache();
+			Registries.Value = null;
 		}
 	}
 }
