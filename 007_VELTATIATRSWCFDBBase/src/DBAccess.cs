@@ -171,7 +171,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
         /// <summary>
         /// Runs a text command whose "?" markers take the values in order (text as text, dates as
-        /// timestamps, the rest as numbers) and reads its rows into a table of the given name.
+        /// timestamps, nulls untyped for the server to infer, the rest as numbers) and reads its rows
+        /// into a table of the given name.
         /// </summary>
         protected DataTable QueryTable(string methodName, string sql, string tableName, params object[] values)
         {
@@ -179,7 +180,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 for (int i = 0; i < param.Length; i++)
                 {
-                    OleDbType type = param[i] is string ? OleDbType.VarWChar : param[i] is DateTime ? OleDbType.Date : OleDbType.BigInt;
+                    OleDbType type = param[i] == null || param[i] is DBNull ? OleDbType.Empty : param[i] is string ? OleDbType.VarWChar : param[i] is DateTime ? OleDbType.Date : OleDbType.BigInt;
                     cmd.Parameters.Add("p" + i, type).Value = param[i] ?? DBNull.Value;
                 }
                 return QueryTableDelegate(cmd, tableName);

@@ -48,6 +48,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 case OleDbType.VarBinary:
                 case OleDbType.LongVarBinary:
                     return NpgsqlDbType.Bytea;
+                case OleDbType.Empty:
+                    // No type (a null of unknown column type): PostgreSQL infers it from its place.
+                    return NpgsqlDbType.Unknown;
                 case OleDbType.LongVarChar:
                 case OleDbType.LongVarWChar:
                     return NpgsqlDbType.Text;

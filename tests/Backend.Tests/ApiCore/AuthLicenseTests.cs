@@ -231,7 +231,7 @@ namespace Backend.Tests.ApiCore
             }
         }
 
-        [Fact(Skip = "Under the whole suite's parallel requests the unblock intermittently answers admin_block_ip_failed (an exception in its registry, setting or audit step; suspected: RegistryFactory hands out one registry per thread id, which async requests share); passes alone")]
+        [Fact]
         public async Task AnAddressBlockedForRepeatedClicksIsListedUntilTheAdministratorUnblocksIt()
         {
             AsNewAdmin();

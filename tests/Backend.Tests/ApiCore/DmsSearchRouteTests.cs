@@ -24,7 +24,7 @@ namespace Backend.Tests.ApiCore
 {
     /// <summary>
     /// The DMS search routes over the "File System" DMS the program's host composes: a driver that
-    /// lists its volumes but is searched through the list view (free text), not by attributes.
+    /// lists its volumes (free-text search type, so no search driver) and searches its files by attribute.
     /// </summary>
     public class DmsSearchRouteTests : IClassFixture<WebApplicationFactory<Program>>
     {
@@ -36,6 +36,7 @@ namespace Backend.Tests.ApiCore
             string root = Path.Combine(Path.GetTempPath(), "dms-search-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "Submissions", "0001"));
             File.WriteAllText(Path.Combine(root, "Submissions", "0001", "cover.pdf"), "%PDF-1.4");
+            File.WriteAllText(Path.Combine(root, "Submissions", "0001", "cover-letter.xml"), "<letter/>");
             var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             config.AppSettings.Settings.Remove("File System Endpoints");
             config.AppSettings.Settings.Add("File System Endpoints", "File System");
@@ -133,6 +134,19 @@ namespace Backend.Tests.ApiCore
             var text = await response.Content.ReadAsStringAsync();
             Assert.Contains("\"success\":false", text);
             Assert.Contains("Msg.Dms.Search.DmsNotCorrect", text);
+        }
+
+        [Fact]
+        public async Task AnAttributeSearchFindsTheVolumesFilesThatMeetItsConditions()
+        {
+            var response = await Send(HttpMethod.Post, "/api/dms/DmsSearch", "{\"dmsName\":\"File System\",\"volumeName\":\"Submissions\",\"documentTypeName\":\"file\",\"displayMode\":2,\"properties\":["
+                + "{\"attributeName\":\"Name\",\"attributeType\":\"18\",\"operator\":\"LIKE\",\"value\":\"cover\"},"
+                + "{\"isAndOr\":\"And\",\"attributeName\":\"ContentType\",\"attributeType\":\"18\",\"operator\":\"=\",\"value\":\"PDF\"}]}");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.Contains("\"success\":true", text);
+            Assert.Contains("cover.pdf", text);
+            Assert.DoesNotContain("cover-letter.xml", text);
         }
 
         [Fact]

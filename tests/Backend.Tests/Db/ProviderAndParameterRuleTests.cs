@@ -43,6 +43,7 @@ namespace Backend.Tests.Db
         [InlineData(OleDbType.VarWChar, NpgsqlDbType.Varchar)]
         [InlineData(OleDbType.LongVarWChar, NpgsqlDbType.Text)]
         [InlineData(OleDbType.LongVarBinary, NpgsqlDbType.Bytea)]
+        [InlineData(OleDbType.Empty, NpgsqlDbType.Unknown)]
         public void OleDbTypesMapToNpgsqlTypes(OleDbType oleDbType, NpgsqlDbType expected)
         {
             Assert.Equal(expected, PgTypeMap.ToNpgsqlDbType(oleDbType));

@@ -124,9 +124,6 @@ namespace Backend.Tests.Pub
                 var volume = meta.Volumes("File System").Single(v => v.Name == "Publications");
                 file = meta.FolderGetDmsFileFromPath(meta.VolumeGetDmsFolder(volume, "imp"), "pub.ixp3", "ixp3");
             }
-            // The file-system DMS stand-in gives the path inside the volume; the DMS manager finds
-            // the volume from the full name.
-            file.FullPath = @"\\Publications" + file.FullPath;
 
             var engine = _container.Resolve<Func<DmsFile, ImportEngine>>()(file);
             Assert.True(engine.IsValidImport());
