@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs PostgreSQL from Debian if missing, starts it, creates the database and user and loads
-# the schema. Settings (env): TRS_DB_NAME, TRS_DB_USER, TRS_DB_PASSWORD, TRS_DB_PORT.
+# the schema. Settings (env): TRS_DB_NAME, TRS_DB_USER, TRS_DB_PASSWORD, TRS_DB_PORT; TRS_DB_FRESH=1 drops
+# the database first (the tests expect the installation rows of a new database: product keys, first users).
 # The back end then connects with
 #   ConnectionStrings__TRS50="Host=127.0.0.1;Port=5432;Database=trs;Username=trs;Password=trs"
 set -euo pipefail
@@ -31,6 +32,9 @@ DO \$\$ BEGIN
   END IF;
 END \$\$;
 SQL
+if [ "${TRS_DB_FRESH:-}" = 1 ]; then
+    as_pg psql -p "$port" -qc "DROP DATABASE IF EXISTS \"$db\" WITH (FORCE)"
+fi
 if [ -z "$(as_pg psql -p "$port" -qAtc "SELECT 1 FROM pg_database WHERE datname = '$db'")" ]; then
     as_pg psql -p "$port" -qc "CREATE DATABASE \"$db\" OWNER \"$user\""
 fi
