@@ -135,6 +135,39 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void AnEctdConnectionNameIsUniqueAndConnectionsAreListedByTypeWithoutTheDisabledOnes()
+        {
+            UseTestDatabase();
+            var name = "conn-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var db = new ConnectionManagerDBAccess(false))
+            {
+                var connection = new EctdConnection { Name = name, DBType = DatabaseType.PostgreSql, DataSource = "db-host", Status = (int)RepositoryStatus.Active };
+                Assert.True(db.InsertEctdConnection(connection));
+                try
+                {
+                    Assert.Throws<System.Data.DuplicateNameException>(() => db.CheckExistingEctdConnection(new EctdConnection { Name = name.ToUpperInvariant() }));
+                    db.CheckExistingEctdConnection(connection);
+                    Assert.Equal(DatabaseType.PostgreSql, db.GetEctdConnection(connection.Key).DBType);
+                    Assert.Contains(db.GetAllUnDeletedConnections(DatabaseType.PostgreSql, false), c => c.Key == connection.Key);
+                    Assert.DoesNotContain(db.GetAllUnDeletedConnections(DatabaseType.Oracle, true), c => c.Key == connection.Key);
+
+                    connection.Status = (int)RepositoryStatus.Disabled;
+                    Assert.True(db.UpdateStatusEctdConnection(connection));
+                    Assert.DoesNotContain(db.GetAllUnDeletedConnections(false), c => c.Key == connection.Key);
+                    Assert.Contains(db.GetAllUnDeletedConnections(true), c => c.Key == connection.Key);
+
+                    Assert.True(db.DeleteEctdConnection(connection.Key));
+                    Assert.Null(db.GetEctdConnection(connection.Key));
+                    Assert.True(db.GetEctdConnections(name).Single().IsDeleted);
+                }
+                finally
+                {
+                    db.DeleteEctdConnectionByPhysics(connection.Key);
+                }
+            }
+        }
+
+        [Fact]
         public void UserMappingsAreReadForTheUserOrGroupOnly()
         {
             UseTestDatabase();
