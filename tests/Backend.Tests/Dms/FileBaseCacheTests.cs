@@ -99,6 +99,24 @@ namespace Backend.Tests.Dms
             Assert.False(_cache.IsAvailable(1));
         }
 
+        [Fact]
+        public void OnlyAnEmptyRepositoryDirectoryIsRemoved()
+        {
+            var repository = Path.Combine(_folder, "repository");
+            Directory.CreateDirectory(Path.Combine(repository, "sub"));
+            _cache.RemoveRepositoryDirectory(repository);
+            Assert.True(Directory.Exists(repository));
+
+            Directory.Delete(Path.Combine(repository, "sub"));
+            File.WriteAllText(Path.Combine(repository, "CacheFile_1.pdf"), "abc");
+            _cache.RemoveRepositoryDirectory(repository);
+            Assert.True(Directory.Exists(repository));
+
+            File.Delete(Path.Combine(repository, "CacheFile_1.pdf"));
+            _cache.RemoveRepositoryDirectory(repository);
+            Assert.False(Directory.Exists(repository));
+        }
+
         private string Store()
         {
             var path = _cache.Register(_file, "pdf", () => "sum");
