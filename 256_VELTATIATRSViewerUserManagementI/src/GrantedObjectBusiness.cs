@@ -67,6 +67,53 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             return Decide(accesses, userKey, objectType, objectKey, isCombined) == true;
         }
 
+        public List<ObjectAccess> FindUserGrantedAccess(List<ObjectAccess> accesses, ObjectType objectType, long objectKey, long userKey, bool isCombined, long productKey)
+        {
+            return Grants(accesses, userKey, objectType, objectKey, isCombined).Where(a => productKey == 0 || a.ProductKey == productKey).ToList();
+        }
+
+        public List<ObjectAccess> FindUserGrantedAccessForDossier(List<ObjectAccess> accesses, Dossier dossier, ObjectType objectType, long userKey, bool isCombined)
+        {
+            if (dossier == null)
+            {
+                return new List<ObjectAccess>();
+            }
+            var own = Grants(accesses, userKey, objectType, dossier.DossierKey, isCombined);
+            if (own.Any(a => a.Privilege != (long)Privilege.Inherit) || dossier.Repository == null)
+            {
+                return own;
+            }
+            return Grants(accesses, userKey, ObjectType.Repository, dossier.Repository.Key, isCombined);
+        }
+
+        public ObjectAccess GetUserAccess(long userKey, long objectKey, ObjectType objectType, long productId)
+        {
+            return GetUserGrantedAccess(userKey, (long)objectType)
+                .FirstOrDefault(a => a.UserKey == userKey && a.ObjectKey == objectKey && (productId == 0 || a.ProductKey == productId));
+        }
+
+        public long GetUserPrivilege(long userKey, ObjectType objectType, long objectKey, bool isCombined)
+        {
+            var accesses = GetUserGrantedAccess(userKey, (long)objectType, isCombined);
+            return LoadViewerAccessPrivileges(Grants(accesses, userKey, objectType, objectKey, isCombined).Where(a => a.Privilege != (long)Privilege.Inherit).ToList());
+        }
+
+        public bool RevokePrivileges(long aclEntryKey)
+        {
+            return aclEntryKey > 0 && _aclEntryDBAccess.DeleteAclEntry(aclEntryKey) > 0;
+        }
+
+        public bool RevokeSubmissionPrivileges(Submission submission)
+        {
+            if (submission == null || submission.SubmissionKey <= 0)
+            {
+                return false;
+            }
+            var removed = _aclEntryDBAccess.RevokeUserGrantAccess(submission.SubmissionKey, ObjectType.Submission, (int)ObjectType.ModulePrivilege);
+            if (Log.IsDebugEnabled) Log.DebugFormat("{0} grant(s) of submission {1} revoked", removed, submission.SubmissionKey);
+            return true;
+        }
+
         /// <summary>The grants that decide for the submission: its own, or else the dossier's.</summary>
         public List<ObjectAccess> FindUserGrantedAccessForSubmission(List<ObjectAccess> accesses, Dossier dossier, long submissionKey, long userKey, bool isCombined)
         {

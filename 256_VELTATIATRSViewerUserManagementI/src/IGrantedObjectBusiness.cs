@@ -22,6 +22,27 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Interface
 
         bool HasAccessRight(long userKey, ObjectType objectType, long objectKey, bool isCombined = false);
 
+        /// <summary>
+        /// The grants among the accesses on the object of the type, of the user (and with isCombined
+        /// of anyone listed, the user's groups); of the product unless productKey is 0.
+        /// </summary>
+        List<ObjectAccess> FindUserGrantedAccess(List<ObjectAccess> accesses, ObjectType objectType, long objectKey, long userKey, bool isCombined, long productKey);
+
+        /// <summary>The grants that decide for the dossier: its own of the type, or else its repository's.</summary>
+        List<ObjectAccess> FindUserGrantedAccessForDossier(List<ObjectAccess> accesses, Dossier dossier, ObjectType objectType, long userKey, bool isCombined);
+
+        /// <summary>The user's own grant on the object (of the product unless productId is 0); null when there is none.</summary>
+        ObjectAccess GetUserAccess(long userKey, long objectKey, ObjectType objectType, long productId);
+
+        /// <summary>The privilege flags the user (with isCombined, and the user's groups) holds on the object; 0 for no access.</summary>
+        long GetUserPrivilege(long userKey, ObjectType objectType, long objectKey, bool isCombined);
+
+        /// <summary>Removes the grant; false when there was none.</summary>
+        bool RevokePrivileges(long aclEntryKey);
+
+        /// <summary>Removes every grant on the submission and its module grants.</summary>
+        bool RevokeSubmissionPrivileges(Submission submission);
+
         List<ObjectAccess> FindUserGrantedAccessForSubmission(List<ObjectAccess> accesses, Dossier dossier, long submissionKey, long userKey, bool isCombined);
 
         ModulePrivilege GetModulePrivilege(List<ObjectAccess> accesses, ObjectAccess submissionAccess, Dossier dossier, bool isCombined);

@@ -1,5 +1,12 @@
+using log4net;
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using VELTATIA.TRS.Common.Security.Base;
+using VELTATIA.TRS.Common.Security.Cryptography;
+using VELTATIA.TRS.Viewer.Entity;
+using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.DmsUtility;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
@@ -14,6 +21,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
     /// </summary>
     public class UserMappingControlBusiness : IUserMappingControlBusiness
     {
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private readonly IUserMappingControlDBAccess _dbAccess;
 
         public UserMappingControlBusiness(IUserMappingControlDBAccess dbAccess)
@@ -24,6 +32,42 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
         public List<UserMapping> GetUserMappings(long userGroupKey)
         {
             return _dbAccess.GetUserMappings(userGroupKey) ?? new List<UserMapping>();
+        }
+
+        public List<UserMapping> GetUserMappingsWithDmsDriver(long userGroupKey, string dmsDriver)
+        {
+            return GetUserMappings(userGroupKey).Where(m => string.Equals(m.DataModel.Dms, dmsDriver, StringComparison.OrdinalIgnoreCase)).ToList();
+        }
+
+        public UserMapping GetUserMappingByKey(long userMappingKey)
+        {
+            return _dbAccess.GetUserMappingByKey(userMappingKey);
+        }
+
+        public bool DeleteUserMapping(long userMappingKey)
+        {
+            return _dbAccess.DeleteUserMapping(userMappingKey) > 0;
+        }
+
+        public bool UpdateUserMapping(TrsVwrUser user, string dms, string volume, string userName, string password, string loggedinUserName)
+        {
+            if (user == null || string.IsNullOrEmpty(dms) || string.IsNullOrEmpty(volume))
+            {
+                return false;
+            }
+            var account = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(user.ID);
+            if (account == null)
+            {
+                Log.WarnFormat("No mapping saved by {0}: account {1} is not there", loggedinUserName, user.ID);
+                return false;
+            }
+            // The viewer decrypts a user's mapping with the user's full name (a Windows user's login
+            // name), a group's with the group's name.
+            var owner = account as TrsVwrUser;
+            var key = owner == null ? account.Name : owner.UserType == UserType.WindowAdUser ? owner.Name : owner.FullName;
+            var saved = _dbAccess.SaveUserMapping(account.ID, dms, volume, userName, new DesEncode(password ?? string.Empty, false, key).EncryptValue);
+            if (Log.IsInfoEnabled) Log.InfoFormat("{0} mapped account {1} on {2}/{3}: {4}", loggedinUserName, account.ID, dms, volume, saved);
+            return saved;
         }
 
         public DmsCredential CreateDmsCredential(TrsVwrUser user)

@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
 
         public List<ObjectAccess> GetAclEntries(long userKey, long? objectType, bool isCombined)
         {
-            var sql = new StringBuilder("SELECT AclEntryKey, UserKey, ObjectKey, ObjectType, Privilege FROM velvovo_aclentry WHERE (UserKey = ?");
+            var sql = new StringBuilder("SELECT AclEntryKey, UserKey, ObjectKey, ObjectType, Privilege, ProductKey FROM velvovo_aclentry WHERE (UserKey = ?");
             var parameters = new List<DbParameter> { new DbParameter { Name = "UserKey", Value = userKey } };
             if (isCombined)
             {
@@ -46,7 +46,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
                 UserKey = Util.Db2Long(row["UserKey"]),
                 ObjectKey = Util.Db2Long(row["ObjectKey"]),
                 TypeCode = Util.Db2Long(row["ObjectType"]),
-                Privilege = Util.Db2Long(row["Privilege"])
+                Privilege = Util.Db2Long(row["Privilege"]),
+                ProductKey = Util.Db2Long(row["ProductKey"])
             }).ToList();
         }
 
@@ -64,6 +65,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
                 return true;
             }
             return _dbAccess.ExecuteNonQuery("INSERT INTO velvovo_aclentry (Privilege, UserKey, ObjectKey, ObjectType) VALUES (?, ?, ?, ?)", parameters) > 0;
+        }
+
+        public int DeleteAclEntry(long aclEntryKey)
+        {
+            return _dbAccess.ExecuteNonQuery("DELETE FROM velvovo_aclentry WHERE AclEntryKey = ?", new List<DbParameter> { new DbParameter { Name = "AclEntryKey", Value = aclEntryKey } });
         }
 
         public int RevokeUserGrantAccess(long objectKey, ObjectType objectType, int permissionType)

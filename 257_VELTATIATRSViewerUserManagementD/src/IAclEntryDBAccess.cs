@@ -22,6 +22,9 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface
         /// <summary>Sets the user's viewer administration privileges on the module (product key).</summary>
         bool SaveUserViewerAdminPrivileges(long userKey, long module, long privilegeFlag) => SaveAclEntry(userKey, module, (long)ObjectType.Administration, privilegeFlag);
 
+        /// <summary>Removes the entry with the key; the number of entries removed.</summary>
+        int DeleteAclEntry(long aclEntryKey);
+
         /// <summary>
         /// Removes every user's and group's grant of the kind on the object (a deleted submission,
         /// say). The number of entries removed.

@@ -27,8 +27,40 @@ namespace VELTATIA.TRS.Viewer.UserManagement.DataAccess
 
         public List<UserMapping> GetUserMappings(long userGroupKey)
         {
-            const string sql = "SELECT UserMappingKey, UserKey, Dms, Volume, MappedUserName, EncryptedPassword FROM velvovo_usermapping WHERE UserKey = ? ORDER BY Dms, Volume";
-            return _dbAccess.ExecuteQuery(sql, new List<DbParameter> { new DbParameter { Name = "UserKey", Value = userGroupKey } })
+            return Read("UserKey = ? ORDER BY Dms, Volume", userGroupKey);
+        }
+
+        public UserMapping GetUserMappingByKey(long userMappingKey)
+        {
+            return Read("UserMappingKey = ?", userMappingKey).FirstOrDefault();
+        }
+
+        public int DeleteUserMapping(long userMappingKey)
+        {
+            return _dbAccess.ExecuteNonQuery("DELETE FROM velvovo_usermapping WHERE UserMappingKey = ?", new List<DbParameter> { new DbParameter { Name = "UserMappingKey", Value = userMappingKey } });
+        }
+
+        public bool SaveUserMapping(long userGroupKey, string dms, string volume, string mappedUserName, string encryptedPassword)
+        {
+            var parameters = new List<DbParameter>
+            {
+                new DbParameter { Name = "MappedUserName", Value = mappedUserName },
+                new DbParameter { Name = "EncryptedPassword", Value = encryptedPassword },
+                new DbParameter { Name = "UserKey", Value = userGroupKey },
+                new DbParameter { Name = "Dms", Value = dms },
+                new DbParameter { Name = "Volume", Value = volume }
+            };
+            if (_dbAccess.ExecuteNonQuery("UPDATE velvovo_usermapping SET MappedUserName = ?, EncryptedPassword = ? WHERE UserKey = ? AND Dms = ? AND Volume = ?", parameters) > 0)
+            {
+                return true;
+            }
+            return _dbAccess.ExecuteNonQuery("INSERT INTO velvovo_usermapping (MappedUserName, EncryptedPassword, UserKey, Dms, Volume) VALUES (?, ?, ?, ?, ?)", parameters) > 0;
+        }
+
+        private List<UserMapping> Read(string condition, long key)
+        {
+            var sql = "SELECT UserMappingKey, UserKey, Dms, Volume, MappedUserName, EncryptedPassword FROM velvovo_usermapping WHERE " + condition;
+            return _dbAccess.ExecuteQuery(sql, new List<DbParameter> { new DbParameter { Name = "Key", Value = key } })
                 .Rows.Cast<DataRow>()
                 .Select(row => new UserMapping
                 {

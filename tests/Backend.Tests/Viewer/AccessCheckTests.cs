@@ -35,6 +35,11 @@ namespace Backend.Tests.Viewer
                 return true;
             }
 
+            public int DeleteAclEntry(long aclEntryKey)
+            {
+                return Entries.RemoveAll(e => e.Key == aclEntryKey);
+            }
+
             public int RevokeUserGrantAccess(long objectKey, ObjectType objectType, int permissionType)
             {
                 return Entries.RemoveAll(e => e.ObjectKey == objectKey && (e.TypeCode == (long)objectType || e.TypeCode == permissionType));
