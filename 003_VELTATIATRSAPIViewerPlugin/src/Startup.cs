@@ -151,6 +151,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             }
 
             app.UseMiddleware<ErrorHandlingMiddleware>();
+            app.UseAuthentication();
             app.UseMiddleware<JWTMiddleware>();
             app.UseRouting();
             app.UseAuthorization();

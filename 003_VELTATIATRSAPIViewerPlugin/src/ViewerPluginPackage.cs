@@ -96,6 +96,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
         public override bool Initialize(IUnityContainer container, IConfiguration configuration, string rootPath)
         {
             ViewerAppSettings.AppPath = GetType().Assembly.Location;
+            // The viewer's DB session reads the viewer setting "ConnectionString"; where the viewer config names none, it is the program's database.
+            if (string.IsNullOrEmpty(ViewerAppSettings.GetConfigValue("ConnectionString", string.Empty))) ViewerAppSettings.Configuration?.AppSettings.Settings.Add("ConnectionString", configuration["ConnectionStrings:TRS50"]);
             // NestedDir may be null or empty. In that case no folder segment is stripped from the
             // assembly path below.
             var nestedDir = configuration["ApiPlugins:Packages:NestedDir"];
