@@ -119,7 +119,8 @@ namespace VELTATIA.TRS.Viewer.Plugin
 
         private static void EnsureRegistration(IUnityContainer container, Type serviceType, string name)
         {
-            if (!serviceType.IsInterface || container.IsRegistered(serviceType, name))
+            if (!serviceType.IsInterface || container.IsRegistered(serviceType, name)
+                || (serviceType.IsGenericType && container.IsRegistered(serviceType.GetGenericTypeDefinition(), name)))
             {
                 return;
             }

@@ -98,20 +98,26 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 
         public bool RemoveUserGroupByKeyAndUserType(long userGroupKey, ObjectType userType)
         {
-            var account = _userGroupDBAccess.GetUserGroup(userGroupKey);
-            var isKind = userType == ObjectType.User ? account is TrsVwrUser : userType == ObjectType.Group && account is TrsVwrGroup;
-            return isKind && RemoveUserGroup(userGroupKey);
+            return Commit(() =>
+            {
+                var account = _userGroupDBAccess.GetUserGroup(userGroupKey);
+                var isKind = userType == ObjectType.User ? account is TrsVwrUser : userType == ObjectType.Group && account is TrsVwrGroup;
+                return isKind && RemoveUserGroup(userGroupKey);
+            });
         }
 
         public bool RemoveUserGroup(long userGroupKey)
         {
-            var account = _userGroupDBAccess.GetUserGroup(userGroupKey);
-            if (account == null || account.IsSystem)
+            return Commit(() =>
             {
-                Log.WarnFormat("Account {0} not removed: it is not there or is a system account", userGroupKey);
-                return false;
-            }
-            return Commit(() => _userGroupDBAccess.DeleteUserGroup(userGroupKey)) > 0;
+                var account = _userGroupDBAccess.GetUserGroup(userGroupKey);
+                if (account == null || account.IsSystem)
+                {
+                    Log.WarnFormat("Account {0} not removed: it is not there or is a system account", userGroupKey);
+                    return false;
+                }
+                return _userGroupDBAccess.DeleteUserGroup(userGroupKey) > 0;
+            });
         }
 
         public bool AddGroup2User(long userKey, List<long> groupKeys)
@@ -214,14 +220,14 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
         /// </summary>
         private bool ChangeMembers(List<long> otherKeys, long accountKey, bool accountIsUser, Func<long, long, int> change)
         {
-            var account = _userGroupDBAccess.GetUserGroup(accountKey);
-            if (otherKeys == null || otherKeys.Count == 0 || (accountIsUser ? !(account is TrsVwrUser) : !(account is TrsVwrGroup)))
+            return Commit(() =>
             {
-                return false;
-            }
-            var all = true;
-            Commit(() =>
-            {
+                var account = _userGroupDBAccess.GetUserGroup(accountKey);
+                if (otherKeys == null || otherKeys.Count == 0 || (accountIsUser ? !(account is TrsVwrUser) : !(account is TrsVwrGroup)))
+                {
+                    return false;
+                }
+                var all = true;
                 foreach (var otherKey in otherKeys.Distinct())
                 {
                     var other = _userGroupDBAccess.GetUserGroup(otherKey);
@@ -233,9 +239,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
                     }
                     change(otherKey, accountKey);
                 }
-                return 0;
+                return all;
             });
-            return all;
         }
 
         private T Commit<T>(Func<T> work)

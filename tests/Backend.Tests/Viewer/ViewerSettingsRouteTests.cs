@@ -1,0 +1,169 @@
+using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Security.Claims;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json.Linq;
+using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
+using Xunit;
+
+namespace Backend.Tests.Viewer
+{
+    /// <summary>
+    /// The viewer's user management, correspondence settings and submission gateway settings through
+    /// the program's host, signed in as a user of the test's own.
+    /// </summary>
+    public class ViewerSettingsRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    {
+        private const string Key = "viewer-settings-route-tests-signing-key-of-sixty-four-chars-0000";
+
+        private readonly WebApplicationFactory<Program> _factory;
+        private readonly string _sid = Db.DbTestSettings.NewUser();
+
+        public ViewerSettingsRouteTests(WebApplicationFactory<Program> factory)
+        {
+            _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
+        }
+
+        private void Sql(string sql, params (string, object)[] parameters)
+        {
+            using (var connection = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("ConnectionStrings__TRS50") ?? Db.DbTestSettings.DefaultConnectionString))
+            {
+                connection.Open();
+                var command = new Npgsql.NpgsqlCommand(sql, connection);
+                foreach (var (name, value) in parameters)
+                {
+                    command.Parameters.AddWithValue(name, value);
+                }
+
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private async Task<string> Send(HttpMethod method, string path, string json = null, HttpStatusCode expected = HttpStatusCode.OK)
+        {
+            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
+            cache.SetString("viewer-session", "viewer-session");
+            var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
+            var claims = new[] { new Claim("SessionId", "viewer-session"), new Claim("sid", _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var request = new HttpRequestMessage(method, path);
+            request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
+                new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+
+            var response = await _factory.CreateClient().SendAsync(request);
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(expected == response.StatusCode, response.StatusCode + ": " + body);
+            return body;
+        }
+
+        private static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        private static long Id(JToken account)
+        {
+            return account.Children<JProperty>().First(p => string.Equals(p.Name, "ID", StringComparison.OrdinalIgnoreCase)).Value.Value<long>();
+        }
+
+        #region User management
+        [Fact]
+        public async Task AGroupMadeThroughTheRoutesHoldsTheUserAddedToItUntilTheUserIsTakenOut()
+        {
+            var name = Unique("group-");
+            var groupKey = long.Parse(await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup", "{\"Name\":\"" + name + "\",\"Description\":\"route test\"}"));
+            Assert.True(groupKey > 0);
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/SearchGroupbyName/" + name.Substring(2))), g => Id(g) == groupKey);
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddUser2Group", "{\"GroupKey\":" + groupKey + ",\"UserKeys\":[" + _sid + "]}"));
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetUserofGroup/" + groupKey)), u => Id(u) == long.Parse(_sid));
+
+            Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/RemoveUserFromGroup", "{\"GroupKey\":" + groupKey + ",\"UserKeys\":[" + _sid + "]}"));
+            Assert.Empty(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetUserofGroup/" + groupKey)));
+        }
+        #endregion
+
+        #region Correspondence settings
+        [Fact]
+        public async Task AUserGrantedTheCorrespondenceSettingsAddsARegularFolderAndReadsItBack()
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @module, 16, @privilege)",
+                ("user", long.Parse(_sid)), ("module", (long)AdminCategory.Administration), ("privilege", (long)ViewerAdminPrivileges.ViewCorrespondenceSettings));
+            var folder = Unique("Correspondence ");
+
+            await Send(HttpMethod.Post, "/api/viewer/CorrespondenceSetting/regular", "{\"FolderName\":\"" + folder + "\"}");
+
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/CorrespondenceSetting/regular")),
+                c => c.Children<JProperty>().Any(p => p.Value.Type == JTokenType.String && p.Value.Value<string>() == folder));
+        }
+        #endregion
+
+        #region Submission gateway
+        [Fact]
+        public async Task AUserManagingTheSecuritySettingsConfiguresAnFdaCenterAndRemovesIt()
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege, productkey) SELECT @user, productkey, 17, @privilege, productkey FROM velvovo_products WHERE productname = 'ISM'",
+                ("user", long.Parse(_sid)), ("privilege", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges.AdmManageSecuritySetting));
+            var center = Unique("CDER-");
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/save-fda-esg-center", "{\"Center\":\"" + center + "\",\"Description\":\"drugs\"}"));
+            Assert.Contains(center, await Send(HttpMethod.Get, "/api/viewer/SubmissionGateWay/get-fda-esg-centers"));
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/remove-fda-esg-center", "{\"Center\":\"" + center + "\"}"));
+            Assert.DoesNotContain(center, await Send(HttpMethod.Get, "/api/viewer/SubmissionGateWay/get-fda-esg-centers"));
+        }
+        #endregion
+
+        #region Error paths
+        [Fact]
+        public async Task TheAccountRoutesRefuseWhatTheRulesForbid()
+        {
+            // A group name is taken once, in any case.
+            var name = Unique("taken-");
+            Assert.NotEqual("0", await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup", "{\"Name\":\"" + name + "\"}"));
+            Assert.Equal("0", await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup", "{\"Name\":\"" + name.ToUpperInvariant() + "\"}"));
+
+            // The signed-in account is a user, not a group: it is not removed as one, and a user is
+            // no group to add users to.
+            Assert.Equal("false", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/RemoveUserGroupByKeyAndUserType/" + (int)VELTATIA.TRS.Viewer.Entity.ObjectType.Group));
+            Assert.Equal("true", await Send(HttpMethod.Get, "/api/viewer/UserManagement/IsActiveUser?userKey=" + _sid));
+            Assert.Equal("false", await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddUser2Group", "{\"GroupKey\":" + _sid + ",\"UserKeys\":[" + _sid + "]}"));
+
+            // Without a grant of the viewer the user is no active viewer user; no grant is revoked
+            // that is not there.
+            Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/UserManagement/IsActiveUserByProductKey/6"));
+            Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/UserManagement/RevokePrivileges/0"));
+        }
+
+        [Fact]
+        public async Task TheSettingsAreDeniedWithoutTheirPrivilege()
+        {
+            Assert.Contains("Access denied", await Send(HttpMethod.Get, "/api/viewer/CorrespondenceSetting/regular", expected: HttpStatusCode.BadRequest));
+            await Send(HttpMethod.Get, "/api/viewer/SubmissionGateWay/get-fda-esg-centers", expected: HttpStatusCode.Unauthorized);
+            await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/save-fda-esg-center", "{\"Center\":\"CBER\"}", HttpStatusCode.Unauthorized);
+        }
+
+        [Fact]
+        public async Task AnFdaCenterWithoutANameOrNotConfiguredIsNeitherSavedNorRemoved()
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege, productkey) SELECT @user, productkey, 17, @privilege, productkey FROM velvovo_products WHERE productname = 'ISM'",
+                ("user", long.Parse(_sid)), ("privilege", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges.AdmManageSecuritySetting));
+
+            Assert.Equal("false", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/save-fda-esg-center", "{\"Center\":\" \"}"));
+            Assert.Equal("false", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/remove-fda-esg-center", "{\"Center\":\"" + Unique("none-") + "\"}"));
+        }
+        #endregion
+    }
+}
