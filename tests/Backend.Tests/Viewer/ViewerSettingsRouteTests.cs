@@ -33,7 +33,7 @@ namespace Backend.Tests.Viewer
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
-        private void Sql(string sql, params (string, object)[] parameters)
+        private object Sql(string sql, params (string, object)[] parameters)
         {
             using (var connection = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("ConnectionStrings__TRS50") ?? Db.DbTestSettings.DefaultConnectionString))
             {
@@ -44,7 +44,7 @@ namespace Backend.Tests.Viewer
                     command.Parameters.AddWithValue(name, value);
                 }
 
-                command.ExecuteNonQuery();
+                return command.ExecuteScalar();
             }
         }
 
@@ -92,6 +92,22 @@ namespace Backend.Tests.Viewer
 
             Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/RemoveUserFromGroup", "{\"GroupKey\":" + groupKey + ",\"UserKeys\":[" + _sid + "]}"));
             Assert.Empty(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetUserofGroup/" + groupKey)));
+        }
+
+        [Fact]
+        public async Task AUserMappingIsStoredEncryptedWithTheUsersNameAndRemovedByItsKey()
+        {
+            var volume = Unique("volume-");
+            Assert.Equal("true", await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + volume + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}"));
+
+            var key = (long)Sql("SELECT usermappingkey FROM velvovo_usermapping WHERE userkey = @user AND volume = @volume AND mappedusername = 'mapped'", ("user", long.Parse(_sid)), ("volume", volume));
+            var userName = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @user", ("user", long.Parse(_sid)));
+            var encrypted = (string)Sql("SELECT encryptedpassword FROM velvovo_usermapping WHERE usermappingkey = @key", ("key", key));
+            Assert.Equal("secret", new VELTATIA.TRS.Common.Security.Cryptography.DesEncode(encrypted, true, userName).DecryptValue);
+
+            Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/DeleteUserMapping/" + key));
+            Assert.Equal("false", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/DeleteUserMapping/" + key));
         }
         #endregion
 
@@ -145,6 +161,10 @@ namespace Backend.Tests.Viewer
             // that is not there.
             Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/UserManagement/IsActiveUserByProductKey/6"));
             Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/UserManagement/RevokePrivileges/0"));
+
+            // A mapping needs an account that is there.
+            Assert.Equal("false", await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":-1,\"Dms\":\"File System\",\"Volume\":\"v\",\"UserName\":\"mapped\",\"Password\":\"secret\"}"));
         }
 
         [Fact]
