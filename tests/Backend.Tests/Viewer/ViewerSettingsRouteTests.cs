@@ -95,6 +95,22 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task AUserIsAnActiveViewerUserThroughAnActiveGroupsViewerGrantOnlyWhenCombined()
+        {
+            var groupKey = long.Parse(await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup", "{\"Name\":\"" + Unique("viewers-") + "\"}"));
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup2User", "{\"UserKey\":" + _sid + ",\"GroupKeys\":[" + groupKey + "]}"));
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege, productkey) VALUES (@group, 6, 17, 1, 6)", ("group", groupKey));
+
+            Assert.Equal("true", await Send(HttpMethod.Get, "/api/viewer/UserManagement/IsActiveUserByProductKey/6"));
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetActiveUsersByProductKey/false/true/6")), u => Id(u) == long.Parse(_sid));
+            Assert.DoesNotContain(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetActiveUsersByProductKey/false/false/6")), u => Id(u) == long.Parse(_sid));
+
+            // An inactive group grants nothing.
+            Sql("UPDATE velvovo_usergroup SET status = 256 WHERE userkey = @group", ("group", groupKey));
+            Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/UserManagement/IsActiveUserByProductKey/6"));
+        }
+
+        [Fact]
         public async Task AUserMappingIsStoredEncryptedWithTheUsersNameAndRemovedByItsKey()
         {
             var volume = Unique("volume-");
