@@ -43,6 +43,18 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         protected IPluginPackage PluginPackage { get; }
 
         /// <summary>
+        /// The viewer audit trail over a DB session without a transaction, as the businesses resolve it.
+        /// </summary>
+        protected VELTATIA.TRS.Viewer.AuditTrail.Interface.IAuditTrailBusiness AuditTrailBusiness
+        {
+            get
+            {
+                var auditTrailDBAccess = DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.AuditTrail.DataAccess.Interface.IAuditTrailDBAccess>(new System.Collections.Generic.List<object> { false });
+                return DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.AuditTrail.Interface.IAuditTrailBusiness>(new System.Collections.Generic.List<object> { auditTrailDBAccess });
+            }
+        }
+
+        /// <summary>
         /// The viewer user built from the request's token claims; null when the request carries none.
         /// </summary>
         protected TrsVwrUser CurrentVwrUser
