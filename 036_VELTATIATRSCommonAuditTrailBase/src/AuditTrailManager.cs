@@ -325,8 +325,11 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     
                     break;
                 // Business user entries go to the same user history store as ordinary users. They
-                // cannot be told apart by store.
+                // cannot be told apart by store. Settings changes are keyed by the user who made
+                // them and kept in that user's history too, where the ISM audit trail report reads
+                // the administration actions.
                 case SubjectType.INT_BUSINESSUSER:
+                case SubjectType.ConfigureSetting:
                     GetDBUserHistoryRepository.Value.AddNew(new VelvovoUserhistory()
                     {
                         UserKey = history.SubjectId,
@@ -422,9 +425,8 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     ds = (GetDBNodeHistoryRepository.Value as IDBAccess).Query1DataSet(subjectId);
                     break;
                 case SubjectType.INT_USER:
-                    // The user store is read through IUserHistoryDBAccess, so the user repository
-                    // must implement that interface as well.
-                    ds = (GetDBUserHistoryRepository.Value as IUserHistoryDBAccess).GetUserHistory(subjectId);
+                case SubjectType.ConfigureSetting:
+                    ds = GetDBUserHistoryRepository.Value.GetUserHistory(subjectId);
                     break;                
                 default:
                     ds = null;

@@ -374,7 +374,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual DataSet GetEctdApplicationTree(bool bAllColumn, params string[] regionNames)
         {
-            return GetDBApplicationRepository().GetEctdApplicationTreeByRegional(bAllColumn, regionNames.ToList());
+            // The store matches "REGION;version" entries: every version of each named region (none for a region without DTDs).
+            List<string> regions = (ObjectGeneratorService().GetRegionDtdInfos() ?? new Dictionary<string, IList<string>>())
+                .Where(region => regionNames.Contains(region.Key, StringComparer.OrdinalIgnoreCase))
+                .SelectMany(region => region.Value.Select(version => region.Key + ";" + version)).ToList();
+            return GetDBApplicationRepository().GetEctdApplicationTreeByRegional(bAllColumn, regions);
         }
         public virtual DataSet GetGrantedApplicationDataSet(ISecurityObject user, bool combined, bool bAllColumn, IRegionalObject regionalObjectService = null)
         {
