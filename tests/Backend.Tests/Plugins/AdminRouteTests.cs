@@ -357,6 +357,64 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Configuration history
+        [Fact]
+        public async Task APasswordRuleChangeIsInTheConfigurationHistoryOfItsAuthor()
+        {
+            long me = AsNewUser(admin: true);
+            var rules = await (await Send(HttpMethod.Get, "/api/admin/passwordsettings/passwordsettings")).Content.ReadAsStringAsync();
+            string length = rules.Contains("{\"valueName\":\"Minimum Password\",\"stringValue\":\"12\"") ? "13" : "12";
+            await Send(HttpMethod.Post, "/api/admin/passwordsettings/savePasswordSetting", $"[{{\"valueName\":\"Minimum Password\",\"stringValue\":\"{length}\",\"checked\":true}}]");
+
+            // The audit entry is written in the background.
+            string history = "[]";
+            for (int i = 0; i < 50 && history == "[]"; i++)
+            {
+                await Task.Delay(100);
+                history = await (await Send(HttpMethod.Get, $"/api/admin/History/GetHistoryList/{me}/Configurations")).Content.ReadAsStringAsync();
+            }
+
+            var entry = Assert.Single(Newtonsoft.Json.Linq.JArray.Parse(history));
+            Assert.StartsWith("AuditTrail.Configuration.Modified.4, Password Settings, Minimum Password, ", (string)entry["action"]);
+            Assert.EndsWith(", " + length, (string)entry["action"]);
+            Assert.StartsWith("admin-tests-", (string)entry["actionBy"]);
+            var export = await (await Send(HttpMethod.Get, $"/api/admin/History/ExportHistory/DatabaseConfigurations/Password Settings/{me}")).Content.ReadAsByteArrayAsync();
+            Assert.Contains("Minimum Password", Encoding.Unicode.GetString(export));
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, $"/api/admin/History/GetHistoryList/{AsNewUser(admin: true)}/Configurations")).Content.ReadAsStringAsync());
+        }
+        #endregion
+
+        #region Administration privileges, statuses and archives
+        [Fact]
+        public async Task TheIsmPrivilegesOfAnAdministratorAreListedAndAnUnknownProductIsRefused()
+        {
+            long me = AsNewUser(admin: true);
+            var privileges = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/usersandgroupsprivileges?product=ISM&secuObjType=0&secuObjKey={me}&isCombined=false")).Content.ReadAsStringAsync());
+            Assert.True(privileges.Value<bool>("AdministratorCreateUsers"));
+
+            var unknown = await Send(HttpMethod.Get, $"/api/admin/usersandgroupsprivileges?product=NoSuch&secuObjType=0&secuObjKey={me}&isCombined=false");
+            Assert.Equal(HttpStatusCode.BadRequest, unknown.StatusCode);
+        }
+
+        [Fact]
+        public async Task AnAdministratorManagesCommentAndSubmissionStatuses()
+        {
+            AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Get, "/api/admin/adminstatusmanagement/GetPrivileges");
+            Assert.Equal("[{\"key\":\"comment\",\"value\":true},{\"key\":\"submission\",\"value\":true}]", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AnArchiveNamingNoTableArchivesNothing()
+        {
+            AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Post, "/api/admin/tablearchive/archive", "{}");
+            var result = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            Assert.False(result.Value<bool>("archiveHyperlinks"));
+            Assert.Empty(result["resultMessage"]);
+        }
+        #endregion
+
         #region General settings
         [Fact]
         public async Task TheLogoRulesAreReadFromTheSettings()
