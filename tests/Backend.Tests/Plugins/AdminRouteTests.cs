@@ -183,6 +183,9 @@ namespace Backend.Tests.Plugins
         [InlineData("PUT", "/api/admin/ectdaccess/privilege/Allow/1/0/1", "{}")]
         [InlineData("POST", "/api/admin/adminreports/1/1", "[]")]
         [InlineData("PUT", "/api/admin/publisheraccess/privilege/Allow/4/0/1", "{}")]
+        [InlineData("POST", "/api/admin/usersandgroupsprivileges/ISM/0/1", "{}")]
+        [InlineData("POST", "/api/admin/adminimportusers/importUsers", "[]")]
+        [InlineData("POST", "/api/admin/ssoProfile", "{}")]
         public async Task AdministrationRoutesRefuseAUserWithoutTheAdministrationPrivilege(string method, string path, string body = null)
         {
             var response = await Send(new HttpMethod(method), path, body);
@@ -397,11 +400,15 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
-        public async Task AnAdministratorManagesCommentAndSubmissionStatuses()
+        public async Task OnlyAnAdministratorManagesCommentAndSubmissionStatuses()
         {
             AsNewUser(admin: true);
             var response = await Send(HttpMethod.Get, "/api/admin/adminstatusmanagement/GetPrivileges");
             Assert.Equal("[{\"key\":\"comment\",\"value\":true},{\"key\":\"submission\",\"value\":true}]", await response.Content.ReadAsStringAsync());
+
+            AsNewUser();
+            response = await Send(HttpMethod.Get, "/api/admin/adminstatusmanagement/GetPrivileges");
+            Assert.Equal("[{\"key\":\"comment\",\"value\":false},{\"key\":\"submission\",\"value\":false}]", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]
