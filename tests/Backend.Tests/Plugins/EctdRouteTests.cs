@@ -243,6 +243,66 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Submission activity, automation default files, submission locks, viewer reviews
+        [Fact]
+        public async Task TheUsersEditingASubmissionAreListedTogether()
+        {
+            long submission = 800000000 + new Random().Next(100000000);
+            string first = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @key", ("key", AsNewUser()));
+            try
+            {
+                var body = await (await Send(HttpMethod.Post, "/api/ectd/submission/checkSubmissionActivity", $"{{\"submissionKey\":{submission},\"userName\":\"{first}\"}}")).Content.ReadAsStringAsync();
+                Assert.Contains($"\"userName\":\"{first}\"", body);
+
+                string second = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @key", ("key", AsNewUser()));
+                body = await (await Send(HttpMethod.Post, "/api/ectd/submission/checkSubmissionActivity", $"{{\"submissionKey\":{submission},\"userName\":\"{second}\"}}")).Content.ReadAsStringAsync();
+                Assert.Contains($"\"userName\":\"{first}\"", body);
+                Assert.Contains($"\"userName\":\"{second}\"", body);
+                Assert.Equal(2L, Sql("SELECT count(*) FROM ectd_submissionactivity WHERE submissionkey = @key", ("key", submission)));
+            }
+            finally
+            {
+                Sql("DELETE FROM ectd_submissionactivity WHERE submissionkey = @key", ("key", submission));
+            }
+        }
+
+        [Fact]
+        public async Task TheAutomationDefaultFilesAreNamedByThePluginSettingsAndMissingOnesAreReported()
+        {
+            var body = await (await Send(HttpMethod.Get, "/api/ectd/AutoBuildingSubmission/ValidateDefaultFile/CompilationOptsFile")).Content.ReadAsStringAsync();
+            Assert.Contains("\"fileName\":\"CompilationOptions.json\"", body);
+            Assert.Contains("NewAutoBuildJob.FileNotExist", body);
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Get, "/api/ectd/AutoBuildingSubmission/ReadFile/MappingFile")).StatusCode);
+        }
+
+        [Fact]
+        public async Task AUserWithoutPrivilegesMayNotLockSubmissions()
+        {
+            AsNewUser();
+            Assert.Equal("false", await (await Send(HttpMethod.Get, "/api/ectd/submission/verifyPrivilegesToLockSubmission")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public void TheViewerReviewWidgetListsTheOpenCommentsAssignedToTheUser()
+        {
+            long user = AsNewUser();
+            long dossier = (long)Sql("INSERT INTO vwr_archivedossier (dossiername) VALUES ('review-dossier') RETURNING dossierkey");
+            try
+            {
+                Sql("INSERT INTO vwr_ectd_comment (dossierkey, sectionpath, sequencenumber, subject, assigneduserkey, isdeleted, creationdate) VALUES (@d, 'm1/cover', '0001', 'open', @u, 0, now())", ("d", dossier), ("u", user));
+                Sql("INSERT INTO vwr_ectd_comment (dossierkey, subject, assigneduserkey, isdeleted) VALUES (@d, 'deleted', @u, 1)", ("d", dossier), ("u", user));
+                Sql("INSERT INTO vwr_ectd_comment (dossierkey, subject, assigneduserkey, isdeleted) VALUES (@d, 'other user', @u, 0)", ("d", dossier), ("u", user + 1));
+                Assert.Equal(1L, Sql("SELECT count(*) FROM fnvwrgetmyreviewwidgetdata(@u)", ("u", user)));
+                Assert.Equal("m1/cover (review-dossier/0001)", Sql("SELECT documment FROM fnvwrgetmyreviewwidgetdata(@u)", ("u", user)));
+            }
+            finally
+            {
+                Sql("DELETE FROM vwr_ectd_comment WHERE dossierkey = @d", ("d", dossier));
+                Sql("DELETE FROM vwr_archivedossier WHERE dossierkey = @d", ("d", dossier));
+            }
+        }
+        #endregion
+
         #region Licence
         [Fact]
         public async Task AFeatureLicenceIsRefused()
