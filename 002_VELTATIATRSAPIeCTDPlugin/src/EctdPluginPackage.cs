@@ -112,6 +112,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
                      .RegisterType<AutoBuildingSubmissionLogic>()
                      .RegisterType<Application>()
                      .RegisterType<ApplicationExplorer>()
+                     .RegisterType<IGrantedSubmission, VELTATIA.TRS.Common.Region.Core.Base.Logic.GrantedSubmission>()
                      .RegisterType<StatusUtility>()
                      .RegisterType<VELTATIA.TRS.eCTD.Core.Interface.IApplicationControllerService, ApplicationControllerService>()
                      .RegisterType<IEctdApplication, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication>(new InjectionConstructor())

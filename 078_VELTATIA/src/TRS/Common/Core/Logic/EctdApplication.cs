@@ -490,7 +490,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual System.Collections.CollectionBase Submissions
         {
-            get { return _submissions ?? (_submissions = GetSubmissionsbyKey(ID)); }
+            get
+            {
+                if (_submissions == null)
+                {
+                    // The submissions read on first use point back at their application, as those Open loads do.
+                    _submissions = GetSubmissionsbyKey(ID);
+                    foreach (ISubmission submission in _submissions?.Cast<ISubmission>() ?? Enumerable.Empty<ISubmission>())
+                        submission.Application = this;
+                }
+                return _submissions;
+            }
             set { _submissions = value; }
         }
         public virtual ILeafObject GetModifiedLeaf(ILeafObject leaf, bool isPreserveLeafID = true)
