@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
         public DataSet GetAllPublicationsUsingTocTemplate(long tocKey)
         {
             return ToDataSet(QueryTable("GetAllPublicationsUsingTocTemplate",
-                "SELECT DISTINCT p.* FROM ipub_publication p JOIN ipub_toc t ON t.publicationkey = p.publicationkey WHERE t.tabletemplatekey = ? AND t.isdeleted = 0 AND p.isdeleted = 0", Table, tocKey));
+                "SELECT DISTINCT p.* FROM ipub_publication p JOIN ipub_toc t ON t.publicationkey = p.publicationkey WHERE t.toctemplatekey = ? AND t.isdeleted = 0 AND p.isdeleted = 0", Table, tocKey));
         }
 
         public DataSet GetPublicationsNotInSubPubMapping()

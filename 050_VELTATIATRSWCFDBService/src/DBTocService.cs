@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
     public class DBTocService : DBAccess, IDBTocService
     {
         private const string Table = "ipub_toc";
-        private const string Columns = "tabletype, formatstring, tabletemplatekey, masterpagekey, publicationkey, usenodenumber, isdeleted, tablecontenttype, matchrules";
+        private const string Columns = "type, formatstring, toctemplatekey, masterpagekey, publicationkey, usenodenumber, isdeleted, tablecontenttype, matchrules";
         private const string Values = "CAST(? AS integer), CAST(? AS varchar), CAST(? AS bigint), CAST(? AS bigint), CAST(? AS bigint), CAST(? AS integer), COALESCE(CAST(? AS integer), 0), CAST(? AS integer), CAST(? AS varchar)";
 
         public override string Name => "TOC";
@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
         {
             DataSet ds = new DataSet();
             ds.Tables.Add(QueryTable("GetReferencingPublicationsOnTOCTemplateKey", @"SELECT DISTINCT p.* FROM ipub_publication p JOIN ipub_toc t ON t.publicationkey = p.publicationkey
-                WHERE t.tabletemplatekey = ? AND COALESCE(t.isdeleted, 0) = 0 AND COALESCE(p.isdeleted, 0) = 0 ORDER BY p.publicationkey", "ipub_publication", Convert.ToInt64(param)));
+                WHERE t.toctemplatekey = ? AND COALESCE(t.isdeleted, 0) = 0 AND COALESCE(p.isdeleted, 0) = 0 ORDER BY p.publicationkey", "ipub_publication", Convert.ToInt64(param)));
             return ds;
         }
     }

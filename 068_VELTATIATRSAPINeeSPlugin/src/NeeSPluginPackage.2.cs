@@ -17,7 +17,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
         /// </summary>
         partial void RegisterObjects(IUnityContainer container)
         {
-            container.RegisterType<AutoNumberLogic>()
+            container.RegisterType<AttachDetachMetadataLogic>()
+                     .RegisterType<AutoNumberLogic>()
                      .RegisterType<CheckForPdfAndRenditionLogic>()
                      .RegisterType<CopyPasteNodeLogic>()
                      .RegisterType<DocView>()
@@ -50,7 +51,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
 
             // The explorer grants the user access to the category, product or publication type it adds.
             container.RegisterInstance<Func<long, DB.Interface.Tables.ObjectType, Common.Data.Interface.IIdObject, IPrivileges, IGrantedObject>>((productId, objectType, target, privileges) =>
-                container.BuildUp(new Common.Core.Logic.GrantedObject { ProductID = productId, TargetObjectType = objectType, Object = target, Privileges = privileges }));
+                container.BuildUp(new Common.Core.Logic.GrantedObject(productId, objectType, target, privileges)));
 
             // The worker logics build their workers from the request's arguments; each worker
             // gets its dependencies from this container.

@@ -28,6 +28,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
         }
 
+        /// <summary>
+        /// Access to the object of the given type in the product, with the given privileges.
+        /// </summary>
+        public GrantedObject(long productId, ObjectType targetObjectType, IIdObject target, IPrivileges privileges)
+        {
+            ProductID = productId;
+            TargetObjectType = targetObjectType;
+            Object = target;
+            Privileges = privileges;
+        }
+
         [Dependency]
         public Func<IDBAclEntryRepository> GetDBAclEntryRepository { get; set; }
 

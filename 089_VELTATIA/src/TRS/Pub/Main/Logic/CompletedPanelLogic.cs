@@ -479,7 +479,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 IUser user = GetServiceHelper().LoginService.User;
                 if (user != null)
                 {
-                    IPrivileges privileges = Publication.Privileges;
+                    IPrivileges privileges = Publication.Privileges ?? Publication.GetPrivileges(user);
                     privileges.SetPrivilege(AccessPrivileges.Front_Matter_Write, true);
                     privileges.SetPrivilege(AccessPrivileges.Front_Matter_Read, false);
 
