@@ -224,6 +224,28 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Settings and metadata
+        [Fact]
+        public async Task TheLocalTableOfContentsSettingIsShipped()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/PublicationBrowser/GetEnableLocalTocConfig");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+        }
+
+        [Theory]
+        [InlineData("GET", "/api/nees/AttachDetachMetadata/0/ICH", null)]
+        [InlineData("POST", "/api/nees/AttachDetachMetadata", "{\"pubId\":0,\"entryKey\":1,\"selectedNodeId\":1}")]
+        [InlineData("POST", "/api/nees/AttachDetachMetadata/add-metadata-node-as-child", "{\"pubId\":0,\"entryKey\":1,\"selectedNodeId\":1}")]
+        [InlineData("DELETE", "/api/nees/AttachDetachMetadata/0/1", null)]
+        public async Task MetadataOfAPublicationThatCannotBeOpenedIsAServerError(string method, string path, string body)
+        {
+            var response = await Send(new HttpMethod(method), path, body);
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.InternalServerError, text);
+        }
+        #endregion
+
         [Fact]
         public async Task NeesRoutesRefuseCallersWithoutASession()
         {
