@@ -210,10 +210,12 @@ namespace Backend.Tests.Plugins
             Assert.True((long)Sql("SELECT count(*) FROM velvovo_aclentry") > before);
         }
 
+        // A key no publication has: a publication without a type (one another test leaves) is a
+        // template, which every user may change.
         [Theory]
-        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/promote")]
-        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/delete-nodes")]
-        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/omit-from-table")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/9223372036854775807/promote")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/9223372036854775807/delete-nodes")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/9223372036854775807/omit-from-table")]
         [InlineData("POST", "/api/nees/PublicationProperties/SavePublicationProperties")]
         [InlineData("POST", "/api/nees/Job/QueueTables")]
         public async Task PublicationChangesRefuseAUserWithoutAccessToThePublication(string method, string path)
