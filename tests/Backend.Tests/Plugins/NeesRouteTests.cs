@@ -210,10 +210,12 @@ namespace Backend.Tests.Plugins
             Assert.True((long)Sql("SELECT count(*) FROM velvovo_aclentry") > before);
         }
 
+        // A key no publication has: a publication without a type (one another test leaves) is a
+        // template, which every user may change.
         [Theory]
-        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/promote")]
-        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/delete-nodes")]
-        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/1/omit-from-table")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/9223372036854775807/promote")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/9223372036854775807/delete-nodes")]
+        [InlineData("PUT", "/api/nees/PublicationBrowser/publication/9223372036854775807/omit-from-table")]
         [InlineData("POST", "/api/nees/PublicationProperties/SavePublicationProperties")]
         [InlineData("POST", "/api/nees/Job/QueueTables")]
         public async Task PublicationChangesRefuseAUserWithoutAccessToThePublication(string method, string path)
@@ -221,6 +223,28 @@ namespace Backend.Tests.Plugins
             AsUserWithoutPrivileges();
             var response = await Send(new HttpMethod(method), path, "{}");
             Assert.True(response.StatusCode == HttpStatusCode.Unauthorized, await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
+        #region Settings and metadata
+        [Fact]
+        public async Task TheLocalTableOfContentsSettingIsShipped()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/PublicationBrowser/GetEnableLocalTocConfig");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+        }
+
+        [Theory]
+        [InlineData("GET", "/api/nees/AttachDetachMetadata/0/ICH", null)]
+        [InlineData("POST", "/api/nees/AttachDetachMetadata", "{\"pubId\":0,\"entryKey\":1,\"selectedNodeId\":1}")]
+        [InlineData("POST", "/api/nees/AttachDetachMetadata/add-metadata-node-as-child", "{\"pubId\":0,\"entryKey\":1,\"selectedNodeId\":1}")]
+        [InlineData("DELETE", "/api/nees/AttachDetachMetadata/0/1", null)]
+        public async Task MetadataOfAPublicationThatCannotBeOpenedIsAServerError(string method, string path, string body)
+        {
+            var response = await Send(new HttpMethod(method), path, body);
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.InternalServerError, text);
         }
         #endregion
 
