@@ -23,7 +23,9 @@ namespace VELTATIA.TRS.API.VLM.Plugin
                      .RegisterType<Application>()
                      .RegisterType<DocView>()
                      .RegisterType<LeafObject>()
-                     .RegisterType<VlmInitializationBusiness>();
+                     .RegisterType<VlmInitializationBusiness>()
+                     // The eCTD application that Application opens to find a destination's leaf
+                     .RegisterType<VELTATIA.TRS.Common.Core.Interface.IEctdApplication, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.EctdApplication>(new global::Unity.Injection.InjectionConstructor());
         }
     }
 }

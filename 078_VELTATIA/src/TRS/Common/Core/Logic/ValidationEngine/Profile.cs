@@ -520,9 +520,9 @@ namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
         /// </summary>
         protected virtual string[] GetXmlProfileNames()
         {
-            // CodeBase is a file URI, so it is turned back into a local path. Unescaping restores
-            // characters such as spaces, which appear as %20 in the URI.
-            var dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // The assembly's local path (its CodeBase URI does not parse on every platform); the
+            // round trip through Uri and unescaping gives the same local path back.
+            var dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             var path1 = Path.Combine(dir, "ValidationProfile");
             var path = new Uri(path1).AbsolutePath;
             path = Uri.UnescapeDataString(path);
