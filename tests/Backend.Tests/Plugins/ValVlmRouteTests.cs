@@ -487,6 +487,117 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(new HttpMethod(method), path, null, sid.ToString())).StatusCode);
         }
         #endregion
+        #region Section validation profile and the job queue
+        [Fact]
+        public async Task TheSectionValidationProfileIsListedAndFoundByName()
+        {
+            long sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            var profiles = JArray.Parse(await Body(HttpMethod.Get, "/api/val/profile/allProfiles", null, sid));
+            Assert.Contains(profiles, p => p.Value<string>("name") == "Section Validation");
+
+            var profile = JObject.Parse(await Body(HttpMethod.Get, "/api/val/profile/getXmlProfile/All/Section%20Validation", null, sid));
+            Assert.Equal("1.0", profile.Value<string>("version"));
+        }
+
+        [Fact]
+        public async Task ARegionWithoutAPackageHasNoXmlProfileCategoriesNorCriteriaVersions()
+        {
+            long sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            Assert.Null(JObject.Parse(await Body(HttpMethod.Get, "/api/val/profile/getXmlProfile/eu/strict", null, sid)).Value<string>("name"));
+            Assert.Equal("[]", await Body(HttpMethod.Get, "/api/val/profile/GetXmlProfileCategoriesByProfileName?region=eu&profileName=strict", null, sid));
+            Assert.Equal("[]", await Body(HttpMethod.Get, "/api/val/profile/GetAllCriteriaVersionsByRegionNameAndVersion?region=eu&regionVersion=3.0", null, sid));
+        }
+
+        [Fact]
+        public async Task ABackboneThatCannotBeReadNamesNoRegion()
+        {
+            long sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            var region = JObject.Parse(await Body(HttpMethod.Get, "/api/val/newvalidation/dtd?fullName=missing-" + Guid.NewGuid().ToString("N") + ".xml", null, sid));
+            Assert.Equal(string.Empty, region.Value<string>("item1"));
+            Assert.False(region.Value<bool>("item4"));
+        }
+
+        [Fact]
+        public async Task AJobThatIsNotQueuedIsNotFoundNorRequeuedNorReprioritised()
+        {
+            string sid = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue).ToString();
+            Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, "/api/val/jobmanager/job/999999999", null, sid)).StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Post, "/api/val/jobmanager/RequeueJobById/999999999", null, sid)).StatusCode);
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Put, "/api/val/jobmanager/SetPriorityJobById/999999999/2", null, sid)).StatusCode);
+            Assert.Equal(HttpStatusCode.NoContent, (await Send(HttpMethod.Get, "/api/val/jobmanager/GetViewDay", null, sid)).StatusCode);
+        }
+
+        [Fact]
+        public async Task RemovingJobsTakesTheRemovePrivilegeOnEctdXpress()
+        {
+            long without = UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Send(HttpMethod.Post, "/api/val/jobmanager/removeJobs", "[]", without.ToString())).StatusCode);
+            long with = UserWith("eCTDXPress", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges.RemoveOptions);
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/val/jobmanager/removeJobs", "[]", with));
+        }
+        #endregion
+        #region Bookmarks, links and their histories
+        [Fact]
+        public async Task TheVirtualBookmarksOfADocumentAreCountedAndDeletedTogether()
+        {
+            string initialId = "bookmarks-" + Guid.NewGuid().ToString("N");
+            await Body(HttpMethod.Post, "/api/vlm/bookmark/saveBookmark",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"title\":\"One\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":1}},{{\"title\":\"Two\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":2}}]}}");
+            Assert.Equal(2, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/getBookmarkCountByGroupName", Document(initialId))).Value<long>("count"));
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/bookmark/deleteAllvirtualbookmarks/tester", Document(initialId)));
+            Assert.Equal(0, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/getBookmarkCountByGroupName", Document(initialId))).Value<long>("count"));
+        }
+
+        [Fact]
+        public async Task LinksSavedTogetherAreListedAndADeletedOneIsGone()
+        {
+            string initialId = "links-" + Guid.NewGuid().ToString("N");
+            string link = $"{{\"sourcePage\":1,\"destPage\":%P%,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(initialId + "-dest")}}}";
+            var saved = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlinks", $"[{link.Replace("%P%", "2")},{link.Replace("%P%", "3")}]"));
+            Assert.Equal(2, saved.Count);
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteHyperlink", $"{{\"hyperlinkKey\":{saved[0].Value<long>("hyperlinkKey")},\"appType\":\"Viewer\",\"sourceDoc\":{Document(initialId)}}}"));
+            var links = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document(initialId)},\"hyperlinkType\":0}}"));
+            Assert.Equal(3, links.Single().Value<int>("destPage"));
+        }
+
+        [Fact]
+        public async Task AHistoryEntryOfALinkIsListedForItsDocument()
+        {
+            string initialId = "history-" + Guid.NewGuid().ToString("N");
+            var saved = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink",
+                $"{{\"sourcePage\":1,\"destPage\":3,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(initialId + "-dest")}}}"));
+            long linkKey = saved.Value<long>("hyperlinkKey");
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/insertHistoryInfo",
+                $"{{\"contentKey\":{linkKey},\"documentKey\":{saved.Value<long>("documentKey")},\"userId\":\"tester\",\"action\":1,\"contentType\":1,\"appCategory\":\"Viewer\",\"description\":\"moved to page 3\"}}"));
+
+            var history = JArray.Parse(await Body(HttpMethod.Post, $"/api/vlm/dmsdocument/getHistoriesInfo/{linkKey}/1/Viewer", Document(initialId)));
+            Assert.Contains(history, h => h.Value<string>("description") == "moved to page 3");
+        }
+
+        [Fact]
+        public async Task ALinkGroupIsMadeOnceAndAMissingFileLinkIsDropped()
+        {
+            string group = "\"links-group-" + Guid.NewGuid().ToString("N") + "\"";
+            string document = Document("group").Replace("\"version\"", $"\"groupName\":{group},\"version\"");
+            string first = await Body(HttpMethod.Post, "/api/vlm/hyperlink/precheckLinkGroup", document);
+            Assert.True(long.Parse(first) > 0);
+            Assert.Equal(first, await Body(HttpMethod.Post, "/api/vlm/hyperlink/precheckLinkGroup", document));
+
+            var validated = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/dmsdocument/validateDmsFiles", "{\"keywords\":[{\"action\":\"Open_File\",\"destFile\":\"missing.pdf\"}]}"));
+            Assert.Empty(validated["resultKeys"]);
+            Assert.Equal(1, validated.Value<int>("validatedNum"));
+        }
+
+        [Fact]
+        public async Task ADocumentMissingFromTheDmsIsNeitherTheCurrentNorTheLatestVersion()
+        {
+            string query = "?dms=File%20System&volume=vlm-tests&objectID=missing-" + Guid.NewGuid().ToString("N") + "&contentType=pdf";
+            Assert.Equal("false", await Body(HttpMethod.Get, "/api/vlm/dmsdocument/isCurrentVersion" + query));
+            Assert.Equal("false", await Body(HttpMethod.Get, "/api/vlm/dmsdocument/isLatestVersion" + query));
+        }
+        #endregion
         #region VLM privileges and messages
         [Fact]
         public async Task TheVlmPrivilegesNameEachPrivilegeOnceAndGrantOnlyTheStoredOnes()

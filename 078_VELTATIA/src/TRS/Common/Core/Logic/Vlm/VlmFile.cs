@@ -18,6 +18,9 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(VlmFile));
 
+        // Bookmarks and links of one new file are saved in parallel; one at a time finds or stores its rows.
+        private static readonly object StoreLock = new object();
+
         private string _dms;
         private string _volume;
         private string _initialId;
@@ -112,6 +115,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
         /// </summary>
         public long CreateDmsDocument()
         {
+            lock (StoreLock)
             try
             {
                 IDBDmsDocumentRepository documents = GetDBDmsDocumentRepository();
