@@ -563,7 +563,7 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
-        public async Task AHistoryEntryOfALinkIsListedForItsDocument()
+        public async Task TheHistoryEntriesOfALinkAreListedForItsDocument()
         {
             string initialId = "history-" + Guid.NewGuid().ToString("N");
             var saved = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink",
@@ -572,8 +572,12 @@ namespace Backend.Tests.Plugins
             Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/insertHistoryInfo",
                 $"{{\"contentKey\":{linkKey},\"documentKey\":{saved.Value<long>("documentKey")},\"userId\":\"tester\",\"action\":1,\"contentType\":1,\"appCategory\":\"Viewer\",\"description\":\"moved to page 3\"}}"));
 
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/hyperlink/insertHistoriesInfo",
+                $"[{{\"contentKey\":{linkKey},\"documentKey\":{saved.Value<long>("documentKey")},\"userId\":\"tester\",\"action\":1,\"contentType\":1,\"appCategory\":\"Viewer\",\"description\":\"moved to page 4\"}}]"));
+
             var history = JArray.Parse(await Body(HttpMethod.Post, $"/api/vlm/dmsdocument/getHistoriesInfo/{linkKey}/1/Viewer", Document(initialId)));
             Assert.Contains(history, h => h.Value<string>("description") == "moved to page 3");
+            Assert.Contains(history, h => h.Value<string>("description") == "moved to page 4");
         }
 
         [Fact]
@@ -588,6 +592,72 @@ namespace Backend.Tests.Plugins
             var validated = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/dmsdocument/validateDmsFiles", "{\"keywords\":[{\"action\":\"Open_File\",\"destFile\":\"missing.pdf\"}]}"));
             Assert.Empty(validated["resultKeys"]);
             Assert.Equal(1, validated.Value<int>("validatedNum"));
+        }
+
+        [Fact]
+        public async Task LinksSavedWithoutALeafRelationAreListedAndDeletedTogether()
+        {
+            string initialId = "loose-" + Guid.NewGuid().ToString("N");
+            string link = $"{{\"sourcePage\":1,\"destPage\":%P%,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(initialId + "-dest")}}}";
+            long first = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlinkNoLeafRelation", link.Replace("%P%", "2"))).Value<long>("hyperlinkKey");
+            long second = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlinksNoLeafRelation", $"[{link.Replace("%P%", "3")}]")).Single().Value<long>("hyperlinkKey");
+            string list = $"{{\"dmsDocument\":{Document(initialId)},\"hyperlinkType\":0}}";
+            Assert.Equal(2, JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", list)).Count);
+
+            Assert.Equal("[true,true]", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteMultipleHyperlinks",
+                $"[{{\"hyperlinkKey\":{first},\"appType\":\"Viewer\",\"sourceDoc\":{Document(initialId)}}},{{\"hyperlinkKey\":{second},\"appType\":\"Viewer\",\"sourceDoc\":{Document(initialId)}}}]"));
+            Assert.Equal("[]", await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", list));
+        }
+
+        [Fact]
+        public async Task ADocumentWithoutReconciledLinksHasNoneToListNorDelete()
+        {
+            string document = Document("unreconciled-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal("[]", await Body(HttpMethod.Post, "/api/vlm/hyperlink/reconciledhyperlinks", $"{{\"dmsDocument\":{document},\"hyperlinkType\":0}}"));
+            Assert.Empty(JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteReconciledLink", $"{{\"dmsInfo\":{document}}}"))["reconcilePages"]);
+        }
+
+        [Theory]
+        [InlineData("PATCH", "/api/vlm/hyperlink/updateLinkToGeneric")]
+        [InlineData("PATCH", "/api/vlm/hyperlink/updateLinkToSpecific")]
+        [InlineData("PATCH", "/api/vlm/hyperlink/updateLinkProperties")]
+        [InlineData("POST", "/api/vlm/hyperlink/deleteHyperlink")]
+        [InlineData("POST", "/api/vlm/bookmark/insertBookmark", "{\"bookmarkKey\":5}")]
+        [InlineData("POST", "/api/vlm/bookmark/updateChildSortOrder")]
+        [InlineData("POST", "/api/vlm/bookmark/overwriteBookmark")]
+        [InlineData("POST", "/api/vlm/bookmark/DeleteVirtualBookmarks")]
+        public async Task ALinkOrBookmarkRequestWithoutItsKeyOrDocumentIsABadRequest(string method, string path, string body = "{}")
+        {
+            Assert.Equal(HttpStatusCode.BadRequest, (await Send(new HttpMethod(method), path, body)).StatusCode);
+        }
+
+        [Fact]
+        public async Task BookmarksSavedThroughTheBookmarkManagementAreUpdatedInPlace()
+        {
+            string initialId = "managed-" + Guid.NewGuid().ToString("N");
+            var saved = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/BookmarkManagement/SaveBookmarks",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"title\":\"Draft\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":1}}]}}"));
+            long key = saved["bookmarkKeys"].Single().Value<long>();
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/bookmark/updateBookmarks",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"bookmarkKey\":{key},\"title\":\"Final\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":1}}]}}"));
+            var bookmarks = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Document(initialId)))["virtualBookmarks"];
+            Assert.Equal("Final", bookmarks.Single().Value<string>("title"));
+        }
+
+        [Fact]
+        public async Task ABookmarkInsertedAloneIsCountedForItsDocument()
+        {
+            string initialId = "inserted-" + Guid.NewGuid().ToString("N");
+            var inserted = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/insertBookmark", $"{{\"title\":\"Alone\",\"destPage\":1,\"sourceDoc\":{Document(initialId)}}}"));
+            Assert.True(inserted.Value<long>("bookmarkKey") > 0);
+            Assert.Equal(1, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/getBookmarkCountByGroupName", Document(initialId))).Value<long>("count"));
+        }
+
+        [Fact]
+        public async Task TheVirtualBookmarksOfADocumentWithoutAnOpenStreamAreNotConverted()
+        {
+            Assert.Equal("false", await Body(HttpMethod.Post, "/api/vlm/bookmark/convertvirtualbookmarks", $"{{\"dmsInfo\":{Document("closed-" + Guid.NewGuid().ToString("N"))},\"streamId\":\"none\",\"appType\":5}}"));
         }
 
         [Fact]
