@@ -3,10 +3,10 @@
 CREATE TABLE IF NOT EXISTS ipub_toc (
     tockey                   bigserial PRIMARY KEY,
     publicationkey           bigint,
-    tabletemplatekey         bigint,
+    toctemplatekey           bigint,
     masterpagekey            bigint,
     name                     varchar,
-    tabletype                integer,
+    type                     integer,
     tablecontenttype         integer,
     formatstring             varchar,
     usenodenumber            integer,

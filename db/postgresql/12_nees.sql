@@ -1,6 +1,5 @@
 -- The publication's documents and tabs as the publisher stores them (the NeeS plugin and the
--- publishing logic): the update and delete functions their DB access calls, and the column names
--- of ipub_toc that the publication load reads (TableColumn: Type, TocTemplateKey).
+-- publishing logic): the update and delete functions their DB access calls.
 
 CREATE OR REPLACE FUNCTION spipubdocumentupdate(p_documentkey integer, p_dmsrenditionkey integer, p_masterpagekey integer,
     p_masterpagetype integer, p_tocnodekey integer, p_issplit integer, p_startpage integer, p_endpage integer,
@@ -33,12 +32,3 @@ RETURNS integer AS $$
         RETURNING 1)
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
-
-DO $$ BEGIN
-    IF EXISTS (SELECT FROM information_schema.columns WHERE table_name = 'ipub_toc' AND column_name = 'tabletype') THEN
-        ALTER TABLE ipub_toc RENAME COLUMN tabletype TO type;
-    END IF;
-    IF EXISTS (SELECT FROM information_schema.columns WHERE table_name = 'ipub_toc' AND column_name = 'tabletemplatekey') THEN
-        ALTER TABLE ipub_toc RENAME COLUMN tabletemplatekey TO toctemplatekey;
-    END IF;
-END $$;
