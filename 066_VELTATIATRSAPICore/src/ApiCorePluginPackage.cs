@@ -1,10 +1,13 @@
 using System;
+using System.ComponentModel.Composition;
+using System.Linq;
 using System.Reflection;
 using log4net;
 using Microsoft.Extensions.Configuration;
 using GARVANEX.License.Interface;
 using Unity;
 using Unity.Lifetime;
+using VELTATIA.TRS.API.Core.Models;
 using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Package;
 using VELTATIA.TRS.Common.AuditTrail.Base;
@@ -63,7 +66,17 @@ namespace VELTATIA.TRS.API.Core
                     return repository;
                 }))
                 // The properties of one user or group by name (the notification settings' per-user properties).
-                .RegisterInstance<Func<string, IPropertyService>>(name => root.BuildUp(new PropertyService(name)));
+                .RegisterInstance<Func<string, IPropertyService>>(name => root.BuildUp(new PropertyService(name)))
+                // A user stays in the session cache past its request, so the users the classes create
+                // resolve their repositories from the root, not from the request's (then disposed) scope.
+                .RegisterFactory<Func<TrsUser>>(c => new Func<TrsUser>(() => root.Resolve<TrsUser>()))
+                // The setting of a dashboard widget by its name: an exported setting by its registration
+                // name, any other widget's a multi-record one.
+                .RegisterInstance<Func<string, WidgetSettingModel>>(name => root.IsRegistered<WidgetSettingModel>(name) ? root.Resolve<WidgetSettingModel>(name) : new MultiRecordsWidgetSettingModel());
+            foreach (var type in GetType().Assembly.GetTypes().Where(t => t.GetCustomAttributes<ExportAttribute>().Any(e => e.ContractType == typeof(MultiRecordsWidgetSettingModel))))
+            {
+                root.RegisterType(typeof(WidgetSettingModel), type, ((WidgetSettingModel)Activator.CreateInstance(type)).RegistrationName);
+            }
 
             // The licence of each product that LicenseBusiness asks (all read from the LicenseFile setting,
             // as AppSetting's License...ConfigPath say), the ISM licence itself, and the licence count check.

@@ -574,7 +574,7 @@ namespace VELTATIA.TRS.API.Core.Business
                             var xmlDoc = XDocument.Load((re));
                             if (xmlDoc != null)
                             {
-                                xmlDoc.Root.Name = widgetSettingModel.GetType().Name.ToString();
+                                xmlDoc.Root.Name = widgetSettingModel.GetType().GetCustomAttribute<XmlTypeAttribute>()?.TypeName ?? widgetSettingModel.GetType().Name;
                                 using (TextReader rd = new StringReader(xmlDoc.ToString()))
                                 {
                                     var serializer = new XmlSerializer(widgetSettingModel.GetType());
@@ -642,7 +642,7 @@ namespace VELTATIA.TRS.API.Core.Business
                         var xmlDoc = XDocument.Load((re));
                         if (xmlDoc != null)
                         {
-                            xmlDoc.Root.Name = widgetSettingModel.GetType().Name.ToString();
+                            xmlDoc.Root.Name = widgetSettingModel.GetType().GetCustomAttribute<XmlTypeAttribute>()?.TypeName ?? widgetSettingModel.GetType().Name;
                             using (TextReader rd = new StringReader(xmlDoc.ToString()))
                             {
                                 var serializer = new XmlSerializer(widgetSettingModel.GetType());

@@ -316,10 +316,9 @@ namespace VELTATIA.TRS.API.Core.Business
         {
             List<int> jobTypes = new List<int>();
             
-            // The LicenseInfo indexer is read for both product names; how a missing key is handled
-            // depends on LicenseInfo.
-            var eCTDLicense = AdminLicenseFunc().LicenseInfo[Ectdxpress];
-            var publishingLicense = AdminLicenseFunc().LicenseInfo["VELVOVOPublisher"];
+            // A product missing from LicenseInfo reads as 0.
+            AdminLicenseFunc().LicenseInfo.TryGetValue(Ectdxpress, out int eCTDLicense);
+            AdminLicenseFunc().LicenseInfo.TryGetValue("VELVOVOPublisher", out int publishingLicense);
             if (eCTDLicense == 0)
             {
                 jobTypes.AddRange(new List<int>{1,4,2,8,11,3,12});

@@ -22,10 +22,10 @@ namespace VELTATIA.TRS.API.Core.Controllers
     public class FolderController: DmsBaseController
     {
         private readonly Lazy<FolderBusiness> _folderBusiness;
+        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static string sortByDMSconfig = GetStringConfig("DocumentBrowserSortByDMS", "true");
         private const string ReadingConfigErrorMessage = "Reading configuration ({0}) failed. Default ({1}) used.";
-        private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private bool sortByDMS;
         private static string ContentPlanName = GetStringConfig("ContentPlanFolderName", "[ContentPlan]"); 

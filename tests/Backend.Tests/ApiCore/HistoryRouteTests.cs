@@ -28,6 +28,9 @@ namespace Backend.Tests.ApiCore
 
         private readonly WebApplicationFactory<Program> _factory;
 
+        // The route formats the dates for the signed-in user, so the token names a user row of its own.
+        private readonly string _sid = Db.DbTestSettings.NewUser();
+
         public HistoryRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
@@ -38,7 +41,7 @@ namespace Backend.Tests.ApiCore
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("history-session", "history-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "history-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "history-session"), new Claim("sid", _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             var request = new HttpRequestMessage(method, path);
             request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
                 new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
@@ -66,7 +69,7 @@ namespace Backend.Tests.ApiCore
         }
 
         #region Archive history
-        [Fact(Skip = "On a new database the configured action ids written to the test host's app config are not read back by the route (it answers no entry); waits on how the archive history reads its setting")]
+        [Fact]
         public async Task ArchiveHistoryListsTheSubmissionsEntriesOfTheConfiguredActions()
         {
             long submission = 900000000 + new Random().Next(99999999);
