@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.API.Core.Business
         #region Folders
 
         /// <summary>
-        /// The folder at a full path ("driver:volume:path"), read without the log-on check.
+        /// The folder at a full path, read without the log-on check.
         /// </summary>
         public DmsFolder GetRawFolder(string fullPath)
         {
@@ -47,8 +47,8 @@ namespace VELTATIA.TRS.API.Core.Business
                 return null;
             }
 
-            var endpoint = fullPath.Split(':')[0];
-            if (!DmsRepo.SplitFullName(DmsManager.GetDriverServiceEndpoint(endpoint), fullPath, out var driver, out var volumeName, out var path))
+            // Every endpoint is asked, as a full name's form is its driver's own (the File System's "\\volume\path").
+            if (!DmsRepo.SplitFullName(fullPath, out var driver, out var volumeName, out var path))
             {
                 return null;
             }
