@@ -28,7 +28,7 @@ namespace Backend.Tests.ApiCore
     /// API core's DMS name, driver and folder routes over the "File System" driver, its help file,
     /// property and dashboard routes, as a new user with one DMS mapping.
     /// </summary>
-    public class CoreDmsPropertyRouteTests : IClassFixture<WebApplicationFactory<Program>>, IDisposable
+    public class CoreDmsPropertyRouteTests : IClassFixture<WebApplicationFactory<Program>>
     {
         private const string Key = "core-dms-property-tests-signing-key-of-sixty-four-characters-000";
 
@@ -82,20 +82,6 @@ namespace Backend.Tests.ApiCore
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
             var claims = new[] { new Claim("SessionId", name), new Claim("sid", userKey), new Claim("nameid", name), new Claim("website", "local"), new Claim("typ", "1") };
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
-        }
-
-        /// <summary>
-        /// The registries stay cached for the process (by thread), holding the container of the host
-        /// that opened them; this host's go when a test ends, before the host itself does.
-        /// </summary>
-        private void ClearRegistries()
-        {
-            ((ICacheFactory)_factory.Services.GetService(typeof(ICacheFactory))).GetCacheManager(typeof(RegistryFactory).FullName).ClearCache();
-        }
-
-        public void Dispose()
-        {
-            ClearRegistries();
         }
 
         private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
@@ -152,8 +138,6 @@ namespace Backend.Tests.ApiCore
         [Fact]
         public async Task AWidgetSettingSavedOnTheDashboardIsReadBackWithItsRecords()
         {
-            // The registries a host of an earlier test class opened stay cached for the process.
-            ClearRegistries();
             Assert.Equal("true", await Text(HttpMethod.Post, "/api/dashboard", "[{\"Name\":\"my-job-queue\",\"Title\":\"My jobs\",\"TabName\":\"Dashboard\",\"Records\":3}]"));
 
             var settings = JToken.Parse(await Text(HttpMethod.Get, "/api/dashboard/usersettings/Dashboard"));

@@ -21,7 +21,7 @@ namespace Backend.Tests.ApiCore
     /// The Admin plugin's history routes answer through the program's host once the API core
     /// registers the resource service their business reads the action texts from.
     /// </summary>
-    public class HistoryRouteTests : IClassFixture<WebApplicationFactory<Program>>, IDisposable
+    public class HistoryRouteTests : IClassFixture<WebApplicationFactory<Program>>
     {
         private const string Key = "history-route-tests-signing-key-of-sixty-four-characters-0000000";
         private const string ArchiveIds = "AuditTrail.ArchiveHistory.ResourceIds";
@@ -34,16 +34,6 @@ namespace Backend.Tests.ApiCore
         public HistoryRouteTests(WebApplicationFactory<Program> factory)
         {
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
-        }
-
-        /// <summary>
-        /// The registries this host's requests opened (the user's date format) stay cached for the
-        /// process by thread, holding this host's container; they go when a test ends.
-        /// </summary>
-        public void Dispose()
-        {
-            ((VELTATIA.TRS.Cache.ICacheFactory)_factory.Services.GetService(typeof(VELTATIA.TRS.Cache.ICacheFactory)))
-                .GetCacheManager(typeof(VELTATIA.TRS.Common.Core.Logic.RegistryFactory).FullName).ClearCache();
         }
 
         private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
