@@ -24,7 +24,7 @@ namespace Backend.Tests.Db
             var volume = new IpubVolume
             {
                 VolumeName = "Volume 1",
-                PublicationKey = 42,
+                PublicationKey = -42, // no publication has it
                 IsLocked = 0,
                 MasterPageType = 1,
                 SortOrder = 2.5,
@@ -37,7 +37,7 @@ namespace Backend.Tests.Db
 
             IpubVolume found = repository.Find(key.Value);
             Assert.Equal("Volume 1", found.VolumeName);
-            Assert.Equal(42, found.PublicationKey);
+            Assert.Equal(-42, found.PublicationKey);
             Assert.Equal(2.5, found.SortOrder);
             Assert.Null(found.CoverPageKey);
             Assert.Equal("/out/volume1", found.OutputLocation);

@@ -18,7 +18,7 @@ namespace Backend.Tests.Db
 
             using (IDBVolumeService service = container.Resolve<IDBVolumeService>())
             {
-                var volume = new IpubVolume { VolumeName = "Service volume", PublicationKey = 7, IsLocked = 1, MasterPageType = 2, SortOrder = 1 };
+                var volume = new IpubVolume { VolumeName = "Service volume", PublicationKey = -7 /* no publication has it */, IsLocked = 1, MasterPageType = 2, SortOrder = 1 };
                 long? key = service.AddNew(volume);
                 Assert.True(key > 0);
 

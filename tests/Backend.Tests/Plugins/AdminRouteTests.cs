@@ -150,6 +150,8 @@ namespace Backend.Tests.Plugins
 
             await Send(HttpMethod.Post, $"/api/admin/metadatamanagement/DeleteMetadataValue/{id}");
             Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/admin/metadatamanagement/" + Uri.EscapeDataString(name))).Content.ReadAsStringAsync());
+            // The shipped MetadataManagement.xml lists no manageable names.
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/admin/metadatamanagement/manageableMetadataName")).Content.ReadAsStringAsync());
         }
 
         [Fact]
