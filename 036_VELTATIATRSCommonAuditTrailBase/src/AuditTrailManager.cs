@@ -380,7 +380,9 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
 
             // The write is fire-and-forget. The caller is not told when it finishes, and any
             // exception from Audit stays inside the discarded task. ConfigureAwait here has no
-            // effect because nothing awaits the task.
+            // effect because nothing awaits the task. The signed-in user is read here, while the
+            // caller's request is still there to name them.
+            if (User == null) User = ServiceHelper?.LoginService?.User;
             Task.Run(() => { Audit(historyData); }).ConfigureAwait(false);
         }
 
