@@ -21,56 +21,13 @@ namespace Backend.Tests.Viewer
     /// The viewer's user management, correspondence settings and submission gateway settings through
     /// the program's host, signed in as a user of the test's own.
     /// </summary>
-    public class ViewerSettingsRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    public class ViewerSettingsRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
     {
         private const string Key = "viewer-settings-route-tests-signing-key-of-sixty-four-chars-0000";
 
-        private readonly WebApplicationFactory<Program> _factory;
-        private readonly string _sid = Db.DbTestSettings.NewUser();
-
         public ViewerSettingsRouteTests(WebApplicationFactory<Program> factory)
+            : base(factory, Key)
         {
-            _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
-        }
-
-        private object Sql(string sql, params (string, object)[] parameters)
-        {
-            using (var connection = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("ConnectionStrings__TRS50") ?? Db.DbTestSettings.DefaultConnectionString))
-            {
-                connection.Open();
-                var command = new Npgsql.NpgsqlCommand(sql, connection);
-                foreach (var (name, value) in parameters)
-                {
-                    command.Parameters.AddWithValue(name, value);
-                }
-
-                return command.ExecuteScalar();
-            }
-        }
-
-        private async Task<string> Send(HttpMethod method, string path, string json = null, HttpStatusCode expected = HttpStatusCode.OK)
-        {
-            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
-            cache.SetString("viewer-session", "viewer-session");
-            var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "viewer-session"), new Claim("sid", _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
-            var request = new HttpRequestMessage(method, path);
-            request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
-                new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-
-            var response = await _factory.CreateClient().SendAsync(request);
-            var body = await response.Content.ReadAsStringAsync();
-            Assert.True(expected == response.StatusCode, response.StatusCode + ": " + body);
-            return body;
-        }
-
-        private static string Unique(string prefix)
-        {
-            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         private static long Id(JToken account)
