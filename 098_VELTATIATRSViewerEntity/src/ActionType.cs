@@ -32,6 +32,10 @@ namespace VELTATIA.TRS.Viewer.Entity
         FLAG = 24,
         DownloadDocument = 25,
         /// <summary>
+        /// An action a user starts that no other member names (its description tells which).
+        /// </summary>
+        USER = 26,
+        /// <summary>
         /// The past-tense names the subtype configuration's audit entries use, the same actions.
         /// </summary>
         Deleted = Delete,

@@ -114,6 +114,11 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         ALLSUBMISSIONS = 236,
         [EnumMember]
-        SUBMISSION = 237
+        SUBMISSION = 237,
+        /// <summary>
+        /// A submission sent through the FDA ESG NextGen gateway.
+        /// </summary>
+        [EnumMember]
+        SUBMISSION_GATEWAY_NEXT_GEN = 238
     }
 }

@@ -12,5 +12,6 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity.SubmissionGateway
         public const string UploadInitiated = "Upload Initiated";
         public const string UploadReceived = "Upload Received";
         public const string SubmittedToCenter = "Submitted to Center";
+        public const string CenterResponseSent = "Center's Response Sent";
     }
 }
