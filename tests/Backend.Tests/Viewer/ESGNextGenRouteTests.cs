@@ -55,6 +55,7 @@ namespace Backend.Tests.Viewer
             Grant();
             Account("http://localhost/esg", "regulatory@example.com");
             var dossier = Unique("Dossier ");
+            Assert.Equal(new[] { "us" }, Get(JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/ESGNextGen/getAllSubmitFdaConfigs")), "Region").Values<string>());
 
             var sent = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/ESGNextGen/submit",
                 "{\"DossierKey\":7,\"DossierName\":\"" + dossier + "\",\"SubmissionKey\":70,\"Sequence\":\"0001\",\"Center\":\"CDER\",\"SubmissionType\":\"IND\",\"ArchivePath\":\"/archive/" + dossier + "\"}"));
