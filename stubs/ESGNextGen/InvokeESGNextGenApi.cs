@@ -90,21 +90,19 @@ namespace VELTATIA.TRS.Viewer.SubmissionGateway.ESGNextGen.Service.Impl
                 var fileType = string.Join(",", files.Select(f => Path.GetExtension(f).TrimStart('.').ToLowerInvariant()).Where(e => e.Length > 0).Distinct().OrderBy(e => e));
                 var uploaded = files.Count == 0 ? Directory.GetLastWriteTime(folder) : files.Max(File.GetLastWriteTime);
                 var details = new List<ESGNextGenStatusDetail>();
-                ESGNextGenStatusDetail Ack(string type, string subject, DateTime receipt, string content)
+                void Ack(string type, string subject, DateTime receipt, string content)
                 {
                     var path = Path.Combine(acks, type + ".txt");
                     if (content != null)
                     {
                         File.WriteAllText(path, subject + Environment.NewLine + content);
                     }
-                    var detail = new ESGNextGenStatusDetail
+                    details.Add(new ESGNextGenStatusDetail
                     {
                         SubmissionGatewayId = submissionId, AckType = type, Subject = subject, FromAddress = "esg@" + new Uri(_apiHost).Host, ToAddress = _email,
                         FileType = fileType, FileCountIdentified = files.Count, FileCountReceived = received, TotalFileSize = size.ToString(),
                         OriginationDateTime = uploaded, CenterReceiptDateTime = receipt, RawContentPath = path
-                    };
-                    details.Add(detail);
-                    return detail;
+                    });
                 }
 
                 Ack("ACK1", "Receipt of submission " + coreId + ": " + received + " of " + files.Count + " file(s), " + size + " byte(s)", uploaded, digests.ToString());
