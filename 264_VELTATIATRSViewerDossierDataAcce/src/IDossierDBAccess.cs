@@ -173,6 +173,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
         List<KeyValuePair<string, string>> InsertMetadata(MetaDataGroup metadataGroup, int submissionKey);
         bool InsertMetadata(Metadata metadata, int submissionKey);
         void ClearMetadata(int submissionKey);
+        List<Metadata> GetSubmissionMetadataByDossier(long dossierKey, string dossierType = null);
         List<T> GetSubmissionsWithGroupedSubInfo<T>(long dossierKey, string dossierType = null) where T : Submission, new();
         List<Submission> GetAllSubmissions();
         List<Submission> GetSubmissionsForCaching(long dossierKey, int topRecord = 0, string dossierType = null);

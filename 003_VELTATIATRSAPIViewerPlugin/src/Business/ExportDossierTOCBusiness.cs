@@ -13,7 +13,7 @@ using VELTATIA.TRS.Viewer.AuditTrail.Interface;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Ectd.Core.Logic;
 using VELTATIA.TRS.Viewer.Ectd.Entity;
-using Metadata = VELTATIA.TRS.Viewer.Ectd.Entity.Metadata;
+using EctdMetadata = VELTATIA.TRS.Viewer.Ectd.Entity.Metadata;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.Plugin;
@@ -440,7 +440,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             {
                 return listRegionalInforMation;
             }
-            List<Metadata> _Metadatas = new List<Metadata>();
+            List<EctdMetadata> _Metadatas = new List<EctdMetadata>();
             _Metadatas.AddRange(region.Metadatas);
             if (region.GetType().GetProperties().Where(x => x.Name.ToLower().Contains("envelop")).FirstOrDefault() != null)
             {
@@ -456,7 +456,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         if (val != null && val is Dictionary<string, string> && (val as Dictionary<string, string>).ContainsKey(lang))
                         {
                             string value = (val as Dictionary<string, string>)[lang];
-                            Metadata preMetaObj = _Metadatas.Where(x => x.Value == value).FirstOrDefault();
+                            EctdMetadata preMetaObj = _Metadatas.Where(x => x.Value == value).FirstOrDefault();
                             if (_Metadatas != null)
                             {
                                 _Metadatas.RemoveAll(x => x.Name == preMetaObj.Name);
@@ -472,7 +472,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 }
 
             }
-            foreach (Metadata meta in _Metadatas.OrderBy(x => x.Name))
+            foreach (EctdMetadata meta in _Metadatas.OrderBy(x => x.Name))
             {
                 if (listMetadataName.ContainsKey(meta.Name))
                 {
