@@ -85,6 +85,17 @@ namespace VELTATIA.TRS.Viewer.AuditTrail.DataAccess
             return new AuditTrailReport { AuditTrailList = entries, TotalRecord = total };
         }
 
+        /// <summary>
+        /// The DMS audit trail of one document of a repository (VWR_DmsAuditTrail), newest first,
+        /// in the columns a DMS audit record has.
+        /// </summary>
+        public DataTable GetDmsAuditTrail(string objectId, long repositoryKey)
+        {
+            const string sql = "SELECT EventName AS event_name, UserName AS user_name, EventTime AS time_stamp_sort, OldStatus AS old_status, NewStatus AS new_status, Description AS description " +
+                               "FROM VWR_DmsAuditTrail WHERE RepositoryKey = ? AND ObjectId = ? ORDER BY EventTime DESC, Id DESC";
+            return _dbAccess.ExecuteQuery(sql, new List<DbParameter> { P(repositoryKey), P(objectId) });
+        }
+
         private static void AddCode(StringBuilder where, List<DbParameter> parameters, string column, string value)
         {
             var codes = (value ?? string.Empty).Split(',').Select(v => v.Trim())

@@ -369,6 +369,25 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return new DmsFileResponse { Result = versionLabel == VersionLabel ? ToFile(file.Volume, file.ObjectID) : null };
         }
 
+        /// <summary>
+        /// A file's attributes, named as the viewer reads a stored document's: its name, creation
+        /// and modification times (sortable text), version label, and its size in bytes.
+        /// </summary>
+        public ListDmsAttributeResponse FileGetAttributes(DmsCredential credential, DmsFile file)
+        {
+            var info = new System.IO.FileInfo(LocalPath(file.Volume, file.ObjectID));
+            if (!info.Exists)
+                throw new FileNotFoundException("No file " + file.FullPath);
+            return new ListDmsAttributeResponse(new List<DmsAttribute>
+            {
+                new DmsAttribute { Name = "object_name", Values = new List<object> { info.Name } },
+                new DmsAttribute { Name = "r_creation_date", Values = new List<object> { info.CreationTime.ToString("s", CultureInfo.InvariantCulture) } },
+                new DmsAttribute { Name = "r_modify_date", Values = new List<object> { info.LastWriteTime.ToString("s", CultureInfo.InvariantCulture) } },
+                new DmsAttribute { Name = "r_version_label", Values = new List<object> { VersionLabel } },
+                new DmsAttribute { Name = "Size", Values = new List<object> { info.Length.ToString(CultureInfo.InvariantCulture) } }
+            });
+        }
+
         public StringResponse FileGetChecksumNoContentype(DmsCredential credential, DmsFile file)
         {
             return FileGetChecksum(credential, file, file.ContentType);
