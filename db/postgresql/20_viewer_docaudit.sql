@@ -14,22 +14,3 @@ CREATE TABLE IF NOT EXISTS vwr_dmsaudittrail (
     description text
 );
 CREATE INDEX IF NOT EXISTS ix_vwr_dmsaudittrail_object ON vwr_dmsaudittrail (repositorykey, objectid);
-
--- The viewer's index of the submissions of its dossiers, which the dossier read counts the
--- submission types of (the same table as 17_viewer_metadata.sql and 18_viewer_nodeattr.sql
--- create: whichever file loads first makes it).
-CREATE TABLE IF NOT EXISTS vwr_indx_submission (
-    submissionkey            serial PRIMARY KEY,
-    dossierkey               bigint,
-    ectdconnectionkey        integer,
-    applicationname          varchar,
-    sequencenumber           varchar,
-    description              varchar,
-    indexobjectid            varchar,
-    regionalobjectid         varchar,
-    lastmodifieddate         timestamp,
-    lastcacheddate           timestamp,
-    lastupdatetime           timestamp,
-    inactive                 integer,
-    dossiertype              varchar
-);
