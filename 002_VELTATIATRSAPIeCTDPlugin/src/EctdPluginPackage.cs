@@ -123,15 +123,15 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
                      ;
 
             // Common services no package registered; in the root container, as the explorer
-            // controller, which the root builds, takes the preference settings. The server's
-            // regional objects, as the clone selections ask them.
+            // controller, which the root builds, takes the preference settings. The regional
+            // objects (RegionalObject, as the Admin package maps them), as the clone selections and the submission privileges ask them.
             (container.Parent ?? container).RegisterType<VELTATIA.TRS.Common.Region.Core.Base.Interface.IPreferenceSettings, VELTATIA.TRS.Common.Region.Core.Base.Logic.PreferenceSettings>()
                      .RegisterType<IFavorite, Favorite>()
                      .RegisterType<ITemplateMapping, TemplateMapping>()
                      .RegisterType<ITemplateManager, ServerTemplateManager>()
                      .RegisterType<ILockSection, LockSection>()
                      .RegisterType<ISubmission, VELTATIA.TRS.Common.Core.Logic.Submission>()
-                     .RegisterType<IRegionalObject, VELTATIA.TRS.Common.Region.Core.Base.Logic.ServerRegionalObject>();
+                     .RegisterType<IRegionalObject, VELTATIA.TRS.Common.Region.Core.Base.Logic.RegionalObject>(new InjectionConstructor());
         }
 
         /// <summary>

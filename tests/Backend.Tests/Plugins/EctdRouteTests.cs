@@ -439,5 +439,52 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/ectd/nodeextension/removeInvalidXMLCharacters", "\"text\"")).StatusCode);
         }
         #endregion
+
+        #region Routes over an application that exists
+        /// <summary>An application of its own with one submission (sequence 0000) and no leaves; returns the application key.</summary>
+        private long NewApplication()
+        {
+            long app = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey",
+                ("name", "ectd-app-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 0, 0, now())", ("app", app));
+            return app;
+        }
+
+        [Fact]
+        public async Task OnlyTheSequencesTheUserMayCreateInAreListedWithTheUsersPrivilege()
+        {
+            long user = AsNewUser();
+            long app = NewApplication();
+            long granted = (long)Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 1, 0, now()) RETURNING submissionkey", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@sub, 4, @user, @create, 1)", ("sub", granted), ("user", user), ("create", 1L << 33));
+
+            var response = await Send(HttpMethod.Get, $"/api/ectd/application/get-submission-with-write-privilege?applicationId={app}&includeDeleted=false");
+            var list = Newtonsoft.Json.Linq.JArray.Parse(await response.Content.ReadAsStringAsync());
+            var sequence = Assert.Single(list);
+            Assert.Equal(granted, (long)sequence["id"]);
+            Assert.Equal("0001", (string)sequence["sequenceNumber"]);
+            Assert.Equal(1L << 33, (long)sequence["privilege"]);
+        }
+
+        [Fact]
+        public async Task AnUnknownApplicationNameGivesAnEmptyApplication()
+        {
+            var response = await Send(HttpMethod.Get, "/api/ectd/application/get-by-name/no-such-app-" + Guid.NewGuid().ToString("N"));
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var app = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            Assert.Equal(0L, (long)app["id"]);
+            Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, app["name"].Type);
+        }
+
+        [Fact]
+        public async Task AKeywordSearchOverASubmissionWithoutLeavesGivesAnEmptyTree()
+        {
+            AsNewUser(true);
+            long app = NewApplication();
+            var response = await Send(HttpMethod.Post, $"/api/ectd/mysearch/{app}", "{\"keyWord\":\"cover\",\"m1\":true,\"leafTitle\":true}");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Empty(Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync())["children"]);
+        }
+        #endregion
     }
 }

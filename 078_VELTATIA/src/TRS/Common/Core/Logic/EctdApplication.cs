@@ -496,9 +496,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             get
             {
-                if (_submissions == null)
+                if (_submissions == null && CreateSubmissionService != null)
                 {
-                    // The submissions read on first use point back at their application, as those Open loads do.
+                    // The submissions read on first use point back at their application, as those Open loads do;
+                    // an application no container built (the empty one of a name not found) reads none.
                     _submissions = GetSubmissionsbyKey(ID);
                     foreach (ISubmission submission in _submissions?.Cast<ISubmission>() ?? Enumerable.Empty<ISubmission>())
                         submission.Application = this;

@@ -68,16 +68,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<IGrantedSubmission> GrantedSubmission { get; set; }
 
-        /// <summary>All leaves under the root node group.</summary>
+        /// <summary>All leaves under the root node group, as a leaf collection (the pads take them so).</summary>
         protected virtual ArrayList CollectLeaves()
         {
-            ArrayList leaves = new ArrayList();
+            LeafObjectCollection leaves = new LeafObjectCollection();
             if (RootNodeGroup?.RootFolder != null)
                 CollectLeaves(RootNodeGroup.RootFolder, leaves);
             return leaves;
         }
 
-        private static void CollectLeaves(IFolderObject folder, ArrayList leaves)
+        private static void CollectLeaves(IFolderObject folder, LeafObjectCollection leaves)
         {
             if (folder.Leaves != null)
                 leaves.AddRange(folder.Leaves);
@@ -185,9 +185,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual ITemplateNodeId IchTemplateNodeId { get; set; }
         public virtual IMetadataVariable IchMetadataVariable { get; set; }
         public virtual bool IsBelongToGroupSubmission { get; set; }
+        /// <summary>The logged-in user's privileges on this submission, read on first use unless set.</summary>
         public virtual IPrivileges Privileges
         {
-            get { return _privileges; }
+            get { return _privileges ?? (CurrentUser == null ? null : _privileges = GetPrivileges(CurrentUser)); }
             set { _privileges = value; }
         }
         public virtual String Region { get; protected set; }
