@@ -124,7 +124,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
 
             // Common services no package registered; in the root container, as the explorer
             // controller, which the root builds, takes the preference settings. The regional
-            // objects (RegionalObject, as the Admin package maps them), as the clone selections and the submission privileges ask them.
+            // objects (RegionalObject, as the Admin package maps them), as the clone selections and
+            // the submission privileges ask them.
             (container.Parent ?? container).RegisterType<VELTATIA.TRS.Common.Region.Core.Base.Interface.IPreferenceSettings, VELTATIA.TRS.Common.Region.Core.Base.Logic.PreferenceSettings>()
                      .RegisterType<IFavorite, Favorite>()
                      .RegisterType<ITemplateMapping, TemplateMapping>()
