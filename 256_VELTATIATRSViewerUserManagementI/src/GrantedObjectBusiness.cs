@@ -32,10 +32,9 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             _aclEntryDBAccess = aclEntryDBAccess;
         }
 
-        public List<ObjectAccess> GetUserGrantedAccess(long userKey, long objectType, bool isCombined = false)
+        public List<ObjectAccess> GetUserGrantedAccess(long userKey, long productKey, bool isCombined = false)
         {
-            long? type = objectType == (long)ObjectType.All ? (long?)null : objectType;
-            return _aclEntryDBAccess.GetAclEntries(userKey, type, isCombined) ?? new List<ObjectAccess>();
+            return _aclEntryDBAccess.GetAclEntries(userKey, null, isCombined) ?? new List<ObjectAccess>();
         }
 
         public bool HasAccessRight(List<ObjectAccess> accesses, long userKey, Dossier dossier, ObjectType objectType, bool isCombined = false)
@@ -88,13 +87,13 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 
         public ObjectAccess GetUserAccess(long userKey, long objectKey, ObjectType objectType, long productId)
         {
-            return GetUserGrantedAccess(userKey, (long)objectType)
+            return (_aclEntryDBAccess.GetAclEntries(userKey, (long)objectType, false) ?? new List<ObjectAccess>())
                 .FirstOrDefault(a => a.UserKey == userKey && a.ObjectKey == objectKey && (productId == 0 || a.ProductKey == productId));
         }
 
         public long GetUserPrivilege(long userKey, ObjectType objectType, long objectKey, bool isCombined)
         {
-            var accesses = GetUserGrantedAccess(userKey, (long)objectType, isCombined);
+            var accesses = _aclEntryDBAccess.GetAclEntries(userKey, (long)objectType, isCombined);
             return LoadViewerAccessPrivileges(Grants(accesses, userKey, objectType, objectKey, isCombined).Where(a => a.Privilege != (long)Privilege.Inherit).ToList());
         }
 

@@ -11,10 +11,11 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Interface
     public interface IGrantedObjectBusiness
     {
         /// <summary>
-        /// The grants of the user on objects of this type (ObjectType.All for every type); with
-        /// isCombined the grants of the user's groups are included.
+        /// The user's grants in the product (the viewer's: every grant it stores, of all object
+        /// types; the callers pick by type and key); with isCombined the grants of the user's groups
+        /// are included.
         /// </summary>
-        List<ObjectAccess> GetUserGrantedAccess(long userKey, long objectType, bool isCombined = false);
+        List<ObjectAccess> GetUserGrantedAccess(long userKey, long productKey, bool isCombined = false);
 
         bool HasAccessRight(List<ObjectAccess> accesses, long userKey, Dossier dossier, ObjectType objectType, bool isCombined = false);
 

@@ -153,5 +153,34 @@ namespace Backend.Tests.Viewer
             Assert.True(business.HasAccessRight(accesses, User, DossierInRepository(3, 5), ObjectType.Dossier, true));
             Assert.False(business.SaveViewerAccessPrivilege(0, ObjectType.Dossier, User, (long)ViewerAccessPrivilege.Read));
         }
+
+        #region What the callers pass as the second argument of GetUserGrantedAccess
+        [Fact]
+        public void DossierManagersCheckWithTheViewerProductKeyPassesAGrantedDossierAndRefusesAnother()
+        {
+            var acl = new Acl();
+            acl.Entries.Add(Grant(User, ObjectType.Dossier, 1, Privilege.Read));
+            var business = new GrantedObjectBusiness(acl);
+            var accesses = business.GetUserGrantedAccess(User, 6L, true);
+
+            Assert.True(business.HasAccessRight(accesses, User, DossierInRepository(1, 5), ObjectType.Submission));
+            Assert.False(business.HasAccessRight(accesses, User, DossierInRepository(2, 5), ObjectType.Submission));
+        }
+
+        [Fact]
+        public void GrantsReadUnderAnObjectTypeStillHoldTheOtherLevelsTheCheckFallsBackTo()
+        {
+            var acl = new Acl();
+            acl.Entries.Add(Grant(User, ObjectType.Submission, 11, Privilege.Read));
+            acl.Entries.Add(Grant(User, ObjectType.Repository, 5, Privilege.Read));
+            var business = new GrantedObjectBusiness(acl);
+
+            var forDossiers = business.GetUserGrantedAccess(User, (long)ObjectType.DossierKey, true);
+            Assert.True(business.HasAccessRight(forDossiers, User, DossierInRepository(1, 6), new Submission { SubmissionKey = 11 }, true));
+            var forDocuments = business.GetUserGrantedAccess(User, (long)ObjectType.DossierRepository);
+            Assert.True(business.HasAccessRight(forDocuments, User, DossierInRepository(2, 5), ObjectType.NonEctdDossier));
+            Assert.False(business.HasAccessRight(forDocuments, User, DossierInRepository(2, 6), ObjectType.NonEctdDossier));
+        }
+        #endregion
     }
 }
