@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Newtonsoft.Json.Linq;
+using VELTATIA.TRS.API.Viewer.Plugin;
+using Xunit;
+
+namespace Backend.Tests.Viewer
+{
+    /// <summary>
+    /// The viewer's review comments on a dossier through the program's host, signed in as a user of
+    /// the test's own who may open the dossier.
+    /// </summary>
+    public class CommentViewerRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
+    {
+        private const string Key = "comment-viewer-route-tests-signing-key-of-sixty-four-characters0";
+        private const string Route = "/api/viewer/CommentViewer";
+
+        public CommentViewerRouteTests(WebApplicationFactory<Program> factory)
+            : base(factory, Key)
+        {
+        }
+
+        private long User => long.Parse(_sid);
+
+        /// <summary>
+        /// An eCTD dossier of the archive; granted (read) to the test's user unless told otherwise.
+        /// </summary>
+        private long Dossier(bool granted = true)
+        {
+            long dossier = (long)Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype) VALUES (@name, 'eCTD') RETURNING dossierkey", ("name", Unique("comment-dossier-")));
+            if (granted)
+            {
+                Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @dossier, 114, 2)", ("user", User), ("dossier", dossier));
+            }
+            return dossier;
+        }
+
+        private static JToken Get(JToken token, string name)
+        {
+            return token.Children<JProperty>().First(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)).Value;
+        }
+
+        private static string Comment(long dossier, string subject, long parent = 0, long status = 1, long accessType = 1, long userId = 0, bool mail = false)
+        {
+            return new JObject
+            {
+                ["DossierKey"] = dossier, ["DossierType"] = "eCTD", ["LeafId"] = "leaf-1", ["SequenceNumber"] = "0000", ["SectionPath"] = "m1/1.0",
+                ["Subject"] = subject, ["Note"] = "note of " + subject, ["Status"] = status, ["Type"] = 1, ["AccessType"] = accessType,
+                ["UserId"] = userId, ["ParentKey"] = parent, ["IsSendEmail"] = mail
+            }.ToString();
+        }
+
+        private async Task<JArray> Tree(long dossier, bool showClosed = true, HttpStatusCode expected = HttpStatusCode.OK)
+        {
+            var body = await Send(HttpMethod.Post, Route + "/refresh-tree-by-appId",
+                "{\"DossierKey\":" + dossier + ",\"DossierType\":\"eCTD\",\"isCmttCurrentApp\":true,\"isShowClosedCmt\":" + showClosed.ToString().ToLower() + "}", expected);
+            return expected == HttpStatusCode.OK ? JArray.Parse(body) : null;
+        }
+
+        [Fact]
+        public async Task ACommentSavedWithAReplyIsListedWithItsHistoryAndIsDeletedAndRestoredByItsAuthor()
+        {
+            long dossier = Dossier();
+
+            var saved = JObject.Parse(await Send(HttpMethod.Post, Route, Comment(dossier, "first")));
+            Assert.Equal(0, Get(saved, "result").Value<int>());
+            long key = Get(Get(saved, "comment"), "CommentKey").Value<long>();
+            await Send(HttpMethod.Post, Route, Comment(dossier, "answer", parent: key));
+
+            var tree = await Tree(dossier);
+            var root = Assert.Single(tree);
+            Assert.Equal("first", Get(root, "Subject").Value<string>());
+            Assert.Equal("answer", Get(Assert.Single(Get(root, "Children")), "Subject").Value<string>());
+
+            var history = JArray.Parse(await Send(HttpMethod.Post, Route + "/get-history", "{\"DossierKey\":" + dossier + ",\"HistoryObjectId\":" + key + ",\"HistoryType\":\"Comment\"}"));
+            Assert.Contains("AuditTrail.Comment.Added", Get(Assert.Single(history), "Action").Value<string>());
+
+            Assert.Equal(0, Get(JObject.Parse(await Send(HttpMethod.Delete, Route + "/" + dossier + "/" + key)), "result").Value<int>());
+            Assert.Empty(await Tree(dossier));
+            var deleted = JArray.Parse(await Send(HttpMethod.Post, Route + "/deleted-comments", "{\"DossierKey\":" + dossier + "}"));
+            Assert.True(Get(Assert.Single(deleted), "IsRestoreable").Value<bool>());
+
+            Assert.Equal(0, Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/restore-comment", "{\"DossierKey\":" + dossier + ",\"CommentId\":" + key + "}")), "result").Value<int>());
+            Assert.Single(Get(Assert.Single(await Tree(dossier)), "Children"));
+        }
+
+        [Fact]
+        public async Task TheTreeLeavesOutClosedCommentsAndOthersPrivateOnesUnlessAsked()
+        {
+            long dossier = Dossier();
+            Sql("INSERT INTO velvovo_customstatus (statusname, statustype, issystem) SELECT '[Closed]', 'Comment Status', 1 WHERE NOT EXISTS (SELECT 1 FROM velvovo_customstatus WHERE statusname = '[Closed]' AND statustype = 'Comment Status')");
+            long closed = (long)Sql("SELECT min(customstatuskey) FROM velvovo_customstatus WHERE statusname = '[Closed]' AND statustype = 'Comment Status'");
+            long open = (long)Sql("INSERT INTO velvovo_customstatus (statusname, statustype, issystem) VALUES (@name, 'Comment Status', 0) RETURNING customstatuskey", ("name", Unique("Open ")));
+            await Send(HttpMethod.Post, Route, Comment(dossier, "open", status: open));
+            await Send(HttpMethod.Post, Route, Comment(dossier, "closed", status: closed));
+            long other = long.Parse(Db.DbTestSettings.NewUser());
+            Sql("INSERT INTO vwr_ectd_comment (dossierkey, leafid, sequencenumber, subject, commentstatus, commenttype, userkey, assigneduserkey, parentkey, accesstype, isdeleted, creationdate) VALUES (@dossier, 'leaf-1', '0000', 'private of another', 1, 1, @other, @other, 0, 4, 0, now())",
+                ("dossier", dossier), ("other", other));
+
+            Assert.Equal(new[] { "closed", "open" }, (await Tree(dossier)).Select(c => Get(c, "Subject").Value<string>()).OrderBy(s => s).ToArray());
+            Assert.Equal(new[] { "open" }, (await Tree(dossier, showClosed: false)).Select(c => Get(c, "Subject").Value<string>()).ToArray());
+        }
+
+        [Fact]
+        public async Task AMailOfACommentAssignedToAUserIsNotSentWithoutAnSmtpServerButTheCommentIsSaved()
+        {
+            long dossier = Dossier();
+            long assignee = long.Parse(Db.DbTestSettings.NewUser());
+            Sql("UPDATE velvovo_usergroup SET email = 'reviewer@localhost' WHERE userkey = @user", ("user", assignee));
+
+            var saved = JObject.Parse(await Send(HttpMethod.Post, Route, Comment(dossier, "to review", accessType: 3, userId: assignee, mail: true)));
+
+            Assert.Equal(1, Get(saved, "result").Value<int>());
+            Assert.Equal("CommentBusiness.SendEmailError.Config", Get(saved, "message").Value<string>());
+            Assert.Equal(assignee, (long)Sql("SELECT assigneduserkey FROM vwr_ectd_comment WHERE dossierkey = @dossier", ("dossier", dossier)));
+        }
+
+        #region Error paths
+        [Fact]
+        public async Task ADossierTheUserMayNotOpenShowsNoCommentsAndTakesNone()
+        {
+            long dossier = Dossier(granted: false);
+
+            Assert.Null(await Tree(dossier, expected: HttpStatusCode.BadRequest));
+            await Send(HttpMethod.Post, Route, Comment(dossier, "refused"), HttpStatusCode.NoContent);
+            Assert.Equal(0L, (long)Sql("SELECT count(*) FROM vwr_ectd_comment WHERE dossierkey = @dossier", ("dossier", dossier)));
+        }
+
+        [Fact]
+        public async Task ACommentWithoutSubjectOrOfAnotherUserOrAHistoryOfNoKnownTypeIsRefused()
+        {
+            long dossier = Dossier();
+            await Send(HttpMethod.Post, Route, Comment(dossier, " "), HttpStatusCode.NoContent);
+
+            long other = long.Parse(Db.DbTestSettings.NewUser());
+            long key = (long)Sql("INSERT INTO vwr_ectd_comment (dossierkey, leafid, sequencenumber, subject, commentstatus, commenttype, userkey, assigneduserkey, parentkey, accesstype, isdeleted, creationdate) VALUES (@dossier, 'leaf-1', '0000', 'public of another', 1, 1, @other, 0, 0, 1, 0, now()) RETURNING commentkey",
+                ("dossier", dossier), ("other", other));
+            Assert.Equal(2, Get(JObject.Parse(await Send(HttpMethod.Delete, Route + "/" + dossier + "/" + key)), "result").Value<int>());
+            Assert.Equal("public of another", Get(Assert.Single(await Tree(dossier)), "Subject").Value<string>());
+
+            await Send(HttpMethod.Post, Route + "/get-history", "{\"DossierKey\":" + dossier + ",\"HistoryObjectId\":" + key + ",\"HistoryType\":\"Nothing\"}", HttpStatusCode.BadRequest);
+        }
+        #endregion
+    }
+}
