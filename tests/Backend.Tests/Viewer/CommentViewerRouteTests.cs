@@ -89,6 +89,29 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheCommentDialogsReadTheCommentItsDocumentItsTaskItsHistoryAndWhoItCanBeAssignedTo()
+        {
+            long dossier = Dossier();
+            long key = Get(Get(JObject.Parse(await Send(HttpMethod.Post, Route, Comment(dossier, "dialog"))), "comment"), "CommentKey").Value<long>();
+            string document = ",\"LeafInfo\":\"leaf-1\",\"SequenceNumber\":\"0000\"}";
+
+            Assert.Equal("dialog", Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-comment-info", "{\"DossierKey\":" + dossier + ",\"CommentId\":" + key + "}")), "Subject").Value<string>());
+            Assert.Equal(1, Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-leaf-info", "{\"DossierKey\":" + dossier + document)), "Comments").Value<int>());
+            Assert.Single(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-list-comment-user", "{\"DossierKey\":" + dossier + document)));
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-users", "{\"DossierKey\":" + dossier + "}")), u => Get(u, "ID").Value<long>() == User);
+
+            // A task made after the comment shows none of it.
+            string task = "{\"DossierKey\":" + dossier + ",\"isCmttCurrentApp\":true,\"isShowClosedCmt\":true,\"SequenceNumber\":\"0000\",\"TaskId\":1,\"StatusTask\":\"Open\",\"CreateDate\":\"";
+            Assert.Single(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-comment-by-task-id", task + DateTime.Now.AddHours(-1).ToString("s") + "\"}")));
+            Assert.Empty(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-comment-by-task-id", task + DateTime.Now.AddHours(1).ToString("s") + "\"}")));
+
+            string export = await Send(HttpMethod.Get, Route + "/export-history/" + dossier + "/Comment/dialog/" + key);
+            // UTF-16 text read as UTF-8: each ASCII character comes with a NUL.
+            Assert.Contains("<user>", export.Replace("\0", ""));
+            Assert.Contains("AuditTrail.Comment.Added", export.Replace("\0", ""));
+        }
+
+        [Fact]
         public async Task TheTreeLeavesOutClosedCommentsAndOthersPrivateOnesUnlessAsked()
         {
             long dossier = Dossier();
@@ -117,6 +140,15 @@ namespace Backend.Tests.Viewer
             Assert.Equal(1, Get(saved, "result").Value<int>());
             Assert.Equal("CommentBusiness.SendEmailError.Config", Get(saved, "message").Value<string>());
             Assert.Equal(assignee, (long)Sql("SELECT assigneduserkey FROM vwr_ectd_comment WHERE dossierkey = @dossier", ("dossier", dossier)));
+
+            long key = Get(Get(saved, "comment"), "CommentKey").Value<long>();
+            var resent = JObject.Parse(await Send(HttpMethod.Post, Route + "/reSendEmail", "{\"DossierKey\":" + dossier + ",\"CommentKey\":" + key + "}"));
+            Assert.Equal(2, Get(resent, "result").Value<int>());
+            Assert.Equal("CommentBusiness.SendEmailError.Config", Get(resent, "message").Value<string>());
+
+            // The notice goes to the assignee, not to the author.
+            var notice = JObject.Parse(await Send(HttpMethod.Post, Route + "/getNotify", "{\"AccessType\":3,\"AssignedUserKey\":" + assignee + ",\"Subject\":\"to review\"}"));
+            Assert.Equal(new[] { assignee }, Get(notice, "receivers").Values<long>().ToArray());
         }
 
         #region Error paths
