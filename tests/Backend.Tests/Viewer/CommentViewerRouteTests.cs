@@ -99,6 +99,9 @@ namespace Backend.Tests.Viewer
             Assert.Equal(1, Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-leaf-info", "{\"DossierKey\":" + dossier + document)), "Comments").Value<int>());
             Assert.Single(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-list-comment-user", "{\"DossierKey\":" + dossier + document)));
             Assert.Contains(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-users", "{\"DossierKey\":" + dossier + "}")), u => Get(u, "ID").Value<long>() == User);
+            long group = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (2, @name, 0, 0, 0, 0) RETURNING userkey", ("name", Unique("reviewers-")));
+            Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @user, 1)", ("group", group), ("user", User));
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-groups", "{\"DossierKey\":" + dossier + "}")), g => Get(g, "ID").Value<long>() == group);
 
             // A task made after the comment shows none of it.
             string task = "{\"DossierKey\":" + dossier + ",\"isCmttCurrentApp\":true,\"isShowClosedCmt\":true,\"SequenceNumber\":\"0000\",\"TaskId\":1,\"StatusTask\":\"Open\",\"CreateDate\":\"";
