@@ -486,9 +486,9 @@ namespace VELTATIA.TRS.Validation.Core.Base
             var reportPath = string.Empty;
             try
             {
-                // CodeBase is a file URI. Going through Uri and unescaping turns it into a local
-                // path, so folders with spaces, stored as %20, still resolve.
-                string dataPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                // The assembly's local path (its CodeBase URI does not parse on every platform); the
+                // round trip through Uri and unescaping gives the same local path back.
+                string dataPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 var newPath = Path.Combine(dataPath, "ValidationReport");
                 var myUri = new Uri(newPath);
                 reportPath = myUri.AbsolutePath;

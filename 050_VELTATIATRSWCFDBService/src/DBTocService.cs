@@ -14,14 +14,14 @@ namespace VELTATIA.TRS.WCF.DB.Service
     public class DBTocService : DBAccess, IDBTocService
     {
         private const string Table = "ipub_toc";
-        private const string Columns = "type, formatstring, toctemplatekey, masterpagekey, publicationkey, usenodenumber, isdeleted, tablecontenttype, matchrules";
-        private const string Values = "CAST(? AS integer), CAST(? AS varchar), CAST(? AS bigint), CAST(? AS bigint), CAST(? AS bigint), CAST(? AS integer), COALESCE(CAST(? AS integer), 0), CAST(? AS integer), CAST(? AS varchar)";
+        private const string Columns = "type, formatstring, toctemplatekey, masterpagekey, publicationkey, usenodenumber, isdeleted, tablecontenttype, matchrules, addparentnode, includetablenodes, donotlinkextracolumns, ignoreemptyoutlinenodes, useshortnodetitle";
+        private const string Values = "CAST(? AS integer), CAST(? AS varchar), CAST(? AS bigint), CAST(? AS bigint), CAST(? AS bigint), CAST(? AS integer), COALESCE(CAST(? AS integer), 0), CAST(? AS integer), CAST(? AS varchar), CAST(? AS integer), CAST(? AS integer), CAST(? AS integer), CAST(? AS integer), CAST(? AS integer)";
 
         public override string Name => "TOC";
 
         private static object[] ValuesOf(IpubToc p)
         {
-            return new object[] { p.Type, p.FormatString, p.TocTemplateKey, p.MasterpageKey, p.PublicationKey, p.UseNodeNumber, p.Isdeleted, p.Tablecontenttype, p.Matchrules };
+            return new object[] { p.Type, p.FormatString, p.TocTemplateKey, p.MasterpageKey, p.PublicationKey, p.UseNodeNumber, p.Isdeleted, p.Tablecontenttype, p.Matchrules, p.AddParentNode, p.IncludeTableNodes, p.DoNotLinkExtraColumns, p.IgnoreEmptyOutlineNodes, p.UseShortNodeTitle };
         }
 
         public long? AddNew(IpubToc param)

@@ -69,6 +69,11 @@ namespace VELTATIA.TRS.Common.Data.Domain
         public long? MasterpageKey { get; set; } // MasterpageKey
         public long? PublicationKey { get; set; } // PublictionKey
         public long? UseNodeNumber { get; set; } // UseNodeNumber
+        public long? AddParentNode { get; set; } // AddParentNode
+        public long? IncludeTableNodes { get; set; } // IncludeTableNodes
+        public long? DoNotLinkExtraColumns { get; set; } // DoNotLinkExtraColumns
+        public long? IgnoreEmptyOutlineNodes { get; set; } // IgnoreEmptyOutlineNodes
+        public long? UseShortNodeTitle { get; set; } // UseShortNodeTitle
         public int? Isdeleted { get; set; } // Isdeleted
         public int? Tablecontenttype { get; set; } // Tablecontenttype
         public string Matchrules { get; set; } // Matchrules (length: 4000)

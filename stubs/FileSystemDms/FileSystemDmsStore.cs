@@ -5,7 +5,8 @@
 // and latest version "1.0", and its content type is its extension. A full path is the volume's
 // full name and the path, "\\volume\path". A volume asks for no password of its own: a user logs
 // on with a DMS mapping to this driver and volume. The search looks through the volume's files
-// (document type "file") by name, path, content type, size and times.
+// (document type "file") by name, path, content type, size and times. What was trashed from a
+// volume's folder lies in the same folder below the volume's trash, "<root>.trash" + volume.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -420,6 +421,35 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             var info = new System.IO.FileInfo(LocalPath(file.Volume, file.ObjectID));
             info.IsReadOnly = isReadOnly;
             return new VoidResponse();
+        }
+
+        #endregion
+
+        #region Trash
+
+        /// <summary>
+        /// The folders and files trashed from the folder, each under the path it had in the volume;
+        /// a type, when given, keeps only the objects of that native type ("folder" or "file").
+        /// </summary>
+        public ListDmsObjectResponse TrashRetrieve(DmsCredential credential, DmsFolder folder, string type)
+        {
+            var id = ObjectId(folder.ObjectID);
+            var volumeDirectory = VolumeDirectory(folder.Volume.Name, false);
+            var directory = Path.Combine(RootPath + ".trash", Path.GetFileName(volumeDirectory)) + LocalPath(folder.Volume, id).Substring(volumeDirectory.Length);
+            IList<DmsObject> trashed = new List<DmsObject>();
+            foreach (var entry in Directory.Exists(directory) ? Directory.GetFileSystemEntries(directory).OrderBy(e => e, StringComparer.Ordinal) : Enumerable.Empty<string>())
+            {
+                var info = Directory.Exists(entry) ? (System.IO.FileSystemInfo)new System.IO.DirectoryInfo(entry) : new System.IO.FileInfo(entry);
+                var contentType = info.Extension.TrimStart('.').ToLowerInvariant();
+                DmsObject dmsObject = info is System.IO.FileInfo file
+                    ? new DmsFile { ContentType = contentType, ContentTypes = new List<string> { contentType }, Size = file.Length, IsReadOnly = file.IsReadOnly, IsCurrent = true, IsLatest = true, VersionLabel = VersionLabel, Versions = new List<string> { VersionLabel }, HasContent = true }
+                    : new DmsFolder { HasVersions = false, ParentObjectId = Separator + id };
+                Fill(dmsObject, folder.Volume, Combine(id, info.Name), info.Name, info, dmsObject is DmsFile ? FileType : "folder");
+                if (string.IsNullOrEmpty(type) || string.Equals(type, dmsObject.NativeType, StringComparison.OrdinalIgnoreCase))
+                    trashed.Add(dmsObject);
+            }
+
+            return new ListDmsObjectResponse(trashed);
         }
 
         #endregion

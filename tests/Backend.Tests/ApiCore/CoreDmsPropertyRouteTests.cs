@@ -1,6 +1,7 @@
 using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
@@ -42,6 +43,9 @@ namespace Backend.Tests.ApiCore
         {
             string root = Path.Combine(Path.GetTempPath(), "core-dms-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "Submissions", "0001"));
+            // What was trashed from the folder: a folder and a file.
+            Directory.CreateDirectory(Path.Combine(root + ".trash", "Submissions", "0001", "m9"));
+            File.WriteAllText(Path.Combine(root + ".trash", "Submissions", "0001", "old.pdf"), "%PDF-1.4");
             var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             config.AppSettings.Settings.Remove("File System Endpoints");
             config.AppSettings.Settings.Add("File System Endpoints", "File System");
@@ -109,6 +113,20 @@ namespace Backend.Tests.ApiCore
 
             var folder = JObject.Parse(await Text(HttpMethod.Get, "/api/dms/folder?fullPath=" + Uri.EscapeDataString((string)combined["data"])));
             Assert.Equal("0001", (string)folder["name"]);
+        }
+
+        [Fact]
+        public async Task TheTrashOfAFolderListsWhatWasTrashedFromIt()
+        {
+            var rows = JArray.Parse(await Text(HttpMethod.Get, "/api/dms/dmslistview/trash?includeFolder=true&autoSort=true&fullPath=" + Uri.EscapeDataString(@"\\Submissions\0001")));
+            Assert.Equal(new[] { "old.pdf", "m9" }, rows.Select(row => (string)row["name"]));
+        }
+
+        [Fact]
+        public async Task TheTrashFoldersOfAFolderAreOnlyItsTrashedFolders()
+        {
+            var folders = JArray.Parse(await Text(HttpMethod.Get, "/api/dms/folder/volume/trashfolders?fullPath=" + Uri.EscapeDataString(@"\\Submissions\0001")));
+            Assert.Equal(@"\\Submissions\0001\m9", (string)folders.Single()["fullPath"]);
         }
 
         [Fact]

@@ -15,12 +15,12 @@ namespace Backend.Tests.Db
     /// </summary>
     public class TocRepositoryTests
     {
-        private static long Publication(string name)
+        private static long Sql(string sql, object value)
         {
             using var connection = new NpgsqlConnection(Environment.GetEnvironmentVariable("ConnectionStrings__TRS50") ?? DbTestSettings.DefaultConnectionString);
             connection.Open();
-            using var command = new NpgsqlCommand("INSERT INTO ipub_publication (publicationname) VALUES ($1) RETURNING publicationkey", connection);
-            command.Parameters.Add(new NpgsqlParameter { Value = name });
+            using var command = new NpgsqlCommand(sql, connection);
+            command.Parameters.Add(new NpgsqlParameter { Value = value });
             return Convert.ToInt64(command.ExecuteScalar());
         }
 
@@ -28,7 +28,7 @@ namespace Backend.Tests.Db
         public void Toc_AddUpdateDelete_AndTheTemplatesUsers()
         {
             var tocs = DbTestSettings.ServiceContainer().Resolve<IDBTocRepository>();
-            long publication = Publication("pub-" + Guid.NewGuid());
+            long publication = Sql("INSERT INTO ipub_publication (publicationname) VALUES ($1) RETURNING publicationkey", "pub-" + Guid.NewGuid());
             int template = new Random().Next(100000, int.MaxValue);
             var toc = new IpubToc { PublicationKey = publication, TocTemplateKey = template, Type = 1, FormatString = "%n %t", Matchrules = "<rules/>" };
 
@@ -43,6 +43,7 @@ namespace Backend.Tests.Db
 
             Assert.Equal(1, tocs.Delete(key));
             Assert.Equal(0, tocs.Delete(key));
+            Sql("WITH d AS (DELETE FROM ipub_publication WHERE publicationkey = $1 RETURNING 1) SELECT count(*) FROM d", publication);
         }
     }
 }

@@ -94,6 +94,7 @@ namespace Backend.Tests.Plugins
             table.TableContentType = TableContentType.TOF;
             table.FormatString = "{NN} {NT}";
             table.UseNodeNumber = true;
+            table.AddParentNode = table.IncludeTableNodes = table.IgnoreEmptyOutlineNodes = table.UseShortNodeTitle = true;
             table.MatchRules = new TableMatchRules { new TableMatchRule(TableMatchRuleType.Prefix, TableMatchAction.Include, "3.2", true, true) };
             table.InsertDb();
 
@@ -105,6 +106,8 @@ namespace Backend.Tests.Plugins
             Assert.Equal("Table of Figures", loaded.GetTableContentTypeString);
             Assert.Equal("{NN} {NT}", loaded.FormatString);
             Assert.True(loaded.UseNodeNumber);
+            Assert.True(loaded.AddParentNode && loaded.IncludeTableNodes && loaded.IgnoreEmptyOutlineNodes && loaded.UseShortNodeTitle);
+            Assert.False(loaded.DoNotLinkExtraColumns);
             Assert.Equal(table.MatchRulesString, loaded.MatchRulesString);
             Assert.Single(loaded.MatchRules);
             Assert.False(loaded.IsEnabled);

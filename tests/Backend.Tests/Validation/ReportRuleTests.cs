@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Job.Logic;
 using VELTATIA.TRS.Validation.Core.Base;
 using Xunit;
 
@@ -54,6 +56,30 @@ namespace Backend.Tests.Validation
             new ReportJob { CallMethodHandler = typeof(SubmissionRules) }
                 .BuildReport((XmlElement)report.SelectSingleNode("/report/validations"));
             return report;
+        }
+
+        // The template document a section report would load, named after the file it was asked for.
+        public class TemplateNamingReportJob : ReportJob
+        {
+            public override XmlDocument GetReportDocument(string fileName, bool isXML) => Load($"<template file=\"{fileName}\"/>");
+        }
+
+        [Fact]
+        public void ASectionReportTakesItsProfilesTemplateFromBesideTheProgram()
+        {
+            string id = "profile-" + Guid.NewGuid().ToString("N");
+            string folder = Path.Combine(Path.GetDirectoryName(typeof(ReportJob).Assembly.Location), "ValidationReport");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, id + " - Report Template.xml"), "<report/>");
+            try
+            {
+                var job = new TemplateNamingReportJob { _jobOptions = new JobOptions { ProfileXmlId = id } };
+                Assert.Equal(id + " - Report Template.xml", job.GetReportTemplateXmlSection().DocumentElement.GetAttribute("file"));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(folder, id + " - Report Template.xml"));
+            }
         }
 
         [Fact]

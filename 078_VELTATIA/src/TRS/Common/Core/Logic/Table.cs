@@ -127,13 +127,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
             set { DataModel.UseNodeNumber = value ? 1 : 0; }
         }
 
-        // The row of ipub_toc carries no columns for these options (IpubToc has none); they are
-        // kept with the object, and the publication's export and import carry them.
-        public bool AddParentNode { get; set; }
-        public bool IncludeTableNodes { get; set; }
-        public bool DoNotLinkExtraColumns { get; set; }
-        public bool IgnoreEmptyOutlineNodes { get; set; }
-        public bool UseShortNodeTitle { get; set; }
+        public bool AddParentNode { get => DataModel.AddParentNode.GetValueOrDefault() != 0; set => DataModel.AddParentNode = value ? 1 : 0; }
+        public bool IncludeTableNodes { get => DataModel.IncludeTableNodes.GetValueOrDefault() != 0; set => DataModel.IncludeTableNodes = value ? 1 : 0; }
+        public bool DoNotLinkExtraColumns { get => DataModel.DoNotLinkExtraColumns.GetValueOrDefault() != 0; set => DataModel.DoNotLinkExtraColumns = value ? 1 : 0; }
+        public bool IgnoreEmptyOutlineNodes { get => DataModel.IgnoreEmptyOutlineNodes.GetValueOrDefault() != 0; set => DataModel.IgnoreEmptyOutlineNodes = value ? 1 : 0; }
+        public bool UseShortNodeTitle { get => DataModel.UseShortNodeTitle.GetValueOrDefault() != 0; set => DataModel.UseShortNodeTitle = value ? 1 : 0; }
 
         public TableContentType TableContentType
         {
@@ -256,6 +254,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 MasterpageKey = row["MasterPageKey"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["MasterPageKey"]),
                 PublicationKey = row["PublicationKey"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["PublicationKey"]),
                 UseNodeNumber = row["UseNodeNumber"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["UseNodeNumber"]),
+                AddParentNode = row["AddParentNode"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["AddParentNode"]),
+                IncludeTableNodes = row["IncludeTableNodes"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["IncludeTableNodes"]),
+                DoNotLinkExtraColumns = row["DoNotLinkExtraColumns"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["DoNotLinkExtraColumns"]),
+                IgnoreEmptyOutlineNodes = row["IgnoreEmptyOutlineNodes"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["IgnoreEmptyOutlineNodes"]),
+                UseShortNodeTitle = row["UseShortNodeTitle"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["UseShortNodeTitle"]),
                 Isdeleted = row.Table.Columns.Contains("IsDeleted") && row["IsDeleted"] != DBNull.Value ? Convert.ToInt32(row["IsDeleted"]) : 0,
                 Tablecontenttype = row["TableContentType"] == DBNull.Value ? (int?)null : Convert.ToInt32(row["TableContentType"]),
                 Matchrules = row["MatchRules"] == DBNull.Value ? string.Empty : row["MatchRules"].ToString()
