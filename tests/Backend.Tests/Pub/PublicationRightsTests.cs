@@ -50,7 +50,7 @@ namespace Backend.Tests.Pub
             _productKey = _container.Resolve<IProducts>().GetProductByName("Publisher").ID;
 
             _user = _container.Resolve<TrsUser>();
-            _user.ID = 990000 + new Random().Next(100000);
+            _user.ID = long.Parse(DbTestSettings.NewUser());
 
             // Category (type 2) > product (1) > publication type (3) > publication.
             long parent = 0;
@@ -156,12 +156,16 @@ namespace Backend.Tests.Pub
         {
             Grant(ObjectType.pOBJECTGRANTEDPUBLICATIONS, _nodes[1], Read);
             Grant(ObjectType.pOBJECTPUBLISHING, _publication.ID, Read | Modify);
+            // A publication type without publications: its key is no publication's.
+            long emptyType = _explorer.AddNew(new IpubExplorer { Name = "pub-test-" + Guid.NewGuid().ToString("N"), Type = 3, ParentObjectKey = _nodes[1], Isdeleted = 0 }).Value;
 
             _container.Resolve<IGrantedPublications>().GetCombinePrivilegeTable(_user, out var categories, out var products, out var types, out var publications);
+            _explorer.Delete(emptyType);
             Assert.Null(categories[_nodes[0]]);
             Assert.False(products[_nodes[1]].GetPrivilege(Modify));
-            Assert.True(types[_nodes[2]].GetPrivilege(Read));
+            Assert.True(types[_nodes[2]].GetPrivilege(Read) && types[emptyType].GetPrivilege(Read));
             Assert.True(publications[_publication.ID].GetPrivilege(Modify));
+            Assert.DoesNotContain(emptyType, publications.Keys);
         }
 
         [Fact]

@@ -136,13 +136,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         /// <summary>
         /// Puts the rights of the deepest level given (publication, else type, product, category)
-        /// in the table under its key; a level not given is null or DBNull.
+        /// in the table under its key; a level not given is null, and one given as DBNull (a tree
+        /// row that ends above it) adds nothing.
         /// </summary>
         public void AddPrivilege(IDictionary<long, IPrivileges> table, DataSet dsPriv, ISecurityObject user, object oCat, object oProduct, object oPubType, object oPub)
         {
             long[] keys = { KeyOf(oCat), KeyOf(oProduct), KeyOf(oPubType), KeyOf(oPub) };
-            int level = Array.FindLastIndex(keys, k => k > 0L);
-            if (level < 0 || table.ContainsKey(keys[level]))
+            int level = Array.FindLastIndex(new[] { oCat, oProduct, oPubType, oPub }, o => o != null);
+            if (level < 0 || keys[level] <= 0L || table.ContainsKey(keys[level]))
                 return;
             for (int i = level + 1; i < keys.Length; i++)
                 keys[i] = -1L;
