@@ -30,24 +30,3 @@ CREATE OR REPLACE FUNCTION vwrcommentinsert(
             p_isdeleted, p_creationdate, p_updateddate)
     RETURNING commentkey;
 $$ LANGUAGE sql;
-
--- The viewer's index of the submissions of its dossiers: the dossier read that every comment route
--- starts with counts the submission types of the dossier from here. The same table as
--- 16_viewer_nonectd.sql, 17_viewer_metadata.sql, 18_viewer_nodeattr.sql and 20_viewer_docaudit.sql
--- create: whichever file loads first makes it.
-CREATE TABLE IF NOT EXISTS vwr_indx_submission (
-    submissionkey            serial PRIMARY KEY,
-    dossierkey               bigint,
-    ectdconnectionkey        integer,
-    applicationname          varchar,
-    sequencenumber           varchar,
-    description              varchar,
-    indexobjectid            varchar,
-    regionalobjectid         varchar,
-    lastmodifieddate         timestamp,
-    lastcacheddate           timestamp,
-    lastupdatetime           timestamp,
-    inactive                 integer,
-    dossiertype              varchar
-);
-CREATE INDEX IF NOT EXISTS ix_vwr_indx_submission_dossier ON vwr_indx_submission (dossierkey);
