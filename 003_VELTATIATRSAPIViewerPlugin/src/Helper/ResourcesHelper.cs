@@ -59,17 +59,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
         {
             var resource = new Dictionary<string, string>();
 
-            IEnumerable<LocalizedString> localizedStrings;
-            try
-            {
-                localizedStrings = stringLocalizer.GetAllStrings().ToList();
-            }
-            catch (System.Resources.MissingManifestResourceException)
-            {
-                // No resource file of the viewer ships with the program: there are no strings to
-                // list (a lookup by key gives the key).
-                return resource;
-            }
+            var localizedStrings = stringLocalizer.GetAllStrings();
             foreach (var localizedString in localizedStrings)
             {
                 string key = localizedString.Name;
