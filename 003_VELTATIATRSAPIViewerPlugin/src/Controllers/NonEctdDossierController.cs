@@ -6,6 +6,7 @@ using VELTATIA.TRS.Viewer.Entity.DossierView;
 using log4net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Localization;
 using System;
 using System.Threading.Tasks;
 

@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
             {
                 // Stage is checked before the null test, so an archive dossier with no repository
                 // falls through to the empty string.
-                if (Stage == DossierStage.Archive&& Repository!=null)
+                if ((Stage == DossierStage.Archive || Stage == DossierStage.Archived) && Repository!=null)
                     return Repository.ArchiveName;
                 else if (Stage == DossierStage.InProgress && Connection!=null)
                     return Connection.Name;
@@ -103,7 +103,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
                 
                 // For an archive dossier with no repository, the bare relative path is returned
                 // unjoined.
-                if (Stage==DossierStage.Archive)
+                if (Stage==DossierStage.Archive || Stage==DossierStage.Archived)
                 {
                     return Repository == null ? RelativePath : 
                         PathCombine(Repository.ArchivePath, RelativePath);
@@ -146,7 +146,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         {
             get
             {
-                if (Stage==DossierStage.Archive)
+                if (Stage==DossierStage.Archive || Stage==DossierStage.Archived)
                 {
                    return Repository != null ? Repository.ArchiveType : string.Empty;
                 }
@@ -226,7 +226,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
              {
                  try
                  {
-                     if (Stage == DossierStage.Archive)
+                     if (Stage == DossierStage.Archive || Stage == DossierStage.Archived)
                      {
                          return string.Format("DossierKey_{0}", DossierKey);
                      }
@@ -331,7 +331,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
            {
                // Download is offered only for archive dossiers whose repository is the file system
                // or Amazon S3.
-               if (Stage == DossierStage.Archive)
+               if (Stage == DossierStage.Archive || Stage == DossierStage.Archived)
                {
                    if (Repository != null && (Repository.ArchiveType == Constant.ArchiveType.FileSystem || Repository.ArchiveType == Constant.ArchiveType.AmazonS3))
                        return true;
