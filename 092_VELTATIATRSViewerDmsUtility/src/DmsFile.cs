@@ -217,8 +217,8 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 if (this._name == null)
                 {
                     // Derived from FullPath, so it follows any Tortenex extension rewrite made in the
-                    // constructor.
-                    this._name = VELTATIA.TRS.Common.Win.IO.Path.GetFileName(this.FullPath);
+                    // constructor. A DMS full name ("\\volume\path") is split at '\' on any system.
+                    this._name = VELTATIA.TRS.Common.Win.IO.Path.GetFileName(this.FullPath?.Replace('\\', '/'));
                 }
                 return this._name;
             }
@@ -645,7 +645,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             this.ObjectName = dmsFile.Name;
             // Name is computed from FullPath before any Tortenex rewrite, so it keeps the original
             // file name.
-            this.Name = VELTATIA.TRS.Common.Win.IO.Path.GetFileName(this.FullPath);
+            this.Name = VELTATIA.TRS.Common.Win.IO.Path.GetFileName(this.FullPath?.Replace('\\', '/'));
             // The driver must be set before the Tortenex check and before any property that reads
             // Driver.
             this.Driver = dmsDriver;

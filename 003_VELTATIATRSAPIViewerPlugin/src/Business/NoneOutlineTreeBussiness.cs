@@ -181,8 +181,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
         #region Documents
         /// <summary>
-        /// The repository address of a document node: its folder's address in the DMS and the file
-        /// path. A volume the user's mappings do not reach or a file the DMS does not hold fails.
+        /// The repository address of a document node: its folder's address in the DMS (empty where
+        /// the DMS has none) and the file path. A volume the user's mappings do not reach or a file
+        /// the DMS does not hold fails.
         /// </summary>
         public ApiResult GetUrlRepository(NonEctdLeaf currentNode)
         {
@@ -195,12 +196,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
             try
             {
-                string folderPath = new LeafFolderPath().GetFolderPath(filePath, currentNode.DmsObjectId);
-                if (string.IsNullOrEmpty(folderPath))
-                {
-                    return Fail(result, "FileNotFound", currentNode.Name ?? filePath);
-                }
-                result.Result = new List<object> { folderPath, filePath };
+                result.Result = new List<object> { new LeafFolderPath().GetFolderPath(filePath, currentNode.DmsObjectId), filePath };
             }
             catch (Exception ex)
             {

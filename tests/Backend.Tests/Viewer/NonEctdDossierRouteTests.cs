@@ -1,0 +1,200 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Newtonsoft.Json.Linq;
+using VELTATIA.TRS.API.Viewer.Plugin;
+using Xunit;
+
+namespace Backend.Tests.Viewer
+{
+    /// <summary>
+    /// The non-eCTD outline through the program's host: a non-eCTD dossier seeded in a File System
+    /// DMS volume of the test's own, opened, browsed and its documents reached by a user of the
+    /// test's own.
+    /// </summary>
+    public class NonEctdDossierRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
+    {
+        private const string Key = "viewer-non-ectd-dossier-route-tests-signing-key-of-64-chars-0000";
+        private const string Route = "/api/viewer/NonEctdDossier/";
+
+        public NonEctdDossierRouteTests(WebApplicationFactory<Program> factory)
+            : base(factory, Key)
+        {
+        }
+
+        private static JToken P(JToken token, string name)
+        {
+            return ((JObject)token).GetValue(name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// A volume holding the dossier folder (cover.pdf and Labels/label.docx), a repository rooted at
+        /// that folder and a non-eCTD dossier in it; returns the dossier's key, name and folder.
+        /// </summary>
+        private (long Key, string Name, string Folder) SeedDossier(string volume)
+        {
+            Assert.NotNull(_factory.Services);
+            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
+            string local = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "dossier");
+            Directory.CreateDirectory(Path.Combine(local, "Labels"));
+            File.WriteAllText(Path.Combine(local, "cover.pdf"), "%PDF-1.4 cover");
+            File.WriteAllText(Path.Combine(local, "Labels", "label.docx"), "label");
+
+            string name = Unique("non-ectd-");
+            string folder = @"\\" + volume + @"\dossier";
+            var repository = Sql("INSERT INTO vwr_archiverepository (archivename, archivetype, archivepath) VALUES (@name, 'File System', @path) RETURNING repositorykey",
+                ("name", name), ("path", folder));
+            var dossier = (long)Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, dossiersubtype, repositorykey, relativepath) VALUES (@name, 'Non-eCTD', 'eCopy', @repository, '') RETURNING dossierkey",
+                ("name", name), ("repository", repository));
+            return (dossier, name, folder);
+        }
+
+        private void Grant(long dossierKey)
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @dossier, 114, 2)", ("user", long.Parse(_sid)), ("dossier", dossierKey));
+        }
+
+        private Task<string> Map(string volume)
+        {
+            return Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + volume + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+        }
+
+        /// <summary>
+        /// The first message of a result: its localized text, or its subject where the route leaves it untranslated.
+        /// </summary>
+        private static string Says(JObject result)
+        {
+            var message = P(result, "messages")[0];
+            return P(message, "message").Value<string>() ?? P(message, "messageSubject").Value<string>();
+        }
+
+        private async Task<JObject> Open(string body)
+        {
+            return JObject.Parse(await Send(HttpMethod.Post, Route + "getInitialDossier", body));
+        }
+
+        #region Non-eCTD outline
+        [Fact]
+        public async Task AGrantedNonEctdDossierShowsItsFoldersAndFilesAndTheRepositoryAddressOfADocument()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            Grant(dossier.Key);
+            await Map(volume);
+
+            Assert.Equal("true", await Send(HttpMethod.Post, Route + "checkprivileges", "{\"dossierKey\":" + dossier.Key + "}"));
+            var open = await Open("{\"dossierKey\":" + dossier.Key + "}");
+            Assert.True(P(open, "success").Value<bool>(), open.ToString());
+            var model = P(open, "result")[0];
+            Assert.True(P(model, "isNonEctdDossier").Value<bool>() && P(model, "canAccessDossierLocation").Value<bool>());
+            Assert.Equal(dossier.Name, P(P(model, "dossierEntity"), "name").Value<string>());
+            Assert.NotNull(Sql("SELECT lastopeneddate FROM vwr_archivedossier WHERE dossierkey = @d", ("d", dossier.Key)) as DateTime?);
+
+            var tree = JObject.Parse(await Send(HttpMethod.Post, Route + "load-tree-non-ectd", "{\"dossierKey\":" + dossier.Key + ",\"isChangeAppearance\":\"false\",\"isTitle\":true}"));
+            var root = Assert.Single(P(tree, "nonEctdLeafs"));
+            Assert.Equal(dossier.Name, P(root, "text").Value<string>());
+            Assert.Equal(new[] { "Labels", "cover" }, P(root, "children").Select(c => P(c, "text").Value<string>()));
+            var labels = P(root, "children").First;
+            Assert.Equal("True", P(labels, "isFolder").Value<string>());
+
+            var expanded = JArray.Parse(await Send(HttpMethod.Post, Route + "tree-view-node-expand/" + dossier.Key + "/false/false", labels.ToString()));
+            var label = Assert.Single(expanded);
+            Assert.Equal("label.docx", P(label, "text").Value<string>());
+
+            var cover = P(root, "children").Last;
+            var address = JObject.Parse(await Send(HttpMethod.Get, Route + "repository-url-non-ectd?FileUncPath=" + Uri.EscapeDataString(P(cover, "fileUncPath").Value<string>()) + "&Name=cover.pdf"));
+            Assert.True(P(address, "success").Value<bool>(), address.ToString());
+            Assert.Equal(dossier.Folder + @"\cover.pdf", P(address, "result")[1].Value<string>());
+        }
+        #endregion
+
+        #region Error paths
+        [Fact]
+        public async Task OpeningANonEctdDossierChecksTheInputTheDossierTheGrantAndTheMappedVolumeInTurn()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+
+            var open = await Open("{}");
+            Assert.False(P(open, "success").Value<bool>());
+            Assert.Equal("OutlineTree.GetDossier.URLInvalid", Says(open));
+
+            // A name that no granted dossier has.
+            open = await Open("{\"dossierName\":\"" + dossier.Name + "\"}");
+            Assert.Equal("OutlineTree.GetDossier.InvalidInput", Says(open));
+            Assert.Equal(0, P(P(open, "result")[0], "numberDossierNameMatch").Value<int>());
+
+            open = await Open("{\"dossierKey\":" + (dossier.Key + 100000) + "}");
+            Assert.Equal("OutlineTree.GetDossier.InAccessible", Says(open));
+
+            var ectd = (long)Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, repositorykey, relativepath) SELECT @name, 'eCTD', 'US', repositorykey, '' FROM vwr_archivedossier WHERE dossierkey = @dossier RETURNING dossierkey",
+                ("name", Unique("ectd-")), ("dossier", dossier.Key));
+            open = await Open("{\"dossierKey\":" + ectd + "}");
+            Assert.Equal("NonEctdDossier.GetDossier.NotNonEctd", Says(open));
+            Assert.True(P(P(open, "result")[0], "isEctdDossier").Value<bool>());
+
+            open = await Open("{\"dossierKey\":" + dossier.Key + "}");
+            Assert.Equal("Common.Error.AccessDenied", Says(open));
+            Assert.False(P(P(open, "result")[0], "canAccessDossier").Value<bool>());
+
+            // Granted and found by its name, in a supported DMS (File System), but in a volume the user has no mapping to.
+            Grant(dossier.Key);
+            open = await Open("{\"dossierName\":\"" + dossier.Name + "\"}");
+            Assert.False(P(open, "success").Value<bool>());
+            Assert.Equal("NotMapping", Says(open));
+            var model = P(open, "result")[0];
+            Assert.Equal(dossier.Key, P(model, "dossierKey").Value<long>());
+            Assert.True(P(model, "canAccessDossier").Value<bool>() && P(model, "isDmsTypeSupport").Value<bool>());
+            Assert.False(P(model, "canAccessVolume").Value<bool>());
+        }
+
+        [Fact]
+        public async Task AnUngrantedDossierShowsNoTreeAndAnUnmappedVolumeNoAddress()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+
+            Assert.Equal("false", await Send(HttpMethod.Post, Route + "checkprivileges", "{\"dossierKey\":" + dossier.Key + "}"));
+            var tree = JObject.Parse(await Send(HttpMethod.Post, Route + "load-tree-non-ectd", "{\"dossierKey\":" + dossier.Key + ",\"isChangeAppearance\":\"false\",\"isTitle\":false}"));
+            Assert.Empty(P(tree, "nonEctdLeafs"));
+            Assert.Equal("[]", await Send(HttpMethod.Post, Route + "tree-view-node-expand/" + dossier.Key + "/false/false", "{\"folderPath\":\"" + dossier.Folder.Replace(@"\", @"\\") + "\"}"));
+
+            // Granted but with no mapping to the volume: the document's volume is refused.
+            Grant(dossier.Key);
+            var address = JObject.Parse(await Send(HttpMethod.Get, Route + "repository-url-non-ectd?FileUncPath=" + Uri.EscapeDataString(dossier.Folder + @"\cover.pdf")));
+            Assert.False(P(address, "success").Value<bool>());
+            Assert.Equal("NotMapping", Says(address));
+        }
+
+        [Fact]
+        public async Task OnlyAUserWithTheCreateRfmPrivilegeGetsTheDocumentToOpenAndIsToldWhenItIsMissing()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            await Map(volume);
+            string cover = Uri.EscapeDataString(dossier.Folder + @"\cover.pdf");
+
+            var rfm = JObject.Parse(await Send(HttpMethod.Get, Route + "GetPrivOpenRFMNonEctd?FileUncPath=" + cover));
+            Assert.False(P(rfm, "success").Value<bool>());
+            Assert.Empty(P(rfm, "result"));
+
+            // CreateRFM through a group of the user.
+            var group = long.Parse(await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup", "{\"Name\":\"" + Unique("rfm-") + "\"}"));
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/UserManagement/AddGroup2User", "{\"UserKey\":" + _sid + ",\"GroupKeys\":[" + group + "]}"));
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@group, 4, 17, 1)", ("group", group));
+
+            rfm = JObject.Parse(await Send(HttpMethod.Get, Route + "GetPrivOpenRFMNonEctd?FileUncPath=" + cover));
+            Assert.True(P(rfm, "success").Value<bool>());
+            Assert.Equal(new[] { dossier.Folder + @"\cover.pdf", dossier.Folder + @"\cover.pdf" }, P(rfm, "result").Values<string>());
+            Assert.Empty(P(rfm, "messages"));
+
+            rfm = JObject.Parse(await Send(HttpMethod.Get, Route + "GetPrivOpenRFMNonEctd?FileUncPath=" + Uri.EscapeDataString(dossier.Folder + @"\gone.pdf")));
+            Assert.Equal("FileNotFound", Says(rfm));
+        }
+        #endregion
+    }
+}
