@@ -64,13 +64,20 @@ namespace VELTATIA.TRS.Viewer.DataAccess
 
         public DataTable ExecuteQuery(IVwrDbCommand command)
         {
-            using (var dbCommand = Prepare((VwrDbCommand)command))
-            using (var reader = dbCommand.ExecuteReader())
+            try
             {
-                var table = new DataTable();
-                table.Load(reader);
-                ((VwrDbCommand)command).ReadOutput(table);
-                return table;
+                using (var dbCommand = Prepare((VwrDbCommand)command))
+                using (var reader = dbCommand.ExecuteReader())
+                {
+                    var table = new DataTable();
+                    table.Load(reader);
+                    ((VwrDbCommand)command).ReadOutput(table);
+                    return table;
+                }
+            }
+            finally
+            {
+                Release();
             }
         }
 
@@ -87,9 +94,16 @@ namespace VELTATIA.TRS.Viewer.DataAccess
                 ExecuteQuery(command);
                 return 1;
             }
-            using (var dbCommand = Prepare(vwrCommand))
+            try
             {
-                return dbCommand.ExecuteNonQuery();
+                using (var dbCommand = Prepare(vwrCommand))
+                {
+                    return dbCommand.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                Release();
             }
         }
 
@@ -100,10 +114,17 @@ namespace VELTATIA.TRS.Viewer.DataAccess
 
         public int ExecuteScalar(IVwrDbCommand command)
         {
-            using (var dbCommand = Prepare((VwrDbCommand)command))
+            try
             {
-                var value = dbCommand.ExecuteScalar();
-                return value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
+                using (var dbCommand = Prepare((VwrDbCommand)command))
+                {
+                    var value = dbCommand.ExecuteScalar();
+                    return value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
+                }
+            }
+            finally
+            {
+                Release();
             }
         }
 
@@ -145,6 +166,19 @@ namespace VELTATIA.TRS.Viewer.DataAccess
                 command.AddParameter(parameter.Name, parameter.Value);
             }
             return command;
+        }
+
+        /// <summary>
+        /// Without a transaction the session keeps no connection between statements: nothing
+        /// disposes the data access objects, so a kept connection never went back to the pool.
+        /// </summary>
+        private void Release()
+        {
+            if (!_usingTransaction)
+            {
+                _connection?.Dispose();
+                _connection = null;
+            }
         }
 
         private DbCommand Prepare(VwrDbCommand command)
