@@ -5,7 +5,7 @@
 // and latest version "1.0", and its content type is its extension. A full path is the volume's
 // full name and the path, "\\volume\path". A volume asks for no password of its own: a user logs
 // on with a DMS mapping to this driver and volume. The search looks through the volume's files
-// (document type "file") by name, path, content type, size and times.
+// (document type "file") by name, path, content type, size and times; a file shows those as its attributes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -393,6 +393,18 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
         public DateTimeResponse FileGetModifiedTime(DmsCredential credential, DmsFile file, string contentType)
         {
             return new DateTimeResponse { Result = File.GetLastWriteTime(LocalPath(file.Volume, file.ObjectID)) };
+        }
+
+        // A file's attributes are the ones a search reads, with the file's values.
+        public ListDmsAttributeResponse FileGetAttributes(DmsCredential credential, DmsFile file)
+        {
+            var info = new System.IO.FileInfo(LocalPath(file.Volume, file.ObjectID));
+            if (!info.Exists) throw new FileNotFoundException("No file " + file.FullPath);
+            return new ListDmsAttributeResponse
+            {
+                Result = SearchAttributes.Select(a => new DmsAttribute { Name = a.Name, Values = new List<object> { a.Value(info, file.ObjectID) }, OwnerObjectID = file.ObjectID, Volume = file.Volume,
+                    AttributeType = new AttributeType { Name = a.Name, KnownName = a.Name, ValueType = a.Type } }).ToList<DmsAttribute>()
+            };
         }
 
         public DmsFileResponse FileCopyTo(DmsCredential credential, DmsFile sourceFile, DmsFolder targetLocation, string objectName, string docType, string initialVersion)

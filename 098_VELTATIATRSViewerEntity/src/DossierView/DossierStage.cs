@@ -17,8 +17,11 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         UnKnown = 2,
         [EnumMember]
         Active = 3,
-        [EnumMember]
-        Archived = 4,
+        /// <summary>
+        /// The stage the dossier data access gives an archived dossier: the same stage as Archive,
+        /// which the dossier's archive location and type read (serialized as Archive).
+        /// </summary>
+        Archived = Archive,
         [EnumMember]
         Backup = 5,
         [EnumMember]
