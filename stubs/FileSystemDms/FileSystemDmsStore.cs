@@ -415,6 +415,7 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return new DateTimeResponse { Result = File.GetLastWriteTime(LocalPath(file.Volume, file.ObjectID)) };
         }
 
+        // A file's attributes are the ones a search reads, with the file's values.
         public DmsFileResponse FileCopyTo(DmsCredential credential, DmsFile sourceFile, DmsFolder targetLocation, string objectName, string docType, string initialVersion)
         {
             var id = Combine(targetLocation.ObjectID, string.IsNullOrEmpty(objectName) ? sourceFile.Name : objectName);
