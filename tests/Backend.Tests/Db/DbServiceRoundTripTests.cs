@@ -167,7 +167,7 @@ namespace Backend.Tests.Db
         }
 
         /// <summary>
-        /// An entity whose text properties hold "x" + their name, numbers 1 (deleted marks 0) and dates now.
+        /// An entity whose text properties hold "x" + their name, numbers 1 (deleted marks 0, the publication key -7) and dates now.
         /// </summary>
         private static T Filled<T>() where T : new()
         {
@@ -176,6 +176,8 @@ namespace Backend.Tests.Db
             {
                 Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
                 if (type == typeof(string)) property.SetValue(entity, "x" + property.Name);
+                // A key no publication has: another test's publication (key 1, say) keeps only its own rows.
+                else if (property.Name == "PublicationKey") property.SetValue(entity, Convert.ChangeType(-7, type));
                 else if (type == typeof(long) || type == typeof(int) || type == typeof(short) || type == typeof(double)) property.SetValue(entity, Convert.ChangeType(1, type));
                 else if (type == typeof(DateTime)) property.SetValue(entity, DateTime.Now);
             }
