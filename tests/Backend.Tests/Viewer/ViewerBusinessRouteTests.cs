@@ -1,14 +1,9 @@
 using System;
-using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http;
-using System.Security.Claims;
-using System.Text;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using Xunit;
 
@@ -18,37 +13,44 @@ namespace Backend.Tests.Viewer
     /// The viewer's job and caching controllers answer through the program's host; a call without a
     /// signed token is refused before it reaches them.
     /// </summary>
-    public class ViewerBusinessRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    public class ViewerBusinessRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
     {
         private const string Key = "viewer-business-route-tests-signing-key-of-sixty-four-chars-0000";
 
-        private readonly WebApplicationFactory<Program> _factory;
-
         public ViewerBusinessRouteTests(WebApplicationFactory<Program> factory)
+            : base(factory, Key)
         {
-            _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
-        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null, bool signed = true)
+        #region Caching job reports
+        [Fact]
+        public async Task ACachingJobIsReportedWithinItsDatesAndItsLogByTheJobsKey()
         {
-            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
-            cache.SetString("viewer-session", "viewer-session");
-            var request = new HttpRequestMessage(method, path);
-            if (signed)
+            var start = new DateTime(1900, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
+            var jobId = 9000000000L + new Random().Next();
+            var job = (long)Sql("INSERT INTO vwr_cachingjob (jobid, startdatetime, statusflag, jobtype) VALUES (@job, @start, 1, 0) RETURNING id", ("job", jobId), ("start", start));
+            var step = Unique("step-");
+            Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, objectname, status) VALUES (@job, @start, @step, 1)", ("job", job), ("start", start), ("step", step));
+
+            var report = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/get-cachingjob",
+                "{\"JobId\":" + jobId + ",\"StartDateTime\":\"1900/01/01\",\"EndDateTime\":\"2000/01/01\",\"PageIndex\":1,\"PageSize\":10}"));
+            Assert.Equal(job, (long)Assert.Single(report["jobViewList"])["id"]);
+            var log = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/get-cachinglog", "{\"CachingJobId\":" + job + ",\"PageIndex\":1,\"PageSize\":10,\"Lang\":\"en-US\"}"));
+            Assert.Equal(step, (string)Assert.Single(log["logViewList"])["objectName"]);
+
+            // The job view's report reads the screen's eight column filters; the day range holds the job.
+            var day = start.ToString("yyyy/MM/dd");
+            var filters = new JArray();
+            for (var i = 0; i < 8; i++)
             {
-                var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-                var claims = new[] { new Claim("SessionId", "viewer-session"), new Claim("sid", "1"), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
-                request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
-                    new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
+                filters.Add(new JObject { ["ColumnName"] = "Column" + i, ["Type"] = 1, ["Value"] = "" });
             }
 
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-
-            return await _factory.CreateClient().SendAsync(request);
+            var jobView = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/JobView/GetCachingJobReport",
+                new JObject { ["StartDateTime"] = day, ["EndDateTime"] = day, ["PageIndex"] = 1, ["PageSize"] = 50, ["FilterObjectList"] = filters }.ToString()));
+            Assert.Contains(jobView["jobViewList"], j => (long)j["id"] == job);
         }
+        #endregion
 
         #region Error paths
         [Theory]
@@ -56,7 +58,7 @@ namespace Backend.Tests.Viewer
         [InlineData("/api/viewer/CachingJob/getdifftime")]
         public async Task AnUnsignedCallIsRefused(string path)
         {
-            var response = await Send(HttpMethod.Get, path, signed: false);
+            var response = await _factory.CreateClient().GetAsync(path);
             Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
         }
         #endregion
