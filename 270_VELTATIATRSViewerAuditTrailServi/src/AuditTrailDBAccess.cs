@@ -16,11 +16,13 @@ namespace VELTATIA.TRS.Viewer.AuditTrail.DataAccess
     /// <summary>
     /// The viewer's audit trail in VWR_AuditTrail. A report filters by user name (contained, any
     /// case), object type and action type (codes; "-1" or empty for any) and date range
-    /// ("yyyy/MM/dd" days, both ends included), newest first unless sorted otherwise.
+    /// ("yyyy/MM/dd" days or "yyyy-MM-dd HH:mm:ss" times, both ends included), newest first
+    /// unless sorted otherwise.
     /// </summary>
     public class AuditTrailDBAccess : GeneralDBAccess, IAuditTrailDBAccess
     {
         private static readonly string[] SortColumns = { "Id", "UserName", "AuditDateTime", "ActionType", "ObjectType", "Description" };
+        private static readonly string[] DateFormats = { "yyyy/MM/dd", "yyyy-MM-dd HH:mm:ss" };
 
         public AuditTrailDBAccess()
         {
@@ -54,15 +56,15 @@ namespace VELTATIA.TRS.Viewer.AuditTrail.DataAccess
             }
             AddCode(where, parameters, "ObjectType", condition.ObjectType);
             AddCode(where, parameters, "ActionType", condition.ActionType);
-            if (DateTime.TryParseExact(condition.FromDate ?? string.Empty, "yyyy/MM/dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var from))
+            if (DateTime.TryParseExact(condition.FromDate ?? string.Empty, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var from))
             {
                 where.Append(" AND AuditDateTime >= ?");
                 parameters.Add(P(from));
             }
-            if (DateTime.TryParseExact(condition.ToDate ?? string.Empty, "yyyy/MM/dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var to))
+            if (DateTime.TryParseExact(condition.ToDate ?? string.Empty, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var to))
             {
                 where.Append(" AND AuditDateTime < ?");
-                parameters.Add(P(to.AddDays(1)));
+                parameters.Add(P(condition.ToDate.Contains(':') ? to.AddSeconds(1) : to.AddDays(1)));
             }
             var total = _dbAccess.ExecuteScalar("SELECT COUNT(*) FROM VWR_AuditTrail" + where, parameters.ToList());
             var column = SortColumns.FirstOrDefault(c => string.Equals(c, condition.SortColumn, StringComparison.OrdinalIgnoreCase)) ?? "AuditDateTime";

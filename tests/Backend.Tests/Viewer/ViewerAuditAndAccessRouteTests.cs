@@ -90,6 +90,25 @@ namespace Backend.Tests.Viewer
             Assert.Equal(long.Parse(_sid), users[0].Value<long>("id"));
             Assert.Equal("false", await (await Send(HttpMethod.Get, "/api/viewer/AuditTrailReport/export-privilege")).Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public async Task TheReportShowsOnlyTheEntriesWithinItsDateRange()
+        {
+            string user = "audited-" + Guid.NewGuid().ToString("N");
+            foreach (var month in new[] { 3, 5, 7 })
+            {
+                Scalar("INSERT INTO vwr_audittrail (username, auditdatetime, actiontype, objecttype, description, parameters) VALUES (@user, @time, 1, 1, @description, '')",
+                    ("user", user), ("time", new DateTime(2001, month, 1, 10, 0, 0)), ("description", "month " + month));
+            }
+
+            var response = await Send(HttpMethod.Post, "/api/viewer/AuditTrailReport/GetAuditTrailRecordByPaging",
+                "{\"PageSize\":10,\"PageIndex\":1,\"SortColumn\":\"AuditDateTime\",\"SortType\":\"desc\",\"UserName\":\"" + user + "\",\"ActionType\":\"\",\"ObjectType\":\"\"," +
+                "\"FromDate\":\"2001/04/01 00:00:00\",\"ToDate\":\"2001/06/01 00:00:00\",\"FilterObjectList\":[{},{},{},{}]}");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+
+            var entry = Assert.Single(JObject.Parse(await response.Content.ReadAsStringAsync())["auditTrailList"]);
+            Assert.Equal("month 5", (string)entry["description"]);
+        }
         #endregion
 
         #region Admin access
