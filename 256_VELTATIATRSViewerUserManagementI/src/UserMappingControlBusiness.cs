@@ -29,9 +29,16 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             _dbAccess = dbAccess;
         }
 
+        /// <summary>
+        /// Each mapping carries its password decrypted with its owner's key (the 042 mapping
+        /// would decrypt it with the DB algorithm setting and no key).
+        /// </summary>
         public List<UserMapping> GetUserMappings(long userGroupKey)
         {
-            return _dbAccess.GetUserMappings(userGroupKey) ?? new List<UserMapping>();
+            var mappings = _dbAccess.GetUserMappings(userGroupKey) ?? new List<UserMapping>();
+            var account = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(userGroupKey);
+            mappings.ForEach(m => m.UserPassword = new DesEncode(m.DataModel.EncryptedPassword, true, PasswordKey(account)));
+            return mappings;
         }
 
         public List<UserMapping> GetUserMappingsWithDmsDriver(long userGroupKey, string dmsDriver)
@@ -61,11 +68,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
                 Log.WarnFormat("No mapping saved by {0}: account {1} is not there", loggedinUserName, user.ID);
                 return false;
             }
-            // The viewer decrypts a user's mapping with the user's full name (a Windows user's login
-            // name), a group's with the group's name.
-            var owner = account as TrsVwrUser;
-            var key = owner == null ? account.Name : owner.UserType == UserType.WindowAdUser ? owner.Name : owner.FullName;
-            var saved = _dbAccess.SaveUserMapping(account.ID, dms, volume, userName, new DesEncode(password ?? string.Empty, false, key).EncryptValue);
+            var saved = _dbAccess.SaveUserMapping(account.ID, dms, volume, userName, new DesEncode(password ?? string.Empty, false, PasswordKey(account)).EncryptValue);
             if (Log.IsInfoEnabled) Log.InfoFormat("{0} mapped account {1} on {2}/{3}: {4}", loggedinUserName, account.ID, dms, volume, saved);
             return saved;
         }
@@ -73,6 +76,16 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
         public DmsCredential CreateDmsCredential(TrsVwrUser user)
         {
             return user == null ? null : DmsAccessUtil.CreateDmsCredential(GetUserMappings(user.ID), user);
+        }
+
+        /// <summary>
+        /// The viewer encrypts a user's mapping with the user's full name (a Windows user's login
+        /// name), a group's with the group's name.
+        /// </summary>
+        private static string PasswordKey(IUserGroup account)
+        {
+            var owner = account as TrsVwrUser;
+            return owner == null ? account.Name : owner.UserType == UserType.WindowAdUser ? owner.Name : owner.FullName;
         }
     }
 }

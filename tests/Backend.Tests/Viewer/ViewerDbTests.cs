@@ -8,7 +8,6 @@ using VELTATIA.TRS.Viewer.Common.DataAccess;
 using VELTATIA.TRS.Viewer.Configuration;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.UserManagement.DataAccess;
-using VELTATIA.TRS.Viewer.UserManagement.Logic;
 using VELTATIA.TRS.Viewer.Dossier.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
@@ -188,7 +187,7 @@ namespace Backend.Tests.Viewer
                 }
                 try
                 {
-                    var mappings = new UserMappingControlBusiness(new UserMappingControlDBAccess(false)).GetUserMappings(userKey);
+                    var mappings = new UserMappingControlDBAccess(false).GetUserMappings(userKey);
                     Assert.Equal(new[] { "vol-a", "vol-b" }, mappings.Select(m => m.DataModel.Volume));
                     Assert.All(mappings, m => Assert.Equal(userKey, m.DataModel.UserKey));
                 }

@@ -62,7 +62,7 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
-        public async Task AUserMappingIsStoredEncryptedWithTheUsersNameAndRemovedByItsKey()
+        public async Task AUserMappingIsStoredEncryptedWithTheUsersNameListedAndRemovedByItsKey()
         {
             var volume = Unique("volume-");
             Assert.Equal("true", await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
@@ -72,6 +72,8 @@ namespace Backend.Tests.Viewer
             var userName = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @user", ("user", long.Parse(_sid)));
             var encrypted = (string)Sql("SELECT encryptedpassword FROM velvovo_usermapping WHERE usermappingkey = @key", ("key", key));
             Assert.Equal("secret", new VELTATIA.TRS.Common.Security.Cryptography.DesEncode(encrypted, true, userName).DecryptValue);
+            var listed = Assert.Single(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetUserMappings?userKey=" + _sid)));
+            Assert.Equal((volume, "secret"), ((string)listed["dataModel"]["volume"], (string)listed["userPassword"]["decryptValue"]));
 
             Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/DeleteUserMapping/" + key));
             Assert.Equal("false", await Send(HttpMethod.Delete, "/api/viewer/UserManagement/DeleteUserMapping/" + key));
