@@ -1080,7 +1080,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// <returns>DmsFile that is downloaded.</returns>
         public static VELTATIA.TRS.WCF.DMS.Domain.DmsFile DownloadDmsFileToCacheLocation(string fullPath, string localFilePath, string versionLabel, string objectId, DmsCredential dmsCredential)
         {
-            localFilePath = localFilePath.Replace("/", @"\");
+            localFilePath = localFilePath.Replace(AltDirectorySeparatorChar, DirectorySeparatorChar);
             VELTATIA.TRS.WCF.DMS.Domain.DmsFile dmsFile;
             var localFolderPath = GetDirectoryName(localFilePath);
             var extension = GetExtension(localFilePath).TrimStart('.');

@@ -344,6 +344,11 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return new StreamMessageResponse { Stream = File.OpenRead(LocalPath(request.DmsFile.Volume, request.DmsFile.ObjectID)) };
         }
 
+        public StreamMessageResponse FileGetFileWithContentTypeEx(FileGetFileWithContentTypeRequest request)
+        {
+            return FileGetFileWithContentType(request);
+        }
+
         public VoidMessageResponse FileCheckInWithPath(FileCheckInWithPathRequest request)
         {
             var target = LocalPath(request.File.Volume, request.File.ObjectID);
