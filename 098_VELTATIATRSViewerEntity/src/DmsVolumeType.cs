@@ -20,11 +20,12 @@ namespace VELTATIA.TRS.Viewer.Entity
         ContentService = 9,
         DmsHitachi = 10,
         LocalWindows = 13,
-        NA = 14,
-        NONE = 15,
+        // NA, NONE and Unsupported: the names the viewer's parts give a volume of no known type.
+        NA = Unknown,
+        NONE = Unknown,
         SharePoint = 16,
         Electronic = 17,
         ArchiveVolume = 18,
-        Unsupported = 19
+        Unsupported = Unknown
     };
 }

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using Xunit;
 
 namespace Backend.Tests.Viewer
@@ -13,7 +14,7 @@ namespace Backend.Tests.Viewer
     /// <summary>
     /// The non-eCTD outline through the program's host: a non-eCTD dossier seeded in a File System
     /// DMS volume of the test's own, opened, browsed and its documents reached by a user of the
-    /// test's own.
+    /// test's own; a document downloaded and a repository added on such a volume.
     /// </summary>
     public class NonEctdDossierRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
     {
@@ -109,6 +110,38 @@ namespace Backend.Tests.Viewer
             var address = JObject.Parse(await Send(HttpMethod.Get, Route + "repository-url-non-ectd?FileUncPath=" + Uri.EscapeDataString(P(cover, "fileUncPath").Value<string>()) + "&Name=cover.pdf"));
             Assert.True(P(address, "success").Value<bool>(), address.ToString());
             Assert.Equal(dossier.Folder + @"\cover.pdf", P(address, "result")[1].Value<string>());
+        }
+
+        [Fact]
+        public async Task ADocumentOfAMappedVolumeIsDownloadedToALocalCopy()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            await Map(volume);
+
+            var download = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/download-dms-file", new JObject { ["FullPath"] = dossier.Folder + @"\cover.pdf" }.ToString()));
+            Assert.Equal("%PDF-1.4 cover", File.ReadAllText(P(download, "fullPath").Value<string>()));
+        }
+        #endregion
+
+        #region Repositories
+        [Fact]
+        public async Task ARepositoryAddedOnAMappedVolumeIsStoredAsFileSystemAndListed()
+        {
+            string volume = Unique("nonectd-");
+            SeedDossier(volume);
+            await Map(volume);
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @module, 16, @privilege)",
+                ("user", long.Parse(_sid)), ("module", (long)AdminCategory.Administration), ("privilege", (long)ViewerAdminPrivileges.Configuration));
+            string name = Unique("repository-");
+
+            var added = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/ArchiveRepositoryManager/repository", new JObject
+            {
+                ["ArchiveName"] = name, ["ArchivePath"] = @"\\" + volume, ["ArchiveType"] = "File System", ["SearchingLevel"] = 1, ["Status"] = 1, ["AutoValidation"] = false
+            }.ToString()));
+            Assert.True(P(added, "success").Value<bool>(), added.ToString());
+            Assert.Equal("File System", Sql("SELECT archivetype FROM vwr_archiverepository WHERE archivename = @name", ("name", name)));
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/ArchiveRepositoryManager/getAllArchiveRepositories")), r => P(r, "archiveName").Value<string>() == name);
         }
         #endregion
 
