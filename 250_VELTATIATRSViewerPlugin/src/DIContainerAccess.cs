@@ -135,14 +135,15 @@ namespace VELTATIA.TRS.Viewer.Plugin
         }
 
         /// <summary>
-        /// Picks the public constructor whose parameters take the arguments in the given order and
-        /// turns them into parameter overrides by name.
+        /// Picks the public constructor (the shortest) whose first parameters take the arguments in
+        /// the given order and turns them into parameter overrides by name; the container supplies
+        /// the parameters after them.
         /// </summary>
         private static ResolverOverride[] BuildOverrides(Type implementation, List<object> args)
         {
-            foreach (var ctor in implementation.GetConstructors().Where(c => c.GetParameters().Length == args.Count))
+            foreach (var ctor in implementation.GetConstructors().Where(c => c.GetParameters().Length >= args.Count).OrderBy(c => c.GetParameters().Length))
             {
-                var parameters = ctor.GetParameters();
+                var parameters = ctor.GetParameters().Take(args.Count).ToArray();
                 var fits = parameters.Select((p, i) => args[i] == null ? !p.ParameterType.IsValueType || Nullable.GetUnderlyingType(p.ParameterType) != null
                                                                      : p.ParameterType.IsInstanceOfType(args[i])).All(b => b);
                 if (fits)
@@ -150,7 +151,9 @@ namespace VELTATIA.TRS.Viewer.Plugin
                     return parameters.Select((p, i) => (ResolverOverride)new ParameterOverride(p.Name, args[i])).ToArray();
                 }
             }
-            throw new InvalidOperationException($"{implementation.FullName} has no constructor taking {args.Count} argument(s) of the given types.");
+            // No constructor takes them (DossierSearchDBAccess, asked for with a transaction flag, has
+            // none): the container builds the class as it would without them.
+            return new ResolverOverride[0];
         }
     }
 }

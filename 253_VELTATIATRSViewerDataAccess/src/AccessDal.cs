@@ -30,6 +30,12 @@ namespace VELTATIA.TRS.Viewer.DataAccess
         private DbConnection _connection;
         private DbTransaction _transaction;
 
+        /// <summary>A session without a transaction, as the container builds it (ConnectionManagerBusiness takes one).</summary>
+        public AccessDal()
+            : this(false)
+        {
+        }
+
         public AccessDal(bool usingTransaction)
             : this(usingTransaction, DefaultConnectionString())
         {
