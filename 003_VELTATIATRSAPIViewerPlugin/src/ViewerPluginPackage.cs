@@ -16,6 +16,8 @@ using VELTATIA.TRS.Viewer.AuditTrail.Service.Contract;
 using VELTATIA.TRS.Viewer.AuditTrail.Service.Impl;
 using VELTATIA.TRS.Viewer.AuthToken;
 using VELTATIA.TRS.Viewer.Configuration;
+using VELTATIA.TRS.Viewer.Dossier.DataAccess;
+using VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.Dossier.Service.Contract;
 using VELTATIA.TRS.Viewer.Dossier.Service.Impl;
 using VELTATIA.TRS.Viewer.DmsUtility;
@@ -79,6 +81,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             container.RegisterType<IAuthenticationService, Business.AuthenticationService>();
             container.RegisterType<IEctdXPressService, EctdXPressService>();
             container.RegisterType<ICSCLicense, GARVANEXLicense>();
+            container.RegisterType<IDossierSearchDBAccess, DossierSearchDBAccess>();
+            container.RegisterType<IAdvancedSearchDBAccess, AdvancedSearchDBAccess>();
             // The three outline builders share one service type and differ only by registration
             // name. Each is resolved by its name string, so renaming one breaks every lookup that
             // uses the old string.
