@@ -131,7 +131,9 @@ CREATE TABLE IF NOT EXISTS vwr_archivedossier (
     lastopeneddate           timestamp,
     modifieddate             timestamp,
     updateddate              timestamp,
-    updatingby               varchar
+    updatingby               varchar,
+    validateddate            timestamp,
+    validatedby              varchar
 );
 CREATE INDEX IF NOT EXISTS ix_vwr_archivedossier_repository ON vwr_archivedossier (repositorykey);
 
