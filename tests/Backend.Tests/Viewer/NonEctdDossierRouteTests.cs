@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using Xunit;
 
 namespace Backend.Tests.Viewer
@@ -13,7 +14,7 @@ namespace Backend.Tests.Viewer
     /// <summary>
     /// The non-eCTD outline through the program's host: a non-eCTD dossier seeded in a File System
     /// DMS volume of the test's own, opened, browsed and its documents reached by a user of the
-    /// test's own.
+    /// test's own; its correspondence and its annotation report.
     /// </summary>
     public class NonEctdDossierRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
     {
@@ -37,8 +38,7 @@ namespace Backend.Tests.Viewer
         private (long Key, string Name, string Folder) SeedDossier(string volume)
         {
             Assert.NotNull(_factory.Services);
-            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
-            string local = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "dossier");
+            string local = LocalFolder(volume);
             Directory.CreateDirectory(Path.Combine(local, "Labels"));
             File.WriteAllText(Path.Combine(local, "cover.pdf"), "%PDF-1.4 cover");
             File.WriteAllText(Path.Combine(local, "Labels", "label.docx"), "label");
@@ -50,6 +50,13 @@ namespace Backend.Tests.Viewer
             var dossier = (long)Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, dossiersubtype, repositorykey, relativepath) VALUES (@name, 'Non-eCTD', 'eCopy', @repository, '') RETURNING dossierkey",
                 ("name", name), ("repository", repository));
             return (dossier, name, folder);
+        }
+
+        /// <summary>Where the File System DMS keeps the dossier folder of a volume.</summary>
+        private static string LocalFolder(string volume)
+        {
+            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
+            return Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "dossier");
         }
 
         private void Grant(long dossierKey)
@@ -109,6 +116,52 @@ namespace Backend.Tests.Viewer
             var address = JObject.Parse(await Send(HttpMethod.Get, Route + "repository-url-non-ectd?FileUncPath=" + Uri.EscapeDataString(P(cover, "fileUncPath").Value<string>()) + "&Name=cover.pdf"));
             Assert.True(P(address, "success").Value<bool>(), address.ToString());
             Assert.Equal(dossier.Folder + @"\cover.pdf", P(address, "result")[1].Value<string>());
+        }
+        #endregion
+
+        #region Correspondence and annotations
+        [Fact]
+        public async Task TheCorrespondenceOfADossierAreTheFilesOfItsCorrespondenceFolders()
+        {
+            string volume = Unique("correspondence-"), folder = Unique("Letters ");
+            var dossier = SeedDossier(volume);
+            Grant(dossier.Key);
+            await Map(volume);
+            Sql("UPDATE vwr_archivedossier SET iscontainscorrespondence = 1 WHERE dossierkey = @d", ("d", dossier.Key));
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @module, 16, @privilege)",
+                ("user", long.Parse(_sid)), ("module", (long)AdminCategory.Administration), ("privilege", (long)ViewerAdminPrivileges.ViewCorrespondenceSettings));
+            await Send(HttpMethod.Post, "/api/viewer/CorrespondenceSetting/regular", "{\"FolderName\":\"" + folder + "\"}");
+            Directory.CreateDirectory(Path.Combine(LocalFolder(volume), folder));
+            File.WriteAllText(Path.Combine(LocalFolder(volume), folder, "letter.pdf"), "%PDF-1.4 letter");
+
+            var view = JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/CorrespondenceView/" + dossier.Key));
+
+            Assert.Equal("letter.pdf", P(Assert.Single(P(view, "items")), "documentName").Value<string>());
+        }
+
+        [Fact]
+        public async Task TheAnnotationReportListsTheDossiersAnnotationsOfTheEnabledTypes()
+        {
+            var dossier = SeedDossier(Unique("annotations-"));
+            // The dossier's annotation set: a note and a link, a type the report does not list.
+            string fdf = "%FDF-1.2\n1 0 obj\n<< /FDF << /Annots [2 0 R 3 0 R] >> >>\nendobj\n"
+                + "2 0 obj\n<< /Type /Annot /Subtype /Text /Subj (Note) /Page 0 /NM (n1) /T (tester) /CreationDate (D:20260301120000) /Contents (check the dose) /Rect [0 0 10 10] >>\nendobj\n"
+                + "3 0 obj\n<< /Type /Annot /Subtype /Link /Subj (Link) /Page 0 /NM (l1) /T (tester) /CreationDate (D:20260301120000) /Rect [0 0 10 10] >>\nendobj\n"
+                + "trailer\n<< /Root 1 0 R >>\n%%EOF";
+            Sql("WITH a AS (INSERT INTO lm_annotation (document_key, author, owner, annotation_data, private_annot_data, ismigrate, deleted) VALUES (0, 'tester', 'tester', @data, ''::bytea, 0, 0) RETURNING annotation_key), " +
+                "g AS (INSERT INTO lm_annotationgroup (annotationgroup_name) VALUES (@group) RETURNING annotationgroup_key) " +
+                "INSERT INTO lm_annotationrelationship (annotationgroup_key, annotation_key) SELECT g.annotationgroup_key, a.annotation_key FROM a, g",
+                ("data", System.Text.Encoding.Latin1.GetBytes(fdf)), ("group", @"EXCTDXP\SubmissionKey\" + dossier.Key));
+            string request = "{\"DossierKey\":" + dossier.Key + ",\"NextPage\":0";
+
+            var note = Assert.Single(P(JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AnnotationReport/get-all", request + "}")), "data"));
+            Assert.Equal("Note", P(note, "type").Value<string>());
+            Assert.Equal("check the dose", P(note, "content").Value<string>());
+
+            // A task's annotations are those made on its sequence; a non-eCTD dossier's are on none.
+            var task = Sql("INSERT INTO vwr_task (dossierkey, submissionnumber, title, status, createddate) VALUES (@d, '0000', 'review', 'New', @created) RETURNING taskid",
+                ("d", dossier.Key), ("created", new DateTime(2026, 1, 1)));
+            Assert.Empty(P(JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AnnotationReport/get-all-by-task", request + ",\"TaskId\":" + task + "}")), "data"));
         }
         #endregion
 

@@ -30,6 +30,9 @@ namespace Backend.Tests.Viewer
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", key));
         }
 
+        /// <summary>The media type of the last answer <see cref="Send"/> received.</summary>
+        protected string LastContentType { get; private set; }
+
         protected object Sql(string sql, params (string, object)[] parameters)
         {
             using (var connection = new Npgsql.NpgsqlConnection(Environment.GetEnvironmentVariable("ConnectionStrings__TRS50") ?? Db.DbTestSettings.DefaultConnectionString))
@@ -61,6 +64,7 @@ namespace Backend.Tests.Viewer
 
             var response = await _factory.CreateClient().SendAsync(request);
             var body = await response.Content.ReadAsStringAsync();
+            LastContentType = response.Content.Headers.ContentType?.MediaType;
             Assert.True(expected == response.StatusCode, response.StatusCode + ": " + body);
             return body;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -6,14 +7,16 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.API.Viewer.Plugin;
+using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using Xunit;
 
 namespace Backend.Tests.Viewer
 {
     /// <summary>
-    /// The viewer's user management, correspondence settings and submission gateway settings through
-    /// the program's host, signed in as a user of the test's own.
+    /// The viewer's user management, correspondence, submission gateway, password and eCTD connection
+    /// settings, its saved advanced searches and the settings and files it reads beside the program,
+    /// through the program's host, signed in as a user of the test's own.
     /// </summary>
     public class ViewerSettingsRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
     {
@@ -106,6 +109,109 @@ namespace Backend.Tests.Viewer
 
             Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/remove-fda-esg-center", "{\"Center\":\"" + center + "\"}"));
             Assert.DoesNotContain(center, await Send(HttpMethod.Get, "/api/viewer/SubmissionGateWay/get-fda-esg-centers"));
+        }
+        #endregion
+
+        #region Password setting and eCTD connections
+        [Fact]
+        public async Task ThePasswordSettingsAreTheStoredPolicy()
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, 0, 17, @privilege)",
+                ("user", long.Parse(_sid)), ("privilege", (long)VELVOVOAdminPrivileges.ViewPasswordSettings));
+            var stored = Convert.ToInt32(Sql("SELECT coalesce((SELECT stringvalue FROM velvovo_config WHERE configname = 'Password Settings' AND valuename = 'Minimum Password' ORDER BY configkey DESC LIMIT 1), '0')"));
+
+            Assert.Equal(stored, JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/PasswordSetting"))["minimumPassword"].Value<int>());
+        }
+
+        [Fact]
+        public async Task AnEctdConnectionAddedIsListedUnderItsDatabaseTypeUntilItIsDeleted()
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, 6, 16, @privilege)",
+                ("user", long.Parse(_sid)), ("privilege", (long)ViewerAdminPrivileges.System));
+            var name = Unique("connection-");
+
+            Assert.Contains("\"success\":true", await Send(HttpMethod.Post, "/api/viewer/EctdConnection/InsertConnection", "{\"Name\":\"" + name + "\",\"DBType\":\"PostgreSQL\",\"DataSource\":\"db-host\",\"Status\":1}"));
+            var listed = JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/EctdConnection/certain-type-connection/2")).Single(c => (string)c["name"] == name);
+            Assert.DoesNotContain(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/EctdConnection/certain-type-connection/0")), c => (string)c["name"] == name);
+
+            Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/EctdConnection/DeleteConnection/" + listed["key"]));
+            Assert.DoesNotContain(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/EctdConnection/certain-type-connection/2")), c => (string)c["name"] == name);
+        }
+        #endregion
+
+        #region Advanced search
+        [Fact]
+        public async Task ASearchSavedOnADossierCriterionIsListedReadKeptAsAFavoriteAndDeleted()
+        {
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/dossier-search-creteria-names")), c => (string)c["value"] == "DossierName");
+            var name = Unique("search-");
+
+            var saved = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AdvanceSearch", "{\"SearchName\":\"" + name + "\",\"SearchCriteriaList\":[{\"ObjectType\":1,\"AttributeName\":\"DossierName\",\"CriteriaName\":\"DossierName\",\"Filter\":1,\"AttributeValue\":\"paracetamol\",\"Operator\":0}]}"));
+            var id = saved["id"].Value<long>();
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/search-filters")), f => (string)f["searchName"] == name && (string)f["userName"] != null);
+            var read = JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/search-filter/" + id));
+            Assert.Equal("paracetamol", (string)Assert.Single(read["searchCriteriaList"])["attributeValue"]);
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/AdvanceSearch/insert-favorite", "{\"Id\":" + id + "}"));
+            Assert.True(JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/search-filter/" + id))["isFavorite"].Value<bool>());
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/get-favorite-by-user")), f => f["advancedSearchKey"].Value<long>() == id);
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/AdvanceSearch/delete-search", "[" + id + "]"));
+            Assert.DoesNotContain(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/search-filters")), f => (string)f["searchName"] == name);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_advancedsearchcriteria WHERE searchkey = @id", ("id", id)));
+        }
+
+        [Fact]
+        public async Task TheMetadataCriteriaAreTheIndexedAttributeNames()
+        {
+            var attribute = Unique("attribute-");
+            var key = Sql("INSERT INTO vwr_indx_attributename (attrname, displayname) VALUES (@name, @name) RETURNING attrnamekey", ("name", attribute));
+
+            Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/AdvanceSearch/metadata-search-creteria-names")), c => (string)c["name"] == attribute && (string)c["value"] == key.ToString());
+        }
+
+        [Fact]
+        public async Task ASavedSearchWidgetOnADashboardNamesItsSearch()
+        {
+            var search = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AdvanceSearch", "{\"SearchName\":\"" + Unique("widget-") + "\",\"SearchCriteriaList\":[{\"ObjectType\":1,\"AttributeName\":\"Region\",\"CriteriaName\":\"Region\",\"Filter\":1,\"AttributeValue\":\"EU\",\"Operator\":0}]}"))["id"].Value<long>();
+            Assert.Contains("\"success\":true", await Send(HttpMethod.Post, "/api/Dashboard/add-dashboard",
+                "{\"Name\":\"" + Unique("home-") + "\",\"Widgets\":[{\"Name\":\"advance-search-1\",\"Configuration\":\"{\\\"AdvanceKey\\\":" + search + "}\"}]}"));
+
+            Assert.Contains(search, JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/WidgetViewer/get-advanced-search-used-keys")).Values<long>());
+        }
+        #endregion
+
+        #region Files and settings beside the program
+        [Fact]
+        public async Task TheCompareViewOpensTheConfiguredNumberOfDocuments()
+        {
+            Assert.Equal("4", await Send(HttpMethod.Get, "/api/viewer/FileHandling/GetMaxTabOpenByCompareview"));
+        }
+
+        [Fact]
+        public async Task AStreamIsServedAsTheMimeTypeOfItsExtension()
+        {
+            var folder = Directory.CreateDirectory(System.Configuration.ConfigurationManager.AppSettings["CommonSessionFolder"]).FullName;
+            var stream = Unique("stream-") + ".csv";
+            File.WriteAllText(Path.Combine(folder, stream), "a,b");
+
+            await Send(HttpMethod.Get, "/api/viewer/FileHandling/get-stream-with-contenttype?streamId=" + stream);
+            Assert.Equal("text/csv", LastContentType);
+        }
+
+        [Fact]
+        public async Task ATransitionRuleIsFoundByItsLevelAndStatuses()
+        {
+            var rule = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/WorkflowStatus/getTransitionRule", "{\"WorkflowType\":1,\"FromStatus\":0,\"ToStatus\":3}"));
+            Assert.Equal((int)WorkflowUpdateType.Automatic, rule["type"].Value<int>());
+
+            // A discarded dossier discards its sequences.
+            rule = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/WorkflowStatus/getTransitionRule", "{\"WorkflowType\":0,\"FromStatus\":11,\"ToStatus\":15}"));
+            var trigger = Assert.Single(rule["triggerTransitions"]);
+            Assert.Equal((int)WorkflowType.Sequence, trigger["level"].Value<int>());
+            Assert.Equal((int)WorkflowStatusEnum.Discard, trigger["status"].Value<int>());
+
+            await Send(HttpMethod.Post, "/api/viewer/WorkflowStatus/getTransitionRule", "{\"WorkflowType\":1,\"FromStatus\":0,\"ToStatus\":15}", HttpStatusCode.NoContent);
         }
         #endregion
 
