@@ -1,18 +1,18 @@
 using System;
-using System.IdentityModel.Tokens.Jwt;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Security.Claims;
-using System.Text;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json.Linq;
 using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Commands;
 using VELTATIA.TRS.API.Viewer.Plugin.Models;
+using VELTATIA.TRS.Viewer.Ectd.Entity;
+using VELTATIA.TRS.Viewer.Ectd.Interface;
 using VELTATIA.TRS.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
 using Xunit;
@@ -21,63 +21,75 @@ namespace Backend.Tests.Viewer
 {
     /// <summary>
     /// The viewer plugin through the program's host on the PostgreSQL DB of db/postgresql/setup.sh:
-    /// its package configures its container at the start, and its licence checks refuse what the
-    /// refusing licence stand-in does not grant.
+    /// its package configures its container at the start, its licence checks refuse what the
+    /// refusing licence stand-in does not grant, and its agent discovers and caches dossiers.
     /// </summary>
-    public class ViewerRouteTests : IClassFixture<WebApplicationFactory<Program>>
+    public class ViewerRouteTests : ViewerRouteTestBase, IClassFixture<WebApplicationFactory<Program>>
     {
         private const string Key = "viewer-route-tests-signing-key-of-sixty-four-characters-00000000";
 
-        private readonly WebApplicationFactory<Program> _factory;
-        private string _sid = "1";
+        private static readonly DateTime Modified = new DateTime(2024, 5, 1, 10, 0, 0);
 
-        public ViewerRouteTests(WebApplicationFactory<Program> factory)
+        /// <summary>
+        /// The regional reader of the archived sequences of region "ZC" (the build has no archived
+        /// region processor): it reads every sequence it is given and notes which, in which mode.
+        /// </summary>
+        private class CachingSequenceReader : IEctdProcessor
         {
-            _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
+            public readonly List<string> Read = new List<string>();
+
+            public bool Process(EctdApplication ectd, IEctdRepository repository, EctdProcessMode mode = EctdProcessMode.Full, string langCode = "", string expandNodeId = "",
+                string module = "", ReadModeType readMode = ReadModeType.Full, int subTopRecord = -1, bool processLeafId = true)
+            {
+                Read.AddRange(ectd.Submissions.Keys.Select(sequence => sequence + ":" + mode));
+                return true;
+            }
+
+            public string GetSubmissionName(object source) => string.Empty;
+
+            public bool ProcessGetDtdVersion(EctdApplication ectd, IEctdRepository repository, bool ignoreError) => true;
         }
 
-        private object Sql(string sql, params (string, object)[] parameters)
+        public ViewerRouteTests(WebApplicationFactory<Program> factory)
+            : base(factory, Key)
         {
-            var settings = (Microsoft.Extensions.Configuration.IConfiguration)_factory.Services.GetService(typeof(Microsoft.Extensions.Configuration.IConfiguration));
-            using (var connection = new Npgsql.NpgsqlConnection(settings["ConnectionStrings:TRS50"]))
-            {
-                connection.Open();
-                var command = new Npgsql.NpgsqlCommand(sql, connection);
-                foreach (var (name, value) in parameters)
-                {
-                    command.Parameters.AddWithValue(name, value);
-                }
-
-                return command.ExecuteScalar();
-            }
         }
 
         /// <summary>
-        /// A user row of its own (no privileges); the later calls of the test send its key as their sid.
+        /// An archived eCTD dossier of the region in a File System repository of its own, granted to
+        /// the user: sequence 0000 never cached, 0001 cached when it last changed.
         /// </summary>
-        private void AsNewUser()
+        private long ArchivedDossier(string region, string name)
         {
-            long key = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey",
-                ("name", "viewer-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
-
-            _sid = key.ToString();
+            var repositoryKey = Convert.ToInt32(Sql("INSERT INTO vwr_archiverepository (archivename, archivetype, archivepath) VALUES (@name, 'File System', @path) RETURNING repositorykey",
+                ("name", name), ("path", @"\\" + name + @"\archive")));
+            var dossierKey = Convert.ToInt64(Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, repositorykey, relativepath, sequencecount) VALUES (@name, 'eCTD', @region, @repository, @name, 2) RETURNING dossierkey",
+                ("name", name), ("region", region), ("repository", repositoryKey)));
+            Sql("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, applicationname, inactive, lastmodifieddate) VALUES (@dossier, '0000', 'app', 0, @modified)", ("dossier", dossierKey), ("modified", Modified));
+            Sql("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, applicationname, inactive, lastmodifieddate, lastcacheddate) VALUES (@dossier, '0001', 'app', 0, @modified, @modified)", ("dossier", dossierKey), ("modified", Modified));
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @dossier, 114, 2)", ("user", long.Parse(_sid)), ("dossier", dossierKey));
+            return dossierKey;
         }
 
-        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
+        /// <summary>A folder of a File System volume of the test's own, holding the files given (paths below the folder).</summary>
+        private static void Folder(string volume, string folder, params string[] files)
         {
-            var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
-            cache.SetString("viewer-session", "viewer-session");
-            var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "viewer-session"), new Claim("sid", _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
-            var request = new HttpRequestMessage(method, path);
-            request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
-                new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
-            if (json != null)
+            // The File System DMS's root, as the program read it at its start.
+            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
+            foreach (var file in files)
             {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+                var path = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "archive", folder, file);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, "%PDF-1.4 " + file);
             }
+        }
 
-            return await _factory.CreateClient().SendAsync(request);
+        /// <summary>What the agent's manual discovery finds in the folder of the volume's repository (empty: no dossier).</summary>
+        private Task<string> Discover(string volume, string folder, HttpStatusCode expected = HttpStatusCode.OK)
+        {
+            return Send(HttpMethod.Post, "/api/viewer/agent/GetManualDiscoverDossier",
+                "{\"ExpandNode\":{\"Name\":\"" + folder + "\",\"Path\":\"\\\\\\\\" + volume + "\\\\archive\\\\" + folder + "\"},"
+                + "\"Respository\":{\"ArchiveName\":\"" + volume + "\",\"ArchiveType\":\"File System\",\"ArchivePath\":\"\\\\\\\\" + volume + "\\\\archive\",\"SearchingLevel\":3}}", expected);
         }
 
         #region Start
@@ -99,13 +111,98 @@ namespace Backend.Tests.Viewer
         [Fact]
         public async Task TheRefusingLicenceGrantsNoEsgSubmissionAndNoFeatureSeat()
         {
-            AsNewUser();
-            var esg = await Send(HttpMethod.Get, "/api/viewer/license/checkEsgLicense");
-            Assert.Equal(HttpStatusCode.OK, esg.StatusCode);
-            Assert.Equal("false", await esg.Content.ReadAsStringAsync());
+            Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/license/checkEsgLicense"));
+            Assert.Equal("0", await Send(HttpMethod.Get, "/api/viewer/license/get-workflow-number-of-license-viewer"));
+        }
+        #endregion
 
-            var seats = await Send(HttpMethod.Get, "/api/viewer/license/get-workflow-number-of-license-viewer");
-            Assert.Equal("0", await seats.Content.ReadAsStringAsync());
+        #region Agent
+        [Fact]
+        public async Task TheAgentWorksAsTheSystemUserOfItsSettingAndFindsNoAccessToAVolumeThatUserIsNotMappedTo()
+        {
+            var access = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/checkAdminVolumeAccess", "{\"Path\":\"\\\\\\\\" + Unique("unmapped") + "\\\\archive\"}"));
+            Assert.Equal("AgentAdmin", (string)access["userName"]);
+            Assert.False((bool)access["canAccess"]);
+        }
+
+        [Fact]
+        public async Task CachingADossierReadsTheSequencesChangedSinceTheirCachingAndLogsThemUnderACachingJob()
+        {
+            _factory.Services.GetService(typeof(IUnityContainer));
+            var container = DIContainerAccess.Instance.Resolve<IUnityContainer>();
+            var reader = new CachingSequenceReader();
+            container.RegisterInstance<IEctdProcessor>("ArchiveZCEctdProcessor", reader);
+            if (!container.IsRegistered<IEctdRepository>("eCTD"))
+            {
+                // The archived sequences' store, as the (missing) regional packages register it.
+                container.RegisterType<IEctdRepository, VELTATIA.TRS.Viewer.Ectd.Logic.ArchivedEctdRepository>("eCTD");
+            }
+            var name = Unique("cached-");
+            var dossierKey = ArchivedDossier("ZC", name);
+
+            var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"\"}")).Single();
+            Assert.Equal(0, (int)result["result"]);
+            Assert.Equal(new[] { "0000:RefreshCache" }, reader.Read);
+            Assert.Equal(Modified, Sql("SELECT lastcacheddate FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0000'", ("dossier", dossierKey)));
+            Assert.Equal("submission.index.regional.cache.completed.1", Sql("SELECT l.stringresourceid FROM vwr_cachinglog l JOIN vwr_cachingjob j ON j.id = l.cachingjobid WHERE j.foldername = @name AND l.objectname = '0000'", ("name", name)));
+        }
+
+        [Fact]
+        public async Task ADossierOfARegionNoPackageReadsIsNotCachedAndItsJobLogsWhy()
+        {
+            var name = Unique("uncached-");
+            var dossierKey = ArchivedDossier("ZD", name);
+
+            var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"\"}")).Single();
+            Assert.Equal(-5, (int)result["result"]);
+            Assert.Equal(DBNull.Value, Sql("SELECT lastcacheddate FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0000'", ("dossier", dossierKey)));
+            Assert.Contains("ArchiveZDEctdProcessor", (string)Sql("SELECT l.errormessage FROM vwr_cachinglog l JOIN vwr_cachingjob j ON j.id = l.cachingjobid WHERE j.foldername = @name AND l.objectname = '0000'", ("name", name)));
+        }
+        #endregion
+
+        #region Subtype configuration
+        [Fact]
+        public async Task ASubtypeAddedThroughTheRoutesMakesAFolderWithAMatchingFileANonEctdDossierForTheAgentUntilItIsDisabled()
+        {
+            var volume = Unique("subtype");
+            var type = Unique("type-");
+            var prefix = Unique("letter");
+            Folder(volume, "matching", Path.Combine("letters", prefix + "-1.pdf"));
+            Folder(volume, "other", Path.Combine("letters", "other.pdf"));
+            Assert.Equal("true", await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + volume + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}"));
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/admin/SubtypeConfiguration/InsertSubtype",
+                "{\"Type\":\"" + type + "\",\"Criteria\":\"" + prefix + "*.pdf\",\"DNPLevel\":2,\"IsAutoMatch\":true,\"Order\":1}"));
+            var key = Sql("SELECT subtypekey FROM vwr_subtype WHERE type = @type", ("type", type));
+            Assert.Equal("Non-eCTD", (string)JObject.Parse(await Discover(volume, "matching"))["dossierType"]);
+            Assert.Equal(string.Empty, await Discover(volume, "other", HttpStatusCode.NoContent));
+
+            // The route is told the subtype's state and turns it over.
+            Assert.Equal("true", await Send(HttpMethod.Get, "/api/viewer/admin/SubtypeConfiguration/ActiveSubtype?key=" + key + "&isAutoMatch=true"));
+            Assert.Equal(string.Empty, await Discover(volume, "matching", HttpStatusCode.NoContent));
+            Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/admin/SubtypeConfiguration/DeleteSubtype/" + key));
+        }
+
+        [Fact]
+        public async Task DeletingASubtypeDeletesItsNonEctdDossiersWithTheFavoritesKeptOfThem()
+        {
+            var type = Unique("type-");
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/admin/SubtypeConfiguration/InsertSubtype",
+                "{\"Type\":\"" + type + "\",\"Criteria\":\"letter.pdf\",\"DNPLevel\":1,\"IsAutoMatch\":true,\"Order\":1}"));
+            var key = Sql("SELECT subtypekey FROM vwr_subtype WHERE type = @type", ("type", type));
+            var nonEctd = Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, dossiersubtype, relativepath) VALUES (@type, 'Non-eCTD', @type, '') RETURNING dossierkey", ("type", type));
+            var ectd = Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, dossiersubtype, relativepath) VALUES (@type, 'eCTD', @type, '') RETURNING dossierkey", ("type", type));
+
+            Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/admin/SubtypeConfiguration/ExistNonEctdDossiersSetFavorite/" + key));
+            Sql("INSERT INTO vwr_favoritedossier (userkey, dossierkey) VALUES (@user, @dossier)", ("user", long.Parse(_sid)), ("dossier", nonEctd));
+            Assert.Equal("true", await Send(HttpMethod.Get, "/api/viewer/admin/SubtypeConfiguration/ExistNonEctdDossiersSetFavorite/" + key));
+
+            Assert.Equal("true", await Send(HttpMethod.Delete, "/api/viewer/admin/SubtypeConfiguration/DeleteSubtype/" + key));
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_archivedossier WHERE dossierkey = @dossier", ("dossier", nonEctd)));
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_favoritedossier WHERE dossierkey = @dossier", ("dossier", nonEctd)));
+            Assert.Equal(1L, Sql("SELECT count(*) FROM vwr_archivedossier WHERE dossierkey = @dossier", ("dossier", ectd)));
+            Assert.Equal("false", await Send(HttpMethod.Delete, "/api/viewer/admin/SubtypeConfiguration/DeleteSubtype/" + key));
         }
         #endregion
     }
