@@ -616,10 +616,13 @@ CREATE TABLE IF NOT EXISTS velvovo_aclentry (
     productkey               integer
 );
 
+-- The system attribute is isiattr in the SQL that updates and filters the mappings and
+-- VELVOVOAttr where the readers take it: one value under both names.
 CREATE TABLE IF NOT EXISTS velvovo_attrmapping (
     mapkey                   bigserial PRIMARY KEY,
     maptype                  bigint,
-    velvovoattr              varchar,
+    isiattr                  varchar,
+    velvovoattr              varchar GENERATED ALWAYS AS (isiattr) STORED,
     dmsattr                  varchar,
     dmsattrtype              bigint,
     dms                      varchar,

@@ -125,7 +125,7 @@ $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION spattrmappinginsert(p_maptype bigint, p_velvovoattr varchar, p_dmsattr varchar, p_dmsattrtype bigint, p_dms varchar, p_volume varchar, p_doctype varchar, p_inherit integer, p_label varchar, p_showlabel integer, p_productkey integer, OUT mapkey bigint)
 AS $$
-    INSERT INTO velvovo_attrmapping (maptype, velvovoattr, dmsattr, dmsattrtype, dms, volume, doctype, inherit, label, showlabel, productkey)
+    INSERT INTO velvovo_attrmapping (maptype, isiattr, dmsattr, dmsattrtype, dms, volume, doctype, inherit, label, showlabel, productkey)
     VALUES (p_maptype, p_velvovoattr, p_dmsattr, p_dmsattrtype, p_dms, p_volume, p_doctype, p_inherit, p_label, p_showlabel, p_productkey)
     RETURNING mapkey;
 $$ LANGUAGE sql;
