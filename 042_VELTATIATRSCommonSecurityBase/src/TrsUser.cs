@@ -283,9 +283,12 @@ namespace VELTATIA.TRS.Common.Security.Base
             return GetUser(id, false);
         }
 
+        /// <summary>
+        /// The live row of the key, a user or a group (the DMS credentials and user mappings pass group keys).
+        /// </summary>
         public IUser GetUser(long id, bool getFromCached)
         {
-            return Wrap(DBUserGroupRepository.FindUserById(id));
+            return Wrap(DBUserGroupRepository.FindUserGroupById(id));
         }
 
         public IUser GetUser(string name, bool getFromCached)

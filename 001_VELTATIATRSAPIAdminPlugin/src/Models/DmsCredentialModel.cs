@@ -4,8 +4,9 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Models
 {
     /// <summary>
     /// A DMS credential of a user or group: the DMS volume it opens, the DMS account and its
-    /// password, encrypted with the owner's user name as key. isWarning marks a credential that
-    /// failed verification.
+    /// password, DES-encrypted with the DMS account (MappedUserName) as key when sent, and with the
+    /// owner's user name as key as stored and listed. isWarning marks a credential that failed
+    /// verification.
     /// </summary>
     public class DmsCredentialModel
     {
