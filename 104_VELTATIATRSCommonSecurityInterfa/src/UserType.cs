@@ -16,14 +16,15 @@ namespace VELTATIA.TRS.Common.Security.Interface
         /// exported with them.</summary>
         Castle,
         Ninesoft,
+        /// <summary>A built-in system account, the only category the user import takes for one.</summary>
+        Anonymous,
         /// <summary>A product account made by the user import.</summary>
-        Standard,
+        Standard = Trs,
         /// <summary>A user who logs on with the Windows (domain) account.</summary>
         WindowsAccount = Domain,
-        /// <summary>The names the logon and the user import give the product (and built-in system),
-        /// domain and single sign-on accounts.</summary>
+        /// <summary>The names the logon and the user import give the product, domain and single
+        /// sign-on accounts.</summary>
         InternalAccount = Trs,
-        Anonymous = Trs,
         DomainAccount = Domain,
         SsoAccount = SSO
     }
