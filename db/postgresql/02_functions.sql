@@ -501,10 +501,11 @@ AS $$
     RETURNING subpubmappingkey;
 $$ LANGUAGE sql;
 
+-- A user or group is deleted by marking its row (isdeleted = 1), which restoring clears.
 CREATE OR REPLACE FUNCTION spvelvovousergroupdelete(p_userkey bigint)
 RETURNS integer AS $$
     WITH changed AS (
-        DELETE FROM velvovo_usergroup WHERE userkey = p_userkey
+        UPDATE velvovo_usergroup SET isdeleted = 1 WHERE userkey = p_userkey
         RETURNING 1)
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
