@@ -13,6 +13,7 @@ using Unity;
 using VELTATIA.TRS.API.Admin.Plugin.Business;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.Common.Security.Cryptography;
 using Xunit;
 
 namespace Backend.Tests.Plugins
@@ -177,15 +178,15 @@ namespace Backend.Tests.Plugins
         [Theory]
         [InlineData("GET", "/api/admin/healthmonitor")]
         [InlineData("DELETE", "/api/admin/healthmonitor/1")]
-        [InlineData("GET", "/api/admin/usersandgroups/0/1/false")]
+        [InlineData("GET", "/api/admin/usersandgroups/1/1/false")]
         [InlineData("POST", "/api/admin/admindomains/AddNewDomain", "{}")]
         [InlineData("POST", "/api/admin/clusteragentserver/DeleteAgentServer", "[\"agent\"]")]
         [InlineData("POST", "/api/admin/passwordsettings/savePasswordSetting", "[]")]
-        [InlineData("GET", "/api/admin/adminexportusersgroups/getExportUsersGroups/0/false/0/false")]
-        [InlineData("PUT", "/api/admin/ectdaccess/privilege/Allow/1/0/1", "{}")]
+        [InlineData("GET", "/api/admin/adminexportusersgroups/getExportUsersGroups/1/false/0/false")]
+        [InlineData("PUT", "/api/admin/ectdaccess/privilege/Allow/1/1/1", "{}")]
         [InlineData("POST", "/api/admin/adminreports/1/1", "[]")]
-        [InlineData("PUT", "/api/admin/publisheraccess/privilege/Allow/4/0/1", "{}")]
-        [InlineData("POST", "/api/admin/usersandgroupsprivileges/ISM/0/1", "{}")]
+        [InlineData("PUT", "/api/admin/publisheraccess/privilege/Allow/4/1/1", "{}")]
+        [InlineData("POST", "/api/admin/usersandgroupsprivileges/ISM/1/1", "{}")]
         [InlineData("POST", "/api/admin/adminimportusers/importUsers", "[]")]
         [InlineData("POST", "/api/admin/ssoProfile", "{}")]
         public async Task AdministrationRoutesRefuseAUserWithoutTheAdministrationPrivilege(string method, string path, string body = null)
@@ -227,7 +228,7 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
-        public async Task AnAttributeMappingIsAddedListedAndDeleted()
+        public async Task AnAttributeMappingIsAddedModifiedListedAndDeleted()
         {
             AsNewUser();
             string attribute = "attr-" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -235,7 +236,10 @@ namespace Backend.Tests.Plugins
                 $"{{\"productKey\":1,\"velvovoAttr\":\"{attribute}\",\"dmsAttr\":\"title\",\"dms\":\"File System\",\"volume\":\"vol\",\"docType\":\"doc\",\"label\":\"\"}}")).Content.ReadAsStringAsync();
             long mapKey = Newtonsoft.Json.Linq.JObject.Parse(added).Value<long>("mapKey");
 
-            Assert.Contains(attribute, await (await Send(HttpMethod.Get, "/api/admin/attributemapping/getAttributeMappingsByProduct/1")).Content.ReadAsStringAsync());
+            var modified = await Send(HttpMethod.Put, "/api/admin/attributemapping/modify-attribute-mapping",
+                $"{{\"mapKey\":{mapKey},\"productKey\":1,\"velvovoAttr\":\"{attribute}-2\",\"dmsAttr\":\"subject\",\"dms\":\"File System\",\"volume\":\"vol\",\"docType\":\"doc\",\"label\":\"\"}}");
+            Assert.Equal(HttpStatusCode.OK, modified.StatusCode);
+            Assert.Contains($"\"velvovoAttr\":\"{attribute}-2\",\"dmsAttr\":\"subject\"", await (await Send(HttpMethod.Get, "/api/admin/attributemapping/getAttributeMappingsByProduct/1")).Content.ReadAsStringAsync());
             Assert.Equal("true", await (await Send(HttpMethod.Delete, $"/api/admin/attributemapping/delete-attribute-mapping?mapKey={mapKey}")).Content.ReadAsStringAsync());
             Assert.DoesNotContain(attribute, await (await Send(HttpMethod.Get, "/api/admin/attributemapping/getAttributeMappingsByProduct/1")).Content.ReadAsStringAsync());
         }
@@ -268,6 +272,25 @@ namespace Backend.Tests.Plugins
             Assert.Equal("[]", await own.Content.ReadAsStringAsync());
             var other = await Send(HttpMethod.Post, "/api/admin/dmscredential/GetDmsCredential", $"[{me},1]");
             Assert.Equal("[]", await other.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AGroupsDmsCredentialIsListedForItsMembers()
+        {
+            long me = AsNewUser();
+            string group = "dms-group-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long groupKey = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (2, @name, 0, 0, 0, 0) RETURNING userkey", ("name", group));
+            Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @me, 1)", ("group", groupKey), ("me", me));
+
+            // The password is sent encrypted with the DMS account as key and stored encrypted with the owner's name.
+            string password = new DesEncode("secret", false, "dms-account").EncryptValue;
+            var added = await Send(HttpMethod.Post, $"/api/admin/dmscredential/AddDmsCredential/{groupKey}", $"{{\"dms\":\"Documentum\",\"volume\":\"docbase\",\"mappedUserName\":\"dms-account\",\"encryptedPassword\":\"{password}\"}}");
+            Assert.Equal("true", await added.Content.ReadAsStringAsync());
+
+            var listed = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Post, "/api/admin/dmscredential/GetDmsCredentialOfGroupsByUserKey", $"[{me}]")).Content.ReadAsStringAsync());
+            var credential = Assert.Single(listed);
+            Assert.Equal(group, (string)credential["userName"]);
+            Assert.Equal(new DesEncode("secret", false, group).EncryptValue, (string)credential["encryptedPassword"]);
         }
 
         [Fact]
@@ -318,7 +341,7 @@ namespace Backend.Tests.Plugins
         public async Task TheEctdAccessTreeOfAUserStartsAtAllRegions()
         {
             long me = AsNewUser(admin: true);
-            var root = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/ectdaccess/nodes/regional/1/0/{me}")).Content.ReadAsStringAsync());
+            var root = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/ectdaccess/nodes/regional/1/1/{me}")).Content.ReadAsStringAsync());
             Assert.Equal("All", root.Value<string>("name"));
             Assert.Contains(root["nodes"], n => n.Value<string>("name") == "Unknown");
         }
@@ -328,7 +351,7 @@ namespace Backend.Tests.Plugins
         {
             long me = AsNewUser(admin: true);
             Assert.Contains("{\"key\":8,\"value\":\"Owner\"}", await (await Send(HttpMethod.Get, "/api/admin/publisheraccess/privilege/list")).Content.ReadAsStringAsync());
-            var root = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/publisheraccess/nodes/publication/4/0/{me}")).Content.ReadAsStringAsync());
+            var root = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/publisheraccess/nodes/publication/4/1/{me}")).Content.ReadAsStringAsync());
             Assert.Equal("All", root.Value<string>("name"));
         }
 
@@ -336,18 +359,43 @@ namespace Backend.Tests.Plugins
         public async Task APublisherAccessUpdateWithoutItsObjectsFails()
         {
             long me = AsNewUser(admin: true);
-            var response = await Send(HttpMethod.Put, $"/api/admin/publisheraccess/privilege/Allow/4/0/{me}", "{}");
+            var response = await Send(HttpMethod.Put, $"/api/admin/publisheraccess/privilege/Allow/4/1/{me}", "{}");
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
         }
         #endregion
 
         #region Reports
         [Fact]
+        public async Task AReportGrantedToAUserIsCheckedInItsReportsUntilRevoked()
+        {
+            long me = AsNewUser(admin: true);
+            Assert.Equal("true", await (await Send(HttpMethod.Post, $"/api/admin/adminreports/1/{me}", "[{\"key\":\"-1007\",\"checked\":true}]")).Content.ReadAsStringAsync());
+            var reports = await (await Send(HttpMethod.Get, $"/api/admin/adminreports/1/{me}/false")).Content.ReadAsStringAsync();
+            Assert.Contains("{\"key\":-1007,\"reportName\":\"Report.eCTD.SequenceStatus\",\"product\":\"eCTDXPress\",\"category\":\"Tracking\",\"checked\":true}", reports);
+            Assert.Single(Newtonsoft.Json.Linq.JArray.Parse(reports), report => (bool)report["checked"]);
+
+            await Send(HttpMethod.Post, $"/api/admin/adminreports/1/{me}", "[{\"key\":\"-1007\",\"checked\":false}]");
+            Assert.DoesNotContain("\"checked\":true", await (await Send(HttpMethod.Get, $"/api/admin/adminreports/1/{me}/false")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task AReportGrantedToAGroupIsCheckedForItsMembersOnlyCombined()
+        {
+            long me = AsNewUser(admin: true);
+            long group = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (2, @name, 0, 0, 0, 0) RETURNING userkey", ("name", "report-group-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @me, 1)", ("group", group), ("me", me));
+            await Send(HttpMethod.Post, $"/api/admin/adminreports/2/{group}", "[{\"key\":\"-1010\",\"checked\":true}]");
+
+            Assert.Contains("{\"key\":-1010,\"reportName\":\"Report.eCTD.SequenceTracking\",\"product\":\"eCTDXPress\",\"category\":\"Tracking\",\"checked\":true}", await (await Send(HttpMethod.Get, $"/api/admin/adminreports/1/{me}/true")).Content.ReadAsStringAsync());
+            Assert.DoesNotContain("\"checked\":true", await (await Send(HttpMethod.Get, $"/api/admin/adminreports/1/{me}/false")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task TheReportsOfAnUnknownGroupAreEmptyAndAMissingKeyIsRefused()
         {
             AsNewUser(admin: true);
-            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/admin/adminreports/1/999999999/false")).Content.ReadAsStringAsync());
-            Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Get, "/api/admin/adminreports/1/0/false")).StatusCode);
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/admin/adminreports/2/999999999/false")).Content.ReadAsStringAsync());
+            Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Get, "/api/admin/adminreports/2/0/false")).StatusCode);
         }
         #endregion
 
@@ -394,10 +442,10 @@ namespace Backend.Tests.Plugins
         public async Task TheIsmPrivilegesOfAnAdministratorAreListedAndAnUnknownProductIsRefused()
         {
             long me = AsNewUser(admin: true);
-            var privileges = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/usersandgroupsprivileges?product=ISM&secuObjType=0&secuObjKey={me}&isCombined=false")).Content.ReadAsStringAsync());
+            var privileges = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/usersandgroupsprivileges?product=ISM&secuObjType=1&secuObjKey={me}&isCombined=false")).Content.ReadAsStringAsync());
             Assert.True(privileges.Value<bool>("AdministratorCreateUsers"));
 
-            var unknown = await Send(HttpMethod.Get, $"/api/admin/usersandgroupsprivileges?product=NoSuch&secuObjType=0&secuObjKey={me}&isCombined=false");
+            var unknown = await Send(HttpMethod.Get, $"/api/admin/usersandgroupsprivileges?product=NoSuch&secuObjType=1&secuObjKey={me}&isCombined=false");
             Assert.Equal(HttpStatusCode.BadRequest, unknown.StatusCode);
         }
 
@@ -424,14 +472,82 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
-        #region General settings
+        #region Users and groups
+        private long NewUserRow(int type, string name) =>
+            (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (@type, @name, 0, 0, 0, 0) RETURNING userkey", ("type", type), ("name", name));
+
         [Fact]
-        public async Task TheLogoRulesAreReadFromTheSettings()
+        public async Task AUserEditedWithAnEmailKeepsIt()
         {
             AsNewUser(admin: true);
-            var rules = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, "/api/admin/generalsettings/config-logo")).Content.ReadAsStringAsync());
-            Assert.NotNull(rules["fileTypes"]);
-            Assert.True(rules.Value<int>("fileSize") >= 0);
+            string name = "edited-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long key = NewUserRow(1, name);
+            var edited = await Send(HttpMethod.Put, "/api/admin/adminprofile/editUser", $"{{\"userKey\":{key},\"type\":1,\"userName\":\"{name}\",\"email\":\"{name}@example.com\",\"userCategory\":0}}");
+            Assert.Contains("\"status\":\"Success\"", await edited.Content.ReadAsStringAsync());
+            Assert.Equal(name + "@example.com", Sql("SELECT email FROM velvovo_usergroup WHERE userkey = @key", ("key", key)));
+        }
+
+        [Fact]
+        public async Task ADeletedUserIsKnownAsDeletedUntilRestored()
+        {
+            AsNewUser(admin: true);
+            string name = "deleted-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long key = NewUserRow(1, name);
+            Assert.Equal("true", await (await Send(HttpMethod.Post, "/api/admin/adminprofile/1/deleteUser", $"[{key}]")).Content.ReadAsStringAsync());
+            Assert.Equal("{\"result\":true,\"message\":\"deleted\"}", await (await Send(HttpMethod.Post, "/api/admin/adminprofile/1/isDeleted", $"[\"{name}\"]")).Content.ReadAsStringAsync());
+
+            Assert.Equal("{\"result\":true,\"message\":\"restored\"}", await (await Send(HttpMethod.Put, "/api/admin/adminprofile/1/restoreUser", $"[\"{name}\"]")).Content.ReadAsStringAsync());
+            Assert.Equal("{\"result\":false,\"message\":\"\"}", await (await Send(HttpMethod.Post, "/api/admin/adminprofile/1/isDeleted", $"[\"{name}\"]")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ANewUserOfCategoryZeroIsImportedAsAProductAccount()
+        {
+            AsNewUser(admin: true);
+            string name = "imported-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            // The import takes the password AES-encrypted with the user name as key; 30 characters fit the
+            // default maximum and any minimum the other tests save.
+            string password = new AesEncode("Vq7#Lr9$Tz2@Wm5%Kx8^Pn4&Hb6*Jd", false, name).EncryptValue;
+            var imported = await Send(HttpMethod.Post, "/api/admin/adminimportusers/importUsers", $"[{{\"type\":1,\"userName\":\"{name}\",\"userCategory\":0,\"password\":\"{password}\"}}]");
+            Assert.Contains($"{{\"key\":\"{name}\",\"value\":\"Success\"}}", await imported.Content.ReadAsStringAsync());
+            Assert.Equal(0, Sql("SELECT usercategory FROM velvovo_usergroup WHERE username = @name", ("name", name)));
+        }
+
+        [Fact]
+        public async Task TheHistoryOfAUserAndOfAGroupListsTheirModifications()
+        {
+            AsNewUser(admin: true);
+            string name = "history-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long user = NewUserRow(1, name), group = NewUserRow(2, name + "-g");
+            await Send(HttpMethod.Put, "/api/admin/adminprofile/editUser", $"{{\"userKey\":{user},\"type\":1,\"userName\":\"{name}\",\"description\":\"a user\",\"userCategory\":0}}");
+            await Send(HttpMethod.Put, "/api/admin/adminprofile/editUser", $"{{\"userKey\":{group},\"type\":2,\"userName\":\"{name}-g\",\"description\":\"a group\",\"member\":[]}}");
+
+            // The audit entries are written in the background.
+            string userHistory = "[]", groupHistory = "[]";
+            for (int i = 0; i < 50 && (userHistory == "[]" || groupHistory == "[]"); i++)
+            {
+                await Task.Delay(100);
+                userHistory = await (await Send(HttpMethod.Get, $"/api/ectd/AuditTrail/{user}/User")).Content.ReadAsStringAsync();
+                groupHistory = await (await Send(HttpMethod.Get, $"/api/ectd/AuditTrail/{group}/Group")).Content.ReadAsStringAsync();
+            }
+
+            Assert.Contains($"\"action\":\"AuditTrail.User.Modified.4, Description, None, a user, {name}\"", userHistory);
+            Assert.Contains($", {name}-g\",\"actionBy\":\"admin-tests-", groupHistory);
+        }
+        #endregion
+
+        #region General settings
+        [Fact]
+        public async Task APngLogoIsTakenAndAnImageTypeTheSettingsDoNotAllowIsRefused()
+        {
+            AsNewUser(admin: true);
+            Assert.Equal("{\"fileTypes\":[\"png\",\"jpg\",\"jpeg\",\"gif\"],\"fileSize\":2}", await (await Send(HttpMethod.Get, "/api/admin/generalsettings/config-logo")).Content.ReadAsStringAsync());
+
+            const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP4z8DwHwAFAAIBpeLPWwAAAABJRU5ErkJggg==";
+            var taken = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Post, "/api/admin/generalsettings/upload-logo", $"[{{\"isUpload\":true,\"valueName\":\"Custom Signin Logo\",\"stringValue\":\"data:image/png;base64,{Png}\"}}]")).Content.ReadAsStringAsync());
+            Assert.EndsWith(".png", (string)Assert.Single(taken)["signinLogoName"]);
+            var refused = await Send(HttpMethod.Post, "/api/admin/generalsettings/upload-logo", $"[{{\"isUpload\":true,\"valueName\":\"Custom Signin Logo\",\"stringValue\":\"data:image/bmp;base64,{Png}\"}}]");
+            Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         }
         #endregion
     }
