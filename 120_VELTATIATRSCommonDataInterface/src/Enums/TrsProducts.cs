@@ -5,10 +5,10 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
     [Serializable]
     public enum TrsProducts
     {
+        Main,
         Ectd,
         eCTD,
         REVIEW,
-        Main,
         None,
         TRSeCTD,
         CsmTrs,
