@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Data;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Logging.Timer;
 using VELTATIA.TRS.WCF.DB.Contract;
@@ -54,6 +55,15 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// The application's history rows from the service's Query1DataSet; the audit trail reads
+        /// them through IDBAccess.
+        /// </summary>
+        public new DataSet Query1DataSet(object param)
+        {
+            return CallService(nameof(Query1DataSet), service => service.Query1DataSet(param));
         }
 
         #endregion

@@ -50,7 +50,8 @@ CREATE TABLE IF NOT EXISTS ectd_applicationhistory (
     param2                   varchar,
     param3                   varchar,
     param4                   varchar,
-    param5                   varchar
+    param5                   varchar,
+    subjecttype              bigint DEFAULT 1    -- the subject type (Application) that the history query reads with the row
 );
 
 CREATE TABLE IF NOT EXISTS ectd_comment (
