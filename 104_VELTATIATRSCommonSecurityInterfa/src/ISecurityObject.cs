@@ -5,10 +5,8 @@ namespace VELTATIA.TRS.Common.Security.Interface
     /// <summary>
     /// A user or a group: something privileges are granted to.
     /// </summary>
-    public interface ISecurityObject : VELTATIA.TRS.Common.Data.Interface.IIdObject
+    public interface ISecurityObject : VELTATIA.TRS.Common.Data.Interface.INamedObject
     {
-        string Name { get; set; }
-
         ArrayList GetRelations(bool getFromCached = true);
     }
 }

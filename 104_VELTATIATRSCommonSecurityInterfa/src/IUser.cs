@@ -8,8 +8,6 @@ namespace VELTATIA.TRS.Common.Security.Interface
     {
         VelvovoUsergroup DataModel { get; set; }
 
-        string Description { get; set; }
-
         string Domain { get; set; }
 
         string FederatedUser { get; set; }

@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         public string UserName { get; set; }
         [Dependency]
-        protected Func<RegistryFactory> GetRegistryFactory { get; set; }
+        public Func<RegistryFactory> GetRegistryFactory { get; set; }
         [Dependency]
         public Func<IServiceHelper> ServiceHelper { get; set; }
         public List<DossiersWidgetModel> DossiersWidget { get; set; }
