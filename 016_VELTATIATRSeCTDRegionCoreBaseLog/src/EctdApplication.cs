@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Reflection;
 using log4net;
+using Newtonsoft.Json;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
@@ -17,10 +18,10 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<ApplicationFactory> CreateApplicationFactory { get; set; }
 
         [InjectionConstructor]

@@ -7,6 +7,7 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Xml;
 using log4net;
+using Newtonsoft.Json;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -37,7 +38,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             set { DataModel.ApplicationKey = value; }
         }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IDBApplicationRepository> GetDBApplicationRepository { get; set; }
 
         private CollectionBase _submissions;
@@ -51,13 +52,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
             Description = description;
         }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IEctdApplication> CreateApplicationService { get; set; }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<ISubmission> CreateSubmissionService { get; set; }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IDBLeafNodeRepository> GetDBLeafNodeRepository { get; set; }
 
         protected IEctdApplication CreateApplication()
@@ -110,7 +111,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             return null;
         }
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<ILifeCycleFolder> CreateLifeCycleFolderService { get; set; }
 
         /// <summary>A life cycle folder whose first version is the folder.</summary>
@@ -302,13 +303,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             return null;
         }
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IDBAclEntryRepository> GetDBAclEntryRepository { get; set; }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<ILoginService> GetLoginService { get; set; }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IObjectGenerator> ObjectGeneratorService { get; set; }
 
         /// <summary>The privileges of access entry rows taken together (any object of the type when no key); null when there are none.</summary>
@@ -492,6 +493,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             Description = description;
             UpdateDb();
         }
+        /// <summary>Read on first use; the JSON answer leaves them out (each points back at its application).</summary>
+        [JsonIgnore]
         public virtual System.Collections.CollectionBase Submissions
         {
             get
@@ -597,10 +600,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
             return DataModel;
         }
             #region Granted submissions and applications by region
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IGrantedSubmission> CreateGrantedSubmission { get; set; }
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
 
         /// <summary>
@@ -669,7 +672,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         // node as its key, an allowed one (shown again although a group hides it) as its key negated.
         private DataTable _extendedAccess;
 
-        [Dependency]
+        [Dependency, JsonIgnore]
         public Func<IDBAclBitmapServiceFactory> GetDBAclBitmapServiceFactory { get; set; }
 
         public virtual DataTable LockSectionList { get; set; }
