@@ -229,7 +229,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 rowsMetadata.InsertRange(rowsMetadata.Count, rowsPromotionalMaterialDocType);
                 rowsMetadata.InsertRange(rowsMetadata.Count, rowsPromotionalMaterialType);
 
-                return Ok(new ca<ArrayList>(rowsMetadata));
+                return Ok(new ArrayList(rowsMetadata));
             }
             catch (Exception ex)
             {
