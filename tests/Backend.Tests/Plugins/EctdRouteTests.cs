@@ -477,6 +477,18 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnApplicationIsFoundByItsName()
+        {
+            long app = NewApplication();
+            string name = (string)Sql("SELECT applicationname FROM ectd_application WHERE applicationkey = @app", ("app", app));
+            var response = await Send(HttpMethod.Get, "/api/ectd/application/get-by-name/" + name);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var found = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            Assert.Equal(app, (long)found["id"]);
+            Assert.Equal(name, (string)found["name"]);
+        }
+
+        [Fact]
         public async Task AKeywordSearchOverASubmissionWithoutLeavesGivesAnEmptyTree()
         {
             AsNewUser(true);
@@ -484,6 +496,81 @@ namespace Backend.Tests.Plugins
             var response = await Send(HttpMethod.Post, $"/api/ectd/mysearch/{app}", "{\"keyWord\":\"cover\",\"m1\":true,\"leafTitle\":true}");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Empty(Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync())["children"]);
+        }
+        #endregion
+
+        #region Attribute mapping, audit trail, dossier widget, XML metadata
+        [Fact]
+        public async Task TheDmsAttributesOfAFileAreMappedToItsEctdAttributes()
+        {
+            long user = AsNewUser();
+            string volume = "ectd-map-" + Guid.NewGuid().ToString("N").Substring(0, 8), attribute = "title-" + volume;
+            // The File System DMS's root, as the program read it at its start.
+            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
+            var folder = System.IO.Path.Combine(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "m1");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "cover.pdf"), "%PDF-1.4");
+            Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", user), ("volume", volume));
+            Sql("INSERT INTO velvovo_attrmapping (maptype, velvovoattr, dmsattr, dmsattrtype, dms, volume, doctype, inherit, productkey) VALUES (1, @attribute, 'object_name', 0, 'File System', @volume, 'file', 0, 1)",
+                ("attribute", attribute), ("volume", volume));
+            try
+            {
+                var response = await Send(HttpMethod.Get, $"/api/ectd/attributemapping/dms-ectd-mapping?driver=File%20System&volume={volume}&objectId=m1/cover.pdf");
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains($"{{\"name\":\"{attribute}\",\"value\":\"cover.pdf\"}}", await response.Content.ReadAsStringAsync());
+            }
+            finally
+            {
+                Sql("DELETE FROM velvovo_attrmapping WHERE velvovoattr = @attribute", ("attribute", attribute));
+            }
+        }
+
+        [Fact]
+        public async Task TheHistoriesOfAnApplicationAndOfALeafAreListed()
+        {
+            long app = NewApplication(), leaf = 800000000 + new Random().Next(100000000);
+            Sql("INSERT INTO ectd_applicationhistory (applicationkey, actioncode, username, actiondate, stringresourceid, param0) VALUES (@app, 1, 'creator', now(), 'AuditTrail.Application.Created', 'app')", ("app", app));
+            Sql("INSERT INTO ectd_leafnodehistory (leafnodekey, actioncode, username, actiondate, stringresourceid, param0) VALUES (@leaf, 1, 'author', now(), 'AuditTrail.Leaf.Created', 'cover.pdf')", ("leaf", leaf));
+            try
+            {
+                var history = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, $"/api/ectd/audittrail/{app}/Application")).Content.ReadAsStringAsync());
+                Assert.Equal("creator", (string)Assert.Single(history)["actionBy"]);
+                history = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, $"/api/ectd/audittrail/{leaf}/LeafNode")).Content.ReadAsStringAsync());
+                Assert.Equal("author", (string)Assert.Single(history)["actionBy"]);
+            }
+            finally
+            {
+                Sql("DELETE FROM ectd_leafnodehistory WHERE leafnodekey = @leaf", ("leaf", leaf));
+            }
+        }
+
+        [Fact]
+        public async Task ThePinnedDossiersOfTheUserAreListedWithTheirNames()
+        {
+            string user = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @key", ("key", AsNewUser()));
+            long app = NewApplication();
+            long template = (long)Sql("INSERT INTO ectd_template (templatename, category, type, version) VALUES ('eu regional', 'REGIONAL', 'EU', '3.1') RETURNING templatekey");
+            Sql("INSERT INTO ectd_nodegroup (submissionkey, templatekey) SELECT submissionkey, @template FROM ectd_submission WHERE applicationkey = @app", ("template", template), ("app", app));
+            var registry = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<VELTATIA.TRS.Common.Core.Logic.RegistryFactory>().CreateRegistry("User Logon");
+            var pin = new System.IO.StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(VELTATIA.TRS.API.Core.Models.PinDossiersModel)).Serialize(pin,
+                new VELTATIA.TRS.API.Core.Models.PinDossiersModel { ApplicationKey = (int)app, PinDate = DateTime.Now });
+            registry.Users.CreateSubKey(user).CreateSubKey("Dossiers.Widget").CreateSubKey("pinned-dossiers").SetValue("0." + app, pin.ToString());
+            registry.Save();
+
+            var widget = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, "/api/ectd/widget")).Content.ReadAsStringAsync());
+            var pinned = Assert.Single(widget["pinDossiersWidgetModel"]);
+            Assert.Equal(app, (long)pinned["applicationKey"]);
+            Assert.Equal(Sql("SELECT applicationname FROM ectd_application WHERE applicationkey = @app", ("app", app)), (string)pinned["applicationName"]);
+            Assert.Equal("EU", (string)pinned["region"]);
+            Assert.Equal(1, (int)pinned["sequences"]);
+        }
+
+        [Fact]
+        public async Task TheXmlMetadataRoutesStopWithoutARegionalPackage()
+        {
+            Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/form-type/descriptiveobjects")).Content.ReadAsStringAsync());
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/supportcompatibledata")).StatusCode);
         }
         #endregion
     }
