@@ -99,7 +99,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                 Author = curUser,
                 Owner = curUser,
                 CurUser = curUser,
-                BookmarkKey = -1
+                BookmarkKey = -1,
+                ZoomRect = new FixedRect()
             };
             //BookmarkData 구성.
             bookmarkData.ActionType = bkInfo.ActionInfo.Action;
@@ -112,6 +113,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
             bookmarkData.PageJustification = bkInfo.ActionInfo.ActionProperties.PageJustification;
             bookmarkData.DestFile = bkInfo.ActionInfo.FullDestFile;
             bookmarkData.DestPage = bkInfo.ActionInfo.DestPage;
+            bookmarkData.DestDoc = bkInfo.ActionInfo.DestDmsInfo;
             bookmarkData.Zoom = bkInfo.ActionInfo.Zoom;
             // Each ZoomRect edge is copied on its own, so all four values come from bkInfo.
             bookmarkData.ZoomRect.Left = bkInfo.ActionInfo.ZoomRect.Left;
