@@ -499,10 +499,10 @@ CREATE TABLE IF NOT EXISTS lm_dmsconfig (
     dmsconfigkey             bigserial PRIMARY KEY,
     applicationname          varchar,
     dmsrenditionkey          bigint,
-    user_id                  varchar,
+    userid                   varchar,
     valuename                varchar,
     stringvalue              varchar,
-    action_date              timestamp
+    actiondate               timestamp
 );
 
 CREATE TABLE IF NOT EXISTS lm_hyperlink (

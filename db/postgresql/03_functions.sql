@@ -141,7 +141,7 @@ $$ LANGUAGE sql;
 CREATE OR REPLACE FUNCTION prlmdmsconfiginsert(p_applicationname varchar, p_dmsrenditionkey bigint, p_userid varchar,
     p_valuename varchar, p_stringvalue varchar, p_actiondate timestamp, OUT dmsconfigkey bigint)
 AS $$
-    INSERT INTO lm_dmsconfig (applicationname, dmsrenditionkey, user_id, valuename, stringvalue, action_date)
+    INSERT INTO lm_dmsconfig (applicationname, dmsrenditionkey, userid, valuename, stringvalue, actiondate)
     VALUES (p_applicationname, p_dmsrenditionkey, p_userid, p_valuename, p_stringvalue, p_actiondate)
     RETURNING dmsconfigkey;
 $$ LANGUAGE sql;
@@ -149,8 +149,8 @@ $$ LANGUAGE sql;
 CREATE OR REPLACE FUNCTION prlmdmsconfigupdate(p_applicationname varchar, INOUT p_dmsrenditionkey bigint, p_userid varchar,
     p_valuename varchar, p_stringvalue varchar, p_actiondate timestamp)
 AS $$
-    UPDATE lm_dmsconfig SET applicationname = p_applicationname, user_id = p_userid, stringvalue = p_stringvalue,
-        action_date = p_actiondate
+    UPDATE lm_dmsconfig SET applicationname = p_applicationname, userid = p_userid, stringvalue = p_stringvalue,
+        actiondate = p_actiondate
     WHERE dmsrenditionkey = p_dmsrenditionkey AND valuename = p_valuename
     RETURNING dmsrenditionkey;
 $$ LANGUAGE sql;

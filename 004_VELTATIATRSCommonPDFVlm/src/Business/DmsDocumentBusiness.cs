@@ -183,9 +183,9 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                     .Select(row => new LMDocState
                     {
                         DocumentKey = Convert.ToInt64(row["DMSRENDITIONKEY"]),
-                        User = Convert.ToString(row["USER_ID"]),
+                        User = Convert.ToString(row["USERID"]),
                         DocumentName = System.IO.Path.GetFileName(Convert.ToString(row["REFERENCEPATH"])),
-                        ActionDateTime = Convert.ToString(row["ACTION_DATE"]),
+                        ActionDateTime = Convert.ToString(row["ACTIONDATE"]),
                         Key = Convert.ToString(row["VALUENAME"]),
                         Value = Convert.ToString(row["STRINGVALUE"]),
                         Dms = Convert.ToString(row["DMS"]),
