@@ -33,6 +33,9 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         [Dependency]
         public Func<DmsHelper> GetDmsHelper { get; set; }
 
+        [Dependency]
+        public Func<PDF.Library.XodConverter> GetXodConverter { get; set; }
+
         public bool UpdateDocState(string dms, string volume, string initialId, string version, string contentType, string referencePath, string fileName, string keyName, bool isLocked, ApplicationType appType, string userId)
         {
             using (var vManager = GetVManager())
@@ -55,11 +58,14 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         }
 
         /// <summary>
-        /// Converting to XOD needs the PDF library's XOD converter, which this build does not have.
+        /// The document converted to XOD with the user's preferences; null when it cannot be opened.
         /// </summary>
         public object ConvertPdfToXod(DmsVlmInfo dmsInfo, PreferenceInfoModel preferenceInfo, bool isMigrate, bool isConvertVirtualBookmark)
         {
-            throw new NotSupportedException("No XOD converter is available for " + dmsInfo?.InitialId);
+            using (var document = OpenDocument(dmsInfo))
+            {
+                return document == null ? null : GetXodConverter().Convert(document, preferenceInfo, isMigrate, isConvertVirtualBookmark);
+            }
         }
 
         /// <summary>
