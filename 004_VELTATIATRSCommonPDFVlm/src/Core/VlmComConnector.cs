@@ -4033,7 +4033,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 
 							if (parentObject is DmsFile) {
 								destDmsFile = parentObject as DmsFile;
-								if (string.Compare(destNames[i], Path.GetFileName(destDmsFile.FullPath), true) == 0)
+								if (string.Compare(destNames[i], Path.GetFileName(destDmsFile.FullPath.Replace('\\', '/')), true) == 0)
 								{
 									found = true;
 									break;
@@ -4057,7 +4057,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 											try
 											{
 												destDmsFile = dmsObject as DmsFile;
-												objName = Path.GetFileName(destDmsFile.FullPath);
+												objName = Path.GetFileName(destDmsFile.FullPath.Replace('\\', '/'));
 											}
 											catch
 											{
