@@ -96,6 +96,26 @@ namespace Backend.Tests.Plugins
             return initialId;
         }
 
+        /// <summary>
+        /// A new volume of the File System DMS holding the sample PDF (bookmarks, links, a named
+        /// destination) under each of the names; returns the volume's name.
+        /// </summary>
+        private string PdfVolume(params string[] names)
+        {
+            Assert.NotNull(_factory.Services);
+            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
+            string volume = "vlm-pdf-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string folder = System.IO.Path.Combine(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(AppContext.BaseDirectory, "dms") : root, volume);
+            System.IO.Directory.CreateDirectory(folder);
+            foreach (string name in names)
+            {
+                System.IO.File.Copy(Backend.Tests.Pdf.PdfFiles.Write(Backend.Tests.Pdf.PdfFiles.Folder(), 4, true), System.IO.Path.Combine(folder, name));
+            }
+            return volume;
+        }
+
+        private static string PdfDocument(string volume, string name) => Document(name).Replace("\"vlm-tests\"", $"\"{volume}\"");
+
         #region Validation jobs
         [Theory]
         [InlineData("GET", "/api/val/newvalidation")]
@@ -217,6 +237,18 @@ namespace Backend.Tests.Plugins
             var info = await Send(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}");
             Assert.Equal(HttpStatusCode.NoContent, info.StatusCode);
         }
+
+        [Fact]
+        public async Task ALockedDocumentNamesWhoLockedItAndWhen()
+        {
+            string initialId = "locked-" + Guid.NewGuid().ToString("N");
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/true/5", Document(initialId)));
+
+            var state = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/dmsdocument/DocIsLocked/Bookmark%20Lock", Document(initialId)));
+            Assert.True(state.Value<bool>("isLocked"));
+            Assert.Equal("tester", state.Value<string>("author"));
+            Assert.True((DateTime.Now - state.Value<DateTime>("lockDate")).Duration() < TimeSpan.FromMinutes(5));
+        }
         #endregion
         #region Migration
         [Fact]
@@ -316,6 +348,23 @@ namespace Backend.Tests.Plugins
             var bookmarks = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Version(initialId, "2.0")))["virtualBookmarks"];
             var parent = bookmarks.Single(b => b.Value<string>("title") == "Parent");
             Assert.Equal(parent.Value<long>("bookmarkKey"), bookmarks.Single(b => b.Value<string>("title") == "Child").Value<long>("parentBookmarkKey"));
+        }
+
+        [Fact]
+        public async Task TheBookmarksReadFromThePdfAndARootInsertedBesideThemAreMigratedButNotOneWithoutAParent()
+        {
+            string initialId = "outline-" + Guid.NewGuid().ToString("N");
+            var read = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/getAcrobatBookmarks", PdfDocument(PdfVolume("doc.pdf"), "doc.pdf")))["acrobatBookmarks"];
+            Assert.Equal(4, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/saveBookmark", $"{{\"dms\":{Document(initialId)},\"bookmarks\":{read}}}"))["bookmarkKeys"].Count());
+            await Body(HttpMethod.Post, "/api/vlm/bookmark/insertBookmark", $"{{\"title\":\"Added\",\"destPage\":2,\"parentBookmarkKey\":-1,\"sourceDoc\":{Document(initialId)}}}");
+            // Parent key 0 is no bookmark: -1 marks a root, so this one is in no tree.
+            await Body(HttpMethod.Post, "/api/vlm/bookmark/insertBookmark", $"{{\"title\":\"Loose\",\"destPage\":2,\"sourceDoc\":{Document(initialId)}}}");
+            await Body(HttpMethod.Post, "/api/vlm/migrate/insertNewDocument", Version(initialId, "2.0"));
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/migrate/migrateBookmark",
+                $"{{\"dmsInfo\":{Version(initialId, "2.0")},\"preDmsInfo\":{Document(initialId)},\"createBookmark\":true,\"appType\":5}}"));
+            var migrated = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Version(initialId, "2.0")))["virtualBookmarks"];
+            Assert.Equal(new[] { "1.1 Cover letter", "1.2 Forms", "Added", "Module 1", "Module 2" }, migrated.Select(b => b.Value<string>("title")).OrderBy(t => t, StringComparer.Ordinal));
         }
 
         [Fact]
@@ -524,7 +573,12 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.NotFound, (await Send(HttpMethod.Get, "/api/val/jobmanager/job/999999999", null, sid)).StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Post, "/api/val/jobmanager/RequeueJobById/999999999", null, sid)).StatusCode);
             Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Put, "/api/val/jobmanager/SetPriorityJobById/999999999/2", null, sid)).StatusCode);
-            Assert.Equal(HttpStatusCode.NoContent, (await Send(HttpMethod.Get, "/api/val/jobmanager/GetViewDay", null, sid)).StatusCode);
+        }
+
+        [Fact]
+        public async Task TheJobQueueShowsTheDaysOfItsSetting()
+        {
+            Assert.Equal("7", await Body(HttpMethod.Get, "/api/val/jobmanager/GetViewDay", null, UserWith("ISM,TradeSecret,Viewer,ectdXpresso", long.MaxValue)));
         }
 
         [Fact]
@@ -646,6 +700,19 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnAutoReturnBookmarkToTheWholeDestinationIsStoredAtTheTopOfTheSource()
+        {
+            string initialId = "return-" + Guid.NewGuid().ToString("N");
+            long key = long.Parse(await Body(HttpMethod.Post, "/api/vlm/AutoReturnBookmark/CreateBookmark",
+                $"{{\"order\":1,\"appType\":5,\"dmsInfo\":{Document(initialId)},\"bookmarkInfo\":{{\"title\":\"Back\",\"dmsInfo\":{Document(initialId + "-dest").Replace("}", ",\"filePath\":\"m1/dest.pdf\"}")},\"property\":{{\"actionProperties\":{{\"magnification\":2}},\"bookmarkAppearance\":{{}}}}}}}}"));
+
+            var bookmark = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Document(initialId)))["virtualBookmarks"].Single();
+            Assert.Equal(key, bookmark.Value<long>("bookmarkKey"));
+            Assert.Equal(-1, bookmark.Value<long>("parentBookmarkKey"));
+            Assert.Equal(initialId + "-dest", bookmark["destDoc"].Value<string>("initialId"));
+        }
+
+        [Fact]
         public async Task ABookmarkInsertedAloneIsCountedForItsDocument()
         {
             string initialId = "inserted-" + Guid.NewGuid().ToString("N");
@@ -713,19 +780,25 @@ namespace Backend.Tests.Plugins
         [Fact]
         public async Task APdfOfTheFileSystemDmsIsReadThroughThePdfLibrary()
         {
-            Assert.NotNull(_factory.Services);
-            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
-            string volume = "vlm-pdf-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string folder = System.IO.Path.Combine(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(AppContext.BaseDirectory, "dms") : root, volume);
-            System.IO.Directory.CreateDirectory(folder);
-            System.IO.File.Copy(Backend.Tests.Pdf.PdfFiles.Write(Backend.Tests.Pdf.PdfFiles.Folder(), 4, true), System.IO.Path.Combine(folder, "doc.pdf"));
-            string document = $"{{\"dms\":\"File System\",\"volume\":\"{volume}\",\"initialId\":\"doc.pdf\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
+            string document = PdfDocument(PdfVolume("doc.pdf"), "doc.pdf");
 
             Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/isExisting", document));
             Assert.Equal("4", await Body(HttpMethod.Post, "/api/vlm/dmsdocument/getPageCount", document));
             Assert.Contains("Summary", await Body(HttpMethod.Post, "/api/vlm/destination/getNamedDestinations", document));
             Assert.NotEmpty(JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/getAcrobatBookmarks", document))["acrobatBookmarks"]);
             Assert.NotEmpty(JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/getAcrobatHyperlinks", document)));
+        }
+
+        [Fact]
+        public async Task AHeldPdfIsHandedToTheXodConverterAndOneTheDmsDoesNotHoldIsNot()
+        {
+            string path = "/api/vlm/dmsdocument/getXodDocument/false/false";
+            var converted = await Send(HttpMethod.Post, path, $"{{\"dmsInfo\":{PdfDocument(PdfVolume("doc.pdf"), "doc.pdf")},\"preferenceInfo\":{{}}}}");
+            Assert.Equal(HttpStatusCode.InternalServerError, converted.StatusCode);
+            Assert.Contains("Conversion to XOD is not supported", await converted.Content.ReadAsStringAsync());
+
+            var missing = await Send(HttpMethod.Post, path, $"{{\"dmsInfo\":{Document("missing-" + Guid.NewGuid().ToString("N"))},\"preferenceInfo\":{{}}}}");
+            Assert.Equal(HttpStatusCode.NoContent, missing.StatusCode);
         }
 
         [Fact]
@@ -741,6 +814,27 @@ namespace Backend.Tests.Plugins
         {
             var response = await Send(HttpMethod.Post, "/api/vlm/destination/getDestinationDmsInfo/1/1", "{\"fullDestFile\":\"m1/cover.pdf\"}");
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+        }
+
+        [Fact]
+        public async Task ARelativeTargetIsTheFileBesideTheDocument()
+        {
+            string other = "other-" + Guid.NewGuid().ToString("N") + ".pdf";
+            string volume = PdfVolume("doc.pdf", other);
+            var settings = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using (var connection = new NpgsqlConnection(settings["ConnectionStrings:TRS50"]))
+            {
+                // A user reaches a File System volume that a DMS mapping of theirs names.
+                connection.Open();
+                using var mapping = new NpgsqlCommand("SELECT spvelvovousermappinginsert(@key, 'File System', @volume, 'tester', null)", connection);
+                mapping.Parameters.AddWithValue("key", long.Parse(_sid));
+                mapping.Parameters.AddWithValue("volume", volume);
+                mapping.ExecuteScalar();
+            }
+            var destination = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/destination/getDestinationDmsInfo/0/0",
+                $"{{\"dmsInfo\":{PdfDocument(volume, "doc.pdf")},\"fullDestFile\":\"{other}\"}}"));
+            Assert.Equal(volume, destination.Value<string>("volume"));
+            Assert.Equal("\\" + other, destination.Value<string>("initialId"));
         }
         #endregion
     }
