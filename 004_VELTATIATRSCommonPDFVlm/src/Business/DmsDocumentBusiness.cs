@@ -33,6 +33,9 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         [Dependency]
         public Func<DmsHelper> GetDmsHelper { get; set; }
 
+        [Dependency]
+        public Func<PDF.Library.XodConverter> GetXodConverter { get; set; }
+
         public bool UpdateDocState(string dms, string volume, string initialId, string version, string contentType, string referencePath, string fileName, string keyName, bool isLocked, ApplicationType appType, string userId)
         {
             using (var vManager = GetVManager())
@@ -55,11 +58,14 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         }
 
         /// <summary>
-        /// Converting to XOD needs the PDF library's XOD converter, which this build does not have.
+        /// The document converted to XOD with the user's preferences; null when it cannot be opened.
         /// </summary>
         public object ConvertPdfToXod(DmsVlmInfo dmsInfo, PreferenceInfoModel preferenceInfo, bool isMigrate, bool isConvertVirtualBookmark)
         {
-            throw new NotSupportedException("No XOD converter is available for " + dmsInfo?.InitialId);
+            using (var document = OpenDocument(dmsInfo))
+            {
+                return document == null ? null : GetXodConverter().Convert(document, preferenceInfo, isMigrate, isConvertVirtualBookmark);
+            }
         }
 
         /// <summary>
@@ -183,9 +189,9 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                     .Select(row => new LMDocState
                     {
                         DocumentKey = Convert.ToInt64(row["DMSRENDITIONKEY"]),
-                        User = Convert.ToString(row["USER_ID"]),
+                        User = Convert.ToString(row["USERID"]),
                         DocumentName = System.IO.Path.GetFileName(Convert.ToString(row["REFERENCEPATH"])),
-                        ActionDateTime = Convert.ToString(row["ACTION_DATE"]),
+                        ActionDateTime = Convert.ToString(row["ACTIONDATE"]),
                         Key = Convert.ToString(row["VALUENAME"]),
                         Value = Convert.ToString(row["STRINGVALUE"]),
                         Dms = Convert.ToString(row["DMS"]),
