@@ -21,14 +21,11 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         ArticleNode,
         FrontCoverNode,
         TablePageNode,
-        TabNode,
         Insert,
         Tab,
         SubSection,
         TocNode,
         CoverPageNode,
-        DocumentNode,
-        OutlineNode,
         TableNode,
         ActivityNode,
         LinkNode,
@@ -60,7 +57,6 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         Excluded,
         ODCPart,
         ODC,
-        PlaceholderNode,
         Node,
         PageNumberSkipNode,
         CoverNode,
@@ -81,6 +77,10 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         Attachment,
         Posterity,
         TopicBegin,
-        TopicEnd
+        TopicEnd,
+        DocumentNode = Document,
+        OutlineNode = Outline,
+        PlaceholderNode = Placeholder,
+        TabNode = Tab
     }
 }
