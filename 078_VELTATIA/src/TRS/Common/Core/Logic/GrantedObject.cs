@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public ObjectType TargetObjectType { get; set; }
 
-        public long ProductID { get; set; }
+        public virtual long ProductID { get; set; }
 
         public IIdObject Object { get; set; }
 

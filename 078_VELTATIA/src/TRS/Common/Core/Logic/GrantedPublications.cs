@@ -93,6 +93,21 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return GetProductsService?.Invoke()?.GetProductByName(TrsProducts.Publisher.ToString())?.ID ?? 0L; }
         }
 
+        /// <summary>
+        /// The product the entries are written and read under: the Publisher product unless another
+        /// is given (the grant of a new publication gives none).
+        /// </summary>
+        public override long ProductID
+        {
+            get
+            {
+                if (base.ProductID <= 0L)
+                    base.ProductID = PublisherProductId;
+                return base.ProductID;
+            }
+            set { base.ProductID = value; }
+        }
+
         #region Privilege data
 
         public DataSet GetAllPrivilgeDataSet(ISecurityObject secu, bool combined, long pubId, long pubtypeId, long productId, long catId)
@@ -247,8 +262,6 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         private DataSet GetPrivilegeDataSet(ISecurityObject user, bool combined)
         {
-            if (ProductID <= 0L)
-                ProductID = PublisherProductId;
             return GetGrantedObjectDataSet(user, combined, ProductID, ObjectType.pOBJECTGRANTEDPUBLICATIONS, ObjectType.pOBJECTPUBLISHING);
         }
 
