@@ -23,12 +23,12 @@ WHERE r.parentkey = 0 AND lower(r.name) = 'system'
 
 -- The products the back end looks up by name (IProducts.GetProductByName): its installation lists
 -- them in velvovo_products (the VLM privileges look up ectdXpresso, the validation plugin TradeSecret,
--- the NeeS plugin VELVOVOPublisher, its publishing logics Publication and its recent dossiers Pub). The
+-- the NeeS plugin VELVOVOPublisher and NeeS, its publishing logics Publication and its recent dossiers Pub). The
 -- code knows some by key: eCTD 1 and Publisher 2 (the reviews of MyReview, the attribute mappings of
 -- Compile and Publisher), and the viewer's ProductKey VLM 3, ISM 4, Global 5, Viewer 6; so these come first.
 INSERT INTO velvovo_products (productname)
 SELECT p.name FROM (VALUES (1, 'Ectd'), (2, 'Publisher'), (3, 'VLM'), (4, 'ISM'), (5, 'Global'), (6, 'Viewer'),
     (7, 'eCTDXPress'), (8, 'iSight'), (9, 'Security'), (10, 'ectdXpresso'), (11, 'TradeSecret'), (12, 'VELVOVOPublisher'),
-    (13, 'Publication'), (14, 'Pub')) AS p(n, name)
+    (13, 'Publication'), (14, 'Pub'), (15, 'NeeS')) AS p(n, name)
 WHERE NOT EXISTS (SELECT 1 FROM velvovo_products v WHERE lower(v.productname) = lower(p.name))
 ORDER BY p.n;
