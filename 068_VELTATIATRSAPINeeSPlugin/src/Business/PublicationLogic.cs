@@ -525,6 +525,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
                 //VolumeTable
                 var volumeModel = await this.PubOptionVolumeLogic.GetVolumeData(newPublication);
+                volumeModel.VolumeSize = newPublicationModel.VolumeSize.ToString();
                 SetObjectVolume(ref newPublication, volumeModel);
 
                 //Output
@@ -534,6 +535,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 //Table //neeS does not support
                 var tableModel = await this.PubOptionTableLogic.GetTableData(newPublication);
                 SetObjectTable(customObject, ref newPublication, tableModel);
+                newPublication.TableLocation = newPublicationModel.TableLocation;
 
                 //Tab
                 var tabModel = await this.PubOptionTabLogic.GetTabData(newPublication);
