@@ -621,7 +621,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         {
             var volume = volumes?.FirstOrDefault(v => v.ID == node.Volume?.ID);
             var model = new PublicationNodeModel(node, volume, viewMode);
-            model.Icons = model.GenerateIcons(PublicationBrowserService as FrameworkBrowserLogic, node, viewMode);
+            // The root has no volume, which the icons read; it keeps none.
+            if (!node.IsRootNode)
+                model.Icons = model.GenerateIcons(PublicationBrowserService as FrameworkBrowserLogic, node, viewMode);
             model.ShowIndicatorForNewVersion = PublicationBrowserService.NodesWithNewVersionOrRenditionIndicator.Contains(node.ID);
             if (volumes != null && node.ChildNodes != null && !cancellationToken.IsCancellationRequested)
             {
