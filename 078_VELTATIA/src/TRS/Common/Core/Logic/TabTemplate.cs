@@ -278,7 +278,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		public ITabTemplate GetTabTemplateByKey(long key)
 		{
             // Only the first row is used. Returns null when no record has the key.
-            DataSet objDataSet = ((IPubTemplateDBAccess)this.DBPubTemplateRepository).GetTemplateByIds(new long[] { key });
+            DataSet objDataSet = this.DBPubTemplateRepository.GetTemplateByIds(new long[] { key });
 
 			if (objDataSet.Tables[0].Rows.Count == 0)
 				return null;

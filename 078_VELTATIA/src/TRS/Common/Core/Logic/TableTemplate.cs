@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             // Table 0 holds one row per key that has a record. Keys with no record add nothing, so
             // the result can be shorter than keys.
-            DataSet objDataSet = ((IPubTemplateDBAccess)this.DBPubTemplateRepository).GetTemplateByIds(keys);
+            DataSet objDataSet = this.DBPubTemplateRepository.GetTemplateByIds(keys);
 
             //Build TableTemplate Collection
             TableTemplateCollection tableTemplates = new TableTemplateCollection();
