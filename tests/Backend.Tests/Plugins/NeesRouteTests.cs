@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
@@ -11,11 +14,16 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.IdentityModel.Tokens;
+using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using Xunit;
 using DocumentUpdateTypes = VELTATIA.TRS.Pub.Framework.Interface.Enums.DocumentUpdateTypes;
+using NodeType = VELTATIA.TRS.Common.Data.Interface.Enums.NodeType;
+using TableContentType = VELTATIA.TRS.Common.Data.Interface.Enums.TableContentType;
+using TableType = VELTATIA.TRS.Common.Data.Interface.Enums.TableType;
+using TemplateType = VELTATIA.TRS.Common.Data.Interface.Enums.TemplateType;
 
 namespace Backend.Tests.Plugins
 {
@@ -223,6 +231,230 @@ namespace Backend.Tests.Plugins
             AsUserWithoutPrivileges();
             var response = await Send(new HttpMethod(method), path, "{}");
             Assert.True(response.StatusCode == HttpStatusCode.Unauthorized, await response.Content.ReadAsStringAsync());
+        }
+        #endregion
+
+        #region Publishing from the start
+        /// <summary>
+        /// A user row of its own with every administration privilege of every product; the later calls
+        /// of the test send its key as their sid.
+        /// </summary>
+        private void AsAdministrator()
+        {
+            AsUserWithoutPrivileges();
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @key, -1, productkey FROM velvovo_products",
+                ("key", long.Parse(_sid)));
+        }
+
+        private static string Unique(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        /// <summary>
+        /// A publication made through CreatePublication under a category, product and publication type
+        /// of its own (volume size 500, table folder /tables/name); with opened, its creator's entry on
+        /// it holds every right, as an administrator grants them (the entry the creation writes holds
+        /// the modify access only, which neither the list nor the browser reads).
+        /// </summary>
+        private async Task<long> NewPublication(string name, bool opened = true)
+        {
+            long[] explorer = new long[3];
+            long parent = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                parent = explorer[i] = (long)Sql("INSERT INTO ipub_explorer (name, type, parentobjectkey, isdeleted) VALUES (@name, @type, @parent, 0) RETURNING pubexplorerkey",
+                    ("name", Unique("nees-")), ("type", (long)new[] { 2, 1, 3 }[i]), ("parent", parent));
+            }
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Publication/CreatePublication",
+                $"{{\"name\":\"{name}\",\"categoryID\":{explorer[0]},\"productID\":{explorer[1]},\"publicationTypeID\":{explorer[2]},\"outputType\":0,\"volumeSize\":500,\"tableLocation\":\"/tables/{name}\"}}");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            long id = (long)JObject.Parse(body)["publicationId"];
+            if (opened)
+            {
+                Sql("UPDATE velvovo_aclentry SET privilege = -1 WHERE objecttype = 14 AND objectkey = @pub AND userkey = @user", ("pub", id), ("user", long.Parse(_sid)));
+            }
+
+            return id;
+        }
+
+        private long NodeKey(long publication, string title)
+        {
+            return (long)Sql("SELECT nodekey FROM ipub_node WHERE publicationkey = @pub AND nodetitle = @title AND isdeleted = 0", ("pub", publication), ("title", title));
+        }
+
+        /// <summary>
+        /// The node types of the publication's tree as the browser opens it from its rows.
+        /// </summary>
+        private async Task<List<int>> OpenedNodeTypes(long publication)
+        {
+            var response = await Send(HttpMethod.Get, $"/api/nees/PublicationBrowser/publication/{publication}");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            return JObject.Parse(body).SelectTokens("$..nodes[*].nodeType").Select(t => (int)t).ToList();
+        }
+
+        /// <summary>
+        /// A document node under the parent whose rows (DMS document, version 1.0, PDF rendition,
+        /// publication document) name a file of the File System DMS volume.
+        /// </summary>
+        private long DocumentNode(long publication, long parent, string volume, string file)
+        {
+            string path = @"\docs\" + file;
+            long document = (long)Sql("INSERT INTO velvovo_dmsdocument (dms, volume, initialid, referencepath, name) VALUES ('File System', @volume, @path, @path, @file) RETURNING dmsdocumentkey",
+                ("volume", volume), ("path", path), ("file", file));
+            long version = (long)Sql("INSERT INTO velvovo_dmsversion (dmsdocumentkey, versionid, versionlabel) VALUES (@document, '1', '1.0') RETURNING dmsversionkey", ("document", document));
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (dmsversionkey, contenttype, isprimaryrendition, pagecount) VALUES (@version, 'pdf', 1, 1) RETURNING dmsrenditionkey", ("version", version));
+            long pubDocument = (long)Sql("INSERT INTO ipub_document (dmsrenditionkey, isdeleted) VALUES (@rendition, 0) RETURNING documentkey", ("rendition", rendition));
+            return (long)Sql("INSERT INTO ipub_node (publicationkey, volumekey, parentnodekey, type, nodetitle, referenceobjectkey, sortorder, isdeleted) SELECT publicationkey, volumekey, nodekey, @type, @file, @document, 10, 0 FROM ipub_node WHERE nodekey = @parent RETURNING nodekey",
+                ("type", (long)NodeType.Document), ("file", file), ("document", pubDocument), ("parent", parent));
+        }
+
+        [Fact]
+        public async Task APublicationIsMadeWithTheSentOptionsAndItsCreatorsEntryUnderThePublisherProduct()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name, false);
+
+            Assert.Equal(500L, Sql("SELECT volumesize FROM ipub_publication WHERE publicationkey = @pub", ("pub", id)));
+            Assert.Equal("/tables/" + name, Sql("SELECT toclocation FROM ipub_publication WHERE publicationkey = @pub", ("pub", id)));
+            Assert.Equal(Convert.ToInt64(Sql("SELECT productkey FROM velvovo_products WHERE productname = 'Publisher'")),
+                Convert.ToInt64(Sql("SELECT productkey FROM velvovo_aclentry WHERE objecttype = 14 AND objectkey = @pub AND userkey = @user", ("pub", id), ("user", long.Parse(_sid)))));
+        }
+
+        [Fact]
+        public async Task TheCreatorsEntryListsAndOpensThePublication()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name);
+
+            Assert.Contains(name, await (await Send(HttpMethod.Get, "/api/nees/Publication/publications")).Content.ReadAsStringAsync());
+            Assert.Equal(new List<int> { (int)NodeType.Outline }, await OpenedNodeTypes(id));
+        }
+
+        [Fact]
+        public async Task NodesAddedToAPublicationOpenUnderTheirTypes()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            string node = "{\"viewMode\":0,\"data\":{\"id\":" + NodeKey(id, "New Node") + "},\"titleNode\":\"";
+
+            foreach (var (route, title) in new[] { ("add-outline-node", "Section"), ("add-placeholder-node", "Later"), ("insert-tab-node", "Tab") })
+            {
+                var response = await Send(HttpMethod.Put, $"/api/nees/PublicationBrowser/publication/{id}/{route}", node + title + "\"}");
+                Assert.True(response.StatusCode == HttpStatusCode.OK, await response.Content.ReadAsStringAsync());
+            }
+
+            var types = await OpenedNodeTypes(id);
+            Assert.Equal(4, types.Count);
+            Assert.Contains((int)NodeType.Placeholder, types);
+            Assert.Contains((int)NodeType.Tab, types);
+        }
+
+        [Fact]
+        public async Task ATableOfThePropertiesTakesATableNode()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (contenttype, isprimaryrendition, pagecount) VALUES ('doc', 1, 1) RETURNING dmsrenditionkey");
+            long template = (long)Sql("INSERT INTO ipub_template (name, type, dmsrenditionkey, isdeleted) VALUES (@name, @type, @rendition, 0) RETURNING templatekey",
+                ("name", Unique("table-")), ("type", (long)TemplateType.TableTemplate), ("rendition", rendition));
+
+            var table = JObject.Parse(await (await Send(HttpMethod.Get, $"/api/nees/PublicationProperties/GetTable/{id}")).Content.ReadAsStringAsync());
+            foreach (var item in table["tableOption"]["tables"].Where(t => (int)t["tableType"] == (int)TableType.ModuleTable && (int)t["tableContentType"] == (int)TableContentType.Table_Of_Contents))
+            {
+                item["isEnabled"] = item["isChange"] = true;
+                item["tableTemplateID"] = template;
+            }
+            table["isChange"] = true;
+            var saved = await Send(HttpMethod.Post, "/api/nees/PublicationProperties/SavePublicationProperties", new JObject { ["publicationID"] = id, ["tableModel"] = table }.ToString());
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+            Assert.Equal(1L, Sql("SELECT count(*) FROM ipub_toc WHERE publicationkey = @pub AND toctemplatekey = @template", ("pub", id), ("template", template)));
+
+            var created = await Send(HttpMethod.Post, "/api/nees/TableNode/CreateTableNode",
+                $"{{\"publicationID\":{id},\"nodeIds\":[{NodeKey(id, "New Node")}],\"tableContentType\":{(int)TableContentType.Table_Of_Contents}}}");
+            Assert.True(created.StatusCode == HttpStatusCode.OK, await created.Content.ReadAsStringAsync());
+            Assert.Contains((int)NodeType.Table, await OpenedNodeTypes(id));
+        }
+
+        [Fact]
+        public async Task ANewVolumeStartsAtTheChosenNode()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            await Send(HttpMethod.Put, $"/api/nees/PublicationBrowser/publication/{id}/add-outline-node/true", "{\"viewMode\":0,\"data\":{\"id\":" + NodeKey(id, "New Node") + "},\"titleNode\":\"Second\"}");
+
+            var response = await Send(HttpMethod.Post, $"/api/nees/PublicationVolume/{id}/true/start-new-volume", "{\"data\":{\"id\":" + NodeKey(id, "Second") + "},\"currentView\":0}");
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+            Assert.Equal(2L, Sql("SELECT count(*) FROM ipub_volume WHERE publicationkey = @pub AND isdeleted = 0", ("pub", id)));
+            Assert.NotEqual(Sql("SELECT volumekey FROM ipub_node WHERE nodekey = @node", ("node", NodeKey(id, "New Node"))), Sql("SELECT volumekey FROM ipub_node WHERE nodekey = @node", ("node", NodeKey(id, "Second"))));
+        }
+
+        [Fact]
+        public async Task APastedNodeIsWrittenUnderTheTarget()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long target = NodeKey(id, "New Node");
+            await Send(HttpMethod.Put, $"/api/nees/PublicationBrowser/publication/{id}/add-placeholder-node", "{\"viewMode\":0,\"data\":{\"id\":" + target + "},\"titleNode\":\"Copied\"}");
+
+            var response = await Send(HttpMethod.Post, "/api/nees/CopyPastePub/PasteNode",
+                $"{{\"targetNodeId\":{target},\"copiedNodes\":[{{\"id\":{NodeKey(id, "Copied")}}}],\"pubId\":{id},\"targetPubId\":{id}}}");
+            Assert.True(response.StatusCode == HttpStatusCode.OK, await response.Content.ReadAsStringAsync());
+            Assert.Equal(2L, Sql("SELECT count(*) FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'Copied' AND isdeleted = 0", ("pub", id)));
+        }
+
+        [Fact]
+        public async Task TheDocumentsOfASectionMergeIntoItsFirst()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long section = NodeKey(id, "New Node");
+            DocumentNode(id, section, "nees", "first.pdf");
+            long second = DocumentNode(id, section, "nees", "second.pdf");
+            Assert.Equal(3, (await OpenedNodeTypes(id)).Count);
+
+            var response = await Send(HttpMethod.Put, $"/api/nees/SectionMerge/publication/{id}/merge-section", "{\"data\":{\"id\":" + section + "}}");
+            Assert.Contains("\"result\":true", await response.Content.ReadAsStringAsync());
+            Assert.Equal(1L, Sql("SELECT count(*) FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'first.pdf' AND type = @outline AND isdeleted = 0", ("pub", id), ("outline", (long)NodeType.Outline)));
+            Assert.Equal(Convert.ToInt64(Sql("SELECT referenceobjectkey FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'first.pdf' AND isdeleted = 0", ("pub", id))),
+                Convert.ToInt64(Sql("SELECT d.mergetarget FROM ipub_document d JOIN ipub_node n ON n.referenceobjectkey = d.documentkey WHERE n.nodekey = @node", ("node", second))));
+        }
+
+        [Fact]
+        public async Task ADocumentIsFoundInItsPublicationAndFetchedThroughTheFileCache()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            string volume = Unique("nees");
+            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
+            var folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "docs");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "leaf.pdf"), "%PDF-1.4 leaf");
+            Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", long.Parse(_sid)), ("volume", volume));
+            long leaf = DocumentNode(id, NodeKey(id, "New Node"), volume, "leaf.pdf");
+            Assert.Contains((int)NodeType.Document, await OpenedNodeTypes(id));
+
+            var found = await Send(HttpMethod.Post, $"/api/nees/LeafObject/isDocumentBelongToPublication/{id}/0",
+                $"{{\"dms\":\"File System\",\"volume\":\"{volume}\",\"initialID\":\"\\\\docs\\\\leaf.pdf\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}");
+            Assert.Equal(leaf.ToString(), await found.Content.ReadAsStringAsync());
+
+            var info = await Send(HttpMethod.Post, "/api/nees/LeafObject/getDocumentLeafInfo", $"{{\"publicationId\":{id},\"targetNodeId\":{leaf}}}");
+            var body = await info.Content.ReadAsStringAsync();
+            Assert.True(info.StatusCode == HttpStatusCode.OK, body);
+            Assert.Equal("%PDF-1.4 leaf", File.ReadAllText((string)JObject.Parse(body)["cacheId"]));
+        }
+
+        [Fact]
+        public async Task TheTabTemplatesAnswerAnAdministratorOfTheNeesProduct()
+        {
+            AsAdministrator();
+            var response = await Send(HttpMethod.Get, "/api/nees/template/GetTabTemplates");
+            Assert.True(response.StatusCode == HttpStatusCode.OK, await response.Content.ReadAsStringAsync());
         }
         #endregion
 
