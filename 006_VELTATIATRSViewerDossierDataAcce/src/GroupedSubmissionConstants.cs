@@ -5,11 +5,11 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
     {
         public const string TABLE_GROUPEDSUBMISSION = "VWR_GroupedSubmission";
         public const string TABLE_INDXATTRNAME = "VWR_Indx_AttributeName";
-        public const string COL_GROUPSUB_GSUBKEY = "GroupedSubmissionKey";
-        public const string COL_GROUPSUB_PRDOSSIERKEY = "PrimaryDossierKey";
-        public const string COL_GROUPSUB_PRSUBKEY = "PrimarySubmissionKey";
-        public const string COL_GROUPSUB_NPRDOSSIERKEY = "NonPrimaryDossierKey";
-        public const string COL_GROUPSUB_NPRSUBKEY = "NonPrimarySubmissionKey";
+        public const string COL_GROUPSUB_GSUBKEY = "GROUPSUBKEY";
+        public const string COL_GROUPSUB_PRDOSSIERKEY = "PRDOSSIERKEY";
+        public const string COL_GROUPSUB_PRSUBKEY = "PRSUBKEY";
+        public const string COL_GROUPSUB_NPRDOSSIERKEY = "NPRDOSSIERKEY";
+        public const string COL_GROUPSUB_NPRSUBKEY = "NPRSUBKEY";
         public const string COL_GROUPSUB_SEQNO = "SequenceNumber";
         public const string COL_ATTRINAME_ATTRNAME = "AttrName";
         public const string COL_ATTRINAME_ATTRNKEY = "AttrNameKey";
