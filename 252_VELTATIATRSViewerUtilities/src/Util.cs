@@ -32,10 +32,10 @@ namespace VELTATIA.TRS.Viewer.Utilities
             public static class TableName
             {
                 public const string TBL_ARCHIVEDOSSIER = "VWR_ArchiveDossier";
-                public const string TBL_ATTRIBUTENAME = "VWR_AttributeName";
+                public const string TBL_ATTRIBUTENAME = "VWR_Indx_AttributeName";
                 public const string TBL_GROUPEDSUBMISSION = "VWR_GroupedSubmission";
                 public const string TBL_INDXSUBMISSION = "VWR_INDX_Submission";
-                public const string TBL_METADATA = "VWR_Metadata";
+                public const string TBL_METADATA = "VWR_Indx_Metadata";
             }
 
             public static class ColumName
@@ -48,13 +48,13 @@ namespace VELTATIA.TRS.Viewer.Utilities
                 public const string ECTD_CONNECTION_KEY = "ECTDConnectionKey";
                 public const string GROUP_SUB_KEY = "GroupSubKey";
                 public const string INACTIVE = "Inactive";
-                public const string IND_INDEX = "IndIndex";
-                public const string IND_REGIONAL = "IndRegional";
+                public const string IND_INDEX = "IndexObjectId";
+                public const string IND_REGIONAL = "RegionalObjectId";
                 public const string LAST_CACHED_DATE = "LastCachedDate";
                 public const string LAST_MODIFIED_DATE = "LastModifiedDate";
                 public const string LAST_UPDATE_TIME = "LastUpdateTime";
-                public const string NON_PRIMARY_SUBMISSION_KEY = "NonPrimarySubmissionKey";
-                public const string PRIMARY_SUBMISSION_KEY = "PrimarySubmissionKey";
+                public const string NON_PRIMARY_SUBMISSION_KEY = "NPRSUBKEY";
+                public const string PRIMARY_SUBMISSION_KEY = "PRSUBKEY";
                 public const string SEQUENCE_COUNT = "SequenceCount";
                 public const string SEQUENCE_NUMBER = "SequenceNumber";
                 public const string SUBMISSION_KEY = "SubmissionKey";
