@@ -54,6 +54,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         public CachingJobBusiness()
         {
             _licenseBusiness = DIContainerAccess.Instance.Resolve<LicenseBusiness>(null);
+            LocalizerFactory = () => (IStringLocalizerFactory)DIContainerAccess.Instance.Resolve<IHttpContextAccessor>().HttpContext.RequestServices.GetService(typeof(IStringLocalizerFactory));
         }
 
         #region InitJobViewBusiness
@@ -200,8 +201,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             // the method returns. lang must be a culture name that CultureInfo accepts, or the
             // constructor throws.
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(lang);
-            // LocalizerFactory must already be set, as GetCachingLogRecordByLogCondition does. If
-            // it is unset, this call throws.
+            // LocalizerFactory gives the request's factory (set by the constructor, and again by
+            // GetCachingLogRecordByLogCondition from the context it is given).
             var stringLocalizer = LocalizerFactory().Create(typeof(ViewerPluginResource));
 
             if (item != null && item.StringResourceID != null)
