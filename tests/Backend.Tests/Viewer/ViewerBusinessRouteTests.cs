@@ -30,7 +30,8 @@ namespace Backend.Tests.Viewer
             var jobId = 9000000000L + new Random().Next();
             var job = (long)Sql("INSERT INTO vwr_cachingjob (jobid, startdatetime, statusflag, jobtype) VALUES (@job, @start, 1, 0) RETURNING id", ("job", jobId), ("start", start));
             var step = Unique("step-");
-            Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, objectname, status) VALUES (@job, @start, @step, 1)", ("job", job), ("start", start), ("step", step));
+            Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, action, objecttype, objectname, status, stringresourceid) VALUES (@job, @start, 'Cache', 'Submission', @step, 1, '')",
+                ("job", job), ("start", start), ("step", step));
 
             var report = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/get-cachingjob",
                 "{\"JobId\":" + jobId + ",\"StartDateTime\":\"1900/01/01\",\"EndDateTime\":\"2000/01/01\",\"PageIndex\":1,\"PageSize\":10}"));
@@ -49,6 +50,13 @@ namespace Backend.Tests.Viewer
             var jobView = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/JobView/GetCachingJobReport",
                 new JObject { ["StartDateTime"] = day, ["EndDateTime"] = day, ["PageIndex"] = 1, ["PageSize"] = 50, ["FilterObjectList"] = filters }.ToString()));
             Assert.Contains(jobView["jobViewList"], j => (long)j["id"] == job);
+
+            // The job view's log of the job, each row described from its fields (it has no resource text).
+            var jobLog = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/JobView/GetCachingLogRecordByLogCondition",
+                new JObject { ["JobId"] = job, ["PageIndex"] = 1, ["PageSize"] = 10, ["Lang"] = "en-US", ["FilterObjectList"] = new JArray() }.ToString()));
+            var row = Assert.Single(jobLog["logViewlList"]);
+            Assert.Equal(step, (string)row["objectName"]);
+            Assert.Equal("Cache Submission " + step, ((string)row["stringResourceID"]).TrimEnd());
         }
         #endregion
 

@@ -160,6 +160,51 @@ namespace Backend.Tests.Viewer
         }
         #endregion
 
+        #region Outline tree
+        [Fact]
+        public async Task TheOutlineTreeCollapsesNothingOnASearchAndExpandsAllUpToItsLimit()
+        {
+            var config = JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/OutlineTree/config"));
+            Assert.False((bool)config["collapseOnSearch"]);
+            Assert.Equal(2, (int)config["limitNodeExpandAll"]);
+        }
+
+        [Fact]
+        public async Task AGrantedArchivedDossierIsOpenToItsUserWithTheSubmissionsGroupedWithItsOwn()
+        {
+            var dossierKey = ArchivedDossier("US", Unique("grouped-"));
+            var other = Unique("other-");
+            var ungranted = Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, relativepath) VALUES (@name, 'eCTD', 'US', @name) RETURNING dossierkey", ("name", other));
+            Assert.Equal("true", await Send(HttpMethod.Get, "/api/viewer/OutlineTree/check-access/" + dossierKey + "/true"));
+            Assert.Equal("false", await Send(HttpMethod.Get, "/api/viewer/OutlineTree/check-access/" + ungranted + "/true"));
+
+            // Its sequence 0000 is the primary of sequence 0005 of the other dossier's application.
+            Sql("INSERT INTO vwr_groupedsubmission (prdossierkey, prsubkey, nprdossierkey, nprappnumber, nprapptype, nprseqnumber) " +
+                "SELECT dossierkey, submissionkey, @other, 'NDA1', 'NDA', '0005' FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0000'",
+                ("other", ungranted), ("dossier", dossierKey));
+            var group = Assert.Single(JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/OutlineTree/view-group-submission-data", "{\"DossierKey\":" + dossierKey + "}")));
+            Assert.Equal("Primary", (string)group["type"]);
+            Assert.Equal("0000", (string)group["sequence"]);
+            Assert.Equal(other + @" \ 0005", (string)group["groupSubmission"]);
+        }
+
+        [Fact]
+        public async Task RefreshingADossierDropsTheSequenceItsFolderNoLongerHoldsWithItsMetadata()
+        {
+            var name = Unique("refreshed-");
+            var dossierKey = ArchivedDossier("US", name);
+            Folder(name, name, Path.Combine("0000", "index.xml"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+            var gone = Sql("SELECT submissionkey FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0001'", ("dossier", dossierKey));
+            Sql("INSERT INTO vwr_indx_metadata (submissionkey, value) VALUES (@submission, 'NDA1')", ("submission", gone));
+
+            await Send(HttpMethod.Post, "/api/viewer/OutlineTree/refresh-dossier", "{\"DossierKey\":" + dossierKey + ",\"TreeView\":\"Single\",\"SequenceNumber\":\"0000\",\"LangCode\":\"en-US\"}");
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_indx_submission WHERE submissionkey = @submission", ("submission", gone)));
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_indx_metadata WHERE submissionkey = @submission", ("submission", gone)));
+        }
+        #endregion
+
         #region Subtype configuration
         [Fact]
         public async Task ASubtypeAddedThroughTheRoutesMakesAFolderWithAMatchingFileANonEctdDossierForTheAgentUntilItIsDisabled()
