@@ -45,6 +45,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
 {
     public class Startup
     {
+        /// <summary>
+        /// The program's log, once a process: the "log4net" section of the application configuration (App.config).
+        /// </summary>
+        static Startup()
+        {
+            log4net.Config.XmlConfigurator.Configure(log4net.LogManager.GetRepository(typeof(Startup).Assembly));
+        }
+
         public Startup(IConfiguration configuration)
         {
             Configuration = configuration;
@@ -104,7 +112,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
             // The registrations of the application configuration's "unity" section (App.config).
             UnityContainerConfig.GetUnityContainerViaConfig(Container);
             // The application over the region, ICH and ELNEREN DTDs that the program's exported packages
-            // register (each behind the licence check), the regional validation packages, and the agent.
+            // register (each behind the licence check) and those of the regional validation packages, and the agent.
             var pluginDirs = new List<string> { AppContext.BaseDirectory };
             var programDll = typeof(Startup).Assembly.GetName().Name + ".dll";
             Container.RegisterType<ILicenseService, LicenseService>("Regional", new ContainerControlledLifetimeManager());
@@ -116,7 +124,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
                 new RegisterAllIchDTD().Register(Container, new ComposeIchDTDLocator().Compose(pluginDirs, programDll)),
                 new RegisterAllElnerenDTD().Register(Container, new ComposeElnerenDTDLocator().Compose(pluginDirs, programDll)));
             var validationDtds = Container.Resolve<VELTATIA.TRS.Validation.Region.Core.Base.RegisterAllRegionDTD>();
-            validationDtds.RegisterValidation(Container, validationDtds.GetQualifiedValidationClientMefPackages(pluginDirs, programDll));
+            trsApplication.AddDtdInfos(validationDtds.RegisterValidation(Container, validationDtds.GetQualifiedValidationClientMefPackages(pluginDirs, programDll)), null, null);
             Container.RegisterType<IAgentApplication, AgentApplication>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IAgentServices, AgentServices>();
             Container.RegisterType<IFdrdMetadataVariable, VELTATIA.TRS.eCTD.Region.Core.Base.Logic.FdrdMetadataVariable>();

@@ -28,8 +28,8 @@ namespace VELTATIA.TRS.Common.Win.Base
     /// <returns>A UNC path, or <b>null</b> if the conversion fails.</returns>
 		public string ConvertToNetworkPath(string resourcePath)
 		{
-			// If the path already is UNC, return it as is.
-			if (resourcePath.StartsWith("\\\\"))
+			// If the path already is UNC, return it as is; off Windows a local path has no share and stays as it is.
+			if (resourcePath.StartsWith("\\\\") || !OperatingSystem.IsWindows())
 				return resourcePath;
 
 			// Get the machine's share list first.

@@ -38,6 +38,12 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
             return (txtUrl ?? string.Empty).TrimStart('\\').Split('\\')[0];
         }
 
+        // The driver service searches its volumes (FileSystemDmsStore.VolumeSearch).
+        public override bool GetCanSupportSearch()
+        {
+            return true;
+        }
+
         public override string GetDmsTimeZone()
         {
             return TimeZoneInfo.Local.Id;

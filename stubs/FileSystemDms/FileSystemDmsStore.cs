@@ -179,6 +179,9 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
 
         public ListStringResponse GetSearchCriteria(DmsCredential credential) => new ListStringResponse { Result = SearchAttributes.Select(a => a.Name).ToList() };
 
+        // The attributes a file has in the volume's listings (those a search reads), for custom columns.
+        public ListStringResponse VolumeGetAttributeList(DmsCredential credential, DmsVolume volume, string nativeDocType) => GetSearchCriteria(credential);
+
         /// <summary>
         /// The files of the volume (all its folders) that meet the conditions, read left to right
         /// (each condition joins the ones before it with its And / Or). The PDF display modes keep
@@ -506,7 +509,7 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
         public BoolResponse GetCanSupportRendition(DmsCredential credential) => new BoolResponse { Result = false };
         public BoolResponse GetCanSupportDirectCopy(DmsCredential credential) => new BoolResponse { Result = true };
         public BoolResponse GetCanSupportSearchFreeText(DmsCredential credential) => new BoolResponse { Result = false };
-        public BoolResponse GetCanSupportCustomColumn(DmsCredential credential) => new BoolResponse { Result = false };
+        public BoolResponse GetCanSupportCustomColumn(DmsCredential credential) => new BoolResponse { Result = true };
         public BoolResponse GetIsVolumeSearchCriteria(DmsCredential credential) => new BoolResponse { Result = true };
         public BoolResponse GetVersioningControllable(DmsCredential credential) => new BoolResponse { Result = false };
         public BoolResponse GetWindowsAuthEnabled(DmsCredential credential) => new BoolResponse { Result = false };

@@ -1,6 +1,8 @@
 using System;
 using VELTATIA.TRS.Cache;
+using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Domain;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Security.Interface;
 using VELTATIA.TRS.Common.Utility.Helper;
 using Microsoft.AspNetCore.Http;
@@ -64,6 +66,8 @@ namespace VELTATIA.TRS.API.Core.Services
                         if (_loggedInUser == null)
                         {
                             _loggedInUser = _userService.GetUser(long.Parse(_sessionId), true);
+                            // API core checks the privileges of the administration product (ISM); a plugin's logic moves the user to its own.
+                            if (_loggedInUser != null) _loggedInUser.ProductId = GetProducts().GetProductByName(nameof(TrsProducts.ISM))?.ID ?? 0;
                             _userLoginInfo.AddOrUpdatePermanently(token, _loggedInUser);
                         }
                     }
@@ -176,6 +180,9 @@ namespace VELTATIA.TRS.API.Core.Services
 
     [Dependency]
     public Func<ConfigRetrievalHelper> ConfigHelper { get; set; }
+
+    [Dependency]
+    public Func<IProducts> GetProducts { get; set; }
 
     public string CommonSessionFolder
     {

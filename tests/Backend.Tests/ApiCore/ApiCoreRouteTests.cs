@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
 using ConfigurationUserLevel = System.Configuration.ConfigurationUserLevel;
 using System.IdentityModel.Tokens.Jwt;
@@ -54,7 +55,6 @@ namespace Backend.Tests.ApiCore
         {
             _factory = factory.WithWebHostBuilder(builder => builder
                 .UseSetting("Tokens:Key", Key)
-                .UseSetting("SupportedLanguages:en-US:Text", "English")
                 .UseSetting("Cryptography:DBAlgorithm", "AES"));
         }
 
@@ -113,6 +113,36 @@ namespace Backend.Tests.ApiCore
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString(name, name);
             return Token(name, userKey: userKey.ToString(), userName: name);
+        }
+
+        private object Sql(string sql, params (string Name, object Value)[] parameters)
+        {
+            var configuration = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using var connection = new NpgsqlConnection(configuration["ConnectionStrings:TRS50"]);
+            connection.Open();
+            using var command = new NpgsqlCommand(sql, connection);
+            foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value);
+            return command.ExecuteScalar();
+        }
+
+        /// <summary>
+        /// A live session token of a stored user (see StoredUserToken) that first gets the rows the SQL
+        /// writes for its key (parameter @user).
+        /// </summary>
+        private string StoredUserTokenWith(string sql, params (string Name, object Value)[] parameters)
+        {
+            string token = StoredUserToken(out string name);
+            long user = (long)Sql("SELECT userkey FROM velvovo_usergroup WHERE username = @name", ("name", name));
+            Sql(sql, parameters.Append(("user", user)).ToArray());
+            return token;
+        }
+
+        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json, string token)
+        {
+            var request = new HttpRequestMessage(method, path);
+            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            request.Headers.Add("Authorization", "Bearer " + token);
+            return await _factory.CreateClient().SendAsync(request);
         }
 
         private async Task<HttpResponseMessage> SendAsStoredUser(HttpMethod method, string path, string json = null)
@@ -195,14 +225,14 @@ namespace Backend.Tests.ApiCore
         [Fact]
         public async Task ClientExceptionIsLoggedAndAcknowledged()
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, "/api/exception")
-            {
-                Content = new StringContent("{\"Name\":\"TypeError\",\"Message\":\"x is undefined\",\"Stack\":\"at f\"}", Encoding.UTF8, "application/json")
-            };
-            request.Headers.Add("Authorization", "Bearer " + LiveSessionToken("s-exception"));
-            var response = await _factory.CreateClient().SendAsync(request);
+            string message = "x is undefined " + Guid.NewGuid().ToString("N");
+            var response = await Send(HttpMethod.Post, "/api/exception", "{\"Name\":\"TypeError\",\"Message\":\"" + message + "\",\"Stack\":\"at f\"}", LiveSessionToken("s-exception"));
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("true", await response.Content.ReadAsStringAsync());
+
+            // The program's log file beside it (App.config's log4net section).
+            using var log = new StreamReader(new FileStream(Path.Combine(AppContext.BaseDirectory, "Backend.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            Assert.Contains("ERROR VELTATIA.TRS.API.Core.Controllers.ExceptionController - System.Exception: Name: TypeError.\r\n Message: " + message, log.ReadToEnd());
         }
 
         [Fact]
@@ -304,6 +334,68 @@ namespace Backend.Tests.ApiCore
             var response = await SendAsStoredUser(HttpMethod.Get, "/api/dms/CustomColumn");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
+        #endregion
+
+        #region Jobs over what the start registers and ships
+
+        [Fact]
+        public async Task JobRunTimesOfTheUsersApplicationsAreAveragedByJobType()
+        {
+            long application = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey",
+                ("name", "apicore-app-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            Sql(@"INSERT INTO velvovo_jobqueue (jobtype, jobstatus, itemkey, productkey, startdate, enddate, error, warning, information)
+                SELECT 9, 2, @app, productkey, LOCALTIMESTAMP - interval '1 hour' - interval '42 seconds', LOCALTIMESTAMP - interval '1 hour', 0, 0, 0
+                FROM velvovo_products WHERE productname = 'eCTDXPress'", ("app", application));
+            string token = StoredUserTokenWith("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, 1, 1)", ("app", application));
+
+            var response = await GetWithToken("/api/widget/time-process-jobqueue-bytype", token);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"jobTypeId\":9,\"jobType\":\"CompileBranch\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task DashboardWidgetsShowAtMostTheShippedNumberOfRecords()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dashboard/maximumrecords", null, "s-maximum-records");
+            Assert.Equal("100", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CustomColumnChangesOfAnAdministratorAreApplied()
+        {
+            string column = "c-" + Guid.NewGuid().ToString("N");
+            string token = StoredUserTokenWith("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @user, @all, productkey FROM velvovo_products WHERE productname = 'ISM'",
+                ("all", long.MaxValue));
+
+            var response = await Send(HttpMethod.Post, "/api/dms/CustomColumn", "[{\"ColumnID\":\"" + column + "\",\"Title\":\"Size\",\"DMS\":\"File System\",\"Volume\":\"Submissions\",\"Attribute\":\"Size\"}]", token);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"columnID\":\"" + column + "\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CustomColumnsOfferTheFileSystemDriver()
+        {
+            var response = await SendAsStoredUser(HttpMethod.Get, "/api/dms/CustomColumn/drivers");
+            Assert.Equal("[\"File System\"]", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task CustomColumnAttributesOfAFileSystemVolumeAreThoseItsFilesHave()
+        {
+            var response = await SendAsStoredUser(HttpMethod.Get, "/api/dms/CustomColumn/attributes?driverName=File%20System&volumeName=Submissions&docTypeName=file");
+            Assert.StartsWith("[\"Name\",\"Path\",\"ContentType\",\"Size\",\"CreationTime\",\"LastWriteTime\"", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task DocumentOfALocalPathIsOpenedWithoutDmsInfo()
+        {
+            var response = await SendWithToken(HttpMethod.Post, "/api/vlm/VlmInitialization/preOpenDocument", "{\"filePath\":\"/tmp/apicore/a.pdf\",\"sourceVolumne\":\"Submissions\"}", "s-pre-open");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.Contains("\"filePath\":\"/tmp/apicore/a.pdf\"", body);
+            Assert.Contains("\"dms\":null", body);
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace Backend.Tests.ApiCore
 {
     /// <summary>
     /// The DMS search routes over the "File System" DMS the program's host composes: a driver that
-    /// lists its volumes (free-text search type, so no search driver) and searches its files by attribute.
+    /// lists its volumes (free-text search type) and searches its files by attribute.
     /// </summary>
     public class DmsSearchRouteTests : IClassFixture<WebApplicationFactory<Program>>
     {
@@ -85,11 +85,11 @@ namespace Backend.Tests.ApiCore
 
         #region Drivers and volumes
         [Fact]
-        public async Task TheFileSystemDriverIsNoSearchDriver()
+        public async Task TheFileSystemDriverIsASearchDriver()
         {
             var response = await Send(HttpMethod.Get, "/api/dms/DmsSearch/driver-names");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Equal("[]", await response.Content.ReadAsStringAsync());
+            Assert.Equal("[\"File System\"]", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]
