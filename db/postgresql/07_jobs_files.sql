@@ -2,7 +2,8 @@
 
 -- Every job that has run, with its run time in seconds, its product ('Publisher' under the name
 -- the widgets use, 'Publishing'), its item as application key and sub item as submission key, and
--- for eCTD jobs the region and version of the submission's regional template.
+-- for eCTD jobs the region and version of the submission's regional template. A queued job's start
+-- and end are the code's DateTime.MaxValue, infinity here: it has not run.
 CREATE OR REPLACE VIEW velvovo_jobqueuetiming AS
 SELECT q.jobkey, q.jobtype, q.jobstatus, q.username, q.creationdate, q.enddate,
        COALESCE(q.itemkey, 0) AS applicationkey,
@@ -20,4 +21,4 @@ LEFT JOIN LATERAL (
       AND g.isdeleted = 0 AND t.category = 'REGIONAL'
     ORDER BY g.nodegroupkey LIMIT 1
 ) r ON true
-WHERE q.startdate IS NOT NULL AND q.enddate IS NOT NULL AND q.enddate >= q.startdate;
+WHERE isfinite(q.startdate) AND isfinite(q.enddate) AND q.enddate >= q.startdate;

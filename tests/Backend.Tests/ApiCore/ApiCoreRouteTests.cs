@@ -345,9 +345,11 @@ namespace Backend.Tests.ApiCore
         {
             long application = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey",
                 ("name", "apicore-app-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            // A run of 42 seconds and a queued job (its start and end are DateTime.MaxValue, as the code queues jobs).
             Sql(@"INSERT INTO velvovo_jobqueue (jobtype, jobstatus, itemkey, productkey, startdate, enddate, error, warning, information)
-                SELECT 9, 2, @app, productkey, LOCALTIMESTAMP - interval '1 hour' - interval '42 seconds', LOCALTIMESTAMP - interval '1 hour', 0, 0, 0
-                FROM velvovo_products WHERE productname = 'eCTDXPress'", ("app", application));
+                SELECT 9, v.status, @app, productkey, v.startdate, v.enddate, 0, 0, 0 FROM velvovo_products,
+                (VALUES (2, LOCALTIMESTAMP - interval '1 hour' - interval '42 seconds', LOCALTIMESTAMP - interval '1 hour'), (0, 'infinity', 'infinity')) AS v(status, startdate, enddate)
+                WHERE productname = 'eCTDXPress'", ("app", application));
             string token = StoredUserTokenWith("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, 1, 1)", ("app", application));
 
             var response = await GetWithToken("/api/widget/time-process-jobqueue-bytype", token);
