@@ -511,7 +511,7 @@ namespace Backend.Tests.Plugins
             System.IO.Directory.CreateDirectory(folder);
             System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "cover.pdf"), "%PDF-1.4");
             Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", user), ("volume", volume));
-            Sql("INSERT INTO velvovo_attrmapping (maptype, velvovoattr, dmsattr, dmsattrtype, dms, volume, doctype, inherit, productkey) VALUES (1, @attribute, 'object_name', 0, 'File System', @volume, 'file', 0, 1)",
+            Sql("INSERT INTO velvovo_attrmapping (maptype, isiattr, dmsattr, dmsattrtype, dms, volume, doctype, inherit, productkey) VALUES (1, @attribute, 'object_name', 0, 'File System', @volume, 'file', 0, 1)",
                 ("attribute", attribute), ("volume", volume));
             try
             {
