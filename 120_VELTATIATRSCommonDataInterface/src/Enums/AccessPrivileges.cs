@@ -6,7 +6,9 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
     /// Privileges on an object (application, submission, publication, leaf), stored as bit flags
     /// in one long per ACL entry (see Security.Base.Privileges, which unboxes the members as long).
     /// Read, Write and Delete are the low bits (Delete implies Write implies Read); the
-    /// publication access bits are 48 to 51 (Delete implies Modify implies Publish implies Read).
+    /// publication access bits are 48 to 50: a publication is browsed with any of them (Browse),
+    /// as the publication explorer reads them, and changed (PublicationModify, EditMetadata) with
+    /// the modify access, the one right its creator is granted.
     /// Disabled (no bit) is the explicit refusal, Enabled grants every bit. There are more
     /// privileges than bits: the object kinds reuse the remaining bits, so members of different
     /// kinds may share a value.
@@ -40,7 +42,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         Appl_AccessApp = 1L << 18,
         Appl_UpdateExistingApp = 1L << 19,
         Approve = 1L << 20,
-        Browse = 1L << 21,
+        Browse = ACCESSPRIVILEGE_READ_ACCESS | ACCESSPRIVILEGE_MODIFY_ACCESS | ACCESSPRIVILEGE_DELETE_ACCESS,
         COMMENT = 1L << 22,
         CREATE = 1L << 23,
         CanAddElnerenFolder = 1L << 24,
@@ -90,7 +92,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         EditM4 = 1L << 12,
         EditM5 = 1L << 13,
         EditMD = 1L << 14,
-        EditMetadata = 1L << 15,
+        EditMetadata = ACCESSPRIVILEGE_MODIFY_ACCESS,
         EditModule5Elneren = 1L << 16,
         EditPlaceholders = 1L << 17,
         EditPublicationSetup = 1L << 18,
@@ -192,7 +194,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         Privilege_Register = 1L << 62,
         Privilege_StampAsOfficial = 1L << 3,
         PublicationJobQueue = 1L << 4,
-        PublicationModify = 1L << 5,
+        PublicationModify = ACCESSPRIVILEGE_MODIFY_ACCESS,
         PublicationRename = 1L << 6,
         PublishFinalized = 1L << 7,
         PublishNodeStatus = 1L << 8,

@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     /// (pOBJECTPUBLISHING) or on the explorer nodes above it (pOBJECTGRANTEDPUBLICATIONS: its
     /// publication type, product, category, and the root with key 0); the most specific entry of a
     /// security object counts, and a user's rights are merged with those of its groups. A
-    /// publication is granted when the rights hold the read access.
+    /// publication is granted when the rights hold any of the read, modify and delete access (Browse).
     /// </summary>
     public class GrantedPublications : GrantedObject, IGrantedPublications
     {
@@ -227,7 +227,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             long[] keys = { KeyOf(row["categorykey"]), KeyOf(row["productkey"]), KeyOf(row["pubtypekey"]), KeyOf(row["publicationkey"]) };
             IPrivileges privileges = combined ? GetCombinedPrivilege(dsPriv, user, keys) : GetPrivilege(dsPriv, user.ID, keys);
-            if (privileges == null || !privileges.GetPrivilege(AccessPrivileges.ACCESSPRIVILEGE_READ_ACCESS))
+            if (privileges == null || !privileges.GetPrivilege(AccessPrivileges.Browse))
                 return null;
 
             ICategory category = CreateCategory();

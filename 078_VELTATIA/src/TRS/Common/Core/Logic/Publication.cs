@@ -488,7 +488,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             PublicationCollection granted = new PublicationCollection();
             foreach (IPublication publication in all)
             {
-                if (publication.Privileges.GetPrivilege(AccessPrivileges.ACCESSPRIVILEGE_READ_ACCESS))
+                if (publication.Privileges.GetPrivilege(AccessPrivileges.Browse))
                     granted.Add(publication);
             }
             return granted;
@@ -620,12 +620,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
 
         /// <summary>
-        /// Loads the rights of the logged-in user; true when they hold the read access.
+        /// Loads the rights of the logged-in user; true when they hold any of the read, modify and delete access (Browse).
         /// </summary>
         public bool GetPrivilegesForPublication()
         {
             LoadPrivileges();
-            return HasPrivilege(AccessPrivileges.ACCESSPRIVILEGE_READ_ACCESS);
+            return HasPrivilege(AccessPrivileges.Browse);
         }
 
         /// <summary>
