@@ -163,6 +163,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IDmsVersion version = GetDmsVersion().GetByDocumentWithLabel(document.ID, versionLabel ?? dmsSrc.VersionLabel);
             return version == null ? null : GetByVersionWithContentType(version.ID, dmsSrc.ContentType);
         }
+        /// <summary>The rendition of the DMS content, with its version and document; what is not yet known is registered.</summary>
         public virtual IDmsRendition GetByDmsContent(DmsContent dmsContent, string versionLabel)
         {
             if (dmsContent?.DmsFile == null)
@@ -170,8 +171,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IDmsDocument document = GetDmsDocument().GetByDmsContent(dmsContent);
             if (document == null)
                 return null;
-            IDmsVersion version = GetDmsVersion().GetByDocumentWithLabel(document.ID, versionLabel);
-            return version == null ? null : GetByVersionWithContentType(version.ID, dmsContent.ContentType ?? dmsContent.DmsFile.ContentType);
+            IDmsVersion version = GetDmsVersion().GetByDocumentWithLabel(document.ID, versionLabel) ?? GetDmsVersion().CreateDmsVersionWithDmsFile(dmsContent.DmsFile, document.ID, false);
+            version.Document = document;
+            return version.AddRendition(dmsContent.ContentType ?? dmsContent.DmsFile.ContentType);
         }
         public virtual IDmsRendition GetByDmsContent(DmsContent dmsContent)
         {
