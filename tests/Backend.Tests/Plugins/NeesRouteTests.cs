@@ -253,11 +253,10 @@ namespace Backend.Tests.Plugins
 
         /// <summary>
         /// A publication made through CreatePublication under a category, product and publication type
-        /// of its own (volume size 500, table folder /tables/name); with opened, its creator's entry on
-        /// it holds every right, as an administrator grants them (the entry the creation writes holds
-        /// the modify access only, which neither the list nor the browser reads).
+        /// of its own (volume size 500, table folder /tables/name); its creator holds the entry the
+        /// creation writes, the modify access alone.
         /// </summary>
-        private async Task<long> NewPublication(string name, bool opened = true)
+        private async Task<long> NewPublication(string name)
         {
             long[] explorer = new long[3];
             long parent = 0;
@@ -271,13 +270,7 @@ namespace Backend.Tests.Plugins
                 $"{{\"name\":\"{name}\",\"categoryID\":{explorer[0]},\"productID\":{explorer[1]},\"publicationTypeID\":{explorer[2]},\"outputType\":0,\"volumeSize\":500,\"tableLocation\":\"/tables/{name}\"}}");
             var body = await response.Content.ReadAsStringAsync();
             Assert.True(response.StatusCode == HttpStatusCode.OK, body);
-            long id = (long)JObject.Parse(body)["publicationId"];
-            if (opened)
-            {
-                Sql("UPDATE velvovo_aclentry SET privilege = -1 WHERE objecttype = 14 AND objectkey = @pub AND userkey = @user", ("pub", id), ("user", long.Parse(_sid)));
-            }
-
-            return id;
+            return (long)JObject.Parse(body)["publicationId"];
         }
 
         private long NodeKey(long publication, string title)
@@ -312,12 +305,26 @@ namespace Backend.Tests.Plugins
                 ("type", (long)NodeType.Document), ("file", file), ("document", pubDocument), ("parent", parent));
         }
 
+        /// <summary>
+        /// A File System DMS volume of its own, mapped to the user, holding docs\file with the text.
+        /// </summary>
+        private string DmsVolume(string file, string text)
+        {
+            string volume = Unique("nees");
+            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
+            var folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "docs");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, file), text);
+            Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", long.Parse(_sid)), ("volume", volume));
+            return volume;
+        }
+
         [Fact]
         public async Task APublicationIsMadeWithTheSentOptionsAndItsCreatorsEntryUnderThePublisherProduct()
         {
             AsAdministrator();
             string name = Unique("pub-");
-            long id = await NewPublication(name, false);
+            long id = await NewPublication(name);
 
             Assert.Equal(500L, Sql("SELECT volumesize FROM ipub_publication WHERE publicationkey = @pub", ("pub", id)));
             Assert.Equal("/tables/" + name, Sql("SELECT toclocation FROM ipub_publication WHERE publicationkey = @pub", ("pub", id)));
@@ -334,6 +341,18 @@ namespace Backend.Tests.Plugins
 
             Assert.Contains(name, await (await Send(HttpMethod.Get, "/api/nees/Publication/publications")).Content.ReadAsStringAsync());
             Assert.Equal(new List<int> { (int)NodeType.Outline }, await OpenedNodeTypes(id));
+        }
+
+        [Fact]
+        public async Task AUserWithoutAGrantOnThePublicationNeitherListsNorOpensIt()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name);
+
+            AsAdministrator();
+            Assert.DoesNotContain(name, await (await Send(HttpMethod.Get, "/api/nees/Publication/publications")).Content.ReadAsStringAsync());
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Send(HttpMethod.Get, $"/api/nees/PublicationBrowser/publication/{id}")).StatusCode);
         }
 
         [Fact]
@@ -430,12 +449,7 @@ namespace Backend.Tests.Plugins
         {
             AsAdministrator();
             long id = await NewPublication(Unique("pub-"));
-            string volume = Unique("nees");
-            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
-            var folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "docs");
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "leaf.pdf"), "%PDF-1.4 leaf");
-            Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", long.Parse(_sid)), ("volume", volume));
+            string volume = DmsVolume("leaf.pdf", "%PDF-1.4 leaf");
             long leaf = DocumentNode(id, NodeKey(id, "New Node"), volume, "leaf.pdf");
             Assert.Contains((int)NodeType.Document, await OpenedNodeTypes(id));
 
@@ -450,11 +464,32 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
-        public async Task TheTabTemplatesAnswerAnAdministratorOfTheNeesProduct()
+        public async Task ADocumentAddedFromTheDmsIsRegisteredAndOpensAsADocumentNode()
         {
             AsAdministrator();
-            var response = await Send(HttpMethod.Get, "/api/nees/template/GetTabTemplates");
+            long id = await NewPublication(Unique("pub-"));
+            string volume = DmsVolume("added.pdf", "%PDF-1.4 added");
+
+            var response = await Send(HttpMethod.Put, $"/api/nees/PublicationBrowser/publication/{id}/add-document-node",
+                "{\"viewMode\":0,\"data\":{\"id\":" + NodeKey(id, "New Node") + $"}},\"dmsFiles\":[{{\"driver\":\"File System\",\"volume\":\"{volume}\",\"nativeObjectID\":\"\\\\docs\\\\added.pdf\"}}]}}");
             Assert.True(response.StatusCode == HttpStatusCode.OK, await response.Content.ReadAsStringAsync());
+            Assert.Contains((int)NodeType.Document, await OpenedNodeTypes(id));
+            Assert.Equal("pdf", Sql("SELECT r.contenttype FROM ipub_node n JOIN ipub_document p ON p.documentkey = n.referenceobjectkey JOIN velvovo_dmsrendition r USING (dmsrenditionkey) JOIN velvovo_dmsversion v USING (dmsversionkey) JOIN velvovo_dmsdocument d USING (dmsdocumentkey) WHERE n.publicationkey = @pub AND d.volume = @volume AND v.versionlabel = '1.0'",
+                ("pub", id), ("volume", volume)));
+        }
+
+        [Fact]
+        public async Task ATabTemplateAddedFromTheDmsIsListedWithItsDocument()
+        {
+            AsAdministrator();
+            string volume = DmsVolume("tab.pdf", "%PDF-1.4 tab");
+
+            var added = JArray.Parse(await (await Send(HttpMethod.Post, "/api/nees/template/AddTabTemplates", $"[{{\"driver\":\"File System\",\"volume\":\"{volume}\",\"objectID\":\"\\\\docs\\\\tab.pdf\"}}]")).Content.ReadAsStringAsync());
+            Assert.Equal($@"\\{volume}\docs\tab.pdf", (string)added[0]["referencePath"]);
+            var response = await Send(HttpMethod.Get, "/api/nees/template/GetTabTemplates");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Contains(JArray.Parse(body), t => (long)t["id"] == (long)added[0]["id"]);
         }
         #endregion
 
