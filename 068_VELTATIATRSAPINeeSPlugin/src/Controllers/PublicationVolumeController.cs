@@ -58,7 +58,6 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 
         public override void Dispose()
         {
-            _publicationVolumeFunc().Dispose();
             _publicationVolumeFunc = null;
 
             base.Dispose();
