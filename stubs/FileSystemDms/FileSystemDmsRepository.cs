@@ -24,12 +24,21 @@ namespace VELTATIA.TRS.WCF.DMS.Implementation.FileSystem
     {
         public const string RootSetting = "File System DMS Root";
 
+        /// <summary>The folder of the volumes: the setting's, else the "dms" folder beside the program.</summary>
+        public static string Root
+        {
+            get
+            {
+                var root = ConfigurationManager.AppSettings[RootSetting];
+                return string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root;
+            }
+        }
+
         public override string DriverName => FileSystemDmsStore.DriverName;
 
         public override void FluentUnityRegistration(IUnityContainer container)
         {
-            var root = ConfigurationManager.AppSettings[RootSetting];
-            var store = new FileSystemDmsStore(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root);
+            var store = new FileSystemDmsStore(Root);
             container.RegisterFactory<IDmsDriverService>(c => FileSystemDmsService.Create(store));
         }
 

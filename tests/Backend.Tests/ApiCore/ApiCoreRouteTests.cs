@@ -66,20 +66,9 @@ namespace Backend.Tests.ApiCore
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
         }
 
-        private async Task<HttpResponseMessage> GetWithToken(string path, string token)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Get, path);
-            request.Headers.Add("Authorization", "Bearer " + token);
-            return await _factory.CreateClient().SendAsync(request);
-        }
+        private Task<HttpResponseMessage> GetWithToken(string path, string token) => Send(HttpMethod.Get, path, null, token);
 
-        private async Task<HttpResponseMessage> SendWithToken(HttpMethod method, string path, string json, string sessionId)
-        {
-            var request = new HttpRequestMessage(method, path);
-            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            request.Headers.Add("Authorization", "Bearer " + LiveSessionToken(sessionId));
-            return await _factory.CreateClient().SendAsync(request);
-        }
+        private Task<HttpResponseMessage> SendWithToken(HttpMethod method, string path, string json, string sessionId) => Send(method, path, json, LiveSessionToken(sessionId));
 
         private string LiveSessionToken(string sessionId)
         {
@@ -145,13 +134,7 @@ namespace Backend.Tests.ApiCore
             return await _factory.CreateClient().SendAsync(request);
         }
 
-        private async Task<HttpResponseMessage> SendAsStoredUser(HttpMethod method, string path, string json = null)
-        {
-            var request = new HttpRequestMessage(method, path);
-            if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            request.Headers.Add("Authorization", "Bearer " + StoredUserToken(out _));
-            return await _factory.CreateClient().SendAsync(request);
-        }
+        private Task<HttpResponseMessage> SendAsStoredUser(HttpMethod method, string path, string json = null) => Send(method, path, json, StoredUserToken(out _));
 
         [Fact]
         public async Task UnauthorizedRouteSaysSo()

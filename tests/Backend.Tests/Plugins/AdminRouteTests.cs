@@ -58,14 +58,16 @@ namespace Backend.Tests.Plugins
             }
         }
 
+        private long NewUserRow(int type, string name) =>
+            (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (@type, @name, 0, 0, 0, 0) RETURNING userkey", ("type", type), ("name", name));
+
         /// <summary>
         /// A user row of its own, with every administration privilege (on ISM and eCTD) or with none; the later
         /// calls of the test send its key as their sid.
         /// </summary>
         private long AsNewUser(bool admin = false)
         {
-            long key = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (1, @name, 0, 0, 0, 0) RETURNING userkey",
-                ("name", "admin-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            long key = NewUserRow(1, "admin-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             if (admin)
             {
                 Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @key, @all, productkey FROM velvovo_products WHERE productname IN ('ISM', 'Ectd')",
@@ -279,7 +281,7 @@ namespace Backend.Tests.Plugins
         {
             long me = AsNewUser();
             string group = "dms-group-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            long groupKey = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (2, @name, 0, 0, 0, 0) RETURNING userkey", ("name", group));
+            long groupKey = NewUserRow(2, group);
             Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @me, 1)", ("group", groupKey), ("me", me));
 
             // The password is sent encrypted with the DMS account as key and stored encrypted with the owner's name.
@@ -382,7 +384,7 @@ namespace Backend.Tests.Plugins
         public async Task AReportGrantedToAGroupIsCheckedForItsMembersOnlyCombined()
         {
             long me = AsNewUser(admin: true);
-            long group = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (2, @name, 0, 0, 0, 0) RETURNING userkey", ("name", "report-group-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            long group = NewUserRow(2, "report-group-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @me, 1)", ("group", group), ("me", me));
             await Send(HttpMethod.Post, $"/api/admin/adminreports/2/{group}", "[{\"key\":\"-1010\",\"checked\":true}]");
 
@@ -473,9 +475,6 @@ namespace Backend.Tests.Plugins
         #endregion
 
         #region Users and groups
-        private long NewUserRow(int type, string name) =>
-            (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (@type, @name, 0, 0, 0, 0) RETURNING userkey", ("type", type), ("name", name));
-
         [Fact]
         public async Task AUserEditedWithAnEmailKeepsIt()
         {

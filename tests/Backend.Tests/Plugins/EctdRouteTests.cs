@@ -506,8 +506,7 @@ namespace Backend.Tests.Plugins
             long user = AsNewUser();
             string volume = "ectd-map-" + Guid.NewGuid().ToString("N").Substring(0, 8), attribute = "title-" + volume;
             // The File System DMS's root, as the program read it at its start.
-            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
-            var folder = System.IO.Path.Combine(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "m1");
+            var folder = System.IO.Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "m1");
             System.IO.Directory.CreateDirectory(folder);
             System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "cover.pdf"), "%PDF-1.4");
             Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", user), ("volume", volume));

@@ -311,8 +311,7 @@ namespace Backend.Tests.Plugins
         private string DmsVolume(string file, string text)
         {
             string volume = Unique("nees");
-            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
-            var folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "docs");
+            var folder = Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "docs");
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, file), text);
             Sql("SELECT spvelvovousermappinginsert(@user, 'File System', @volume, 'tester', null)", ("user", long.Parse(_sid)), ("volume", volume));

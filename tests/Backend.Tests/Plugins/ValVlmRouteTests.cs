@@ -103,9 +103,8 @@ namespace Backend.Tests.Plugins
         private string PdfVolume(params string[] names)
         {
             Assert.NotNull(_factory.Services);
-            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
             string volume = "vlm-pdf-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string folder = System.IO.Path.Combine(string.IsNullOrEmpty(root) ? System.IO.Path.Combine(AppContext.BaseDirectory, "dms") : root, volume);
+            string folder = System.IO.Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume);
             System.IO.Directory.CreateDirectory(folder);
             foreach (string name in names)
             {

@@ -112,8 +112,7 @@ namespace Backend.Tests.Viewer
             {
                 Sql("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, applicationname, inactive) VALUES (@dossier, @sequence, 'app', 0)", ("dossier", dossierKey), ("sequence", sequence));
                 // The File System DMS's root, as the program read it at its start.
-                var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
-                var folder = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "archive", "dossier", sequence, "m1");
+                var folder = Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "archive", "dossier", sequence, "m1");
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(Path.Combine(folder, "cover.pdf"), "%PDF-1.4 cover " + sequence);
             }

@@ -56,8 +56,7 @@ namespace Backend.Tests.Viewer
         /// <summary>Where the File System DMS keeps the dossier folder of a volume.</summary>
         private static string LocalFolder(string volume)
         {
-            string root = System.Configuration.ConfigurationManager.AppSettings["File System DMS Root"];
-            return Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "dossier");
+            return Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "dossier");
         }
 
         private void Grant(long dossierKey)

@@ -74,11 +74,9 @@ namespace Backend.Tests.Viewer
         /// <summary>A folder of a File System volume of the test's own, holding the files given (paths below the folder).</summary>
         private static void Folder(string volume, string folder, params string[] files)
         {
-            // The File System DMS's root, as the program read it at its start.
-            var root = System.Configuration.ConfigurationManager.AppSettings[VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.RootSetting];
             foreach (var file in files)
             {
-                var path = Path.Combine(string.IsNullOrEmpty(root) ? Path.Combine(AppContext.BaseDirectory, "dms") : root, volume, "archive", folder, file);
+                var path = Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "archive", folder, file);
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllText(path, "%PDF-1.4 " + file);
             }
