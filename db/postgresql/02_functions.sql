@@ -191,6 +191,15 @@ AS $$
     RETURNING customstatuskey;
 $$ LANGUAGE sql;
 
+-- Whether an eCTD row holds the custom status (CustomStatusDBAccess.IsCustomStatusUsed): a submission's
+-- status, a comment's status or type; 1 if one does, else 0.
+CREATE OR REPLACE FUNCTION spiscustomstatusused(p_customstatuskey bigint, OUT iscustomstatusused integer)
+AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM ectd_submission WHERE status = p_customstatuskey)
+                  OR EXISTS (SELECT 1 FROM ectd_comment WHERE p_customstatuskey IN (commentstatus, commenttype))
+                THEN 1 ELSE 0 END;
+$$ LANGUAGE sql STABLE;
+
 CREATE OR REPLACE FUNCTION spfolderhistoryinsert(p_foldernodekey bigint, p_actioncode integer, p_username varchar, p_actiondate timestamp, p_reasonforchange varchar, p_stringresourceid varchar, p_param0 varchar, p_param1 varchar, p_param2 varchar, p_param3 varchar, p_param4 varchar, p_param5 varchar, OUT historykey bigint)
 AS $$
     INSERT INTO ectd_foldernodehistory (foldernodekey, actioncode, username, actiondate, reasonforchange, stringresourceid, param0, param1, param2, param3, param4, param5)

@@ -47,6 +47,14 @@ RETURNS TABLE (commentkey bigint, subject varchar, documment varchar, assignedus
     ORDER BY c.creationdate DESC NULLS FIRST;
 $$ LANGUAGE sql STABLE;
 
+-- Whether a viewer comment holds the custom status as its status or type (CustomStatusDBAccess.IsCustomStatusUsed):
+-- 1 if one does, else 0.
+CREATE OR REPLACE FUNCTION spvwriscustomstatusused(p_customstatuskey bigint, OUT iscustomstatusused integer)
+AS $$
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM vwr_ectd_comment WHERE p_customstatuskey IN (commentstatus, commenttype))
+                THEN 1 ELSE 0 END;
+$$ LANGUAGE sql STABLE;
+
 -- The product the submission locks are granted on (Submission.VerifyPrivilegesToLockSubmission looks it up by name).
 INSERT INTO velvovo_products (productname)
 SELECT 'REVIEW' WHERE NOT EXISTS (SELECT 1 FROM velvovo_products WHERE lower(productname) = 'review');

@@ -28,3 +28,19 @@ RETURNS TABLE (groupsubkey bigint, prdossierkey bigint, prsubkey integer, nprdos
     WHERE g.prdossierkey = p_dossierkey OR g.nprdossierkey = p_dossierkey
     ORDER BY g.groupsubkey;
 $$ LANGUAGE sql STABLE;
+
+-- The sequences of a dossier that another dossier holds too, under the same indexed application number (the
+-- outline's duplicated submissions, beside its grouped ones).
+CREATE OR REPLACE FUNCTION fnvwrgroupsubmissionsadditiondata(p_dossierkey bigint)
+RETURNS TABLE (submissionkey integer, sequencenumber varchar, duplicatedossiername varchar,
+               duplicatesequencenumber varchar, applicationnumber varchar) AS $$
+    SELECT s.submissionkey, s.sequencenumber, od.dossiername, o.sequencenumber, m.value
+    FROM vwr_indx_submission s
+    JOIN vwr_indx_metadata m ON m.submissionkey = s.submissionkey
+    JOIN vwr_indx_attributename a ON a.attrnamekey = m.attrnamekey AND a.attrname = 'application-number'
+    JOIN vwr_indx_submission o ON o.sequencenumber = s.sequencenumber AND o.dossierkey <> s.dossierkey
+    JOIN vwr_indx_metadata om ON om.submissionkey = o.submissionkey AND om.attrnamekey = m.attrnamekey AND om.value = m.value
+    JOIN vwr_archivedossier od ON od.dossierkey = o.dossierkey
+    WHERE s.dossierkey = p_dossierkey AND m.value <> '[NULL]'
+    ORDER BY s.sequencenumber, od.dossiername;
+$$ LANGUAGE sql STABLE;

@@ -1,5 +1,6 @@
 using System;
 using System.IdentityModel.Tokens.Jwt;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Claims;
@@ -163,6 +164,25 @@ namespace Backend.Tests.Plugins
             var response = await Send(HttpMethod.Get, "/api/admin/submissionstatus/GetStatusManagementList");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.StartsWith("[", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ASubmissionStatusThatASubmissionOrAViewerCommentHoldsIsInUseAndNotDeleted()
+        {
+            long Status() => (long)Sql("INSERT INTO velvovo_customstatus (statusname, statustype, issystem) VALUES (@name, 'Submission Status', 0) RETURNING customstatuskey",
+                ("name", "status-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            long bySubmission = Status(), byComment = Status(), free = Status();
+            Sql("INSERT INTO ectd_submission (status) VALUES (@status)", ("status", bySubmission));
+            Sql("INSERT INTO vwr_ectd_comment (commentstatus) VALUES (@status)", ("status", (int)byComment));
+
+            var listed = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, "/api/admin/submissionstatus/GetStatusManagementList")).Content.ReadAsStringAsync());
+            Assert.Equal(new[] { 2, 2, 0 }, new[] { bySubmission, byComment, free }.Select(id => listed.Single(s => (long)s["id"] == id).Value<int>("allowAction")));
+            foreach (var (id, deleted) in new[] { (bySubmission, "false"), (byComment, "false"), (free, "true") })
+            {
+                var response = await Send(HttpMethod.Post, "/api/admin/submissionstatus/SaveStatusManagement", $"[{{\"id\":{id},\"action\":3}}]");
+                Assert.Equal(deleted, await response.Content.ReadAsStringAsync());
+            }
+            Assert.Equal(2L, Sql("SELECT count(*) FROM velvovo_customstatus WHERE customstatuskey IN (@a, @b, @c)", ("a", bySubmission), ("b", byComment), ("c", free)));
         }
         #endregion
 

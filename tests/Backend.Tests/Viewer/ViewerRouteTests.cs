@@ -187,6 +187,37 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheBackboneLabelsASequenceWithItsSubmissionTypeAndTheGroupViewListsASequenceAnotherDossierHoldsUnderItsApplication()
+        {
+            var name = Unique("labelled-");
+            var dossierKey = ArchivedDossier("US", name);
+            Folder(name, name, Path.Combine("0000", "index.xml"), Path.Combine("0001", "index.xml"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+            var other = Unique("duplicate-");
+            var otherKey = Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, relativepath) VALUES (@name, 'eCTD', 'US', @name) RETURNING dossierkey", ("name", other));
+            Sql("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, applicationname, inactive) VALUES (@dossier, '0001', 'app', 0)", ("dossier", otherKey));
+            void Value(object dossier, string sequence, string attribute, string value)
+            {
+                Sql("INSERT INTO vwr_indx_attributename (attrname, displayname) SELECT @name, @name WHERE NOT EXISTS (SELECT 1 FROM vwr_indx_attributename WHERE attrname = @name)", ("name", attribute));
+                Sql("INSERT INTO vwr_indx_metadata (attrnamekey, submissionkey, value) SELECT (SELECT min(attrnamekey) FROM vwr_indx_attributename WHERE attrname = @name), submissionkey, @value FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = @sequence",
+                    ("name", attribute), ("value", value), ("dossier", dossier), ("sequence", sequence));
+            }
+            var application = Unique("NDA");
+            Value(dossierKey, "0000", "submission-type", "original-application");
+            Value(dossierKey, "0001", "application-number", application);
+            Value(otherKey, "0001", "application-number", application);
+
+            var backbone = new JObject { ["FolderType"] = "Backbone", ["DossierKey"] = dossierKey, ["FolderPath"] = @"\\" + name + @"\archive\" + name, ["Node"] = new JObject { ["Id"] = "root", ["NodeType"] = "Backbone" } };
+            var nodes = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FolderStructure/get-child-nodes", backbone.ToString()))["leafNodes"];
+            Assert.Equal(new[] { "0000 <font color='gray'> [original-application] </font>", "0001" }, nodes.Select(n => (string)n["name"]));
+            var duplicated = Assert.Single(JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/OutlineTree/view-group-submission-data", "{\"DossierKey\":" + dossierKey + "}")));
+            Assert.Equal("Duplicated", (string)duplicated["type"]);
+            Assert.Equal("0001", (string)duplicated["sequence"]);
+            Assert.Equal("<span>Duplicated Application Number " + application + " with :</span><br><span>- " + other + @" \ 0001</span><br>", (string)duplicated["additionalInformation"]);
+        }
+
+        [Fact]
         public async Task RefreshingADossierDropsTheSequenceItsFolderNoLongerHoldsWithItsMetadata()
         {
             var name = Unique("refreshed-");
