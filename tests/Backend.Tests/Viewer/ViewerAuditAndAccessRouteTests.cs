@@ -76,6 +76,17 @@ namespace Backend.Tests.Viewer
             Assert.Equal(description, Scalar("SELECT description FROM vwr_audittrail WHERE id = @id", ("id", key)));
             Assert.Equal("someone-else", Scalar("SELECT username FROM vwr_audittrail WHERE id = @id", ("id", key)));
         }
+
+        [Fact]
+        public async Task ChangingAUsersViewerPrivilegesLeavesAnEntryWithItsDescription()
+        {
+            string account = Db.DbTestSettings.NewUser();
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/viewer/UserManagement/SaveViewerAdminPrivileges", "{\"userId\":" + account + ",\"viewerPrivileges\":{\"2\":false}}")).StatusCode);
+
+            var entry = Assert.Single(JArray.Parse(await (await Send(HttpMethod.Get, "/api/admin/History/GetHistoryList/" + account + "/Configurations")).Content.ReadAsStringAsync()));
+            Assert.Contains("Viewer privileges of user ", (string)entry["action"]);
+            Assert.Contains("Publish False to False; ", (string)entry["action"]);
+        }
         #endregion
 
         #region Audit trail report
