@@ -513,6 +513,17 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnAddedUsersHistoryRowHoldsTheUserCreatedActionCode()
+        {
+            AsNewUser(admin: true);
+            string name = "added-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var added = await Send(HttpMethod.Post, "/api/admin/adminprofile/addNewUser", $"{{\"type\":1,\"userName\":\"{name}\",\"userCategory\":0}}");
+            Assert.Contains("\"status\":\"Success\"", await added.Content.ReadAsStringAsync());
+            var code = (long)Sql("SELECT h.actioncode FROM velvovo_userhistory h JOIN velvovo_usergroup u ON u.userkey = h.userkey WHERE u.username = @name AND h.stringresourceid = 'AuditTrail.User.Created.1'", ("name", name));
+            Assert.Equal("UserCreated", ((VELTATIA.TRS.Common.AuditTrail.Interface.Enums.AuditTrailCode)code).ToString());
+        }
+
+        [Fact]
         public async Task TheHistoryOfAUserAndOfAGroupListsTheirModifications()
         {
             AsNewUser(admin: true);
