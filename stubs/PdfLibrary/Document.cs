@@ -129,6 +129,7 @@ namespace VELTATIA.TRS.Common.PDF.Library
             using (var memory = new MemoryStream())
             {
                 stream.CopyTo(memory);
+                if (stream.CanSeek) stream.Seek(-memory.Length, SeekOrigin.Current);
                 bytes = memory.ToArray();
             }
             string head = Encoding.ASCII.GetString(bytes, 0, Math.Min(bytes.Length, 1024));

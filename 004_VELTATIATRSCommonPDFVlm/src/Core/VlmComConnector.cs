@@ -1904,7 +1904,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 					return false;
 				}
 
-				info.Deleted = 1;
+				vlmBookmark.Deleted = 1;
 
 				using (VlmBookmark vlmlmbook = DataModelCreation.CreateVcmBookmark())
 				{

@@ -699,11 +699,12 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
-        public async Task AnAutoReturnBookmarkToTheWholeDestinationIsStoredAtTheTopOfTheSource()
+        public async Task AnAutoReturnBookmarkToTheWholeDestinationIsStoredAtTheTopOfTheSourceAndAnOverwriteReplacesIt()
         {
             string initialId = "return-" + Guid.NewGuid().ToString("N");
-            long key = long.Parse(await Body(HttpMethod.Post, "/api/vlm/AutoReturnBookmark/CreateBookmark",
-                $"{{\"order\":1,\"appType\":5,\"dmsInfo\":{Document(initialId)},\"bookmarkInfo\":{{\"title\":\"Back\",\"dmsInfo\":{Document(initialId + "-dest").Replace("}", ",\"filePath\":\"m1/dest.pdf\"}")},\"property\":{{\"actionProperties\":{{\"magnification\":2}},\"bookmarkAppearance\":{{}}}}}}}}"));
+            string request = $"{{\"order\":1,\"appType\":5,\"dmsInfo\":{Document(initialId)},\"bookmarkInfo\":{{\"title\":\"Back\",\"dmsInfo\":{Document(initialId + "-dest").Replace("}", ",\"filePath\":\"m1/dest.pdf\"}")},\"property\":{{\"actionProperties\":{{\"magnification\":2}},\"bookmarkAppearance\":{{}}}}}}}}";
+            await Body(HttpMethod.Post, "/api/vlm/AutoReturnBookmark/CreateBookmark", request);
+            long key = long.Parse(await Body(HttpMethod.Post, "/api/vlm/AutoReturnBookmark/CreateBookmark", "{\"overWrite\":true," + request.Substring(1)));
 
             var bookmark = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Document(initialId)))["virtualBookmarks"].Single();
             Assert.Equal(key, bookmark.Value<long>("bookmarkKey"));

@@ -128,6 +128,19 @@ namespace Backend.Tests.Viewer
             var download = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/download-dms-file", new JObject { ["FullPath"] = dossier.Folder + @"\cover.pdf" }.ToString()));
             Assert.Equal("%PDF-1.4 cover", File.ReadAllText(P(download, "fullPath").Value<string>()));
         }
+
+        [Fact]
+        public async Task APdfOfAMappedVolumeOpensTheFirstTime()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            File.Copy(Backend.Tests.Pdf.PdfFiles.Write(Backend.Tests.Pdf.PdfFiles.Folder(), 1, false), Path.Combine(LocalFolder(volume), "cover.pdf"), true);
+            await Map(volume);
+
+            var prepared = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "NonOutlineTree", ["Url"] = dossier.Folder + @"\cover.pdf" }.ToString()));
+            Assert.True(P(prepared, "success").Value<bool>(), prepared.ToString());
+        }
         #endregion
 
         #region Repositories
