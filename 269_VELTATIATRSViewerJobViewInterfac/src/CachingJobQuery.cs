@@ -3,15 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.JobView.Entity;
 using DbParameter = VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter;
 
 namespace VELTATIA.TRS.Viewer.JobView.DataAccess
 {
     /// <summary>
-    /// The WHERE, ORDER BY and paging parts of a caching job report query. A filter value of "-1"
-    /// or an empty one means "any"; dates are "yyyy/MM/dd" (the day) or a full date and time. Only
-    /// job columns can be sorted on; anything else sorts by StartDateTime.
+    /// The WHERE, ORDER BY and paging parts of a caching job report query, with the grid's column
+    /// filters. A filter value of "-1" or an empty one means "any"; dates are "yyyy/MM/dd" (the
+    /// day) or a full date and time. Only job columns can be sorted on; anything else sorts by
+    /// StartDateTime.
     /// </summary>
     internal static class CachingJobQuery
     {
@@ -44,6 +46,11 @@ namespace VELTATIA.TRS.Viewer.JobView.DataAccess
                 where.Append(" AND ").Append(alias).Append("IsManual = ?");
                 parameters.Add(new DbParameter { Name = "IsManual", Value = true });
             }
+            // The job grid's column filters; a job's repository name is that of its archive repository.
+            var texts = FilterQuery.Columns(alias, "FolderName", "UpdatingBy");
+            texts["RepositoryName"] = $"(SELECT a.ArchiveName FROM VWR_ArchiveRepository a WHERE a.RepositoryKey = {(alias.Length == 0 ? "VWR_CachingJob." : alias)}RepositoryKey)";
+            FilterQuery.Add(where, parameters, condition.FilterObjectList, texts,
+                FilterQuery.Columns(alias, "JobType", "DossierType", "StatusFlag"), FilterQuery.Columns(alias, "StartDateTime", "EndDateTime"));
             return where.ToString();
         }
 

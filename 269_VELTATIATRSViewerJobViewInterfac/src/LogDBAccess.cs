@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text;
 using VELTATIA.TRS.Viewer.DataAccess;
 using VELTATIA.TRS.Viewer.Entity;
 using VELTATIA.TRS.Viewer.JobView.DataAccess.Interface;
@@ -52,7 +53,12 @@ namespace VELTATIA.TRS.Viewer.JobView.DataAccess
 
         public LogViewReport GetCachingLogRecordByLogCondition(CachingLogReportPagingCondition condition)
         {
-            return Page(" WHERE l.CachingJobId = ?", new List<DbParameter> { P(condition.CachingJobId) }, condition.SortColumn, condition.SortType, condition.PageIndex, condition.PageSize);
+            var where = new StringBuilder(" WHERE l.CachingJobId = ?");
+            var parameters = new List<DbParameter> { P(condition.CachingJobId) };
+            // The log grid's column filters; its description is made from resources after the query.
+            FilterQuery.Add(where, parameters, condition.FilterObjectList, FilterQuery.Columns("l.", "Action", "ObjectType", "ObjectName", "AddtionalInfo", "ErrorMessage"),
+                new Dictionary<string, string>(), FilterQuery.Columns("l.", "StartDateTime"));
+            return Page(where.ToString(), parameters, condition.SortColumn, condition.SortType, condition.PageIndex, condition.PageSize);
         }
 
         private LogViewReport Page(string where, List<DbParameter> parameters, string sortColumn, string sortType, int pageIndex, int pageSize)

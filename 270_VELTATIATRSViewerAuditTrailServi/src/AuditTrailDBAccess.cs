@@ -17,7 +17,7 @@ namespace VELTATIA.TRS.Viewer.AuditTrail.DataAccess
     /// The viewer's audit trail in VWR_AuditTrail. A report filters by user name (contained, any
     /// case), object type and action type (codes; "-1" or empty for any) and date range
     /// ("yyyy/MM/dd" days or "yyyy-MM-dd HH:mm:ss" times, both ends included), newest first
-    /// unless sorted otherwise.
+    /// unless sorted otherwise, narrowed by the grid's column filters.
     /// </summary>
     public class AuditTrailDBAccess : GeneralDBAccess, IAuditTrailDBAccess
     {
@@ -66,6 +66,9 @@ namespace VELTATIA.TRS.Viewer.AuditTrail.DataAccess
                 where.Append(" AND AuditDateTime < ?");
                 parameters.Add(P(condition.ToDate.Contains(':') ? to.AddSeconds(1) : to.AddDays(1)));
             }
+            // The grid's column filters; the description is made from resources after the query.
+            FilterQuery.Add(where, parameters, condition.FilterObjectList, FilterQuery.Columns("", "UserName"),
+                FilterQuery.Columns("", "ActionType", "ObjectType"), FilterQuery.Columns("", "AuditDateTime"));
             var total = _dbAccess.ExecuteScalar("SELECT COUNT(*) FROM VWR_AuditTrail" + where, parameters.ToList());
             var column = SortColumns.FirstOrDefault(c => string.Equals(c, condition.SortColumn, StringComparison.OrdinalIgnoreCase)) ?? "AuditDateTime";
             var direction = string.Equals(condition.SortType, "ASC", StringComparison.OrdinalIgnoreCase) ? "ASC" : "DESC";

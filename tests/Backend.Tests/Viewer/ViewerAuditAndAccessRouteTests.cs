@@ -109,6 +109,26 @@ namespace Backend.Tests.Viewer
             var entry = Assert.Single(JObject.Parse(await response.Content.ReadAsStringAsync())["auditTrailList"]);
             Assert.Equal("month 5", (string)entry["description"]);
         }
+
+        [Fact]
+        public async Task TheReportsColumnFiltersNarrowItToTheMatchingEntries()
+        {
+            string user = "filtered-" + Guid.NewGuid().ToString("N");
+            foreach (var (name, action) in new[] { (user + "-a", 2), (user + "-a", 4), (user + "-b", 2) })
+            {
+                Scalar("INSERT INTO vwr_audittrail (username, auditdatetime, actiontype, objecttype, description, parameters) VALUES (@user, now(), @action, 1, '', '')", ("user", name), ("action", action));
+            }
+
+            // The grid's filters: the user name starting with that of user a, the action (third) equal to Open.
+            var response = await Send(HttpMethod.Post, "/api/viewer/AuditTrail/GetAuditTrailRecordByPaging",
+                "{\"PageSize\":10,\"PageIndex\":1,\"UserName\":\"" + user + "\",\"FilterObjectList\":[{\"ColumnName\":\"UserName\",\"Type\":\"StartWith\",\"Value\":\"" + user.ToUpperInvariant() + "-A\"}," +
+                "{},{\"ColumnName\":\"ActionType\",\"Type\":\"Equals\",\"Value\":\"open\"},{}]}");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+
+            var entry = Assert.Single(JObject.Parse(await response.Content.ReadAsStringAsync())["auditTrailList"]);
+            Assert.Equal(user + "-a", (string)entry["userName"]);
+            Assert.Equal(2, (int)entry["actionType"]);
+        }
         #endregion
 
         #region Admin access

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -57,6 +58,34 @@ namespace Backend.Tests.Viewer
             var row = Assert.Single(jobLog["logViewlList"]);
             Assert.Equal(step, (string)row["objectName"]);
             Assert.Equal("Cache Submission " + step, ((string)row["stringResourceID"]).TrimEnd());
+        }
+
+        [Fact]
+        public async Task TheJobViewsColumnFiltersNarrowItsJobAndLogReports()
+        {
+            var folder = Unique("folder-");
+            long Job(string name, int status) => (long)Sql("INSERT INTO vwr_cachingjob (startdatetime, statusflag, jobtype, foldername) VALUES ('1950-06-01 10:00', @status, 0, @name) RETURNING id", ("status", status), ("name", name));
+            var (one, two, _) = (Job(folder + "-one", 1), Job(folder + "-two", 1), Job(folder + "-three", 3));
+            foreach (var step in new[] { "document", "folder" })
+            {
+                Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, action, objecttype, objectname, status, stringresourceid) VALUES (@job, '1950-06-01 10:00', 'Cache', 'Submission', @step, 1, '')", ("job", one), ("step", step));
+            }
+
+            // The grid sends eight filters: FolderName third, StatusFlag eighth.
+            JObject Filter(string column = null, string type = "None", string value = null) => new JObject { ["ColumnName"] = column, ["Type"] = type, ["Value"] = value };
+            async Task<long[]> Jobs(JObject folderFilter, JObject statusFilter) => JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/JobView/GetCachingJobReport", new JObject
+            {
+                ["StartDateTime"] = "1950/06/01", ["EndDateTime"] = "1950/06/01", ["PageIndex"] = 1, ["PageSize"] = 50,
+                ["FilterObjectList"] = new JArray(Filter(), Filter(), folderFilter, Filter(), Filter(), Filter(), Filter(), statusFilter)
+            }.ToString()))["jobViewList"].Select(j => (long)j["id"]).OrderBy(id => id).ToArray();
+            Assert.Equal(new[] { two }, await Jobs(Filter("FolderName", "EqualTo", folder + "-TWO"), Filter()));
+            Assert.Equal(new[] { one, two }, await Jobs(Filter("FolderName", "StartsWith", folder.ToUpperInvariant()), Filter("StatusFlag", "EqualTo", "Completed")));
+
+            var log = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/JobView/GetCachingLogRecordByLogCondition", new JObject
+            {
+                ["JobId"] = one, ["PageIndex"] = 1, ["PageSize"] = 10, ["Lang"] = "en-US", ["FilterObjectList"] = new JArray(Filter("ObjectName", "StartsWith", "doc"))
+            }.ToString()));
+            Assert.Equal("document", (string)Assert.Single(log["logViewlList"])["objectName"]);
         }
         #endregion
 
