@@ -7,8 +7,9 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
     /// in one long per ACL entry (see Security.Base.Privileges, which unboxes the members as long).
     /// Read, Write and Delete are the low bits (Delete implies Write implies Read); the
     /// publication access bits are 48 to 50: a publication is browsed with any of them (Browse),
-    /// as the publication explorer reads them, and changed (PublicationModify, EditMetadata) with
-    /// the modify access, the one right its creator is granted.
+    /// as the publication explorer reads them, and changed (PublicationModify, EditMetadata,
+    /// PublicationRename, EditPublicationSetup), queued (PublicationJobQueue) and cloned
+    /// (Clone_Publication) with the modify access, the one right its creator is granted.
     /// Disabled (no bit) is the explicit refusal, Enabled grants every bit. There are more
     /// privileges than bits: the object kinds reuse the remaining bits, so members of different
     /// kinds may share a value.
@@ -48,7 +49,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         CanAddElnerenFolder = 1L << 24,
         CanAddElnerenSection = 1L << 25,
         Clone = 1L << 26,
-        Clone_Publication = 1L << 27,
+        Clone_Publication = ACCESSPRIVILEGE_MODIFY_ACCESS,
         ComponentDeleteM21 = 1L << 28,
         ComponentDeleteM22 = 1L << 29,
         ComponentDeleteM23 = 1L << 30,
@@ -95,7 +96,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         EditMetadata = ACCESSPRIVILEGE_MODIFY_ACCESS,
         EditModule5Elneren = 1L << 16,
         EditPlaceholders = 1L << 17,
-        EditPublicationSetup = 1L << 18,
+        EditPublicationSetup = ACCESSPRIVILEGE_MODIFY_ACCESS,
         EditRegionMD = 1L << 19,
         EditStudyElneren = 1L << 20,
         EditTables = 1L << 21,
@@ -193,9 +194,9 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         OwnershipAccess = 1L << 61,
         Privilege_Register = 1L << 62,
         Privilege_StampAsOfficial = 1L << 3,
-        PublicationJobQueue = 1L << 4,
+        PublicationJobQueue = ACCESSPRIVILEGE_MODIFY_ACCESS,
         PublicationModify = ACCESSPRIVILEGE_MODIFY_ACCESS,
-        PublicationRename = 1L << 6,
+        PublicationRename = ACCESSPRIVILEGE_MODIFY_ACCESS,
         PublishFinalized = 1L << 7,
         PublishNodeStatus = 1L << 8,
         READER = 1L << 9,

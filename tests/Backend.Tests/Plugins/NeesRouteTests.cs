@@ -19,6 +19,7 @@ using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using Xunit;
+using AdminPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges;
 using DocumentUpdateTypes = VELTATIA.TRS.Pub.Framework.Interface.Enums.DocumentUpdateTypes;
 using NodeType = VELTATIA.TRS.Common.Data.Interface.Enums.NodeType;
 using TableContentType = VELTATIA.TRS.Common.Data.Interface.Enums.TableContentType;
@@ -373,11 +374,12 @@ namespace Backend.Tests.Plugins
             Assert.Contains((int)NodeType.Tab, types);
         }
 
-        [Fact]
-        public async Task ATableOfThePropertiesTakesATableNode()
+        /// <summary>
+        /// A module Table of Contents from a table template of its own, set through the properties and
+        /// taken by the publication's first node as a table node; answers the template's key.
+        /// </summary>
+        private async Task<long> ModuleTableOfContents(long id)
         {
-            AsAdministrator();
-            long id = await NewPublication(Unique("pub-"));
             long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (contenttype, isprimaryrendition, pagecount) VALUES ('doc', 1, 1) RETURNING dmsrenditionkey");
             long template = (long)Sql("INSERT INTO ipub_template (name, type, dmsrenditionkey, isdeleted) VALUES (@name, @type, @rendition, 0) RETURNING templatekey",
                 ("name", Unique("table-")), ("type", (long)TemplateType.TableTemplate), ("rendition", rendition));
@@ -391,12 +393,43 @@ namespace Backend.Tests.Plugins
             table["isChange"] = true;
             var saved = await Send(HttpMethod.Post, "/api/nees/PublicationProperties/SavePublicationProperties", new JObject { ["publicationID"] = id, ["tableModel"] = table }.ToString());
             Assert.Equal("true", await saved.Content.ReadAsStringAsync());
-            Assert.Equal(1L, Sql("SELECT count(*) FROM ipub_toc WHERE publicationkey = @pub AND toctemplatekey = @template", ("pub", id), ("template", template)));
 
             var created = await Send(HttpMethod.Post, "/api/nees/TableNode/CreateTableNode",
                 $"{{\"publicationID\":{id},\"nodeIds\":[{NodeKey(id, "New Node")}],\"tableContentType\":{(int)TableContentType.Table_Of_Contents}}}");
             Assert.True(created.StatusCode == HttpStatusCode.OK, await created.Content.ReadAsStringAsync());
+            return template;
+        }
+
+        [Fact]
+        public async Task ATableOfThePropertiesTakesATableNode()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long template = await ModuleTableOfContents(id);
+
+            Assert.Equal(1L, Sql("SELECT count(*) FROM ipub_toc WHERE publicationkey = @pub AND toctemplatekey = @template", ("pub", id), ("template", template)));
             Assert.Contains((int)NodeType.Table, await OpenedNodeTypes(id));
+        }
+
+        // The creator holds the creation's right alone (no template manager's, no structure's), so
+        // only its entry on the publication answers.
+        [Fact]
+        public async Task ThePublicationsCreatorQueuesItsTablesPublishesAndMayChangeItsSetupAndCloneIt()
+        {
+            AsUserWithoutPrivileges();
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, @key, @create, productkey FROM velvovo_products WHERE productname = 'Pub'",
+                ("key", long.Parse(_sid)), ("create", (long)AdminPrivileges.Access_Creat_DataBase_Dossier));
+            long id = await NewPublication(Unique("pub-"));
+            await ModuleTableOfContents(id);
+
+            Assert.Equal("true", await (await Send(HttpMethod.Get, $"/api/nees/PublicationProperties/GetPublicationPropertiesPrivilege/{id}")).Content.ReadAsStringAsync());
+            Assert.True((bool)JObject.Parse(await (await Send(HttpMethod.Get, $"/api/nees/Publication/open/{id}/false")).Content.ReadAsStringAsync()).SelectToken("result[0].hasPublicationClonePrivilege"));
+            foreach (var (route, options) in new[] { ("QueueTables", ""), ("QueueSingleTable", ""), ("publish", ",\"selectedVolumes\":[\"VOL-00001\"]") })
+            {
+                var response = await Send(HttpMethod.Post, "/api/nees/Job/" + route, $"{{\"publicationId\":{id}{options}}}");
+                Assert.True(response.StatusCode == HttpStatusCode.OK, route + ": " + await response.Content.ReadAsStringAsync());
+            }
+            Assert.Equal(2L, Sql("SELECT count(*) FROM velvovo_jobqueue WHERE itemkey = @pub", ("pub", id)));
         }
 
         [Fact]
