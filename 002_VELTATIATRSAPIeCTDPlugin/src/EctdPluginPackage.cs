@@ -111,6 +111,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
                      .RegisterType<LeafPropertiesLogic>()
                      .RegisterType<AutoBuildingSubmissionLogic>()
                      .RegisterType<Application>()
+                     // The widget's dossiers read the dashboard's limits: built through the constructor that sets its services.
+                     .RegisterType<RecentDossier>(new InjectionConstructor(typeof(IPropertyService), typeof(API.Core.Business.Dashboard), typeof(Microsoft.AspNetCore.Hosting.IHostingEnvironment)))
                      .RegisterType<ApplicationExplorer>()
                      .RegisterType<IGrantedSubmission, VELTATIA.TRS.Common.Region.Core.Base.Logic.GrantedSubmission>()
                      .RegisterType<StatusUtility>()

@@ -434,6 +434,24 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AStoredJobReadsBackWithItsOptions()
+        {
+            AsNewUser(true);
+            string name = "ectd-job-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, name));
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/ectd/import", $"{{\"indexXml\":\"\\\\\\\\{name}\\\\0000\\\\index.xml\",\"applicationName\":\"{name}\",\"region\":\"EU\"}}")).StatusCode);
+            long job = (long)Sql("SELECT jobkey FROM velvovo_jobqueue WHERE itemname = @name", ("name", name));
+            Sql("INSERT INTO velvovo_processlog (jobkey, processtype, processdate, errortype, stringresourceid) VALUES (@job, 0, now(), 0, 'Error.DocType.OnlyAllow.1')", ("job", job));
+            var log = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, $"/api/ectd/job/LogById/{job}")).Content.ReadAsStringAsync());
+            Assert.Equal("Error.DocType.OnlyAllow.1", (string)Assert.Single(log)["format"]);
+
+            // A publication queued from the application's sequence 0000 is seen as queued.
+            long app = NewApplication();
+            Sql("INSERT INTO velvovo_jobqueue (jobtype, jobstatus, options, error, warning, information) SELECT 17, 0, '<VELVOVOPublisher version=\"3.0\"><SourceApplicationName value=\"' || applicationname || '\" /><SourceSequenceNumber value=\"0\" /></VELVOVOPublisher>', 0, 0, 0 FROM ectd_application WHERE applicationkey = @app", ("app", app));
+            Assert.Equal("true", await (await Send(HttpMethod.Get, $"/api/ectd/job/IsJobAlreadyQueued/{app}/0")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task ANodeExtensionOfAnUnreadableBodyIsABadRequest()
         {
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/ectd/nodeextension/removeInvalidXMLCharacters", "\"text\"")).StatusCode);
@@ -543,26 +561,49 @@ namespace Backend.Tests.Plugins
             }
         }
 
-        [Fact]
-        public async Task ThePinnedDossiersOfTheUserAreListedWithTheirNames()
+        /// <summary>
+        /// A user of its own with an application that the dossier widget describes (a regional EU template on
+        /// its sequence), kept in the user's widget list (recent-dossiers or pinned-dossiers) as the widget
+        /// writes it; returns the application key.
+        /// </summary>
+        private long NewWidgetDossier<T>(string list, Func<int, T> entry)
         {
             string user = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @key", ("key", AsNewUser()));
             long app = NewApplication();
             long template = (long)Sql("INSERT INTO ectd_template (templatename, category, type, version) VALUES ('eu regional', 'REGIONAL', 'EU', '3.1') RETURNING templatekey");
             Sql("INSERT INTO ectd_nodegroup (submissionkey, templatekey) SELECT submissionkey, @template FROM ectd_submission WHERE applicationkey = @app", ("template", template), ("app", app));
             var registry = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<VELTATIA.TRS.Common.Core.Logic.RegistryFactory>().CreateRegistry("User Logon");
-            var pin = new System.IO.StringWriter();
-            new System.Xml.Serialization.XmlSerializer(typeof(VELTATIA.TRS.API.Core.Models.PinDossiersModel)).Serialize(pin,
-                new VELTATIA.TRS.API.Core.Models.PinDossiersModel { ApplicationKey = (int)app, PinDate = DateTime.Now });
-            registry.Users.CreateSubKey(user).CreateSubKey("Dossiers.Widget").CreateSubKey("pinned-dossiers").SetValue("0." + app, pin.ToString());
+            var text = new System.IO.StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(T)).Serialize(text, entry((int)app));
+            registry.Users.CreateSubKey(user).CreateSubKey("Dossiers.Widget").CreateSubKey(list).SetValue("0." + app, text.ToString());
             registry.Save();
+            return app;
+        }
 
-            var widget = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, "/api/ectd/widget")).Content.ReadAsStringAsync());
-            var pinned = Assert.Single(widget["pinDossiersWidgetModel"]);
+        private async Task<Newtonsoft.Json.Linq.JObject> DossierWidget() =>
+            Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, "/api/ectd/widget")).Content.ReadAsStringAsync());
+
+        [Fact]
+        public async Task ThePinnedDossiersOfTheUserAreListedWithTheirNames()
+        {
+            long app = NewWidgetDossier("pinned-dossiers", key => new VELTATIA.TRS.API.Core.Models.PinDossiersModel { ApplicationKey = key, PinDate = DateTime.Now });
+
+            var pinned = Assert.Single((await DossierWidget())["pinDossiersWidgetModel"]);
             Assert.Equal(app, (long)pinned["applicationKey"]);
             Assert.Equal(Sql("SELECT applicationname FROM ectd_application WHERE applicationkey = @app", ("app", app)), (string)pinned["applicationName"]);
             Assert.Equal("EU", (string)pinned["region"]);
             Assert.Equal(1, (int)pinned["sequences"]);
+        }
+
+        [Fact]
+        public async Task ARecentDossierIsListedAndPinnedWithinTheUsersWidgetLimits()
+        {
+            long app = NewWidgetDossier("recent-dossiers", key => new VELTATIA.TRS.API.Core.Models.RecentDossiersModel { ApplicationKey = key, RecentDate = DateTime.Now });
+            Assert.Equal("true", await (await Send(HttpMethod.Post, "/api/dashboard", "[{\"name\":\"recent-dossiers\",\"records\":5},{\"name\":\"pinned-dossiers\",\"records\":5}]")).Content.ReadAsStringAsync());
+
+            Assert.Equal(app, (long)Assert.Single((await DossierWidget())["recentDossiersWidgetModel"])["applicationKey"]);
+            Assert.Equal("true", await (await Send(HttpMethod.Post, "/api/ectd/widget/updatedossiers", $"{{\"applicationKey\":{app},\"productId\":0,\"pin\":false}}")).Content.ReadAsStringAsync());
+            Assert.Equal(app, (long)Assert.Single((await DossierWidget())["pinDossiersWidgetModel"])["applicationKey"]);
         }
 
         [Fact]
