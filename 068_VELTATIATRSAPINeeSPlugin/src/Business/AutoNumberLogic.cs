@@ -228,9 +228,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 autoNumberTemplate.Application = application;
                 autoNumberTemplate.TypeApplications = typeApplications;
 
-                string folderPath = System.IO.Path.GetDirectoryName(path);
-                // Takes the directory from System.IO.Path and the file name from the platform Path
-                // helper.
+                string folderPath = VELTATIA.TRS.Common.Win.IO.Path.GetDirectoryName(path);
                 string fileName = VELTATIA.TRS.Common.Win.IO.Path.GetFileName(path);
                 // The second argument to GetFolder is passed as true.
                 var dmsFolder = await GetDmsFolderBusiness().GetFolder(folderPath, true);

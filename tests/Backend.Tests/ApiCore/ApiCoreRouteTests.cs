@@ -7,6 +7,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Security.Claims;
 using System.Text;
 using System.Threading.Tasks;
@@ -309,6 +310,58 @@ namespace Backend.Tests.ApiCore
             Assert.Contains("Job done", await list.Content.ReadAsStringAsync());
             var count = await GetWithToken("/api/notification/countUnReadMessage?userName=" + name, token);
             Assert.Equal("true", await count.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ANotificationAssignedToAUserIsMailedToThemWhenTheyOptedInForItsType()
+        {
+            string mail = "apicore" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.test";
+            string receiver = StoredUserTokenWith("UPDATE velvovo_usergroup SET email = @mail WHERE userkey = @user", ("mail", mail));
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/Notification", "[{\"Type\":\"3\",\"Value\":true,\"isAlert\":false}]", receiver)).StatusCode);
+            string sender = StoredUserTokenWith("UPDATE velvovo_usergroup SET email = 'sender@example.test' WHERE userkey = @user");
+            var sink = new TcpListener(IPAddress.Loopback, 0);
+            sink.Start();
+            var received = ReceiveMail(sink);
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            config.AppSettings.Settings.Remove("SMTPServer");
+            config.AppSettings.Settings.Add("SMTPServer", "127.0.0.1:" + ((IPEndPoint)sink.LocalEndpoint).Port);
+            config.Save();
+            ConfigurationManager.RefreshSection("appSettings");
+            try
+            {
+                await Send(HttpMethod.Put, "/api/notification/Notify", "{\"AccessType\":1,\"UserId\":" + Sql("SELECT userkey FROM velvovo_usergroup WHERE email = @mail", ("mail", mail)) + ",\"Message\":\"Please review\",\"NotificationType\":3}", sender);
+                Assert.Same(received, await Task.WhenAny(received, Task.Delay(5000)));
+                Assert.Contains("RCPT TO:<" + mail + ">", await received);
+            }
+            finally
+            {
+                config.AppSettings.Settings.Remove("SMTPServer");
+                config.Save();
+                ConfigurationManager.RefreshSection("appSettings");
+                sink.Stop();
+            }
+        }
+
+        /// <summary>
+        /// What one SMTP client sends to the listener, acknowledged as a mail server would.
+        /// </summary>
+        private static async Task<string> ReceiveMail(TcpListener sink)
+        {
+            using var client = await sink.AcceptTcpClientAsync();
+            var reader = new StreamReader(client.GetStream());
+            var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+            var received = new StringBuilder();
+            await writer.WriteLineAsync("220 sink");
+            for (string line; (line = await reader.ReadLineAsync()) != null; received.AppendLine(line))
+            {
+                if (line == "DATA")
+                {
+                    await writer.WriteLineAsync("354 go on");
+                    while ((line = await reader.ReadLineAsync()) != null && line != ".") received.AppendLine(line);
+                }
+                await writer.WriteLineAsync(line == "QUIT" ? "221 bye" : "250 ok");
+            }
+            return received.ToString();
         }
 
         [Fact]

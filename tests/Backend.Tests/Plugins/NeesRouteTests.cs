@@ -490,6 +490,23 @@ namespace Backend.Tests.Plugins
             Assert.True(response.StatusCode == HttpStatusCode.OK, body);
             Assert.Contains(JArray.Parse(body), t => (long)t["id"] == (long)added[0]["id"]);
         }
+
+        [Fact]
+        public async Task AnAutoNumberingSavedInADmsFolderLoadsBack()
+        {
+            string path = $@"\\{DmsVolume("readme.txt", "")}\docs\numbers.ixnt";
+            var saved = await Send(HttpMethod.Post, "/api/nees/AutoNumber/SaveAutoNumberTemplate", new JObject
+            {
+                ["NeeSAutonumberLevelModels"] = JArray.Parse("[{\"Level\":1,\"StartAt\":3,\"IncrementBy\":2,\"FormatString\":\"{0}.\"}]"), ["IxntPath"] = path
+            }.ToString());
+            Assert.Equal("true", await saved.Content.ReadAsStringAsync());
+
+            var loaded = await Send(HttpMethod.Patch, "/api/nees/AutoNumber/LoadAutonumberTemplate", new JObject { ["IxntPath"] = path }.ToString());
+            var body = await loaded.Content.ReadAsStringAsync();
+            Assert.True(loaded.StatusCode == HttpStatusCode.OK, body);
+            var level = JObject.Parse(body)["neeSAutonumberLevelModels"].Single();
+            Assert.Equal((3, 2, "{0}."), ((int)level["startAt"], (int)level["incrementBy"], (string)level["formatString"]));
+        }
         #endregion
 
         #region Settings and metadata

@@ -119,6 +119,23 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheFolderStructureNamesTheFilesOfTheDossierFolderByTheirNames()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            await Map(volume);
+            // The folder structure opens the folder as an eCTD dossier's.
+            var ectd = (long)Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, repositorykey, relativepath) SELECT @name, 'eCTD', 'US', repositorykey, '' FROM vwr_archivedossier WHERE dossierkey = @dossier RETURNING dossierkey",
+                ("name", Unique("ectd-")), ("dossier", dossier.Key));
+
+            var nodes = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FolderStructure/get-child-nodes", new JObject
+            {
+                ["Node"] = new JObject { ["Id"] = "1", ["ParentId"] = "0" }, ["FolderType"] = "Folder", ["DossierKey"] = ectd, ["FolderPath"] = dossier.Folder
+            }.ToString()));
+            Assert.Equal(new[] { "Labels", "cover" }, P(nodes, "leafNodes").Select(n => P(n, "name").Value<string>()));
+        }
+
+        [Fact]
         public async Task ADocumentOfAMappedVolumeIsDownloadedToALocalCopy()
         {
             string volume = Unique("nonectd-");

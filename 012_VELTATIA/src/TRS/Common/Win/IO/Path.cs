@@ -78,7 +78,7 @@ namespace VELTATIA.TRS.Common.Win.IO
                     }
                     // Scans back to the last separator but never into the root. "C:\a\b.txt" gives
                     // "C:\a", and "C:\file" gives "C:\".
-                    while ((length > num) && ((path[--length] != DirectorySeparatorChar) && (path[length] != AltDirectorySeparatorChar)))
+                    while ((length > num) && !IsDirectorySeparator(path[--length]))
                     {
                     }
                     return path.Substring(0, length);
@@ -96,10 +96,11 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// </returns>
         public static string GetDirectoryName(string path)
         {
-            // Paths shorter than MAX_PATH go to System.IO.Path; only those of 260 characters or
-            // more use the Long variants. GetFileName, GetFileNameWithoutExtension, GetExtension,
-            // HasExtension and IsPathRooted split the same way.
-            if ((path == null) || (path.Length < MAX_PATH))
+            // Paths shorter than MAX_PATH go to System.IO.Path; those of 260 characters or more
+            // use the Long variants, and so do paths with '\' off Windows, where System.IO.Path
+            // does not split at '\'. GetFileName, GetFileNameWithoutExtension, GetExtension and
+            // HasExtension split by length alone, with each '\' taken as '/'.
+            if ((path == null) || ((path.Length < MAX_PATH) && (OperatingSystem.IsWindows() || (path.IndexOf('\\') == -1))))
             {
                 string str = System.IO.Path.GetDirectoryName(path);
                 // If the input has any '/', every '\' in the framework result becomes '/', keeping
@@ -147,6 +148,7 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// </returns>
         public static string GetFileName(string path)
         {
+            path = path?.Replace('\\', AltDirectorySeparatorChar);
             if ((path == null) || (path.Length < MAX_PATH))
             {
                 return System.IO.Path.GetFileName(path);
@@ -187,6 +189,7 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// </returns>
         public static string GetFileNameWithoutExtension(string path)
         {
+            path = path?.Replace('\\', AltDirectorySeparatorChar);
             if ((path == null) || (path.Length < MAX_PATH))
             {
                 return System.IO.Path.GetFileNameWithoutExtension(path);
@@ -324,7 +327,7 @@ namespace VELTATIA.TRS.Common.Win.IO
                     // For a UNC path, num3 lets the scan pass the first separator after the
                     // leading pair and stop at the second one. So "\\server\share\dir" gives 14,
                     // the length of "\\server\share" without its trailing separator.
-                    while ((num < length) && ((((path[num] != DirectorySeparatorChar) && (path[num] != AltDirectorySeparatorChar)) || (--num3 > 0))))
+                    while ((num < length) && (!IsDirectorySeparator(path[num]) || (--num3 > 0)))
                     {
                         num++;
                     }
@@ -352,7 +355,8 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// </returns>
         internal static bool IsDirectorySeparator(char c)
         {
-            return ((c == DirectorySeparatorChar) || (c == AltDirectorySeparatorChar));
+            // '\' separates as on Windows, also off Windows, where both fields are '/'.
+            return ((c == DirectorySeparatorChar) || (c == AltDirectorySeparatorChar) || (c == '\\'));
         }
 
         /// <summary>
@@ -364,6 +368,7 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// </returns>
         public static string GetExtension(string path)
         {
+            path = path?.Replace('\\', AltDirectorySeparatorChar);
             if ((path == null) || (path.Length < MAX_PATH))
             {
                 return System.IO.Path.GetExtension(path);
@@ -415,6 +420,7 @@ namespace VELTATIA.TRS.Common.Win.IO
         /// </returns>
         public static bool HasExtension(string path)
         {
+            path = path?.Replace('\\', AltDirectorySeparatorChar);
             if ((path == null) || (path.Length < MAX_PATH))
             {
                 return System.IO.Path.HasExtension(path);

@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 							// With a name, the last segment of the session folder is replaced by
 							// that name. For example, "C:\S\abc" with name "Login" becomes
 							// "C:\S\Login\".
-							int position = _configDirectory.LastIndexOf("\\");
+							int position = _configDirectory.LastIndexOfAny(new[] { '\\', '/' });
 							_configDirectory = _configDirectory.Substring(0, position + 1);
 
 							_configDirectory = _configDirectory + _name + System.IO.Path.DirectorySeparatorChar;
