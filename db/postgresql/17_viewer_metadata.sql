@@ -45,11 +45,8 @@ $$ LANGUAGE sql STABLE;
 -- (the outline's labels of the sequence nodes).
 CREATE OR REPLACE FUNCTION fnvwrgetsequencemetadatabydossier(p_dossierkey bigint)
 RETURNS TABLE (sequencenumber varchar, value varchar, region varchar, dossiertype varchar) AS $$
-    SELECT s.sequencenumber, m.value, d.region, s.dossiertype
-    FROM vwr_indx_submission s
-    JOIN vwr_indx_metadata m ON m.submissionkey = s.submissionkey
-    JOIN vwr_indx_attributename a ON a.attrnamekey = m.attrnamekey
-    JOIN vwr_archivedossier d ON d.dossierkey = s.dossierkey
-    WHERE s.dossierkey = p_dossierkey AND a.attrname = 'submission-type' AND m.value <> '[NULL]'
-    ORDER BY s.sequencenumber, m.value;
+    SELECT m.sequencenumber, m.value, d.region, m.dossiertype
+    FROM fnvwrgetsubmissionmetadatabydossier(p_dossierkey) m
+    JOIN vwr_archivedossier d ON d.dossierkey = p_dossierkey
+    WHERE m.attrname = 'submission-type';
 $$ LANGUAGE sql STABLE;
