@@ -156,6 +156,25 @@ namespace Backend.Tests.Viewer
             Assert.Equal(DBNull.Value, Sql("SELECT lastcacheddate FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0000'", ("dossier", dossierKey)));
             Assert.Contains("ArchiveZDEctdProcessor", (string)Sql("SELECT l.errormessage FROM vwr_cachinglog l JOIN vwr_cachingjob j ON j.id = l.cachingjobid WHERE j.foldername = @name AND l.objectname = '0000'", ("name", name)));
         }
+
+        [Fact]
+        public async Task TheDossierManagementListOfAFileSystemRepositoryRecordsTheDossiersItsAgentFindsAndListsThoseTheLicenceAllows()
+        {
+            var (volume, dossier, prefix, type) = (Unique("managed"), Unique("letters-"), Unique("letter"), Unique("type-"));
+            Folder(volume, dossier, Path.Combine("docs", prefix + "-1.pdf"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + volume + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+            await Send(HttpMethod.Post, "/api/viewer/admin/SubtypeConfiguration/InsertSubtype", "{\"Type\":\"" + type + "\",\"Criteria\":\"" + prefix + "*.pdf\",\"DNPLevel\":2,\"IsAutoMatch\":true,\"Order\":1}");
+            var repositoryKey = Sql("INSERT INTO vwr_archiverepository (archivename, archivetype, archivepath, searchinglevel, status) VALUES (@name, 'File System', @path, 3, 1) RETURNING repositorykey",
+                ("name", volume), ("path", @"\\" + volume + @"\archive"));
+
+            // The licence stand-in grants no subtype, so the recorded dossier is not listed.
+            var list = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/Agent/get-dossier-management-list", "{\"RepositoryKey\":" + repositoryKey + ",\"PageNumber\":0,\"IsRefresh\":false}"));
+            Assert.Empty(list["dossiers"]);
+            Assert.Equal("Non-eCTD " + type, Sql("SELECT dossiertype || ' ' || dossiersubtype FROM vwr_archivedossier WHERE repositorykey = @repository AND dossiername = @name", ("repository", repositoryKey), ("name", dossier)));
+            Assert.Equal((int)VELTATIA.TRS.Viewer.Entity.JobType.DiscoveryFS, Sql("SELECT jobtype FROM vwr_cachingjob WHERE foldername = @name", ("name", dossier)));
+            Assert.Equal(-1, (int)JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/Agent/get-dossier-management-list", "{\"RepositoryKey\":" + repositoryKey + ",\"PageNumber\":1,\"IsRefresh\":true}"))["nextPage"]);
+        }
         #endregion
 
         #region Outline tree
