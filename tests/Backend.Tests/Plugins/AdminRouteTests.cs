@@ -580,5 +580,33 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
         }
         #endregion
+
+        #region Shipped settings: archive history actions, domain protocols
+        [Fact]
+        public async Task TheArchiveHistoryOfASubmissionListsTheArchivesOfItsLinksBookmarksAndAnnotations()
+        {
+            long submission = 900000000 + new Random().Next(99999999);
+            // The rows the table archive (007 TableArchiveDBAccess) and a submission's archive write, beside one of another action.
+            Sql("INSERT INTO ectd_submissionhistory (submissionkey, actioncode, username, actiondate, stringresourceid, param0) VALUES " +
+                "(@key, 1012, 'archiver', now(), 'AuditTrail.Submission.HyperlinksArchived.1', '2'), (@key, 1012, 'archiver', now(), 'AuditTrail.Submission.BookmarksArchived.1', '3'), " +
+                "(@key, 1012, 'archiver', now(), 'AuditTrail.Submission.AnnotationsArchived.1', '4'), (@key, 1012, 'archiver', now(), 'AuditTrail.Submission.Archived.1', '0001'), " +
+                "(@key, 1, 'editor', now(), 'AuditTrail.Submission.Modified.1', '0001'), (@other, 1012, 'archiver', now(), 'AuditTrail.Submission.BookmarksArchived.1', '5')",
+                ("key", submission), ("other", submission + 1));
+
+            var entries = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Post, "/api/admin/History/GetArchiveHistoryList", $"[{submission}]")).Content.ReadAsStringAsync());
+            Assert.All(entries, e => Assert.Equal("archiver", (string)e["actionBy"]));
+            // No resource text is loaded, so an action reads as its resource id and its parameter.
+            Assert.Equal(new[] { "AuditTrail.Submission.AnnotationsArchived.1, 4", "AuditTrail.Submission.Archived.1, 0001", "AuditTrail.Submission.BookmarksArchived.1, 3", "AuditTrail.Submission.HyperlinksArchived.1, 2" },
+                entries.Select(e => (string)e["action"]).OrderBy(a => a, StringComparer.Ordinal));
+        }
+
+        [Fact]
+        public async Task TheDomainDialogOffersTheNetworkProtocolWithItsLogonTypeAndLdapWithItsPort()
+        {
+            AsNewUser(admin: true);
+            Assert.Equal("[[{\"key\":\"PortNumber\",\"value\":\"389\"},{\"key\":\"Protocol\",\"value\":\"LDAP\"}],[{\"key\":\"LogonType\",\"value\":\"3\"},{\"key\":\"Protocol\",\"value\":\"NETWORK\"}]]",
+                await (await Send(HttpMethod.Get, "/api/admin/admindomains/configdomains")).Content.ReadAsStringAsync());
+        }
+        #endregion
     }
 }

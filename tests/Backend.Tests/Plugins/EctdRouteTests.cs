@@ -266,13 +266,17 @@ namespace Backend.Tests.Plugins
             }
         }
 
-        [Fact]
-        public async Task TheAutomationDefaultFilesAreNamedByThePluginSettingsAndMissingOnesAreReported()
+        [Theory]
+        [InlineData("MappingFile", "MappingTemplate.json")]
+        [InlineData("CompilationOptsFile", "CompilationOptions.json")]
+        [InlineData("PublicationOptsFile", "PublicationOptions.json")]
+        [InlineData("PublishingOptsFile", "PublishingOptions.json")]
+        public async Task TheAutomationDefaultFilesNamedByThePluginSettingsAreShippedAndRead(string type, string name)
         {
-            var body = await (await Send(HttpMethod.Get, "/api/ectd/AutoBuildingSubmission/ValidateDefaultFile/CompilationOptsFile")).Content.ReadAsStringAsync();
-            Assert.Contains("\"fileName\":\"CompilationOptions.json\"", body);
-            Assert.Contains("NewAutoBuildJob.FileNotExist", body);
-            Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Get, "/api/ectd/AutoBuildingSubmission/ReadFile/MappingFile")).StatusCode);
+            Assert.Equal($"{{\"message\":\"\",\"fileName\":\"{name}\"}}", await (await Send(HttpMethod.Get, $"/api/ectd/AutoBuildingSubmission/ValidateDefaultFile/{type}")).Content.ReadAsStringAsync());
+            var file = await Send(HttpMethod.Get, $"/api/ectd/AutoBuildingSubmission/ReadFile/{type}");
+            Assert.Equal(HttpStatusCode.OK, file.StatusCode);
+            Newtonsoft.Json.Linq.JObject.Parse(await file.Content.ReadAsStringAsync());
         }
 
         [Fact]

@@ -87,6 +87,24 @@ namespace Backend.Tests.Viewer
             }.ToString()));
             Assert.Equal("document", (string)Assert.Single(log["logViewlList"])["objectName"]);
         }
+
+        [Fact]
+        public async Task ACachingJobIsExportedWithTheTextsOfItsDossierTypeJobTypeAndStatusAndThenDeleted()
+        {
+            // A day of its own (before the other tests' jobs), as the export-and-delete takes every job of the days.
+            var start = new DateTime(1800, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
+            var folder = Unique("export-");
+            var job = (long)Sql("INSERT INTO vwr_cachingjob (startdatetime, statusflag, jobtype, dossiertype, foldername) VALUES (@start, 1, 0, 6, @folder) RETURNING id", ("start", start), ("folder", folder));
+            Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, action, objecttype, objectname, status, stringresourceid) VALUES (@job, @start, 'Cache', 'Submission', 'step', 1, '')", ("job", job), ("start", start));
+            var condition = new JObject { ["StartDateTime"] = start.ToString("yyyy/MM/dd"), ["EndDateTime"] = start.AddDays(1).ToString("yyyy/MM/dd"), ["FilterObjectList"] = new JArray() }.ToString();
+
+            var files = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/export-cachingjob/false", condition)).Select(f => (string)f).ToArray();
+            Assert.Contains($"\"Completed\",\"Discovery\",\"\",\"{folder}\",\"None\"", System.IO.File.ReadAllText(files.Single(f => f.EndsWith("CachingJob.csv"))));
+            Assert.Contains(files, f => f.EndsWith("CachingLog_1.csv"));
+
+            Assert.Equal(2, JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/export-cachingjob/true", condition)).Count);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_cachingjob WHERE id = @job", ("job", job)));
+        }
         #endregion
 
         #region Error paths
