@@ -46,6 +46,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin
                      .RegisterType<Pub.Main.Interface.IPublicationExplorerLogic, Pub.Main.Logic.PublicationExplorerLogic>()
                      .RegisterType<ICustomObject, Pub.Framework.Logic.Objects.CustomObject>()
                      .RegisterType<Pub.Main.Interface.ISplitDocumentLogic, Pub.Main.Logic.SplitDocumentLogic>()
+                     .RegisterType<Pub.Main.Interface.IExportPublication, Pub.Main.Logic.ExportPublicationLogic>()
                      .RegisterType<ITemplateManager, Common.Core.Logic.ServerTemplateManager>()
                      .RegisterType<IEctdApplication, Common.Region.Core.Base.Logic.EctdApplication>(new global::Unity.Injection.InjectionConstructor());
 

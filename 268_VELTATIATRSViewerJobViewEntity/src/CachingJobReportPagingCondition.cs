@@ -56,6 +56,7 @@ namespace VELTATIA.TRS.Viewer.JobView.Entity
         public CachingJobReportPagingCondition()
         {
             this.FilterObjectList = new List<FilterObject>();
+            this.FilterObjects = new List<object>();
         }
     }
 }

@@ -368,6 +368,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 viewerApi.EndDateTime = condition.EndDateTime;
                 viewerApi.StartDateTime = condition.StartDateTime;
                 viewerApi.Status = condition.Status;
+                viewerApi.Lang = condition.Lang;
 
                 listFilePath = ExportAndDeleteCachingJob(viewerApi, dataPathDestination, isDeleted);
                 if (listFilePath.Count > 0)

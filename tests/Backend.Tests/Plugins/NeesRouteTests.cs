@@ -542,6 +542,39 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
+        #region Export and placeholders
+        [Fact]
+        public async Task AnExportedPublicationIsWrittenToTheDmsFolder()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name);
+            string volume = DmsVolume("readme.txt", "");
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Publication/ExportPublication",
+                new JObject { ["path"] = $@"\\{volume}\docs\", ["options"] = 0, ["pubId"] = id, ["pubName"] = name }.ToString());
+            Assert.Contains("\"item2\":true", await response.Content.ReadAsStringAsync());
+            var file = Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "docs", name + ".ixp3");
+            Assert.Contains($"name=\"{name}\"", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public async Task APlaceholderKeepsItsDocumentAndIsReattached()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            await Send(HttpMethod.Put, $"/api/nees/PublicationBrowser/publication/{id}/add-document-node",
+                "{\"viewMode\":0,\"data\":{\"id\":" + NodeKey(id, "New Node") + $"}},\"dmsFiles\":[{{\"driver\":\"File System\",\"volume\":\"{DmsVolume("leaf.pdf", "%PDF-1.4 leaf")}\",\"nativeObjectID\":\"\\\\docs\\\\leaf.pdf\"}}]}}");
+            long leaf = NodeKey(id, "leaf.pdf");
+            var document = Sql("SELECT referenceobjectkey FROM ipub_node WHERE nodekey = @node", ("node", leaf));
+
+            Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/nees/PublicationBrowser/publication/transform", $"{{\"pubId\":{id},\"selectedNodeId\":{leaf}}}")).StatusCode);
+            Assert.Equal(document, Sql("SELECT referenceobjectkey FROM ipub_node WHERE nodekey = @node AND type = @placeholder", ("node", leaf), ("placeholder", (long)NodeType.Placeholder)));
+            Assert.Equal("true", await (await Send(HttpMethod.Post, $"/api/nees/PublicationBrowser/publication/{id}/reattach-document/{leaf}")).Content.ReadAsStringAsync());
+            Assert.Contains((int)NodeType.Document, await OpenedNodeTypes(id));
+        }
+        #endregion
+
         #region Settings and metadata
         [Fact]
         public async Task TheLocalTableOfContentsSettingIsShipped()

@@ -87,6 +87,23 @@ namespace Backend.Tests.Viewer
             }.ToString()));
             Assert.Equal("document", (string)Assert.Single(log["logViewlList"])["objectName"]);
         }
+
+        [Fact]
+        public async Task TheJobViewExportsAJobAndItsLogToFilesAndDeletesThem()
+        {
+            var start = new DateTime(1800, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
+            var step = Unique("step-");
+            var job = (long)Sql("INSERT INTO vwr_cachingjob (startdatetime, statusflag, jobtype, foldername) VALUES (@start, 1, 0, @step) RETURNING id", ("start", start), ("step", step));
+            Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, action, objecttype, objectname, status, stringresourceid) VALUES (@job, @start, 'Cache', 'Submission', @step, 1, '')",
+                ("job", job), ("start", start), ("step", step));
+
+            var day = start.ToString("yyyy/MM/dd");
+            var files = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/JobView/ExportAndDeleteCachingJob/true",
+                new JObject { ["StartDateTime"] = day, ["EndDateTime"] = day, ["JobType"] = "-1", ["DossierType"] = "-1", ["Status"] = "-1", ["Lang"] = "en-US" }.ToString()))["item2"].Select(f => (string)f).ToList();
+            Assert.Equal(new[] { "CachingJob.csv", "CachingLog_1.csv" }, files.Select(System.IO.Path.GetFileName));
+            Assert.Contains(step, System.IO.File.ReadAllText(files[1]));
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_cachinglog WHERE cachingjobid = @job", ("job", job)));
+        }
         #endregion
 
         #region Error paths

@@ -219,11 +219,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         #region Methods
 
         /// <summary>
-        /// The copy is not stored yet (ID 0); it shares the rendition and the master page.
+        /// The copy keeps the key until it is stored anew; it shares the rendition and the master page.
         /// </summary>
         public IDocument Clone()
         {
             IDocument document = GetDocumentService();
+            document.ID = ID;
             document.DmsRendition = DmsRendition;
             document.MasterPageType = MasterPageType;
             document.MasterPage = MasterPage;
