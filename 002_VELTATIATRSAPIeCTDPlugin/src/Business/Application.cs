@@ -1484,7 +1484,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     // catch then returns the models built so far.
                     long applicationKey = entity.GetType().GetProperty("ApplicationKey")?.GetValue(entity, null);
                     long submissionKey = entity.GetType().GetProperty("SubmissionKey")?.GetValue(entity, null);
-                    int allSubCount = entity.GetType().GetProperty("AllSubsCount")?.GetValue(entity, null);
+                    int allSubCount = entity.GetType().GetProperty("Journeycount")?.GetValue(entity, null);
 
                     // Entries are grouped per dossier. AllSubsCount comes from the first entry
                     // seen for each dossier.

@@ -489,6 +489,22 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnApplicationTheUserMayWriteInCarriesTheArchiveInformationOfItsSubmissions()
+        {
+            long user = AsNewUser();
+            long app = NewApplication();
+            long archived = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 1, 0, now())", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, @create, 1)", ("app", app), ("user", user), ("create", 1L << 33));
+            Sql("INSERT INTO ectd_submissionhistory (submissionkey, actioncode, username, actiondate, stringresourceid, param0) VALUES (@sub, 1012, 'archiver', now(), 'AuditTrail.Submission.BookmarksArchived.1', '3')", ("sub", archived));
+
+            var list = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, "/api/ectd/application/get-applications-with-write-privilege?includeDeletedAppSub=false")).Content.ReadAsStringAsync());
+            var archive = System.Linq.Enumerable.Single(list, a => (long)a["id"] == app)["archiveInformation"];
+            Assert.Equal(2, (int)archive["allSubsCount"]);
+            Assert.Equal(archived.ToString(), (string)Assert.Single(archive["archivedSubmissionList"])["key"]);
+        }
+
+        [Fact]
         public async Task AnUnknownApplicationNameGivesAnEmptyApplication()
         {
             var response = await Send(HttpMethod.Get, "/api/ectd/application/get-by-name/no-such-app-" + Guid.NewGuid().ToString("N"));
