@@ -65,6 +65,15 @@ AS $$
     RETURNING attribute_key;
 $$ LANGUAGE sql;
 
+CREATE OR REPLACE FUNCTION prlmbookmarkattrentryupdate(p_bookmark_key bigint, p_author varchar, p_owner varchar, p_appcategory varchar, p_keyword varchar, p_status bigint, p_shared bigint, p_isreconciled bigint, p_ismigrate bigint)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE lm_bookmarkattribute SET author = p_author, owner = p_owner, appcategory = p_appcategory, keyword = p_keyword, status = p_status, shared = p_shared, isreconciled = p_isreconciled, ismigrate = p_ismigrate
+        WHERE bookmark_key = p_bookmark_key
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;
+
 CREATE OR REPLACE FUNCTION prlmbookmarkgroupinsert(p_bookmarkgroup_name varchar, OUT bookmarkgroup_key bigint)
 AS $$
     INSERT INTO lm_bookmarkgroup (bookmarkgroup_name)
@@ -84,6 +93,15 @@ AS $$
     INSERT INTO lm_linkattribute (hyperlink_key, author, owner, appcategory, keyword, status, readonly, sharelink, isreconciled, ismigrate)
     VALUES (p_hyperlink_key, p_author, p_owner, p_appcategory, p_keyword, p_status, p_readonly, p_sharelink, p_isreconciled, p_ismigrate)
     RETURNING linkattribute_key;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION prlmlinkattrentryupdate(p_hyperlink_key bigint, p_author varchar, p_owner varchar, p_appcategory varchar, p_keyword varchar, p_status bigint, p_readonly bigint, p_sharelink bigint, p_isreconciled bigint, p_ismigrate bigint)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE lm_linkattribute SET author = p_author, owner = p_owner, appcategory = p_appcategory, keyword = p_keyword, status = p_status, readonly = p_readonly, sharelink = p_sharelink, isreconciled = p_isreconciled, ismigrate = p_ismigrate
+        WHERE hyperlink_key = p_hyperlink_key
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION prlmlinkaudittrailentryinsert(p_hyperlink_key bigint, p_document_key bigint, p_user_id varchar, p_action bigint, p_actiondatetime timestamp, p_changed_item bigint, p_description varchar, p_contenttype bigint, p_appcategory varchar, OUT audittrail_key bigint)
@@ -338,6 +356,15 @@ AS $$
     INSERT INTO ipub_template (name, type, dmsrenditionkey, options)
     VALUES (p_name, p_type, p_dmsrenditionkey, p_options)
     RETURNING templatekey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION spipubtemplateupdate(p_templatekey bigint, p_name varchar, p_type integer, p_dmsrenditionkey bigint, p_options varchar)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE ipub_template SET name = p_name, type = p_type, dmsrenditionkey = p_dmsrenditionkey, options = p_options
+        WHERE templatekey = p_templatekey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION spleafhistoryinsert(p_leafnodekey bigint, p_actioncode integer, p_username varchar, p_actiondate timestamp, p_reasonforchange varchar, p_stringresourceid varchar, p_param0 varchar, p_param1 varchar, p_param2 varchar, p_param3 varchar, p_param4 varchar, p_param5 varchar, OUT historykey bigint)

@@ -29,6 +29,17 @@ RETURNS integer AS $$
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
 
+-- Renames a sequence: the sequence numbers come as zero-padded text; returns how many rows it changed.
+CREATE OR REPLACE FUNCTION spsequencenumberedit(p_submissionkey bigint, p_newsequencenumber varchar,
+    p_oldsequencenumber varchar, OUT reval integer)
+AS $$
+    WITH changed AS (
+        UPDATE ectd_submission SET sequencenumber = p_newsequencenumber::bigint
+        WHERE submissionkey = p_submissionkey AND sequencenumber = p_oldsequencenumber::bigint
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;
+
 CREATE OR REPLACE FUNCTION prlmannotgroupinsert(p_annotationgroup_name varchar, OUT annotation_key bigint)
 AS $$
     INSERT INTO lm_annotationgroup (annotationgroup_name) VALUES (p_annotationgroup_name)

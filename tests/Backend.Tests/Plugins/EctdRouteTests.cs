@@ -515,6 +515,15 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Empty(Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync())["children"]);
         }
+
+        [Fact]
+        public async Task ASequenceIsRenamed()
+        {
+            long app = NewApplication();
+            var response = await Send(HttpMethod.Put, $"/api/ectd/submission/updateSequenceNumber?applicationID={app}&newSeqNumber=7&oldSeqNumber=0");
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+            Assert.Equal(7L, Sql("SELECT sequencenumber FROM ectd_submission WHERE applicationkey = @app", ("app", app)));
+        }
         #endregion
 
         #region Attribute mapping, audit trail, dossier widget, XML metadata

@@ -524,6 +524,24 @@ namespace Backend.Tests.Plugins
             Assert.Contains(JArray.Parse(body), t => (long)t["id"] == (long)added[0]["id"]);
         }
 
+        [Theory]
+        [InlineData("EditTableTemplate", TemplateType.TableTemplate)]
+        [InlineData("EditTabTemplate", TemplateType.TabTemplate)]
+        [InlineData("EditMasterPageTemplate", TemplateType.MasterPage)]
+        public async Task AnEditedTemplateTakesTheNewDocumentAndItsName(string route, TemplateType type)
+        {
+            AsAdministrator();
+            string volume = DmsVolume("edited.pdf", "%PDF-1.4 edited");
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (contenttype, isprimaryrendition, pagecount) VALUES ('pdf', 1, 1) RETURNING dmsrenditionkey");
+            long key = (long)Sql("INSERT INTO ipub_template (name, type, dmsrenditionkey, isdeleted) VALUES (@name, @type, @rendition, 0) RETURNING templatekey",
+                ("name", Unique("old-")), ("type", (long)type), ("rendition", rendition));
+
+            var response = await Send(HttpMethod.Put, $"/api/nees/template/{route}/{key}", $"[{{\"driver\":\"File System\",\"volume\":\"{volume}\",\"objectID\":\"\\\\docs\\\\edited.pdf\"}}]");
+            Assert.True(response.StatusCode == HttpStatusCode.OK, await response.Content.ReadAsStringAsync());
+            Assert.Equal("edited.pdf", Sql("SELECT name FROM ipub_template WHERE templatekey = @key", ("key", key)));
+            Assert.Equal(volume, Sql("SELECT d.volume FROM ipub_template t JOIN velvovo_dmsrendition r USING (dmsrenditionkey) JOIN velvovo_dmsversion v USING (dmsversionkey) JOIN velvovo_dmsdocument d USING (dmsdocumentkey) WHERE t.templatekey = @key", ("key", key)));
+        }
+
         [Fact]
         public async Task AnAutoNumberingSavedInADmsFolderLoadsBack()
         {

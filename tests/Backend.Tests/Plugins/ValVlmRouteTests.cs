@@ -699,6 +699,32 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnUpdatedBookmarkKeepsItsNewKeywordAndHistory()
+        {
+            string initialId = "keyword-" + Guid.NewGuid().ToString("N");
+            long key = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/BookmarkManagement/SaveBookmarks",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"title\":\"Draft\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":1}}]}}"))["bookmarkKeys"].Single().Value<long>();
+
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/bookmark/updateBookmarks",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"bookmarkKey\":{key},\"title\":\"Final\",\"keyword\":\"reviewed\",\"appType\":\"Viewer\",\"historyDescription\":\"renamed\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"destPage\":1}}]}}"));
+            Assert.Equal("reviewed", JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/bookmark/loadVirtualBookmarks", Document(initialId)))["virtualBookmarks"].Single().Value<string>("keyword"));
+            Assert.Equal("renamed", JArray.Parse(await Body(HttpMethod.Post, $"/api/vlm/dmsdocument/getHistoriesInfo/{key}/2/Viewer", Document(initialId))).Single().Value<string>("description"));
+        }
+
+        [Fact]
+        public async Task AnUpdatedLinkKeepsItsNewKeywordAndHistory()
+        {
+            string initialId = "relinked-" + Guid.NewGuid().ToString("N");
+            string link = $"\"sourcePage\":1,\"destPage\":3,\"linkRect\":{{\"left\":10,\"top\":20,\"right\":110,\"bottom\":40}},\"sourceDoc\":{Document(initialId)},\"destDoc\":{Document(initialId + "-dest")}}}";
+            long key = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink", "{" + link)).Value<long>("hyperlinkKey");
+
+            Assert.Equal("true", await Body(HttpMethod.Patch, "/api/vlm/hyperlink/updateLinkProperties",
+                $"{{\"hyperlinkKey\":{key},\"keyword\":\"checked\",\"appType\":\"Viewer\",\"historyDescription\":\"checked\"," + link));
+            Assert.Equal("checked", JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{Document(initialId)},\"hyperlinkType\":0}}")).Single().Value<string>("keyword"));
+            Assert.Contains(JArray.Parse(await Body(HttpMethod.Post, $"/api/vlm/dmsdocument/getHistoriesInfo/{key}/1/Viewer", Document(initialId))), h => h.Value<string>("description") == "checked");
+        }
+
+        [Fact]
         public async Task AnAutoReturnBookmarkToTheWholeDestinationIsStoredAtTheTopOfTheSourceAndAnOverwriteReplacesIt()
         {
             string initialId = "return-" + Guid.NewGuid().ToString("N");
