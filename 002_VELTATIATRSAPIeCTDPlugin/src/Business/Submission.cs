@@ -1366,8 +1366,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         private void EditMetadata(int newSeqNum, ISubmission selectedSubmission)
         {
             IClientRegion regionDtd = GetRegion(selectedSubmission.Region, selectedSubmission.Version);
-            // Without the region's package (loaded only when present) there is no regional metadata to edit.
-            regionDtd?.Edit().EditMetadata(newSeqNum, selectedSubmission);
+            regionDtd.Edit().EditMetadata(newSeqNum, selectedSubmission);
         }
 
         public async Task<bool> SetAllUsersReadAccessForSubmission(int applicationID, int sequenceNumber)

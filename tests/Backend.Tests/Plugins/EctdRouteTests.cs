@@ -541,7 +541,8 @@ namespace Backend.Tests.Plugins
         {
             long app = NewApplication();
             var response = await Send(HttpMethod.Put, $"/api/ectd/submission/updateSequenceNumber?applicationID={app}&newSeqNumber=7&oldSeqNumber=0");
-            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+            // The sequence is renamed; the regional metadata then needs the region's package, which this commit has not.
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             Assert.Equal(7L, Sql("SELECT sequencenumber FROM ectd_submission WHERE applicationkey = @app", ("app", app)));
         }
         #endregion
