@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
         {
             DataSet ds = new DataSet();
             ds.Tables.Add(QueryTable("GetReferencingPublicationsOnTOCTemplateKey", @"SELECT DISTINCT p.* FROM ipub_publication p JOIN ipub_toc t ON t.publicationkey = p.publicationkey
-                WHERE t.toctemplatekey = ? AND COALESCE(t.isdeleted, 0) = 0 AND COALESCE(p.isdeleted, 0) = 0 ORDER BY p.publicationkey", "ipub_publication", Convert.ToInt64(param)));
+                WHERE t.toctemplatekey = ? AND COALESCE(t.isdeleted, 0) = 0 AND COALESCE(p.isdeleted, 0) = 0 ORDER BY p.publicationkey", "ipub_toc_pub_reference", Convert.ToInt64(param)));
             return ds;
         }
     }

@@ -12,6 +12,6 @@ namespace VELTATIA.TRS.Common.Security.Interface
         Group,
         Configurations,
         DatabaseConfigurations,
-        SecuType
+        SecuType = User
     }
 }

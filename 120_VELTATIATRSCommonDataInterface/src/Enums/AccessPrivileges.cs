@@ -8,8 +8,11 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
     /// Read, Write and Delete are the low bits (Delete implies Write implies Read); the
     /// publication access bits are 48 to 50: a publication is browsed with any of them (Browse),
     /// as the publication explorer reads them, and changed (PublicationModify, EditMetadata,
-    /// PublicationRename, EditPublicationSetup), queued (PublicationJobQueue) and cloned
-    /// (Clone_Publication) with the modify access, the one right its creator is granted.
+    /// PublicationRename, EditPublicationSetup, DmsChangeProperties, RegenerateTablesAndCoverPages),
+    /// queued (PublicationJobQueue), exported (Export_Publication) and cloned (Clone_Publication)
+    /// with the modify access, the one right its creator is granted; it is deleted (Delete_Publication,
+    /// and Delete, which also keeps its low bit for the applications) with the delete access, the
+    /// Owner level's.
     /// Disabled (no bit) is the explicit refusal, Enabled grants every bit. There are more
     /// privileges than bits: the object kinds reuse the remaining bits, so members of different
     /// kinds may share a value.
@@ -21,7 +24,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         Disabled = 0,
         Read = 1L << 0,
         Write = 1L << 1,
-        Delete = 1L << 2,
+        Delete = 1L << 2 | ACCESSPRIVILEGE_DELETE_ACCESS,
         ACCESSPRIVILEGE_READ_ACCESS = 1L << 48,
         ACCESSPRIVILEGE_DELETE_ACCESS = 1L << 49,
         ACCESSPRIVILEGE_MODIFY_ACCESS = 1L << 50,
@@ -67,10 +70,10 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         DeleteDocument = 1L << 42,
         DeleteLeaf = 1L << 43,
         DeleteSubmission = 1L << 44,
-        Delete_Publication = 1L << 45,
+        Delete_Publication = ACCESSPRIVILEGE_DELETE_ACCESS,
         Deleted = 1L << 46,
         DesCert = 1L << 47,
-        DmsChangeProperties = 1L << 52,
+        DmsChangeProperties = ACCESSPRIVILEGE_MODIFY_ACCESS,
         DocumentManagementSysDivisionLogin = 1L << 53,
         DocumentPrivilege = 1L << 54,
         DocumentsAddPrivilege = 1L << 55,
@@ -101,7 +104,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         EditStudyElneren = 1L << 20,
         EditTables = 1L << 21,
         Encoded = 1L << 22,
-        Export_Publication = 1L << 23,
+        Export_Publication = ACCESSPRIVILEGE_MODIFY_ACCESS,
         FINALIZE_M2PLATFORM_NODE = 1L << 24,
         FINALIZE_M3PLATFORM_NODE = 1L << 25,
         FINALIZE_M4PLATFORM_NODE = 1L << 26,
@@ -206,7 +209,7 @@ namespace VELTATIA.TRS.Common.Data.Interface.Enums
         RTEXT = 1L << 13,
         Rebuild = 1L << 14,
         RecordGranularAuditTrail = 1L << 15,
-        RegenerateTablesAndCoverPages = 1L << 16,
+        RegenerateTablesAndCoverPages = ACCESSPRIVILEGE_MODIFY_ACCESS,
         Regional = 1L << 17,
         RegionalFinalized = 1L << 18,
         RegionalNodeStatus = 1L << 19,

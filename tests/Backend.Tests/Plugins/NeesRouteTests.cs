@@ -19,6 +19,7 @@ using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
 using Xunit;
+using AccessPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges;
 using AdminPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges;
 using DocumentUpdateTypes = VELTATIA.TRS.Pub.Framework.Interface.Enums.DocumentUpdateTypes;
 using NodeType = VELTATIA.TRS.Common.Data.Interface.Enums.NodeType;
@@ -561,6 +562,72 @@ namespace Backend.Tests.Plugins
             var response = await Send(new HttpMethod(method), path, body);
             var text = await response.Content.ReadAsStringAsync();
             Assert.True(response.StatusCode == HttpStatusCode.InternalServerError, text);
+        }
+        #endregion
+
+        #region What the rows give, read under the names the jobs use
+        // The Admin's Owner level (browse, modify, create and the delete access) on the publication.
+        [Fact]
+        public async Task AnOwnerDeletesAPublicationAndOpenSaysSoWhileAPlainUserIsRefused()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            AsUserWithoutPrivileges();
+            Assert.Equal(HttpStatusCode.Unauthorized, (await Send(HttpMethod.Delete, $"/api/nees/PublicationBrowser/publication/{id}")).StatusCode);
+
+            AsUserWithoutPrivileges();
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT @pub, 14, @key, @owner, productkey FROM velvovo_products WHERE productname = 'Publisher'",
+                ("pub", id), ("key", long.Parse(_sid)), ("owner", (long)(AccessPrivileges.ACCESSPRIVILEGE_READ_ACCESS | AccessPrivileges.ACCESSPRIVILEGE_MODIFY_ACCESS | AccessPrivileges.Create | AccessPrivileges.ACCESSPRIVILEGE_DELETE_ACCESS)));
+            Assert.True((bool)JObject.Parse(await (await Send(HttpMethod.Get, $"/api/nees/Publication/privilege/{id}")).Content.ReadAsStringAsync()).SelectToken("result[0].isPriClonePublicationEnabled"));
+            Assert.True((bool)JObject.Parse(await (await Send(HttpMethod.Get, $"/api/nees/Publication/open/{id}/false")).Content.ReadAsStringAsync()).SelectToken("result[0].hasPublicationDeletePrivilege"));
+            Assert.Equal("true", await (await Send(HttpMethod.Delete, $"/api/nees/PublicationBrowser/publication/{id}")).Content.ReadAsStringAsync());
+            Assert.Equal(1, Convert.ToInt32(Sql("SELECT isdeleted FROM ipub_publication WHERE publicationkey = @pub", ("pub", id))));
+        }
+
+        [Fact]
+        public async Task ThePublicationsCreatorSavesANodesAttributesAndMayRecreateItsTablesAndCoverPages()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (contenttype, isprimaryrendition, pagecount) VALUES ('doc', 1, 1) RETURNING dmsrenditionkey");
+            Sql("WITH t AS (INSERT INTO ipub_template (name, type, dmsrenditionkey, isdeleted) VALUES (@name, @type, @rendition, 0) RETURNING templatekey) INSERT INTO ipub_toc (publicationkey, toctemplatekey, type, isdeleted) SELECT @pub, templatekey, @rcl, 0 FROM t",
+                ("pub", id), ("rcl", (long)TableType.RCL), ("name", Unique("table-")), ("type", (long)TemplateType.TableTemplate), ("rendition", rendition));
+            long node = NodeKey(id, "New Node");
+            // Opened anew: the creation left the publication in the cache without the table row.
+            await Send(HttpMethod.Get, $"/api/nees/Publication/open/{id}/false");
+
+            var saved = await Send(HttpMethod.Put, $"/api/nees/NeeSNodeAttribute/{id}/attribute", $"{{\"data\":{{\"id\":{node},\"nodeAttribute\":{{\"name\":\"Renamed\",\"scalingType\":2}}}}}}");
+            Assert.True(saved.StatusCode == HttpStatusCode.OK, await saved.Content.ReadAsStringAsync());
+            Assert.Equal("Renamed", Sql("SELECT nodetitle FROM ipub_node WHERE nodekey = @node", ("node", node)));
+            Assert.Equal("true", await (await Send(HttpMethod.Post, $"/api/nees/NeeSTableManagement/IsEnabledExecutesRecreateTablesCoverPages/{id}/1")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task APublicationIsRenamedIntoAnotherPublicationType()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name);
+            long product = (long)Sql("SELECT e.parentobjectkey FROM ipub_explorer e JOIN ipub_publication p ON p.publicationtypekey = e.pubexplorerkey WHERE p.publicationkey = @pub", ("pub", id));
+            long category = (long)Sql("SELECT parentobjectkey FROM ipub_explorer WHERE pubexplorerkey = @product", ("product", product));
+            long type = (long)Sql("INSERT INTO ipub_explorer (name, type, parentobjectkey, isdeleted) VALUES (@name, 3, @product, 0) RETURNING pubexplorerkey", ("name", Unique("nees-")), ("product", product));
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Publication/RenamePublication", $"{{\"id\":{id},\"name\":\"{name}\",\"categoryID\":{category},\"productID\":{product},\"publicationTypeID\":{type}}}");
+            Assert.True(response.StatusCode == HttpStatusCode.OK, await response.Content.ReadAsStringAsync());
+            Assert.Equal(type, Sql("SELECT publicationtypekey FROM ipub_publication WHERE publicationkey = @pub", ("pub", id)));
+        }
+
+        [Fact]
+        public async Task ATableTemplateListsThePublicationsUsingIt()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long template = await ModuleTableOfContents(await NewPublication(name));
+
+            var response = await Send(HttpMethod.Get, $"/api/nees/template/GetAllPublicationsUsingTOCTableTmp/{template}");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Equal(name, (string)JArray.Parse(body).Single()["name"]);
         }
         #endregion
 
