@@ -19,7 +19,7 @@ namespace VELTATIA.TRS.Viewer.Configuration
 
         public string GetCacheLocation()
         {
-            return ViewerAppSettings.GetViewerConfigValue("CacheLocation", Path.Combine(Path.GetTempPath(), "ViewerCache"));
+            return ViewerAppSettings.GetViewerConfigValue("CacheLocation", Path.GetFullPath(ViewerAppSettings.GetConfigValue("CommonSessionFolder", Path.Combine(Path.GetTempPath(), "ViewerCache"))));
         }
 
         public string GetCacheUrl()

@@ -48,7 +48,9 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
 
         public UserMapping GetUserMappingByKey(long userMappingKey)
         {
-            return _dbAccess.GetUserMappingByKey(userMappingKey);
+            var mapping = _dbAccess.GetUserMappingByKey(userMappingKey);
+            if (mapping != null) mapping.UserPassword = new DesEncode(mapping.DataModel.EncryptedPassword, true, PasswordKey(DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(mapping.DataModel.UserKey)));
+            return mapping;
         }
 
         public bool DeleteUserMapping(long userMappingKey)

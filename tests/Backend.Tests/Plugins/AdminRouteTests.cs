@@ -369,6 +369,23 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnApplicationOfTheEctdAccessTreeListsItsSubmissionsWithTheirRights()
+        {
+            long me = AsNewUser(admin: true);
+            long app = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey",
+                ("name", "admin-app-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 0, 0, now())", ("app", app));
+            long granted = (long)Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 1, 0, now()) RETURNING submissionkey", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@sub, 4, @user, 1, 1)", ("sub", granted), ("user", me));
+
+            var node = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/ectdaccess/nodes/submission/Unknown/{app}/1/1/{me}")).Content.ReadAsStringAsync());
+            Assert.Equal(new[] { "0000", "0001" }, node["nodes"].Select(n => n.Value<string>("name")));
+            var submission = node["nodes"].Single(n => n.Value<long>("id") == granted);
+            Assert.Equal(app, submission["grantedObject"].Value<long>("applicationKey"));
+            Assert.Contains(submission["grantedObject"]["accessPrivileges"], p => p.Value<string>("privilegeKey") == "Read");
+        }
+
+        [Fact]
         public async Task ThePublisherAccessTreeOfAUserStartsAtAllCategories()
         {
             long me = AsNewUser(admin: true);

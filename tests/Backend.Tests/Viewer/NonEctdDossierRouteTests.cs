@@ -160,6 +160,32 @@ namespace Backend.Tests.Viewer
         }
         #endregion
 
+        #region Cached XML content and mappings by key
+        [Fact]
+        public async Task AnXmlDocumentOfAMappedVolumeShowsItsTextAfterItsPreparation()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            File.WriteAllText(Path.Combine(LocalFolder(volume), "data.xml"), "<study><title>XML text</title></study>");
+            await Map(volume);
+
+            var prepared = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "NonOutlineTree", ["Url"] = dossier.Folder + @"\data.xml" }.ToString()));
+            var content = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/xml-content", P(prepared, "result")[0].ToString()));
+            Assert.Contains("<title>XML text</title>", P(content, "fileContent").Value<string>());
+        }
+
+        [Fact]
+        public async Task AMappingReadByItsKeyIsTheMappingTheListGives()
+        {
+            await Map(Unique("nonectd-"));
+            var listed = Assert.Single(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetUserMappings?userKey=" + _sid)));
+
+            var byKey = JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/UserManagement/GetUserMappingByKey/" + P(listed, "id")));
+            Assert.True(JToken.DeepEquals(listed, byKey), byKey.ToString());
+        }
+        #endregion
+
         #region Repositories
         [Fact]
         public async Task ARepositoryAddedOnAMappedVolumeIsStoredAsFileSystemAndListed()
