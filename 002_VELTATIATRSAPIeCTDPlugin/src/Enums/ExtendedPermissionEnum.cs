@@ -5,7 +5,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
     /// </summary>
     public enum ExtendedPermissionEnum
     {
-        Private,
-        Managed
+        // The object types the save writes its rows under: a leaf's and a folder's.
+        Private = (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.LeafNode,
+        Managed = (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.FolderNode
     }
 }

@@ -613,5 +613,30 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/supportcompatibledata")).StatusCode);
         }
         #endregion
+
+        #region Read under the names they are written (issue 41)
+        [Fact]
+        public async Task TheSavedExtendedAccessOfAUserReadsBack()
+        {
+            long user = AsNewUser(true);
+            long app = NewApplication();
+            long submission = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            Assert.Equal("true", await (await Send(HttpMethod.Put, "/api/ectd/Explorer/extended-access",
+                $"{{\"applicationId\":{app},\"submissionId\":{submission},\"securityType\":1,\"securityKey\":\"{user}\",\"data\":{{\"leafMember\":[{{\"key\":\"11\",\"value\":3}}],\"folderMember\":[{{\"key\":\"21\",\"value\":3}}]}}}}")).Content.ReadAsStringAsync());
+
+            var access = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/ectd/Explorer/extended-access/{submission}/{user}/false")).Content.ReadAsStringAsync());
+            Assert.Equal("11", (string)Assert.Single(access["leafMember"])["key"]);
+            Assert.Equal("21", (string)Assert.Single(access["folderMember"])["key"]);
+        }
+
+        [Fact]
+        public async Task TheLogOfAJobOfAnUnlicensedRegionHoldsTheRefusal()
+        {
+            long job = (long)Sql("INSERT INTO velvovo_jobqueue (jobtype, jobstatus, options, error, warning, information) VALUES (2, 0, '<eCTDXPress version=\"2.2\"><Region value=\"EU\" /><RegionalDtdVersion value=\"3.0.4\" /></eCTDXPress>', 0, 0, 0) RETURNING jobkey");
+            var row = Assert.Single(Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, $"/api/ectd/job/LogById/{job}")).Content.ReadAsStringAsync()));
+            Assert.Equal("Error.ProcessLog.UnsupportLicense.1", (string)row["format"]);
+            Assert.Equal("EU", (string)Assert.Single(row["params"]));
+        }
+        #endregion
     }
 }

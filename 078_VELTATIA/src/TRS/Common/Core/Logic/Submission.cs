@@ -191,7 +191,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get { return _privileges ?? (CurrentUser == null ? null : _privileges = GetPrivileges(CurrentUser)); }
             set { _privileges = value; }
         }
-        public virtual String Region { get; protected set; }
+        /// <summary>The region's name: the same value as RegionType.</summary>
+        public virtual String Region { get { return RegionType; } }
         public virtual bool IsNonPrimarySubmission()
         {
             return !IsPrimarySubmission();
