@@ -44,9 +44,11 @@ namespace VELTATIA.TRS.Common.Data.Interface
 
         private void InitRelations()
         {
-            // No constraints: rows are loaded from the database and from XML in any order.
+            // Keys without constraints: they are loaded from the database and from XML in any order.
+            // Values with one (keys are loaded first), so the id the database gives a new key is
+            // carried to its values.
             Relations.Add(new DataRelation(KeyKeyRelation, Key.IdColumn, Key.ParentIdColumn, false));
-            Relations.Add(new DataRelation(KeyValueRelation, Key.IdColumn, Value.KeyIdColumn, false));
+            Relations.Add(new DataRelation(KeyValueRelation, Key.IdColumn, Value.KeyIdColumn, true));
         }
 
         [Serializable]

@@ -412,7 +412,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 string indexFileName = string.Empty;
                 if (isExisted == true)
                 {
-                    if (StringHelper.Equals(System.IO.Path.GetFileName(indexXml), "index-r-022.xml", true, true, true))
+                    if (StringHelper.Equals(VELTATIA.TRS.Common.Win.IO.Path.GetFileName(indexXml), "index-r-022.xml", true, true, true))
                     {
                         indexFileName = "index-r-022.xml";
                     }
@@ -427,7 +427,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     indexFileName = "index.xml";
                 }
 
-                if (!StringHelper.Equals(System.IO.Path.GetFileName(indexXml), indexFileName, true, true, true))
+                if (!StringHelper.Equals(VELTATIA.TRS.Common.Win.IO.Path.GetFileName(indexXml), indexFileName, true, true, true))
                     return await Task.FromResult(new KeyValuePair<string, string[]>("Wizard.Selected.IndexXml", null));
 
                 try

@@ -133,6 +133,10 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
             // trailing one; a null relativePath throws here.
             if ((archivePath.EndsWith("\\") && relativePath.StartsWith("\\")) || (archivePath.EndsWith("/") && relativePath.StartsWith("/")))
                 relativePath = relativePath.Remove(0, 1);
+            // A Windows-form root ("\\vol") is joined with '\' as on Windows, also off Windows,
+            // where Path.Combine would join it with '/'.
+            if ((archivePath.IndexOf('\\') != -1) && (relativePath.Length != 0))
+                return archivePath.TrimEnd('\\', '/') + "\\" + relativePath;
             // Path.Combine returns relativePath alone when it is rooted, which is why the matching
             // leading slash is stripped first.
             return System.IO.Path.Combine(archivePath, relativePath);

@@ -88,6 +88,14 @@ namespace Backend.Tests.ApiCore
             return new JwtSecurityTokenHandler().WriteToken(new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials));
         }
 
+        private object Sql(string sql)
+        {
+            var configuration = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using var connection = new NpgsqlConnection(configuration["ConnectionStrings:TRS50"]);
+            connection.Open();
+            return new NpgsqlCommand(sql, connection).ExecuteScalar();
+        }
+
         private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null)
         {
             var request = new HttpRequestMessage(method, path);
@@ -127,6 +135,21 @@ namespace Backend.Tests.ApiCore
         {
             var folders = JArray.Parse(await Text(HttpMethod.Get, "/api/dms/folder/volume/trashfolders?fullPath=" + Uri.EscapeDataString(@"\\Submissions\0001")));
             Assert.Equal(@"\\Submissions\0001\m9", (string)folders.Single()["fullPath"]);
+        }
+
+        [Fact]
+        public async Task AVolumesFirstAliasAndHiddenFlagSavedThroughAdminAreReadBack()
+        {
+            // The driver's alias and hidden-volume keys are made by this save.
+            Sql("DELETE FROM velvovo_property WHERE name IN ('VolumeAlias', 'DisabledVolumes') AND parentkey IN (SELECT propertykey FROM velvovo_property WHERE name = 'File System')");
+            string volume = "Volume" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory(Path.Combine(ConfigurationManager.AppSettings[FileSystemDmsRepository.RootSetting], volume));
+            Assert.Equal("true", await Text(HttpMethod.Put, "/api/admin/admindmsmanagement/DmsManagement", "{\"dms\":\"File System\",\"volume\":\"" + volume + "\",\"newVolumeAlias\":\"Archive\",\"isHidden\":true}"));
+
+            Assert.Contains(JArray.Parse(await Text(HttpMethod.Get, "/api/dms/volume/alias")), a => (string)a["volume"] == volume && (string)a["alias"] == "Archive");
+            Assert.Contains(JArray.Parse(await Text(HttpMethod.Get, "/api/dms/volume/hidden")), h => (string)h["volume"] == volume && (string)h["driver"] == "File System");
+            var listed = JArray.Parse(await Text(HttpMethod.Get, "/api/dms/dmslistview/volumes?driver=File%20System"));
+            Assert.Equal("Archive", (string)listed.Single(v => (string)v["volume"] == volume)["name"]);
         }
 
         [Fact]

@@ -452,6 +452,14 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheImportWizardTakesADmsPathToAnIndexXmlAndRefusesAnotherFileName()
+        {
+            async Task<string> Check(string path) => await (await Send(HttpMethod.Get, "/api/ectd/Import/ValidateIndexXMLPath?indexXml=" + Uri.EscapeDataString(path))).Content.ReadAsStringAsync();
+            Assert.Equal("{\"message\":\"\"}", await Check(@"\\vol\imp\0000\index.xml"));
+            Assert.NotEqual("{\"message\":\"\"}", await Check(@"\\vol\imp\0000\other.xml"));
+        }
+
+        [Fact]
         public async Task ANodeExtensionOfAnUnreadableBodyIsABadRequest()
         {
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/ectd/nodeextension/removeInvalidXMLCharacters", "\"text\"")).StatusCode);

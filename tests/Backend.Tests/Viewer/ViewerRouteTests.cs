@@ -59,10 +59,10 @@ namespace Backend.Tests.Viewer
         /// An archived eCTD dossier of the region in a File System repository of its own, granted to
         /// the user: sequence 0000 never cached, 0001 cached when it last changed.
         /// </summary>
-        private long ArchivedDossier(string region, string name)
+        private long ArchivedDossier(string region, string name, string repository = null)
         {
             var repositoryKey = Convert.ToInt32(Sql("INSERT INTO vwr_archiverepository (archivename, archivetype, archivepath) VALUES (@name, 'File System', @path) RETURNING repositorykey",
-                ("name", name), ("path", @"\\" + name + @"\archive")));
+                ("name", name), ("path", repository ?? @"\\" + name + @"\archive")));
             var dossierKey = Convert.ToInt64(Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, repositorykey, relativepath, sequencecount) VALUES (@name, 'eCTD', @region, @repository, @name, 2) RETURNING dossierkey",
                 ("name", name), ("region", region), ("repository", repositoryKey)));
             Sql("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, applicationname, inactive, lastmodifieddate) VALUES (@dossier, '0000', 'app', 0, @modified)", ("dossier", dossierKey), ("modified", Modified));
@@ -215,6 +215,22 @@ namespace Backend.Tests.Viewer
             Assert.Equal("Duplicated", (string)duplicated["type"]);
             Assert.Equal("0001", (string)duplicated["sequence"]);
             Assert.Equal("<span>Duplicated Application Number " + application + " with :</span><br><span>- " + other + @" \ 0001</span><br>", (string)duplicated["additionalInformation"]);
+        }
+
+        [Fact]
+        public async Task TheBackboneOfADossierAtAVolumeRootListsItsSequences()
+        {
+            var name = Unique("rooted-");
+            var dossierKey = ArchivedDossier("US", name, @"\\" + name);
+            Directory.CreateDirectory(Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, name, name, "0000"));
+            Directory.CreateDirectory(Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, name, name, "0001"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+
+            var root = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/FolderStructure/get-root-folder", "{\"DossierKey\":" + dossierKey + "}")).Single();
+            var backbone = new JObject { ["FolderType"] = "Backbone", ["DossierKey"] = dossierKey, ["FolderPath"] = root["fullPath"], ["Node"] = new JObject { ["Id"] = "root", ["NodeType"] = "Backbone" } };
+            var nodes = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FolderStructure/get-child-nodes", backbone.ToString()))["leafNodes"];
+            Assert.Equal(new[] { "0000", "0001" }, nodes.Select(n => (string)n["name"]));
         }
 
         [Fact]

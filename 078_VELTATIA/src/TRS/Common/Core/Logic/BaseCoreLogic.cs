@@ -293,7 +293,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// </summary>
         public virtual IProperty OpenSubKey(string name)
         {
-            char[] separators = new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            char[] separators = new char[] { '\\', Path.AltDirectorySeparatorChar };
 
             // Open this key if <i>name</i> is null or empty.
             if (StringHelper.IsNullOrEmpty(name, true)) return this;
@@ -480,7 +480,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// </summary>
         public virtual IProperty CreateSubKey(string subkey)
         {
-            char[] separators = new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+            char[] separators = new char[] { '\\', Path.AltDirectorySeparatorChar };
 
             // Open this key if <i>name</i> is null or empty.
             if (StringHelper.IsNullOrEmpty(subkey, true))
