@@ -32,8 +32,8 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         Completed = 8,
         [EnumMember]
         Draft = 9,
-        [EnumMember]
-        Ectd = 10,
+        /// <summary>The stage the viewer's agents read an archived dossier under: the same stage as Archive.</summary>
+        Ectd = Archive,
         [EnumMember]
         Final = 11,
         [EnumMember]

@@ -97,7 +97,7 @@ namespace Backend.Tests.Viewer
         {
             _factory.Services.GetService(typeof(IUnityContainer));
             var container = DIContainerAccess.Instance.Resolve<IUnityContainer>();
-            container.RegisterInstance<IEctdProcessor>("ArchiveZZEctdProcessor", new ArchivedSequenceReader());
+            container.RegisterInstance<IEctdProcessor>(VELTATIA.TRS.Viewer.Entity.DossierView.DossierStage.Archive + "ZZEctdProcessor", new ArchivedSequenceReader());
             if (!container.IsRegistered<IEctdRepository>("eCTD"))
             {
                 // The archived sequences' store, as the (missing) regional packages register it.

@@ -129,7 +129,7 @@ namespace Backend.Tests.Viewer
             _factory.Services.GetService(typeof(IUnityContainer));
             var container = DIContainerAccess.Instance.Resolve<IUnityContainer>();
             var reader = new CachingSequenceReader();
-            container.RegisterInstance<IEctdProcessor>("ArchiveZCEctdProcessor", reader);
+            container.RegisterInstance<IEctdProcessor>(VELTATIA.TRS.Viewer.Entity.DossierView.DossierStage.Archive + "ZCEctdProcessor", reader);
             if (!container.IsRegistered<IEctdRepository>("eCTD"))
             {
                 // The archived sequences' store, as the (missing) regional packages register it.
@@ -137,6 +137,9 @@ namespace Backend.Tests.Viewer
             }
             var name = Unique("cached-");
             var dossierKey = ArchivedDossier("ZC", name);
+            Folder(name, name, Path.Combine("0000", "index.xml"), Path.Combine("0001", "index.xml"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
 
             var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"\"}")).Single();
             Assert.Equal(0, (int)result["result"]);
@@ -150,11 +153,32 @@ namespace Backend.Tests.Viewer
         {
             var name = Unique("uncached-");
             var dossierKey = ArchivedDossier("ZD", name);
+            Folder(name, name, Path.Combine("0000", "index.xml"), Path.Combine("0001", "index.xml"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
 
             var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"\"}")).Single();
             Assert.Equal(-5, (int)result["result"]);
             Assert.Equal(DBNull.Value, Sql("SELECT lastcacheddate FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0000'", ("dossier", dossierKey)));
-            Assert.Contains("ArchiveZDEctdProcessor", (string)Sql("SELECT l.errormessage FROM vwr_cachinglog l JOIN vwr_cachingjob j ON j.id = l.cachingjobid WHERE j.foldername = @name AND l.objectname = '0000'", ("name", name)));
+            Assert.Contains(VELTATIA.TRS.Viewer.Entity.DossierView.DossierStage.Archive + "ZDEctdProcessor", (string)Sql("SELECT l.errormessage FROM vwr_cachinglog l JOIN vwr_cachingjob j ON j.id = l.cachingjobid WHERE j.foldername = @name AND l.objectname = '0000'", ("name", name)));
+        }
+
+        [Fact]
+        public async Task TheCorrespondenceFlagIsSetForAnArchivedDossierWithACorrespondenceFolderOnly()
+        {
+            string letters = Unique("Letters "), with = Unique("letters-"), without = Unique("no-letters-");
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, 6, 16, @privilege)", ("user", long.Parse(_sid)), ("privilege", 1L << 28));
+            await Send(HttpMethod.Post, "/api/viewer/CorrespondenceSetting/regular", "{\"FolderName\":\"" + letters + "\"}");
+            foreach (var (name, folder) in new[] { (with, letters), (without, "0000") })
+            {
+                Folder(name, name, folder + "/letter.pdf");
+                Sql("INSERT INTO velvovo_usermapping (userkey, dms, volume, mappedusername) SELECT userkey, 'File System', @volume, 'agent' FROM velvovo_usergroup WHERE username = 'AgentAdmin'", ("volume", name));
+                var dossierKey = ArchivedDossier("EU", name);
+
+                var result = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/update-correspondence-dossier", "{\"dossierKey\":" + dossierKey + "}"));
+                Assert.Equal(name == with, (bool)result["hasCorrespondence"]);
+                Assert.Equal(name == with ? 1 : 0, Convert.ToInt32(Sql("SELECT iscontainscorrespondence FROM vwr_archivedossier WHERE dossierkey = @dossier", ("dossier", dossierKey))));
+            }
         }
 
         [Fact]
