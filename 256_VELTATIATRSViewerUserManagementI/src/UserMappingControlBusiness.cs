@@ -36,8 +36,8 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
         public List<UserMapping> GetUserMappings(long userGroupKey)
         {
             var mappings = _dbAccess.GetUserMappings(userGroupKey) ?? new List<UserMapping>();
-            var account = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(userGroupKey);
-            mappings.ForEach(m => m.UserPassword = new DesEncode(m.DataModel.EncryptedPassword, true, PasswordKey(account)));
+            var account = Account(userGroupKey);
+            mappings.ForEach(m => DecryptPassword(m, account));
             return mappings;
         }
 
@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
         public UserMapping GetUserMappingByKey(long userMappingKey)
         {
             var mapping = _dbAccess.GetUserMappingByKey(userMappingKey);
-            if (mapping != null) mapping.UserPassword = new DesEncode(mapping.DataModel.EncryptedPassword, true, PasswordKey(DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(mapping.DataModel.UserKey)));
+            if (mapping != null) DecryptPassword(mapping, Account(mapping.DataModel.UserKey));
             return mapping;
         }
 
@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
             {
                 return false;
             }
-            var account = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(user.ID);
+            var account = Account(user.ID);
             if (account == null)
             {
                 Log.WarnFormat("No mapping saved by {0}: account {1} is not there", loggedinUserName, user.ID);
@@ -78,6 +78,17 @@ namespace VELTATIA.TRS.Viewer.UserManagement.Logic
         public DmsCredential CreateDmsCredential(TrsVwrUser user)
         {
             return user == null ? null : DmsAccessUtil.CreateDmsCredential(GetUserMappings(user.ID), user);
+        }
+
+        private static IUserGroup Account(long userGroupKey)
+        {
+            return DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object> { false }).GetUserGroup(userGroupKey);
+        }
+
+        /// <summary>A mapping read back carries its password decrypted with its owner's key.</summary>
+        private static void DecryptPassword(UserMapping mapping, IUserGroup account)
+        {
+            mapping.UserPassword = new DesEncode(mapping.DataModel.EncryptedPassword, true, PasswordKey(account));
         }
 
         /// <summary>
