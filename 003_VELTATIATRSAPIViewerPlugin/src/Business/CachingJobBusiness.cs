@@ -385,9 +385,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         //Get keyresource from dictionary
                         if (!string.IsNullOrEmpty(item.StringResourceID))
                         {
-                            // Each non-empty resource ID must be a key in resources. Otherwise the
-                            // dictionary indexer throws, and the export fails through the general
-                            // catch below.
+                            // Each non-empty resource ID must be a key in resources (the resx holds
+                            // every ID the agents' JobLogger writes). Otherwise the dictionary indexer
+                            // throws, and the export fails through the general catch below.
                             item.StringResourceID = resources[item.StringResourceID];
                         }
                     }

@@ -107,6 +107,30 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task ACachingJobWhoseLogRowsCarryTheAgentsMessageIdsIsExportedWithTheirTextsAndThenDeleted()
+        {
+            var start = new DateTime(1800, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
+            var job = (long)Sql("INSERT INTO vwr_cachingjob (startdatetime, statusflag, jobtype, foldername) VALUES (@start, 1, 0, 'agent') RETURNING id", ("start", start));
+            // Every message id the agents' JobLogger writes into a log row.
+            var ids = ("submission.register.completed.1 submission.modified.register.completed.2 submission.update.completed.1 submission.remove.completed.1 " +
+                "submission.index.regional.cache.completed.1 submission.register.failed.3 submission.modified.register.failed.3 submission.remove.failed.3 " +
+                "submission.index.regional.cache.failed.3 submission.index.regional.failed.5 submission.dtd.not.supported invalid.sequence.number " +
+                "dossier.register.failed.specialchars dossier.register.failed.3 dossier.update.failed.3 dossier.remove.failed.3 correspondence.update.failed.3 " +
+                "dossier.register.completed.1 dossier.update.completed.1 dossier.remove.completed.1 correspondence.update.completed.1 repository.monitor.failed.2").Split(' ');
+            Sql("INSERT INTO vwr_cachinglog (cachingjobid, startdatetime, action, objecttype, objectname, status, stringresourceid) SELECT @job, @start, 'Create', 'Dossier', 'agent', 1, unnest(@ids)",
+                ("job", job), ("start", start), ("ids", ids));
+            var condition = new JObject { ["StartDateTime"] = start.ToString("yyyy/MM/dd"), ["EndDateTime"] = start.AddDays(1).ToString("yyyy/MM/dd"), ["FilterObjectList"] = new JArray() }.ToString();
+
+            var files = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/export-cachingjob/false", condition)).Select(f => (string)f).ToArray();
+            var log = System.IO.File.ReadAllText(files.Single(f => f.EndsWith("CachingLog_1.csv")));
+            Assert.Contains("\"Dossier register completed agent\"", log);
+            Assert.Contains("\"Submission index regional cache completed agent\"", log);
+
+            Assert.Equal(2, JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/export-cachingjob/true", condition)).Count);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_cachinglog WHERE cachingjobid = @job", ("job", job)));
+        }
+
+        [Fact]
         public async Task TheJobViewExportsAJobAndItsLogToFilesAndDeletesThem()
         {
             var start = new DateTime(1800, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
