@@ -31,8 +31,6 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         [EnumMember]
         NonpriSubmisson,
         [EnumMember]
-        NotGroupType,
-        [EnumMember]
         RelatedSubmission,
         [EnumMember]
         TapeBackup,
@@ -55,6 +53,8 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
         [EnumMember]
         BodStudy,
         [EnumMember]
-        NonPrimarySubmission
+        NonPrimarySubmission,
+        /// <summary>The type the viewer's agents read a submission in no group under: the same type as Normal.</summary>
+        NotGroupType = Normal
     }
 }

@@ -185,3 +185,13 @@ RETURNS TABLE (taskid bigint, dossierkey bigint, submissionnumber varchar, title
     WHERE s.dossierkey = p_dossierkey
     ORDER BY s.sequencenumber, t.taskid;
 $$ LANGUAGE sql;
+
+-- The agent's removal of a submission whose folder is gone closes the tasks still open on it (not
+-- Completed nor Closed) and gives their ids. vwr_task keeps no updater, so p_updatedby is not kept.
+CREATE OR REPLACE FUNCTION fnvwr_close_open_tasks_by_submission(p_dossierkey bigint, p_sequencenumber varchar, p_updatedby varchar)
+RETURNS TABLE (taskid bigint) AS $$
+    UPDATE vwr_task t SET status = 'Closed', modifieddate = now()
+    WHERE t.dossierkey = p_dossierkey AND t.submissionnumber = p_sequencenumber
+      AND lower(coalesce(t.status, '')) NOT IN ('completed', 'closed')
+    RETURNING t.taskid;
+$$ LANGUAGE sql;

@@ -44,3 +44,14 @@ RETURNS TABLE (submissionkey integer, sequencenumber varchar, duplicatedossierna
     WHERE s.dossierkey = p_dossierkey AND m.value <> '[NULL]'
     ORDER BY s.sequencenumber, od.dossiername;
 $$ LANGUAGE sql STABLE;
+
+-- The agent's delete of a dossier whose folder is gone from its DMS: its submissions go, with their
+-- metadata and the grouped submissions they take part in; the dossier row and its other information stay.
+CREATE OR REPLACE FUNCTION spdeletedossierbydossierkey(p_dossierkey bigint)
+RETURNS integer AS $$
+    DELETE FROM vwr_indx_metadata WHERE submissionkey IN (SELECT submissionkey FROM vwr_indx_submission WHERE dossierkey = p_dossierkey);
+    DELETE FROM vwr_groupedsubmission WHERE prsubkey IN (SELECT submissionkey FROM vwr_indx_submission WHERE dossierkey = p_dossierkey)
+        OR nprsubkey IN (SELECT submissionkey FROM vwr_indx_submission WHERE dossierkey = p_dossierkey);
+    WITH deleted AS (DELETE FROM vwr_indx_submission WHERE dossierkey = p_dossierkey RETURNING 1)
+    SELECT count(*)::integer FROM deleted;
+$$ LANGUAGE sql;

@@ -164,6 +164,38 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task CachingADossierWhoseFolderIsGoneFromItsVolumeDeletesItsSubmissionsAndKeepsTheDossier()
+        {
+            var name = Unique("gone-");
+            var dossierKey = ArchivedDossier("ZD", name);
+            Folder(name, "other", "letter.pdf");
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+
+            var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"\"}")).Single();
+            Assert.Equal(0, (int)result["result"]);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM vwr_indx_submission WHERE dossierkey = @dossier", ("dossier", dossierKey)));
+            Assert.Equal(1L, Sql("SELECT count(*) FROM vwr_archivedossier WHERE dossierkey = @dossier", ("dossier", dossierKey)));
+        }
+
+        [Fact]
+        public async Task CachingADossierWhoseSequenceFolderIsGoneDeletesThatSubmissionClosingItsOpenTaskAndKeepsTheOthers()
+        {
+            var name = Unique("sequence-gone-");
+            var dossierKey = ArchivedDossier("ZD", name);
+            Folder(name, name, Path.Combine("0000", "index.xml"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+            var task = Sql("INSERT INTO vwr_task (dossierkey, submissionnumber, title, status) VALUES (@dossier, '0001', 'review', 'Open') RETURNING taskid", ("dossier", dossierKey));
+
+            var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"0000,0001\"}"));
+            Assert.Equal(new[] { "0001:-6", "0000:0" }, result.Select(r => (string)r["submssionSequence"] + ":" + (int)r["result"]));
+            Assert.Equal("0000", Sql("SELECT string_agg(sequencenumber, ',') FROM vwr_indx_submission WHERE dossierkey = @dossier", ("dossier", dossierKey)));
+            Assert.Equal(1L, Sql("SELECT count(*) FROM vwr_archivedossier WHERE dossierkey = @dossier", ("dossier", dossierKey)));
+            Assert.Equal("Closed", Sql("SELECT status FROM vwr_task WHERE taskid = @task", ("task", task)));
+        }
+
+        [Fact]
         public async Task TheCorrespondenceFlagIsSetForAnArchivedDossierWithACorrespondenceFolderOnly()
         {
             string letters = Unique("Letters "), with = Unique("letters-"), without = Unique("no-letters-");
