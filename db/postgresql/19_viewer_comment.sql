@@ -30,3 +30,30 @@ CREATE OR REPLACE FUNCTION vwrcommentinsert(
             p_isdeleted, p_creationdate, p_updateddate)
     RETURNING commentkey;
 $$ LANGUAGE sql;
+
+-- A comment on a document of an in-progress dossier (eCTDXPress integration): its insert, which returns
+-- its key, and its update, which returns the number of rows it changed.
+CREATE OR REPLACE FUNCTION spvwrcommentinsertinprogress(
+    p_leafnodekey bigint, p_submissionkey bigint, p_subject varchar, p_note varchar, p_attachedfile varchar,
+    p_commentstatus bigint, p_commenttype bigint, p_userkey bigint, p_assigneduserkey bigint, p_parentkey bigint,
+    p_accesstype bigint, p_creationdate timestamp, OUT commentkey bigint) AS $$
+    INSERT INTO ectd_comment (leafnodekey, submissionkey, subject, note, attachedfile, commentstatus, commenttype,
+                              userkey, assigneduserkey, parentkey, accesstype, creationdate)
+    VALUES (p_leafnodekey, p_submissionkey, p_subject, p_note, p_attachedfile, p_commentstatus, p_commenttype,
+            p_userkey, p_assigneduserkey, p_parentkey, p_accesstype, p_creationdate)
+    RETURNING commentkey;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION spcommentupdate(
+    p_commentkey bigint, p_leafnodekey bigint, p_subject varchar, p_note varchar, p_attachedfile varchar,
+    p_commentstatus integer, p_commenttype integer, p_userkey bigint, p_assigneduserkey bigint, p_parentkey bigint,
+    p_accesstype integer, p_updateddate timestamp)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE ectd_comment SET leafnodekey = p_leafnodekey, subject = p_subject, note = p_note, attachedfile = p_attachedfile,
+            commentstatus = p_commentstatus, commenttype = p_commenttype, userkey = p_userkey,
+            assigneduserkey = p_assigneduserkey, parentkey = p_parentkey, accesstype = p_accesstype, updateddate = p_updateddate
+        WHERE commentkey = p_commentkey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;

@@ -185,3 +185,10 @@ RETURNS TABLE (taskid bigint, dossierkey bigint, submissionnumber varchar, title
     WHERE s.dossierkey = p_dossierkey
     ORDER BY s.sequencenumber, t.taskid;
 $$ LANGUAGE sql;
+
+-- The dossier a document path ('/' between names; a PDF link opened in the viewer) lies in: by the same
+-- rule as a remote file manager path.
+CREATE OR REPLACE FUNCTION fnvwrgetdossierbydocpath(p_documentpath varchar)
+RETURNS SETOF vwr_archivedossier AS $$
+    SELECT * FROM fnvwrgetdossierbyrfmpath(p_documentpath);
+$$ LANGUAGE sql;

@@ -89,6 +89,29 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task ACommentOnAnInProgressDossierIsAddedAndChanged()
+        {
+            long dossier = Dossier();
+            // In progress: the dossier of an eCTDXPress connection with an API address.
+            Sql("WITH c AS (INSERT INTO vwr_ectd_connection (connectionname, apiaddressurl) VALUES (@name, 'http://127.0.0.1:9/') RETURNING ectdconnectionkey) " +
+                "UPDATE vwr_archivedossier SET ectdconnectionkey = (SELECT ectdconnectionkey FROM c) WHERE dossierkey = @dossier", ("name", Unique("connection-")), ("dossier", dossier));
+
+            var added = JObject.Parse(await Send(HttpMethod.Post, Route, Comment(dossier, "in progress")));
+            Assert.Equal(0, Get(added, "result").Value<int>());
+            long key = Get(Get(added, "comment"), "CommentKey").Value<long>();
+            Assert.Equal("in progress", Get(Get(added, "comment"), "Subject").Value<string>());
+
+            var change = JObject.Parse(Comment(dossier, "in progress"));
+            change["IsModify"] = true;
+            change["CommentKey"] = key;
+            change["Note"] = "changed note";
+            var changed = JObject.Parse(await Send(HttpMethod.Post, Route, change.ToString()));
+            Assert.Equal(0, Get(changed, "result").Value<int>());
+            Assert.Equal("changed note", Get(Get(changed, "comment"), "Note").Value<string>());
+            Assert.Equal("changed note", Sql("SELECT note FROM ectd_comment WHERE commentkey = @key", ("key", key)));
+        }
+
+        [Fact]
         public async Task TheCommentDialogsReadTheCommentItsDocumentItsTaskItsHistoryAndWhoItCanBeAssignedTo()
         {
             long dossier = Dossier();

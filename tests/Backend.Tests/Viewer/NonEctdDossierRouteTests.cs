@@ -158,6 +158,20 @@ namespace Backend.Tests.Viewer
                 new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "NonOutlineTree", ["Url"] = dossier.Folder + @"\cover.pdf" }.ToString()));
             Assert.True(P(prepared, "success").Value<bool>(), prepared.ToString());
         }
+
+        [Fact]
+        public async Task APdfLinkToADocumentOfTheDossierOpensItInTheDossierThatHoldsItsPath()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            File.Copy(Backend.Tests.Pdf.PdfFiles.Write(Backend.Tests.Pdf.PdfFiles.Folder(), 1, false), Path.Combine(LocalFolder(volume), "cover.pdf"), true);
+            Grant(dossier.Key);
+            await Map(volume);
+
+            var prepared = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "PdfNavigation", ["Url"] = dossier.Folder + @"\cover.pdf" }.ToString()));
+            Assert.True(P(prepared, "success").Value<bool>(), prepared.ToString());
+        }
         #endregion
 
         #region Cached XML content and mappings by key
