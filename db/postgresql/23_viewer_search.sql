@@ -195,3 +195,10 @@ RETURNS TABLE (taskid bigint) AS $$
       AND lower(coalesce(t.status, '')) NOT IN ('completed', 'closed')
     RETURNING t.taskid;
 $$ LANGUAGE sql;
+
+-- The dossier a document path ('/' between names; a PDF link opened in the viewer) lies in: by the same
+-- rule as a remote file manager path.
+CREATE OR REPLACE FUNCTION fnvwrgetdossierbydocpath(p_documentpath varchar)
+RETURNS SETOF vwr_archivedossier AS $$
+    SELECT * FROM fnvwrgetdossierbyrfmpath(p_documentpath);
+$$ LANGUAGE sql;
