@@ -509,3 +509,41 @@ RETURNS void
 AS $$
     DELETE FROM velvovo_registryvalue WHERE registryvaluekey = p_registryvaluekey;
 $$ LANGUAGE sql;
+
+-- Issue 48: the update and delete beside spinsertpropertyvalue (delete gets the same five parameters,
+-- only the key counts), the release of the section locks older than the cut-off, and a sequence's
+-- attach (0) or detach (1). Each returns how many rows it changed.
+CREATE OR REPLACE FUNCTION spupdatepropertyvalue(p_propertyvaluekey bigint, p_propertykey bigint, p_name varchar,
+    p_typecode bigint, p_value varchar)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE velvovo_propertyvalue SET propertykey = p_propertykey, name = p_name, typecode = p_typecode, value = p_value
+        WHERE propertyvaluekey = p_propertyvaluekey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION spdeletepropertyvalue(p_propertyvaluekey bigint, p_propertykey bigint, p_name varchar,
+    p_typecode bigint, p_value varchar)
+RETURNS integer AS $$
+    WITH changed AS (
+        DELETE FROM velvovo_propertyvalue WHERE propertyvaluekey = p_propertyvaluekey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION spfoldernodelockdeletebylimiteddatetime(p_limiteddatetime timestamp)
+RETURNS integer AS $$
+    WITH changed AS (
+        DELETE FROM ectd_foldernodelock WHERE lockdate < p_limiteddatetime
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION spsubmissionattachdetach(p_submissionkey bigint, p_isdetached bigint)
+RETURNS integer AS $$
+    WITH changed AS (
+        UPDATE ectd_submission SET isdetached = p_isdetached WHERE submissionkey = p_submissionkey
+        RETURNING 1)
+    SELECT count(*)::integer FROM changed;
+$$ LANGUAGE sql;

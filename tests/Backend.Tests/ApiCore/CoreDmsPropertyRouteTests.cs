@@ -153,6 +153,23 @@ namespace Backend.Tests.ApiCore
         }
 
         [Fact]
+        public async Task AVolumesAliasIsChangedThenRemovedAndTheHiddenVolumeIsShownAgain()
+        {
+            string volume = "Volume" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory(Path.Combine(ConfigurationManager.AppSettings[FileSystemDmsRepository.RootSetting], volume));
+            string save = "{\"dms\":\"File System\",\"volume\":\"" + volume + "\",";
+            Assert.Equal("true", await Text(HttpMethod.Put, "/api/admin/admindmsmanagement/DmsManagement", save + "\"newVolumeAlias\":\"Archive\",\"isHidden\":true}"));
+
+            Assert.Equal("true", await Text(HttpMethod.Put, "/api/admin/admindmsmanagement/DmsManagement", save + "\"volumeAlias\":\"Archive\",\"newVolumeAlias\":\"Store\",\"isHidden\":true}"));
+            Assert.Contains(JArray.Parse(await Text(HttpMethod.Get, "/api/dms/volume/alias")), a => (string)a["volume"] == volume && (string)a["alias"] == "Store");
+
+            Assert.Equal("true", await Text(HttpMethod.Put, "/api/admin/admindmsmanagement/DmsManagement", save + "\"volumeAlias\":\"Store\",\"newVolumeAlias\":\"Store\",\"isSameValue\":true,\"isHidden\":false}"));
+            Assert.DoesNotContain(JArray.Parse(await Text(HttpMethod.Get, "/api/dms/volume/alias")), a => (string)a["volume"] == volume);
+            Assert.DoesNotContain(JArray.Parse(await Text(HttpMethod.Get, "/api/dms/volume/hidden")), h => (string)h["volume"] == volume);
+            Assert.Contains(volume, JObject.Parse(await Text(HttpMethod.Get, "/api/dms/DmsSearch/volume-names?driverName=File%20System"))["volumeNames"].Select(n => (string)n));
+        }
+
+        [Fact]
         public async Task TheFileSystemDriverIsTheDefaultDriver()
         {
             Assert.Equal("[\"File System\"]", await Text(HttpMethod.Get, "/api/dms/driver/default"));

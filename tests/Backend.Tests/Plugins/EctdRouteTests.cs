@@ -553,6 +553,32 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
             Assert.Equal(7L, Sql("SELECT sequencenumber FROM ectd_submission WHERE applicationkey = @app", ("app", app)));
         }
+
+        [Fact]
+        public async Task AStaleSectionLockIsReleasedWhenTheApplicationIsOpenedForEdit()
+        {
+            long app = NewApplication();
+            long sub = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            long stale = (long)Sql("INSERT INTO ectd_foldernodelock (foldernodekey, submissionkey, lockby, lockdate) VALUES (1, @sub, 1, now() - interval '1 day') RETURNING foldernodelockkey", ("sub", sub));
+            // The open itself stops further on, as before; the stale lock is released first.
+            await Send(HttpMethod.Get, $"/api/ectd/application/{app}/4");
+            Assert.Equal(0L, Sql("SELECT count(*) FROM ectd_foldernodelock WHERE foldernodelockkey = @lock", ("lock", stale)));
+        }
+
+        [Fact]
+        public async Task ASequenceIsDetachedAndAttachedAgain()
+        {
+            AsNewUser(true);
+            long app = NewApplication();
+            long sub = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            foreach (var (detached, stored) in new[] { (true, 1L), (false, 0L) })
+            {
+                var response = await Send(HttpMethod.Post, $"/api/ectd/sequencemanagement/applySequenceManagement?applicationID={app}",
+                    $"[{{\"id\":{sub},\"sequence\":\"0000\",\"isDetached\":{detached.ToString().ToLower()},\"status\":0}}]");
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Equal(stored, Sql("SELECT isdetached FROM ectd_submission WHERE submissionkey = @sub", ("sub", sub)));
+            }
+        }
         #endregion
 
         #region Attribute mapping, audit trail, dossier widget, XML metadata
