@@ -213,6 +213,46 @@ namespace Backend.Tests.Plugins
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Get, "/api/ectd/myreview/tree")).StatusCode);
         }
 
+        /// <summary>A leaf with its document in sequence 0000 of an application of its own (see NewApplication); returns the keys.</summary>
+        private (long App, long Sub, long Leaf) NewReviewLeaf()
+        {
+            long app = NewApplication();
+            long sub = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            long group = (long)Sql("INSERT INTO ectd_nodegroup (submissionkey) VALUES (@sub) RETURNING nodegroupkey", ("sub", sub));
+            long folder = (long)Sql("INSERT INTO ectd_foldernode (nodegroupkey, submissionkey, templatenodeid) VALUES (@group, @sub, 'm1') RETURNING foldernodekey", ("group", group), ("sub", sub));
+            long rendition = (long)Sql("WITH d AS (INSERT INTO velvovo_dmsdocument (dms, name) VALUES ('FS', 'cover.pdf') RETURNING dmsdocumentkey), v AS (INSERT INTO velvovo_dmsversion (dmsdocumentkey, versionlabel) SELECT dmsdocumentkey, '1.0' FROM d RETURNING dmsversionkey) "
+                + "INSERT INTO velvovo_dmsrendition (dmsversionkey, contenttype) SELECT dmsversionkey, 'pdf' FROM v RETURNING dmsrenditionkey");
+            long leaf = (long)Sql("INSERT INTO ectd_leafnode (foldernodekey, submissionkey, title, dmsrenditionkey, leafid, nodegroupkey, leaftype) VALUES (@folder, @sub, 'Cover', @rendition, 'cover', @group, 0) RETURNING leafnodekey",
+                ("folder", folder), ("sub", sub), ("rendition", rendition), ("group", group));
+            return (app, sub, leaf);
+        }
+
+        [Fact]
+        public async Task ALeafAddedToTheReviewListIsAnsweredTrue()
+        {
+            long user = AsNewUser();
+            long leaf = NewReviewLeaf().Leaf;
+            var response = await Send(HttpMethod.Post, "/api/ectd/myreview/add", $"{{\"nodeKey\":{leaf},\"leaf\":{{\"id\":{leaf},\"name\":\"Cover\"}}}}");
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+            Assert.Equal(1L, Sql("SELECT count(*) FROM velvovo_myreview WHERE userkey = @user AND nodekey = @leaf", ("user", user), ("leaf", leaf)));
+        }
+
+        [Fact]
+        public async Task TheReviewTreeListsAnEntryWithItsApplicationAndSubmission()
+        {
+            long user = AsNewUser();
+            var (app, sub, leaf) = NewReviewLeaf();
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, 1, 1)", ("app", app), ("user", user));
+            Sql("INSERT INTO velvovo_myreview (userkey, nodekey, productkey, fromuser) VALUES (@user, @leaf, 1, 0)", ("user", user), ("leaf", leaf));
+            var response = await Send(HttpMethod.Get, "/api/ectd/myreview/tree");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var tree = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            var entry = Assert.Single(Assert.Single(Assert.Single(tree["children"])["children"])["children"])["tag"];
+            Assert.Equal(leaf, (long)entry["nodeKey"]);
+            Assert.Equal(app, (long)entry["applicationId"]);
+            Assert.Equal(sub, (long)entry["submissionId"]);
+        }
+
         [Fact]
         public async Task AnElnerenFolderMappingIsAddedListedAndRemoved()
         {

@@ -234,6 +234,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Pads
             intfObj.NodeKey = myReview.NodeKey;
             intfObj.ProductKey = LoggedinUser.ProductId;
             intfObj.InsertDb();
+            blResult = true;
             // "N/A" is recorded in the audit when the request carries no leaf.
             string sequenceWithLeafId = "N/A";
             var leafNode = myReview.Leaf;

@@ -54,6 +54,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         [Dependency]
         public Func<IFolderObject> CreateFolderObjectService { get; set; }
 
+        [Dependency]
+        public Func<ISubmission> CreateSubmissionService { get; set; }
+
+        /// <summary>The submission that the row a leaf was read from names (see Data2Object).</summary>
+        private Lazy<ISubmission> _rowSubmission;
+
         /// <summary>Raised when the life cycle of the leaf changes.</summary>
         public event LeafLifeCycleModifiedDelegate LifeCycleModified;
 
@@ -493,7 +499,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ISubmission Submission
         {
-            get { return ParentFolder?.Submission; }
+            // A leaf read from its row alone (as the review list reads it) has no folder: it takes the submission of its row.
+            get { return ParentFolder?.Submission ?? _rowSubmission?.Value; }
         }
         public virtual string HRef
         {
@@ -544,6 +551,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual EctdLeafnode Data2Object(DataRow row)
         {
             DataModel = ObjectExtension.ConvertToModel<EctdLeafnode>(row);
+            _rowSubmission = new Lazy<ISubmission>(() => CreateSubmissionService().GetSubmission(DataModel.SubmissionKey ?? 0));
             return DataModel;
         }
         public virtual void UpdateWith(ILeafObject sibling)
