@@ -575,7 +575,7 @@ namespace Backend.Tests.Plugins
             {
                 var response = await Send(HttpMethod.Post, $"/api/ectd/sequencemanagement/applySequenceManagement?applicationID={app}",
                     $"[{{\"id\":{sub},\"sequence\":\"0000\",\"isDetached\":{detached.ToString().ToLower()},\"status\":0}}]");
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.StartsWith("{\"item1\":true,\"item2\":false", await response.Content.ReadAsStringAsync());
                 Assert.Equal(stored, Sql("SELECT isdetached FROM ectd_submission WHERE submissionkey = @sub", ("sub", sub)));
             }
         }

@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 
         #region Dependency
         [Dependency]
-        protected Func<VELTATIA.TRS.Common.Core.Interface.IComment> CreateComment { get; set; }
+        public Func<VELTATIA.TRS.Common.Core.Interface.IComment> CreateComment { get; set; }
 
         [Dependency]
         public Lazy<VELTATIA.TRS.Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }

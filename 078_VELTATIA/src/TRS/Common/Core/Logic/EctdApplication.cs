@@ -190,6 +190,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 return null;
             DataModel = model;
             CollectionBase submissions = GetSubmissionsbyKey(appid);
+            AllSubmissions = submissions;
             SubmissionCollection opened = new SubmissionCollection();
             foreach (ISubmission submission in submissions)
             {
