@@ -67,6 +67,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IJob, JobQueue>()
                      .RegisterType<IEctdApplication, EctdApplication>(new global::Unity.Injection.InjectionConstructor())
                      .RegisterType<IRegionalObject, Common.Region.Core.Base.Logic.RegionalObject>(new global::Unity.Injection.InjectionConstructor())
+                     .RegisterType<IGrantedSubmission, Common.Region.Core.Base.Logic.GrantedSubmission>()
                      .RegisterType<Common.Win.Interface.Report.IReportManager, ISM.Report.Logic.ReportManager>()
                      .RegisterInstance<Func<Type, object>>(type => container.Resolve(type));
 

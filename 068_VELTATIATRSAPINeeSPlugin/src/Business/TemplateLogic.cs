@@ -333,7 +333,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
         private static List<NameItemModel> Distinct(IEnumerable<IPublication> publications)
         {
-            return publications.GroupBy(p => p.ID).Select(g => new NameItemModel(g.Key, g.First().Name)).OrderBy(p => p.Name).ToList();
+            return publications.GroupBy(p => (p.ID, p.Name)).Select(g => new NameItemModel(g.Key.ID, g.Key.Name)).OrderBy(p => p.Name).ToList();
         }
     }
 }

@@ -386,6 +386,26 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheCombinedEctdAccessTreeOfAnApplicationListsItsSubmissionsWithTheRightsOfTheUserAndItsGroups()
+        {
+            long me = AsNewUser(admin: true);
+            long group = NewUserRow(2, "ectd-group-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @me, 1)", ("group", group), ("me", me));
+            string name = "admin-app-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long app = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey", ("name", name));
+            long first = (long)Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 0, 0, now()) RETURNING submissionkey", ("app", app));
+            long second = (long)Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 1, 0, now()) RETURNING submissionkey", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@sub, 4, @group, 2, 1)", ("sub", second), ("group", group));
+
+            var saved = await Send(HttpMethod.Put, $"/api/admin/ectdaccess/privilege/Allow/1/1/{me}/false/true",
+                $"{{\"grantedObjects\":[{{\"object\":{{\"id\":{first},\"name\":\"0000\"}},\"targetObjectType\":4,\"region\":\"Unknown\",\"applicationKey\":{app},\"sequenceNumber\":0}}],\"accessPrivileges\":[{{\"privilegeKey\":\"Read\"}}]}}");
+            Assert.True(saved.StatusCode == HttpStatusCode.OK, await saved.Content.ReadAsStringAsync());
+            var node = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/ectdaccess/nodes/submission/Unknown/{app}/1/1/{me}/true")).Content.ReadAsStringAsync());
+            Assert.Equal(new[] { "Read", "READ", "Enabled" }, node["nodes"][0]["grantedObject"]["accessPrivileges"].Select(p => p.Value<string>("privilegeKey")));
+            Assert.Equal(new[] { "Write", "WRITE", "Enabled" }, node["nodes"][1]["grantedObject"]["accessPrivileges"].Select(p => p.Value<string>("privilegeKey")));
+        }
+
+        [Fact]
         public async Task ThePublisherAccessTreeOfAUserStartsAtAllCategories()
         {
             long me = AsNewUser(admin: true);

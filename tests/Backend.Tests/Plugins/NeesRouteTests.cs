@@ -672,13 +672,16 @@ namespace Backend.Tests.Plugins
         public async Task ATableTemplateListsThePublicationsUsingIt()
         {
             AsAdministrator();
-            string name = Unique("pub-");
+            string name = Unique("pub-"), other = Unique("pub-");
             long template = await ModuleTableOfContents(await NewPublication(name));
+            long second = await NewPublication(other);
+            await ModuleTableOfContents(second);
+            Sql("UPDATE ipub_toc SET toctemplatekey = @template WHERE publicationkey = @pub", ("template", template), ("pub", second));
 
             var response = await Send(HttpMethod.Get, $"/api/nees/template/GetAllPublicationsUsingTOCTableTmp/{template}");
             var body = await response.Content.ReadAsStringAsync();
             Assert.True(response.StatusCode == HttpStatusCode.OK, body);
-            Assert.Equal(name, (string)JArray.Parse(body).Single()["name"]);
+            Assert.Equal(new[] { name, other }.OrderBy(n => n), JArray.Parse(body).Select(p => (string)p["name"]));
         }
         #endregion
 

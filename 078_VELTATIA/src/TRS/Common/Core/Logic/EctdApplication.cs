@@ -277,8 +277,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IEnumerable<ISubmission> GetSubmisisons(string applicationName)
         {
+            // The submissions point back at their application (those of Submissions do), as the combined privileges read it.
             IEctdApplication app = GetApplication(applicationName);
-            return app == null ? new SubmissionCollection() : (SubmissionCollection)GetSubmissionsbyKey(app.ID);
+            return app == null ? new SubmissionCollection() : (SubmissionCollection)app.Submissions;
         }
         public virtual CollectionBase GetSubmissionsbyKey(long applicationKey)
         {
