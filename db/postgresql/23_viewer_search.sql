@@ -151,6 +151,20 @@ CREATE TABLE IF NOT EXISTS vwr_taskassignment (
 );
 CREATE INDEX IF NOT EXISTS ix_vwr_taskassignment_task ON vwr_taskassignment (taskid);
 
+-- The files attached to a task or to one of its module assignments.
+CREATE TABLE IF NOT EXISTS vwr_taskattachment (
+    attachmentid             bigserial PRIMARY KEY,
+    taskid                   bigint,
+    assignmentid             bigint,
+    filename                 varchar,
+    filecontent              bytea,
+    fileextension            varchar,
+    filesize                 bigint,
+    createdby                varchar,
+    createddate              timestamp
+);
+CREATE INDEX IF NOT EXISTS ix_vwr_taskattachment_task ON vwr_taskattachment (taskid);
+
 -- The submission list of a dossier: each submission with each of its tasks (a submission without a
 -- task once, with no task), the names of the task's creator, leader and module reviewers (';' between
 -- names, ',' between their keys), the submission's latest validation and its review status. A key or
@@ -194,6 +208,49 @@ RETURNS TABLE (taskid bigint) AS $$
     WHERE t.dossierkey = p_dossierkey AND t.submissionnumber = p_sequencenumber
       AND lower(coalesce(t.status, '')) NOT IN ('completed', 'closed')
     RETURNING t.taskid;
+$$ LANGUAGE sql;
+
+-- The task notices queued for their recipients (status 0 pending, 1 processing, 2 sent, 3 failed,
+-- 4 canceled), one per dedup key (event, task and recipient).
+CREATE TABLE IF NOT EXISTS ts_task_notification_queue (
+    queue_id                 bigserial PRIMARY KEY,
+    event_type               varchar,
+    notification_type        varchar,
+    task_id                  bigint,
+    assignment_id            bigint,
+    recipient_user_id        bigint,
+    recipient_username       varchar,
+    message                  text,
+    execute_at               timestamp,
+    status                   smallint NOT NULL DEFAULT 0,
+    attempt_count            integer NOT NULL DEFAULT 0,
+    last_error               text,
+    locked_by                varchar,
+    locked_at                timestamp,
+    sent_at                  timestamp,
+    dedup_key                varchar NOT NULL UNIQUE,
+    created_date             timestamp,
+    created_by               varchar,
+    updated_date             timestamp,
+    updated_by               varchar
+);
+
+-- Queues a notice pending, or renews the notice of the same dedup key (its status and creation
+-- stay); gives its queue_id.
+CREATE OR REPLACE FUNCTION fnvwr_upsert_task_notification_queue(p_event_type varchar, p_notification_type varchar,
+    p_task_id bigint, p_assignment_id bigint, p_recipient_user_id bigint, p_recipient_username varchar, p_message text,
+    p_execute_at timestamp, p_attempt_count integer, p_dedup_key varchar, p_created_date timestamp, p_created_by varchar,
+    p_updated_date timestamp, p_updated_by varchar)
+RETURNS bigint AS $$
+    INSERT INTO ts_task_notification_queue (event_type, notification_type, task_id, assignment_id, recipient_user_id,
+        recipient_username, message, execute_at, attempt_count, dedup_key, created_date, created_by, updated_date, updated_by)
+    VALUES (p_event_type, p_notification_type, p_task_id, p_assignment_id, p_recipient_user_id, p_recipient_username,
+        p_message, p_execute_at, p_attempt_count, p_dedup_key, p_created_date, p_created_by, p_updated_date, p_updated_by)
+    ON CONFLICT (dedup_key) DO UPDATE SET event_type = excluded.event_type, notification_type = excluded.notification_type,
+        task_id = excluded.task_id, assignment_id = excluded.assignment_id, recipient_user_id = excluded.recipient_user_id,
+        recipient_username = excluded.recipient_username, message = excluded.message, execute_at = excluded.execute_at,
+        updated_date = excluded.updated_date, updated_by = excluded.updated_by
+    RETURNING queue_id;
 $$ LANGUAGE sql;
 
 -- The dossier a document path ('/' between names; a PDF link opened in the viewer) lies in: by the same

@@ -186,13 +186,17 @@ namespace Backend.Tests.Viewer
             Folder(name, name, Path.Combine("0000", "index.xml"));
             await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
                 "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
-            var task = Sql("INSERT INTO vwr_task (dossierkey, submissionnumber, title, status) VALUES (@dossier, '0001', 'review', 'Open') RETURNING taskid", ("dossier", dossierKey));
+            var task = Sql("INSERT INTO vwr_task (dossierkey, submissionnumber, title, status, creator) VALUES (@dossier, '0001', 'review', 'Open', @user) RETURNING taskid", ("dossier", dossierKey), ("user", long.Parse(_sid)));
+            var reviewer = long.Parse(Db.DbTestSettings.NewUser());
+            Sql("INSERT INTO vwr_taskassignment (taskid, assignto) VALUES (@task, @reviewer)", ("task", task), ("reviewer", reviewer));
 
             var result = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/agent/cachedossier", "{\"dossierKey\":" + dossierKey + ",\"submission\":\"0000,0001\"}"));
             Assert.Equal(new[] { "0001:-6", "0000:0" }, result.Select(r => (string)r["submssionSequence"] + ":" + (int)r["result"]));
             Assert.Equal("0000", Sql("SELECT string_agg(sequencenumber, ',') FROM vwr_indx_submission WHERE dossierkey = @dossier", ("dossier", dossierKey)));
             Assert.Equal(1L, Sql("SELECT count(*) FROM vwr_archivedossier WHERE dossierkey = @dossier", ("dossier", dossierKey)));
             Assert.Equal("Closed", Sql("SELECT status FROM vwr_task WHERE taskid = @task", ("task", task)));
+            // Its creator and its module reviewer each have the task-closed notice queued.
+            Assert.Equal(_sid + "," + reviewer, Sql("SELECT string_agg(recipient_user_id::varchar, ',' ORDER BY recipient_user_id) FROM ts_task_notification_queue WHERE task_id = @task AND event_type = 'Closed'", ("task", task)));
         }
 
         [Fact]
