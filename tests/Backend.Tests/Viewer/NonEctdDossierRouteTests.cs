@@ -172,6 +172,19 @@ namespace Backend.Tests.Viewer
                 new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "PdfNavigation", ["Url"] = dossier.Folder + @"\cover.pdf" }.ToString()));
             Assert.True(P(prepared, "success").Value<bool>(), prepared.ToString());
         }
+
+        [Fact]
+        public async Task APdfLinkToADocumentOfADossierNotGrantedIsRefusedWithTheResourceText()
+        {
+            var dossier = SeedDossier(Unique("nonectd-"));
+            var other = SeedDossier(Unique("nonectd-"));
+            Grant(dossier.Key);
+
+            var prepared = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "PdfNavigation", ["Url"] = other.Folder + @"\cover.pdf" }.ToString()));
+            Assert.False(P(prepared, "success").Value<bool>(), prepared.ToString());
+            Assert.Equal("You do not have permission to view this document", Says(prepared));
+        }
         #endregion
 
         #region Cached XML content and mappings by key
