@@ -87,6 +87,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 CreationDate = DateTime.Now,
                 UpdatedDate = DateTime.Now
             };
+            if (isIntegration)
+            {
+                // An in-progress comment is kept (and read back) by the submission and leaf node of its document.
+                SetInProgressKeys(comment, dossier.Name);
+            }
 
             CommentViewer saved = WithDossierDb(db =>
             {
@@ -835,6 +840,30 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The submission of the comment's sequence and the leaf node of its leaf in the application
+        /// named as the in-progress dossier; both stay 0 when there is none.
+        /// </summary>
+        private static void SetInProgressKeys(NewCommentViewerModel comment, string applicationName)
+        {
+            using (var dal = new AccessDal(false))
+            {
+                var row = dal.ExecuteQuery("SELECT s.SubmissionKey, l.LeafNodeKey FROM ECTD_Application a, ECTD_Submission s, ECTD_LeafNode l WHERE a.ApplicationName = ? AND a.IsDeleted = 0"
+                    + " AND s.ApplicationKey = a.ApplicationKey AND s.SequenceNumber = ? AND s.IsDeleted = 0 AND l.SubmissionKey = s.SubmissionKey AND l.LeafId = ? AND l.IsDeleted = 0 ORDER BY l.LeafNodeKey",
+                    new List<DbParameter>
+                    {
+                        new DbParameter { Name = "ApplicationName", Value = applicationName },
+                        new DbParameter { Name = "SequenceNumber", Value = Util.Db2Long(comment.SequenceNumber) },
+                        new DbParameter { Name = "LeafId", Value = comment.LeafId }
+                    }).Rows.Cast<DataRow>().FirstOrDefault();
+                if (row != null)
+                {
+                    comment.SubmissionKey = Util.Db2Long(row["SubmissionKey"].ToString());
+                    comment.LeafNodeKey = Util.Db2Long(row["LeafNodeKey"].ToString());
+                }
+            }
         }
 
         /// <summary>

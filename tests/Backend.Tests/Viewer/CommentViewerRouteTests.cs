@@ -89,17 +89,22 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
-        public async Task ACommentOnAnInProgressDossierIsAddedAndChanged()
+        public async Task ACommentOnAnInProgressDossierIsAddedReadBackAndChanged()
         {
             long dossier = Dossier();
-            // In progress: the dossier of an eCTDXPress connection with an API address.
+            // In progress: the dossier of an eCTDXPress connection with an API address; its document is
+            // leaf-1 of sequence 0 of the application named as the dossier.
             Sql("WITH c AS (INSERT INTO vwr_ectd_connection (connectionname, apiaddressurl) VALUES (@name, 'http://127.0.0.1:9/') RETURNING ectdconnectionkey) " +
                 "UPDATE vwr_archivedossier SET ectdconnectionkey = (SELECT ectdconnectionkey FROM c) WHERE dossierkey = @dossier", ("name", Unique("connection-")), ("dossier", dossier));
+            Sql("WITH a AS (INSERT INTO ectd_application (applicationname) SELECT dossiername FROM vwr_archivedossier WHERE dossierkey = @dossier RETURNING applicationkey), " +
+                "s AS (INSERT INTO ectd_submission (applicationkey, sequencenumber) SELECT applicationkey, 0 FROM a RETURNING submissionkey) " +
+                "INSERT INTO ectd_leafnode (submissionkey, leafid, xlinkhref) SELECT submissionkey, 'leaf-1', 'm1/leaf-1.pdf' FROM s", ("dossier", dossier));
 
             var added = JObject.Parse(await Send(HttpMethod.Post, Route, Comment(dossier, "in progress")));
             Assert.Equal(0, Get(added, "result").Value<int>());
             long key = Get(Get(added, "comment"), "CommentKey").Value<long>();
-            Assert.Equal("in progress", Get(Get(added, "comment"), "Subject").Value<string>());
+            Assert.Equal("in progress", Get(Assert.Single(await Tree(dossier)), "Subject").Value<string>());
+            Assert.Equal("in progress", Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-comment-info", "{\"DossierKey\":" + dossier + ",\"CommentId\":" + key + "}")), "Subject").Value<string>());
 
             var change = JObject.Parse(Comment(dossier, "in progress"));
             change["IsModify"] = true;
@@ -108,7 +113,7 @@ namespace Backend.Tests.Viewer
             var changed = JObject.Parse(await Send(HttpMethod.Post, Route, change.ToString()));
             Assert.Equal(0, Get(changed, "result").Value<int>());
             Assert.Equal("changed note", Get(Get(changed, "comment"), "Note").Value<string>());
-            Assert.Equal("changed note", Sql("SELECT note FROM ectd_comment WHERE commentkey = @key", ("key", key)));
+            Assert.Equal("changed note", Get(Assert.Single(await Tree(dossier)), "Note").Value<string>());
         }
 
         [Fact]
