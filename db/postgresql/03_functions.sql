@@ -90,11 +90,10 @@ RETURNS integer AS $$
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;
 
--- Deletes every relationship of the group.
-CREATE OR REPLACE FUNCTION prlmlinkrelationshipdelete(p_linkgroup_key bigint)
+CREATE OR REPLACE FUNCTION prlmlinkrelationshipdelete(p_hyperlink_key bigint, p_linkgroup_key bigint)
 RETURNS integer AS $$
     WITH changed AS (
-        DELETE FROM lm_linkrelationship WHERE linkgroup_key = p_linkgroup_key
+        DELETE FROM lm_linkrelationship WHERE hyperlink_key = p_hyperlink_key AND linkgroup_key = p_linkgroup_key
         RETURNING 1)
     SELECT count(*)::integer FROM changed;
 $$ LANGUAGE sql;

@@ -663,6 +663,26 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task OneSubmissionLinkMadeGenericAndAnotherDeletedLeaveTheirGroupAndLeafRelations()
+        {
+            string initialId = "grouped-" + Guid.NewGuid().ToString("N");
+            string link = $"\"groupName\":\"{initialId}\",\"appType\":\"eCTDXPress\",\"curUser\":\"tester\",\"sourceDoc\":{Document(initialId).Replace("\"version\"", $"\"groupName\":\"{initialId}\",\"leafNodeKey\":7,\"version\"")}";
+            long first = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink", $"{{\"sourcePage\":1,\"destPage\":2,{link}}}")).Value<long>("hyperlinkKey");
+            long second = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlink", $"{{\"sourcePage\":1,\"destPage\":3,{link}}}")).Value<long>("hyperlinkKey");
+            var settings = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using var connection = new NpgsqlConnection(settings["ConnectionStrings:TRS50"]);
+            connection.Open();
+            using var rows = new NpgsqlCommand("SELECT string_agg((SELECT count(*) FROM lm_linkrelationship WHERE hyperlink_key = k) || '/' || (SELECT count(*) FROM lm_leafrelation WHERE linkkey = k) || '/' || " +
+                "(SELECT count(*) FROM lm_hyperlink_audittrail WHERE hyperlink_key = k), ' ' ORDER BY k) FROM unnest(@keys) k", connection);
+            rows.Parameters.AddWithValue("keys", new[] { first, second });
+            Assert.Equal("1/1/1 1/1/1", rows.ExecuteScalar());
+
+            Assert.Equal("true", await Body(HttpMethod.Patch, "/api/vlm/hyperlink/updateLinkToGeneric", $"{{\"hyperlinkKey\":{first},{link}}}"));
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteHyperlink", $"{{\"hyperlinkKey\":{second},{link}}}"));
+            Assert.Equal("0/0/2 0/0/2", rows.ExecuteScalar());
+        }
+
+        [Fact]
         public async Task ADocumentWithoutReconciledLinksHasNoneToListNorDelete()
         {
             string document = Document("unreconciled-" + Guid.NewGuid().ToString("N"));
