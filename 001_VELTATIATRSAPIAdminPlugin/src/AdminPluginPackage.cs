@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin
                      .RegisterType<IUserMapping, UserMapping>()
                      .RegisterType<ITrsApplication, TrsApplication>()
                      .RegisterType<IJob, JobQueue>()
-                     .RegisterType<IEctdApplication, EctdApplication>(new global::Unity.Injection.InjectionConstructor())
+                     .RegisterType<IEctdApplication, Common.Region.Core.Base.Logic.EctdApplication>(new global::Unity.Injection.InjectionConstructor())
                      .RegisterType<IRegionalObject, Common.Region.Core.Base.Logic.RegionalObject>(new global::Unity.Injection.InjectionConstructor())
                      .RegisterType<IGrantedSubmission, Common.Region.Core.Base.Logic.GrantedSubmission>()
                      .RegisterType<Common.Win.Interface.Report.IReportManager, ISM.Report.Logic.ReportManager>()

@@ -406,6 +406,23 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task RightsSavedOnAnApplicationWithInheritReachItsSubmissions()
+        {
+            long me = AsNewUser(admin: true);
+            string name = "admin-app-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long app = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey", ("name", name));
+            long sub = (long)Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 0, 0, now()) RETURNING submissionkey", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@sub, 4, @user, 1, 1)", ("sub", sub), ("user", me));
+
+            var saved = await Send(HttpMethod.Put, $"/api/admin/ectdaccess/privilege/Allow/1/1/{me}/true",
+                $"{{\"grantedObjects\":[{{\"object\":{{\"id\":{app},\"name\":\"{name}\"}},\"targetObjectType\":3,\"region\":\"Unknown\",\"applicationKey\":{app}}}],\"accessPrivileges\":[{{\"privilegeKey\":\"Write\"}}]}}");
+            Assert.True(saved.StatusCode == HttpStatusCode.OK, await saved.Content.ReadAsStringAsync());
+            var node = Newtonsoft.Json.Linq.JObject.Parse(await (await Send(HttpMethod.Get, $"/api/admin/ectdaccess/nodes/submission/Unknown/{app}/1/1/{me}/true")).Content.ReadAsStringAsync());
+            Assert.Equal(new[] { "Read", "READ", "Write", "WRITE", "Enabled" }, node["grantedObject"]["accessPrivileges"].Select(p => p.Value<string>("privilegeKey")));
+            Assert.Equal(new[] { "Read", "READ", "Write", "WRITE", "Enabled" }, node["nodes"][0]["grantedObject"]["accessPrivileges"].Select(p => p.Value<string>("privilegeKey")));
+        }
+
+        [Fact]
         public async Task ThePublisherAccessTreeOfAUserStartsAtAllCategories()
         {
             long me = AsNewUser(admin: true);
