@@ -716,6 +716,12 @@ namespace Backend.Tests.Plugins
             Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/form-type/descriptiveobjects")).Content.ReadAsStringAsync());
             Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/supportcompatibledata")).StatusCode);
         }
+
+        [Fact]
+        public async Task AMetadataTitleTakesThePlainLettersOfItsAccentedOnes()
+        {
+            Assert.Equal("resume-arzte", await (await Send(HttpMethod.Get, "/api/ectd/MetaData/formattitle?title=" + Uri.EscapeDataString("Résumé Ärzte"))).Content.ReadAsStringAsync());
+        }
         #endregion
 
         #region Read under the names they are written (issue 41)
