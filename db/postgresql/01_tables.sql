@@ -574,7 +574,7 @@ CREATE TABLE IF NOT EXISTS lm_linkattribute (
 
 CREATE TABLE IF NOT EXISTS lm_linkgroup (
     linkgroup_key            bigserial PRIMARY KEY,
-    linkgroup_name           varchar
+    linkgroup_name           varchar UNIQUE
 );
 
 CREATE TABLE IF NOT EXISTS lm_linkrelationship (

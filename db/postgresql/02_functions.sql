@@ -131,6 +131,7 @@ CREATE OR REPLACE FUNCTION prlmlinkgroupinsert(p_linkgroup_name varchar, OUT lin
 AS $$
     INSERT INTO lm_linkgroup (linkgroup_name)
     VALUES (p_linkgroup_name)
+    ON CONFLICT (linkgroup_name) DO UPDATE SET linkgroup_name = excluded.linkgroup_name
     RETURNING linkgroup_key;
 $$ LANGUAGE sql;
 

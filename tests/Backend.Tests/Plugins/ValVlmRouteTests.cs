@@ -683,6 +683,25 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task ThreeLinksSavedTogetherIntoANewGroupLeaveOneGroupRowAndCanBeMadeGenericOrDeleted()
+        {
+            string initialId = "trio-" + Guid.NewGuid().ToString("N");
+            string link = $"\"groupName\":\"{initialId}\",\"appType\":\"eCTDXPress\",\"curUser\":\"tester\",\"sourceDoc\":{Document(initialId).Replace("\"version\"", $"\"groupName\":\"{initialId}\",\"leafNodeKey\":7,\"version\"")}";
+            var saved = JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlinks",
+                $"[{{\"sourcePage\":1,\"destPage\":2,{link}}},{{\"sourcePage\":1,\"destPage\":3,{link}}},{{\"sourcePage\":1,\"destPage\":4,{link}}}]"));
+            var settings = (IConfiguration)_factory.Services.GetService(typeof(IConfiguration));
+            using var connection = new NpgsqlConnection(settings["ConnectionStrings:TRS50"]);
+            connection.Open();
+            using var groups = new NpgsqlCommand("SELECT count(*) FROM lm_linkgroup WHERE linkgroup_name = @name", connection);
+            groups.Parameters.AddWithValue("name", initialId);
+            Assert.Equal(1L, groups.ExecuteScalar());
+
+            Assert.Equal("true", await Body(HttpMethod.Patch, "/api/vlm/hyperlink/updateLinkToGeneric", $"{{\"hyperlinkKey\":{saved[0].Value<long>("hyperlinkKey")},{link}}}"));
+            Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteHyperlink", $"{{\"hyperlinkKey\":{saved[1].Value<long>("hyperlinkKey")},{link}}}"));
+            Assert.Equal("[true]", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteMultipleHyperlinks", $"[{{\"hyperlinkKey\":{saved[2].Value<long>("hyperlinkKey")},{link}}}]"));
+        }
+
+        [Fact]
         public async Task ADocumentWithoutReconciledLinksHasNoneToListNorDelete()
         {
             string document = Document("unreconciled-" + Guid.NewGuid().ToString("N"));
