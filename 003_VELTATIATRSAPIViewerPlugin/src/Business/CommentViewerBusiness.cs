@@ -281,7 +281,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             {
                 return null;
             }
-            int comments = (ReadComments(dossier, true, false) ?? new List<CommentViewer>()).Count(c => c.LeafId == leafInfo && c.SequenceNumber == sequenceNumber);
+            int comments = (ReadComments(dossier, true, false) ?? new List<CommentViewer>()).Count(OnDocument(dossier, leafInfo, sequenceNumber));
             return await Task.FromResult<object>(new
             {
                 DossierKey = dossierKey,
@@ -318,7 +318,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         {
             var dossier = GetDossier(dossierKey);
             var comments = dossier == null ? new List<CommentViewer>() : ReadComments(dossier, true, false) ?? new List<CommentViewer>();
-            return Decorate(comments.Where(c => c.LeafId == leafInfo && c.SequenceNumber == sequenceNumber).OrderBy(c => c.CreationDate).ToList(), null, null);
+            return Decorate(comments.Where(OnDocument(dossier, leafInfo, sequenceNumber)).OrderBy(c => c.CreationDate).ToList(), null, null);
         }
         #endregion
 
@@ -864,6 +864,21 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     comment.LeafNodeKey = Util.Db2Long(row["LeafNodeKey"].ToString());
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether a comment is on the document of the leaf id and sequence number: an archived one by both,
+        /// an in-progress one by the submission and leaf node they have in the application.
+        /// </summary>
+        private static Func<CommentViewer, bool> OnDocument(Dossier dossier, string leafInfo, string sequenceNumber)
+        {
+            if (!IsIntegration(dossier))
+            {
+                return c => c.LeafId == leafInfo && c.SequenceNumber == sequenceNumber;
+            }
+            var document = new NewCommentViewerModel { LeafId = leafInfo, SequenceNumber = sequenceNumber };
+            SetInProgressKeys(document, dossier.Name);
+            return c => c.SubmissionKey == document.SubmissionKey && c.LeafNodeKey == document.LeafNodeKey;
         }
 
         /// <summary>

@@ -105,6 +105,9 @@ namespace Backend.Tests.Viewer
             long key = Get(Get(added, "comment"), "CommentKey").Value<long>();
             Assert.Equal("in progress", Get(Assert.Single(await Tree(dossier)), "Subject").Value<string>());
             Assert.Equal("in progress", Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-comment-info", "{\"DossierKey\":" + dossier + ",\"CommentId\":" + key + "}")), "Subject").Value<string>());
+            string document = ",\"LeafInfo\":\"leaf-1\",\"SequenceNumber\":\"0000\"}";
+            Assert.Equal("in progress", Get(Assert.Single(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-list-comment-user", "{\"DossierKey\":" + dossier + document))), "Subject").Value<string>());
+            Assert.Equal(1, Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-leaf-info", "{\"DossierKey\":" + dossier + document)), "Comments").Value<int>());
 
             var change = JObject.Parse(Comment(dossier, "in progress"));
             change["IsModify"] = true;
