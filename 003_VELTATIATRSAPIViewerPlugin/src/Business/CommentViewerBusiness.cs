@@ -648,7 +648,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
         private static bool IsIntegration(Dossier dossier)
         {
-            return dossier.Stage == DossierStage.InProgress && dossier.Connection != null
+            return dossier?.Stage == DossierStage.InProgress && dossier.Connection != null
                 && DIContainerAccess.Instance.ResolveFunc<IEctdXPressService, bool>(m => m.IsIntegrationMode(dossier.Connection));
         }
 
