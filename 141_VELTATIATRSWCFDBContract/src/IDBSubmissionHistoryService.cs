@@ -1,8 +1,9 @@
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Interface;
 
 namespace VELTATIA.TRS.WCF.DB.Contract
 {
-    public interface IDBSubmissionHistoryService : IDBService, ISubmissionHistoryDBAccess
+    public interface IDBSubmissionHistoryService : IDBService, ISubmissionHistoryDBAccess, IRepository<EctdSubmissionhistory>
     {
     }
 }

@@ -595,6 +595,16 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task ASequenceSetToFinalIsAnsweredTrueWithItsHistoryRow()
+        {
+            long app = NewApplication();
+            long sub = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            var response = await Send(HttpMethod.Put, $"/api/ectd/submission/editSubmissionStatus?applicationID={app}&oldSeqNumber=0&newSubmissionStatusKey=107&oldSubmissionStatusKey=0");
+            Assert.Equal("true", await response.Content.ReadAsStringAsync());
+            Assert.Equal(1L, Sql("SELECT count(*) FROM ectd_submissionhistory WHERE submissionkey = @sub AND stringresourceid = 'AuditTrail.Submission.Modified.3' AND param0 = 'Status'", ("sub", sub)));
+        }
+
+        [Fact]
         public async Task AStaleSectionLockIsReleasedWhenTheApplicationIsOpenedForEdit()
         {
             long app = NewApplication();
