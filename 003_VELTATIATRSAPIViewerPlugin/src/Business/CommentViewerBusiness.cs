@@ -172,7 +172,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             }
             if (!string.IsNullOrEmpty(options.SequenceNumber))
             {
-                shown = shown.Where(c => c.SequenceNumber == options.SequenceNumber);
+                bool isIntegration = IsIntegration(dossier);
+                shown = shown.Where(c => isIntegration ? Util.Db2Long(c.SequenceNumber) == Util.Db2Long(options.SequenceNumber) : c.SequenceNumber == options.SequenceNumber);
             }
             if (options.Task != null)
             {

@@ -39,6 +39,19 @@ namespace Backend.Tests.Viewer
             return dossier;
         }
 
+        /// <summary>
+        /// Puts the dossier in progress: the dossier of an eCTDXPress connection with an API address; its
+        /// documents are leaf-1 of each given sequence of the application named as the dossier.
+        /// </summary>
+        private void InProgress(long dossier, params int[] sequences)
+        {
+            Sql("WITH c AS (INSERT INTO vwr_ectd_connection (connectionname, apiaddressurl) VALUES (@name, 'http://127.0.0.1:9/') RETURNING ectdconnectionkey) " +
+                "UPDATE vwr_archivedossier SET ectdconnectionkey = (SELECT ectdconnectionkey FROM c) WHERE dossierkey = @dossier", ("name", Unique("connection-")), ("dossier", dossier));
+            Sql("WITH a AS (INSERT INTO ectd_application (applicationname) SELECT dossiername FROM vwr_archivedossier WHERE dossierkey = @dossier RETURNING applicationkey), " +
+                "s AS (INSERT INTO ectd_submission (applicationkey, sequencenumber) SELECT applicationkey, unnest(@sequences) FROM a RETURNING submissionkey) " +
+                "INSERT INTO ectd_leafnode (submissionkey, leafid, xlinkhref) SELECT submissionkey, 'leaf-1', 'm1/leaf-1.pdf' FROM s", ("dossier", dossier), ("sequences", sequences));
+        }
+
         private static JToken Get(JToken token, string name)
         {
             return token.Children<JProperty>().First(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase)).Value;
@@ -92,13 +105,7 @@ namespace Backend.Tests.Viewer
         public async Task ACommentOnAnInProgressDossierIsAddedReadBackAndChanged()
         {
             long dossier = Dossier();
-            // In progress: the dossier of an eCTDXPress connection with an API address; its document is
-            // leaf-1 of sequence 0 of the application named as the dossier.
-            Sql("WITH c AS (INSERT INTO vwr_ectd_connection (connectionname, apiaddressurl) VALUES (@name, 'http://127.0.0.1:9/') RETURNING ectdconnectionkey) " +
-                "UPDATE vwr_archivedossier SET ectdconnectionkey = (SELECT ectdconnectionkey FROM c) WHERE dossierkey = @dossier", ("name", Unique("connection-")), ("dossier", dossier));
-            Sql("WITH a AS (INSERT INTO ectd_application (applicationname) SELECT dossiername FROM vwr_archivedossier WHERE dossierkey = @dossier RETURNING applicationkey), " +
-                "s AS (INSERT INTO ectd_submission (applicationkey, sequencenumber) SELECT applicationkey, 0 FROM a RETURNING submissionkey) " +
-                "INSERT INTO ectd_leafnode (submissionkey, leafid, xlinkhref) SELECT submissionkey, 'leaf-1', 'm1/leaf-1.pdf' FROM s", ("dossier", dossier));
+            InProgress(dossier, 0);
 
             var added = JObject.Parse(await Send(HttpMethod.Post, Route, Comment(dossier, "in progress")));
             Assert.Equal(0, Get(added, "result").Value<int>());
@@ -117,6 +124,20 @@ namespace Backend.Tests.Viewer
             Assert.Equal(0, Get(changed, "result").Value<int>());
             Assert.Equal("changed note", Get(Get(changed, "comment"), "Note").Value<string>());
             Assert.Equal("changed note", Get(Assert.Single(await Tree(dossier)), "Note").Value<string>());
+        }
+
+        [Fact]
+        public async Task AReviewTaskOnAnInProgressDossierShowsTheCommentsOfItsSequenceOnly()
+        {
+            long dossier = Dossier();
+            InProgress(dossier, 0, 1);
+            var other = JObject.Parse(Comment(dossier, "on 0001"));
+            other["SequenceNumber"] = "0001";
+            await Send(HttpMethod.Post, Route, other.ToString());
+            await Send(HttpMethod.Post, Route, Comment(dossier, "on 0000"));
+
+            string task = "{\"DossierKey\":" + dossier + ",\"isCmttCurrentApp\":true,\"isShowClosedCmt\":true,\"SequenceNumber\":\"0000\",\"TaskId\":1,\"StatusTask\":\"Open\",\"CreateDate\":\"" + DateTime.Now.AddHours(-1).ToString("s") + "\"}";
+            Assert.Equal("on 0000", Get(Assert.Single(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-comment-by-task-id", task))), "Subject").Value<string>());
         }
 
         [Fact]
