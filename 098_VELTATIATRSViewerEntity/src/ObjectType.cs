@@ -65,9 +65,9 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         All = 210,
         [EnumMember]
-        AppSecObjGroup = 211,
+        AppSecObjGroup = Group,
         [EnumMember]
-        AppSecObjUser = 212,
+        AppSecObjUser = User,
         [EnumMember]
         DossierKey = Dossier,
         [EnumMember]

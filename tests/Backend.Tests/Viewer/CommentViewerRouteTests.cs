@@ -163,6 +163,22 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task ACommentAssignedToAGroupIsSeenByItsMembersOnly()
+        {
+            long dossier = Dossier();
+            long group = (long)Sql("INSERT INTO velvovo_usergroup (type, username, status, isdeleted, issystem, usercategory) VALUES (2, @name, 0, 0, 0, 0) RETURNING userkey", ("name", Unique("reviewers-")));
+            Sql("INSERT INTO vwr_ectd_comment (dossierkey, leafid, sequencenumber, subject, commentstatus, commenttype, userkey, assigneduserkey, parentkey, accesstype, isdeleted, creationdate) VALUES (@dossier, 'leaf-1', '0000', 'to the group', 1, 2, @other, @group, 0, 2, 0, now())",
+                ("dossier", dossier), ("other", long.Parse(Db.DbTestSettings.NewUser())), ("group", group));
+            Assert.Empty(await Tree(dossier));
+
+            Sql("INSERT INTO velvovo_objecttree (parentkey, parenttype, childkey, childtype) VALUES (@group, 2, @user, 1)", ("group", group), ("user", User));
+            string document = ",\"LeafInfo\":\"leaf-1\",\"SequenceNumber\":\"0000\"}";
+            Assert.Equal("to the group", Get(Assert.Single(await Tree(dossier)), "Subject").Value<string>());
+            Assert.Single(JArray.Parse(await Send(HttpMethod.Post, Route + "/get-list-comment-user", "{\"DossierKey\":" + dossier + document)));
+            Assert.Equal(1, Get(JObject.Parse(await Send(HttpMethod.Post, Route + "/get-leaf-info", "{\"DossierKey\":" + dossier + document)), "Comments").Value<int>());
+        }
+
+        [Fact]
         public async Task AMailOfACommentAssignedToAUserIsNotSentWithoutAnSmtpServerButTheCommentIsSaved()
         {
             long dossier = Dossier();
