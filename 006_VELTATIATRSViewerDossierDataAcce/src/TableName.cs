@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
         public const string TBL_INDXSUBMISSION = "VWR_Indx_Submission";
         public const string TBL_METADATA = "VWR_Indx_Metadata";
         public const string ECTD_COMMENT = "ECTD_COMMENT";
-        public const string ECTD_COMMENTHISTORY = "VWR_COMMENTHISTORY";
+        public const string ECTD_COMMENTHISTORY = "ECTD_COMMENTHISTORY";
         public const string VWR_ECTD_COMMENT = "VWR_ECTD_COMMENT";
         public const string VWR_COMMENTHISTORY = "VWR_COMMENTHISTORY";
     }

@@ -4,11 +4,7 @@ using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.WCF.DB.Interface
 {
-    public interface ICommentHistoryDBAccess
+    public interface ICommentHistoryDBAccess : IRepository<EctdCommenthistory>
     {
-        long? AddNew(VELTATIA.TRS.Common.Data.Domain.EctdCommenthistory param);
-        EctdCommenthistory Find(long param);
-        long? Update(EctdCommenthistory param);
-        long? Delete(long param);
     }
 }

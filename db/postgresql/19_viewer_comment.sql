@@ -1,5 +1,5 @@
 -- The viewer's review comments (CommentViewerBusiness through DossierDBAccess): the history of each
--- comment, and the insert of a comment on a document of an archived dossier, which returns its key.
+-- comment on a document of an archived dossier, and the insert of such a comment, which returns its key.
 CREATE TABLE IF NOT EXISTS vwr_commenthistory (
     historykey               bigserial PRIMARY KEY,
     commentkey               bigint,

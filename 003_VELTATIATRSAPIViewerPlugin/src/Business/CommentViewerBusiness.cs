@@ -11,6 +11,7 @@ using VELTATIA.TRS.API.Core.Services;
 using VELTATIA.TRS.API.Viewer.Plugin.Business.Outline;
 using VELTATIA.TRS.API.Viewer.Plugin.Helper;
 using VELTATIA.TRS.API.Viewer.Plugin.Models.Comment;
+using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.Common.Utility.Helper;
 using CommentStatusType = VELTATIA.TRS.DB.Interface.Tables.CommentStatusType;
 using VELTATIA.TRS.Viewer.DataAccess;
@@ -23,6 +24,7 @@ using VELTATIA.TRS.Viewer.UserManagement.DataAccess.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
 using VELTATIA.TRS.Viewer.UserManagement.Interface;
 using VELTATIA.TRS.Viewer.UserManagement.Service.Contract;
+using VELTATIA.TRS.WCF.DB.Repository.Interface;
 using Util = VELTATIA.TRS.Viewer.Utilities.Util;
 using DbParameter = VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter;
 using Dossier = VELTATIA.TRS.Viewer.Entity.DossierView.Dossier;
@@ -106,15 +108,15 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     // Each changed field gets its own history entry, with the old and the new value.
                     if (old.Note != comment.Note)
                     {
-                        AddHistory(db, old.CommentKey, ActionType.Modify, "AuditTrail.Comment.Modified.4", "Note", old.Note, comment.Note, DocumentOf(old));
+                        AddHistory(db, isIntegration, old.CommentKey, ActionType.Modify, "AuditTrail.Comment.Modified.4", "Note", old.Note, comment.Note, DocumentOf(old));
                     }
                     if (old.Status != comment.Status)
                     {
-                        AddHistory(db, old.CommentKey, ActionType.Modify, "AuditTrail.Comment.Modified.4", "Status", old.Status.ToString(), comment.Status.ToString(), DocumentOf(old));
+                        AddHistory(db, isIntegration, old.CommentKey, ActionType.Modify, "AuditTrail.Comment.Modified.4", "Status", old.Status.ToString(), comment.Status.ToString(), DocumentOf(old));
                     }
                     if (old.Type != comment.Type)
                     {
-                        AddHistory(db, old.CommentKey, ActionType.Modify, "AuditTrail.Comment.Modified.4", "Type", old.Type.ToString(), comment.Type.ToString(), DocumentOf(old));
+                        AddHistory(db, isIntegration, old.CommentKey, ActionType.Modify, "AuditTrail.Comment.Modified.4", "Type", old.Type.ToString(), comment.Type.ToString(), DocumentOf(old));
                     }
                     return db.GetComment(model.CommentKey, dossier.Stage, isIntegration);
                 }
@@ -125,7 +127,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     throw new InvalidOperationException($"The comment '{comment.Subject}' of dossier {dossier.DossierKey} was not saved");
                 }
                 var added = db.GetComment(key, dossier.Stage, isIntegration);
-                AddHistory(db, key, ActionType.Add, comment.ParentKey == 0 ? "AuditTrail.Comment.Added.2" : "AuditTrail.Comment.Replied.2", comment.Subject, DocumentOf(added));
+                AddHistory(db, isIntegration, key, ActionType.Add, comment.ParentKey == 0 ? "AuditTrail.Comment.Added.2" : "AuditTrail.Comment.Replied.2", comment.Subject, DocumentOf(added));
                 return added;
             });
             if (saved == null)
@@ -209,7 +211,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     {
                         return null;
                     }
-                    AddHistory(db, commentId, ActionType.Delete, "AuditTrail.Comment.Deleted.2", found.Subject, DocumentOf(found));
+                    AddHistory(db, isIntegration, commentId, ActionType.Delete, "AuditTrail.Comment.Deleted.2", found.Subject, DocumentOf(found));
                     return found;
                 });
             }
@@ -264,7 +266,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 bool done = db.RestoreComment(keys, dossier.Stage, isIntegration);
                 if (done)
                 {
-                    AddHistory(db, commentId, ActionType.Enable, "AuditTrail.Comment.Restored.2", comment.Subject, DocumentOf(comment));
+                    AddHistory(db, isIntegration, commentId, ActionType.Enable, "AuditTrail.Comment.Restored.2", comment.Subject, DocumentOf(comment));
                 }
                 return done;
             });
@@ -414,9 +416,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             }
         }
 
-        private void AddHistory(IDossierDBAccess db, long commentKey, ActionType action, string resourceId, params string[] arguments)
+        private void AddHistory(IDossierDBAccess db, bool isIntegration, long commentKey, ActionType action, string resourceId, params string[] arguments)
         {
-            db.InsertCommentHistory(new CommentHistory
+            var history = new CommentHistory
             {
                 CommentKey = commentKey,
                 ActionCode = (long)action,
@@ -427,7 +429,21 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 Param1 = arguments.ElementAtOrDefault(1),
                 Param2 = arguments.ElementAtOrDefault(2),
                 Param3 = arguments.ElementAtOrDefault(3)
-            });
+            };
+            if (isIntegration)
+            {
+                // An in-progress (eCTD) comment's entries go where the eCTD audit trail keeps them (ectd_commenthistory,
+                // by spCommentHistoryInsert), apart from the archived comments' of the same numbers.
+                DIContainerAccess.Instance.Resolve<IDBCommentHistoryRepository>().AddNew(new EctdCommenthistory
+                {
+                    CommentKey = commentKey, ActionCode = history.ActionCode, UserName = history.UserName, StringResourceId = resourceId,
+                    Param0 = history.Param0, Param1 = history.Param1, Param2 = history.Param2, Param3 = history.Param3
+                });
+            }
+            else
+            {
+                db.InsertCommentHistory(history);
+            }
         }
 
         private static void AppendText(XmlDocument doc, XmlNode parent, string name, string text)

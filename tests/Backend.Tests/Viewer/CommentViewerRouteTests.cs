@@ -127,6 +127,24 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheHistoryOfAnInProgressCommentListsItsOwnEntriesAndNoneOfTheArchivedCommentOfItsNumber()
+        {
+            long dossier = Dossier();
+            InProgress(dossier, 0);
+            var comment = JObject.Parse(Comment(dossier, "own history"));
+            comment["CommentKey"] = Get(Get(JObject.Parse(await Send(HttpMethod.Post, Route, comment.ToString())), "comment"), "CommentKey");
+            comment["IsModify"] = true;
+            comment["Status"] = 2;
+            await Send(HttpMethod.Post, Route, comment.ToString());
+            // An entry of the archived comment that has the same number.
+            Sql("INSERT INTO vwr_commenthistory (commentkey, stringresourceid) VALUES (@key, 'AuditTrail.Comment.Deleted.2')", ("key", comment["CommentKey"].Value<long>()));
+
+            var history = JArray.Parse(await Send(HttpMethod.Post, Route + "/get-history", "{\"DossierKey\":" + dossier + ",\"HistoryObjectId\":" + comment["CommentKey"] + ",\"HistoryType\":\"Comment\"}"));
+            Assert.Equal(new[] { "AuditTrail.Comment.Added.2", "AuditTrail.Comment.Modified.4" }, history.Select(h => Get(h, "Action").Value<string>()));
+            Assert.DoesNotContain("Deleted", (await Send(HttpMethod.Get, Route + "/export-history/" + dossier + "/Comment/c/" + comment["CommentKey"])).Replace("\0", ""));
+        }
+
+        [Fact]
         public async Task AReviewTaskOnAnInProgressDossierShowsTheCommentsOfItsSequenceOnly()
         {
             long dossier = Dossier();
