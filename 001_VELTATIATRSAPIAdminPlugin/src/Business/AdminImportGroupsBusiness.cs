@@ -242,12 +242,19 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                     }
 
                     // A duplicate group is recognised only by this exact exception text. Any other
-                    // insert failure is ignored here, and member saving still goes ahead.
+                    // insert failure is reported as a failure, and no members are saved.
                     if (flag == 1 && ex.Message == string.Format("The group '{0}' already exists.", groupProfile.UserName))
                     {
                         res.Message = "Existed Information: Group";
                         res.ErrorCode = -5;
                         return await Task.FromResult(res);
+                    }
+                    if (flag == 1)
+                    {
+                        Log.Error("AddGroups throws an exception: ", ex);
+                        res.Message = "System error";
+                        res.ErrorCode = -1;
+                        return res;
                     }
                 }
                 else
@@ -324,13 +331,20 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                         flag = 1;
                     }
 
-                    // Same exact-text check as on insert. Other update failures fall through to
-                    // the member update.
+                    // Same exact-text check as on insert. Other update failures are reported as a
+                    // failure, and the member update is skipped.
                     if (flag == 1 && ex.Message == string.Format("The group '{0}' already exists.", groupProfile.UserName))
                     {
                         res.Message = "Existed Information: Group";
                         res.ErrorCode = -5;
                         return await Task.FromResult(res);
+                    }
+                    if (flag == 1)
+                    {
+                        Log.Error("UpdateGroups throws an exception: ", ex);
+                        res.Message = "System error";
+                        res.ErrorCode = -1;
+                        return res;
                     }
                 }
                 else
