@@ -439,6 +439,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                             res.ErrorCode = (int)ImportResult.Failed;
                             return await Task.FromResult(res);
                         }
+
+                        res.Message = "System error";
+                        res.ErrorCode = (int)ImportResult.Failed;
+                        return await Task.FromResult(res);
                     }
                 }
                 else
@@ -724,6 +728,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                             res.ErrorCode = (int)ImportResult.ExistedInformation;
                             return await Task.FromResult(res);
                         }
+
+                        throw;
                     }
                 }
                 else
