@@ -415,9 +415,9 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                     user.Description = userProfile.Description;
                     SaveAuditTrail(oldValue, userProfile.Description, "Description", user);
                 }
-                if ((int)user.UserType != userProfile.UserCategory.Value)
+                if (oldUserType != userProfile.UserCategory.Value)
                 {
-                    oldValue = user.UserType.ToString();
+                    oldValue = ((UserType)oldUserType).ToString();
                     user.UserType = (UserType)userProfile.UserCategory.Value;
                     SaveAuditTrail(oldValue, userProfile.UserCategory.ToString(), "User Type", user);
                 }
