@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
             // message as an apostrophe.
             if (!IsValid(typeName) || string.IsNullOrEmpty(typeName.Trim()))
             {
-                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
 
             // The factory returns a new instance that becomes the row to insert. Name and
@@ -187,7 +187,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         {
             if (!IsValid(statusName) || string.IsNullOrEmpty(statusName.Trim()))
             {
-                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
 
             // Same order as SaveType: build the row, reject a duplicate within "Comment Status",
@@ -351,7 +351,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
             // match an existing entry. Both names must be non-blank after trimming.
             if (!IsValid(newTypeName) || string.IsNullOrEmpty(oldTypeName.Trim()) || string.IsNullOrEmpty(newTypeName.Trim()))
             {
-                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
 
             // This instance is used only to call StatusExists. Its Name is never saved.
@@ -396,7 +396,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
             // Same rules as UpdateType, applied to the "Comment Status" list.
             if (!IsValid(newStatusName) || string.IsNullOrEmpty(oldStatusName.Trim()) || string.IsNullOrEmpty(newStatusName.Trim()))
             {
-                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { Code = 0, Message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
 
             ICustomStatus customStatus = CustomStatusService();
