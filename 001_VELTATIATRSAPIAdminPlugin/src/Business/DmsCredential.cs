@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
             if (distributedcache)
             {
                 var cachenotifymap = idUser.Name + "__" + token;
-                var connectionMultiplexer = ConnectionMultiplexer.Connect(_configuration["RedisCache:Configuration"], null);
+                using var connectionMultiplexer = ConnectionMultiplexer.Connect(_configuration["RedisCache:Configuration"], null);
                 var database = connectionMultiplexer.GetDatabase();
                 database.StringSet(cachenotifymap, "Notification_UserMap");
             }
