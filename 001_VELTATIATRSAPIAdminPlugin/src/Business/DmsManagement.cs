@@ -277,6 +277,8 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
 			var allow = config.GetConfig("Preferences", "Allow Local File System");
 			if (allow == null || allow.ID == 0)
 			{
+				allow = allow ?? CreateConfig();
+				allow.Name = "Preferences";
 				allow.ValueName = "Allow Local File System";
 				allow.StringValue = "true";
 
