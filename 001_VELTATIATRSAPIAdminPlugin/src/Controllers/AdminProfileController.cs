@@ -52,7 +52,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetTimeZone throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -76,7 +76,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetDomain throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -113,7 +113,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetUserGroupProfile throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -180,7 +180,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("AddUserGroup throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -229,7 +229,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("EditUserGroup throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -266,7 +266,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("DeleteUserGroup throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -290,7 +290,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("CheckUserGroupExist throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -314,7 +314,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("IsDeleted throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -351,7 +351,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("RestoreUser throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -375,7 +375,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("CheckUserGroupExist throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -398,7 +398,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("LoadListUserGroup throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -422,7 +422,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("ValidateConfigPassword throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -441,7 +441,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetAllValidationRule throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -457,7 +457,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetAllValidationRule throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -474,7 +474,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetConfigMaxLength throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -498,7 +498,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("CheckUserActivateInGroup throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -522,7 +522,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("CheckUserActivate throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -559,7 +559,7 @@ public class AdminProfileController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("RestoreUserById throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
