@@ -37,7 +37,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AttributeMappingController throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AddAttributeMapping throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -75,7 +75,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AddAttributeMapping throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -94,7 +94,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AddAttributeMapping throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AttributeMappingController throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AddValueMapping throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -163,7 +163,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"ModifyValueMapping throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -188,7 +188,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"DeleteValueMapping throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
