@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -57,7 +57,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ModifyDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         
@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("VerifyAllDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         
@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("VerifyDmsCredential throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
