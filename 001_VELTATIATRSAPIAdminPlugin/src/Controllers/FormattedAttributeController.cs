@@ -53,7 +53,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(GetFormattedAttribute)} throws exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(GetFormattedByName)} throws exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(SaveFormula)} throws exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -139,7 +139,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(RemoveFormattedAttribute)} throws exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -169,7 +169,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(CheckValidName)} throws exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
