@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetHistoryList throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetArchiveHistoryList throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ExportHistory throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
