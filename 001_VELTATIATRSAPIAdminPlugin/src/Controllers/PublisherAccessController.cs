@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(GetPrivileges)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(GetPublicationTreeNodes)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -86,7 +86,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(UpdatePrivileges)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
