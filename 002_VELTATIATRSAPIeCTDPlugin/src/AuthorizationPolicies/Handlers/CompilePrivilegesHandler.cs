@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
 
                 List<AccessPrivileges> checkAccessPrivileges = new List<AccessPrivileges>();
 
-                // Modules without a case add no privilege, so they are not checked.
+                // Modules without a case add no privilege, so the request is refused below.
                 foreach (Modules module in modules)
                 {
                     switch (module)
@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
                 }
                 // AND requires every collected compile privilege. For example, asking for M2 and
                 // M5 needs both S4_3_COMPILE_M2 and S4_3_COMPILE_M5.
-                if(!handlerHelper.HasAccessPrivilege(submissionUserPrivileges, checkAccessPrivileges.ToArray(), Attributes.PrivilegesOperator.AND))
+                if(checkAccessPrivileges.Count != modules.Length || !handlerHelper.HasAccessPrivilege(submissionUserPrivileges, checkAccessPrivileges.ToArray(), Attributes.PrivilegesOperator.AND))
                 {
                     flags = false;
                     break;
