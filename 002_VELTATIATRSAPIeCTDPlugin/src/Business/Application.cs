@@ -928,12 +928,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     var configValue = configBusiness().GetConfig("Copy Folder", currentCopyFolder);
                     if (configValue != null)
                     {
-                        // An empty configured copy folder ends the whole method with true at once,
-                        // and the remaining submissions in the loop are not visited.
+                        // An empty configured copy folder skips the copy folder rename for this
+                        // submission only, and the loop goes on with the next submission.
                         if (string.IsNullOrEmpty(configValue.StringValue))
                         {
-                            rt = true;
-                            return await Task.FromResult(true);
+                            continue;
                         }
                         else
                         {
