@@ -692,7 +692,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             // In the default mode, study tree nodes are never matched, even when their ID equals
             // the leaf ID.
-            var element = children is not null ? children.FirstOrDefault(element => element.ID == id && (!isTOCMode && element is not EctdStudyTreeNode || isTOCMode && element == null)) : null;
+            var element = children is not null ? children.FirstOrDefault(element => element.ID == id && (!isTOCMode && element is not EctdStudyTreeNode || isTOCMode)) : null;
             if (element is not null)
                 return element;
 
