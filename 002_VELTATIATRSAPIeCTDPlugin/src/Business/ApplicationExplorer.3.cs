@@ -42,6 +42,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // subtree is then loaded by its own task below, so sibling folders load in
                 // parallel.
                 List<ModelBase> listNode = GetChildrenDetail(root, ref leafCount, token, parentId, checkVersion, checkPdfRendition, false, lockSectionList);
+                if (listNode == null)
+                {
+                    return null;
+                }
+
                 var taskList = new List<Task>();
                 // This must walk the same node order as GetChildrenDetail so that each tree node
                 // finds its model by Id.
@@ -54,7 +59,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // The module comes from the leaf object when there is one, otherwise from
                         // the folder object. The privilege is then checked against that module and
                         // the node's current submission.
-                        var nodeModule = node.LeafObject != null ? node.LeafObject.Module : node.FolderObject.Module;
+                        var nodeModule = node.LeafObject != null ? node.LeafObject.Module : (node.FolderObject ?? (node.Tag as IFolderObject)).Module;
                         isHasLockSectionPrivilege = LockSectionBusiness.GetPrivilegeLockSection(nodeModule, node.CurrentSubmission);
                     }
 
@@ -76,11 +81,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Runs only after Task.WaitAll, because each FolderNode.LeafCount is set inside
                 // LoadChildForParent. Summing earlier would add counts from folders that haven't
                 // loaded yet.
-                var folderNodes = listNode.Cast<FolderNode>();
+                var folderNodes = listNode.OfType<FolderNode>();
                 if (folderNodes != null)
                 {
                     leafCount += folderNodes.Sum(x => x.LeafCount);
-                    listNode = folderNodes.OrderBy(x => x.SortOrder).Cast<ModelBase>().ToList();
+                    listNode = listNode.OrderBy(x => (x as FolderNode)?.SortOrder).ToList();
                 }
 
                 return listNode;
