@@ -134,19 +134,22 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         /// <summary>
         /// Finds the node with the given leaf id in the cached tree of the submission. When the
-        /// cache returns no root, a null child list is passed on, and the lookup below does not
-        /// guard against that.
+        /// cache returns no root, no node is returned.
         /// </summary>
         public EctdTreeNode GetEctdStudyNode(long applicationId, long selectedSubmissionId, long leafId)
         {
             var rootNode = GetRootCache(applicationId, selectedSubmissionId);
-            return GetEctdStudyNode(rootNode?.Nodes, leafId);
+            if (rootNode == null)
+            {
+                return null;
+            }
+            return GetEctdStudyNode(rootNode.Nodes, leafId);
         }
 
         /// <summary>
-        /// Checks direct children first, then recurses. On the way back up, ParentNode is set
-        /// whenever the found node or the child it was found under is a study node, so a study leaf
-        /// can reach its enclosing study node.
+        /// Checks direct children first, then recurses. On the way back up, a found study node gets
+        /// its direct parent as ParentNode, and any other found node gets the study node it was
+        /// found under, so a study leaf can reach its enclosing study node.
         /// </summary>
         private EctdTreeNode GetEctdStudyNode(IList<EctdTreeNode> children, long id)
         {
@@ -165,7 +168,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 node = GetEctdStudyNode(childNode.Nodes, id);
                 if (node != null)
                 {
-                    if (childNode is EctdStudyTreeNode || node is EctdStudyTreeNode) {
+                    if ((node is EctdStudyTreeNode && childNode.Nodes.Contains(node)) || (childNode is EctdStudyTreeNode && !(node is EctdStudyTreeNode))) {
                         node.ParentNode = childNode;
                     }
                     return node;
@@ -277,9 +280,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         Log.Error("Correct document content HREF for ELNEREN failed. Keep as original href from client.", ex);
                     }
                 }
-                // The leaf leaves the source folder before the files are moved and the database is
-                // updated, and it joins the target folder only after that.
-                sourceFolder.RemoveLeaf(leaf);
+                // The leaf leaves the source folder and joins the target folder only after the
+                // files are moved and the database is updated.
 
                 // Files are moved from oldHref to the leaf's new href, both the source file and
                 // its compiled copy.
@@ -287,6 +289,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 EctdDragDrop.Value.MoveCompiledFileToHref(leaf, oldHref);
 
                 leaf.UpdateDb();
+                sourceFolder.RemoveLeaf(leaf);
                 targetFolder.InsertLeaf(leaf);
 
                 // Errors while updating reference leaves and VLM data are logged without failing
