@@ -210,9 +210,15 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // If the referenced rendition was already resolved, the cached flag is
                         // reused and no store lookup is made. The result entry is built from the
                         // reference node's own leaf, so it keeps the reference's ID and parent.
-                        if (draftStatuses.ContainsKey(leaf.DmsRenditionKey))
+                        bool cachedDraft;
+                        bool isCached;
+                        lock (draftStatuses)
                         {
-                            LeafNode leafNode = BuildLeafNodeObject(refNode.LeafObject, draftStatuses[leaf.DmsRenditionKey]);
+                            isCached = draftStatuses.TryGetValue(leaf.DmsRenditionKey, out cachedDraft);
+                        }
+                        if (isCached)
+                        {
+                            LeafNode leafNode = BuildLeafNodeObject(refNode.LeafObject, cachedDraft);
                             lock (result)
                             {
                                 result.Add(leafNode);
@@ -223,11 +229,21 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         if (leaf == null)
                             return Task.FromResult(false);
 
-                        // The referenced leaf takes the reference node's ID, so the entry
-                        // GetDMSFile adds carries the reference node's ID and not the target's.
-                        leaf.ID = refNode.LeafObject.ID;
+                        // The entry GetDMSFile adds takes the reference node's ID, so it
+                        // carries the reference node's ID and not the target's.
+                        var refResult = new List<LeafNode>();
+                        bool found = GetDMSFile(leaf, refResult, draftStatuses, refNodes);
+                        for (int i = 0; i < refResult.Count; i++)
+                        {
+                            LeafNode refLeafNode = refResult[i];
+                            refLeafNode.Id = refNode.LeafObject.ID;
+                            lock (result)
+                            {
+                                result.Add(refLeafNode);
+                            }
+                        }
 
-                        return Task.FromResult(GetDMSFile(leaf, result, draftStatuses, refNodes));
+                        return Task.FromResult(found);
                     }
                     catch (Exception exception)
                     {
