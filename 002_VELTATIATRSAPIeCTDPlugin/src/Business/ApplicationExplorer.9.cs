@@ -91,9 +91,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             // counts the leaves through leafCount.
             var folderNodeModel = ToFolderNodeModel(folderNode, ref leafCount, token, folderNode.ParentNode?.FolderObject?.ID ?? 0, editList);
             folderNodeModel.LeafCount = leafCount;
-            // A folder counts as having leaves if any were counted here or if its leaf nodes were
-            // already loaded, even when none were counted.
-            folderNodeModel.HasLeaf = leafCount > 0 || folderNode.FolderObject.LeafNodeInitialized;
+            // A folder counts as having leaves if any were counted here or if its leaf nodes are
+            // not loaded yet, even when none were counted.
+            folderNodeModel.HasLeaf = leafCount > 0 || !folderNode.FolderObject.LeafNodeInitialized;
             folderNodeModel.IsLoaded = folderNode.ChildInitialized();
             return await Task.FromResult<FolderNode>(folderNodeModel);
         }
