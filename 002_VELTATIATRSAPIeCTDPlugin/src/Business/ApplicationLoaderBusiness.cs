@@ -60,7 +60,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Remove previous Application Openning to do full load
                 appCache.RemoveData(appKey);
 
-                var app = await GetApplication(id, openNodeGroup, false);
+                var app = await GetApplication(id, openNodeGroup, isFilterDetach);
                 if (app == null)
                 {
                     return await Task.FromResult(result);
