@@ -187,8 +187,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
                 if (isMatch)
                 {
                     _app = ApplicationController.EctdApplicationObject;
-                    // The returned value is discarded.
-                    GetEctdApplication(_app.ID);
+                    // The application's DataModel is refreshed from the database.
+                    _app.DataModel = GetEctdApplication(_app.ID);
 
                     // On reuse, each submission's DataModel is refreshed from the database row
                     // with its key, for example "SubmissionKey = 42". A submission with no
