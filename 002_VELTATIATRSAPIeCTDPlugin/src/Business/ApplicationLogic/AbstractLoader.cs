@@ -165,10 +165,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
         protected virtual void BuildNodeGroupTree(INodeGroup parent)
         {
             if (parent == null || _nodegroupTable == null) { return; }
-            // FindRows needs the "submissionkey,parentkey" sort set in PrepareDataTable; the key
-            // order here must match it, so the owner submission ID comes first and the parent's
-            // node group key second.
-            DataRowView[] rows = _nodegroupTable.DefaultView.FindRows(new object[] { parent.OwnerSubmission.ID, parent.DataModel.NodeGroupKey });
             // Primary nodes are merged only while the root is not yet initialized and the
             // submission belongs to a group, marked by a PrimarySubmissionKey other than -1.
             if (!_rootInitialized && parent.Template != null && parent.PrimarySubmissionKey != -1)
@@ -176,6 +172,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
                 if (CheckRegionalTemplate(parent) || CheckIchTemplate(parent))
                     AddNodeGroupsFromPrimaryToNonPrimary(parent);
             }
+            // FindRows needs the "submissionkey,parentkey" sort set in PrepareDataTable; the key
+            // order here must match it, so the owner submission ID comes first and the parent's
+            // node group key second.
+            DataRowView[] rows = _nodegroupTable.DefaultView.FindRows(new object[] { parent.OwnerSubmission.ID, parent.DataModel.NodeGroupKey });
 
             // Stop recursion when no row found
             if (rows.Length == 0)
@@ -233,7 +233,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 
             // For a regional node group the metadata of the primary node group is merged into this
             // node group, and the relations are refreshed only when some metadata row was found.
-            if (CheckRegionalTemplate(parent))
+            if (CheckRegionalTemplate(parent) && chageRow != null)
             {
                 // RecursiveProperties is cleared so that it reflects the merged metadata.
                 parent.RecursiveProperties = null;
@@ -778,11 +778,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
                 : _leafTable.DefaultView.FindRows(folder.ID);
 
             // A non-primary member of a grouped submission also shows the primary folder's leaves,
-            // added after its own before sorting. A folder that is primary and also has a primary
-            // key in such a submission gets those rows twice.
+            // added after its own before sorting. A folder that is primary and already read them
+            // from its primary key does not read them again.
             if (folder.Submission.IsBelongToGroupSubmission && folder.Submission.IsNonPrimarySubmission())
             {
-                if (folder.PrimaryFolderNodeKey.HasValue)
+                if (folder.PrimaryFolderNodeKey.HasValue && !folder.IsPrimaryFolderNode)
                 {
                     var addRows = _leafTable.DefaultView.FindRows(folder.PrimaryFolderNodeKey.Value);
                     rows = rows.Concat(addRows).ToArray();
