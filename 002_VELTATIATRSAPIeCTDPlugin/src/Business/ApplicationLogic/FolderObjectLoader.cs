@@ -238,7 +238,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 
     /// <summary>
     /// Reads the region flags before loading because LoadFolder uses them to decide which queries
-    /// to run. Any exception is swallowed, so a failed load leaves whatever was merged up to that
+    /// to run. Any exception is passed on to the caller, leaving whatever was merged up to that
     /// point.
     /// </summary>
     public override void Open()
@@ -258,12 +258,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
       }
       catch (Exception)
       {
+        throw;
       }
     }
 
     /// <summary>
-    /// Same as Open but also records the application ID first; exceptions are swallowed here as
-    /// well.
+    /// Same as Open but also records the application ID first; exceptions are swallowed here.
     /// </summary>
     public override void OnThreadStart()
     {
