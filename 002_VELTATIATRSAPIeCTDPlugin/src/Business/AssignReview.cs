@@ -30,6 +30,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
     {
         private long _submissionId = 0;
         private IUser userObj = null;
+        private readonly object _userObjLock = new object();
         private bool _addedToMyReview = false;
         private long _nodeKey = 0;
         private readonly static ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -205,11 +206,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 UserId = user.ID
             };
 
-            userObj = user;
-            // Checked defaults to false. UpdateAssignUserData sets it true when a review already
-            // exists for _nodeKey.
-            assignReviewModel.Checked = false;
-            this.UpdateAssignUserData(assignReviewModel);
+            lock (_userObjLock)
+            {
+                userObj = user;
+                // Checked defaults to false. UpdateAssignUserData sets it true when a review already
+                // exists for _nodeKey.
+                assignReviewModel.Checked = false;
+                this.UpdateAssignUserData(assignReviewModel);
+            }
 
             return assignReviewModel;
         }
@@ -287,8 +291,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             user.ProductId = ServiceHelper.LoginService.User.ProductId;
 
-            // With addToMyReview set, the insert is skipped when the user already has any review
-            // on this leaf. Without it, the insert runs unconditionally.
+            // With or without addToMyReview set, the insert is skipped when the user already has
+            // any review on this leaf.
             if (_addedToMyReview)
             {
                 var collection = this.MyReview.GetMyReviewList(user) as MyReviewCollection;
@@ -299,7 +303,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
             else
             {
-                this.AssignSaveMyReview(user, comments, leaf);
+                var collection = this.MyReview.GetMyReviewList(user) as MyReviewCollection;
+                if (!ValidateReviewForUsers(user, leaf.ID, collection))
+                {
+                    this.AssignSaveMyReview(user, comments, leaf);
+                }
             }
         }
 
