@@ -110,6 +110,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             var applicationExplorerBusiness = this.ApplicationExplorerBusiness();
 
             ISubmission submission = (application.Submissions as SubmissionCollection).GetSubmission(submissionKey);
+            if (submission == null)
+                return false;
             List<EctdTreeNode> treeNodes = new List<EctdTreeNode>();
             foreach (long iLeafKey in leafKey)
             {
