@@ -356,6 +356,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             if (leaves != null && leaves.Count != 0)
             {
                 IAutoRenameModule autoRenameModule = GetAutoRenameModule(folder.Module, sub.Region, sub.Version, sub.IchVersion);
+                if (autoRenameModule == null)
+                {
+                    return await Task.FromResult(result);
+                }
                 result = Rename(leaves, autoRenameModule);
                 var checkFolder = this.listParentLeavesId.FindIndex(x => x == folder.ID);
                 if (checkFolder < 0) { 
@@ -399,6 +403,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 if (leaf != null)
                 {
                     IAutoRenameModule autoRenameModule = GetAutoRenameModule(leaf.Module, leaf.Submission.Region, leaf.Submission.Version, leaf.Submission.IchVersion);
+                    if (autoRenameModule == null)
+                    {
+                        return await Task.FromResult(result);
+                    }
                     SubmissionCollection subs = application.Submissions as SubmissionCollection;
                     this.selectSub = subs?.GetSubmission(leaf.Submission.ID);
                     var isCheckPDF = false;
