@@ -385,7 +385,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 renameMessage.Message = "{0}";
                 result.Messages.Add(renameMessage);
             }
-            else if (errorMsg != string.Empty)
+            if (errorMsg != string.Empty)
             {
                 var renameMessage = new RenameTitleMessage();
                 renameMessage.Title = TrsProducts.eCTD.ToString();
