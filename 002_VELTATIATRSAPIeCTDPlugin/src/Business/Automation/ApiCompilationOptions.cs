@@ -77,7 +77,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
                 { "SkipCompilationForPreviouslyCompiledLeaf", "IncrementalCompilation" },
                 { "SkipCompilationForDraftVersion", "SkipDraftVersion" },
                 { "OnlyUpdateXMLAndLeafStatus", "SetCompiledForAllLocked" },
-                { "DeleteFilesAndFoldersBeforeCompilling", "DeleteBeforeCompile" },
+                { "DeleteFilesAndFoldersBeforeCompiling", "DeleteBeforeCompile" },
                 { "DeleteExtraFilesAfterCompiling", "DeleteExtraFiles" },
                 { "IncludeApplicantPart", "IncludeAPPart" },
                 { "IncludeRestrictedPart", "IncludeRPPart" },
