@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             foreach (EctdTreeNode node in selectedNodes)
             {
                 // Study nodes are never copyable, nor are nodes whose Tag is not a leaf.
-                if (node is EctdStudyTreeNode)
+                if (node == null || node is EctdStudyTreeNode)
                 {
                     return false;
                 }
@@ -377,6 +377,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             ILifeCycleFolder targetLfCFolder = null;
             IFolderObject targetFolder = null;
+            if (targetNode == null)
+            {
+                return false;
+            }
 
             // A leaf target is resolved to its parent folder, so pasting onto a leaf pastes beside
             // it.
