@@ -397,10 +397,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     submission = cachedSubmission;
                 }
 
-                // The cache is written only when nothing was cached or the sequence changed. When
-                // only the application ID differs, the freshly loaded submission is returned but
-                // not stored, so the next call with that ID loads again.
-                if (cachedSubmission == null || cachedSubmission.SequenceNumber != sequence)
+                // The cache is written when nothing was cached, the application changed or the
+                // sequence changed.
+                if (cachedSubmission == null || cachedSubmission.Application.ID != appID || cachedSubmission.SequenceNumber != sequence)
                 {
                     userCacheManager.AddOrUpdate(CurrentSelectedSubmissionCacheKey, submission);
                 }
@@ -551,7 +550,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     // A sequence is kept only when the user holds Write on it and its template
                     // passes FilterSequence against the source template.
-                    if (CreateGrantedSubmission().HasPrivilege(ServiceHelper.LoginService.User, sub.Application.ID, sub.ID, AccessPrivileges.Write) && FilterSequence(sub, seqTemplateTable, sourceTemplate))
+                    if (CreateGrantedSubmission().HasPrivilege(ServiceHelper.LoginService.User, sub.Application.ID, sub.ID, AccessPrivileges.Write) && seqTemplateTable != null && FilterSequence(sub, seqTemplateTable, sourceTemplate))
                     {
                         res.Add(sub);
                     }
@@ -674,6 +673,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             if (incrementalClone)
             {
                 IEctdTemplate temp = await GetTemplateInfoFromSubmission(applicationName, Convert.ToInt32(sequenceNumber), "REGIONAL");
+                if (temp == null)
+                {
+                    return await Task.FromResult(false);
+                }
                 regionTypeTmp = temp.Type;
                 regionVersionTmp = temp.Version;
             }
@@ -1213,9 +1216,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 options.SourceSequenceNumber = Convert.ToInt32(jobQueueOptions.SourceSequenceNumberToString);
             }
 
+            options.SourceSequenceNumbers = new ArrayList();
             foreach (var inputSourceSeqNo in jobQueueOptions.SourceSequenceNumbers)
             {
-                options.SourceSequenceNumbers = new ArrayList();
                 if (string.Equals(inputSourceSeqNo.SequenceNumber, "[ALL]", StringComparison.InvariantCultureIgnoreCase))
                 {
                     options.SourceSequenceNumbers.Add("[ALL]");
