@@ -188,7 +188,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         /// </summary>
         public override async Task<bool> IsVisible()
         {
-            ISubmission currentSubmission = (await GetApplication().GetApplication(ApplicationKey)).Submissions.Cast<ISubmission>().FirstOrDefault(x => x.ID == SubmissionKey);
+            ISubmission currentSubmission = (await GetApplication().GetApplication(ApplicationKey))?.Submissions.Cast<ISubmission>().FirstOrDefault(x => x.ID == SubmissionKey);
 
             if (currentSubmission == null)
             {
