@@ -155,8 +155,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
             }
 
             // Primary-submission logic is applied only when the region package supplies it.
-            // Nothing in this method catches exceptions, so a failing lookup reaches the caller.
-            if ((getTrsApplicationFunc.Value.FindRegionMefPackage(selectedNodeFolder.Submission.Region, selectedNodeFolder.Submission.RegionVersion) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage).EctdPrimarySubmissionLogic is { } eCTDSubmissionLogic)            
+            if ((getTrsApplicationFunc.Value.FindRegionMefPackage(selectedNodeFolder.Submission.Region, selectedNodeFolder.Submission.RegionVersion) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage)?.EctdPrimarySubmissionLogic is { } eCTDSubmissionLogic)            
             {
                 if (!eCTDSubmissionLogic.IsPrimarySubmission(selectedNodeFolder.Submission))
                 {
