@@ -55,8 +55,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 IUser user = LoginService.Value.User;
                 // Privileges are read at application level, so every submission of the application
                 // gets the same answer.
-                VELTATIA.TRS.Common.Security.Interface.IPrivileges appPrivileges =
-                    (await this.GetApplication().GetApplication(ApplicationId, true))?.Privileges;
+                VELTATIA.TRS.Common.Security.Interface.IPrivileges appPrivileges;
+                using (Application application = this.GetApplication())
+                {
+                    appPrivileges = (await application.GetApplication(ApplicationId, true))?.Privileges;
+                }
 
                 // A missing application, or one without privileges, denies.
                 if (appPrivileges == null)
