@@ -149,6 +149,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 return false;
             }
 
+            var anyLeafValid = false;
             // Iterate through each selected leaf
             foreach (var leafId in LeafIds)
             {
@@ -177,16 +178,16 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                             return false;
                     }
 
-                    // No need to go any further if the section is already locked
+                    // Remember that at least one leaf passed the lock validation
                     if (this.SubmissionStatusBusiness.ValidateLockStatus(node, currentSubmission, ref requestMessage))
                     {
-                        return true;
+                        anyLeafValid = true;
                     }    
                 }
             }
 
-            // Reached when no leaf resolved to a node or none passed validation.
-            return false;
+            // True only when no leaf sits under a locked folder and at least one passed validation.
+            return anyLeafValid;
         }
 
         public override Task<bool> Run()
