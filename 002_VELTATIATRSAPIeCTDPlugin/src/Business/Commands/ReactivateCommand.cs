@@ -54,9 +54,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
         public override void Initialize(string[] parameters)
         {
             base.Initialize(parameters);
-            // The distribute-lifecycle flag is read from parameters[3], only when more than four
+            // The distribute-lifecycle flag is read from parameters[3], only when at least four
             // parameters are passed. Text that is not a boolean leaves it false.
-            if (parameters.Length > 4)
+            if (parameters.Length > 3)
             {
                 bool tmp;
                 this.checkForDistributeLifeCycle = bool.TryParse(parameters[3], out tmp) && Convert.ToBoolean(parameters[3]);
