@@ -90,6 +90,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 return false;
             }
 
+            var anyLeafValid = false;
             foreach (var leafId in LeafIds)
             {
                 var selectedNode = ApplicationExplorer().GetEctdNode(ApplicationKey, submissionObj.ID, leafId, false);
@@ -109,10 +110,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 var errorMessage = string.Empty;
                 if (SubmissionStatusBusiness().ValidateUnLockStatus(selectedNode, submissionObj, ref errorMessage))
                 {
-                    return true;
+                    anyLeafValid = true;
                 }
             }
-            return false;
+            return anyLeafValid;
         }
 
         public override Task<bool> Run()
