@@ -254,6 +254,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 parentAppNode.Children = new List<TrsCommentNode>();
             }
             parentAppNode.Children.Clear();
+            tempDocname.Clear();
             foreach (IComment pc in commentList)
             {
                 bool hideclose = false;
@@ -344,7 +345,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             string href = string.Empty;
             ILeafObject leafnode = ObjectGeneratorService.Value.GetLeafInfo(comment.LeafNodeKey);
 
-            pcn.Tag.Module = leafnode.Module.ToString();
+            pcn.Tag.Module = leafnode?.Module.ToString();
 
             if (pcn.Tag != null && leafnode != null)
             {
@@ -1387,7 +1388,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     foreach (TrsCommentNode chil in node.Children)
                     {
-                        foreach (TrsCommentNode cmt in chil.Children)
+                        foreach (TrsCommentNode cmt in chil.Children ?? new List<TrsCommentNode>())
                         {
                             var result = RecurFindCommentNodeById(cmt, ID);
                             if (result != null)
