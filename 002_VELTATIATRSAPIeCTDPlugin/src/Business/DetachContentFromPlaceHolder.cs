@@ -198,9 +198,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                         // Make sure the xlink href is the same as the package assembly since we might
                         // be referencing a new version in the package
-                        if (!StringHelper.Equals(href, processedHref, true, true, true))
+                        if (!StringHelper.Equals(leafobject.xlinkHref, leafobject.HRef, true, true, true))
                         {
-                            leafobject.HRef = href;
+                            leafobject.PrepareHref(leafobject.HRef, false);
                         }
 
                         leafobject.UpdateDb();
