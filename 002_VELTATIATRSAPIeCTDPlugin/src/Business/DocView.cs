@@ -390,7 +390,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Only a leaf with a positive ID is checked for extended access. When access is
                 // denied, the messages hold the leaf title followed by its folder title, and the
                 // result returns an application ID of 0 with no leaf node.
-                if (!(root != null && root.ID > 0 && IsGrantedExtendedAccess(root.Submission?.ID ?? 0, root.ID)))
+                if (root != null && root.ID > 0 && !IsGrantedExtendedAccess(root.Submission?.ID ?? 0, root.ID))
                 {
                     docInfo.IsSuccessed = false;
                     docInfo.AccessGranted = false;
@@ -687,7 +687,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 }
 
                 var submissionCol = currentApp.Submissions as SubmissionCollection;
-                computedTarget = submissionCol.GetSubmission(computedTarget.ID);
+                computedTarget = computedTarget == null ? null : submissionCol.GetSubmission(computedTarget.ID);
                 if (computedTarget == null)
                 {
                     return null;
