@@ -609,7 +609,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             leaf.Submission.Name);
                         dosPath = VELTATIA.TRS.Common.Win.IO.Path.Combine(dosPath, leaf.HRef);
                         dosPath = VELTATIA.TRS.Common.Win.IO.Path.Canonicalize(dosPath, false);
-                        var dmsFile = dms.VolumeGetDmsFileFromPath(volume, dosPath, leaf.DmsRendition.ContentType);
+                        var dmsFile = dms.VolumeGetDmsFileFromPath(volume, dosPath,
+                            leaf.DmsRendition != null
+                                ? leaf.DmsRendition.ContentType
+                                : VELTATIA.TRS.Common.Win.IO.Path.GetExtension(dosPath).Replace(".", ""));
 
                         // A copy that does not exist is ignored.
                         if (dmsFile != null)
