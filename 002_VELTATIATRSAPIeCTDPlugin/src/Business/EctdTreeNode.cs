@@ -260,7 +260,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     Text = currentFolder.NodeGroup.ReplaceMetadata(text);
                     // IStringLocalizer returns the key itself when no resource is found, so a set
                     // AlternateTitle replaces the title even without a translation.
-                    string localizerText = GetLocalizer()[currentFolder.AlternateTitle];
+                    string localizerText = currentFolder.AlternateTitle != null ? (string)GetLocalizer()[currentFolder.AlternateTitle] : null;
                     if (currentFolder.AlternateTitle != null && localizerText != null && currentFolder.AlternateTitle != null && localizerText != null)
                     {
                         try
@@ -470,6 +470,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // An existing study node is reused when its study ID matches, or when its leaf ID
                 // equals the ModifiedFileID of this study leaf. This way one study that spans
                 // several submissions shows only once.
+                lock (this.Nodes)
+                {
                 var studyNode = GetStudyNode(elneren);
                 //if not found, we would create the study node
                 if (studyNode == null)
@@ -492,6 +494,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     studyNode.ID = elneren.StudyLeaf.ID;
                 }
                 CreateMergedStudy(leaf, studyNode, list);
+                }
             }
         }
 
