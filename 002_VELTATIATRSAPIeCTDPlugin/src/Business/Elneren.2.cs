@@ -252,7 +252,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             }
                             else
                             {
-                                var validTargetFolder = icFrameworkCommonLogic.RecValidNodeExtensionFolder(sourceLeafTargetFolder, subFolder);
+                                var validTargetFolder = icFrameworkCommonLogic.RecValidNodeExtensionFolder(sourceLeafTargetParentFolder, subFolder);
                                 if (validTargetFolder != null)
                                 {
                                     return validTargetFolder;
