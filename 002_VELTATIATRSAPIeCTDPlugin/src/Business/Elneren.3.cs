@@ -452,6 +452,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 }
             }
 
+            // The user declined moving the document from another study, so nothing is assigned.
+            if (acceptAssignToOtherELNEREN == false
+                && this.ValidateDocContentLeafAlreadyAddToElneren(sourceLeaf, currentElneren, allowSameFile)?.Type == MessageType.Confirm)
+            {
+                return null;
+            }
+
             // When the move to another study was confirmed or same-file re-adding is not allowed,
             // and href changes are enabled, the document is assigned with allowSameFile forced to
             // true.
