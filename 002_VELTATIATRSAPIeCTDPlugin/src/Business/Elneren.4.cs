@@ -70,7 +70,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Copies the values set during the update back onto the caller's reference leaf,
                 // so it stays in step with the saved state.
                 docContentLeaf.ReferenceLeaf.xlinkHref = leaf.xlinkHref;
-                docContentLeaf.ReferenceLeaf.FileObject.InitialID = leaf.FileObject.InitialID;
+                if (docContentLeaf.ReferenceLeaf.FileObject != null && leaf.FileObject != null)
+                {
+                    docContentLeaf.ReferenceLeaf.FileObject.InitialID = leaf.FileObject.InitialID;
+                }
 
                 // Only study tagging file leaves are audited. Other leaf types change their href
                 // with no audit entry.
