@@ -395,7 +395,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     if (!elnerenFunc.CanEditElneren)
                     {
-                        return true;
+                        return false;
                     }
                 }
                 var leaf = application.GetLeaf(leafNodeKey);
@@ -553,6 +553,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         }
                     }
                 }
+
+                result = true;
             }
             catch (Exception ex)
             {
