@@ -83,9 +83,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     elnerenVersion = ((ITrsApplication)trsApplicationLogic).ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault()?.ElnerenDTDVersion;
                 }
-                // A null doc is handled further down, after the non-extension branch has already
-                // inserted the study leaf.
+                // A null doc returns before anything is created.
                 doc = await GetImportTemplate().LoadTemplate(model.ElnerenTemplate);
+                if (doc == null)
+                {
+                    result.Message = dictMessage["Placeholder.Import.Template.ELNERENTemplate.NotAvailable"];
+                    return await Task.FromResult(result);
+                }
                 if (!model.IsCreateNodeExtension)
                 {
                     // If the region configuration does not require an ELNEREN, the caller gets the
@@ -143,11 +147,6 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         result.Message = dictMessage["PlaceholderElneren.Import.Template.ElnerenNotSupported"];
                         return await Task.FromResult(result);
                     }
-                }
-                // Returns with ImportSuccess false and no message.
-                if (doc == null)
-                {
-                    return await Task.FromResult(result);
                 }
 
                 //Get Template doc file
