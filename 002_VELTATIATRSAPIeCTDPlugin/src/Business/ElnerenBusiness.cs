@@ -239,7 +239,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                             // Updates the cached tree node for this leaf so that
                                             // the explorer shows the new href and title without a
                                             // reload.
-                                            foreach (EctdTreeNode tn in ectdNode.Nodes)
+                                            foreach (EctdTreeNode tn in ectdNode?.Nodes ?? new List<EctdTreeNode>())
                                             {
                                                 if ((tn.Tag as ILeafObject)?.ID == referenceLeaf.ID)
                                                 {
