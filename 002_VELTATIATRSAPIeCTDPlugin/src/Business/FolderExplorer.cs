@@ -619,7 +619,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             // Update tree view afterwards
             var parentOfNode = treeFolder.GetNodeFromKey(GetParentPath(selNode.Key));
-            parentOfNode.Children.Insert(parentOfNode.Children.IndexOf(selNode) + 1, targetFolder);
+            parentOfNode.Children.Remove(selNode);
 
 
             // The Delete folder audit runs only when the source folder has at most one child at
@@ -997,12 +997,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public Task<bool> UpdateLeafHref(ILeafObject leaf, string newHref)
         {
             String oldLeafHref = leaf.HRef;
-            leaf.HRef = GetPath(newHref, PathType.Href);                    
             LeafPropertiesLogic leafLogic = LeafPropertiesLogic();
             leafLogic.SelectedSubmission = leaf.Submission;
             int maxHrefLength = leafLogic.GetMaxHrefLength(leaf.Submission);
             if ((leaf.FileObject != null) && maxHrefLength > newHref.Length)
             {
+                leaf.HRef = GetPath(newHref, PathType.Href);
                 leaf.FileObject.InitialID.ToLower();
                 long oldRenditionKey = leaf.DmsRenditionKey;
                 // move file on the file system
