@@ -163,7 +163,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 folderObjectModel.LeafPath = folderObject.LeafPath;
                 folderObjectModel.AlternateTitle = folderObject.AlternateTitle;
                 folderObjectModel.OriginalTitle = folderObject.OriginalTitle;
-                folderObjectModel.IsValidMetadataFolderName = folderObject.HasMetadataFolderName(folderObject.NodeGroup.OwnerSubmission.RegionType, folderObject.NodeGroup.OwnerSubmission.RegionVersion);
+                if (folderObject.NodeGroup != null)
+                {
+                    folderObjectModel.IsValidMetadataFolderName = folderObject.HasMetadataFolderName(folderObject.NodeGroup.OwnerSubmission.RegionType, folderObject.NodeGroup.OwnerSubmission.RegionVersion);
+                }
                 folderObjectModel.IsSpecialParam = folderObject.IsSpecialParam();
                 // A ParentID of 0 means the folder has no parent folder.
                 folderObjectModel.ParentID = folderObject.ParentFolder != null ? folderObject.ParentFolder.ID : 0;
