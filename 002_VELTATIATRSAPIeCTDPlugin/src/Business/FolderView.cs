@@ -1168,7 +1168,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     enableStatus = enableFinalize = hasModifyPriv = false;
                 }
-                bool enableTitleRename = IsAutoRenameTitleEnable(module, sub.Privileges);
+                bool enableTitleRename = sub.Privileges != null && IsAutoRenameTitleEnable(module, sub.Privileges);
                 FolderViewPriv priv = new FolderViewPriv
                 {
                     EnableNodeStatus = enableStatus,
