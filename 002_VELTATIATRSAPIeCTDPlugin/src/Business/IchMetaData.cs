@@ -504,7 +504,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public async Task<List<ErrorObject>> ValidateIndication(ISubmission sub, IList<MetaDataObject> mdObject, IMetaDataService Metadataservice, IStringLocalizer CommonLocalizer)
         {
             // Checks run in a fixed order, and the first failure returns a single error. Any
-            // exception is logged, not rethrown, and yields an empty list.
+            // exception is logged, not rethrown, and yields a single error.
             List<ErrorObject> errors = new List<ErrorObject>();
             try
             {
@@ -544,6 +544,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error($"{nameof(ValidateIndication)} thown error", ex);
+                errors.Add(new ErrorObject { Key = "Indication.Validate", Value = CommonLocalizer["InvalidMetadata", string.Empty]?.Value });
             }
 
             return await Task.FromResult(errors);
@@ -599,6 +600,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error($"{nameof(ValidateToModifySubstance)} thown error", ex);
+                errors.Add(new ErrorObject { Key = "substance.Validate", Value = CommonLocalizer["InvalidMetadata", string.Empty]?.Value });
             }
 
             return await Task.FromResult(errors);
@@ -765,6 +767,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error($"{nameof(ValidateToModifyProduct)} thown error", ex);
+                errors.Add(new ErrorObject { Key = "product.Validate", Value = CommonLocalizer["InvalidMetadata", string.Empty]?.Value });
             }
 
             return await Task.FromResult(errors);
@@ -1024,7 +1027,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             // The old product, dosage form, strength and manufacturer identify the row being
             // checked.
             var index = new string[] { oldObject[0].Value, oldObject[1].Value, oldObject[2].Value, oldObject[3].Value };
-            var acceptSubstance = metaDataService.CheckUpdateFolderNameProduct(currentSubmission, currentObject[2].Value, index);
+            var acceptSubstance = metaDataService.CheckUpdateFolderNameProduct(currentSubmission, currentObject[4].Value, index);
             return await Task.FromResult(acceptSubstance);
         }
 
