@@ -375,6 +375,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                         if (ImportPlaceholderTemplateLogic._isElnerenSupported)
                         {
+                            elneren = AddNewElneren(currenteCTDApplication, currenteCTDSubmission, studyId, studytitle, folderNode, (leaf, id) => { });
+
                             if (elneren is null)
                             {
                                 string message_elneren = dictMessage["Placeholder.Import.Template.ELNERENTemplate.NotAvailable"];
