@@ -166,6 +166,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             catch (Exception ex)
             {
                 result.Messages.Add(new ErrorMessage() { Message = ex.ToString(), Type = MessageType.Error });
+                return;
             }
 
             var isInsert = true;
