@@ -1019,7 +1019,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     changed = changed | (vcm.UpdateDestDocKeyName(oldDmsRenditionKey, leaf.DmsRenditionKey, doc.ReferencePath, parentLeafNodeKey, destAppKey) || vcm.UpdateDestDocKeyNameGeneric(oldDmsRenditionKey, leaf.DmsRenditionKey, doc.ReferencePath));
                     var vcmbMark = CreateVcmBookmark();
                     changed = changed | vcmbMark.UpdateDocumentKey(oldDmsRenditionKey, leaf.DmsRenditionKey, parentLeafNodeKey, destAppKey);
-                    changed = changed | (vcmbMark.UpdateDestDocKeyName(oldDmsRenditionKey, leaf.DmsRenditionKey, doc.ReferencePath, parentLeafNodeKey, destAppKey) || vcm.UpdateDestDocKeyNameGeneric(oldDmsRenditionKey, leaf.DmsRenditionKey, doc.ReferencePath));
+                    changed = changed | (vcmbMark.UpdateDestDocKeyName(oldDmsRenditionKey, leaf.DmsRenditionKey, doc.ReferencePath, parentLeafNodeKey, destAppKey) || vcmbMark.UpdateDestDocKeyNameGeneric(oldDmsRenditionKey, leaf.DmsRenditionKey, doc.ReferencePath));
 
                     if (changed)
                     {
