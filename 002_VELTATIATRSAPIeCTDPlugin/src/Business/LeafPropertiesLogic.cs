@@ -1822,12 +1822,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 }
 
                 string sourceContentType = leaf.DmsRendition.ContentType;
+                string newRendition = customLeafProperties.Rendition ?? sourceContentType;
                 string sourceVersion = string.Empty;
 
                 // The DMS is queried only when the bind version or rendition differs from what the
                 // leaf holds. fileInitialID holds the leaf's bind version.
                 if (!string.Equals(fileInitialID, newVersion, StringComparison.OrdinalIgnoreCase) ||
-                        !string.Equals(sourceContentType, customLeafProperties.Rendition, StringComparison.OrdinalIgnoreCase))
+                        !string.Equals(sourceContentType, newRendition, StringComparison.OrdinalIgnoreCase))
                 {
                     sourceVersion = newVersion.ToUpper();
 
@@ -1850,7 +1851,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                                     if (dmsFile != null)
                                     {
-                                        var dmsContent = new DmsContent(dmsFile, customLeafProperties.Rendition);
+                                        var dmsContent = new DmsContent(dmsFile, newRendition);
                                         var existingSource = ApplicationExplorerBusiness.Invoke().GetExistingSourceDocuments(dmsContent, newVersion, SelectedSubmission);
 
                                         if (existingSource.Count > 0 && !customLeafProperties.SourceContentExistedConfirmAnswered)
@@ -1866,13 +1867,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                             apiResult.Success = false;
                                         }
 
-                                        if (!HasRendition(dmsFile, customLeafProperties.Rendition))
+                                        if (!HasRendition(dmsFile, newRendition))
                                         {
                                             apiResult.Messages.Add(new ErrorMessage
                                             {
                                                 MessageSubject = "Message.Error.RenditionNotExist.1",
                                                 Message = "Message.Error.RenditionNotExist.1",
-                                                Params = new List<string> { customLeafProperties.Rendition },
+                                                Params = new List<string> { newRendition },
                                                 Type = MessageType.Error
                                             });
 
@@ -1949,6 +1950,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     Operation operation = (Operation)Enum.Parse(typeof(Operation), lfcOperation);
 
+                    Operation oldOperation = leaf.Operation;
                     leaf.Operation = operation;
 
                     // Setting the operation to None detaches the leaf from its lifecycle. Leaves
@@ -1971,7 +1973,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         folder.InsertLeaf(leaf);
                     }
 
-                    ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, LifecycleHistoryLabel, LeafModifiedAuditKey, "Leaf Operation", "Operation: " + leaf.Operation.ToString(), "Operation: " + leaf.Operation.ToString()));
+                    ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, LifecycleHistoryLabel, LeafModifiedAuditKey, "Leaf Operation", "Operation: " + oldOperation.ToString(), "Operation: " + leaf.Operation.ToString()));
 
                     // The operation spreads to referencing leaves only when the user confirmed it.
                     // CheckValid asks for that confirmation when such leaves exist.
@@ -1981,6 +1983,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         {
                             if (refLeaf.Operation != operation)
                             {
+                                Operation oldRefOperation = refLeaf.Operation;
                                 refLeaf.Operation = operation;
                                 if (operation == Operation.None)
                                 {
@@ -1992,7 +1995,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                                 apiResult.Result.Add(refLeaf.ID);
 
-                                ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(refLeaf.ID, LifecycleHistoryLabel, LeafModifiedAuditKey, "Reference Leaf Operation", "Operation: " + leaf.Operation.ToString(), "Operation: " + refLeaf.Operation.ToString()));
+                                ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(refLeaf.ID, LifecycleHistoryLabel, LeafModifiedAuditKey, "Reference Leaf Operation", "Operation: " + oldRefOperation.ToString(), "Operation: " + refLeaf.Operation.ToString()));
                             }
                         }
                     }
@@ -2037,13 +2040,20 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                         var dmsContent = new DmsContent(dmsFile, newRendition);
 
                                         // Declining the "source already used" confirmation ends
-                                        // the save here. This happens before leaf.UpdateDb, so
-                                        // in-memory changes to this leaf made above are not
-                                        // written by this call.
+                                        // the save here. Changes made to this leaf above are
+                                        // written first, while the bind version and rendition
+                                        // stay as they were.
                                         if (ApplicationExplorerBusiness.Invoke().GetExistingSourceDocuments(dmsContent, newBindVersion?.Trim(), SelectedSubmission).Count > 0 &&
                                                 customLeafProperties.SourceContentExistedConfirmAnswered &&
                                                 !customLeafProperties.SourceContentExistedConfirm)
                                         {
+                                            leaf.UpdateDb();
+
+                                            if (xlinkHrefChanged)
+                                            {
+                                                UpdateHrefOfReferenceLeafs(leaf);
+                                            }
+
                                             return apiResult;
                                         }
 
@@ -2094,7 +2104,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                                                     leaf.HRef = newHref;
 
-                                                    ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(this.LeafObject.ID, LifecycleHistoryLabel, LeafModifiedAuditKey, "XLink:Href", "Href: " + leaf.HRef, "Href: " + customLeafProperties.XlinkHref));
+                                                    ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(this.LeafObject.ID, LifecycleHistoryLabel, LeafModifiedAuditKey, "XLink:Href", "Href: " + originalHref, "Href: " + newHref));
                                                 }
                                             }
 
