@@ -116,8 +116,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// Builds view models for every lock in the submission. IsOwner is true when the current
         /// user holds the lock, or for every row when the module privilege applies. That privilege
         /// is only checked when both the submission and a node are present, so a call without a
-        /// node reports ownership by user ID alone. If a lookup fails, the rows built so far are
-        /// returned; if the service returns null, the list is empty.
+        /// node reports ownership by user ID alone. If a user lookup fails, that row is still
+        /// returned without user names; if the service returns null, the list is empty.
         /// </summary>
         public IList<LockSection> GetLockSectionList(long subId, EctdTreeNode node = null)
         {
@@ -147,10 +147,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // of these.
                         lockSection.IsOwner = lockSection.DataModel.LockBy == this.ServiceHelper.LoginService.User.ID|| hasPrivilegeLock;
 
-                        var userInfo = this.VELVOVOUser.GetUserById(lockSection.DataModel.LockBy);
-                        lockSection.LockedByUser = userInfo.Name;
-                        lockSection.LockedUserFirstName = userInfo.DataModel.FirstName;
-                        lockSection.LockedUserLastName = userInfo.DataModel.LastName;
+                        SetLockedUser(lockSection);
                         lockSectionList.Add(lockSection);
                     }
                 }
@@ -164,6 +161,28 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
 
             return lockSectionList;
+        }
+
+        /// <summary>
+        /// Fills in the names of the user holding the lock. If the user lookup fails, the names
+        /// stay empty and the lock is still listed.
+        /// </summary>
+        private void SetLockedUser(LockSection lockSection)
+        {
+            try
+            {
+                var userInfo = this.VELVOVOUser.GetUserById(lockSection.DataModel.LockBy);
+                lockSection.LockedByUser = userInfo.Name;
+                lockSection.LockedUserFirstName = userInfo.DataModel.FirstName;
+                lockSection.LockedUserLastName = userInfo.DataModel.LastName;
+            }
+            catch (Exception userEx)
+            {
+                if (Log.IsErrorEnabled)
+                {
+                    Log.Error("Failed to get lock section user: ", userEx);
+                }
+            }
         }
 
         /// <summary>
@@ -215,10 +234,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             lockSectionLogic.IsOwner = lockSectionLogic.DataModel.LockBy ==
                                                        this.ServiceHelper.LoginService.User.ID || hasPrivilegeLock;
 
-                            var userInfo = this.VELVOVOUser.GetUserById(lockSectionLogic.DataModel.LockBy);
-                            lockSectionLogic.LockedByUser = userInfo.Name;
-                            lockSectionLogic.LockedUserFirstName = userInfo.DataModel.FirstName;
-                            lockSectionLogic.LockedUserLastName = userInfo.DataModel.LastName;
+                            SetLockedUser(lockSectionLogic);
                             lockSectionListResult.Add(lockSectionLogic);
                         }
                     }
