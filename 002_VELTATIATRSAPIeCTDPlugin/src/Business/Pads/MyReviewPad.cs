@@ -242,8 +242,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Pads
             {
                 sequenceWithLeafId = leafNode.FullName;
             }
-            ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leafNode.Id, (long)AuditLogActionType.Write, "AuditTrail.Leaf.AddedToMyReview.4",
-                   this.LoggedinUser.Name, leafNode.Name, leafNode.LeafID, sequenceWithLeafId));
+            ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leafNode != null ? leafNode.Id : myReview.NodeKey, (long)AuditLogActionType.Write, "AuditTrail.Leaf.AddedToMyReview.4",
+                   this.LoggedinUser.Name, leafNode?.Name, leafNode?.LeafID, sequenceWithLeafId));
 
             return blResult;
         }
