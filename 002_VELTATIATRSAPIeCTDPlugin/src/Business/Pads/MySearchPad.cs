@@ -113,13 +113,18 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Pads
                     ectdApp = appObj.Open(ectdApp.ID, false, false);
                 }
                 var appExplorer = ApplicationExplorer();
-                if (appExplorer != null)
+                // The hidden keys are shared by the instance, so setting them and building from
+                // them happen under one lock for each application.
+                lock (_lockObject)
                 {
-                    this.hideNodeKey = appExplorer.GetExtendedAccess(ectdApp, ServiceHelper.LoginService.User.ID, true).Result;
-                }
-                foreach (ISubmission sub in ectdApp.Submissions)
-                {
-                    BuildPadTreeView(tree, sub);
+                    if (appExplorer != null)
+                    {
+                        this.hideNodeKey = appExplorer.GetExtendedAccess(ectdApp, ServiceHelper.LoginService.User.ID, true).Result;
+                    }
+                    foreach (ISubmission sub in ectdApp.Submissions)
+                    {
+                        BuildPadTreeView(tree, sub);
+                    }
                 }
             }
             catch (Exception ex)
