@@ -96,14 +96,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         /// <summary>
         /// True when a placeholder or refactor leaf in the folder has the file name held in
-        /// _fileName. The comparison is ordinal and case-sensitive, and leaves of other types never
+        /// _fileName. The comparison is ordinal and ignores case, and leaves of other types never
         /// count as duplicates.
         /// </summary>
         private bool IsDuplicateFileName(EctdTreeNode node)
         {
             foreach (ILeafObject objLeaf in node.FolderObject.Leaves)
             {
-                if ((objLeaf.LeafType == LeafType.PLACEHOLDER || objLeaf.LeafType == LeafType.REFACTOR) && Path.GetFileName(objLeaf.HRef) == _fileName)
+                if ((objLeaf.LeafType == LeafType.PLACEHOLDER || objLeaf.LeafType == LeafType.REFACTOR) && string.Equals(Path.GetFileName(objLeaf.HRef), _fileName, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }
@@ -429,7 +429,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             // When there is no primary-submission logic, the comparison is null == false, which is
             // false, so the folder is not blocked.
-            if ((TrsApplication.Value.FindRegionMefPackage(submission.Region, submission.Version) as IClientMefPackage).EctdPrimarySubmissionLogic?.IsPrimarySubmission(submission) == false)
+            IClientMefPackage regionPackage = TrsApplication.Value.FindRegionMefPackage(submission.Region, submission.Version) as IClientMefPackage;
+            if (regionPackage == null || regionPackage.EctdPrimarySubmissionLogic?.IsPrimarySubmission(submission) == false)
             {
                 return false;
             }
