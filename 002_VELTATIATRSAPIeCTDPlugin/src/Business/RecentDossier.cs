@@ -665,6 +665,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error("GetInforApplication thrown error", ex);
+                throw;
             }
 
             await Task.CompletedTask;
