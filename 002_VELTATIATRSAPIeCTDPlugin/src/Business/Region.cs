@@ -81,7 +81,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             var regionVersion = submission.RegionVersion;
             // The decision belongs to the regional package matching the latest submission's region
             // and version.
-            return await Task.FromResult((this.GetClientMEFPackageFunc().FindRegionMefPackage(region, regionVersion) as Common.Region.Core.Package.Interface.IClientMefPackage).EctdRegionDtd.EnableSelectRegion(region, regionVersion));
+            var regionDtdPackage = this.GetClientMEFPackageFunc().FindRegionMefPackage(region, regionVersion) as Common.Region.Core.Package.Interface.IClientMefPackage;
+            return await Task.FromResult(regionDtdPackage != null && regionDtdPackage.EctdRegionDtd.EnableSelectRegion(region, regionVersion));
         }
         public async Task<RegionViewModel> GetLatestRegionDtdOfApplication(List<Common.Win.Interface.IRegionDTDInfo> supportingRegionInfo, string applicationName)
         {
