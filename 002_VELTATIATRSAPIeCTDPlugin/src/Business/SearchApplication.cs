@@ -150,7 +150,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             app.CreationDate = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(Convert.ToDateTime(dRow["CreationDate"]), currentTimezone);
                             app.Description = Convert.ToString(dRow["Description"]);
                             app.Region = Convert.ToString(dRow["region"]);
-                            app.NumberOfSubmissions = Convert.ToInt32(dRow["submissions"]);
+                            app.NumberOfSubmissions = dRow["submissions"] == DBNull.Value ? 0 : Convert.ToInt32(dRow["submissions"]);
                             dictApps.Add(key, app);
                         }
                     }
@@ -284,7 +284,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 app.CreationDate = Convert.ToDateTime(dRow["CreationDate"]);
                                 app.Description = Convert.ToString(dRow["Description"]);
                                 app.Region = Convert.ToString(dRow["region"]);
-                                app.NumberOfSubmissions = Convert.ToInt32(dRow["submissions"]);
+                                app.NumberOfSubmissions = dRow["submissions"] == DBNull.Value ? 0 : Convert.ToInt32(dRow["submissions"]);
                                 dictApps.Add(key, app);
 
                                 if (appStatusKey != -1)
