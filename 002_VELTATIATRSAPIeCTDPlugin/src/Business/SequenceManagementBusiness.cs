@@ -112,9 +112,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                     canDelete = (privileges.GetPrivilege(AccessPrivileges.OwnershipAccess) || privileges.GetPrivilege(AccessPrivileges.DeleteSubmission)) == true;
                                 }
                             }
-                            if (bool.TryParse(pluginMefPackage.Configuration.AppSettings.Settings["IgnoreOpenRelatedSequence"]?.Value, out isOpenRelatedSequence))
+                            if (bool.TryParse(pluginMefPackage.Configuration.AppSettings.Settings["IgnoreOpenRelatedSequence"]?.Value, out var ignoreOpenRelatedSequence))
                             {
-                                isOpenRelatedSequence = true;
+                                isOpenRelatedSequence = ignoreOpenRelatedSequence;
                             }
                             submissionList.Add(data2model.Data2Model(sub, canAttachDetach, canChangeStatus, canDelete, isOpenRelatedSequence));
                         }
@@ -210,7 +210,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         if (subManage.Status != submission.Status)
                         {
                             var result = await EditSubmissionStatus(submission, subManage.Status, submission.Status, openedApp);
-                            detailErrorMessages = result.errorMessages as ArrayList;
+                            detailErrorMessages.AddRange(result.errorMessages);
                         }
 
                         //Reset read access for submissions set to these statuses
