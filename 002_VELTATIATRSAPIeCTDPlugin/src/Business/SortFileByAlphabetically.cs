@@ -132,7 +132,7 @@ public class SortFileByAlphabetically : IDisposable
 
             if (!String.IsNullOrEmpty(((EctdTreeNode)x).Text) && !String.IsNullOrEmpty(((EctdTreeNode)y).Text))
             {
-                return (String.Compare(((EctdTreeNode)x).Text, ((EctdTreeNode)y).Text) > 0) ? 1 : -1;
+                return String.Compare(((EctdTreeNode)x).Text, ((EctdTreeNode)y).Text);
             }
 
             if (!((EctdTreeNode)x).IsLeaf)
