@@ -166,7 +166,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                 }
 
-                foreach (IFolderObject subFolder in folder.SubFolders)
+                foreach (IFolderObject subFolder in folderObj.SubFolders)
                 {
                     // The same error and current lists are passed down, so titles from every level
                     // collect in the caller's lists.
