@@ -543,7 +543,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     {
                         // File IDs are reduced to the same relative, forward-slash form as leaf
                         // HRefs so the two can be compared below.
-                        string dmsPath = file.InitialID.ToLower().Replace(submissionPath, "").Replace("\\", "/");
+                        string dmsPath = file.InitialID.ToLower().Replace(submissionPath.ToLower(), "").Replace("\\", "/");
                         lstFilePath.Add(dmsPath);
                         // A file that fails is recorded and the loop continues; one failure does
                         // not stop the others.
@@ -802,7 +802,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // folder.
                 foreach (ILeafObject leaf in selectedSubmission.Leaves)
                 {
-                    status = await CreateCopyFolder(leaf, newSeqNumber, selectedSubmission);
+                    status &= await CreateCopyFolder(leaf, newSeqNumber, selectedSubmission);
                 }
                 if (!status)
                 {
@@ -811,7 +811,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 foreach (ILeafObject leaf in selectedSubmission.Leaves)
                 {
-                    status = await MoveCopyFiles(leaf, newSeqNumber, oldSeqNumber, selectedSubmission);
+                    status &= await MoveCopyFiles(leaf, newSeqNumber, oldSeqNumber, selectedSubmission);
                 }
             }
             catch (Exception ex)
@@ -1278,12 +1278,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var oldSeqNumber = selectedSubmission.SequenceNumber;
                 status = selectedSubmission.EditSequenceNumber(newSeqNum);
 
-                // The folder rename and ModifiedFile update run whatever EditSequenceNumber
-                // returned. Metadata and the in-memory number change only on success.
-                ChangeSequenceNameInCopyFolder(selectedSubmission, oldSeqNumber, newSeqNum, openedApp.Name);
-                UpdateModifiedFile(selectedSubmission, openedApp, oldSeqNumber, newSeqNum);
+                // The folder rename, ModifiedFile update, metadata and the in-memory number
+                // change only on success.
                 if (status)
                 {
+                    ChangeSequenceNameInCopyFolder(selectedSubmission, oldSeqNumber, newSeqNum, openedApp.Name);
+                    UpdateModifiedFile(selectedSubmission, openedApp, oldSeqNumber, newSeqNum);
                     EditMetadata(newSeqNum, selectedSubmission);
                     selectedSubmission.SequenceNumber = newSeqNum;
                 }
@@ -1340,7 +1340,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             relatedSequenceLogic.GetParentTemplateNodeIdAndMetadataName(out string parentTemplateNodeIdTemp, out string metadataName);
             foreach (var nodegroup in nodegroups)
             {
-                if (nodegroup.ParentTemplateNodeID == metadataName)
+                if (nodegroup.ParentTemplateNodeID == parentTemplateNodeIdTemp)
                 {
                     string nodegroupValue = (nodegroup.Properties as MetaDataCollection).GetMetaDataValue(metadataVariables.RelatedSequence);
                     // A node group that referenced the renamed sequence is removed and re-added
