@@ -757,7 +757,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         }
 
         /// <summary>
-        /// For a leaf, only the Destoried status can be finalized; any other status returns a
+        /// For a leaf, only the Destoried or Locked status can be finalized; any other status returns a
         /// warning. A folder must be fully loaded and be either Destoried or Locked. Both also need
         /// the FinalizedM1 to FinalizedM5 privilege for their module. A node with neither a leaf
         /// nor a folder object returns false without a warning.
@@ -776,7 +776,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     return false;
                 }
                 //finalized simple
-                if (node.LeafObject.LeafNodeStatus == LeafStatus.Destoried) {
+                if (node.LeafObject.LeafNodeStatus == LeafStatus.Destoried || node.LeafObject.LeafNodeStatus == LeafStatus.Locked) {
                     switch (module) {
                         case Modules.M1:
                             retBool = submission.Privileges.GetPrivilege(AccessPrivileges.FinalizedM1);
