@@ -87,6 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return await Task.FromResult(_volumes);
             }
             var docbaseElements = xmlSection.SelectNodes("add");
+            _volumes = new List<DocbaseEntry>();
             foreach (XmlElement element in docbaseElements)
             {
                 //docbase value; position; settings 
@@ -128,8 +129,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     var docbaseentry = CreateDocbaseEntry("", 0, elements[0], isMetadataOnlyAndReadonly, "",
                         "", retrieveOnDemand);
-                    // Entries are added to the instance's list. Each call appends to what earlier
-                    // calls added.
+                    // Entries are added to the instance's list. Each call rebuilds the list from
+                    // the configuration.
                     _volumes.Add(docbaseentry);
                 }
             }
