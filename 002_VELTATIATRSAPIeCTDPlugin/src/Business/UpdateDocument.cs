@@ -132,10 +132,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             listParentLeavesId = new List<long>();
             try
             {
-                Parallel.ForEach(selectedLeaves, async (leafID) =>
+                Parallel.ForEach(selectedLeaves, (leafID) =>
                 {
                     EctdTreeNode node = explorerLogic.GetEctdNode(applicationKey, submissionKey, leafID, false);
-                    var list = await UpdateSingleLeaf(node.LeafObject, isUpdateVersion, isUpdateRendition, isUpdateStatus);
+                    var list = UpdateSingleLeaf(node.LeafObject, isUpdateVersion, isUpdateRendition, isUpdateStatus).GetAwaiter().GetResult();
 
                     foreach (var item in list)
                     {
@@ -576,9 +576,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             orgContentType = GetPdfContentType(latestContentTypes, orgContentType);
                         }
 
-                        // Only checked when no rendition update follows; with one, the rendition
-                        // step picks the content type instead.
-                        if (!isUpdateRendition && !HasRendition(latestContentTypes, orgContentType))
+                        // Not checked when a rendition update follows and the new version has a
+                        // PDF, since the rendition step then picks the content type instead.
+                        if ((!isUpdateRendition || !HasPdfRendition(latestContentTypes)) && !HasRendition(latestContentTypes, orgContentType))
                         {
                             resultItem = new UpdateDocumentResult
                             {
