@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SearchApplicationByName throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -137,7 +137,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SearchApplicationAdvance throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -176,7 +176,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CheckPrivilege throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -197,7 +197,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SearchApplicationAdvance throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -220,7 +220,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddStudyFolderNew throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -282,7 +282,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(appID);
@@ -330,7 +330,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Put throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -419,12 +419,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     ectdApp = await applicationLogic.OpenApplication(id, submissionSelected, isOpenAppWithRelated, false, (int)option);
                     string username = ServiceHelper().LoginService.User.Name;
 
-                    var applicationTask = Task.Run(() =>
+                    var applicationTask = Task.Run(async () =>
                     {
-                        applicationLogic.WriteRecentDossier(id, username);
+                        await applicationLogic.WriteRecentDossier(id, username);
                         _lockSectionBusiness().RemoveLockSectionByLimitedDateTime();
                     });
 
+                    await applicationTask;
                     applicationLogic.Dispose();
 
                     await Task.WhenAll(ckcMetadataService);
@@ -450,7 +451,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Get throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -476,7 +477,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Get throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -526,7 +527,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetNewVersionAndPDFRenditionCandidates throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -547,7 +548,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetRelatedSequenceNumbers throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -571,7 +572,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetApplicationByName throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -618,7 +619,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     catch (Exception ex)
                     {
                         Log.Error("GetApplicationsWithWritePermissions throws exception", ex);
-                        return StatusCode(500, ex);
+                        return StatusCode(500);
                     }
                 }
             }
@@ -649,7 +650,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     catch (Exception ex)
                     {
                         Log.Error("GetSequencesWithWritePrivilege throws exception", ex);
-                        return StatusCode(500, ex);
+                        return StatusCode(500);
                     }
                 }
             }
@@ -682,7 +683,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CheckPrivilege throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -706,7 +707,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetNewVersionAndPDFRenditionCandidates throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
