@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("OpenEctdApplication throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -95,7 +95,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateLeavesStatus throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
