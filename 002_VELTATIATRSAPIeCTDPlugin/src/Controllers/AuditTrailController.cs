@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception err)
             {
                 Log.Error("GetHistoryList throw error: ", err);
-                return StatusCode(500, err);
+                return StatusCode(500);
             }
         }
 
@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception err)
             {
                 Log.Error("ExportHistory throw error: ", err);
-                return StatusCode(500, err);
+                return StatusCode(500);
 
             }
         }
