@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetAutoLifeCycleCandidates throws exception", e);
-                return StatusCode(StatusCodes.Status500InternalServerError, e);
+                return InternalServer(e);
             }
         }
 
