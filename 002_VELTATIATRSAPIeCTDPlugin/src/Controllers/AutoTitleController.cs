@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Fatal("RunFolder throws exception", exception);
-                return StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -117,7 +117,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Fatal("RunLeaves throws exception", exception);
-                return StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -159,7 +159,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Fatal("Get throws exception", exception);
-                return StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
