@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Fatal("Post throws exception", exception);
-                return StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ValidateSequenceNumbers throws exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
     }
