@@ -55,7 +55,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("SectionCloneSettingLoadTreeAllSubmissions throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -78,7 +78,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("CountLeafsOfApplication throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -98,7 +98,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetPreviousSubmissionFromSubmissionCached throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetSpecificSubmissionFromApplication throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetICHTemplates throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -164,7 +164,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetRegionTemplates throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -195,7 +195,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"GetGrantedApplicationsCloneSelections throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -236,7 +236,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"GetAvailableApplications throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -268,7 +268,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetAvailableSequenceNumber throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -309,7 +309,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"GetSequencesWithHasWritePrivilege throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -337,7 +337,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"GetSequencesWithHasReadPrivilege throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -357,7 +357,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"IsNonPrimarySubmission throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -377,7 +377,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"ValidateCloneToNonPrimarySubmission throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -397,7 +397,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"HaveSufficientPrivilegesOnTheSequence throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetTemplateInfoFromSubmission throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -467,7 +467,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("IsFullPermissionNotApplicable throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -492,7 +492,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("IsEnableRegionList throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -520,7 +520,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("IsValidApplicationId throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -540,7 +540,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("IsApplicationExisted throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -561,7 +561,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetSubmisisonsFromApplicationName throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -581,7 +581,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetAllWaitAndInPropressOfCloneJobsWithApplicationName throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -726,7 +726,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetRegionalTemplateWhenApplicationNameTextChanged throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -748,7 +748,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetIncrementalModes throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, "An internal error occurred.");
                 }
             }
         }
@@ -782,7 +782,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500, "An internal error occurred.");
             }
         }
 
