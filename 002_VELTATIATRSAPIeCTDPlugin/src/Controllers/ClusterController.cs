@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (System.Exception ex)
             {
                 Log.Fatal("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
