@@ -63,7 +63,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch(Exception ex)
             {
                 Log.Error("Refresh throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -93,7 +93,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("RefreshTreeByAppId throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("HasCommentDeletePriv throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("has-comment-edit-priv/{authorId}")]
@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch(Exception ex)
             {
                 Log.Error("DeleteComment throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -159,7 +159,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetCommentTypes throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("comment-status/{processType}")]
@@ -174,7 +174,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetCommentStatus throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("send-mail-priv")]
@@ -189,7 +189,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetSendMailPriv throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -205,7 +205,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetUsers throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -221,7 +221,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetGroups throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -244,7 +244,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch(Exception ex)
             {
                 Log.Error("SaveComment throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("deleted-comments/{appId}")]
@@ -259,7 +259,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDeletedComments throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("restore-comment/{commentId}")]
@@ -274,7 +274,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("RestoreComment throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("comment-info/{commentId}/{leafId}")]
@@ -294,7 +294,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CommentInfomation throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("has-comment-priv")]
@@ -309,7 +309,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CheckCommentPriv throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("leaf/{leafId}")]
@@ -327,7 +327,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetLeafByLeafId throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -349,7 +349,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveComment throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
