@@ -35,7 +35,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetStatusList throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("type-list")]
@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetTypeList throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveType throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpDelete("delete-type/{typeName}")]
@@ -78,7 +78,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteType throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -93,7 +93,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("IsTypeUsed throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateType throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpDelete("delete-status/{statusName}")]
@@ -122,7 +122,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteStatus throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -137,7 +137,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("IsStatusUsed throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -152,7 +152,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateStatus throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost("save-status/{statusName}")]
@@ -166,7 +166,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveStatus throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("IsTypeSystem throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -196,7 +196,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("IsStatusSystem throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }
