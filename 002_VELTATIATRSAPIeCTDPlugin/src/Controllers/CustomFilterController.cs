@@ -15,7 +15,7 @@ using Unity;
 namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 {
     /// <summary>
-    /// On failure these actions return StatusCode(500) with the exception object as the body,
+    /// On failure these actions return StatusCode(500) without a body,
     /// rather than the base InternalServer helper.
     /// </summary>
     [Route("api/ectd/[controller]")]
@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("LoadFilters throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         /// <summary>
@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CheckFilterAlreadyExist throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("all-ectd-template")]
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetAllEctdTemplates throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -99,7 +99,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("LoadTree throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("load-privilege")]
@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("LoadPrivilege throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -132,7 +132,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteCustomFilter throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
         }
@@ -152,7 +152,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveFilter throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateFilter throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -185,7 +185,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveFilterNodes throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("filternodes/{filterId}")]
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetFilterNodes throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -244,7 +244,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetStatusFilterPrivilege throws error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
