@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("Post throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -87,7 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("Post throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(success);
@@ -105,7 +105,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("IsXlinkHrefExists throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(new string[]{result});
@@ -123,7 +123,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("FileExistsInOutputFolder throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(new string[] { result});
@@ -141,7 +141,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("FileExists throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(new string[] { result});
@@ -158,7 +158,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("ValidateSourceContentAlreadyAdded throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -176,7 +176,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetStudyFilesAsync throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("FormatStudyId throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(new string[] { result});
@@ -212,7 +212,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("FormatFolderName throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(new string[] { result});
@@ -766,7 +766,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetStudyInformation throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(elneren);
@@ -784,7 +784,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("ModifyElnerenInformation throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(success);
@@ -803,7 +803,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("CheckStudyIdExists throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -823,7 +823,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetCategory throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(categories);
@@ -845,7 +845,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetCategoryForElneren throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(categories);
@@ -867,7 +867,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception exception)
                 {
                     Log.Error("GetValueForCategory throw exception", exception);
-                    return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                    return this.StatusCode(StatusCodes.Status500InternalServerError);
                 }
 
                 return this.Ok(values);
@@ -895,7 +895,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("UpdateCategoryForElneren throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -913,7 +913,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("AddCategoryForElneren throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -931,7 +931,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("CheckCategoryIsExisted throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -953,7 +953,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetDocumentContents throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(documentContents);
@@ -972,7 +972,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("CheckElnerenIsRequired throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -991,7 +991,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("CanEditElneren throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -1009,7 +1009,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("ModifyDocumentContentSortOrder throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(success);
@@ -1027,7 +1027,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("AddAuditElnerenModified throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(success);
@@ -1045,7 +1045,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("ValidateDocumentContent throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(success);
@@ -1062,7 +1062,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("UpdateDocumentContent throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -1080,7 +1080,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("UpdateFileTag throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -1287,7 +1287,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetAllStfs throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
             return this.Ok(stfs);
         }
@@ -1304,7 +1304,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("AddToElneren throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
             return this.Ok(success);
         }
@@ -1325,7 +1325,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("AddToElnerenWithListDocument throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
             return this.Ok(success);
         }
@@ -1344,8 +1344,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetSameDocumentInElneren throw exception", exception);
-                // Return status code 500 with exception info
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                // Return status code 500
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
             return this.Ok(elnerenContent);
         }
@@ -1364,8 +1364,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("CheckDocumentReferenced throw exception", exception);
-                // Return status code 500 with exception info
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                // Return status code 500
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
             return this.Ok(result);
         }
@@ -1384,7 +1384,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetLeafObjectSameReferenceHref throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
@@ -1404,7 +1404,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("AddPlaceholderElneren throw exception", exception);
-                return this.StatusCode(StatusCodes.Status500InternalServerError, exception);
+                return this.StatusCode(StatusCodes.Status500InternalServerError);
             }
 
             return this.Ok(result);
