@@ -41,9 +41,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetAllFileTags throw error: ", exception);
-                // Any failure, including one thrown during validation, ends as a 500 with the
-                // exception object as the body.
-                return StatusCode(500, exception);
+                // Any failure, including one thrown during validation, ends as a 500 with no
+                // body; the details go to the log only.
+                return StatusCode(500);
             }
         }
 
@@ -58,7 +58,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetAllFolderMapping throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
 
@@ -73,7 +73,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetAllSeparators throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
 
@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("UpdateSeparatorConfig throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
 
@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("AddNewElnerenFolderMapping throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
 
@@ -131,7 +131,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("DeleteElnerenFolderMapping throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
 
@@ -149,7 +149,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("GetInvalidFileTagName throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
 
@@ -171,7 +171,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception exception)
             {
                 Log.Error("ModifyElnerenFolderMapping throw error: ", exception);
-                return StatusCode(500, exception);
+                return StatusCode(500);
             }
         }
     }
