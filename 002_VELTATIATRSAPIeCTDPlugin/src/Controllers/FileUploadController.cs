@@ -86,7 +86,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"CreatePlaceholderLeaves throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500, "An error occurred while creating placeholder leaves.");
             }
         }
     }
