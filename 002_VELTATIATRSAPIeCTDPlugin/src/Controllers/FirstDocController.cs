@@ -156,6 +156,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 				if (selectedDocbaseEntry != null)
 				{
 					ProductEntry selectedProduct = selectedDocbaseEntry.Products.Cast<ProductEntry>().Where(s => s.Product.productCode == productCode).FirstOrDefault();
+					if (selectedProduct == null)
+					{
+						return Ok(new Dictionary<string, object>());
+					}
 					ApplicationEntry selectedApp = FirstDocBusiness().GetApplicationByProduct(selectedProduct).Where(a => a.applicationNumberCode == appCode).FirstOrDefault();
 					selectedProduct.Application = selectedApp;
 					var mappedData = CreateFdrdMetadata().GetMappedValue(fdrdMapping, selectedProduct);
