@@ -57,7 +57,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -78,7 +78,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ValidateApplicationName throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -144,7 +144,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ValidateApplicationNameByRegionDtd throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -164,7 +164,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ValidateApplicationNameByRegionDtd throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ValidateSequenceNumber throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -261,7 +261,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ValidateSequenceNumber throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }
