@@ -375,7 +375,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("GetDocumentInfo throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet]
@@ -401,7 +401,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("GetXmlDocument throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("DmsContents")]
