@@ -76,7 +76,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex1)
             {
                 Log.Fatal("Get throws exception", ex1);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex1);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -101,13 +101,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 
                 var fileAttributes = await leafPropertiesLogic.GetFileAttributes(autoRefresh).ConfigureAwait(true);
                 applicationLogic.Dispose();
+                leafPropertiesLogic.Dispose();
 
                 return Ok(fileAttributes);
             }
             catch (Exception ex1)
             {
                 Log.Fatal("Get throws exception", ex1);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex1);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -199,7 +200,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex1)
             {
                 Log.Fatal("Get throws exception", ex1);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex1);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
             finally
             {
@@ -267,7 +268,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex1)
             {
                 Log.Fatal("SupportLanguageByRegion throws exception", ex1);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex1);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -294,7 +295,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex1)
             {
                 Log.Fatal("SupportEAEU throws exception", ex1);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex1);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -349,7 +350,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex1)
             {
                 Log.Fatal("UpdateManuallyValidated throws exception", ex1);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex1);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
             finally
             {
