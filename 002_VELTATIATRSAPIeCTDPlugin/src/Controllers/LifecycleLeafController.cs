@@ -94,7 +94,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal($"{nameof(Post)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         /// <summary>
@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal($"{nameof(Post)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -275,7 +275,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal($"{nameof(IsLifeCycleValidWithMultipleLeafs)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -296,8 +296,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
         {
             try
             {
-                // The inner handler covers failures of the lifecycle call and returns the
-                // exception. The outer handler covers anything else and returns a bare 500.
+                // The inner handler covers failures of the lifecycle call and the outer handler
+                // anything else; both return a bare 500.
                 var canDoLifeCycle = false;
                 LifecycleLeafLogic lifecyc = _lifecycleLeafLogicFunc();
                 // Do LifeCycle
@@ -309,7 +309,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("DoLifeCycleAppendForElneren throw exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
                 finally
                 {
@@ -347,12 +347,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 return BadRequest(ModelState);
             }
 
+            Application applicationLogic = _applicationFunc();
+            var explorerLogic = _applicationExplorerFunc();
             try
             {
                 List<EctdTreeNode> alRefreshNodes = new List<EctdTreeNode>(); 
                 List<InheritLifeCycleModel> folderNodes = new List<InheritLifeCycleModel>();
 
-                Application applicationLogic = _applicationFunc();
                 IEctdApplication application = await applicationLogic.GetApplication(applicationKey, true);
                 ISubmission selectedSub = (application.Submissions as SubmissionCollection)?.GetSubmission(submissionKey);
                 // The folder node is fetched through GetLeaf by its key.
@@ -360,7 +361,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 
                 // alRefreshNodes is an out argument, so the list created above is replaced by the
                 // one the explorer returns.
-                _applicationExplorerFunc().InheritLifeCycle(
+                explorerLogic.InheritLifeCycle(
                                                   folderObject,
                                                   inheritLifeCycleList,
                                                   selectedSub,
@@ -375,13 +376,18 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 }
                 // The explorer cache for this submission is refreshed after inheritance so later
                 // tree requests see the new lifecycle values.
-                _applicationExplorerFunc().RefreshLifeCycleApplicationExplorerCache(application, submissionKey);
+                explorerLogic.RefreshLifeCycleApplicationExplorerCache(application, submissionKey);
                 return Ok(folderNodes);
             }
             catch (Exception ex)
             {
                 Log.Fatal("InheritLifeCycle throws exception", ex);
                 return StatusCode(500);
+            }
+            finally
+            {
+                explorerLogic.Dispose();
+                applicationLogic.Dispose();
             }
         }
 
@@ -406,12 +412,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 return BadRequest(ModelState);
             }
 
+            Application applicationLogic = _applicationFunc();
+            var explorerLogic = _applicationExplorerFunc();
             try
             {
                 List<EctdTreeNode> alRefreshNodes = new List<EctdTreeNode>();
                 List<InheritLifeCycleModel> folderNodes = new List<InheritLifeCycleModel>();
 
-                Application applicationLogic = _applicationFunc();
                 IEctdApplication application = await applicationLogic.GetApplication(applicationKey, true);
                 ISubmission selectedSub = (application.Submissions as SubmissionCollection)?.GetSubmission(submissionKey);
                 // Each entry names its leaf by OriginalIdOfReferencesLeaf. An empty list changes
@@ -421,20 +428,33 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     ILeafObject leafObj = application.GetLeaf(inheritLifecycleInput.OriginalIdOfReferencesLeaf, null);
                     // alRefreshNodes is passed by ref, so nodes from every entry collect in one
                     // list. Each call uses a newly resolved explorer.
-                    _applicationExplorerFunc().InheritLifeCycleSingleLeaf(leafObj, inheritLifecycleInput, selectedSub, ref alRefreshNodes);
+                    var entryExplorer = _applicationExplorerFunc();
+                    try
+                    {
+                        entryExplorer.InheritLifeCycleSingleLeaf(leafObj, inheritLifecycleInput, selectedSub, ref alRefreshNodes);
+                    }
+                    finally
+                    {
+                        entryExplorer.Dispose();
+                    }
                 }
                 foreach (var item in alRefreshNodes)
                 {
                     InheritLifeCycleModel folderNode = new InheritLifeCycleModel() { Id = ((IIdObject)item.FolderObject).ID };
                     folderNodes.Add(folderNode);
                 }
-                _applicationExplorerFunc().RefreshLifeCycleApplicationExplorerCache(application, submissionKey);
+                explorerLogic.RefreshLifeCycleApplicationExplorerCache(application, submissionKey);
                 return Ok(folderNodes);
             }
             catch (Exception ex)
             {
                 Log.Fatal("InheritLifeCycleReferencesLeaves throws exception", ex);
                 return StatusCode(500);
+            }
+            finally
+            {
+                explorerLogic.Dispose();
+                applicationLogic.Dispose();
             }
         }
 
