@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 {
                     Log.Error("AddLockSection throws exception ", ex);
                 }
-                return StatusCode(500, ex);
+                return StatusCode(500, "An unexpected error occurred.");
             }
         }
 
@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     Log.Error("ReleaseLockSection throws exception ", ex);
                 }
 
-                return StatusCode(500, ex);
+                return StatusCode(500, "An unexpected error occurred.");
             }
         }
 
@@ -103,7 +103,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     Log.Error("CheckLockSection throws exception ", ex);
                 }
 
-                return StatusCode(500, ex);
+                return StatusCode(500, "An unexpected error occurred.");
             }
         }
     }
