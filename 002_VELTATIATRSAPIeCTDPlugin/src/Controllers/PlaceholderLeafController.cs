@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 // Any exception from resolving or running the logic becomes a 500 response.
                 Log.Fatal("CreatePlaceholderLeaf throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }
