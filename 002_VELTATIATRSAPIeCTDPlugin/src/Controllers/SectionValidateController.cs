@@ -87,7 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 return Unauthorized();
             }
 
-            var result = await Task.Run(() =>
+            var result = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -97,11 +97,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"{nameof(GetAllSectionValidationProfiles)} throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
             });     
 
-            return Ok(result.Value);
+            return result;
         }
 
         [HttpGet("GetProfileById/{id}")]
@@ -155,7 +155,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 return BadRequest(ModelState);
             }
 
-            var result = await Task.Run(() =>
+            var result = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -165,11 +165,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error($"{nameof(GetXmlProfile)} throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
             });
 
-            return Ok(result.Value);
+            return result;
         }
     }
 }
