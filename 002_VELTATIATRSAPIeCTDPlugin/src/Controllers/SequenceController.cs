@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetSubmissionsByFolderApplication throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -178,7 +178,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -206,7 +206,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -263,7 +263,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -291,7 +291,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -328,7 +328,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -365,7 +365,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -392,7 +392,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
