@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetSequencesFormApplication throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500, "An internal error occurred.");
             }
         }
 
@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ApplySequenceManagement throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500, "An internal error occurred.");
             }
         }
 
