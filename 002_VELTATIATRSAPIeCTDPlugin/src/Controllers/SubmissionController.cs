@@ -87,7 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Get) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Get) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(submissions);
@@ -163,7 +163,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Get) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(submissions);
@@ -198,7 +198,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Get) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(submission);
@@ -268,7 +268,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Post) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -294,7 +294,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(HasNodeFinalizePrivileges) + " throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(isFinalizePrivilege);
@@ -314,7 +314,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Get) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -337,7 +337,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(IsExistingSeqNumber) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -366,7 +366,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(CopyFilesToNewCopyFolder) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -395,7 +395,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(CopyFilesToNewCopyFolder) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -423,7 +423,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(Put) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -446,7 +446,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(isValidEditedSubmission) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -470,7 +470,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(VerifyPrivilegesToArchiveSubmission) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -494,7 +494,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(VerifyPrivilegesToLockSubmission) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -521,7 +521,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(GetSubmissionLeaves) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -546,7 +546,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(IsLoggedIn) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(isLoggedIn);
@@ -566,7 +566,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(isDriverSupportReadOnly) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(result);
@@ -595,7 +595,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(SetSubmissionStatusToReadOnly) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -628,7 +628,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(SetSubmissionStatusToReadOnly) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -679,7 +679,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(EditSubmissionStatus) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -705,7 +705,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(HasPrivilegesInAllSubmission) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -734,7 +734,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(HasPrivilegesInSelectedSubmission) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -786,7 +786,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(GetDependentSequences) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -835,7 +835,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(RemoveSubmissions) + " throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -857,7 +857,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(LockSubmission));
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -915,7 +915,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(CheckSubmissionActivity) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(result);
@@ -936,7 +936,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(nameof(CheckSubmissionActivity) + " throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(result);
