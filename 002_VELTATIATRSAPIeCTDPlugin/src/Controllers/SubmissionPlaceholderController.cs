@@ -67,14 +67,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 var errMessage = EctdLocalizer["Placeholders.DeleteFolder.Error"].Value;
                 var infoMessage = EctdLocalizer["Placeholders.DeleteFolder.Info"].Value;
                 // Whatever the command returns is sent back as 200; any exception from it is
-                // logged at Fatal level and answered with 500 carrying the exception object.
+                // logged at Fatal level and answered with a bare 500.
                 var result = await _placeholderFolderDeleteCommandFunc().RunDeleteFolderPlaceholdersCommand(applicationKey, submissionId, leafId, infoMessage, errMessage);
                 return Ok(result);
             }
             catch (Exception e)
             {
                 Log.Fatal($"DeleteFolderPlaceHolders throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Fatal($"DeleteSubmissionPlaceHolders throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -154,7 +154,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Fatal($"ImportPlaceholderTemplate throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
