@@ -66,8 +66,8 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("GetAllCriteriaVersionsByRegionName throws exception", e);
-            // The exception object itself is passed as the 500 response body after it is logged.
-            return StatusCode(500, e);
+            // Only the 500 status is returned after the exception is logged.
+            return StatusCode(500);
         }
     }
 
@@ -103,7 +103,7 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("GetAllCriteriaVersionsByRegionNameAndVersion throws exception", e);
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 
@@ -137,7 +137,7 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("GetAllProfilesByCriteriaVersion throws exception", e);
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 
@@ -169,7 +169,7 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("GetProfileCategoriesByProfileId throws exception", e);
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 
@@ -203,7 +203,7 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("GetXmlProfileCategoriesByProfileName throws exception", e);
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 
@@ -228,7 +228,7 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("LoadXmlSectionProfileCategories throws exception", e);
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 
@@ -253,7 +253,7 @@ public class ValidationProfileOptionController : EctdBaseController
         catch (Exception e)
         {
             Log.Error("LoadSectionProfile throws exception", e);
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 }
