@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }
