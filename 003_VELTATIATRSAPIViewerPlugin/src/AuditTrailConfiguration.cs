@@ -98,9 +98,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin
         {
             try
             {
-                if (!String.IsNullOrEmpty(name) && _descriptions.ContainsKey(name))
+                if (!String.IsNullOrEmpty(name) && _descriptions.ContainsKey(name.TrimStart('.').ToLower()))
                 {
-                    return _descriptions[name];
+                    return _descriptions[name.TrimStart('.').ToLower()];
                 }
             }
             catch (Exception ex)
