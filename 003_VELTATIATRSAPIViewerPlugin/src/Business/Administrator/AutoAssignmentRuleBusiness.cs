@@ -181,9 +181,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             {
                 return e.SaveAlertSettingConfig(configs);
             });
-            // The alert audit runs even when the save reports failure, comparing the settings read
+            // The alert audit runs only after a successful save, comparing the settings read
             // before the save with the submitted values.
-            SaveAuditTrailAlertConfig(oldConfigs, configs);
+            if (result)
+            {
+                SaveAuditTrailAlertConfig(oldConfigs, configs);
+            }
             return result;
         }
 
