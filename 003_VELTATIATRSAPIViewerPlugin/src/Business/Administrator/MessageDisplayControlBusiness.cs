@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
                     var selection = messageDisplayControl.Selection.ToString();
                     // The old value starts as the built-in default, or null for keys that have no
                     // default. It is replaced by the stored value only when the subkey already
-                    // exists.
+                    // exists and holds a value.
                     var oldSelection = GetDefaultMessageDisplayControls()
                         .FirstOrDefault(x => x.MessageKey == messageDisplayControl.MessageKey)?.Selection
                         .ToString();
@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
                     }
                     else
                     {
-                        oldSelection = (curKey.GetValue(messageDisplayControl.MessageKey)).ToString();
+                        oldSelection = (curKey.GetValue(messageDisplayControl.MessageKey))?.ToString() ?? oldSelection;
                     }
                     // The selection is stored as the enum name, for example "Yes". This is the
                     // text Enum.TryParse reads back on load.
