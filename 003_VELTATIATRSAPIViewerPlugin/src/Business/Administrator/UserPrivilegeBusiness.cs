@@ -159,10 +159,17 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             }
             // The privileges held before the change are read before saving, so the audit trail can
             // record the before and after values.
-            var viewerPrivilegesBeforeChanging = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), DIContainerAccessPlugin.Instance.ResolveFunc<IUserManagementService, long>(t => t.GetUserVELVOVOAdminPrivileges(model.UserId, (long)ProductDataAccess.ViewerProductId, false)));
-            var viewerAdminPrivileges = SaveUserViewerAdminPrivileges(model.UserId, model.ViewerPrivileges);
-            LoggingAuditTrail(viewerPrivilegesBeforeChanging, viewerAdminPrivileges, model.UserId);
-            await SendNotification(model.UserId);
+            try
+            {
+                var viewerPrivilegesBeforeChanging = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), DIContainerAccessPlugin.Instance.ResolveFunc<IUserManagementService, long>(t => t.GetUserVELVOVOAdminPrivileges(model.UserId, (long)ProductDataAccess.ViewerProductId, false)));
+                var viewerAdminPrivileges = SaveUserViewerAdminPrivileges(model.UserId, model.ViewerPrivileges);
+                LoggingAuditTrail(viewerPrivilegesBeforeChanging, viewerAdminPrivileges, model.UserId);
+                await SendNotification(model.UserId);
+            }
+            catch (Exception ex)
+            {
+                _log.Error("Failed to save Viewer Admin Privileges:", ex);
+            }
         }
 
         /// <summary>
