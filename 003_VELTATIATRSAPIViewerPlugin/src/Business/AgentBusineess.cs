@@ -533,7 +533,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         if (submission.ErrorCode != Invalid_M1 && submission.ErrorCode != Sub_Not_Allow)
                         {
                             string dossierType = !string.IsNullOrEmpty(submission.DossierType) ? submission.DossierType : model.DossierType;
-                            string indexPath = dossierType == Viewer.Entity.ApplicationType.ECTD.ToString() ? "index.xml" : dossierType == Viewer.Entity.ApplicationType.EAEU.ToString() ? "submissionunit.xml" : EAEUIndexFilename;
+                            string indexPath = dossierType == Viewer.Entity.ApplicationType.ECTD.ToString() ? "index.xml" : dossierType == Viewer.Entity.ApplicationType.EAEU.ToString() ? EAEUIndexFilename : "submissionunit.xml";
                             ManualCacheSubmission manualSubmission = new ManualCacheSubmission
                             {
                                 IndexPath = indexPath,
@@ -866,10 +866,13 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             }
             catch (Exception ex)
             {
-                BusinessLogger.UpdateCachingJob(
-                newJob.Id, Viewer.Entity.JobStatus.Failed);
-                BusinessLogger.AddCachingLogDossierFailed(dbDossier, newJob.Id,
-                     Viewer.Entity.JobLogActionType.Create, ex.ToString());
+                if (newJob != null)
+                {
+                    BusinessLogger.UpdateCachingJob(
+                    newJob.Id, Viewer.Entity.JobStatus.Failed);
+                    BusinessLogger.AddCachingLogDossierFailed(dbDossier, newJob.Id,
+                         Viewer.Entity.JobLogActionType.Create, ex.ToString());
+                }
                 LogManualDiscoverySuccessful(request.DossierName, request.Respository.ArchiveName);
                 return false;
             }
@@ -1619,6 +1622,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                             {
                                 dmsDossiersFilteredDb = dmsDossiers;
                             }
+                            CacheManager.AddOrUpdate(CACHE_DMS_POSTFIX_KEY, dmsDossiersFilteredDb);
                         }
                         int totalPages = (int)Math.Ceiling((double)dmsDossiersFilteredDb.Count / MaxProccesingSubmission);
 
@@ -1942,6 +1946,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 {
                     var x = Util.CloneObject(dossier) as Viewer.Ectd.Entity.EctdApplication;
                     x.DossierType = "eCTD";
+                    x.Submissions.Clear();
                     foreach (var sub in dossier.Submissions.Values)
                     {
                         if (sub.DossierType == "eCTD")
@@ -1953,6 +1958,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     var xe = Util.CloneObject(dossier) as Viewer.Ectd.Entity.EctdApplication;
                     xe = Util.CopyTo<Viewer.Ectd.Entity.EctdApplication, Ectd4Application>(xe);
                     xe.DossierType = "eCTD4";
+                    xe.Submissions.Clear();
                     foreach (var sub in dossier.Submissions.Values)
                     {
                         if (sub.DossierType == "eCTD4")
@@ -1960,7 +1966,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                             xe.Submissions[sub.SequenceNumber] = sub;
                         }
                     }
-                    cachingResult = cachingAgent.ProcessCachingDossier(xe, true);
+                    // A failure of the eCTD part is kept; the eCTD4 result is taken only after an eCTD success.
+                    var ectd4Result = cachingAgent.ProcessCachingDossier(xe, true);
+                    if (cachingResult == Viewer.Agents.Caching.Interface.CachingErrorCode.SUCCESS_CACHE)
+                    {
+                        cachingResult = ectd4Result;
+                    }
                 }
 
             }
