@@ -216,7 +216,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 if (application.Stage == DossierStage.InProcess)
                 {
                     var cacheManager = GetCacheFactory().GetCacheManager("AnnotationReportBusiness", typeof(AnnotationReportBusiness).FullName);
-                    var cacheKey = $"Viewer_GetEctdXPOfAnnotation_{requestAnnotation.DossierKey}";
+                    var cacheKey = $"Viewer_GetEctdXPOfAnnotation_{requestAnnotation.DossierKey}_{sequenceNumber}";
                     var cachedData = cacheManager.GetData(cacheKey) as EctdApplication;
                     if (cachedData == null)
                     {
@@ -355,7 +355,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         }
                         catch (Exception)
                         {
-                            return AnnotationsReport;
+                            continue;
                         }
                     }
                 }
@@ -404,7 +404,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     DmsType = item[AnnotationColumnDms].ToString(),
                     DocumentName = item[AnnotationColumnName].ToString(),
                     ReferencePath = item[AnnotationColumnReferencePath].ToString(),
-                    SequenceNumber = submissionKeys == null ? "" : submissionKeys.Find(x => item[AnnotationColumnReGroupName].ToString().Contains(x.SubmissionKey.ToString())).SequenceNumber,
+                    SequenceNumber = submissionKeys == null ? "" : submissionKeys.Find(x => Regex.IsMatch(item[AnnotationColumnReGroupName].ToString(), $@"(?<!\d){x.SubmissionKey}(?!\d)")).SequenceNumber,
                     InitialId = item[AnnotationColumnDms].ToString() == DmsSource.TortenexVault.ToString() && item["initialId"] != null ? item["initialId"].ToString() : ""
                 });
             }
@@ -443,7 +443,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         }
                         catch (Exception)
                         {
-                            return lstAnnotations;
+                            continue;
                         }
                     }
                 }
@@ -707,7 +707,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
         private string CheckTypeWithSpecialName(string type)
         {
-            var name = type.ToLower();
+            var name = type?.ToLower();
             switch (name)
             {
                 case "annotation.freehand":
