@@ -1375,7 +1375,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     value = des.DecryptValue;
                 }
 
-                if (value == null)
+                if (!des.CanDecode || value == null)
                 {
                     var res = CryptographyProvider.InitializeFactories()
                                     .ExecuteCreation(CryptographyAlgorithm.Des, encryptedValue, true, encryptedKey);
