@@ -157,9 +157,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         item.Parameters = item.Parameters.Replace(", ", "，");
                     }
                     // "[_Spt_]" is the preferred separator; a plain comma is the fallback only
-                    // when it is absent. A null Parameters throws here.
-                    var parameters = item.Parameters.Split("[_Spt_]");
-                    if (!item.Parameters.Contains("[_Spt_]"))
+                    // when it is absent. A null Parameters is treated as empty.
+                    var parameters = (item.Parameters ?? "").Split("[_Spt_]");
+                    if (item.Parameters != null && !item.Parameters.Contains("[_Spt_]"))
                     {
                         parameters = item.Parameters.Split(",");
                     }
