@@ -45,9 +45,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         var userName = _httpContextAccessor?.HttpContext?.User?.FindFirst("nameid")?.Value;
                         var domain = _httpContextAccessor?.HttpContext?.User?.FindFirst("website")?.Value;
                         var userType = _httpContextAccessor?.HttpContext?.User?.FindFirst("typ")?.Value;
-                        // Without an id or a name, no user is built; a missing "typ" claim still
-                        // throws in int.Parse.
-                        if (string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(userName)) return null;
+                        // Without an id, a name or a "typ" claim, no user is built.
+                        if (string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(userType)) return null;
 
                         _user = new TrsVwrUser
                         {
