@@ -273,7 +273,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     switch (filterType)
                     {
                         case FilterType.EqualTo:
-                            if (item.ToString().ToLower().Contains(value.ToLower())) { lstIndex.Add((int)item); }
+                            if (item.ToString().Equals(value, StringComparison.InvariantCultureIgnoreCase)) { lstIndex.Add((int)item); }
                             break;
                         case FilterType.Contains:
                             if (item.ToString().ToLower().Contains(value.ToLower())) { lstIndex.Add((int)item); }
@@ -285,7 +285,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                             if (item.ToString().StartsWith(value, StringComparison.InvariantCultureIgnoreCase)) { lstIndex.Add((int)item); }
                             break;
                         case FilterType.IsNotEmpty:
-                            if (item.ToString().Equals(value, StringComparison.InvariantCultureIgnoreCase)) { lstIndex.Add((int)item); }
+                            lstIndex.Add(FILTERTYPE_NOTISEMPTY);
                             break;
                         case FilterType.IsEmpty:
                             if (item.ToString().Equals(value, StringComparison.InvariantCultureIgnoreCase)) { lstIndex.Add((int)item); }
@@ -332,6 +332,10 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             var listRegionSupporteCTD = string.Join(",", lstDTDSupport.Select(key => "\"" + key + "\""));
             var listRegionSupporteCTD4 = string.Join(",", lstDTDeCTD4Support.Select(key => "\"" + key.Replace("eCTD4", "") + "\""));
             var listRegionSupportEAEU = string.Join(",", lstDTDEAEUSupport.Select(key => "\"" + key + "\""));
+            if (model.FilterObjectList != null)
+            {
+                RebuildFilterObjectList(model.FilterObjectList);
+            }
             var conditionCachingJob = new CachingJobReportPagingCondition
             {
                 UserId = this.CurrentUser.ID.ToString(),
