@@ -112,8 +112,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
 
         public async Task<RegularCorresModel> AddRegularCorres(RegularCorresModel model)
         {
-            var correses = DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<CorrespondenceDMS>>(
-                               x => x.GetDMSConfigSetting());
+            var correses = GetCorrespondenceSettingsBusiness().GetDMSConfigSetting();
             if (model == null || string.IsNullOrEmpty(model.FolderName?.Trim()) ||
                 correses.Any(c => c.FolderName == model.FolderName))
             {
@@ -376,6 +375,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             correses.Add(fdrdCorrespondence);
             if (DIContainerAccess.Instance.ResolveFunc<IAdministrationService, bool>(x => x.UpdateFDRDConfigSetting(correses)))
             {
+                _cache.Remove($"{CurrentUser.ID}_CachedfirstDocCorresList");
                 LogAddingFDRDCorrespondenceAction(fdrdCorrespondence, CurrentUser);
                 return await Task.FromResult(model);
             }
@@ -449,6 +449,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             correses.Add(afterFDRDCorrespondence);
             if (DIContainerAccess.Instance.ResolveFunc<IAdministrationService, bool>(x => x.UpdateFDRDConfigSetting(correses)))
             {
+                _cache.Remove($"{CurrentUser.ID}_CachedfirstDocCorresList");
                 LogModifyingFDRDCorrespondenceAction(beforeFDRDCorrespondence, afterFDRDCorrespondence, CurrentUser);
                 return await Task.FromResult(newCorres);
             }
@@ -511,6 +512,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             correses.Remove(targetFDRDCorrespondence);
             if (DIContainerAccess.Instance.ResolveFunc<IAdministrationService, bool>(x => x.UpdateFDRDConfigSetting(correses)))
             {
+                _cache.Remove($"{CurrentUser.ID}_CachedfirstDocCorresList");
                 LogDeletingFDRDCorrespondenceAction(targetFDRDCorrespondence, CurrentUser);
                 return await Task.FromResult(model);
             }
@@ -662,7 +664,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             try
             {
                 //get all tortenex correspondences from DB
-                var correspondences = await GetTortenexConfigSettings();
+                var correspondences = new List<CorrespondenceTortenex>(GetCorrespondenceSettingsBusiness().GetTortenexConfigSetting());
                 correspondences.Add(tortenexCorrespondence);
                 var result = UpdateTortenexConfigSetting(correspondences);
                 if (result)
@@ -683,7 +685,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             try
             {
                 //get all tortenex correspondences from DB
-                var correspondences = await GetTortenexConfigSettings();
+                var correspondences = new List<CorrespondenceTortenex>(GetCorrespondenceSettingsBusiness().GetTortenexConfigSetting());
                 var targetCorrespondence = correspondences.FirstOrDefault(s =>
                                             s.Volume == beforeCorrespondence.Volume &&
                                             s.Type == beforeCorrespondence.Type &&
@@ -714,7 +716,7 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             try
             {
                 //get all tortenex correspondences from DB
-                var correspondences = await GetTortenexConfigSettings();
+                var correspondences = new List<CorrespondenceTortenex>(GetCorrespondenceSettingsBusiness().GetTortenexConfigSetting());
                 var selectedCorrespondence = new CorrespondenceTortenex()
                 { 
                     Volume = selectedCorrespondenceVV.Volume ?? "", 
