@@ -106,8 +106,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.CorrespondenceView
                 // The stored time is treated as server local time and moved into the user's zone
                 // before it is formatted for display and filtering.
                 iteam.ModifiedDateTime = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(iteam.ModifiedDateTime, timeZone);
-                iteam.ModifiedDateTimeString = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(iteam.ModifiedDateTime, timeZone).ToString(dateTimeFormat);
-                iteam.ModifiedDateTimeFilter = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(iteam.ModifiedDateTime, timeZone).ToString(dateTimeFormat);
+                iteam.ModifiedDateTimeString = iteam.ModifiedDateTime.ToString(dateTimeFormat);
+                iteam.ModifiedDateTimeFilter = iteam.ModifiedDateTime.ToString(dateTimeFormat);
                 // The extension comes from the URL column. The leading dot is trimmed below, so
                 // "file.pdf" gives "pdf".
                 var extension = Path.GetExtension(VELTATIA.TRS.Viewer.Utilities.Util.Db2String(row[CorrespondenceTable.CorrespondenceColumnUrl]));
