@@ -865,7 +865,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
       headerRegion += "</tr>";
       sb.Append(headerRegion);
       List<string> lines = new List<string>();
-      Parallel.ForEach(dossierList, new ParallelOptions { MaxDegreeOfParallelism = 2 }, (item) =>
+      foreach (var item in dossierList)
       {
         string rowRegion = "<tr>";
         foreach (var col in dossierColumns)
@@ -888,7 +888,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         }
         rowRegion += "</tr>";
         lock (lines) { lines.Add(rowRegion); }
-      });
+      }
 
       string results = String.Join(Environment.NewLine, lines);
       sb.AppendLine(results);
@@ -1548,7 +1548,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             if (preference.ConfigValue.ToLower() == "true")
             {
               VELTATIA.TRS.API.Viewer.Plugin.Models.DossierList.DossierListSetting dossierListSetting = DIContainerAccess.Instance.ResolveFunc<DossierListBusiness, VELTATIA.TRS.API.Viewer.Plugin.Models.DossierList.DossierListSetting>(e => e.GetDossierListSetting());
-              if (dossierListSetting != null && dossierListSetting.Hidden.Any())
+              if (dossierListSetting != null && dossierListSetting.Hidden != null)
               {
                 List<string> keys = typeof(VELTATIA.TRS.Viewer.Entity.Constant.ICHColumn).GetFields().Select(x => x.GetValue(null).ToString()).ToList();
                 List<string> hiddenSettings = dossierListSetting.Hidden.Where(x => x.Contains("ichMetadata")).ToList();
