@@ -151,6 +151,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     returnDossier = GetEctdManagerBusiness(originalDossier.Region, dbDossierType).GetEctdDossierByDossierKey(dossierKey);
                 }
 
+                if (returnDossier == null)
+                {
+                    return returnDossier;
+                }
+
                 // For a mixed dossier with no type requested, submissions of the other format are
                 // loaded as well. Those with the same sequence number overwrite the first set.
                 if (returnDossier.IsMixedDossier)
@@ -546,7 +551,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     nextSequences = nextSequences.Trim(',');
                     nextPageResult = nextPage;
                 }
-                else if (nextPage != -1 && nextPage + MaxProccesingSubmission < ectdApp.Submissions.Keys.Count)
+                else if (nextPage != -1 && nextPage + MaxProccesingSubmission < submissionNumbers.Count)
                 {
                     //loader next page
                     nextPageResult = MaxProccesingSubmission + nextPage;
