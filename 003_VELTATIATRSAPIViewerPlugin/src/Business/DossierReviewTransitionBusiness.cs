@@ -254,7 +254,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
                 if ((model.WorkflowType == WorkflowType.Dossier) && (model.NewStatus == WorkflowStatusEnum.Discard))
                 {
-                    var rule = GetTransitionRule(WorkflowType.Dossier, workflowStatus.OldStatus, workflowStatus.WorkflowStatus).TriggerTransitions.FirstOrDefault(x => x.Level == WorkflowType.Sequence);
+                    var rule = GetTransitionRule(WorkflowType.Dossier, workflowStatus.OldStatus, workflowStatus.WorkflowStatus)?.TriggerTransitions.FirstOrDefault(x => x.Level == WorkflowType.Sequence);
                     // A dossier-level discard is written to each sequence as the status that the
                     // dossier rule's sequence trigger names, and the old status is reset to
                     // Undefined so the sequence-level write is not matched against the sequence's
@@ -424,7 +424,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 // title.
                 if (selectedTrees == null)
                 { 
-                    if (Array.Exists(model.SequenceNumbers.Split(','), e => e == submission.SequenceNumber))
+                    if (string.IsNullOrEmpty(model.SequenceNumbers) || Array.Exists(model.SequenceNumbers.Split(','), e => e == submission.SequenceNumber))
                     { 
                         selectedTrees = workflowOutputTree;
                     }
@@ -584,7 +584,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
         private string GetWorkflowTitle(WorkflowItem[] trees, string workflowKey)
         {
-            var currentTreeItem = GetWorkflowTreeStatus(workflowKey, trees);
+            var currentTreeItem = trees == null ? null : GetWorkflowTreeStatus(workflowKey, trees);
             if (currentTreeItem==null)
             {
                 return string.Empty;
