@@ -592,7 +592,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 if (titleDict.ContainsKey(currentKey))
                 {
                     var lstDesc = titleDict[currentKey];
-                    desTitle = (string.IsNullOrEmpty(lang) ? lstDesc.FirstOrDefault().Description : lstDesc.FirstOrDefault(x => x.Code == lang)?.Description).Replace("\n", "");
+                    desTitle = (string.IsNullOrEmpty(lang) ? lstDesc.FirstOrDefault()?.Description : lstDesc.FirstOrDefault(x => x.Code == lang)?.Description)?.Replace("\n", "") ?? string.Empty;
                     desTitle = Regex.Replace(desTitle, "<.*?>", String.Empty).Replace(@"/", "&47;").Trim();
                     // Removing special char &nbsp from PDF/HTML.
                 }
@@ -1023,11 +1023,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             {
                 if (node.isLeaf && node.LifeCycleOperator == "delete")
                 {
-                    htmlBuilder.AppendLine($"<div style=\"text-indent:{startIndent}em;color:#0000EE\"><p>{node.fullTitle} ({node.LifeCycleOperator ?? node.LifeCycleOperator})</p></div>");
+                    htmlBuilder.AppendLine($"<div style=\"text-indent:{startIndent}em;color:#0000EE\"><p>{WebUtility.HtmlEncode(node.fullTitle)} ({WebUtility.HtmlEncode(node.LifeCycleOperator ?? node.LifeCycleOperator)})</p></div>");
                 }
                 else if (node.isLeaf)
                 {
-                    htmlBuilder.AppendLine($"<div style=\"text-indent:{startIndent}em;color:#0000EE\"><p>{node.fullTitle} {(node.XlinkHref != null ? "&lt" + node.XlinkHref + "&gt " : "")}({node.LifeCycleOperator ?? node.LifeCycleOperator})</p></div>");
+                    htmlBuilder.AppendLine($"<div style=\"text-indent:{startIndent}em;color:#0000EE\"><p>{WebUtility.HtmlEncode(node.fullTitle)} {(node.XlinkHref != null ? "&lt" + WebUtility.HtmlEncode(node.XlinkHref) + "&gt " : "")}({WebUtility.HtmlEncode(node.LifeCycleOperator ?? node.LifeCycleOperator)})</p></div>");
                 }
                 else
                 {
@@ -1217,7 +1217,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
         public void ExportToPDFFile(List<ExportDossierTOCModel> list, string filePath, string region)
         {
-            GlobalFontSettings.FontResolver = new FontHelper();
+            if (GlobalFontSettings.FontResolver == null)
+                GlobalFontSettings.FontResolver = new FontHelper();
             using (PdfDocument document = new PdfDocument())
             {
                 PdfPage page = document.AddPage();
@@ -1377,7 +1378,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     }
                 }
             }
-            GlobalFontSettings.FontResolver = new FontHelper();
+            if (GlobalFontSettings.FontResolver == null)
+                GlobalFontSettings.FontResolver = new FontHelper();
             using (PdfDocument document = new PdfDocument())
             {
                 PdfPage page = document.AddPage();
