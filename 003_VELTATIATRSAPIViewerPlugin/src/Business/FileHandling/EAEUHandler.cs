@@ -246,14 +246,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.FileHandling
                 catch (Exception e)
                 {
                     _log.Error("Cannot dowload file to cache location", e);
+                    throw;
                 }
             }
             else
             {
                 DmsAccessUtil.SaveDmsFileToLocal(processFile.DestinationFile, processFile.SourceFile, "", dmsCredential);
             }
-            // The descriptor is written even when the download failed, because errors above are
-            // only logged.
+            // The descriptor is written only when the steps above complete without an exception.
             GenerateLmiFileEAEU(FileInfo, processFile);
         }
 
