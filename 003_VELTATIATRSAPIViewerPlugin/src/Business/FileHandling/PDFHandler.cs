@@ -66,9 +66,16 @@ public class PDFHandler : AbstractCopyFile
         CommonHelper commonHelper = DIContainerAccess.Instance.Resolve<CommonHelper>(null);
         // Runs the async step on the thread pool and blocks until it finishes. This keeps the
         // override synchronous.
-        Task.Run(async () => {
-            return await commonHelper.ProcessLinearlizeAndXFAForm(fileStream, destinationFile);
-        }).Wait();
+        try
+        {
+            Task.Run(async () => {
+                return await commonHelper.ProcessLinearlizeAndXFAForm(fileStream, destinationFile);
+            }).Wait();
+        }
+        finally
+        {
+            fileStream?.Dispose();
+        }
 
         var driverNo = DmsAccessUtil.GetDmsDriver(processFile.SourceFile,DmsCredential);
         // The .lmi index is written only when DMS metadata is present.
@@ -77,8 +84,8 @@ public class PDFHandler : AbstractCopyFile
             GenerateLmiFile(dmsFile, processFile, driverNo);
         }
 
-        // Failing to delete the temporary copy is ignored. The stream opened on it is not closed
-        // here, so the delete may fail.
+        // Failing to delete the temporary copy is ignored. The stream opened on it is closed
+        // above, before the delete.
         try
         {
             if (Common.Win.IO.File.Exists(filePath))
