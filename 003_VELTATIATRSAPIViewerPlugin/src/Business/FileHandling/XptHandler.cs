@@ -34,10 +34,9 @@ public class XptHandler : AbstractCopyFile
             converter.Process(destFile);
             if (converter.XportDataSets.Count > 0)
             {
-                // Only the bare name is kept here, so the JSON file is written directly in
-                // SessionFolder, for example "a/b.xpt" becomes "b.json".
-                destFile = Path.GetFileNameWithoutExtension(destFile) + ".json";
-                converter.ToJsonFile(Path.Combine(SessionFolder, destFile));
+                // The JSON file is written beside the XPT file, for example "a/b.xpt" becomes "a/b.json".
+                destFile = Path.ChangeExtension(destFile, ".json");
+                converter.ToJsonFile(destFile);
             }
         }
         catch (Exception ex)
@@ -56,7 +55,7 @@ public class XptHandler : AbstractCopyFile
         base.UpdateFileInformation(infor, processFile);
         // The cached path always points at the JSON file, even if the conversion produced no
         // datasets.
-        infor.DestinationCachedPath = Path.GetFileNameWithoutExtension(infor.DestinationCachedPath) + ".json";
+        infor.DestinationCachedPath = Path.ChangeExtension(infor.DestinationCachedPath, ".json");
         infor.ContentType = FileFormat.Instance.GetMIMETypeByExtension("json");
     }
 }
