@@ -197,9 +197,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             try
             {
                 XmlElement section = GetRFMSection();
-                foreach (XmlElement node in section.ChildNodes)
+                foreach (XmlElement node in section.ChildNodes.OfType<XmlElement>())
                 {
-                    foreach (XmlElement folderNode in node.ChildNodes)
+                    foreach (XmlElement folderNode in node.ChildNodes.OfType<XmlElement>())
                     {
                         string folderName = folderNode.GetAttribute("name");
                         string folderFormat = folderNode.GetAttribute("format");
@@ -213,13 +213,16 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             catch (Exception ex)
             {
                 _log.Error("GetRFMConfigFolders throw exception: ", ex);
+                throw;
             }
             return configFolders;
         }
 
         private bool IsBelongedToFolderConfig(string fullPath, string folderType, List<ConfigFolderModel> configFolders)
         {
-            var definedPaths = configFolders.Where(f => f.FolderType == folderType && fullPath.StartsWith(f.FolderPath.TrimEnd('\\'))).ToList();
+            var pathHelper = new PathHelper();
+            string targetPath = pathHelper.NormalizeFolderPath(fullPath);
+            var definedPaths = configFolders.Where(f => f.FolderType == folderType && targetPath.StartsWith(pathHelper.NormalizeFolderPath(f.FolderPath), StringComparison.OrdinalIgnoreCase)).ToList();
             return definedPaths.Count() > 0;
         }
 

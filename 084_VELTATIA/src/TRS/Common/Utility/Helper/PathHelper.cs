@@ -430,6 +430,27 @@ namespace VELTATIA.TRS.Common.Utility.Helper
             return Alternate(newPath,isAlternate);
 		}
 		/// <summary>
+		/// Resolves "." and ".." segments of a folder path on any platform and with either
+		/// separator, without touching the file system. The result has one leading "\" and no
+		/// trailing one, e.g. "\\Public\..\Restricted\" gives "\Restricted".
+		/// </summary>
+		public string NormalizeFolderPath(string path)
+		{
+			var segments = new List<string>();
+			foreach (var segment in (path ?? string.Empty).Split('\\', '/'))
+			{
+				if (segment == "..")
+				{
+					if (segments.Count > 0) segments.RemoveAt(segments.Count - 1);
+				}
+				else if (segment.Length > 0 && segment != ".")
+				{
+					segments.Add(segment);
+				}
+			}
+			return "\\" + string.Join("\\", segments);
+		}
+		/// <summary>
 		/// Resolve the relative path in the path.
 		/// Given Path: C:/Projects/DotNet/Tools/NAnt/.\..\Xml/../changes\..
 		/// Output:     C:/Projects/DotNet/Tools
