@@ -693,7 +693,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 successMsg.Message = "{0}";
                 result.Messages.Add(successMsg);
             }
-            else if (checkCountMessages != string.Empty)
+            if (checkCountMessages != string.Empty)
             {
                 var errorMsg = new RenameTitleMessage();
                 errorMsg.Title = TrsProducts.TRSeCTD.ToString();
