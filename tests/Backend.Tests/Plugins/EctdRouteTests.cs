@@ -117,6 +117,16 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheRegionOfAnApplicationWithoutItsRegionalPackageMayNotBeSelected()
+        {
+            long app = NewApplication();
+            string name = (string)Sql("SELECT applicationname FROM ectd_application WHERE applicationkey = @app", ("app", app));
+            var response = await Send(HttpMethod.Get, "/api/ectd/region/GetStatusAllowSelectRegionInUI?applicationName=" + name);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("false", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task TheProductListHoldsTheEctdProduct()
         {
             var body = await (await Send(HttpMethod.Get, "/api/ectd/favorites/productsList")).Content.ReadAsStringAsync();
@@ -572,6 +582,18 @@ namespace Backend.Tests.Plugins
             var found = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
             Assert.Equal(app, (long)found["id"]);
             Assert.Equal(name, (string)found["name"]);
+        }
+
+        [Fact]
+        public async Task AnApplicationWithoutRegionalSequencesIsFoundByTheSimpleSearch()
+        {
+            long user = AsNewUser();
+            long app = NewApplication();
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, @create, 1)", ("app", app), ("user", user), ("create", 1L << 33));
+            var response = await Send(HttpMethod.Post, "/api/ectd/application/simpleSearch", "{\"name\":\"[ select ]\",\"value\":\"\"}");
+            var found = Assert.Single(Newtonsoft.Json.Linq.JArray.Parse(await response.Content.ReadAsStringAsync()));
+            Assert.Equal(app, (long)found["applicationKey"]);
+            Assert.Equal(0, (int)found["numberOfSubmissions"]);
         }
 
         [Fact]
