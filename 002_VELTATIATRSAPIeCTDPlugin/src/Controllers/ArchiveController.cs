@@ -55,7 +55,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDocTypesByVolume throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
