@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"IsFileObject throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"AttachContentPlaceholderHaveLeafObject throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
