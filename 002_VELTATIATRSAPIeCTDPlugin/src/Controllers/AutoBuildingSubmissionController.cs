@@ -63,7 +63,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("ReadDefaultFile throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
@@ -145,7 +145,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("ValidatePath throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
@@ -192,7 +192,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("ValidateFolderLocation throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
@@ -222,7 +222,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("ValidateDefaultFile throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
@@ -251,7 +251,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("GetAllProfilesByRegionAndDtd throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -275,7 +275,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("GetAllContentPlans throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -293,7 +293,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("IsFeatureSupported throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
@@ -315,7 +315,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             {
                 Log.Error("AutoBuildingSubmissionLogic throws exception", e);
 
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -332,7 +332,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("ValidateDefaultFile throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDmsForExcelTracking throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
