@@ -134,7 +134,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Get throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -183,7 +183,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ExtendedAccessPrivilege throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         
@@ -212,7 +212,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ExtendedAccessPrivilege throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -248,7 +248,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetExtendedAccessPrivilege throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         
@@ -272,7 +272,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("GetTargetFolderObject throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -294,7 +294,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("GetTargetFolderObject throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -313,7 +313,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("CreateMetadataFolders throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -657,7 +657,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDmsInfFromSharePoint throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -680,7 +680,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("GetConfigurationByRegion throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
