@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddNodeExtension throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("RemoveInvalidXMLCharacters throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost]
@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("FormatFolderName throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -103,7 +103,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("IsFolderAlreadyExisted throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -123,7 +123,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddNodeExtensionAsSibling throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -146,7 +146,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("EditNodeExtension throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -166,7 +166,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Get throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteNodeExtension throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
@@ -216,7 +216,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CheckNodeExtensionIsRequired throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
             finally
             {
