@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"UpdateLockStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -86,7 +86,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"UpdateUnlockStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"UpdateFinalizeStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -132,7 +132,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"NeedConfirmationToUnlockContent throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
