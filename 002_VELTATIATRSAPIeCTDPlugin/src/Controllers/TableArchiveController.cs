@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                     catch (Exception e)
                     {
                         Log.Error($"TableArchive throws exception", e);
-                        return StatusCode(500, e);
+                        return StatusCode(500);
                     }
                 }
             }
