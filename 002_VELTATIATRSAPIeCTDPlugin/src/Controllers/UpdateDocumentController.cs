@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"Post throw exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
             finally
             {
