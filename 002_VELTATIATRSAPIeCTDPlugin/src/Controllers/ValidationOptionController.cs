@@ -45,7 +45,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch(Exception e)
             {
                 Log.Error($"GetFilePathLengthLimit throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetFileSizeLimit throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetDisplayValidationReport throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }
