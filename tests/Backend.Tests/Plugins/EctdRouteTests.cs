@@ -638,6 +638,14 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnOpenThatFailsAnswers500WithoutTheException()
+        {
+            var response = await Send(HttpMethod.Get, $"/api/ectd/application/{NewApplication()}/4");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.DoesNotContain("StackTrace", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task ASequenceIsDetachedAndAttachedAgain()
         {
             AsNewUser(true);
