@@ -61,6 +61,24 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheCachingJobReportsStatusFiltersTakeTheWholeStatusName()
+        {
+            var folder = Unique("status-");
+            long Job(int status) => (long)Sql("INSERT INTO vwr_cachingjob (startdatetime, statusflag, jobtype, foldername) VALUES ('1960-06-01 10:00', @status, 0, @folder) RETURNING id", ("status", status), ("folder", folder));
+            var (completed, withError) = (Job(1), Job(4));
+
+            // The folder filter keeps the report to these two jobs: one Completed, one Completed_With_Error.
+            async Task<long[]> Jobs(string type, string value) => JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/get-cachingjob", new JObject
+            {
+                ["StartDateTime"] = "1960/06/01", ["EndDateTime"] = "1960/06/02", ["PageIndex"] = 1, ["PageSize"] = 10,
+                ["FilterObjectList"] = new JArray(new JObject { ["ColumnName"] = "FolderName", ["Type"] = "EqualTo", ["Value"] = folder },
+                    new JObject { ["ColumnName"] = "StatusFlag", ["Type"] = type, ["Value"] = value })
+            }.ToString()))["jobViewList"].Select(j => (long)j["id"]).OrderBy(id => id).ToArray();
+            Assert.Equal(new[] { completed }, await Jobs("EqualTo", "Completed"));
+            Assert.Equal(new[] { completed, withError }, await Jobs("IsNotEmpty", ""));
+        }
+
+        [Fact]
         public async Task TheJobViewsColumnFiltersNarrowItsJobAndLogReports()
         {
             var folder = Unique("folder-");
