@@ -254,19 +254,25 @@ namespace Backend.Tests.Viewer
             Assert.Equal("letter.pdf", P(Assert.Single(P(view, "items")), "documentName").Value<string>());
         }
 
+        /// <summary>Stores for the dossier an annotation set of a note ("check the dose") and one other annotation.</summary>
+        private void SeedNoteAnd(long dossierKey, string other)
+        {
+            string fdf = "%FDF-1.2\n1 0 obj\n<< /FDF << /Annots [2 0 R 3 0 R] >> >>\nendobj\n"
+                + "2 0 obj\n<< /Type /Annot /Subtype /Text /Subj (Note) /Page 0 /NM (n1) /T (tester) /CreationDate (D:20260301120000) /Contents (check the dose) /Rect [0 0 10 10] >>\nendobj\n"
+                + "3 0 obj\n" + other + "\nendobj\n"
+                + "trailer\n<< /Root 1 0 R >>\n%%EOF";
+            Sql("WITH a AS (INSERT INTO lm_annotation (document_key, author, owner, annotation_data, private_annot_data, ismigrate, deleted) VALUES (0, 'tester', 'tester', @data, ''::bytea, 0, 0) RETURNING annotation_key), " +
+                "g AS (INSERT INTO lm_annotationgroup (annotationgroup_name) VALUES (@group) RETURNING annotationgroup_key) " +
+                "INSERT INTO lm_annotationrelationship (annotationgroup_key, annotation_key) SELECT g.annotationgroup_key, a.annotation_key FROM a, g",
+                ("data", System.Text.Encoding.Latin1.GetBytes(fdf)), ("group", @"EXCTDXP\SubmissionKey\" + dossierKey));
+        }
+
         [Fact]
         public async Task TheAnnotationReportListsTheDossiersAnnotationsOfTheEnabledTypes()
         {
             var dossier = SeedDossier(Unique("annotations-"));
             // The dossier's annotation set: a note and a link, a type the report does not list.
-            string fdf = "%FDF-1.2\n1 0 obj\n<< /FDF << /Annots [2 0 R 3 0 R] >> >>\nendobj\n"
-                + "2 0 obj\n<< /Type /Annot /Subtype /Text /Subj (Note) /Page 0 /NM (n1) /T (tester) /CreationDate (D:20260301120000) /Contents (check the dose) /Rect [0 0 10 10] >>\nendobj\n"
-                + "3 0 obj\n<< /Type /Annot /Subtype /Link /Subj (Link) /Page 0 /NM (l1) /T (tester) /CreationDate (D:20260301120000) /Rect [0 0 10 10] >>\nendobj\n"
-                + "trailer\n<< /Root 1 0 R >>\n%%EOF";
-            Sql("WITH a AS (INSERT INTO lm_annotation (document_key, author, owner, annotation_data, private_annot_data, ismigrate, deleted) VALUES (0, 'tester', 'tester', @data, ''::bytea, 0, 0) RETURNING annotation_key), " +
-                "g AS (INSERT INTO lm_annotationgroup (annotationgroup_name) VALUES (@group) RETURNING annotationgroup_key) " +
-                "INSERT INTO lm_annotationrelationship (annotationgroup_key, annotation_key) SELECT g.annotationgroup_key, a.annotation_key FROM a, g",
-                ("data", System.Text.Encoding.Latin1.GetBytes(fdf)), ("group", @"EXCTDXP\SubmissionKey\" + dossier.Key));
+            SeedNoteAnd(dossier.Key, "<< /Type /Annot /Subtype /Link /Subj (Link) /Page 0 /NM (l1) /T (tester) /CreationDate (D:20260301120000) /Rect [0 0 10 10] >>");
             string request = "{\"DossierKey\":" + dossier.Key + ",\"NextPage\":0";
 
             var note = Assert.Single(P(JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AnnotationReport/get-all", request + "}")), "data"));
@@ -277,6 +283,17 @@ namespace Backend.Tests.Viewer
             var task = Sql("INSERT INTO vwr_task (dossierkey, submissionnumber, title, status, createddate) VALUES (@d, '0000', 'review', 'New', @created) RETURNING taskid",
                 ("d", dossier.Key), ("created", new DateTime(2026, 1, 1)));
             Assert.Empty(P(JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AnnotationReport/get-all-by-task", request + ",\"TaskId\":" + task + "}")), "data"));
+        }
+
+        [Fact]
+        public async Task TheAnnotationReportSkipsAnAnnotationWithoutASubject()
+        {
+            var dossier = SeedDossier(Unique("annotations-"));
+            // A note and a square drawn without a subject.
+            SeedNoteAnd(dossier.Key, "<< /Type /Annot /Subtype /Square /Page 0 /NM (s1) /T (tester) /CreationDate (D:20260301120000) /Rect [0 0 10 10] >>");
+
+            var note = Assert.Single(P(JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/AnnotationReport/get-all", "{\"DossierKey\":" + dossier.Key + ",\"NextPage\":0}")), "data"));
+            Assert.Equal("check the dose", P(note, "content").Value<string>());
         }
         #endregion
 
