@@ -37,8 +37,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
         {
             try
             {
-                // The limit is returned as produced; any exception is logged and answered with 500
-                // carrying the exception object.
+                // The limit is returned as produced; any exception is logged and answered with a
+                // bare 500.
                 var result = await ValidationBusiness().GetFilePathLengthLimit(region, dtdVersion);
                 return Ok(result);
             }
