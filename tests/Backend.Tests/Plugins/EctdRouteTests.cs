@@ -758,6 +758,14 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AFailedSupportCompatibleMetadataReadShowsNoStackTrace()
+        {
+            var response = await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/supportcompatibledata");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.DoesNotContain("StackTrace", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task AMetadataTitleTakesThePlainLettersOfItsAccentedOnes()
         {
             Assert.Equal("resume-arzte", await (await Send(HttpMethod.Get, "/api/ectd/MetaData/formattitle?title=" + Uri.EscapeDataString("Résumé Ärzte"))).Content.ReadAsStringAsync());
