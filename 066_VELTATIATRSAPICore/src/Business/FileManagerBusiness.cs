@@ -660,7 +660,9 @@ namespace VELTATIA.TRS.API.Core.Business
 
         private bool IsBelongedToFolderConfig(string fullPath, string folderType, List<ConfigFolderModel> configFolders)
         {
-            var count = configFolders.Where(f => f.FolderType == folderType && fullPath.StartsWith(f.FolderPath)).ToList().Count();
+            var pathHelper = new PathHelper();
+            var targetPath = pathHelper.NormalizeFolderPath(fullPath);
+            var count = configFolders.Where(f => f.FolderType == folderType && targetPath.StartsWith(pathHelper.NormalizeFolderPath(f.FolderPath), StringComparison.OrdinalIgnoreCase)).ToList().Count();
 
             return count > 0;
         }
@@ -1175,10 +1177,10 @@ namespace VELTATIA.TRS.API.Core.Business
             try
             {
                 var childNodes = GetRFMSection().ChildNodes;
-                foreach (var childNode in childNodes)
+                foreach (var childNode in childNodes.OfType<XmlElement>())
                 {
-                    var nodes = ((XmlElement)childNode).ChildNodes;
-                    foreach (XmlElement child in nodes)
+                    var nodes = childNode.ChildNodes;
+                    foreach (XmlElement child in nodes.OfType<XmlElement>())
                     {
                         var folderPath = child.GetAttribute("name");
                         var format = child.GetAttribute("format");
