@@ -98,6 +98,19 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheRemoteFileManagerRefusesTheDeniedFolderNamedInAnotherLetterCase()
+        {
+            async Task<JObject> Check(string path) => JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileManager/HasAccessRight", "{\"fullPath\":\"" + path.Replace(@"\", @"\\") + "\"}"));
+
+            foreach (var path in new[] { @"\\restricted\report.pdf", @"\\RESTRICTED\report.pdf" })
+            {
+                var answer = await Check(path);
+                Assert.False(answer["success"].Value<bool>(), path);
+                Assert.Equal("DeniedFolder", (string)answer["message"]);
+            }
+        }
+
+        [Fact]
         public async Task TheSubmissionListStopsAtTheLicenceAndBeyondItListsEachSequenceWithItsTasks()
         {
             long dossier = SeedEctdDossier(Repository(Unique("tasks-")), Unique("tasks-"));
