@@ -268,6 +268,34 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task ACorrespondenceShowsItsDateOnceInTheUsersTimeZone()
+        {
+            string volume = Unique("correspondence-"), folder = Unique("Letters ");
+            // The user works in Tokyo time and reads dates as year-month-day hour:minute.
+            Sql("WITH k AS (INSERT INTO velvovo_registry (parentkey, name) SELECT registrykey, username FROM velvovo_registry, velvovo_usergroup " +
+                "WHERE name = 'Users' AND parentkey = 0 AND userkey = @u RETURNING registrykey) INSERT INTO velvovo_registryvalue (registrykey, name, typecode, value) " +
+                "SELECT registrykey, n, 18, v FROM k, (VALUES ('Time Zone', 'Asia/Tokyo'), ('DateTimeFormat.en-US', 'yyyy-MM-dd HH:mm')) AS x(n, v)", ("u", long.Parse(_sid)));
+            var dossier = SeedDossier(volume);
+            Grant(dossier.Key);
+            await Map(volume);
+            Sql("UPDATE vwr_archivedossier SET iscontainscorrespondence = 1 WHERE dossierkey = @d", ("d", dossier.Key));
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @module, 16, @privilege)",
+                ("user", long.Parse(_sid)), ("module", (long)AdminCategory.Administration), ("privilege", (long)ViewerAdminPrivileges.ViewCorrespondenceSettings));
+            await Send(HttpMethod.Post, "/api/viewer/CorrespondenceSetting/regular", "{\"FolderName\":\"" + folder + "\"}");
+            Directory.CreateDirectory(Path.Combine(LocalFolder(volume), folder));
+            string letter = Path.Combine(LocalFolder(volume), folder, "letter.pdf");
+            File.WriteAllText(letter, "%PDF-1.4 letter");
+            var modified = new DateTime(2026, 3, 1, 12, 0, 0, DateTimeKind.Local);
+            File.SetLastWriteTime(letter, modified);
+
+            var item = Assert.Single(P(JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/CorrespondenceView/" + dossier.Key)), "items"));
+
+            string expected = TimeZoneInfo.ConvertTime(modified, TimeZoneInfo.FindSystemTimeZoneById("Asia/Tokyo")).ToString("yyyy-MM-dd HH:mm");
+            Assert.Equal(expected, P(item, "modifiedDateTimeString").Value<string>());
+            Assert.Equal(expected, P(item, "modifiedDateTimeFilter").Value<string>());
+        }
+
+        [Fact]
         public async Task TheAnnotationReportListsTheDossiersAnnotationsOfTheEnabledTypes()
         {
             var dossier = SeedDossier(Unique("annotations-"));
