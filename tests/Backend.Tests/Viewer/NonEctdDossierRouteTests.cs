@@ -235,10 +235,12 @@ namespace Backend.Tests.Viewer
         #endregion
 
         #region Correspondence and annotations
-        [Fact]
-        public async Task TheCorrespondenceOfADossierAreTheFilesOfItsCorrespondenceFolders()
+        /// <summary>
+        /// A dossier with correspondence whose folder is a regular correspondence folder holding
+        /// letter.pdf; returns the dossier and the letter's local path.
+        /// </summary>
+        private async Task<((long Key, string Name, string Folder) Dossier, string Letter)> SeedCorrespondence(string volume, string folder)
         {
-            string volume = Unique("correspondence-"), folder = Unique("Letters ");
             var dossier = SeedDossier(volume);
             Grant(dossier.Key);
             await Map(volume);
@@ -247,7 +249,16 @@ namespace Backend.Tests.Viewer
                 ("user", long.Parse(_sid)), ("module", (long)AdminCategory.Administration), ("privilege", (long)ViewerAdminPrivileges.ViewCorrespondenceSettings));
             await Send(HttpMethod.Post, "/api/viewer/CorrespondenceSetting/regular", "{\"FolderName\":\"" + folder + "\"}");
             Directory.CreateDirectory(Path.Combine(LocalFolder(volume), folder));
-            File.WriteAllText(Path.Combine(LocalFolder(volume), folder, "letter.pdf"), "%PDF-1.4 letter");
+            string letter = Path.Combine(LocalFolder(volume), folder, "letter.pdf");
+            File.WriteAllText(letter, "%PDF-1.4 letter");
+            return (dossier, letter);
+        }
+
+        [Fact]
+        public async Task TheCorrespondenceOfADossierAreTheFilesOfItsCorrespondenceFolders()
+        {
+            string volume = Unique("correspondence-"), folder = Unique("Letters ");
+            var (dossier, _) = await SeedCorrespondence(volume, folder);
 
             var view = JObject.Parse(await Send(HttpMethod.Get, "/api/viewer/CorrespondenceView/" + dossier.Key));
 
@@ -275,16 +286,7 @@ namespace Backend.Tests.Viewer
             Sql("WITH k AS (INSERT INTO velvovo_registry (parentkey, name) SELECT registrykey, username FROM velvovo_registry, velvovo_usergroup " +
                 "WHERE name = 'Users' AND parentkey = 0 AND userkey = @u RETURNING registrykey) INSERT INTO velvovo_registryvalue (registrykey, name, typecode, value) " +
                 "SELECT registrykey, n, 18, v FROM k, (VALUES ('Time Zone', 'Asia/Tokyo'), ('DateTimeFormat.en-US', 'yyyy-MM-dd HH:mm')) AS x(n, v)", ("u", long.Parse(_sid)));
-            var dossier = SeedDossier(volume);
-            Grant(dossier.Key);
-            await Map(volume);
-            Sql("UPDATE vwr_archivedossier SET iscontainscorrespondence = 1 WHERE dossierkey = @d", ("d", dossier.Key));
-            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) VALUES (@user, @module, 16, @privilege)",
-                ("user", long.Parse(_sid)), ("module", (long)AdminCategory.Administration), ("privilege", (long)ViewerAdminPrivileges.ViewCorrespondenceSettings));
-            await Send(HttpMethod.Post, "/api/viewer/CorrespondenceSetting/regular", "{\"FolderName\":\"" + folder + "\"}");
-            Directory.CreateDirectory(Path.Combine(LocalFolder(volume), folder));
-            string letter = Path.Combine(LocalFolder(volume), folder, "letter.pdf");
-            File.WriteAllText(letter, "%PDF-1.4 letter");
+            var (dossier, letter) = await SeedCorrespondence(volume, folder);
             var modified = new DateTime(2026, 3, 1, 12, 0, 0, DateTimeKind.Local);
             File.SetLastWriteTime(letter, modified);
 
