@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("getdifftime")]
@@ -72,7 +72,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -100,7 +100,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("caching-job-file")]
@@ -121,7 +121,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost("get-cachinglog")]
@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -157,7 +157,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

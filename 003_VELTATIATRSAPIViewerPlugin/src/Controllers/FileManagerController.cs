@@ -70,7 +70,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("RemoteFileManagerHasAccessRight throw an error: ", err);
-                return StatusCode(500, err);
+                return StatusCode(500);
             }
         }
 
@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("RemoteFileManagerHasAccessRight throw an error: ", err);
-                return StatusCode(500, err);
+                return StatusCode(500);
             }
         }
 
@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception err)
             {
-                return StatusCode(500, err);
+                return StatusCode(500);
             }
         }
 

@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(GetInitialDossier)} throw an error: ", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -129,7 +129,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(OpenRepository)} throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -156,7 +156,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(OpenRepository)} throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

@@ -35,7 +35,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(GetPasswordSetting)} throw an error: ", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -55,7 +55,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(UpdatePasswordSetting)} throw an error: ", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
     }

@@ -653,7 +653,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(CheckPrivilegeDownloadFile), ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             {
                 _log.Error("GetWorkflowReport throw an error: ", ex);
                 // The exception object itself is serialized into the 500 response body.
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

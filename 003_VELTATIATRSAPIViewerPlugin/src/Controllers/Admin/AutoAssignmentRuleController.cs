@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
                 // Every action answers a failure with status 500 and the exception object as the
                 // body, after logging it; callers cannot tell a bad input from a server fault by
                 // status code.
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -105,7 +105,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -124,7 +124,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -157,7 +157,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -176,7 +176,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch(Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -192,7 +192,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -211,7 +211,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -226,7 +226,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -259,7 +259,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("GetUsersTaskAssignmentPermission")]
@@ -276,7 +276,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion

@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
                         return Ok(new ApiResult { Success = false, Result = new System.Collections.Generic.List<object>() { e.Message.ToString() } });
                     }
 
-                    return StatusCode(500, e);
+                    return StatusCode(500);
                 }
             }
 

@@ -89,7 +89,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
             catch (Exception e)
             {
                 _log.Error("ViewVersion throw an error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -125,7 +125,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
             catch (Exception e)
             {
                 _log.Error("ViewCDISStudyData throw an error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -161,7 +161,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
             catch (Exception e)
             {
                 _log.Error("ViewCDISStudyData throw an error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 

@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Metadata
             catch (Exception e)
             {
                 _log.Error("GetSubmissionInformation throw an error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }

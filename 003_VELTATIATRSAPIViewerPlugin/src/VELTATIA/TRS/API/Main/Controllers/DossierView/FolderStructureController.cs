@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
                 // trace is logged.
                 _log.Error("CheckPrivilegeDownloadFile throw an error: ", ex);
                 // Returns 500 here, while the other endpoints return 502 on failure.
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("GetDossier throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -115,7 +115,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
                 // The log text names GetDossier although this action is IntialDossier, so search
                 // logs for both names when tracing it.
                 _log.Error("GetDossier throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost("CheckConnectionDossierXP")]
@@ -133,7 +133,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("CheckConnectionDossierXP throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost("get-dossier-relatedsequence")]
@@ -166,7 +166,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("GetDossierRelatedSequence throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("InitiateTreeCbx throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -232,7 +232,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("TreeNodeExpand throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -250,7 +250,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("GetContainSearch throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -273,7 +273,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("GetFullDossierNodes throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -295,7 +295,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("GetDossierToDownloadSubmission throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -318,7 +318,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("ViewGroupSubmissionData throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -380,7 +380,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("OpenRepository throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -403,7 +403,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("CheckModifiedData throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -431,7 +431,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("NotifyNPrSubmission throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -452,7 +452,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("DecryptDossierInfor throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet]
@@ -480,7 +480,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("GetPrivOpenRFM throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost]
@@ -570,7 +570,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error("RefreshArchive throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }
