@@ -50,9 +50,8 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetCommentTypes throws exception", e);
-                // Any failure is logged and answered with status 500, with the exception object
-                // itself as the response body.
-                return StatusCode(500, e);
+                // Any failure is logged and answered with a bare status 500.
+                return StatusCode(500);
             }
         }
 
@@ -74,7 +73,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetCommentStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         /// <summary>
@@ -93,7 +92,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetUsers throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -113,7 +112,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetGroups throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }

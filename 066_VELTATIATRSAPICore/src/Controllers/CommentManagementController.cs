@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetStatusList throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetTypeList throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -87,7 +87,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("SaveType throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteType throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -131,7 +131,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("IsTypeUsed throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -154,7 +154,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("UpdateType throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -176,7 +176,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -190,15 +190,14 @@ namespace VELTATIA.TRS.API.Core.Controllers
         {
             try
             {
-                // A failure is logged and becomes a 500 that carries the exception, as in every
-                // action here.
+                // A failure is logged and becomes a bare 500, as in every action here.
                 var result = await _commentManagementFunc().IsStatusUsed(statusName, CommonLocalizer);
                 return Ok(result);
             }
             catch (Exception e)
             {
                 Log.Error("IsStatusUsed throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
            
         }
@@ -221,7 +220,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("UpdateStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -242,7 +241,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("SaveStatus throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -264,7 +263,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("IsTypeSystem throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -286,7 +285,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("IsStatusSystem throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }

@@ -271,7 +271,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("RemoveDashboard throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
         }
@@ -293,7 +293,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("GetPrivilege throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -313,7 +313,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("GetWidgetList throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -334,7 +334,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("UpdateDashboardLayout throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -361,7 +361,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("DefaultSettings throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -385,7 +385,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("SetDefaultDashboard throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -409,7 +409,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             {
                 Log.Error("GetDefaultDashboard throws exception", ex);
 
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
@@ -431,7 +431,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception ex)
             {
                 Log.Error("RecordLogActionExportAsync throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetHelpFileURL throws exception", e);
-                return StatusCode(StatusCodes.Status500InternalServerError, e);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
             finally
             {

@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetTRSProduct throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }

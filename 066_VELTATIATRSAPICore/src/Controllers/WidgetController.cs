@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             catch (Exception e)
             {
                 Log.Error("GetTimeProcessJobQueueByJobtype throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
