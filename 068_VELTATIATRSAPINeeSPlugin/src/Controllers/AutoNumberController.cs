@@ -35,7 +35,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ApplyNumbering throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -51,7 +51,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("LoadAutonumberTemplate throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpPost]
@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("LoadAutonumberTemplate throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Fatal("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

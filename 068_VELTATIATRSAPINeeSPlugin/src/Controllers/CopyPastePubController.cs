@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(PasteNode)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

@@ -46,9 +46,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetBookmarkNode throws exception", e);
-                // The exception object is serialised as the response body, not wrapped via
-                // InternalServer as in MetaDataController.
-                return StatusCode(500, e);
+                // A bare 500 is answered, not InternalServer as in MetaDataController.
+                return StatusCode(500);
             }
         }
 
@@ -71,7 +70,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetNodeAttribute throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -87,7 +86,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetDmsFileVersions throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -118,7 +117,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"SaveNodeAttribute throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -145,7 +144,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
                 // Logged under the SaveNodeAttribute name, so log entries do not distinguish the
                 // single-replace path.
                 Log.Error($"SaveNodeAttribute throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -191,7 +190,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"UpdateDocumentAttribute throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -218,7 +217,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"SaveNodeAttribute throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 

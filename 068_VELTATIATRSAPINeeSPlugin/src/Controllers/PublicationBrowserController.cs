@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetPublicationNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -94,7 +94,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetPublicationNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("PromoteNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -145,7 +145,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DemoteNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -170,7 +170,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveUpNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -195,7 +195,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveDownNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -220,7 +220,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeletePublication throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -245,7 +245,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddOutlineNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -270,7 +270,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveDownNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -295,7 +295,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveDownNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -321,7 +321,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -346,7 +346,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertIndividualTabNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -371,7 +371,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertIndividualSlipNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -397,7 +397,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertMultipleSlipNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -422,7 +422,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteMultiSlipNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -447,7 +447,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertNodeCoverNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -472,7 +472,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertMultipleNodeCoverNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -497,7 +497,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteMultipleNodeCoverNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -522,7 +522,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertMultipleTabs throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -547,7 +547,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("InsertTabsForDocumentsNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -572,7 +572,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteMultipleTabNodes throw exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -589,7 +589,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("CheckMissingVersions throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -614,7 +614,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("QueuePdfRendition throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -634,7 +634,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDocumentNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -651,7 +651,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDocumentNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         [HttpPost]
@@ -670,7 +670,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDocumentNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         [HttpPut]
@@ -686,7 +686,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("QueuePdfRendition throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -711,7 +711,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("OmitFromTable throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -729,7 +729,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("OpenPublicationNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -747,7 +747,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("OpenPublicationNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -764,7 +764,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddFlatNodeCompound throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -781,7 +781,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("RefreshPublicationNode throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -801,7 +801,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AttachFile throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -825,7 +825,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddFlatNodeCompound throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -849,7 +849,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetNodeId throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -866,7 +866,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("TransformToPlaceholder throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -892,7 +892,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveTreeNodes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -910,7 +910,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddOutlineFolder throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
 
         }
@@ -929,7 +929,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("Getchildrenfolder throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
 
         }
@@ -955,7 +955,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveToNextVol throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -983,7 +983,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MoveToPrevVol throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1008,7 +1008,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("MergeVolumes throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1028,7 +1028,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AttachDocument throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1045,7 +1045,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("CheckHasPdfNoContent throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1062,7 +1062,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("CheckUpdateDocument throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1082,7 +1082,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("CheckUpdateDocument throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1106,7 +1106,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("LoadSplitDocumentPopup throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         [HttpGet]
@@ -1129,7 +1129,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("LoadSplitDocumentPopup throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1153,7 +1153,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("LoadSplitDocumentPopup throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1170,7 +1170,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddSplitPageNumber throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1195,7 +1195,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddSplitPageNumber throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1212,7 +1212,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeAttachedDocument throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1229,7 +1229,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("ReAttachDocument throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1246,7 +1246,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("IsCheckUserFileSystemCredentials throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1264,7 +1264,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDmsInfFromSharePoint throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1291,7 +1291,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("IsValidForExternalLinkSelection throws exception: " + e.Message);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
 
             return Ok(result);
@@ -1312,7 +1312,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDocumentLeafNodeKey throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -1334,7 +1334,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetEnableLocalTocConfig throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -1352,7 +1352,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("ReAttachDocument throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }

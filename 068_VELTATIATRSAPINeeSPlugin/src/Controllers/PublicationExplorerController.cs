@@ -57,10 +57,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			}
 			catch (Exception e)
 			{
-				// Every failure is logged with the full exception. The same exception object is
-				// then returned as the body of the 500 response.
+				// Every failure is logged with the full exception and answered with a bare 500.
 				Log.Error("GetCategories throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -81,7 +80,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetCategory throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -101,7 +100,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("AddCategory throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -121,7 +120,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("UpdateCategory throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -139,7 +138,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("DeleteCategory throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 		#endregion
@@ -162,7 +161,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetProducts throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -182,7 +181,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetProduct throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -200,7 +199,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("AddProduct throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -218,7 +217,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("UpdateProduct throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -236,7 +235,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("DeleteProduct throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 		#endregion
@@ -258,7 +257,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetPublicationTypes throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -275,7 +274,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetPublicationType throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -293,7 +292,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("AddPublicationType throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -311,7 +310,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("UpdatePublicationType throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -329,7 +328,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("DeletePublicationType throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -353,7 +352,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 				// The message names DeletePublicationType, not this action, so log searches for
 				// the check must use that text.
 				Log.Error("DeletePublicationType throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 		#endregion

@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetVariables throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetAllVarsFromValueFormat throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("ConverDataCustomSize throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 		#endregion
@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetDMSList throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 			catch (Exception e)
 			{
 				Log.Error("GetVolumeList throws exception", e);
-				return StatusCode(500, e);
+				return StatusCode(500);
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetDocTypeList throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -173,7 +173,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetAttributeList throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 

@@ -48,7 +48,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"StartNewVolume error: {ex.Message}");
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(startedVolume);

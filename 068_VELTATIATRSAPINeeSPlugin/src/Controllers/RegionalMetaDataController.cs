@@ -282,7 +282,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

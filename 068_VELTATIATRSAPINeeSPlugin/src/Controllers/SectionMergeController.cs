@@ -48,9 +48,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("MergePublicationNodes throws exception", ex);
-                // Any failure, including bad input, is reported as 500 with the exception object
-                // as the response body.
-                return StatusCode(500, ex);
+                // Any failure, including bad input, is reported as a bare 500.
+                return StatusCode(500);
             }
         }
 
@@ -68,7 +67,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CancelMerge throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion Methods

@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CreateTableNode throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("CreateTableAllPurposeNode throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion

@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetMasterPage throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetMasterPageWthoutRendition throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -114,7 +114,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetTableTemplate throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteTableTemplate throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddTableTemplates throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -197,7 +197,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetTabTemplates throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -218,7 +218,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddTabTemplates throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetAllPublicationsUsingTab throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -270,7 +270,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteTabTemplate throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -299,7 +299,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("AddMasterPageTemplates throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -328,7 +328,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteMasterPageTemplates throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -357,7 +357,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetPubsFromMasterPageTemplates throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -380,7 +380,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetAllPublicationsUsingTOCTableTmp throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -410,7 +410,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("EditMasterPageTempplate throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -437,7 +437,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("EditTableTemplate throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -466,7 +466,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("EditTabTemplate throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion Method
