@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetJobs throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetJobByKey throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -269,7 +269,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetViewDay throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

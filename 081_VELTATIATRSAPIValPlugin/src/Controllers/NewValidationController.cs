@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDtdFromBackbone throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -89,7 +89,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Get throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
 
             return Ok(listRegionViewModel);
@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -148,7 +148,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetDisplayValidationReport throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
 
             }
         }
@@ -172,7 +172,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetPreviewJob throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500, null);
                 }
 
             });

@@ -50,8 +50,8 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             if (!hasPrivilege) return Unauthorized();
 
             // Task.Run moves the synchronous logic call off the request thread. Exceptions are
-            // caught inside the lambda, so the task always completes with an ObjectResult.
-            var actions = await Task.Run(() =>
+            // caught inside the lambda, so the task always completes with a result.
+            var actions = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -60,14 +60,12 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetAllProfiles throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
             });
 
-            // The inner result is unwrapped and wrapped again in Ok. A caught failure's exception
-            // object is therefore returned with status 200, not 500, and only the log shows the
-            // error.
-            return Ok(actions.Value);
+            // The result is returned as it is: a caught failure answers a bare 500.
+            return actions;
         }
 
         /// <summary>
@@ -101,7 +99,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetAllProfilesByCriteriaVersion throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -131,7 +129,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetXmlProfilesByRegion throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -153,9 +151,8 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 return BadRequest(ModelState);
             }
 
-            // Same wrap-and-unwrap pattern as GetAllProfiles: a failure becomes a 200 carrying the
-            // exception.
-            var actions = await Task.Run(() =>
+            // Same pattern as GetAllProfiles: a failure answers a bare 500.
+            var actions = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -164,11 +161,11 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetXmlProfiles throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
             });
 
-            return Ok(actions.Value);
+            return actions;
         }
 
         [HttpGet("getXmlProfile/{region}/{name}")]
@@ -184,9 +181,8 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 return BadRequest(ModelState);
             }
 
-            // Same pattern: a logic failure reaches the client as 200 with the exception as the
-            // body.
-            var actions = await Task.Run(() =>
+            // Same pattern: a logic failure answers a bare 500.
+            var actions = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -195,11 +191,11 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetXmlProfile throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
             });
 
-            return Ok(actions.Value);
+            return actions;
         }
 
         /// <summary>
@@ -229,7 +225,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetXmlProfileCategoriesByProfileName throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -261,7 +257,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetProfileCategoriesByProfileId throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -291,7 +287,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetAllCriteriaVersionsByRegionName throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -322,7 +318,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetAllCriteriaVersionsByRegionNameAndVersion throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -351,7 +347,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -378,7 +374,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("Post throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -448,7 +444,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 // The log message names GetProfileCategoriesByProfileId, so failures of this
                 // action appear under that name in the log.
                 Log.Error("GetProfileCategoriesByProfileId throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -466,8 +462,8 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 .HasPrivilege();
             if (!hasPrivilege) return Unauthorized();
 
-            // Same wrap-and-unwrap pattern: exceptions reach the client with status 200.
-            var actions = await Task.Run(() =>
+            // Same pattern: exceptions answer a bare 500.
+            var actions = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -476,11 +472,11 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 catch (Exception ex)
                 {
                     Log.Error("GetProfileByName throws exception", ex);
-                    return StatusCode(500, ex);
+                    return StatusCode(500);
                 }
             });
 
-            return Ok(actions.Value);
+            return actions;
         }
     }
 }
