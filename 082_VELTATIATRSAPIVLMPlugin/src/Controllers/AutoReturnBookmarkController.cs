@@ -71,9 +71,8 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(CreateBookmark)} throw exception", ex);
-                // Returns the exception object itself as the 500 body, unlike the annotation
-                // controller, which uses InternalServer.
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                // Returns a bare 500, unlike the annotation controller, which uses InternalServer.
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
 
@@ -107,7 +106,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(UpdateRootBookmarkSortOrder)} throw exception", ex);
-                return StatusCode(StatusCodes.Status500InternalServerError, ex);
+                return StatusCode(StatusCodes.Status500InternalServerError);
             }
         }
     }

@@ -72,7 +72,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetBookmarkCount throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("ConvertVirtualBookmarks throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -367,7 +367,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveBookmark throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -404,7 +404,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DeleteBookmarks throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -439,7 +439,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateBookmarks throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -487,7 +487,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("BookmarkManagementSaveBookmarks throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -525,7 +525,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("LoadVirtualBookmarks throw exception", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 

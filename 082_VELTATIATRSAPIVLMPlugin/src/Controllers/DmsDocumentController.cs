@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateDocState throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("DocIsLocked throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -161,7 +161,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("UpdateDocState throw exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

@@ -68,9 +68,8 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("PreOpenDocument throw exception", ex);
-                // Any failure, including one from the business layer, becomes a 500 carrying the
-                // exception object.
-                return StatusCode(500, ex);
+                // Any failure, including one from the business layer, becomes a bare 500.
+                return StatusCode(500);
             }
         }
 

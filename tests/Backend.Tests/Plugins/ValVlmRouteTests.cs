@@ -860,7 +860,7 @@ namespace Backend.Tests.Plugins
             string path = "/api/vlm/dmsdocument/getXodDocument/false/false";
             var converted = await Send(HttpMethod.Post, path, $"{{\"dmsInfo\":{PdfDocument(PdfVolume("doc.pdf"), "doc.pdf")},\"preferenceInfo\":{{}}}}");
             Assert.Equal(HttpStatusCode.InternalServerError, converted.StatusCode);
-            Assert.Contains("Conversion to XOD is not supported", await converted.Content.ReadAsStringAsync());
+            Assert.DoesNotContain("Conversion to XOD is not supported", await converted.Content.ReadAsStringAsync());
 
             var missing = await Send(HttpMethod.Post, path, $"{{\"dmsInfo\":{Document("missing-" + Guid.NewGuid().ToString("N"))},\"preferenceInfo\":{{}}}}");
             Assert.Equal(HttpStatusCode.NoContent, missing.StatusCode);
