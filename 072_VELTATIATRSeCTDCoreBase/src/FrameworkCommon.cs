@@ -1837,7 +1837,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                                 }
                                 else
                                 {
-                                    IFolderObject validFolder = RecValidNodeExtensionFolder(sourceFolder, subFolder);
+                                    IFolderObject validFolder = RecValidNodeExtensionFolder(subNodeExtensionFolder, subFolder);
                                     if (validFolder != null)
                                     {
                                         return validFolder;
