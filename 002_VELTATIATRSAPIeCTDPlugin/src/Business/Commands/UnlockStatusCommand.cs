@@ -79,7 +79,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
             {
                 return false;
             }
-            var primaryLogic = (TrsApplication.Value.FindRegionMefPackage(submissionObj.Region, submissionObj.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage)
+            var primaryLogic = (TrsApplication.Value.FindRegionMefPackage(submissionObj.Region, submissionObj.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage)?
                 .EctdPrimarySubmissionLogic;
             if( primaryLogic!=null && !primaryLogic.IsPrimarySubmission(submissionObj))
             {
