@@ -187,11 +187,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 }
 
                 // The primary-submission rule applies only when the node has a current submission
-                // and the region package supplies primary submission logic. A package that is not
-                // an IClientMefPackage makes this line throw, and the catch turns that into false.
+                // and the region package supplies primary submission logic.
                 if (ectdNode.CurrentSubmission != null)
                 {
-                    if ((mefLogic.FindRegionMefPackage(sub.Region, sub.Version) as IClientMefPackage).EctdPrimarySubmissionLogic is { } eCTDSubmissionLogic)
+                    if ((mefLogic.FindRegionMefPackage(sub.Region, sub.Version) as IClientMefPackage)?.EctdPrimarySubmissionLogic is { } eCTDSubmissionLogic)
                     {
                         if (!eCTDSubmissionLogic.IsPrimarySubmission(ectdNode.CurrentSubmission))
                         {
