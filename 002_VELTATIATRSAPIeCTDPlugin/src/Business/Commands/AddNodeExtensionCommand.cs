@@ -150,7 +150,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 var selectedNodeSubmission = selectedNodeFolderObject.Submission;
                 // With no primary-submission logic the result is null, not false, so the check
                 // passes. Only an explicit non-primary result denies.
-                var ectdPlugin = ((getTrsApplicationFunc.Value.FindRegionMefPackage(selectedNodeSubmission.Region, selectedNodeSubmission.RegionVersion) as IClientMefPackage)).EctdPrimarySubmissionLogic;
+                var ectdPlugin = ((getTrsApplicationFunc.Value.FindRegionMefPackage(selectedNodeSubmission.Region, selectedNodeSubmission.RegionVersion) as IClientMefPackage))?.EctdPrimarySubmissionLogic;
                 if ((ectdPlugin?.IsPrimarySubmission(selectedNodeSubmission) == false))
                     return await Task.FromResult(false);
             }
