@@ -154,7 +154,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 // Missing primary-submission logic leaves ectdPlugin null, so the comparison is
                 // not false and the check passes. Only an explicit non-primary result denies. This
                 // lookup passes RegionVersion, not Version.
-                var ectdPlugin = ((getTrsApplicationFunc.Value.FindRegionMefPackage(selectedNodeSubmission.Region, selectedNodeSubmission.RegionVersion) as IClientMefPackage)).EctdPrimarySubmissionLogic;
+                var ectdPlugin = ((getTrsApplicationFunc.Value.FindRegionMefPackage(selectedNodeSubmission.Region, selectedNodeSubmission.RegionVersion) as IClientMefPackage))?.EctdPrimarySubmissionLogic;
                 if ((ectdPlugin?.IsPrimarySubmission(selectedNodeSubmission) == false))
                     return await Task.FromResult(false);
             }
