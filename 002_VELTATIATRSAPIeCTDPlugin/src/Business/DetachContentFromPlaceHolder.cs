@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 // Only blocks when the region package supplies primary-submission logic and that
                 // logic reports false. A package without that logic does not block.
-                if ((TrsApplication.FindRegionMefPackage(sub.Region, sub.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage).EctdPrimarySubmissionLogic?.IsPrimarySubmission(sub) == false)
+                if ((TrsApplication.FindRegionMefPackage(sub.Region, sub.Version) as VELTATIA.TRS.Common.Region.Core.Package.Interface.IClientMefPackage)?.EctdPrimarySubmissionLogic?.IsPrimarySubmission(sub) == false)
                 {
                     return false;
                 }
