@@ -141,7 +141,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 // With no primary-submission logic, the lifted comparison is null == false, which
                 // is false, so the leaf passes this check. Only an explicit false blocks it.
-                if ((TrsApplication.FindRegionMefPackage(submission.Region, submission.Version) as IClientMefPackage).EctdPrimarySubmissionLogic?.IsPrimarySubmission(submission) == false)
+                if ((TrsApplication.FindRegionMefPackage(submission.Region, submission.Version) as IClientMefPackage)?.EctdPrimarySubmissionLogic?.IsPrimarySubmission(submission) == false)
                     return false;
 
                 if (selectedLeaf.LeafType == LeafType.Deleted || selectedLeaf.LeafType == LeafType.Deactivated || selectedLeaf.LeafType == LeafType.ReferenceOnly)
