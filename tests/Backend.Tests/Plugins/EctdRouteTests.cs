@@ -147,6 +147,26 @@ namespace Backend.Tests.Plugins
             Assert.Equal("true", await (await Send(HttpMethod.Get, $"/api/ectd/comment/has-comment-edit-priv/{user}")).Content.ReadAsStringAsync());
             Assert.Equal("false", await (await Send(HttpMethod.Get, $"/api/ectd/comment/has-comment-edit-priv/{user + 1}")).Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public async Task TheCommentTreeGroupsTheCommentsOfEachSequenceUnderTheirDocument()
+        {
+            long user = AsNewUser();
+            long app = NewApplication();
+            Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 1, 0, now())", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, 1, 1)", ("app", app), ("user", user));
+            Sql("WITH l AS (INSERT INTO ectd_leafnode (submissionkey, title, xlinkhref, leafid, leaftype) SELECT submissionkey, 'Cover', 'm1/cover.pdf', 'cover', 0 FROM ectd_submission WHERE applicationkey = @app RETURNING leafnodekey, submissionkey) "
+                + "INSERT INTO ectd_comment (leafnodekey, submissionkey, subject, userkey, accesstype, isdeleted, creationdate) SELECT leafnodekey, submissionkey, 'Note', @user, 1, 0, now() FROM l", ("app", app), ("user", user));
+            var response = await Send(HttpMethod.Get, $"/api/ectd/comment/refresh/{app}/true/true");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var tree = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            foreach (var sequence in new[] { "0000", "0001" })
+            {
+                var document = Assert.Single(Assert.Single(tree["children"], n => (string)n["text"] == sequence)["children"]);
+                Assert.True((bool)document["isFile"]);
+                Assert.Equal("Note", (string)Assert.Single(document["children"])["text"]);
+            }
+        }
         #endregion
 
         #region Favorites, template mapping, reviews, ELNEREN folder mapping, integration
