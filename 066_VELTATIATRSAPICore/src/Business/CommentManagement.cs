@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.API.Core.Business
             // with an apostrophe.
             if (!IsValid(typeName) || String.IsNullOrEmpty(typeName.Trim()))
             {
-                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
 
             ICustomStatus status = CustomStatusService();
@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.API.Core.Business
             // Uses the same validation as SaveType: no apostrophe and not blank.
             if (!IsValid(statusName) || String.IsNullOrEmpty(statusName.Trim()))
             {
-                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
 
             ICustomStatus status = CustomStatusService();
@@ -256,7 +256,7 @@ namespace VELTATIA.TRS.API.Core.Business
             // Only the new name is checked for an apostrophe. Both names must be non-blank.
             if (!IsValid(newTypeName) || String.IsNullOrEmpty(oldTypeName.Trim()) || String.IsNullOrEmpty(newTypeName.Trim()))
             {
-                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
             ICustomStatus sec = CustomStatusService();
             sec.Name = newTypeName;
@@ -299,7 +299,7 @@ namespace VELTATIA.TRS.API.Core.Business
             // Follows the same validation rules as UpdateType.
             if (!IsValid(newStatusName) || String.IsNullOrEmpty(oldStatusName.Trim()) || String.IsNullOrEmpty(newStatusName.Trim()))
             {
-                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"] });
+                return await Task.FromResult(new { success = false, message = localizer["CommentManagement.InvalidCharacter"].Value });
             }
             ICustomStatus sec = CustomStatusService();
             sec.Name = newStatusName;
