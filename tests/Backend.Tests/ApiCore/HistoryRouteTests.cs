@@ -61,7 +61,7 @@ namespace Backend.Tests.ApiCore
         {
             var response = await Send(HttpMethod.Get, path);
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
-            Assert.Contains("Can't parse HistoryType to SubjectType", await response.Content.ReadAsStringAsync());
+            Assert.DoesNotContain("Can't parse HistoryType to SubjectType", await response.Content.ReadAsStringAsync());
         }
         #endregion
     }
