@@ -274,6 +274,15 @@ namespace Backend.Tests.ApiCore
         }
 
         [Fact]
+        public async Task ACommentTypeNameWithAnApostropheIsRefusedWithATextMessage()
+        {
+            var response = await SendWithToken(HttpMethod.Post, "/api/commentmanagement/save-type/it's", null, "s-comment-type-apostrophe");
+            var result = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            Assert.False(result.Value<bool>("success"));
+            Assert.Equal(Newtonsoft.Json.Linq.JTokenType.String, result["message"].Type);
+        }
+
+        [Fact]
         public async Task CommentRoutesGiveTheCommentTypes()
         {
             var response = await SendWithToken(HttpMethod.Get, "/api/comment/comment-types", null, "s-comment-types");

@@ -438,6 +438,14 @@ namespace Backend.Tests.Plugins
             var response = await Send(HttpMethod.Put, $"/api/admin/publisheraccess/privilege/Allow/4/1/{me}", "{}");
             Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
         }
+
+        [Fact]
+        public async Task AFailedPublisherAccessUpdateAnswersNoExceptionDetails()
+        {
+            long me = AsNewUser(admin: true);
+            var response = await Send(HttpMethod.Put, $"/api/admin/publisheraccess/privilege/Allow/4/1/{me}", "{}");
+            Assert.DoesNotContain("stacktrace", (await response.Content.ReadAsStringAsync()).ToLowerInvariant());
+        }
         #endregion
 
         #region Reports
@@ -617,6 +625,26 @@ namespace Backend.Tests.Plugins
 
             Assert.Contains($"\"action\":\"AuditTrail.User.Modified.4, Description, None, a user, {name}\"", userHistory);
             Assert.Contains($", {name}-g\",\"actionBy\":\"admin-tests-", groupHistory);
+        }
+
+        [Fact]
+        public async Task AUserCategoryChangeIsInTheUsersHistory()
+        {
+            AsNewUser(admin: true);
+            string name = "category-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            long user = NewUserRow(1, name);
+            var edited = await Send(HttpMethod.Put, "/api/admin/adminprofile/editUser", $"{{\"userKey\":{user},\"type\":1,\"userName\":\"{name}\",\"userCategory\":1}}");
+            Assert.Contains("\"status\":\"Success\"", await edited.Content.ReadAsStringAsync());
+
+            // The audit entries are written in the background.
+            string history = "[]";
+            for (int i = 0; i < 50 && !history.Contains("User Type"); i++)
+            {
+                await Task.Delay(100);
+                history = await (await Send(HttpMethod.Get, $"/api/ectd/AuditTrail/{user}/User")).Content.ReadAsStringAsync();
+            }
+
+            Assert.Contains("User Type", history);
         }
         #endregion
 
