@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 			catch (Exception ex)
 			{
 				Log.Error("GetDomains throws exception", ex);
-				return StatusCode(500, ex);
+				return StatusCode(500);
 			}
 		}
 
@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 			catch (Exception ex)
 			{
 				Log.Error("GetConfigDomains throws exception", ex);
-				return StatusCode(500, ex);
+				return StatusCode(500);
 			}
 		}
 
@@ -89,7 +89,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 			catch (Exception ex)
 			{
 				Log.Error("GetSpecificDomain throws exception", ex);
-				return StatusCode(500, ex);
+				return StatusCode(500);
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 			catch (Exception ex)
 			{
 				Log.Error("AddNewDomain throws exception", ex);
-				return StatusCode(500, ex);
+				return StatusCode(500);
 			}
 		}
 
@@ -159,7 +159,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 			catch (Exception ex)
 			{
 				Log.Error("EditDomain throws exception", ex);
-				return StatusCode(500, ex);
+				return StatusCode(500);
 			}
 		}
 
@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
 			catch (Exception ex)
 			{
 				Log.Error("DeleteDomain throws exception", ex);
-				return StatusCode(500, ex);
+				return StatusCode(500);
 			}
 		}
 	}

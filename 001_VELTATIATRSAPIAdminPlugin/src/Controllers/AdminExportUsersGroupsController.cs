@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("GetUsersAndGroupsForExport throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
     }

@@ -49,7 +49,7 @@ public class AdminReportsController : AdminBaseController
         {
             Log.Error("GetReportsList throws exception", ex);
 
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
     
@@ -88,7 +88,7 @@ public class AdminReportsController : AdminBaseController
         {
             Log.Error("SaveReports throws exception", ex);
 
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"GetPrivileges throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

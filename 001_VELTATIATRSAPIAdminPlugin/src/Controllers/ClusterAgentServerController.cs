@@ -37,7 +37,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("Refresh throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetClusterAll throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         [HttpPost, Route("SearchCluster")]
@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetClusterAll throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetClustersByAgentServerName throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteCluster throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("SaveCluster throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddClusterDefault throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -141,7 +141,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddClusterDefault throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -156,7 +156,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddClusterAgentServer throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -171,7 +171,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteClusterAgentServer throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -187,7 +187,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddClusterAgentServer throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddClusterAgentServer throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -217,7 +217,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddClusterAgentServer throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -232,7 +232,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetAgentServerAll throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -247,7 +247,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetClusterAll throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -262,7 +262,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("GetAgentServerByClusterName throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -288,7 +288,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("DeleteAgentServerByName throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
         
@@ -319,7 +319,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error("AddAgentServer throw error: ", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 

@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"GetStatusManagementList throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error("SaveStatusManagement throw error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

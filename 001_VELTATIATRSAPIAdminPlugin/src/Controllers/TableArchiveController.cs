@@ -37,7 +37,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Controllers
             catch (Exception ex)
             {
                 Log.Error($"{nameof(TableArchive)} throws exception", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

@@ -63,7 +63,7 @@ public class UsersAndGroupsController : AdminBaseController
         catch (Exception ex)
         {
             Log.Error("GetUsersAndFGroups throws exception", ex);
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -88,7 +88,7 @@ public class UsersAndGroupsController : AdminBaseController
         {
             Log.Error("GetPrivilege throws exception", ex);
 
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 

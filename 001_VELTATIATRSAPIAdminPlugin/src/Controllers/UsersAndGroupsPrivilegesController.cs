@@ -85,7 +85,7 @@ public class UsersAndGroupsPrivilegesController : AdminBaseController
         {
             Log.Error("UsersAndGroupsPrivileges throws exception", ex);
 
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -150,7 +150,7 @@ public class UsersAndGroupsPrivilegesController : AdminBaseController
         {
             Log.Error("UsersAndGroupsPrivileges throws exception", ex);
 
-            return StatusCode(500, ex);
+            return StatusCode(500);
         }
     }
 
@@ -189,7 +189,7 @@ public class UsersAndGroupsPrivilegesController : AdminBaseController
         {
             Log.Error("GetLicenseInfo throws exception", e);
 
-            return StatusCode(500, e);
+            return StatusCode(500);
         }
     }
 
