@@ -77,10 +77,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot cache dossier.", ex);
-                // Every failure is reported as 502 Bad Gateway with the exception as the response
-                // body, not as a 500; callers distinguish success from failure only by this status
-                // code.
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                // Every failure is reported as a bare 502 Bad Gateway, not as a 500; callers
+                // distinguish success from failure only by this status code.
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -108,7 +107,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot InitManualCacheTree.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -137,7 +136,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot ExpandManualCacheTree.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -164,7 +163,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot GetManualDiscoverDossier.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -191,7 +190,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot ManualDiscoverEctdDossier.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -219,7 +218,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot ManualDiscoverNoneEctdDossier.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -244,7 +243,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot ManualDiscoverNoneEctdDossier.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -268,7 +267,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -292,7 +291,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -322,7 +321,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -348,7 +347,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot get sequence management.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -383,7 +382,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 {
                     Success = false
                 };
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
             // Reached only when the task completed without throwing; Success then carries the
             // business call's own outcome, which may still be false.
@@ -412,7 +411,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot get dossier management list.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 
@@ -447,7 +446,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 {
                     Success = false
                 };
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
             // Reached only when the task completed without throwing; Success then carries the
             // business call's own outcome, which may still be false.
@@ -476,7 +475,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot update inactive dossier.", ex);
-                return StatusCode(StatusCodes.Status502BadGateway, ex);
+                return StatusCode(StatusCodes.Status502BadGateway);
             }
         }
 

@@ -44,9 +44,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                // Every action follows this pattern: any exception becomes a 500 whose body is the
-                // exception object itself, so callers see no distinction between bad input and
-                // server failure.
+                // Every action follows this pattern: any exception becomes a bare 500, so callers
+                // see no distinction between bad input and server failure.
                 return StatusCode(500);
             }
         }

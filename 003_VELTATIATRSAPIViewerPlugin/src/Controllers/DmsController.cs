@@ -117,7 +117,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("GetUserMappingVolumes.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("GetDmsNodeFolders.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -209,7 +209,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("GetDmsNodeFolders.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -231,7 +231,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Check Dms licence", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -253,7 +253,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Check valid path", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
     }

@@ -91,9 +91,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
       catch (Exception ex)
       {
         _log.Error("Cannot Get Ectd Dossiers With Cached Mode.", ex);
-        // Every failure is logged and answered with status 502, with the exception object as the
-        // body.
-        return StatusCode(502, ex);
+        // Every failure is logged and answered with a bare status 502.
+        return StatusCode(502);
       }
     }
 
@@ -118,7 +117,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
       catch (Exception ex)
       {
         _log.Error("Cannot Get Ectd Dossier.", ex);
-        return StatusCode(502, ex);
+        return StatusCode(502);
       }
     }
 
@@ -140,7 +139,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
       catch (Exception ex)
       {
         _log.Error("Cannot Get Ectd Dossier Info By Dossier Key.", ex);
-        return StatusCode(502, ex);
+        return StatusCode(502);
       }
     }
 
@@ -201,7 +200,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
       catch (Exception ex)
       {
         _log.Error("Cannot Get Granted Access Submissions.", ex);
-        return StatusCode(502, ex);
+        return StatusCode(502);
       }
     }
 
@@ -253,7 +252,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
       catch (Exception ex)
       {
         _log.Error("Cannot Get Supported Ectd Regions.", ex);
-        return StatusCode(502, ex);
+        return StatusCode(502);
       }
     }
 
@@ -277,7 +276,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
       catch (Exception ex)
       {
         _log.Error("Cannot Is Dossier Cached.", ex);
-        return StatusCode(502, ex);
+        return StatusCode(502);
       }
     }
   }

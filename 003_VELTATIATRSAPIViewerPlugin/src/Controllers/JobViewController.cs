@@ -135,7 +135,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 this._log.Error("failed to get GetCachingJobExport", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -180,7 +180,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception exception)
             {
                 this._log.Error("Failed to delete Caching Job & Caching Log data", exception);
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -224,7 +224,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception exception)
             {
                 this._log.Error("Failed to get Caching Job report", exception);
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -337,7 +337,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception exception)
             {
                 this._log.Error("Failed to get CachingJob By Job Id", exception);
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -396,7 +396,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception exception)
             {
                 this._log.Error("Failed to get a list of CachingJob / CachingLog export file", exception);
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -503,7 +503,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception exception)
             {
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -523,7 +523,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception exception)
             {
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -554,7 +554,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception exception)
             {
                 this._log.Error("Failed to get Caching Log by CachingJobReportPagingCondition", exception);
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -596,7 +596,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception exception)
             {
                 this._log.Error("Failed to get Caching Log by CachingLogReportPagingCondition", exception);
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 
@@ -642,7 +642,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception exception)
             {
-                return StatusCode(502, exception);
+                return StatusCode(502);
             }
         }
 

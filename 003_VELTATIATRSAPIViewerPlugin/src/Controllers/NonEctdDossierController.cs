@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(CheckIfUserHasPrivileges)} throw an error: ", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(LoadTreeNonEctdApplication)} throw an error: ", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -100,7 +100,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(TreeViewNodeExpand)} throw an error: ", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 

@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         #endregion
@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -149,7 +149,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -221,7 +221,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -242,7 +242,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -261,7 +261,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -281,7 +281,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -300,7 +300,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -321,7 +321,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception ex)
             {
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -344,7 +344,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SaveViewerAccessPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -366,7 +366,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserViewerAdminPrivileges), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -386,7 +386,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetVLMPrivileges), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -406,7 +406,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SaveUserViewerAdminPrivileges), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -426,7 +426,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SaveUserVELVOVOAdminPrivileges), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -452,7 +452,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("SaveViewerAdminPrivileges", ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -472,7 +472,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SaveVLMPrivileges), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -492,7 +492,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasISMAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -512,7 +512,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -533,7 +533,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -553,7 +553,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         [HttpGet("isValidNumberOfFeatureLicenses/{userId}/{feature}")]
@@ -587,7 +587,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         [HttpGet("IsValidNumberOfValidationLicenses/{userId}")]
@@ -615,7 +615,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -636,7 +636,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(HasAdminPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -686,7 +686,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("IsValidNumberofWorkflowLicenses", ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -701,7 +701,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(CheckTaskAssignmentPrivilege), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -722,7 +722,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetAllUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -742,7 +742,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetAllUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -762,7 +762,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
 
         }
@@ -796,7 +796,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(AddUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -830,7 +830,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(UpdateUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -856,7 +856,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(AddGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -882,7 +882,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(UpdateGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -902,7 +902,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(RemoveUserGroupByKeyAndUserType), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -923,7 +923,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Group2User", ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
 
 
@@ -945,7 +945,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(AddUser2Group), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -965,7 +965,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(RemoveGroupFromUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -985,7 +985,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(RemoveUserFromGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1007,7 +1007,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(RemoveUserGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1028,7 +1028,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetGroupofUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1050,7 +1050,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserOfGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
 
         }
@@ -1072,7 +1072,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(IsUserInAdminGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1092,7 +1092,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserByName), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1112,7 +1112,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SearchGroupbyName), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1145,7 +1145,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUsers), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1166,7 +1166,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetActiveUsersByProductKey), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1188,7 +1188,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetActiveUsers), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1208,7 +1208,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(IsActiveUser), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1228,7 +1228,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(IsActiveUserByProductKey), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1248,7 +1248,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(IsActiveGroup), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1268,7 +1268,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(IsActiveGroupByProductKey), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         #endregion
@@ -1292,7 +1292,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserPreferences), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         [HttpGet]
@@ -1312,7 +1312,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserPreferences), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1335,7 +1335,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserPreferences), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1355,7 +1355,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SaveUserPreferences), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1376,7 +1376,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(SaveUserPreferences), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         #endregion
@@ -1433,7 +1433,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserMappings), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1453,7 +1453,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserMappingsWithDmsDriver), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1473,7 +1473,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(GetUserMappingByKey), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1493,7 +1493,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(DeleteUserMapping), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1515,7 +1515,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error(nameof(UpdateUserMapping), ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
         #endregion
@@ -1566,7 +1566,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
 
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
 
@@ -1600,7 +1600,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("GetModulePrivilege", ex);
-                return (StatusCode(502, ex));
+                return (StatusCode(502));
             }
         }
     }

@@ -19,8 +19,8 @@ using VELTATIA.TRS.API.Viewer.Plugin.Business.DossierReview;
 namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 {
     /// <summary>
-    /// Routes resolve under api/viewer/WorkflowStatus. Most failures here return 502 BadGateway
-    /// with the exception object as the body.
+    /// Routes resolve under api/viewer/WorkflowStatus. Most failures here return a bare 502
+    /// BadGateway.
     /// </summary>
     [Route("api/viewer/[controller]")]
     public class WorkflowStatusController : ViewerBaseController
@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("GetWorkflowReport throw an error: ", ex);
-                // The exception object itself is serialized into the 500 response body.
+                // A failure is answered with a bare 500.
                 return StatusCode(500);
             }
         }

@@ -53,9 +53,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                // Every action answers a failure with status 500 and the exception object as the
-                // body, after logging it; callers cannot tell a bad input from a server fault by
-                // status code.
+                // Every action answers a failure with a bare status 500, after logging it; callers
+                // cannot tell a bad input from a server fault by status code.
                 return StatusCode(500);
             }
         }

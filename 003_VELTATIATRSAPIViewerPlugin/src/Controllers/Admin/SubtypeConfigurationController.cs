@@ -113,14 +113,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             try
             {
                 IActionResult result = null;
-                // The exception object itself is returned as the response body on failure.
+                // A failure is answered with a bare 500.
                 await Task.Factory.StartNew(() => { result = Ok(_subtypeConfigurationBusiness.GetSubtypes()); });
                 return result;
             }
             catch (Exception ex)
             {
                 _log.Error("Cannot Get Subtypes.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error("Cannot Update Subtype.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -210,7 +210,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error("Cannot Update Subtype.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error("Cannot check Exist NonEctd Dossiers Set Favorite.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -292,7 +292,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error("Cannot Delete Subtype.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -331,7 +331,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error("Cannot Insert Subtype.", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 

@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
             catch (Exception e)
             {
                 _log.Error("Error when Expand the node in Reference Model view: " + e.Message, e);
-                return StatusCode(502, e);
+                return StatusCode(502);
             }
         }
 
@@ -77,7 +77,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.DossierView
             catch (Exception e)
             {
                 _log.Error("Cannot Get List Dossiers.", e);
-                return StatusCode(502, e);
+                return StatusCode(502);
             }
         }
     }

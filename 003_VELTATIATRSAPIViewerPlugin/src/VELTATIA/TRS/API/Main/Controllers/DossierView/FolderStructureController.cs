@@ -60,8 +60,8 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error(ex);
-                // Any failure is returned as 502 with the exception as the body.
-                return StatusCode(502, ex);
+                // Any failure is returned as a bare 502.
+                return StatusCode(502);
             }
         }
 
@@ -99,7 +99,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
 
         }

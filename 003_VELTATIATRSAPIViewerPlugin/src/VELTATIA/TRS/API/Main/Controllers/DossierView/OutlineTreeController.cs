@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
         #endregion
         /// <summary>
         /// Errors in this action and the other try/catch actions are logged and returned as status
-        /// 500 with the exception object as the body.
+        /// 500 without a body.
         /// </summary>
         [HttpPost]
         public async Task<IActionResult> GetDossier([FromBody] DossierRequestModel dossierModel, CancellationToken token)
