@@ -156,12 +156,12 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             catch (NotSupportedException ex)
             {
                 Log.Error("GetPublicationName throws exception", ex);
-                return StatusCode(404, ex);
+                return StatusCode(404);
             }
             catch (InvalidOperationException ex)
             {
                 Log.Error("GetPublicationName throws exception", ex);
-                return StatusCode(404, ex);
+                return StatusCode(404);
             }
             catch (Exception ex)
             {
