@@ -37,15 +37,15 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
         {
             try
             {
-                // The limit is returned as produced; any exception is logged and answered with 500
-                // carrying the exception object.
+                // The limit is returned as produced; any exception is logged and answered with a
+                // bare 500.
                 var result = await ValidationBusiness().GetFilePathLengthLimit(region, dtdVersion);
                 return Ok(result);
             }
             catch(Exception e)
             {
                 Log.Error($"GetFilePathLengthLimit throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetFileSizeLimit throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
             catch (Exception e)
             {
                 Log.Error($"GetDisplayValidationReport throws exception", e);
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
     }

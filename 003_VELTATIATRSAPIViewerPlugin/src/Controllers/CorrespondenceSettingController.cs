@@ -44,10 +44,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                // Every action follows this pattern: any exception becomes a 500 whose body is the
-                // exception object itself, so callers see no distinction between bad input and
-                // server failure.
-                return StatusCode(500, e);
+                // Every action follows this pattern: any exception becomes a bare 500, so callers
+                // see no distinction between bad input and server failure.
+                return StatusCode(500);
             }
         }
 
@@ -63,7 +62,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -82,7 +81,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -96,7 +95,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -112,7 +111,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -131,7 +130,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -147,7 +146,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -166,7 +165,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -185,7 +184,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -205,7 +204,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -220,7 +219,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -236,7 +235,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -252,7 +251,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -270,7 +269,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -285,7 +284,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -300,7 +299,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -315,7 +314,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -334,7 +333,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -348,7 +347,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -366,7 +365,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -381,7 +380,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 
@@ -398,7 +397,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
             catch (Exception e)
             {
-                return StatusCode(500, e);
+                return StatusCode(500);
             }
         }
 

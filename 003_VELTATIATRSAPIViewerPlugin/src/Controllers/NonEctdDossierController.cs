@@ -54,7 +54,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(GetInitialDossier)} throw an error: ", ex);
-                return this.StatusCode(500, ex);
+                return this.StatusCode(500);
             }
         }
 
@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(CheckIfUserHasPrivileges)} throw an error: ", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(LoadTreeNonEctdApplication)} throw an error: ", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -100,7 +100,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(TreeViewNodeExpand)} throw an error: ", ex);
-                return StatusCode(502, ex);
+                return StatusCode(502);
             }
         }
 
@@ -129,7 +129,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(OpenRepository)} throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -156,7 +156,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error($"{nameof(OpenRepository)} throw an error: ", ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 

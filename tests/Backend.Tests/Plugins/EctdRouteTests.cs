@@ -117,6 +117,16 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheRegionOfAnApplicationWithoutItsRegionalPackageMayNotBeSelected()
+        {
+            long app = NewApplication();
+            string name = (string)Sql("SELECT applicationname FROM ectd_application WHERE applicationkey = @app", ("app", app));
+            var response = await Send(HttpMethod.Get, "/api/ectd/region/GetStatusAllowSelectRegionInUI?applicationName=" + name);
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("false", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task TheProductListHoldsTheEctdProduct()
         {
             var body = await (await Send(HttpMethod.Get, "/api/ectd/favorites/productsList")).Content.ReadAsStringAsync();
@@ -136,6 +146,26 @@ namespace Backend.Tests.Plugins
             long user = AsNewUser();
             Assert.Equal("true", await (await Send(HttpMethod.Get, $"/api/ectd/comment/has-comment-edit-priv/{user}")).Content.ReadAsStringAsync());
             Assert.Equal("false", await (await Send(HttpMethod.Get, $"/api/ectd/comment/has-comment-edit-priv/{user + 1}")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task TheCommentTreeGroupsTheCommentsOfEachSequenceUnderTheirDocument()
+        {
+            long user = AsNewUser();
+            long app = NewApplication();
+            Sql("INSERT INTO ectd_submission (applicationkey, sequencenumber, status, creationdate) VALUES (@app, 1, 0, now())", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, 1, 1)", ("app", app), ("user", user));
+            Sql("WITH l AS (INSERT INTO ectd_leafnode (submissionkey, title, xlinkhref, leafid, leaftype) SELECT submissionkey, 'Cover', 'm1/cover.pdf', 'cover', 0 FROM ectd_submission WHERE applicationkey = @app RETURNING leafnodekey, submissionkey) "
+                + "INSERT INTO ectd_comment (leafnodekey, submissionkey, subject, userkey, accesstype, isdeleted, creationdate) SELECT leafnodekey, submissionkey, 'Note', @user, 1, 0, now() FROM l", ("app", app), ("user", user));
+            var response = await Send(HttpMethod.Get, $"/api/ectd/comment/refresh/{app}/true/true");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            var tree = Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+            foreach (var sequence in new[] { "0000", "0001" })
+            {
+                var document = Assert.Single(Assert.Single(tree["children"], n => (string)n["text"] == sequence)["children"]);
+                Assert.True((bool)document["isFile"]);
+                Assert.Equal("Note", (string)Assert.Single(document["children"])["text"]);
+            }
         }
         #endregion
 
@@ -575,6 +605,18 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AnApplicationWithoutRegionalSequencesIsFoundByTheSimpleSearch()
+        {
+            long user = AsNewUser();
+            long app = NewApplication();
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, @create, 1)", ("app", app), ("user", user), ("create", 1L << 33));
+            var response = await Send(HttpMethod.Post, "/api/ectd/application/simpleSearch", "{\"name\":\"[ select ]\",\"value\":\"\"}");
+            var found = Assert.Single(Newtonsoft.Json.Linq.JArray.Parse(await response.Content.ReadAsStringAsync()));
+            Assert.Equal(app, (long)found["applicationKey"]);
+            Assert.Equal(0, (int)found["numberOfSubmissions"]);
+        }
+
+        [Fact]
         public async Task AKeywordSearchOverASubmissionWithoutLeavesGivesAnEmptyTree()
         {
             AsNewUser(true);
@@ -613,6 +655,14 @@ namespace Backend.Tests.Plugins
             // The open itself stops further on, as before; the stale lock is released first.
             await Send(HttpMethod.Get, $"/api/ectd/application/{app}/4");
             Assert.Equal(0L, Sql("SELECT count(*) FROM ectd_foldernodelock WHERE foldernodelockkey = @lock", ("lock", stale)));
+        }
+
+        [Fact]
+        public async Task AnOpenThatFailsAnswers500WithoutTheException()
+        {
+            var response = await Send(HttpMethod.Get, $"/api/ectd/application/{NewApplication()}/4");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.DoesNotContain("StackTrace", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]
@@ -725,6 +775,14 @@ namespace Backend.Tests.Plugins
         {
             Assert.Equal("[]", await (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/form-type/descriptiveobjects")).Content.ReadAsStringAsync());
             Assert.Equal(HttpStatusCode.InternalServerError, (await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/supportcompatibledata")).StatusCode);
+        }
+
+        [Fact]
+        public async Task AFailedSupportCompatibleMetadataReadShowsNoStackTrace()
+        {
+            var response = await Send(HttpMethod.Get, "/api/ectd/xmlmetadata/EU/3.1/supportcompatibledata");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.DoesNotContain("StackTrace", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]

@@ -53,10 +53,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                // Every action answers a failure with status 500 and the exception object as the
-                // body, after logging it; callers cannot tell a bad input from a server fault by
-                // status code.
-                return StatusCode(500, ex);
+                // Every action answers a failure with a bare status 500, after logging it; callers
+                // cannot tell a bad input from a server fault by status code.
+                return StatusCode(500);
             }
         }
 
@@ -71,7 +70,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -90,7 +89,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -105,7 +104,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -124,7 +123,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -142,7 +141,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -157,7 +156,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -176,7 +175,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch(Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -192,7 +191,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -211,7 +210,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -226,7 +225,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -241,7 +240,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
 
@@ -259,7 +258,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         [HttpGet("GetUsersTaskAssignmentPermission")]
@@ -276,7 +275,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             catch (Exception ex)
             {
                 _log.Error(ex);
-                return StatusCode(500, ex);
+                return StatusCode(500);
             }
         }
         #endregion
