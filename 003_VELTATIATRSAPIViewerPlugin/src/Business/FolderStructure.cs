@@ -312,7 +312,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
         {
             var result = string.Empty;
             var linkfolders = leafId.Split("\\");
-            var lstCorrespondenceTortenex = getCorrespondenceTortenex(dossierFromSession);
+            var lstCorrespondenceTortenex = getCorrespondenceTortenex(dossierFromSession) ?? new List<CorrespondenceTortenex>();
             foreach (var item in linkfolders)
             {
                 if (!string.IsNullOrEmpty(item))
@@ -404,9 +404,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 // The archive path and relative path are stripped from the front and the file name
                 // from the end. What remains is the folder part, which BuildCorrespondenceDocTitle
                 // splits on backslashes.
-                foldersPathOfDocument = foldersPathOfDocument.TrimStart(dossierFromSession.Repository.ArchivePath.ToArray());
-                foldersPathOfDocument = foldersPathOfDocument.TrimStart(dossierFromSession.RelativePath.ToArray());
-                foldersPathOfDocument = foldersPathOfDocument.TrimEnd(content.Name.ToArray());
+                foldersPathOfDocument = RemovePathPrefix(foldersPathOfDocument, dossierFromSession.Repository.ArchivePath);
+                foldersPathOfDocument = RemovePathPrefix(foldersPathOfDocument.TrimStart('\\'), dossierFromSession.RelativePath.TrimStart('\\'));
+                if (!string.IsNullOrEmpty(content.Name) && foldersPathOfDocument.EndsWith(content.Name, StringComparison.Ordinal))
+                {
+                    foldersPathOfDocument = foldersPathOfDocument.Substring(0, foldersPathOfDocument.Length - content.Name.Length);
+                }
             }
             catch (Exception ex)
             {
@@ -415,6 +418,16 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
             return foldersPathOfDocument;
         }
+        private static string RemovePathPrefix(string value, string prefix)
+        {
+            if (!string.IsNullOrEmpty(prefix) && value.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+            {
+                return value.Substring(prefix.Length);
+            }
+
+            return value;
+        }
+
         private string BuildFileUNCPathOfNodetAttribute(
             string fullPath,
             string objectId)
@@ -733,7 +746,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     {
                         if (new[] { "TYPE", "SUBTYPE", "CLASSIFICATION" }.Contains(characteristic))
                         {
-                            var lstCorrespondenceTortenex = getCorrespondenceTortenex(dossierFromSession);
+                            var lstCorrespondenceTortenex = getCorrespondenceTortenex(dossierFromSession) ?? new List<CorrespondenceTortenex>();
 
                             // The region handling here mirrors BuildCorrespondenceDocTitle, so
                             // folder titles and file titles resolve the same way.
@@ -981,6 +994,10 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             if (GetTypeOfFolderNode(model.FolderType) == FolderType.Backbone)
             {
                 ectdApplication = _dossierManager.GetDBEctdApplication(model.DossierKey, null, false);
+                if (ectdApplication == null)
+                {
+                    return null;
+                }
                 seqMetadataList = GetSequenceMetadata(ectdApplication.DossierKey, ectdApplication, contents);
                 //Different handling back the description of the SubType for EU.
                 if (ectdApplication.Region == "EU" || ectdApplication.Region == "BA")
@@ -1032,7 +1049,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 }
                 else if (GetTypeOfFolderNode(model.FolderType) == FolderType.Submission)
                 {
-                    RemoveUnprivilegeModules(contents, ectdApplication, model.NodeText);
+                    RemoveUnprivilegeModules(contents, ectdApplication, selectedSequenceNo);
                 }
                 var folder = new Collection<LeafNode>();
                 var files = new Collection<LeafNode>();
