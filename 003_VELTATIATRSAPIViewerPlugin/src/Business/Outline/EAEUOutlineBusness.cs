@@ -175,7 +175,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                     bool isDuplicataDelete = nextNode.LifeCycleStatus == "delete" && nodes.Any(l => l.LifeCycleStatus == "delete");
                     if (isDuplicataDelete || nextNode.ModifiedSequence != priodLeaf.Submission)
                     {
-                        nextNodes = GetNextLeafOfLifeCycle(newLifeCycleLeafs, priodLeaf); continue;
+                        nextNodes = nextNodes.Skip(1).ToArray(); continue;
                     }
                     nodes.Add(nextNode);
 
