@@ -805,7 +805,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.NonPrimarySubmission.SequenceNumber);
                                 }
-                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.NonPrimarySubmission.DossierKey, docSouce.SourceSequenceNumber);
+                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.NonPrimarySubmission.DossierKey, groupSubmission.NonPrimarySubmission.SequenceNumber);
                                 if (tmpFullDossier != null)
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.NonPrimarySubmission.SequenceNumber);
@@ -820,7 +820,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.PrimarySubmission.SequenceNumber);
                                 }
-                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.PrimarySubmission.DossierKey, docSouce.SourceSequenceNumber);
+                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.PrimarySubmission.DossierKey, groupSubmission.PrimarySubmission.SequenceNumber);
                                 if (tmpFullDossier != null)
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.PrimarySubmission.SequenceNumber);
@@ -847,8 +847,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
             {
                 // After the last submission page of this dossier, the scan moves to the next
                 // dossier at page 1. Otherwise it advances to the next submission page.
-                pageDossier = submissions.Last() == listSubmissionProccess.Last() ? pageDossier + 1 : pageDossier;
-                pageSubmssionOfDossier = submissions.Last() == listSubmissionProccess.Last() ? 1 : pageSubmssionOfDossier + 1;
+                pageDossier = submissions.LastOrDefault() == listSubmissionProccess.LastOrDefault() ? pageDossier + 1 : pageDossier;
+                pageSubmssionOfDossier = submissions.LastOrDefault() == listSubmissionProccess.LastOrDefault() ? 1 : pageSubmssionOfDossier + 1;
             }
 
             return ListLeafScan;
