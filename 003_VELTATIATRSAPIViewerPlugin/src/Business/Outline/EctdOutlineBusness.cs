@@ -194,6 +194,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                         {
                             result.Success = false;
                             result.Messages = new List<ErrorMessage> { new ErrorMessage() { MessageSubject = "NotMapping|" + inprogressPath, Type = MessageType.Unrelated } };
+                            return result;
                         }
                     }
                     else if(!CanOpenInprogressLeaf(leaf))
@@ -481,7 +482,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                     {
                         var submission = eCTDApp.Submissions[duptileNodeFolder.Submission];
                         if (submission.RegionInformation?.DTDVersion != null && (!string.IsNullOrEmpty(submission.RegionInformation?.DTDVersion)))
-                            mapping.Add(submission.RegionInformation?.DTDVersion, duptileNodeFolder);
+                            mapping.TryAdd(submission.RegionInformation?.DTDVersion, duptileNodeFolder);
                     }
 
                     if (mapping == null || mapping.Count == 0)
@@ -1031,7 +1032,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                                         node.Submission,
                                         node.WorkflowType,
                                         title,
-                                        node.WorkflowStatus,
+                                        nextStatusRule.FromStatus,
                                         nextStatusRule.ToStatus,
                                         treeView,
                                         ActionType.IntegrationWorkflow,
