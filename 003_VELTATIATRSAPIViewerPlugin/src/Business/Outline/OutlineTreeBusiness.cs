@@ -299,7 +299,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
         }
 
         /// <summary>
-        /// Builds the outline for one dossier. Access is validated first, then the input, and only
+        /// Builds the outline for one dossier. The input is validated first, then access, and only
         /// then is any data loaded, so a failure on either check returns result with just its flags
         /// and ErrorMessage set.
         /// </summary>
@@ -322,8 +322,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
             result.DossierKey = long.TryParse(dossierKey, out long longDossierKey) ? longDossierKey : 0;
             result.SelectedSub = sequenceNumber;
 
-            Dossier dossier = ValidateAccessDossiers(stringLocalizer, result);
-            if (dossier == null || !ValidateInputDossiers(dossierKey, dossierName, stringLocalizer, result) || !result.isSupportRegion)
+            Dossier dossier = ValidateInputDossiers(dossierKey, dossierName, stringLocalizer, result) ? ValidateAccessDossiers(stringLocalizer, result) : null;
+            if (dossier == null || !result.isSupportRegion)
             {
                 return await Task.FromResult(result);
             }
@@ -489,9 +489,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                     result.isSupportRegion = license.GetDtdSupport(dossier.Region);
                 }
 
-                // This checks the granted list before the licence filter. A dossier whose granted
-                // submissions were all filtered out still passes here.
-                if (!submissions.Any())
+                // This checks the submissions left after the licence filter, so a dossier whose
+                // granted submissions were all filtered out is refused here as well.
+                if (!eCTDDossier.Submissions.Any())
                 {
                     result.ErrorMessage = stringLocalizer["Dossier.NoSubmissionPrivilege"];
                     result.IsNotHasPrivilegesOnSequence = true;
@@ -1596,7 +1596,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
         /// </summary>
         public ApiResult GetUrlRepository(NodeAttributeModel currentNode)
         {
-            string module = currentNode.moduleNumber.ToUpper();
+            string module = currentNode.moduleNumber?.ToUpper();
 
             Dossier dossier = _dossierManager.GetDossierEntityByKey(currentNode.dossierKey);
             EctdApplication fullDossier = null;
@@ -1885,14 +1885,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                     if (application.Submissions.ContainsKey(additionalData.Key) && application.Submissions[additionalData.Key].CanAccess)
                     {
                         StringBuilder additionalInformation = new StringBuilder();
-                        additionalInformation.AppendFormat("<span>Duplicated Application Number {0} with :</span>", additionalData.ElementAt(0).ApplicationNumber);
+                        additionalInformation.AppendFormat("<span>Duplicated Application Number {0} with :</span>", HttpUtility.HtmlEncode(additionalData.ElementAt(0).ApplicationNumber));
                         additionalInformation.Append("<br>");
                         foreach (var descrepency in additionalData)
                         {
                             if (descrepency.DuplicateSequenceNumber != additionalData.Key)
                                 continue;
 
-                            additionalInformation.AppendFormat("<span>- {0} \\ {1}</span>", descrepency.DuplicateDossierName, descrepency.DuplicateSequenceNumber);
+                            additionalInformation.AppendFormat("<span>- {0} \\ {1}</span>", HttpUtility.HtmlEncode(descrepency.DuplicateDossierName), HttpUtility.HtmlEncode(descrepency.DuplicateSequenceNumber));
                             additionalInformation.Append("<br>");
                         }
 
