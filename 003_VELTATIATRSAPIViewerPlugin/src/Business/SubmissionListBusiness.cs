@@ -93,6 +93,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
             var dossierService = DIContainerAccess.Instance.Resolve<IDossierService>(null);
             var taskRows = dossierService.GetSubmissionListTasksByDossierKey(dossierKey) ?? new List<SubmissionListTaskItem>();
+            taskRows = FilterTaskRowsByCurrentUser(taskRows);
             var dossier = dossierService.GetDossier(dossierKey);
 
             var rows = BuildRowsFromTaskData(taskRows, dossier);
