@@ -53,7 +53,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
         {
             try
             {
-                if (!ModelState.IsValid && repository.Key < 0)
+                if (repository == null || !ModelState.IsValid)
                 {
                     return BadRequest(ModelState);
                 }
@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
         {
             try
             {
-                if (!ModelState.IsValid && repository.Key < 0)
+                if (!ModelState.IsValid)
                 {
                     return BadRequest(ModelState);
                 }
