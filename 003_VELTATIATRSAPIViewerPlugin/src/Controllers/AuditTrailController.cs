@@ -40,7 +40,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             int result = -1;
             try
             {
-                if(CurrentVwrUser != null && !string.IsNullOrEmpty(CurrentVwrUser.Name) && !string.IsNullOrEmpty(obj.UserName) && CurrentVwrUser.Name.ToLower().Trim().Equals(obj.UserName.ToLower().Trim()))
+                if(CurrentVwrUser != null && !string.IsNullOrEmpty(CurrentVwrUser.Name))
                 {
                     obj.UserName = CurrentVwrUser.FullName;
                 }
@@ -63,7 +63,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("Failed to add audti trail into database", err);
-                return StatusCode((int)HttpStatusCode.BadGateway, err);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
             return ret;
         }
@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("Fail to get AuditTrail Report", err);
-                return StatusCode((int)HttpStatusCode.BadGateway, err);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
             return ret;
         }
@@ -158,7 +158,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("Fail to get AuditTrail Report", err);
-                return StatusCode((int)HttpStatusCode.BadGateway, err);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
             return ret;
         }

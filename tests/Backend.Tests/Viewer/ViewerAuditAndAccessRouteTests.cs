@@ -74,7 +74,7 @@ namespace Backend.Tests.Viewer
 
             long key = long.Parse(await response.Content.ReadAsStringAsync());
             Assert.Equal(description, Scalar("SELECT description FROM vwr_audittrail WHERE id = @id", ("id", key)));
-            Assert.Equal("someone-else", Scalar("SELECT username FROM vwr_audittrail WHERE id = @id", ("id", key)));
+            Assert.Equal("tester", Scalar("SELECT username FROM vwr_audittrail WHERE id = @id", ("id", key)));
         }
 
         [Fact]
