@@ -83,10 +83,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             IActionResult actionResult = null;
             try
             {
-                // The request is rejected here only when the model state is invalid and the key is
-                // also negative; an invalid body with a key of zero or more still reaches the
-                // insert.
-                if (!ModelState.IsValid && connection.Key < 0)
+                // The request is rejected here whenever the model state is invalid.
+                if (!ModelState.IsValid)
                 {
                     return this.BadRequest(ModelState);
                 }
