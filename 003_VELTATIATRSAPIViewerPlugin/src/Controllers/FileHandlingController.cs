@@ -73,8 +73,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 							maxtab = 4;
 						}
 
-						result = Ok(maxtab);
 					}
+					result = Ok(maxtab);
 				});
 			}
 			catch (Exception ex)
@@ -435,7 +435,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 
                 if (string.IsNullOrEmpty(result))
                 {
-                    return null;
+                    return NotFound();
                 }
 
                 try
@@ -522,7 +522,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 
                 if (result == null)
                 {
-                    return null;
+                    return NotFound();
                 }
 
                 try
