@@ -53,6 +53,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                     return BadRequest("No file path was processed.");
                 }
 
+                int checkedCount = 0;
                 foreach (string fullPath in paths)
                 {
                     var result = _fileManagerBusiness.HasAccessRight(fullPath, false);
@@ -61,7 +62,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                         return Ok(result);
                     }
 
-                    result.Message = EncryptErrorMessage(loginUser, tokenSession, fullPath);
+                    if (++checkedCount < paths.Count)
+                    {
+                        continue;
+                    }
+
+                    result.Message = EncryptErrorMessage(loginUser, tokenSession, paths[0]);
                     return Ok(result);
                 }
 
