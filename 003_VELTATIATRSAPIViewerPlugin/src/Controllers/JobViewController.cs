@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             get
             {
                 int maxRecordsToExport = 100000;
-                if (!string.IsNullOrEmpty(ViewerAppSettings.Configuration?.AppSettings.Settings?["CachingJob.MaxRecordsToExport"].Value))
+                if (!string.IsNullOrEmpty(ViewerAppSettings.Configuration?.AppSettings.Settings?["CachingJob.MaxRecordsToExport"]?.Value))
                 {
                     try
                     {
