@@ -197,6 +197,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                 // if we have XFA forms, we will flatten them using PDFFormsFlattener
                 if (hasXFAForms)
                 {
+                    bool restore = false;
                     try
                     {
                         // since its destination.pdf, we will not able to modify the file
@@ -206,6 +207,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                         // file at destinationFile. Overwrite is allowed for a leftover ".tmp" from
                         // an earlier run.
                         File.Move(destinationFile, tmpFile, true);
+                        restore = true;
 
                         if (IsPDFFormsFlattenerAvailableAsync() == false)
                         {
@@ -240,6 +242,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                             // if the flattening fails, we will keep the original file
                             File.Move(destinationFile + ".tmp", destinationFile, true);
                         }
+                        restore = false;
                         }
                     }
                     finally
@@ -248,7 +251,10 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                         // call. Sanitised or QDF files under other names are not removed here.
                         if (File.Exists(destinationFile + ".tmp"))
                         {
-                            File.Delete(destinationFile + ".tmp");
+                            if (restore)
+                                File.Move(destinationFile + ".tmp", destinationFile, true);
+                            else
+                                File.Delete(destinationFile + ".tmp");
                         }
                     }
 
@@ -330,7 +336,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                 }
 
                 // Step 2: Read the QDF content as text
-                var content = File.ReadAllText(qdfPath, Encoding.UTF8);
+                var content = File.ReadAllText(qdfPath, Encoding.Latin1);
 
                 // Step 3: Apply conservative regex to replace only at content scope
                 // Look for style attributes that contain margin-top or margin-bottom
@@ -372,7 +378,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                     Log.Info($"Applied {modificationCount} margin-to-padding conversions in XFA rich-text styles.");
                     
                     // Step 4: Write the modified content back to the QDF file
-                    File.WriteAllText(qdfPath, content, Encoding.UTF8);
+                    File.WriteAllText(qdfPath, content, Encoding.Latin1);
 
                     // Step 5: Validate the modified QDF before repacking to PDF
                     var validateCmd = $@"qpdf --check ""{qdfPath}""";
