@@ -284,7 +284,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
 
                 // Add cells row total and data move to column------------------start
                 //Add column json total 
-                for (int i = 0; i < dataMapping.Count; i++)
+                for (int i = 0; i < totalDataMapping.Count + 1; i++)
                 {
                     //Add to first column
                     dataRow.AppendChild(new Cell()
@@ -323,17 +323,24 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
             foreach (var total in listTotalWithIndex)
             {
                 // Data rows were appended one per dataFile item after the header, so total i lands
-                // on row i + 1. This assumes listTotal has no more entries than dataFile has
-                // items; an extra total finds no row and ElementAt throws.
-                Row row = sheetData.Elements<Row>().ElementAt(total.i + 1);
+                // on row i + 1. An extra total beyond the data rows gets a new row of blank cells.
+                Row row = sheetData.Elements<Row>().ElementAtOrDefault(total.i + 1);
+                if (row == null)
+                {
+                    row = new Row();
+                    for (int i = 0; i < totalDataMapping.Count; i++)
+                    {
+                        row.AppendChild(new Cell() { CellValue = new CellValue(string.Empty), DataType = CellValues.String });
+                    }
+                    sheetData.AppendChild(row);
+                }
 
                 //remove the first cell
                 for (int i = 0; i < totalDataMapping.Count; i++)
                 {
-                    // Each data row was built with dataMapping.Count blank cells in front.
-                    // Removing totalDataMapping.Count of them and inserting the same number of
-                    // total cells keeps the data columns in place only when the two mappings have
-                    // the same count.
+                    // Each data row was built with totalDataMapping.Count + 1 blank cells in
+                    // front. Removing totalDataMapping.Count of them and inserting the same number
+                    // of total cells keeps the data columns in place.
                     row.RemoveChild(row.Elements<Cell>().ElementAt(0));
                 }
 
@@ -433,9 +440,18 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
             //Export row 
             foreach (var total in listTotalWithIndex)
             {
-                // Pivot row i is written into the existing data row i + 1, so rowValues cannot
-                // have more entries than dataFile has items.
-                Row row = sheetData.Elements<Row>().ElementAt(total.i + 1); // Lấy row nào
+                // Pivot row i is written into data row i + 1; a pivot row beyond the data rows
+                // gets a new row of blank cells.
+                Row row = sheetData.Elements<Row>().ElementAtOrDefault(total.i + 1); // Lấy row nào
+                if (row == null)
+                {
+                    row = new Row();
+                    for (int i = 0; i < columnValues.Count; i++)
+                    {
+                        row.AppendChild(new Cell() { CellValue = new CellValue(string.Empty), DataType = CellValues.String });
+                    }
+                    sheetData.AppendChild(row);
+                }
 
                 //remove the first cell
                 for (int i = 0; i < columnValues.Count; i++)
@@ -593,30 +609,29 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
             var stringBuilder = new StringBuilder();
 
             // Append Headers
-            stringBuilder.AppendLine(string.Join(",", headers.Select(p => p)));
+            stringBuilder.AppendLine(string.Join(",", headers.Select(p => EscapeCsv(p))));
 
             // CheckNumber "Data" + ("Json" & "TotalDataMapping")
             // Append Data
-            for (int i = 0; i < dataList.Count; i++)
+            for (int i = 0; i < Math.Max(dataList.Count, rowValues?.Count ?? 0); i++)
             {
                 var values = new List<string>();
 
-                // Only the first rowValues.Count lines get pivot cells. Pivot rows beyond
-                // dataList.Count are never written, because the loop only runs over dataList.
+                // Only the first rowValues.Count lines get pivot cells. Lines beyond
+                // dataList.Count get empty data cells.
                 if (i < rowValues.Count)
                 {
                     // Add First column total rows header
                     var row = rowValues[i];
-                    values.Add(row);
+                    values.Add(EscapeCsv(row));
 
                     // Add Total Columns header
                     for (int j = 1; j < columnValues.Count; j++)
                     {
                         // This throws KeyNotFoundException if the matrix is missing a (row,
-                        // column) pair. Values here and in line 578 are joined without EscapeCsv,
-                        // so a comma inside a value shifts the columns that follow it.
+                        // column) pair.
                         var value = matrix[(row, columnValues[j])];
-                        values.Add(value);
+                        values.Add(EscapeCsv(value));
                     }
 
                     values.Add("");
@@ -640,7 +655,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                     // Add Data Columns
                     for (int j = 0; j < dataMapping.Count; j++)
                     {
-                        data.Add(dataMapping[j](dataList[i]));
+                        data.Add(EscapeCsv(dataMapping[j](dataList[i])));
                     }
 
                     values.AddRange(data);
