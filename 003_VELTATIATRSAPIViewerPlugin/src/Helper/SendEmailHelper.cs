@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Helper
                 {
                     From = mailSender,
                     Subject = subject,
-                    BodyEncoding = Encoding.ASCII,
+                    BodyEncoding = Encoding.UTF8,
                     IsBodyHtml = true,
                     Body = msgText
                 };
