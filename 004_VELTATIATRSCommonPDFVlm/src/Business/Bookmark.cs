@@ -665,8 +665,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 }
             }
             var treeList = new List<BookmarkInfoData>();
-            // Roots are rows with ParentBookmarkKey -1. Rows whose parent is not in the list, or
-            // whose null PARENTKEY was read as 0, never appear in the result.
+            // Roots are rows with ParentBookmarkKey -1, including a null PARENTKEY. Rows whose
+            // parent is not in the list never appear in the result.
             GetBookmarkListByTreeOrder(-1, bookmarksInfo, treeList);
             return treeList;
         }
@@ -684,9 +684,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         }
 
         /// <summary>
-        /// Null columns become 0 or an empty string, except the destination page inside DestDoc,
-        /// which becomes -1. A null PARENTKEY becomes 0 here but -1 in the export, so the two code
-        /// paths build different trees from the same row.
+        /// Null columns become 0 or an empty string, except the destination page inside DestDoc
+        /// and the parent key, which become -1. A null PARENTKEY becomes -1, as in the export.
         /// </summary>
         private BookmarkInfoData DB2Object(DataRow row)
         {
@@ -725,7 +724,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 Expanded = (row["ISOPEN"] == System.DBNull.Value ? 0 : Convert.ToInt32(row["ISOPEN"])),
                 LevelIndent = (row["INDENT"] == System.DBNull.Value ? 0 : Convert.ToInt32(row["INDENT"])),
                 SortOrder = (row["SORTORDER"] == System.DBNull.Value ? 0 : Convert.ToDouble(row["SORTORDER"])),
-                ParentBookmarkKey = (row["PARENTKEY"] == System.DBNull.Value ? 0 : Convert.ToInt64(row["PARENTKEY"].ToString())),
+                ParentBookmarkKey = (row["PARENTKEY"] == System.DBNull.Value ? -1 : Convert.ToInt64(row["PARENTKEY"].ToString())),
                 Deleted = 0,
                 Status = (row["STATUS"] == System.DBNull.Value ? 0 : Convert.ToInt32(row["STATUS"])),
                 Author = (row["AUTHOR"] == System.DBNull.Value ? String.Empty : row["AUTHOR"].ToString()),
@@ -978,9 +977,15 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 targetingLeadfNodeKey.ToString()
             };
 
-            // CsvEscape quotes only on commas, quotes and line breaks, so any other delimiter that
-            // appears inside a value is not escaped.
-            return string.Join(delimiter, lineElements);
+            // CsvEscape quotes on commas, quotes and line breaks; a value still holding another
+            // delimiter is quoted here.
+            return string.Join(delimiter, lineElements.Select(e => QuoteOnDelimiter(e, delimiter)));
+        }
+
+        private static string QuoteOnDelimiter(string value, string delimiter)
+        {
+            if (string.IsNullOrEmpty(value) || string.IsNullOrEmpty(delimiter) || value.StartsWith("\"") || !value.Contains(delimiter)) return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         private static string CsvEscape(string value)
