@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
             };
             //BookmarkData 구성.
             bookmarkData.ActionType = bkInfo.ActionInfo.Action;
-            if (bookmarkData.Magnification == 8)
+            if (bkInfo.ActionInfo.ActionProperties.Magnification == 8)
                 bookmarkData.NamedDest = bkInfo.ActionInfo.NamedDestination;
             // The action properties are copied one field at a time from bkInfo.ActionInfo into the
             // flat bookmark record.
