@@ -302,6 +302,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                 CurUser = hyperLinkInfoData.CurUser,
                 ReadOnly = hyperLinkInfoData.ReadOnly ? 1 : 0,
                 SharedLink = hyperLinkInfoData.SharedLink ? 1 : 0,
+                Status = hyperLinkInfoData.Status,
                 HyperlinkKey = hyperLinkInfoData.HyperlinkKey,
                 DocumentKey = hyperLinkInfoData.DocumentKey,
                 SourcePage = hyperLinkInfoData.SourcePage,
@@ -732,7 +733,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                     || keyword.Action.Equals("Open_File"))
                 {
                     // Each distinct file is fetched once per call. A repeat of a file already seen
-                    // is marked valid and kept without fetching it again.
+                    // takes the earlier result without fetching it again.
                     if (!Existing(cachedKeywords, keyword))
                     {
                         using (Stream stream = this.GetDsmFileToLocalFromDmsInfo(keyword.Dms, keyword.Volume, keyword.InitialID,
@@ -751,8 +752,12 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                     }
                     else
                     {
-                        this.SetItem(keyword, true);
-                        newListLinks.Add(keyword);
+                        bool valid = Existing(cachedKeywords.Where(GetItem).ToList(), keyword);
+                        this.SetItem(keyword, valid);
+                        if (valid)
+                        {
+                            newListLinks.Add(keyword);
+                        }
                     }
                 }
                 else
