@@ -3650,9 +3650,9 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			if (_objectTable.Contains(objectItem))
 			{
 				object[] key2Value = _objectTable[objectItem] as object[];
-				if (key2Value[0] is DmsFolder)
+				if (key2Value[1] is DmsFolder)
 				{
-					DmsFolder dmsFolder = key2Value[0] as DmsFolder;
+					DmsFolder dmsFolder = key2Value[1] as DmsFolder;
 					dmsInfo.InitialId	= dmsFolder.InitialID;
 					dmsInfo.FileName	= dmsFolder.Name;
 					dmsInfo.CreatedDate	= dmsFolder.CreationTime.ToString();
@@ -3661,18 +3661,18 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 				}
 
 				string volumeName;
-				if (key2Value[0] is DmsVolume)
+				if (key2Value[1] is DmsVolume)
 				{
-					volumeName = (key2Value[0] as DmsVolume).Name;
+					volumeName = (key2Value[1] as DmsVolume).Name;
 				}
 				else
 				{
-					volumeName = (key2Value[0] as DmsObject).Volume.Name;
+					volumeName = (key2Value[1] as DmsObject).Volume.Name;
 				}
 
 				dmsInfo.Volume	= volumeName;
 
-				string dmsName = ServiceHelper.DmsManager.GetDriverName((key2Value[0] as DmsObject).Volume.DmsRepositoryName);
+				string dmsName = key2Value[1] is DmsVolume ? (key2Value[1] as DmsVolume).DmsRepositoryName : ServiceHelper.DmsManager.GetDriverName((key2Value[1] as DmsObject).Volume.DmsRepositoryName);
 				dmsInfo.Dms		= dmsName;
 
 				Marshal.StructureToPtr(dmsInfo, pDmsDocument, false);
@@ -4201,7 +4201,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			if (_objectTable.Contains(objectItem))
 			{
 				object[] key2Value = _objectTable[objectItem] as object[];
-				return key2Value[1] is DmsFile;
+				return key2Value[1] is DmsVolume;
 			}
 			return false;
 		}
