@@ -25,6 +25,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
 
             if (actionObj == null)
                 return actionInfo;
+            ICosObject actionDictObj = actionObj;
 
             // Only ICosObject2 can report whether the object is indirect, so plain objects leave
             // Indirect at its default.
@@ -40,7 +41,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
                     actionInfo.Action = ActionTypes.GoTo;
                     // Follows nested D entries until a non-dictionary is reached; a missing D
                     // gives null, handled just below.
-                    while (actionObj.GetType() == CosTypes.coDictionary)
+                    while (actionObj != null && actionObj.GetType() == CosTypes.coDictionary)
                         actionObj = actionObj.DictGet("D");
 
                     if (actionObj == null || actionObj.GetType() == CosTypes.coNull)
@@ -237,8 +238,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
             if (actionInfo.Action == ActionTypes.GoToR || actionInfo.Action == ActionTypes.Launch)
             {
                 // actionObj may by now be the resolved destination rather than the action
-                // dictionary; the store keys are then read from that object.
-                GetInformationForVirtualContents(actionObj, ref actionInfo);
+                // dictionary; the store keys are read from the action dictionary itself.
+                GetInformationForVirtualContents(actionDictObj, ref actionInfo);
             }
             return actionInfo;
         }
