@@ -253,6 +253,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
 
                     if (isXFA)
                     {
+                        mDocument.Dispose();
+                        streamResponse.Stream.Close();
                         bool isLinearlized = false;
                         var ext = mDMSRepository.VolumeContentType2DosExt(dmsVolume, contentType);
                         ext = (!string.IsNullOrEmpty(ext))? ext: contentType;
@@ -313,8 +315,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
                                                     {
                                                         // Linearizes the downloaded stream into
                                                         // flattenFilePath. It uses a separately resolved
-                                                        // helper and document, so mDocument stays open and
-                                                        // untouched.
+                                                        // helper and document, as mDocument was disposed
+                                                        // above.
                                                         document.Linearlize(stream, flattenFilePath, ref isLinearlized, ref isXFA, false);
                                                     }
                                                 }
