@@ -590,6 +590,14 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 
             if (lmLeafrelation?.ProductKey > -1)
             {
+                VlmLeafRelation vcmLeafRelationForCheck = CreateVcmLeafRelation();
+                Int64 leafRelationKey
+                    = vcmLeafRelationForCheck.GetLeafRelationKey(Convert.ToInt64(lmLeafrelation.Type),
+                                                                 lmLeafrelation.LinkKey,
+                                                                 lmLeafrelation.SourceLeafKey);
+                if (leafRelationKey < 1)
+                    return;
+                vcmLeafRelation.LeafRelationKey = leafRelationKey;
                 vcmLeafRelation.DeleteDb();
             }
         }
@@ -1107,7 +1115,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
         /// </returns>
         public bool DeleteLmBookmarkRelationship(LMBookmarkInfo info)
         {
-            if (info.GroupName.Length > 0)
+            if (!string.IsNullOrEmpty(info.SourceDocBookmarkGroupName))
             {
                 using (VlmBookmarkRelationShip vcmBookmarkRelationShip = CreateVcmBookmarkRelationShip())
                 {
