@@ -452,9 +452,9 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                             row["Application Format"] = ctc.MetadataValue.Value;
                         }
                     }
-                    // A paper row is added only after all its metadata is read, so both filters
-                    // compare against the last values found.
-                    if ((_drug == "[ALL]" || _drug == drug) && (_appType == "[ALL]" || _appType == type))
+                    // A paper row is added only after all its metadata is read, so the drug filter
+                    // compares against the last value found and the type filter against the row's type.
+                    if ((_drug == "[ALL]" || _drug == drug) && (_appType == "[ALL]" || _appType == row["Submission/Application Type"].ToString()))
                     {
                         table.Rows.Add(row);
                     }
