@@ -703,8 +703,8 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
         /// <summary>
         /// True when the metadata holds every filter key with an exactly equal value, compared with
         /// case. An empty collection always fails, even with no filter at all, so entries without
-        /// metadata never appear. When a name appears more than once, only the last value seen is
-        /// compared.
+        /// metadata never appear. When a name appears more than once, any one of its values may
+        /// match.
         /// </summary>
         private bool IsSelectedValue(MetadataNameValueCollection mColl)
         {
@@ -731,7 +731,8 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                     case "Submission Status":
                     case "Approval Status":
                         {
-                            table[mVal.MetadataName.Name] = mVal.MetadataValue.Value;
+                            if (!table.ContainsKey(mVal.MetadataName.Name) || !_filter.ContainsKey(mVal.MetadataName.Name) || string.Compare(table[mVal.MetadataName.Name].ToString(), _filter[mVal.MetadataName.Name].ToString()) != 0)
+                                table[mVal.MetadataName.Name] = mVal.MetadataValue.Value;
                         }
                         break;
                     default:
