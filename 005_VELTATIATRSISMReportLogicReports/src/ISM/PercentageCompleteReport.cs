@@ -531,10 +531,11 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                     // The privilege flags are read only after the fetch has finished. Any
                     // submission without access aborts the whole report with the last message
                     // recorded, even if other submissions were readable.
+                    isFullPrivilegeApp = true;
                     sl = GetDataFromEctdXpress(selectedObjectName, dataRequest.CriteriaValues[2].Value.ToString());
 
-                    // The flag is an instance field that is never set back to true, so a denial
-                    // stays in force for every later call on this same report instance.
+                    // The flag is an instance field that is set back to true before each fetch, so
+                    // a denial applies only to the current request.
                     if (!isFullPrivilegeApp)
                         throw new CustomException(appPrivilegeMessage);
 
