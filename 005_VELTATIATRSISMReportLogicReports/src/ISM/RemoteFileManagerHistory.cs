@@ -240,7 +240,16 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 {
                     // Only a CustomErrorDetail payload is shown to the user and logged. Any other
                     // fault detail falls back to the fault's own message without logging.
-                    if (faultMessage.GetDetail<CustomErrorDetail>() is var detail && detail != null)
+                    CustomErrorDetail detail = null;
+                    try
+                    {
+                        detail = faultMessage.GetDetail<CustomErrorDetail>();
+                    }
+                    catch (System.Runtime.Serialization.SerializationException)
+                    {
+                    }
+
+                    if (detail != null)
                     {
                         Log.Error(detail.ErrorDetails, ex);
 
@@ -291,10 +300,10 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
             {
                 DataRow dr = dtReturnValue.NewRow();
                 dr["ActionBy"] = drReport["UserName"].ToString();
-                // ActionDate becomes a fixed "yyyy-MMM-dd HH:mm:ss" string, so the later
-                // "[ActionDate] Desc" sort compares text, not dates. Month abbreviations do not
-                // sort in calendar order, so rows within a year are not strictly newest first.
+                // ActionDate becomes a fixed "yyyy-MMM-dd HH:mm:ss" string for display, while
+                // ActionDateValue keeps the typed date that the default sort uses.
                 dr["ActionDate"] = Convert.ToDateTime(drReport["ActionDate"]).ToString("yyyy-MMM-dd HH:mm:ss");
+                dr["ActionDateValue"] = Convert.ToDateTime(drReport["ActionDate"]);
                 string xslt;
                 try
                 {
@@ -323,7 +332,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
             // the repository query.
             if (useDefaultSort)
             {
-                dtReturnValue.DefaultView.Sort = "[ActionDate] Desc";
+                dtReturnValue.DefaultView.Sort = "[ActionDateValue] Desc";
             }
 
             return dtReturnValue;
@@ -342,6 +351,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
             dtReturnValue.Columns.Add(new DataColumn("ActionBy"));
             dtReturnValue.Columns.Add(new DataColumn("ActionDate"));
             dtReturnValue.Columns.Add(new DataColumn("Action"));
+            dtReturnValue.Columns.Add(new DataColumn("ActionDateValue", typeof(DateTime)));
             return dtReturnValue;
         }
 
@@ -352,7 +362,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
         /// <returns>Report DataSource</returns>
         private ReportDataSource GetReportDataSource(DataTable dtReport)
         {
-            // GetCustomTable always adds three columns, so this null return is only reached if a
+            // GetCustomTable always adds its columns, so this null return is only reached if a
             // table without columns is passed in.
             if (dtReport.Columns.Count == 0)
                 return null;
