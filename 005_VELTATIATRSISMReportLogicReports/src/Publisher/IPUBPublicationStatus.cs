@@ -175,7 +175,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
             {
                 string publication = dataRequest.CriteriaValues[0].Value.ToString();
                 string status = dataRequest.CriteriaValues[1].Value.ToString();
-                // When one publication is named, the grant filter in FormatSS is skipped for it.
+                // FormatSS applies the grant filter whether one publication or every one is named.
                 IsAllPublications = publication == "[ALL]";
                 var dt = DBPublicationRepository.GetPublicationInStatusForReport(publication, status);
                 return ReportUtility.ApplyDataRequestOption(GetReportDataSource(FormatSS(dt, dataRequest.UseDefaultSort())), dataRequest);
@@ -219,8 +219,8 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
         }
 
         /// <summary>
-        /// Rows for publications not in GrantedPublications are marked deleted, and this happens
-        /// only for an "[ALL]" request. The DefaultView used later leaves them out.
+        /// Rows for publications not in GrantedPublications are marked deleted, whichever
+        /// publication was requested. The DefaultView used later leaves them out.
         /// </summary>
         private DataTable FormatSS(DataTable dtReport, bool useDefaultSort)
         {
@@ -228,7 +228,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
             {
                 // Publication Key must convert to Int64. A DBNull value there would throw and end
                 // up in the general catch in GetData.
-                if (IsAllPublications && !GrantedPublications.ContainsKey(Convert.ToInt64(row["Publication Key"])))
+                if (!GrantedPublications.ContainsKey(Convert.ToInt64(row["Publication Key"])))
                 {
                     row.Delete();
                     continue;
