@@ -173,8 +173,8 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
                 case 2:
                     return GetVolumeList(Convert.ToString(dataRequest.GetCriteriaValueById(1)));
                 case 3:
-                    // The status list shows translated labels. GetData accepts only "[ALL]",
-                    // "Published" or "Unpublished", so the stored value must stay untranslated.
+                    // The status list shows translated labels. GetData turns them back into
+                    // "Published" or "Unpublished" before it checks the status.
                     return ReportUtility.StringList(true, translatedpublished, translatedunpublished);
                 case 4:
                     return ReportUtility.GetDmsList();
@@ -189,6 +189,14 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
                 string publication = dataRequest.CriteriaValues[0].Value.ToString();
                 string volume = dataRequest.CriteriaValues[1].Value.ToString();
                 _status = dataRequest.CriteriaValues[2].Value.ToString();
+                if (_status == ResourceManager.GetString("Report.Publisher.Published"))
+                {
+                    _status = "Published";
+                }
+                else if (_status == ResourceManager.GetString("Report.Publisher.Unpublished"))
+                {
+                    _status = "Unpublished";
+                }
                 string dms = dataRequest.CriteriaValues[3].Value.ToString();
                 _checkForNewVersion = Convert.ToBoolean(dataRequest.CriteriaValues[4].Value);
 
@@ -290,13 +298,14 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
                 // below use forward slashes.
                 row["File Title"] = row["File Title"].ToString().Replace("'", "\\'");
                 row["IsLatest"] = "";
+                var hasNoFileId = row["File ID"] == System.DBNull.Value;
                 row["File ID"] = row["File ID"].ToString().Replace("\\", "/");
                 row["DMS Volume"] = row["DMS Volume"].ToString().Replace("\\", "/");
                 row["Location"] = row["Location"].ToString().Replace("\\", "/");
                 // A row without a file of its own takes DMS, DMS Volume and File ID from the row
                 // whose documentnodekey equals its ReferenceObjectKey. If no such row exists, it
                 // gets placeholder values. Either way the title gets a trailing "*".
-                if (row["File ID"] == System.DBNull.Value)
+                if (hasNoFileId)
                 {
                     var documentNodeKey = row["ReferenceObjectKey"].ToString();
                     DataRow[] rows = dtReport.Select(string.Format("documentnodekey ={0}", documentNodeKey));
