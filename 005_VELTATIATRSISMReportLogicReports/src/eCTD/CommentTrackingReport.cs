@@ -410,7 +410,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                           objectName = row["Object Name"],
                           subject = row["Subject"],
                           records = from x in ds.Tables[1].DefaultView.OfType<DataRowView>()
-                                    where x["ID"] == row["ID"]
+                                    where x["ID"].ToString() == row["ID"].ToString()
                                     select new { author = x["Author"], date = x["Date"], type = x["Type"], status = x["Status"], note = x["Note"] }
                       });
 
