@@ -924,9 +924,9 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 			// Apply default sort
 			if (useDefaultSort)
 			{
-				// The sort is applied on DefaultView only. The row order of the table itself is
-				// unchanged.
+				// The sort is applied on DefaultView, and the table is then rebuilt in that order.
 				dtSource.DefaultView.Sort = "Source Application, Source Sequence, Source Module";
+				dtSource = dtSource.DefaultView.ToTable();
 			}
 
 			return dtSource;
