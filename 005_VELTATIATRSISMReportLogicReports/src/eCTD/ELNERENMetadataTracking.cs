@@ -376,7 +376,6 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 DataRowView row = dtSource.DefaultView[i];
                 string key = row.Row["Key"].ToString();
 
-                bool isAdded = false;
                 if (previousKey == string.Empty || previousKey != key)
                 {
                     if (previousKey != string.Empty)
@@ -386,7 +385,6 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                         var newRow = dataTable.NewRow();
                         newRow.ItemArray = rowData;
                         dataTable.Rows.Add(newRow);
-                        isAdded = true;
                     }
 
                     previousKey = key;
@@ -428,7 +426,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 
                 // The final group has no later key change to trigger its write, so it is written
                 // here.
-                if (!isAdded && i == dtSource.DefaultView.Count - 1)
+                if (i == dtSource.DefaultView.Count - 1)
                 {
                     var newRow = dataTable.NewRow();
                     newRow.ItemArray = rowData;
@@ -466,7 +464,6 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 string key = row.Row["Key"].ToString();
                 string nodegroupKey = row.Row["NodeGroupKey"].ToString();
 
-                bool isAdded = false;
                 if (previousKey == string.Empty || previousKey != key)
                 {
                     if (previousKey != string.Empty)
@@ -500,7 +497,6 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                         var newRow = dataTable.NewRow();
                         newRow.ItemArray = rowData;
                         dataTable.Rows.Add(newRow);
-                        isAdded = true;
                         // Node-group tracking starts over for each new key.
                         previousNodegroupKey = string.Empty;
                     }
@@ -554,7 +550,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 
                 // At the last row, the pending pair is stored and the final key's row is written.
                 // Otherwise that row would be lost.
-                if (!isAdded && i == dtSource.DefaultView.Count - 1)
+                if (i == dtSource.DefaultView.Count - 1)
                 {
                     if (infoType != null && infoType != string.Empty && !attribute.ContainsKey(infoType))
                     {
