@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 // it is normalised.
                 if (_isXmlPost)
                 {
-                    creationDateAfter = DateTime.MaxValue;
+                    creationDateAfter = DateTime.MinValue;
                 }
 
                 // The bounds are widened to whole days, so both the start and the end date are
