@@ -233,8 +233,8 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
             // between slashes later on. For example, "M3/32-BODY/a.pdf" gives M3 and
             // "ROOT/M2/x.pdf" gives M2. It is used only when the row has no Module value.
             var r1 = new Regex(@"(^(?<Module>M[1-5])/)|(\s*/(?<Module>M[1-5])/)");
-            dtReport.Columns.Add(ResourceManager.GetString("Report.eCTD.OutputPDFVersion"));
-            dtReport.Columns.Add(ResourceManager.GetString("Report.eCTD.IsLatest"));
+            dtReport.Columns.Add("Output PDF Version");
+            dtReport.Columns.Add("IsLatest");
 
             foreach (DataRow row in dtReport.Rows)
             {
