@@ -263,6 +263,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                     int cntEr = 0;
                     int cntWa = 0;
                     int cntIn = 0;
+                    List<DataRow> childRows = new List<DataRow>();
 
                     // The query returns one flat row per job and message, so every row sharing
                     // this JobKey is one of this job's messages. The filter puts the key in
@@ -342,13 +343,15 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                             child["Param3"].ToString(),
                             child["Param4"].ToString(),
                             child["Param5"].ToString());
-                        _ctable.Rows.Add(drChild);
+                        childRows.Add(drChild);
                     }
 
                     drPref["Errors"] = cntEr;
                     drPref["Warnings"] = cntWa;
                     drPref["Information"] = cntIn;
                     _ptable.Rows.Add(drPref);
+                    foreach (DataRow dr in childRows)
+                        _ctable.Rows.Add(dr);
                 }
                 catch (Exception e)
                 {
