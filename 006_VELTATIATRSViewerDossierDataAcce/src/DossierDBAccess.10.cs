@@ -138,6 +138,12 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                 sub.Inactive = Convert.ToBoolean(dataRow["Inactive"]);
             }
 
+            // Description is optional because GetSubmissionsWithGroupedSubInfo<T> does not select it.
+            if (dataRow.Table.Columns.Contains("Description"))
+            {
+                sub.Description = dataRow["Description"] as string;
+            }
+
             if (dataRow.Table.Columns.Contains("DossierType") && dataRow["DossierType"] != DBNull.Value)
             {
                 sub.DossierType = dataRow["DossierType"].ToString().Trim();
