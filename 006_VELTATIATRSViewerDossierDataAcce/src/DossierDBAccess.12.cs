@@ -539,7 +539,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                 // Only the reference fields are updated. The three key columns in the WHERE
                 // identify the row, and when no row matches, nothing happens and no error is
                 // raised.
-                var strSQLUpdate = string.Format("Update {0}  Set {1}= ? , {2} = ?, {3} = ?, {4} = ? , {5} = ? , {6} = ?  Where {7}= ? and {8} = ?  ", "VWR_DOCUMENTREFERENCE", "ReferenceDossierName", "ReferenceSequenceNumber", "ReferenceTitle", "ReferenceXlinkHref", "ReferenceCOULeafId", "ReferenceLeafId", "SourceLeafId", "SourceSubmissionId");
+                var strSQLUpdate = string.Format("Update {0}  Set {1}= ? , {2} = ?, {3} = ?, {4} = ? , {5} = ?  Where {6} = ? and {7}= ? and {8} = ?  ", "VWR_DOCUMENTREFERENCE", "ReferenceDossierName", "ReferenceSequenceNumber", "ReferenceTitle", "ReferenceXlinkHref", "ReferenceCOULeafId", "ReferenceLeafId", "SourceLeafId", "SourceSubmissionId");
                 var inputParamsList = new List<DbParameter>();
                 inputParamsList.Add(new DbParameter { Name = "ReferenceDossierName", Value = DocRefInfo.ReferenceDossierName });
                 inputParamsList.Add(new DbParameter { Name = "ReferenceSequenceNumber", Value = DocRefInfo.ReferenceSequenceNumber });

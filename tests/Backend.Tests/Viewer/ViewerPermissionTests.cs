@@ -207,6 +207,21 @@ namespace Backend.Tests.Viewer
             Assert.Equal("0002", stored.ReferenceSequenceNumber);
             Assert.Null(service.GetDocumentReferenceInfo("ref-2", "src-1", submission));
         }
+
+        [Fact]
+        public void UpdatingOneReferenceOfASourceLeafLeavesItsOtherReferencesAsTheyWere()
+        {
+            var service = new EctdDossierService();
+            long submission = _referenceSubmission = 900000000 + new Random().Next(1, 99999999);
+            var cover = new DocumentReference { SourceLeafId = "src-1", ReferenceLeafId = "ref-1", SourceSubmissionId = submission, ReferenceTitle = "Cover" };
+            service.InsertDocumentReferenceDossier(cover);
+            service.InsertDocumentReferenceDossier(new DocumentReference { SourceLeafId = "src-1", ReferenceLeafId = "ref-2", SourceSubmissionId = submission, ReferenceTitle = "Summary" });
+
+            cover.ReferenceTitle = "Cover letter";
+            service.UpdateDocumentReferenceDossier(cover);
+            Assert.Equal("Cover letter", service.GetDocumentReferenceInfo("ref-1", "src-1", submission).ReferenceTitle);
+            Assert.Equal("Summary", service.GetDocumentReferenceInfo("ref-2", "src-1", submission)?.ReferenceTitle);
+        }
         #endregion
 
         #region eCTDXPress
