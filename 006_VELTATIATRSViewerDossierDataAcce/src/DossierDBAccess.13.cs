@@ -70,8 +70,8 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     cmd.AddParameter("priority", task.Priority.HasValue ? (int)task.Priority.Value : (object)DBNull.Value);
                     cmd.AddParameter("category", task.Category.HasValue ? (int)task.Category.Value : (object)DBNull.Value);
                     cmd.AddParameter("status", task.Status);
-                    cmd.AddParameter("rfilinkid", 1L);
-                    cmd.AddParameter("escalator", 1L);
+                    cmd.AddParameter("rfilinkid", (object)task.RfiLinkId ?? DBNull.Value);
+                    cmd.AddParameter("escalator", (object)task.Escalator ?? DBNull.Value);
                     cmd.AddParameter("autoassign", task.AutoAssign);
                     // The PostgreSQL function returns the saved task id in the first column of the
                     // first row.
@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     cmd.AddParameter("createddate", assignment.CreatedDate);
                     cmd.AddParameter("assignmodule", assignment.AssignModule);
                     cmd.AddParameter("assignto", (object)assignment.AssignTo ?? DBNull.Value);
-                    cmd.AddParameter("attachmentid", 1L);
+                    cmd.AddParameter("attachmentid", (object)assignment.AttachmentId ?? DBNull.Value);
                     cmd.AddParameter("priority", assignment.Priority.HasValue ? (int)assignment.Priority.Value : (object)DBNull.Value);
                     cmd.AddParameter("status", assignment.Status);
 
