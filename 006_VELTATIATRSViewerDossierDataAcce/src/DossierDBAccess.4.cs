@@ -57,11 +57,10 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 						// machine is the holder, so one machine never releases another machine's
 						// claim.
 						sql = string.Format("UPDATE {0} SET {1} = ?, {3} = ? WHERE {2} = ? AND {1} = ?", Tables.DOSSIER, DOSSIER_FIELD.UpdatingBy, DOSSIER_FIELD.DossierKey, DOSSIER_FIELD.UpdatedDate);
-						p.Add(new DbParameter { Name = DOSSIER_FIELD.UpdatingBy, Value = machineName });
+						p.Add(new DbParameter { Name = DOSSIER_FIELD.UpdatingBy, Value = DBNull.Value });
 						p.Add(new DbParameter { Name = DOSSIER_FIELD.UpdatedDate, Value = DBNull.Value });
 						p.Add(new DbParameter { Name = DOSSIER_FIELD.DossierKey, Value = dossierKey });
-						// The condition uses this process's machine name, not the empty argument,
-						// which is what the SET writes.
+						// The condition uses this process's machine name, not the empty argument.
 						p.Add(new DbParameter { Name = "UpdatingByCondition", Value = Environment.MachineName });
 					}
 
