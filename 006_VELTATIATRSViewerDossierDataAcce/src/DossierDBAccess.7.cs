@@ -32,9 +32,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             GroupedSubmission tmp;
             if (_dbAccess != null)
             {
-                // The using block disposes the shared _dbAccess when it ends, so later calls on
-                // this instance run against a disposed object.
-                using (_dbAccess)
+                // The shared _dbAccess stays open so later calls on this instance can use it.
                 {
                     try
                     {
@@ -144,14 +142,14 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                 }
 
                 // Get grouped submission information
-                query.AppendFormat(" SELECT G.* FROM {0} G INNER JOIN {1} A ON G.{2} = A.{3} ",
+                query.AppendFormat(" SELECT DISTINCT G.* FROM {0} G INNER JOIN {1} A ON G.{2} = A.{3} ",
                     "VWR_GROUPEDSUBMISSION", //0
                     "VWR_ArchiveDossier",    //1
                     "PRDOSSIERKEY",          //2
                     "DossierKey");          //3
 
                 // The submission join can return the same grouped row once per matching
-                // submission, so duplicates are possible.
+                // submission; DISTINCT keeps one of each.
                 query.AppendFormat("INNER JOIN {0} s on s.{1} = a.{2} ",
                     "VWR_Indx_Submission",   //0
                     "DossierKey",            //1
