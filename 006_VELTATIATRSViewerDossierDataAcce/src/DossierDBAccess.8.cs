@@ -133,7 +133,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 						FROM VWR_INDX_WORKFLOW_HISTORY
 						GROUP BY {DBColumnName.WorkflowStatusId}
 					) latestHistory ON ws.{DBColumnName.Id} = latestHistory.{DBColumnName.WorkflowStatusId}
-					LEFT JOIN VWR_INDX_WORKFLOW_HISTORY history ON history.{DBColumnName.UpdatedDate} = latestHistory.LatestHistoryId
+					LEFT JOIN VWR_INDX_WORKFLOW_HISTORY history ON history.{DBColumnName.WorkflowStatusId} = latestHistory.{DBColumnName.WorkflowStatusId} AND history.{DBColumnName.UpdatedDate} = latestHistory.LatestHistoryId
 					LEFT JOIN VELVOVO_USERGROUP ug ON history.{DBColumnName.UserId} = ug.{DBColumnName.UserKey}
 					WHERE ws.{DBColumnName.DossierKey} = ?";
             IVwrDbCommand command = _dbAccess.GetCommandInstance(strQuery);
@@ -344,7 +344,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     {
                         // This branch returns only comments assigned directly to the user and not
                         // deleted. The isDeleted argument is not applied here.
-                        condition = " where a.assigneduserkey = ? and a.IsDeleted = 0 and a.LeafNodeKey = l.LeafNodeKey";
+                        condition = " where a.assigneduserkey = ? and a.IsDeleted = 0 and a.LeafNodeKey = l.LeafNodeKey and b.SubmissionKey = a.SubmissionKey and c.ApplicationKey = b.ApplicationKey";
                         parameters.Add(new DbParameter { Name = "assigneduserkey", Value = userid });
                     }
                 }
