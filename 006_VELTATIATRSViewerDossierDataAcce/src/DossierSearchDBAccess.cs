@@ -678,7 +678,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 
             if (doesNotContainConditionList.Count > 0)
             {
-                conditionQuery += (MainTable.Alias + ".DossierKey NOT IN (" + string.Join($" {_joinedMetadataConditions[searchOperator]} ", doesNotContainConditionList) + ")").Trim();
+                conditionQuery += (MainTable.Alias + ".DossierKey NOT IN (" + string.Join($" {_joinedMetadataConditions[searchOperator == SearchOperator.And ? SearchOperator.Or : SearchOperator.And]} ", doesNotContainConditionList) + ")").Trim();
             }
 
             return conditionQuery;
@@ -845,6 +845,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
         private string BuildQueryForNavigateByURL(IEnumerable<RegionalCriteria> criterias, List<DbParameter> parameters, string appNumber, long userKey)
         {
             string conditionQuery = string.Empty;
+            int criteriaIndex = 0;
 
             foreach (var criteria in criterias)
             {
@@ -853,9 +854,8 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                 var param = new DbParameter();
                 param.Value = appNumber;
                 parameters.Add(param);
-                // Comparing by name means that if an earlier criterion shares the last one's name,
-                // it also omits "union" and the SQL pieces run together.
-                if (criteria.Name.Equals(criterias.LastOrDefault()?.Name))
+                // Only the last criterion omits "union".
+                if (++criteriaIndex == criterias.Count())
                 {
                     conditionQuery = conditionQuery + @"select distinct dossier.* from VWR_ARCHIVEDOSSIER dossier
                             inner join VWR_Indx_Submission submissions on submissions.DossierKey = dossier.DossierKey
@@ -975,6 +975,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             if (!string.IsNullOrEmpty(conditionMetadataQuery))
                 conditions.Add(conditionMetadataQuery);
 
+            // The user key binds to the favourite join, which follows every condition in the query.
+            parameters.Add(new DbParameter() { Name = "UserKey", Value = userKey });
+
             // The WHERE clause is empty only if no criterion produced a condition, and that gives
             // invalid SQL.
             return CombineFavoriteDossiers(clauseQuery, string.Join($" {searchOperator} ", conditions));
@@ -998,7 +1001,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                         LEFT JOIN 
                         (
                             SELECT DossierKey FROM VWR_FavoriteDossier 
-                            WHERE TMFViewKey IS NULL
+                            WHERE UserKey = ? AND TMFViewKey IS NULL
                         ) y ON x.DossierKey = y.DossierKey
                     LEFT JOIN  VWR_INDX_WORKFLOW_STATUS z on x.DossierKey= z.DossierKey and z.Type = 0 and z.ReviewSequence is null and z.SectionPath is null 
 					GROUP BY x.DossierKey, x.Region, x.DossierType, x.DossierSubType, x.SequenceCount, x.ModifiedDate, x.RepositoryKey, x.DossierName, x.RelativePath, x.Product, x.IsManualClassify, x.EctdConnectionKey, x.IsContainsCorrespondence,
