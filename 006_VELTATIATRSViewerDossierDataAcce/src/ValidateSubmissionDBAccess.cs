@@ -96,10 +96,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
       
         public List<ValidateSubmission> GetValidateSubmissionsBySubmissionKey(long submissionKey)
         {
-            // The subquery supplies SequenceNumber, but no DossierType column is selected here, so
-            // the mapper's DossierType lookup depends on the validation table itself having that
-            // column.
-            string sql = string.Format(@" Select x.*, (select {4} from {2} where {3} = x.{3}) as {4} 
+            // The subqueries supply SequenceNumber and DossierType from the submission table, which
+            // the mapper reads.
+            string sql = string.Format(@" Select x.*, (select {4} from {2} where {3} = x.{3}) as {4}, (select {5} from {2} where {3} = x.{3}) as {5} 
 											From {0} x 
 											Where {1} = ? "
                                         , "VWR_Indx_ValidateSubmission"
@@ -108,6 +107,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                                         , "VWR_Indx_Submission"
                                         , "SubmissionKey"
                                         , "SequenceNumber"
+                                        , "DossierType"
                                         );
 
             IVwrDbCommand cmd = _dbAccess.GetCommandInstance(sql);
