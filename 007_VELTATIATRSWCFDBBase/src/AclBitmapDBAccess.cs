@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     insertCommand.Parameters.Add("UserKey", OleDbType.BigInt, 0, "UserKey").Value = param.UserKey;
                     insertCommand.Parameters.Add("Privilege", OleDbType.BigInt, 0, "Privilege").Value = param.Privilege;
                     insertCommand.Parameters.Add("ProductKey", OleDbType.Integer, 0, "ProductKey").Value = param.ProductKey;
-                    insertCommand.Parameters.Add("BitmapData", OleDbType.VarBinary, 0, "BitmapData").Value = param.BitmapData;
+                    insertCommand.Parameters.Add("BitmapData", OleDbType.VarBinary, 0, "BitmapData").Value = (object)param.BitmapData ?? DBNull.Value;
 
                     insertCommand.ExecuteNonQuery();
 
@@ -117,17 +117,15 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    // The existence check matches on UserKey, ObjectType and ObjectKey only, while
-                    // Update also filters on ProductKey, so a row under a different ProductKey
-                    // makes AddNew run an update that touches no rows instead of inserting.
+                    // The existence check matches on UserKey, ObjectType, ObjectKey and ProductKey,
+                    // the same columns Update filters on; a null ProductKey matches no row.
                     string sql = string.Format(
-                        "select count(*) from velvovo_aclbitmap where userkey={0} and objecttype={1} and objectkey={2}", param.UserKey,
+                        "select count(*) from velvovo_aclbitmap where userkey={0} and objecttype={1} and objectkey={2} and productkey=?", param.UserKey,
                         param.ObjectType, param.ObjectKey);
-                    object count = TrsGenericConnectCommand("Query", CommandType.Text, sql,
-                                                     ExecuteScalarQueryDelegate);
+                    object count = QueryTable("Query", sql, "Count", param.ProductKey).Rows[0][0];
                     // The count comes back as a provider-specific numeric type, so it is turned
                     // into text and parsed rather than cast; a row already existing for this user,
-                    // object type and object key turns the insert into an Update.
+                    // object type, object key and product key turns the insert into an Update.
                     int recordCount = int.Parse(count.ToString());
                     if (recordCount <= 0)
                     {
