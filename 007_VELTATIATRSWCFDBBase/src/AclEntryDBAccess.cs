@@ -755,7 +755,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // Deleted publications are excluded through the join. The combined format
                     // reuses {0} for both the child key and the direct user key.
                     string queryQuery = string.Format("select * from ipub_publication a, velvovo_aclentry c where a.IsDeleted = 0 and c.objecttype = {0} and a.publicationkey = c.objectkey and ",
-                                                        Convert.ToInt32(Tables.ObjectType.Connection));
+                                                        Convert.ToInt32(Tables.ObjectType.Publication));
                     if (isUser & combined)
                     {
                         queryQuery += string.Format("(c.userkey in (select parentkey from velvovo_objecttree where childkey = {0} and parenttype = {1} and childtype = {2}) or c.userkey = {0})",
