@@ -60,7 +60,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 													c.category = 'REGIONAL' and
 													(" + regionType + @")
 												group by a.applicationkey, c.type, a.status ) regional
-											on ectd_application.applicationkey = regional.applicationkey and regional.Type is not NULL order by ectd_application.applicationname ";
+											on ectd_application.applicationkey = regional.applicationkey where regional.Type is not NULL order by ectd_application.applicationname ";
 					}
 					else
 					{
@@ -361,7 +361,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
 					string query = @"SELECT DISTINCT SUB.APPLICATIONKEY 
 								FROM ECTD_SUBMISSION SUB INNER JOIN ECTD_NODEGROUP NOD ON SUB.SUBMISSIONKEY = NOD.SUBMISSIONKEY 
-								INNER JOIN ECTD_METADATA MD ON NOD.NODEGROUPKEY = MD.NODEGROUPKEY AND (EXISTS (Select COUNT(MetadataValue) from ECTD_METADATA WHERE NODEGROUPKEY =  MD.NODEGROUPKEY AND MetadataName = ? AND MetadataValue = 'true')) 
+								INNER JOIN ECTD_METADATA MD ON NOD.NODEGROUPKEY = MD.NODEGROUPKEY AND (EXISTS (Select MetadataValue from ECTD_METADATA WHERE NODEGROUPKEY =  MD.NODEGROUPKEY AND MetadataName = ? AND MetadataValue = 'true')) 
 								WHERE SUB.ISDELETED = 0 AND NOD.ISDELETED = 0 AND NOD.TemplateKey = {0}";
 					query = string.Format(query, templateKey);
 
