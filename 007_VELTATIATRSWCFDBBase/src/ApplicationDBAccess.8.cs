@@ -81,8 +81,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                                 var items = priSubLists.Skip(i * batchSize).Take(batchSize);
                                 // This query filters on the submission reached through the node
                                 // group, not on the folder node's own submission key;
-                                // IsPrimaryFolderNode is still 0 here, so rows from both queries
-                                // look alike after the merge.
+                                // IsPrimaryFolderNode is 1 here, so rows from this query can be
+                                // told apart after the merge.
                                 string sqlPrimary = $@"
 												SELECT 
 													ecPriFN.foldernodekey, 
@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 													ecPriFN.submissionkey, 
 													ecPriFN.templatenodeid, 
 													ecPriFN.foldernodestatus, 
-													0 AS IsPrimaryFolderNode 
+													1 AS IsPrimaryFolderNode 
 												FROM ECTD_FOLDERNODE ecPriFN 
 												INNER JOIN ECTD_NODEGROUP ecPriNG ON ecPriFN.NodeGroupKey = ecPriNG.NodeGroupKey AND ecPriNG.IsDeleted = 0 
 												INNER JOIN ECTD_SUBMISSION ecPriS ON ecPriNG.SubmissionKey = ecPriS.SubmissionKey AND ecPriS.IsDeleted = 0 
