@@ -161,9 +161,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							//annotations
 							_SqlBuilder.Append(String.Format("SELECT H.ANNOTATION_KEY AS HYPERLINK_KEY, H.DOCUMENT_KEY, {0} AS CT FROM (SELECT ANNOTATION_KEY, DOCUMENT_KEY, DELETED FROM LM_ANNOTATION WHERE DOCUMENT_KEY = {1}) H LEFT OUTER JOIN LM_ANNOTATIONRELATIONSHIP R ON H.ANNOTATION_KEY = R.ANNOTATION_KEY", TYPE_ANNOT, Convert.ToInt64(param0)));
 							_SqlBuilder.Append(" LEFT OUTER JOIN LM_ANNOTATIONGROUP G ON R.ANNOTATIONGROUP_KEY = G.ANNOTATIONGROUP_KEY");
-							// This has no IS NULL alternative, so only annotations in the named
-							// group are returned.
-							_SqlBuilder.Append(" WHERE G.ANNOTATIONGROUP_NAME = ?");
+							// As with links and bookmarks, IS NULL adds ungrouped annotations to
+							// those in the named group.
+							_SqlBuilder.Append(" WHERE G.ANNOTATIONGROUP_NAME = ? OR G.ANNOTATIONGROUP_NAME IS NULL ");
 						    _Parameters.Add(new Objects.DBParameter("ANNOTATIONGROUP_NAME", OleDbType.VarWChar, 40, "ANNOTATIONGROUP_NAME", param2));
 							
 							// The trailing comma cross-joins HK with the audit table, and the
