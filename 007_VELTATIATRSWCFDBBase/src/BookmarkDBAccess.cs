@@ -616,29 +616,31 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     switch (param.ActionType)
                     {
                         case (long)Enums.BookmarkActionType.Page_all:
-                            query = string.Format("SELECT COUNT(1) TOTAL_CNT FROM LM_BOOKMARK WHERE DOCUMENT_KEY = {0} AND TITLE = ? AND COLOR = {1} AND STYLE = {2} AND ACTION_TYPE = {3} AND DEST_PG = {4} AND MAGINIFICATION = {5} AND DELETED = 0",
+                            query = string.Format("SELECT COUNT(1) TOTAL_CNT FROM LM_BOOKMARK WHERE DOCUMENT_KEY = {0} AND TITLE = ? AND COLOR = {1} AND STYLE = {2} AND ACTION_TYPE = {3} AND DEST_PG = {4} AND MAGNIFICATION = {5} AND DELETED = 0",
                                 param.DocumentKey, param.Color, param.Style, param.ActionType, param.DestPg, param.Magnification);
                             break;
                         case (long)Enums.BookmarkActionType.Local_file:
-                            query = string.Format("SELECT COUNT(1) TOTAL_CNT FROM LM_BOOKMARK WHERE DOCUMENT_KEY = {0} AND TITLE = ? AND COLOR = {1} AND STYLE = {2} AND ACTION_TYPE = {3} AND DESTDOC_KEY = {4} AND DEST_PG = {5} AND MAGINIFICATION = {6} AND DELETED = 0",
-                                param.DocumentKey, param.Color, param.Style, param.ActionType, param.DocumentKey, param.DestPg, param.Magnification);
+                            query = string.Format("SELECT COUNT(1) TOTAL_CNT FROM LM_BOOKMARK WHERE DOCUMENT_KEY = {0} AND TITLE = ? AND COLOR = {1} AND STYLE = {2} AND ACTION_TYPE = {3} AND DESTDOC_KEY = {4} AND DEST_PG = {5} AND MAGNIFICATION = {6} AND DELETED = 0",
+                                param.DocumentKey, param.Color, param.Style, param.ActionType, param.DestdocKey, param.DestPg, param.Magnification);
                             break;
                         case (long)Enums.BookmarkActionType.Named_Destination:
                             query = string.Format("SELECT COUNT(1) TOTAL_CNT FROM LM_BOOKMARK WHERE DOCUMENT_KEY = {0} AND TITLE = ? AND COLOR = {1} AND STYLE = {2} AND ACTION_TYPE = {3} AND DESTDOC_KEY = {4} AND DELETED = 0",
-                                param.DocumentKey, param.Color, param.Style, param.ActionType, param.DocumentKey);
+                                param.DocumentKey, param.Color, param.Style, param.ActionType, param.DestdocKey);
                             break;
                         case (long)Enums.BookmarkActionType.Url:
                             query = string.Format("SELECT COUNT(1) TOTAL_CNT FROM LM_BOOKMARK WHERE DOCUMENT_KEY = {0} AND TITLE = ? AND COLOR = {1} AND STYLE = {2} AND ACTION_TYPE = {3} AND DESTDOC_KEY = {4} AND DELETED = 0",
-                                param.DocumentKey, param.Color, param.Style, param.ActionType, param.DocumentKey);
+                                param.DocumentKey, param.Color, param.Style, param.ActionType, param.DestdocKey);
                             break;
                         default:
                             break;
                     }
 
-                    DBParameterObject paramObj = new DBParameterObject(paramList, null);
+                    DBParameterObject paramObj = new DBParameterObject(paramList, "LmBookmark");
 
-                    int result = TrsGenericConnectCommand1Param<int, DBParameterObject>("IsExistBookmark", CommandType.Text, query, ExecuteNoneQueryDelegateWithParamObject, paramObj);
-                    return (result > 0);
+                    var results = TrsGenericConnectCommand1Param<DataTable, DBParameterObject>("IsExistBookmark", CommandType.Text, query, QueryTableDelegateWithParamObject, paramObj);
+                    if (results.Rows.Count == 0 || results.Rows[0]["TOTAL_CNT"] == DBNull.Value)
+                        return false;
+                    return Convert.ToInt64(results.Rows[0]["TOTAL_CNT"]) > 0;
                 }
                 catch (Exception ex)
                 {
@@ -1626,7 +1628,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
         /// <returns></returns>
         private static string BuildUpdateDestDocKeyNameGenericQuery(long originalDocKey, long newDocKey, string destDocName, List<DBParameter> paramList)
         {
-            destDocName = destDocName.Replace("'", "''");
             StringBuilder query = new StringBuilder();
             query.AppendFormat("UPDATE lm_bookmark SET destdoc_key = {0}", newDocKey);
             // destdocname is only overwritten when a name is given; an empty name keeps the stored
@@ -2213,9 +2214,12 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 else
                 {
                     p[1] = " AND ECTD_SUBMISSION.SequenceNumber = ? ";
-                    dbP[1] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
                     dbP[3] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
-                    dbP[5] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
+                    if (!string.IsNullOrEmpty(sourceApplicationName))
+                    {
+                        dbP[1] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
+                        dbP[5] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
+                    }
                 }
 
                 if (string.IsNullOrEmpty(destApplicationName))
