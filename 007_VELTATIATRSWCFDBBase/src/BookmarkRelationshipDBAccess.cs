@@ -171,10 +171,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         DataRow foundRow = dt.Rows[0];
-                        // This is true only when the count is exactly 1. For example, a bookmark
-                        // linked to three groups, checked with param2 false, counts 3 and returns
-                        // false.
-                        found = Convert.ToInt64(foundRow["TOTAL_COUNT"]) == 1;
+                        // This is true when the count is greater than zero.
+                        found = Convert.ToInt64(foundRow["TOTAL_COUNT"]) > 0;
                     }
                     return found;
 
