@@ -170,15 +170,16 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     DataSet dsPubLog = new DataSet();
                     // Both queries filter on the same isdeleted value, so the second table holds
                     // exactly the renditions referenced by the cover pages in the first. param0 is
-                    // formatted straight into the text; for example, 0 gives "isdeleted=0".
+                    // converted to a number and then formatted into the text; for example, 0 gives "isdeleted=0".
                     // Tables[0] holds the cover pages and Tables[1] the renditions.
-                    string sql = string.Format("select * from ipub_coverpage where isdeleted={0}", param0);
+                    long isDeleted = Convert.ToInt64(param0);
+                    string sql = string.Format("select * from ipub_coverpage where isdeleted={0}", isDeleted);
                     dsPubLog.Tables.Add(
                         TrsGenericConnectCommand1Param<DataTable, string>(
                             "Query1DataSet", CommandType.Text, sql, QueryTableDelegate, "ipubCoverpage"));
 
                     sql = string.Format("select * from velvovo_dmsrendition "
-                                + "where dmsrenditionkey in (select DmsRenditionKey from ipub_coverpage where isdeleted={0})", param0);
+                                + "where dmsrenditionkey in (select DmsRenditionKey from ipub_coverpage where isdeleted={0})", isDeleted);
                     dsPubLog.Tables.Add(
                         TrsGenericConnectCommand1Param<DataTable, string>(
                             "Query1DataSet", CommandType.Text, sql, QueryTableDelegate, "isidmsrendition"));
