@@ -306,8 +306,7 @@ namespace VELTATIA.TRS.WCF.DB.Base {
             bool isStatusInViewer;
                 try
                 {
-                    // Each helper returns false on failure, so a failed check counts as "not in
-                    // use".
+                    // Each helper rethrows on failure, so a failed check is reported as an error.
                     isStatusInEctd = IsStatusUsedInEctd(customStatusKey);
                     isStatusInViewer = IsStatusUsedInViewer(customStatusKey);
                     if (isStatusInEctd || isStatusInViewer)
@@ -327,7 +326,7 @@ namespace VELTATIA.TRS.WCF.DB.Base {
 
         /// <summary>
         /// Asks spIsCustomStatusUsed whether any submission references this key. Any exception is
-        /// logged when error logging is on and then gives false, so it never reaches the caller.
+        /// logged when error logging is on and then rethrown to the caller.
         /// </summary>
         private Boolean IsStatusUsedInEctd(Int64 status) {
             using (LogTimerFactory.DatabaseRunTimer(Log, "IsStatusUsedInEctd")) {
@@ -339,17 +338,16 @@ namespace VELTATIA.TRS.WCF.DB.Base {
                 } catch (Exception ex) {
                     if (Log.IsErrorEnabled)
                         Log.Error("IsStatusUsedInEctd threw exception: ", ex);
-                    else
-                        return false;
+                    throw;
                 }
-                // Reached only after an exception that was logged.
+                // Not reached: the block above either returns or throws.
                 return false;
             }
 
         }
         /// <summary>
         /// Same as the submission check, but calls spVWRIsCustomStatusUsed for the viewer. A
-        /// failure gives false as well.
+        /// failure is rethrown as well.
         /// </summary>
         private Boolean IsStatusUsedInViewer(Int64 status)
         {
@@ -366,8 +364,7 @@ namespace VELTATIA.TRS.WCF.DB.Base {
                 {
                     if (Log.IsErrorEnabled)
                         Log.Error("IsStatusUsedInViewer threw exception: ", ex);
-                    else
-                        return false;
+                    throw;
                 }
                 return false;
             }
