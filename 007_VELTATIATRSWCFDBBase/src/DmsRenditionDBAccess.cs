@@ -136,7 +136,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     insertCommand.Parameters.Add("DmsVersionKey", OleDbType.BigInt, 0, "DmsVersionKey").Value = param.DmsVersionKey;
                     insertCommand.Parameters.Add("ContentType", OleDbType.VarWChar, 50, "ContentType").Value = param.ContentType;
                     insertCommand.Parameters.Add("IsPrimaryRendition", OleDbType.Integer, 0, "IsPrimaryRendition").Value = param.IsPrimaryRendition;
-                    insertCommand.Parameters.Add("PageCount", OleDbType.BigInt, 0, "PageCount").Value = param.PageCount;
+                    insertCommand.Parameters.Add("PageCount", OleDbType.BigInt, 0, "PageCount").Value = (object)param.PageCount ?? DBNull.Value;
                     insertCommand.Parameters.Add("Status", OleDbType.VarWChar, 50, "Status").Value = param.Status;
 
                     insertCommand.ExecuteNonQuery();
@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     updateCommand.Parameters.Add("DmsVersionKey", OleDbType.BigInt, 0, "DmsVersionKey").Value = param.DmsVersionKey;
                     updateCommand.Parameters.Add("ContentType", OleDbType.VarWChar, 50, "ContentType").Value = param.ContentType;
                     updateCommand.Parameters.Add("IsPrimaryRendition", OleDbType.Integer, 0, "IsPrimaryRendition").Value = param.IsPrimaryRendition;
-                    updateCommand.Parameters.Add("PageCount", OleDbType.BigInt, 0, "PageCount").Value = param.PageCount;
+                    updateCommand.Parameters.Add("PageCount", OleDbType.BigInt, 0, "PageCount").Value = (object)param.PageCount ?? DBNull.Value;
                     updateCommand.Parameters.Add("Status", OleDbType.VarWChar, 50, "Status").Value = param.Status;
 
 
