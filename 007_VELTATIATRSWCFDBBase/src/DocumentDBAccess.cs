@@ -179,11 +179,11 @@ namespace VELTATIA.TRS.WCF.DB.Base
                    
                     if (dataBase == DbProvider.PostgreSql)
                     {
-                        insertCommand.Parameters.Add("MergeTarget", OleDbType.Integer, 0, "MergeTarget").Value = param.Mergetarget;
+                        insertCommand.Parameters.Add("MergeTarget", OleDbType.Integer, 0, "MergeTarget").Value = param.Mergetarget != null ? (object)param.Mergetarget : DBNull.Value;
                     }
                     else
                     {
-                        insertCommand.Parameters.Add("MergeTarget", OleDbType.BigInt, 0, "MergeTarget").Value = param.Mergetarget;
+                        insertCommand.Parameters.Add("MergeTarget", OleDbType.BigInt, 0, "MergeTarget").Value = param.Mergetarget != null ? (object)param.Mergetarget : DBNull.Value;
                     }
 
                     // This returns the row count from ExecuteNonQuery, not a key. It differs from
