@@ -1003,7 +1003,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     var queryAppMetadata = string.Format(
                     @"SELECT ecMD.* FROM ectd_metadata ecMD 
 											INNER JOIN ECTD_NODEGROUP ecNG ON ecMD.NodeGroupKey = ecNG.NodeGroupKey AND ecNG.IsDeleted = 0 and {0} 
-											WHERE ecNG.SubmissionKey in 
+											WHERE {2} in 
 												(SELECT nonPriM.MetadataValue  from ectd_nodegroup nonPriNG 
 														INNER Join ectd_submission nonPriS ON nonPriNG.SubmissionKey = nonPriS.SubmissionKey 
 														INNER Join ECTD_METADATA nonPriM ON nonPriNG.NodeGroupKey = nonPriM.NodeGroupKey 
@@ -1011,7 +1011,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
 															WHERE ecT.TemplateName = 'us-admin-primary' 
 																AND nonPriS.ApplicationKey = {1} 
 																AND nonPriNG.IsDeleted = 0 AND nonPriS.IsDeleted = 0 
-																AND nonPriM.MetadataName = 'Primary Submission Key')", condition, applicationId);
+																AND nonPriM.MetadataName = 'Primary Submission Key')", condition, applicationId,
+                    this.GetDbProvider() == DbProvider.PostgreSQL ? @"CAST(ecNG.SubmissionKey as character varying)" : @"ecNG.SubmissionKey");
 
                     var childTableAppMetadata = this.TrsGenericConnectCommand1Param("query metadata", CommandType.Text, queryAppMetadata, this.QueryTableDelegate, $@"table{count + 1}");
 
