@@ -214,7 +214,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 catch (Exception ex)
                 {
                     Log.Error("Update threw exception", ex);
-                    return false;
+                    throw;
                 }
             }
         }
