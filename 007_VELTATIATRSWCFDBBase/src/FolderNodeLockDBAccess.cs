@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Web;
@@ -191,10 +192,10 @@ namespace VELTATIA.TRS.WCF.DB.Base
         {
             // The date goes into plain SQL text, so each dialect gets its own conversion.
             // Providers with no branch of their own, PostgreSQL among them, keep the
-            // CONVERT(DATETIME, ...) form. That form and the Access form format the date with the
-            // current culture.
+            // CONVERT(DATETIME, ..., 126) form, which takes the date in the invariant ISO 8601
+            // layout. The Access form formats the date with the current culture.
             DbProvider dbProvider = GetDbProvider();
-            string sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}')", limitedLockDate);
+            string sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}', 126)", limitedLockDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
             if (dbProvider == DbProvider.Oracle_ODBC)
             {
                 // The .NET pattern and the TO_DATE mask must describe the same layout. Fractional
@@ -205,7 +206,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             }
             else if (dbProvider == DbProvider.Sql_ODBC)
             {
-                sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}')", limitedLockDate);
+                sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}', 126)", limitedLockDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
             }
             else if (dbProvider == DbProvider.Access_ODBC)
             {
@@ -245,7 +246,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
         public IList<FolderNodeLock> GetFolderNodeLock(IList<long> submissionKeys, DateTime limitedLockDate)
         {
             DbProvider dbProvider = GetDbProvider();
-            string sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}')", limitedLockDate);
+            string sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}', 126)", limitedLockDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
             if (dbProvider == DbProvider.Oracle_ODBC)
             {
                 var sDateFormatForOracle = "YYYY-MM-DD HH24:MI:SS";
@@ -254,7 +255,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             }
             else if (dbProvider == DbProvider.Sql_ODBC)
             {
-                sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}')", limitedLockDate);
+                sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}', 126)", limitedLockDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
             }
             else if (dbProvider == DbProvider.Access_ODBC)
             {
@@ -415,7 +416,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
         public FolderNodeLock FindFolderNodeLock(long folderNodeKey, DateTime limitedLockDate)
         {
             DbProvider dbProvider = GetDbProvider();
-            string sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}')", limitedLockDate);
+            string sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}', 126)", limitedLockDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
             if (dbProvider == DbProvider.Oracle_ODBC)
             {
                 var sDateFormatForOracle = "YYYY-MM-DD HH24:MI:SS";
@@ -424,7 +425,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             }
             else if (dbProvider == DbProvider.Sql_ODBC)
             {
-                sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}')", limitedLockDate);
+                sLimitedLockDate = string.Format("CONVERT(DATETIME, '{0}', 126)", limitedLockDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
             }
             else if (dbProvider == DbProvider.Access_ODBC)
             {
