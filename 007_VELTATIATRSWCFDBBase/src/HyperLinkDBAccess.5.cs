@@ -37,7 +37,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                     // A null group name becomes an empty string, so the parameter always carries a
                     // string value.
-                    linkGroupName = (linkGroupName ?? "").Replace("'", "''");
+                    linkGroupName = linkGroupName ?? "";
                     List<DBParameter> paramList = new List<DBParameter>()
                 {
                     new DBParameter("LINKGROUP_NAME", OleDbType.VarWChar,40,"LINKGROUP_NAME",linkGroupName)
@@ -222,7 +222,10 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     {
                         cmd.Parameters.Add(param.Name, param.Type, param.Size, param.SourceColumn).Value = param.Value;
                     }
-                    cmd.Parameters.Add(param.Name, param.Type, param.Size, param.SourceColumn).Value = param.Value;
+                    else
+                    {
+                        cmd.Parameters.Add(param.Name, param.Type, param.Size, param.SourceColumn).Value = param.Value;
+                    }
                 });
                 // The result table takes its name from the parameter object.
                 return QueryTableDelegate(cmd, paramObject.TableName);
