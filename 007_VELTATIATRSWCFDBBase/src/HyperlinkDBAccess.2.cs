@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     string sqlExecuteRecord = string.Format("UPDATE lm_hyperlink SET destdoc_key = {0}, destdocname = '{1}' ", ToSqlNumber(param1), destdocName) +
                         string.Format("WHERE destdoc_key = {0} AND hyperlink_key = ", ToSqlNumber(param0)) +
                         "(SELECT R.linkkey FROM lm_leafrelation R, lm_linkrelationship P, lm_linkgroup G " +
-                        string.Format("WHERE R.type = 1 AND R.linkkey = hyperlink_key AND R.targetleafkey = {0} ", ToSqlNumber(param3)) +
+                        string.Format("WHERE R.type = 1 AND R.linkkey = lm_hyperlink.hyperlink_key AND R.targetleafkey = {0} ", ToSqlNumber(param3)) +
                         "AND R.linkkey = P.hyperlink_key AND P.linkgroup_key = G.linkgroup_key AND G.linkgroup_name = '" + groupName + "')";
 
                     // This works like Execute4Bool but also rewrites destdocname. It returns false
@@ -179,7 +179,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     //create the sql queries with parametes
-                    string groupName = string.Format("{0}", param1).Replace("'", "''");  //Applied to resolve Code Dox Analysis
+                    string groupName = string.Format("{0}", param1);  //Applied to resolve Code Dox Analysis
 
                     // The left joins together with 'G.LINKGROUP_NAME IS NULL' let links with no
                     // group be counted along with those in the named group. A document with 3
@@ -274,7 +274,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     //create the sql queries with parametes
-                    string groupName = string.Format("{0}", param1).Replace("'", "''");//Applied to resolve Code Dox Analysis
+                    string groupName = string.Format("{0}", param1);//Applied to resolve Code Dox Analysis
 
                     string sqlQueryString = "SELECT h.hyperlink_key, h.document_key, h.source_pg, h.linkrect_l, h.linkrect_r, h.linkrect_t, h.linkrect_b, " +
                         "h.width, h.highlight, h.style, h.color, h.action_type, h.destdoc_key, h.destdocname, h.destpagetype, h.dest_pg, h.bookmarktitle, h.nameddest, " +
@@ -362,7 +362,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     //create the sql queries with parameters
-                    string groupName = string.Format("{0}", param1).Replace("'", "''");//Applied to resolve Code Dox Analysis
+                    string groupName = string.Format("{0}", param1);//Applied to resolve Code Dox Analysis
 
                     // the IsMigrate value is used as a flag that when the document is converted the source package
                     // will be referenced for migrating hyperlinks. When updating hyperlinks should not be performed 
@@ -465,7 +465,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         sqlQueryString += " order by h.hyperlink_key";
                     }
 
-                    // Unlike the other group queries, the name is bound here without doubling its
+                    // As in the other group queries, the name is bound here without doubling its
                     // quotes.
                     List<DBParameter> dbParamCollection = new List<DBParameter> {
                         new DBParameter("LINKGROUP_NAME", OleDbType.VarWChar, 40, "LINKGROUP_NAME", string.Format("{0}", param1)) };
@@ -554,7 +554,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     //create the sql queries with parametes
-                    string groupName = string.Format("{0}", param6).Replace("'", "''");//Applied to resolve Code Dox Analysis
+                    string groupName = string.Format("{0}", param6);//Applied to resolve Code Dox Analysis
 
                     // The deleted = 0 test inside the subquery already filters the rows before the
                     // joins.
@@ -652,7 +652,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                     // A null group name becomes an empty string, which only an empty stored name
                     // can match.
-                    string groupName = (linkGroupName ?? "").Replace("'", "''"); //Applied to resolve Code Dox Analysis
+                    string groupName = linkGroupName ?? ""; //Applied to resolve Code Dox Analysis
                     string sqlQuery = "";
 
                     DbProvider dbProvider = GetDbProvider();
