@@ -26,7 +26,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    String linkGroup = (linkGroupName ?? "").Replace("'", "''");
+                    String linkGroup = linkGroupName ?? "";
 
                     bool isOracleDB = this.GetDbProvider() == Common.Data.Interface.Enums.DbProvider.Oracle;
 
@@ -410,7 +410,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    String linkGroup = (linkGroupName ?? "").Replace("'", "''");
+                    String linkGroup = linkGroupName ?? "";
 
                     String sqlQuery = "";
 
@@ -546,7 +546,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    String linkGroup = (linkGroupName ?? "").Replace("'", "''");
+                    String linkGroup = linkGroupName ?? "";
 
                     String sqlQuery = String.Format("SELECT  COUNT(*) TOTAL_COUNT FROM (SELECT * FROM LM_HYPERLINK WHERE  DOCUMENT_KEY  = {0}) H ", documentKey) +
                             "LEFT OUTER JOIN LM_LINKRELATIONSHIP R ON H.HYPERLINK_KEY = R.HYPERLINK_KEY " +
