@@ -271,9 +271,12 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // OverflowException when the value is outside the Int32 range. The sequence
                     // number is bound as an integer even though the column is compared as text
                     // elsewhere.
-                    originalParameters[1] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
                     originalParameters[3] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
-                    originalParameters[5] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
+                    if (!String.IsNullOrEmpty(sourceApplicationName))
+                    {
+                        originalParameters[1] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
+                        originalParameters[5] = new DBParameter("SequenceNumber", OleDbType.Integer, 0, "SequenceNumber", Convert.ToInt32(sourceSequenceNumber));
+                    }
                 }
 
                 if (String.IsNullOrEmpty(destApplicationName))
