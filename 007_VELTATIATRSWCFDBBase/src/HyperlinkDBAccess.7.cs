@@ -232,7 +232,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             tempDest.""Destination File ID"", tempSrc.""Destination page"", tempSrc.""Named Destination"", tempSrc.""Source ReferenceObjectKey"", 
                             tempDest.""Dest ReferenceObjectKey"", tempSrc.""Hyperlink/Bookmark Key"", 
                             tempSrc.""Status"" from (" + maintableSql + @") tempSrc left join (" + maintableSqlForDest + @") tempDest on tempSrc.""Hyperlink/Bookmark Key"" = tempDest.""Hyperlink/Bookmark Key""
-                                 {2} {3} ";
+                                 where 1 = 1 {2} {3} ";
 
                 // The indexes match the {0} to {5} placeholders: publication, volume, link text,
                 // file name, source date range, destination date range.
