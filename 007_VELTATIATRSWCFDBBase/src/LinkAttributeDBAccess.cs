@@ -342,10 +342,11 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     DataSet dsLinkAttribute = new DataSet("dsLinkAttribute");
-                    // The column list is formatted into the select list, so only word characters,
-                    // whitespace, commas, asterisks and dots are allowed. "AUTHOR, OWNER", "*" and
+                    // The column list is formatted into the select list, so it must be a comma
+                    // separated list of column names, optionally dot qualified, or asterisks, with
+                    // whitespace only around the commas. "AUTHOR, OWNER", "*" and
                     // "LM_LINKATTRIBUTE.STATUS" pass, but "COUNT(*)" fails on the parentheses.
-                    if (param0 == null || !Regex.IsMatch(param0.ToString(), @"^[\w\s,\*\.]+$"))
+                    if (param0 == null || !Regex.IsMatch(param0.ToString(), @"^\s*(?:\*|\w+(?:\.\w+)*(?:\.\*)?)(?:\s*,\s*(?:\*|\w+(?:\.\w+)*(?:\.\*)?))*\s*\z"))
                     {
                         throw new Exception("Column list is not valid!");
                     }
