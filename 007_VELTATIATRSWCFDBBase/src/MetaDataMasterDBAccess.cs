@@ -140,7 +140,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                     cmd.Parameters.Add("METADATAVALUE", OleDbType.VarWChar, 4000, "METADATAVALUE").Value = param.MetaDataValue;
 
-                    cmd.Parameters.Add("ISHIDDEN", OleDbType.Integer, 0, "ISHIDDEN").Value = param.IsHidden;
+                    cmd.Parameters.Add("ISHIDDEN", OleDbType.Integer, 0, "ISHIDDEN").Value = (object) param.IsHidden ?? DBNull.Value;
 
                     return cmd.ExecuteNonQuery();
                 }
