@@ -187,10 +187,10 @@ namespace VELTATIA.TRS.WCF.DB.Base
         {
           DataSet dataSet = new DataSet("dsMissingdata");
           // Convert.ToInt64 means only a number is put into the SQL text: param "42" gives "...
-          // Where SUBPUBMAPKEY = 42". A null param converts to 0, and a non-numeric one throws
+          // Where SUBPUBMAPPINGKEY = 42". A null param converts to 0, and a non-numeric one throws
           // here and is wrapped below.
           long subPubMapKey = Convert.ToInt64(param);
-          string sqlString = $"Select * From ISM_MISSINGDATA Where SUBPUBMAPKEY = {subPubMapKey}";
+          string sqlString = $"Select * From ISM_MISSINGDATA Where SUBPUBMAPPINGKEY = {subPubMapKey}";
           DataTable missingdataTable = TrsGenericConnectCommand1Param<DataTable, string>("Query1DataSet", CommandType.Text, sqlString, QueryTableDelegate, "tbMissingdata");
           dataSet.Tables.Add(missingdataTable);
           return dataSet;
