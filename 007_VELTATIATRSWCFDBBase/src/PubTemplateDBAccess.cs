@@ -199,13 +199,13 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     //TemplateKey
                     updateCommand.Parameters.Add("TemplateKey", OleDbType.BigInt, 0, "TemplateKey").Value = param.TemplateKey;
                     //Name
-                    updateCommand.Parameters.Add("Name", OleDbType.VarWChar, 200, "Name").Value = param.Name;
+                    updateCommand.Parameters.Add("Name", OleDbType.VarWChar, 200, "Name").Value = _dbNullHelper.ToDBNull(param.Name);
                     //Type
-                    updateCommand.Parameters.Add("Type", OleDbType.Integer, 0, "Type").Value = param.Type;
+                    updateCommand.Parameters.Add("Type", OleDbType.Integer, 0, "Type").Value = _dbNullHelper.ToDBNull(param.Type);
                     //DmsRenditionKey
-                    updateCommand.Parameters.Add("DmsRenditionKey", OleDbType.BigInt, 0, "DmsRenditionKey").Value = param.DmsRenditionKey;
+                    updateCommand.Parameters.Add("DmsRenditionKey", OleDbType.BigInt, 0, "DmsRenditionKey").Value = _dbNullHelper.ToDBNull(param.DmsRenditionKey);
                     //Options
-                    updateCommand.Parameters.Add("Options", OleDbType.VarWChar, 2000, "Options").Value = param.Options;
+                    updateCommand.Parameters.Add("Options", OleDbType.VarWChar, 2000, "Options").Value = _dbNullHelper.ToDBNull(param.Options);
 
                     return updateCommand.ExecuteNonQuery();
                 }
