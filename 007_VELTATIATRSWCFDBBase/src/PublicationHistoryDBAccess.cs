@@ -188,7 +188,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
         /// <summary>
         /// Returns one row per publication for the given action code. ACTION_DATE and MAX_JOB_KEY
         /// are separate maxima, so they can come from different history rows. PARAM5 is text, so
-        /// its maximum follows string order. For example, "9" sorts above "10".
+        /// it is cast to a number before its maximum is taken; an empty PARAM5 counts as null.
         /// </summary>
         public DataSet GetAllPublicationHistoryInfo(long actionCode)
         {
@@ -200,7 +200,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     System.Text.StringBuilder sbCommandText = new System.Text.StringBuilder();
                     sbCommandText.Append(" SELECT PUBLICATIONKEY as \"PUBLICATION_KEY\", ");
                     sbCommandText.Append("			MAX(ACTIONDATE) as \"ACTION_DATE\", ");
-                    sbCommandText.Append("			MAX(PARAM5) as \"MAX_JOB_KEY\"	");
+                    sbCommandText.Append("			MAX(CAST(NULLIF(PARAM5, '') AS NUMERIC)) as \"MAX_JOB_KEY\"	");
                     sbCommandText.Append(" FROM IPUB_PUBLICATIONHISTORY ");
                     sbCommandText.Append(" WHERE ACTIONCODE = ").Append(actionCode);
                     sbCommandText.Append(" GROUP BY PUBLICATIONKEY ");
