@@ -189,7 +189,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // procedure instead.
                     if (dbProvder == DbProvider.STPLOLEDB || dbProvder == DbProvider.SqlServerDotNet )
                     {
-                        string sqlCommand = "SELECT RegistryKey AS Id, ParentKey As ParentId, Name AS Name FROM VELVOVO_Registry Key";
+                        string sqlCommand = "SELECT RegistryKey AS Id, ParentKey As ParentId, Name AS Name FROM VELVOVO_Registry";
                         ds.Tables.Add(TrsGenericConnectCommand1Param("Query", CommandType.Text, sqlCommand, QueryTableDelegate, "VelvovoRegistry"));
                     }
                     else
