@@ -230,7 +230,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // With the deleted filters empty, the resource-id test is the first
                         // predicate after WHERE. It is therefore rebuilt here without the leading
                         // AND that the text above carries.
-                        whereStringResourceIdsClause = $" pSubH.StringResourceId IN ({listToString(stringResourceIds.Cast<object>())})";
+                        whereStringResourceIdsClause = stringResourceIds != null && stringResourceIds.Length != 0
+                            ? $" pSubH.StringResourceId IN ({listToString(stringResourceIds.Cast<object>())})"
+                            : " 1 = 1";
 
                         cmdText = string.Format(cmdText, "", "", "", whereStringResourceIdsClause);
                     }
