@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Reflection;
 using log4net;
 using VELTATIA.TRS.WCF.DB.Objects;
@@ -502,9 +503,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // Builds an Oracle date literal. hh together with tt gives a 12-hour clock
                         // plus an AM/PM marker, matching the HH12 and AM parts of the mask, so
                         // 14:05:09 is written as 02:05:09 PM. The month abbreviation and the AM/PM
-                        // text come from the current culture and must be text that the Oracle
+                        // text come from the invariant culture and must be text that the Oracle
                         // session accepts for MON and AM.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // ON (1=0) never matches, so every source row goes through WHEN NOT
                         // MATCHED and the MERGE acts as a plain INSERT ... SELECT. The keys are
                         // then read again from lm_hyperlink with the same Deleted = 1 filter, so
@@ -587,7 +588,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                                     'Archive', 
                                     1, 
                                     'Administration'
-                                FROM {tableName} ah;
+                                FROM {tableName} ah
+                                WHERE identify = '{identifier}';
 
                                 -- 6) Delete moved source rows
                                 DELETE FROM lm_linkattribute
@@ -876,8 +878,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         var identifier = Guid.NewGuid().ToString();
                         // 12-hour time with an AM/PM marker to match HH12 and AM in the mask;
                         // 14:05:09 becomes 02:05:09 PM. The month and marker text follow the
-                        // current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // ON (1=0) never matches, so every deleted bookmark is inserted into the
                         // archive. The keys are then read again with the same Deleted = 1 filter,
                         // which matches the archived set only while no Deleted flag changes in
@@ -1230,8 +1232,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // this run's keys are touched.
                         var identifier = Guid.NewGuid().ToString();
                         // 12-hour clock plus AM/PM to fit the HH12 and AM mask; the month and
-                        // marker text come from the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // marker text come from the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // ON (1=0) turns the MERGE into an insert of every deleted annotation.
                         // Keys are captured afterwards with the same Deleted = 1 filter. Type = 3
                         // on the leaf relations and CONTENTTYPE 3 on the audit rows go together.
@@ -1485,8 +1487,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // cleanup all filter on it.
                         var identifier = Guid.NewGuid().ToString();
                         // 14:05:09 is written as 02:05:09 PM to fit the HH12 and AM mask. Month
-                        // and marker text follow the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // and marker text follow the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // There is no Deleted filter here: every hyperlink tied by a Type 1 leaf
                         // relation to a leaf node of the given submission is archived. The join
                         // yields one row per matching leaf relation, so a hyperlink with two such
@@ -1892,8 +1894,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // tag.
                         var identifier = Guid.NewGuid().ToString();
                         // 12-hour time with an AM/PM marker matches HH12 and AM; the month and
-                        // marker text come from the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // marker text come from the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // The B. prefixes keep those column names from being ambiguous across the
                         // three joined tables. An unprefixed name that also exists in LR or LN
                         // makes the statement fail. DISTINCT collapses the repeated rows a
@@ -2297,8 +2299,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // tag.
                         var identifier = Guid.NewGuid().ToString();
                         // 14:05:09 becomes 02:05:09 PM to fit HH12 and AM; the month and marker
-                        // text come from the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // text come from the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // The DISTINCT runs only over the (ANNOTATION_KEY, DOCUMENT_KEY) pair
                         // inside the IN subquery. The outer select then reads each matching
                         // annotation row once, so ANNOTATION_DATA is never part of a DISTINCT
