@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 					insertCommand.Parameters.Add("ElementName", OleDbType.VarWChar, 500, "ElementName").Value = param.ElementName;
 					insertCommand.Parameters.Add("DtdType", OleDbType.VarWChar, 50, "DtdType").Value = param.DtdType;
 					insertCommand.Parameters.Add("DtdVersion", OleDbType.VarWChar, 50, "DtdVersion").Value = param.DtdVersion;
-					insertCommand.Parameters.Add("Module", OleDbType.Integer, 0, "Module").Value = param.Module;
+					insertCommand.Parameters.Add("Module", OleDbType.Integer, 0, "Module").Value = (object)param.Module ?? DBNull.Value;
 					insertCommand.ExecuteNonQuery();
 					return (long?)returnID.Value;
 				}
@@ -135,7 +135,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 					updateCommand.Parameters.Add("ElementName", OleDbType.VarWChar, 500, "ElementName").Value = param.ElementName;
 					updateCommand.Parameters.Add("DtdType", OleDbType.VarWChar, 50, "DtdType").Value = param.DtdType;
 					updateCommand.Parameters.Add("DtdVersion", OleDbType.VarWChar, 50, "DtdVersion").Value = param.DtdVersion;
-					updateCommand.Parameters.Add("Module", OleDbType.Integer, 0, "Module").Value = param.Module;
+					updateCommand.Parameters.Add("Module", OleDbType.Integer, 0, "Module").Value = (object)param.Module ?? DBNull.Value;
 					// Returns the affected-row count from ExecuteNonQuery, not a key.
 					return updateCommand.ExecuteNonQuery();
 				}
