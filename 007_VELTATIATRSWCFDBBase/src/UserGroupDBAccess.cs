@@ -481,13 +481,16 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // The change date is taken from the server's local clock.
                     newUserObject.PasswordChangeDate = DateTime.Now;
 
-                    this.TrsGenericConnectCommand1Param<bool, VelvovoUsergroup>(
+                    bool updated = this.TrsGenericConnectCommand1Param<bool, VelvovoUsergroup>(
                         MethodBase.GetCurrentMethod().Name,
                         CommandType.Text,
                         String.Empty,
                         UpdatePasswordDelegate,
                         newUserObject
                         );
+
+                    if (!updated)
+                        throw new Exception("Password update failed");
                 }
                 catch (Exception e)
                 {
