@@ -233,18 +233,18 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     // Add the paramater value;
-                    if (!string.IsNullOrEmpty(param[0]))
+                    if (param[0] != null)
                     {
                         // Parameters are added in the same order as their placeholders appear in
                         // the SQL. Reordering these blocks would bind values to the wrong columns.
                         cmd.Parameters.Add("UserName", OleDbType.VarWChar, 200, "UserName").Value = param[0];
                     }
-                    if (!string.IsNullOrEmpty(param[1]))
+                    if (param[1] != null)
                     {
                         cmd.Parameters.Add("ApplicationName", OleDbType.VarWChar, 200, "ApplicationName").Value = param[1];
                     }
 
-                    if (!string.IsNullOrEmpty(param[2]))
+                    if (param[2] != null)
                     {
                         // A sequence value that is not numeric throws FormatException, and one
                         // outside the long range throws OverflowException.
