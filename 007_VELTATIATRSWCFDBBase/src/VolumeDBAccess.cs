@@ -263,7 +263,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     AssignValue(updateCommand.Parameters.Add("OutputLocation", OleDbType.VarWChar, 1500, "OutputLocation"), param.OutputLocation, DBNull.Value);
                     updateCommand.Parameters.Add("SortOrder", OleDbType.Double, 0, "SortOrder").Value = param.SortOrder;
                     AssignValue(updateCommand.Parameters.Add("PrinterOutputFileKey", OleDbType.BigInt, 0, "PrinterOutputFileKey"), param.Printeroutputfilekey, DBNull.Value);
-                    updateCommand.Parameters.Add("OutputPDFVersion", OleDbType.VarWChar, 100, "OutputPDFVersion").Value = param.Outputpdfversion;
+                    AssignValue(updateCommand.Parameters.Add("OutputPDFVersion", OleDbType.VarWChar, 100, "OutputPDFVersion"), param.Outputpdfversion, DBNull.Value);
                     // Returns the number of rows affected. A result of 0 means no row matched the
                     // key.
                     return updateCommand.ExecuteNonQuery();
