@@ -1757,10 +1757,9 @@ namespace VELTATIA.TRS.Validation.Core.Base
 
 
             var uriSchemaFile = Path.GetDirectoryName(submission.Settings.ServerRegion.SchemaConfigurationPath);
-            // The template and style paths are built from the unreplaced configured names under
-            // the schema configuration folder, so they replace the @ProfileName substitution
-            // above.
-            result.ReportTemplate = Path.Combine(uriSchemaFile, reportConfiguration.ReportTemplate);
+            // The template and style paths are placed under the schema configuration folder, and
+            // the template keeps the @ProfileName substitution above.
+            result.ReportTemplate = Path.Combine(uriSchemaFile, result.ReportTemplate);
             result.ReportStyle = Path.Combine(uriSchemaFile, reportConfiguration.ReportStyle);
 
             return result;
@@ -1978,7 +1977,7 @@ namespace VELTATIA.TRS.Validation.Core.Base
         /// <summary>
         /// Drops the first two dotted parts and the last one. For example,
         /// "Error.Val.Backbone.NotExist.Msg" becomes "Backbone.NotExist". With fewer than 3 dots,
-        /// LastIndexOf returns -1 and Substring throws.
+        /// no last part is dropped.
         /// </summary>
         private string ReplaceStringResourceId(string stringResource)
         {
@@ -1987,7 +1986,8 @@ namespace VELTATIA.TRS.Validation.Core.Base
             index = stringResource.IndexOf(".");
             stringResource = stringResource.Substring(index + 1);
             index = stringResource.LastIndexOf(".");
-            stringResource = stringResource.Substring(0, index);
+            if (index >= 0)
+                stringResource = stringResource.Substring(0, index);
 
             return stringResource;
         }
@@ -2167,8 +2167,9 @@ namespace VELTATIA.TRS.Validation.Core.Base
             using (var repository = ServiceHelper().GetDmsMetaRepository())
             using (var ms = new MemoryStream())
             {
-                // The stream is not rewound after Save before this upload, unlike in UploadReport.
+                // The stream is rewound after Save before this upload, as in UploadReport.
                 report.Save(ms);
+                ms.Position = 0;
                 var nextVer = Setting.TargetVersion;
                 repository.FolderCreateRenditionWithStream(ctdDir.Handle, ms, "warnings.xml", type, nextVer);
                 
