@@ -45,8 +45,8 @@ namespace VELTATIA.DRALEVO.Common.Win.IO
             switch (lastError)
             {
                 case 1: exception = new InvalidOperationException(); break;
-                case 2: exception = new DirectoryNotFoundException();break;
-                case 3: exception = new FileNotFoundException();break;
+                case 2: exception = new FileNotFoundException();break;
+                case 3: exception = new DirectoryNotFoundException();break;
                 case 4: exception = new FileLoadException();break;
                 case 5: exception = new UnauthorizedAccessException();break;
                 // Codes 1 to 5 map to .NET exceptions without a message. Any other code becomes a
