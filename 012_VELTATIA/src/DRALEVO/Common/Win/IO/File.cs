@@ -215,8 +215,9 @@ namespace VELTATIA.TRS.Common.Win.IO
 			}
 
 			// CreateFile has no Append disposition. The file is opened or created at offset 0, so
-			// the caller has to seek to the end for appending.
-			if (mode == FileMode.Append)
+			// the stream is moved to the end for appending.
+			bool append = mode == FileMode.Append;
+			if (append)
 				mode = FileMode.OpenOrCreate;
 			
 			SafeFileHandle handle = Win32Native.CreateFile(Convert.ToLongFileName(path), (int)access_d, 
@@ -233,6 +234,8 @@ namespace VELTATIA.TRS.Common.Win.IO
 			// The FileStream takes ownership of the handle, and disposing the stream closes the
 			// file.
 			FileStream stream = new FileStream(handle, access, bufferSize);
+			if (append)
+				stream.Seek(0, SeekOrigin.End);
 			return stream;
 		}
 
