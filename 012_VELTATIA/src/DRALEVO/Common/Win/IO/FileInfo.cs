@@ -75,7 +75,8 @@ namespace VELTATIA.TRS.Common.Win.IO
 			{
 				if(hasher == null) return null;
 				// Compute the hash of the fileStream.
-				byte[] hash = hasher.ComputeHash(OpenRead());
+				byte[] hash;
+				using(FileStream stream = OpenRead()) hash = hasher.ComputeHash(stream);
 				// Encode the hash as lowercase hexadecimals without dashes.
 				return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
 			}			
