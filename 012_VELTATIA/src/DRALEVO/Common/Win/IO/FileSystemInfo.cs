@@ -23,7 +23,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 			//resolving ".." & "."
 			path = path.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
 			// Collapses "." and "..". For example, "C:\a\.\b\..\c" becomes "C:\a\c". A ".." with
-			// nothing before it calls RemoveAt(-1) and throws.
+			// nothing before it is kept.
 			string[] segments = path.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
 			System.Collections.ArrayList buffer = new System.Collections.ArrayList(segments.Length);
 			foreach (string segment in segments)
@@ -33,8 +33,12 @@ namespace VELTATIA.TRS.Common.Win.IO
 					case ".":
 						continue;
 					case "..":
-						buffer.RemoveAt(buffer.Count - 1);
-						continue;
+						if (buffer.Count > 0 && (string)buffer[buffer.Count - 1] != "..")
+						{
+							buffer.RemoveAt(buffer.Count - 1);
+							continue;
+						}
+						break;
 				}
 				buffer.Add(segment);
 			}
