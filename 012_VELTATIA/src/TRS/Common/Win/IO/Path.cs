@@ -677,7 +677,7 @@ namespace VELTATIA.TRS.Common.Win.IO
                     // A UNC path "\\srv\x" splits into "", "", "srv", "x", and the second empty
                     // part was dropped above. One more empty entry is inserted so the join
                     // rebuilds the double leading separator.
-                    if (path.StartsWith(@"\\"))
+                    if (path.StartsWith(@"\\") || path.StartsWith("//"))
                     {
                         resolved.Insert(0, string.Empty);
                     }
