@@ -10,6 +10,7 @@ namespace VELTATIA.TRS.WCF.DMS.ServiceObjects
     [MessageContract]
     public class DocumentCheckInResponse : MessageResponseBase
     {
+        [MessageBodyMember]
         public DmsVersion Result { get; set; }
     }
 }
