@@ -10,6 +10,7 @@ namespace VELTATIA.TRS.WCF.DMS.ServiceObjects
     [MessageContract]
     public class DocumentCheckInWithContentTypeResponse : MessageResponseBase
     {
+        [MessageBodyMember]
         public DmsRendition Result { get; set; }
     }
 }
