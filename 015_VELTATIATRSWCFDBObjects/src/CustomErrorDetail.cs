@@ -35,6 +35,7 @@ namespace VELTATIA.TRS.WCF.DB.Objects
                 // between them has to be inside ErrorInfo or ErrorDetails.
                 return String.Format("{0}{1}", ErrorInfo, ErrorDetails);
             }
+            private set { }
         }
 
 
