@@ -511,7 +511,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             if (!elnerenOpenServices.TryGetValue(elnerenOpenKey, out elnerenOpenService))
             {
                 //Add elnerenOpen as shared object
-                elnerenOpenService = clientElnerenMefPackage.EctdElnerenDtd.Open();
+                elnerenOpenService = clientElnerenMefPackage?.EctdElnerenDtd.Open();
                 elnerenOpenServices.Add(elnerenOpenKey, elnerenOpenService);
             }
 
