@@ -63,8 +63,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         {
             get
             {
-                // The ICH template uses the ICH region and version and the INTERNATIONAL type.
-                return Submission().GetTemplate(Submission().IchRegion + "-" + Submission().IchVersion, "CHAPTER", "INTERNATIONAL");
+                // The ICH template uses the ICH region and version and the INTERNATIONAL category.
+                return Submission().GetTemplate(Submission().IchRegion + "-" + Submission().IchVersion, "INTERNATIONAL", "CHAPTER");
             }
         }
 
