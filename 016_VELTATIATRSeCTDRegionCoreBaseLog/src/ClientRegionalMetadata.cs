@@ -418,7 +418,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                 string mdValue = webMetaDataNodeGroup.metadata.Find(x => x.metadataname == metadataKey).metadatavalue;
                 // The new node is added under the envelope node group resolved by
                 // EnvelopeNodeGroup.
-                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(_metadataNodeGroup, EnvelopeNodeGroup, templateNodeId, metadataKey, mdValue);
+                INodeGroup envelopeNodeGroup = EnvelopeNodeGroup;
+                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(_metadataNodeGroup, envelopeNodeGroup, templateNodeId, metadataKey, mdValue);
                 // The new node's id is written back so that later updates and deletes can find
                 // this entry through nodeGroupKey.
                 webMetaDataNodeGroup.nodeGroupKey = ng.ID;
