@@ -144,7 +144,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
         /// <summary>
         /// Creates a METADATA child under destEnvelopeNodeGroup holding one metadata entry and, if
         /// inherited, an is-inherited flag. The new group is saved and audited. On any failure the
-        /// error is only logged, and the partly built group, or null, is still returned.
+        /// error is logged and rethrown to the caller.
         /// </summary>
         public virtual INodeGroup AddNewNode(INodeGroup nodeGroup, INodeGroup destEnvelopeNodeGroup, string templateNodeId, string metadataKey, string metadataValue, bool inherited = false, bool isRelated = false)
         {
@@ -198,6 +198,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             catch (Exception ex)
             {
                 _log.Error("AddNewNode thrown error", ex);
+                throw;
             }
 
             return newNodeGroup;
