@@ -813,7 +813,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 						long linkId = VcmLink.ID;
 						// Only links that belong to the publication's link group are copied into
 						// the submission's group.
-						if (VcmLinkRelationShip.IsExistLinkRelationShip(linkId, linkGroupId, true))
+						bool linkCopied = VcmLinkRelationShip.IsExistLinkRelationShip(linkId, linkGroupId, true);
+						if (linkCopied)
 						{
 							VcmLink.InsertDb();
 							VcmLinkAuditTrail.Log(VcmLink, VcmActionCode.CreatedWithSourceApp, 
@@ -827,7 +828,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 						}
 
 						long targetLeafKey = VcmLeafRelation.GetTargetLeafNodeKey("VELVOVOPublisher", (int)RelationType.VirtualLink, linkId, pubNodeId);
-						if (targetLeafKey != 0)
+						if (linkCopied && targetLeafKey != 0)
 						{
 							VlmLeafRelation leafRelation = GetVcmLeafRelation();
 							leafRelation.ProductKey = _ectdProductKey;
@@ -1524,6 +1525,11 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 						str = GetFileNameFromReferencePath(document);
 						return str;
 					}
+				}
+				if (document.DmsRendition == null)
+				{
+					str = GetFileNameFromReferencePath(document);
+					return str;
 				}
 				using (LogTimerFactory.DMSTimer(Log, "getValidFileName"))
 				{
