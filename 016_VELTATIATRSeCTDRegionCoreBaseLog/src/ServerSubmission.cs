@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // Application Identifier
             string parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.Docbase);
             var md = (submission.Properties as MetaDataCollection).GetMetaData(fms.Docbase);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.Docbase, parentAppId, 7);
             }
@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             //Product Code 
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.ProductCode);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.ProductCode);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.ProductCode, parentAppId, 8);
             }
@@ -98,7 +98,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             //market
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.Market);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.Market);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.Market, parentAppId, 1);
             }
@@ -106,7 +106,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             //health authority
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.HealthAuthority);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.HealthAuthority);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.HealthAuthority, parentAppId, 2);
             }
@@ -114,7 +114,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // Application Type
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.ApplicationType);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.ApplicationType);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.ApplicationType, parentAppId, 3);
             }
@@ -122,7 +122,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // Application Number
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.ApplicationNumber);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.ApplicationNumber);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.ApplicationNumber, parentAppId, 4);
             }
@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // Application Number Code
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.ApplicationNumberCode);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.ApplicationNumberCode);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.ApplicationNumberCode, parentAppId, 5);
             }
@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // Application Description
             parentAppId = (parentRegNode.Properties as MetaDataCollection).GetMetaDataValue(fms.ApplicationDescription);
             md = (submission.Properties as MetaDataCollection).GetMetaData(fms.ApplicationDescription);
-            if (string.IsNullOrEmpty(parentAppId))
+            if (!string.IsNullOrEmpty(parentAppId))
             {
                 SaveMetadata(md, submission as Common.Region.Core.Base.Logic.NodeGroup, fms.ApplicationDescription, parentAppId, 6);
             }
