@@ -93,7 +93,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                         };
 
                         XslCompiledTransform xslt = new XslCompiledTransform();
-                        if (!File.Exists(styleSheetName))
+                        if (!styleSheetName.StartsWith("http") && !File.Exists(styleSheetName))
                         {
                             var configuration = ObjectGeneratorInstance.GetConfiguration(region, version);
                             var dir = Path.GetDirectoryName(configuration.FilePath);
