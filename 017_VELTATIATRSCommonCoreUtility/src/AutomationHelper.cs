@@ -51,7 +51,7 @@ namespace VELTATIA.TRS.Common.Core.Utility
             else
             {
                 String[] args = AppDomain.CurrentDomain.SetupInformation.ActivationArguments.ActivationData;
-                arguments = HttpUtility.UrlDecode(args[0]);
+                if (args != null && args.Length > 0) arguments = HttpUtility.UrlDecode(args[0]);
             }
 
 
