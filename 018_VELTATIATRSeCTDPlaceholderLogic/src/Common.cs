@@ -314,10 +314,10 @@ namespace VELTATIA.TRS.eCTD.Placeholder.Logic
                     }
                 }
 
-                // Existing leaves are already in the folder, so only new ones are inserted, and
-                // always into the passed folder, even when a template id pointed elsewhere.
+                // Existing leaves are already in the folder, so only new ones are inserted, into
+                // the folder the template id resolved to, or the passed folder when there is none.
                 if (leafObj != null && !existFile)
-                    folder.InsertLeaf(leafObj);
+                    (folderObjects == null ? folder : folderObjects[0]).InsertLeaf(leafObj);
             }
             return true;
         }
