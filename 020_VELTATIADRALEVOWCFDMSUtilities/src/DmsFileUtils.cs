@@ -224,11 +224,11 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 		/// <param name="fileName">Name of the file.</param>
 		/// <returns></returns>
 		public string ReplaceInvalidFileNameChars(string fileName){
-			// Volume separators, invalid path characters and directory separators all become '-',
+			// Volume separators, invalid file-name characters and directory separators all become '-',
 			// e.g. "a:b" becomes "a-b".
 			fileName = fileName.Replace(System.IO.Path.VolumeSeparatorChar, '-');
 			
-			foreach(var invalidPathChar in System.IO.Path.GetInvalidPathChars())
+			foreach(var invalidPathChar in System.IO.Path.GetInvalidFileNameChars())
         fileName = fileName.Replace(invalidPathChar, '-');
 	
 			foreach(var directorySeparatorChar in VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars)
