@@ -218,6 +218,10 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 			{
 				return false;
 			}
+			else if (targetIsNullOrEmpty)
+			{
+				return true;
+			}
 			else
 			{
 				var targetl = new List<string>();
