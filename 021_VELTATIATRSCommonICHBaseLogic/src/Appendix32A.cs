@@ -793,13 +793,19 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                 }
                 string tempM = title.Substring(startIndex, posLength);
                 string[] metadata = tempM.Split(':');
-                htMetadata.Add(metadata[0].ToLower() + ":", metadata[1]);
+                if (metadata.Length > 1)
+                {
+                    htMetadata.Add(metadata[0].ToLower() + ":", metadata[1]);
+                }
                 startIndex = index;
             }
             // The last piece runs from the last label to the end of the title.
             string tempM2 = title.Substring(startIndex, title.Length - startIndex);
             string[] metadata2 = tempM2.Split(':');
-            htMetadata.Add(metadata2[0].ToLower() + ":", metadata2[1]);
+            if (metadata2.Length > 1)
+            {
+                htMetadata.Add(metadata2[0].ToLower() + ":", metadata2[1]);
+            }
             return htMetadata;
         }
 
@@ -1104,7 +1110,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                 string metaFormData = metaCol.GetMetaDataValue(MetadataVariable.DosageForm, "[NULL]") + " " + metaCol.GetMetaDataValue(MetadataVariable.DosageStrength, "[NULL]");
                 string metaManData = metaCol.GetMetaDataValue(MetadataVariable.Manufacturer, "[NULL]");
 
-                string productData = GetMetadataValue(htAppendixData, MetadataVariable.ProductName);
+                string productData = GetMetadataValue(htAppendixData, MetadataVariable.ProductName.ToLower());
                 string substanceData = GetMetadataValue(htAppendixData, MetadataVariable.SubstanceNode.ToLower());
                 string formData = GetMetadataValue(htAppendixData, MetadataVariable.DosageFormNode.ToLower());
                 string manData = GetMetadataValue(htAppendixData, MetadataVariable.ManufacturerNode.ToLower());
