@@ -607,9 +607,9 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                 drugProd.ProductSuffixNumber = productSuffixNumberMetadata.Value;
             }
             products.Add(drugProd);
-            // Creation runs on the new container instance, which has its own state, so this
-            // instance must also record the product in _products.
-            drugProd.CreateProducts(products.ToArray(), ichNodeGroup);
+            // Creation runs on this instance so its TypeICH applies, and the product must also be
+            // recorded in _products.
+            CreateProducts(products.ToArray(), ichNodeGroup);
             // Recording the product lets later titles be found as duplicates and moves the folder
             // name counter forward.
             _products.Add(drugProd);
