@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Common.Configuration.Base
       {
         using (StreamReader stream = new StreamReader(AgentSettings.Default.ConfigurationPath))
         {
-          XmlSerializer serializer = StaticMethods.GetSerializer<Schema>("Schema", null);
+          XmlSerializer serializer = new XmlSerializer(typeof(Configuration));
           Default = (Configuration)serializer.Deserialize(stream);
         }
       }
