@@ -216,8 +216,8 @@ namespace VELTATIA.TRS.Common.PDF.Logic
             FixedRect rc1Temp = new FixedRect(rc1.Left, rc1.Top, rc1.Right, rc1.Bottom);
             FixedRect rc2Temp = new FixedRect(rc2.Left, rc2.Top, rc2.Right, rc2.Bottom);
 
-            // Inflation goes through DoubleToASFixed, which multiplies each edge by 65536 whatever
-            // the tolerance.
+            // Inflation keeps the edges in their own units and rounds each inflated edge to the
+            // nearest whole step.
             PDRectInflate(rc1Temp, leftTolerance, topTolerance, rightTolerance, bottomTolerance);
             PDRectInflate(rc2Temp, leftTolerance, topTolerance, rightTolerance, bottomTolerance);
 
@@ -312,10 +312,10 @@ namespace VELTATIA.TRS.Common.PDF.Logic
         /// </summary>
         public static void PDRectInflate(FixedRect rc, double leftTolerance, double topTolerance, double rightTolerance, double bottomTolerance)
         {
-            rc.Left = FixedHelper.DoubleToASFixed(rc.Left - leftTolerance);
-            rc.Top = FixedHelper.DoubleToASFixed(rc.Top + topTolerance);
-            rc.Right = FixedHelper.DoubleToASFixed(rc.Right + rightTolerance);
-            rc.Bottom = FixedHelper.DoubleToASFixed(rc.Bottom - bottomTolerance);
+            rc.Left = (int)Math.Round(rc.Left - leftTolerance);
+            rc.Top = (int)Math.Round(rc.Top + topTolerance);
+            rc.Right = (int)Math.Round(rc.Right + rightTolerance);
+            rc.Bottom = (int)Math.Round(rc.Bottom - bottomTolerance);
         }
     }
 }
