@@ -25,6 +25,7 @@ namespace VELTATIA.TRS.Common.Win.Base
     /// </remarks>
     public void AddReadOnly(string name, string value)
     {
+      name = name.ToUpper();
       // A duplicate read-only name is ignored silently.
       if(!readOnlyProperties.Contains(name))
       {
@@ -40,6 +41,7 @@ namespace VELTATIA.TRS.Common.Win.Base
     /// <param name="value">Property value.</param>
     public void Add(string name, string value)
     {
+      name = name.ToUpper();
       if(!readOnlyProperties.Contains(name))
       {
         // Adding a name already present but not read-only throws, as Dictionary.Add does.
@@ -60,7 +62,8 @@ namespace VELTATIA.TRS.Common.Win.Base
       }
       set 
       {
-        Dictionary[(object)name.ToUpper()] = value;
+        if(!readOnlyProperties.Contains(name.ToUpper()))
+          Dictionary[(object)name.ToUpper()] = value;
       }
     }
 
