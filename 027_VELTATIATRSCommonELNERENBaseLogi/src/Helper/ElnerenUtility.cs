@@ -248,9 +248,9 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper
 
             XmlNode node = _xmlDocFT.SelectSingleNode("//file-tag/*[@value=" + ToXPathLiteral(fileTagValue) + "]");
             string value = "";
-            if (node != null && node.Attributes["value"] != null)
+            if (node != null && node.Attributes["title"] != null)
             {
-                value = node.Attributes["value"].Value;
+                value = node.Attributes["title"].Value;
             }
             // When no tag matches, Description is empty but Name still holds the requested value.
             return new DescriptiveObject() { Name = fileTagValue, Description = value };
@@ -334,12 +334,12 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper
             infoTypeAttributeName = string.IsNullOrEmpty(infoTypeAttributeName) ? "info-type" : infoTypeAttributeName; //INFO [.REGION TYPE]
             foreach (XmlNode node in nodeList)
             {
-                // Unlike IsValidFileTag, the region is compared without lowering its case, and a
+                // As in IsValidFileTag, the region is compared in lower case, and a
                 // node without the region attribute throws.
                 string currRegion = node.Attributes[infoTypeAttributeName].Value;
 
                 // we also need to determine additional regions (e.g. Regional Extensions)
-                if (currRegion == "ich" || region == "ich" || currRegion == region || (additionalRealmValue != null && additionalRealmValue.Contains(currRegion))) //this is the default region or the current region (e.g. EU, US, JP) or an additional Realm that should also be returned
+                if (currRegion == "ich" || region == "ich" || currRegion == region?.ToLower() || (additionalRealmValue != null && additionalRealmValue.Contains(currRegion))) //this is the default region or the current region (e.g. EU, US, JP) or an additional Realm that should also be returned
                 {
                     string value = node.Attributes["value"].Value;
                     string title = node.Attributes["title"].Value;
