@@ -134,15 +134,14 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                 if (value == null)
                     return;
 
-                // No else here, so for a non-SP value the final else below overwrites the mapped
-                // "case-report-forms" with the raw value.
+                // CRF maps to "case-report-forms"; other values are handled by the branches below.
                 if (String.Compare(value, "CRF", true, CultureInfo.InvariantCulture) == 0)
                 {
                     serverFileTag = "case-report-forms";
                 }
 
                 // SP maps to "subject-profiles" only for region "US".
-                if ((String.Compare(value, "SP", true, CultureInfo.InvariantCulture) == 0) && this.RegionName == "US")
+                else if ((String.Compare(value, "SP", true, CultureInfo.InvariantCulture) == 0) && this.RegionName == "US")
                 {
                     serverFileTag = "subject-profiles";
                 }
