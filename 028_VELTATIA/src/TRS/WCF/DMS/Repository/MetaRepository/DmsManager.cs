@@ -878,13 +878,13 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
                             string targetFileName = objectName;
                             string sourceExt = Path.GetExtension(sourceFile.FullPath);
-                            if (Path.HasExtension(objectName) || string.Compare(Path.GetExtension(objectName), sourceExt, true) != 0)
+                            if (!Path.HasExtension(objectName) || string.Compare(Path.GetExtension(objectName), sourceExt, true) != 0)
                                 targetFileName = objectName + sourceExt;
 
                             //Create the file at the new location
                             using (Stream localfileStream = new FileStream(tempFile.FullName, FileMode.Open, FileAccess.Read, FileShare.Read))
                             {
-                                DmsRendition newFileRendition = repo.FolderCreateRenditionWithStream(targetLocation, localfileStream, objectName, null, 0);
+                                DmsRendition newFileRendition = repo.FolderCreateRenditionWithStream(targetLocation, localfileStream, targetFileName, null, 0);
                                 newFile = repo.RenditionGetFile(newFileRendition);
                             }
 
@@ -943,7 +943,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                             //Create the file at the new location
                             string targetFileName = objectName;
                             string sourceExt = Path.GetExtension(sourceFile.FullPath);
-                            if (Path.HasExtension(objectName) || string.Compare(Path.GetExtension(objectName), sourceExt, true) != 0)
+                            if (!Path.HasExtension(objectName) || string.Compare(Path.GetExtension(objectName), sourceExt, true) != 0)
                                 targetFileName = objectName + sourceExt;
 
                             using (Stream localfileStream = new FileStream(tempFile.FullName, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -1765,6 +1765,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                     var userMapByUser = userCacheManager.GetData(UserMappingCacheKey) as ConcurrentBag<IUserMapping>;
                     if (userMapByUser == null) userMapByUser = new ConcurrentBag<IUserMapping>();
                     userMapByUser.Add(userMap);
+                    userCacheManager.AddOrUpdate(UserMappingCacheKey, userMapByUser);
 
                     lock (loginUser.VelvovoUserMapping)
                     {
