@@ -513,7 +513,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
             {
                 // A study-tagged file is checked only against ELNEREN leaves with the same StudyID.
                 // Its path comes from the folder mapping for its file tag and site ID.
-                foreach (ILeafObject leaf in targetFolder.GetLeafNodes())
+                foreach (ILeafObject leaf in parentFolder.GetLeafNodes())
                 {
                     if (leaf.LeafType == LeafType.MappingDtd || leaf.LeafType == LeafType.ElnerenDtd)
                     {
