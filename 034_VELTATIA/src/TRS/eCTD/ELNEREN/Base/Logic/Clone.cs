@@ -327,7 +327,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
                 try
                 {
                     // With ConvertELNERENToNodeExtension set, eligible items take the else branch to
-                    // node-extension consolidation. ExclusiveLeaves is not checked on that branch.
+                    // node-extension consolidation. ExclusiveLeaves is checked on that branch too.
                     if (item.IsEligibleToClone() &&
                         !configurationSettings.ConvertELNERENToNodeExtension) // Pack.5.1.6.2.Elneren-1.Medium
                     {
@@ -348,7 +348,9 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
                             }
                         }
                     }
-                    else if (item.IsEligibleToClone())
+                    else if (item.IsEligibleToClone() &&
+                             !(item.Handle.StudyLeaf != null &&
+                               configurationSettings.ExclusiveLeaves.Contains(item.Handle.StudyLeaf.ID)))
                         item.ConsolidateToNodeExtension(destSubmission, ref consolidatedLeafs, ref offsetSortOrderDic);
                 }
                 catch (Exception e)
