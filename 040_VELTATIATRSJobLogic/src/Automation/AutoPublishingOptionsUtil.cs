@@ -127,9 +127,8 @@ namespace VELTATIA.TRS.Job.Logic.Automation
                     }
                     else
                     {
-                        // Other values are concatenated unescaped, so a quote or angle bracket in
-                        // a value ends up in the returned markup as is.
-                        joboptionsXml = joboptionsXml + "<Option name=\"" + property.Name + "\" value=\"" + value +
+                        // Other values are escaped for use inside an XML attribute.
+                        joboptionsXml = joboptionsXml + "<Option name=\"" + property.Name + "\" value=\"" + System.Security.SecurityElement.Escape(value) +
                             "\"/>";
                     }
                 }
@@ -139,7 +138,7 @@ namespace VELTATIA.TRS.Job.Logic.Automation
             var version = autoXPJobOptions.GetStringPublicationOption("Version");
             if (!string.IsNullOrEmpty(version))
             {
-                joboptionsXml = joboptionsXml + "<Option name=\"Version\" value=\"" + version + "\"/>";
+                joboptionsXml = joboptionsXml + "<Option name=\"Version\" value=\"" + System.Security.SecurityElement.Escape(version) + "\"/>";
             }
             // DocumentType is emitted, as DMSDocumentType, only for CTD jobs.
             if (!isHybrid)
@@ -147,7 +146,7 @@ namespace VELTATIA.TRS.Job.Logic.Automation
                 var DMSDocumentType = autoXPJobOptions.GetStringPublicationOption("DocumentType");
                 if (!string.IsNullOrEmpty(DMSDocumentType))
                 {
-                    joboptionsXml = joboptionsXml + "<Option name=\"DMSDocumentType\" value=\"" + DMSDocumentType +
+                    joboptionsXml = joboptionsXml + "<Option name=\"DMSDocumentType\" value=\"" + System.Security.SecurityElement.Escape(DMSDocumentType) +
                         "\"/>";
                 }
             }
