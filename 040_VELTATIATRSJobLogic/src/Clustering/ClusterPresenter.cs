@@ -173,6 +173,7 @@ namespace VELTATIA.TRS.Job.Logic.Clustering
 			// Reset drops all unsaved edits by taking a fresh clone of the shared manager.
 			_clusterManager = GetClusterManager().GetClusterManager(this._name).Clone() as ClusterManager;
 			_log.Clear();
+			OnLoad(this, EventArgs.Empty);
 		}
 
 		private void OnClusterChanged(object sender, EventArgs e)
