@@ -1880,7 +1880,8 @@ namespace VELTATIA.TRS.Job.Logic
 
                     // Every assignment appends new FilePath children and never clears the old
                     // ones, so repeated sets add up. Each item is read with the lowercase keys
-                    // contextOfUse, documentType and fullPath.
+                    // contextOfUse, documentType and fullPath, or else with the capitalised keys
+                    // that the getter writes.
                     foreach (dynamic validateNode in value)
                     {
                         string attributeName = Names.FilePath.ToString();
@@ -1888,9 +1889,9 @@ namespace VELTATIA.TRS.Job.Logic
 
                         XmlElement newChild = _document.CreateElement(attributeName);
                         XmlElement child = (XmlElement)node.AppendChild(newChild);
-                        child.SetAttribute(ContextOfUse, Convert.ToString(xmlValue[ContextOfUse]));
-                        child.SetAttribute(DocumentType, Convert.ToString(xmlValue[DocumentType]));
-                        child.SetAttribute(FullPath, Convert.ToString(xmlValue[FullPath]));
+                        child.SetAttribute(ContextOfUse, Convert.ToString(xmlValue[ContextOfUse] ?? xmlValue["ContextOfUse"]));
+                        child.SetAttribute(DocumentType, Convert.ToString(xmlValue[DocumentType] ?? xmlValue["DocumentType"]));
+                        child.SetAttribute(FullPath, Convert.ToString(xmlValue[FullPath] ?? xmlValue["FullPath"]));
                     }
                 }
             }
