@@ -22,8 +22,8 @@ namespace VELTATIA.TRS.Job.Logic
         /// </summary>
         readonly ILog Log = LogManager.GetLogger(typeof(PubJobOptions));
         /// <summary>
-        /// Built the first time Keys is read and never rebuilt, so options added later, such as by
-        /// SetNodeID, are not in it.
+        /// Built the first time Keys is read; cleared by SetNodeID when it adds an option, so it is
+        /// rebuilt on the next read.
         /// </summary>
         private ArrayList _keyList = null;
 
@@ -158,6 +158,7 @@ namespace VELTATIA.TRS.Job.Logic
                 XmlAttribute attrV = jobOptionsElement.OwnerDocument.CreateAttribute(Value);
                 attrV.Value = newNodeID.ToString();
                 optionElement.Attributes.Append(attrV);
+                _keyList = null;
 
                 return true;
 
