@@ -35,7 +35,13 @@ namespace VELTATIA.TRS.Common.Data.Logic
 		public HierarchalHashtable this[int index] 
 		{
 			get { return (HierarchalHashtable) List[index]; }
-			set { List[index] = value; }
+			set
+			{
+				HierarchalHashtable old = (HierarchalHashtable) List[index];
+				if (old != null) old.Parent = null;
+				value.Parent = _owner;
+				List[index] = value;
+			}
 		}
 
 		#endregion
