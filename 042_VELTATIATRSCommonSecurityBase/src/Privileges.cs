@@ -303,13 +303,19 @@ namespace VELTATIA.TRS.Common.Security.Base
         public bool IsNonePrivilege(IPrivileges priv, String read, String write, String delete)
         {
 
-            if (!priv.GetPrivilege(read) &&
-                    !priv.GetPrivilege(write) &&
-                    !priv.GetPrivilege(delete))
+            if (!priv.GetPrivilege(FindKey(priv, read)) &&
+                    !priv.GetPrivilege(FindKey(priv, write)) &&
+                    !priv.GetPrivilege(FindKey(priv, delete)))
             {
                 return true;
             }
             return false;
+        }
+
+        private static Object FindKey(IPrivileges priv, String name)
+        {
+            Type type = (priv as Privileges)?._type;
+            return type != null && name != null && Enum.IsDefined(type, name) ? Enum.Parse(type, name) : null;
         }
 
         /// <summary>
