@@ -121,7 +121,7 @@ namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic
 	    {
 		    SubPubMappingCollection subPubMappings = subm.GetSubPubMappings() as SubPubMappingCollection;
 		    foreach(SubPubMapping mapping in subPubMappings)
-			    if(mapping.DataModel.PublicationKey == null) return false;
+			    if(mapping.DataModel.PublicationKey != null) return false;
 		    return true;
 	    }	
 
