@@ -106,9 +106,9 @@ namespace VELTATIA.TRS.ISM.Region.Core.Base.Logic
         {
             var template = this.EctdTemplateService.CreateTemplate();
 
-            // The result is not stored in the template's data model, so the type check below reads
-            // whatever that model already holds.
-            template.Data2Object(item.Metadata.DataRow);
+            // The result is stored in the template's data model, so the type check below reads
+            // this item's metadata.
+            template.DataModel = template.Data2Object(item.Metadata.DataRow);
             var baseValue = SortBaseValue(item);
             if (template.DataModel.Type == "ICH")
             {
