@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.Common.Validation.Package.Logic
                 foreach (var validation in validationLocator.AllValidations)
                 {
                     var validationType = validation.Value.GetType();
-                    childContainer.RegisterType<IValidation>(validationType.FullName);
+                    childContainer.RegisterInstance<IValidation>(validationType.FullName, validation.Value);
                     childContainer.BuildUp(validationType, validation.Value);
                 }
 
