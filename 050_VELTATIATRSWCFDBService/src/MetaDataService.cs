@@ -84,6 +84,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
                     if (!this.cache.Contains(fileName)) // NOT cache.Contains(fileName)
                     {
                         this._isReport = false;
+                        this._isFindIchPackage = false;
                         string serverPluginPath = this.PackagePath;
                         if (Path.IsPathRooted(serverPluginPath))
                         {
@@ -300,8 +301,10 @@ namespace VELTATIA.TRS.WCF.DB.Service
                     }
 
                 }
-                string xPathQuery = "//JobQueueOptions/default|//JobQueueOptions/data[not(@name = preceding::*/@name and @option = preceding::*/@option)]";
-                jobQueueOptions.Root.ReplaceAll(jobQueueOptions.Root.XPathSelectElements(xPathQuery));
+                string xPathQuery = "//JobQueueOptions/default|//JobQueueOptions/data";
+                var candidates = jobQueueOptions.Root.XPathSelectElements(xPathQuery).ToList();
+                jobQueueOptions.Root.ReplaceAll(candidates.Where((e, i) => e.Name != xPathDataElement || e.Attribute("name") == null || e.Attribute("option") == null
+                    || !candidates.Take(i).Any(p => (string)p.Attribute("name") == e.Attribute("name").Value && (string)p.Attribute("option") == e.Attribute("option").Value)).ToList());
                 metaDataXml.LoadXml(jobQueueOptions.ToString());
                 return metaDataXml;
             }
@@ -342,8 +345,9 @@ namespace VELTATIA.TRS.WCF.DB.Service
                 {
                     string pluginDir = string.IsNullOrEmpty(PluginDirNestedDir) ? dir : Path.Combine(dir, PluginDirNestedDir);
 
-                    string filePath = Path.Combine(pluginDir, templatePath, fileName);
-                    if (File.Exists(filePath))
+                    string baseDir = Path.GetFullPath(Path.Combine(pluginDir, templatePath)) + Path.DirectorySeparatorChar;
+                    string filePath = Path.GetFullPath(Path.Combine(pluginDir, templatePath, fileName));
+                    if (filePath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase) && File.Exists(filePath))
                     {
                         templateFilePath = filePath;
                         state.Break();
