@@ -98,7 +98,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             if (dsTitles.Tables[0].Rows.Count == 0)
                 return null;
  
-            ArrayList titleObjects = new AlternateTitleCollection();
+            AlternateTitleCollection titleObjects = new AlternateTitleCollection();
             foreach (DataRow row in dsTitles.Tables[0].Rows)
             {
                 IAlternateTitle title = this.GetAlternateTitle();
