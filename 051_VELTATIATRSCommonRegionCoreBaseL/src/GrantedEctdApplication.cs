@@ -241,9 +241,9 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         var rr = r.GetRegionalByName(region);
         var gp = this.EctdApplication.GetCombinedApplicationUserPrivilege(rr, dsPriv, appKey, user);
 
-        // The scan stops at the first application where any combined privilege exists. That
-        // privilege is not checked against Disabled here.
-        if (gp != null)
+        // The scan stops at the first application where a combined privilege other than Disabled
+        // exists.
+        if (gp != null && gp.GetPrivilegeFlag(typeof(AccessPrivileges)) != (long)AccessPrivileges.Disabled)
         {
           return true;
         }
