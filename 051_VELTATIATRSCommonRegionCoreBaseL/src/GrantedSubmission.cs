@@ -379,7 +379,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                         // list keeps its first privilege.
                         var gSub = subList[subKey] as GrantedSubmission;
                         if (gSub != null)
-                            gSub.Privileges = Privileges.CombinePrivilege(typeof(AccessPrivileges), gSub.Privileges, new Privileges().LoadPrivileges(typeof(AccessPrivileges), Convert.ToInt64(row["Privilege"])));
+                            gSub.Privileges = new Privileges().CombinePrivilege(typeof(AccessPrivileges), gSub.Privileges, new Privileges().LoadPrivileges(typeof(AccessPrivileges), Convert.ToInt64(row["Privilege"])));
                     }
                 }
             }
