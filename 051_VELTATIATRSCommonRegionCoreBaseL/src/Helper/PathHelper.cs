@@ -5,7 +5,7 @@ using VELTATIA.TRS.Common.Utility.Helper;
 namespace VELTATIA.TRS.Common.Region.Core.Base.Logic.Helper
 {
     /// <summary>
-    /// The constructor is private and throws, so Combine cannot be called from outside.
+    /// The constructor is private and throws, so Combine is called statically.
     /// </summary>
     public class PathHelper
     {
@@ -19,7 +19,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic.Helper
         /// If either part is empty or blank the other is returned, untrimmed when path1 is the
         /// missing one. Example: "a/", "b" with '/' gives "a/b".
         /// </summary>
-        public string Combine(string path1, string path2, char directorySeparatorChar)
+        public static string Combine(string path1, string path2, char directorySeparatorChar)
         {
             var separatorChars = new[]
             {
