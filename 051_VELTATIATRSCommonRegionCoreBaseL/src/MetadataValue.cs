@@ -162,17 +162,16 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         }
 
         /// <summary>
-        /// Returns the converted model but does not assign it to DataModel, so this instance is
-        /// left unchanged.
+        /// Converts the row, assigns the result to DataModel and returns it.
         /// </summary>
         public Data.Domain.VelvovoMetadatavalue Data2Object(DataRow row)
         {
-            return row.ConvertToModel<Data.Domain.VelvovoMetadatavalue>();
+            DataModel = row.ConvertToModel<Data.Domain.VelvovoMetadatavalue>();
+            return DataModel;
         }
 
         /// <summary>
-        /// Each row is passed to Data2Object on a new instance, but the result is discarded, so the
-        /// added instances keep their default models.
+        /// Each row is passed to Data2Object on a new instance, which takes the row's model.
         /// </summary>
         public System.Collections.CollectionBase GetByMetadataName(string name)
          {
