@@ -83,6 +83,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         public VelvovoMissingdata Data2Object(DataRow row)
         {
            DataModel = row.ConvertToModel<VelvovoMissingdata>();
+           ID = DataModel.Datakey;
            return DataModel;
         }
 
