@@ -144,7 +144,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             var dsSubItems = this.GetMyReviewDataSet(user);
             MyReviewCollection cllSubItems = new MyReviewCollection();
             // Early exit returns the empty collection without touching the factory.
-            if (dsSubItems.Tables[0].Rows.Count == 0)
+            if (dsSubItems.Tables.Count == 0 || dsSubItems.Tables[0].Rows.Count == 0)
                 return cllSubItems;
             foreach (DataRow drSubItem in dsSubItems.Tables[0].Rows)
             {
@@ -160,7 +160,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
         /// <summary>
         /// Product 1 reads submission reviews and 2 publication reviews; any other product gets an
-        /// empty DataSet with no tables, so GetMyReviewList then fails on Tables[0].
+        /// empty DataSet with no tables, which GetMyReviewList treats as an empty list.
         /// </summary>
         public DataSet GetMyReviewDataSet(IUser user)
         {
