@@ -200,7 +200,8 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             {
                 IMetaData newMetadata = new MetaData(this, metadata.Name, metadata.Value, seq++);
                 newMetadata.InsertDb();
-                var properties = new MetaDataCollection() { newMetadata };
+                var properties = (MetaDataCollection)Properties;
+                properties.Add(newMetadata);
                 Properties = properties;
             }
         }
