@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             {
                 // The check is case-sensitive, so "all" resolves to Unknown while "All" resolves
                 // to the All sentinel.
-                if (name.Equals("All")) return All;
+                if (string.Equals(name, "All")) return All;
                 return Unknown;
             }
             return regionalObject;
@@ -150,8 +150,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// <returns>All region objects</returns>
         public virtual IEnumerable<IRegionalObject> GetRegionalList(bool nameSort = false)
         {
-            // The list is built once and cached on this instance. GetRegionalDescriptionList later
-            // replaces it.
+            // The list is built once and cached on this instance.
             if (KnownRegionals == null)
             {
                 List<IRegionalObject> listRegion = new List<IRegionalObject>();
@@ -222,10 +221,9 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                     item.RegionName.ToUpper(), item.RegionDescription));
                 count++;
             }
-            // This overwrites the cached list with one that ignores configured order and uses
-            // descriptions. From then on, GetRegionalList returns this version.
-            KnownRegionals = listRegion;
-            return nameSort ? KnownRegionals.OrderBy(r => r.Name) : KnownRegionals;
+            // This list ignores configured order and uses descriptions. It is not cached, so
+            // GetRegionalList keeps its own version.
+            return nameSort ? listRegion.OrderBy(r => r.Name) : listRegion;
         }
         /// <summary>
         /// Returns list of all regional names, including All
