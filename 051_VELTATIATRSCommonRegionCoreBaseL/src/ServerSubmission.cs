@@ -344,15 +344,15 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
 
         #region Leaf Objects
         /// <summary>
-        /// Walks back through Previous only when includePrevious is true. The loop calls the
-        /// single-argument ContainsLeaf on this instance, which queries with this
+        /// Walks back through Previous only when includePrevious is true. Each iteration checks
+        /// the submission at the cursor, which queries with that submission's
         /// DataModel.SubmissionKey.
         /// </summary>
         public override bool ContainsLeaf(string href, bool includePrevious)
         {
             for (ISubmission cursor = this; cursor != null; cursor = cursor.Previous as Submission)
             {
-                if (ContainsLeaf(href))
+                if (((Submission)cursor).ContainsLeaf(href, false))
                     return true;
                 if (!includePrevious) break;
             }
