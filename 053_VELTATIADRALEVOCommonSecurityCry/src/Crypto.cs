@@ -366,7 +366,13 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
                                     , desProvider.CreateDecryptor(ivKey
                                     , encryptionAlgorithm.GetBytes(strKey)), CryptoStreamMode.Read);
 
-      cryptoStream.Read(inputByteArray, 0, inputByteArray.Length);
+      int totalRead = 0;
+      int bytesRead;
+      while (totalRead < inputByteArray.Length
+             && (bytesRead = cryptoStream.Read(inputByteArray, totalRead, inputByteArray.Length - totalRead)) > 0)
+      {
+        totalRead += bytesRead;
+      }
 
       string output = encryptionAlgorithm.GetString(inputByteArray);
 
