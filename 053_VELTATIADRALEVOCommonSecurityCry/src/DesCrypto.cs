@@ -20,8 +20,11 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
 
     public byte[] EncryptDes(Stream inputstream, string key)
     {
-      byte[] readbytes = new byte[inputstream.Length];
-      inputstream.Read(readbytes, 0, readbytes.Length);
+      byte[] readbytes = new byte[inputstream.Length - inputstream.Position];
+      int offset = 0;
+      int count;
+      while (offset < readbytes.Length && (count = inputstream.Read(readbytes, offset, readbytes.Length - offset)) > 0)
+        offset += count;
       return EncryptDes(readbytes, key);
     }
 
