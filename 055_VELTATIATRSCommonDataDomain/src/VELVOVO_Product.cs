@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.Common.Data.Domain
         [System.Runtime.Serialization.DataMember]
         public int? IsDeleted { get; set; } // IsDeleted
 
-        [System.Runtime.Serialization.DataMember]
+        [System.Runtime.Serialization.IgnoreDataMember]
         public string MFASecretKey { get; set; } // for MFA Security
 
         // Reverse navigation
