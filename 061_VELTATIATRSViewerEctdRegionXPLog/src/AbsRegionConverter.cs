@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Region.XP.Logic
 
         protected virtual void ProcessNodeExtensions(Submission submission, EctdNodeGroup node, string[] modules = null)
         {
-            var leafHasExtensions = node.Leaves.Where(l => !string.IsNullOrEmpty(l.NodesExtensions) && (modules == null || modules.Length == 0 || modules.Contains(l.Module.ToString(), StringComparer.InvariantCultureIgnoreCase)));
+            var leafHasExtensions = (node.Leaves ?? new List<EctdLeafObject>()).Where(l => !string.IsNullOrEmpty(l.NodesExtensions) && (modules == null || modules.Length == 0 || modules.Contains(l.Module.ToString(), StringComparer.InvariantCultureIgnoreCase)));
             foreach (var leaf in leafHasExtensions)
             {
                 // Several extension paths are joined by "//" in one field; each path uses "/"
