@@ -87,8 +87,9 @@ namespace VELTATIA.TRS.API.Main.Controllers.DossierView
 
                 // The two nulls are the selected node and the sequence tree, and false marks this
                 // as a plain load rather than a related-sequence load; compare the true passed by
-                // GetDossierRelatedSequence.
-                var result = await OutlineTreeBusiness.GetDossier(dossierModel.DossierKey.ToString(), dossierModel.DossierName, dossierModel.SequenceNumber,
+                // GetDossierRelatedSequence. A missing key (0) is passed as none, so the dossier is
+                // then found by its name.
+                var result = await OutlineTreeBusiness.GetDossier(dossierModel.DossierKey > 0 ? dossierModel.DossierKey.ToString() : null, dossierModel.DossierName, dossierModel.SequenceNumber,
                 dossierModel.TreeView, null, null, resources, false,dossierModel.LangCode, 
                 dossierModel.IsOpened, token, dossierModel.IsRefresh, dossierModel.IsTOC,dossierModel.DossierType);
 
