@@ -266,6 +266,17 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task AGrantedArchivedDossierOpensByItsNameAlone()
+        {
+            var name = Unique("named-");
+            var dossierKey = ArchivedDossier("US", name);
+
+            var open = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/OutlineTree", "{\"DossierName\":\"" + name + "\",\"TreeView\":\"CummulateTreeView\"}"));
+            Assert.Equal(dossierKey, (long)open["dossierKey"]);
+            Assert.True((bool)open["canAccessDossier"]);
+        }
+
+        [Fact]
         public async Task TheBackboneLabelsASequenceWithItsSubmissionTypeAndTheGroupViewListsASequenceAnotherDossierHoldsUnderItsApplication()
         {
             var name = Unique("labelled-");
@@ -310,6 +321,25 @@ namespace Backend.Tests.Viewer
             var backbone = new JObject { ["FolderType"] = "Backbone", ["DossierKey"] = dossierKey, ["FolderPath"] = root["fullPath"], ["Node"] = new JObject { ["Id"] = "root", ["NodeType"] = "Backbone" } };
             var nodes = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FolderStructure/get-child-nodes", backbone.ToString()))["leafNodes"];
             Assert.Equal(new[] { "0000", "0001" }, nodes.Select(n => (string)n["name"]));
+        }
+
+        [Fact]
+        public async Task ALabelledSequenceNodeShowsOnlyTheModulesGrantedOnItsSequence()
+        {
+            var name = Unique("modules-");
+            var dossierKey = ArchivedDossier("US", name);
+            Folder(name, name, Path.Combine("0000", "m1", "cover.pdf"), Path.Combine("0000", "m2", "summary.pdf"));
+            await Send(HttpMethod.Put, "/api/viewer/UserManagement/UpdateUserMapping",
+                "{\"UserId\":" + _sid + ",\"Dms\":\"File System\",\"Volume\":\"" + name + "\",\"UserName\":\"mapped\",\"Password\":\"secret\",\"LoggedinUserName\":\"tester\"}");
+            // Of sequence 0000, module 1 only (module privilege 216, bit 1).
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege) SELECT @user, submissionkey, 216, 1 FROM vwr_indx_submission WHERE dossierkey = @dossier AND sequencenumber = '0000'",
+                ("user", long.Parse(_sid)), ("dossier", dossierKey));
+
+            // The node's text is its label; its sequence comes in Submission.
+            var sequence = new JObject { ["FolderType"] = "Submission", ["DossierKey"] = dossierKey, ["NodeText"] = "0000 <font color='gray'>[original-application]</font>", ["Submission"] = "0000",
+                ["FolderPath"] = @"\\" + name + @"\archive\" + name + @"\0000", ["Node"] = new JObject { ["Id"] = "0000", ["ParentId"] = "root", ["NodeType"] = "Submission" } };
+            var nodes = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FolderStructure/get-child-nodes", sequence.ToString()))["leafNodes"];
+            Assert.Equal(new[] { "m1" }, nodes.Select(n => (string)n["name"]));
         }
 
         [Fact]
