@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("Fail to get UserName List on AuditTrail Report", err);
-                return StatusCode((int)HttpStatusCode.BadGateway, err);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
 
@@ -55,7 +55,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception err)
             {
                 _log.Error("Fail to get AuditTrail Report", err);
-                return StatusCode((int)HttpStatusCode.BadGateway, err);
+                return StatusCode((int)HttpStatusCode.BadGateway);
 
             }
         }
