@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot Get Workflow Status UpdateDossierSequenceStatus.", ex);
-                return StatusCode((int)HttpStatusCode.BadGateway, ex);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
 
@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot Get Workflow Status UpdateSectionDocumentStatus.", ex);
-                return StatusCode((int)HttpStatusCode.BadGateway, ex);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
 
@@ -168,7 +168,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot Get Workflow Status For Dossier.", ex);
-                return StatusCode((int)HttpStatusCode.BadGateway, ex);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
 
@@ -192,7 +192,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot Get Workflow Status For Dossier.", ex);
-                return StatusCode((int)HttpStatusCode.BadGateway, ex);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
 
@@ -217,7 +217,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             {
                 // The log text says "Dossier" although this path serves a submission.
                 _log.Error("Cannot Get Workflow Status For Dossier.", ex);
-                return StatusCode((int)HttpStatusCode.BadGateway, ex);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
 
@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             catch (Exception ex)
             {
                 _log.Error("Cannot get setting rule.", ex);
-                return StatusCode((int)HttpStatusCode.BadGateway, ex);
+                return StatusCode((int)HttpStatusCode.BadGateway);
             }
         }
     }
