@@ -113,7 +113,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers.Admin
             try
             {
                 IActionResult result = null;
-                // A failure is answered with a bare 500.
+                // A failure is answered with a bare 502.
                 await Task.Factory.StartNew(() => { result = Ok(_subtypeConfigurationBusiness.GetSubtypes()); });
                 return result;
             }
