@@ -98,6 +98,20 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task TheRemoteFileManagerRefusesSeveralPathsWhenALaterOneIsInADossierTheUserMayNotRead()
+        {
+            string repository = Unique("rfm-"), granted = Unique("granted-"), other = Unique("other-");
+            var repositoryKey = Repository(repository);
+            Grant(SeedEctdDossier(repositoryKey, granted));
+            SeedEctdDossier(repositoryKey, other);
+            string Path(string dossier) => (@"\\Archive\" + repository + @"\" + dossier + @"\0000\cover.pdf").Replace(@"\", @"\\");
+
+            var refused = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileManager/HasAccessRight", "{\"fullPath\":[\"" + Path(granted) + "\",\"" + Path(other) + "\"]}"));
+            Assert.False(refused["success"].Value<bool>());
+            Assert.Equal("lacks_read_access", (string)refused["message"]);
+        }
+
+        [Fact]
         public async Task TheRemoteFileManagerRefusesTheDeniedFolderNamedInAnotherLetterCase()
         {
             async Task<JObject> Check(string path) => JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileManager/HasAccessRight", "{\"fullPath\":\"" + path.Replace(@"\", @"\\") + "\"}"));
