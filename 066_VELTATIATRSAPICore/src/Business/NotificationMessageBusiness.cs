@@ -775,9 +775,7 @@ namespace VELTATIA.TRS.API.Core.Business
                     // Without a subject, the display name of the notification type is used, found
                     // by reverse lookup on the MESSAGETYPES values.
                     mailMessage.Subject = string.IsNullOrEmpty(model.Subject) == true ? TrsNotificationTypeConstants.MESSAGETYPES.FirstOrDefault(x => x.Value == model.NotificationType).Key : model.Subject;
-                    // The body is encoded as ASCII, so characters outside that range will not
-                    // reach the recipient as written.
-                    mailMessage.BodyEncoding = Encoding.ASCII;
+                    mailMessage.BodyEncoding = Encoding.UTF8;
                     mailMessage.IsBodyHtml = false;
 
                     mailMessage.Body = message;
