@@ -746,7 +746,7 @@ namespace VELTATIA.TRS.API.Core.Services
                     mailMessage.To.Add(mailTo);
                 }
                 mailMessage.Subject = subject;
-                mailMessage.BodyEncoding = Encoding.ASCII;
+                mailMessage.BodyEncoding = Encoding.UTF8;
                 mailMessage.IsBodyHtml = true;
                 mailMessage.Body = body;
 
