@@ -847,7 +847,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         mail.To.Add(to);
                     }
                     mail.Subject = subject;
-                    mail.BodyEncoding = Encoding.ASCII;
+                    mail.BodyEncoding = Encoding.UTF8;
                     mail.IsBodyHtml = false;
                     mail.Body = content;
                     string[] hostsplit = host.Split(":".ToCharArray(), 2);
@@ -1275,7 +1275,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         mail.To.Add(mailto);
                     }
                     mail.Subject = subject;
-                    mail.BodyEncoding = Encoding.ASCII;
+                    mail.BodyEncoding = Encoding.UTF8;
                     mail.IsBodyHtml = false;
                     mail.Body = content;
 
@@ -1486,7 +1486,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         mail.To.Add(mailto);
                     }
                     mail.Subject = subject;
-                    mail.BodyEncoding = Encoding.ASCII;
+                    mail.BodyEncoding = Encoding.UTF8;
                     mail.IsBodyHtml = false;
                     mail.Body = content;
 
