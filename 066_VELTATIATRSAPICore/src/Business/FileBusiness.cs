@@ -2337,7 +2337,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 }
 
                 // Step 2: Read and modify QDF content
-                var qdfContent = File.ReadAllText(qdfPath, Encoding.UTF8);
+                var qdfContent = File.ReadAllText(qdfPath, Encoding.Latin1);
 
                 // Track whether we made any changes
                 bool wasModified = false;
@@ -2378,7 +2378,7 @@ namespace VELTATIA.TRS.API.Core.Business
                     Log.Info($"Applied {modificationCount} margin-to-padding conversions in XFA rich-text styles.");
 
                     // Step 3: Write modified QDF back to file
-                    File.WriteAllText(qdfPath, qdfContent, Encoding.UTF8);
+                    File.WriteAllText(qdfPath, qdfContent, Encoding.Latin1);
 
                     // Step 4: Validate modified QDF
                     var checkCommand = $@"qpdf --check ""{qdfPath}""";
