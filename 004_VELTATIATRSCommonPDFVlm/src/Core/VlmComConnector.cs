@@ -4511,9 +4511,9 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			if (_objectTable.Contains(objectItem))
 			{
 				object[] key2Value = _objectTable[objectItem] as object[];
-				if (key2Value[0] is DmsFolder)
+				if (key2Value[1] is DmsFolder)
 				{
-					DmsFolder dmsFolder = key2Value[0] as DmsFolder;
+					DmsFolder dmsFolder = key2Value[1] as DmsFolder;
 					return dmsFolder.InitialID;
 				}
 			}
@@ -4527,13 +4527,13 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			if (_objectTable.Contains(objectItem))
 			{
 				object[] key2Value = _objectTable[objectItem] as object[];
-				if (key2Value[0] is DmsVolume)
+				if (key2Value[1] is DmsVolume)
 				{
-					result = (key2Value[0] as DmsVolume).DmsRepositoryName;
+					result = (key2Value[1] as DmsVolume).DmsRepositoryName;
 				}
 				else
 				{
-					result = ServiceHelper.DmsManager.GetDriverName((key2Value[0] as DmsObject).Volume.DmsRepositoryName);
+					result = ServiceHelper.DmsManager.GetDriverName((key2Value[1] as DmsObject).Volume.DmsRepositoryName);
 				}
 
 				return result;
