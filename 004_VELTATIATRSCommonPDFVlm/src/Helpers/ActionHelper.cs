@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
 
                     // actionObj is still the action dictionary here, so this walks into its D
                     // entry.
-                    while (actionObj.GetType() == CosTypes.coDictionary)
+                    while (actionObj != null && actionObj.GetType() == CosTypes.coDictionary)
                         actionObj = actionObj.DictGet("D");
                     if (actionObj == null || actionObj.GetType() == CosTypes.coNull)
                         return actionInfo;
@@ -172,7 +172,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Helpers
                 case "URI":
                     actionInfo.Action = ActionTypes.URI;
                     // Follows nested URI entries until a non-dictionary is reached.
-                    while (actionObj.GetType() == CosTypes.coDictionary)
+                    while (actionObj != null && actionObj.GetType() == CosTypes.coDictionary)
                         actionObj = actionObj.DictGet("URI");
                     if (actionObj == null || actionObj.GetType() == CosTypes.coNull)
                         return actionInfo;
