@@ -542,6 +542,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 }
                 else
                 {
+                    isFullPrivilegePub = true;
                     sl = GetDataFromPublisher(selectedObjectName);
                     if (!isFullPrivilegePub)
                         throw new CustomException(pubPrivilegeMessage);
