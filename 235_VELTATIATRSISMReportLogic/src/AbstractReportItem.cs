@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.ISM.Report.Interface.Models;
+using VELTATIA.TRS.WCF.DB.Objects;
 
 namespace VELTATIA.TRS.ISM.Report.Logic
 {
@@ -50,5 +51,20 @@ namespace VELTATIA.TRS.ISM.Report.Logic
         }
 
         public abstract ReportDataSource GetData(DataRequest dataRequest);
+
+        /// <summary>
+        /// The CustomErrorDetail a fault carries; null when its detail is of another type.
+        /// </summary>
+        protected static CustomErrorDetail GetCustomErrorDetail(System.ServiceModel.Channels.MessageFault fault)
+        {
+            try
+            {
+                return fault.GetDetail<CustomErrorDetail>();
+            }
+            catch (System.Runtime.Serialization.SerializationException)
+            {
+                return null;
+            }
+        }
     }
 }

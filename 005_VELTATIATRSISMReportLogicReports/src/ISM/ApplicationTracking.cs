@@ -264,7 +264,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 var fault = fex.CreateMessageFault();
                 if (fault.HasDetail)
                 {
-                    var detail = fault.GetDetail<CustomErrorDetail>();
+                    var detail = GetCustomErrorDetail(fault);
                     if (detail != null)
                     {
                         Log.Error(detail.ErrorDetails, fex);

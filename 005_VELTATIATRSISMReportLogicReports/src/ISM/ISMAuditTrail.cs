@@ -210,7 +210,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 var faultException = fe.CreateMessageFault();
                 if (faultException.HasDetail)
                 {
-                    CustomErrorDetail detail = faultException.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail detail = GetCustomErrorDetail(faultException);
                     if (detail != null)
                     {
                         Log.Error(detail.ErrorDetails, fe);

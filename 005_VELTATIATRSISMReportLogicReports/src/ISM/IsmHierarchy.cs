@@ -367,7 +367,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 MessageFault messageFault = ex.CreateMessageFault();
                 if (messageFault.HasDetail)
                 {
-                    var detail = messageFault.GetDetail<CustomErrorDetail>();
+                    var detail = GetCustomErrorDetail(messageFault);
                     if (detail != null)
                     {
                         Log.Error(detail.ErrorDetails, ex);

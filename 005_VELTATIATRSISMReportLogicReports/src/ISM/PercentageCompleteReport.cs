@@ -623,7 +623,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 System.ServiceModel.Channels.MessageFault mf = fe.CreateMessageFault();
                 if (mf.HasDetail)
                 {
-                    CustomErrorDetail customErrorDetail = mf.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail customErrorDetail = GetCustomErrorDetail(mf);
                     if (customErrorDetail != null)
                     {
                         Log.Error(customErrorDetail.ErrorDetails, fe);

@@ -493,7 +493,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
                 var messageFault = ex.CreateMessageFault();
                 if (messageFault.HasDetail)
                 {
-                    CustomErrorDetail detail = messageFault.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail detail = GetCustomErrorDetail(messageFault);
                     if (detail != null)
                     {
                         Log.Error(detail.ErrorDetails, ex);

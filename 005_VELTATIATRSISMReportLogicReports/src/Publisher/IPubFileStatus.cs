@@ -219,7 +219,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
                 var fault = ex.CreateMessageFault();
                 if (fault.HasDetail)
                 {
-                    var error = fault.GetDetail<CustomErrorDetail>();
+                    var error = GetCustomErrorDetail(fault);
                     if (error != null)
                     {
                         Log.Error(error.ErrorDetails, ex);

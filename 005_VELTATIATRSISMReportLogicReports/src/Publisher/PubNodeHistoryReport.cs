@@ -205,7 +205,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
                 MessageFault mf = fe.CreateMessageFault();
                 if (mf.HasDetail)
                 {
-                    CustomErrorDetail fault = mf.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail fault = GetCustomErrorDetail(mf);
                     if (fault != null)
                     {
                         Log.Error(fault.ErrorDetails, fe);

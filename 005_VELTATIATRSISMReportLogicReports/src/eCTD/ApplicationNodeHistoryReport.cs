@@ -189,7 +189,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 var faultMsg = e.CreateMessageFault();
                 if (faultMsg.HasDetail)
                 {
-                    var reDetail = faultMsg.GetDetail<CustomErrorDetail>();
+                    var reDetail = GetCustomErrorDetail(faultMsg);
                     if (reDetail != null)
                     {
                         Log.Error(reDetail.ErrorDetails, e);

@@ -209,7 +209,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 
                 if (fault.HasDetail)
                 {
-                    CustomErrorDetail inner = fault.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail inner = GetCustomErrorDetail(fault);
 
                     if (inner != null)
                     {

@@ -484,7 +484,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
 				var MessageFault = wex.CreateMessageFault();
 				if (MessageFault.HasDetail)
 				{
-					var detail = MessageFault.GetDetail<CustomErrorDetail>();
+					var detail = GetCustomErrorDetail(MessageFault);
 					if (detail != null)
 					{
 						Log.Error(detail.ErrorDetails, wex);

@@ -243,7 +243,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 var messageFault = serviceEx.CreateMessageFault();
                 if (messageFault.HasDetail)
                 {
-                    var errorDetail = messageFault.GetDetail<CustomErrorDetail>();
+                    var errorDetail = GetCustomErrorDetail(messageFault);
                     if (errorDetail != null)
                     {
                         Log.Error(errorDetail.ErrorDetails, serviceEx);

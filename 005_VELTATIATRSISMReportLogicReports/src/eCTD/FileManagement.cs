@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 var faultMessage = fe.CreateMessageFault();
                 if (faultMessage.HasDetail)
                 {
-                    CustomErrorDetail faultDetail = faultMessage.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail faultDetail = GetCustomErrorDetail(faultMessage);
                     if (faultDetail != null)
                     {
                         Log.Error(faultDetail.ErrorDetails, fe);

@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 // the fault's own message is returned.
                 if (messageFault.HasDetail)
                 {
-                    var errorDetail = messageFault.GetDetail<CustomErrorDetail>();
+                    var errorDetail = GetCustomErrorDetail(messageFault);
                     if (errorDetail != null)
                     {
                         Log.Error(errorDetail.ErrorDetails, faultEx);

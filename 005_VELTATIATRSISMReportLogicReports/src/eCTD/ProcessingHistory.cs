@@ -175,7 +175,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 var messageFault = fex.CreateMessageFault();
                 if (messageFault.HasDetail)
                 {
-                    CustomErrorDetail myErrorDetail = messageFault.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail myErrorDetail = GetCustomErrorDetail(messageFault);
                     if (myErrorDetail != null)
                     {
                         Log.Error(myErrorDetail.ErrorDetails, fex);

@@ -252,7 +252,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 MessageFault fault = soapEx.CreateMessageFault();
                 if (fault.HasDetail)
                 {
-                    var customErrorDetail = fault.GetDetail<CustomErrorDetail>();
+                    var customErrorDetail = GetCustomErrorDetail(fault);
                     if (customErrorDetail != null)
                     {
                         Log.Error(customErrorDetail.ErrorDetails, soapEx);
