@@ -648,6 +648,15 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TwoLinksToTheSameMissingFileAreBothDropped()
+        {
+            string keyword = $"{{\"action\":\"Open_File\",\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialID\":\"missing-{Guid.NewGuid():N}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
+            var validated = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/dmsdocument/validateDmsFiles", $"{{\"keywords\":[{keyword},{keyword}]}}"));
+            Assert.Empty(validated["resultKeys"]);
+            Assert.Equal(2, validated.Value<int>("validatedNum"));
+        }
+
+        [Fact]
         public async Task LinksSavedWithoutALeafRelationAreListedAndDeletedTogether()
         {
             string initialId = "loose-" + Guid.NewGuid().ToString("N");
