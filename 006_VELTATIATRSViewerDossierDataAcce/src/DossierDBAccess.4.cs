@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 					{
 						// Release path: only the row held by this machine's name is cleared.
 						sql = string.Format("UPDATE {0} SET {1} = ?, {3} = ? WHERE {2} = ? AND {1} = ?", Tables.DOSSIER, DOSSIER_FIELD.ValidatedBy, DOSSIER_FIELD.DossierKey, DOSSIER_FIELD.ValidatedDate);
-						p.Add(new DbParameter { Name = DOSSIER_FIELD.ValidatedBy, Value = machineName });
+						p.Add(new DbParameter { Name = DOSSIER_FIELD.ValidatedBy, Value = DBNull.Value });
 						p.Add(new DbParameter { Name = DOSSIER_FIELD.ValidatedDate, Value = DBNull.Value });
 						p.Add(new DbParameter { Name = DOSSIER_FIELD.DossierKey, Value = dossierKey });
 						p.Add(new DbParameter { Name = "ValidatedByCondition", Value = Environment.MachineName });
