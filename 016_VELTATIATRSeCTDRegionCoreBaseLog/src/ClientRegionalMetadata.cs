@@ -447,7 +447,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             {
                 var metadata = webMetaDataNodeGroup.metadata.Find(x => x.metadataname == metadataKey);
                 // Unlike AddMetaData, this adds under the group resolved by EnvNodeGroup.
-                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, EnvNodeGroup, templateNodeId, metadataKey, metadata.metadatavalue);
+                INodeGroup envNodeGroup = EnvNodeGroup;
+                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, envNodeGroup, templateNodeId, metadataKey, metadata.metadatavalue);
                 var version = metadata?.version;
                 // When the model carries no version, the latest version of this value in the
                 // metadata file is stored instead.
@@ -472,7 +473,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             try
             {
                 string mdValue = webMetaDataNodeGroup.metadata.Find(x => x.metadataname == metadataKey).metadatavalue;
-                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, EnvNodeGroup, templateNodeId, metadataKey, mdValue);
+                INodeGroup envNodeGroup = EnvNodeGroup;
+                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, envNodeGroup, templateNodeId, metadataKey, mdValue);
                 webMetaDataNodeGroup.nodeGroupKey = ng.ID;
                 return webMetaDataNodeGroup;
             }
