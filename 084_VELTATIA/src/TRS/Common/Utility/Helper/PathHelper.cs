@@ -528,7 +528,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
             {
                 segmentCollector.Add(".");
             }
-            else if (segmentCollector[0].Length == 0 && path.StartsWith(@"\\"))
+            else if (segmentCollector[0].Length == 0 && (path.StartsWith(@"\\") || path.StartsWith("//")))
             {
                 // Inserts a blank segment to the front of the array in order to keep the UNC backslashes.
                 segmentCollector.Insert(0, String.Empty);
