@@ -22,6 +22,7 @@ namespace Backend.Tests.Foundation
         [InlineData("a/..", ".")]
         [InlineData("../../a", "../../a")]
         [InlineData("http://host/a/../b", "http://host/b")]
+        [InlineData("//srv/share/a/../b", "//srv/share/b")]
         [InlineData("", ".")]
         public void ResolveRelativePathsFoldsDotSegments(string path, string expected)
         {
