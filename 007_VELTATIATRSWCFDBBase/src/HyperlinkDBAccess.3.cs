@@ -170,9 +170,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     string sqlcommand = "";
-                    // Single quotes are doubled before the value is bound to the ? placeholder
-                    // below.
-                    var linkGroupName1 = (linkGroupName ?? "").Replace("'", "''");
+                    // The name is bound as it is to the ? placeholder below.
+                    var linkGroupName1 = linkGroupName ?? "";
                     if (pageRange == null || pageRange.Length == 0)
                     {
                         // Hyperlinks are first narrowed to this document in the inner select, then
@@ -266,7 +265,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    var linkGroupName1 = (linkGroupName ?? "").Replace("'", "''");
+                    var linkGroupName1 = linkGroupName ?? "";
                     bool isOracle = GetDbProvider() == DbProvider.Oracle;
                     // On Oracle, ROWNUM is assigned in the inner select after the joins and the
                     // group filter. Other providers number rows by hyperlink_key descending.
@@ -391,7 +390,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    var linkGroupName1 = (linkGroupName ?? "").Replace("'", "''");
+                    var linkGroupName1 = linkGroupName ?? "";
 
                     // "L.READONLY = 1" is ANDed with the group condition, which stays in brackets
                     // so that the OR does not bypass the readonly and deleted filters.
