@@ -2536,7 +2536,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             tempDest.""Destination File ID"", tempSrc.""Destination page"", tempSrc.""Named Destination"", tempSrc.""Source ReferenceObjectKey"", 
                             tempDest.""Dest ReferenceObjectKey"", tempSrc.""Hyperlink/Bookmark Key"", 
                             tempSrc.""Status"" from (" + prim1Table + @") tempSrc left join (" + prim2Table + @") tempDest on tempSrc.""Hyperlink/Bookmark Key"" = tempDest.""Hyperlink/Bookmark Key""
-                                 {2} {3} ";
+                                 where 1 = 1 {2} {3} ";
 
                 string[] p = new string[6];
                 // Slot map for the publication report: 0/1 are the publication and volume inside
