@@ -703,7 +703,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                             -- 6) Report count
                             SELECT COUNT(*) FROM {{11}};
-                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // The closing SELECT COUNT(*) is the only statement in the script that
                         // returns rows, and long.Parse below reads its value. A row-returning
                         // statement added earlier in the script could be read in its place.
@@ -815,7 +815,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             END CATCH;
 
                             DROP TABLE IF EXISTS {{12}}; -- Drop the temporary table
-                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // SELECT @ArchivedCount = COUNT(*) only assigns a variable and returns no
                         // rows, so the SELECT after COMMIT is the single result read here.
                         ret = TrsGenericConnectCommand($"Archive Deleted Hyperlinks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1074,7 +1074,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                             --Count the number of moved bookmarks
                             SELECT COUNT(*) FROM {{11}};
-                            ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+                            ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // The trailing SELECT COUNT(*) is the only row-returning statement in the
                         // script, and it is what gets returned here.
                         ret = TrsGenericConnectCommand($"Archive Deleted Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1178,7 +1178,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             END CATCH;
 
                             DROP TABLE IF EXISTS {{12}};
-                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row; the earlier
                         // assignment SELECT does not.
                         ret = TrsGenericConnectCommand($"Archive Deleted Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1358,7 +1358,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                                 -- Count the number of moved annotations
                             SELECT COUNT(*) FROM {{9}};
-                        ", tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName);
                         // The closing SELECT COUNT(*) is the one row-returning statement, and its
                         // value is returned here.
                         ret = TrsGenericConnectCommand($"Archive Deleted Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1438,7 +1438,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							END CATCH;
 
 							DROP TABLE IF EXISTS {{10}};
-						", tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // Only the SELECT after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Deleted Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -1719,7 +1719,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
 						SELECT COUNT(*) FROM {{16}};
 						COMMIT;
-						", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
 
                         // Returns the count selected before COMMIT.
                         ret = TrsGenericConnectCommand($"Archive Submission Hyperlinks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1844,7 +1844,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             END CATCH;
 
                             DROP TABLE IF EXISTS {{17}}; -- Drop the temporary table
-                        ", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Submission Hyperlinks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2130,7 +2130,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             --Count the number of moved bookmarks
                             SELECT COUNT(*) FROM {{16}};
                             COMMIT;
-                            ", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+                            ", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // Returns the count selected before COMMIT.
                         ret = TrsGenericConnectCommand($"Archive Submission Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2248,7 +2248,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							END CATCH;
 
 							DROP TABLE IF EXISTS {{17}};
-						", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Submission Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2473,7 +2473,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             -- Count the number of moved annotations
                             SELECT COUNT(*) FROM {{14}};
                             COMMIT;
-                            ", tableName, tableName, submissionKey, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName);
+                            ", tableName, tableName, submissionKey, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName);
                         // Returns the count selected before COMMIT.
                         ret = TrsGenericConnectCommand($"Archive Submission Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2567,7 +2567,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							END CATCH;
 
 							DROP TABLE IF EXISTS {{15}};
-						", tableName, tableName, tableName, submissionKey, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, tableName, submissionKey, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Submission Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
