@@ -711,6 +711,19 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheLinksOfAGroupWhoseNameHoldsAnApostropheAreCountedAndListed()
+        {
+            string initialId = "apostrophe-" + Guid.NewGuid().ToString("N");
+            string group = "O'Brien's " + initialId.Substring(11, 16);
+            string document = Document(initialId).Replace("\"version\"", $"\"groupName\":\"{group}\",\"leafNodeKey\":7,\"version\"");
+            string link = $"\"groupName\":\"{group}\",\"appType\":\"eCTDXPress\",\"curUser\":\"tester\",\"sourceDoc\":{document}";
+            await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlinks", $"[{{\"sourcePage\":1,\"destPage\":2,{link}}},{{\"sourcePage\":1,\"destPage\":3,{link}}}]");
+
+            Assert.Equal(2, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getLinkCountFromDB/0", document)).Value<long>("count"));
+            Assert.Equal(2, JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{document},\"hyperlinkType\":0}}")).Count);
+        }
+
+        [Fact]
         public async Task ADocumentWithoutReconciledLinksHasNoneToListNorDelete()
         {
             string document = Document("unreconciled-" + Guid.NewGuid().ToString("N"));
