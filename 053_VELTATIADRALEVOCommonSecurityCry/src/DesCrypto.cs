@@ -78,8 +78,11 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
 
       if (inputstream.CanSeek)
       {
-        readbytes = new byte[inputstream.Length];
-        inputstream.Read(readbytes, 0, readbytes.Length);
+        readbytes = new byte[inputstream.Length - inputstream.Position];
+        int offset = 0;
+        int count;
+        while (offset < readbytes.Length && (count = inputstream.Read(readbytes, offset, readbytes.Length - offset)) > 0)
+          offset += count;
         return DecryptDes(readbytes, key);
       }
       else
