@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic.XP
         {
             // Only leaves with extension paths that pass the module filter are used; the filter
             // matches case-insensitively against the module's string form.
-            foreach (var leaf in node.Leaves.Where(l => !string.IsNullOrEmpty(l.NodesExtensions) &&
+            foreach (var leaf in (node.Leaves ?? new List<EctdLeafObject>()).Where(l => !string.IsNullOrEmpty(l.NodesExtensions) &&
                                                         (modules == null || modules.Length == 0 || modules.Contains(l.Module.ToString(), StringComparer.InvariantCultureIgnoreCase))))
             {
                 // One leaf may carry several folder paths separated by "//"; empty pieces are
