@@ -331,8 +331,8 @@ namespace VELTATIA.TRS.WCF.DB.Service
                 string dirpath = Path.GetDirectoryName(objconfig.FilePath);
                 if (!string.IsNullOrEmpty(dirpath))
                 {
-                    var tempfilepath = Path.Combine(dirpath, templatePath, arrayfileName[1].ToString().Trim());
-                    if (File.Exists(tempfilepath))
+                    var tempfilepath = Path.GetFullPath(Path.Combine(dirpath, templatePath, arrayfileName[1].ToString().Trim()));
+                    if (tempfilepath.StartsWith(Path.GetFullPath(Path.Combine(dirpath, templatePath)) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) && File.Exists(tempfilepath))
                     {
                         templateFilePath = tempfilepath;
                     }
@@ -368,8 +368,8 @@ namespace VELTATIA.TRS.WCF.DB.Service
                     int length = rootPath.Length - (startindex);
                     rootPath = rootPath.Substring(startindex, length);
                 }
-                string filePath = Path.Combine(rootPath, templatePath, fileName);
-                if (File.Exists(filePath))
+                string filePath = Path.GetFullPath(Path.Combine(rootPath, templatePath, fileName));
+                if (filePath.StartsWith(Path.GetFullPath(Path.Combine(rootPath, templatePath)) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) && File.Exists(filePath))
                 {
                     templateFilePath = filePath;
                 }
