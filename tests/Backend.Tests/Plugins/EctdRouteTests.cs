@@ -438,6 +438,16 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task AUserDisabledOnItsOnlyApplicationMayNotUseTheFilters()
+        {
+            long user = AsNewUser();
+            long app = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, creationdate) VALUES (@name, 1, now()) RETURNING applicationkey",
+                ("name", "ectd-tests-" + Guid.NewGuid().ToString("N").Substring(0, 8)));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@app, 3, @user, 0, 1)", ("app", app), ("user", user));
+            Assert.Equal("false", await (await Send(HttpMethod.Post, "/api/ectd/accessprivilege/FiltersCommandService", "[]")).Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task TheSectionValidationProfilesRefuseAUserWithoutPrivileges()
         {
             AsNewUser();
