@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Reflection;
 using log4net;
 using VELTATIA.TRS.WCF.DB.Objects;
@@ -502,9 +503,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // Builds an Oracle date literal. hh together with tt gives a 12-hour clock
                         // plus an AM/PM marker, matching the HH12 and AM parts of the mask, so
                         // 14:05:09 is written as 02:05:09 PM. The month abbreviation and the AM/PM
-                        // text come from the current culture and must be text that the Oracle
+                        // text come from the invariant culture and must be text that the Oracle
                         // session accepts for MON and AM.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // ON (1=0) never matches, so every source row goes through WHEN NOT
                         // MATCHED and the MERGE acts as a plain INSERT ... SELECT. The keys are
                         // then read again from lm_hyperlink with the same Deleted = 1 filter, so
@@ -587,7 +588,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                                     'Archive', 
                                     1, 
                                     'Administration'
-                                FROM {tableName} ah;
+                                FROM {tableName} ah
+                                WHERE identify = '{identifier}';
 
                                 -- 6) Delete moved source rows
                                 DELETE FROM lm_linkattribute
@@ -701,7 +703,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                             -- 6) Report count
                             SELECT COUNT(*) FROM {{11}};
-                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // The closing SELECT COUNT(*) is the only statement in the script that
                         // returns rows, and long.Parse below reads its value. A row-returning
                         // statement added earlier in the script could be read in its place.
@@ -813,7 +815,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             END CATCH;
 
                             DROP TABLE IF EXISTS {{12}}; -- Drop the temporary table
-                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // SELECT @ArchivedCount = COUNT(*) only assigns a variable and returns no
                         // rows, so the SELECT after COMMIT is the single result read here.
                         ret = TrsGenericConnectCommand($"Archive Deleted Hyperlinks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -876,8 +878,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         var identifier = Guid.NewGuid().ToString();
                         // 12-hour time with an AM/PM marker to match HH12 and AM in the mask;
                         // 14:05:09 becomes 02:05:09 PM. The month and marker text follow the
-                        // current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // ON (1=0) never matches, so every deleted bookmark is inserted into the
                         // archive. The keys are then read again with the same Deleted = 1 filter,
                         // which matches the archived set only while no Deleted flag changes in
@@ -1072,7 +1074,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                             --Count the number of moved bookmarks
                             SELECT COUNT(*) FROM {{11}};
-                            ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+                            ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // The trailing SELECT COUNT(*) is the only row-returning statement in the
                         // script, and it is what gets returned here.
                         ret = TrsGenericConnectCommand($"Archive Deleted Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1176,7 +1178,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             END CATCH;
 
                             DROP TABLE IF EXISTS {{12}};
-                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row; the earlier
                         // assignment SELECT does not.
                         ret = TrsGenericConnectCommand($"Archive Deleted Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1230,8 +1232,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // this run's keys are touched.
                         var identifier = Guid.NewGuid().ToString();
                         // 12-hour clock plus AM/PM to fit the HH12 and AM mask; the month and
-                        // marker text come from the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // marker text come from the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // ON (1=0) turns the MERGE into an insert of every deleted annotation.
                         // Keys are captured afterwards with the same Deleted = 1 filter. Type = 3
                         // on the leaf relations and CONTENTTYPE 3 on the audit rows go together.
@@ -1356,7 +1358,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                                 -- Count the number of moved annotations
                             SELECT COUNT(*) FROM {{9}};
-                        ", tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName);
                         // The closing SELECT COUNT(*) is the one row-returning statement, and its
                         // value is returned here.
                         ret = TrsGenericConnectCommand($"Archive Deleted Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1436,7 +1438,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							END CATCH;
 
 							DROP TABLE IF EXISTS {{10}};
-						", tableName, tableName, tableName, tableName, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // Only the SELECT after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Deleted Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -1485,8 +1487,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // cleanup all filter on it.
                         var identifier = Guid.NewGuid().ToString();
                         // 14:05:09 is written as 02:05:09 PM to fit the HH12 and AM mask. Month
-                        // and marker text follow the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // and marker text follow the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // There is no Deleted filter here: every hyperlink tied by a Type 1 leaf
                         // relation to a leaf node of the given submission is archived. The join
                         // yields one row per matching leaf relation, so a hyperlink with two such
@@ -1717,7 +1719,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
 						SELECT COUNT(*) FROM {{16}};
 						COMMIT;
-						", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
 
                         // Returns the count selected before COMMIT.
                         ret = TrsGenericConnectCommand($"Archive Submission Hyperlinks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
@@ -1842,7 +1844,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             END CATCH;
 
                             DROP TABLE IF EXISTS {{17}}; -- Drop the temporary table
-                        ", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+                        ", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Submission Hyperlinks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -1892,8 +1894,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // tag.
                         var identifier = Guid.NewGuid().ToString();
                         // 12-hour time with an AM/PM marker matches HH12 and AM; the month and
-                        // marker text come from the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // marker text come from the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // The B. prefixes keep those column names from being ambiguous across the
                         // three joined tables. An unprefixed name that also exists in LR or LN
                         // makes the statement fail. DISTINCT collapses the repeated rows a
@@ -2128,7 +2130,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             --Count the number of moved bookmarks
                             SELECT COUNT(*) FROM {{16}};
                             COMMIT;
-                            ", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+                            ", tableName, tableName, submissionKey, tableName, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // Returns the count selected before COMMIT.
                         ret = TrsGenericConnectCommand($"Archive Submission Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2246,7 +2248,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							END CATCH;
 
 							DROP TABLE IF EXISTS {{17}};
-						", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, tableName, submissionKey, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Submission Bookmarks objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2297,8 +2299,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // tag.
                         var identifier = Guid.NewGuid().ToString();
                         // 14:05:09 becomes 02:05:09 PM to fit HH12 and AM; the month and marker
-                        // text come from the current culture.
-                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt") + "', 'DD-MON-YYYY HH12:MI:SS AM')";
+                        // text come from the invariant culture.
+                        var date = "TO_DATE('" + currentDate.ToString("dd-MMM-yyyy hh:mm:ss tt", CultureInfo.InvariantCulture) + "', 'DD-MON-YYYY HH12:MI:SS AM')";
                         // The DISTINCT runs only over the (ANNOTATION_KEY, DOCUMENT_KEY) pair
                         // inside the IN subquery. The outer select then reads each matching
                         // annotation row once, so ANNOTATION_DATA is never part of a DISTINCT
@@ -2471,7 +2473,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                             -- Count the number of moved annotations
                             SELECT COUNT(*) FROM {{14}};
                             COMMIT;
-                            ", tableName, tableName, submissionKey, tableName, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName);
+                            ", tableName, tableName, submissionKey, tableName, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName);
                         // Returns the count selected before COMMIT.
                         ret = TrsGenericConnectCommand($"Archive Submission Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }
@@ -2565,7 +2567,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							END CATCH;
 
 							DROP TABLE IF EXISTS {{15}};
-						", tableName, tableName, tableName, submissionKey, tableName, username, currentDate, tableName, submissionKey, username, currentDate, tableName, tableName, tableName, tableName, tableName);
+						", tableName, tableName, tableName, submissionKey, tableName, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, submissionKey, username, currentDate.ToString("yyyy-MM-dd'T'HH:mm:ss", CultureInfo.InvariantCulture), tableName, tableName, tableName, tableName, tableName);
                         // Only SELECT @ArchivedCount after COMMIT returns a row.
                         ret = TrsGenericConnectCommand($"Archive Submission Annotation objects", CommandType.Text, sqlScript, ExecuteScalarQueryDelegate);
                     }

@@ -418,7 +418,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                 string mdValue = webMetaDataNodeGroup.metadata.Find(x => x.metadataname == metadataKey).metadatavalue;
                 // The new node is added under the envelope node group resolved by
                 // EnvelopeNodeGroup.
-                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(_metadataNodeGroup, EnvelopeNodeGroup, templateNodeId, metadataKey, mdValue);
+                INodeGroup envelopeNodeGroup = EnvelopeNodeGroup;
+                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(_metadataNodeGroup, envelopeNodeGroup, templateNodeId, metadataKey, mdValue);
                 // The new node's id is written back so that later updates and deletes can find
                 // this entry through nodeGroupKey.
                 webMetaDataNodeGroup.nodeGroupKey = ng.ID;
@@ -446,7 +447,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             {
                 var metadata = webMetaDataNodeGroup.metadata.Find(x => x.metadataname == metadataKey);
                 // Unlike AddMetaData, this adds under the group resolved by EnvNodeGroup.
-                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, EnvNodeGroup, templateNodeId, metadataKey, metadata.metadatavalue);
+                INodeGroup envNodeGroup = EnvNodeGroup;
+                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, envNodeGroup, templateNodeId, metadataKey, metadata.metadatavalue);
                 var version = metadata?.version;
                 // When the model carries no version, the latest version of this value in the
                 // metadata file is stored instead.
@@ -471,7 +473,8 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             try
             {
                 string mdValue = webMetaDataNodeGroup.metadata.Find(x => x.metadataname == metadataKey).metadatavalue;
-                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, EnvNodeGroup, templateNodeId, metadataKey, mdValue);
+                INodeGroup envNodeGroup = EnvNodeGroup;
+                INodeGroup ng = EnvelopeLogic.GetCommonLogic.Value.AddNewNode(this.NodeGroup, envNodeGroup, templateNodeId, metadataKey, mdValue);
                 webMetaDataNodeGroup.nodeGroupKey = ng.ID;
                 return webMetaDataNodeGroup;
             }

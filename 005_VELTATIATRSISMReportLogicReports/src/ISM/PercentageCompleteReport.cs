@@ -531,16 +531,18 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                     // The privilege flags are read only after the fetch has finished. Any
                     // submission without access aborts the whole report with the last message
                     // recorded, even if other submissions were readable.
+                    isFullPrivilegeApp = true;
                     sl = GetDataFromEctdXpress(selectedObjectName, dataRequest.CriteriaValues[2].Value.ToString());
 
-                    // The flag is an instance field that is never set back to true, so a denial
-                    // stays in force for every later call on this same report instance.
+                    // The flag is an instance field that is set back to true before each fetch, so
+                    // a denial applies only to the current request.
                     if (!isFullPrivilegeApp)
                         throw new CustomException(appPrivilegeMessage);
 
                 }
                 else
                 {
+                    isFullPrivilegePub = true;
                     sl = GetDataFromPublisher(selectedObjectName);
                     if (!isFullPrivilegePub)
                         throw new CustomException(pubPrivilegeMessage);
@@ -621,7 +623,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 System.ServiceModel.Channels.MessageFault mf = fe.CreateMessageFault();
                 if (mf.HasDetail)
                 {
-                    CustomErrorDetail customErrorDetail = mf.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail customErrorDetail = GetCustomErrorDetail(mf);
                     if (customErrorDetail != null)
                     {
                         Log.Error(customErrorDetail.ErrorDetails, fe);

@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 // it is normalised.
                 if (_isXmlPost)
                 {
-                    creationDateAfter = DateTime.MaxValue;
+                    creationDateAfter = DateTime.MinValue;
                 }
 
                 // The bounds are widened to whole days, so both the start and the end date are
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                 var faultMessage = fe.CreateMessageFault();
                 if (faultMessage.HasDetail)
                 {
-                    CustomErrorDetail faultDetail = faultMessage.GetDetail<CustomErrorDetail>();
+                    CustomErrorDetail faultDetail = GetCustomErrorDetail(faultMessage);
                     if (faultDetail != null)
                     {
                         Log.Error(faultDetail.ErrorDetails, fe);

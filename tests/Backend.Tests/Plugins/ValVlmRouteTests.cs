@@ -648,6 +648,15 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TwoLinksToTheSameMissingFileAreBothDropped()
+        {
+            string keyword = $"{{\"action\":\"Open_File\",\"dms\":\"File System\",\"volume\":\"vlm-tests\",\"initialID\":\"missing-{Guid.NewGuid():N}\",\"version\":\"1.0\",\"contentType\":\"pdf\"}}";
+            var validated = JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/dmsdocument/validateDmsFiles", $"{{\"keywords\":[{keyword},{keyword}]}}"));
+            Assert.Empty(validated["resultKeys"]);
+            Assert.Equal(2, validated.Value<int>("validatedNum"));
+        }
+
+        [Fact]
         public async Task LinksSavedWithoutALeafRelationAreListedAndDeletedTogether()
         {
             string initialId = "loose-" + Guid.NewGuid().ToString("N");
@@ -699,6 +708,19 @@ namespace Backend.Tests.Plugins
             Assert.Equal("true", await Body(HttpMethod.Patch, "/api/vlm/hyperlink/updateLinkToGeneric", $"{{\"hyperlinkKey\":{saved[0].Value<long>("hyperlinkKey")},{link}}}"));
             Assert.Equal("true", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteHyperlink", $"{{\"hyperlinkKey\":{saved[1].Value<long>("hyperlinkKey")},{link}}}"));
             Assert.Equal("[true]", await Body(HttpMethod.Post, "/api/vlm/hyperlink/deleteMultipleHyperlinks", $"[{{\"hyperlinkKey\":{saved[2].Value<long>("hyperlinkKey")},{link}}}]"));
+        }
+
+        [Fact]
+        public async Task TheLinksOfAGroupWhoseNameHoldsAnApostropheAreCountedAndListed()
+        {
+            string initialId = "apostrophe-" + Guid.NewGuid().ToString("N");
+            string group = "O'Brien's " + initialId.Substring(11, 16);
+            string document = Document(initialId).Replace("\"version\"", $"\"groupName\":\"{group}\",\"leafNodeKey\":7,\"version\"");
+            string link = $"\"groupName\":\"{group}\",\"appType\":\"eCTDXPress\",\"curUser\":\"tester\",\"sourceDoc\":{document}";
+            await Body(HttpMethod.Post, "/api/vlm/hyperlink/saveHyperlinks", $"[{{\"sourcePage\":1,\"destPage\":2,{link}}},{{\"sourcePage\":1,\"destPage\":3,{link}}}]");
+
+            Assert.Equal(2, JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/migrate/getLinkCountFromDB/0", document)).Value<long>("count"));
+            Assert.Equal(2, JArray.Parse(await Body(HttpMethod.Post, "/api/vlm/hyperlink/hyperlinks", $"{{\"dmsDocument\":{document},\"hyperlinkType\":0}}")).Count);
         }
 
         [Fact]
