@@ -240,16 +240,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
                 {
                     // Only a CustomErrorDetail payload is shown to the user and logged. Any other
                     // fault detail falls back to the fault's own message without logging.
-                    CustomErrorDetail detail = null;
-                    try
-                    {
-                        detail = faultMessage.GetDetail<CustomErrorDetail>();
-                    }
-                    catch (System.Runtime.Serialization.SerializationException)
-                    {
-                    }
-
-                    if (detail != null)
+                    if (GetCustomErrorDetail(faultMessage) is var detail && detail != null)
                     {
                         Log.Error(detail.ErrorDetails, ex);
 
