@@ -340,8 +340,6 @@ namespace VELTATIA.TRS.WCF.DB.Base {
                         Log.Error("IsStatusUsedInEctd threw exception: ", ex);
                     throw;
                 }
-                // Not reached: the block above either returns or throws.
-                return false;
             }
 
         }
@@ -366,7 +364,6 @@ namespace VELTATIA.TRS.WCF.DB.Base {
                         Log.Error("IsStatusUsedInViewer threw exception: ", ex);
                     throw;
                 }
-                return false;
             }
 
         }
