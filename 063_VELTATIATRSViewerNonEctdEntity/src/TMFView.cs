@@ -20,6 +20,10 @@ namespace VELTATIA.TRS.Viewer.NonEctd.Entity
             get
             {
                 System.Text.StringBuilder ret = new System.Text.StringBuilder();
+                if (filters == null)
+                {
+                    return ret.ToString();
+                }
                 // Joins with '|' and no trailing separator, so a filter containing '|' splits into
                 // two on the next set.
                 for (int i = 0; i < filters.Length; i++)
