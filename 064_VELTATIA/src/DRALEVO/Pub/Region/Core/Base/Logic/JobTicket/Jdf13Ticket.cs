@@ -537,10 +537,10 @@ ticketString = ticketString.Replace("a9a996e2-438f-433d-b53d-46e11af6dfc7", stri
 public bool ResetJobTicket(string jobName, Int32 pageSizeX, Int32 pageSizeY, PlexVersion plex, String unit, VELTATIA.TRS.Job.Interface.IJob job)
 {
 _job = job;
-// The cover table is not cleared here, so covers carry over between resets, and the method always
-// returns false.
+// The tab, slip and cover tables are cleared here, and the method always returns false.
 this._tabTable.Clear();
 this._slipTable.Clear();
+this._coverTable.Clear();
 Plex = plex;
 // 216 mm and 210 mm snap to Letter 612 and A4 595; other widths convert at 72/25.4, so 100 mm
 // gives 283 points.
