@@ -19,9 +19,9 @@ height = 0;
 // An empty or null path returns an empty size with width and height both 0.
 if (filePath == string.Empty || filePath == null)
 return size;
-// Word2007 and Word2003 throw here; every other version opens the file, with the document disposed
-// after its page setup is read.
-if (OfficeAppLoader.OfficeVersion != OfficeType.Word2007 && OfficeAppLoader.OfficeVersion != OfficeType.Word2003)
+// Word2007 and Word2003 open the file, with the document disposed after its page setup is read;
+// every other version throws here.
+if (OfficeAppLoader.OfficeVersion == OfficeType.Word2007 || OfficeAppLoader.OfficeVersion == OfficeType.Word2003)
 using (var doc = app.Open(filePath, true))
 {
 var ps = doc.PageSetup;
