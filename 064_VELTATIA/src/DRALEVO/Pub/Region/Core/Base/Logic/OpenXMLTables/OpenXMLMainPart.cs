@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         {
             // Styles without an id throw here when compared, and only direct children of Styles
             // are searched.
-            var style = Handle.StyleDefinitionsPart.Styles.Cast<Style>().FirstOrDefault(s => s.StyleId.Value == styleId);
+            var style = Handle.StyleDefinitionsPart.Styles.OfType<Style>().FirstOrDefault(s => s.StyleId.Value == styleId);
             if (style == null) return null;
 
             return new OpenXMLStyle(style);
