@@ -15,8 +15,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         }
 
         /// <summary>
-        /// Reading creates and appends an empty ParagraphStyleId when none exists, so a getter call
-        /// alters the document.
+        /// Reading returns null when no ParagraphStyleId exists; setting creates and appends one
+        /// when needed.
         /// </summary>
         public string StyleId
         {
@@ -27,8 +27,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
                     _styleId = Handle.ParagraphStyleId;
                     if (_styleId == null)
                     {
-                        _styleId = new ParagraphStyleId();
-                        Handle.Append(_styleId);
+                        return null;
                     }
                 }
                 return _styleId.Val;
@@ -49,8 +48,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         }
 
         /// <summary>
-        /// The justification element is never looked up from the existing properties; first access
-        /// always appends a new one, which can leave two when one already existed.
+        /// The justification element is looked up from the existing properties; first access
+        /// appends a new one only when none exists.
         /// </summary>
         public string Justification
         {
@@ -58,8 +57,12 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
             {
                 if (_justification == null)
                 {
-                    _justification = new Justification();
-                    Handle.Append(_justification);
+                    _justification = Handle.Justification;
+                    if (_justification == null)
+                    {
+                        _justification = new Justification();
+                        Handle.Append(_justification);
+                    }
                 }
                 return _justification.Val;
             }
@@ -67,8 +70,12 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
             {
                 if (_justification == null)
                 {
-                    _justification = new Justification();
-                    Handle.Append(_justification);
+                    _justification = Handle.Justification;
+                    if (_justification == null)
+                    {
+                        _justification = new Justification();
+                        Handle.Append(_justification);
+                    }
                 }
                 // Setting a null value throws from ToString.
                 _justification.Val = new JustificationValues(value.ToString());
@@ -76,8 +83,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         }
 
         /// <summary>
-        /// Returns true when a Vanish element is present, i.e. when the text is hidden; the setter
-        /// uses the opposite sense, so true removes Vanish and false adds it.
+        /// Returns true when no Vanish element is present, i.e. when the text is visible; the setter
+        /// uses the same sense, so true removes Vanish and false adds it.
         /// </summary>
         public bool Visible
         {
@@ -85,7 +92,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
             {
                 var vanish = Handle.Descendants<Vanish>().FirstOrDefault();
 
-                return vanish != null;
+                return vanish == null;
             }
             set
             {
