@@ -21,16 +21,16 @@ set { _owner.GetAttributeWithName(leader, _node).Value = value; }
 
 public string Position
 {
-// Position reads and writes the val attribute, not pos.
-get { return _owner.GetAttributeWithName(val, _node).Value; }
-set { _owner.GetAttributeWithName(val, _node).Value = value; }
+// Position reads and writes the pos attribute.
+get { return _owner.GetAttributeWithName(pos, _node).Value; }
+set { _owner.GetAttributeWithName(pos, _node).Value = value; }
 }
 
 public string Value
 {
-// Value reads and writes the leader attribute, the same as Leader.
-get { return _owner.GetAttributeWithName(leader, _node).Value; }
-set { _owner.GetAttributeWithName(leader, _node).Value = value; }
+// Value reads and writes the val attribute.
+get { return _owner.GetAttributeWithName(val, _node).Value; }
+set { _owner.GetAttributeWithName(val, _node).Value = value; }
 }
 }
 }
