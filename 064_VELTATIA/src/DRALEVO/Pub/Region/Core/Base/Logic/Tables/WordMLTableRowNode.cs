@@ -40,9 +40,8 @@ GetHeightValues(row);
 }
 private void GetHeightValues( XmlNode row )
 {
-// Searches all descendants, not only direct children, so the first trHeight anywhere under the row
-// is used.
-string w_trHeight_XPath = string.Format(".//{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, "trHeight"));
+// Only the row's own properties are searched, not rows of nested tables.
+string w_trHeight_XPath = string.Format("./{0}:{1}/{0}:{2}", WordXmlProcessor.WnsPref, WordMLTableRowPropNode.Tag, "trHeight");
 XmlNode w_trHeight_Node = row.SelectSingleNode(w_trHeight_XPath, _owner.NamespaceManager);
 
 if (w_trHeight_Node == null)
@@ -60,13 +59,15 @@ XmlAttribute hRuleValueAttr = w_trHeight_Node.Attributes["val", WordXmlProcessor
 // exists.
 if (hRuleValueAttr == null)
 {
-hRuleAttr = w_trHeight_Node.Attributes["h-rule", WordXmlProcessor.OpenXml2007Namespace];
+hRuleAttr = w_trHeight_Node.Attributes["hRule", WordXmlProcessor.OpenXml2007Namespace];
+if (hRuleAttr != null && hRuleAttr.Value != "exact")
+hRuleAttr = null;
 hRuleValueAttr = w_trHeight_Node.Attributes["val", WordXmlProcessor.OpenXml2007Namespace];
 }
 
 // The value is parsed as a plain integer, for example val="400" gives Height 400.
 Height = Convert.ToInt32(hRuleValueAttr.Value);
-// An h-rule attribute of any value maps to Exact; when it is absent the rule is AtLeast.
+// A 2003 h-rule attribute of any value, or a 2007 hRule of exact, maps to Exact; otherwise the rule is AtLeast.
 HeightRule = hRuleAttr == null ? WordTableRowHeightRule.AtLeast : WordTableRowHeightRule.Exact;
 }
 }
@@ -89,8 +90,8 @@ return _cells;
 
 private WordMLTableCellNode[] GetAllCells()
 {
-// The descendant search also matches cells of tables nested inside this row.
-string wch_XPath = string.Format(".//{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, WordMLTableCellNode.Tag));
+// Only direct child cells of this row are matched, not cells of nested tables.
+string wch_XPath = string.Format("./{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, WordMLTableCellNode.Tag));
 XmlNodeList wnodes = _node.SelectNodes(wch_XPath, _owner.NamespaceManager);
 
 WordMLTableCellNode[] wrds = new WordMLTableCellNode[wnodes.Count];
