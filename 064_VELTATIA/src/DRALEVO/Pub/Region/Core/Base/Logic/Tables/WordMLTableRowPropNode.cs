@@ -36,23 +36,23 @@ base.Initialize(node, owner);
 public static new string Tag => "trPr";
 
 /// <summary>
-/// True when no cantSplit child element exists anywhere under the properties node.
+/// True when a cantSplit child element exists anywhere under the properties node.
 /// </summary>
 public bool CantSplit
 {
 get
 {
 XmlNode wCantSplit_XPath = _node.SelectSingleNode(string.Format(".//{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, WordMLCantSplitPropNode.Tag)), _owner.NamespaceManager);
-return wCantSplit_XPath == null;
+return wCantSplit_XPath != null;
 }
 
 set
 {
 XmlNode w = _node.SelectSingleNode(string.Format(".//{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, WordMLCantSplitPropNode.Tag)), _owner.NamespaceManager);
 
-// Setting true removes the cantSplit element; setting false appends one, matching the getter's
-// inverted reading.
-if (value)
+// Setting false removes the cantSplit element; setting true appends one, matching the getter's
+// reading.
+if (!value)
 {
 if (w != null)
 {
