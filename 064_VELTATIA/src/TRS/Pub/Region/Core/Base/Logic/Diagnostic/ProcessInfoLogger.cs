@@ -258,6 +258,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Diagnostic
             }
             else if (item.Tag is PropertyInfo)
             {
+                CurrentProcess.Refresh();
                 curValue = (item.Tag as PropertyInfo).GetValue(CurrentProcess, new object[] { });
             }
             else if (item.Tag is ProcessInfoItem)
@@ -305,6 +306,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Diagnostic
                     StackFrame framet3 = t3.GetFrame(stackFrameIndex);
                     return framet3.GetMethod().Name;
                 case ProcessInfoItem.ThreadCount:
+                    CurrentProcess.Refresh();
                     return CurrentProcess.Threads.Count;
                 case ProcessInfoItem.Time:
                     return DateTime.Now.ToString();
