@@ -24,8 +24,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Exceptions
                 message = string.Format(message, System.Environment.NewLine, base.Message);
                 if (this.InnerException != null)
                 {
-                    message += "{0}Exception: {1}";
-                    return string.Format(message, System.Environment.NewLine, this.InnerException.ToString());
+                    message += string.Format("{0}Exception: {1}", System.Environment.NewLine, this.InnerException.ToString());
+                    return message;
                 }
                 else
                     return message;
