@@ -164,7 +164,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                         versions.Add( o, offVersion );                        
                         // Stores the InstallRoot "Path" value by release. The value may be null if
                         // the key has no such entry.
-                        PptVersionPaths.Add( offVersion, officeKey.GetValue( "Path" ) );
+                        ListDictionary versionPaths = productName == "Word" ? WordVersionPaths : productName == "Excel" ? ExcelVersionPaths : PptVersionPaths;
+                        versionPaths[ offVersion ] = officeKey.GetValue( "Path" );
                    }
                 }
                 
