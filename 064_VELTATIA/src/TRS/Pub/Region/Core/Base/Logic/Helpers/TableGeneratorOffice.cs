@@ -1395,7 +1395,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                             // Only the first row can be a repeating header. Its height is kept for
                             // correcting the tops of rows on later pages.
                             if (wRow.IsRepeatingRow())
+                            {
                                 beginRepeatingRowHeight = GetFirstRowHeight(wTable, i);
+                                repeatRowDone = true;
+                            }
                         }
 
                         //determine what xml node to store the information in
