@@ -998,6 +998,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
 
                     this.HandleProcessCancellation();
                 }
+
+                this.SaveTemplate(TableGenerator.WordFilePath);
+                this.CloseAndReleaseTableTemplate();
             }
             catch (ThreadAbortException)
             {
@@ -1176,6 +1179,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                             if (row.IsRepeatingRow())
                             {
                                 firstRowHeight = this.GetFirstRowHeight(table, rcount);
+                                firstLoopFinished = true;
                             }
                         }
 
