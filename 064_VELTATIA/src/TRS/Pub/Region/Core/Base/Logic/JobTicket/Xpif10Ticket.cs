@@ -347,7 +347,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
 
             // Each SelectNodes(...)[0] assumes the template holds that element. If the element is
             // absent, the lookup returns null and these lines throw.
-            _ticketXml.SelectNodes("//job-name")[0].InnerXml = jobName;
+            _ticketXml.SelectNodes("//job-name")[0].InnerText = jobName;
 
             // Any plex value other than the two duplex cases, including ones added later, is
             // written as one-sided.
@@ -1035,9 +1035,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
             // joined output ahead of the PDF.
             _ticketXml.Save(fileTemp);
 
-            // File.OpenWrite does not truncate an existing file. If the target is longer than the
-            // new content, its old trailing bytes stay after what is written here.
-            BinaryWriter writer = new BinaryWriter(File.OpenWrite(filePath));
+            // File.Create truncates an existing file, so no old trailing bytes stay after what is
+            // written here.
+            BinaryWriter writer = new BinaryWriter(File.Create(filePath));
 
             using (StreamReader reader = new StreamReader(fileTemp))
             {
