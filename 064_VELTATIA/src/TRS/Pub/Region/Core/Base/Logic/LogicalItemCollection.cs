@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 		public ILogicalItem GetNext(ILogicalItem node)
 		{
 			// The last item has no successor, so it returns null.
-			if (this.IndexOf(node) < this.Count - 1)
+			if (this.IndexOf(node) >= 0 && this.IndexOf(node) < this.Count - 1)
 				return this[this.IndexOf(node) + 1];
 			else
 				return null;
@@ -146,7 +146,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 				// A culture-sensitive comparison; two null names count as equal.
 				if (string.Compare(name, item.Name, ignoreCase) == 0)
 				{
-					result.Add(item);
+					result.InnerList.Add(item);
 				}
 			}
 			return result;
