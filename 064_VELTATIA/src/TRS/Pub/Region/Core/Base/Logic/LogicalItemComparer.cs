@@ -48,7 +48,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 			// 通过反射获取当前属性（这里是 name 或 value 属性）
 			this._property = typeof(LogicalItem).GetProperty(property);
 
-			if (!string.IsNullOrEmpty(propertiesProperty))
+			if (_property != null && !string.IsNullOrEmpty(propertiesProperty))
 			{
 				// we will follow a further property further down the line
 
@@ -57,8 +57,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
 				// get the object in the 'value' property, so typically the LocalizedString
 				object obj = _property.GetValue(item, new object[] {});
-				Type type = obj.GetType();
-				_propertiesProperty = type.GetProperty(propertiesProperty);
+				if (obj != null)
+				{
+					Type type = obj.GetType();
+					_propertiesProperty = type.GetProperty(propertiesProperty);
+				}
 			}
 		}
 
@@ -127,8 +130,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
  				// i.e. the name property of the Value property of the object of the LogicalItem
  				// typically the name property of the value property of the LogicalItem - i.e. the
  				// name attribute of the LocalizedString of the Value property of the LogicalItem
- 				object xval2 = _propertiesProperty.GetValue(_property.GetValue(x,new object[] {}),new object[] {});
-				object yval2 = _propertiesProperty.GetValue(_property.GetValue(y,new object[] {}),new object[] {});
+ 				object xinner = _property.GetValue(x,new object[] {});
+				object yinner = _property.GetValue(y,new object[] {});
+				object xval2 = xinner == null ? null : _propertiesProperty.GetValue(xinner,new object[] {});
+				object yval2 = yinner == null ? null : _propertiesProperty.GetValue(yinner,new object[] {});
 
                 double res1, res2;
                 // 1. 两者都为null：返回0；2. 一个为null，另一个非null：一个较大，一个较小
