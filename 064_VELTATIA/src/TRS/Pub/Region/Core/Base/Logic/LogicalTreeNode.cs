@@ -252,7 +252,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 			}
 			else
 			{
-				return this._value.ToString();
+				return this._value?.ToString() ?? string.Empty;
 			}
 		}
 
