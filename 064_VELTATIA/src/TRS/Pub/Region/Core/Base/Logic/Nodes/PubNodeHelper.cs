@@ -147,10 +147,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
             }
             var lastChildNode = targetNode.LastChildNode;
             var publication = targetNode.Publication;
-            // The target's last child supplies the starting volume, so the target is expected to
-            // have at least one child here; without a volume a default one is created with its
-            // table.
-            volume = lastChildNode.Volume;
+            // The target's last child, if any, supplies the starting volume; without a volume a
+            // default one is created with its table.
+            volume = lastChildNode != null ? lastChildNode.Volume : null;
             if (volume == null)
             {
                 volume = GetVolume().CreateDefaultVolume(publication);
