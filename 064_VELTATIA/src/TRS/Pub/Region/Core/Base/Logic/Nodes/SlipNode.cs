@@ -109,6 +109,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
             {
                 slipNode.SortOrder = 1;
                 slipNode.Volume = Volume.CreateDefaultVolume(PublicationController.Publication);
+                slipNode.DataModel.SheetColor = (long)slipNode.SlipSheetColor;
                 var childNodes = PublicationController.Publication.RootNode.ChildNodes as PubNodeCollection;
                 if (childNodes != null) childNodes.Add(slipNode);
                 slipNode.InsertDb();
@@ -128,7 +129,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
                 slipNode.SortOrder = slipOrder;
 
                 // The colour is copied into the data model before the insert so the stored row has
-                // it; the root branch does not do this copy.
+                // it, as in the root branch.
                 slipNode.DataModel.SheetColor = (long)slipNode.SlipSheetColor;
 
                 var siblings = selectedNode.Siblings as PubNodeCollection;
