@@ -583,6 +583,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Nodes
 
                 Logger.Error("There was an error uploading into location " + Publication.TableLocation + ". Exiting.", ex);
                 wordFile = CreatePubDmsHelper().GetCurrentOrLatest(wordFile);
+                return false;
             }
             Logger.Info("PDF table uploaded");
             return true;
