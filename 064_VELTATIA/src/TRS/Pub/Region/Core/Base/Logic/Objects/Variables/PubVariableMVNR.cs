@@ -212,10 +212,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
             IPublication pub,
             ILog logger)
         {
-            // Unlike the counter overload, this lets Hybrid output through and refuses every type
-            // other than Batch and Hybrid.
+            // Like the counter overload, this refuses Hybrid output.
             IPubOptions options = pub.PubOptions;
-            if (options.OutputType != OutputType.Batch && options.OutputType != OutputType.Hybrid)
+            if (options.OutputType == OutputType.Hybrid)
             {
                 string msg = "Variable MVNR for node {0} could not be calculated.  This variable is referencing a volume in a hybrid publication type.  Using any volume variable is not allowed in a hybrid publication.  This variable will not be applied to the published output.";
                 msg = String.Format(msg, node.Name);
