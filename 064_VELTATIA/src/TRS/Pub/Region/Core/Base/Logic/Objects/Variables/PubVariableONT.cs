@@ -156,6 +156,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
             try
             {
                 IPubNode node = counter.PubNode;
+                if (node == null)
+                    return pub.PubOptions.NoValueStamp;
                 // An outline node is its own outline title.
                 if (node.NodeType == Common.Data.Interface.Enums.NodeType.OutlineNode)
                 {
