@@ -95,9 +95,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
                     if (pub.PubOptions.SectionNodesAdoptNextDocPagination)
                     {
                         IPageCounter nextCounter = null;
-                        // NextNodeForNodeCover is not checked for null on this branch; a null
-                        // throws and ends in the catch with the no-value stamp.
-                        if (pageCounterMap != null) nextCounter = pageCounterMap[(counter.PubNode as OutlineNode).NextNodeForNodeCover.ID];
+                        // With no next node, the section keeps its own count.
+                        if (pageCounterMap != null && (counter.PubNode as OutlineNode).NextNodeForNodeCover != null) nextCounter = pageCounterMap[(counter.PubNode as OutlineNode).NextNodeForNodeCover.ID];
                         if (nextCounter != null)
                         {
                             counter = nextCounter;
