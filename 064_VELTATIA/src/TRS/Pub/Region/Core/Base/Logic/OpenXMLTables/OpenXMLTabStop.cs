@@ -17,13 +17,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         /// </summary>
         public string Val
         {
-            get { return Handle.Val; }
+            get { return Handle.Val.InnerText; }
             set { Handle.Val.Value = new TabStopValues(value.ToString()); }
         }
 
         public string Leader
         {
-            get { return Handle.Leader.Value.ToString(); }
+            get { return Handle.Leader.InnerText; }
             set { Handle.Leader.Value = new TabStopLeaderCharValues(value.ToString()); }
         }
     }
