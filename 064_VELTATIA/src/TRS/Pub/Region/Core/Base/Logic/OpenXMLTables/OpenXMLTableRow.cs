@@ -48,8 +48,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
             TableRowHeight height = row.Descendants<TableRowHeight>().FirstOrDefault();
 
             // A height of -1 with the auto rule means the row has no height element. When one
-            // exists, a missing height type counts as absolute and any stated type counts as at
-            // least.
+            // exists, a missing height type counts as absolute and a stated type is mapped to the
+            // matching rule.
             if (height == null)
             {
                 Height = -1;
@@ -61,7 +61,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
                 var value = height.Val;
 
                 Height = Convert.ToInt32(value.Value);
-                HeightRule = heightType == null ? WordTableRowHeightRule.wdRowHeightAbsolute : WordTableRowHeightRule.wdRowHeightAtLeast;
+                HeightRule = heightType == null || heightType.Value == HeightRuleValues.Exact ? WordTableRowHeightRule.wdRowHeightAbsolute
+                    : heightType.Value == HeightRuleValues.Auto ? WordTableRowHeightRule.wdRowHeightAuto : WordTableRowHeightRule.wdRowHeightAtLeast;
             }
         }
 
@@ -80,7 +81,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
                 }
                 else
                 {
-                    if (cantSplit != null) Handle.RemoveChild(cantSplit);
+                    if (cantSplit != null) cantSplit.Remove();
                 }
             }
         }
