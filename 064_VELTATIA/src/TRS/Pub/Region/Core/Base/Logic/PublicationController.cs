@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             var newPublication = GetPublication().Open(pubId, user);
             // Reopening the same ID replaces the instance without raising PublicationClosed;
             // opening a different ID closes the old one first.
-            if (Publication != null && Publication.ID != newPublication.ID)
+            if (Publication != null && (newPublication == null || Publication.ID != newPublication.ID))
             {
                 ClosePublication();
             }
