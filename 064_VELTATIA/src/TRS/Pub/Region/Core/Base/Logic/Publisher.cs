@@ -3249,7 +3249,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         {
             // A version already in the publication is resolved from a local temp file when one
             // exists, and from the DMS otherwise.
-            if (_fileIDLookup.ContainsKey(dmsVersionKey))
+            if (_fileIDLookup.ContainsKey(dmsVersionKey) && SearchSplitPageCounter(dmsVersionKey) != null)
             {
                 //most likely a split file
                 IPageCounter counter = SearchSplitPageCounter(dmsVersionKey);
