@@ -76,6 +76,27 @@ namespace Backend.Tests.Pdf
         }
 
         [Fact]
+        public void TableOfContents_ARowLessIndentedThanTheIndentedFirstRowBecomesATopBookmark()
+        {
+            IUnityContainer container = PdfFiles.Container();
+            string path = PdfFiles.Write(PdfFiles.Folder(), 1, false);
+            var table = new XmlDocument();
+            table.LoadXml("<table>" +
+                "<row table-page-number='1' row-text='1.1 Cover letter' left-padding='20'/>" +
+                "<row table-page-number='1' row-text='Module 2' left-padding='10'/></table>");
+            TocGenerator.For(DispatchProxy.Create<ITableNode, NamedNode>());
+
+            IDocument document = container.Resolve<IDocument>();
+            document.Open(path, out bool _);
+            container.Resolve<TocGenerator>().PopulateBookmarksByTableInfo(document, table);
+            document.Save();
+            document.Close();
+
+            var reread = PdfReader.Open(path, PdfDocumentOpenMode.Import);
+            Assert.Equal(new[] { "1.1 Cover letter", "Module 2" }, reread.Outlines.Select(item => item.Title));
+        }
+
+        [Fact]
         public void VlmBookmarkConversion_ReadsTitlesLevelsAndTargetPages()
         {
             IUnityContainer container = PdfFiles.Container();

@@ -439,9 +439,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                     else if (leftPaddingValue < leftPaddingValuePre)
                     {
                         XmlNode prevNode = tableRow.PreviousSibling;
-                        while (true)
+                        while (prevNode != null)
                         {
                             prevNode = prevNode.PreviousSibling;
+                            if (prevNode == null) break;
                             int tempLeftPaddingValue = (prevNode.Attributes[XmlAttrLeftPadding] != null) ?
                                 Convert.ToInt32(prevNode.Attributes[XmlAttrLeftPadding].Value) : 0;
                             if (tempLeftPaddingValue < leftPaddingValue)
@@ -463,7 +464,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                                 break;
                             }
                         }
-                        parentHashValue = (Common.PDF.Interface.IBookmark)hashTree[prevNode];
+                        parentHashValue = (prevNode != null) ?
+                            (Common.PDF.Interface.IBookmark)hashTree[prevNode] : null;
+                        if (parentHashValue == null) parentHashValue = bookmark;
                     }
                     addedBookmark = parentHashValue.AddNewChild(label);
                     addedBookmark.Action = document.CreateActionByPage("GoTo", 0, "XYZ",
