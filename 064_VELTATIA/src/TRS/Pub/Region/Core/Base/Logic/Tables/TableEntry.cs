@@ -123,6 +123,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
             _parent = parent;
             AllTableNodes = allTableNodes;
             EntryObject = bookmark;
+            ReferenceObjectID = bookmark.ID;
             Type = TableEntryType.Bookmark;
             MatchAddChildren = addChildren;
             MatchDoNotAddChildren = doNotAddChildren;
