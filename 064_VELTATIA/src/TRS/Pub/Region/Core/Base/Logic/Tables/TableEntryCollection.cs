@@ -596,6 +596,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 						}
 						else if (oParam.MatchAction == PDFData.Enums.TableMatchAction.Exclude)
 						{
+							doNotAddBookmark = true;
 							doNotAddChildren = true;
 						}
 					}
@@ -641,6 +642,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 					foreach (IPubNode mergedNode in (node as IOutlineNode).GetMergedDocumentNodes())
 					{
 						PubBookmarkCollection bkmrkCollection = mergedNode.GetBookmarks(true, Job, LogWriter) as PubBookmarkCollection;
+						if (bkmrkCollection == null)
+							continue;
 						foreach (IPubBookmark bookmark in bkmrkCollection)
 						{
 							if (bookmarks is PubBookmarkCollection)
