@@ -283,12 +283,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
             get
             {
                 // The style map is built once on first access and not rebuilt after later edits.
-                // If the document has no styles element, the SelectNodes call throws.
+                // If the document has no styles element, the style map is empty.
                 if (_styleIdList == null)
                 {
                     _styleIdList = new System.Collections.Hashtable();
                     string xpath = string.Format(".//{0}", string.Format("{0}:styles", WordXmlProcessor.WnsPref));
                     XmlNode stylesNode = Document.SelectSingleNode(xpath, NamespaceManager);
+                    if (stylesNode is null) return _styleIdList;
                     xpath = string.Format("./{0}", string.Format("{0}:style", WordXmlProcessor.WnsPref));
                     XmlNodeList nodeStyles = stylesNode.SelectNodes(xpath, NamespaceManager);
                     foreach (XmlNode nodeStyle in nodeStyles)
