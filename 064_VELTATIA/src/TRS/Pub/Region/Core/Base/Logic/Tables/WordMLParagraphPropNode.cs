@@ -145,6 +145,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
             // Reading Style first creates a pStyle element if none exists, so the removal always
             // has a child to remove.
             _node.RemoveChild(Style.Node);
+            _style = null;
         }
         #endregion
 
