@@ -51,8 +51,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 
         private WordMLTableRowNode[] GetAllRows()
         {
-            // The descendant search also returns rows of nested tables.
-            string xpath = string.Format(".//{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, WordMLTableRowNode.Tag));
+            // Only direct child rows are selected, so rows of nested tables are excluded.
+            string xpath = string.Format("./{0}", string.Format("{0}:{1}", WordXmlProcessor.WnsPref, WordMLTableRowNode.Tag));
             XmlNodeList rows = _node.SelectNodes(xpath, _owner.NamespaceManager);
             WordMLTableRowNode[] tblRows = new WordMLTableRowNode[rows.Count];
 
