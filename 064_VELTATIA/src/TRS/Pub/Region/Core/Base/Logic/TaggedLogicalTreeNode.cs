@@ -11,8 +11,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         public new object Clone()
         {
             Interface.ITaggedLogicalTreeNode node = base.Clone() as TaggedLogicalTreeNode;
-            // Shallow copy with shared tag values; a null Tags throws here.
-            node.Tags = Tags.Clone() as System.Collections.Hashtable;
+            // Shallow copy with shared tag values; a null Tags stays null.
+            node.Tags = Tags == null ? null : Tags.Clone() as System.Collections.Hashtable;
             return node;
         }
         #endregion
