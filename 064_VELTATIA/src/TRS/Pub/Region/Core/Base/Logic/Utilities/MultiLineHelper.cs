@@ -156,10 +156,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
                     continueTest = ((actWidth < width) && (numOfCharsThatFit < textRemaining.Length));
                 } while (continueTest);
 
-                // Returns one less than the last count tried, because that count measured at or
-                // over the width. If the text ran out first, the last character that still fit is
-                // dropped too.
-                return numOfCharsThatFit - 1;
+                // Returns one less than the last count tried only when that count measured over
+                // the width; an exact fit or the end of the text keeps the last count.
+                return (actWidth > width) ? numOfCharsThatFit - 1 : numOfCharsThatFit;
             }
             // Special case.  If they equal, the exact amount of chars fit the width                            
             else
@@ -404,7 +403,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
                         {
                             // A whitespace separator is dropped, while any other separator stays
                             // at the end of the line.
-                            if (Char.IsWhiteSpace(curText[sepIdx]))
+                            if (Char.IsWhiteSpace(curBuf[sepIdx]))
                             {
                                 // Excludes the whitespace at the break. The next pass starts on it
                                 // again.
@@ -599,12 +598,17 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
                             // An empty tail still puts a space before the next word.
                             splitText[i] = savePart + " " + splitText[i];
                         }
+                        else if (savePart.Length > 0)
+                        {
+                            returnString.Add(savePart);
+                            savePart = string.Empty;
+                        }
                     }
                 }
             }
 
-            // A tail left at the end of a source line survives only if a later line does not clear
-            // it. This check runs once, after all lines.
+            // A tail left at the end of a source line is added where it occurs. This check runs
+            // once, after all lines.
             if (savePart.Length > 0)
             {
                 // The final leftover becomes its own line.
