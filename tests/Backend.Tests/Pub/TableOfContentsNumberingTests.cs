@@ -21,6 +21,14 @@ namespace Backend.Tests.Pub
             Assert.Equal(new[] { "1", "2", "3", "5" }, levels.Cast<string>().ToArray());
         }
 
+        [Fact]
+        public void LevelStringWithSpacesAlsoTakesCommaSeparatedLevels()
+        {
+            var levels = new StringParser().ParseLevelStringWithSpaces("1,3 5");
+
+            Assert.Equal(new[] { "1", "3", "5" }, levels.Cast<string>().ToArray());
+        }
+
         [Theory]
         [InlineData("3-1")]
         [InlineData("1-a")]

@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
         /// <returns>Parsed values</returns>
         public ArrayList ParseLevelStringWithSpaces(String levels)
         {
-            // Same as ParseLevelString, but the parts are split on single spaces.
+            // Same as ParseLevelString, but the parts are split on single spaces as well as commas.
             System.Collections.SortedList sorted = new SortedList();
             ArrayList resultList = new ArrayList();
             if (levels == null)
@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
 
             //Modified for Step1 Relay, to include space as seperator in addition to comma
             //Single values or Multiple values within Levels are seperated by ComaS. ex:- 1, 11, etc... and stored into a string array.
-            String[] temp = levels.Split(' ');
+            String[] temp = levels.Split(' ', ',');
             foreach (String item in temp)
             {
                 // Repeated spaces give empty parts. These fail IsNumber and are skipped.
