@@ -129,9 +129,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                 }
             }
 
-            // existingLinks collected by the duplicate check is what gets removed here. The
-            // annotations are not released at this point because they are released in the loop
-            // below.
+            // existingLinks is the removal list of both checks above (bad links and duplicates),
+            // so it is what gets removed here. The annotations are not released at this point
+            // because they are released in the loop below.
             RemoveAnnotations(existingLinks, pdfPage, false);
 
             // Every sorted annotation, links and non-links alike, has its marker removed and is
@@ -688,12 +688,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
                             //Cancel the checkout..
                             credentials.password = meta.VolumeGetLoginTicket(outputFile.Volume);
-                            // A failed checkin cancels the checkout. Relationship creation below
-                            // still runs after that.
+                            // A failed checkin cancels the checkout and the error is passed on to
+                            // the caller.
                             client.FdkCancelCheckout(
                                 outputFile.NativeObjectID,
                                 credentials,
                                 new FdkParam[] { });
+                            throw;
                         }
 
                         //sync the new file with attrs:
