@@ -571,20 +571,33 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         #region STEP 5: ENCRYPT PUB DOCUMENT & GENERATE BOOKMARKS
 
         /// <summary>
-        /// Removes fields in the position order given by GetSortedAnnotations. Each removal uses
-        /// the index the annotation reports. A failure on one field is logged and the loop moves on
-        /// to the next.
+        /// Removes the text fields found by GetSortedAnnotations, from the highest index the
+        /// annotations report down to the lowest, so no removal shifts an index still to be used.
+        /// A failure on one field is logged and the loop moves on to the next.
         /// </summary>
         protected void RemoveAllTextFormAnnotations(IPage page)
         {
             IList annots = GetSortedAnnotations(page);
+            ArrayList indexes = new ArrayList();
             foreach (object annot in annots)
             {
                 try
                 {
                     IAnnotation pdfAnnot = annot as IAnnotation;
                     if (pdfAnnot.SubType == "Widget" && pdfAnnot.FieldType == "Tx")
-                        page.RemoveAnnotation(pdfAnnot.AnnotationIndex);
+                        indexes.Add(pdfAnnot.AnnotationIndex);
+                }
+                catch (Exception ex)
+                {
+                    _logWriter.Write(ex, MessageSeverity.Warning, "There was a problem removing a form element from the PDF after stamping.");
+                }
+            }
+            indexes.Sort();
+            for (int i = indexes.Count - 1; i >= 0; i--)
+            {
+                try
+                {
+                    page.RemoveAnnotation((int)indexes[i]);
                 }
                 catch (Exception ex)
                 {
