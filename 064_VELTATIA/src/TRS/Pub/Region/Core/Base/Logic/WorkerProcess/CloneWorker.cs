@@ -239,9 +239,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess
 			catch (Exception e)
 			{
 				log.Error(e.Message, e);
-				// A node failure is reported as critical, but the job still goes on to finish with
-				// success.
+				// A node failure is reported as critical, and the job finishes with errors.
 				SetStatusMessage(String.Format("An exception occurred creating publication nodes: {0}", e.Message), MessageSeverity.Critical);
+				return WorkerProcessStatus.FinishedWithErrors;
 			}
 
 			CheckCancellationFlag();
