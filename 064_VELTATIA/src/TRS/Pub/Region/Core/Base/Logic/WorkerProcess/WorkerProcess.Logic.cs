@@ -213,9 +213,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess
 				// the next tick or the final flush in DoWork.
 				if (_messageQueue.Count > 0)
 				{
-					// This locks the list itself while SetStatusMessage locks SyncRoot. The two
-					// only exclude each other if SyncRoot returns this same instance.
-					lock (_messageQueue)
+					// This locks SyncRoot, the same object SetStatusMessage locks, so the two
+					// exclude each other.
+					lock (_messageQueue.SyncRoot)
 					{
 						// Handlers receive the live queue and must copy what they need before
 						// returning, because it is cleared right after the call.
@@ -464,8 +464,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess
 			get { return this._statusMessageUpdateInterval; }
 			set
 			{
-				// A new interval of 0 or less still reaches Timer.Interval below, and
-				// System.Timers.Timer throws for values that are not positive.
+				// A new interval of 0 or less stops the timer instead of reaching Timer.Interval,
+				// since System.Timers.Timer throws for values that are not positive.
+				if (value <= 0 && this._messageTimer != null)
+					FlushMessageQueue(this, null);
 				this._statusMessageUpdateInterval = value;
 
 				// If the timer exists, then stop and reconfigure the timer
@@ -473,8 +475,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.WorkerProcess
 				{
 					// Stop, set, then Start restarts the countdown with the new interval.
 					this._messageTimer.Stop();
-					this._messageTimer.Interval = this._statusMessageUpdateInterval;
-					this._messageTimer.Start();
+					if (this._statusMessageUpdateInterval > 0)
+					{
+						this._messageTimer.Interval = this._statusMessageUpdateInterval;
+						this._messageTimer.Start();
+					}
 				}
 			}
 		}
