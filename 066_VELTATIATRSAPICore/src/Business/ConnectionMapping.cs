@@ -48,11 +48,14 @@ namespace VELTATIA.TRS.API.Core.Business
 
         public IEnumerable<string> GetConnections(T key)
         {
-            HashSet<string> connections;
-            if (_connections.TryGetValue(key, out connections))
+            lock (_connections)
             {
-                // Returns the stored set itself, not a copy.
-                return connections;
+                HashSet<string> connections;
+                if (_connections.TryGetValue(key, out connections))
+                {
+                    // Returns a copy of the stored set.
+                    return connections.ToList();
+                }
             }
 
             return Enumerable.Empty<string>();
