@@ -221,7 +221,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 }
 
                 IRegistryKey dashboardKeyRoot = FindDashboard(dashboard);
-                if (userDashboard.Settings == null && dashboard.IsPublicNew == false)
+                if (dashboardKeyRoot == null && userDashboard.Settings == null && dashboard.IsPublicNew == false)
                 {
                     var publicDashboardModel = extendedDashboards.Settings.FirstOrDefault(x => x.Name == dashboard.Name);
                     publicDashboardModel.IsPublic = false;
@@ -1222,7 +1222,6 @@ namespace VELTATIA.TRS.API.Core.Business
             catch (Exception ex)
             {
                 Log.Error("Failed RecordLogAdvancedSearchWidget at: ", ex);
-                throw new Exception(ex.Message);
             }
         }
         // Find Dashboard from Registry

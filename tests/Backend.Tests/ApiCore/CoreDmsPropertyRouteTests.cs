@@ -14,6 +14,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.IdentityModel.Tokens;
 using Newtonsoft.Json.Linq;
 using Npgsql;
+using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -200,6 +201,22 @@ namespace Backend.Tests.ApiCore
 
             var settings = JToken.Parse(await Text(HttpMethod.Get, "/api/dashboard/usersettings/Dashboard"));
             Assert.Contains(settings.SelectTokens("$..[?(@.name == 'my-job-queue')].records"), records => (int)records == 3);
+        }
+
+        [Fact]
+        public async Task APublicDashboardOfAnotherUserTurnedPrivateTakesItsNewName()
+        {
+            string name = "shared-" + Guid.NewGuid().ToString("N").Substring(0, 8), renamed = name + "-mine";
+            var registry = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<RegistryFactory>().CreateRegistry("User Logon");
+            registry.Users.CreateSubKey("owner-" + name).CreateSubKey("TRS.Dashboards.Settings").CreateSubKey(name).SetValue("IsPublic", true);
+            registry.Save();
+            string sid = new JwtSecurityTokenHandler().ReadJwtToken(_token).Claims.First(c => c.Type == "sid").Value;
+            Sql($"INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) SELECT productkey, 17, {sid}, {long.MaxValue}, productkey FROM velvovo_products WHERE productname = 'ISM'");
+
+            Assert.Contains("\"success\":true", await Text(HttpMethod.Post, "/api/dashboard/update-dashboard", $"{{\"name\":\"{name}\",\"isPublic\":true,\"newName\":\"{renamed}\",\"isPublicNew\":false}}"));
+            var tabs = JArray.Parse(await Text(HttpMethod.Get, "/api/dashboard"));
+            Assert.DoesNotContain(tabs, tab => (string)tab["tabName"] == name);
+            Assert.Contains(tabs, tab => (string)tab["tabName"] == renamed && !(bool)tab["isPublic"]);
         }
 
         [Fact]
