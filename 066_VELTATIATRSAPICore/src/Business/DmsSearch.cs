@@ -303,6 +303,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 {
                     Log.Error("cmbLookFor_SelectedIndexChanged threw exception: ", ex);
                 }
+                result = result ?? new ApiResult();
                 result.Success = false;
 
                 ErrorMessage errorMess1 = new ErrorMessage()
@@ -1218,6 +1219,7 @@ namespace VELTATIA.TRS.API.Core.Business
                                 var dmsItem = await RetrieveDms2File(documentInfo, volume, searchInfo.DocumentType, customColumns, dmsName, cancellationToken);
                                 if (dmsItem != null)
                                 {
+                                    UpdateStatusOfObjects(Convert.ToString(documentInfo.ObjectID), model.ObjectIds);
                                     filesList.Add(dmsItem);
                                 }
                             }
