@@ -42,9 +42,8 @@ namespace VELTATIA.TRS.API.Core.Business
             Repeating = (IsRepeatingAttribute(Volume, Attribute, docType)) ? "any" : string.Empty;
             Oper = oper;
             SearchTerm = NormalizeSearchTerm(this.DataType, this.Oper, searchTerm);
-            SearchTerm = searchTerm;
 
-            if (SearchTerm != string.Empty)
+            if (searchTerm != string.Empty)
             {
                 if (DataType == DocumentumAttributeDataType.DATETIME)
                 {
@@ -139,7 +138,7 @@ namespace VELTATIA.TRS.API.Core.Business
                     {
                         string Left = "date(";
                         string Right = ")";
-                        searchTerm = Left + "'" + searchTerm + "'" + Right;
+                        searchTerm = Left + "'" + DocumentumQuery.EscapeQuotes(searchTerm) + "'" + Right;
                         break;
                     }
                 default:
