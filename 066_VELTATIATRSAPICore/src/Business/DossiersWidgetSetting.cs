@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
@@ -58,7 +59,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 recentElement.AppendChild(element);
 
                 element = doc.CreateElement("RecentDate");
-                element.InnerText = item.RecentDate.ToString();
+                element.InnerText = item.RecentDate.ToString(CultureInfo.InvariantCulture);
                 recentElement.AppendChild(element);
 
                 recentElements.AppendChild(recentElement);
@@ -80,7 +81,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 pinElement.AppendChild(element);
 
                 element = doc.CreateElement("PinDate");
-                element.InnerText = item.PinDate.ToString();
+                element.InnerText = item.PinDate.ToString(CultureInfo.InvariantCulture);
                 pinElement.AppendChild(element);
 
                 pinElements.AppendChild(pinElement);
@@ -119,7 +120,7 @@ namespace VELTATIA.TRS.API.Core.Business
 
                     recent.ProductId = Convert.ToInt32(item.SelectSingleNode("ProductId").InnerText);
                     recent.ApplicationKey = Convert.ToInt32(item.SelectSingleNode("ApplicationKey").InnerText);
-                    recent.RecentDate = Convert.ToDateTime(item.SelectSingleNode("RecentDate").InnerText);
+                    recent.RecentDate = ParseStoredDate(item.SelectSingleNode("RecentDate").InnerText);
 
                     recentDossiers.Add(recent);
                 }
@@ -151,7 +152,7 @@ namespace VELTATIA.TRS.API.Core.Business
 
                     pins.ProductId = Convert.ToInt32(item.SelectSingleNode("ProductId").InnerText);
                     pins.ApplicationKey = Convert.ToInt32(item.SelectSingleNode("ApplicationKey").InnerText);
-                    pins.PinDate = Convert.ToDateTime(item.SelectSingleNode("PinDate").InnerText);
+                    pins.PinDate = ParseStoredDate(item.SelectSingleNode("PinDate").InnerText);
 
                     pinDossiers.Add(pins);
                 }
@@ -168,6 +169,17 @@ namespace VELTATIA.TRS.API.Core.Business
             {
                 Log.Error("GetListPinDossiers thrown error", e);
             }
+        }
+
+        private static DateTime ParseStoredDate(string text)
+        {
+            DateTime value;
+            if (DateTime.TryParseExact(text, "G", CultureInfo.InvariantCulture, DateTimeStyles.None, out value))
+            {
+                return value;
+            }
+
+            return Convert.ToDateTime(text);
         }
 
         public void Dispose()
