@@ -593,7 +593,7 @@ namespace VELTATIA.TRS.API.Core.Business
                                     }
                                 }
 
-                                var newPath = string.IsNullOrEmpty(flattenedTmpFile) ? xptPath : System.IO.Path.Combine(GetServiceHelper.Value.LoginService.CommonSessionFolder, flattenedTmpFile);
+                                var newPath = xptFile != flattenedTmpFile ? xptPath : System.IO.Path.Combine(GetServiceHelper.Value.LoginService.CommonSessionFolder, flattenedTmpFile);
                                 DmsRepo.SetCacheFileGetStreamWithContentType(dmsFile, dmsInfo.ContentType, "", newPath);
                                 stream.Close();
                             }
@@ -704,6 +704,8 @@ namespace VELTATIA.TRS.API.Core.Business
                         var converterName = config.GetValue<string>("DocumentPreview:ToPdfOptions:Converter");
                         if (string.IsNullOrWhiteSpace(converterName) || !converterName.Equals("LibreOffice", StringComparison.OrdinalIgnoreCase))
                         {
+                            streamId = fsId;
+                            docType = dmsInfo.ContentType;
                             return false;
                         }
 
@@ -1031,7 +1033,7 @@ namespace VELTATIA.TRS.API.Core.Business
             var transForm = string.Empty;
             if (pis.Count() > 0)
             {
-                xsltPath = (pis.Where(x => !string.IsNullOrEmpty(x)))?.First() ?? string.Empty;
+                xsltPath = (pis.Where(x => !string.IsNullOrEmpty(x)))?.FirstOrDefault() ?? string.Empty;
                 var isUrl = false;
 
                 if (!xsltPath.StartsWith("http"))
