@@ -734,7 +734,7 @@ namespace VELTATIA.TRS.API.Core.Business
             catch (Exception)
             {
             }
-            return new ErrorMessage { Success = true, Message = "User can not download normal folder" };
+            return new ErrorMessage { Success = false, Message = NotAccessConfig };
         }
         public ErrorMessage HasXPAccessRightOnUpload(string fullPath, string function, string uploadPath)
         {
@@ -902,7 +902,7 @@ namespace VELTATIA.TRS.API.Core.Business
             {
                 Log.Error(ex);
             }
-            return new ErrorMessage { Success = true, Message = "User can download normal folder" };
+            return new ErrorMessage { Success = false, Message = NotAccessConfig };
         }
 
         public bool HasAccessRecycleBinPrivileges()
@@ -1150,6 +1150,7 @@ namespace VELTATIA.TRS.API.Core.Business
             catch (Exception ex)
             {
                 Log.Error("ValidatePasteAccess throw exception: ", ex);
+                result = new ErrorMessage { Success = false, Message = NotAccessConfig };
             }
             return result;
         }
