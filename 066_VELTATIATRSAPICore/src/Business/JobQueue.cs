@@ -83,7 +83,7 @@ namespace VELTATIA.TRS.API.Core.Business
             {
                 // Converts an empty ProfileId to 0, so the XML-id branch is taken. A non-numeric
                 // ProfileId throws.
-                long profileId = Convert.ToInt64(jobOptions.ProfileId);
+                long profileId = string.IsNullOrEmpty(jobOptions.ProfileId) ? 0 : Convert.ToInt64(jobOptions.ProfileId);
                 if (profileId > 0)
                 {
                     IProfile customerProfile = ProfileService().GetProfile(profileId);
