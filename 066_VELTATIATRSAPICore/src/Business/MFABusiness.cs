@@ -224,6 +224,15 @@ namespace VELTATIA.TRS.API.Core.Business
                     return res;
                 }
 
+                // A pre-login temp session may only read setup info while two-factor is not yet
+                // enabled for the account.
+                if (!string.IsNullOrEmpty(model.TempSessionId) && user.TwoFactorEnabled)
+                {
+                    res.Result = MFAResultType.Unauthorized;
+                    res.Message = Unauthorized;
+                    return res;
+                }
+
                 // Null when the setting is missing or empty; it is passed on unchanged to build
                 // the authenticator URI.
                 string appName = GetStringConfiguration("MFA.AuthenticatorUri");
