@@ -19,7 +19,7 @@ namespace VELTATIA.TRS.API.Core.Business
             PropertySetting propertySetting = new PropertySetting();
             try
             {
-                propertySetting.languagecode = element.ChildNodes[0].SelectSingleNode("_VALUE_KEY").InnerText;
+                propertySetting.languagecode = element.ChildNodes[0].SelectSingleNode(_VALUE_KEY).InnerText;
             }
             catch (Exception ex)
             {
@@ -30,7 +30,7 @@ namespace VELTATIA.TRS.API.Core.Business
 
         public XmlElement ToXmlElement(XmlDocument doc)
         {
-            var allNodes = doc.ChildNodes;
+            var allNodes = doc.GetElementsByTagName("Property");
 
             XmlElement selectedNode = null;
             foreach (XmlElement node in allNodes)
