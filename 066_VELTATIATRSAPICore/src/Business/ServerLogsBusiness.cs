@@ -228,6 +228,20 @@ namespace VELTATIA.TRS.API.Core.Business
                 var userTimeZone = UserService.GetCurrentTimeZoneUser(LoggedinUser);
                 string regularStrRegexPattern = string.Format(@"^{0}(.+?)?(\.[^.]*$|$)?$", pattern); 
                 var searchRegex = new Regex(regularStrRegexPattern);
+                var fullLogPath = Path.TrimEndingDirectorySeparator(Path.GetFullPath(logPath));
+                var configuredLogPaths = new List<string>();
+                var serverLogsElement = await GetServerLogConfigurationSection();
+                if (serverLogsElement != null)
+                {
+                    foreach (XmlElement serverNode in serverLogsElement.GetElementsByTagName("server"))
+                    {
+                        configuredLogPaths.AddRange((await GetLogTypes(serverNode.GetAttribute("name"))).Select(logType => Path.TrimEndingDirectorySeparator(Path.GetFullPath(logType.LogPath))));
+                    }
+                }
+                if (!configuredLogPaths.Contains(fullLogPath, StringComparer.OrdinalIgnoreCase))
+                {
+                    throw new Exception("Invalid directory log path: " + logPath);
+                }
                 var directoryInfo = new DirectoryInfo(logPath);
                 if (directoryInfo != null)
                 {
