@@ -128,8 +128,9 @@ namespace VELTATIA.TRS.API.Core.Controllers
 
         protected IActionResult InternalServer(Exception ex)
         {
-            // The exception object itself becomes the 500 response body.
-            return StatusCode(StatusCodes.Status500InternalServerError, ex);
+            // The exception is logged on the server; the 500 response carries no details.
+            Log.Error("Internal server error", ex);
+            return StatusCode(StatusCodes.Status500InternalServerError);
         }
 
         public virtual void Dispose()
