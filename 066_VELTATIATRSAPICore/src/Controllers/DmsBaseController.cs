@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
 
             Log.Error(errorModel);
 
-            return BadRequest(errorModel.Message);
+            return BadRequest(errorModel);
         }
 
         protected IActionResult FolderNotFound(string path)

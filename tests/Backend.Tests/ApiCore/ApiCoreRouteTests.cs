@@ -493,6 +493,13 @@ namespace Backend.Tests.ApiCore
         }
 
         [Fact]
+        public async Task AVolumeNotFoundFaultCarriesItsErrorCode()
+        {
+            var response = await SendWithToken(HttpMethod.Get, "/api/dms/dmslistview/dmscompound?dmsName=File%20System&volumeName=NoSuchVolume&objectId=1&displayMode=0", null, "s-compound-code");
+            Assert.Contains("\"errorCode\":2", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
         public async Task NegativeJobKeyIsABadRequest()
         {
             var response = await SendWithToken(HttpMethod.Get, "/api/report/previewJob/-1", null, "s-report-negative");
