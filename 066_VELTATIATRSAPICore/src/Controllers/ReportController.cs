@@ -37,9 +37,9 @@ namespace VELTATIA.TRS.API.Core.Controllers
                 await LogErrorModelState("GetPreviewJob", Log, ModelState);
                 return BadRequest(ModelState);
             }
-            // The result returned inside the task is itself wrapped by this outer Ok, so the
-            // status code the client sees comes from this outer Ok.
-            return Ok(await Task.Run(() =>
+            // A success returned inside the task is itself wrapped by this outer Ok; a failure is
+            // passed back as is, so the client sees its status code.
+            var result = await Task.Run<IActionResult>(() =>
             {
                 try
                 {
@@ -48,9 +48,10 @@ namespace VELTATIA.TRS.API.Core.Controllers
                 catch (Exception e)
                 {
                     Log.Error("GetPreviewJob throws exception", e);
-                    return StatusCode((int)HttpStatusCode.InternalServerError, e);
+                    return StatusCode((int)HttpStatusCode.InternalServerError);
                 }
-            }));
+            });
+            return result is OkObjectResult ? Ok(result) : result;
 
         }
 
@@ -65,7 +66,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             }
             else
             {
-                return Ok(await Task.Run(() =>
+                var result = await Task.Run<IActionResult>(() =>
                 {
                     try
                     {
@@ -76,9 +77,10 @@ namespace VELTATIA.TRS.API.Core.Controllers
                     catch (Exception e)
                     {
                         Log.Error("GetPreviewJob throws exception", e);
-                        return StatusCode((int)HttpStatusCode.InternalServerError, e);
+                        return StatusCode((int)HttpStatusCode.InternalServerError);
                     }
-                }));
+                });
+                return result is OkObjectResult ? Ok(result) : result;
             }
 
 
@@ -97,7 +99,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
             }
             else
             {
-                return Ok(await Task.Run(() =>
+                var result = await Task.Run<IActionResult>(() =>
                 {
                     try
                     {
@@ -106,9 +108,10 @@ namespace VELTATIA.TRS.API.Core.Controllers
                     catch (Exception e)
                     {
                         Log.Error("GetDocumentMatrix throws exception", e);
-                        return StatusCode((int)HttpStatusCode.InternalServerError, e);
+                        return StatusCode((int)HttpStatusCode.InternalServerError);
                     }
-                }));
+                });
+                return result is OkObjectResult ? Ok(result) : result;
             }
         }
     }
