@@ -271,7 +271,7 @@ namespace VELTATIA.TRS.API.Core.Services
                         {
                             encodedPassword = cryptographyProvider
                                 .ExecuteCreation(algorithm, oldPassword, true, user.UserName).DecryptValue;
-                            if (encodedPassword == passwordDecode)
+                            if (!string.IsNullOrEmpty(encodedPassword) && encodedPassword == passwordDecode)
                             {
                                 var data = cryptographyProvider.ExecuteCreation(EncryptionConfiguration, encodedPassword, false,
                                     user.UserName);
@@ -286,7 +286,7 @@ namespace VELTATIA.TRS.API.Core.Services
                             }
                         }
                     }
-                    if (encodedPassword != passwordDecode)
+                    if (string.IsNullOrEmpty(encodedPassword) || encodedPassword != passwordDecode)
                     {
                         Log.Error("Username or Password is not correct: " + credential.UserName);
                         throw new InvalidUserOrPasswordException(user);
@@ -1379,19 +1379,19 @@ namespace VELTATIA.TRS.API.Core.Services
             if (cannotContainUserName)
             {
                 string userName = model.UserName;
-                bool containUsername = !model.Password.ToLower().Contains(userName.ToLower());
+                bool containUsername = !password.ToLower().Contains(userName.ToLower());
 
                 bool containFirstName = false;
                 bool containLastName = false;
 
                 if (!string.IsNullOrEmpty(model.FirstName))
                 {
-                    containFirstName = model.Password.ToLower().Contains(model.FirstName.ToLower());
+                    containFirstName = password.ToLower().Contains(model.FirstName.ToLower());
                 }
 
                 if (!string.IsNullOrEmpty(model.LastName))
                 {
-                    containLastName = model.Password.ToLower().Contains(model.LastName.ToLower());
+                    containLastName = password.ToLower().Contains(model.LastName.ToLower());
                 }
 
                 if ((!containUsername) | containFirstName | containLastName)  //ER09 - AR09 #7
