@@ -52,8 +52,8 @@ namespace VELTATIA.TRS.API.Core.Services
         public UserDomainModel GetDomainInformation(string aliasName)
         {
             var reg = GetRegistryFactory.Invoke().CreateRegistry(UserLogonFactoryKey);
-            // Opened writable although only read here.
-            var domain = reg.Domains.OpenSubKey(aliasName, true);
+            // Opened read-only since only read here.
+            var domain = reg.Domains.OpenSubKey(aliasName, false);
             if (domain != null)
             {
                 Dictionary<string, object> dict = new Dictionary<string, object>();
