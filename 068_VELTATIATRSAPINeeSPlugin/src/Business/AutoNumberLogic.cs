@@ -233,8 +233,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 // The second argument to GetFolder is passed as true.
                 var dmsFolder = await GetDmsFolderBusiness().GetFolder(folderPath, true);
 
-                // This call logs and swallows its own errors, so true can be returned even when
-                // nothing was stored.
+                // This call logs its own errors and rethrows them, so they reach the catch below.
                 ExportAutonumberLevelModelToFile(autoLevelModels, dmsFolder, fileName);
                 return await Task.FromResult(true);
             }
@@ -287,6 +286,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error("ExportAutonumberLevelModelToFile throw error: ", ex);
+                throw;
             }
         }
 
