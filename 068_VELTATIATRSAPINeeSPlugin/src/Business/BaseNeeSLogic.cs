@@ -177,9 +177,11 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         {
             var pi = new PrivilegeInfo();
             pi.CurrentUser = secuObj as IUser;
-            // Runs before the null check below, so a security object that is not an IUser throws
-            // here.
-            pi.CurrentUser.ProductId = PubProduct.ID;
+            // Set only when the security object is an IUser.
+            if (pi.CurrentUser != null)
+            {
+                pi.CurrentUser.ProductId = PubProduct.ID;
+            }
             pi.HasModifyPrivilege = false;
             pi.HasPublicationCreatePrivilege = false;
             pi.HasImportPriviledge = false;
