@@ -268,18 +268,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     {
                         var driverServicesEndpoint = ServiceHelper.DmsManager.GetDriverServiceEndpoint(dmsInfo.Dms);
                         var volume = repository.GetVolume(driverServicesEndpoint, dmsInfo.Volume);
-                        WCF.DMS.Domain.DmsFile dmsFile = null;
-                        // Any failure looking the version up by label returns true at once, so the
-                        // caller returns the info without a local file and IsSuccessed stays
-                        // false.
-                        try
-                        {
-                            dmsFile = repository.VolumeGetDmsObjectFromLabel(volume, dmsInfo.InitialId, dmsInfo.Version) as WCF.DMS.Domain.DmsFile;
-                        }
-                        catch
-                        {
-                            return true;
-                        }
+                        // Any failure looking the version up by label is passed on to the caller.
+                        var dmsFile = repository.VolumeGetDmsObjectFromLabel(volume, dmsInfo.InitialId, dmsInfo.Version) as WCF.DMS.Domain.DmsFile;
 
                         // A label that resolves to nothing, or to an object that is not a file,
                         // makes the caller return null.
