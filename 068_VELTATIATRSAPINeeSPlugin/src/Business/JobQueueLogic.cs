@@ -587,7 +587,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             {
                 // Every job in this branch is filed under the volume of the first table node in
                 // the publication, not the volume of the node being queued.
-                var selectedNode = allTableNodes[0];
+                var selectedNode = allTableNodes.FirstOrDefault();
 
                 foreach (var pubNode in pubNodes)
                 {
@@ -619,7 +619,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     }
                 }
             }
-            else
+            else if (allTableNodes.Length > 0)
             {
                 // Without QueueSelected, a single job covering the publication is queued. It
                 // carries no node ID, and the selected nodes are not consulted.
@@ -694,7 +694,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             options.Property?.SetValue("Job Type", JobQueueType.BrowserTOCGeneration.ToString("f"));
             AddCluster(options, cluster);
             var publication = await this.GetPublicationLogicService.GetPublication(securityKey, publicationId, true);
-            var pubNodes = new List<ITableNode>();
+            var pubNodes = publication.GetAllTableNodes().ToList();
             bool success = false;
 
             if (pubNodes.Count > 0)

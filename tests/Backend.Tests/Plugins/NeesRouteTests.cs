@@ -433,6 +433,22 @@ namespace Backend.Tests.Plugins
             Assert.Equal(2L, Sql("SELECT count(*) FROM velvovo_jobqueue WHERE itemkey = @pub", ("pub", id)));
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task QueueingTheTablesOfAPublicationWithoutTablesWarns(bool queueSelected)
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Job/QueueTables",
+                $"{{\"publicationId\":{id},\"queueSelected\":{(queueSelected ? "true" : "false")},\"selectedNodeIds\":[{NodeKey(id, "New Node")}]}}");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Contains("No tables have been found", body);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM velvovo_jobqueue WHERE itemkey = @pub", ("pub", id)));
+        }
+
         [Fact]
         public async Task ANewVolumeStartsAtTheChosenNode()
         {
