@@ -413,7 +413,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
                 if (nodeAttributeTypeObject != null)
                 {
-                    SaveNodeAttribute(node, nodeAttributeTypeObject);
+                    if (!SaveNodeAttribute(node, nodeAttributeTypeObject))
+                    {
+                        return null;
+                    }
                 }
 
                 if (selectedNode.VolumeObject != null)
@@ -1061,7 +1064,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 {
                     // A cached null entry counts as not found, so a file that could not be read is
                     // looked up again on the next request.
-                    fileFoundFromCache = files.TryGetValue(cacheKey, out dmsFile) && dmsFile != null;
+                    lock (files)
+                    {
+                        fileFoundFromCache = files.TryGetValue(cacheKey, out dmsFile) && dmsFile != null;
+                    }
                 }
             }
 
@@ -1090,7 +1096,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                                         {
                                             // Stores the result even when it is null, so a missing
                                             // label is cached but retried, per the check above.
-                                            files[cacheKey] = dmsFile;
+                                            lock (files)
+                                            {
+                                                files[cacheKey] = dmsFile;
+                                            }
                                         }
                                     }
                                 }
