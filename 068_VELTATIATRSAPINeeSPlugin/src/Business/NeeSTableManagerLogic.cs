@@ -370,8 +370,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                                 subNodeHistory.SetAllHistory(node.NodeHistory.NodeHistoryForCurrentPubCache);
                             }
                         }
-                        // volume is null when volumes is null or no volume has this ID.
-                        VolumeObjectModel volume = volumes != null ? volumes.Where(x => x.ID == subNode.Volume.ID).FirstOrDefault() : null;
+                        // volume is null when volumes is null, the node has no volume, or no volume has this
+                        // ID.
+                        VolumeObjectModel volume = volumes != null && subNode.Volume != null ? volumes.Where(x => x.ID == subNode.Volume.ID).FirstOrDefault() : null;
                         // Children are built recursively before the type check below. When a node
                         // is dropped, its whole subtree goes with it, even if descendants are
                         // outline, document or table nodes.
@@ -460,7 +461,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     if (currEntry.EntryObject is IPubNode)
                     {
                         var pubNode = currEntry.EntryObject as IPubNode;
-                        VolumeObjectModel volume = volumes != null ? volumes.Where(x => x.ID == pubNode.Volume.ID).FirstOrDefault() : null;
+                        VolumeObjectModel volume = volumes != null && pubNode.Volume != null ? volumes.Where(x => x.ID == pubNode.Volume.ID).FirstOrDefault() : null;
                         PublicationNodeModel currentNode = new PublicationNodeModel(pubNode, volume, ViewMode.ExpandAll)
                         {
                             Nodes = currEntry.HasChildren() ? GeneratePublicationNodeOmit(currEntry.Children as TableEntryCollection, volumes) : new List<PublicationNodeModel>(),
