@@ -446,7 +446,10 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                                     {
                                         //Retrieve the object using the ID
                                         file = (dmsrepo.VolumeGetDmsObjectFromID(dmsvolume, path.Substring(locationIndex)) as DmsFile);
-                                        dmsObjects.Add(new DmsContent(file, file.ContentType));
+                                        if (file != null)
+                                        {
+                                            dmsObjects.Add(new DmsContent(file, file.ContentType));
+                                        }
                                     }
                                 }
                             }
