@@ -281,8 +281,13 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
                     if (publication.DefaultNodeCoverPage.Document.Version.Document.ReferencePath != NodeCoverModel.CoverPage)
                     {
-                        publication.DefaultNodeCoverPage.Document = CreateCoverDoc();
-                        update = true;
+                        var coverDocument = CreateCoverDoc();
+
+                        if (coverDocument != null)
+                        {
+                            publication.DefaultNodeCoverPage.Document = coverDocument;
+                            update = true;
+                        }
                     }
 
                     if (update)
