@@ -223,7 +223,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             #endregion
 
             // 因爲內部都是+1傳出去，故爲了正確對應資料上必須要減1
-            long bookmarkOption = Math.Max((int)publication.PubOptions.BookmarkOptions - 1, 0);
+            long bookmarkOption = publication.PubOptions != null ? Math.Max((int)publication.PubOptions.BookmarkOptions - 1, 0) : 0;
 
             // Zero stands for "no master page" in the model.
             long masterPage = publication.MasterPage != null ? publication.MasterPage.ID : 0;
