@@ -612,7 +612,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                         }
                         // A null template on the edited table leaves the current template as it is
                         // instead of clearing it.
-                        if (newTable.TableTemplate != null && currentTable.TableTemplate.ID != newTable.TableTemplate.ID)
+                        if (newTable.TableTemplate != null && (currentTable.TableTemplate == null || currentTable.TableTemplate.ID != newTable.TableTemplate.ID))
                         {
                             currentTable.TableTemplate = newTable.TableTemplate;
                             isModified = true;
