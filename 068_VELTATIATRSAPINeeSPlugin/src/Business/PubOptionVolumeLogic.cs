@@ -284,6 +284,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 if (volumeModel.InsertVolumeCover)
                 {
                     publication.CoverPage = CreateCoverPage(publication, volumeModel);
+                    if (publication.CoverPage == null)
+                        return;
                     // PdfDmsRendition's page count is copied from the document before the zero
                     // check; a zero count drops the new cover instead of storing it.
                     publication.CoverPage.Document.PdfDmsRendition.PageCount = publication.CoverPage.Document.PageCount;
@@ -350,11 +352,15 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     }
                 }
                 // A different path replaces the document with one built from the newly read file;
-                // CreateCoverDoc returns null if no file was read.
-                if (publication.CoverPage.Document.Version.Document.ReferencePath != volumeModel.VolumeCover)
+                // the current document is kept if no file was read.
+                if (publication.CoverPage.Document?.Version?.Document?.ReferencePath != volumeModel.VolumeCover)
                 {
-                    publication.CoverPage.Document = CreateCoverDoc();
-                    IsChanged = true;
+                    IDmsRendition newCoverDoc = CreateCoverDoc();
+                    if (newCoverDoc != null)
+                    {
+                        publication.CoverPage.Document = newCoverDoc;
+                        IsChanged = true;
+                    }
                 }
                 if (IsChanged)
                 {
@@ -369,7 +375,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         public ICoverPage CreateCoverPage(IPublication publication, PubOptionVolumeModel volumeModel)
         {
             // this prevent to create new doc every click settings
-            if (publication.CoverPage != null && publication.CoverPage.Document.Version.Document.ReferencePath == volumeModel.VolumeCover)
+            if (publication.CoverPage?.Document?.Version?.Document != null && publication.CoverPage.Document.Version.Document.ReferencePath == volumeModel.VolumeCover)
             {
                 publication.CoverPage.MasterPage = TemplateLogicService.GetMasterPageId(volumeModel.MasterPageID);
                 publication.CoverPage.CountAsPage = volumeModel.CountCover;
