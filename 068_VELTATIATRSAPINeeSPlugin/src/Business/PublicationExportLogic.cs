@@ -144,7 +144,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         public IList<IPubNode> FilterPubNodes(SortedList nodes, long[] ids)
         {
             var filteredNodesList = new List<IPubNode>();
-            foreach (IPubNode node in nodes)
+            foreach (IPubNode node in nodes.Values)
             {
                 if (ids.Contains(node.ID))
                 {
