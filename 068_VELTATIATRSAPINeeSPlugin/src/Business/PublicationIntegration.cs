@@ -99,8 +99,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         /// <summary>
         /// Builds a lookup keyed by each entry's Key. An entry whose SubmissionId does not parse,
         /// or parses to zero or less, is skipped. A null list, or a duplicate Key, makes
-        /// Hashtable.Add throw; the catch only logs it, so the caller gets the entries added before
-        /// the failure instead of an exception.
+        /// Hashtable.Add throw; the catch logs it and rethrows, so the caller gets the exception
+        /// rather than a partial lookup.
         /// </summary>
         public Hashtable ParseSubmisionInfo(List<NeeSSubmissionInfoModel> submissioninfos)
         {
@@ -128,6 +128,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error("ParseSubmisionInfo throws exception", ex);
+                throw;
             }
             
 
