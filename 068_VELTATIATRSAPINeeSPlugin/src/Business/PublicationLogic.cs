@@ -396,7 +396,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         {
             string userName = GetServiceHelper().LoginService.User.Name;
             ICacheManager cacheManager = GetCacheFactory().GetCacheManager(userName, typeof(PublicationLogic).FullName);
-            string pubKey = GetPublicationCacheKey(userName, pubId);
+            // Another user's key gets an entry of its own; the logged-in user's own name shares
+            // the entry of GetPublication(pubId), so both see one publication object.
+            string pubKey = GetPublicationCacheKey(securityKey == userName ? userName : userName + "_" + securityKey, pubId);
 
             IPublication? publication = null;
             if (useCache)
@@ -645,7 +647,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 {
                     //load all template properties
                     publicationTemplateSource =
-                        await GetPublication(publicationTemplateSource.ID, true);
+                        PublicationExplorerService.GetPublicationService().Open(publicationTemplateSource.ID, LoggedinUser);
                     if (customObject != null)
                     {
                         if (newPublicationModel.SelectFromeCTD == false)
@@ -1272,7 +1274,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             long publicationService = 0;
             try
             {
-                var publication = await GetPublication(publicationModel.ID);
+                var publication = PublicationExplorerService.GetPublicationService().Open(publicationModel.ID, LoggedinUser);
                 ICategory Category = await this.PublicationExplorerLogicService.GetCategoryObject(publicationModel.CategoryID);
                 IProduct Product = await this.PublicationExplorerLogicService.GetProductObject(publicationModel.CategoryID, publicationModel.ProductID);
                 IPublicationType publicationTypeSource = await this.PublicationExplorerLogicService.GetPublicationTypeObject(publicationModel.CategoryID, publicationModel.ProductID, publicationModel.PublicationTypeID);
