@@ -198,8 +198,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
                 }
             }
 
-            // Reached when no endpoint, no volume or an exception; a null rendition throws here.
-            if (!dmsRendtion.IsPdf)
+            // Reached when no endpoint, no volume or an exception; a null rendition gives "pdf".
+            if (dmsRendtion?.IsPdf == false)
             {
                 return dmsRendtion.ContentType;
             }
@@ -355,14 +355,14 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
             // list.
             if (imageType != PubTreeBitmap.NullImage)
                 Icons.Add(imageType);
-            // Dereferences curNode.Volume for every node type, so a node without a volume throws
-            // here.
-            if (curNode.Volume.IsLocked)
+            // Reads curNode.Volume for every node type; a node without a volume gets neither
+            // icon here.
+            if (curNode.Volume?.IsLocked == true)
             {
                 imageType = PubTreeBitmap.Locked;
                 Icons.Add(imageType);
             }
-            else if (curNode.Volume.IsGrouped)
+            else if (curNode.Volume?.IsGrouped == true)
             {
                 imageType = PubTreeBitmap.Grouped;
                 Icons.Add(imageType);
