@@ -42,13 +42,13 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
         public IList<TreeNodeModel> Nodes { get; set; }
 
         /// <summary>
-        /// Items must be IPubNode, or the loop cast throws. Enumerating a SortedList directly
-        /// yields DictionaryEntry items, so the cast depends on the collection's contents.
+        /// Values must be IPubNode, or the loop cast throws. The loop enumerates the SortedList's
+        /// values rather than its DictionaryEntry items.
         /// </summary>
         public static IList<TNode> ConvertNodeTo<TNode>(SortedList col, AutoNumberApplication application) where TNode : TreeNodeModel
         {
             var nodeList = new List<TNode>();
-            foreach (IPubNode node in col)
+            foreach (IPubNode node in col.Values)
             {
                 // TNode must have a public (IPubNode, AutoNumberApplication) constructor, or
                 // Activator throws.
