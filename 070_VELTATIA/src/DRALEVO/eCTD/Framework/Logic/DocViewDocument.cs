@@ -469,9 +469,9 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
                         }
                     }
                     //If the format of file is not ot XML, add extension
-                    if (!ext.StartsWith(".") && !sTarget.EndsWith("." + ext))
+                    if (!ext.StartsWith("."))
                     {
-                        sTarget = sTarget + "." + ext;
+                        if (!sTarget.EndsWith("." + ext)) sTarget = sTarget + "." + ext;
                     }
                     else
                     {
