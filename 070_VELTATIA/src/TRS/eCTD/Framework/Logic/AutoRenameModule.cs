@@ -216,10 +216,10 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
                 fileNameBody = hp.FormatTitle(fileNameBody, fileNameBodyWithMaxLength, false);
 
             //when the new name is different with old name only on sequence number, try to keep old sequence number if there is any
-            if (oldName != null && oldName.IndexOf(fileNameBody) == 0)
+            if (oldName != null && oldName.IndexOf(fileNameBody) == 0 && newName.LastIndexOf(".") != -1)
             {
                 string pattern = string.Empty;
-                pattern = fileNameBody + "(-[0-9]{" + numberOfDigitForFileNameSequence.ToString() + "})?\\" + newName.Substring(newName.LastIndexOf("."));
+                pattern = Regex.Escape(fileNameBody) + "(-[0-9]{" + numberOfDigitForFileNameSequence.ToString() + "})?\\" + newName.Substring(newName.LastIndexOf("."));
                 Regex regex = new Regex(pattern);
                 Match m = regex.Match(oldName);
                 int seqNumber = -1;
@@ -246,7 +246,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
             {
                 i++;
                 string seqNr = string.Format("{0:D" + numberOfDigitForFileNameSequence.ToString() + "}", i);
-                newName = fileNameBody + "-" + seqNr + newName.Substring(newName.LastIndexOf("."));
+                newName = fileNameBody + "-" + seqNr + (newName.LastIndexOf(".") == -1 ? string.Empty : newName.Substring(newName.LastIndexOf(".")));
             }
             return newName;
         }
