@@ -143,7 +143,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
             {
                 long leaf1FolderID, leaf2FolderID;
                 //Get leaf auto title folder
-                if (leaf1Parent.Title.IndexOf("$") != -1 && leaf2Parent.Title.IndexOf("$") != -1)
+                if (leaf1.ParentFolder.Title.IndexOf("$") != -1 && leaf2.ParentFolder.Title.IndexOf("$") != -1)
                 {
                     string[] leaf1Variables = this.GetVariables(leaf1.ParentFolder.Title);
                     string[] leaf2Variables = this.GetVariables(leaf2.ParentFolder.Title);
@@ -413,9 +413,9 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
                 {
                     if (leaf.ID != leafObj.ID && leaf.LeafType == LeafType.EU && leaf.Name == newName)
                     {
-                        // Clashing names count here only when the two leaves are not siblings in
+                        // Clashing names count here only when the two leaves are siblings in
                         // the sense above.
-                        if (!this.HasSameParentNodeWithoutHolder(leaf, leafObj))
+                        if (this.HasSameParentNodeWithoutHolder(leaf, leafObj))
                         {
 
                             var leavesSource = leaves as LeafObjectCollection;
@@ -489,7 +489,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
                     if (!string.IsNullOrWhiteSpace(xmlLang) && !string.IsNullOrEmpty(lgCode) && !xmlLang.Equals(lgCode, StringComparison.InvariantCultureIgnoreCase) && xmlLang.ToLower() != emptyValue.ToLower())
                     {
-                        folderObj.AutoTitleByLanguages.TryGetValue(xmlLang, out autoTitle);
+                        folderObj.AutoTitleByLanguages?.TryGetValue(xmlLang, out autoTitle);
                         if (string.IsNullOrEmpty(autoTitle) && folder.AutoTitle != null)
                         {
                             autoTitle = folder.AutoTitle;
