@@ -49,12 +49,11 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
                 ConfigEntity entity = new ConfigEntity();
 
                 strXml.AppendLine("<AdminSubmissionGatewayModel>");
-                // Only '&' is escaped for XML; a single quote is doubled, and the stored text
-                // keeps the doubled quote on reading. A null field writes an empty element.
-                strXml.AppendLine($@"<APIHost>{model.APIHost?.Replace("&", "&amp;").Replace("'", "''")}</APIHost>
-				<ClientId>{model.ClientId?.Replace("&", "&amp;").Replace("'", "''")}</ClientId>
-				<ClientSecret>{model.ClientSecret?.Replace("&", "&amp;").Replace("'", "''")}</ClientSecret>
-				<Email>{model.Email?.Replace("&", "&amp;").Replace("'", "''")}</Email>");
+                // Only '&' and '<' are escaped for XML. A null field writes an empty element.
+                strXml.AppendLine($@"<APIHost>{model.APIHost?.Replace("&", "&amp;").Replace("<", "&lt;")}</APIHost>
+				<ClientId>{model.ClientId?.Replace("&", "&amp;").Replace("<", "&lt;")}</ClientId>
+				<ClientSecret>{model.ClientSecret?.Replace("&", "&amp;").Replace("<", "&lt;")}</ClientSecret>
+				<Email>{model.Email?.Replace("&", "&amp;").Replace("<", "&lt;")}</Email>");
                 strXml.Append("</AdminSubmissionGatewayModel>");
 
                 entity.ConfigEntry = "VELTATIA.Submission.GetWay";
@@ -140,8 +139,8 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
                 var centerInactiveAttr = model.InActive
                     ? " inactive=\"true\""
                     : "";
-                strXml.AppendLine($"<Center{centerInactiveAttr}>{model.Center?.Replace("&", "&amp;").Replace("'", "''")}</Center>");
-                strXml.AppendLine($"<Description>{model.Description?.Replace("&", "&amp;").Replace("'", "''")}</Description>");
+                strXml.AppendLine($"<Center{centerInactiveAttr}>{model.Center?.Replace("&", "&amp;").Replace("<", "&lt;")}</Center>");
+                strXml.AppendLine($"<Description>{model.Description?.Replace("&", "&amp;").Replace("<", "&lt;")}</Description>");
 
                 strXml.AppendLine("<SubmissionTypes>");
                 if (model.SubmissionTypes != null)
@@ -152,7 +151,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
                         var typeInactiveAttr = t?.InActive == true
                             ? " inactive=\"true\""
                             : "";
-                        strXml.AppendLine($"<Type{typeInactiveAttr}>{t?.Subtype?.Replace("&", "&amp;").Replace("'", "''")}</Type>");
+                        strXml.AppendLine($"<Type{typeInactiveAttr}>{t?.Subtype?.Replace("&", "&amp;").Replace("<", "&lt;")}</Type>");
                     }
                 }
                 strXml.AppendLine("</SubmissionTypes>");

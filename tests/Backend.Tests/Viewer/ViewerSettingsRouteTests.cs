@@ -112,6 +112,23 @@ namespace Backend.Tests.Viewer
             Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/remove-fda-esg-center", "{\"Center\":\"" + center + "\"}"));
             Assert.DoesNotContain(center, await Send(HttpMethod.Get, "/api/viewer/SubmissionGateWay/get-fda-esg-centers"));
         }
+
+        [Fact]
+        public async Task AnFdaCentersDescriptionAndSubmissionTypeReadBackAsTheyWereSaved()
+        {
+            Sql("INSERT INTO velvovo_aclentry (userkey, objectkey, objecttype, privilege, productkey) SELECT @user, productkey, 17, @privilege, productkey FROM velvovo_products WHERE productname = 'ISM'",
+                ("user", long.Parse(_sid)), ("privilege", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges.AdmManageSecuritySetting));
+            var center = Unique("CBER-");
+
+            Assert.Equal("true", await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/save-fda-esg-center",
+                "{\"Center\":\"" + center + "\",\"Description\":\"children's vaccines\",\"SubmissionTypes\":[{\"Subtype\":\"IND < 30 days\"}]}"));
+            var saved = JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/SubmissionGateWay/get-fda-esg-centers"))
+                .Single(c => (string)((JObject)c).GetValue("Center", StringComparison.OrdinalIgnoreCase) == center);
+
+            Assert.Equal("children's vaccines", (string)((JObject)saved).GetValue("Description", StringComparison.OrdinalIgnoreCase));
+            Assert.Equal("IND < 30 days", (string)((JObject)((JObject)saved).GetValue("SubmissionTypes", StringComparison.OrdinalIgnoreCase)[0]).GetValue("Subtype", StringComparison.OrdinalIgnoreCase));
+            await Send(HttpMethod.Post, "/api/viewer/SubmissionGateWay/remove-fda-esg-center", "{\"Center\":\"" + center + "\"}");
+        }
         #endregion
 
         #region Password setting and eCTD connections
