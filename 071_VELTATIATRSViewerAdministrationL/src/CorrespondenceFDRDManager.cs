@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
         private DataTable GetCorrespondences(DmsVolume dmsVolume, string productName, string applicationNumber, string cacheUrl, bool getData)
         {
             string correspondencesFDRDData = FormatFDRDConfigs(dmsVolume);
-            if (!string.IsNullOrEmpty(correspondencesFDRDData))
+            if (!string.IsNullOrEmpty(correspondencesFDRDData) && !string.IsNullOrEmpty(applicationNumber))
             {
                 string select = "select distinct C.r_object_id, C.document_type, C.document_subtype, C.document_unit";
                 string from = "from regulatory_document C, fdk_regulatory_dictionary R";               
@@ -200,7 +200,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
                                                                     from,
                                                                     correspondencesFDRDData,
                                                                     predicate);          
-                DataTable dataTable = ExecuteCorrespondenceDQLQuery(dmsVolume, dql, cacheUrl, getData);
+                DataTable dataTable = ExecuteCorrespondenceDQLQuery(dmsVolume, dql, cacheUrl, getData) ?? CreateTableSchema();
                 from = "from r_and_d_document C, fdk_regulatory_dictionary R";
                 predicate = string.Format("and C.sub_application_number = R.application_number and product = '{0}' and R.application_number_code in ({1}) enable(ROW_BASED);", EscapeDqlValue(productName), applicationNumber);
                 string dqlRD = string.Format("{0} {1} where {2} {3}", select, from, correspondencesFDRDData, predicate);
