@@ -272,8 +272,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
 
         /// <summary>
         /// The whole entry is rewritten from the list, so an empty list saves an empty root. A null
-        /// property throws on Replace. The ' to '' doubling is not undone on read, so the stored
-        /// text differs from what was saved.
+        /// property throws on Replace. The stored text reads back as it was saved.
         /// </summary>
         public bool UpdateFDRDConfigSetting(List<CorrespondenceFDRD> list)
         {
@@ -282,13 +281,13 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
             sb.AppendLine("<CorrespondenceFD>");
             foreach (CorrespondenceFDRD item in list)
             {
-                // Only & is escaped. The values are read back with Trim, so the indentation inside
+                // Only & and < are escaped. The values are read back with Trim, so the indentation inside
                 // the elements is harmless.
                 sb.AppendLine(String.Format("<FirstDoc>\r\n                        <Docbase>{0}</Docbase>\r\n                        <DocumentType>{1}</DocumentType>\r\n                        <DocumentSubType>{2}</DocumentSubType>\r\n                        <DocumentUnit>{3}</DocumentUnit>\r\n                      </FirstDoc>",
-                    item.Docbase.Replace("&", "&amp;").Replace("'", "''"),
-                    item.DocumentType.Replace("&", "&amp;").Replace("'", "''"),
-                    item.DocumentSubType.Replace("&", "&amp;").Replace("'", "''"),
-                    item.DocumentUnit.Replace("&", "&amp;").Replace("'", "''")));
+                    item.Docbase.Replace("&", "&amp;").Replace("<", "&lt;"),
+                    item.DocumentType.Replace("&", "&amp;").Replace("<", "&lt;"),
+                    item.DocumentSubType.Replace("&", "&amp;").Replace("<", "&lt;"),
+                    item.DocumentUnit.Replace("&", "&amp;").Replace("<", "&lt;")));
             }
             sb.Append("</CorrespondenceFD>");
 
@@ -369,10 +368,10 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
             foreach (CorrespondenceTortenex item in list)
             {
                 sb.AppendLine(string.Format("<TortenexVault>\r\n\t\t\t\t\t\t<Volume>{0}</Volume>\r\n                        <Type>{1}</Type>\r\n                        <SubType>{2}</SubType>\r\n                        <Classification>{3}</Classification>\r\n                      </TortenexVault>",
-                    item.Volume.Replace("&", "&amp;").Replace("'", "''"),
-                    item.Type.Replace("&", "&amp;").Replace("'", "''"),
-                    item.SubType?.Replace("&", "&amp;").Replace("'", "''"),
-                    item.Classification?.Replace("&", "&amp;").Replace("'", "''")));
+                    item.Volume.Replace("&", "&amp;").Replace("<", "&lt;"),
+                    item.Type.Replace("&", "&amp;").Replace("<", "&lt;"),
+                    item.SubType?.Replace("&", "&amp;").Replace("<", "&lt;"),
+                    item.Classification?.Replace("&", "&amp;").Replace("<", "&lt;")));
             }
             sb.Append("</CorrespondenceVV>");
 
