@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
                 }
             }
             // remove last password
-            if (isValid && user.Passwords.Count == previousPasswords)
+            if (isValid && user.Passwords.Count > 0 && user.Passwords.Count == previousPasswords)
                 user.Passwords.Remove(user.Passwords[user.Passwords.Count - 1]);
             return isValid;
         }
