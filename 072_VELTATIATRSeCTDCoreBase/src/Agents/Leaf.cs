@@ -301,14 +301,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
         {
             get
             {
-                if (_xmlElement.HasAttribute(AttributeName.applicationVersion))
+                if (_xmlElement is not null && _xmlElement.HasAttribute(AttributeName.applicationVersion))
                     return _xmlElement.GetAttribute(AttributeName.applicationVersion);
                 return null;
             }
 
             set
             {
-                _xmlElement.SetAttribute(AttributeName.applicationVersion, value);
+                if (_xmlElement is not null)
+                    _xmlElement.SetAttribute(AttributeName.applicationVersion, value);
             }
         }
 
