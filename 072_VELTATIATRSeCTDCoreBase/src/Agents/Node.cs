@@ -182,7 +182,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 						try
 						{
 							string mapped = "";
-							mapped = Template.Mappings.GetElementName(name);
+							mapped = Template.Mappings.GetElementName(_folder.TemplateNodeID);
 							if (StringHelper.IsNullOrEmpty(mapped)) {/* no-op*/}
 							else list.Add(mapped);
 						}
