@@ -40,12 +40,17 @@ public static class Extensions
     property.name = attribute.Name;
     property.dataType = GetDataType(attribute);
     property.values = SelectString(attribute.Values );
-    // The date format sent to the service defaults to yyyyMMdd, matching how SelectString formats
-    // dates.
+    // The date format sent to the service defaults to yyyyMMdd, and date values are written in
+    // that format.
     string setting = AppSettings.Get("GARVANEX.FirstDoc.DateFormat");
         if (string.IsNullOrEmpty(setting))
             setting = "yyyyMMdd";
     property.dateFormat = setting;
+    for (int i = 0; i < attribute.Values.Count; i++)
+    {
+      if (Convert.GetTypeCode(attribute.Values[i]) == TypeCode.DateTime)
+        property.values[i] = ((DateTime)attribute.Values[i]).ToString(setting);
+    }
 
     return property;
   }
