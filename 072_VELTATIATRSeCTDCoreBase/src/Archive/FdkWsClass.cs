@@ -81,6 +81,7 @@ public class FdkWsClass
             StringBuilder sbHttpHead = new StringBuilder();
             sbHttpHead.Append("POST {0} HTTP/1.1\r\nHost: {1}\r\n");
             sbHttpHead.Append("Content-Type: text/xml; charset=utf-8\r\n");
+            sbHttpHead.Append("Connection: close\r\n");
             sbHttpHead.Append("Content-Length: {2}\r\n");
             sbHttpHead.Append("SOAPACTION: \"\"\r\n\r\n");
 
