@@ -199,7 +199,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                         return file == null ? string.Empty : file.ObjectId;
                     case "source-file-attribute":
                         // Attribute names are compared case-sensitively. Several values are
-                        // returned as the value list, one value as a string, and none as an empty
+                        // returned as an object array, one value as a string, and none as an empty
                         // string.
                         DmsAttribute attr = file?.Attributes?.FirstOrDefault(a => a.AttributeType.Name.Equals(mapping.DmsAttr));
                         if (attr == null)
@@ -208,7 +208,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                         }
                         else if (attr.Values.Count > 1)
                         {
-                            return attr.Values;
+                            return attr.Values.Cast<object>().ToArray();
                         }
                         return attr.Values.Count > 0 ? attr.Values[0].ToString() : string.Empty;
 
@@ -240,8 +240,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                                 if (!string.IsNullOrEmpty(format))
                                 {
                                     DateTime dateTime;
-                                    DateTime.TryParse(submissionDate, out dateTime);
-                                    submissionDate = dateTime.ToString(format);
+                                    if (DateTime.TryParse(submissionDate, out dateTime) || DateTime.TryParseExact(submissionDate, "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out dateTime))
+                                        submissionDate = dateTime.ToString(format);
                                 }
                             }
                             catch (Exception ex)
