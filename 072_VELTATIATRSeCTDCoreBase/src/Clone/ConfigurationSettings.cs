@@ -250,6 +250,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 
 
 
+            if (DmsCopyPath == null) return null;
             IFilePath copyFilePath = DmsCopyPath.Combine(dataFileName, true, doctype);
             if (copyFilePath == null) return null;
 
