@@ -200,7 +200,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                 // Every item in this call receives the same folder offset, because
                 // CalculateOffsetSortOrder caches the first maximum per folder. Cloned leaves
                 // therefore sort after existing content while keeping their relative order.
-                Handle.SortOrder += CalculateOffsetSortOrder(targetFolderObj, ref offsetSortOrderDic);
+                leafItem.Handle.SortOrder += CalculateOffsetSortOrder(targetFolderObj, ref offsetSortOrderDic);
 
                 // Every consolidated entry is created as New, which flattens the history into
                 // independent leaves in the target.
