@@ -616,9 +616,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         }
 
         /// <summary>
-        /// For each mapping whose TemplateNodeId occurs as an element name, opening tags with that
-        /// name are renamed to ElementName in the serialized text. The document is then reloaded
-        /// from that text, replacing its content. Without mappings the document is left unchanged.
+        /// For each mapping whose TemplateNodeId occurs as an element name, opening and closing
+        /// tags with that name are renamed to ElementName in the serialized text. The document is
+        /// then reloaded from that text, replacing its content. Without mappings the document is
+        /// left unchanged.
         /// </summary>
         public virtual void ReplaceTemplateMappings(XmlDocument xmlDocument)
         {
@@ -638,7 +639,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             {
                 if (arrayList.Contains(templateMapping.TemplateNodeId))
                 {
-                    string pattern = string.Format(@"(?<open>\<){0}(?<close>[\b\>])", templateMapping.TemplateNodeId);
+                    string pattern = string.Format(@"(?<open></?){0}(?<close>[\s/>])", templateMapping.TemplateNodeId);
                     string replacement = string.Format(@"${{open}}{0}${{close}}", templateMapping.ElementName);
                     outerXml = Regex.Replace(outerXml, pattern, replacement);
                 }
@@ -744,12 +745,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             element.RemoveAttribute("internalNeedToBeCompiled");
             element.RemoveAttribute("internalLifeCycleOrigin");
             element.RemoveAttribute("isZA32rnodeextension");
-            // Children are processed in parallel, at most ten at a time on each level; the array
-            // snapshot keeps the loop apart from the live child list.
+            // Children are processed one at a time, because the document is not thread-safe; the
+            // array snapshot keeps the loop apart from the live child list.
             Parallel.ForEach((from XmlNode child in element.ChildNodes
                               select child
                              ).ToArray<XmlNode>()
-                        , new ParallelOptions { MaxDegreeOfParallelism = 10 }    //maximum number of concurrent tasks 
+                        , new ParallelOptions { MaxDegreeOfParallelism = 1 }    //maximum number of concurrent tasks 
                         , child =>
                         {
                             if (child is XmlElement)
@@ -1662,7 +1663,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
 
         /// <summary>
         /// Trims every attribute value in the subtree and leaves text content untouched. Children
-        /// run in parallel, at most ten at a time per level.
+        /// run one at a time, because the document is not thread-safe.
         /// </summary>
         protected virtual void TrimAttributes(XmlNode node)
         {
@@ -1672,7 +1673,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 Parallel.ForEach((from XmlAttribute attribute in attributes
                                   select attribute
                             ).ToArray<XmlAttribute>()
-                        , new ParallelOptions { MaxDegreeOfParallelism = 10 }    //maximum number of concurrent tasks 
+                        , new ParallelOptions { MaxDegreeOfParallelism = 1 }    //maximum number of concurrent tasks 
                         , attribute =>
                         {
                             string str = attribute.Value;
@@ -1683,7 +1684,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             Parallel.ForEach((from XmlNode child in node.ChildNodes
                               select child
                             ).ToArray<XmlNode>()
-                        , new ParallelOptions { MaxDegreeOfParallelism = 10 }    //maximum number of concurrent tasks 
+                        , new ParallelOptions { MaxDegreeOfParallelism = 1 }    //maximum number of concurrent tasks 
                         , child =>
                         {
                             TrimAttributes(child);
@@ -2239,6 +2240,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                                                     stream.Write(bytes, 0, readBytesCount);
                                                 }
                                                 stream.Flush();
+                                                stream.Position = 0L;
 
                                                 using (IDmsMetaRepository dmsRepository = ServiceHelper.GetDmsMetaRepository())
                                                 {

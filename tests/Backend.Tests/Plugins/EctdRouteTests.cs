@@ -235,6 +235,32 @@ namespace Backend.Tests.Plugins
             }
         }
 
+        // The compiler renames a mapped node id in an opening tag with attributes and in its
+        // closing tag alike, so the document reloads with the mapped element name.
+        [Fact]
+        public void TheCompilerRenamesEveryTagOfAMappedNodeId()
+        {
+            var container = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Ectd Plugin");
+            string dtd = "test-" + Guid.NewGuid().ToString("N").Substring(0, 8), node = "node-" + dtd;
+            ITemplateMapping mapping = container.Resolve<ITemplateMapping>();
+            mapping.DtdType = dtd;
+            mapping.DtdVersion = "1.0";
+            mapping.TemplateNodeId = node;
+            mapping.ElementName = "m2-summary";
+            Assert.True(mapping.Save());
+            try
+            {
+                var document = new System.Xml.XmlDocument();
+                document.LoadXml($"<ectd><{node} title=\"Summary\"><leaf ID=\"a\"/></{node}></ectd>");
+                container.BuildUp(new VELTATIA.TRS.eCTD.Core.Base.Compile.BaseCompiler()).ReplaceTemplateMappings(document);
+                Assert.Equal("m2-summary", document.DocumentElement.FirstChild.Name);
+            }
+            finally
+            {
+                Sql("DELETE FROM ectd_templatemapping WHERE dtdtype = @dtd", ("dtd", dtd));
+            }
+        }
+
         [Fact]
         public async Task AUserWithoutReviewsHasAnEmptyReviewList()
         {
