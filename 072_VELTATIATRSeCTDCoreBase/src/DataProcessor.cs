@@ -200,7 +200,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 return string.Empty;
             }
             
-            foreach (XmlAttribute attribute in xmlNode.Attributes)
+            foreach (XmlAttribute attribute in xmlNode.Attributes?.Cast<XmlAttribute>() ?? Enumerable.Empty<XmlAttribute>())
             {
                 if (VersionAttributeNames.Contains(attribute.Name))
                 {

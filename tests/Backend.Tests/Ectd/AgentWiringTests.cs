@@ -1,7 +1,9 @@
 using Microsoft.AspNetCore.Mvc.Testing;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Package.Interface;
+using Unity;
 using VELTATIA.TRS.eCTD.Agent.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface;
 using Xunit;
 
 namespace Backend.Tests.Ectd
@@ -27,6 +29,18 @@ namespace Backend.Tests.Ectd
             Assert.NotNull(_factory.Services.GetService(typeof(ITrsApplication)));
             Assert.Empty(services.AgentApplication.RegionDtdInfos);
             Assert.Null(services.AgentApplication.FindIchMefPackage("3.2"));
+        }
+
+        // An index.xml whose version sits below a comment: the comment has no attributes and is
+        // passed over on the way to the element that carries the version.
+        [Fact]
+        public void TheDataProcessorOfTheStartReadsTheDtdVersionPastAComment()
+        {
+            var container = (IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer));
+            var index = new System.Xml.XmlDocument();
+            index.LoadXml("<ectd><!-- module 1 --><m1-administrative-information-and-prescribing-information dtd-version=\"3.2\"/></ectd>");
+
+            Assert.Equal("3.2", container.Resolve<IDataProcessor>().GetDtdVersion(index));
         }
     }
 }
