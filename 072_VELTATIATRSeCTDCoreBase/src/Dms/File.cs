@@ -322,9 +322,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
                 {
                     DmsFile dmsFile =
                             repositoryCore.VolumeGetDmsObject(file.Volume, file.NativeObjectID) as DmsFile;
-                    // On the directory route the caller's contentType is not used; an empty
-                    // ContentType is passed instead.
-                    return CreateFileWith3Params(settings, dmsFile, new ContentType(string.Empty));
+                    // A found version whose object is not a DmsFile is an error rather than a
+                    // null result.
+                    if (dmsFile == null)
+                    {
+                        string msg = $"Cannot get file: {file.NativeObjectID}";
+                        throw new Exception(msg);
+                    }
+                    // On the directory route the caller's contentType is passed on as well.
+                    return CreateFileWith3Params(settings, dmsFile, contentType);
                 }
             }
         }
@@ -871,7 +877,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
                 {
                     using (var repository = GetServiceHelper.Value.GetDmsMetaRepository())
                     {
-                        repository.ObjectDelete(_file);
+                        repository.ObjectDelete(Handle);
                         // File-system volumes also drop the path from their cache so later lookups
                         // do not find the deleted file. _file is cleared only when the delete
                         // succeeded.
