@@ -157,11 +157,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
         {
             int hash = base.GetHashCode();
 
-            if (Labels != null)
-                hash ^= Labels.GetHashCode();
+            if (!new LabelHelper().IsNullOrEmpty(Labels))
+                hash ^= Labels.Length;
 
-            if (DocumentType != null)
-                hash ^= DocumentType.GetHashCode();
+            hash ^= StringComparer.CurrentCultureIgnoreCase.GetHashCode((DocumentType?.Value ?? string.Empty).Trim());
 
             return hash;
         }
