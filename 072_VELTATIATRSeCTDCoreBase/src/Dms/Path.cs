@@ -240,7 +240,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
         public override int GetHashCode()
         {
             if (FullName != null)
-                return FullName.GetHashCode();
+            {
+                string fullName = FullName.Replace(VELTATIA.TRS.Common.Win.IO.Path.AltDirectorySeparatorChar, VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChar);
+                if (IsFileSystem)
+                    return StringComparer.CurrentCultureIgnoreCase.GetHashCode(fullName); // file system is case-insensitive
+                return fullName.GetHashCode();
+            }
             else
                 return base.GetHashCode();
         }
@@ -376,7 +381,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
                     // case 2: "/aaa" or "//host"  => get  "/" or "//"
                     // case 3: "/" or "//" => get "/" or "//"
                     int separator = path.LastIndexOfAny(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
-                    _parent = this.CreateDirectoryPath.Invoke(path.Substring(0, separator));
+                    _parent = this.CreateDirectoryPath.Invoke(path.Substring(0, Math.Max(separator, 0)));
                 }
                 return _parent;
             }
