@@ -106,7 +106,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             // ---------------------
 
             //Step 1 : Check duplicate Node Extension
-            if(CheckDuplicatedNodeExtension(metaDataCollectionReferences, dlgTitle, dlgFolderName, dlgParam))
+            if(CheckDuplicatedNodeExtension(metaDataCollectionReferences, dlgTitle, dlgFolderName, dlgParam)
+                && (isSubFolder != null) == dlgIsNodeExtensionSubfolder)
             {
                 // Leaves the node untouched. No database write and no audit entry.
                 return false;
@@ -213,6 +214,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                         {
                             metaDataCollectionReferences.Remove(folderName);
                             ng.Properties = metaDataCollectionReferences;
+                            folderName = null;
                         }
                     }
                     else
@@ -242,6 +244,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 //Create FolderName Property
                 folderName = CreateMetaDataWith4Params(ng, "FolderName", dlgFolderName, 2);
+                ((IWCFObject<EctdMetadata>)folderName).InsertDb();
                 metaDataCollectionReferences.Add(folderName);
                 ng.Properties = metaDataCollectionReferences;
             }
