@@ -246,7 +246,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 						href = Path.ChangeExtension(href, "." + Handle.ContentType);
 					}
 				}
-				IFilePath targetPath = copyPath.Combine( href, true, targetDocumentType, Leaf.Labels );
+				IFilePath targetPath = copyPath.Combine( href, true, targetDocumentType, leaf.Labels );
 				IDmsMetaRepository metaRepo;
 				IDmsFile docFile = DmsFile;
 				DmsRendition newTarget;
