@@ -75,7 +75,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         {
             get
             {
-                return DmsWorkingSubmissionDirectory.Name;
+                return DmsWorkingApplicationDirectory.Name;
             }
         }
 
@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
             get
             {
                 // Built once from the submission folder name. ResetDmsWorkingSubmissionDirectory
-                // does not clear it, so it keeps the name of the first folder opened.
+                // clears it so the next read builds it again.
                 if (_sourceSequenceNumber == null)
                 {
                     _sourceSequenceNumber = CreateSequenceNumber(DmsWorkingSubmissionDirectory.Name);
@@ -131,6 +131,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         public void ResetDmsWorkingSubmissionDirectory()
         {
             _dmsWorkingSubmissionDirectory = null;
+            _sourceSequenceNumber = null;
         }
 
         /// <summary>
