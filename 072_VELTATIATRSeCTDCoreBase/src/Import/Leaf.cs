@@ -157,7 +157,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
 					// inside extension B, inside extension A, inside a section folder. The list is
 					// [A, B], and the folder moves from the section to A's first subfolder, then
 					// to B's first subfolder.
-					if (IsNodeExtension)
+					if (_folder != null && IsNodeExtension)
 					{
 						var neElements = new List<IXmlElement>();
 						for (var n = LeafElement.XmlElement.ParentElement; n.Name == NodeExtensionElementName; n = n.ParentElement)
