@@ -359,7 +359,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                     if (_source is IBookmark bookmark)
                     {
 
-                        if (_pdfValidationStatistic.StatisticForNonRelativeBookmarks)
+                        if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForNonRelativeBookmarks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.BmkAbsPath);
                         }
@@ -370,7 +370,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                     Annotation annotation = (Annotation)_source;
                     if (annotation != null && !IsNamedDest)
                     {
-                        if (_pdfValidationStatistic.StatisticForNonRelativeHyperlinks)
+                        if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForNonRelativeHyperlinks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.LnkAbsPath);
                         }
@@ -644,7 +644,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                         {
                             int destinationPageCount = DestinationPageCount;
                             if (0 < destinationPageNumber && destinationPageNumber <= destinationPageCount)
-                                return _arguments;
+                                return _arguments = (INameValueItem[])arguments.ToArray(typeof(NameValueItem));
                         }
                         arguments.Add(new NameValueItem("Target File Name", FileSpec ?? Location));
                         // A failed lookup shows int.MaxValue here, as 2147483647.
