@@ -72,7 +72,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                     lock (LockedObj)
                     {
                         if (_annotations != null)
-                            return _annotations.ToArray() as Annotation[];
+                            return (Annotation[])_annotations.ToArray(typeof(Annotation));
                     }
                     _annotations = new ArrayList();
                     IDocument doc = Document?.Handle;
@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                         lock (LockedObj)
                         {
                             if (_annotations != null)
-                                return _annotations.ToArray() as Annotation[];
+                                return (Annotation[])_annotations.ToArray(typeof(Annotation));
 
                             // The list is assigned before loading starts. If an exception is
                             // thrown part way, it is logged and whatever was added so far stays as
