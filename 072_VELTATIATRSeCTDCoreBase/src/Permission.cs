@@ -202,11 +202,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 			// This also treats two null handles as equal.
 			if (this.Handle == permission.Handle)
 				return true;
-			else if (tCompareObject == null)
+			else if (tBaseObject == null || tCompareObject == null)
 				return false;
 
-			// Only the AccessPrivileges flags are compared, so if this handle is null while the
-			// other is not, this line throws.
+			// Only the AccessPrivileges flags are compared.
 			long tBaseObjRights = tBaseObject.GetPrivilegeFlag(typeof(AccessPrivileges));
 			long tCompareObjRights = tCompareObject.GetPrivilegeFlag(typeof(AccessPrivileges));
 			return (tBaseObjRights == tCompareObjRights);
