@@ -34,7 +34,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
         /// <summary>
         /// Built from configuration entries. In that case the templates stay null, and Index and
-        /// Regional will dereference them when looking up the package.
+        /// Regional look up the package from the configuration entries instead.
         /// </summary>
         public Schemas(Common.Configuration.Interface.ISchema index, Common.Configuration.Interface.ISchema regional)
         {
@@ -94,9 +94,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 if (_index == null)
                 {
-                    // The package is chosen by the template's version, which therefore must be set
-                    // whichever constructor was used.
-                    var controller = this.CreateAgentApplication().FindIchMefPackage(this._indexTemplate.Version) as Common.ICH.Package.Interface.IServerMefPackage;
+                    // The package is chosen by the template's version, or by the configuration
+                    // entry's version when no template was given.
+                    var controller = (this._indexTemplate != null
+                        ? this.CreateAgentApplication().FindIchMefPackage(this._indexTemplate.Version)
+                        : this.CreateAgentApplication().FindIchMefPackage(this._indexSchema.Version)) as Common.ICH.Package.Interface.IServerMefPackage;
 
                     // A configuration entry takes precedence over the template when both are
                     // available.
@@ -116,7 +118,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 if (_regional == null)
                 {
-                    var controller = this.CreateAgentApplication().FindRegionMefPackage(this._regionalTemplate.Type, this._regionalTemplate.Version) as Common.Region.Core.Package.Interface.IServerMefPackage;
+                    var controller = (this._regionalTemplate != null
+                        ? this.CreateAgentApplication().FindRegionMefPackage(this._regionalTemplate.Type, this._regionalTemplate.Version)
+                        : this.CreateAgentApplication().FindRegionMefPackage(this._regionalSchema.Name, this._regionalSchema.Version)) as Common.Region.Core.Package.Interface.IServerMefPackage;
 
                     if (this._regionalSchema == null)
                         _regional = controller.EctdRegionDtd.CreateTemplateSchema(this._regionalTemplate);
