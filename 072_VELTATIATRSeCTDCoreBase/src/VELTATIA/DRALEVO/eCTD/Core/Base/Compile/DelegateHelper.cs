@@ -222,13 +222,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                         }
                     }
 
+                    orphanedFiles.RemoveAll(fileRow => container.Leaf.Cast<EntityContainer.LeafRow>().Any(
+                        other => other.SubmissionId != submission.Id && other.FileRow == fileRow));
+
                     // Remove the submission now
                     container.Submission.RemoveSubmissionRow(submission);
 
                     // Remove orphaned file rows
                     foreach (EntityContainer.FileRow fileRow in orphanedFiles)
                     {
-                        // Every file row referenced by this submission's leaves is removed.
+                        // File rows still referenced by another submission's leaves are kept.
                         container.File.RemoveFileRow(fileRow);
                     }
                 }
