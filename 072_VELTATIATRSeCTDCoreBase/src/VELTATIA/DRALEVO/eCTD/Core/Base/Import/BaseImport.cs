@@ -473,6 +473,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
             ISubmission refs = null;
 
             var openApp = CreateEctdApplication.Invoke();
+            var createdApp = openApp;
             try
             {
               long? appSessionId = openApp.GetApplication(appVal.Value)?.ID;
@@ -498,7 +499,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
 
             // This is called even when refs stays null, so each leaf and its duplicates still get
             // the not-found warning and the group is removed.
-            SaveAcrossReferenceBySub(leaf, refs);
+            try
+            {
+              SaveAcrossReferenceBySub(leaf, refs);
+            }
+            finally
+            {
+              openApp?.Dispose();
+              if (!ReferenceEquals(createdApp, openApp)) createdApp?.Dispose();
+            }
             continue;
           }
         }
@@ -759,13 +768,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       element.RemoveAttribute("isZA32rnodeextension");
       element.RemoveAttribute("novel-excipient");
       
-              Parallel.ForEach(element.ChildNodes.Cast<XmlNode>().ToArray(),
-              new ParallelOptions {MaxDegreeOfParallelism = 10},
-              child =>
+              foreach (XmlNode child in element.ChildNodes.Cast<XmlNode>().ToArray())
               {
                   if(child is System.Xml.XmlElement)
                   RemoveUnusedAttributes((System.Xml.XmlElement) child);
-              });
+              }
     }
 
     public void ReplaceTemplateMappings(XmlDocument xmlDocument, string type, string version, bool isRegional)
@@ -1374,6 +1381,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         replaceValue = jObject["IsSubFolder"]?.ToString();
       }
 
+      if (escape && replaceValue != null) replaceValue = System.Security.SecurityElement.Escape(replaceValue);
+
       replaced = replaced.Replace("${" + fieldName + "}", replaceValue);
       replaced = replaced.Replace("${" + fieldName.ToLower() + "}", replaceValue);
 
@@ -1386,14 +1395,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       var attributes = node.Attributes;
       if (attributes != null)
       {
-              Parallel.ForEach(attributes.Cast<XmlAttribute>().ToArray(),
-              new ParallelOptions {MaxDegreeOfParallelism = 10},
-              attribute => { var val = attribute.Value; if (val != null) attribute.Value = val.Trim(); });
+              foreach (XmlAttribute attribute in attributes.Cast<XmlAttribute>().ToArray())
+              { var val = attribute.Value; if (val != null) attribute.Value = val.Trim(); }
       }
 
-              Parallel.ForEach(node.ChildNodes.Cast<XmlNode>().ToArray(),
-              new ParallelOptions {MaxDegreeOfParallelism = 10},
-              child => { TrimAttributes(child); });
+              foreach (XmlNode child in node.ChildNodes.Cast<XmlNode>().ToArray())
+              { TrimAttributes(child); }
     }
 
     /// <summary>
