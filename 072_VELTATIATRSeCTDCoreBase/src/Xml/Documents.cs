@@ -125,6 +125,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             List<string> ids = new List<string>();
             foreach (IXmlDocument xmlDocument in XmlDocuments)
             {
+                if (xmlDocument == null) continue;
                 foreach (ILeafElement leafElement in xmlDocument.LeafElements)
                 {
                     string id = leafElement.Id;
@@ -174,6 +175,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         {
             foreach (IXmlDocument idoc in XmlDocuments)
             {
+                if (idoc == null) continue;
                 foreach (ILeafElement ele in idoc.LeafElements)
                 {
                     string href = ele.HRef;
