@@ -281,7 +281,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         #region ElnerenXmlDocument
         public virtual IEnumerable<IXmlElement> FileTags
         {
-            get { return DocumentElement.SelectElements("//file-tag"); }
+            get { return DocumentElement.SelectElements(string.Format("//{0}", FileTagName)); }
         }
 
         #endregion
