@@ -141,7 +141,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             {
                 RegistrationFileIndicator = obj?.GetValue(FileIndProperty)?.ToString(),
                 DocId = obj?.GetValue(DocIdProperty)?.ToString(),
-                DocName = (excludePdfBinaries ? leaf.Handle.xlinkHref : obj?.GetValue(DocNameProperty))?.ToString(),
+                DocName = (excludePdfBinaries ? leaf.Handle?.xlinkHref : obj?.GetValue(DocNameProperty))?.ToString(),
                 DrugRegistrationDocCode = obj?.GetValue(RegDocCodeProperty)?.ToString(),
                 DrugRegistrationDocName = obj?.GetValue(RegDocNameProperty)?.ToString(),
                 DrugRegistrationFileCode = obj?.GetValue(RegFileCodeProperty)?.ToString(),
@@ -865,8 +865,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                     }
 
                     // The stream is flushed so the rendition sees all written bytes. It is passed
-                    // on still open; the handler reads it from its current position.
+                    // on still open and rewound; the handler reads it from its current position.
                     outFile.Flush();
+                    outFile.Position = 0;
                     using (var repository = GetServiceHelper().GetDmsMetaRepository())
                     {
                         DmsRendition rendition = repository.FolderCreateRenditionWithStream(submissionDirectory.Handle, outFile, path, settings.TargetDocumentType, settings.TargetVersion);
