@@ -39,6 +39,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
         }
         public virtual bool IsCompatible(IProperty property)
         {
+            // Another XML attribute is compared by value here, as the other side would hand the
+            // call straight back.
+            if (property is Property)
+                return Common.Utility.Helper.StringHelper.Equals(Value, property.Value, false, true, true);
             return property.IsCompatible(this);
         }
         public virtual bool IsMandatory

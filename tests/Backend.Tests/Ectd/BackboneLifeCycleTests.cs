@@ -2,6 +2,7 @@ using System.Linq;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using Xunit;
+using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using SystemXml = System.Xml;
 
 namespace Backend.Tests.Ectd
@@ -70,6 +71,17 @@ namespace Backend.Tests.Ectd
             var (_, leaves) = Read("<ectd><leaf operation=\"rename\"/><leaf/></ectd>");
 
             Assert.All(leaves, l => Assert.Equal(Operation.NotSpecified, l.Operation));
+        }
+
+        [Fact]
+        public void NamesakeFoldersAreToldApartByTheirAttributes()
+        {
+            var (tree, _) = Read("<m3><m3-2-s substance=\"a\"/><m3-2-s substance=\"b\"/></m3>");
+            var (other, _) = Read("<m3-2-s substance=\"b\"/>");
+
+            var picked = ((INode)new XmlElement(null, tree.DocumentElement)).SelectNode(new XmlElement(null, other.DocumentElement));
+
+            Assert.Same(tree.DocumentElement.ChildNodes[1], ((XmlElement)picked).Handle);
         }
     }
 }
