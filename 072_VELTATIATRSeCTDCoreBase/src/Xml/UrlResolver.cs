@@ -99,22 +99,21 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 			{
 				IFile file = null;
 
-				// The cache key is the relative string alone, so the same relative reference from
-				// a different base reuses the first file fetched.
-				if (_files.Contains(relativeUri)) file = (IFile)_files[relativeUri];
+				// Relative to the folder of the fetched file that made the reference, or to the
+				// document's own folder. The cache key is that store path, so the same relative
+				// reference from a different folder is fetched separately.
+				IDirectoryPath directory = GetDirectoryPath(baseUri);
+				IFilePath filePath = directory.Combine(relativeUri, true, _documentType);
+				string key = filePath.FullName;
+				if (_files.Contains(key)) file = (IFile)_files[key];
 				else
 				{
-					// Relative to the folder of the fetched file that made the reference, or to
-					// the document's own folder.
-					IDirectoryPath directory = GetDirectoryPath(baseUri);
-					IFilePath filePath = directory.Combine(relativeUri, true, _documentType);
-
 					if (FileService.Exist(_document.Settings, filePath))
 					{
 						file = FileService.Open(_document.Settings, filePath);
 						// References that were not found are not cached and are looked up again on
 						// each call.
-						_files.Add(relativeUri, file);
+						_files.Add(key, file);
 					}
 				}
 
