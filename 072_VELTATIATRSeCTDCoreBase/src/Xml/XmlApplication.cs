@@ -94,7 +94,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                     Exception loadingException = null;
                     // Open reports its failure through the out parameter rather than by throwing;
                     // only a login failure is rethrown, any other error leaves loadedDirectory
-                    // null and yields an empty submission list.
+                    // null and yields an empty submission list that is not cached, so the next
+                    // access opens the directory again.
                     IDirectory loadedDirectory = CreateDmsDirectory().Open(_settings, _path, out loadingException);
 
                     if ((loadingException != null) &&
@@ -116,6 +117,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                                 submissions.Add(CreateXmlSubmissionWith2Params(this, name));
                             }
                         }
+                    }
+
+                    if (loadingException != null)
+                    {
+                        return submissions.ToArray();
                     }
 
                     _submissions = submissions.ToArray();
