@@ -345,7 +345,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 leaf = Documents.Index.SelectSingleLeaf(leafId);
                 if (leaf == null)
                 {
-                    leaf = Documents.Regional.SelectSingleLeaf(leafId);
+                    leaf = Documents.Regional?.SelectSingleLeaf(leafId);
                 }
             }
             return leaf;
@@ -532,7 +532,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                     }
                     return
                         UtilContains(Documents.Index.Schema, file) ||
-                        UtilContains(Documents.Regional.Schema, file) ||
+                        UtilContains(Documents.Regional?.Schema, file) ||
                         UtilContains(_elnerenSchema, file);
                 }
                     return true;
