@@ -296,7 +296,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 		/// </summary>
 		private string GetDtdVersionFromXml(XmlNode xmlNode, List<string> dtdVersionKeywords)
 		{
-			if (xmlNode.NodeType == XmlNodeType.Text)
+			if (xmlNode.NodeType == XmlNodeType.Text || xmlNode.Attributes == null)
 			{
 				return string.Empty;
 			}
