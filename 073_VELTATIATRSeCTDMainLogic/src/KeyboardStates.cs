@@ -14,8 +14,8 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
         private static extern int GetKeyboardState(ref byte pbKeyState);
 
         /// <summary>
-        /// Reads the whole keyboard state and compares the key's byte with exactly 1. Any other
-        /// value gives false.
+        /// Reads the whole keyboard state and tests the high bit of the key's byte, which is set
+        /// while the key is down. Otherwise gives false.
         /// </summary>
         public bool GetKeyState(byte bKeyCode)
         {
@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
             // code always indexes inside that range.
             GetKeyboardState(ref lpKeyState[0]);
 
-            if (lpKeyState[bKeyCode] == 1)
+            if ((lpKeyState[bKeyCode] & 0x80) != 0)
             {
                 return true;
             }
