@@ -733,7 +733,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             }
                         }
                     }
-                    else
+                    else if (childNodeGroup.ID != nGroup.ID)
                         returnSuffixValue = returnSuffixValue + 1;
                 }
             }
