@@ -409,9 +409,9 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                 EctdCore.Clone.ILeaf tgtLeaf = en.Value as EctdCore.Clone.ILeaf;
 
                                 // EAEU document details are only filled in when the leaf moves
-                                // into an EAEU submission from a different region. This runs
-                                // before the tgtLeaf null check below.
-                                if (destSubmission.Handle.RegionType.ToLower() == "eaeu" && sourceSubmission.Handle.RegionType.ToLower() != "eaeu")
+                                // into an EAEU submission from a different region. A null target
+                                // is skipped here.
+                                if (tgtLeaf != null && destSubmission.Handle.RegionType.ToLower() == "eaeu" && sourceSubmission.Handle.RegionType.ToLower() != "eaeu")
                                 {
                                     SetEAEULeafProperties(srcLeaf.Handle, tgtLeaf.Handle, eaeuDocCodes);
                                 }
