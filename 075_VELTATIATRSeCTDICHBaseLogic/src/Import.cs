@@ -894,9 +894,8 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                 }
                 else if (tempId == Core.Base.Xml.IndexR022XmlDocument.MappingHref["m2/27-clin-sum/273-sum-clin-eff"] || tempId == Core.Base.Xml.IndexR022XmlDocument.MappingHref["m5/53-clin-stud-rep/535-rep-effic-safety-stud"])
                 {
-                    // This reads IndicationTextProperty, not IndicationText, so the item must
-                    // contain that key.
-                    temp = temp.Replace("indication=\"${Indication}\"", string.Format("indication=\"{0}\"", itemMD[Core.Base.Xml.IndexR022XmlDocument.IndicationTextProperty]));
+                    // This reads IndicationText, so the item must contain that key.
+                    temp = temp.Replace("indication=\"${Indication}\"", string.Format("indication=\"{0}\"", itemMD[Core.Base.Xml.IndexR022XmlDocument.IndicationText]));
                 }
                 else if (tempId == Core.Base.Xml.IndexR022XmlDocument.MappingHref["m3/32-body-data/32a-app/32a3-excip"])
                 {
