@@ -123,8 +123,8 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Imports
                         foreach (var spcDef in specialFolderDefinitions)
                         {
                             // For folder path "m3/x/" and folder name "y", the string searched for
-                            // is "m3/x/y".
-                            string folderpath = folder.Handle.LeafPath.TrimEnd(new char[] { '/' }) + "/" + spcDef.FolderName;
+                            // is "m3/x/y/".
+                            string folderpath = folder.Handle.LeafPath.TrimEnd(new char[] { '/' }) + "/" + spcDef.FolderName + "/";
                             if (href.IndexOf(folderpath) > -1)
                             {
                                 specialFolderDefinition = spcDef;
@@ -187,7 +187,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Imports
                         if (index > -1)
                         {
                             var path = href.Substring(index);
-                            index = path.IndexOf(fileNameWithoutExtension);
+                            index = path.IndexOf(fileNameWithoutExtension, path.LastIndexOf('/') + 1);
                             if (index > -1)
                             {
                                 // Index minus one also drops the slash before the file name.
