@@ -363,7 +363,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         /// Same scan over the siblings that share nGroup's parent template node, but nGroup's own
         /// suffix is skipped unless manufacturerChanged. In that case its value is returned at
         /// once, ignoring any higher sibling counted after it. A suffix entry with an empty value
-        /// on nGroup makes Convert.ToInt32 return 0.
+        /// on nGroup gives 0.
         /// </summary>
         public int GetSuffixNumber(INodeGroup nGroup, INodeGroup ichNodeGroup, IMetadataVariable _metadataVariable, int suffixNumber, string product, string dosageForm, string dosageStrength, bool manufacturerChanged)
         {
@@ -382,7 +382,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                         {
                             if (manufacturerChanged)
                             {
-                                suffixNumber = Convert.ToInt32(mdOperateSuffixNumber.Value);
+                                suffixNumber = StringHelper.IsNullOrEmpty(mdOperateSuffixNumber.Value, true) ? 0 : Convert.ToInt32(mdOperateSuffixNumber.Value);
                                 break;
                             }
                         }
