@@ -927,10 +927,9 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
                     else if (!name.Equals(existExcipients.Value))
                     {
                         string nak = CreateAttributeNames().NovelExcipient;
-                        // Apostrophes in the name are doubled before the name is placed inside the
-                        // quoted XPath literal. This keeps a name such as O'Brien from ending the
-                        // string early, as far as the XPath engine accepts doubled quotes.
-                        String findxpath = string.Format("../{0}[@{1}='{2}']", statusNodeParent.Name, nak, name.Replace("'", "''"));
+                        // The name is turned into an XPath literal before it is placed in the
+                        // query. This keeps a name such as O'Brien from ending the string early.
+                        String findxpath = string.Format("../{0}[@{1}={2}]", statusNodeParent.Name, nak, ToXPathLiteral(name));
                         XmlNode findnode = statusNodeParent.SelectSingleNode(findxpath);
                         if (findnode != null)
                         {
@@ -949,6 +948,15 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
                 }
             }
             _novelExcipients = novelExcipients.ToArray();
+        }
+
+        private static string ToXPathLiteral(string value)
+        {
+            if (!value.Contains("'"))
+                return "'" + value + "'";
+            if (!value.Contains("\""))
+                return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         private bool IsProduct(XmlElement element)
