@@ -194,7 +194,17 @@ namespace VELTATIA.TRS.Viewer.Ectd.Region.Core.Logic
             // The last sequence is always processed, even when the loop stopped early because all
             // modules were found, so it is never left unprocessed.
             if (!lastSequenceProcessed)
-                ProcessSubmission(lastSequence, ectd, modules, repository, mode, langCode, expandNodeId, module, readMode, ref nextLeaf);
+            {
+                try
+                {
+                    ProcessSubmission(lastSequence, ectd, modules, repository, mode, langCode, expandNodeId, module, readMode, ref nextLeaf);
+                }
+                catch (Exception ex)
+                {
+                    _log.Error("There is an error during processing " + lastSequence.SequenceNumber + " of " + ectd.Name, ex);
+                    isError = true;
+                }
+            }
 
             ectd.LanguageCode = langCode;
 
