@@ -77,7 +77,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
                     List<RegionLocale> locales = this.GetRegionLocales();
                     // With no locales parsed, exactly one mapping file is loaded, keyed by the
                     // default language code.
-                    if (locales.Count == 0)
+                    if (locales == null || locales.Count == 0)
                     {
                         this.LoadMetadataMappingFile(dtdVersion, dtdName, this._defaultLanguageCode);
                     }
@@ -274,7 +274,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Core.Logic
             List<RegionLocale> locales = this.GetRegionLocales();
             // Each entry uses that locale's document; with no locales, one default-language entry
             // is returned.
-            if (locales.Count > 0)
+            if (locales != null && locales.Count > 0)
             {
                 foreach (var locale in locales)
                 {
