@@ -381,11 +381,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 // hidden, and other text throws FormatException.
                 if (xn.Attributes["ishidden"] != null)
                 {
-                    row["IsHidden"] = Convert.ToInt32(xn.Attributes["ishidden"].Value) != 0;
+                    row["IsHidden"] = Convert.ToInt32(xn.Attributes["ishidden"].Value) != 0 ? 1 : 0;
                 }
                 else
                 {
-                    row["IsHidden"] = false;
+                    row["IsHidden"] = 0;
                 }
 
                 dtValues.Rows.Add(row);
