@@ -139,12 +139,13 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 
         #region Mapping
         /// <summary>
-        /// ATTRIBUTE_KEY is not read, so ID keeps its previous value after mapping a row.
+        /// ATTRIBUTE_KEY is read into ID, so the mapped object addresses its own row.
         /// </summary>
         public void Db2Object(DataRow row)
         {
             // Convert.ToInt64 and Convert.ToString accept a null reference, but a DBNull in a
             // numeric column throws.
+            ID = Convert.ToInt64(row["ATTRIBUTE_KEY"]);
             BookmarkKey = Convert.ToInt64(row["BOOKMARK_KEY"]);
             Author = Convert.ToString(row["AUTHOR"]);
             Owner = Convert.ToString(row["OWNER"]);
