@@ -93,5 +93,17 @@ namespace Backend.Tests.Logic
 
             Assert.Null(registry.System.OpenSubKey(name));
         }
+
+        [Fact]
+        public void APropertyValueSavedAsNullReadsBackAsTheDefault()
+        {
+            var root = ((Property)_factory.Services.GetService(typeof(VELTATIA.TRS.Common.Data.Interface.IProperty))).Create("Test");
+            root.CreateSubKey("Options").SetValue("Alias", null);
+            root.Save();
+
+            var read = ((Property)_factory.Services.GetService(typeof(VELTATIA.TRS.Common.Data.Interface.IProperty))).Open("Test", new System.Data.SqlTypes.SqlInt64(root.ID));
+
+            Assert.Equal("fallback", read.OpenSubKey("Options").GetValue("Alias", "fallback"));
+        }
     }
 }

@@ -553,6 +553,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             // Deleting an Added row removes it outright, so it never reaches Save. An existing row
             // is marked Deleted and removed from the database on Save.
             subrow.Delete();
+
+            var parentProp = prop.Parent as Property;
+            if (null != parentProp) parentProp._children.Remove(prop.Name);
         }
         #endregion
 
@@ -568,6 +571,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             // Delete the sub key
             var subrow = prop.Row;
             subrow.Delete();
+
+            var parentProp = prop.Parent as Property;
+            if (null != parentProp) parentProp._children.Remove(prop.Name);
         }
         #endregion
 
@@ -653,6 +659,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             if (subrow.Name != newName)
             {
                 subrow.Name = newName;
+                var parentProp = prop.Parent as Property;
+                if (null != parentProp) parentProp._children.Remove(prop._name);
+                prop._name = newName;
             }
         }
         #endregion
@@ -791,7 +800,7 @@ DataTable changesValueTbl = _dsProperty.Value.GetChanges();
                                 propertyValueInfo.PropertyKey = row.Field<long>("KeyId");
                                 propertyValueInfo.Name = row["Name"].ToString();
                                 propertyValueInfo.TypeCode = row.Field<int>("TypeCode");
-                                propertyValueInfo.Value = row["Value"].ToString();
+                                propertyValueInfo.Value = row.IsNull("Value") ? null : row["Value"].ToString();
 
                                 //Insert the new row.
                                 var newValId = DBPropertyValueRepository.AddNew(propertyValueInfo);
@@ -806,7 +815,7 @@ DataTable changesValueTbl = _dsProperty.Value.GetChanges();
                                 propertyValueInfo1.PropertyKey = row.Field<long>("KeyId");
                                 propertyValueInfo1.Name = row["Name"].ToString();
                                 propertyValueInfo1.TypeCode = row.Field<int>("TypeCode");
-                                propertyValueInfo1.Value = row["Value"].ToString();
+                                propertyValueInfo1.Value = row.IsNull("Value") ? null : row["Value"].ToString();
 
                                 DBPropertyValueRepository.Update(propertyValueInfo1);
                                 break;
