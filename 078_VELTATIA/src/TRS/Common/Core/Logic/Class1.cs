@@ -224,9 +224,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 {
                     ArrayList nodes = new ArrayList();
 
-                    // The cast in the foreach assumes every child is an element. A text or comment
-                    // child throws InvalidCastException.
-                    foreach (XmlElement childNode in _xmlElement.ChildNodes)
+                    // Only element children are taken. Text, comment and other non-element children
+                    // are skipped.
+                    foreach (XmlElement childNode in _xmlElement.ChildNodes.OfType<XmlElement>())
                     {
                         FolderType folderType = GetType(childNode);
 
@@ -243,7 +243,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                                     XmlNode node = template.XmlDocument.SelectSingleNode("/ectdxpress-template/body");
                                     if (node != null)
                                     {
-                                        foreach (XmlElement element in node.ChildNodes)
+                                        foreach (XmlElement element in node.ChildNodes.OfType<XmlElement>())
                                         {
                                             nodes.Add(new TemplateNode(element, template, this, folderType));
                                         }
@@ -926,7 +926,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             Publication = publication;
             // The key matches the string param5 column, across all actions for this node.
             string filter = "param5='" + jobKey.ToString() + "'";
-            DataRow[] rows = AllHistory.Select(filter); //search both publish and queued
+            DataTable history = AllHistory;
+            if (history == null) return false;
+            DataRow[] rows = history.Select(filter); //search both publish and queued
 
             return rows.Length > 0;
         }
