@@ -135,17 +135,17 @@ namespace VELTATIA.TRS.Common.Core.Logic
 			{
 				// For a volume with no start node, the cover goes before the next volume's first
 				// node. Otherwise it goes after the previous volume's last node, e.g. 7 gives 8
-				// when that node is last. With neither volume, it goes first under the root with
-				// sort order 1.
+				// when that node is last. With neither volume holding nodes, it goes first under
+				// the root with sort order 1.
 				if (volume.Publication.Volumes is VolumeCollection volumes)
 				{
 					var volumeAfter = volumes.GetNext(volume);
 					var volumeBefore = volumes.GetPrevious(volume);
 
-					if (volumeAfter != null)
+					if (volumeAfter != null && volumeAfter.StartNode != null)
 					{
 						var firstPubNodeInFollowVolume = volumeAfter.StartNode;
-						// The next volume is assumed to have a start node.
+						// Only reached when the next volume has a start node.
 						if( firstPubNodeInFollowVolume.PreviousSibling == null)
 							newSortOrder = firstPubNodeInFollowVolume.SortOrder / 2.0;
                         else
@@ -156,7 +156,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 						if (firstPubNodeInFollowVolume.Siblings is PubNodeCollection childPubNodes)
 							childPubNodes.Add(coverNode);
 					}
-					else if(volumeBefore != null)
+					else if(volumeBefore != null && volumeBefore.EndNode != null)
 					{
 						var lastPubNodeInPrecedeVolume = volumeBefore.EndNode;
 						if (lastPubNodeInPrecedeVolume.NextSibling == null)
