@@ -563,7 +563,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             {
                 foreach (DmsVersion dmsVersion in _dmsVersions)
                 {
-                    string key = dmsVersion.ID.ToString();
+                    var key = ((IDmsVersion)dmsVersion).ID;
                     // IDs within _dmsVersions must be unique, because SortedList.Add throws
                     // ArgumentException on a repeated key.
                     sortedList.Add(key, dmsVersion);
@@ -573,7 +573,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             // Add unused from hashTable
             foreach (DictionaryEntry entry in hashTable)
             {
-                sortedList.Add(entry.Key, entry.Value);
+                sortedList.Add(((IDmsVersion)entry.Value).ID, entry.Value);
             }
 
             // Recreate the new set of items
@@ -723,13 +723,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             bool isNewAdded = false;
             if (ID != 0)
             {
-                // The update runs on a thread-pool task that is not awaited, so Save returns
-                // before the row is written. Exceptions thrown inside the task do not reach the
-                // caller.
-                Task.Run(() =>
-                {
-                    UpdateDb();
-                });
+                // The update runs synchronously, so Save returns after the row is written and
+                // exceptions reach the caller.
+                UpdateDb();
             }
             else
             {
@@ -749,11 +745,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                         this.Name = existingDoc.Name;
                     if (!this.CreationDate.HasValue)
                         this.CreationDate = existingDoc.CreationDate;
-                    Task.Run(() =>
-                    {
-                        UpdateDb();
-                        isNewAdded = false;
-                    });
+                    UpdateDb();
                 }
             }
             // Dropping the cache makes the next DmsVersions access reload from the database under
