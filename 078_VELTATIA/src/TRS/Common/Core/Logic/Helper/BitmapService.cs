@@ -85,13 +85,15 @@ namespace VELTATIA.TRS.Common.Core.Logic.Helper {
             // Null or empty data leaves any existing set under this key unchanged.
             if (data == null || data.Length == 0) return;
 
+            var bitmap = RoaringBitmap.Deserialize(data);
+
             if (_bitmaps.TryGetValue(key, out var existing)) {
-                // The replaced bitmap is disposed first, because once overwritten nothing else
-                // frees its native memory.
+                // The replaced bitmap is disposed once the new one exists, because once
+                // overwritten nothing else frees its native memory.
                 existing.Dispose();
             }
 
-            _bitmaps[key] = RoaringBitmap.Deserialize(data);
+            _bitmaps[key] = bitmap;
         }
 
         public void Set(string key, uint[] values) {
