@@ -43,8 +43,8 @@ namespace VELTATIA.TRS.Common.Core.Logic.Helper
                 // Puts back the last dot, which the regex turned into "-". Example: "My
                 // Report.PDF" -> "my-report-pdf" -> "my-report.pdf".
                 newTitle = newTitle.Substring(0, extensionIndex) + "." + newTitle.Substring(extensionIndex + 1);
-                // Path.GetExtension includes the dot, e.g. ".pdf", so its length counts the dot.
-                ext = Path.GetExtension(title ?? string.Empty);
+                // The extension includes the dot, e.g. ".pdf", so its length counts the dot.
+                ext = title.Substring(extensionIndex);
             }
          
             // title is too long, trim, but make sure to keep the extension (as appropriate)
