@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 					// original target.
 					targetLeaf = copyLinkInfos.GetCompatibleTargetLeaf(TargetLeaf, targetSourceLeaf);
 
-					if (targetLeaf == null && logger != null)
+					if (targetLeaf == null)
 					{
 						var logMessage = new LogMessages().TargetNotFound;
 						var logEntry = new Logging.LogEntry.LogEntry(logMessage);
@@ -55,7 +55,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 						// "1".
 						logEntry.AddArgument("Page Number", (HyperLink.PageNumber + 1).ToString());
 
-						logger.Warn(logEntry);
+						logger?.Warn(logEntry);
 
 						// Without ForceCopyLinks an unresolved link is dropped after the warning.
 						if (!copyLinkInfos.ForceCopyLinks)
