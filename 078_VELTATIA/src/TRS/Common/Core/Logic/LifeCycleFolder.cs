@@ -151,10 +151,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     }
                     else
                     {
-                        // Node extensions match on their "Title" metadata, checked only when the
-                        // reference has a MetaDataCollection, and always on their "FolderName"
-                        // metadata.
+                        // Node extensions match only when both carry a MetaDataCollection, and then
+                        // on their "Title" and "FolderName" metadata.
                         MetaDataCollection VersionMetadata = version.NodeGroup.Properties as MetaDataCollection;
+                        if (VersionMetadata == null || !(target.NodeGroup.Properties is MetaDataCollection))
+                            return false;
                         if (VersionMetadata != null)
                         {
                             string Versiontitle = VersionMetadata.GetMetaDataValue("Title");
@@ -969,7 +970,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             {
                 if (FolderVersions.Count == 0)
                     return null;
-                return RepresentativeFolder.AlternateTitle;
+                return RepresentativeFolder.AutoTitle;
             }
             set
             {
