@@ -194,8 +194,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     Log.Debug("End Login");
                 }
             }
-            // login success, reset the try password table to zero
-            tryPassword = new Hashtable();
+            // login success, reset the try password count of this user to zero
+            tryPassword.Remove(user.Name);
             // save user setting 
             serviceHelper.PropertyService.SetProperty(CommonUserSetting.UserLogin.ToString(), userName);
 
