@@ -181,11 +181,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         var number = 0;
 
         // Counts the nodes that follow this one in document order until one is reached at this
-        // node's own level. Deeper descendants are counted along the way, but so are any shallower
-        // nodes that come after the subtree ends.
+        // node's own level or shallower. Only deeper descendants are counted along the way.
         for (var node = this.NextNode; node != null; node = node.NextNode)
         {
-          if (node.Level == this.Level)
+          if (node.Level <= this.Level)
           {
             break;
           }
@@ -516,6 +515,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
       // Updates the key and the cached object together, so later reads and persistence agree.
       _hybridOutputFileKey = hybridOutputFile.ID;
       _hybridOutputFile = hybridOutputFile;
+      DataModel.HybridOutputFileKey = _hybridOutputFileKey;
     }
 
     public virtual IPubNode GetNextNodeWithType(NodeType type)
@@ -789,11 +789,11 @@ namespace VELTATIA.TRS.Common.Core.Logic
       }
 
       // Volume is resolved only when the publication already has volumes loaded. A NULL VolumeKey
-      // makes Convert.ToInt64 return 0.
+      // is looked up as 0.
       if (Publication.Volumes != null && Publication.Volumes.Count != 0)
       {
         var tmp = Publication.Volumes as VolumeCollection;
-        if (tmp != null) Volume = tmp.GetVolume(Convert.ToInt64(row["VolumeKey"]));
+        if (tmp != null) Volume = tmp.GetVolume(row["VolumeKey"] != DBNull.Value ? Convert.ToInt64(row["VolumeKey"]) : 0);
       }
 
       if (row["HybridOutputFileKey"] != DBNull.Value && Convert.ToInt64(row["HybridOutputFileKey"]) > 0)
