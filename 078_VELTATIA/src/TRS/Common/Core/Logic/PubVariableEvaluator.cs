@@ -395,8 +395,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
 			{
 				parms.Add("counter", counter);
 
-				if (counter.PubNode != null)
-					parms.Add("node", counter.PubNode);
+				if (node != null)
+					parms.Add("node", node);
 			}
 			else if (node != null)
 			{
@@ -505,7 +505,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 							logger.Write(message, Common.Data.Interface.Enums.MessageSeverity.Warn,string.Empty);
 						else
 							messageLogger.Debug(message);
-						newValue = pub.PubOptions.NoValueStamp;
+						newValue = pub != null ? pub.PubOptions.NoValueStamp : string.Empty;
 					}
 
 					value = value.Replace( m.Value, newValue );
@@ -515,7 +515,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 			{
 				message = "Exception occurred while evaluating a publication's variables. Exception: {0}";
 				messageLogger.Warn(string.Format(message, ex.ToString()));
-				return pub.PubOptions.NoValueStamp;
+				return pub != null ? pub.PubOptions.NoValueStamp : string.Empty;
 			}
 
 			return value.Trim();
