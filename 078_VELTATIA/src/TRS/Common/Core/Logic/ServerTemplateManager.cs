@@ -23,11 +23,6 @@ namespace VELTATIA.TRS.Common.Core.Logic
         private IDBEctdTemplateRepository _dbEctdTemplateRepository;
         private IObjectGenerator _objectGenerator;
         private DataSet _dataSet;
-        /// <summary>
-        /// Shared across calls: set by GetTemplateNode and read by GetRootTemplate, including
-        /// direct calls to GetRootTemplate.
-        /// </summary>
-        private IFolderNode _fdNode = null;
         private bool? _cachingEctdTemplate;
         private ConcurrentDictionary<long, IEctdTemplate> _templates = new ConcurrentDictionary<long, IEctdTemplate>();
 
@@ -165,9 +160,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public IEctdTemplate GetEctdTemplateById<T>(long id)
             where T : class, IEctdTemplate, new()
         {
-            // GetOrAdd may run the factory more than once under concurrent calls for the same id;
-            // only one result is stored.
-            return _templates.GetOrAdd(id, ResolveTemplatebyKey);
+            // Concurrent calls for the same id may resolve it more than once; only one non-null
+            // result is stored.
+            IEctdTemplate cached;
+            if (_templates.TryGetValue(id, out cached))
+                return cached;
+            var resolved = ResolveTemplatebyKey(id);
+            return resolved != null ? _templates.GetOrAdd(id, resolved) : null;
         }
 
         public IEctdTemplate GetEctdTemplateByName<T>(string templateName)
@@ -195,6 +194,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public IEnumerable<IEctdTemplate> GetEctdTemplates<T>(string templateType, string version)
             where T : class, IEctdTemplate, new()
         {
+            var dataSet = TemplateDataSet;
             // Get from cache
             var filteredKeys = string.Join(",", _templates.Values.Where(t => t.Type.EqualsIgnoreCase(templateType) && t.Version.EqualsIgnoreCase(version)).Select(t => t.ID));
             var filter = "Type = '" + EscapeFilterValue(templateType) + "' and Version = '" + EscapeFilterValue(version) + "'";
@@ -205,7 +205,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 filter = "TemplateKey not in (" + filteredKeys + ") and " + filter;
 
             // Retrieve others and add to cache
-            var rowFound = TemplateDataSet?.Tables[0].Select(filter);
+            var rowFound = dataSet?.Tables[0].Select(filter);
             // Null only when TemplateDataSet itself is null.
             if (rowFound != null)
             {
@@ -225,6 +225,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IEnumerable<IEctdTemplate> GetEctdTemplatesByCategory<T>(string category) where T : class, IEctdTemplate, new()
         {
+            var dataSet = TemplateDataSet;
             // Get from cache
             var filteredKeys = string.Join(",", _templates.Values.Where(t => t.Category.EqualsIgnoreCase(category)).Select(t => t.ID));
             var filter = "Category = '" + EscapeFilterValue(category) + "'";
@@ -232,7 +233,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 filter = "TemplateKey not in (" + filteredKeys + ") and " + filter;
 
             // Retrieve others and add to cache
-            var rowFound = TemplateDataSet?.Tables[0].Select(filter);
+            var rowFound = dataSet?.Tables[0].Select(filter);
             if (rowFound != null)
             {
                 foreach (var row in rowFound)
@@ -250,6 +251,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IEnumerable<IEctdTemplate> GetEctdTemplatesByCategory<T>(string category, string type, string version) where T : class, IEctdTemplate, new()
         {
+            var dataSet = TemplateDataSet;
             // Get from cache
             var filteredKeys = string.Join(",", _templates.Values.Where(t => t.Category.EqualsIgnoreCase(category) && t.Type.EqualsIgnoreCase(type) && t.Version.EqualsIgnoreCase(version)).Select(t => t.ID));
             var filter = "Category = '" + EscapeFilterValue(category) + "' and Type = '" + EscapeFilterValue(type) + "' and Version = '" + EscapeFilterValue(version) + "'";
@@ -257,7 +259,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 filter = "TemplateKey not in (" + filteredKeys + ") and " + filter;
 
             // Retrieve others and add to cache
-            var rowFound = TemplateDataSet?.Tables[0].Select(filter);
+            var rowFound = dataSet?.Tables[0].Select(filter);
             if (rowFound != null)
             {
                 foreach (var row in rowFound)
@@ -352,6 +354,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IEnumerable<IEctdTemplate> GetEctdTemplates<T>(string templateType, string version, string parentTemplateNodeId) where T : class, IEctdTemplate, new()
         {
+            var dataSet = TemplateDataSet;
             // Null becomes "" so the isnull(..., '') filter matches rows whose
             // ParentTemplateNodeID is null in the table.
             if (parentTemplateNodeId == null) parentTemplateNodeId = "";
@@ -363,7 +366,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 filter = "TemplateKey not in (" + filteredKeys + ") and " + filter;
 
             // Retrieve others and add to cache
-            var rowFound = TemplateDataSet?.Tables[0].Select(filter);
+            var rowFound = dataSet?.Tables[0].Select(filter);
             if (rowFound != null)
             {
                 foreach (var row in rowFound)
@@ -419,12 +422,16 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 return NodeExtensionTemplate?.RootNodes[0];
             }
 
-            _fdNode = folderNode;
-            ITemplate template = GetRootTemplate(folderNode.SchemaInfo);
+            ITemplate template = GetRootTemplate(folderNode.SchemaInfo, folderNode);
             return template?.GetNode(folderNode);
         }
 
         public ITemplate GetRootTemplate(ISchemaInfo schemaInfo)
+        {
+            return GetRootTemplate(schemaInfo, null);
+        }
+
+        private ITemplate GetRootTemplate(ISchemaInfo schemaInfo, IFolderNode folderNode)
         {
             var templates = SelectRootTemplates(schemaInfo, null);
             foreach (var template in templates)
@@ -435,15 +442,15 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     continue;
                 }
 
-                // _fdNode is the folder node last given to GetTemplateNode. When set, only a root
+                // folderNode is the node given to GetTemplateNode. When set, only a root
                 // template whose clone contains that node is returned; templates without it are
                 // skipped.
-                if (_fdNode != null)
+                if (folderNode != null)
                 {
                     var clone = (ITemplate)template.Clone();
                     if (clone != null)
                     {
-                        var nd = clone.GetNode(_fdNode);
+                        var nd = clone.GetNode(folderNode);
                         if (nd != null)
                         {
                             return clone;
@@ -506,6 +513,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             // Refresh cached data
             _dataSet = null;
             _templates.Clear();
+            _rootTemplates = null;
+            _nodeExtensionTemplates = null;
         }
 
         public IEctdTemplate GetEctdTemplateByIdNoCache<T>(long id) where T : class, IEctdTemplate, new()
@@ -621,7 +630,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         private IEctdTemplate ResolveTemplatebyKey(long id)
         {
-            // A missing key returns null, which GetOrAdd then stores under that key.
+            // A missing key returns null.
             var row = TemplateDataSet.Tables[0].Rows.Find(id);
             return row != null ? ObjectGenerator.ResolveEctdTemplate(row) : null;
         }
