@@ -341,7 +341,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 IRegistry regUserLogon = factory.CreateRegistry(UserLogonFactoryKey);
 
                 // fetch saved and remove current dms
-                List<SsoProfileDmsMapping> savedDmsMappings = GetSsoProfileDmsMappings(id, null, false)
+                var storedMappingJson = System.Convert.ToString(regUserLogon.SsoProfile.OpenSubKey(id, false)?.GetValue("ssoDmsMapping"));
+                List<SsoProfileDmsMapping> savedDmsMappings = (string.IsNullOrEmpty(storedMappingJson)
+                                                                    ? new List<SsoProfileDmsMapping>()
+                                                                    : JsonConvert.DeserializeObject<List<SsoProfileDmsMapping>>(storedMappingJson) ?? new List<SsoProfileDmsMapping>())
                                                                     .Where(x => x.Dms != dms).ToList();
 
                 // add new set
