@@ -57,6 +57,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             }
             set
             {
+                for (int i = 0; i < List.Count; i++)
+                    if (((ISubmission)List[i]).Name == name) { List[i] = value; return; }
                 List.Add(value);
             }
         }
