@@ -89,9 +89,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic {
 
         public ILogicalTreeNode GetNext(ILogicalTreeNode node)
         {
-            // A node that is not in the collection gives index -1. With at least one node this
-            // returns the first node, while an empty collection returns null.
-            if (this.IndexOf(node) < this.Count - 1)
+            // A node that is not in the collection gives index -1, so this returns null.
+            if (this.IndexOf(node) >= 0 && this.IndexOf(node) < this.Count - 1)
             {
                 return this[this.IndexOf(node) + 1];
             }
@@ -107,9 +106,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic {
             {
                 if (string.Compare(name, node.Name, ignoreCase) == 0)
                 {
-                    // Add re-points each match's parent collection to the result, while the node
-                    // also stays in this list.
-                    nodes.Add(node);
+                    nodes.InnerList.Add(node);
                 }
             }
 
