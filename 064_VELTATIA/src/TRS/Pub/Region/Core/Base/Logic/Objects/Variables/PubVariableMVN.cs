@@ -176,7 +176,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
             if (options.OutputType == OutputType.Hybrid)
             {
                 string msg = "Variable MVNR for node {0} could not be calculated.  This variable is referencing a volume in a hybrid publication type.  Using any volume variable is not allowed in a hybrid publication.  This variable will not be applied to the published output.";
-                msg = String.Format(msg, counter.PubNode.Name);
+                msg = String.Format(msg, counter.PubNode != null ? counter.PubNode.Name : String.Empty);
                 logger.Write(msg, MessageSeverity.Warning, string.Empty);
                 return options.NoValueStamp;
             }
@@ -198,7 +198,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
                 string msg = "There was an error retrieving Publisher variable module ";
                 msg += "volume number for node {0}";
                 msg = String.Format(msg,
-                    counter.PubNode.Name);
+                    counter.PubNode != null ? counter.PubNode.Name : String.Empty);
                 // Failures are logged as warnings and give the no-value marker so the document
                 // still publishes.
                 logger.Write(msg, ex, MessageSeverity.Warning, String.Empty);
@@ -234,14 +234,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
             IPublication pub,
             ILog logger)
         {
-            // The hybrid check comes first, so a null node with hybrid output fails on node.Name
-            // in the warning.
+            // The hybrid check comes first, so the warning handles a null node itself when
+            // reading its name.
             IPubOptions options = pub.PubOptions;
             // Hybrid publications cannot count number of volumes
             if (options.OutputType == OutputType.Hybrid)
             {
                 string msg = "Variable MVNR for node {0} could not be calculated.  This variable is referencing a volume in a hybrid publication type.  Using any volume variable is not allowed in a hybrid publication.  This variable will not be applied to the published output.";
-                msg = String.Format(msg, node.Name);
+                msg = String.Format(msg, node != null ? node.Name : String.Empty);
                 logger.Warn(msg);
                 return options.NoValueStamp;
             }
@@ -311,8 +311,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
                 logger.Warn(msg);
                 return options.NoValueStamp;
             }
-            // Only Batch and Hybrid output types get past this check.
-            if (options.OutputType != OutputType.Batch && options.OutputType != OutputType.Hybrid)
+            // Hybrid output is refused here, as volume variables are not allowed in a hybrid
+            // publication.
+            if (options.OutputType == OutputType.Hybrid)
             {
                 string msg = "Variable MVNR for node {0} could not be calculated.  This variable is referencing a volume in a hybrid publication type.  Using any volume variable is not allowed in a hybrid publication.  This variable will not be applied to the published output.";
                 msg = String.Format(msg, node.Name);
