@@ -147,14 +147,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
         private void RemoveAnnotations(ArrayList annotsToRemove, IPage pdfPage, bool releaseAnnotation)
         {
-            foreach (var t in annotsToRemove)
+            foreach (var t in annotsToRemove.OfType<IAnnotation>().OrderByDescending(a => a.AnnotationIndex))
             {
                 try
                 {
-                    var curAnnot = t as IAnnotation;
-                    // Removal is by the stored AnnotationIndex, so indexes shifting after an
-                    // earlier removal can affect which annotation later entries point to. A
-                    // failure is logged and the next annotation is still processed.
+                    var curAnnot = t;
+                    // Removal is by the stored AnnotationIndex, from the highest down, so no
+                    // removal shifts an index still to be used. A failure is logged and the next
+                    // annotation is still processed.
                     pdfPage.RemoveAnnotation(curAnnot.AnnotationIndex);
                     if (releaseAnnotation)
                     {
