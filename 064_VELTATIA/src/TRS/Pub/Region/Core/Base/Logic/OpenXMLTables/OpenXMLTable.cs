@@ -16,8 +16,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         }
 
         /// <summary>
-        /// The rows are a snapshot taken on first read and include rows of nested tables. Only
-        /// RemoveChild clears the snapshot.
+        /// The rows are a snapshot taken on first read and hold only the table's own rows, not
+        /// rows of nested tables. Only RemoveChild clears the snapshot.
         /// </summary>
         public OpenXMLTableRow[] Rows
         {
@@ -25,7 +25,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
             {
                 if (_rows == null)
                 {
-                    _rows = Handle.Descendants<TableRow>().Select(r => new OpenXMLTableRow(r)).ToArray();
+                    _rows = Handle.Elements<TableRow>().Select(r => new OpenXMLTableRow(r)).ToArray();
                 }
 
                 return _rows;
