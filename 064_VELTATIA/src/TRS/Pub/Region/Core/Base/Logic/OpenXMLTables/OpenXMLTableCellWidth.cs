@@ -23,7 +23,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
 
         public string Type
         {
-            get => Handle.Type.Value.ToString();
+            get => Handle.Type.InnerText;
             set => Handle.Type.Value = new TableWidthUnitValues(value.ToString());
         }
     }
