@@ -109,9 +109,9 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> UpdateCategory(Models.CategoryModel category)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			// Task.FromResult wraps the task returned by UpdateCategory, so awaiting funcData
-			// yields that inner task, not its bool.
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.UpdateCategory(category)));
+			// The task returned by UpdateCategory is awaited directly, so awaiting funcData
+			// yields its bool.
+			var funcData = new Func<Task<bool>>(() => logic.UpdateCategory(category));
 			try
 			{
 				var result = await funcData();
@@ -129,7 +129,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> DeleteCategory(Models.CategoryModel category)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.DeleteCategory(category)));
+			var funcData = new Func<Task<bool>>(() => logic.DeleteCategory(category));
 			try
 			{
 				var result = await funcData();
@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> AddProduct(Models.ProductModel product)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.AddProduct(product)));
+			var funcData = new Func<Task<bool>>(() => logic.AddProduct(product));
 			try
 			{
 				var result = await funcData();
@@ -208,7 +208,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> UpdateProduct(Models.ProductModel product)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.UpdateProduct(product)));
+			var funcData = new Func<Task<bool>>(() => logic.UpdateProduct(product));
 			try
 			{
 				var result = await funcData();
@@ -226,7 +226,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> DeleteProduct(Models.ProductModel product)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.DeleteProduct(product)));
+			var funcData = new Func<Task<bool>>(() => logic.DeleteProduct(product));
 			try
 			{
 				var result = await funcData();
@@ -283,7 +283,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> AddPublicationType(Models.PublicationTypeModel publicationType)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.AddPublicationType(publicationType)));
+			var funcData = new Func<Task<bool>>(() => logic.AddPublicationType(publicationType));
 			try
 			{
 				var result = await funcData();
@@ -301,7 +301,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> UpdatePublicationType(Models.PublicationTypeModel publicationType)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.UpdatePublicationType(publicationType)));
+			var funcData = new Func<Task<bool>>(() => logic.UpdatePublicationType(publicationType));
 			try
 			{
 				var result = await funcData();
@@ -319,7 +319,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> DeletePublicationType(Models.PublicationTypeModel publicationType)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.DeletePublicationType(publicationType)));
+			var funcData = new Func<Task<bool>>(() => logic.DeletePublicationType(publicationType));
 			try
 			{
 				var result = await funcData();
@@ -341,7 +341,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
 		public async Task<IActionResult> CheckDeletePublicationType(long publicationTypeID)
 		{
 			var logic = _publicationExplorerFunc.Invoke();
-			var funcData = new Func<Task<Task<bool>>>(() => Task.FromResult(logic.CheckDeletePublicationType(publicationTypeID)));
+			var funcData = new Func<Task<bool>>(() => logic.CheckDeletePublicationType(publicationTypeID));
 			try
 			{
 				var result = await funcData();

@@ -220,6 +220,15 @@ namespace Backend.Tests.Plugins
             Assert.True((long)Sql("SELECT count(*) FROM velvovo_aclentry") > before);
         }
 
+        [Fact]
+        public async Task APublicationTypeNoPublicationUsesAnswersFalse()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/PublicationExplorer/CheckDeletePublicationType/9223372036854775807");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Equal("false", body);
+        }
+
         // A key no publication has: a publication without a type (one another test leaves) is a
         // template, which every user may change.
         [Theory]
