@@ -370,14 +370,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
             foreach (IFolderObject subFolder in currentFolder.SubFolders)
             {
-                string subFolderLevel = rootFolderMetadataCol.GetMetaDataValue(NodeExtensionVariableObject.Level);
+                MetaDataCollection subFolderMetadataCol = (MetaDataCollection)subFolder.NodeGroup.Properties;
+                string subFolderLevel = subFolderMetadataCol.GetMetaDataValue(NodeExtensionVariableObject.Level);
                 if (StringHelper.Equals(sourceFolderLevel, subFolderLevel, true))
                 {
                     IFolderObject sourceParentFolder = sourceFolder.ParentFolder;
                     IFolderObject currentParentFolder = currentFolder.ParentFolder;
 
-                    string currentFolderTitle = rootFolderMetadataCol.GetMetaDataValue(NodeExtensionVariableObject.Title);
-                    string currentFolderName = rootFolderMetadataCol.GetMetaDataValue(NodeExtensionVariableObject.FolderName);
+                    string currentFolderTitle = subFolderMetadataCol.GetMetaDataValue(NodeExtensionVariableObject.Title);
+                    string currentFolderName = subFolderMetadataCol.GetMetaDataValue(NodeExtensionVariableObject.FolderName);
                     // While titles and folder names agree, both parent chains are climbed one step
                     // at a time. The search ends with subFolder as soon as either chain's
                     // grandparent is no longer a node extension.
@@ -1361,7 +1362,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 }
                 else
                 {
-                    mimeType = leaf.DmsRendition.ContentType;
+                    mimeType = leaf.DmsRendition?.ContentType;
                 }
 
                 if (StringHelper.IsNullOrEmpty(folderDeleted))
