@@ -896,10 +896,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       {
         if (nameList.Contains(temMapping.TemplateNodeId))
         {
-          // Inside a character class \b is a backspace, so the pattern needs '>' or a backspace
-          // right after the name. TemplateNodeId is used raw, so any regex metacharacters in it
-          // take effect. With id "a" and element "b", "<a>" becomes "<b>".
-          string reg = string.Format(@"(?<open>\<){0}(?<close>[\b\>])", temMapping.TemplateNodeId);
+          // Opening and closing tags are renamed, with or without attributes. TemplateNodeId is
+          // used raw, so any regex metacharacters in it take effect. With id "a" and element "b",
+          // "<a x=\"1\">" becomes "<b x=\"1\">" and "</a>" becomes "</b>".
+          string reg = string.Format(@"(?<open></?){0}(?<close>[\s/>])", temMapping.TemplateNodeId);
           string val = string.Format(@"${{open}}{0}${{close}}", temMapping.ElementName);
           xml = Regex.Replace(xml, reg, val);
         }
