@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.Validation.Core.Base.Agent
         /// <value>
         /// The name of the source application.
         /// </value>
-        public override string SourceApplicationName { get { return DmsWorkingSubmissionDirectory.Name; } }
+        public override string SourceApplicationName { get { return DmsWorkingApplicationDirectory.Name; } }
         /// <summary>
         /// Gets the directory path for the workign object for the job based on indexXml.
         /// </summary>
@@ -128,8 +128,8 @@ namespace VELTATIA.TRS.Validation.Core.Base.Agent
         {
             get
             {
-                // The sequence number is built once from the submission folder name and is not
-                // cleared when that directory is reset, so a stale value can outlive a reset.
+                // The sequence number is built once from the submission folder name and is
+                // cleared when that directory is reset.
                 if (_sourceSequenceNumber == null)
                 {
                     // CreateSequenceNumber is set by injection and nulled in Dispose, so reading
@@ -145,9 +145,10 @@ namespace VELTATIA.TRS.Validation.Core.Base.Agent
         /// </summary>
         public void ResetDmsWorkingSubmissionDirectory()
         {
-            // Only the directory cache is cleared here; the cached sequence number and copy path
-            // stay as they were.
+            // The directory and sequence number caches are cleared here; the copy path stays as
+            // it was.
             _dmsWorkingSubmissionDirectory = null;
+            _sourceSequenceNumber = null;
         }
 
         /// <summary>
