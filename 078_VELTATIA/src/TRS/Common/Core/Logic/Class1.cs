@@ -535,8 +535,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IPubNode GetPrevious(IPubNode pubNode)
         {
-            // IndexOf returns -1 for a node not in the list, so GetPrevious gives null and GetNext
-            // gives the first node.
+            // IndexOf returns -1 for a node not in the list, so GetPrevious and GetNext give null.
             if (IndexOf(pubNode) > 0)
                 return GetByIndex(IndexOf(pubNode) - 1) as IPubNode;
 
@@ -545,7 +544,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public IPubNode GetNext(IPubNode pubNode)
         {
-            if (IndexOf(pubNode) < Count - 1)
+            if (IndexOf(pubNode) >= 0 && IndexOf(pubNode) < Count - 1)
                 return GetByIndex(IndexOf(pubNode) + 1) as IPubNode;
 
             return null;

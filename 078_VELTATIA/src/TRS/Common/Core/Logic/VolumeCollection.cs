@@ -209,7 +209,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public IVolume GetNext(IVolume vol)
         {
-            if (this.IndexOf(vol) < this.Count - 1)
+            if (this.IndexOf(vol) >= 0 && this.IndexOf(vol) < this.Count - 1)
                 return this.GetByIndex(this.IndexOf(vol) + 1) as IVolume;
             else
                 return null;
