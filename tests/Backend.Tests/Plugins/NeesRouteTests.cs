@@ -220,6 +220,15 @@ namespace Backend.Tests.Plugins
             Assert.True((long)Sql("SELECT count(*) FROM velvovo_aclentry") > before);
         }
 
+        [Fact]
+        public async Task APublicationTypeNoPublicationUsesAnswersFalse()
+        {
+            var response = await Send(HttpMethod.Get, "/api/nees/PublicationExplorer/CheckDeletePublicationType/9223372036854775807");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Equal("false", body);
+        }
+
         // A key no publication has: a publication without a type (one another test leaves) is a
         // template, which every user may change.
         [Theory]
@@ -431,6 +440,22 @@ namespace Backend.Tests.Plugins
                 Assert.True(response.StatusCode == HttpStatusCode.OK, route + ": " + await response.Content.ReadAsStringAsync());
             }
             Assert.Equal(2L, Sql("SELECT count(*) FROM velvovo_jobqueue WHERE itemkey = @pub", ("pub", id)));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task QueueingTheTablesOfAPublicationWithoutTablesWarns(bool queueSelected)
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Job/QueueTables",
+                $"{{\"publicationId\":{id},\"queueSelected\":{(queueSelected ? "true" : "false")},\"selectedNodeIds\":[{NodeKey(id, "New Node")}]}}");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Contains("No tables have been found", body);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM velvovo_jobqueue WHERE itemkey = @pub", ("pub", id)));
         }
 
         [Fact]

@@ -129,9 +129,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                 }
             }
 
-            // existingLinks collected by the duplicate check is what gets removed here. The
-            // annotations are not released at this point because they are released in the loop
-            // below.
+            // existingLinks is the removal list of both checks above (bad links and duplicates),
+            // so it is what gets removed here. The annotations are not released at this point
+            // because they are released in the loop below.
             RemoveAnnotations(existingLinks, pdfPage, false);
 
             // Every sorted annotation, links and non-links alike, has its marker removed and is
@@ -147,14 +147,14 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
         private void RemoveAnnotations(ArrayList annotsToRemove, IPage pdfPage, bool releaseAnnotation)
         {
-            foreach (var t in annotsToRemove)
+            foreach (var t in annotsToRemove.OfType<IAnnotation>().OrderByDescending(a => a.AnnotationIndex))
             {
                 try
                 {
-                    var curAnnot = t as IAnnotation;
-                    // Removal is by the stored AnnotationIndex, so indexes shifting after an
-                    // earlier removal can affect which annotation later entries point to. A
-                    // failure is logged and the next annotation is still processed.
+                    var curAnnot = t;
+                    // Removal is by the stored AnnotationIndex, from the highest down, so no
+                    // removal shifts an index still to be used. A failure is logged and the next
+                    // annotation is still processed.
                     pdfPage.RemoveAnnotation(curAnnot.AnnotationIndex);
                     if (releaseAnnotation)
                     {
@@ -688,12 +688,13 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
                             //Cancel the checkout..
                             credentials.password = meta.VolumeGetLoginTicket(outputFile.Volume);
-                            // A failed checkin cancels the checkout. Relationship creation below
-                            // still runs after that.
+                            // A failed checkin cancels the checkout and the error is passed on to
+                            // the caller.
                             client.FdkCancelCheckout(
                                 outputFile.NativeObjectID,
                                 credentials,
                                 new FdkParam[] { });
+                            throw;
                         }
 
                         //sync the new file with attrs:
