@@ -3249,11 +3249,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
         {
             // A version already in the publication is resolved from a local temp file when one
             // exists, and from the DMS otherwise.
-            if (_fileIDLookup.ContainsKey(dmsVersionKey) && SearchSplitPageCounter(dmsVersionKey) != null)
+            IPageCounter counter = _fileIDLookup.ContainsKey(dmsVersionKey) ? SearchSplitPageCounter(dmsVersionKey) : null;
+            if (counter != null)
             {
                 //most likely a split file
-                IPageCounter counter = SearchSplitPageCounter(dmsVersionKey);
-                if (counter != null && !StringHelper.IsNullOrEmpty(counter.TempFilePath, true) && File.Exists(counter.TempFilePath))
+                if (!StringHelper.IsNullOrEmpty(counter.TempFilePath, true) && File.Exists(counter.TempFilePath))
                 {
                     return RetrieveNamedDestinationPageNumber(counter.TempFilePath, namedDest);
                 }
