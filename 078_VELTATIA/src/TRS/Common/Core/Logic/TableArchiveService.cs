@@ -288,9 +288,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     Log.Error("ArchiveDeletedItem - Annotations throw exception:", ex);
                 }
             }
-            lastarchivedkeys.Add(publicationKey, hklastarchivedkey);
-            lastarchivedkeys.Add(publicationKey, bmlastarchivedkey);
-            lastarchivedkeys.Add(publicationKey, anlastarchivedkey);
+            lastarchivedkeys[publicationKey] = hklastarchivedkey;
+            lastarchivedkeys[publicationKey] = bmlastarchivedkey;
+            lastarchivedkeys[publicationKey] = anlastarchivedkey;
             return lastarchivedkeys;
         }
 
