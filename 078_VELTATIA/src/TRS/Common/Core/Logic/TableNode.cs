@@ -695,8 +695,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
             if (nextVolume != null)
             {
                iPubNode = nextVolume.StartNode;
-               // Unlike CreateVolumeTableNodes, a next or previous volume without a start or end
-               // node is not checked for here.
+               // As in CreateVolumeTableNodes, a next or previous volume without a start or end
+               // node leaves this table without a node.
+               if (iPubNode == null)
+                  return null;
                if (iPubNode.PreviousSibling == null)
                {
                   sortOrder = (double)iPubNode.SortOrder / 2;
@@ -713,6 +715,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
             else if (preVolume != null)
             {
                iPubNode = preVolume.EndNode;
+               if (iPubNode == null)
+                  return null;
                if (iPubNode.NextSibling == null)
                {
                   sortOrder = (double)iPubNode.SortOrder + 1;
