@@ -45,6 +45,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         private bool? _cachingEctdTemplate;
         private IEnumerable<ITemplate> _rootTemplates;
         private IEnumerable<ITemplate> _nodeExtensionTemplates;
+        private readonly object _dataLock = new object();
 
         [Dependency]
         public Func<IServiceHelper> GetServiceHelper { get; set; }
@@ -161,11 +162,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             get
             {
-                if (_dataSet == null)
+                lock (_dataLock)
                 {
-                    InitializeTemplateData();
+                    if (_dataSet == null)
+                    {
+                        InitializeTemplateData();
+                    }
+                    return _dataSet;
                 }
-                return _dataSet;
             }
             set
             {
@@ -203,23 +207,27 @@ namespace VELTATIA.TRS.Common.Core.Logic
             Task.Run(() =>
             {
                 var cachedSvc = String.Concat(ServiceHelper.LoginService.Service.Split("\\/:*?\"<>|".ToCharArray()));
-                // The reload happens only when the login service has changed. The comparison
-                // ignores case, so a change of casing alone does not trigger it.
-                if (cachedSvc.Equals(CachedService, StringComparison.OrdinalIgnoreCase))
-                    return;
+                lock (_dataLock)
+                {
+                    // The reload happens only when the login service has changed. The comparison
+                    // ignores case, so a change of casing alone does not trigger it.
+                    if (cachedSvc.Equals(CachedService, StringComparison.OrdinalIgnoreCase))
+                        return;
 
-                // The cached objects were resolved from the old data set, so they are dropped
-                // before the data is rebuilt. Otherwise lookups would mix templates from two
-                // services.
-                _templates.Clear();
+                    // The cached objects were resolved from the old data set, so they are dropped
+                    // before the data is rebuilt. Otherwise lookups would mix templates from two
+                    // services.
+                    _templates.Clear();
 
-                _dataSet?.Dispose();
-                _dataSet = null;
-                TemplateDataSet = null;
+                    _dataSet?.Dispose();
+                    _dataSet = null;
+                    TemplateDataSet = null;
 
-                // This runs on a pool thread with nothing awaiting it, so the caller never sees
-                // its exceptions.
-                InitializeTemplateData();
+                    // This runs on a pool thread with nothing awaiting it, so the caller never sees
+                    // its exceptions.
+                    InitializeTemplateData();
+                    _templates.Clear();
+                }
             }).ConfigureAwait(false);
         }
 
@@ -231,7 +239,13 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public IEctdTemplate GetEctdTemplateById<T>(long id) where T : class, IEctdTemplate, new()
         {
             // The template is resolved from its row only when the id is not cached yet.
-            return _templates.GetOrAdd(id, ResolveTemplatebyKey);
+            IEctdTemplate cached;
+            if (_templates.TryGetValue(id, out cached))
+                return cached;
+            var resolved = ResolveTemplatebyKey(id);
+            if (resolved != null)
+                resolved = _templates.GetOrAdd(id, resolved);
+            return resolved;
         }
 
         public IEctdTemplate GetEctdTemplateByName<T>(string templateName)
@@ -518,7 +532,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             get
             {
                 // Templates are ordered by Version, and the first one is taken.
-                return this._nodeExtensionTemplates.OrderBy(x => x.Version).FirstOrDefault();
+                return this.NodeExtensionTemplates.OrderBy(x => x.Version).FirstOrDefault();
             }
         }
 
@@ -725,7 +739,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     {
                         //Need to create the folder if not exists. Otherwise an exception is raised.
                         Directory.CreateDirectory(Path.GetDirectoryName(appDataFolder));
-                        _dataSet.WriteXml(appDataFolder);
+                        _dataSet.WriteXml(appDataFolder, XmlWriteMode.WriteSchema);
                     }
                     catch (Exception ex)
                     {
