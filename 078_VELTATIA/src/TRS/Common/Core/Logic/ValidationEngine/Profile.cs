@@ -355,7 +355,10 @@ namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
                 Categories = null;
 
                 // Reload new header region information
-                LoadXmlHeader(Handle);
+                if (value != null)
+                {
+                    LoadXmlHeader(value);
+                }
             }
         }
 
@@ -407,8 +410,8 @@ namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
         /// <param name="xmlProfileDocument">The XML profile document.</param>
         public virtual void LoadXmlProfile(XmlDocument xmlProfileDocument, bool includeCategories)
         {
-            // The Handle setter throws inside LoadXmlHeader when the document is null, so the null
-            // check below is never reached for a null argument.
+            // The Handle setter skips the header load when the document is null, and the Handle
+            // getter below then loads the document for the current file name.
             Handle = xmlProfileDocument;
             if (Handle != null)
             {
@@ -1043,16 +1046,34 @@ namespace VELTATIA.TRS.Common.Core.Logic.ValidationEngine
                 var pdfProfile = CreatePdfProfile();
                 pdfProfile.LoadXmlProfile(profileXml, includeCategories);
 
-                // Versions are compared as strings with the culture-sensitive comparer, not as
-                // numbers. For example, "10" sorts before "9". When versions are equal, the first
+                // Versions are compared part by part, numerically where both parts are numbers.
+                // For example, "10" sorts after "9". When versions are equal, the first
                 // document loaded is kept. An empty list returns null.
-                if (aPdfProfile == null || (aPdfProfile != null && string.Compare(pdfProfile.Version, aPdfProfile.Version) > 0))
+                if (aPdfProfile == null || (aPdfProfile != null && CompareVersions(pdfProfile.Version, aPdfProfile.Version) > 0))
                 {
                     aPdfProfile = pdfProfile;
                 }
             }
 
             return aPdfProfile;
+        }
+
+        private static int CompareVersions(string left, string right)
+        {
+            var leftParts = (left ?? string.Empty).Split('.');
+            var rightParts = (right ?? string.Empty).Split('.');
+            for (int i = 0; i < Math.Max(leftParts.Length, rightParts.Length); i++)
+            {
+                string l = i < leftParts.Length ? leftParts[i] : "0";
+                string r = i < rightParts.Length ? rightParts[i] : "0";
+                long ln, rn;
+                int result = long.TryParse(l, out ln) && long.TryParse(r, out rn) ? ln.CompareTo(rn) : string.Compare(l, r);
+                if (result != 0)
+                {
+                    return result;
+                }
+            }
+            return 0;
         }
 
         /// <summary>
