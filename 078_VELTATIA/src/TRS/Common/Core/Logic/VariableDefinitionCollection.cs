@@ -376,7 +376,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                         // that all attribute values are contained in ' (1st tag)
                         string newstring = s;
 
-                        while (this.FirstUnescapedIndexOf(newstring, '\'') > LastUnescapedIndexOf(newstring, '\''))
+                        while (this.FirstUnescapedIndexOf(newstring, '\'') > -1 && this.FirstUnescapedIndexOf(newstring, '\'') == LastUnescapedIndexOf(newstring, '\'') && i + 1 < split.Length)
                         {
                             i++;
                             newstring = newstring + ":" + split[i];
