@@ -564,6 +564,11 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
 
             long retAnnotKey = 0;
             long retDocKey = 0;
+            if (privFdfData != null && privFdfData.Length != 0 && NeedsEncryption(appCategory) && !IsEmptyFdf(privFdfData)) // ☆ 加密客户端私有批注
+            {
+                DesCrypto desCrypto = new DesCrypto();
+                privFdfData = desCrypto.EncryptDes(privFdfData, owner);
+            }
             retVal = InsertAnnot(curLeafDocKey, author, owner, groupName, 1, 0, fdfData, privFdfData, currentDocleafNodeKey, appCategory, out retAnnotKey, out retDocKey);
             if (retVal)
             {
