@@ -1013,7 +1013,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             // model: bit 1 means locked, bit 2 grouped, bit 4 user created. A value of 5 therefore
             // restores locked and user created but not grouped. These flags are written straight
             // into the fields, so no locked-changed event is raised.
-            var locked = Convert.ToInt32(row["IsLocked"]);
+            var locked = row["IsLocked"] != DBNull.Value ? Convert.ToInt32(row["IsLocked"]) : 0;
             _isLocked = (locked & 1) == 1;
             _isGrouped = (locked & 2) == 2;
             IsUserCreated = (locked & 4) == 4;
