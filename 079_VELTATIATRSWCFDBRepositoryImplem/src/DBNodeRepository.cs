@@ -580,6 +580,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     var ids = new List<long>();
                     foreach (var node in nodes)
                     {
+                        node.ParentNodeKey = parentNodeId;
                         // A call that returns no key adds 0. The result therefore keeps one entry
                         // per input node, in input order, and 0 marks a node without a key.
                         ids.Add(proxy.AddNew(node).GetValueOrDefault());

@@ -757,7 +757,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 				IPubNode[] nodes = newNodes.ToArray(typeof(IPubNode)) as IPubNode[];
 				// The new nodes are saved and then placed after the original node among its
 				// siblings, in page order.
-				GetPubNodeHelper().BulkInsertDb(ref nodes, lnode,true);
+				GetPubNodeHelper().BulkInsertDb(ref nodes, lnode.ParentNode,true);
 				((PubNodeCollection)lnode.Siblings).InsertRange(nodes, lnode);
 
 				list.Add(8.ToString( ));
