@@ -227,6 +227,8 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                 // The ELNEREN logic is chosen by the submission's ELNEREN version. If the version is
                 // empty, the first DTD that is not out of date is used.
                 IElneren elnerenLeaf = CreateElnerenLeaf(leaf.Submission);
+                if (elnerenLeaf == null)
+                    return leafObject;
                 elnerenLeaf = elnerenLeaf.GetElneren(leaf);
                 leafObject.ElnerenVersion = leaf.Submission.ElnerenVersion;
 
@@ -310,10 +312,10 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                     var lifeCycleManagementApplications = metaDataNodeGroup.FindChildrenByTemplateNodeID(US_ADMIN_APPLICATION);
                     foreach (INodeGroup node in lifeCycleManagementApplications)
                     {
-                        // bool.Parse throws on the empty default, so every admin-application node
-                        // needs this metadata set. If several nodes are flagged, the last one
+                        // A node without this metadata, or with a value that is not a boolean, is
+                        // treated as not flagged. If several nodes are flagged, the last one
                         // wins.
-                        if (bool.Parse(GetMetadataValue(node, APPLICATION_CONTAINING_FILES, "")))
+                        if (bool.TryParse(GetMetadataValue(node, APPLICATION_CONTAINING_FILES, ""), out bool containsFiles) && containsFiles)
                         {
                             applicationNumber = GetMetadataValue(node, APPLICATION_NUMBER, "");
                         }
