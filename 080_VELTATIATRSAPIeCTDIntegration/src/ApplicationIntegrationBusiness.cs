@@ -421,7 +421,9 @@ namespace VELTATIA.TRS.API.eCTD.Integration
             // An empty sequences picks the last submission. Otherwise it needs an exact name match
             // with a single sequence, and a list like "0001,0002" matches nothing.
             ISubmission ectdAppSubmission = string.IsNullOrEmpty(sequences) ? ectdApp.Submissions.Cast<ISubmission>().LastOrDefault() : ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(submission => submission.Name == sequences);
+            if (ectdAppSubmission == null) return;
             var rootLifeCycle = ectdApp.GetRootLifeCycle(ectdAppSubmission);
+            List<LockSectionInteraction> lockSectionInteractions = new List<LockSectionInteraction>();
             foreach (var subFolder in rootLifeCycle.SubFolders)
             {
                 var lifeCycleFolder = subFolder as LifeCycleFolder;
@@ -433,16 +435,14 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                     // The root folder "m1" becomes "/m1/", is passed through ReplaceTreeFullPath,
                     // and is then stripped of slashes at both ends.
                     var nodeName = ReplaceTreeFullPath($"/{lifeCycleFolder.Name}/").Trim(new char[] { '/' });
-                    // The list is replaced on each match, so only the last locked folder in
-                    // SubFolders stays on the submission.
-                    app.Submissions.FirstOrDefault(submissionInteraction => submissionInteraction.Name == ectdAppSubmission.Name).LockSections = new List<LockSectionInteraction>
+                    // Each match is added to one list, so every locked folder in SubFolders stays
+                    // on the submission.
+                    lockSectionInteractions.Add(new LockSectionInteraction
                     {
-                        new LockSectionInteraction
-                        {
-                            NodeName = nodeName,
-                            LockedBy = lockSectionInfo.LockedBy
-                        }
-                    };
+                        NodeName = nodeName,
+                        LockedBy = lockSectionInfo.LockedBy
+                    });
+                    app.Submissions.FirstOrDefault(submissionInteraction => submissionInteraction.Name == ectdAppSubmission.Name).LockSections = lockSectionInteractions;
                 }
             }
         }
