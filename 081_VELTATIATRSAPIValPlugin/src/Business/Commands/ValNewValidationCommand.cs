@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business.Commands
                                                 && eCTDPrivilege.GetPrivilege(AdminPrivileges.AccessUnassocationECTD);
 
                 var viewProduct = GetProducts().GetProductByName("Viewer");
-                var viewerPrivilege = (user.GetCombinedPrivileges("DEFAULT", "", viewProduct.ID) as Privileges);
+                var viewerPrivilege = (viewProduct == null) ? null : (user.GetCombinedPrivileges("DEFAULT", "", viewProduct.ID) as Privileges);
 
                 var hasViewXMLPrivilege = (viewerPrivilege != null) && viewerPrivilege.GetPrivilege(AdminPrivileges.TrsView);
 
