@@ -157,6 +157,12 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
         [Route("previewJob/{jobKey}")]
         public async Task<IActionResult> GetPreviewJob(long jobKey)
         {
+            var cmd = PluginPackage.PluginContainer.Resolve<ICommand>("ValNewValidationCommandService");
+            if (!await cmd.HasPrivilege())
+            {
+                return Unauthorized();
+            }
+
             if (jobKey < 0)
             {
                 await LogErrorModelState(nameof(GetPreviewJob), Log, ModelState);
@@ -176,7 +182,9 @@ namespace VELTATIA.TRS.API.Val.Plugin.Controllers
                 }
 
             });
-            return Ok(content);
+            // A success is wrapped again in Ok, as the report preview does; a failure keeps its
+            // status code.
+            return content is OkObjectResult ? Ok(content) : content;
         }
     }
 }
