@@ -97,16 +97,15 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Business
             {
                 application = EctdApplicationService;
                 application.SetFilterDetach(isFilterDetach);
-                // A null list opens every submission; a non-null list limits loading to those
-                // submissions.
-                if (listSubmissionId == null)
+                // A null or empty list opens every submission; a non-empty list limits loading
+                // to those submissions.
+                if (listSubmissionId == null || listSubmissionId.Length == 0)
                 {
                     application = application.Open(id);
                 }
                 else if (listSubmissionId != null && listSubmissionId.Count() > 0)
                 {
-                    // An empty array matches neither branch, so the unopened service instance
-                    // itself is what gets cached and returned.
+                    // Only the listed submissions are loaded.
                     application = application.Open(id, listSubmissionId);
                 }
 
@@ -118,9 +117,12 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Business
                     return await Task.FromResult<IEctdApplication>(null);
                 }
 
-                // Stored with no expiry, even when useCache is false, so a partial open replaces
-                // the full cached application for later callers.
-                cacheManager.AddOrUpdatePermanently(cacheKey, application);
+                // Stored with no expiry; a partial open with useCache false is not stored, so it
+                // never replaces the full cached application for later callers.
+                if (useCache || listSubmissionId == null || listSubmissionId.Length == 0)
+                {
+                    cacheManager.AddOrUpdatePermanently(cacheKey, application);
+                }
             }
 
             return await Task.FromResult(application);
