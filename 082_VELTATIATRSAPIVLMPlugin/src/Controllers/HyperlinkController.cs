@@ -806,7 +806,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
                         var resultInfo = await Task.Run(() => hyperlinkBusiness.InsertHistoryInfo(info), cancellationToken);
                         // The result starts as true, so the combined answer is false if any single
                         // insert returns false. An empty list returns true.
-                        result = result && resultInfo;
+                        if (!resultInfo) result = false;
                     });
                 }
                 finally
