@@ -18,13 +18,17 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
         }
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             JObject jsonObject = JObject.Load(reader);
             FolderDocument document = new FolderDocument();
             document.Title = jsonObject["title"]?.ToString();
             document.FlagDocument = jsonObject["flagDocument"]?.ToString();
-            // A missing key leaves the value null. A present non-numeric value throws, and a JSON
-            // null value also throws here, because ToObject<int> cannot accept it.
-            document.ReferenceNumber = jsonObject["referenceNumber"]?.ToObject<int>();
+            // A missing key or a JSON null value leaves the value null. A present non-numeric
+            // value throws.
+            document.ReferenceNumber = jsonObject["referenceNumber"]?.ToObject<int?>();
             document.Number = jsonObject["number"]?.ToString();
             document.FileDirectory = jsonObject["fileDirectory"]?.ToString();
             document.Element = jsonObject["element"]?.ToString();
