@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
             TargetElements = new HashSet<string>
             {
                 "m2-3-s-drug-substance", "m3-2-s-drug-substance",
-                "2.3.S", "3.2.s"
+                "2.3.S", "3.2.S", "3.2.s"
             },
             MetadataMap = new Dictionary<string, string>
             {
@@ -535,6 +535,8 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
 
             return null;
         }
+
+        public override bool CanWrite => false;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
