@@ -106,12 +106,11 @@ namespace VELTATIA.TRS.Common.Integration.Core.Mapping
 
         public virtual XElement GetRegionalMappingTemplate(Dictionary<string, string> groupMapping, Dictionary<string, string> metadataMapping)
         {
-            // The key leaves out both mapping dictionaries, so a cached element is returned even
-            // when later calls pass different mappings. Only the first call's values are applied
-            // until the entry expires.
+            // The key leaves out both mapping dictionaries, so the cache holds only the unfilled
+            // skeleton, and each call applies its own mappings to a copy of it.
             var cachingKey = Category + "-" + Type + "-" + Version;
             var cacheTMPL = templateCaching.Get(cachingKey) as XElement;
-            var xe = cacheTMPL;
+            var xe = cacheTMPL is null ? null : new XElement(cacheTMPL);
 
             if (cacheTMPL is null)
             {
@@ -120,11 +119,11 @@ namespace VELTATIA.TRS.Common.Integration.Core.Mapping
                 // The region attribute value is spliced into the XPath literal, so a Type or
                 // Version containing a single quote breaks the query.
                 xe = xdoc.XPathSelectElement("/" + RootElementName + "/" + MappingElementName + "[@" + MappingRegionAttribute + "='" + rgEleName + "']");
-                ProcessRegionalMappingTemplate(xe, groupMapping, metadataMapping);
                 // Add does nothing when the key already exists, so if two callers race, only the
                 // first element is stored. The second caller still gets its own uncached copy.
-                templateCaching.Add(cachingKey, xe, DateTimeOffset.Now.AddMinutes(20));
+                templateCaching.Add(cachingKey, new XElement(xe), DateTimeOffset.Now.AddMinutes(20));
             }
+            ProcessRegionalMappingTemplate(xe, groupMapping, metadataMapping);
 
 
             return xe;
