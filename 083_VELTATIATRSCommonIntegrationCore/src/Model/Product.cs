@@ -53,12 +53,12 @@ namespace VELTATIA.TRS.Common.Integration.Core.Model
 
             int hash = 17;
 
-            // Sorted by name so that order does not change the hash; entries with equal names but
-            // different orders of values can still hash differently.
-            foreach (var metaData in MetaData.OrderBy(m => m.MappingName))
+            // Summed over the distinct entries using the same comparer as Equals, so neither
+            // order nor duplicate entries change the hash.
+            var comparer = new MetaDataAckInfoComparer();
+            foreach (var metaData in new HashSet<MetaDataAckInfo>(MetaData, comparer))
             {
-                hash = hash * 31 + (metaData.MappingName?.GetHashCode() ?? 0);
-                hash = hash * 31 + (metaData.Value?.GetHashCode() ?? 0);
+                hash = unchecked(hash + comparer.GetHashCode(metaData));
             }
 
             return hash;
