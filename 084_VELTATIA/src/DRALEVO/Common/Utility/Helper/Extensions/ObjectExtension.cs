@@ -109,9 +109,10 @@ namespace VELTATIA.TRS.Common.Utility.Helper.Extensions
 			{
 				var prop = model.GetType().GetProperty(map.Value);
 				var val = row[map.Key] == DBNull.Value ? null : row[map.Key];
-				// A DBNull value is passed to ChangeType as null, and for value-type properties
-				// the cast or SetValue then fails.
-				val = Convert.ChangeType(val, prop.PropertyType);
+				// A DBNull value is set as null; other values are converted to the underlying
+				// type of nullable properties.
+				if (val != null)
+					val = Convert.ChangeType(val, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType);
 				prop.SetValue(model, val);
 			}
 
