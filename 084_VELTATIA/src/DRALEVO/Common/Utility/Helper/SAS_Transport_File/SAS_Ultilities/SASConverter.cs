@@ -499,8 +499,12 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 
 
-			// The missing test always reads bytes 0 to 7 of the array, whatever the offset is.
-			string missing = XPTIsMissing(from);
+			// The missing test reads the 8 bytes that start at the offset.
+			byte[] field = new byte[8];
+
+			Buffer.BlockCopy(from, offset, field, 0, field.Length);
+
+			string missing = XPTIsMissing(field);
 
 			if (missing != null)
 
