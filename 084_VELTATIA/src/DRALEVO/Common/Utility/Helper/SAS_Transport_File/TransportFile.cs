@@ -44,8 +44,8 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
 		public void LoadContents()
 		{
 		    FileStream fs=null;
-            // The list is created before the file is opened, so Datasets is never null even when
-            // opening or parsing fails.
+            // The list is created before the file is opened; if opening or parsing fails it is
+            // emptied, so callers see no datasets rather than a partial list.
             _SDSlist = new List<SASDataset>();
             try
             {
@@ -67,6 +67,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
             catch (Exception ex) 
             { 
             	String foo = ex.Message;
+            	_SDSlist.Clear();
             }
             finally
             {
