@@ -203,7 +203,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 
 		private static Type[] GetNewTypes(string fullName)
 		{
-			if(_types.Contains(fullName))
+			if(_types.Contains(fullName) && ConfigurationManager.GetSection(fullName) == null)
 				return (Type[])((ArrayList)_types[fullName]).ToArray(typeof(Type));
 
 			// The section named by the full name must be a name/value section; each value names
