@@ -554,9 +554,9 @@ namespace VELTATIA.TRS.Common.Utility.Helper
             {
                 using (System.Security.Cryptography.MD5 md5Hash = System.Security.Cryptography.MD5.Create())
                 {
-                    // ASCII maps every non-ASCII character to "?", so paths differing only in
-                    // those characters give the same id.
-                    byte[] bufSource = Encoding.ASCII.GetBytes(sourceFilePath);
+                    // UTF-8 keeps every character distinct and gives the same bytes as ASCII for
+                    // ASCII-only paths.
+                    byte[] bufSource = Encoding.UTF8.GetBytes(sourceFilePath);
                     byte[] bufResult = md5Hash.ComputeHash(bufSource);
                     Guid fileID = new Guid(bufResult);
                     if (String.IsNullOrEmpty(version))
