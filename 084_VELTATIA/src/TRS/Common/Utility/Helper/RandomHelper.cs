@@ -29,10 +29,13 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 
             do
             {
-                _rngCrypto.GetBytes(_randomBytes);
-                // The modulo below keeps results under maxValue for a positive range, so this loop
-                // normally runs once.
-                randomNumber = Math.Abs(BitConverter.ToInt32(_randomBytes, 0));
+                lock (_randomBytes)
+                {
+                    _rngCrypto.GetBytes(_randomBytes);
+                    // The modulo below keeps results under maxValue for a positive range, so this loop
+                    // normally runs once.
+                    randomNumber = BitConverter.ToInt32(_randomBytes, 0) & int.MaxValue;
+                }
                 randomNumber = randomNumber % range + minValue;
             } while (randomNumber >= maxValue);
 
