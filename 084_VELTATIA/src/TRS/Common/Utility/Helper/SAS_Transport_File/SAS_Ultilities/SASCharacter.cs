@@ -16,7 +16,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
         public static bool operator ==(SASCharacter m, string s) { return m._value == s; }
         public static bool operator !=(SASCharacter m, string s) { return m._value != s; }
 
-        public override bool Equals(object obj) { return _value.Equals(obj); }
+        public override bool Equals(object obj) { return obj is SASCharacter ? _value.Equals(((SASCharacter)obj)._value) : _value.Equals(obj); }
         public override int GetHashCode() { return _value.GetHashCode(); }
         public override string ToString() { return _value; }
 
