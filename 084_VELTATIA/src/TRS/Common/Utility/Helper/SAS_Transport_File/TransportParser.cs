@@ -246,7 +246,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
                         totalReadLabel += readLabel;
                     }
 
-                    long V8ResidualCount = totalReadLabel == 0 ? 0 : _XPTRecLen - totalReadLabel % _XPTRecLen;
+                    long V8ResidualCount = totalReadLabel % _XPTRecLen == 0 ? 0 : _XPTRecLen - totalReadLabel % _XPTRecLen;
                     fs.Seek(V8ResidualCount, SeekOrigin.Current);
                 }
 
@@ -267,7 +267,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
                         totalReadLabel += readLabel;
                     }
 
-                    long V8ResidualCount = totalReadLabel == 0 ? 0 : _XPTRecLen - totalReadLabel % _XPTRecLen;
+                    long V8ResidualCount = totalReadLabel % _XPTRecLen == 0 ? 0 : _XPTRecLen - totalReadLabel % _XPTRecLen;
                     fs.Seek(V8ResidualCount, SeekOrigin.Current);
                 }
             } while (haveV8Hdr);
@@ -289,9 +289,9 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
 
             int var_num = GetInt16(arr, 0);
             int var_name_size = GetInt16(arr, 2);
-            int var_format_size = GetInt16(arr, 4);
-            int var_informat_size = GetInt16(arr, 6);
-            int var_label_size = GetInt16(arr, 8);
+            int var_label_size = GetInt16(arr, 4);
+            int var_format_size = GetInt16(arr, 6);
+            int var_informat_size = GetInt16(arr, 8);
 
             if (var_num < 1 || var_num > xptds.Namestrs.Count) return -1;
 
@@ -300,9 +300,9 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
             fs.Read(data, 0, total_length);
 
             string varName = System.Text.Encoding.ASCII.GetString(data, 0, var_name_size);
-            string format = System.Text.Encoding.ASCII.GetString(data, var_name_size, var_format_size);
-            string informat = System.Text.Encoding.ASCII.GetString(data, var_name_size + var_format_size, var_informat_size);
-            string label = System.Text.Encoding.ASCII.GetString(data, var_name_size + var_format_size + var_informat_size, var_label_size);
+            string label = System.Text.Encoding.ASCII.GetString(data, var_name_size, var_label_size);
+            string format = System.Text.Encoding.ASCII.GetString(data, var_name_size + var_label_size, var_format_size);
+            string informat = System.Text.Encoding.ASCII.GetString(data, var_name_size + var_label_size + var_format_size, var_informat_size);
 
             SASNamestr nstr = xptds.Namestrs[var_num - 1];
             nstr.LabelLength = var_label_size;
@@ -511,7 +511,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
                 if (start > 0)
                     fs.Seek(start * bufflen, SeekOrigin.Current);
 
-                for (int n_obs = 0; n_obs < count && n_obs < xptds.ObsCount; n_obs++)
+                for (int n_obs = 0; n_obs < count && start + n_obs < xptds.ObsCount; n_obs++)
                 {
                     int offset = 0;
 
