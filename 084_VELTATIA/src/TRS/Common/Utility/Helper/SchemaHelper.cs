@@ -613,8 +613,8 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 					continue;
 
 				List<XmlSchemaAttribute> attributeList = complexType.Attributes.OfType<XmlSchemaAttribute>().ToList();
-				// This adds the same attributes a second time, so every name appears twice in the
-				// list built below.
+				// This adds the same attributes a second time, so the names are made distinct in
+				// the list built below.
 				attributeList.AddRange(complexType.Attributes.OfType<XmlSchemaAttribute>().ToList());
 
 				if (complexTypeAndRequiredAttributes.ContainsKey(complexType.Name) == false)
@@ -627,7 +627,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 								!string.IsNullOrEmpty(attr.Name)
 									? attr.Name
 									: (attr.RefName != null ? attr.RefName.FullName() : string.Empty)).Where(
-										attName => !string.IsNullOrEmpty(attName)).ToList();	// cannot create any instance if attribute names don't exist
+										attName => !string.IsNullOrEmpty(attName)).Distinct().ToList();	// cannot create any instance if attribute names don't exist
 
 					if (attrNameArray.Count > 0)
 					{
