@@ -178,9 +178,9 @@ namespace VELTATIA.TRS.Common.Utility.Helper
                 try
                 {
                     RemoveExpriedFile(dir);
-                    // A subdirectory is removed only if no files remain after its own cleanup; the
-                    // recursive delete also clears any empty folders nested inside it.
-                    if (Directory.GetFiles(dir).Length == 0)
+                    // A subdirectory is removed only if no files remain anywhere inside it after its
+                    // own cleanup; the recursive delete also clears any empty folders nested inside it.
+                    if (Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Length == 0)
                         Directory.Delete(dir, true);
                 }
                 catch (Exception)
