@@ -91,14 +91,14 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                 {
                     md.Value = mdValue;
 
-                    // The database update and audit run in the background, so this method returns
-                    // before they finish and any failure is not seen by the caller.
+                    // The database update and audit run on a background task that is waited on, so
+                    // this method returns after they finish and any failure reaches the caller.
                     Task.Run(() =>
                     {
                         md.UpdateDb();
                         
                         ServiceHelper.AuditTrailService.Audit(new TrsHistory(sub.ID, 2, "AuditTrail.SubmissionMetadata.Modified.3", new[]{mdName, oldValue, mdValue}));
-                    });
+                    }).GetAwaiter().GetResult();
                 }
             }
             else
