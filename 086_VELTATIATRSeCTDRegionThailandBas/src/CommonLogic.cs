@@ -34,8 +34,8 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                 regionalGroup.SortOrder = 1;
 
                 // If no METADATA template exists for this node id, null is returned before
-                // anything is added. When a template is found, the group is added in memory and
-                // then inserted.
+                // anything is added. When a template is found, the group is inserted and
+                // then added in memory.
                 IEctdTemplate template1 = CreateEctdTemplate().GetEctdTemplate("METADATA", templateNodeId, nodeGroup.Template.Type, nodeGroup.Template.Version);
 
                 if (template1 == null)
@@ -45,14 +45,14 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 
                 regionalGroup.Template = template1;
 
-                ((NodeGroupCollection)nodeGroup.NodeGroups).Add(regionalGroup);
                 regionalGroup.InsertDb();
+                ((NodeGroupCollection)nodeGroup.NodeGroups).Add(regionalGroup);
 
                 return regionalGroup;
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
         }
 
