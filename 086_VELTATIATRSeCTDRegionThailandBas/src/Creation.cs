@@ -67,6 +67,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
             catch (Exception ex)
             {
                 Log.Error(ex);
+                throw;
             }
 
             return submission;
