@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 			// id="${X}"`. This must run before the next line, which turns whatever placeholders
 			// remain into [NULL].
 			result = Regex.Replace(result, @"\s[\w-:]+\s*=\s*\""\$\{[^\""]+\}\""", "");
-			return Regex.Replace(result, @"\$\{[^\""]+\}", @"[NULL]");
+			return Regex.Replace(result, @"\$\{[^\""}]+\}", @"[NULL]");
 
 		}
 
