@@ -637,11 +637,24 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
         /// </returns>
         public bool IsLatestDmsFile(DmsFile dmsFile)
         {
-            // Labels are sorted as strings, so "1.10" sorts before "1.9". An empty Versions list
-            // makes the index -1 and throws.
+            // Labels are sorted part by part, numerically where both parts are numbers, so "1.10"
+            // sorts after "1.9". An empty Versions list makes the index -1 and throws.
             List<string> oLabels = dmsFile.Versions.ToList();
-            oLabels.Sort();
+            oLabels.Sort(CompareVersionLabels);
             return (dmsFile.VersionLabel == oLabels[oLabels.Count - 1].ToString());
+        }
+
+        private static int CompareVersionLabels(string a, string b)
+        {
+            string[] pa = (a ?? string.Empty).Split('.');
+            string[] pb = (b ?? string.Empty).Split('.');
+            for (int i = 0; i < Math.Min(pa.Length, pb.Length); i++)
+            {
+                int na, nb;
+                int c = (int.TryParse(pa[i], out na) && int.TryParse(pb[i], out nb)) ? na.CompareTo(nb) : string.Compare(pa[i], pb[i]);
+                if (c != 0) return c;
+            }
+            return pa.Length.CompareTo(pb.Length);
         }
 
         /// <summary>
