@@ -189,7 +189,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
 						{
 							using(IDmsMetaRepository dmsMetaRepository = this.GetServiceHelper().GetDmsMetaRepository())
 							{
-								DmsFile file = dmsMetaRepository.VolumeGetDmsObjectFromLabel(srcVolume, srcObj.InitialID, srcObj.LatestDmsVersion.VersionLabel)
+								DmsFile file = dmsMetaRepository.VolumeGetDmsObjectFromLabel(srcVolume, srcObj.InitialID, srcRnd.VersionLabel)
 									as DmsFile;
 
 								if(file != null)
@@ -199,13 +199,13 @@ namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
 									// that.
 									if(StringHelper.IsNullOrEmpty(fileName, true))  fileName = file.Name;
 
-									string extension = dmsMetaRepository.VolumeContentType2DosExt(srcVolume, srcObj.LatestDmsVersion.PrimaryDmsRendition.ContentType);
+									string extension = dmsMetaRepository.VolumeContentType2DosExt(srcVolume, srcRnd.ContentType);
 
 									if(!fileName.EndsWith("." + extension))  fileName = fileName + "." + extension;
 
 									string filePath = Path.Combine(this.GetServiceHelper().LoginService.SessionFolder, fileName);
 
-									dmsMetaRepository.FileGetFileWithContentType(file, srcObj.LatestDmsVersion.PrimaryDmsRendition.ContentType, filePath);
+									dmsMetaRepository.FileGetFileWithContentType(file, srcRnd.ContentType, filePath);
 
 									return true;
 								}
