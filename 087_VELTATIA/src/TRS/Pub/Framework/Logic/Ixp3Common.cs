@@ -500,7 +500,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
                     {
                         if (!fBADDATE)
                         {
-                            _workerProcess.SetStatusMessage("Since this ixp3 was created in another ClientRegion, the document will be added to the database using the current time, but will keep the actual document's timestamp intact.", MessageSeverity.Warning);
+                            _workerProcess?.SetStatusMessage("Since this ixp3 was created in another ClientRegion, the document will be added to the database using the current time, but will keep the actual document's timestamp intact.", MessageSeverity.Warning);
                             fBADDATE = true;
                         }
                         cDate = DateTime.Now;
@@ -569,7 +569,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
                                 {
                                     if (!fBADDATE)
                                     {
-                                        _workerProcess.SetStatusMessage("Since this ixp3 was created in another ClientRegion, the document will be added to the database using the current time, but will keep the actual document's timestamp intact.", MessageSeverity.Warning);
+                                        _workerProcess?.SetStatusMessage("Since this ixp3 was created in another ClientRegion, the document will be added to the database using the current time, but will keep the actual document's timestamp intact.", MessageSeverity.Warning);
                                         fBADDATE = true;
                                     }
                                     NullableDateTime uDate = new NullableDateTime(DateTime.Now);
@@ -1466,7 +1466,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
         public IDmsRendition CreateDmsRendition(XmlNode nodeCover)
         {
             // Like CreateDocument, this returns null for nodes without a rendition key. A key that
-            // is not in the table gives null, and the next line then dereferences it.
+            // is not in the table gives null, which is returned as it is.
             if (nodeCover.Attributes["documentKey"] == null)
                 return null;
 
@@ -1476,7 +1476,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             else
                 coverDoc = (IDmsRendition)_htDmsRenditions[GetDmsRenditionKey(nodeCover.Attributes["documentKey"].Value)];
 
-            IDmsRendition coverDocPDF = coverDoc.PdfDmsRendition;
+            IDmsRendition coverDocPDF = coverDoc?.PdfDmsRendition;
             return coverDoc;
         }
 
@@ -1696,11 +1696,9 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 
                     if (xmlNode.Attributes["documentKey"] != null)
                     {
-                        // This list of import types has no Append, unlike the lookups in
-                        // CreateDocument, CreateDmsRendition and CreateMasterDocument. So an
-                        // Append import resolves the key through GetDmsRenditionKey here, but uses
-                        // it directly when the document is created.
-                        if (ImportType == ImportType.Create || ImportType == ImportType.Create_New_Version_IDs_And_Versions || ImportType == ImportType.Update)
+                        // This list of import types matches the lookups in CreateDocument,
+                        // CreateDmsRendition and CreateMasterDocument.
+                        if (ImportType == ImportType.Append || ImportType == ImportType.Create || ImportType == ImportType.Create_New_Version_IDs_And_Versions || ImportType == ImportType.Update)
                             doc_key = xmlNode.Attributes["documentKey"].Value;
                         else
                             doc_key = GetDmsRenditionKey(xmlNode.Attributes["documentKey"].Value);
