@@ -489,11 +489,11 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 				// We need the common root path (hierarchy) of the dragged LLs.
 
 				int lenMax = -1;
-				// Only items whose parent path has the greatest length are resolved; shorter-path
+				// Only items whose parent path has the shortest length are resolved; longer-path
 				// items are discarded. When no item was parsed the method returns null.
 				foreach (LLDragDropItem item in itemAL)
 				{
-					if (item.parentPath.Length > lenMax)
+					if (lenMax < 0 || item.parentPath.Length < lenMax)
 					{
 						lenMax = item.parentPath.Length;
 					}
