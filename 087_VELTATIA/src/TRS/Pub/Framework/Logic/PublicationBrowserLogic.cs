@@ -2214,7 +2214,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
                 if (childNode.NodeType == NodeType.Document)
                 {
                     // Only document children that have a PDF rendition are merged. With none, the
-                    // empty outline created above is kept and the method returns false.
+                    // empty outline created above is removed and the method returns false.
                     if (childNode.Document.DmsRendition.PdfDmsRendition != null)
                     {
                         docNodesToMerge.Add(childNode as DocumentNode);
@@ -2229,6 +2229,8 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             }
             else
             {
+                ((PubNodeCollection)publicationNode.ChildNodes).Remove(newOutNode);
+                newOutNode.DeleteDb();
                 return false;
             }
 
