@@ -275,9 +275,10 @@ namespace VELTATIA.TRS.Pub.Framework.Logic.Utilities
                     using (IDmsMetaRepository dr = ServiceHelper.GetDmsMetaRepository())
                     {
                         // A lookup that finds nothing, or finds something that is not a DmsFile,
-                        // makes the next line throw.
+                        // leaves the list empty.
                         var dmsFile = dr.VolumeGetDmsObjectFromLabel(vol, pubNode.Document.DmsDocument.InitialID, pubNode.Document.BindVersion) as DmsFile;
-                        versions = dmsFile.Versions;
+                        if (dmsFile != null)
+                            versions = dmsFile.Versions;
                     }
                 }
             }
