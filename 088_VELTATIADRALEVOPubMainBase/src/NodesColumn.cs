@@ -30,7 +30,7 @@ namespace VELTATIA.TRS.Pub.Main.Base
         /// <summary>
         /// public constant string
         /// </summary>
-        public const string ParentNodeKey = " ParentNodeKey";
+        public const string ParentNodeKey = "ParentNodeKey";
 
         /// <summary>
         /// public constant string
