@@ -266,8 +266,8 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
                 // otherwise it is dropped, e.g. "Arial, 10, Italic".
                 if (strWeight == "700")
                     strWeight = ", Bold";
-                else if (strItalic == "")
-                    strWeight = ", Regular";
+                else
+                    strWeight = (strItalic == "") ? ", Regular" : string.Empty;
 
                 // Result looks like "Arial, 10, Bold, Italic" or "Arial, 10, Regular".
                 strXRefStyle = string.Format("{0}, {1}{2}{3}", strFont, strSize, strWeight, strItalic);
