@@ -138,6 +138,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
             }
             catch (Exception ex)
             {
+                _errorString = ex.Message;
                 if (Log.IsErrorEnabled)
                     Log.Error("ImportIxp3 threw exception: ", ex);
             }
