@@ -153,9 +153,10 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             }
             catch (Exception exc)
             {
-                // Errors are logged and swallowed; the caller gets no exception and no indication
-                // that nothing was saved.
+                // Errors are logged and then rethrown, so the caller learns that nothing was
+                // saved.
                 Log.ErrorFormat($"Publication export failed: {exc.Message}", "Publisher");
+                throw;
             }
         }
 
@@ -378,6 +379,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             catch (Exception exc)
             {
                 Log.ErrorFormat($"Publication export failed: {exc.Message}", "Publisher");
+                throw;
             }
 
 
