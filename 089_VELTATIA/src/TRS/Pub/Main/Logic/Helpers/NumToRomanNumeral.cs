@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.Helpers
 		public static string NumberToRomanNumeralUnicode(int number)
 		{
 			if(number == 0) return "N";
-			int[] values = new int[]{ 10000, 9000, 5000, 4000, 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 1 };
+			int[] values = new int[]{ 10000, 9000, 5000, 4000, 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
 			string[] numerals = new string[]{ System.Convert.ToString((char)0x2182), System.Convert.ToString((char)0x216F) + System.Convert.ToString((char)0x2182), 
 									     System.Convert.ToString((char)0x2181), System.Convert.ToString((char)0x216F) + System.Convert.ToString((char)0x2181),  
 									     System.Convert.ToString((char)0x216F), System.Convert.ToString((char)0x216D)+System.Convert.ToString((char)0x216F),  
@@ -28,7 +28,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.Helpers
 									     System.Convert.ToString((char)0x216D), System.Convert.ToString((char)0x2179) + System.Convert.ToString((char)0x216D),  
 									     System.Convert.ToString((char)0x216C), System.Convert.ToString((char)0x2179) + System.Convert.ToString((char)0x216C),  
 									     System.Convert.ToString((char)0x2179), System.Convert.ToString((char)0x2178),  
-									     System.Convert.ToString((char)0x2174), System.Convert.ToString((char)0x2170) }
+									     System.Convert.ToString((char)0x2174), System.Convert.ToString((char)0x2173), System.Convert.ToString((char)0x2170) }
 								   ;
 			
 			return BuildNumber(number, values, numerals);
