@@ -180,6 +180,12 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                             IPubNode nextClonedNode = clonedNode;
                             clonedNode = clonedNode.NextNode;
                             coppiedNode = coppiedNode.NextNode;
+                            // Descendants of the dropped node are skipped along with it.
+                            while (clonedNode != null && nextClonedNode.HasChild(clonedNode))
+                            {
+                                clonedNode = clonedNode.NextNode;
+                                coppiedNode = coppiedNode.NextNode;
+                            }
 
                             PubNodeCollection siblings = nextClonedNode.Siblings as PubNodeCollection;
 
@@ -240,6 +246,9 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                         if (clonedNode.Document != null)
                             clonedNode.Document.InsertDb();
                         clonedNode.Volume = targetVolume;
+                        clonedNode.IsScaleDown = coppiedNode.IsScaleDown;
+                        clonedNode.ShortTitle = coppiedNode.ShortTitle;
+                        clonedNode.OutputMapping = coppiedNode.OutputMapping;
                         clonedNode.InsertDb();
 
                         coppiedNodeListSorted.Remove(coppiedNode);
