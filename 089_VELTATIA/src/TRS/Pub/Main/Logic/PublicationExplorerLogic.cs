@@ -443,14 +443,16 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 
                     completedPanelLogic.Publication.PublicationStatus = tempStatus;
 
-                    // If CreatePubNodes throws, the error is dropped without logging, and the
-                    // UpdateDb that follows still runs.
+                    // If CreatePubNodes throws, the error is logged and passed on, and the
+                    // UpdateDb that follows does not run.
                     try
                     {
                         completedPanelLogic.CreatePubNodes(origTemplateID);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        Log.Error("CreatePubNodes throw error: ", ex);
+                        throw;
                     }
 
                     ((IWCFObject<IpubPublication>)completedPanelLogic.Publication).UpdateDb();
