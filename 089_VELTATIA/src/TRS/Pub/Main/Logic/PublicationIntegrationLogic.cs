@@ -391,8 +391,8 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 
         /// <summary>
         /// Builds the summary tree for the submission whose name equals selectedSubName exactly.
-        /// The root always has Id "AppId" and an empty name, and the destination node is always its
-        /// first child.
+        /// The root always has Id "AppId" and an empty name. When a submission matches, the
+        /// destination node is its first child; otherwise the root has no children.
         /// </summary>
         public async Task<SubSummary> BindDataSummaryViewLogic(long applicationId, string selectedSubName = null)
         {
@@ -415,6 +415,10 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                         }
                     }
                 }
+            }
+            if (sub == null)
+            {
+                return await Task.FromResult(subSummary);
             }
             SubSummary destLocNode = new SubSummary();
             // Summary nodes have no stable database key, so each one gets a fresh GUID. Ids
