@@ -385,11 +385,11 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 			SortedList sortedList = new SortedList();
 			GetSortedBookmarks(pubBookmarkCol, ref sortedList, fromPage, toPage);
 
-			// Each pass looks for a split near startPage + numPages. The loop compares against
-			// toPage - fromPage, a span, not an absolute page. Example: with fromPage 1, toPage
-			// 100 and numPages 30, totalPages is 99 and splits are sought near pages 31, 61 and 91
-			// while the next target stays below 99.
-			while (totalPages > (startPage + numPagesTemp))
+			// Each pass looks for a split near startPage + numPages. The loop compares the
+			// target counted from fromPage as page 1 against the span toPage - fromPage. Example:
+			// with fromPage 1, toPage 100 and numPages 30, totalPages is 99 and splits are sought
+			// near pages 31, 61 and 91 while the next target stays below 99.
+			while (totalPages > (startPage - fromPage + 1 + numPagesTemp))
 			{
 				int closestUnder;
 				int closestOver;
