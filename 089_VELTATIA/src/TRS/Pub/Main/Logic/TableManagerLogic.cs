@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                             // Membership in selectedNodeIds means omitted; every other entry is
                             // explicitly set to not omitted, so the array is the complete omitted
                             // set, and an empty array includes everything.
-                            if (Array.Exists(selectedNodeIds, value => value == innerNode.ID))
+                            if (innerNode != null && Array.Exists(selectedNodeIds, value => value == innerNode.ID))
                             {
                                 nextEntry.OmittedFlags = IsOmittedFlags.True;
                             }
@@ -153,7 +153,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     for (ITableEntry nextEntry = tableEntry; nextEntry != null; nextEntry = nextEntry.NextEntry)
                     {
                         IPubNode innerNode = nextEntry.EntryObject as IPubNode;
-                        if (Array.Exists(selectedNodeIds, value => value == innerNode.ID))
+                        if (innerNode != null && Array.Exists(selectedNodeIds, value => value == innerNode.ID))
                         {
                             tableEntriesList.Add(nextEntry);
                         }
