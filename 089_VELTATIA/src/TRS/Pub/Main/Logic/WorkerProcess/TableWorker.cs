@@ -146,9 +146,8 @@ namespace VELTATIA.TRS.Pub.Main.Logic.WorkerProcess
 				}
 
 				// The job fails only when no table was generated successfully. Mixed results count
-				// as Completed, and so does an empty set, since ContainsValue(true) is false and
-				// generationFailed is true.
-				if (generatedNodes.ContainsValue(true))
+				// as Completed, and so does an empty set, since nothing needed generating.
+				if (generatedNodes.Count == 0 || generatedNodes.ContainsValue(true))
 				{
 					generationFailed = false;
 				}
