@@ -150,8 +150,8 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             PerformanceCounter cpuCounter = new PerformanceCounter("Processor", "% Processor Time", "_Total");
             float firstValue = cpuCounter.NextValue();
             // The first NextValue on a new counter always returns 0, so only the second sample is
-            // used; with no wait between the calls it may still read 0 or reflect a very short
-            // span.
+            // used; the counter's one-second sample interval passes between the calls.
+            System.Threading.Thread.Sleep(1000);
             float cpuPercent = cpuCounter.NextValue();
             if (cpuPercent >= 80)
             {
