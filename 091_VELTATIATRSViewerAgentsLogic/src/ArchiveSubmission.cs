@@ -24,7 +24,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 // number. For example, from 0001 with 0004 present, it adds 0002 and 0003.
                 while (intSequenceList.Any(n => (y + 1) == n) == false)
                 {
-                    if (y > max)
+                    if (y >= max)
                         break;
                     missingSequence.Add((y + 1).ToString("0000"));
                     y++;
