@@ -262,7 +262,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                                                     dbAccess.UpdateSubmissionLastCachedDate(npriSub.SubmissionKey, npriSub.LastModifiedDate);
                                                 }
 
-                                                submissions.Add(npriSub);
+                                                if (npriSub != null) submissions.Add(npriSub);
                                             }
                                             else
                                             {
