@@ -66,6 +66,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         private System.Timers.Timer _docoverTimer = null;
         private System.Timers.Timer _watcherTimer = null;
         private string _eaeuIndexFileName = string.Empty;
+        private volatile bool _stopped;
 
         /// <summary>
         /// Static, so all agent instances share one record of which sequences per dossier key have
@@ -90,7 +91,9 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 		{
             // The null checks keep a repeated call from adding a second timer once the handlers
             // have started rescheduling themselves.
-            if (EnableRepositoryWatchers && _watcherTimer == null)
+            var resumed = _stopped;
+            _stopped = false;
+            if (EnableRepositoryWatchers && (_watcherTimer == null || resumed))
             {
                 _log.Info("ProccessTask: starting process watcher.");
 
@@ -103,7 +106,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 _watcherTimer.Start();
             }
 
-            if (_docoverTimer == null)
+            if (_docoverTimer == null || resumed)
             {
                 _log.Info("ProccessTask: starting process discovery.");
 
@@ -199,11 +202,14 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             {
                 // A new timer is built on every exit path, including errors and skipped turns.
                 // Without it discovery would stop for good after the first tick.
-                _docoverTimer = new System.Timers.Timer(JobSettings.TimeInterval);
-                _docoverTimer.Elapsed += new ElapsedEventHandler(OnProcessDiscovery);
-                _docoverTimer.AutoReset = false;
-                _docoverTimer.Enabled = true;
-                _docoverTimer.Start();
+                if (!_stopped)
+                {
+                    _docoverTimer = new System.Timers.Timer(JobSettings.TimeInterval);
+                    _docoverTimer.Elapsed += new ElapsedEventHandler(OnProcessDiscovery);
+                    _docoverTimer.AutoReset = false;
+                    _docoverTimer.Enabled = true;
+                    _docoverTimer.Start();
+                }
             }
 
 		}
@@ -259,11 +265,14 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             }
             finally
             {
-                _watcherTimer = new System.Timers.Timer(JobSettings.TimeInterval);
-                _watcherTimer.Elapsed += new ElapsedEventHandler(OnProcessWatcher);
-                _watcherTimer.AutoReset = false;
-                _watcherTimer.Enabled = true;
-                _watcherTimer.Start();
+                if (!_stopped)
+                {
+                    _watcherTimer = new System.Timers.Timer(JobSettings.TimeInterval);
+                    _watcherTimer.Elapsed += new ElapsedEventHandler(OnProcessWatcher);
+                    _watcherTimer.AutoReset = false;
+                    _watcherTimer.Enabled = true;
+                    _watcherTimer.Start();
+                }
             }
         }
 
@@ -272,6 +281,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             try
             {
                 _log.Info("Stop Viewer Job Service " + JobType);
+                _stopped = true;
                 if (_docoverTimer != null)
                 {
                     StopTimer(_docoverTimer);
@@ -297,39 +307,48 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         /// </summary>
         public void AddFailLogSubmission(long dossierKey, string sequenceNumber)
         {
-            if (!_failLogSequences.ContainsKey(dossierKey))
+            lock (_failLogSequences)
             {
-                _failLogSequences.Add(dossierKey, new List<string>());
-            }
+                if (!_failLogSequences.ContainsKey(dossierKey))
+                {
+                    _failLogSequences.Add(dossierKey, new List<string>());
+                }
 
-            var sequences = _failLogSequences[dossierKey];
-            if (!sequences.Any(s => s.Equals(sequenceNumber)))
-            {
-                sequences.Add(sequenceNumber);
+                var sequences = _failLogSequences[dossierKey];
+                if (!sequences.Any(s => s.Equals(sequenceNumber)))
+                {
+                    sequences.Add(sequenceNumber);
+                }
             }
         }
 
         public void RemoveFailLogSubmmision(long dossierKey, string sequenceNumber)
         {
-            if (_failLogSequences.ContainsKey(dossierKey))
+            lock (_failLogSequences)
             {
-                var sequences = _failLogSequences[dossierKey];
-                if (sequences.Any(s => s.Equals(sequenceNumber)))
+                if (_failLogSequences.ContainsKey(dossierKey))
                 {
-                    sequences.Remove(sequenceNumber);
+                    var sequences = _failLogSequences[dossierKey];
+                    if (sequences.Any(s => s.Equals(sequenceNumber)))
+                    {
+                        sequences.Remove(sequenceNumber);
+                    }
                 }
             }
         }
 
         public bool CheckExistFailSeqquenceLog(long dossierKey, string sequenceNumber)
         {
-            if (!_failLogSequences.ContainsKey(dossierKey))
+            lock (_failLogSequences)
             {
-                return false;
-            }
+                if (!_failLogSequences.ContainsKey(dossierKey))
+                {
+                    return false;
+                }
 
-            var sequences = _failLogSequences[dossierKey];
-            return sequences.Any(s => s.Equals(sequenceNumber));
+                var sequences = _failLogSequences[dossierKey];
+                return sequences.Any(s => s.Equals(sequenceNumber));
+            }
         }
 
         /// <summary>
