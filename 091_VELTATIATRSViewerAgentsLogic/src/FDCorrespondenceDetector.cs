@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 {
                     string appNumber = GetApplicationNumber(EctdDossier.Repository, submissionDoc);
 
-                    isCorrespondenceExisting = IsCorrespondenceExisting(EctdDossier.Repository, productName, appNumber, correspondenceSettings);
+                    isCorrespondenceExisting = !string.IsNullOrEmpty(appNumber) && IsCorrespondenceExisting(EctdDossier.Repository, productName, appNumber, correspondenceSettings);
                 }
             }
 
@@ -122,13 +122,13 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
                     // applicationNumber is inserted without quoting because GetApplicationNumber
                     // already returns a comma-separated list of quoted, escaped literals such as
-                    // 'A1','B2'. If it is empty, the IN clause becomes "in ()".
-                    string postWhereQuery = string.Format("and C.application_number = R.application_number_code and product = '{0}' and R.application_number_code in ({1}) enable(ROW_BASED);", EscapeQueryValue(productName), applicationNumber);
+                    // 'A1','B2'. HasCorrespondence does not call here when it is empty.
+                    string postWhereQuery = string.Format("and C.application_number = R.application_number_code and product = '{0}' and R.application_number_code in ({1})", EscapeQueryValue(productName), applicationNumber);
 
                     // "return_top 1" asks for a single row because the caller only needs to know
                     // whether any match exists. The result is true when at least one row is
                     // returned.
-                    string fdQuery = string.Format("{0} {1} where {2} {3} enable(return_top 1)", selectQuery,
+                    string fdQuery = string.Format("{0} {1} where {2} {3} enable(ROW_BASED, return_top 1)", selectQuery,
                                                                                                     fromQuery,
                                                                                                     correspondenceCondition,
                                                                                                     postWhereQuery);
@@ -145,9 +145,9 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                         // filter.
                         fromQuery = "from r_and_d_document C, fdk_regulatory_dictionary R";
 
-                        postWhereQuery = string.Format("and C.sub_application_number = R.application_number and product = '{0}' and R.application_number_code in ({1}) enable(ROW_BASED);", EscapeQueryValue(productName), applicationNumber);
+                        postWhereQuery = string.Format("and C.sub_application_number = R.application_number and product = '{0}' and R.application_number_code in ({1})", EscapeQueryValue(productName), applicationNumber);
 
-                        string rdQuery = string.Format("{0} {1} where {2} {3} enable(return_top 1)", selectQuery,
+                        string rdQuery = string.Format("{0} {1} where {2} {3} enable(ROW_BASED, return_top 1)", selectQuery,
                                                                                                          fromQuery,
                                                                                                          correspondenceCondition,
                                                                                                          postWhereQuery);
