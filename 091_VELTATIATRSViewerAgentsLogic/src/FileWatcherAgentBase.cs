@@ -71,6 +71,8 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 }
 
                 var repository = GetMonitorRepository(item.ArchiveRepository.ArchivePath);
+                if (repository == null)
+                    continue;
                 // Events for inactive dossiers or sequences stay in the queue untouched. They are
                 // looked at again on every pass until they become active or are removed elsewhere.
                 if (JobDossierManager.IsInactiveDossierOrSequence(repository, item.FilePath))
@@ -303,11 +305,11 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 Dossier archiveDossier = GetNoneEctdArchivedDossier(folderItems, repo);
                 if (archiveDossier != null)
                 {
-                    // Returning here, and on an invalid name below, stops processing every
-                    // remaining folder group of the repository, not just this one.
+                    // A dossier on the fail list here, or with an invalid name below, is skipped
+                    // and processing moves on to the next folder group of the repository.
                     if (failDossiers.ContainsKey(archiveDossier.ArchiveLocation))
                     {
-                        return;
+                        continue;
                     }
                     // Dossiers already known in DBDossiers are removed from that map rather than
                     // updated. Whatever is left in DBDossiers after the run was not seen in the
@@ -323,7 +325,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                             BusinessLogger.AddCachingLogDossierFailed(archiveDossier, failedCachingJob.Id, "ContainsSpecialChars", "");
                             BusinessLogger.UpdateCachingJob(failedCachingJob.Id, JobStatus.Failed);
                             failDossiers[archiveDossier.ArchiveLocation] = archiveDossier.Name;
-                            return;
+                            continue;
                         }
 
                         InsertOrUpdateArchivedDossier(null, archiveDossier, repo,
@@ -607,7 +609,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                             BusinessLogger.AddCachingLogDossierFailed(archiveDossier, failedCachingJob.Id, "ContainsSpecialChars", "");
                             BusinessLogger.UpdateCachingJob(failedCachingJob.Id, JobStatus.Failed);
                             failDossiers[archiveDossier.ArchiveLocation] = archiveDossier.Name;
-                            return;
+                            continue;
                         }
                         archiveDossier.ModifiedDate = modifiedDate;
                         InsertOrUpdateArchivedDossier(null, archiveDossier, repo,
