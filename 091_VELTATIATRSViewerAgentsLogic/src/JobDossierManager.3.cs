@@ -352,10 +352,10 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
                                 // Should REJECT the submission if the submission is invalid otherwise the changes of SubmissionLastModifiedDate will be saved into DB
                                 ValidateSubmissionEnum result = ValidateSubmission(updatedSub, ectdApplication, false);
-                                // Only results other than Valid and Rejected stop the update here.
-                                // A Rejected result falls through, so a rejected submission can
-                                // still have its last-modified date refreshed.
-                                bool isRejected = result != ValidateSubmissionEnum.Valid && result != ValidateSubmissionEnum.Rejected;
+                                // Any result other than Valid stops the update here, so a
+                                // rejected submission does not have its last-modified date
+                                // refreshed.
+                                bool isRejected = result != ValidateSubmissionEnum.Valid;
                                 if (isRejected)
                                     return result;
 
