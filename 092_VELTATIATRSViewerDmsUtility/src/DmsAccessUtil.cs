@@ -1762,6 +1762,10 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             using (var dmsAccessProvider = GetDmsAccessProviderInstance(dmsDriver, dmsCredential))
             {
                 var document = dmsAccessProvider.GetDmsFile(fullPath, string.Empty);
+                if (document == null)
+                {
+                    return null;
+                }
                 var latestVersionLabel = document.Versions.Where(v => v.IndexOf('.') >= 0).OrderBy(v => GetVersion(v)).LastOrDefault();
                 if (!string.IsNullOrEmpty(latestVersionLabel) && latestVersionLabel != document.VersionLabel)
                 {
