@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             get
             {
                 DmsCredential credential = new DmsCredential();
-                if(this._dmsCredential != null || this._dmsCredential.DmsMappings.Count > 0)
+                if(this._dmsCredential != null && this._dmsCredential.DmsMappings.Count > 0)
                 {
                     credential = this._dmsCredential;
                 }
