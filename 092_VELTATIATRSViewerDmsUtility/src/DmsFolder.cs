@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
             {
                 DmsCredential credential = new DmsCredential();
                 // Returns a new empty credential when the stored one is not used.
-                if (this._dmsCredential != null || this._dmsCredential.DmsMappings.Count > 0)
+                if (this._dmsCredential != null && this._dmsCredential.DmsMappings.Count > 0)
                 {
                     credential = this._dmsCredential;
                 }
