@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 {
                     var ext = Path.GetExtension(relativePath);
                     IList<string> contentTypes = this.DmsMetaRepository.VolumeDosExt2ContentType(dmsVolume, ext);
-                    if (contentTypes != null)
+                    if (contentTypes != null && contentTypes.Count > 0)
                     {
 
                         // When the extension maps to more than one content type, the base lookup
