@@ -15,11 +15,15 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
     {
         public readonly static string CachingSubmissionError = "CachingSubmissionError";
 
+        private static readonly object SyncRoot = new object();
+
         public static void AddSubmissionError(string appName, string indexObjId)
         {
+            lock (SyncRoot)
+            {
             var errors = MemoryCache.Default[CachingSubmissionError] as List<SubmissionError>;
-            // Checking and then setting the cache is not atomic, and the list is changed in place
-            // without locking.
+            // Checking and then setting the cache, and changing the list in place, happen under
+            // one lock.
             if (errors == null)
             {
                 var policy = new CacheItemPolicy();
@@ -36,6 +40,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 if (errors.Any(s => string.Compare(s.IndexId, indexObjId, true) == 0)) return;
                 errors.Add(new SubmissionError() { AppName = appName, IndexId = indexObjId });
             }
+            }
         }
 
 
@@ -43,11 +48,14 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         {
             // After expiry or before any error, an empty list is returned that is not stored in
             // the cache.
+            lock (SyncRoot)
+            {
             var errors = MemoryCache.Default[CachingSubmissionError] as List<SubmissionError>;
             if (errors == null)
                 errors = new List<SubmissionError>();
 
-            return errors;
+            return new List<SubmissionError>(errors);
+            }
         }
     }
 }
