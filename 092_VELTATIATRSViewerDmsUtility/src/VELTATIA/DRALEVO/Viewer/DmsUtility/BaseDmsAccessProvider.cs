@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 DmsCredential dmsCredential = _dmsCredential;
                 if (dmsCredential == null)
                 {
-                    string dmsCredentialKey = _dmsCredential.UserName;                                                   
+                    string dmsCredentialKey = (_dmsCredential != null) ? _dmsCredential.UserName : String.Empty;
                     DmsCredential cachedDmsCredential = DmsCredentialCache.GetInstance().GetDmsCredentialFromCache( CacheID, dmsCredentialKey );                    
                     if (cachedDmsCredential != null && cachedDmsCredential.DmsMappings.Count > 0)
                     {                        
