@@ -115,7 +115,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
 
                 // An object id takes precedence: the first volume holding the file supplies
                 // fullPath. If no volume has it, the passed path is kept, and if that is null the
-                // Replace below throws and the exception is rethrown.
+                // method returns null.
                 if (!string.IsNullOrEmpty(dmsObjectId))
                 {
                     List<DmsVolume> dmsVolumes = DmsAccessUtil.GetVolumes(dmsSource, DmsAccessUtil.DmsCredential);
@@ -131,6 +131,8 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
                         break;
                     }
                 }
+
+                if (string.IsNullOrEmpty(fullPath)) return null;
 
                 // Expects "\<app>\<digits>\m1..m5\" after slashes become backslashes. AppName is
                 // greedy, so for "\a\b\0001\m1\" it captures "a\b", which the next step reduces to
