@@ -79,8 +79,10 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
                 {
                     string currentElement = "";
                     string currentDocName = "";
-                    while (reader.Read())
+                    bool readAhead = false;
+                    while (readAhead || reader.Read())
                     {
+                        readAhead = false;
                         switch (reader.NodeType)
                         {
                             case XmlNodeType.Element:
@@ -89,12 +91,22 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
                                 currentElement = (localName.Length == 1 ? localName[0] : localName[1]);
                                 writer.WriteStartElement(currentElement);
                                 if (reader.HasAttributes)
-                                    writer.WriteAttributes(reader, true);
+                                {
+                                    if (string.Compare(currentElement, "DrugRegistrationDocCode", true) != 0)
+                                        writer.WriteAttributes(reader, true);
+                                    else
+                                    {
+                                        while (reader.MoveToNextAttribute())
+                                            if (reader.Name != "code")
+                                                writer.WriteAttributeString(reader.Prefix, reader.LocalName, reader.NamespaceURI, reader.Value);
+                                        reader.MoveToElement();
+                                    }
+                                }
                                 // The code attribute is left open and filled with the raw code
                                 // when the text node arrives.
                                 if (string.Compare(currentElement, "DrugRegistrationDocCode", true) == 0)
                                     writer.WriteStartAttribute("code");
-                                if (reader.IsEmptyElement)
+                                if (reader.IsEmptyElement && string.Compare(currentElement, "DocCopyBinaryText", true) != 0)
                                     writer.WriteEndElement();
                                 // ReadElementContentAsString moves the reader past the end tag, so
                                 // the end element is written here and no EndElement node is seen
@@ -104,6 +116,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
                                     if (reader.HasAttributes)
                                         mediaExtension = reader.GetAttribute("mediaTypeCode");
                                     string binaryContent = reader.ReadElementContentAsString();
+                                    readAhead = true;
                                     // An empty payload is replaced by the literal text
                                     // "binaryContent".
                                     if (string.IsNullOrEmpty(binaryContent))
