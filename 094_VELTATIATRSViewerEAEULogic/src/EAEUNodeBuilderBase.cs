@@ -147,10 +147,6 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
 
                         leafNode.WorkflowKey = tempLeaf.TreeParentFullPath + "/" + System.IO.Path.GetFileName(tempLeaf.FullPath);
                         leafNode.WorkflowType = WorkflowType.EAEUNode;
-                        // The last argument is the folder-level key, which the lookup receives
-                        // alongside the document key for this sequence.
-                        WorkflowStatus workflowStatus = WorkflowUtil.GetWorkflowStatus(workflowLookKey, "EAEU", sequence, wfCacheDict, (int)WorkflowType.EAEUNode, versionNumberKey + "#" + ((Content)tempLeaf).TreeParentFullPath);
-
                         // Deleted leaves get their leaf id appended to the key so that several
                         // delete entries under the same folder and file name keep separate
                         // workflow keys.
@@ -159,6 +155,10 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
                             workflowLookKey = workflowLookKey + "/" + tempLeaf.LeafId;
                             leafNode.WorkflowKey = leafNode.WorkflowKey + "/" + tempLeaf.LeafId;
                         }
+
+                        // The last argument is the folder-level key, which the lookup receives
+                        // alongside the document key for this sequence.
+                        WorkflowStatus workflowStatus = WorkflowUtil.GetWorkflowStatus(workflowLookKey, "EAEU", sequence, wfCacheDict, (int)WorkflowType.EAEUNode, versionNumberKey + "#" + ((Content)tempLeaf).TreeParentFullPath);
 
                         if (calculateWorkflowStatus)
                         {
@@ -371,7 +371,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             {
                 // Without a parent module number, the module is taken from the first Leaf found
                 // under any path starting with this path.
-                var leaf = sub.AllNodeContent.Where(l => l.Key.StartsWith(fullpath) && l.Value.Any(v => v is Leaf)).FirstOrDefault().Value.Where(l => l is Leaf)?.FirstOrDefault() as Leaf;
+                var leaf = sub.AllNodeContent.Where(l => l.Key.StartsWith(fullpath) && l.Value.Any(v => v is Leaf)).FirstOrDefault().Value?.Where(l => l is Leaf)?.FirstOrDefault() as Leaf;
                 if (leaf != null)
                 {
                     parentModuleNumber = leaf.Module;
