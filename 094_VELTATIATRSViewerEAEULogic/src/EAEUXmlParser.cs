@@ -617,7 +617,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
                     TreeParentFullPath = treeCodeValue,
                     Module = module
                 };
-                var node = submission.AllNodeContent[treeCodeValue].Where(i => i is ExtensionFolder && (i as ExtensionFolder).Title == title).FirstOrDefault();
+                var node = submission.AllNodeContent.ContainsKey(treeCodeValue) ? submission.AllNodeContent[treeCodeValue].Where(i => i is ExtensionFolder && (i as ExtensionFolder).Title == extensionFolder.Title).FirstOrDefault() : null;
                 if (node == null)
                 {
                     if (!submission.AllNodeContent.ContainsKey(treeCodeValue))
