@@ -133,9 +133,9 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic.XP
                     extensionFolder.Title = folderz;
                     extensionFolder.SortOrder = prder;
 
-                    // Indexes AllNodeContent directly, so the path key must already exist; a
+                    // A path key not yet in AllNodeContent counts as no existing folder; a
                     // folder with the same title under the same path is added only once.
-                    var exfolder = submission.AllNodeContent[folderStructure].Where(i => i is ExtensionFolder && ((i as ExtensionFolder).Title == folderz)).FirstOrDefault();
+                    var exfolder = submission.AllNodeContent.ContainsKey(folderStructure) ? submission.AllNodeContent[folderStructure].Where(i => i is ExtensionFolder && ((i as ExtensionFolder).Title == folderz)).FirstOrDefault() : null;
                     if (exfolder == null)
                     {
                         AddTreeTitle(submission, folderStructure);
