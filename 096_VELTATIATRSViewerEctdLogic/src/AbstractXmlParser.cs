@@ -456,7 +456,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
                 // NextLeaf stays -1 when this page reached the end, which tells the caller there
                 // is nothing more to fetch. With nextLeaf 0, 800 per page and 2000 elements,
                 // NextLeaf becomes 800.
-                if ((nextLeaf + reminingNode) < leafElements.Count)
+                if (nextLeaf >= 0 && (nextLeaf + reminingNode) < leafElements.Count)
                 {
                     submission.NextLeaf = nextLeaf + reminingNode;
                 }
@@ -627,7 +627,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
                     }
                     ProcessNodeContent(element, submission, rootPath, isRegional, module, xPath);
                 }
-                if ((startLeafNodeIndex + reminingNode) < leafElements.Count)
+                if (startLeafNodeIndex >= 0 && (startLeafNodeIndex + reminingNode) < leafElements.Count)
                 {
                     submission.NextLeaf = startLeafNodeIndex + reminingNode;
                 }
@@ -788,9 +788,11 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             if (match.Success)
             {
                 string templateCode = match.Value;
-                // Templated extensions take their title from the "name" child. This assumes that
-                // child exists; if it does not, Element returns null and .Value throws.
-                folder.Title = xmlNode.Element("name").Value;
+                // Templated extensions take their title from the "name" child. If that child is
+                // missing, the existing title is kept.
+                string name = GetXmlNodeText(xmlNode, "name");
+                if (!String.IsNullOrEmpty(name))
+                    folder.Title = name;
                 string originalNodeExtensionTitle = folder.NodeExtensionTitle;
                 if (!String.IsNullOrEmpty(templateCode))
                 {
