@@ -520,7 +520,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             string indexFilePath = Path.Combine(sub.SubmissionPath, sub.IchBackboneFilePath);
 
             //Non traditional e-CTD
-            if (sub.Dossier != null && sub.Dossier.Repository.NonHierarchyStructure==true)
+            if (sub.Dossier != null && sub.Dossier.Repository != null && sub.Dossier.Repository.NonHierarchyStructure==true)
             {
                 indexFilePath = Path.Combine(sub.Dossier.ArchiveLocation, sub.IchBackboneFilePath);
             }
@@ -747,7 +747,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
                             {
                                 application.Submissions[deleteLeaf.SequenceNumber].AllNodeContent.Remove(deleteLeaf.TreeParentFullPath);
                                 //remove Node-extension
-                                IContent node = modifiedNovientNode.FirstOrDefault(n => (n as ExtensionFolder).NodeExtensionTitle == "viewer-novel-exci-m3-2-a-3:: [delete]");
+                                IContent node = modifiedNovientNode?.FirstOrDefault(n => n is ExtensionFolder && (n as ExtensionFolder).NodeExtensionTitle == "viewer-novel-exci-m3-2-a-3:: [delete]");
                                 if (node != null)
                                     modifiedNovientNode.Remove(node);
                             }
