@@ -38,9 +38,10 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
                     .Where(t => t.Split('/').Length == titleItems.Length + 1 && t.StartsWith(currentNode.FullPath + "/"))
                     .ToList();
             
-            // This indexer throws if the current path is missing from AllNodeContent; the leaf
-            // branch further down checks ContainsKey, but this lookup does not.
-            List<IContent> contentByFullpath = currentNode == null || string.IsNullOrEmpty(currentNode.FullPath)
+            // A current path missing from AllNodeContent gives no content, as the leaf branch
+            // further down also checks ContainsKey.
+            List<IContent> contentByFullpath = currentNode == null || string.IsNullOrEmpty(currentNode.FullPath) ||
+                                               !submission.AllNodeContent.ContainsKey(currentNode.FullPath)
                 ? null
                 : submission.AllNodeContent[currentNode.FullPath];
             foreach (var nodeContentKey in contentIds)
@@ -85,7 +86,9 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             // lists every leaf of the current folder flat.
             if (isTOCView)
             {
-                BuildTOCModeTree(treeNodes, submission, currentNode);
+                if (currentNode != null && !string.IsNullOrEmpty(currentNode.FullPath) &&
+                    submission.AllNodeContent.ContainsKey(currentNode.FullPath))
+                    BuildTOCModeTree(treeNodes, submission, currentNode);
             }
             else if (currentNode != null && !string.IsNullOrEmpty(currentNode.FullPath) &&
                      submission.AllNodeContent.ContainsKey(currentNode.FullPath))
@@ -408,9 +411,9 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             treeNode.ParentId = parentPath;
             treeNode.FullPath = fullpath;
             // The tooltip drops newlines and HTML tags, trims, collapses runs of spaces and closes
-            // " )", so "<i>Drug  X </i>(a )" becomes "Drug X(a)". nodeTitle must not be null at
-            // this point.
-            treeNode.ToolTip = Regex.Replace(Regex.Replace(nodeTitle.Replace("\n", ""), "<.*?>", string.Empty).Trim(), "  +", " ").Replace(" )", ")");
+            // " )", so "<i>Drug  X </i>(a )" becomes "Drug X(a)". A null nodeTitle gives an
+            // empty tooltip.
+            treeNode.ToolTip = Regex.Replace(Regex.Replace((nodeTitle ?? string.Empty).Replace("\n", ""), "<.*?>", string.Empty).Trim(), "  +", " ").Replace(" )", ")");
             treeNode.ParentTemplateNodeId = parentPath;
 
             if (content != null && !string.IsNullOrEmpty(content.SortOrder))
