@@ -54,9 +54,9 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
             }
             if (xPath.StartsWith("//"))
             {
-                // The "//" is first collapsed to one slash so the replace adds a single prefix,
-                // and the leading slash is then put back.
-                xPath = xPath.Replace("//", "/").Replace("/", pathWithNamespace);
+                // The leading "//" is first reduced to one slash so the replace adds a single prefix,
+                // later "//" steps are kept, and the leading slash is then put back.
+                xPath = xPath.Substring(1).Replace("/", pathWithNamespace).Replace(pathWithNamespace + pathWithNamespace, "/" + pathWithNamespace);
                 xPath = "/" + xPath;
             }
             else if (!xPath.StartsWith("/"))
