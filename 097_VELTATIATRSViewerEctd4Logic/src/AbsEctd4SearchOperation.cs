@@ -423,11 +423,12 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                 {
                     string tempDesc = string.Join(".", nodePath.Take(i + 1));
                     // The title in LangCode is used first, then English.
-                    var title = treeNodeTitles[tempDesc].FirstOrDefault(x => x.Code == LangCode)?.Description;
+                    var titles = treeNodeTitles.ContainsKey(tempDesc) ? treeNodeTitles[tempDesc] : null;
+                    var title = titles?.FirstOrDefault(x => x.Code == LangCode)?.Description;
                     if (string.IsNullOrEmpty(title))
-                        title = treeNodeTitles[tempDesc].FirstOrDefault(x => x.Code == "en")?.Description;
-                    var desc = Regex.Replace(title.Replace("\n", ""), "<.*?>", string.Empty).Trim();
-                    string segment = "/" + (treeNodeTitles.ContainsKey(tempDesc) ? desc.Replace("  ", " ").Replace("&nbsp", " ") : tempDesc);
+                        title = titles?.FirstOrDefault(x => x.Code == "en")?.Description;
+                    var desc = Regex.Replace((title ?? string.Empty).Replace("\n", ""), "<.*?>", string.Empty).Trim();
+                    string segment = "/" + (!string.IsNullOrEmpty(title) ? desc.Replace("  ", " ").Replace("&nbsp", " ") : tempDesc);
                     // When the new segment already contains the text built so far, the path starts
                     // again from that segment. Because result starts empty, the first step always
                     // takes this branch.
