@@ -63,7 +63,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
         public void BuildNodeForSubmission(Submission submission, string view, bool isTOCView, List<LeafNode> treeNodes, LeafNode currentNode,
             Dictionary<string, WorkflowStatus> wfCacheDict)
         {
-            BuildNodeForSubmission(submission, view, isTOCView, treeNodes, null, currentNode, wfCacheDict);
+            BuildNodeForSubmission(submission, view, isTOCView, treeNodes, treeNodes, currentNode, wfCacheDict);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 
                         // NoWhere folders merged across submissions keep the smallest sort order.
                         // The comparison is ordinal on strings, so "10" sorts before "9".
-                        if (nodeContent.NodeType == NodeType.NoWhereNodeType.ToString() &&
+                        if (nodeContent.NodeType == NodeType.NoWhereNodeType.ToString() && parentUxNode != null &&
                             parentUxNode.NodeType == NodeType.NoWhereNodeType.ToString())
                         {
                             if (!string.IsNullOrEmpty(nodeContent.SortOrder) &&
@@ -364,7 +364,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
             node.UpdatedTitle = node.ToolTip;
             if (folderNode.UpdatedDescriptionTitle != null && folderNode.UpdatedDescriptionTitle.Count > 0)
             {
-                var englishTitle = folderNode.UpdatedDescriptionTitle.FirstOrDefault(e => e.Code == "en");
+                var englishTitle = folderNode.UpdatedDescriptionTitle.FirstOrDefault(e => e.Code == "en") ?? folderNode.UpdatedDescriptionTitle.First();
                 node.UpdatedTitle = StringHelper.GetInnerText(englishTitle.Description);
 
                 var isChangeTitle = true;
@@ -472,7 +472,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                 // A missing sequence denies access.
                 if (leafNode.Submission.GroupedSubmissionType == GroupedSubmissionType.NDA)
                 {
-                    var refSequence = dossier.Submissions.Values.FirstOrDefault(s => s != null && s.SequenceNumber == leafNode.ReferenceSequence);
+                    var refSequence = dossier?.Submissions.Values.FirstOrDefault(s => s != null && s.SequenceNumber == leafNode.ReferenceSequence);
                     if (!(refSequence != null && refSequence.CanAccess)
                         || !CanAccessModule(refSequence, leafNode.ReferenceModule.ToUpper()))
                         node.CanAccessReferenceDoc = false;
@@ -709,9 +709,8 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                : objRef.DisplayNames;
             if (parentNode.UpdatedDescriptionTitle != null && parentNode.UpdatedDescriptionTitle.Count > 0)
             {
-                // Takes the English entry. If there is no "en" code, englishTitle is null and the
-                // line below does not check for it.
-                var englishTitle = parentNode.UpdatedDescriptionTitle.FirstOrDefault(e => e.Code == "en");
+                // Takes the English entry. If there is no "en" code, the first entry is used.
+                var englishTitle = parentNode.UpdatedDescriptionTitle.FirstOrDefault(e => e.Code == "en") ?? parentNode.UpdatedDescriptionTitle.First();
                 parentNode.UpdatedTitle = StringHelper.GetInnerText(englishTitle.Description);
                 if (!string.IsNullOrEmpty(objRef.SequenceTitleUpdated))
                     parentNode.SequenceTitleUpdated = objRef.SequenceTitleUpdated;
