@@ -322,7 +322,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
         /// <summary>
         /// Returns the first code whose description in langCode contains prefix, formatted as "code
         /// (description)". A null prefix matches the first code. A code without that language
-        /// throws.
+        /// is skipped.
         /// </summary>
         public string GetTemplateByDescription(string codeSystem, string prefix, string langCode = "en")
         {
@@ -337,7 +337,9 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                 {
                     foreach (var codeName in entry[codeSystem].SimpleCodeList.Keys)
                     {
-                        var descriptionValue = entry[codeSystem]?.SimpleCodeList[codeName].Description[langCode];
+                        string descriptionValue;
+                        if (!entry[codeSystem].SimpleCodeList[codeName].Description.TryGetValue(langCode, out descriptionValue))
+                            continue;
                         //if description prefix has more references, it will mismatch
                         if (descriptionValue.Contains(prefix ?? ""))
                         {
