@@ -1390,12 +1390,11 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 			leaf.ReferenceDocumentId = root;
 
 			// The first leaf with a given document reference is stored, and later leaves with the
-			// same reference are flagged as reference leaves. The store is taken only when root is
-			// null or empty, so all leaves without a document reference share one dictionary
-			// entry.
-			if (LeafReferences.ContainsKey(root))
+			// same reference are flagged as reference leaves. Leaves without a document reference
+			// are neither stored nor flagged.
+			if (!string.IsNullOrEmpty(root) && LeafReferences.ContainsKey(root))
 				leaf.IsReferenceLeaf = true;
-			else if (string.IsNullOrEmpty(root))
+			else if (!string.IsNullOrEmpty(root))
 				LeafReferences[root] = leaf;
 
 			//ICH-14716_Rule_ID_localxlink_version_04_CRm5_2._ElneRen5_2-1-3_GB.xml missing code use cou id as cou code
@@ -1892,7 +1891,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 			}
 
 			// Need continue if xmlelement count more than MaxNumberOfNodesPerRequest
-			if (nextLeaf + MaxNumberOfNodesPerRequest < contextOfUses.Count())
+			if (nextLeaf >= 0 && nextLeaf + MaxNumberOfNodesPerRequest < contextOfUses.Count())
 			{
 				// Signals the next page to the caller. NextLeaf stays -1 when this page reached
 				// the end. Example: 2000 nodes, nextLeaf 800, limit 800: 1600 < 2000, so NextLeaf
