@@ -17,14 +17,18 @@ namespace VELTATIA.TRS.Viewer.Entity
         public override bool Equals(object actual)
         {
             bool isSame = true;
+            if (!this.GetType().IsInstanceOfType(actual))
+            {
+                return false;
+            }
             // Properties are read from this object's runtime type, so the argument must expose the
-            // same properties. If it has a different type, GetValue throws.
+            // same properties. A null argument or one of an unrelated type returns false above.
             var infos = this.GetType().GetProperties();
             foreach (var info in infos)
             {
                 var actualVal = info.GetValue(this);
-                // A null argument makes GetValue throw for an instance property instead of
-                // returning false.
+                // The argument is non-null and an instance of this object's type here, so GetValue
+                // can read it.
                 var expVal = info.GetValue(actual);
                 // object.Equals compares collections by reference, so two list properties with the
                 // same contents count as different.
