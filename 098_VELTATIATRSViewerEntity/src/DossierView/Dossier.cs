@@ -48,6 +48,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         [DataMember]
         public virtual string RepositoryOrConnectionName
         {
+            private set { }
             get 
             {
                 // Stage is checked before the null test, so an archive dossier with no repository
@@ -331,6 +332,7 @@ namespace VELTATIA.TRS.Viewer.Entity.DossierView
         [DataMember]
         public bool IsEnableDownload
         {
+           private set { }
            get
            {
                // Download is offered only for archive dossiers whose repository is the file system
