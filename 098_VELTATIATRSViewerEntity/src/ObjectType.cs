@@ -22,9 +22,10 @@ namespace VELTATIA.TRS.Viewer.Entity
         [EnumMember]
         DossierType = 113,
         /// <summary>
-        /// This member has no EnumMember attribute, so sending it through a data contract
-        /// serializer fails.
+        /// This member is marked EnumMember, so it can be sent through a data contract
+        /// serializer.
         /// </summary>
+        [EnumMember]
         EctdDossierType = 208,
         [EnumMember]
         Dossier = 114,
