@@ -242,12 +242,15 @@ namespace VELTATIA.TRS.Viewer.JobView.Logic
 
                     result = logReportCsvConverter.SaveContent(logReportCsvConverter.GetCSVContent(), fileName);
                    
-                    // When a log file fails to save, the loop still goes on to the next chunk, so
-                    // only the result of the last chunk is returned.
+                    // When a log file fails to save, the loop stops and the failure is returned.
                     if (result)
                     {
                         fileNames.Add(fileName);
                        
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
