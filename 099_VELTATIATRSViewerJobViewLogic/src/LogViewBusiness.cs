@@ -161,10 +161,10 @@ namespace VELTATIA.TRS.Viewer.JobView.Logic
             {
                 case FilterType.Contains:
                     {
-                        // In every string test a row whose property is null always passes,
-                        // whatever the filter asks.
+                        // In the negative string tests a row whose property is null always passes,
+                        // whatever the filter asks; the positive tests leave it out.
                         result = result.Where(x =>
-                                    x.GetType().GetProperty(propertyName).GetValue(x, null) == null ||
+                                    x.GetType().GetProperty(propertyName).GetValue(x, null) != null &&
                                     x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().Contains(value.ToLower())).ToList();
                         break;
                     }
@@ -178,20 +178,20 @@ namespace VELTATIA.TRS.Viewer.JobView.Logic
                 case FilterType.EndWith:
                     {
                         result = result.Where(x =>
-                                    x.GetType().GetProperty(propertyName).GetValue(x, null) == null ||
+                                    x.GetType().GetProperty(propertyName).GetValue(x, null) != null &&
                                     x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().EndsWith(value.ToLower())).ToList();
                         break;
                     }
                 case FilterType.StartWith:
                     {
-                        result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null ||
+                        result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) != null &&
                                                    x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().StartsWith(value.ToLower())).ToList();
                         break;
                     }
                 case FilterType.Equal:
                     {
                         result = result.Where(x =>
-                                    x.GetType().GetProperty(propertyName).GetValue(x, null) == null ||
+                                    x.GetType().GetProperty(propertyName).GetValue(x, null) != null &&
                                     x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower() == value.ToLower()).ToList();
                         break;
                     }
@@ -205,7 +205,7 @@ namespace VELTATIA.TRS.Viewer.JobView.Logic
                 case FilterType.NotNull:
                     {
                         result = result.Where(x =>
-                                       x.GetType().GetProperty(propertyName).GetValue(x, null) == null ||
+                                       x.GetType().GetProperty(propertyName).GetValue(x, null) != null &&
                                        !string.IsNullOrEmpty(x.GetType().GetProperty(propertyName).GetValue(x, null).ToString())).ToList();
                         break;
                     }
