@@ -81,11 +81,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     // The service stays null if Create throws, so this check avoids a null
                     // dereference in cleanup. A service that was created but failed to open still
-                    // reaches Close and Dispose.
+                    // reaches cleanup: a faulted channel is aborted instead of closed, and Dispose
+                    // is always called.
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
