@@ -65,12 +65,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 finally
                 {
                     // Proxy stays null when Create throws, so cleanup must skip it. The channel is
-                    // closed before it is disposed; a proxy that is not an IClientChannel is only
-                    // disposed.
+                    // closed, or aborted when faulted, before it is disposed; a proxy that is not an
+                    // IClientChannel is only disposed.
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -110,8 +109,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -151,8 +149,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -193,8 +190,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -234,8 +230,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -275,8 +270,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -322,8 +316,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -363,8 +356,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -405,8 +397,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -446,8 +437,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -487,8 +477,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -530,8 +519,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -572,8 +560,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
 
                 }
@@ -615,8 +602,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -656,11 +642,34 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        (proxy as IClientChannel)?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
+        }
+
+        private static void CloseProxy(IDmsDriverService proxy)
+        {
+            IClientChannel channel = proxy as IClientChannel;
+            if (channel != null)
+            {
+                try
+                {
+                    if (channel.State == CommunicationState.Faulted)
+                        channel.Abort();
+                    else
+                        channel.Close();
+                }
+                catch (CommunicationException)
+                {
+                    channel.Abort();
+                }
+                catch (TimeoutException)
+                {
+                    channel.Abort();
+                }
+            }
+            proxy.Dispose();
         }
 
         #endregion
