@@ -65,12 +65,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 finally
                 {
                     // Close runs before Dispose so that the channel gets a graceful shutdown
-                    // first. If Close throws on a faulted channel, Dispose is skipped and that
-                    // exception replaces any exception already propagating from the try.
+                    // first. A faulted channel is aborted instead, and a failing Close is
+                    // followed by Abort, so cleanup does not replace the original exception.
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
