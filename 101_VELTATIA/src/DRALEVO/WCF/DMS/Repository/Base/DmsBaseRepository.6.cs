@@ -78,10 +78,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // check covers the case where Create itself threw, leaving nothing to close.
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
                         // Close runs before Dispose for WCF client channels. A factory result that
                         // is not an IClientChannel skips both Open and Close and is only disposed.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
