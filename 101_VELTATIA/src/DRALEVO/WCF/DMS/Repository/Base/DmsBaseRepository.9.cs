@@ -72,12 +72,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     // The service is null when the factory throws before assignment, so nothing is
                     // closed then. The channel is closed before Dispose so an open channel ends
-                    // cleanly. Close itself can throw on a faulted channel, and that exception
-                    // would replace the one being rethrown.
+                    // cleanly. A faulted channel, or one whose Close throws, is aborted instead,
+                    // so the exception being rethrown is kept.
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
