@@ -874,7 +874,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
+                        var channel = driverService as IClientChannel;
+                        if (channel?.State == CommunicationState.Faulted) channel.Abort();
+                        else channel?.Close();
                         // The null-conditional is redundant inside the null check, but harmless.
                         driverService?.Dispose();
                     }
