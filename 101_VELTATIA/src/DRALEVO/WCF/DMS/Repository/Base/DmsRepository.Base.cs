@@ -74,11 +74,10 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 finally
                 {
                     // The client stays null if Create throws, so there is nothing to close. The
-                    // channel is closed before it is disposed. Close runs even after a fault.
+                    // channel is closed before it is disposed, or aborted if it has faulted.
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -115,8 +114,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -160,8 +158,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -196,8 +193,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -232,8 +228,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -280,8 +275,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -316,8 +310,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -352,8 +345,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -451,8 +443,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -487,8 +478,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -523,8 +513,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
@@ -574,14 +563,26 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseClient(client);
 
                     }
                 }
             }
         }
 
+
+        private static void CloseClient(IDmsDriverService client)
+        {
+            var channel = client as IClientChannel;
+            try
+            {
+                if (channel != null && channel.State == CommunicationState.Faulted) channel.Abort();
+                else channel?.Close();
+            }
+            catch (CommunicationException) { channel.Abort(); }
+            catch (TimeoutException) { channel.Abort(); }
+            client.Dispose();
+        }
 
         #endregion
     }
