@@ -200,15 +200,13 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
         #endregion
         #region Methods
         /// <summary>
-        /// The service is created once from the injected delegate and the same instance is returned
-        /// on later calls; with no delegate set this returns null.
+        /// A new service is created from the injected delegate on each call; with no delegate set
+        /// this returns null.
         /// </summary>
         public virtual IDmsDriverService Create()
         {
-            if (_dmsServiceFactory == null && GetServiceFactory != null)
-                _dmsServiceFactory = GetServiceFactory();
-            // The repository methods dispose the instance they get back, yet this cached field is
-            // not cleared, so a later call hands back the already disposed service.
+            _dmsServiceFactory = GetServiceFactory?.Invoke();
+            // The latest instance is kept in this field so that Dispose can release it.
             return _dmsServiceFactory;
         }
 
