@@ -83,10 +83,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // assigned.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        // Dispose runs after Close, and it also runs when the client is not an
-                        // IClientChannel.
-                        driverService.Dispose();
+                        // Dispose runs after Close or Abort, and it also runs when the client is
+                        // not an IClientChannel.
+                        CloseProxy(driverService);
                     }
                 }
             }
