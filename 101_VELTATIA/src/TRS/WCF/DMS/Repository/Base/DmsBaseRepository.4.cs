@@ -95,12 +95,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     {
                         // Only WCF client channels are closed explicitly; any other
                         // IDmsDriverService the factory returns is only disposed.
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Close runs before Dispose. If Close throws on a faulted channel, Dispose
-                        // is skipped, and that exception replaces whatever was propagating from
-                        // the try block.
-                        channel.Dispose();
+                        // Close or Abort runs before Dispose. A faulted channel is aborted, so
+                        // Dispose still runs and the exception from the try block propagates.
+                        CloseProxy(channel);
                     }
                 }
             }
