@@ -76,12 +76,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 finally
                 {
                     // The proxy is null only when the factory itself threw, so there is nothing to
-                    // close. Otherwise the channel is closed before it is disposed, and this runs
-                    // on success, failure and exception alike.
+                    // close. Otherwise the channel is closed, or aborted if closing fails, before
+                    // it is disposed, and this runs on success, failure and exception alike.
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
