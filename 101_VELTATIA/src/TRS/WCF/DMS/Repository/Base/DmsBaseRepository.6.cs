@@ -96,11 +96,10 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // exception leaves the method.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
                         // Close runs first so a channel that opened can shut down in an orderly
                         // way. Dispose then releases the proxy in every case, including when the
                         // proxy is not an IClientChannel and Close was skipped.
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
