@@ -75,14 +75,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // dispose in that case.
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        // Close runs only when the proxy is a WCF channel; if the channel is
-                        // Faulted, Close throws, and that exception from the finally block
-                        // replaces any exception already being propagated.
-                        proxy?.Close();
-
+                        // Close runs only when the proxy is a WCF channel; a Faulted channel is
+                        // aborted instead, since Close would throw and replace any exception
+                        // already being propagated.
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
