@@ -515,7 +515,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
                     ProcessLeafs(submission, proccingNodes);
 
                     // create a next node index
-                    if (nextLeaf + maxNumberOfNodes < proccingNodesOfExpand.Count())
+                    if (nextLeaf >= 0 && nextLeaf + maxNumberOfNodes < proccingNodesOfExpand.Count())
                     {
                         submission.NextLeaf = nextLeaf + maxNumberOfNodes;
                     }
