@@ -1,3 +1,4 @@
+using System.Linq;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
 using VELTATIA.TRS.WCF.DB.Repository.Interface;
@@ -46,6 +47,17 @@ namespace Backend.Tests.Db
             Assert.Equal(1, repository.Delete(key.Value));
             Assert.Null(repository.Find(key.Value));
             Assert.Equal(0, repository.Delete(key.Value));
+        }
+
+        [Fact]
+        public void BulkInsertNodesSingleLevel_LinksTheNodesToTheGivenParent()
+        {
+            var nodes = DbTestSettings.ServiceContainer().Resolve<IDBNodeRepository>();
+            long parent = nodes.AddNew(new IpubNode { NodeTitle = "Document", ParentNodeKey = -1, PublicationKey = -42 }).Value;
+
+            long[] keys = nodes.BulkInsertNodesSingleLevel(parent, new[] { new IpubNode { NodeTitle = "Document - 5", ParentNodeKey = -1, PublicationKey = -42 } }).ToArray();
+
+            Assert.Equal(parent, nodes.Find(keys[0]).ParentNodeKey);
         }
     }
 }
