@@ -50,5 +50,19 @@ namespace Backend.Tests.Foundation
             Assert.Equal(folder, Path.GetDirectoryName(path));
             Assert.Equal(string.Empty, Path.GetExtension(folder + "/noext."));
         }
+
+        [Fact]
+        public void RemovingExpiredFilesKeepsAFolderWhoseRecentFileLiesDeeper()
+        {
+            string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "expired-" + System.Guid.NewGuid());
+            string recent = System.IO.Path.Combine(root, "session", "viewer", "recent.pdf");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(recent));
+            System.IO.File.WriteAllText(recent, "%PDF-1.4");
+
+            new VELTATIA.TRS.Common.Utility.Helper.Util().RemoveExpriedFile(root);
+
+            Assert.True(System.IO.File.Exists(recent));
+            System.IO.Directory.Delete(root, true);
+        }
     }
 }
