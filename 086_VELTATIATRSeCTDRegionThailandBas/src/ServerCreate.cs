@@ -32,8 +32,8 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 
             submission.IchVersion = ((ITemplate)createSubmissionInfo.ICHTemplate).Version;
             submission.RegionVersion = ((ITemplate)createSubmissionInfo.RegionalTemplate).Version;
-            // Any failure from here on is logged and swallowed, so the caller still gets the
-            // submission back even if Create or the metadata steps failed.
+            // Any failure from here on is logged and rethrown, so the caller never gets back a
+            // submission whose Create or metadata steps failed.
             try
             {
                 submission.Create();
@@ -53,6 +53,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
             catch (System.Exception ex)
             {
                 Log.Error((object)ex);
+                throw;
             }
 
             return submission;
