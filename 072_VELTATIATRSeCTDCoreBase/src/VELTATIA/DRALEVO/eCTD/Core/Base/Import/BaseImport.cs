@@ -1387,7 +1387,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       replaced = replaced.Replace("${" + fieldName.ToLower() + "}", replaceValue);
 
       replaced = Regex.Replace(replaced, @"\s[\w-:]+\s*=\s*\""\$\{[^\""]+\}\""", "");	//删除带有空值的属性
-      return Regex.Replace(replaced, @"\$\{[^\""]+\}", "[NULL]");	//查找其它的空值
+      return Regex.Replace(replaced, @"\$\{[^\""}]+\}", "[NULL]");	//查找其它的空值
     }
 
     private void TrimAttributes(XmlNode node)
