@@ -301,16 +301,17 @@ namespace Backend.Tests.Plugins
         }
 
         /// <summary>
-        /// A document node under the parent whose rows (DMS document, version 1.0, PDF rendition,
-        /// publication document) name a file of the File System DMS volume.
+        /// A document node under the parent whose rows (DMS document, version 1.0, rendition of the
+        /// content type, PDF by default, publication document) name a file of the File System DMS
+        /// volume.
         /// </summary>
-        private long DocumentNode(long publication, long parent, string volume, string file)
+        private long DocumentNode(long publication, long parent, string volume, string file, string contentType = "pdf")
         {
             string path = @"\docs\" + file;
             long document = (long)Sql("INSERT INTO velvovo_dmsdocument (dms, volume, initialid, referencepath, name) VALUES ('File System', @volume, @path, @path, @file) RETURNING dmsdocumentkey",
                 ("volume", volume), ("path", path), ("file", file));
             long version = (long)Sql("INSERT INTO velvovo_dmsversion (dmsdocumentkey, versionid, versionlabel) VALUES (@document, '1', '1.0') RETURNING dmsversionkey", ("document", document));
-            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (dmsversionkey, contenttype, isprimaryrendition, pagecount) VALUES (@version, 'pdf', 1, 1) RETURNING dmsrenditionkey", ("version", version));
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (dmsversionkey, contenttype, isprimaryrendition, pagecount) VALUES (@version, @contentType, 1, 1) RETURNING dmsrenditionkey", ("version", version), ("contentType", contentType));
             long pubDocument = (long)Sql("INSERT INTO ipub_document (dmsrenditionkey, isdeleted) VALUES (@rendition, 0) RETURNING documentkey", ("rendition", rendition));
             return (long)Sql("INSERT INTO ipub_node (publicationkey, volumekey, parentnodekey, type, nodetitle, referenceobjectkey, sortorder, isdeleted) SELECT publicationkey, volumekey, nodekey, @type, @file, @document, 10, 0 FROM ipub_node WHERE nodekey = @parent RETURNING nodekey",
                 ("type", (long)NodeType.Document), ("file", file), ("document", pubDocument), ("parent", parent));
@@ -500,6 +501,19 @@ namespace Backend.Tests.Plugins
             Assert.Equal(1L, Sql("SELECT count(*) FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'first.pdf' AND type = @outline AND isdeleted = 0", ("pub", id), ("outline", (long)NodeType.Outline)));
             Assert.Equal(Convert.ToInt64(Sql("SELECT referenceobjectkey FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'first.pdf' AND isdeleted = 0", ("pub", id))),
                 Convert.ToInt64(Sql("SELECT d.mergetarget FROM ipub_document d JOIN ipub_node n ON n.referenceobjectkey = d.documentkey WHERE n.nodekey = @node", ("node", second))));
+        }
+
+        [Fact]
+        public async Task ASectionWithoutPdfDocumentsIsNotMergedAndLeavesNoEmptyOutline()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long section = NodeKey(id, "New Node");
+            DocumentNode(id, section, "nees", "first.doc", "doc");
+
+            var response = await Send(HttpMethod.Put, $"/api/nees/SectionMerge/publication/{id}/merge-section", "{\"data\":{\"id\":" + section + "}}");
+            Assert.Contains("\"result\":false", await response.Content.ReadAsStringAsync());
+            Assert.Equal(0L, Sql("SELECT count(*) FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'Merged Document' AND isdeleted = 0", ("pub", id)));
         }
 
         [Fact]
