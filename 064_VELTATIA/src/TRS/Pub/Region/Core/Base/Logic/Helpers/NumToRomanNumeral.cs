@@ -31,7 +31,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
             //D = U + 216E;
             //M = U + 216F;
 
-            int[] values = new int[] { 10000, 9000, 5000, 4000, 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 1 };
+            int[] values = new int[] { 10000, 9000, 5000, 4000, 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
             string[] numerals = new string[] { Convert.ToString('\u2182'),
                 Convert.ToString('\u216F') + Convert.ToString('\u2182'),
                 Convert.ToString('\u2181'),
@@ -47,6 +47,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                 Convert.ToString('\u2169'),
                 Convert.ToString('\u2168'),
                 Convert.ToString('\u2164'),
+                Convert.ToString('\u2163'),
                 Convert.ToString('\u2160') };
 
             return BuildNumber(number, values, numerals);
