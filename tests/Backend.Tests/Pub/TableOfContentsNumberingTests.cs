@@ -86,6 +86,7 @@ namespace Backend.Tests.Pub
         [InlineData(AutoNumberType.UpperLetter, 1, 26, "A.AA")]
         [InlineData(AutoNumberType.LowerLetter, 25, 1, "y.z")]
         [InlineData(AutoNumberType.RomanNumeral, 4, 5, "IV.IX")]
+        [InlineData(AutoNumberType.RomanNumeralUnicode, 4, 5, "\u2163.\u2168")]
         public void StartStepAndStyleShapeTheNumber(AutoNumberType style, int startAt, int incrementBy, string second)
         {
             var level = new AutoNumberLevel { Level = 1, FormatString = "%1", NumberType = style, StartAt = startAt, IncrementBy = incrementBy };
