@@ -201,6 +201,17 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheSummaryOfASubmissionTheApplicationLacksIsAnEmptyTree()
+        {
+            long application = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey", ("name", Unique("app-")));
+
+            var response = await Send(HttpMethod.Get, $"/api/nees/Publication/GetSummaryByNode/{application}/0000");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Contains("\"children\":[]", body);
+        }
+
+        [Fact]
         public async Task ThePublicationStatusesStartWithNone()
         {
             var response = await Send(HttpMethod.Get, "/api/nees/PublicationProperties/GetPublicationStatus");
@@ -614,6 +625,21 @@ namespace Backend.Tests.Plugins
             Assert.Contains("\"item2\":true", await response.Content.ReadAsStringAsync());
             var file = Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "docs", name + ".ixp3");
             Assert.Contains($"name=\"{name}\"", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public async Task AnExportTheDmsCannotSaveIsReportedAsFailed()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name);
+            string volume = DmsVolume("readme.txt", "");
+            // A folder holding the export file's name: the DMS cannot write the file there.
+            Directory.CreateDirectory(Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "docs", name + ".ixp3"));
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Publication/ExportPublication",
+                new JObject { ["path"] = $@"\\{volume}\docs\", ["options"] = 0, ["pubId"] = id, ["pubName"] = name }.ToString());
+            Assert.Contains("\"item2\":false", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]
