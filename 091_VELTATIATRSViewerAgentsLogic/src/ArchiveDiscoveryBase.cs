@@ -92,11 +92,12 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 _log.Error("The license doesn't support " + ArchiveType + ". Please contact Administrator.");
                 return;
             }
+            var resumed = _stopped;
             base.ProccessTask();
 			// The timer is one-shot (AutoReset false) and is rebuilt after each run, so a slow
 			// correspondence pass can never overlap the next one. The default of 1800000 ms is 30
 			// minutes.
-			if (_updateCorrespondenceTimer == null && EnableRepositoryWatchers)
+			if ((_updateCorrespondenceTimer == null || resumed) && EnableRepositoryWatchers)
 			{
 				var milliseconds = JobSettings.GetAdditionConfig<int>("CorrespondenceIntervalTime", 1800000);
 				_updateCorrespondenceTimer = new Timer(milliseconds);
@@ -152,7 +153,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 			}
 			finally
 			{
-				if (EnableRepositoryWatchers)
+				if (EnableRepositoryWatchers && !_stopped)
 				{
 					// The interval is read again on every cycle, so a changed
 					// CorrespondenceIntervalTime takes effect from the next run. If watchers get
@@ -166,6 +167,12 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 				}
 			}
 		}
+
+        public override void StopTask()
+        {
+            base.StopTask();
+            StopTimer(_updateCorrespondenceTimer);
+        }
 
         /// <summary>
         /// This only re-checks eCTD repositories that were already discovered once in this process.

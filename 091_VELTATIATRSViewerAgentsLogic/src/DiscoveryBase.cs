@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         private System.Timers.Timer _docoverTimer = null;
         private System.Timers.Timer _watcherTimer = null;
         private string _eaeuIndexFileName = string.Empty;
-        private volatile bool _stopped;
+        protected volatile bool _stopped;
 
         /// <summary>
         /// Static, so all agent instances share one record of which sequences per dossier key have
