@@ -114,11 +114,11 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
         /// <summary>
-        /// Removes every case-insensitive occurrence of parentPath, then any leading separators.
+        /// Removes a leading case-insensitive occurrence of parentPath, then any leading separators.
         /// </summary>
         internal static string GetRelativePath(string fullPath, string parentPath)
         {
-            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
+            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), "^" + Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
         }
 
         internal override DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
