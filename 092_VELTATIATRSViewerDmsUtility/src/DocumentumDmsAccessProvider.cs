@@ -223,12 +223,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
         /// <summary>
-        /// Removes every case-insensitive occurrence of parentPath, not only a leading one;
+        /// Removes a leading case-insensitive occurrence of parentPath;
         /// "X\Docs\a.pdf" with parent "X\Docs" gives "a.pdf".
         /// </summary>
         internal static string GetRelativePath(string fullPath, string parentPath)
         {
-            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
+            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), "^" + Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
         }
 
         /// <summary>
