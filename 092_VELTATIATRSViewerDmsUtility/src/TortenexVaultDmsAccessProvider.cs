@@ -73,7 +73,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         {
             string childPath = Regex.Replace(
                 fullPath.TrimEnd(Path.DirectorySeparatorChar),
-                Regex.Escape(parentPath),
+                "^" + Regex.Escape(parentPath),
                 string.Empty,
                 RegexOptions.IgnoreCase)
                 .TrimStart(Path.DirectorySeparatorChar);
