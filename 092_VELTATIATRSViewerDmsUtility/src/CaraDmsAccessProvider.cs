@@ -153,10 +153,10 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         /// <returns></returns>
         internal static string GetRelativePath(string fullPath, string parentPath)
         {
-            // The parent path is escaped and matched case-insensitively, and every occurrence is
-            // removed, not just the leading one. Example: "Cara\Legacy\Doc\" with parent "Cara"
+            // The parent path is escaped and matched case-insensitively, and only a leading
+            // occurrence is removed. Example: "Cara\Legacy\Doc\" with parent "Cara"
             // gives "Legacy\Doc".
-            return System.Text.RegularExpressions.Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), System.Text.RegularExpressions.Regex.Escape(parentPath), string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase)?.TrimStart(Path.DirectorySeparatorChar);
+            return System.Text.RegularExpressions.Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), "^" + System.Text.RegularExpressions.Regex.Escape(parentPath), string.Empty, System.Text.RegularExpressions.RegexOptions.IgnoreCase)?.TrimStart(Path.DirectorySeparatorChar);
         }
         internal override DataTable ExecuteQuery(WCF.DMS.Domain.DmsVolume dmsVolume, string queryString)
         {
