@@ -278,28 +278,28 @@ namespace VELTATIA.TRS.Viewer.JobView.Logic
             switch (filterType)
             {
                 case FilterType.Contain:
-                    // In every text filter, a null property value always passes. The property name
-                    // must exist on CachingJob; otherwise GetProperty returns null and the lambda
-                    // throws.
-                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().Contains(value.ToLower())).ToList();
+                    // In the negative text filters a null property value passes; the positive ones drop
+                    // it. The property name must exist on CachingJob; otherwise GetProperty returns
+                    // null and the lambda throws.
+                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) != null && x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().Contains(value.ToLower())).ToList();
                     break;
                 case FilterType.NotContain:
                     result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || !x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().Contains(value.ToLower())).ToList();
                     break;
                 case FilterType.EndWith:
-                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().EndsWith(value.ToLower())).ToList();
+                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) != null && x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().EndsWith(value.ToLower())).ToList();
                     break;
                 case FilterType.StartWith:
-                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().StartsWith(value.ToLower())).ToList();
+                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) != null && x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower().StartsWith(value.ToLower())).ToList();
                     break;
                 case FilterType.Equals:
-                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower() == value.ToLower()).ToList();
+                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) != null && x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower() == value.ToLower()).ToList();
                     break;
                 case FilterType.NotEquals:
                     result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || x.GetType().GetProperty(propertyName).GetValue(x, null).ToString().ToLower() != value.ToLower()).ToList();
                     break;
                 case FilterType.NotEmpty:
-                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || !string.IsNullOrEmpty(x.GetType().GetProperty(propertyName).GetValue(x, null).ToString())).ToList();
+                    result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) != null && !string.IsNullOrEmpty(x.GetType().GetProperty(propertyName).GetValue(x, null).ToString())).ToList();
                     break;
                 case FilterType.Empty:
                     result = result.Where(x => x.GetType().GetProperty(propertyName).GetValue(x, null) == null || string.IsNullOrEmpty(x.GetType().GetProperty(propertyName).GetValue(x, null).ToString())).ToList();
