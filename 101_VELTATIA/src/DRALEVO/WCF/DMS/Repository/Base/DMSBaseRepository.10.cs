@@ -76,8 +76,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // after Create.
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -117,8 +116,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -166,8 +164,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -211,8 +208,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -261,8 +257,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -309,8 +304,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -352,8 +346,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -393,8 +386,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -439,8 +431,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -482,8 +473,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -523,8 +513,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -564,8 +553,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
@@ -607,8 +595,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (clientProxy != null)
                     {
-                        (clientProxy as IClientChannel)?.Close();
-                        clientProxy.Dispose();
+                        CloseProxy(clientProxy);
                     }
                 }
             }
