@@ -131,8 +131,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -195,8 +194,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -257,8 +255,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -317,8 +314,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -364,8 +360,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -411,8 +406,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -458,8 +452,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -507,8 +500,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -556,8 +548,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     {
                         if (dmsDriverService != null)
                         {
-                            (dmsDriverService as IClientChannel)?.Close();
-                            dmsDriverService.Dispose();
+                            CloseProxy(dmsDriverService);
                         }
                     }
                 }
@@ -604,8 +595,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -652,8 +642,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -711,8 +700,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
