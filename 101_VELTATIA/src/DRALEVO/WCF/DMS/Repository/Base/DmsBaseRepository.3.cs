@@ -102,8 +102,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -136,8 +135,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -170,8 +168,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -204,8 +201,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -238,8 +234,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -284,8 +279,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -321,8 +315,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -359,8 +352,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -403,8 +395,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -441,8 +432,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -481,8 +471,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -525,8 +514,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -572,8 +560,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
