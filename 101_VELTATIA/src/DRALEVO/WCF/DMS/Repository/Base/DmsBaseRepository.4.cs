@@ -73,8 +73,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // a WCF channel is only disposed.
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -130,8 +129,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -182,8 +180,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -224,8 +221,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -266,8 +262,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -308,8 +303,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -358,8 +352,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -405,8 +398,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -452,8 +444,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -500,8 +491,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -544,8 +534,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -586,8 +575,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -628,8 +616,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
