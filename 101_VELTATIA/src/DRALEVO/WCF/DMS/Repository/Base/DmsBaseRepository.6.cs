@@ -137,8 +137,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -198,8 +197,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // Teardown runs on success and failure alike, so no channel outlives the call.
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -252,8 +250,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -305,8 +302,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -358,8 +354,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -410,8 +405,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -464,8 +458,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -519,8 +512,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -573,8 +565,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -626,8 +617,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
