@@ -70,8 +70,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 					// Close comes before Dispose, and both run on success and on failure.
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -114,8 +113,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -157,8 +155,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -198,8 +195,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -244,8 +240,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -283,8 +278,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -321,8 +315,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -368,8 +361,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -412,8 +404,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -456,8 +447,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
@@ -501,8 +491,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
-						dmsRepository.Dispose();
+						CloseProxy(dmsRepository);
 					}
 		}
             }
@@ -550,9 +539,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 		{
 					if (dmsRepository != null)
 					{
-						(dmsRepository as IClientChannel)?.Close();
+						CloseProxy(dmsRepository);	//	for some reason I get exceptions in both if I dont dispose.
 						// Dispose follows Close here as in the other methods.
-						dmsRepository.Dispose();	//	for some reason I get exceptions in both if I dont dispose.
 					}
 		}
             }
