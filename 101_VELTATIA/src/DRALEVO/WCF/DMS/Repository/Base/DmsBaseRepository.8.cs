@@ -62,8 +62,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // then.
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -115,8 +114,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -168,8 +166,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -220,8 +217,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -269,8 +265,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -333,8 +328,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -395,8 +389,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -454,8 +447,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -497,8 +489,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -585,8 +576,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -634,8 +624,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -702,8 +691,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
 
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
@@ -768,8 +756,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceClient != null)
                     {
-                        (dmsServiceClient as IClientChannel)?.Close();
-                        dmsServiceClient.Dispose();
+                        CloseProxy(dmsServiceClient);
                     }
                 }
             }
