@@ -125,8 +125,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -202,8 +201,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -271,8 +269,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -326,8 +323,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -387,8 +383,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -447,8 +442,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -514,8 +508,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -590,8 +583,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -642,8 +634,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -705,8 +696,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -767,8 +757,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -829,8 +818,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
