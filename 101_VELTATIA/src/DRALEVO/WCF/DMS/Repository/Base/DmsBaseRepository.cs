@@ -327,8 +327,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -359,8 +358,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -399,8 +397,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -713,8 +710,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -745,8 +741,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -777,8 +772,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -809,8 +803,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
