@@ -96,8 +96,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // returns.
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        dmsDriverService.Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -129,8 +128,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (drvService != null)
                     {
-                        (drvService as IClientChannel)?.Close();
-                        drvService.Dispose();
+                        CloseProxy(drvService);
                     }
                 }
             }
@@ -169,8 +167,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (drvService != null)
                     {
-                        (drvService as IClientChannel)?.Close();
-                        drvService.Dispose();
+                        CloseProxy(drvService);
                     }
                 }
             }
