@@ -130,8 +130,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -170,8 +169,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -217,8 +215,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -258,8 +255,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -310,8 +306,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -352,8 +347,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -392,8 +386,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -440,8 +433,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -480,8 +472,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -521,8 +512,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -565,8 +555,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -608,8 +597,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
