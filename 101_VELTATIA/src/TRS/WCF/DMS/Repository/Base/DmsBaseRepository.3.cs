@@ -76,13 +76,12 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 }
                 finally
                 {
-                    // Close runs before Dispose so a channel that opened closes gracefully. If
-                    // Close throws on a faulted channel, Dispose is not reached, and that
-                    // exception replaces any exception already in flight from the try.
+                    // Close runs before Dispose so a channel that opened closes gracefully. A
+                    // faulted channel is aborted instead, so Dispose is still reached and any
+                    // exception already in flight from the try is kept.
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -132,8 +131,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -173,8 +171,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -221,8 +218,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -272,8 +268,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -318,8 +313,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -358,8 +352,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -400,8 +393,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -441,8 +433,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -481,8 +472,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -524,8 +514,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -565,8 +554,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
@@ -609,8 +597,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsDriverService != null)
                     {
-                        (dmsDriverService as IClientChannel)?.Close();
-                        ((IDisposable)dmsDriverService).Dispose();
+                        CloseProxy(dmsDriverService);
                     }
                 }
             }
