@@ -164,11 +164,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose is skipped if Close throws, and the Close exception then hides
-                        // any earlier one.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -233,11 +229,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose follows Close; a throwing Close skips it and replaces any
-                        // exception from the try block.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -303,10 +295,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose runs only if Close completes without throwing.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -355,10 +344,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose follows Close; an exception from Close skips it.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -426,9 +412,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -493,9 +477,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -555,9 +537,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -617,9 +597,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -679,9 +657,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -742,9 +718,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -804,10 +778,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose runs only after Close succeeds; a throwing Close skips it.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
