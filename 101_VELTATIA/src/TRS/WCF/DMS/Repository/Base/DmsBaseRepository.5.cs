@@ -131,8 +131,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -180,8 +179,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -231,8 +229,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -285,8 +282,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -340,8 +336,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -392,8 +387,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -435,8 +429,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -478,8 +471,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -531,8 +523,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -581,8 +572,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -632,8 +622,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -682,8 +671,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
