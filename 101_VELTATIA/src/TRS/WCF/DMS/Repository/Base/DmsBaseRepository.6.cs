@@ -155,8 +155,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // This is skipped when Create threw, because then no proxy exists to close.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -210,8 +209,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -263,8 +261,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -316,8 +313,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -369,8 +365,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -421,8 +416,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -474,8 +468,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -530,8 +523,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -587,8 +579,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // This is skipped when Create threw, because then there is no proxy to close.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
