@@ -132,11 +132,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -188,11 +185,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -233,11 +227,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -277,10 +268,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -320,11 +309,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -363,11 +349,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -414,11 +397,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -466,11 +446,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -559,11 +536,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -603,11 +577,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
