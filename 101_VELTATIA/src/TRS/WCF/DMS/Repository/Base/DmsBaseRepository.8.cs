@@ -73,8 +73,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // runs on success, on a failed response and on exceptions alike.
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -115,8 +114,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -157,8 +155,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -199,8 +196,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -252,8 +248,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -296,8 +291,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -338,8 +332,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -380,8 +373,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -421,8 +413,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -460,8 +451,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -519,8 +509,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -576,8 +565,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
@@ -615,8 +603,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if ((dmsClient != null))
                     {
-                        (dmsClient as IClientChannel)?.Close();
-                        dmsClient.Dispose();
+                        CloseProxy(dmsClient);
                     }
                 }
             }
