@@ -68,10 +68,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // failed response and on exceptions alike.
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
+                        CloseProxy(driver);
                         // The channel is closed first so the WCF session ends in order, and only
                         // then disposed. Drivers that are not IClientChannel are just disposed.
-                        driver.Dispose();
                     }
                 }
             }
@@ -122,8 +121,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -167,8 +165,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -216,8 +213,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -256,8 +252,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -296,8 +291,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -344,8 +338,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -390,8 +383,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -436,8 +428,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -482,8 +473,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -528,8 +518,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
@@ -574,8 +563,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driver != null)
                     {
-                        (driver as IClientChannel)?.Close();
-                        driver.Dispose();
+                        CloseProxy(driver);
                     }
                 }
             }
