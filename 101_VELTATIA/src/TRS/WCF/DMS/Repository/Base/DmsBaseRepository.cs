@@ -79,15 +79,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     if (dmsService != null)
                     {
                         // Close is attempted only for a WCF client channel. A driver that is not a
-                        // channel is only disposed. If Close throws, for example on a faulted
-                        // channel, Dispose on the next line is skipped and that exception replaces
-                        // any exception already propagating.
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        // channel is only disposed. A faulted channel is aborted instead of
+                        // closed, so any exception already propagating is kept.
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -140,12 +134,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -195,12 +184,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -250,12 +234,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -305,12 +284,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -362,12 +336,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -417,12 +386,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -468,12 +432,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -527,12 +486,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -578,12 +532,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 if (dmsService != null)
                 {
-                    if (dmsService is IClientChannel)
-                    {
-                        (dmsService as IClientChannel)?.Close();
-                    }
-
-                    dmsService.Dispose();
+                    CloseProxy(dmsService);
                 }
             }
         }
@@ -636,12 +585,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -695,12 +639,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
@@ -745,12 +684,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsService != null)
                     {
-                        if (dmsService is IClientChannel)
-                        {
-                            (dmsService as IClientChannel)?.Close();
-                        }
-
-                        dmsService.Dispose();
+                        CloseProxy(dmsService);
                     }
                 }
             }
