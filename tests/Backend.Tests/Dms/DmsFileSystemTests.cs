@@ -8,6 +8,7 @@ using System.ServiceModel;
 using Unity;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
+using VELTATIA.TRS.WCF.DMS.Contract;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Implementation.FileSystem;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
@@ -84,6 +85,19 @@ namespace Backend.Tests.Dms
                 var fault = Assert.Throws<FaultException<DmsFault>>(() => meta.VolumeGetDocumentTypes(volume));
                 Assert.Contains("not served", fault.Detail.DmsMessage);
             }
+        }
+
+        [Fact]
+        public void EachCallToADriverThatIsDownGetsANewChannelAndKeepsItsError()
+        {
+            var channels = new ChannelFactory<IDmsDriverService>(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:9/dms"));
+            var repository = new FileSystemDmsRepository
+            {
+                GetDmsRepositoryFactory = () => new FileSystemDmsRepositoryFactory { GetServiceFactory = channels.CreateChannel }
+            };
+
+            Assert.Throws<CommunicationException>(() => repository.GetConfigValue("key"));
+            Assert.Throws<CommunicationException>(() => repository.GetConfigValue("key"));
         }
 
         private IDmsMetaRepository Meta()
