@@ -41,8 +41,8 @@ namespace VELTATIA.TRS.API.Val.Plugin.Business.Commands
                 var accessRemoteSlot = privilege.GetPrivilege(AdminPrivileges.ManageOptions);
 
                 var viewProduct = GetProducts().GetProductByName("Viewer");
-                // A missing Viewer product throws here, and the catch below turns that into false.
-                privilege = (user.GetCombinedPrivileges("DEFAULT", "", viewProduct.ID) as Privileges);
+                // A missing Viewer product only drops the view grant.
+                privilege = (viewProduct == null) ? null : (user.GetCombinedPrivileges("DEFAULT", "", viewProduct.ID) as Privileges);
                 var hasViewXMLPrivilege = (privilege != null) && privilege.GetPrivilege(AdminPrivileges.TrsView);
 
                 return await Task.FromResult<bool>(viewDayCanChange || managerSlotCanChange || accessRemoteSlot || hasViewXMLPrivilege);
