@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// <summary>
         /// bypassCheckPrivileges selects the admin cache key, so a privilege-bypassing open never
         /// shares an entry with a normal one. useOptimized applies only when listSubmissionId is
-        /// null.
+        /// null or empty.
         /// </summary>
         public async Task<IEctdApplication> GetApplication(long id, bool useCache = true, long[] listSubmissionId = null, bool isFilterDetach = false, bool useOptimized = false, bool bypassCheckPrivileges = false)
         {
@@ -257,7 +257,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 app = GetEctdApplicationService();
                 app.SetFilterDetach(isFilterDetach);
 
-                if (listSubmissionId == null)
+                if (listSubmissionId == null || listSubmissionId.Length == 0)
                 {
                     app = useOptimized ? app.Open(id, false, useOptimized) : app.Open(id);
                 }
