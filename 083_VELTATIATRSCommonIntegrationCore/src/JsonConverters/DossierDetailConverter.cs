@@ -186,9 +186,9 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
             if (dossierData["dossierIdentificationInfo"] != null)
             {
                 JObject dossierIdentificationInfo = JObject.Parse(dossierData["dossierIdentificationInfo"].ToString());
-                // ToObject<int> throws when referenceIdentifier is present but is not numeric. A
-                // null token is skipped by the ?. operator, so RecordId stays null.
-                dossier.RecordId = dossierIdentificationInfo["referenceIdentifier"]?.ToObject<int>();
+                // ToObject<int?> throws when referenceIdentifier is present but is not numeric. A
+                // missing key or a JSON null value leaves RecordId null.
+                dossier.RecordId = dossierIdentificationInfo["referenceIdentifier"]?.ToObject<int?>();
                 dossier.Type = dossierIdentificationInfo["type"]?.ToObject<string>();
             }
 
