@@ -27,6 +27,10 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             JObject jsonObject = JObject.Load(reader);
             var substance = new Substance();
 
