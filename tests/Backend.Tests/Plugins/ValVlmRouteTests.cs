@@ -120,6 +120,7 @@ namespace Backend.Tests.Plugins
         [InlineData("GET", "/api/val/newvalidation")]
         [InlineData("POST", "/api/val/newvalidation", "{\"submissionLocation\":\"FS:\\\\vol\\\\index.xml\"}")]
         [InlineData("GET", "/api/val/newvalidation/GetDisplayValidationReport/eu/3.0")]
+        [InlineData("GET", "/api/val/newvalidation/previewJob/0")]
         [InlineData("GET", "/api/val/profile/allProfiles")]
         [InlineData("GET", "/api/val/profile/GetXmlProfiles/eu/3.0")]
         [InlineData("PUT", "/api/val/profile", "{\"id\":1,\"name\":\"strict\"}")]
@@ -132,7 +133,7 @@ namespace Backend.Tests.Plugins
         [Fact]
         public async Task AJobPreviewWithoutAJobKeyIsEmpty()
         {
-            var response = await Send(HttpMethod.Get, "/api/val/newvalidation/previewJob/0");
+            var response = await Send(HttpMethod.Get, "/api/val/newvalidation/previewJob/0", sid: UserWith("Ectd", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges.RunOptions).ToString());
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Contains("\"value\":\"\"", await response.Content.ReadAsStringAsync());
         }
