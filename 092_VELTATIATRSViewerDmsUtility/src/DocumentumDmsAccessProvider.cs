@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                 {
                     var ext = Path.GetExtension(relativePath);
                     IList<string> contentTypes = this.DmsMetaRepository.VolumeDosExt2ContentType(dmsVolume, ext);
-                    if (contentTypes != null)
+                    if (contentTypes != null && contentTypes.Count > 0)
                     {
 
                         // When the extension maps to more than one content type, the base lookup
@@ -223,12 +223,12 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         }
 
         /// <summary>
-        /// Removes every case-insensitive occurrence of parentPath, not only a leading one;
+        /// Removes a leading case-insensitive occurrence of parentPath;
         /// "X\Docs\a.pdf" with parent "X\Docs" gives "a.pdf".
         /// </summary>
         internal static string GetRelativePath(string fullPath, string parentPath)
         {
-            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
+            return Regex.Replace(fullPath.TrimEnd(Path.DirectorySeparatorChar), "^" + Regex.Escape(parentPath), string.Empty, RegexOptions.IgnoreCase).TrimStart(Path.DirectorySeparatorChar);
         }
 
         /// <summary>

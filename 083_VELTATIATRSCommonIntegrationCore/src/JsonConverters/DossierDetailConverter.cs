@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
             TargetElements = new HashSet<string>
             {
                 "m2-3-s-drug-substance", "m3-2-s-drug-substance",
-                "2.3.S", "3.2.s"
+                "2.3.S", "3.2.S", "3.2.s"
             },
             MetadataMap = new Dictionary<string, string>
             {
@@ -186,9 +186,9 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
             if (dossierData["dossierIdentificationInfo"] != null)
             {
                 JObject dossierIdentificationInfo = JObject.Parse(dossierData["dossierIdentificationInfo"].ToString());
-                // ToObject<int> throws when referenceIdentifier is present but is not numeric. A
-                // null token is skipped by the ?. operator, so RecordId stays null.
-                dossier.RecordId = dossierIdentificationInfo["referenceIdentifier"]?.ToObject<int>();
+                // ToObject<int?> throws when referenceIdentifier is present but is not numeric. A
+                // missing key or a JSON null value leaves RecordId null.
+                dossier.RecordId = dossierIdentificationInfo["referenceIdentifier"]?.ToObject<int?>();
                 dossier.Type = dossierIdentificationInfo["type"]?.ToObject<string>();
             }
 
@@ -535,6 +535,8 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonConverters
 
             return null;
         }
+
+        public override bool CanWrite => false;
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {

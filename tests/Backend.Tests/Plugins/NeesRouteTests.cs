@@ -201,6 +201,17 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task TheSummaryOfASubmissionTheApplicationLacksIsAnEmptyTree()
+        {
+            long application = (long)Sql("INSERT INTO ectd_application (applicationname, applicationnumber, applicationtype, creationdate) VALUES (@name, 1, 'EU', now()) RETURNING applicationkey", ("name", Unique("app-")));
+
+            var response = await Send(HttpMethod.Get, $"/api/nees/Publication/GetSummaryByNode/{application}/0000");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            Assert.Contains("\"children\":[]", body);
+        }
+
+        [Fact]
         public async Task ThePublicationStatusesStartWithNone()
         {
             var response = await Send(HttpMethod.Get, "/api/nees/PublicationProperties/GetPublicationStatus");
@@ -301,16 +312,17 @@ namespace Backend.Tests.Plugins
         }
 
         /// <summary>
-        /// A document node under the parent whose rows (DMS document, version 1.0, PDF rendition,
-        /// publication document) name a file of the File System DMS volume.
+        /// A document node under the parent whose rows (DMS document, version 1.0, rendition of the
+        /// content type, PDF by default, publication document) name a file of the File System DMS
+        /// volume.
         /// </summary>
-        private long DocumentNode(long publication, long parent, string volume, string file)
+        private long DocumentNode(long publication, long parent, string volume, string file, string contentType = "pdf")
         {
             string path = @"\docs\" + file;
             long document = (long)Sql("INSERT INTO velvovo_dmsdocument (dms, volume, initialid, referencepath, name) VALUES ('File System', @volume, @path, @path, @file) RETURNING dmsdocumentkey",
                 ("volume", volume), ("path", path), ("file", file));
             long version = (long)Sql("INSERT INTO velvovo_dmsversion (dmsdocumentkey, versionid, versionlabel) VALUES (@document, '1', '1.0') RETURNING dmsversionkey", ("document", document));
-            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (dmsversionkey, contenttype, isprimaryrendition, pagecount) VALUES (@version, 'pdf', 1, 1) RETURNING dmsrenditionkey", ("version", version));
+            long rendition = (long)Sql("INSERT INTO velvovo_dmsrendition (dmsversionkey, contenttype, isprimaryrendition, pagecount) VALUES (@version, @contentType, 1, 1) RETURNING dmsrenditionkey", ("version", version), ("contentType", contentType));
             long pubDocument = (long)Sql("INSERT INTO ipub_document (dmsrenditionkey, isdeleted) VALUES (@rendition, 0) RETURNING documentkey", ("rendition", rendition));
             return (long)Sql("INSERT INTO ipub_node (publicationkey, volumekey, parentnodekey, type, nodetitle, referenceobjectkey, sortorder, isdeleted) SELECT publicationkey, volumekey, nodekey, @type, @file, @document, 10, 0 FROM ipub_node WHERE nodekey = @parent RETURNING nodekey",
                 ("type", (long)NodeType.Document), ("file", file), ("document", pubDocument), ("parent", parent));
@@ -503,6 +515,19 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task ASectionWithoutPdfDocumentsIsNotMergedAndLeavesNoEmptyOutline()
+        {
+            AsAdministrator();
+            long id = await NewPublication(Unique("pub-"));
+            long section = NodeKey(id, "New Node");
+            DocumentNode(id, section, "nees", "first.doc", "doc");
+
+            var response = await Send(HttpMethod.Put, $"/api/nees/SectionMerge/publication/{id}/merge-section", "{\"data\":{\"id\":" + section + "}}");
+            Assert.Contains("\"result\":false", await response.Content.ReadAsStringAsync());
+            Assert.Equal(0L, Sql("SELECT count(*) FROM ipub_node WHERE publicationkey = @pub AND nodetitle = 'Merged Document' AND isdeleted = 0", ("pub", id)));
+        }
+
+        [Fact]
         public async Task ADocumentIsFoundInItsPublicationAndFetchedThroughTheFileCache()
         {
             AsAdministrator();
@@ -600,6 +625,21 @@ namespace Backend.Tests.Plugins
             Assert.Contains("\"item2\":true", await response.Content.ReadAsStringAsync());
             var file = Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "docs", name + ".ixp3");
             Assert.Contains($"name=\"{name}\"", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public async Task AnExportTheDmsCannotSaveIsReportedAsFailed()
+        {
+            AsAdministrator();
+            string name = Unique("pub-");
+            long id = await NewPublication(name);
+            string volume = DmsVolume("readme.txt", "");
+            // A folder holding the export file's name: the DMS cannot write the file there.
+            Directory.CreateDirectory(Path.Combine(VELTATIA.TRS.WCF.DMS.Implementation.FileSystem.FileSystemDmsRepository.Root, volume, "docs", name + ".ixp3"));
+
+            var response = await Send(HttpMethod.Post, "/api/nees/Publication/ExportPublication",
+                new JObject { ["path"] = $@"\\{volume}\docs\", ["options"] = 0, ["pubId"] = id, ["pubName"] = name }.ToString());
+            Assert.Contains("\"item2\":false", await response.Content.ReadAsStringAsync());
         }
 
         [Fact]

@@ -65,12 +65,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 finally
                 {
                     // Close runs before Dispose so that the channel gets a graceful shutdown
-                    // first. If Close throws on a faulted channel, Dispose is skipped and that
-                    // exception replaces any exception already propagating from the try.
+                    // first. A faulted channel is aborted instead, and a failing Close is
+                    // followed by Abort, so cleanup does not replace the original exception.
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -103,8 +102,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -137,8 +135,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -171,8 +168,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -205,8 +201,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -239,8 +234,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -285,8 +279,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -322,8 +315,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -360,8 +352,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -404,8 +395,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -442,8 +432,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -482,8 +471,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -526,8 +514,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }
@@ -573,8 +560,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (client != null)
                     {
-                        (client as IClientChannel)?.Close();
-                        client.Dispose();
+                        CloseProxy(client);
                     }
                 }
             }

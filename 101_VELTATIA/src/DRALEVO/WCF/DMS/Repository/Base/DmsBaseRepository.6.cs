@@ -78,10 +78,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // check covers the case where Create itself threw, leaving nothing to close.
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
                         // Close runs before Dispose for WCF client channels. A factory result that
                         // is not an IClientChannel skips both Open and Close and is only disposed.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -138,8 +137,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -199,8 +197,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // Teardown runs on success and failure alike, so no channel outlives the call.
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -253,8 +250,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -306,8 +302,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -359,8 +354,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -411,8 +405,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -465,8 +458,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -520,8 +512,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -574,8 +565,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -627,8 +617,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        (channel as IClientChannel)?.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }

@@ -72,12 +72,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     // The service is null when the factory throws before assignment, so nothing is
                     // closed then. The channel is closed before Dispose so an open channel ends
-                    // cleanly. Close itself can throw on a faulted channel, and that exception
-                    // would replace the one being rethrown.
+                    // cleanly. A faulted channel, or one whose Close throws, is aborted instead,
+                    // so the exception being rethrown is kept.
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -126,8 +125,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -203,8 +201,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -272,8 +269,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -327,8 +323,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -388,8 +383,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -448,8 +442,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -515,8 +508,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -591,8 +583,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -643,8 +634,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -706,8 +696,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -768,8 +757,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }
@@ -830,8 +818,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (service is not null)
                     {
-                        (service as IClientChannel)?.Close();
-                        service.Dispose();
+                        CloseProxy(service);
                     }
                 }
             }

@@ -83,10 +83,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // assigned.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        // Dispose runs after Close, and it also runs when the client is not an
-                        // IClientChannel.
-                        driverService.Dispose();
+                        // Dispose runs after Close or Abort, and it also runs when the client is
+                        // not an IClientChannel.
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -131,8 +130,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -171,8 +169,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -218,8 +215,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -259,8 +255,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -311,8 +306,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -353,8 +347,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -393,8 +386,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -441,8 +433,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -481,8 +472,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -522,8 +512,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -566,8 +555,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -609,8 +597,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }

@@ -95,12 +95,9 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     {
                         // Only WCF client channels are closed explicitly; any other
                         // IDmsDriverService the factory returns is only disposed.
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Close runs before Dispose. If Close throws on a faulted channel, Dispose
-                        // is skipped, and that exception replaces whatever was propagating from
-                        // the try block.
-                        channel.Dispose();
+                        // Close or Abort runs before Dispose. A faulted channel is aborted, so
+                        // Dispose still runs and the exception from the try block propagates.
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -167,11 +164,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose is skipped if Close throws, and the Close exception then hides
-                        // any earlier one.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -236,11 +229,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose follows Close; a throwing Close skips it and replaces any
-                        // exception from the try block.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -306,10 +295,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose runs only if Close completes without throwing.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -358,10 +344,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose follows Close; an exception from Close skips it.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -429,9 +412,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -496,9 +477,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -558,9 +537,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -620,9 +597,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -682,9 +657,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -745,9 +718,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }
@@ -807,10 +778,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (channel != null)
                     {
-                        if (channel is IClientChannel client)
-                            client.Close();
-                        // Dispose runs only after Close succeeds; a throwing Close skips it.
-                        channel.Dispose();
+                        CloseProxy(channel);
                     }
                 }
             }

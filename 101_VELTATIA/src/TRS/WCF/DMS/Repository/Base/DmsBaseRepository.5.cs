@@ -76,12 +76,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 finally
                 {
                     // The proxy is null only when the factory itself threw, so there is nothing to
-                    // close. Otherwise the channel is closed before it is disposed, and this runs
-                    // on success, failure and exception alike.
+                    // close. Otherwise the channel is closed, or aborted if closing fails, before
+                    // it is disposed, and this runs on success, failure and exception alike.
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -132,8 +131,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -181,8 +179,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -232,8 +229,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -286,8 +282,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -341,8 +336,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -393,8 +387,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -436,8 +429,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -479,8 +471,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -532,8 +523,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -582,8 +572,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -633,8 +622,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }
@@ -683,8 +671,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (proxy != null)
                     {
-                        ((proxy as IClientChannel))?.Close();
-                        proxy.Dispose();
+                        CloseProxy(proxy);
                     }
                 }
             }

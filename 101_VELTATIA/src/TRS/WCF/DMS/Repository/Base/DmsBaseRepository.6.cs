@@ -96,11 +96,10 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // exception leaves the method.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
                         // Close runs first so a channel that opened can shut down in an orderly
                         // way. Dispose then releases the proxy in every case, including when the
                         // proxy is not an IClientChannel and Close was skipped.
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -156,8 +155,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // This is skipped when Create threw, because then no proxy exists to close.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -211,8 +209,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -264,8 +261,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -317,8 +313,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -370,8 +365,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -422,8 +416,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -475,8 +468,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -531,8 +523,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }
@@ -588,8 +579,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // This is skipped when Create threw, because then there is no proxy to close.
                     if (driverService != null)
                     {
-                        (driverService as IClientChannel)?.Close();
-                        driverService.Dispose();
+                        CloseProxy(driverService);
                     }
                 }
             }

@@ -75,14 +75,11 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                     // dispose in that case.
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        // Close runs only when the proxy is a WCF channel; if the channel is
-                        // Faulted, Close throws, and that exception from the finally block
-                        // replaces any exception already being propagated.
-                        proxy?.Close();
-
+                        // Close runs only when the proxy is a WCF channel; a Faulted channel is
+                        // aborted instead, since Close would throw and replace any exception
+                        // already being propagated.
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -135,11 +132,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -191,11 +185,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -236,11 +227,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -280,10 +268,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -323,11 +309,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -366,11 +349,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -417,11 +397,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -469,11 +446,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -562,11 +536,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
@@ -606,11 +577,8 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     if (dmsServiceProxy != null)
                     {
-                        IClientChannel proxy = dmsServiceProxy as IClientChannel;
-                        proxy?.Close();
-
                         // Do not do it if you have cached it
-                        dmsServiceProxy.Dispose();
+                        CloseProxy(dmsServiceProxy);
                     }
                 }
             }
