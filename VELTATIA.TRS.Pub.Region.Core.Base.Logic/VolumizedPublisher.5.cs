@@ -666,7 +666,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                         pdfPage.Renew();
                     }
 
-                    // TRS 29180 - add superscript
+                    // Add superscript
                     // Stamp the Xref number in upper right corner.
                     if (_targetPub.PubOptions.XRefAddSuperScript)
                     {
@@ -710,7 +710,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                                 pdfPage.Renew();
                                 break;
                         }
-                        // Fix for TRS-32026 XREF text angle set back to original angle
+                        // XREF text angle set back to original angle
                         xrefText.Angle = 0;
                     }
                 }

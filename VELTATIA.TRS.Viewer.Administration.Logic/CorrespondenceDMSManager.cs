@@ -159,7 +159,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Logic
         private DataTable CreateTableSchema()
         {
             DataTable dataTable = new DataTable("CorespondenceDMS");
-            //Added Object ID for download all file ticket DLLFV-1033
+            //Added Object ID for download all file
             dataTable.Columns.AddRange( new DataColumn[]{ new DataColumn("Document Name", typeof(string)),
                                                           new DataColumn("Modified Date", typeof(DateTime)),
                                                           new DataColumn("Url", typeof(string)),

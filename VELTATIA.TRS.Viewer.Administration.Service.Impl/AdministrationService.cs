@@ -905,7 +905,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Impl
         }
         #endregion
 
-        #region USER STORY 113825 - [Admin] Configure Correspondence Settings (DMS, FDRD)
+        #region [Admin] Configure Correspondence Settings (DMS, FDRD)
         private ICorrespondenceSettingsBusiness GetCorrespondenceSettingsBusiness(bool isTransaction = false)
         {
             try
@@ -1093,7 +1093,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Impl
 
         #endregion
 
-        #region [USER STORY 119829] - [Admin] Correspondence Management (US 1)
+        #region [Admin] Correspondence Management
         /// <summary>
         /// Get DMS Correspondence Settings
         /// </summary>
@@ -1130,7 +1130,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Impl
         }
         #endregion
 
-        #region US112042 Configure Subtype
+        #region Configure Subtype
 
         private ISubTypeDBAccess _subTypeDBAccessWithoutTransaction = null;
         private ISubTypeDBAccess _subTypeDBAccessWithTransaction = null;
@@ -1268,9 +1268,9 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Impl
             }
         }
 
-        #endregion US112042 Configure Subtype
+        #endregion Configure Subtype
 
-        #region USER STORY 113825 Tortenex - [Admin] Configure Correspondence Settings (Tortenex)
+        #region [Admin] Configure Correspondence Settings (Tortenex)
 
         /// <summary>
         /// GetTortenexConfigSettings
@@ -1393,7 +1393,7 @@ namespace VELTATIA.TRS.Viewer.Administration.Service.Impl
 
         #endregion
 
-        #region [US 131167] SDC - [Admin] Configure Submission Gateway Connection (Webtop/ESG)
+        #region SDC - [Admin] Configure Submission Gateway Connection (Webtop/ESG)
 
         public bool SaveAdminSubmissionGateway(AdminSubmissionGatewayModel model)
         {

@@ -407,7 +407,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 //Check whether Ectd has Regional BackboneFilePath or not?
                 if (dossierType == "eCTD")
                 {
-                    //Fix E2E ViewerUAT-758: US Folder: The value of region received "UNKNOWN".
+                    //US Folder: The value of region received "UNKNOWN".
                     if (string.IsNullOrEmpty(app.Region))
 						return ValidateSubmissionEnum.MissingRegionInformation;
                     

@@ -362,7 +362,6 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             return value;
         }
 
-        #region Sprint-31
         public string GetCodebyLeafPath(string leafPath, string langCode, string templateName = null)
         {
             if (string.IsNullOrEmpty(templateName)) templateName = EAEUConstants.TemplateNameOutlineTree;
@@ -417,6 +416,5 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             }
             return code;
         }
-        #endregion
     }
 }

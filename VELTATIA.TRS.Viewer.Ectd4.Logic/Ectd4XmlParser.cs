@@ -611,14 +611,14 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 				// added again.
 				if (code == null && status != null && status.GetAttributeValueInXmlNode(XMLNodeName.CODE) == "suspended")
 				{
-					// ICH-14716_Rule_ID_localxlink_version_04_CRm5_2._ElneRen5_2-1-3_GB.xml missing code use cou id as cou code
+					// Missing code use cou id as cou code
 					if (!submission.AllNodeContent.ContainsKey(EmptyCOU))
 						ProcessLeafNode(com, componentOf1, submission, "", "", null, EmptyCOU);
 					else
 					{
 						var comId = com.Elements().FirstOrDefault(c => String.Compare(c.GetXmlNodeName(), XMLNodeName.ID) == 0).GetAttributeValueInXmlNode(XMLAttributeName.ROOT);
 						var leaf = submission.AllNodeContent.GetLeafContent(comId, "");
-						// ICH-14008_Rule_ID_attribute_39_crlocal_5._ETr5.3.5.2-16.xml some document has old submission id as cou code
+						// Some document has old submission id as cou code
 						if (leaf == null)
 							ProcessLeafNode(com, componentOf1, submission, "", "", null, EmptyCOU);
 					}
@@ -657,7 +657,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 				else
 				{
 					var leaf = submission.AllNodeContent.GetLeafContent(documentReferenceId, "");
-					// ICH-14008_Rule_ID_attribute_39_crlocal_5._ETr5.3.5.2-16.xml some document has old submission id as cou code
+					// Some document has old submission id as cou code
 					if (leaf == null)
 						ProcessLeafNode(document, componentOf1, submission, "", "", null, EmptyCOU);
 				}
@@ -762,7 +762,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 				var displayNameValue = METADATA_NULL_VALUE;
 
 				DescriptionTitle title = new DescriptionTitle();
-				//Ticket ALMEU#2008-#3197 - if the item code have @updateMode="R", adding it to  update title node
+				//If the item code have @updateMode="R", adding it to  update title node
 				if (displayNameXml != null && displayNameXml.Attributes().Any(a => String.Compare(a.Name.LocalName, XMLAttributeName.VALUE) == 0))
 				{
 					displayNameValue = displayNameXml.GetAttributeValueInXmlNode(XMLNodeName.VALUE);
@@ -1280,7 +1280,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 					title.Description = title.Description + EctdConstant.COLON + EctdConstant.WHITESPACE + displayNameValue;
 					title.KeywordDefinitionCode = keyWordCode;
 					title.Value = displayNameValue;
-					//Ticket ALMEU#2008-#3197 - if the item code have @updateMode="R", adding it to  update title node
+					//If the item code have @updateMode="R", adding it to  update title node
 					if ((displayNameXml.Attributes().Any(a => String.Compare(a.Name.LocalName, EctdConstant.UPDATEMODE) == 0)))
 					{
 						var updateMode = displayNameXml.GetAttributeValueInXmlNode(EctdConstant.UPDATEMODE);
@@ -1397,7 +1397,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 			else if (!string.IsNullOrEmpty(root))
 				LeafReferences[root] = leaf;
 
-			//ICH-14716_Rule_ID_localxlink_version_04_CRm5_2._ElneRen5_2-1-3_GB.xml missing code use cou id as cou code
+			//Missing code use cou id as cou code
 			if (document == null && leafXPath == EmptyCOU && xmContextNode.Name.LocalName == XMLNodeName.DOCUMENT)
 				document = xmContextNode;
 			if (document != null)
@@ -1411,7 +1411,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 					leaf.UpdateMode = updateMode;
 					leaf.UpdatedTitle = leaf.Title;
 					//Sometimes the title is updated by eu-remote, but the updatedMode is empty in the title node, so we need to get reference Rootid
-					//Example: ICH-14716_Rule_ID_localxlink_version_04, \m5\ru_elneren5_2-1-3.xml
+					//Example: \m5\ru_elneren5_2-1-3.xml
 					if (leafXPath == EmptyCOU && string.IsNullOrEmpty(leaf.ReferenceDocumentId))
 						leaf.ReferenceDocumentId = GetXmlSingleNode(document, XMLNodeName.ID).GetAttributeValueInXmlNode(XMLAttributeName.ROOT);
 				}
@@ -1428,7 +1428,6 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 					{
 						leaf.IsReferenceLeaf = true;
 					}
-					//Enhancement request-3406
 					else
 					{
 						// The first folder of the href selects a ModuleType after upper-casing, so
@@ -1873,7 +1872,6 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 					//<contextOfUse>
 					//<id root="136409"></id>
 					//<component>
-					//ICH-14008_Rule_ID_attribute_39_crlocal_5._ETr5.3.5.2-16.xml
 					var Id = GetXmlSingleNode(xmContextNode, XMLNodeName.ID).GetAttributeValueInXmlNode(XMLAttributeName.ROOT);
 					xmlLeaf.EctdAttributes.Add("ID", Id);
 

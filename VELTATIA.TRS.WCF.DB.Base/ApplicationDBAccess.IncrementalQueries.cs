@@ -56,10 +56,9 @@ namespace VELTATIA.TRS.WCF.DB.Base
                string includeParentSql = includeParent ? "ecNG1.parentkey <> -1" : "ecNG1.parentkey = -1";
                DataTable dtPrimaryNodeGroups = null;
 
-               /* LEGO-713 fix - If no primary submission key then return null */
+               /* If no primary submission key then return null */
                if (string.IsNullOrEmpty(primarySubmissionKeys))
                   return dtPrimaryNodeGroups;
-               /* LEGO-713 fix - End */
 
                try
                {
@@ -69,7 +68,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                   dtPrimaryNodeGroups = new DataTable("ectd_primary_nodegroup");
 
 
-                  /* LEGO-713 fix - Retireve values from ectd_nodegroup table by using primarySubmissionKeys */
+                  /* Retireve values from ectd_nodegroup table by using primarySubmissionKeys */
                   string sqlcmd = $@"SELECT priNG.*,
                                 (SELECT eTe.Category
                                   FROM ectd_nodegroup ecNG1 INNER Join ectd_submission s ON ecNG1.submissionkey = s.submissionkey 
@@ -91,7 +90,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
                   dtPrimaryNodeGroups = TrsGenericConnectCommand1Param<DataTable, string>("Get NodeGroup by Application", CommandType.Text
                      , sqlcmd, QueryTableDelegate, "ectd_primary_nodegroup");
 
-                  /* LEGO-713 fix - End */
                }
                catch (Exception ex)
                {
@@ -132,7 +130,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
                      // batches of 100, 100 and 50. An empty list gives 0 batches.
                      if ((intLoop * 100) < submissionKeyList.Count()) { intLoop++; }
 
-                     /* Fix 51849 - Bugzilla Failing Test Case */
                      /* create an array of tables - one per thread */
                      ConcurrentBag<DataTable> loDataTables = new ConcurrentBag<DataTable>();
 
@@ -187,7 +184,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         else
                            dtMetadata.Merge(filteredDataTable);
                      }
-                     /* Fix 51849 - Bugzilla Failing Test Case - END */
                   }
                   catch (Exception ex)
                   {
@@ -234,7 +230,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
                            // 100 and one of 1.
                            if ((intLoop * 100) < submissionKeyList.Count()) { intLoop++; }
 
-                           /* Fix 51849 - Bugzilla Failing Test Case - BEGIN */
                            /* create an array of tables - one per thread */
                            ConcurrentBag<DataTable> loDataTables = new ConcurrentBag<DataTable>();
 
@@ -284,7 +279,6 @@ namespace VELTATIA.TRS.WCF.DB.Base
                                  dtFolderNodes.Merge(dtMerge);
                            }
                         }
-                        /* Fix 51849 - Bugzilla Failing Test Case - END */
                         catch (Exception ex)
                         {
                            if (Log.IsErrorEnabled)

@@ -414,7 +414,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    //PostgreSql case 01864, space is not allow before '?'
+                    //PostgreSql, space is not allow before '?'
                     //SQl ,space is allowed
                     if ((DbProvider)GetDbProvider() == DbProvider.POSTGRES)
                     {

@@ -480,7 +480,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
             if (property != null)
             {
-                //set Title fix defect 20210
+                //set Title
 
                 object tt = property.GetValue("XmlLang");
                 if(tt!=null)
@@ -500,7 +500,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
             if (string.IsNullOrWhiteSpace(autoTitle))
             {
-                //set Title fix defect 20210
+                //set Title
                 var languages = this.GetFrameworkCommonLogic().GetSupportLanguageCode(leaf.Submission?.RegionConfiguration);
                 if (languages != null)
                 {

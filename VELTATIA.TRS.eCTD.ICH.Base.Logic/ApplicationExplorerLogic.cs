@@ -634,7 +634,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             else
                             {
                                 var value = (currentfolder.NodeGroup.Properties as MetaDataCollection).GetMetaDataValue(MetadataVariableObject.Appendix32AMetadataFolderName);
-                                // 12952 :Error in metadata titles specific to traditionally approved templates
+                                // Error in metadata titles specific to traditionally approved templates
                                 if (!StringHelper.IsNullOrEmpty(value, true))
                                 {
                                     nameWithSuffix = value;

@@ -192,12 +192,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             {
                 if (name != null && name != string.Empty)
                 {
-                    //bug 72041:
                     title = FileObjectService.Value.RemoveInvalidXMLCharacters(name, 512);
                 }
             }
-            //bug 77750:
-            n.Name = n.Description = title;//task 72624: Problem setting Custom Title in eCTD Setting, BUG-S8U-MWG
+            n.Name = n.Description = title;
 
             // Reading LeafType can throw when the file cannot be reached; the leaf is then stored
             // as Other.
@@ -412,7 +410,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                         {
                             IFile dmsfile = leaf.OpenDmsFile();
 
-                            //bug 49161:If it's not HasLocalCopy, use server-side copy
+                            //If it's not HasLocalCopy, use server-side copy
                             if (!dmsfile.HasLocalCopy)
                             {
                                 IDirectoryPath p = folder.Path;

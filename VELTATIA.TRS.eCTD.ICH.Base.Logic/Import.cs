@@ -1440,7 +1440,6 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             xmlDocument.SetTypeAttribute(newLeafElement);
 
             // Checksum subelements:
-            // SRMP-1239/TRSLXUAT-4939
             if (eaeuProperties != null)
             {
                 eaeuProperties.TryGetValue(drugAttributeEnumTextAlgKey, out checkAlg);
@@ -2428,7 +2427,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
         private bool IsIchLeaf(string path)
         {
-            // We need to convert "\" into "/": SRMP-1240/TRSLXUAT-4940
+            // We need to convert "\" into "/"
             path = path.Replace("\\", "/");
             // Only module 2 to 5 paths count as ICH leaves; module 1 content is regional.
             return !string.IsNullOrEmpty(path) && (path.StartsWith(@"m2/") || path.StartsWith(@"m3/") || path.StartsWith(@"m4/") || path.StartsWith(@"m5/"));

@@ -110,13 +110,12 @@ namespace VELTATIA.TRS.API.Core.Services
 
         private TrsUser velvoVoUser { get { return CreateTrsUser(); } }
 
-        //EPIC 41156
         public string AuthType { get; set; }
-        #region ER09 Password reset UserAccessToken.
+        #region Password reset UserAccessToken.
         public Func<IConfiguration> GetConfiguration { get; set; }
         private IConfiguration _configuration;
 
-        //End ER09
+        //End Password reset UserAccessToken.
         protected IConfiguration Configuration
         {
             get
@@ -414,7 +413,7 @@ namespace VELTATIA.TRS.API.Core.Services
 
         public Task ValidateUserLogon(VelvovoUsergroup user)
         {
-            //BugFix 66117 - Check the user has to change password 
+            //Check the user has to change password 
             if (((user.Status & (long)USERS.ChangeOnLogon) > 0))
             {
                 throw new ChangePasswordRequiredException(
@@ -422,14 +421,13 @@ namespace VELTATIA.TRS.API.Core.Services
             }
             // Validate Password Expiration
 
-            //BugFix 65491 (Unable to login whilst user is set to 'Exempt from password expiration')
+            //A user set to 'Exempt from password expiration' skips the expiration check
             if (((user.Status & (long)USERS.Exempt) > 0))
             {
                 return Task.CompletedTask;
             }
             IConfig config = GetConfig();
 
-            //BugFix 65491 Change the variable name to passwordExpirationConfig
             int passwordExpirationConfig = config.GetConfig(PasswordSettingsKey, PasswordExpirationKey).GetInt32(0);
 
             if (passwordExpirationConfig > 0)
@@ -564,7 +562,6 @@ namespace VELTATIA.TRS.API.Core.Services
             var userTokenCK = $"{clientIP}_{username}_token";
 
             #region Security multiple Click check
-            //EPIC #35740
             bool result = false;
 
             long? userKeyData = 0;
@@ -1394,7 +1391,7 @@ namespace VELTATIA.TRS.API.Core.Services
                     containLastName = password.ToLower().Contains(model.LastName.ToLower());
                 }
 
-                if ((!containUsername) | containFirstName | containLastName)  //ER09 - AR09 #7
+                if ((!containUsername) | containFirstName | containLastName)
                 {
                     value = new { flag = true, type = "containUsername", option = "" };
                     dataValidate.Add(value);
@@ -1478,7 +1475,7 @@ namespace VELTATIA.TRS.API.Core.Services
             {
                 List<int> settings = new List<int>();
                 //get user setting            
-                int userLengthData = GetConfig().GetConfig(UserSettingsKey, UserMaxLength).GetInt32(_defaultUsernameLength);  //EPIC 41156 && ER09 Max Length              
+                int userLengthData = GetConfig().GetConfig(UserSettingsKey, UserMaxLength).GetInt32(_defaultUsernameLength);  //Max Length              
                 settings.Add(userLengthData);
                 int passwordLengthData = _configBusiness.GetMaximumPasswordLength();
                 settings.Add(passwordLengthData);                
@@ -1621,7 +1618,7 @@ namespace VELTATIA.TRS.API.Core.Services
             if (ipAddress.StringValue != null)
             {
                 var latestTime = DateTime.Parse(ipAddress.StringValue);
-                //Epic #35740 change hard code to getting value from setting
+                //the block time comes from the setting
                 int timeRange = AppSetting.IPAddressBlockTime;
                 latestTime = latestTime.AddMinutes(timeRange);
                 //if lastest time is large or equal than current time

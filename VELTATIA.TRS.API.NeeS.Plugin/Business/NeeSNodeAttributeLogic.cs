@@ -872,7 +872,6 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 IVolume volume = node.Volume;
 
                 // Users are not allowed to modify the value when the node is in grouped state
-                // Update ticket RTS-10273
                 if (!node.Volume.IsLockedOrGrouped && node.Volume.IsLockedOrGroupedFromDB)
                 {
                     if (node.Volume.IsLocked)
@@ -1134,7 +1133,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 nodeAttributeDocument.Source = dmsFile.FullPath;
 
                 // Determine if the "Disabled Prompt Massage" option is checked."
-                // RTS-9301: If that option is checked, the prompt message will not be displayed.
+                // If that option is checked, the prompt message will not be displayed.
                 nodeAttributeDocument.AllowDocumentBindVersionDisableMessagePrompt = UpdateDocumentBindVersionDisableMessagePrompt();
 
                 nodeAttributeDocument.AllowUpdatePageCountandTimeStamp = NodeAttributePadLogicService.CheckPageCountandTimeStamp(selectedNode: node, dms: dmsFile, document: doc);

@@ -283,7 +283,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         }
         #endregion
 
-        #region URIG-191 Load all Tables
+        #region Load all Tables
         /// <summary>
         /// Lists every table with no filtering or colour. On cancellation it returns null instead
         /// of a partial list, so callers must handle null.

@@ -620,7 +620,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 //add for eCTD publication
                 if (newPublicationModel.SelectFromeCTD && customObject != null)
                 {
-                    customObject.WizType = WizType.Submission; //NeeS-1487
+                    customObject.WizType = WizType.Submission;
                     var submissions = this.PublicationIntegration.ParseSubmisionInfo(newPublicationModel.NeesSubmissionInfo);
                     customObject.SubmissionInfos.AddRange(PublicationExplorerService.GetSortedHashValues(submissions));
 
@@ -652,7 +652,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     {
                         if (newPublicationModel.SelectFromeCTD == false)
                         {
-                            customObject.WizType = WizType.SubmissionTemplate; //NeeS-1487
+                            customObject.WizType = WizType.SubmissionTemplate;
                         }
 
                         customObject.TemplatePublication = publicationTemplateSource;
@@ -665,7 +665,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     {
                         if (newPublicationModel.SelectFromeCTD == false)
                         {
-                            customObject.WizType = WizType.SubmissionOriginal; //NeeS-1487
+                            customObject.WizType = WizType.SubmissionOriginal;
                         }
                     }
                 }

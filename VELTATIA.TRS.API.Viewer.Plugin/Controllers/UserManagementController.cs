@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
         }
 
-        #region Task 4323 User Mapping and Validation Credentials
+        #region User Mapping and Validation Credentials
         [HttpPost]
         [Route("VerifyUserWithEncrypt")]
         public async Task<IActionResult> VerifyUserWithEncrypt([Microsoft.AspNetCore.Mvc.FromBody] User model)
@@ -1520,7 +1520,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         }
         #endregion
 
-        #region Task 4323 User Mapping and Validation Credentials
+        #region User Mapping and Validation Credentials
         private IPasswordSettingsBusiness GetPasswordSettingsBusiness(bool isTransaction = false)
         {
             try

@@ -782,7 +782,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     var vcmBookmark = CreateVcmBookmark();
 
                     // If the DM item does not exist for the original file key, the links will be in an orphaned state and will require
-                    // problem report #29243 to resolve. Until that is done, the links can't be moved with the file key has changed becasue the
+                    // a separate fix to resolve. Until that is done, the links can't be moved with the file key has changed becasue the
                     // DestDocKeyName parameter does not exist anywhere.
                     // fix VLM update
                     if (isVLMsUpdated |

@@ -43,7 +43,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         [Dependency]
         public Func<Application> GetApplication { get; set; }
 
-        //TRANSQVIST-202: Copy And Paste not enabled for Created Leaves - Start
+        //Copy And Paste not enabled for Created Leaves - Start
         public async Task<bool> IsEnabledCopy(long applicationKey, long submissionNumber, List<EctdNodeDataObject> selectedEctdNodeObjects)
         {
             bool copyEnabled = false;
@@ -135,7 +135,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     return false;
                 }
 
-                //TRANSQVIST-202: Copy And Paste not enabled for Created Leaves - End
+                //Copy And Paste not enabled for Created Leaves - End
                 if (!isfaCopyPasteAllowed)
                 {
                     Modules selectedModule = Modules.None;
@@ -429,7 +429,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 }
             }
 
-            //TRANSQVIST-187 - Checking wheather module privileges are inconsistent - Starts
+            //Checking wheather module privileges are inconsistent - Starts
             AccessPrivileges priviledge = AccessPrivileges.EditM1;
             // The module comes from the target leaf if there is one, otherwise from the target
             // folder.

@@ -990,7 +990,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                     // Only the first path stored for an image name is kept.
                                     if (!updatedImages.ContainsKey(imageFileName))
                                     {
-                                        //First Time, Add the happened images- this contains the full path with version binding - fix bug 29630
+                                        //First Time, Add the happened images- this contains the full path with version binding
                                         updatedImages.Add(imageFileName, filePath);
                                     }
 

@@ -122,7 +122,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         public IList<LockSection> GetLockSectionList(long subId, EctdTreeNode node = null)
         {
             IList<LockSection> lockSectionList = new List<LockSection>();
-            // #4487 Admin perfomed unlock procedure based on UAT Defect.docx tab MD unlock
+            // Admin perfomed unlock procedure
             var submission = Submisstion().GetSubmission(subId);
             var hasPrivilegeLock = false;
             if (submission != null && node != null)
@@ -289,7 +289,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             try
             {
-                // #4487 Admin perfomed unlock procedure based on UAT Defect.docx tab MD unlock
+                // Admin perfomed unlock procedure
                 var hasPrivilegeLock = false;
                 if (folderObject != null)
                 {

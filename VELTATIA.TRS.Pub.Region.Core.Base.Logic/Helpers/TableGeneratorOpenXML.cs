@@ -1257,7 +1257,6 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                         //// Set the Row Top in its page
                         double rowTop = cell.Range.GetVerticalPositionRelativeToPage();
 
-                        // see task TRSTS-142 for further reference
                         if (this.AddForRepeatingRow && pageNum > 1 & firstLoopFinished)
                         {
                             rowTop += firstRowHeight;

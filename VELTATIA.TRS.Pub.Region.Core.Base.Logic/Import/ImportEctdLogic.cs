@@ -13,7 +13,7 @@ using Unity;
 namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Import
 {
     /// <summary>
-    ///     IRMU-15380 格式XML的导入处理类
+    ///     eCTD 格式XML的导入处理类
     /// </summary>
     public partial class ImportEctdLogic : IImportEctdLogic
     {

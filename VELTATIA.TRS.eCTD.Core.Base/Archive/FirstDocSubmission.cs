@@ -30,8 +30,8 @@ public class FirstDocSubmission : IDisposable
     private readonly DmsVolume volume;
     private IDictionary mediaTypes;
     private string defaultMediaType;
-    private readonly string xmlContentType = "crtext"; //AR65454 RTC 292791 Changes 
-    private readonly string transformTxtToPdfContentType = "pdf";  //AR65454 RTC 292791 Changes
+    private readonly string xmlContentType = "crtext";
+    private readonly string transformTxtToPdfContentType = "pdf";
     [Dependency]
 
     public Lazy<Common.Core.Interface.IServiceHelper> ServiceHelper { get; set; }
@@ -104,7 +104,6 @@ public class FirstDocSubmission : IDisposable
     if (objectName == "index" && link == string.Empty) return string.Empty; // The index.xml can not have a link element.
     else
     {
-      // AR65454 RTC 292791 Changes Start
       bool isTransformedToPdfFormat = false;
       // With TransformTxttoPdfContentType true, .txt is mapped as "pdf" in the later content-type
       // lookup.
@@ -112,7 +111,6 @@ public class FirstDocSubmission : IDisposable
       {
         dosExtension = transformTxtToPdfContentType;
       }
-      // AR65454 RTC 292791 Changes End
       FdkEctdConnectorPortClient service = CreateService();
       service.Open();
 

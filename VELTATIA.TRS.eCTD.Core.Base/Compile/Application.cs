@@ -46,7 +46,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 {
                     foreach (ISubmission submission in Handle.Submissions)
                     {
-                        //series #8755
                         Agent.Interface.Compile.ICompileSubmission sub = CreateCompileSubmissionWith2Params(this, submission);
                         if (sub != null)
                         {

@@ -838,7 +838,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 // Lifecycle grouping only happens when the children span more than one S key; with
                 // a single key the plain sort order stands. Children without a numeric
                 // internalLifeCycleOrigin are never grouped.
-                if(queue.Count>1)//refer to ECD-4451
+                if(queue.Count>1)
                 {
                     if (child.HasAttribute("internalLifeCycleOrigin"))
                     {
@@ -1325,7 +1325,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             var temp = new List<ILeaf>();
             foreach (ILeaf leaf in agentLeafs)
             {
-                // ECD-5381
                 DmsFile draftFile = null;
                 try
                 {
@@ -1355,7 +1354,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 temp.Add(leaf);
             }
 
-            // ref ECD-4275. need to sort the leaves list for reactivated leaves.
+            // Need to sort the leaves list for reactivated leaves.
             agentLeafs = this.SortForReactiveLeafs(temp);
 
             ProcessAgentLeaves(xmlDocument, agentLeafs);
@@ -1364,7 +1363,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         /// <summary>
         /// Puts a 'delete' leaf before the preceding 'create' leaf when the delete leaf belongs to the
         /// lifecycle of the create leaf within the same submission.
-        /// Ref ECD-4275
         /// </summary>
         /// <param name="agentLeafs"></param>
         /// <returns></returns>
@@ -1511,7 +1509,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 ILeafElement leafElement = this.CreateLeafElement(xmlDocument, leaf);
                 VELTATIA.TRS.eCTD.Core.Interface.Xml.IFolder xmlFolder = this.GetXmlFolder.Open(element);
 
-                // Added rename-handling, ECD-3794 
+                // Rename handling
                 ILeafElement leafExistInSubmission = xmlFolder.SelectLeaf(leaf.Id);
                 // An entry with the same leaf id already in the folder is replaced in place, which
                 // keeps its position after a rename.
@@ -1536,7 +1534,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                         {
                             xmlFolder.ReplaceLeaf(leafElement, leafExistInSubmission);
                         }
-                        //else if operation is append, ECD-4245 
+                        //else if operation is append
                         else if (leaf.Operation == Operation.Append)
                         {
                             // there might be more than one modifying element here, find the last one
@@ -2282,7 +2280,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 string.IsNullOrEmpty(rootPath))
                 return false;
 
-            //E2B-10152 Switched checking file from index.xml to index-R0-2.xml
+            //Checks index-R0-2.xml instead of index.xml
             var indexFile = string.IsNullOrEmpty(Settings.R022IndexName) ? IndexR022XmlDocument.IndexFileName : Settings.R022IndexName;
             string filePath = System.IO.Path.Combine(appName, sequenceNumber, indexFile);
             var path = CompileSettings.CreateDmsDirectoryPath(rootPath).Combine(filePath, true, Settings.TargetDocumentType);
@@ -2498,7 +2496,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                     {
                         //Taking care of the reference link-r01
                         //Set to "Compiled" to be handled by the switch for generating index.xml
-                        //Testcase Reference in E2B-11290
                         if (isReference && leafHandle.LeafNodeStatus == LeafStatus.Compile)
                         {
                             leafHandle.LeafNodeStatus = LeafStatus.Compiled;
@@ -2908,7 +2905,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 //Add to value
                 var value = property.GetValue(kvp.Key, string.Empty)?.ToString();
 
-                /*Customer requirement ECD-4213: Actual filename when operated with ExcludePdfBinaries option */
+                /*Actual filename when operated with ExcludePdfBinaries option */
                 bool excludePdfBinariesOption = leaf?.Settings?.Job?.Options?.ExcludePdfBinaries ?? false;
                 // With ExcludePdfBinaries set, the DocName attribute carries the leaf href instead
                 // of the stored property.

@@ -94,7 +94,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
         }
         #endregion
 
-        //series #8755
         public virtual ILeafElement CreateLeaf(BaseCompiler srcSub, ILeaf srcLeaf, IFile file,
             IXmlDocument dstNodeGroup)
         {

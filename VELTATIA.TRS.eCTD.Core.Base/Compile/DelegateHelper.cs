@@ -90,7 +90,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             {
                 DmsFile file = leafElement.OpenDmsFile().Handle;
 
-                // OT 56607: Changes to the stamping signature modify the actual file and the file attributes,
+                // Changes to the stamping signature modify the actual file and the file attributes,
                 // so a change of the file attributes may indeed mean that the file has changed. This includes
                 // file copy which does not change the actual file's LastWriteTime. So use the maximum of
                 // CreationTime and LastWriteTime to cover both cases.
@@ -180,7 +180,6 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             // file are already updated.
             leaf.Checksum = checksum;
 
-            //series #8755
             if (file != null)
                 file.Checksum = checksum;
 

@@ -42,7 +42,6 @@ public class ImageHandler : AbstractCopyFile
             // image are written.
             var md5 = DmsAccessUtil.GetLocalFileCheckSum(file);
 
-            // Defect: 7087, 7055
             // If md5 is empty/0, we doesn't allow to view this image if we convert it to Jpeg
             if (!string.IsNullOrEmpty(md5))
             {
@@ -76,7 +75,7 @@ public class ImageHandler : AbstractCopyFile
     protected override void UpdateFileInformation(FileCopyInfo infor, ProcessList.ProcessFile processFile)
     {
         base.UpdateFileInformation(infor, processFile);
-        // Defect: 6898, we need to update the destination path
+        // We need to update the destination path
         var extension = Path.GetExtension(processFile.SourceFile);
         // The path gets the converted suffix only when the copy was made. Ignored types keep their
         // own extension for the MIME lookup.
@@ -89,7 +88,7 @@ public class ImageHandler : AbstractCopyFile
             }
             infor.DestinationCachedPath = infor.DestinationCachedPath + "." + extension;
         }
-        // Defect: 6895, we need to update the content type for this file
+        // We need to update the content type for this file
         infor.ContentType = FileFormat.Instance.GetMIMETypeByExtension(extension);
     }
 }

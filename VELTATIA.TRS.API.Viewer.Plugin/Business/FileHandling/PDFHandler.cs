@@ -116,7 +116,7 @@ public class PDFHandler : AbstractCopyFile
             file.WriteLine(string.Format("<InitialID>{0}</InitialID>", System.Net.WebUtility.HtmlEncode(dmsFile.InitialID)));
             file.WriteLine(string.Format("<VersionLabel>{0}</VersionLabel>", dmsFile.VersionLabel));
             file.WriteLine(string.Format("<ContentType>{0}</ContentType>", dmsFile.ContentType));
-            // Updated for defect fixing 2007, we need to use file name we generated because we can have connection PDF
+            // We need to use file name we generated because we can have connection PDF
             file.WriteLine(string.Format("<CachePath>{0}</CachePath>", Common.Win.IO.Path.GetFileName(processFile.DestinationFile)));
             file.WriteLine(string.Format("<FileName>{0}</FileName>", System.Net.WebUtility.HtmlEncode(processFile.SourceFile)));
             file.WriteLine("</PDFDocument>");

@@ -207,7 +207,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Pads
                 var interfaceObj = MyReviewService();
                 interfaceObj.Data2Object(reviaw);
                 interfaceObj.User = this.LoggedinUser;
-                // GBPY-1283: In MyReview don't show leaves with no permission of the application where file locates
+                // In MyReview don't show leaves with no permission of the application where file locates
                 if (!ht.ContainsKey(interfaceObj.ItemName))
                 {
                     continue;

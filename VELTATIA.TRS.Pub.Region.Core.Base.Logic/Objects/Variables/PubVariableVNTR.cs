@@ -62,7 +62,6 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
       {
         IPubOptions pubOptions = pub.PubOptions;
 
-        // PUB-1983, PUB-2710
         if (pubOptions.OutputType == OutputType.HybridOutput)
         {
           string message = "Variable VNTR for volume {0} could not be calculated.  There are no volumes in a hybrid publication.";
@@ -133,7 +132,6 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects.Variables
       {
         IPubOptions pubOptions = pub.PubOptions;
 
-        // PUB-1983, PUB-2710
         if (pubOptions.OutputType == OutputType.HybridOutput)
         {
           string message = "Variable VNTR for volume {0} could not be calculated.  There are no volumes in a hybrid publication.";
