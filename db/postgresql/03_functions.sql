@@ -509,7 +509,7 @@ AS $$
     DELETE FROM velvovo_registryvalue WHERE registryvaluekey = p_registryvaluekey;
 $$ LANGUAGE sql;
 
--- Issue 48: the update and delete beside spinsertpropertyvalue (delete gets the same five parameters,
+-- The update and delete beside spinsertpropertyvalue (delete gets the same five parameters,
 -- only the key counts), the release of the section locks older than the cut-off, and a sequence's
 -- attach (0) or detach (1). Each returns how many rows it changed.
 CREATE OR REPLACE FUNCTION spupdatepropertyvalue(p_propertyvaluekey bigint, p_propertykey bigint, p_name varchar,

@@ -828,7 +828,7 @@ namespace Backend.Tests.Plugins
         }
         #endregion
 
-        #region Read under the names they are written (issue 41)
+        #region Read under the names they are written
         [Fact]
         public async Task TheSavedExtendedAccessOfAUserReadsBack()
         {
