@@ -396,7 +396,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
 
             ArrayList listAddUser = new ArrayList();
             // Type 1 is rejected here as invalid information, and no membership change is made.
-            if (type.Value == 1)
+            if (type.Value == (int)PackageObjectType.User)
             {
                 res.Message = "System error";
                 res.ErrorCode = -3;

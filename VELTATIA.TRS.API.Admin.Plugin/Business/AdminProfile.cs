@@ -122,7 +122,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         public async Task<ArrayList> GetUserGroupProfile(long adminType, long userKey, bool isDeleted)
         {
             ArrayList profile = new ArrayList();
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 IUser user = isDeleted ? VELVOVOUser.GetDeletedUser(userKey) : VELVOVOUser.GetUser(userKey, true);
                 // is admin group
@@ -596,7 +596,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         /// <param name="listKeys">List keys.</param>
         public async Task<bool> DeleteUserGroup(long adminType, ArrayList listKeys)
         {
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 foreach (long key in listKeys)
                 {
@@ -624,7 +624,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         {
             Object isDelete = new { result = false, message = "" };
             string tmpUserName = userName.Trim();
-            if (adminType == 1 && VELVOVOUser.GetDeletedUser(tmpUserName) != null)
+            if (adminType == (int)UserGroupType.User && VELVOVOUser.GetDeletedUser(tmpUserName) != null)
             {
                 isDelete = new { result = true, message = "deleted" };
             }
@@ -640,7 +640,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         {
             Object restored = new { result = false, message = "" };
             string tmpUserName = userName.Trim();
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 try
                 {
@@ -684,7 +684,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
             Object exist = new { result = false, message = "" };
             string tmpUserName = userName.Trim();
             TrsUser newTrsUser = this.GetTrsUser();
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 if (VELVOVOUser.GetUser(tmpUserName, true) != null)
                 {
@@ -723,7 +723,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                     invalid = new { result = true, message = "invalid" };
                     return await Task.FromResult(invalid);
                 }
-                if (adminType == 1)
+                if (adminType == (int)UserGroupType.User)
                 {
                     IUser user = VELVOVOUser.GetUserByEmail(tmpEmail);
                     if (user != null)
@@ -766,7 +766,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
             ArrayList ls = new ArrayList();
             bool disable = false;
             bool isSystem = false;
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 if (userKey != 0)
                 {
@@ -850,7 +850,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                 listProduct = new List<string>();
             }
             ArrayList addGroup = new ArrayList();
-            if (type.Value == 1)
+            if (type.Value == (int)PackageObjectType.User)
             {
                 IUser user = isAdd ? VELVOVOUser.GetUser(userName, false) : VELVOVOUser.GetUser(userkey, true);
                 if (user != null)
@@ -1175,7 +1175,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         /// <param name="listKeys">List keys.</param>
         public async Task<bool> CheckUserActivate(long adminType, ArrayList listKeys)
         {
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 return await Task.FromResult(false);
             }
@@ -1222,7 +1222,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         {
             List<string> lstName = new List<string>();
             TrsUser newTrsUser = this.GetTrsUser();
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 foreach (string name in listNames)
                 {
@@ -1245,7 +1245,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
         public async Task<Object> RestoreUserById(long adminType, string userName, ArrayList listKeys)
         {
             Object restored = new { result = false, message = "" };
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 foreach (long item in listKeys)
                 {
