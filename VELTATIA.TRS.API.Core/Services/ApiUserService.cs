@@ -125,7 +125,7 @@ namespace VELTATIA.TRS.API.Core.Services
             ArrayList userGroup = new ArrayList();
             Hashtable existingTable = new Hashtable();
             //User profile
-            if (adminType == 1)
+            if (adminType == (int)UserGroupType.User)
             {
                 IUser user = _userService.GetUser(userKey, true);
                 IRegistry registry =GetRegistryFactory().CreateRegistry(UserLogonFactoryKey);
