@@ -180,7 +180,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             if (((ILeaf)leaf).Submission.ID != sub.ID)
                 priv = ((ILeaf)leaf).Submission.Privileges;
-            if (leaf.LeafNodeStatus != 0)
+            if (leaf.LeafNodeStatus != LeafStatus.Available)
             {
                 return false;
             }

@@ -346,7 +346,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
 
             bool isMemberOfSystemAdministrator = false, isUserLogAdmin = false;
 
-            if (adminType == 1)
+            if (adminType == (long)UserGroupType.User)
             {
                 // A key of 0 skips the user lookup, so no group matches as a member and the list
                 // stays empty.
