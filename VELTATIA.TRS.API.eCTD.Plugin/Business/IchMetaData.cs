@@ -1046,32 +1046,32 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             string str1 = updateMetaDataObject[1][0].NodeGroupID;
             NodeGroupCollection nodeGroups = metaDataService.GetNodeGroups(currentSubmission, str1);
-            string id1 = updateMetaDataObject[0][0].Value;
-            string value1 = updateMetaDataObject[0][0].ID;
-            string id2 = updateMetaDataObject[0][1].Value;
-            string value2 = updateMetaDataObject[0][1].ID;
-            string id3 = updateMetaDataObject[0][2].Value;
-            string value3 = updateMetaDataObject[0][2].ID;
-            string id4 = updateMetaDataObject[0][3].Value;
-            string value4 = updateMetaDataObject[0][3].ID;
-            string id5 = updateMetaDataObject[0][4].Value;
-            string value5 = updateMetaDataObject[0][4].ID;
-            string id6 = updateMetaDataObject[0][5].Value;
-            string value6 = updateMetaDataObject[0][5].ID;
+            string product = updateMetaDataObject[0][0].Value;
+            string productId = updateMetaDataObject[0][0].ID;
+            string substance = updateMetaDataObject[0][1].Value;
+            string substanceId = updateMetaDataObject[0][1].ID;
+            string dosageForm = updateMetaDataObject[0][2].Value;
+            string dosageFormId = updateMetaDataObject[0][2].ID;
+            string dosageStrength = updateMetaDataObject[0][3].Value;
+            string dosageStrengthId = updateMetaDataObject[0][3].ID;
+            string manufacturer = updateMetaDataObject[0][4].Value;
+            string manufacturerId = updateMetaDataObject[0][4].ID;
+            string folderName = updateMetaDataObject[0][5].Value;
+            string folderNameId = updateMetaDataObject[0][5].ID;
 
-            return await Task.FromResult(metaDataService.UpdateProduct32(id1, value1, id2, value2, id3, value3, id4, value4, id5, value5, id6, value6, currentSubmission, userModify, nodeGroups, GetEctdFrameworkCommon().MoveMetadataLeaf));
+            return await Task.FromResult(metaDataService.UpdateProduct32(product, productId, substance, substanceId, dosageForm, dosageFormId, dosageStrength, dosageStrengthId, manufacturer, manufacturerId, folderName, folderNameId, currentSubmission, userModify, nodeGroups, GetEctdFrameworkCommon().MoveMetadataLeaf));
         }
 
         public async Task<bool> ModifyICHNovelExcipient(List<List<MetaDataObject>> updateMetaDataObject, ISubmission currentSubmission, IMetaDataService metaDataService, bool userModify)
         {
-            string id1 = updateMetaDataObject[0][0].Value;
-            string value1 = updateMetaDataObject[0][0].ID;
-            string id2 = updateMetaDataObject[0][1].Value;
-            string value2 = updateMetaDataObject[0][1].ID;
+            string excipient = updateMetaDataObject[0][0].Value;
+            string excipientId = updateMetaDataObject[0][0].ID;
+            string folderName = updateMetaDataObject[0][1].Value;
+            string folderNameId = updateMetaDataObject[0][1].ID;
             // The existing novel excipient is identified by the two values of row [1], not by a
             // node group id. UpdateNovelExcipient receives each column as (ID, Value).
             var tagName = new string[] { updateMetaDataObject[1][0].Value, updateMetaDataObject[1][1].Value };
-            return await Task.FromResult(metaDataService.UpdateNovelExcipient(value1, id1, value2, id2, currentSubmission, userModify, tagName, GetEctdFrameworkCommon().MoveMetadataLeaf));
+            return await Task.FromResult(metaDataService.UpdateNovelExcipient(excipientId, excipient, folderNameId, folderName, currentSubmission, userModify, tagName, GetEctdFrameworkCommon().MoveMetadataLeaf));
         }
 
         /// <summary>
