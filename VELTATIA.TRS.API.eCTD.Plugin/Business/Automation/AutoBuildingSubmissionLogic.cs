@@ -445,19 +445,19 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       IJob job = this.CreateJobFunc().GetJobWithID(jobId);
       if (job.JobType != JobQueueType.Automation365)
         return;
-      string str1;
-      string str2;
+      string oldStatus;
+      string newStatus;
       if (job.DataModel.JobStatus.Value == 2L)
       {
-        str1 = "Active";
-        str2 = "Inactive";
+        oldStatus = "Active";
+        newStatus = "Inactive";
         job.DataModel.JobStatus = new long?(3L);
         job.DataModel.EndDate = new DateTime?(ServiceHelper.LoginService.User.GetCurrentDBTime());
       }
       else
       {
-        str1 = "Inactive";
-        str2 = "Active";
+        oldStatus = "Inactive";
+        newStatus = "Active";
         job.DataModel.JobStatus = new long?(2L);
         job.DataModel.EndDate = new DateTime?();
       }
@@ -467,8 +467,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
         Enum.GetName(typeof (JobQueueType), (object) job.JobType),
         job.DataModel.ItemName,
         job.DataModel.SubItemName,
-        str1,
-        str2
+        oldStatus,
+        newStatus
       }));
     }
 
@@ -560,30 +560,30 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
         return (string)null;
       // The extension without its dot serves as the content type and is also appended to the temp
       // file name.
-      string str1 = System.IO.Path.GetExtension(jsonPath).Replace(".", "");
-      string str2;
-      string str3 = (string) null;
-      string data1 = volumeFromFullPath.Name.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
-      int index = jsonPath.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar).IndexOf(data1);
+      string extension = System.IO.Path.GetExtension(jsonPath).Replace(".", "");
+      string tempFilePath;
+      string content = (string) null;
+      string volumeName = volumeFromFullPath.Name.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
+      int index = jsonPath.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar).IndexOf(volumeName);
       string path = jsonPath.Substring(index + volumeFromFullPath.Name.Length);
       using (IDmsMetaRepository metaRepository = ServiceHelper.GetDmsMetaRepository())
       {
-        DmsFile file = metaRepository.VolumeGetDmsFileFromPath(volumeFromFullPath, path, str1);
+        DmsFile file = metaRepository.VolumeGetDmsFileFromPath(volumeFromFullPath, path, extension);
         using (TempFile tempFile = new TempFile())
         {
-          str2 = tempFile.FullName;
-          if (!str2.EndsWith("." + str1))
-            str2 = str2 + "." + str1;
+          tempFilePath = tempFile.FullName;
+          if (!tempFilePath.EndsWith("." + extension))
+            tempFilePath = tempFilePath + "." + extension;
           try
           {
-            metaRepository.FileGetFileWithContentType(file, str1, str2, string.Empty);
-            str3 = System.IO.File.ReadAllText(str2);
+            metaRepository.FileGetFileWithContentType(file, extension, tempFilePath, string.Empty);
+            content = System.IO.File.ReadAllText(tempFilePath);
           }
           catch (Exception)
           {
             throw;
           }
-          return str3;
+          return content;
         }
       }
     }
