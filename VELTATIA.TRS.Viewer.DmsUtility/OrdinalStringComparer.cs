@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
         #region Methods
         int CompareWithoutSpace(string x, string y)
         {
-            StringComparison foo = this._ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+            StringComparison comparisonType = this._ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 
             // Dividing alphabet and numbers.
             var xx = Regex.Split(x.Replace(" ", ""), @"([0-9]+)");
@@ -77,17 +77,17 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
 
             for (var i = 0; intResult == 0 && i < xx.Length && i < yy.Length; ++i)
             {
-                int foo1 = -1;
-                int foo2 = -1;
+                int xNumber = -1;
+                int yNumber = -1;
                 // A digit run that does not fit in an int fails TryParse and falls through to the
                 // ordinal string compare.
-                if (int.TryParse(xx[i], out foo1))
+                if (int.TryParse(xx[i], out xNumber))
                 {
                     // X is number.
-                    if (int.TryParse(yy[i], out foo2))
+                    if (int.TryParse(yy[i], out yNumber))
                     {
                         // Y is number.
-                        intResult = foo1 - foo2;
+                        intResult = xNumber - yNumber;
                     }
                     else
                     {
@@ -98,7 +98,7 @@ namespace VELTATIA.TRS.Viewer.DmsUtility
                     continue;
                 }
 
-                intResult = string.Compare(xx[i], yy[i], foo);
+                intResult = string.Compare(xx[i], yy[i], comparisonType);
             }
 
             // When all shared pieces match, the one with more pieces sorts later.

@@ -85,10 +85,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
 						{
 							// Only the part before the first comma is exported; "a,b" yields "a".
 							// A value without a comma is exported whole.
-							var s1 = user.DataModel.EncryptedPassword.Split(',');
+							var passwordParts = user.DataModel.EncryptedPassword.Split(',');
 							if (isExportEncryptedPassword)
 							{
-								encryptedPassword = s1[0];
+								encryptedPassword = passwordParts[0];
 							}
 						}
 					}
@@ -116,10 +116,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
 					{
 						if (!string.IsNullOrEmpty(currentUser.DataModel.EncryptedPassword))
 						{
-							var s1 = currentUser.DataModel.EncryptedPassword.Split(',');
+							var passwordParts = currentUser.DataModel.EncryptedPassword.Split(',');
 							if (isExportEncryptedPassword)
 							{
-								encryptedPassword = s1[0];
+								encryptedPassword = passwordParts[0];
 							}
 						}
 					}
@@ -164,10 +164,10 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
 						{
 							if (!string.IsNullOrEmpty(user.DataModel.EncryptedPassword))
 							{
-								var s1 = user.DataModel.EncryptedPassword.Split(',');
+								var passwordParts = user.DataModel.EncryptedPassword.Split(',');
 								if (isExportEncryptedPassword)
 								{
-									encryptedPassword = s1[0];
+									encryptedPassword = passwordParts[0];
 								}
 							}
 						}

@@ -1225,26 +1225,26 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         private bool IsAutoRenameTitleEnable(Modules module, IPrivileges priv)
         {
-            bool priv1 = priv.GetPrivilege(AccessPrivileges.ModifyReadOnlyTitle) | priv.GetPrivilege(AccessPrivileges.ModifyReadWriteTitle);
+            bool isEnabled = priv.GetPrivilege(AccessPrivileges.ModifyReadOnlyTitle) | priv.GetPrivilege(AccessPrivileges.ModifyReadWriteTitle);
             switch (module)
             {
                 case Modules.Regional:
-                    priv1 &= priv.GetPrivilege(AccessPrivileges.ModifyBackboneHints);
+                    isEnabled &= priv.GetPrivilege(AccessPrivileges.ModifyBackboneHints);
                     break;
                 case Modules.Navigation:
-                    priv1 &= priv.GetPrivilege(AccessPrivileges.ModifyLeafTitleAndHash);
+                    isEnabled &= priv.GetPrivilege(AccessPrivileges.ModifyLeafTitleAndHash);
                     break;
                 case Modules.Operation:
-                    priv1 &= priv.GetPrivilege(AccessPrivileges.ModifyLeafProterties);
+                    isEnabled &= priv.GetPrivilege(AccessPrivileges.ModifyLeafProterties);
                     break;
                 case Modules.WorkFlow:
-                    priv1 &= priv.GetPrivilege(AccessPrivileges.ModifyWorkFlows);
+                    isEnabled &= priv.GetPrivilege(AccessPrivileges.ModifyWorkFlows);
                     break;
                 case Modules.Publish:
-                    priv1 &= priv.GetPrivilege(AccessPrivileges.ModifyPublish);
+                    isEnabled &= priv.GetPrivilege(AccessPrivileges.ModifyPublish);
                     break;
             }
-            return priv1;
+            return isEnabled;
         }
         #endregion
         /// <summary>
@@ -1441,11 +1441,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
 
             List<FolderViewGridModel> gridData = new List<FolderViewGridModel>();
-            int i1 = 0;
+            int index = 0;
             foreach (var f in sortedNodes)
             {
-                gridData.Add(sortedNodes.GetByIndex(i1) as FolderViewGridModel);
-                i1++;
+                gridData.Add(sortedNodes.GetByIndex(index) as FolderViewGridModel);
+                index++;
             }
             return Task.FromResult(gridData);
         }

@@ -833,31 +833,31 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             List<ErrorObject> errors = new List<ErrorObject>();
             string value1 = mdObject[0][0].Value;
-            string str1 = mdObject[0][1].Value;
+            string folderName = mdObject[0][1].Value;
             var invalid = " is invalid";
-            if (String.IsNullOrEmpty(str1))
+            if (String.IsNullOrEmpty(folderName))
             {
-                str1 = Metadataservice.BuildIndicationDefaultFolderName(value1, null, null, null, null);
+                folderName = Metadataservice.BuildIndicationDefaultFolderName(value1, null, null, null, null);
             }
-            str1 = FrameworkCommon.FormatTitle(str1, 64);
+            folderName = FrameworkCommon.FormatTitle(folderName, 64);
             if (!FrameworkCommon.IsMetadataValid(value1, "Validate.Metadata"))
             {
                 errors.Add(new ErrorObject { Key = "NoveExcipient.Validate", Value = value1 + invalid });
                 return errors;
             }
-            if (!FrameworkCommon.IsMetadataValid(str1, "Validate.FolderName"))
+            if (!FrameworkCommon.IsMetadataValid(folderName, "Validate.FolderName"))
             {
-                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = folderName + invalid });
                 return errors;
             }
-            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(str1))
+            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(folderName))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
             if (!Metadataservice.CanAddMetadata(sub, "Novel"))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
             return await Task.FromResult(errors);
@@ -905,31 +905,31 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             List<ErrorObject> errors = new List<ErrorObject>();
             string value1 = mdObject[0].Value;
-            string str1 = mdObject[1].Value;
+            string folderName = mdObject[1].Value;
             var invalid = " is invalid";
-            str1 = FrameworkCommon.FormatTitle(str1, 64);
+            folderName = FrameworkCommon.FormatTitle(folderName, 64);
             // Unlike the other validators, this writes the formatted folder name back, so the
             // caller sees the value that was checked.
-            mdObject[1].Value = str1;
+            mdObject[1].Value = folderName;
             if (!FrameworkCommon.IsMetadataValid(value1, "Validate.Metadata"))
             {
                 errors.Add(new ErrorObject { Key = "Indication.Validate", Value = value1 + invalid });
                 return errors;
             }
-            if (!FrameworkCommon.IsMetadataValid(str1, "Validate.FolderName"))
+            if (!FrameworkCommon.IsMetadataValid(folderName, "Validate.FolderName"))
             {
-                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = folderName + invalid });
                 return errors;
             }
-            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(str1))
+            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(folderName))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
             NodeGroupCollection nodeGroups = Metadataservice.GetNodeGroups(currentSubmission, snodegroups);
             if (!Metadataservice.CanUpdateMetadata(nodeGroups))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
 
@@ -1044,8 +1044,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         public async Task<bool> ModifyICHProduct32(List<List<MetaDataObject>> updateMetaDataObject, ISubmission currentSubmission, IMetaDataService metaDataService, bool userModify)
         {
-            string str1 = updateMetaDataObject[1][0].NodeGroupID;
-            NodeGroupCollection nodeGroups = metaDataService.GetNodeGroups(currentSubmission, str1);
+            string nodeGroupId = updateMetaDataObject[1][0].NodeGroupID;
+            NodeGroupCollection nodeGroups = metaDataService.GetNodeGroups(currentSubmission, nodeGroupId);
             string product = updateMetaDataObject[0][0].Value;
             string productId = updateMetaDataObject[0][0].ID;
             string substance = updateMetaDataObject[0][1].Value;

@@ -201,9 +201,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             if (isInsert)
             {
                 var dt = this.GetTemplateManager.Value.GetAllDBTemplates();
-                var result11 = dt.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => r["TemplateName"].ToString() == ectdTemplate.DataModel.TemplateName && r["Version"].ToString() == ectdTemplate.DataModel.Version && r["Type"].ToString() == ectdTemplate.DataModel.Type && r["Category"].ToString() == ectdTemplate.DataModel.Category);
+                var existingTemplateRow = dt.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => r["TemplateName"].ToString() == ectdTemplate.DataModel.TemplateName && r["Version"].ToString() == ectdTemplate.DataModel.Version && r["Type"].ToString() == ectdTemplate.DataModel.Type && r["Category"].ToString() == ectdTemplate.DataModel.Category);
 
-                if (result11 == null)
+                if (existingTemplateRow == null)
                 {
                     ((VELTATIA.TRS.Common.Security.Interface.IDbObject)ectdTemplate).InsertDb();
                 }

@@ -901,16 +901,16 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
             };
 
             // find template by node key
-            var node2 = FindNodeByWorkflowKey(treeNodes, node.ParentTemplateNodeId);
-            if (node2 != null)
+            var templateNode = FindNodeByWorkflowKey(treeNodes, node.ParentTemplateNodeId);
+            if (templateNode != null)
             {
-                node2.Children = new WorkflowItem[] {
+                templateNode.Children = new WorkflowItem[] {
                     new WorkflowItem{
                         WorkflowKey = recaculateRequest.WorkflowKey,
                         WorkflowStatus = WorkflowStatusEnum.NotStarted,
                         WorkflowType = recaculateRequest.WorkflowType,
                         SequenceNumber = recaculateRequest.SequenceNumbers,
-                        Parent = node2
+                        Parent = templateNode
                     }
                 };
             }
@@ -1058,12 +1058,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                                         };
 
                                         // find template by node key
-                                        var node2 = FindNodeByWorkflowKey(treeNodes, node.ParentTemplateNodeId);
-                                        if (node2 != null)
+                                        var templateNode = FindNodeByWorkflowKey(treeNodes, node.ParentTemplateNodeId);
+                                        if (templateNode != null)
                                         {
-                                            node2.Children = new WorkflowItem[] { new WorkflowItem {
+                                            templateNode.Children = new WorkflowItem[] { new WorkflowItem {
                                         WorkflowKey = recaculateItem.WorkflowKey, WorkflowStatus = recaculateItem.NewStatus,
-                                        WorkflowType = recaculateItem.WorkflowType, SequenceNumber = recaculateItem.SequenceNumbers, Parent = node2 } };
+                                        WorkflowType = recaculateItem.WorkflowType, SequenceNumber = recaculateItem.SequenceNumbers, Parent = templateNode } };
                                         }
 
                                         recaculateRequest = recaculateItem;
