@@ -341,12 +341,12 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                 }
                 else
                 {
-                    DmsFile item2 = item as DmsFile;
+                    DmsFile dmsFile = item as DmsFile;
                     // Rebuilds a file name from Name and ContentType so the extension is stripped
                     // again in ParseStudyFile.
-                    IStudyFile studyFile = this.CreateStudyFile(item2.Name + '.' + item2.ContentType, studyFileFormat, region);
-                    studyFile.DmsFile = item2;
-                    studyFile.FullFileName = item2.FullPath;
+                    IStudyFile studyFile = this.CreateStudyFile(dmsFile.Name + '.' + dmsFile.ContentType, studyFileFormat, region);
+                    studyFile.DmsFile = dmsFile;
+                    studyFile.FullFileName = dmsFile.FullPath;
                     studyFile.RegionName = region;
                     studyFile.StudyID = strStudyID;
 

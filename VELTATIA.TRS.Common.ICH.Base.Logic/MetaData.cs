@@ -122,12 +122,12 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
 
             // The value is the text between the first and second colon, trimmed. A colon inside
             // the value cuts it short, and a missing colon gives an empty string.
-            var s2 = title.Split(':');
-            if (s2.Length < 2)
+            var parts = title.Split(':');
+            if (parts.Length < 2)
             {
                 return string.Empty;
             }
-            return s2[1].Trim();
+            return parts[1].Trim();
         }
        
         #endregion

@@ -183,15 +183,15 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 			if (IsPathRootedLong(path2))
 				return path2; 	  
 
-			string str1 = path2.TrimStart(DirectorySeparatorChars);
+			string trimmedPath2 = path2.TrimStart(DirectorySeparatorChars);
 			char ch = path1[path1.Length - 1];
   
 			// No separator is added when path1 already ends with one or with the volume separator,
 			// e.g. "C:" + "x" gives "C:x".
 			if ( ch != DirectorySeparatorChar && ch != AltDirectorySeparatorChar && ch != Path.VolumeSeparatorChar)
-				return path1 + (isAlternate ? AltDirectorySeparatorChar : DirectorySeparatorChar) + str1; 
+				return path1 + (isAlternate ? AltDirectorySeparatorChar : DirectorySeparatorChar) + trimmedPath2; 
 		
-			return path1 + str1;
+			return path1 + trimmedPath2;
 		}
 		/// <summary>
 		/// Returns a file path string which is a result of the concatenation of 2 file path

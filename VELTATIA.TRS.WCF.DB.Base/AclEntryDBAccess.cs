@@ -123,15 +123,15 @@ namespace VELTATIA.TRS.WCF.DB.Base
             {
                 try
                 {
-                    IList<VelvovoAclentry> list1 = TrsGenericConnectCommand<IList<VelvovoAclentry>>("Query", CommandType.Text,queryQuery,FindDelegate);
+                    IList<VelvovoAclentry> entries = TrsGenericConnectCommand<IList<VelvovoAclentry>>("Query", CommandType.Text,queryQuery,FindDelegate);
 
                 // ReaderToList returns null rather than an empty list when no row matches, so both
                 // cases mean "not found".
-                if (list1 == null || !list1.Any())
+                if (entries == null || !entries.Any())
                 {
                     return null;
                 }
-                else if (list1.Count != 1)
+                else if (entries.Count != 1)
                 {
                     // This exception is caught below and rethrown as a plain Exception carrying
                     // only its message, so callers cannot catch InvalidOperationException from
@@ -139,7 +139,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     throw new InvalidOperationException("Find retured more than one record");
                 }
 
-                return list1[0];
+                return entries[0];
             }
                 catch (Exception x)
                 {

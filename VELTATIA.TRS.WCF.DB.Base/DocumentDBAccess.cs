@@ -95,15 +95,15 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // Null page numbers are sent as DBNull.Value, so the procedure receives SQL
                     // NULL.
                     tmp = param.StartPage == null ? DBNull.Value : (object)param.StartPage;
-                    object tmp1 = param.EndPage == null ? DBNull.Value : (object)param.EndPage;
+                    object endPageValue = param.EndPage == null ? DBNull.Value : (object)param.EndPage;
                     insertCommand.Parameters.Add("StartPage", OleDbType.Integer, 0, "StartPage").Value = tmp;
-                    insertCommand.Parameters.Add("EndPage", OleDbType.Integer, 0, "EndPage").Value = tmp1;
+                    insertCommand.Parameters.Add("EndPage", OleDbType.Integer, 0, "EndPage").Value = endPageValue;
                     insertCommand.Parameters.Add("BookmarkType", OleDbType.Integer, 0, "BookmarkType").Value = param.Bookmarktype;
                     insertCommand.Parameters.Add("IsDeleted", OleDbType.TinyInt, 0, "IsDeleted").Value = param.IsDeleted;
                     tmp = param.Outputpdfversion != null ? (object)param.Outputpdfversion : DBNull.Value;
-                    object tmp2 = param.Mergetarget == null ? DBNull.Value : (object)param.Mergetarget;
+                    object mergeTargetValue = param.Mergetarget == null ? DBNull.Value : (object)param.Mergetarget;
                     insertCommand.Parameters.Add("OutputPDFVersion", OleDbType.VarWChar, 100, "OutputPDFVersion").Value = tmp;
-                    insertCommand.Parameters.Add("MergeTarget", OleDbType.BigInt, 0, "MergeTarget").Value = tmp2;
+                    insertCommand.Parameters.Add("MergeTarget", OleDbType.BigInt, 0, "MergeTarget").Value = mergeTargetValue;
 
                     insertCommand.ExecuteNonQuery();
                     return (long?)parameter.Value;

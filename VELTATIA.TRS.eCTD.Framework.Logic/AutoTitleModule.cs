@@ -87,8 +87,8 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
             var collection = new MetaDataCollection();
             foreach (var data in array)
             {
-                var item1 = data as MetaData;
-                collection.Add(item1);
+                var metaData = data as MetaData;
+                collection.Add(metaData);
             }
 
             return collection;

@@ -1140,16 +1140,16 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         /// <summary>
         /// Parse the title and return the Metadata volues
         /// </summary>
-        /// <param name="temp">title with metadata</param>
+        /// <param name="title">title with metadata</param>
         /// <returns>returns the metadata value</returns>
-        private string Parse(string temp)
+        private string Parse(string title)
         {
-            if (temp.IndexOf(':') >= 0)
+            if (title.IndexOf(':') >= 0)
             {
-                string[] temp2 = temp.Split(new char[] { ':' });
-                if (temp2.Length != 0)
+                string[] parts = title.Split(new char[] { ':' });
+                if (parts.Length != 0)
                 {
-                    return temp2[1];
+                    return parts[1];
                 }
             }
             return string.Empty;

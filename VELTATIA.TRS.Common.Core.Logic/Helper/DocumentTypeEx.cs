@@ -54,8 +54,8 @@ namespace VELTATIA.TRS.Common.Core.Logic.Helper
 
         public bool Equals(DocumentType dt1, string dt2)
         {
-            var str1 = ToString(dt1);
-            return StringHelper.Equals(str1, dt2, true, true, true);
+            var dt1Text = ToString(dt1);
+            return StringHelper.Equals(dt1Text, dt2, true, true, true);
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace VELTATIA.TRS.Common.Core.Logic.Helper
         /// </summary>
         public bool Equals(DocumentType dt1, DocumentType dt2)
         {
-            var str2 = ToString(dt2);
-            return Equals(dt1, str2);
+            var dt2Text = ToString(dt2);
+            return Equals(dt1, dt2Text);
         }
 
         public bool IsNullOrEmpty(DocumentType dt)

@@ -66,7 +66,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File
             }
             catch (Exception ex) 
             { 
-            	String foo = ex.Message;
+            	String message = ex.Message;
             	_SDSlist.Clear();
             }
             finally

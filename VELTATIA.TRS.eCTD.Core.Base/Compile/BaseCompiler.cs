@@ -1078,7 +1078,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             var trimValues = Settings.TrimMetadataValues;
             string templateXml = nodeGroup.Template.TemplateXml;
             templateXml = nodeGroup.ReplaceMetadata(templateXml, true, trimValues);
-            string str2 = nodeGroup.ReplaceMetadata(templateXml, false, trimValues);
+            string metadataXml = nodeGroup.ReplaceMetadata(templateXml, false, trimValues);
             
             // Without trimming, dosage-form separators next to an attribute quote are dropped,
             // along with "[NULL]" parts beside them, and the remaining separators become spaces.
@@ -1086,20 +1086,20 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             // "A". With trimming on, separators are left in the text.
             if (!trimValues)
             {
-                str2=str2.Replace(DosageFormSeparator + "\"", "\"");
-                str2=str2.Replace(DosageFormSeparator + "[NULL]\"", "\"");
-                str2=str2.Replace("\"" + DosageFormSeparator, "\"");
-                str2=str2.Replace("\"[NULL]" + DosageFormSeparator, "\"");
-                str2= str2.Replace(DosageFormSeparator, " ");
+                metadataXml=metadataXml.Replace(DosageFormSeparator + "\"", "\"");
+                metadataXml=metadataXml.Replace(DosageFormSeparator + "[NULL]\"", "\"");
+                metadataXml=metadataXml.Replace("\"" + DosageFormSeparator, "\"");
+                metadataXml=metadataXml.Replace("\"[NULL]" + DosageFormSeparator, "\"");
+                metadataXml= metadataXml.Replace(DosageFormSeparator, " ");
             }
             
             // "[Empty]" and any remaining "[NULL]" tokens are removed whether or not values are
             // trimmed. The separator rules above must run first so that a "[NULL]" beside a
             // separator goes with it.
-            str2 = str2.Replace("[Empty]", string.Empty);
+            metadataXml = metadataXml.Replace("[Empty]", string.Empty);
 
             //for new seq regional submission study tagging - remove value when NULL
-            str2 = str2.Replace("[NULL]", null);
+            metadataXml = metadataXml.Replace("[NULL]", null);
 
             XmlDocument xmlDocument = new XmlDocument();
             try
@@ -1108,16 +1108,16 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                 {
                     // NODEGROUP templates never get the default namespace added.
                     if (nodeGroup.Template.Category != "NODEGROUP")
-                        str2 = AddDefaultNamespace(str2);
+                        metadataXml = AddDefaultNamespace(metadataXml);
                 }
-                xmlDocument.LoadXml(str2);
+                xmlDocument.LoadXml(metadataXml);
                 // Trimming runs after parsing and touches attribute values only.
                 if (trimValues) TrimAttributes(xmlDocument);
             }
             catch (XmlException xmlException)
             {
                 string errDesc = Settings.Logger.HandleMessageException("GetTemplateHolderNode", xmlException);
-                Settings.Logger.CompileError(this, xmlException, "Error.Compile.Metadata.Invalid.2", new object[] { str2, errDesc });
+                Settings.Logger.CompileError(this, xmlException, "Error.Compile.Metadata.Invalid.2", new object[] { metadataXml, errDesc });
                 throw;
             }
 
