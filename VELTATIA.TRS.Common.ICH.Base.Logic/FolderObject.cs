@@ -174,9 +174,9 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
 			}
 			else if (TemplateNodeID.StartsWith(_templateNodeId.IchM32A3))
 			{
-				string temp = mdc.GetMetaDataValue(_metadataVariable.NovelExcipientMetadataFolderName);
-				if (!StringHelper.IsNullOrEmpty(temp, true))
-					return metadataTitle.Replace("${Novel Excipient}", temp);
+				string novelExcipientName = mdc.GetMetaDataValue(_metadataVariable.NovelExcipientMetadataFolderName);
+				if (!StringHelper.IsNullOrEmpty(novelExcipientName, true))
+					return metadataTitle.Replace("${Novel Excipient}", novelExcipientName);
 			}
 			return string.Empty;
 		}

@@ -354,11 +354,11 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                 // if its a substance then we create a new drug substance
                 if (nodeName.ToLower().IndexOf(MetadataVariable.Value.DrugSubstance, 0) == 0)
                 {
-                    string temp = CreateGlobalCommon.Value.FormatTitle(nodeName);
-                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(nodeName);
+                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                     {
                         substance.CreateDrugSubstance(
-                                    temp,
+                                    formattedTitle,
                                     destinationSubmission);
                     }
                 }
@@ -366,11 +366,11 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                 //if its a product then we create a new drug product
                 else if (nodeName.ToLower().IndexOf(MetadataVariable.Value.DrugProduct, 0) == 0)
                 {
-                    string temp = CreateGlobalCommon.Value.FormatTitle(nodeName);
-                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(nodeName);
+                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                     {
                         product.CreateDrugProduct(
-                                temp,
+                                formattedTitle,
                                 ichNodeGroup);
                     }
                 }
@@ -518,10 +518,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                 else if (nodeName.ToLower().IndexOf(MetadataVariable.Value.FacilitiesAndEquipment, 0) == 0 ||
                          nodeName.ToLower().IndexOf(MetadataVariable.Value.AdvantitiousAgentsSafetyEvaluation, 0) == 0)
                 {
-                    string temp = CreateGlobalCommon.Value.FormatTitle(nodeName);
-                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(nodeName);
+                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                     {
-                        appendix32A.CreateAppendixMetadata(temp,
+                        appendix32A.CreateAppendixMetadata(formattedTitle,
                                     ichNodeGroup);
                     }
                 }
@@ -656,15 +656,15 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                                 // 3.2.P.4.1-5
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.ControlOfExcipient) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        if (temp.IndexOf(":") >= 0)
+                                        if (formattedTitle.IndexOf(":") >= 0)
                                         {
                                             // For example, "…: Lactose" splits into two parts, and
                                             // the trimmed second part is the excipient. Any
                                             // further ':' segments are ignored.
-                                            string[] metaValues = temp.Split(new char[] { ':' });
+                                            string[] metaValues = formattedTitle.Split(new char[] { ':' });
                                             if ((metaValues.Length > 1) &&
                                                 (!StringHelper.IsNullOrEmpty(metaValues[0], true)) &&
                                                 (!StringHelper.IsNullOrEmpty(metaValues[1], true)))
@@ -698,10 +698,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.DrugSubstance) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        IFolderObject dSFolderObject = SubstanceService.GetDrugSubstanceFolder(_submission, targetFolder, temp);
+                                        IFolderObject dSFolderObject = SubstanceService.GetDrugSubstanceFolder(_submission, targetFolder, formattedTitle);
                                         if (dSFolderObject != null)
                                         {
                                             return dSFolderObject;
@@ -722,10 +722,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.DrugProduct) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        IFolderObject dPFolderObject = ProductService.GetDrugProductFolder(_submission, targetFolder, temp);
+                                        IFolderObject dPFolderObject = ProductService.GetDrugProductFolder(_submission, targetFolder, formattedTitle);
                                         if (dPFolderObject != null)
                                         {
                                             return dPFolderObject;
@@ -741,10 +741,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             {
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.SummaryOfClinicalEfficacy) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        IFolderObject indicationFolderObject = IndicationService.GetIndicationFolder(_submission, targetFolder, temp);
+                                        IFolderObject indicationFolderObject = IndicationService.GetIndicationFolder(_submission, targetFolder, formattedTitle);
                                         if (indicationFolderObject != null)
                                         {
                                             return indicationFolderObject;
@@ -760,12 +760,12 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             {
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.NovelExcipientNode) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        if (temp.IndexOf(":") >= 0)
+                                        if (formattedTitle.IndexOf(":") >= 0)
                                         {
-                                            string[] metaValues = temp.Split(new char[] { ':' });
+                                            string[] metaValues = formattedTitle.Split(new char[] { ':' });
                                             if (metaValues.Length > 1 && !StringHelper.IsNullOrEmpty(metaValues[0], true) && !StringHelper.IsNullOrEmpty(metaValues[1], true))
                                             {
                                                 string value = metaValues[1];
@@ -809,10 +809,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             {
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.FacilitiesAndEquipment) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        IFolderObject appendix32AType1 = Appendix32AService.GetAppendixFolder(_submission, targetFolder, temp);
+                                        IFolderObject appendix32AType1 = Appendix32AService.GetAppendixFolder(_submission, targetFolder, formattedTitle);
                                         if (appendix32AType1 != null)
                                         {
                                             return appendix32AType1;
@@ -828,10 +828,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             {
                                 if (title.ToLower().IndexOf(MetadataVariable.Value.AdvantitiousAgentsSafetyEvaluation) >= 0)
                                 {
-                                    string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                    if (!StringHelper.IsNullOrEmpty(temp, true))
+                                    string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                    if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                     {
-                                        IFolderObject appendix32AType2 = Appendix32AService.GetAppendixFolder(_submission, targetFolder, temp);
+                                        IFolderObject appendix32AType2 = Appendix32AService.GetAppendixFolder(_submission, targetFolder, formattedTitle);
                                         if (appendix32AType2 != null)
                                         {
                                             return appendix32AType2;
@@ -847,10 +847,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                             // folder is formatted and looked up as an indication.
                             if (targetFolderTitle.IndexOf(MetadataVariable.Value.ReportOfEfficacy) >= 0)
                             {
-                                string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                                if (!StringHelper.IsNullOrEmpty(temp, true))
+                                string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                                if (!StringHelper.IsNullOrEmpty(formattedTitle, true))
                                 {
-                                    IFolderObject indicationFolderObject = IndicationService.GetIndicationFolder(_submission, targetFolder, temp);
+                                    IFolderObject indicationFolderObject = IndicationService.GetIndicationFolder(_submission, targetFolder, formattedTitle);
                                     if (indicationFolderObject != null)
                                     {
                                         return indicationFolderObject;
@@ -1102,8 +1102,8 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             if (title.ToLower().IndexOf(MetadataVariable.Value.SummaryOfClinicalEfficacy, 0) == 0
                 || title.ToLower().IndexOf(MetadataVariable.Value.ReportOfEfficacy, 0) == 0)
             {
-                string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                string indiactionName = Parse(temp);
+                string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                string indiactionName = Parse(formattedTitle);
                 IIndication[] indications = IndicationInstance.Value.GetIndications(ichNodeGroup);
                 foreach (Indication indication in indications)
                 {
@@ -1116,13 +1116,13 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             }
             else if (title.ToLower().IndexOf(MetadataVariable.Value.ControlOfExcipient, 0) == 0)
             {
-                string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                list.Add(Parse(temp.Trim()));
+                string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                list.Add(Parse(formattedTitle.Trim()));
             }
             else if (title.ToLower().IndexOf(MetadataVariable.Value.NovelExcipientNode, 0) == 0)
             {
-                string temp = CreateGlobalCommon.Value.FormatTitle(title);
-                string novelExcipientName = Parse(temp);
+                string formattedTitle = CreateGlobalCommon.Value.FormatTitle(title);
+                string novelExcipientName = Parse(formattedTitle);
 
                 INovelExcipient[] novelExcipientArray = NovelExcipientInstance.Value.GetNovelExcipients(ichNodeGroup);
                 foreach (NovelExcipient novelExcipient in novelExcipientArray)

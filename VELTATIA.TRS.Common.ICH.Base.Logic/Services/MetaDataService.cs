@@ -608,11 +608,11 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic.Services
                     // throws while "x" yields nothing.
                     if (stringNodeGroup.IndexOf(',') < 0)
                     {
-                        long temp = -1;
+                        long parsedId = -1;
                         // A value that fails to parse, or is zero or negative, leaves the id list
                         // empty, so the method returns an empty collection instead of throwing.
-                        long.TryParse(stringNodeGroup, out temp);
-                        if (temp > 0) lIds.Add(temp);
+                        long.TryParse(stringNodeGroup, out parsedId);
+                        if (parsedId > 0) lIds.Add(parsedId);
                     }
                     else
                     {
