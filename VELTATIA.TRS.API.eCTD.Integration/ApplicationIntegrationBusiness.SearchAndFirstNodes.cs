@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                 Leaves.Add(leafObject);
                 for (int i = 0; i < leafObject.ParentFolders.Count; i++)
                 {
-                    var folder = (EctdFolderObject)leafObject.ParentFolders[i];
+                    var folder = leafObject.ParentFolders[i];
                     // The first m1Folder seen for each ID is added to extFolders; later leaves
                     // under the same folder skip this branch and fall through to the m2Folder
                     // check instead.
@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
                         // parents.
                         if (i > 0 && folder.FolderType == FolderType.m2Folder)
                         {
-                            var parentFolder = (EctdFolderObject)leafObject.ParentFolders[i - 1];
+                            var parentFolder = leafObject.ParentFolders[i - 1];
                             parentFolder.ParentFolders = leafObject.ParentFolders.Skip(i).Cast<EctdFolderObject>().ToList();
                             parentFolder.HasChildNodes = HasChildNodes(l.ParentFolder);
                             // Slashes become dashes here, matching the normalisation used in
@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
             // null FileObject or xlinkHref here would throw.
             var leaf = (ILeafObject)null;
             var path = leafId.Replace("\\", "/");
-            leaf = (ILeafObject)nodegroup.Leaves.Cast<ILeafObject>().FirstOrDefault(l => leafId.Contains(l.FileObject.InitialID) || path.Contains(l.xlinkHref));
+            leaf = nodegroup.Leaves.Cast<ILeafObject>().FirstOrDefault(l => leafId.Contains(l.FileObject.InitialID) || path.Contains(l.xlinkHref));
             if (leaf != null)
             {
                 var leafObject = CovertToLeafObjectMode(application, leaf, null, null);
@@ -309,13 +309,13 @@ namespace VELTATIA.TRS.API.eCTD.Integration
 
                     if (subInteraction.RegionalNodeGroup.Leaves.Count > 0)
                         M1 = true;
-                    if (subInteraction.IchNodeGroup.Leaves.Any(l => ((EctdLeafObject)l).Module == Modules.Module2))
+                    if (subInteraction.IchNodeGroup.Leaves.Any(l => l.Module == Modules.Module2))
                         M2 = true;
-                    if (subInteraction.IchNodeGroup.Leaves.Any(l => ((EctdLeafObject)l).Module == Modules.Module3))
+                    if (subInteraction.IchNodeGroup.Leaves.Any(l => l.Module == Modules.Module3))
                         M3 = true;
-                    if (subInteraction.IchNodeGroup.Leaves.Any(l => ((EctdLeafObject)l).Module == Modules.Module4))
+                    if (subInteraction.IchNodeGroup.Leaves.Any(l => l.Module == Modules.Module4))
                         M4 = true;
-                    if (subInteraction.IchNodeGroup.Leaves.Any(l => ((EctdLeafObject)l).Module == Modules.Module5))
+                    if (subInteraction.IchNodeGroup.Leaves.Any(l => l.Module == Modules.Module5))
                         M5 = true;
                     if (M1 && M2 && M3 && M4 && M5)
                     {
@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
             {
                 // Takes only the first leaf per module, in collection order, so each module
                 // contributes at most one leaf to the quick view.
-                var leaf = (ILeafObject)nodegroup.Leaves.Cast<ILeafObject>().FirstOrDefault(l => l.Module.ToString() == module);
+                var leaf = nodegroup.Leaves.Cast<ILeafObject>().FirstOrDefault(l => l.Module.ToString() == module);
                 if (leaf != null)
                 {
                     var leafObject = CovertToLeafObjectMode(application, leaf, null, null);

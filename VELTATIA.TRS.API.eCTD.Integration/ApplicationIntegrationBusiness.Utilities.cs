@@ -301,7 +301,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
         private string GetApplicationNumber(IEctdApplication ectdApplication)
         {
             // The first submission that is either primary or not flagged as non-primary is used.
-            var primarySubmission = ((IApplication)ectdApplication).Submissions.Cast<ISubmission>().FirstOrDefault(e => e.IsPrimarySubmission() || !e.IsNonPrimarySubmission());
+            var primarySubmission = ectdApplication.Submissions.Cast<ISubmission>().FirstOrDefault(e => e.IsPrimarySubmission() || !e.IsNonPrimarySubmission());
             var applicationNumber = string.Empty;
             if (primarySubmission != null)
             {
@@ -427,7 +427,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
             {
                 if (ectdApp != null)
                 {
-                    var selectedSubmission = ((IApplication)ectdApp).Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub.ID == ectdSubmisison.ID);
+                    var selectedSubmission = ectdApp.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub.ID == ectdSubmisison.ID);
                     if (selectedSubmission != null)
                     {
                         foreach (var updateLeaf in updateLeaves)

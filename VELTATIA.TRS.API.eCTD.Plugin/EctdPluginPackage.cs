@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
             // same parameter order: string, int, string, bool, string, string, bool.
             container.RegisterInstance
                 (
-                 (Func<string, int, string, bool, string, string, bool, DocbaseEntry>)((string url, int timeout, string docbase, bool fdrdOnly, string userName, string password, bool retrieveOnDemand)
+                 ((string url, int timeout, string docbase, bool fdrdOnly, string userName, string password, bool retrieveOnDemand)
                         => container.Resolve<DocbaseEntry>("ContructorDocbaseEntryParam",
                                                             new ParameterOverride("url", url),
                                                             new ParameterOverride("timeout", timeout),

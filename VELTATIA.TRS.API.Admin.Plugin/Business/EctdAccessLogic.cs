@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                 new KeyValuePair<long, string>((long)ItemPrivilege.Inherit, ItemPrivilege.Inherit.ToString()),
                 new KeyValuePair<long, string>((long)ItemPrivilege.None, ItemPrivilege.None.ToString()),
                 new KeyValuePair<long, string>((long)ItemPrivilege.Allow, ItemPrivilege.Allow.ToString()),
-                new KeyValuePair<long, string>((long)5, ((ItemPrivilege)5).ToString()),
+                new KeyValuePair<long, string>(5, ((ItemPrivilege)5).ToString()),
                 new KeyValuePair<long, string>((long)ItemPrivilege.Deny, ItemPrivilege.Deny.ToString())
             });
         }

@@ -904,7 +904,7 @@ namespace VELTATIA.TRS.API.Core.Business
                                             var order = serializer.Deserialize(rd);
                                             if (order != null)
                                             {
-                                                lstWidgett.Add((WidgetSettingModel)(order as MultiRecordsWidgetSettingModel));
+                                                lstWidgett.Add(order as MultiRecordsWidgetSettingModel);
                                             }
                                         }
                                     }

@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.API.Core.Controllers
                 bool simpleJob = false;
                 bool jobMod = false;
                 var job = _jobQueueManagerDlgLogic.Invoke().GetJobWithID(jobId);
-                switch ((JobQueueType)job.JobType)
+                switch (job.JobType)
                 {
                     //all api job requests
                     case JobQueueType.API:

@@ -20,7 +20,7 @@ namespace VELTATIA.TRS.API.Core.Models
             get
             {
                 DateTime date;
-                return DateTime.TryParse(LastLogonDateString, out date) ? date : (DateTime?)null;
+                return DateTime.TryParse(LastLogonDateString, out date) ? date : null;
             }
         }
     }

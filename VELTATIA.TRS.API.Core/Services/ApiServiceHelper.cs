@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.API.Core.Services
                     // The cast requires the language service to also implement IService, or this
                     // read throws. Only the first creation is recorded, so it is never listed
                     // twice.
-                    _serviceList.Add((IService)_languageService);
+                    _serviceList.Add(_languageService);
                 }
                 return _languageService;
             }
@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.API.Core.Services
                     _resourceService = GetResourceService();
                     // Recorded so that InitializeService and UnloadAllServices reach it. It must
                     // implement IService.
-                    _serviceList.Add((IService)_resourceService);
+                    _serviceList.Add(_resourceService);
                 }
                 return _resourceService;
             }
@@ -150,7 +150,7 @@ namespace VELTATIA.TRS.API.Core.Services
                 if (_stringParserService == null && GetStringParserService != null)
                 {
                     _stringParserService = GetStringParserService();
-                    _serviceList.Add((IService)_stringParserService);
+                    _serviceList.Add(_stringParserService);
                 }
                 return _stringParserService;
             }

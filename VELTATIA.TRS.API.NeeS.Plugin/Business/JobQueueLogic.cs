@@ -338,7 +338,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     // The search recurses into every child list whatever the parent matched. A
                     // selected child under an unselected parent is still found, and results come
                     // out in depth-first tree order.
-                    result.AddRange(this.GetPubNodes(nodeIds, (SortedList)pubNode.ChildNodes));
+                    result.AddRange(this.GetPubNodes(nodeIds, pubNode.ChildNodes));
                 }
             }
             return result;

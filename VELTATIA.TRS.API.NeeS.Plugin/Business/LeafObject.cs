@@ -169,7 +169,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                                 // one requested.
                                 if (publication != null && publication.ID == publicationKey)
                                 {
-                                    return await Task.FromResult((long)leaf.ID);
+                                    return await Task.FromResult(leaf.ID);
                                 }
                             }
                         }
@@ -224,7 +224,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     }
                 }
             }
-            return await Task.FromResult(leaf != null ? leaf.ID : (long)-1);
+            return await Task.FromResult(leaf != null ? leaf.ID : -1);
         }
 
         /// <summary>
@@ -243,12 +243,12 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             
             if (DmsDocumentService != null)
             {
-                ((IDisposable)DmsDocumentService).Dispose();
+                DmsDocumentService.Dispose();
                 DmsDocumentService = null;
             }
             if (DmsRenditionService != null)
             {
-                ((IDisposable)DmsRenditionService).Dispose();
+                DmsRenditionService.Dispose();
                 DmsRenditionService = null;
             }
             PublicationBrowserService = null;

@@ -410,7 +410,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                         //
                         // Get the volume. (this can bd done by using GetBrowserDmsRootFile
                         //  it seems like we cannot have the whole thing serialized
-                        var dmsvolume = (DmsVolume)GetServiceHelper.Invoke().DmsManager.GetDmsVolumeFromFullPath(path);
+                        var dmsvolume = GetServiceHelper.Invoke().DmsManager.GetDmsVolumeFromFullPath(path);
                         var processOk = false;
                         // Each volume, identified by name and repository name, is logged in at
                         // most once per call. Later paths on the same volume reuse the cached

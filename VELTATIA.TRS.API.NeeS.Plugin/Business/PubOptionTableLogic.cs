@@ -496,7 +496,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             table.FormatString = tableOptionItem.FormatString == null ? "" : tableOptionItem.FormatString;
             table.MasterPage = masterPage;
             table.Publication = publication;
-            table.TableTemplate = (ITableTemplate)tableTemplate;
+            table.TableTemplate = tableTemplate;
             table.TableType = tableOptionItem.TableType;
             table.UseNodeNumber = tableOptionItem.UseNodeNumber;
 
@@ -507,7 +507,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             table.UseShortNodeTitle = tableOptionItem.UseShortNodeTitle;
             table.TableContentType = tableOptionItem.TableContentType;
 
-            table.MatchRules = (CollectionBase)ConverModelToTableRule(tableOptionItem);
+            table.MatchRules = ConverModelToTableRule(tableOptionItem);
 
             return table;
         }
@@ -548,7 +548,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             {
                 TableContentType contentType = (TableContentType)Enum.Parse(typeof(TableContentType), item.ToString());
                 ITable currentTable = currentCollection?.GetSingleTableWithContentType(contentType);
-                ITable newTable = (ITable)newCollection?.GetSingleTableWithContentType(contentType);
+                ITable newTable = newCollection?.GetSingleTableWithContentType(contentType);
 
                 // Compares the stored table with the edited one for the same type and content
                 // type: only new gives an insert, only stored gives a delete, both gives an

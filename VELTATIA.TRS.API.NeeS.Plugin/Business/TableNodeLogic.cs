@@ -125,11 +125,11 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
                 // Only outline, template and structure nodes can take a table. Nodes of any other
                 // kind are skipped without error.
-                if (((PubNode)node).NodeType != NodeType.OutlineNode)
+                if (node.NodeType != NodeType.OutlineNode)
                 {
-                    if (((PubNode)node).NodeType != NodeType.TemplateNode)
+                    if (node.NodeType != NodeType.TemplateNode)
                     {
-                        if (((PubNode)node).NodeType != NodeType.StructureNode)
+                        if (node.NodeType != NodeType.StructureNode)
                         {
                             continue;
                         }
@@ -137,7 +137,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 }
                 // Skips nodes that already hold a table of this content type, so a node never gets
                 // a second one of the same kind.
-                if (this.TableCreated((PubNode)node, tableNote.TableContentType))
+                if (this.TableCreated(node, tableNote.TableContentType))
                 {
                     continue;
                 }
@@ -160,7 +160,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     // the root.
                     if (Parent == null || Parent.Level > node.Level)
                     {
-                        Parent = (PubNode)node;
+                        Parent = node;
                     }
                 }
 
@@ -212,7 +212,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     tableCreated = true;
                     if (Parent == null || Parent.Level > node.Level)
                     {
-                        Parent = (PubNode)node;
+                        Parent = node;
                     }
                 }
             }

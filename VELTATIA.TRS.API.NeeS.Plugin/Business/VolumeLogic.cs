@@ -57,13 +57,13 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                     {
                         volumeObj.IsLocked = true;
                         volumeObj.IsGrouped = false;
-                        ((IWCFObject<IpubVolume>)volumeObj).UpdateDb();
+                        volumeObj.UpdateDb();
                     }
                     else if (volumeInfor.IsGrouped)
                     {
                         volumeObj.IsLocked = false;
                         volumeObj.IsGrouped = true;
-                        ((IWCFObject<IpubVolume>)volumeObj).UpdateDb();
+                        volumeObj.UpdateDb();
                     }
                     else
                     {
@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                         // unlocks and ungroups it.
                         volumeObj.IsLocked = false;
                         volumeObj.IsGrouped = false;
-                        ((IWCFObject<IpubVolume>)volumeObj).UpdateDb();
+                        volumeObj.UpdateDb();
                     }
                 }
                 return await Task.FromResult(true);

@@ -218,7 +218,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models
             // Starts as an undefined enum value (-1) so a node type that sets nothing is
             // noticeable.
             var imageType = (PubTreeBitmap)Enum.ToObject(typeof(PubTreeBitmap), -1);
-            switch ((NodeType)curNode.NodeType)
+            switch (curNode.NodeType)
             {
                 case NodeType.Root:
                     imageType = PubTreeBitmap.BookstackIcon;

@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                                    select x.Value.ToString()).FirstOrDefault();
                 var filterType = (from FilterObject x in condition.FilterObjectList
                                   where x.ColumnName == "Description"
-                                  select (FilterType)x.Type).FirstOrDefault();
+                                  select x.Type).FirstOrDefault();
 
                 // Description text is not filtered by the service, so matching runs here, over the
                 // page the service returned.

@@ -1179,7 +1179,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
 
                 foreach (var headerCell in _exportMetadataHeader)
                 {
-                    headerRow.AppendChild(new Cell() { CellValue = new CellValue((string)headerCell), DataType = CellValues.String });
+                    headerRow.AppendChild(new Cell() { CellValue = new CellValue(headerCell), DataType = CellValues.String });
                 }
 
                 sheetData.AppendChild(headerRow);

@@ -128,7 +128,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         node.NodeName = submission.SequenceNumber;
                         node.ParentId = parentId;
                         node.Submission = submission.SequenceNumber;
-                        node.SubmissionKey = (long)submission.SubmissionKey;
+                        node.SubmissionKey = submission.SubmissionKey;
                         node.Groupedsubmissiontype = submission.GroupedSubmissionType.ToString();
                         node.DossierKey = dossierKey;
                         // An earlier Submission node whose Name equals the bare sequence number is
@@ -230,7 +230,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 var subMissionValue = application.Submissions.FirstOrDefault(x => x.Key == fileNode.Submission);
                 if (subMissionValue.Value != null)
                 {
-                    fileNode.SubmissionKey = (long)subMissionValue.Value.SubmissionKey;
+                    fileNode.SubmissionKey = subMissionValue.Value.SubmissionKey;
                 }
 
                 if (dossierFromSession.ArchiveType == "TortenexVault")
@@ -268,7 +268,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                                 fileNode.LeafId = leaf.LeafId;
                                 if (leaf.Submission != null)
                                 {
-                                    fileNode.SubmissionKey = (long)leaf.Submission.SubmissionKey;
+                                    fileNode.SubmissionKey = leaf.Submission.SubmissionKey;
                                 }
                                 fileNode.Submission = leaf.SequenceNumber;
                                 fileNode.UncPath = leaf.FileUncPath;
@@ -840,7 +840,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     {
                         folderNode.NodeType = FolderType.Submission.ToString();
                         folderNode.Submission = dmsFolder.Name;
-                        folderNode.SubmissionKey = (long)(dossierFromSession as EctdApplication).Submissions.FirstOrDefault(x => x.Key == folderNode.Submission).Value.SubmissionKey;
+                        folderNode.SubmissionKey = (dossierFromSession as EctdApplication).Submissions.FirstOrDefault(x => x.Key == folderNode.Submission).Value.SubmissionKey;
                     }
                     else
                     {

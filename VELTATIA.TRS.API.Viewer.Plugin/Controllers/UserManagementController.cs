@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 IActionResult result = null;
                 await Task.Factory.StartNew(() =>
                 {
-                    result = Ok(CreateGrantedObjectBusiness(false).FindUserGrantedAccess(userAccesses, model.Type, (long)model.ObjectKey, model.UserKey, model.IsCombined, 0L));
+                    result = Ok(CreateGrantedObjectBusiness(false).FindUserGrantedAccess(userAccesses, model.Type, model.ObjectKey, model.UserKey, model.IsCombined, 0L));
                 });
                 return result;
             }
@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         {
             try
             {
-                ObjectType objType = (ObjectType)0;
+                ObjectType objType = 0;
                 objType = (ObjectType)Enum.ToObject(typeof(ObjectType), Convert.ToInt32(objectType));
                 IActionResult result = null;
                 await Task.Factory.StartNew(() =>

@@ -728,16 +728,16 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 appModel.ichTempldate = userselectedIch.EctdTemplate.GetEctdTemplatesByCategory("ICH", specificICHTemplate, ichs[1]);
                 IClientRegionDtd userSelectedRegionDtd = userselectedRegionalMef.EctdRegionDtd;
 
-                var userSelectedCreationObject = ((IClientRegion) userSelectedRegionDtd).Creation();
+                var userSelectedCreationObject = userSelectedRegionDtd.Creation();
 
                 var userSelectedRegionDtdImpl = userselectedRegionalMef.EctdTemplate;
                 var userSelectedIchDtdImpl = userselectedIch.EctdTemplate;
                 var createApp = GetCreateApplicationInfo(appModel);
 
-                ((IMefPackage)userselectedRegionalMef).RegisterInstance(typeof(ICreateSubmissionInfo),
+                userselectedRegionalMef.RegisterInstance(typeof(ICreateSubmissionInfo),
                     createApp.CreateSubmissionInfo);
              
-                var ectdClientApplication = ((IClientRegion) userSelectedRegionDtd).Creation().CreateApplication(createApp) as IEctdApplication;
+                var ectdClientApplication = userSelectedRegionDtd.Creation().CreateApplication(createApp) as IEctdApplication;
                 createApp.CreateSubmissionInfo.Application = ectdClientApplication;
                 userSelectedCreationObject.CreateSubmission(createApp.CreateSubmissionInfo);
                 AssignPrivilege(ectdClientApplication);
@@ -1026,13 +1026,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         auxFileObj.UpdateDb();
                         // This audit entry is written for every leaf with a file object, even when
                         // Replace changed nothing. AuditAsync is not awaited.
-                        GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)UserAction.Clone,
+                        GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, UserAction.Clone,
                             "AuditTrail.Leaf.Modified.3",
                             "File Path", oldRefPath, auxFileObj.DataModel.ReferencePath));
 
                         if (!string.IsNullOrEmpty(oldDocId))
                         {
-                            GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)UserAction.Clone,
+                            GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, UserAction.Clone,
                                 "AuditTrail.Leaf.Modified.3",
                                 "File ID", oldDocId, auxFileObj.DataModel.InitialId));
                         }
@@ -1046,7 +1046,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 // and one audit entry is written per version.
                                 auxFileVersion.DataModel.VersionId = auxFileObj.InitialID;
                                 auxFileVersion.UpdateDb();
-                                GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)UserAction.Clone,
+                                GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, UserAction.Clone,
                                     "AuditTrail.Leaf.Modified.3",
                                     "Version ID", prevVersionId, auxFileVersion.DataModel.VersionId));
                             }
@@ -1067,7 +1067,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             {
                                 auxLink.UpdateDb();
                                 linkCachedKeys.Add(auxLink.DataModel.DestdocKey);
-                                GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)UserAction.Clone,
+                                GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, UserAction.Clone,
                                     "AuditTrail.Leaf.Modified.3",
                                     "Hyperlink", oldLinkReferencePath, auxLink.DataModel.Destdocname));
 
@@ -1133,7 +1133,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             {
                                 auxLink.UpdateDb();
                                 bmCachedKeys.Add(auxLink.DataModel.DestdocKey);
-                                GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)UserAction.Clone,
+                                GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, UserAction.Clone,
                                     "AuditTrail.Leaf.Modified.3",
                                     "Bookmark", oldLinkReferencePath, auxLink.DataModel.Destdocname));
 
@@ -1310,7 +1310,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         return;
                 }
 
-                ((IDisposable)ectdApp).Dispose();
+                ectdApp.Dispose();
 
                 // To force GC to release memory.
                 GC.Collect();

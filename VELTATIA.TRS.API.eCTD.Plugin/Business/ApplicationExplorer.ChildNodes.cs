@@ -298,7 +298,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                     parentFolderObject = node.ParentNode.FolderObject;
                                     isInNormalFolder = true;
                                 }
-                                else if (((IFolderNode)folderObject).Type == FolderType.PlaceHolderF)
+                                else if (folderObject.Type == FolderType.PlaceHolderF)
                                 {
                                     canHaveTheLeaf = true;
                                 }

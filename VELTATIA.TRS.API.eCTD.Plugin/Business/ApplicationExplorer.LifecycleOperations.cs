@@ -580,7 +580,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     using (var l1 = LogTimerFactory.DMSTimer(Log, $"{nameof(AuditTrailService)}.AuditAsync - AuditTrail.LifeCycle.Reactivate.3 (CopyLeaf - Not show) - newLeaf.Name: {((INamedObject)newLeaf).Name}"))
                         AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newLeaf).ID, (int)LeafType.Tabular, "AuditTrail.LifeCycle.Reactivate.3",
-                            new[] { ((INamedObject)newLeaf).Name, newLeaf.LeafID, itemAuditHref }));
+                            new[] { newLeaf.Name, newLeaf.LeafID, itemAuditHref }));
                 }
                 else
                 {
@@ -598,20 +598,20 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                         using (var l1 = LogTimerFactory.DMSTimer(Log, $"{nameof(AuditTrailService)}.AuditAsync - AuditTrail.Leaf.Copied.5 (CopyLeaf - Has parent) - newLeaf.Name: {((INamedObject)newLeaf).Name}"))
                             AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newLeaf).ID, (int)LeafType.Tabular, "AuditTrail.Leaf.Copied.5",
-                                new[] { selectedNodeObject.LeafID, parentFolderTitle, ((INamedObject)newLeaf).Name, newLeaf.LeafID, itemAuditHref }));
+                                new[] { selectedNodeObject.LeafID, parentFolderTitle, newLeaf.Name, newLeaf.LeafID, itemAuditHref }));
                         using (var l1 = LogTimerFactory.DMSTimer(Log, $"{nameof(AuditTrailService)}.AuditAsync - AuditTrail.Leaf.Created.3 (CopyLeaf - Has parent) - newLeaf.Name: {((INamedObject)newLeaf).Name}"))
                             AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newLeaf).ID, (int)LeafType.Tabular, "AuditTrail.Leaf.Created.3",
-                                new[] { ((INamedObject)newLeaf).Name, newLeaf.LeafID, itemAuditHref }));
+                                new[] { newLeaf.Name, newLeaf.LeafID, itemAuditHref }));
 
                     }
                     else
                     {
                         using (var l1 = LogTimerFactory.DMSTimer(Log, $"{nameof(AuditTrailService)}.AuditAsync - AuditTrail.Leaf.Copied.5 (CopyLeaf - show) - newLeaf.Name: {((INamedObject)newLeaf).Name}"))
                             AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newLeaf).ID, (int)LeafType.Tabular, "AuditTrail.Leaf.Copied.5",
-                                new[] { selectedNodeObject.LeafID, selectedNodeObject.ParentFolder.Title, ((INamedObject)newLeaf).Name, newLeaf.LeafID, itemAuditHref }));
+                                new[] { selectedNodeObject.LeafID, selectedNodeObject.ParentFolder.Title, newLeaf.Name, newLeaf.LeafID, itemAuditHref }));
                         using (var l1 = LogTimerFactory.DMSTimer(Log, $"{nameof(AuditTrailService)}.AuditAsync - AuditTrail.Leaf.Created.3 (CopyLeaf - show) - newLeaf.Name: {((INamedObject)newLeaf).Name}"))
                             AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newLeaf).ID, (int)LeafType.Tabular, "AuditTrail.Leaf.Created.3",
-                                new[] { ((INamedObject)newLeaf).Name, newLeaf.LeafID, itemAuditHref }));
+                                new[] { newLeaf.Name, newLeaf.LeafID, itemAuditHref }));
                     }
                 }
 

@@ -328,7 +328,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 this.AuditTrailService.AuditAsync(new TrsHistory(
                     ServiceHelper().LoginService.User.Name,
                     leaf.ID,
-                    (int)ModuleUniqueKey.MoveLeafAct,
+                    ModuleUniqueKey.MoveLeafAct,
                     "AuditTrail.Leaf.Moved.5",
                     sourceFolderName, targetFolderName, leaf.Name, leaf.LeafID, Path.GetFileName(leaf.xlinkHref)));
       
@@ -443,7 +443,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 AuditTrailService.AuditAsync(
              new TrsHistory(
                  newLeaf.ID,
-                 (int)ModuleUniqueKey.GeneratedElnerenAct,
+                 ModuleUniqueKey.GeneratedElnerenAct,
                  "AuditTrail.Leaf.Created.3",
                  newLeaf.Name,
                  newLeaf.LeafID,
@@ -455,7 +455,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         AuditTrailService.AuditAsync(
                  new TrsHistory(
                      newLeaf.ID,
-                     (int)ModuleUniqueKey.GeneratedElnerenAct,
+                     ModuleUniqueKey.GeneratedElnerenAct,
                      "AuditTrail.LifeCycle.Append.3",
                      newLeaf.Name,
                      newLeaf.LeafID,
@@ -465,7 +465,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         AuditTrailService.AuditAsync(
                  new TrsHistory(
                      newLeaf.ID,
-                     (int)ModuleUniqueKey.GeneratedElnerenAct,
+                     ModuleUniqueKey.GeneratedElnerenAct,
                      "AuditTrail.LifeCycle.Replace.3",
                      newLeaf.Name,
                      newLeaf.LeafID,
@@ -477,7 +477,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         AuditTrailService.AuditAsync(
                  new TrsHistory(
                      newLeaf.ID,
-                     (int)ModuleUniqueKey.GeneratedElnerenAct,
+                     ModuleUniqueKey.GeneratedElnerenAct,
                      "AuditTrail.Leaf.Created.3",
                      newLeaf.Name,
                      newLeaf.LeafID,
@@ -485,7 +485,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         AuditTrailService.AuditAsync(
                  new TrsHistory(
                      newLeaf.ID,
-                     (int)ModuleUniqueKey.GeneratedElnerenAct,
+                     ModuleUniqueKey.GeneratedElnerenAct,
                      "AuditTrail.LifeCycle.Delete.3",
                      newLeaf.Name,
                      newLeaf.LeafID,
@@ -561,7 +561,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             AuditTrailService.AuditAsync(
          new TrsHistory(
              newLeaf.ID,
-             (int)ModuleUniqueKey.GeneratedElnerenAct,
+             ModuleUniqueKey.GeneratedElnerenAct,
              "AuditTrail.Leaf.Created.3",
              newLeaf.Name,
              newLeaf.LeafID,
@@ -573,7 +573,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     AuditTrailService.AuditAsync(
              new TrsHistory(
                  newLeaf.ID,
-                 (int)ModuleUniqueKey.GeneratedElnerenAct,
+                 ModuleUniqueKey.GeneratedElnerenAct,
                  "AuditTrail.LifeCycle.Append.3",
                  newLeaf.Name,
                  newLeaf.LeafID,
@@ -583,7 +583,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     AuditTrailService.AuditAsync(
              new TrsHistory(
                  newLeaf.ID,
-                 (int)ModuleUniqueKey.GeneratedElnerenAct,
+                 ModuleUniqueKey.GeneratedElnerenAct,
                  "AuditTrail.LifeCycle.Replace.3",
                  newLeaf.Name,
                  newLeaf.LeafID,
@@ -593,7 +593,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     AuditTrailService.AuditAsync(
              new TrsHistory(
                  newLeaf.ID,
-                 (int)ModuleUniqueKey.GeneratedElnerenAct,
+                 ModuleUniqueKey.GeneratedElnerenAct,
                  "AuditTrail.Leaf.Created.3",
                  newLeaf.Name,
                  newLeaf.LeafID,
@@ -601,7 +601,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     AuditTrailService.AuditAsync(
              new TrsHistory(
                  newLeaf.ID,
-                 (int)ModuleUniqueKey.GeneratedElnerenAct,
+                 ModuleUniqueKey.GeneratedElnerenAct,
                  "AuditTrail.LifeCycle.Delete.3",
                  newLeaf.Name,
                  newLeaf.LeafID,

@@ -89,16 +89,16 @@ public partial class ApplicationExplorer : IDisposable
             if ((!isPlaceHolderleaf || applyAttrMapToPlaceHolderleaf) &&
                 mappingLogic.UpdateFileWithMappedValues(ref mainLeaf, _ectdMappings, EctdDragDrop.Value.MoveFileToHref))
             {
-                ((IWCFObject<EctdLeafnode>)mainLeaf).UpdateDb();
+                mainLeaf.UpdateDb();
             }
             return;
         }
-        if (!FrameworkCommonLogic.IsELNERENRequired(((ILeaf)mainLeaf).Submission.RegionConfiguration))
+        if (!FrameworkCommonLogic.IsELNERENRequired(mainLeaf.Submission.RegionConfiguration))
         {
             if ((!isPlaceHolderleaf || applyAttrMapToPlaceHolderleaf) &&
                 mappingLogic.UpdateFileWithMappedValues(ref mainLeaf, _ectdMappings, EctdDragDrop.Value.MoveFileToHref))
             {
-                ((IWCFObject<EctdLeafnode>)mainLeaf).UpdateDb();
+                mainLeaf.UpdateDb();
             }
             return;
         }
@@ -168,9 +168,9 @@ public partial class ApplicationExplorer : IDisposable
                     newStudyLeaf.ParentFolder = folder;
                     newStudyLeaf.SortOrder = studySortOrder;
                     newStudyLeaf.NodeGroupKey = elneren.ID;
-                    var fileName = Path.GetFileName(((ILeaf)newStudyLeaf).HRef);
+                    var fileName = Path.GetFileName(newStudyLeaf.HRef);
                     newStudyLeaf.PrepareHref(fileName);
-                    ((ILeaf)newStudyLeaf).HRef = newStudyLeaf.xlinkHref;
+                    newStudyLeaf.HRef = newStudyLeaf.xlinkHref;
                 }
                 else
                 {
@@ -202,7 +202,7 @@ public partial class ApplicationExplorer : IDisposable
                     newStudyLeaf.NodeGroupKey = elneren.ID;
 
                     newStudyLeaf.PrepareHref(string.Empty);
-                    ((ILeaf)newStudyLeaf).HRef = newStudyLeaf.xlinkHref;
+                    newStudyLeaf.HRef = newStudyLeaf.xlinkHref;
 
                     // An information message is raised only when the ELNEREN lands in a folder other
                     // than the one the document was dropped into; its presence later triggers the
@@ -238,15 +238,15 @@ public partial class ApplicationExplorer : IDisposable
                 newStudyLeaf.ParentFolder = folder;
                 newStudyLeaf.SortOrder = studySortOrder;
                 newStudyLeaf.NodeGroupKey = elneren.ID;
-                var fileName = Path.GetFileName(((ILeaf)newStudyLeaf).HRef);
+                var fileName = Path.GetFileName(newStudyLeaf.HRef);
                 newStudyLeaf.PrepareHref(fileName);
-                ((ILeaf)newStudyLeaf).HRef = newStudyLeaf.xlinkHref;
+                newStudyLeaf.HRef = newStudyLeaf.xlinkHref;
             }
-            ((IWCFObject<EctdLeafnode>)newStudyLeaf).InsertDb();
+            newStudyLeaf.InsertDb();
             using (var timer = LogTimerFactory.DMSTimer(Log,
                 $"AuditTrailService.AuditAsync - AuditTrail.Leaf.ElnerenCreated.1 (AddStudy) - elneren.StudyID: {elneren.StudyID}"))
             {
-                AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newStudyLeaf).ID, EntityValue.Leaf,
+                AuditTrailService.AuditAsync(new TrsHistory(newStudyLeaf.ID, EntityValue.Leaf,
                     "AuditTrail.Leaf.ElnerenCreated.1", new[] { elneren.StudyID }));
             }
             folderObject.InsertLeaf(newStudyLeaf);
@@ -262,8 +262,8 @@ public partial class ApplicationExplorer : IDisposable
 
         if (mappingLogic.UpdateFileWithMappedValues(elneren, ref mainLeaf, ectdMappings, ref studyFile, EctdDragDrop.Value.MoveFileToHref))
         {
-            ((IWCFObject<EctdLeafnode>)mainLeaf).UpdateDb();
-            ((IWCFObject<EctdLeafnode>)elneren.StudyLeaf).UpdateDb();
+            mainLeaf.UpdateDb();
+            elneren.StudyLeaf.UpdateDb();
         }
 
         // The document is moved under the ELNEREN category path only when it sits in the same template
@@ -272,32 +272,32 @@ public partial class ApplicationExplorer : IDisposable
             mainLeaf.LeafType != LeafType.Folder)
         {
             var category = elneren.ResolveFolderMapping(elneren, studyFile.FileTag, studyFile.SiteID).ToLower();
-            var fileName = Path.GetFileName(((ILeaf)mainLeaf).HRef);
+            var fileName = Path.GetFileName(mainLeaf.HRef);
             // The file name is cut to 64 characters under the same ICH naming and underscore rules
             // as the leaf.
             fileName = new DmsDocumentHelper().FormatTitle(fileName, 64, true, mainLeaf.IgnoreUnderscores, mainLeaf.EctdConfigs as ConfigCollection, mainLeaf.EnableIchNamingCheck);
             category = Path.Combine(category, fileName);
-            var oldFileName = ((ILeaf)mainLeaf).HRef;
+            var oldFileName = mainLeaf.HRef;
             // Hrefs use forward slashes, so Windows separators from Path.Combine are converted.
             category = category.Replace('\\', '/');
-          ((ILeaf)mainLeaf).HRef = category;
+          mainLeaf.HRef = category;
             this.EctdDragDrop.Value.MoveFileToHref(mainLeaf, oldFileName);
-            ((IWCFObject<VelvovoDmsdocument>)mainLeaf.FileObject).UpdateDb();
-            ((IWCFObject<EctdLeafnode>)mainLeaf).UpdateDb();
+            mainLeaf.FileObject.UpdateDb();
+            mainLeaf.UpdateDb();
         }
 
-        elneren.AddDocContent(((IIdObject)mainLeaf).ID, ((INamedObject)mainLeaf).Name, studyFile.FileTag, studyFile.SiteID);
+        elneren.AddDocContent(mainLeaf.ID, mainLeaf.Name, studyFile.FileTag, studyFile.SiteID);
         // Once a document is attached, a folder-type ELNEREN leaf is turned into a regular ELNEREN leaf
         // and saved.
         if (elneren.StudyLeaf != null && elneren.StudyLeaf.LeafType == LeafType.ElnerenFolder)
         {
             elneren.StudyLeaf.LeafType = LeafType.UsFdaAnnotatedCrf;
-            ((IWCFObject<EctdLeafnode>)elneren.StudyLeaf).UpdateDb();
+            elneren.StudyLeaf.UpdateDb();
         }
         // msg is set only in the replace branch, so newStudyLeaf is non-null here.
         if (msg != null)
         {
-            var fileName = Path.GetFileName(((ILeaf)newStudyLeaf).HRef);
+            var fileName = Path.GetFileName(newStudyLeaf.HRef);
             using var timer = LogTimerFactory.DMSTimer(Log,
                 $"AuditTrailService.AuditAsync - AuditTrail.Leaf.LifeCycle.Append.3 (AddStudy) - leaf.Name: {((INamedObject)newStudyLeaf).Name}");
             AuditTrailService.AuditAsync(new TrsHistory(((IIdObject)newStudyLeaf).ID, EntityValue.Leaf, "AuditTrail.LifeCycle.Append.3", new[] { ((INamedObject)newStudyLeaf).Name, newStudyLeaf.LeafID, fileName }));
@@ -331,13 +331,13 @@ public partial class ApplicationExplorer : IDisposable
     {
         foreach (ILeafObject leaf in GetStudyLeafCollectionByStudyID(studyId, submission, application))
         {
-            if (((ILeaf)leaf).Submission.ID == ((IIdObject)submission).ID)
+            if (leaf.Submission.ID == submission.ID)
             {
                 if (folder != null)
                 {
                     // With a folder given, only a leaf in that exact folder of the same submission
                     // counts; without one, the first leaf of the same submission is returned.
-                    if (leaf.FolderNodeKey != ((IIdObject)folder).ID) continue;
+                    if (leaf.FolderNodeKey != folder.ID) continue;
                     return leaf;
                 }
                 return leaf;
@@ -356,9 +356,9 @@ public partial class ApplicationExplorer : IDisposable
             // Keeps the leaf with the highest sequence number that is not above the given
             // submission's, so later sequences never win; returns null when the collection is
             // empty or all are later.
-            if (latestLeaf == null || ((ILeaf)latestLeaf).Submission.SequenceNumber < ((ILeaf)leafObject).Submission.SequenceNumber)
+            if (latestLeaf == null || latestLeaf.Submission.SequenceNumber < leafObject.Submission.SequenceNumber)
             {
-                if (((ILeaf)leafObject).Submission.SequenceNumber <= submission.SequenceNumber)
+                if (leafObject.Submission.SequenceNumber <= submission.SequenceNumber)
                 {
                     latestLeaf = leafObject;
                 }
@@ -371,7 +371,7 @@ public partial class ApplicationExplorer : IDisposable
     {
         LeafObjectCollection leafObjects = new LeafObjectCollection();
         var logic = GetApplicationExplorerLogic(submission.Region, submission.Version);
-        var keyValues = logic.GetLeafandFolderKeyCollection(studyID, ((IIdObject)submission.Application).ID);
+        var keyValues = logic.GetLeafandFolderKeyCollection(studyID, submission.Application.ID);
         // Each pair is folder key to leaf key; the folder's tree node is loaded on demand and
         // searched for the matching leaf.
         foreach (KeyValuePair<long, long> keyValue in keyValues)
@@ -390,7 +390,7 @@ public partial class ApplicationExplorer : IDisposable
                 {
                     if (node.LeafObject != null)
                     {
-                        if (((IIdObject)node.LeafObject).ID == leafKey)
+                        if (node.LeafObject.ID == leafKey)
                         {
                             leafObjects.Add(node.LeafObject);
                             break;
@@ -420,7 +420,7 @@ public partial class ApplicationExplorer : IDisposable
                 return null;
             }
         }
-        return GetEctdNode(((IIdObject)application).ID, ((IIdObject)submission).ID, ((IIdObject)folderObject).ID, false);
+        return GetEctdNode(application.ID, submission.ID, folderObject.ID, false);
     }
 
     public ILifeCycleFolder GetLCFolderByFolderID(long folderID, ISubmission submission, IEctdApplication application)
@@ -517,7 +517,7 @@ public partial class ApplicationExplorer : IDisposable
                 {
                     if (node.LeafObject != null)
                     {
-                        if (((IIdObject)node.LeafObject).ID == leafkey)
+                        if (node.LeafObject.ID == leafkey)
                         {
                             leafObjects.Add(node.LeafObject);
                             break;
@@ -539,7 +539,7 @@ public partial class ApplicationExplorer : IDisposable
             // An ELNEREN whose root folder has ID 0 is reloaded from the leaf of the full application.
             if (elneren.NodeGroup?.RootFolder?.ID == 0)
             {
-                var appLeaf = GetApplication(((IIdObject)((ILeaf)leaf).Submission.Application).ID, true).Result.GetLeaf(((IIdObject)leaf).ID);
+                var appLeaf = GetApplication(((leaf).Submission.Application).ID, true).Result.GetLeaf(leaf.ID);
                 elneren = elnerenLogic.GetElneren(appLeaf);
             }
             lstf.Add(elneren);
@@ -564,7 +564,7 @@ public partial class ApplicationExplorer : IDisposable
 
         foreach (long node in nodeKeys)
         {
-            var ectdNode = GetEctdNode(((IIdObject)submission.Application).ID, ((IIdObject)submission).ID, node, false);
+            var ectdNode = GetEctdNode(submission.Application.ID, submission.ID, node, false);
             if (ectdNode == null)
             {
                 return await Task.FromResult(false);

@@ -53,7 +53,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 // Blocks on the extended-access task inside an async method; the result decides
                 // which node keys are hidden in the model built below.
-                var test = GetExtendedAccess(finalApp, ((IIdObject)ServiceHelper().LoginService.User).ID, true);
+                var test = GetExtendedAccess(finalApp, ServiceHelper().LoginService.User.ID, true);
                 hideNodeKey = test.Result;
             }
             if (!folderNode.ChildInitialized())
@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 if (finalApp != null)
                 {
 
-                    var test = GetExtendedAccess(finalApp, ((IIdObject)ServiceHelper().LoginService.User).ID, true);
+                    var test = GetExtendedAccess(finalApp, ServiceHelper().LoginService.User.ID, true);
                     hideNodeKey = test.Result;
                 }
             }
@@ -128,7 +128,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 // Without a database refresh, extended access is checked against the application
                 // already cached on the submission, with no fresh load.
-                var test = GetExtendedAccess(folderNode.FolderObject?.Submission?.Application, ((IIdObject)ServiceHelper().LoginService.User).ID, true);
+                var test = GetExtendedAccess(folderNode.FolderObject?.Submission?.Application, ServiceHelper().LoginService.User.ID, true);
                 hideNodeKey = test.Result;
             }
             folderNode.Initialize(folderNode.Tag as INodeObject, folderNode.FolderObject?.Submission);

@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         protected string GetApplicationCacheKey(string user, long appId)
         {
-            return string.Format(ApplicationLoaderBusiness.ApplicationCacheKey, (object)user, (object)appId);
+            return string.Format(ApplicationLoaderBusiness.ApplicationCacheKey, user, appId);
         }
 
         public void Dispose()

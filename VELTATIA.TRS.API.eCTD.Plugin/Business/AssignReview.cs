@@ -337,7 +337,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             }
             // The five arguments match the ".5" message key, in this order: assignee, assigning
             // user, leaf name, leaf ID, file name.
-            ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, (int)AuditAction.Modified,
+            ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leaf.ID, AuditAction.Modified,
                     "AuditTrail.Leaf.AddedToOtherUserForReview.5", new string[] { user.Name, ServiceHelper.LoginService.User.Name, leaf.Name, leaf.LeafID, fileName}));
         }
 
@@ -359,7 +359,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
 
                     item.DeleteDb();
-                    ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(item.NodeKey, (int)AuditAction.Modified,
+                    ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(item.NodeKey, AuditAction.Modified,
                             "AuditTrail.Leaf.RemovedFromMyReview.2", new string[] { item.Title, user.Name }));
                 }
             }

@@ -192,7 +192,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // equals PlaceHolder exactly, so a repeat run skips it.
                         leafObject.LeafType |= LeafType.Normal;
                         leafObject.UpdateDb();
-                        ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leafObject.ID, (int)AuditAction.Modified,
+                        ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leafObject.ID, AuditAction.Modified,
                             "AuditTrail.Leaf.Attached.3", new string[] { leafObject.Name, leafObject.LeafID, leafObject.HRef }));
 
                         foreach (ILeafObject referencedLeaf in leafObject.ReferencedLeafs)
@@ -203,7 +203,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             referencedLeaf.UpdateDb();
                             // Logged under the attached leaf's ID with the referenced leaf's
                             // details, so the entry appears in the attached leaf's history.
-                            ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leafObject.ID, (int)AuditAction.Modified,
+                            ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(leafObject.ID, AuditAction.Modified,
                             "AuditTrail.Leaf.Attached.3", new string[] { referencedLeaf.Name, referencedLeaf.LeafID, referencedLeaf.HRef }));
                         }
                     }

@@ -94,8 +94,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     lstDialogModel.Add(new AuditTrailDialogModel
                     {
                         Action = GetString(resourceService, history.ResourceId, history.Arguments.ToArray()),
-                        ActionBy = ((History)history).UserName,
-                        ActionDate = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(((History)history).LogDate, userTimeZone).ToString()
+                        ActionBy = history.UserName,
+                        ActionDate = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(history.LogDate, userTimeZone).ToString()
                     });
                 }
                 // The work above runs synchronously, and the finished list is only wrapped in a
@@ -243,10 +243,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     attr = xmlDoc.CreateAttribute("datetime");
                     // The raw LogDate is written with the server's current culture formatting, so
                     // the text depends on the host settings.
-                    attr.Value = ((History)history).LogDate.ToString();
+                    attr.Value = history.LogDate.ToString();
                     historyNode.Attributes.Append(attr);
                     attr = xmlDoc.CreateAttribute("user");
-                    attr.Value = ((History)history).UserName;
+                    attr.Value = history.UserName;
                     historyNode.Attributes.Append(attr);
 
                     historyNode.InnerText = GetString(resourceService, history.ResourceId, history.Arguments.ToArray());

@@ -378,7 +378,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     PopulateNodes(openedSubmission, rootLifeCycale, ref rootModel, root, selectedLeaf, refreshedFolderIds, true);
                     // Clears every Parent back-reference, so the tree in the result has no cycles.
                     rootModel = SetValueParent(rootModel);
-                    ((List<object>)candidatesResult.Result).Add(rootModel);
+                    candidatesResult.Result.Add(rootModel);
                 }
             }
 

@@ -178,8 +178,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 return false;
             }
 
-            if (((ILeaf)leaf).Submission.ID != sub.ID)
-                priv = ((ILeaf)leaf).Submission.Privileges;
+            if (leaf.Submission.ID != sub.ID)
+                priv = leaf.Submission.Privileges;
             if (leaf.LeafNodeStatus != LeafStatus.Available)
             {
                 return false;
@@ -205,7 +205,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     return false;
                 }
 
-                if (sub.SequenceNumber != ((ILeaf)leaf).Submission.SequenceNumber)
+                if (sub.SequenceNumber != leaf.Submission.SequenceNumber)
                 {
                     return false;
                 }
@@ -497,7 +497,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             StringBuilder logInvalidStatusLeaves = new StringBuilder("{0}");
             StringBuilder logZeroSizeLeaves = new StringBuilder("{0}");
             StringBuilder logLoginFailData = new StringBuilder("{0}");
-            int maxHrefLength = FrameworkCommonLogic.GetMaxHrefLength(((ILeaf)leaves.GetFirst()).Submission.RegionalNodeGroup.Template.Name);
+            int maxHrefLength = FrameworkCommonLogic.GetMaxHrefLength(leaves.GetFirst().Submission.RegionalNodeGroup.Template.Name);
             List<string> noNameExceedingPathLength = new List<string>();
             IList<long> invalidLeaves = new List<long>();
             foreach (ILeafObject leaf in leaves)
@@ -732,7 +732,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             if (oldHref != href)
             {
-                ((ILeafObject)leaf).UpdateDb();
+                leaf.UpdateDb();
                 if (this.configUpdatedManuallyValidated == true)
                 {
                     this.GetLeafPropertiesLogic().SaveManuallyValidatedByActionContext(leaf, this.selectSub);
@@ -754,7 +754,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             if (leaf.FileObject != null)
             {
-                ((IWCFObject<VelvovoDmsdocument>)leaf.FileObject).UpdateDb();
+                leaf.FileObject.UpdateDb();
                 UpdateVlmForRenditionChange(leaf, oldDmsRenditionKey, false, ref result);
             }
 
@@ -906,11 +906,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             switch (moduleName)
             {
                 case "REGIONAL":
-                    IRegionDTDInfo nodeRegionDtdInfo = ((WinTrsApplication)TrsApplication).RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
+                    IRegionDTDInfo nodeRegionDtdInfo = TrsApplication.RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
                     return (nodeRegionDtdInfo != null) ? nodeRegionDtdInfo.IsOutdatedDTD : false;
 
                 case "ICH":
-                    IIchDTDInfo nodeIchDtdInfo = ((WinTrsApplication)TrsApplication).IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
+                    IIchDTDInfo nodeIchDtdInfo = TrsApplication.IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
                     return (nodeIchDtdInfo != null) ? nodeIchDtdInfo.IsOutDateDtd : false;
 
                 default:

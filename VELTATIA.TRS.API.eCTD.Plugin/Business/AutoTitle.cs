@@ -406,14 +406,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     // A region and version pair, or an ICH version, that has no entry counts as
                     // not outdated. The cast throws if the application is not the Win interface,
                     // and HasPrivilege turns that into false.
-                    var submissionInfo = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication).RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
+                    var submissionInfo = TrsApplication.RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
                     if (submissionInfo == null)
                     {
                         return false;
                     }
                     return submissionInfo.IsOutdatedDTD;
                 case "ICH":
-                    var ichDtd = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication).IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
+                    var ichDtd = TrsApplication.IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
                     if (ichDtd == null)
                     {
                         return false;

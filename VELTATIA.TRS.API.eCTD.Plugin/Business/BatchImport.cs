@@ -159,7 +159,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // One audit entry per queued job, written after its insert.
                 ServiceHelper.AuditTrailService.Audit(new TrsHistory(
                     subjectId: jobQueue.ID,
-                    subjectType: (int)JobEnums.Add,
+                    subjectType: JobEnums.Add,
                     resourceId: "AuditTrail.Job.Queued.3",
                     resourceArgs: new string[] {
                                     jobType,

@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // the audit.
                 ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(
                      subjectId: leaf.ID,
-                     subjectType: (int)LeafEnums.Modify,
+                     subjectType: LeafEnums.Modify,
                      resourceId: "AuditTrail.Leaf.Modified.6",
                          resourceArgs: new string[] {
                                  "Leaf Title",
@@ -123,7 +123,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         }
                         ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(
                              subjectId: leaf.ID,
-                             subjectType: (int)LeafEnums.Modify,
+                             subjectType: LeafEnums.Modify,
                              resourceId: "AuditTrail.Leaf.Modified.6",
                                  resourceArgs: new string[] {
                                  "Leaf Title",

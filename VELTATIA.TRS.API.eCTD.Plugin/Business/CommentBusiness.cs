@@ -683,19 +683,19 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     switch (module)
                     {
                         case Modules.M1:
-                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M1, (VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges)AccessPrivileges.DELETECOMMENT_M1));
+                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M1, AccessPrivileges.DELETECOMMENT_M1));
                             break;
                         case Modules.M2:
-                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M2, (VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges)AccessPrivileges.DELETECOMMENT_M2));
+                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M2, AccessPrivileges.DELETECOMMENT_M2));
                             break;
                         case Modules.M3:
-                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M3, (VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges)AccessPrivileges.DELETECOMMENT_M3));
+                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M3, AccessPrivileges.DELETECOMMENT_M3));
                             break;
                         case Modules.M4:
-                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M4, (VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges)AccessPrivileges.DELETECOMMENT_M4));
+                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M4, AccessPrivileges.DELETECOMMENT_M4));
                             break;
                         case Modules.M5:
-                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M5, (VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges)AccessPrivileges.DELETECOMMENT_M4));
+                            delComment = privs.GetPrivilege(privs.GetModulePrivEnum(Modules.M5, AccessPrivileges.DELETECOMMENT_M4));
                             break;
                     }
                 }

@@ -112,13 +112,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             VELTATIA.TRS.Job.Logic.JobQueue jobQueue = CreateJobQueue();
 
-            jobQueue.DataModel.JobStatus = ((Int64)0);
+            jobQueue.DataModel.JobStatus = (0);
             jobQueue.DataModel.CreationDate = System.DateTime.MaxValue;
             jobQueue.DataModel.StartDate = System.DateTime.MaxValue;
             jobQueue.DataModel.EndDate = System.DateTime.MaxValue;
             jobQueue.DataModel.ItemKey = jobQueueOptions.ApplicationId;
             jobQueue.DataModel.SubItemKey = jobQueueOptions.SubmissionId;
-            jobQueue.DataModel.Priority = ((Int64)2);
+            jobQueue.DataModel.Priority = (2);
             jobQueue.DataModel.ServerName = "";
             jobQueue.DataModel.Parameter = "";
             jobQueue.Options = options;
@@ -144,13 +144,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             VELTATIA.TRS.Job.Logic.JobQueue jobQueue = CreateJobQueue();
 
-            jobQueue.DataModel.JobStatus = (Int64)0;
+            jobQueue.DataModel.JobStatus = 0;
             jobQueue.DataModel.CreationDate = System.DateTime.MaxValue;
             jobQueue.DataModel.StartDate = System.DateTime.MaxValue;
             jobQueue.DataModel.EndDate = System.DateTime.MaxValue;
             jobQueue.DataModel.ItemKey = leaf.ID;
             jobQueue.DataModel.SubItemKey = jobQueueOptions.SubmissionId;
-            jobQueue.DataModel.Priority = ((Int64)2);
+            jobQueue.DataModel.Priority = (2);
             jobQueue.DataModel.ServerName = "";
             jobQueue.DataModel.Parameter = "";
             jobQueue.Options = options;

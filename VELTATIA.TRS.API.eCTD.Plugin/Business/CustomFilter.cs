@@ -506,7 +506,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var privileges = submission.Privileges;
                 if (privileges != null)
                 {
-                    var result = (List<object>)apiResult.Result;
+                    var result = apiResult.Result;
                     result.Add(true);
                     if (privileges.GetPrivilege(AccessPrivileges.SubmissionRead) || privileges.GetPrivilege(AccessPrivileges.SubmissionWrite))
                     {

@@ -303,7 +303,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     elneren = CreateElneren(submission).GetElneren(studyLeaf);
                     // Matches study leaves by file name only, case-insensitively, through their
                     // reference leaf; the first match wins.
-                    foreach (ILeafObject lf in (from ILeafObject lfRes in (ArrayList)(elneren.NodeGroup.RootFolder.GetLeafNodes() as LeafObjectCollection)
+                    foreach (ILeafObject lf in (from ILeafObject lfRes in (elneren.NodeGroup.RootFolder.GetLeafNodes() as LeafObjectCollection)
                                                 where String.Compare(elneren.CreateLeafObjectInstance().GetFileNameFromHref(lfRes.ReferenceLeaf.HRef),
                                                                      elneren.CreateLeafObjectInstance().GetFileNameFromHref(documentLeaf.HRef), true) == 0
                                                 select lfRes))

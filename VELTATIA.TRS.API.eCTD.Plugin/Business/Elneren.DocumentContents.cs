@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 string elnerenDTDVersion = currentSubmission.ElnerenVersion;
                 if (string.IsNullOrEmpty(elnerenDTDVersion))
                 {
-                    var elnerenDtd = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)trsApplicationLogic).ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault();
+                    var elnerenDtd = trsApplicationLogic.ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault();
                     elnerenDTDVersion = elnerenDtd?.ElnerenDTDVersion;
                 }
 
@@ -164,7 +164,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 string elnerenDTDVersion = currentSubmission.ElnerenVersion;
                 if (string.IsNullOrEmpty(elnerenDTDVersion))
                 {
-                    var elnerenDtd = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)trsApplicationLogic).ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault();
+                    var elnerenDtd = trsApplicationLogic.ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault();
                     elnerenDTDVersion = elnerenDtd?.ElnerenDTDVersion;
                 }
 
@@ -381,7 +381,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 string elnerenDTDVersion = currentSubmission.ElnerenVersion;
                 if (string.IsNullOrEmpty(elnerenDTDVersion))
                 {
-                    var elnerenDtd = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)trsApplicationLogic).ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault();
+                    var elnerenDtd = trsApplicationLogic.ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault();
                     elnerenDTDVersion = elnerenDtd?.ElnerenDTDVersion;
                 }
 

@@ -643,7 +643,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             if (saveLeafToDB && sourceLeaf.LeafType != LeafType.Placeholder)
             {
                 currentElneren.StudyLeaf.LeafType = LeafType.Doc;
-                ((IWCFObject<Common.Data.Domain.EctdLeafnode>)currentElneren.StudyLeaf).UpdateDb();
+                currentElneren.StudyLeaf.UpdateDb();
 
                 AuditTrailService.Value.AuditAsync(new TrsHistory(LoginService.Value.User.Name, currentElneren.StudyLeaf.ID,
                                       AuditAction.Update, "AuditTrail.PlaceholderLeaf.ElnerenModified.1", new string[] { currentElneren.StudyID }));

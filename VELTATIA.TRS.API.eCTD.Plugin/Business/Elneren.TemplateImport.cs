@@ -70,7 +70,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var serviceHelper = GetServiceHelperFunc.Invoke();
                 var application = await GetApplicationFunc.Value.GetApplication(model.ApplicationID);
 
-                var submission = ((IApplication)application).Submissions.Cast<ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
+                var submission = application.Submissions.Cast<ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
                 var explorerLogic = GetApplicationExplorer.Value;
                 EctdTreeNode ectdNode = explorerLogic.GetEctdNode(model.ApplicationID, model.SubmissionID, model.FolderObjectID, false);
 
@@ -81,7 +81,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // marked outdated. If there is none, elnerenVersion stays null.
                 if (string.IsNullOrEmpty(elnerenVersion))
                 {
-                    elnerenVersion = ((ITrsApplication)trsApplicationLogic).ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault()?.ElnerenDTDVersion;
+                    elnerenVersion = trsApplicationLogic.ElnerenDtdInfos.Where(t => !t.IsOutDateDtd).FirstOrDefault()?.ElnerenDTDVersion;
                 }
                 // A null doc returns before anything is created.
                 doc = await GetImportTemplate().LoadTemplate(model.ElnerenTemplate);
@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         public async Task<long[]> RemoveDocumentContents(long applicationKey, long submissionKey, string leafNodeKeys)
         {
-            var submission = ((IApplication)(await GetApplicationFunc.Value.GetApplication(applicationKey))).Submissions.Cast<ISubmission>().Where(x => x.ID == submissionKey).FirstOrDefault();
+            var submission = ((await GetApplicationFunc.Value.GetApplication(applicationKey))).Submissions.Cast<ISubmission>().Where(x => x.ID == submissionKey).FirstOrDefault();
             // leafNodeKeys is a JSON array of leaf IDs, for example "[101,102]".
             var lstLeafKeys = JsonConvert.DeserializeObject<List<long>>(leafNodeKeys);
             // For applications titled exactly API, MHRA or Health Canada (case-sensitive), files

@@ -260,7 +260,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                 var application = await this.GetApplicationFunc.Value.GetApplication(model.ApplicationID, true);
 
-                var submission = ((IApplication)application).Submissions.Cast<CoreInterface.ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
+                var submission = application.Submissions.Cast<CoreInterface.ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
 
                 CoreInterface.IFolderObject folderObject = application.GetFolderObject(submission, model.FolderObjectID);
                 var originalNode = GetApplicationExplorer.Value.GetEctdNode(model.ApplicationID, model.SubmissionID, model.FolderObjectID);
@@ -539,7 +539,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var application = await this.GetApplicationFunc.Value.GetApplication(models[0].ApplicationID, true);
                 foreach (ElnerenViewModel model in models)
                 {
-                    var submission = ((IApplication)application).Submissions.Cast<CoreInterface.ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
+                    var submission = application.Submissions.Cast<CoreInterface.ISubmission>().Where(x => x.ID == model.SubmissionID).FirstOrDefault();
                     CoreInterface.IFolderObject folderObject = application.GetFolderObject(submission, model.FolderObjectID);
                     CoreInterface.ILeafObject leaf = null;
 

@@ -119,12 +119,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                     moveFile.MoveFileToHref(referenceLeaf, existingHref);
 
                                     moveFile.MoveCompiledFileToHref(referenceLeaf, existingHref);
-                                    ((IWCFObject<EctdLeafnode>)referenceLeaf).UpdateDb();
+                                    referenceLeaf.UpdateDb();
                                     // The DMS document record and VLM are updated only for files
                                     // held in the database.
                                     if (referenceLeaf.FileObject != null && referenceLeaf.FileLocator == FileLocator.Db)
                                     {
-                                        ((IWCFObject<VelvovoDmsdocument>)referenceLeaf.FileObject).UpdateDb();
+                                        referenceLeaf.FileObject.UpdateDb();
                                         LeafPropertiesLogic.Value.UpdateVlmForRenditionChange(referenceLeaf, oldDmsRenditionKey);
                                     }
                                 }
@@ -197,7 +197,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                 // The tag change is audited for every content item, even when no
                                 // file is moved afterwards.
                                 var audit = new TrsHistory(elneren.StudyLeaf.ID,
-                                  (int)TrsLeafDB.Modify,
+                                  TrsLeafDB.Modify,
                                   "AuditTrail.Leaf.ElnerenModified.2",
                                   new string[]
                                   {
@@ -256,13 +256,13 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                                             dragDropLogic.MoveCompiledFileToHref(referenceLeaf, existingHref);
                                             if (referenceLeaf.FileObject != null && referenceLeaf.FileLocator == FileLocator.Db)
                                             {
-                                                ((IWCFObject<VelvovoDmsdocument>)referenceLeaf.FileObject).UpdateDb();
+                                                referenceLeaf.FileObject.UpdateDb();
                                                 LeafPropertiesLogic.Value.UpdateVlmForRenditionChange(referenceLeaf, oldDmsRenditionKey);
                                             }
-                                            ((IWCFObject<EctdLeafnode>)referenceLeaf).UpdateDb();
+                                            referenceLeaf.UpdateDb();
                                             referenceLeaf.UpdateHrefOfReferenceLeafs();
                                             var auditStudy = new TrsHistory(elneren.StudyLeaf.ID,
-                                            (int)TrsLeafDB.Modify,
+                                            TrsLeafDB.Modify,
                                             "AuditTrail.Leaf.ElnerenModified.1",
                                             new string[]
                                             {
@@ -580,7 +580,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     // The href is taken from the value PrepareHref computed, so it follows the
                     // same naming rules.
                     newLeafStudy.HRef = newLeafStudy.xlinkHref;
-                    ((IWCFObject<EctdLeafnode>)newLeafStudy).InsertDb();
+                    newLeafStudy.InsertDb();
                     if (lifeCycleFolderDestination != null)
                     {
                         lifeCycleFolderDestination.InsertLeaf(newLeafStudy);
@@ -596,7 +596,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         new TrsHistory(
                           LoginService.Value.User.Name,
                           newLeafStudy.ID,
-                          (int)TrsLeafDB.Modify,
+                          TrsLeafDB.Modify,
                           "AuditTrail.Leaf.ElnerenCreated.1",
                             new string[]
                             {
@@ -606,7 +606,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                       new TrsHistory(
                           LoginService.Value.User.Name,
                           newLeafStudy.ID,
-                          (int)TrsLeafDB.Modify,
+                          TrsLeafDB.Modify,
                           "AuditTrail.LifeCycle.Append.3",
                             new string[]
                             {

@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             if (string.IsNullOrEmpty(ichDtdVersion))
             {
-                ichDtdVersion = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)GetTrsApplication()).IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
+                ichDtdVersion = GetTrsApplication().IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
             }
             return (((GetTrsApplication().FindIchMefPackage(ichDtdVersion) as IClientMefPackage)?.EctdIchDtd as ClientIchDtd)?.ICHFrameworkCommonLogic);
         }

@@ -219,7 +219,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             // IWCFObject<EctdFoldernode>, or this line throws. A folder matches when any of its
             // versions has the key.
             if (((from x in (lifeCycleFolder.FolderVersions as FolderObjectCollection).ToArray()
-                  where ((IWCFObject<EctdFoldernode>)x).DataModel.FolderNodeKey == folderNodeKey
+                  where x.DataModel.FolderNodeKey == folderNodeKey
                   select x)).FirstOrDefault() != null)
             {
                 targetLifeCycleFolder.Add(lifeCycleFolder);

@@ -1242,7 +1242,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     for (int b = 0; b < indication.Count; ++b)
                     {
-                        if (((IEscaped)indicationCollection[a][0]).Value == ((IEscaped)indication[b][0]).Value)
+                        if (indicationCollection[a][0].Value == indication[b][0].Value)
                         {
                             IndicationMD indicationMd1 = new IndicationMD();
                             indicationMd1.Indication = new MetaDataObject(indicationCollection[a][0]);
@@ -1440,9 +1440,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var ites = TrsApplication();
                 // FirstOrDefault gives null when no submission has the id; the next line then
                 // throws and the catch below handles it.
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().FirstOrDefault(sub => ((IIdObject)sub).ID == submissionId);
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub.ID == submissionId);
                 var version = currentSubmission.IchVersion;
-                ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)ites).IchDtdInfos.FirstOrDefault(r => r.IchDTDVersion == version);
+                ites.IchDtdInfos.FirstOrDefault(r => r.IchDTDVersion == version);
                 IClientMefPackage currentMEPACkge = ites.FindIchMefPackage(version) as IClientMefPackage;
                 IMetaDataService metaDataService = currentMEPACkge.MetaDataService();
                 infApplication.CurrenSubmission = currentSubmission;
@@ -1610,7 +1610,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = TrsApplication();
                 var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().Where(x => x.ID == submissionId).FirstOrDefault();
                 string nodeGroupPrimaryId = currentSubmission.RegionConfiguration.AppSettings.Settings["SpecificICHNodeGroup"]?.Value;
                 string defaultSpecificIchNodeGroup = String.IsNullOrEmpty(nodeGroupPrimaryId) ? "ICH" : nodeGroupPrimaryId.ToString();
                 var currentInstance = GetSubstanceLogicInstance(currentSubmission.IchVersion);
@@ -1676,7 +1676,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = TrsApplication();
                 var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().Where(x => x.ID == submissionId).FirstOrDefault();
                 result.Add(DoesSubstanceTemplateAllowChange(currentSubmission.RegionConfiguration));
                 result.Add(DoesIsAPIMFDocuments(currentSubmission.RegionConfiguration));
             }
@@ -1726,7 +1726,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = TrsApplication();
                 var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().Where(x => x.ID == submissionId).FirstOrDefault();
                 //may be the root nodegroup vs ich is the substance
                 var substanceNodeGroup = FindNodeGroup(currentSubmission.IchNodeGroup, nodeGroupKey);
                 if (substanceNodeGroup != null)
@@ -1754,7 +1754,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         private INodeGroup FindNodeGroup(INodeGroup parentNodeGroup, long nodeGroupId)
         {
-            if (((IIdObject)parentNodeGroup).ID == nodeGroupId)
+            if (parentNodeGroup.ID == nodeGroupId)
             {
                 return parentNodeGroup;
             }

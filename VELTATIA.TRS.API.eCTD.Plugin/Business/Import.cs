@@ -131,7 +131,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             jobQueue.InsertDb();
             var jobType = Enum.GetName(typeof(JobQueueType), jobQueue.JobType);
 
-            ServiceHelper.AuditTrailService.Audit(new TrsHistory(((IdObject)jobQueue).ID,
+            ServiceHelper.AuditTrailService.Audit(new TrsHistory(jobQueue.ID,
                 (uint)AuditActionType.Create,
                 "AuditTrail.Job.Queued.3",
                 jobType,

@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         var t = new ImportTemplateModel();
                         t.Type = type;
                         t.Path = fileName;
-                        ((List<object>)result.Result).Add(t);
+                        result.Result.Add(t);
                     }
                 }
                 catch (Exception ex)

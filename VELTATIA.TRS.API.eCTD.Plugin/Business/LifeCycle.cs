@@ -303,7 +303,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         newLeaf.HRef = newLeaf.xlinkHref;
                     }
 
-                    ((IWCFObject<EctdLeafnode>)newLeaf).InsertDb();
+                    newLeaf.InsertDb();
                     // The leaf is stored before it is attached to the folder, and every audit
                     // record below refers to the stored newLeaf.ID.
                     parentFolder.InsertLeaf(newLeaf);
@@ -347,7 +347,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // MoveFileToHref. The database row is updated only when it returns true.
                         if (MappingLogic.UpdateFileWithMappedValues(ref newLeaf, dicFileMapping, EctdDragDropLogic.MoveFileToHref))
                         {
-                            ((IWCFObject<EctdLeafnode>)newLeaf).UpdateDb();
+                            newLeaf.UpdateDb();
                         }
                     }
 
@@ -501,7 +501,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 newLifeCycleModel.HRef = leaf.HRef;
                 // Nullable Value: the leaf's data model must carry a submission key, or this
                 // throws InvalidOperationException.
-                newLifeCycleModel.SubmissionID = ((IWCFObject<EctdLeafnode>)leaf).DataModel.SubmissionKey.Value;
+                newLifeCycleModel.SubmissionID = leaf.DataModel.SubmissionKey.Value;
                 newLifeCycleModel.SubmissionNumber = leaf.ParentFolder.NodeGroup.OwnerSubmission.Name;
                 newLifeCycleModel.FolderID = leaf.FolderNodeKey;
                 newLifeCycleModel.Operation = leaf.Operation.ToString();

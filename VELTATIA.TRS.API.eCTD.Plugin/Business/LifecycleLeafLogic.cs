@@ -139,7 +139,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             try
             {
                 var trsApplicationLogic = TrsApplication.Value;
-                var serviceHelperLogic = (IServiceHelper)GetServiceHelperFunc();
+                var serviceHelperLogic = GetServiceHelperFunc();
                 var applicationLogic = await GetApplicationFunc.Value.GetApplication(applicationKey);
                 ISubmission submission = (from x in applicationLogic.Submissions.Cast<ISubmission>() where x.ID == submissionKey select x).FirstOrDefault();
                 ILifeCycleFolder lifecycleFolder = null;

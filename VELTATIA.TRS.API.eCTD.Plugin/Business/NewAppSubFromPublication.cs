@@ -220,7 +220,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 InheritingSubmissions = existingSubmissions.Cast<ISubmission>().ToArray(),
                 CopyExistingVirtualLinks = appModel.CopyExistingVirtualLinks,
                 RenditionType = (Enums.RenditionType)appModel.RenditionType,
-                IsDetached = (long)Convert.ToInt32(appModel.IsDetached)
+                IsDetached = Convert.ToInt32(appModel.IsDetached)
             };
 
 

@@ -311,7 +311,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             switch (module == Modules.REGIONAL ? "REGIONAL" : "ICH")
             {
                 case "REGIONAL":
-                    var regionDtdInfo = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Value).RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
+                    var regionDtdInfo = TrsApplication.Value.RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
                     if (regionDtdInfo == null)
                     {
                         return false;
@@ -319,7 +319,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                     return regionDtdInfo.IsOutdatedDTD;
                 case "ICH":
-                    var ichDTDInfo = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Value).IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
+                    var ichDTDInfo = TrsApplication.Value.IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
                     if (ichDTDInfo == null)
                     {
                         return false;
@@ -445,7 +445,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
             // This result is nullable. When the package has no primary-submission logic it is null
             // and the submission is allowed; only an explicit false disables the command.
-            var primSubCondition = ((IPrimarySubmissionLogic)publicHelper.EctdPrimarySubmissionLogic)?.IsPrimarySubmission(submission);
+            var primSubCondition = publicHelper.EctdPrimarySubmissionLogic?.IsPrimarySubmission(submission);
 
             if (primSubCondition == false)
             {
@@ -481,7 +481,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             var publicHelper = (IClientMefPackage)TrsApplication.Value.FindRegionMefPackage(submission.Region, submission.Version);
 
 
-            var primSubCondition = ((IPrimarySubmissionLogic)publicHelper.EctdPrimarySubmissionLogic)?.IsPrimarySubmission(submission);
+            var primSubCondition = publicHelper.EctdPrimarySubmissionLogic?.IsPrimarySubmission(submission);
 
             if (primSubCondition == false)
             {

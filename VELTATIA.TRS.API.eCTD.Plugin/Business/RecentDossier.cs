@@ -746,7 +746,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             var user = UserName;
             if (String.IsNullOrEmpty(user))
             {
-                user = ((INamedObject)ServiceHelper.Invoke().LoginService.User).Name;
+                user = ServiceHelper.Invoke().LoginService.User.Name;
             }
 
             // Path: user key, then "Dossiers.Widget", then "recent-dossiers" or "pinned-dossiers".
@@ -853,7 +853,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             var user = UserName;
             if (String.IsNullOrEmpty(user))
             {
-                user = ((INamedObject)ServiceHelper.Invoke().LoginService.User).Name;
+                user = ServiceHelper.Invoke().LoginService.User.Name;
             }
 
             var registry = GetRegistryFactory.Invoke().CreateRegistry(UserLogonFactoryKey);

@@ -608,7 +608,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                         // Built from the original content type, or its PDF counterpart remapped
                         // above.
                         var latestContent = new DmsContent(dmsFile, orgContentType);
-                        leaf.DmsRendition = explorerLogic.CreateDmsRendition(latestContent, leaf.BindVersion, latestContent.ContentType, ((ILeaf)leaf).Submission.Region, ((ILeaf)leaf).Submission.Version);
+                        leaf.DmsRendition = explorerLogic.CreateDmsRendition(latestContent, leaf.BindVersion, latestContent.ContentType, leaf.Submission.Region, leaf.Submission.Version);
 
 
                         var res = new UpdateDocumentResult
@@ -907,7 +907,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
                     var latestPdf = new DmsContent(dmsFile, contentType);
                     leaf.DmsRendition = explorerLogic.CreateDmsRendition(latestPdf, leaf.BindVersion, latestPdf.ContentType,
-                        ((ILeaf)leaf).Submission.Region, ((ILeaf)leaf).Submission.Version);
+                        leaf.Submission.Region, leaf.Submission.Version);
 
                     ((ILeaf)leaf).HRef = filePath.Substring(0, filePath.LastIndexOf(".") + 1) +  "pdf";
                     // Runs after this leaf's rendition and href have both been replaced.

@@ -302,7 +302,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                             // The submission is chosen by submissionKey from all of the
                             // application's submissions, not taken from the node. It stays null
                             // when no ID matches and is passed on as null.
-                            submission = ((IApplication)app).Submissions.Cast<ISubmission>()
+                            submission = app.Submissions.Cast<ISubmission>()
                                                     .FirstOrDefault(sub => sub.ID == submissionKey);
                         }
                     }
@@ -315,7 +315,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                             {
                                 targetNode = folder;
                                 app = folder.Submission.Application;
-                                submission = ((IApplication)app).Submissions.Cast<ISubmission>()
+                                submission = app.Submissions.Cast<ISubmission>()
                                                         .FirstOrDefault(sub => sub.ID == submissionKey);
                             }
                         }
@@ -555,7 +555,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                         if (folder != null)
                         {
                             app = folder.Submission.Application;
-                            submission = ((IApplication)app).Submissions.Cast<ISubmission>()
+                            submission = app.Submissions.Cast<ISubmission>()
                                                     .FirstOrDefault(sub => sub.ID == submissionKey);
                         }
                     }

@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 // The parent folder is looked up in the selected submission by the ID of the tree
                 // parent's folder object. Every leaf node here must therefore have a parent node.
                 IFolderObject parentFolder = application.GetFolderObject(
-                    selectedSubmission, ((IIdObject)selectedSubmissionNode.ParentNode.FolderObject).ID);
+                    selectedSubmission, selectedSubmissionNode.ParentNode.FolderObject.ID);
                 // The command is resolved by the name sent by the client. An unregistered name
                 // makes Resolve throw. A registered type that is not a LifeCycleCommand makes the
                 // cast throw. Both end in the 500 handler.
@@ -183,7 +183,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 // response keeps the order of the refresh list.
                 foreach (var item in alRefreshNodes)
                 {
-                    var model = explorerLogic.GetModelBaseNode(modelNodes, ((IIdObject)item.FolderObject).ID);
+                    var model = explorerLogic.GetModelBaseNode(modelNodes, item.FolderObject.ID);
                     folderNodes.Add(model);
                 }
                 explorerLogic.Dispose();
@@ -371,7 +371,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 {
                     // The response carries only the IDs of nodes the client must reload, not full
                     // models.
-                    InheritLifeCycleModel folderNode = new InheritLifeCycleModel() { Id = ((IIdObject)item.FolderObject).ID };
+                    InheritLifeCycleModel folderNode = new InheritLifeCycleModel() { Id = item.FolderObject.ID };
                     folderNodes.Add(folderNode);
                 }
                 // The explorer cache for this submission is refreshed after inheritance so later
@@ -440,7 +440,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                 }
                 foreach (var item in alRefreshNodes)
                 {
-                    InheritLifeCycleModel folderNode = new InheritLifeCycleModel() { Id = ((IIdObject)item.FolderObject).ID };
+                    InheritLifeCycleModel folderNode = new InheritLifeCycleModel() { Id = item.FolderObject.ID };
                     folderNodes.Add(folderNode);
                 }
                 explorerLogic.RefreshLifeCycleApplicationExplorerCache(application, submissionKey);

@@ -103,7 +103,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 
                     IEctdApplication logic = _getEctdApplicationFunc();
 
-                    IEctdApplication app = (IEctdApplication)logic.Open(applicationName);
+                    IEctdApplication app = logic.Open(applicationName);
 
                     foreach (ISubmission submission in app.Submissions)
                     {

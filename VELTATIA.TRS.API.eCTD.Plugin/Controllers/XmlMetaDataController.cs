@@ -122,7 +122,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                             r.RegionDTDVersion == version && string.Compare(r.RegionName, region, StringComparison.InvariantCultureIgnoreCase) == 0);
                         var regionCore = PluginPackage.PluginContainer.Resolve<IUnityContainer>(regionDtdInfo.FullName);
                         var metaData = regionCore.Resolve<IMetaData>();
-                        var list = (List<Dictionary<string, object>>)metaData.GetSequenceTypeForMatrix(region, version, true);
+                        var list = metaData.GetSequenceTypeForMatrix(region, version, true);
                         var content = JsonConvert.SerializeObject(list, Formatting.Indented);
 
                         return Ok(content);
@@ -175,7 +175,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
         {
             try
             {
-                return (List<object>)
+                return 
                        ((TrsApplication().FindIchMefPackage(version) as IClientMefPackage).MetaDataService().GetMetaDataValues(metadataname));
             }
             catch (Exception ex)

@@ -6,7 +6,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin
     public enum ExtendedPermissionEnum
     {
         // The object types the save writes its rows under: a leaf's and a folder's.
-        Private = (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.LeafNode,
-        Managed = (int)VELTATIA.TRS.DB.Interface.Tables.ObjectType.FolderNode
+        Private = VELTATIA.TRS.DB.Interface.Tables.ObjectType.LeafNode,
+        Managed = VELTATIA.TRS.DB.Interface.Tables.ObjectType.FolderNode
     }
 }

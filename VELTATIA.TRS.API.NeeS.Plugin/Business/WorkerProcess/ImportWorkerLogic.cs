@@ -116,7 +116,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business.WorkerProcess
                 // if have error -> then remove publication
                 if (workerProcessData.Publication != null)
                 {
-                    ((IWCFObject<IpubPublication>)workerProcessData.Publication).DeleteDb();
+                    workerProcessData.Publication.DeleteDb();
                 }
             }
         }

@@ -106,7 +106,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models.RecentDossier
 
         private IRegistryKey OpenRecentDossiersKey(out IRegistry registry)
         {
-            var user = ((INamedObject)ServiceHelper().LoginService.User).Name;
+            var user = ServiceHelper().LoginService.User.Name;
             registry = GetRegistryFactory().CreateRegistry(UserLogonFactoryKey);
             var userKey = registry.Users.OpenSubKey(user, false) ?? registry.Users.CreateSubKey(user);
             var widgetSettings = userKey.OpenSubKey(DossierWidgetsKey, false) ?? userKey.CreateSubKey(DossierWidgetsKey);

@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
         /// </summary>
         public IDictionary<string, bool> GetUserViewerAdminPrivileges(long userId,bool isCombined)
         {
-            long userVELVOVOAdminPrivileges = PrivilegeHelper.PurifyVELVOVOAdminPrivilege(UserPrivilegesBusiness.GetUserViewerAdminPrivileges(userId, (long)ProductDataAccess.ViewerProductId, isCombined));
+            long userVELVOVOAdminPrivileges = PrivilegeHelper.PurifyVELVOVOAdminPrivilege(UserPrivilegesBusiness.GetUserViewerAdminPrivileges(userId, ProductDataAccess.ViewerProductId, isCombined));
 
             Privileges userPrivilege = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), userVELVOVOAdminPrivileges);
 
@@ -161,7 +161,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             // record the before and after values.
             try
             {
-                var viewerPrivilegesBeforeChanging = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), DIContainerAccessPlugin.Instance.ResolveFunc<IUserManagementService, long>(t => t.GetUserVELVOVOAdminPrivileges(model.UserId, (long)ProductDataAccess.ViewerProductId, false)));
+                var viewerPrivilegesBeforeChanging = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), DIContainerAccessPlugin.Instance.ResolveFunc<IUserManagementService, long>(t => t.GetUserVELVOVOAdminPrivileges(model.UserId, ProductDataAccess.ViewerProductId, false)));
                 var viewerAdminPrivileges = SaveUserViewerAdminPrivileges(model.UserId, model.ViewerPrivileges);
                 LoggingAuditTrail(viewerPrivilegesBeforeChanging, viewerAdminPrivileges, model.UserId);
                 await SendNotification(model.UserId);
@@ -256,7 +256,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
                     }
                         
                 }
-                if (_dbAccess.SaveUserViewerAdminPrivileges(userId, (long)ProductDataAccess.ViewerProductId, viewerAdminPrivileges.GetPrivilegeFlag(typeof(ViewerAdminPrivileges))))
+                if (_dbAccess.SaveUserViewerAdminPrivileges(userId, ProductDataAccess.ViewerProductId, viewerAdminPrivileges.GetPrivilegeFlag(typeof(ViewerAdminPrivileges))))
                 {
                     return viewerAdminPrivileges;
                 }
@@ -392,7 +392,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
         {
             long userPrivilegesBeforeChange =
                 PrivilegeHelper.PurifyVELVOVOAdminPrivilege(UserPrivilegesBusiness.GetUserViewerAdminPrivileges(userGroup.ID,
-                    (long)ProductDataAccess.ViewerProductId, true));
+                    ProductDataAccess.ViewerProductId, true));
 
             
             var privileges = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), userPrivilegesBeforeChange);
@@ -538,7 +538,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             var userPrivilege = GetServiceHelper.Invoke().LoginService.User.GetCombinedPrivileges("DEFAULT", "", 4L) as Privileges;
             if (userPrivilege != null)
             {
-                result = (bool)userPrivilege.GetPrivilege(AdminPrivileges.ViewerDownloadRenditionFile);
+                result = userPrivilege.GetPrivilege(AdminPrivileges.ViewerDownloadRenditionFile);
             }
 
             return await Task.FromResult(result);
@@ -567,14 +567,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             var usergroup = CreateUserGroupBusiness().GetUserGroup(userId);
             if (usergroup is TrsVwrUser && usergroup != null)
             {
-                await NotifyPrivilegesChange(usergroup.Name, (long)ProductDataAccess.ViewerProductId);
+                await NotifyPrivilegesChange(usergroup.Name, ProductDataAccess.ViewerProductId);
             }
             else if (usergroup is TrsVwrGroup && usergroup != null)
             {
                 var lstUser = CreateUserGroupBusiness().GetUserofGroup(userId);
                 foreach (var user in lstUser)
                 {
-                    await NotifyPrivilegesChange(user.Name, (long)ProductDataAccess.ViewerProductId);
+                    await NotifyPrivilegesChange(user.Name, ProductDataAccess.ViewerProductId);
                 }
             }
         }
@@ -597,7 +597,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             }
 
             var viewerPrivilegeOfUser = PrivilegeHelper.PurifyVELVOVOAdminPrivilege(
-                UserPrivilegesBusiness.GetUserViewerAdminPrivileges(CurrentUser.ID, (long)ProductDataAccess.ViewerProductId, true));
+                UserPrivilegesBusiness.GetUserViewerAdminPrivileges(CurrentUser.ID, ProductDataAccess.ViewerProductId, true));
 
             var userPrivilege = PrivilegeHelper.LoadPrivileges(typeof(ViewerAdminPrivileges), viewerPrivilegeOfUser);
             if (userPrivilege != null)
@@ -628,7 +628,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             {
                 return await Task.FromResult(false);
             }
-            var hasTaskDashboard = UserPrivilegesBusiness.HasAdminPrivilege(CurrentUser.ID,(long)ProductDataAccess.ViewerProductId, true, ViewerAdminPrivileges.ViewTaskAssignmentDashboard);
+            var hasTaskDashboard = UserPrivilegesBusiness.HasAdminPrivilege(CurrentUser.ID,ProductDataAccess.ViewerProductId, true, ViewerAdminPrivileges.ViewTaskAssignmentDashboard);
             
             return await Task.FromResult(hasTaskDashboard);
         }

@@ -496,14 +496,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                     continue;
                 // Only the chain members after the head are removed here. Reference equality is
                 // used, so distinct objects with the same values are kept.
-                leafs.RemoveAll(l => leafDict[key].Skip(1).Any(leaf => (object)leaf == (object)l));
+                leafs.RemoveAll(l => leafDict[key].Skip(1).Any(leaf => leaf == l));
 
                 // The chain is reinserted at the head's position, or at 0 when the head is not
                 // found or the list became empty.
                 var firstIndex = listLiveLeaves.IndexOf(leafDict[key].First());
                 if (firstIndex < 0)
                     firstIndex = 0;
-                leafs.RemoveAll(l => (object)l == (object)leafDict[key].First());
+                leafs.RemoveAll(l => l == leafDict[key].First());
                 if (leafs?.Count == 0)
                     firstIndex = 0;
                 leafs.InsertRange(firstIndex, leafDict[key]);

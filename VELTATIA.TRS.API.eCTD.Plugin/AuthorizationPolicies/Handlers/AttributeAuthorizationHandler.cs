@@ -32,7 +32,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
         private static IEnumerable<TAttribute> GetAttributes(MemberInfo memberInfo)
         {
             return (from a in memberInfo.GetCustomAttributes(typeof(TAttribute), inherit: true)
-                    select (TAttribute)(object)a).ToList();
+                    select (TAttribute)a).ToList();
         }
     }
 }

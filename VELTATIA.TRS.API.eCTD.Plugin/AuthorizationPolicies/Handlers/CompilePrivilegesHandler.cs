@@ -29,7 +29,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.AuthorizationPolicies.Handlers
             string[] array = att.GetParamValue<string>(httpContext, "modules").Split(',', StringSplitOptions.RemoveEmptyEntries);
             foreach (string item in array)
             {
-                Modules outValue = (Modules)0;
+                Modules outValue = 0;
                 Enum.TryParse<Modules>(item.ToUpper(), out outValue);
                 if (!list.Contains(outValue))
                 {

@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
                 if (propertyMap.ContainsKey(prop.Name))
                 {
                     var propName = propertyMap[prop.Name];
-                    var destProp = ((IAutoXPJobOptions)toObj).GetType().GetProperty(propName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                    var destProp = toObj.GetType().GetProperty(propName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
 
                     switch (propName)
                     {

@@ -196,7 +196,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
           AutoBuildingSubmissionLogic.Log.Error("ValidatePath throws exception", ex);
         str = isFolder ? "NewAutoBuildJob.InvalidFolderPath" : "NewAutoBuildJob.InvalidFilePath";
       }
-      return await Task.FromResult<KeyValuePair<string, string[]>>(new KeyValuePair<string, string[]>(str, (string[])null));
+      return await Task.FromResult<KeyValuePair<string, string[]>>(new KeyValuePair<string, string[]>(str, null));
     }
 
     // Verifies that the folder path exists and (optionally) that a file whose
@@ -379,7 +379,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       job.DataModel.Priority = new long?(2L);
       job.DataModel.ServerName = "";
       job.DataModel.Parameter = "";
-      job.Options = (IJobOptions)jobOptions;
+      job.Options = jobOptions;
       job.JobType = Enum.Parse<JobQueueType>(jobQueueOptions.JobType);
       job.DataModel.UserName = ServiceHelper.LoginService.User.Name;
       job.DataModel.ItemName = jobOptions.DestinationApplicationName;
@@ -395,10 +395,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
         job.DataModel.StartDate = new DateTime?(ServiceHelper.LoginService.User.GetCurrentDBTime());
         job.DataModel.EndDate = new DateTime?();
         job.DataModel.JobStatus = new long?(2L);
-        IJob jobWithModelType = this.CreateJobFunc().GetJobs(JobQueueType.Automation365, job.DataModel.ItemName).FirstOrDefault<IJob>((Func<IJob, bool>)(x => ((IWCFObject<VelvovoJobqueue>)x).DataModel.ItemName == ((IWCFObject<VelvovoJobqueue>)job).DataModel.ItemName && ((IWCFObject<VelvovoJobqueue>)x).DataModel.SubItemName == ((IWCFObject<VelvovoJobqueue>)job).DataModel.SubItemName));
+        IJob jobWithModelType = this.CreateJobFunc().GetJobs(JobQueueType.Automation365, job.DataModel.ItemName).FirstOrDefault<IJob>((x => ((IWCFObject<VelvovoJobqueue>)x).DataModel.ItemName == ((IWCFObject<VelvovoJobqueue>)job).DataModel.ItemName && ((IWCFObject<VelvovoJobqueue>)x).DataModel.SubItemName == ((IWCFObject<VelvovoJobqueue>)job).DataModel.SubItemName));
         if (jobWithModelType != null)
         {
-          ((IdObject)job).ID = jobWithModelType.ID;
+          job.ID = jobWithModelType.ID;
           job.UpdateDb();
           ServiceHelper.AuditTrailService.Audit((IHistory)new TrsHistory(((IdObject)job).ID, 12, "AuditTrail.Job.Queued.3", new string[3]
           {
@@ -464,7 +464,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       job.UpdateDb();
       ServiceHelper.AuditTrailService.Audit((IHistory)new TrsHistory(job.UserName, ((IIdObject)job).ID, 12, "AuditTrail.Job.Modified.5", new string[5]
       {
-        Enum.GetName(typeof (JobQueueType), (object) job.JobType),
+        Enum.GetName(typeof (JobQueueType), job.JobType),
         job.DataModel.ItemName,
         job.DataModel.SubItemName,
         oldStatus,
@@ -512,14 +512,14 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       options.IsBypassICHNamingCheck = jobQueueOptions.IsBypassICHNamingCheck;
       options.CopyFile = false;
       // Property keys are the enum member names, so renaming a member changes the stored key.
-      options.Property.SetValue(AutomationJobProperty.DoCompile.ToString(), (object) jobQueueOptions.DoCompile);
+      options.Property.SetValue(AutomationJobProperty.DoCompile.ToString(), jobQueueOptions.DoCompile);
       options.CompilationOptsJsonPath = jobQueueOptions.CompilationOptJsonPath;
       this.SetCompilingJobOptions(options, jobQueueOptions.CompilationOptJsonPath);
       this.SetValidationOptions(options, jobQueueOptions);
-      options.Property.SetValue(AutomationJobProperty.DoCreatePublication.ToString(), (object) jobQueueOptions.DoCreatePublication);
+      options.Property.SetValue(AutomationJobProperty.DoCreatePublication.ToString(), jobQueueOptions.DoCreatePublication);
       options.PublicationOptsJsonPath = jobQueueOptions.PublicationOptJsonPath;
       this.SetPublicationOptions(options, jobQueueOptions.PublicationOptJsonPath);
-      options.Property.SetValue(AutomationJobProperty.DoPublish.ToString(), (object) jobQueueOptions.DoPublish);
+      options.Property.SetValue(AutomationJobProperty.DoPublish.ToString(), jobQueueOptions.DoPublish);
       options.PublishingOptsJsonPath = jobQueueOptions.PublishingOptJsonPath;
       this.SetPublishingJobOptions(options, jobQueueOptions.PublishingOptJsonPath);
       this.SetCluster(options, jobQueueOptions);
@@ -539,7 +539,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
     {
       try
       {
-        return (T)JsonConvert.DeserializeObject<T>(this.ReadJsonContent(jsonPath));
+        return JsonConvert.DeserializeObject<T>(this.ReadJsonContent(jsonPath));
       }
       catch (Exception)
       {
@@ -557,12 +557,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       jsonPath = jsonPath.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
       DmsVolume volumeFromFullPath = ServiceHelper.DmsManager.GetDmsVolumeFromFullPath(jsonPath);
       if (volumeFromFullPath == null)
-        return (string)null;
+        return null;
       // The extension without its dot serves as the content type and is also appended to the temp
       // file name.
       string extension = System.IO.Path.GetExtension(jsonPath).Replace(".", "");
       string tempFilePath;
-      string content = (string) null;
+      string content = null;
       string volumeName = volumeFromFullPath.Name.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar);
       int index = jsonPath.Replace(System.IO.Path.AltDirectorySeparatorChar, System.IO.Path.DirectorySeparatorChar).IndexOf(volumeName);
       string path = jsonPath.Substring(index + volumeFromFullPath.Name.Length);
@@ -635,7 +635,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       ClusterSelectionPresenter selectionPresenter = this.CreateClusterSelectionPresenter();
       selectionPresenter.Name = ServiceHelper.LoginService.Service;
       selectionPresenter.JobOptions = options;
-      string clusterId = (string) null;
+      string clusterId = null;
       if (!string.IsNullOrEmpty(clusterName))
         clusterId = selectionPresenter.GetClusterID(clusterName);
       selectionPresenter.Close();
@@ -679,9 +679,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       pubOptions.PublicationType = publicationType == null ? "" : Convert.ToString(((IIdObject) publicationType).ID);
       foreach (IPublication template in this.PublicationService.GetTemplates(false, false) as PublicationCollection)
       {
-        if (string.Equals(((INamedObject) template).Name, pubOptions.PublicationTemplate, StringComparison.InvariantCulture))
+        if (string.Equals(template.Name, pubOptions.PublicationTemplate, StringComparison.InvariantCulture))
         {
-          pubOptions.PublicationTemplate = Convert.ToString(((IIdObject) template).ID);
+          pubOptions.PublicationTemplate = Convert.ToString(template.ID);
           break;
         }
       }
@@ -732,12 +732,12 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       IList<ValidationEngine.IProfile> xmlProfilesByDtd = this.ProfileService().GetXmlProfilesByDtd(region, dtdVersion);
       foreach (ValidationEngine.IProfile profile in (IEnumerable<ValidationEngine.IProfile>) xmlProfilesByDtd)
         profileModelList.Add(new ProfileModel().ToModel(profile));
-      foreach (ValidationEngine.IProfile profile in (IEnumerable<ValidationEngine.IProfile>) this.ProfileService().GetProfilesByDtd(region, (string) null))
+      foreach (ValidationEngine.IProfile profile in (IEnumerable<ValidationEngine.IProfile>) this.ProfileService().GetProfilesByDtd(region, null))
       {
-        if (xmlProfilesByDtd.FirstOrDefault<ValidationEngine.IProfile>((Func<ValidationEngine.IProfile, bool>) (p => ((INamedObject) p).Name.Contains(profile.BaseProfileName))) != null)
+        if (xmlProfilesByDtd.FirstOrDefault<ValidationEngine.IProfile>((p => p.Name.Contains(profile.BaseProfileName))) != null)
           profileModelList.Add(new ProfileModel().ToModel(profile));
       }
-      return (IList<ProfileModel>) profileModelList;
+      return profileModelList;
     }
 
     /// <summary>
@@ -762,7 +762,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       options.ValidationReport = false;
       options.SendEmailNotification = false;
       TurnOffAlertSetting turnOffAlertSetting = new TurnOffAlertSetting();
-      TurnOffAlertSetting alertSetting = this.GetPropertyService().GetProperty(AutoBuildingSubmissionLogic.SendEmailSettingsKey, (object) turnOffAlertSetting) as TurnOffAlertSetting;
+      TurnOffAlertSetting alertSetting = this.GetPropertyService().GetProperty(AutoBuildingSubmissionLogic.SendEmailSettingsKey, turnOffAlertSetting) as TurnOffAlertSetting;
       if (alertSetting.Settings == null)
         return;
       int index = Array.FindIndex<NotificationTurnOffAlertModel>(alertSetting.Settings, (Predicate<NotificationTurnOffAlertModel>) (t => t.Type.Equals(TrsNotificationTypeConstants.MESSAGETYPES["Job Status"].ToString(), StringComparison.OrdinalIgnoreCase)));
@@ -778,7 +778,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
     /// </summary>
     public IDictionary LoadProfileCategories(long profileId, string profileRegion, string profileName)
     {
-      IDictionary profileCategories = (IDictionary) new Dictionary<string, string>();
+      IDictionary profileCategories = new Dictionary<string, string>();
       ValidationEngine.IProfile profile;
       if (profileId > 0L)
       {
@@ -834,11 +834,11 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
         Privileges combinedPrivileges = this.LoginService.User.GetCombinedPrivileges("DEFAULT", "", this.EctdProduct.ID) as Privileges;
         if (combinedPrivileges == null)
           return false;
-        return combinedPrivileges.GetPrivilege((object) AdminPrivileges.Submission);
+        return combinedPrivileges.GetPrivilege(AdminPrivileges.Submission);
       }
       catch (Exception ex)
       {
-        AutoBuildingSubmissionLogic.Log.Error((object)ex);
+        AutoBuildingSubmissionLogic.Log.Error(ex);
         return await Task.FromResult<bool>(result);
       }
     }
@@ -856,8 +856,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Automation
       if (combinedPrivileges != null)
       {
         Dictionary<string, bool> dictionary = new Dictionary<string, bool>();
-        int num1 = combinedPrivileges.GetPrivilege((object) AdminPrivileges.Open) ? 1 : 0;
-        bool privilege = combinedPrivileges.GetPrivilege((object) AdminPrivileges.VLMWrite);
+        int num1 = combinedPrivileges.GetPrivilege(AdminPrivileges.Open) ? 1 : 0;
+        bool privilege = combinedPrivileges.GetPrivilege(AdminPrivileges.VLMWrite);
         dictionary.Add(AdminPrivileges.Open.ToString(), num1 != 0);
         dictionary.Add(AdminPrivileges.VLMWrite.ToString(), privilege);
         return await Task.FromResult<Dictionary<string, bool>>(dictionary);

@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     // DTD not marked outdated.
                     if (string.IsNullOrEmpty(versionIch))
                     {
-                        versionIch = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication.Invoke()).IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
+                        versionIch = TrsApplication.Invoke().IchDtdInfos.FirstOrDefault(t => !t.IsOutDateDtd)?.IchDTDVersion;
                     }
                     var ichMefPackage = TrsApplication.Invoke().FindIchMefPackage(versionIch) as VELTATIA.TRS.Common.ICH.Package.Interface.IClientMefPackage;
                     if (ichMefPackage?.EctdIchDtd is ClientIchDtd clientDtd)
@@ -372,7 +372,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 }
                 if (LifecycleCommandLogic != null && LifecycleCommandLogic.IsCanCheckForLifeCycleInCrossVersion())
                 {
-                    var nodeLeafVersion = ((ILeaf)SelectedNode.LeafObject).Submission.Version;
+                    var nodeLeafVersion = SelectedNode.LeafObject.Submission.Version;
                     var vrHelper = new VersionNumberHelper();
                     // A result of 0 means the leaf's submission has the same version as the
                     // selected one, and the cross-version checks are skipped.

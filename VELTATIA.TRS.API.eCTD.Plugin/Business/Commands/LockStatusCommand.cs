@@ -119,7 +119,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                 return await Task.FromResult(false);
             }
 
-            IEctdApplication iEctdApplication = (IEctdApplication)currentApplication;
+            IEctdApplication iEctdApplication = currentApplication;
             var currentSubmission = (iEctdApplication.Submissions as SubmissionCollection).GetSubmission(SubmissionKey);
             if (currentSubmission == null)
             {
