@@ -440,11 +440,11 @@ namespace VELTATIA.TRS.WCF.DB.Base
                                               : (string) reader["Description"],
                                       IsDeleted =
                                           reader["IsDeleted"] == DBNull.Value
-                                              ? (int?) null
+                                              ? null
                                               : int.Parse(reader["IsDeleted"].ToString()),
                                       CreationDate =
                                           reader["CreationDate"] == DBNull.Value
-                                              ? (DateTime?) null
+                                              ? null
                                               : (DateTime) reader["CreationDate"]
                                   };
 

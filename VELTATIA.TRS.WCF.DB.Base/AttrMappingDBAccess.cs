@@ -131,7 +131,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 					}
 
 					// The row count is 0 when no row matches both mapkey and ProductKey.
-					return (long?)TrsGenericConnectCommand1Param(nameof(Update), CommandType.Text, sql, UpdateUsermappingDelegate, param);
+					return TrsGenericConnectCommand1Param(nameof(Update), CommandType.Text, sql, UpdateUsermappingDelegate, param);
 				}
 				catch (Exception e)
 				{
@@ -151,8 +151,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
 				{
 					// Returns the number of deleted rows, which is 0 when no mapping has this key.
 					string sql = string.Format("delete from velvovo_attrmapping where mapkey = {0} ", param);
-					int resVal = (int)TrsGenericConnectCommand(nameof(Delete), CommandType.Text, sql, ExecuteNoneQueryDelegate);
-					return (long?)resVal;
+					int resVal = TrsGenericConnectCommand(nameof(Delete), CommandType.Text, sql, ExecuteNoneQueryDelegate);
+					return resVal;
 				}
 				catch (Exception e)
 				{

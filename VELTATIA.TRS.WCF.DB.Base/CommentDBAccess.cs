@@ -85,8 +85,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
             if (table.Rows.Count == 0)
                 return null;
             DataRow row = table.Rows[0];
-            Func<string, long?> key = column => row[column] == DBNull.Value ? (long?)null : Convert.ToInt64(row[column]);
-            Func<string, DateTime?> date = column => row[column] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(row[column]);
+            Func<string, long?> key = column => row[column] == DBNull.Value ? null : Convert.ToInt64(row[column]);
+            Func<string, DateTime?> date = column => row[column] == DBNull.Value ? null : Convert.ToDateTime(row[column]);
             return new EctdComment
             {
                 CommentKey = param, LeafNodeKey = key("leafnodekey") ?? 0, SubmissionKey = key("submissionkey"),
@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
             string sql = "UPDATE ectd_comment SET leafnodekey = ?, submissionkey = ?, subject = ?, note = ?, attachedfile = ?, commentstatus = ?, commenttype = ?, userkey = ?, assigneduserkey = ?,"
                 + " parentkey = ?, accesstype = ?, isdeleted = ?, creationdate = ?, updateddate = ? WHERE commentkey = ? RETURNING commentkey AS commentkey";
             DataTable table = ToDataSet("Update", sql, Values(param, GetCurrentDateTime()).Concat(new object[] { param.CommentKey }).ToArray()).Tables[0];
-            return table.Rows.Count == 0 ? (long?)null : param.CommentKey;
+            return table.Rows.Count == 0 ? null : param.CommentKey;
         }
 
         /// <summary>

@@ -188,7 +188,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // A param0 that does not parse as a long, such as null, "" or "abc", binds
                     // DBNull. Then submissionkey = NULL matches no row and the table comes back
                     // empty. Both "42" and 42 bind the value 42.
-                    object submissionKeyValue = long.TryParse(Convert.ToString(param0), out submissionKey) ? (object)submissionKey : DBNull.Value;
+                    object submissionKeyValue = long.TryParse(Convert.ToString(param0), out submissionKey) ? submissionKey : DBNull.Value;
                     // The table is added under the name "EctdCustomattribute", so callers must
                     // look it up by that name in the DataSet.
                     ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query", CommandType.Text, selectCommandText, (cmd, tableName) =>

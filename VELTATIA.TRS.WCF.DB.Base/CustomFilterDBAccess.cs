@@ -222,7 +222,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // matches nothing, so only public filters are returned.
                     string selectCommandText = "select * from ectd_customfilter where userkey = ? or ispublic = 1";
                     long userKey;
-                    object userKeyValue = long.TryParse(Convert.ToString(param0), out userKey) ? (object)userKey : DBNull.Value;
+                    object userKeyValue = long.TryParse(Convert.ToString(param0), out userKey) ? userKey : DBNull.Value;
                     ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query1DataSet", CommandType.Text, selectCommandText, (cmd, tableName) =>
                     {
                         cmd.Parameters.Add("UserKey", OleDbType.BigInt, 0, "UserKey").Value = userKeyValue;

@@ -302,7 +302,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // param is a long, so the query text holds only a formatted number.
                     var result = TrsGenericConnectCommand("Delete", CommandType.Text, trsQuery,
                         ExecuteNoneQueryDelegate);
-                    return (long?)result;
+                    return result;
                 }
                 catch (Exception e)
                 {

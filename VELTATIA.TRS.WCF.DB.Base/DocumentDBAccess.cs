@@ -94,14 +94,14 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     insertCommand.Parameters.Add("IsSplit", OleDbType.Integer, 0, "IsSplit").Value = param.IsSplit;
                     // Null page numbers are sent as DBNull.Value, so the procedure receives SQL
                     // NULL.
-                    tmp = param.StartPage == null ? DBNull.Value : (object)param.StartPage;
-                    object endPageValue = param.EndPage == null ? DBNull.Value : (object)param.EndPage;
+                    tmp = param.StartPage == null ? DBNull.Value : param.StartPage;
+                    object endPageValue = param.EndPage == null ? DBNull.Value : param.EndPage;
                     insertCommand.Parameters.Add("StartPage", OleDbType.Integer, 0, "StartPage").Value = tmp;
                     insertCommand.Parameters.Add("EndPage", OleDbType.Integer, 0, "EndPage").Value = endPageValue;
                     insertCommand.Parameters.Add("BookmarkType", OleDbType.Integer, 0, "BookmarkType").Value = param.Bookmarktype;
                     insertCommand.Parameters.Add("IsDeleted", OleDbType.TinyInt, 0, "IsDeleted").Value = param.IsDeleted;
-                    tmp = param.Outputpdfversion != null ? (object)param.Outputpdfversion : DBNull.Value;
-                    object mergeTargetValue = param.Mergetarget == null ? DBNull.Value : (object)param.Mergetarget;
+                    tmp = param.Outputpdfversion != null ? param.Outputpdfversion : DBNull.Value;
+                    object mergeTargetValue = param.Mergetarget == null ? DBNull.Value : param.Mergetarget;
                     insertCommand.Parameters.Add("OutputPDFVersion", OleDbType.VarWChar, 100, "OutputPDFVersion").Value = tmp;
                     insertCommand.Parameters.Add("MergeTarget", OleDbType.BigInt, 0, "MergeTarget").Value = mergeTargetValue;
 

@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // Unlike AddNewDelegate, this returns the affected-row count from
                     // spTemplateUpdate, not the template key. The appends use param.TemplateKey,
                     // because the key is already known.
-                    return (long?)ret;
+                    return ret;
                 }
                 catch (Exception ex)
                 {

@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         cmd.Parameters.Add("ISMIGRATE", OleDbType.BigInt, 0, "ISMIGRATE").Value=param.Ismigrate;
                         // This is the row count reported by ExecuteNonQuery, and it can be -1 when
                         // no count is reported.
-                        return (long?)cmd.ExecuteNonQuery();
+                        return cmd.ExecuteNonQuery();
                     }
                     catch (Exception ex)
                     {

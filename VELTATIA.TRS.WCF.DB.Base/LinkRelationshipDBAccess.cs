@@ -55,7 +55,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.Parameters.Add("LINKGROUP_KEY", OleDbType.BigInt, 0, "LINKGROUP_KEY").Value = param.LinkgroupKey;
                     // ExecuteNonQuery returns an int row count. It is widened here to the nullable
                     // Int64 result and is never null on this path.
-                    return (Int64)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {

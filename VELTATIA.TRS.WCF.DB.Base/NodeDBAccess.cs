@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     AssignValue(cmd.Parameters.Add("MetadataEntryKey", OleDbType.Integer, 0, "MetadataEntryKey"), param.Metadataentrykey, DBNull.Value);
 
                     // Returns the affected row count reported by the provider, not a key.
-                    return (Int64)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
 
                 }
                 catch (Exception ex)
@@ -133,7 +133,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.Parameters.Add("NodeKey", OleDbType.BigInt, 0, "NodeKey").Value = param;
 
                     // Returns the affected row count reported by the provider.
-                    return (Int64)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
 
                 }
                 catch (Exception ex)
@@ -216,7 +216,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 {
                     cmd.Parameters.Add("VolumeKey", OleDbType.BigInt, 0, "VolumeKey").Value = param;
 
-                    return (Int64)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {
@@ -799,7 +799,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     commandText.Append("\t\t  AND AA.PUBLICATIONKEY = ").Append(param3Int);
                     commandText.Append(" GROUP BY AA.PUBLICATIONKEY, BB.TREENODEKEY ");
 
-                    rdata.Tables.Add((DataTable)TrsGenericConnectCommand1Param<DataTable, String>
+                    rdata.Tables.Add(TrsGenericConnectCommand1Param<DataTable, String>
                             ("Query3DataSet", CommandType.Text, commandText.ToString(), QueryTableDelegate, "AllPublicationNodeInfo"));
 
                     return rdata;

@@ -95,7 +95,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.Parameters.Add("NodeGroupKey", OleDbType.BigInt, 0, "NodeGroupKey").Value = param.NodeGroupKey;
 
                     // Execute
-                    return (long)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception e)
                 {
@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.Parameters.Add("NodeGroupKey", OleDbType.BigInt, 0, "NodeGroupKey").Value = nodeGroupKey;
                    
                     // Execute
-                    return (long)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception e)
                 {
@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.Parameters.Add("NodeGroupKey", OleDbType.BigInt, 0, "NodeGroupKey").Value = nodeGroupKey;
 
                     // Execute
-                    return (long)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception e)
                 {

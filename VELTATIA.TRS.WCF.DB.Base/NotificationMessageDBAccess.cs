@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // position, in the same order as the ? markers.
                         cmd.Parameters.Add(String.Format("{0}{1}", "NotificationMessageKey", i), OleDbType.BigInt, 0, "NotificationMessageKey").Value = Convert.ToInt64(arrKeys[i]);
                     }
-                    return (int)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception excp)
                 {

@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 {
                     cmd.Parameters.Add("OBJECTKEY", OleDbType.BigInt, 0, "OBJECTKEY").Value = param;
                     // Returns the number of rows deleted, which is 0 when no link has this key.
-                    return (long)cmd.ExecuteNonQuery();
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception ex)
                 {

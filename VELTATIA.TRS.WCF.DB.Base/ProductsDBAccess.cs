@@ -103,7 +103,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     // param is a long, so only a number reaches the SQL text.
                     var queryString = string.Format("delete from velvovo_Products where productkey={0}", param);
                     // Returns the number of deleted rows; 0 means no product had that key.
-                    return (long)TrsGenericConnectCommand<int>(
+                    return TrsGenericConnectCommand<int>(
                             "Delete"
                             , System.Data.CommandType.Text
                             , queryString

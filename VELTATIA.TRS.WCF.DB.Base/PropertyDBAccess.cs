@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // The scalar result is ignored. The key is read from the output parameter
                         // afterwards.
                         command.ExecuteScalar();
-                        return outParm.Value != null ? (long?)long.Parse(outParm.Value.ToString()) : null;
+                        return outParm.Value != null ? long.Parse(outParm.Value.ToString()) : null;
                     }
 
                     // PostgreSQL also returns the key through an output parameter, but nothing is
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         command.Parameters.Add("Name", OleDbType.VarWChar, 1000, "Name").Value = param.Name;
                         command.ExecuteNonQuery();
 
-                        return parameter.Value != null ? (long?)long.Parse(parameter.Value.ToString()) : null;
+                        return parameter.Value != null ? long.Parse(parameter.Value.ToString()) : null;
                     }
 
                     // For any other provider, the procedure must select the new key as the first
@@ -120,7 +120,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     command.Parameters.Add("ParentKey", OleDbType.BigInt, 0, "ParentKey").Value = (!param.ParentKey.HasValue || param.ParentKey <= 0) ? DBNull.Value : (object)param.ParentKey;
                     command.Parameters.Add("Name", OleDbType.VarWChar, 1000, "Name").Value = param.Name;
 
-                    return (long?)long.Parse(command.ExecuteScalar().ToString());
+                    return long.Parse(command.ExecuteScalar().ToString());
                 }
                 catch (Exception Exc)
                 {

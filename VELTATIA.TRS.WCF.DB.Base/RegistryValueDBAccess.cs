@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                         cmd.ExecuteScalar();
 
-                        return (p.Value != null) ? long.Parse(p.Value.ToString()) : (long?)null;
+                        return (p.Value != null) ? long.Parse(p.Value.ToString()) : null;
                     }
 
                     if (provider == DbProvider.ODBC)
@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                         cmd.ExecuteNonQuery();
 
-                        return (p.Value != null) ? long.Parse(p.Value.ToString()) : (long?)null;
+                        return (p.Value != null) ? long.Parse(p.Value.ToString()) : null;
                     }
 
                     cmd.Parameters.Add("RegistryValueKey", OleDbType.BigInt, 0, "RegistryValueKey").Value = param.RegistryValueKey;
@@ -72,7 +72,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                     Object id = cmd.ExecuteScalar();
 
-                    return (id != null) ? long.Parse(id.ToString()) : (long?)null;
+                    return (id != null) ? long.Parse(id.ToString()) : null;
                 }
                 catch (Exception err)
                 {

@@ -628,7 +628,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     string newSeqNumber = (string)param2;
                     string oldSeqNumber = (string)param3;
 
-                    return (long)TrsGenericConnectCommand(
+                    return TrsGenericConnectCommand(
                         "Query4Long",
                         CommandType.StoredProcedure,
                         "spupdatevlmdocid",

@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         }
 
                         // For SQL Server, no domain update is needed when there is no domain
-                        if (((DbProvider)GetDbProvider()) == DbProvider.SQLSERVER && domain == null)
+                        if ((GetDbProvider()) == DbProvider.SQLSERVER && domain == null)
                             return newInsertedUser;
 
                         // Update "Domain" column separately as it is NTEXT in SQL Server (SP wouldn't able to handle NTEXT column)
@@ -277,7 +277,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     AssignValue(updateCommand.Parameters.Add("UserCategory", OleDbType.TinyInt, 0, "UserCategory"), param.UserCategory, 0);
 
                     // For SQL Server only, skip if LastLogonDate == NULL
-                    if (param.LastLogOnDate == null && (DbProvider)GetDbProvider() == DbProvider.SQLSERVER)
+                    if (param.LastLogOnDate == null && GetDbProvider() == DbProvider.SQLSERVER)
                     {
                         // DO NOT update LastLogonDate column
                     }
@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         // it is. This variant omits the column, and UpdateDelegate skips the
                         // matching value under the same test. Other providers always write the
                         // column, even when the value is null.
-                        if (param.LastLogOnDate == null && (DbProvider)GetDbProvider() == DbProvider.SQLSERVER)
+                        if (param.LastLogOnDate == null && GetDbProvider() == DbProvider.SQLSERVER)
                         {
                             q = String.Format("update velvovo_usergroup set username=?,description=?,issystem=?,encryptedpassword = ?,status=?,firstname=?,domain=?,middleinitial=?,lastname=?,email=?,usercategory=?, passwordchangedate=?, mfasecretkey=? where userkey = ? ",
                                    param);
@@ -416,7 +416,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 {
                     //PostgreSql, space is not allow before '?'
                     //SQl ,space is allowed
-                    if ((DbProvider)GetDbProvider() == DbProvider.POSTGRES)
+                    if (GetDbProvider() == DbProvider.POSTGRES)
                     {
                         updateCommand.CommandText = "update velvovo_usergroup set encryptedpassword = ?, passwordchangedate=to_date(?,'mm-dd-yyyy hh24:mi:ss') where userkey = ? ";
                     }
@@ -425,7 +425,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         updateCommand.CommandText = "update velvovo_usergroup set encryptedpassword = ?, passwordchangedate=? where userkey = ? ";
                     }
                     updateCommand.Parameters.Add("EncryptedPassword", OleDbType.VarWChar, 2000, "EncryptedPassword").Value = param.EncryptedPassword;
-                    if ((DbProvider)GetDbProvider() == DbProvider.POSTGRES)
+                    if (GetDbProvider() == DbProvider.POSTGRES)
                     {
                         // PostgreSQL receives the change date as text and converts it with to_date
                         // inside the statement, while other providers get a Date value.

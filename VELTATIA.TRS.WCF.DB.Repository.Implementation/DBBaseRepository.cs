@@ -64,7 +64,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 finally
                 {
                     if (dbService != null)
-                        ((IDisposable)dbService).Dispose();
+                        dbService.Dispose();
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             finally
             {
                 if (proxy != null)
-                    ((IDisposable)proxy).Dispose();
+                    proxy.Dispose();
             }
         }
         public long AddNewObject(IDictionary<string, object> param)

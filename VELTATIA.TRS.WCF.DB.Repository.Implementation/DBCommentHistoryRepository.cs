@@ -47,8 +47,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentHistoryService>) DBServiceFactory).CreateChannel();
-                    return ((IRepository<EctdCommenthistory>) dbService).AddNew(param);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.AddNew(param);
                 }
                 catch (Exception ex)
                 {
@@ -89,10 +89,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentHistoryService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // The channel must also implement IDBAccess. A failed cast is logged and
                     // rethrown like any service error.
-                    return ((IDBAccess) dbService).Query1DataSet(param);
+                    return dbService.Query1DataSet(param);
                 }
                 catch (Exception ex)
                 {

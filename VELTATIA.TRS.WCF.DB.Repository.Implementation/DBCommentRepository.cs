@@ -49,10 +49,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Returns the service's long? unchanged; a null result is passed through, not
                     // turned into an error.
-                    return ((IRepository<EctdComment>) dbService).AddNew(param);
+                    return dbService.AddNew(param);
                 }
                 catch (Exception ex)
                 {
@@ -80,10 +80,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Whatever the service returns for a missing key is passed straight back; no
                     // check is made here.
-                    return ((IRepository<EctdComment>) dbService).Find(param);
+                    return dbService.Find(param);
                 }
                 catch (Exception ex)
                 {
@@ -108,8 +108,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
-                    return ((IRepository<EctdComment>) dbService).Update(param);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Update(param);
                 }
                 catch (Exception ex)
                 {
@@ -131,8 +131,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
-                    return ((IRepository<EctdComment>) dbService).Delete(param);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Delete(param);
                 }
                 catch (Exception ex)
                 {
@@ -160,10 +160,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // The channel must implement IDBAccess as well as IRepository. A failed cast
                     // is logged and rethrown.
-                    return ((IDBAccess) dbService).Query1DataSet(leafnodeKey);
+                    return dbService.Query1DataSet(leafnodeKey);
                 }
                 catch (Exception ex)
                 {
@@ -192,9 +192,9 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // The second query argument is always passed as null from this method.
-                    return ((IDBAccess) dbService).Query2DataSet(parentKey, null);
+                    return dbService.Query2DataSet(parentKey, null);
                 }
                 catch (Exception ex)
                 {
@@ -220,8 +220,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
-                    return ((IDBAccess) dbService).Execute3DataSet(userKey, isUser, isCombined);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Execute3DataSet(userKey, isUser, isCombined);
                 }
                 catch (Exception ex)
                 {
@@ -247,8 +247,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
-                    return ((IDBAccess) dbService).Query4DataSet(userKey, isUser, isCombined, isDeleted);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Query4DataSet(userKey, isUser, isCombined, isDeleted);
                 }
                 catch (Exception ex)
                 {
@@ -274,8 +274,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
-                    return ((IDBAccess) dbService).Execute4DataSet(userKey, isUser, isCombined, applicationKey);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Execute4DataSet(userKey, isUser, isCombined, applicationKey);
                 }
                 catch (Exception ex)
                 {
@@ -297,10 +297,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // The fifth argument is always true from this method, and callers cannot
                     // change it.
-                    return ((IDBAccess) dbService).Query5DataSet(userKey, isUser, isCombined, submissionKey
+                    return dbService.Query5DataSet(userKey, isUser, isCombined, submissionKey
                         , true);
                 }
                 catch (Exception ex)
@@ -323,10 +323,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Uses Execute1DataSet, while GetCommentsByLeafNodeKey uses Query1DataSet with
                     // the same single long, so the two calls must not be swapped.
-                    return ((IDBAccess) dbService).Execute1DataSet(applicationId);
+                    return dbService.Execute1DataSet(applicationId);
                 }
                 catch (Exception ex)
                 {
@@ -348,7 +348,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Uses the comment-specific ICommentDBAccess rather than the numbered
                     // IDBAccess methods, so the channel must implement that interface too.
                     return ((ICommentDBAccess) dbService).GetAllCommentsIncludePrimarybyApplication(
@@ -375,10 +375,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Both arguments are positional: applicationId first, then the parent template
                     // node id. The string is passed without a null or empty check.
-                    return ((IDBAccess) dbService).Execute2DataSet(applicationId, parentTemplateNodeId);
+                    return dbService.Execute2DataSet(applicationId, parentTemplateNodeId);
                 }
                 catch (Exception ex)
                 {
@@ -400,7 +400,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Like GetCommentsbyParentTemplate, but it goes through ICommentDBAccess with
                     // the template node id itself.
                     return ((ICommentDBAccess) dbService).GetCommentsbyTemplate(applicationId, templateNodeId);
@@ -430,10 +430,10 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
+                    dbService = DBServiceFactory.CreateChannel();
                     // Five arguments go in declared order. commentTypeKey and commentStatusKey are
                     // both long, so swapping them compiles but changes the filter.
-                    return ((IDBAccess) dbService).Query5DataTable(application, sequence, commentTypeKey,
+                    return dbService.Query5DataTable(application, sequence, commentTypeKey,
                         commentStatusKey, userName);
                 }
                 catch (Exception ex)
@@ -460,8 +460,8 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbService = ((IDBServiceFactory<IDBCommentService>) DBServiceFactory).CreateChannel();
-                    return ((IDBAccess) dbService).Execute1Int32(commentKey);
+                    dbService = DBServiceFactory.CreateChannel();
+                    return dbService.Execute1Int32(commentKey);
                 }
                 catch (Exception ex)
                 {

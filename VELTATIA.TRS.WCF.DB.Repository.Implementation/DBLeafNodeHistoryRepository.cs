@@ -19,7 +19,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
 
         public DataSet GetLeafNodesHistory(long leafNodeKey)
         {
-            return CallService(nameof(GetLeafNodesHistory), service => ((IDBAccess) service).Query1DataSet(leafNodeKey));
+            return CallService(nameof(GetLeafNodesHistory), service => service.Query1DataSet(leafNodeKey));
         }
 
         public DataSet GetHistoryLeafListByAppId(long applicationId)

@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { ((IDisposable)channel).Dispose(); }
+                if (channel != null) { channel.Dispose(); }
             }
         }
 

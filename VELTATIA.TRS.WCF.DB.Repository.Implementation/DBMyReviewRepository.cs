@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 {
                     // Dispose is reached only through IDisposable because the contract does not
                     // declare it.
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 		}
@@ -76,7 +76,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 		}
@@ -100,7 +100,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 		}
@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 		}
@@ -154,7 +154,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 		}
@@ -180,7 +180,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 		}
@@ -209,7 +209,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { ((IDisposable)channel).Dispose(); }
+                    if (channel != null) { channel.Dispose(); }
                 }
             }
 

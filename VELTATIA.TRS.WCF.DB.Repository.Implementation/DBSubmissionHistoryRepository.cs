@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     proxy = this.DBServiceFactory.CreateChannel();
                     // History is read through the generic IDBAccess query, with the submission key
                     // as its only argument.
-                    return ((IDBAccess)proxy).Query1DataSet(submissionKey);
+                    return proxy.Query1DataSet(submissionKey);
                 }
                 catch (Exception e)
                 {

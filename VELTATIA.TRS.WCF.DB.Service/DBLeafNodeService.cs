@@ -157,7 +157,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
         public long? GetLeafNodeStatus(long leafNodeKey)
         {
             object status = Scalar("GetLeafNodeStatus", "SELECT leafnodestatus FROM ectd_leafnode WHERE leafnodekey = ?", leafNodeKey);
-            return status == null ? (long?)null : Convert.ToInt64(status);
+            return status == null ? null : Convert.ToInt64(status);
         }
 
         /// <summary>
@@ -320,14 +320,14 @@ namespace VELTATIA.TRS.WCF.DB.Service
         public override long? Query2Long(object param0, object param1)
         {
             object key = Scalar("GetLeafFromHRef", $"SELECT l.leafnodekey FROM ectd_leafnode l WHERE l.submissionkey = ? AND l.xlinkhref = ? AND {Active} ORDER BY l.leafnodekey LIMIT 1", Convert.ToInt64(param0), Convert.ToString(param1));
-            return key == null ? (long?)null : Convert.ToInt64(key);
+            return key == null ? null : Convert.ToInt64(key);
         }
 
         public override long? GetLeafFromHRefFolderNodeTemplateId(long submissionId, string href, string folderNodeTemplateId)
         {
             object key = Scalar("GetLeafFromHRefFolderNodeTemplateId", $@"SELECT l.leafnodekey FROM ectd_leafnode l JOIN ectd_foldernode f ON f.foldernodekey = l.foldernodekey
                 WHERE l.submissionkey = ? AND l.xlinkhref = ? AND f.templatenodeid = ? AND {Active} ORDER BY l.leafnodekey LIMIT 1", submissionId, href, folderNodeTemplateId);
-            return key == null ? (long?)null : Convert.ToInt64(key);
+            return key == null ? null : Convert.ToInt64(key);
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
         public override long? Query1Long(object param0)
         {
             object key = Scalar("GetDmsRenditionKeyByLeafNodeKey", "SELECT dmsrenditionkey FROM ectd_leafnode WHERE leafnodekey = ?", Convert.ToInt64(param0));
-            return key == null ? (long?)null : Convert.ToInt64(key);
+            return key == null ? null : Convert.ToInt64(key);
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace VELTATIA.TRS.WCF.DB.Service
             object key = Scalar("GetLifeCycleOriginSubmissionKey", $@"SELECT o.submissionkey FROM ectd_leafnode l JOIN ectd_leafnode o ON o.leafnodekey = COALESCE(l.lifecycleorigin, l.leafnodekey)
                 JOIN ectd_submission s ON s.submissionkey = o.submissionkey WHERE s.applicationkey = ? AND (l.dmsrenditionkey = ? OR l.leafnodekey = ?) ORDER BY l.leafnodekey LIMIT 1",
                 Convert.ToInt64(param0), Convert.ToInt64(param1), Convert.ToInt64(param2));
-            return key == null ? (long?)null : Convert.ToInt64(key);
+            return key == null ? null : Convert.ToInt64(key);
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
                 {
                     // Each call builds and opens its own driver proxy and releases it in the
                     // finally block. No channel is shared between calls or between threads.
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
 
                     // LoggedOnUser is passed on every call so that the driver applies that user's
@@ -117,7 +117,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
 
                     ListDmsDocumentResponse driverResponse = driverService.FolderSelectDocumentsWithContentType(LoggedOnUser, folder, objectName, documentType, contentType);
@@ -173,7 +173,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
                     ListDmsDocumentInfoResponse driverResponse = driverService.FolderGetCurrentVersionPrimaryRenditionInfos(LoggedOnUser, folder, fields, customColumns);
 
@@ -227,7 +227,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
                     // The driver call takes the same arguments as the primary-rendition variant.
                     // Only the remote operation differs.
@@ -279,7 +279,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
                     // contentTypes is passed to the driver as given. Any filtering rules for an
                     // empty or null list are decided by the driver.
@@ -331,7 +331,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
                     // A document with several versions can produce several entries here, and each
                     // one is stamped.
@@ -383,7 +383,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
                     // This is the widest of the info queries, and the timer shows its cost.
                     ListDmsDocumentInfoResponse driverResponse = driverService.FolderGetAllVersionAllRenditionInfos(LoggedOnUser, folder, fields, customColumns);
@@ -434,7 +434,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
                     // contentTypes is passed on unchanged, as in
                     // FolderGetCurrentVersionRenditionInfos.
@@ -485,7 +485,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
 
                     // The label is passed to the driver unchanged. Which versions match is decided
@@ -541,7 +541,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Base
             {
                 try
                 {
-                    driverService = (IDmsDriverService)DmsRepositoryFactory.Create();
+                    driverService = DmsRepositoryFactory.Create();
                     (driverService as IClientChannel)?.Open();
 
                     // labels is passed on as given. Its matching rules and its handling of an

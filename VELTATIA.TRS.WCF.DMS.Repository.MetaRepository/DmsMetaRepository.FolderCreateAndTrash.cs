@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // Only a name that passed the checks above reaches EndPointToRepository. The backend
             // it returns is disposed when this block ends, so each call gets its own backend
             // instance and releases it afterwards.
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 // The result is taken from the backend before the using block disposes it. Any
                 // result that still needed the backend after it returned would find it already
@@ -79,7 +79,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderCreateFolder folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderCreateFolder(folder, path);
             }
@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderCreateFolder folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderCreateFolders(folder, paths);
             }
@@ -141,7 +141,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderCreateFolderWithNativeType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderCreateFolderWithNativeType(folder, name, nativeType);
             }
@@ -171,7 +171,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderCreateDocument folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderCreateDocument(folder, path, documentType);
             }
@@ -201,7 +201,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderRename folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderRename(folder, newName);
             }
@@ -233,7 +233,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in CopyToFolder desFolder.DmsRepositoryName is unknown: " + desFolder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(desFolder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(desFolder.DmsRepositoryName))
             {
                 // The isDeleteSourceObject flag is passed to the backend unchanged. Whether the
                 // source objects are removed after the copy is decided there.
@@ -265,7 +265,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in TrashRetrieve folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.TrashRetrieve(folder, type);
             }
@@ -299,7 +299,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in TrashRestore folder.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(file.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(file.DmsRepositoryName))
             {
                 // The backend returns a bool, and it is returned to the caller unchanged. This
                 // method adds no meaning of its own to true or false.
@@ -331,7 +331,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in TrashErase folder.DmsRepositoryName is unknown: " + file.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(file.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(file.DmsRepositoryName))
             {
                 // The backend's bool is passed straight back to the caller. This method raises no
                 // exception of its own for a false result.
@@ -363,7 +363,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderSelectCurrentVersions folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderSelectCurrentVersions(folder, path);
             }
@@ -393,7 +393,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderSelectCurrentVersionsWithDocumentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderSelectCurrentVersionsWithDocumentType(folder, path, documentType);
             }
@@ -423,7 +423,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderSelectSingleCurrentVersion folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderSelectSingleCurrentVersion(folder, path);
             }
@@ -453,7 +453,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderSelectSingleCurrentVersionWithDocumentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderSelectSingleCurrentVersionWithDocumentType(folder, path, documentType);
             }
@@ -483,7 +483,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderSelectDocuments folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderSelectDocuments(folder, path, documentType);
             }
@@ -513,7 +513,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 throw new ArgumentException("Argument exception in FolderSelectDocumentsWithContentType folder.DmsRepositoryName is unknown: " + folder.DmsRepositoryName);
             }
 
-            using (var dmsRepository = (IDmsRepository)EndPointToRepository(folder.DmsRepositoryName))
+            using (var dmsRepository = EndPointToRepository(folder.DmsRepositoryName))
             {
                 return dmsRepository.FolderSelectDocumentsWithContentType(folder, objectName, documentType, contentType);
             }

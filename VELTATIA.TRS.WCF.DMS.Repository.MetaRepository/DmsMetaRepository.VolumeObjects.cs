@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The cast throws InvalidCastException if the repository for this name does not
                 // implement IDmsRepositoryCore. The broker does not check this beforehand.
-                return ((IDmsRepositoryCore)dmsRepository).VolumeCreateFolder(volume, fullName, nativeType);
+                return dmsRepository.VolumeCreateFolder(volume, fullName, nativeType);
             }
         }
 
@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The cast throws InvalidCastException if the repository does not implement
                 // IDmsRepositoryCore.
-                return ((IDmsRepositoryCore)dmsRepository).VolumeCreateFolderCascade(volume, fullPath, cascade, nativeType);
+                return dmsRepository.VolumeCreateFolderCascade(volume, fullPath, cascade, nativeType);
             }
         }
 
@@ -142,7 +142,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // the ticket is returned.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetLoginTicket(volume);
+                return dmsRepository.VolumeGetLoginTicket(volume);
             }
         }
 
@@ -175,7 +175,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetRelation(volume);
+                return dmsRepository.VolumeGetRelation(volume);
             }
         }
 
@@ -211,7 +211,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // the repository.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetDmsFolder(volume, path);
+                return dmsRepository.VolumeGetDmsFolder(volume, path);
             }
         }
 
@@ -247,7 +247,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // repository afterwards does not change the list reference.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetDmsFolders(volume, path);
+                return dmsRepository.VolumeGetDmsFolders(volume, path);
             }
         }
 
@@ -283,7 +283,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // passed on as given.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                ((IDmsRepositoryCore)dmsRepository).VolumeDeleteWithCascade(volume, dmsFolder, cascade);
+                dmsRepository.VolumeDeleteWithCascade(volume, dmsFolder, cascade);
             }
         }
 
@@ -318,7 +318,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // before delegating.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                ((IDmsRepositoryCore)dmsRepository).VolumeDelete(volume, dmsFile);
+                dmsRepository.VolumeDelete(volume, dmsFile);
             }
         }
         
@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // The allVersion flag and the file are forwarded unchanged to the repository.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                ((IDmsRepositoryCore)dmsRepository).VolumeDeleteWithAllVersion(volume, dmsFile, allVersion);
+                dmsRepository.VolumeDeleteWithAllVersion(volume, dmsFile, allVersion);
             }
         }
 
@@ -389,7 +389,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // is validated.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetDmsObject(volume, objectID);
+                return dmsRepository.VolumeGetDmsObject(volume, objectID);
             }
         }
 
@@ -423,7 +423,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
 
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetDmsObjectFromID(volume, objectID);
+                return dmsRepository.VolumeGetDmsObjectFromID(volume, objectID);
             }
         }
 
@@ -459,7 +459,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // Neither initialID nor versionLabel is validated by the broker.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetDmsObjectFromLabel(volume, initialID, versionLabel);
+                return dmsRepository.VolumeGetDmsObjectFromLabel(volume, initialID, versionLabel);
             }
         }
 
@@ -496,7 +496,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             // unchanged.
             using (IDmsRepository dmsRepository = EndPointToRepository(volume.DmsRepositoryName))
             {
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetDmsFileFromPath(volume, path, contentType);
+                return dmsRepository.VolumeGetDmsFileFromPath(volume, path, contentType);
             }
         }
 
@@ -522,7 +522,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The cast throws InvalidCastException if the repository does not implement
                 // IDmsRepositoryCore.
-                return ((IDmsRepositoryCore)dmsRepository).VolumeGetSearchCriteria(volume);
+                return dmsRepository.VolumeGetSearchCriteria(volume);
             }
         }
 
@@ -540,7 +540,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 // This cast is to IDmsRepositoryGetters, not IDmsRepositoryCore. The repository
                 // for this endpoint must implement that interface, or an InvalidCastException is
                 // thrown.
-                return ((IDmsRepositoryGetters)dmsRepository).GetContentTypesConfigs();
+                return dmsRepository.GetContentTypesConfigs();
             }
         }
 
@@ -558,7 +558,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The key goes to the repository as is. Whatever comes back for a missing key is
                 // decided by the repository, not by this broker.
-                return ((IDmsRepositoryGetters)dmsRepository).GetConfigValue(key);
+                return dmsRepository.GetConfigValue(key);
             }
         }
 
@@ -598,7 +598,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 // The repository must implement IDmsExecute, or this cast throws
                 // InvalidCastException. The DataTable is returned before the repository is
                 // disposed.
-                return ((IDmsExecute)dmsRepository).ExecuteQuery(volume, queryString);
+                return dmsRepository.ExecuteQuery(volume, queryString);
             }
         }
 
@@ -630,7 +630,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The scalar object is handed back exactly as the repository returns it, with no
                 // conversion in this layer.
-                return ((IDmsExecute)dmsRepository).ExecuteScalar(queryString);
+                return dmsRepository.ExecuteScalar(queryString);
             }
         }
 
@@ -660,7 +660,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             using (IDmsRepository dmsRepository = EndPointToRepository(endPointName))
             {
                 // The count returned by the repository is passed through unchanged.
-                return ((IDmsExecute)dmsRepository).ExecuteNonQuery(queryString);
+                return dmsRepository.ExecuteNonQuery(queryString);
             }
         }
 
@@ -696,7 +696,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The search key and value are typed as object and forwarded without inspection.
                 // The searchFolder may be null, because only the volume is checked.
-                return ((IDmsRepositoryCore)dmsRepository).VolumeSearchByKeyValue(volume, searchKey, searchValue, searchFolder);
+                return dmsRepository.VolumeSearchByKeyValue(volume, searchKey, searchValue, searchFolder);
             }
         }
 
