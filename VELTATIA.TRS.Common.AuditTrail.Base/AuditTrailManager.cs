@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dba = new EctdApplicationhistory()
                     {
                         ApplicationKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbc = new EctdCommenthistory()
                     {
                         CommentKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbfo = new EctdFoldernodehistory()
                     {
                         FolderNodeKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -187,7 +187,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbjo = new VelvovoJobqueuehistory()
                     {
                         Jobkey = history.SubjectId,
-                        Actioncode = (long)history.ActionCode,
+                        Actioncode = history.ActionCode,
                         Username = User != null ? User.Name : history.UserName,
                         Actiondate = DateTime.Now,
                         Reasonforchange = history.ChangeReason,
@@ -207,7 +207,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbln = new EctdLeafnodehistory()
                     {
                         LeafNodeKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -227,7 +227,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbmd = new VelvovoMissingdatahistory()
                     {
                         Missingdatakey = history.SubjectId,
-                        Actioncode = (long)history.ActionCode,
+                        Actioncode = history.ActionCode,
                         Username = User != null ? User.Name : history.UserName,
                         Actiondate = DateTime.Now,
                         Reasonforchange = history.ChangeReason,
@@ -247,7 +247,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbp = new IpubPublicationhistory()
                     {
                         PublicationKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -270,7 +270,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbs = new EctdSubmissionhistory()
                     {
                         SubmissionKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -289,7 +289,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbn = new IpubNodehistory()
                     {
                         TreeNodeKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -308,7 +308,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     var dbu = new VelvovoUserhistory()
                     {
                         UserKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -333,7 +333,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     GetDBUserHistoryRepository.Value.AddNew(new VelvovoUserhistory()
                     {
                         UserKey = history.SubjectId,
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,
@@ -353,7 +353,7 @@ namespace VELTATIA.TRS.Common.AuditTrail.Base
                     // user, date, resource id or parameters.
                     var dbfm = new VelvovoRemoteFileManagerHistory()
                     {
-                        ActionCode = (long)history.ActionCode,
+                        ActionCode = history.ActionCode,
                         UserName = User != null ? User.Name : history.UserName,
                         ActionDate = DateTime.Now,
                         ReasonForChange = history.ChangeReason,

@@ -6,7 +6,7 @@ namespace VELTATIA.TRS.Common.Configuration.Base
   {
     public Credentials() : this((string)null) { }
     public Credentials(string key) : this(key, new Credential()) { }
-    public Credentials(Credential credential) : this((string)null, credential) { }
+    public Credentials(Credential credential) : this(null, credential) { }
 
     readonly string _key = null;
     readonly Credential _credential = null;

@@ -169,7 +169,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                         // The row is inserted into the database before it is added to the
                         // collection, so a failed insert leaves the collection unchanged.
                         data = CreateMetaData4Params(this, key, value, order);
-                        ((IWCFObject<EctdMetadata>)data).InsertDb();
+                        data.InsertDb();
                         properties.Add(data);
                     }
                 }
@@ -179,7 +179,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     // entry leaves the collection.
                     if (value is null)
                     {
-                        ((IWCFObject<EctdMetadata>)data).DeleteDb();
+                        data.DeleteDb();
                         properties.Remove(data);
                     }
                     else
@@ -187,7 +187,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                         // The value must be set before UpdateDb so the update persists the new
                         // value.
                         data.Value = value;
-                        ((IWCFObject<EctdMetadata>)data).UpdateDb();
+                        data.UpdateDb();
                     }
                 }
                 // The same collection is assigned back so the Properties setter runs after the

@@ -89,7 +89,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		foreach (DataRow objDR in objDS.Tables["tbIpubExplorer"].Rows)
 		{
 			ICategory objCategory = GetCategoryService();
-			((IWCFObject<IpubExplorer>)objCategory).Data2Object(objDR);
+			objCategory.Data2Object(objDR);
 			lstCategory.Add(objCategory);
 		}
 
@@ -112,7 +112,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		if (drs.Count > 0)
 		{
 			objCategory = GetCategoryService();
-			((IWCFObject<IpubExplorer>)objCategory).Data2Object(drs[0]);
+			objCategory.Data2Object(drs[0]);
 		}
 
 		return objCategory;
@@ -207,7 +207,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 		if (drs.Count > 0)
 		{
 			objCategory = GetCategoryService();
-			((IWCFObject<IpubExplorer>)objCategory).Data2Object(drs[0]);
+			objCategory.Data2Object(drs[0]);
 		}
 
 		return objCategory;

@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
     {
       ICategory objX = (ICategory)x;
       ICategory objY = (ICategory)y;
-      return ((IComparable)objX).CompareTo(objY);
+      return objX.CompareTo(objY);
     }
 
     #endregion

@@ -179,7 +179,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 				}
 			}
 
-			((IWCFObject<IpubNode>)coverNode).InsertDb();
+			coverNode.InsertDb();
 
 			return coverNode;
 		}

@@ -124,7 +124,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     // or the key is empty so the filter is invalid, this throws, the catch below
                     // logs it and that cover page is left out of the list.
                     DataRow rowDmsRendition = dsList.Tables["velvovo_dmsrendition"].Select("DmsRenditionKey=" + cpDmsRenditionKey)[0];
-                    ((IWCFObject<VelvovoDmsrendition>)dmsRendition).Data2Object(rowDmsRendition);
+                    dmsRendition.Data2Object(rowDmsRendition);
 
                     // Sets the object and, through the setter, DataModel.DmsRenditionKey.
                     // Data2Object only fills keys, so without this a later save would clear the
@@ -222,8 +222,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         private void SetDataModel()
         {
-            DataModel.MasterPageKey = MasterPage == null ? (long?)null : MasterPage.ID;
-            DataModel.DmsRenditionKey = Document == null ? (long?)null : Document.ID;
+            DataModel.MasterPageKey = MasterPage == null ? null : MasterPage.ID;
+            DataModel.DmsRenditionKey = Document == null ? null : Document.ID;
         }
     }
 

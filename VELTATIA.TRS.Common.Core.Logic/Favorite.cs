@@ -105,7 +105,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             set
             {
                 _product = value;
-                DataModel.ProductKey = value == null ? (int?)null : (int)value.ID;
+                DataModel.ProductKey = value == null ? null : (int)value.ID;
             }
         }
 
@@ -197,8 +197,8 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 Lastcheckdate = row[FavoriteColumn.LastCheckDate.ToLowerInvariant()] as DateTime?,
                 Isdeleted = row[FavoriteColumn.IsDeleted.ToLowerInvariant()] == DBNull.Value ? 0 : Convert.ToInt32(row[FavoriteColumn.IsDeleted.ToLowerInvariant()]),
                 UserKey = Convert.ToInt64(row[FavoriteColumn.UserKey.ToLowerInvariant()]),
-                AccessType = row[FavoriteColumn.AccessType.ToLowerInvariant()] == DBNull.Value ? (long?)null : Convert.ToInt64(row[FavoriteColumn.AccessType.ToLowerInvariant()]),
-                ProductKey = row[FavoriteColumn.ProductKey.ToLowerInvariant()] == DBNull.Value ? (int?)null : Convert.ToInt32(row[FavoriteColumn.ProductKey.ToLowerInvariant()])
+                AccessType = row[FavoriteColumn.AccessType.ToLowerInvariant()] == DBNull.Value ? null : Convert.ToInt64(row[FavoriteColumn.AccessType.ToLowerInvariant()]),
+                ProductKey = row[FavoriteColumn.ProductKey.ToLowerInvariant()] == DBNull.Value ? null : Convert.ToInt32(row[FavoriteColumn.ProductKey.ToLowerInvariant()])
             };
             _product = null;
             _user = null;

@@ -25,14 +25,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             Log.Debug($"UpdateAlias {id}: {alias}");
             var rows = GetHealthMonitorDBAccess().UpdateAlias(id, alias ?? string.Empty);
-            return rows.HasValue ? rows.Value > 0 : (bool?)null;
+            return rows.HasValue ? rows.Value > 0 : null;
         }
 
         public bool? DeleteInstance(long id)
         {
             Log.Debug($"DeleteInstance {id}");
             var rows = GetHealthMonitorDBAccess().Delete(id);
-            return rows.HasValue ? rows.Value > 0 : (bool?)null;
+            return rows.HasValue ? rows.Value > 0 : null;
         }
 
         /// <summary>

@@ -217,7 +217,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         public virtual SqlInt64 PropertyKey
         {
             get { return DataModel.PropertyKey.HasValue ? new SqlInt64(DataModel.PropertyKey.Value) : SqlInt64.Null; }
-            set { DataModel.PropertyKey = value.IsNull ? (long?)null : value.Value; }
+            set { DataModel.PropertyKey = value.IsNull ? null : value.Value; }
         }
         public virtual string GetOriginalLeafID()
         {

@@ -235,7 +235,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     if (n.NodeType == NodeType.Document)
                     {
                         IDocumentNode dn = n as IDocumentNode;
-                        if (dn != null && ((IPubNode)dn).Document.MergeTarget == this.Document.MergeTarget)
+                        if (dn != null && dn.Document.MergeTarget == this.Document.MergeTarget)
                         { 
                             mergedDocs.Add(dn);
                         }

@@ -163,7 +163,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 DataModel.PublicationTypeKey = PublicationType.ID;
             DataModel.MasterPageKey = MasterPage?.ID;
             DataModel.CoverPageKey = CoverPage?.ID;
-            DataModel.NodeCoverPageKey = DefaultNodeCoverPage == null ? (int?)null : (int)DefaultNodeCoverPage.ID;
+            DataModel.NodeCoverPageKey = DefaultNodeCoverPage == null ? null : (int)DefaultNodeCoverPage.ID;
             DataModel.TabKey = Tab?.ID;
             DataModel.IsDeleted = DataModel.IsDeleted ?? 0;
         }

@@ -26,7 +26,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
             // Ordering comes from each publication type's own IComparable.CompareTo, so a type
             // that does not implement IComparable throws InvalidCastException here.
-            return ((IComparable)publicationMasterLeft).CompareTo(publicationMasterRight);
+            return publicationMasterLeft.CompareTo(publicationMasterRight);
         }
 
         #endregion

@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         protected virtual IPrivileges GetPrivileges(ISecurityObject secuObj, bool combined)
         {
             if (combined)
-                return GetPrivileges(secuObj, (IRegionalObject)null);
+                return GetPrivileges(secuObj, null);
             // Only the entries of the security object itself on this sequence.
             DataSet grantedDataSet = GrantedSubmission().GetAllPrivilgeDataSet(secuObj, false, ApplicationKey, ID);
             DataRow[] rows = grantedDataSet == null || grantedDataSet.Tables.Count == 0 ? new DataRow[0]

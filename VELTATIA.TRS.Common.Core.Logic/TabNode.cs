@@ -114,7 +114,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// </summary>
         public override IPubNode Clone()
         {
-            ITabNode tabNode = (ITabNode)this.GetTabNodeService();
+            ITabNode tabNode = this.GetTabNodeService();
             tabNode.Tag = this.ID;
             tabNode.Name = this.Name;
             tabNode.SortOrder = this.SortOrder;

@@ -197,7 +197,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             //Build Publication Collection
             foreach (DataRow objectRow in objDataSet.Tables[0].Rows)
             {
-                IPublication tempObj = (IPublication)this.GetPublicationService();
+                IPublication tempObj = this.GetPublicationService();
                 tempObj.Data2Object(objectRow);
                 publications.Add(tempObj);
             }
@@ -250,7 +250,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 				foreach (DataRow objectParentRow in tabtemplateDataSet.Tables[0].Rows)
 				{
 					//Create a new Tab-Template object
-					ITabTemplate tempTabTemplate = (ITabTemplate)this.GetTabTemplateService();
+					ITabTemplate tempTabTemplate = this.GetTabTemplateService();
 					tempTabTemplate.Data2Object(objectParentRow);
 
 					//Create a new Dms-Rendition object
@@ -285,7 +285,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
 			DataRow objectRow = objDataSet.Tables[0].Rows[0];
 
-			ITabTemplate tempTabTemplate = (ITabTemplate)this.GetTabTemplateService();
+			ITabTemplate tempTabTemplate = this.GetTabTemplateService();
 			tempTabTemplate.Data2Object(objectRow);
 
 			return tempTabTemplate;
@@ -333,7 +333,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IDmsRendition dmsrendition = this.GetDmsRendition().GetByDmsContent(sourceContent);
 
             // DmsFile must be a DmsObjectInfo, or the cast throws InvalidCastException.
-            updateTabTemplate.Name = ((DmsObjectInfo)sourceContent.DmsFile).Name;
+            updateTabTemplate.Name = sourceContent.DmsFile.Name;
             updateTabTemplate.Document = dmsrendition;
             updateTabTemplate.UpdateDb();
             return updateTabTemplate;

@@ -233,7 +233,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             if (MatchRules != null && MatchRules.Count > 0)
             {
                 if (MatchRules is TableMatchRules tablematchrules)
-                    tablecontent.MatchRules = (CollectionBase)(tablematchrules.Clone() as TableMatchRules);
+                    tablecontent.MatchRules = (tablematchrules.Clone() as TableMatchRules);
             }
 
             return tablecontent;

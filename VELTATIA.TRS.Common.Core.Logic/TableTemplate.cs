@@ -131,14 +131,14 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 foreach (DataRow objectParentRow in tabletemplateDataSet.Tables[0].Rows)
                 {
                     //Create a new Table-Template object
-                    ITableTemplate tempTableTemplate = (ITableTemplate)GetTableTemplateService();
+                    ITableTemplate tempTableTemplate = GetTableTemplateService();
                     // Each row is loaded into a freshly resolved instance, so the listed templates
                     // share no state.
                     tempTableTemplate.Data2Object(objectParentRow);
 
                     //Create a new Dms-Rendition object
                     string dmsrenditionkey = Convert.ToString(objectParentRow["DmsRenditionKey"]);
-                    IDmsRendition tempdmsrendition = (IDmsRendition)this.GetDmsRendition();
+                    IDmsRendition tempdmsrendition = this.GetDmsRendition();
                     // Every template row must have a matching rendition row. When Select finds
                     // none, the array is empty and [0] throws IndexOutOfRangeException. The key is
                     // inserted unquoted into the filter expression. A DBNull key converts to "",
@@ -169,7 +169,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             //Build Publication Collection
             foreach (DataRow objectRow in objDataSet.Tables[0].Rows)
             {
-                IPublication tempObj = (IPublication)this.GetPublicationService();
+                IPublication tempObj = this.GetPublicationService();
                 tempObj.Data2Object(objectRow);
                 publications.Add(tempObj);
             }
@@ -204,7 +204,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 foreach (DataRow objectRow in objDataSet.Tables[0].Rows)
                 {
                     //Create a new Table-Template object
-                    ITableTemplate tempTableTemplate = (ITableTemplate)GetTableTemplateService();
+                    ITableTemplate tempTableTemplate = GetTableTemplateService();
                     tempTableTemplate.Data2Object(objectRow);
                     tableTemplates.Add(tempTableTemplate);
                 }
@@ -222,10 +222,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         {
             // The rendition is looked up from the source content before the template is built.
             IDmsRendition dmsrendition = this.GetDmsRendition().GetByDmsContent(sourceContent);
-            ITableTemplate tempTableTemplate = (ITableTemplate)this.GetTableTemplateService();
+            ITableTemplate tempTableTemplate = this.GetTableTemplateService();
             // The content's file name becomes the template name. DmsFile must be a DmsObjectInfo,
             // or the cast throws InvalidCastException.
-            tempTableTemplate.Name = ((DmsObjectInfo)sourceContent.DmsFile).Name;
+            tempTableTemplate.Name = sourceContent.DmsFile.Name;
             tempTableTemplate.Document = dmsrendition;
 
             // InsertDb has already run on the returned object.
@@ -282,7 +282,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                     // only Name.
                     if (objectRow["publicationname"] != DBNull.Value)
                     {
-                        IPublication tempObj = (IPublication)this.GetPublicationService();
+                        IPublication tempObj = this.GetPublicationService();
                         tempObj.Name = Convert.ToString(objectRow["publicationname"]);
                         publications.Add(tempObj);
                     }
@@ -320,7 +320,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IDmsRendition dmsrendition = this.GetDmsRendition().GetByDmsContent(sourceContent);
 
             // DmsFile must be a DmsObjectInfo, or the cast throws InvalidCastException.
-            updateTableTemplate.Name = ((DmsObjectInfo)sourceContent.DmsFile).Name;
+            updateTableTemplate.Name = sourceContent.DmsFile.Name;
             updateTableTemplate.Document = dmsrendition;
             updateTableTemplate.UpdateDb();
             return updateTableTemplate;

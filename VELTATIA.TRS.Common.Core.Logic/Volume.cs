@@ -682,7 +682,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 {
                     var dn = GetDocumentNodeService();
                     dn.Publication = Publication.Open(Convert.ToInt64(row["PublicationKey"]),
-                                                              (IUser)null);
+                                                              null);
                     dn.Document = GetDocumentService()
                                              .GetDocument(
                                                           Convert.ToInt64(row["ReferenceObjectKey"]));
@@ -693,7 +693,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                 {
                     var on = GetOutlineNodeService();
                     on.Publication = Publication.Open(Convert.ToInt64(row["PublicationKey"]),
-                                                              (IUser)null);
+                                                              null);
                     on.Document = GetDocumentService()
                                              .GetDocument(
                                                           Convert.ToInt64(row["ReferenceObjectKey"]));

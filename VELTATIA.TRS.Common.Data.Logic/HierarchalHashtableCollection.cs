@@ -94,7 +94,7 @@ namespace VELTATIA.TRS.Common.Data.Logic
 		/// <returns></returns>
 		public HierarchalHashtable GetFirst()
 		{
-			if (this.Count > 0) return (HierarchalHashtable) this[0];
+			if (this.Count > 0) return this[0];
 			else return null;
 		}
 
@@ -105,7 +105,7 @@ namespace VELTATIA.TRS.Common.Data.Logic
 		/// <returns></returns>
 		public HierarchalHashtable GetLast()
 		{
-			if (this.Count > 0) return (HierarchalHashtable) this[Count - 1];
+			if (this.Count > 0) return this[Count - 1];
 			else return null;
 		}
 

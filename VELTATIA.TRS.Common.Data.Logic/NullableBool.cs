@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.Common.Data.Logic
 		/// </summary>
 		public virtual object ToDBValue ()
 		{
-			return HasValue ? (object)Value : DBNull.Value;
+			return HasValue ? Value : DBNull.Value;
 		}
 	}
 }

@@ -153,7 +153,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                     if (mdTitle == null)
                     {
                         mdTitle = GetMetadata(this.NodeGroup, ElnerenMetadataVariable().Title, title ?? string.Empty, 1);
-                        ((IWCFObject<EctdMetadata>)mdTitle).InsertDb();
+                        mdTitle.InsertDb();
 
                         if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
                         ((MetaDataCollection)(_nodeGroup.Properties)).Add(mdTitle);
@@ -165,7 +165,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                         if (this.title != mdTitle.Value)
                         {
                             mdTitle.Value = this.title;
-                            ((IWCFObject<EctdMetadata>)mdTitle).UpdateDb();
+                            mdTitle.UpdateDb();
                             if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
                         }
                     }
@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                     {
                         // The study ID is inserted with sort value 2, after the title's 1.
                         mdStudyId = GetMetadata(_nodeGroup, ElnerenMetadataVariable().StudyId, string.IsNullOrEmpty(this.studyId) ? string.Empty : this.studyId, 2);
-                        ((IWCFObject<EctdMetadata>)mdStudyId).InsertDb();
+                        mdStudyId.InsertDb();
                         if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
                         ((MetaDataCollection)(_nodeGroup.Properties)).Add(mdStudyId);
                     }
@@ -199,7 +199,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                         if (this.studyId != mdStudyId.Value)
                         {
                             mdStudyId.Value = this.studyId;
-                            ((IWCFObject<EctdMetadata>)mdStudyId).UpdateDb();
+                            mdStudyId.UpdateDb();
 
                             if (this.StudyLeaf != null)
                             {
@@ -207,8 +207,8 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                                 // anything that reads it. ResolveFolderMapping, called in the loop
                                 // below, takes its study path from this href.
                                 StudyLeaf.PrepareHref(string.Empty, IsByPassNamingConvention);
-                                ((ILeaf)StudyLeaf).HRef = StudyLeaf.xlinkHref;
-                                ((IWCFObject<EctdLeafnode>)StudyLeaf).UpdateDb();
+                                StudyLeaf.HRef = StudyLeaf.xlinkHref;
+                                StudyLeaf.UpdateDb();
 
                                 var auditKey = "AuditTrail.Leaf.ElnerenModified.1";
                                 if (this.StudyLeaf.LeafType == LeafType.Placeholder)
@@ -266,7 +266,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                                     {
                                         refLeaf.HRef = recrHref.Replace('\\', '/');
                                     }
-                                    ((IWCFObject<EctdLeafnode>)refLeaf).UpdateDb();
+                                    refLeaf.UpdateDb();
                                     // Leaves that point at this reference leaf have their hrefs
                                     // rebuilt after the href change has been saved.
                                     refLeaf.UpdateHrefOfReferenceLeafs();
@@ -423,18 +423,18 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
         {
             INodeGroup ng = NodeGroupInstance();
 
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey = 0;
+            ((ng)).DataModel.NodeGroupKey = 0;
             ng.ParentGroup = this.NodeGroup;
 
             // Each category takes the last sort order plus one. Its three metadata rows are
             // numbered from that value, so for last order 3 the category is 4 and the rows are 4,
             // 5 and 6.
             double newElnerenCagegorySortOrder = ((ElnerenCategoryCollection)ElnerenCategories).LastSortOrder + 1;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.SortOrder = newElnerenCagegorySortOrder;
+            ((ng)).DataModel.SortOrder = newElnerenCagegorySortOrder;
 
             ng.OwnerSubmission = submission;
             ng.Template = template;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.ParentTemplateNodeId = ng.Template.ParentTemplateNodeID;
+            ((ng)).DataModel.ParentTemplateNodeId = ng.Template.ParentTemplateNodeID;
 
             //category
             IMetaData catMeta = GetMetadata(ng, ElnerenMetadataVariable().Category, categoryName ?? string.Empty, (long)newElnerenCagegorySortOrder);
@@ -448,7 +448,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IMetaData valMeta = GetMetadata(ng, ElnerenMetadataVariable().Value, categoryValue ?? string.Empty, (long)(newElnerenCagegorySortOrder + 2));
             ((MetaDataCollection)(ng.Properties)).Add(valMeta);
 
-            ((IWCFObject<EctdNodegroup>)(ng)).InsertDb();
+            ((ng)).InsertDb();
             if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
 
 
@@ -475,7 +475,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             {
                 if ((sc.Name == categoryName) && (sc.Value == categoryValue))
                 {
-                    ((IWCFObject<EctdNodegroup>)(sc.NodeGroup)).DeleteDb();
+                    ((sc.NodeGroup)).DeleteDb();
                     if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
                     ((NodeGroupCollection)(_nodeGroup.NodeGroups)).Remove(sc.NodeGroup);
                     scc.Remove(sc);
@@ -512,7 +512,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             doc.FileTag = fileTagName;
             doc.SiteId = siteID;
 
-            ((IWCFObject<EctdLeafnode>)doc).InsertDb();
+            doc.InsertDb();
             // This overload writes its audit entry asynchronously. The other add paths wait for
             // the write.
             GetServiceHelper().AuditTrailService.AuditAsync(new TrsHistory(doc.ID, 4, "AuditTrail.Leaf.AddedToElneren.2", doc.Name, this.StudyID));
@@ -527,7 +527,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 
         public virtual ILeafObject AddDocContent(IDmsRendition dmsRendition, string contentTitle, string fileTagName, string siteID)
         {
-            ((IWCFObject<VelvovoDmsrendition>)dmsRendition).InsertDb();
+            dmsRendition.InsertDb();
 
             ILeafObject doc = CreateLeafObjectWith1Param(LeafType.Leaf);
 
@@ -541,7 +541,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             doc.FileTag = fileTagName;
             doc.SiteId = siteID;
 
-            ((IWCFObject<EctdLeafnode>)doc).InsertDb();
+            doc.InsertDb();
             GetServiceHelper().AuditTrailService.Audit(new TrsHistory(doc.ID, 4, "AuditTrail.Leaf.Created"));
 
             _nodeGroup.RootFolder.InsertLeaf(doc);
@@ -563,7 +563,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             doc.FileTag = dcLeaf.FileTag;
             doc.SiteId = dcLeaf.SiteId;
 
-            ((IWCFObject<EctdLeafnode>)doc).InsertDb();
+            doc.InsertDb();
             GetServiceHelper().AuditTrailService.Audit(new TrsHistory(doc.ID, 4, "AuditTrail.Leaf.AddedToElneren.2", doc.Name, this.StudyID));
 
             _nodeGroup.RootFolder.InsertLeaf(doc);
@@ -574,11 +574,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             leaf.Name = name;
             leaf.FileTag = fileTagName;
             leaf.SiteId = siteID;
-            ((IWCFObject<EctdLeafnode>)leaf).UpdateDb();
+            leaf.UpdateDb();
             // Assumes the entry has a reference leaf. A broken entry (see InvalidDocContents)
             // throws here.
             leaf.ReferenceLeaf.Name = name;
-            ((IWCFObject<EctdLeafnode>)leaf.ReferenceLeaf).UpdateDb();
+            leaf.ReferenceLeaf.UpdateDb();
         }
 
         public void RemoveDocContent(ILeafObject leaf)
@@ -586,7 +586,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             // The leaf is taken out of its folder before the delete. The audit entry uses
             // StudyLeaf, so StudyLeaf must be set.
             leaf.ParentFolder.RemoveLeaf(leaf);
-            ((IWCFObject<EctdLeafnode>)leaf).DeleteDb();
+            leaf.DeleteDb();
             GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.RemovedFromElneren.2", leaf.Name, StudyID));
         }
 
@@ -624,11 +624,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IElneren elneren = ElnerenInstance();
             INodeGroup ng = NodeGroupInstance();
 
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey = 0;
+            ((ng)).DataModel.NodeGroupKey = 0;
             ng.ParentGroup = parent.NodeGroup;
             ng.OwnerSubmission = parent.NodeGroup.OwnerSubmission;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.SortOrder = 1;
+            ((ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
+            ((ng)).DataModel.SortOrder = 1;
 
             // The first template matching type "ELNEREN" and the given version is used. If none
             // matches, a TrsException is thrown before anything is stored.
@@ -643,22 +643,22 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 
             ng.Template = t;
 
-            ((IWCFObject<EctdNodegroup>)(ng)).InsertDb();
+            ((ng)).InsertDb();
             ng.BuildFolderTree();
             ng.RootFolder.Module = parent.Module;
 
             // The root folder takes the submission key that the node group's insert produced. If
             // that key is null, the folder keeps its own.
-            if (((IWCFObject<EctdNodegroup>)(ng)).DataModel?.SubmissionKey != null)
+            if (((ng)).DataModel?.SubmissionKey != null)
             {
-                ((IWCFObject<EctdFoldernode>)(ng.RootFolder)).DataModel.SubmissionKey = Convert.ToInt64(((IWCFObject<EctdNodegroup>)(ng)).DataModel.SubmissionKey);
+                ((ng.RootFolder)).DataModel.SubmissionKey = Convert.ToInt64(((ng)).DataModel.SubmissionKey);
             }
-            ((IWCFObject<EctdFoldernode>)(ng.RootFolder)).InsertDb();
+            ((ng.RootFolder)).InsertDb();
 
             ((NodeGroupCollection)(ng.ParentGroup.NodeGroups)).Add(ng);
 
             elneren.NodeGroup = ng;
-            elneren.ID = ((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey;
+            elneren.ID = ((ng)).DataModel.NodeGroupKey;
 
             return elneren;
         }
@@ -668,11 +668,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IElneren elneren = ElnerenInstance();
             INodeGroup ng = NodeGroupInstance();
 
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey = 0;
+            ((ng)).DataModel.NodeGroupKey = 0;
             ng.ParentGroup = parent.NodeGroup;
             ng.OwnerSubmission = parent.NodeGroup.OwnerSubmission;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.SortOrder = sortOrder != -1 ? sortOrder : ng.ParentGroup.LastChildSortOrder + 1;
+            ((ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
+            ((ng)).DataModel.SortOrder = sortOrder != -1 ? sortOrder : ng.ParentGroup.LastChildSortOrder + 1;
 
             IEctdTemplate t = CreateEctdTemplate().GetEctdTemplates("ELNEREN", templateVersion, string.Empty).FirstOrDefault();
             if (t == null)
@@ -692,16 +692,16 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                 ((MetaDataCollection)(ng.Properties)).Add(md);
             }
 
-            ((IWCFObject<EctdNodegroup>)(ng)).InsertDb();
+            ((ng)).InsertDb();
             ng.BuildFolderTree();
             ng.RootFolder.Module = parent.Module;
 
-            ((IWCFObject<EctdFoldernode>)(ng.RootFolder)).InsertDb();
+            ((ng.RootFolder)).InsertDb();
 
             ((NodeGroupCollection)(ng.ParentGroup.NodeGroups)).Add(ng);
 
             elneren.NodeGroup = ng;
-            elneren.ID = ((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey;
+            elneren.ID = ((ng)).DataModel.NodeGroupKey;
 
             elnerenNodeGroupKey = elneren.ID;
             // Both keys are only known after the inserts above, which is why they are read at the
@@ -716,7 +716,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             INodeGroup root = null;
             foreach (INodeGroup ng in leaf.ParentFolder.NodeGroup.NodeGroups)
             {
-                if (((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey == leaf.NodeGroupKey)
+                if (((ng)).DataModel.NodeGroupKey == leaf.NodeGroupKey)
                 {
                     root = ng;
                     break;
@@ -771,11 +771,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IFolderObject parent = leaf.ParentFolder;
             INodeGroup ng = NodeGroupInstance();
 
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.NodeGroupKey = 0;
+            ((ng)).DataModel.NodeGroupKey = 0;
             ng.ParentGroup = parent.NodeGroup;
             ng.OwnerSubmission = parent.NodeGroup.OwnerSubmission;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
-            ((IWCFObject<EctdNodegroup>)(ng)).DataModel.SortOrder = ng.ParentGroup.LastChildSortOrder + 1;
+            ((ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
+            ((ng)).DataModel.SortOrder = ng.ParentGroup.LastChildSortOrder + 1;
 
             // GetElnerenTemplate throws unless a derived class overrides it, so repair depends on the
             // concrete ELNEREN version.
@@ -790,24 +790,24 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 
             ng.Template = t;
 
-            ((IWCFObject<EctdNodegroup>)(ng)).InsertDb();
+            ((ng)).InsertDb();
             ng.BuildFolderTree();
             ng.RootFolder.Module = parent.Module;
 
-            ((IWCFObject<EctdFoldernode>)ng.RootFolder).InsertDb();
+            ng.RootFolder.InsertDb();
 
             ((NodeGroupCollection)(ng.ParentGroup.NodeGroups)).Add(ng);
 
             // The leaf is pointed at the new group and saved, so that the lookup below finds it
             // again by key.
-            leaf.NodeGroupKey = ((IWCFObject<EctdNodegroup>)ng).DataModel.NodeGroupKey;
-            ((IWCFObject<EctdLeafnode>)leaf).UpdateDb();
+            leaf.NodeGroupKey = ng.DataModel.NodeGroupKey;
+            leaf.UpdateDb();
 
             // Override the ELNEREN NodeGroup from the Db
             INodeGroup root = null;
             foreach (INodeGroup nodeGroup in leaf.ParentFolder.NodeGroup.NodeGroups)
             {
-                if (((IWCFObject<EctdNodegroup>)nodeGroup).DataModel.NodeGroupKey == leaf.NodeGroupKey)
+                if (nodeGroup.DataModel.NodeGroupKey == leaf.NodeGroupKey)
                 {
                     root = nodeGroup;
                     break;

@@ -39,7 +39,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Package.Logic
                     packageContainer.RegisterInstance(mefPackageKey,
                                                      (Common.Package.Interface.IClientMefPackage)elnerenDtd,
                                                      new ContainerControlledLifetimeManager()); // ClientMef Pakage locator
-                    packageContainer.BuildUp(mefPackageType, (Object)elnerenDtd);
+                    packageContainer.BuildUp(mefPackageType, elnerenDtd);
 
                     // Every package must provide EctdElnerenDtd after BuildUp; otherwise Register
                     // fails for all packages.

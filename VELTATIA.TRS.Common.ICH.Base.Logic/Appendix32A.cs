@@ -873,7 +873,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                         }
                         else if (newAppendixMetadata.Parent is XmlElement)
                         {
-                            if (!((IAppendix32AExtensionForXmlElement)newAppendixMetadata).IsCompatible(eachTemplate))
+                            if (!newAppendixMetadata.IsCompatible(eachTemplate))
                             {
                                 continue;
                             }
@@ -1276,7 +1276,7 @@ namespace VELTATIA.TRS.Common.ICH.Base.Logic
                     {
                         if (metaData != null)
                         {
-                            ((IEscaped)metaData).Value = newAppendixMetadata.FolderName;
+                            metaData.Value = newAppendixMetadata.FolderName;
                             metaData.UpdateDb();
                         }
                         else

@@ -112,12 +112,12 @@ namespace VELTATIA.TRS.Common.PDF.Logic
 
                 val = obj.ArrayGet(3);
                 if (val.IsNumber()) rect.top = FixedHelper.DoubleToFixed(((ICosObject2)val).RealValue());
-                else rect.top = (int)Int32.MaxValue;
+                else rect.top = Int32.MaxValue;
             }
             else if (string.Compare(szViewType, "FitH") == 0 || string.Compare(szViewType, "FitBH") == 0)
             {
                 if (val.IsNumber()) rect.top = FixedHelper.DoubleToFixed(((ICosObject2)val).RealValue());
-                else rect.top = (int)Int32.MaxValue;
+                else rect.top = Int32.MaxValue;
             }
             else if (string.Compare(szViewType, "FitV") == 0 || string.Compare(szViewType, "FitBV") == 0)
             {
@@ -130,10 +130,10 @@ namespace VELTATIA.TRS.Common.PDF.Logic
                 if (val.IsNumber()) rect.bottom = FixedHelper.DoubleToFixed(((ICosObject2)val).RealValue());
                 val = obj.ArrayGet(4);
                 if (val.IsNumber()) rect.right = FixedHelper.DoubleToFixed(((ICosObject2)val).RealValue());
-                else rect.top = (int)Int32.MaxValue;
+                else rect.top = Int32.MaxValue;
                 val = obj.ArrayGet(5);
                 if (val.IsNumber()) rect.top = FixedHelper.DoubleToFixed(((ICosObject2)val).RealValue());
-                else rect.top = (int)Int32.MaxValue; 
+                else rect.top = Int32.MaxValue; 
             }
 
             return rect;

@@ -97,7 +97,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
             // A fresh instance comes from the container, so the result gets its own injected
             // dependencies instead of sharing this instance's state.
             IGrantedSubmission result =  CreateGrantedSubmissionNoParam();
-            ((IGrantedObject)result).Privileges = priv;
+            result.Privileges = priv;
             result.Submission = submission;
             return result;
         }

@@ -184,7 +184,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 {
                     // Each submission is a new factory object bound to this application, and its
                     // DataModel is then replaced by the loaded row.
-                    IEctdSubmission submission = CreateEctdSubmission((IISMEctdApplication)this);
+                    IEctdSubmission submission = CreateEctdSubmission(this);
                     submission.DataModel = subm;
                     coll.Add(submission);
                 }

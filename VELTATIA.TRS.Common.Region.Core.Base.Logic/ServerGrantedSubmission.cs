@@ -237,7 +237,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 // No privilege found anywhere yields an all-zero privilege rather than null.
                 if (subpriv == null)
                 {
-                    subpriv = Privileges.LoadPrivileges(typeof(AccessPrivileges), (long)default);
+                    subpriv = Privileges.LoadPrivileges(typeof(AccessPrivileges), default);
                 }
                 sub.Privileges = subpriv;
                 sl[sub.SequenceNumber] = sub;
@@ -264,7 +264,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 var subpriv = GetCombinedSubmissionPrivilege(re, all, sub, user);
                 if (subpriv == null)
                 {
-                    subpriv = Privileges.LoadPrivileges(typeof(AccessPrivileges), (long)default);
+                    subpriv = Privileges.LoadPrivileges(typeof(AccessPrivileges), default);
                 }
                 sub.Privileges = subpriv;
                 // The sort key also deduplicates: a later submission with an equal ID or
@@ -299,7 +299,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 var subpriv = GetCombinedSubmissionPrivilege(regionalObject, all, sub, user);
                 if (subpriv == null)
                 {
-                    subpriv = Privileges.LoadPrivileges(typeof(AccessPrivileges), (long)default);
+                    subpriv = Privileges.LoadPrivileges(typeof(AccessPrivileges), default);
                 }
                 sub.Privileges = subpriv;
                 if (sortOnID)

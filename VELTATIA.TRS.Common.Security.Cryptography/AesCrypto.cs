@@ -109,7 +109,7 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
         {
           using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, aesAlg.CreateDecryptor(key, iv), CryptoStreamMode.Read))
           {
-            decrypted = Encoding.UTF8.GetBytes(new StreamReader((Stream)csDecrypt).ReadToEnd());
+            decrypted = Encoding.UTF8.GetBytes(new StreamReader(csDecrypt).ReadToEnd());
             csDecrypt.Close();
           }
         }

@@ -20,13 +20,13 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
     {
       byte[] initVectorBytes = Encoding.UTF8.GetBytes(initVector);
       byte[] cipherTextBytes = Convert.FromBase64String(cipherText);
-      PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, (byte[])null);
+      PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, null);
       byte[] keyBytes = password.GetBytes(keysize / 8);
       RijndaelManaged symmetricKey = new RijndaelManaged();
       symmetricKey.Mode = CipherMode.CBC;
       ICryptoTransform decryptor = symmetricKey.CreateDecryptor(keyBytes, initVectorBytes);
       MemoryStream memoryStream = new MemoryStream(cipherTextBytes);
-      CryptoStream cryptoStream = new CryptoStream((Stream)memoryStream, decryptor, CryptoStreamMode.Read);
+      CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
       byte[] plainTextBytes = new byte[cipherTextBytes.Length];
       int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
       memoryStream.Close();
@@ -38,13 +38,13 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
     {
       byte[] initVectorBytes = Encoding.UTF8.GetBytes(initVector);
       byte[] plainTextBytes = Encoding.UTF8.GetBytes(plainText);
-      PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, (byte[])null);
+      PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, null);
       byte[] keyBytes = password.GetBytes(keysize / 8);
       RijndaelManaged symmetricKey = new RijndaelManaged();
       symmetricKey.Mode = CipherMode.CBC;
       ICryptoTransform encryptor = symmetricKey.CreateEncryptor(keyBytes, initVectorBytes);
       MemoryStream memoryStream = new MemoryStream();
-      CryptoStream cryptoStream = new CryptoStream((Stream)memoryStream, encryptor, CryptoStreamMode.Write);
+      CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write);
       cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
       cryptoStream.FlushFinalBlock();
       byte[] cipherTextBytes = memoryStream.ToArray();

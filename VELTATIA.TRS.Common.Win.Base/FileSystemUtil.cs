@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.Common.Win.Base
 					  // Replaces every occurrence of the drive text, not only the leading one.
 					  networkPath = resourcePath.Replace(
 								  drive,
-					    (string)mpOut.ToString());
+					    mpOut.ToString());
 				  }
 				  else 
 				  {															  

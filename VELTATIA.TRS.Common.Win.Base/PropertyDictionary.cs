@@ -30,7 +30,7 @@ namespace VELTATIA.TRS.Common.Win.Base
       if(!readOnlyProperties.Contains(name))
       {
         readOnlyProperties.Add(name);
-        Dictionary.Add((object)name,(object)value);
+        Dictionary.Add(name,value);
       }
     }
 
@@ -45,7 +45,7 @@ namespace VELTATIA.TRS.Common.Win.Base
       if(!readOnlyProperties.Contains(name))
       {
         // Adding a name already present but not read-only throws, as Dictionary.Add does.
-        Dictionary.Add((object)name,(object)value);
+        Dictionary.Add(name,value);
       }
     }
 
@@ -58,12 +58,12 @@ namespace VELTATIA.TRS.Common.Win.Base
     {
       get 
       {
-        return (string)(Dictionary[(object)name.ToUpper()]);
+        return (string)(Dictionary[name.ToUpper()]);
       }
       set 
       {
         if(!readOnlyProperties.Contains(name.ToUpper()))
-          Dictionary[(object)name.ToUpper()] = value;
+          Dictionary[name.ToUpper()] = value;
       }
     }
 

@@ -210,7 +210,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 					access_d = unchecked((int)0x80000000);
 					break;
 				case FileAccess.Write:
-					access_d = unchecked((int)0x40000000);
+					access_d = unchecked(0x40000000);
 					break;
 			}
 
@@ -220,7 +220,7 @@ namespace VELTATIA.TRS.Common.Win.IO
 			if (append)
 				mode = FileMode.OpenOrCreate;
 			
-			SafeFileHandle handle = Win32Native.CreateFile(Convert.ToLongFileName(path), (int)access_d, 
+			SafeFileHandle handle = Win32Native.CreateFile(Convert.ToLongFileName(path), access_d, 
 				share, null, mode, Win32Native.FILE_ATTRIBUTE_NORMAL, Win32Native.NULL);
 			
 			if (handle.IsInvalid)

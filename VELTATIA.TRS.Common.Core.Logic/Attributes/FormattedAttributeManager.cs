@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Attributes
 				{
 					// The registry from the factory is cloned, so edits go to this manager's copy
 					// and not to the instance the factory returned.
-					_registry = (IRegistry)((ICloneable)this.CreateRegistryFactory().CreateRegistry(_name)).Clone();
+					_registry = (IRegistry)(this.CreateRegistryFactory().CreateRegistry(_name)).Clone();
 				}
 
 				return _registry;

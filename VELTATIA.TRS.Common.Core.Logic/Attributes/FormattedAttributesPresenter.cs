@@ -36,7 +36,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Attributes
 			get
 			{
 				Logging.LogEntry.AuditLogger logger = this.CreateAuditLogger();
-				((Logging.LogEntry.TrsLogger)logger).Initialize(MethodBase.GetCurrentMethod().DeclaringType);
+				logger.Initialize(MethodBase.GetCurrentMethod().DeclaringType);
 				return logger;
 			}
 		}

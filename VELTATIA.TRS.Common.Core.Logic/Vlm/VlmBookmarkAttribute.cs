@@ -274,7 +274,7 @@ namespace VELTATIA.TRS.Common.Core.Logic.Vlm
         {
             // The copy is a new row tied to link.ID; every field but the key and bookmark key
             // comes from this object, and its ID is set by the insert.
-            VlmBookmarkAttribute attr = (VlmBookmarkAttribute) CreateVcmBookmarkAttribute();
+            VlmBookmarkAttribute attr = CreateVcmBookmarkAttribute();
             attr.BookmarkKey = link.ID;
             attr.Author = Author;
             attr.Owner = Owner;

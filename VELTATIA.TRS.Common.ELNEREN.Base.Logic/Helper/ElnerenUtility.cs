@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper
             if (GetMefPackage() == null)
                 return;
             string defaultSupportedValidValuesXml = GetMefPackage().CommonElnerenFuncDtd.DefaultSupportedValidValuesXml;
-            string directoryPath =  ((IMefPackage)GetMefPackage()).DirectoryPath;
+            string directoryPath =  GetMefPackage().DirectoryPath;
 
             string fileTagXmlFilePath = System.IO.Path.Combine(directoryPath, defaultSupportedValidValuesXml);
             try
@@ -499,13 +499,13 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic.Helper
                             MoveFileToHref(refLeafObject, oldHRef);
                             MoveCompiledFileToHref(refLeafObject, oldHRef);
 
-                            ((IWCFObject<EctdLeafnode>)leafObject.ReferenceLeaf).UpdateDb();
+                            leafObject.ReferenceLeaf.UpdateDb();
 
                             // The document record is saved only for files located in the DMS.
                             if (refLeafObject.FileObject != null &&
                                             refLeafObject.FileLocator == FileLocator.ISODMS)
                             {
-                                ((IWCFObject<VelvovoDmsdocument>)refLeafObject.FileObject).UpdateDb();
+                                refLeafObject.FileObject.UpdateDb();
 
                             }
                             // Runs after the leaf is saved, so other leaves referencing this one

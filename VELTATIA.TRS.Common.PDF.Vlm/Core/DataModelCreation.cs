@@ -191,14 +191,14 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
             objectID = info.ObjectId;
             version = info.Version;
             contentType = info.ContentType;
-            modifiedDate = string.IsNullOrEmpty(info.ModifiedDate) ? null : (DateTime?)DateTime.Parse(info.ModifiedDate);
+            modifiedDate = string.IsNullOrEmpty(info.ModifiedDate) ? null : DateTime.Parse(info.ModifiedDate);
             pageCount = info.PageCount;
             isPrimaryRendition = info.IsPrimaryRendition;
             leafNodeKey = info.LeafNodeKey;
 
             // The default properties
             velvoVoDmstdocument.Dms = info.Dms;
-            velvoVoDmstdocument.CreationDate = string.IsNullOrEmpty(info.CreatedDate) ? null : (DateTime?)DateTime.Parse(info.CreatedDate);
+            velvoVoDmstdocument.CreationDate = string.IsNullOrEmpty(info.CreatedDate) ? null : DateTime.Parse(info.CreatedDate);
             velvoVoDmstdocument.InitialId = info.InitialId;
             velvoVoDmstdocument.Name = info.FileName;
             velvoVoDmstdocument.ReferencePath = info.RefPath;
@@ -259,35 +259,35 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 
             lmHyperlink.HyperlinkKey = info.HyperlinkKey;
             lmHyperlink.DocumentKey = info.DocumentKey;
-            lmHyperlink.SourcePg = (long)info.SourcePage;
-            lmHyperlink.LinkrectL = (long)(info.LinkRect == null ? 0 : info.LinkRect.Left);
-            lmHyperlink.LinkrectR = (long)(info.LinkRect == null ? 0 : info.LinkRect.Right);
-            lmHyperlink.LinkrectT = (long)(info.LinkRect == null ? 0 : info.LinkRect.Top);
-            lmHyperlink.LinkrectB = (long)(info.LinkRect == null ? 0 : info.LinkRect.Bottom);
-            lmHyperlink.Width = (long)info.Width;
-            lmHyperlink.Highlight = (long)info.Highlight;
-            lmHyperlink.Style = (long)info.Style;
-            lmHyperlink.Color = (long)info.Color;
+            lmHyperlink.SourcePg = info.SourcePage;
+            lmHyperlink.LinkrectL = (info.LinkRect == null ? 0 : info.LinkRect.Left);
+            lmHyperlink.LinkrectR = (info.LinkRect == null ? 0 : info.LinkRect.Right);
+            lmHyperlink.LinkrectT = (info.LinkRect == null ? 0 : info.LinkRect.Top);
+            lmHyperlink.LinkrectB = (info.LinkRect == null ? 0 : info.LinkRect.Bottom);
+            lmHyperlink.Width = info.Width;
+            lmHyperlink.Highlight = info.Highlight;
+            lmHyperlink.Style = info.Style;
+            lmHyperlink.Color = info.Color;
             lmHyperlink.Linktext = info.LinkWord ?? string.Empty;
-            lmHyperlink.ActionType = (long)info.ActionType;
+            lmHyperlink.ActionType = info.ActionType;
             lmHyperlink.DestdocKey = info.DestDocKey;
 
             if (string.IsNullOrEmpty(info.DestFile))
                 lmHyperlink.Destdocname = info.DestDoc?.FileName  ?? "";
             else
                 lmHyperlink.Destdocname = info.DestFile;
-            lmHyperlink.Destpagetype = (long)info.DestPageType;
-            lmHyperlink.DestPg = (long)info.DestPage;
+            lmHyperlink.Destpagetype = info.DestPageType;
+            lmHyperlink.DestPg = info.DestPage;
             lmHyperlink.Bookmarktitle = info.BookTitle ?? string.Empty;
             lmHyperlink.Nameddest = info.NamedDest ?? string.Empty;
-            lmHyperlink.Magnification = (long)info.Magnification;
-            lmHyperlink.Openinwindow = (long)info.OpenInWindow;
-            lmHyperlink.Zoom = (long)info.Zoom;
-            lmHyperlink.DestrectL = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Left);
-            lmHyperlink.DestrectR = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Right);
-            lmHyperlink.DestrectT = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Top);
-            lmHyperlink.DestrectB = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Bottom);
-            lmHyperlink.Deleted = (long)info.Deleted;
+            lmHyperlink.Magnification = info.Magnification;
+            lmHyperlink.Openinwindow = info.OpenInWindow;
+            lmHyperlink.Zoom = info.Zoom;
+            lmHyperlink.DestrectL = (info.ZoomRect == null ? 0 : info.ZoomRect.Left);
+            lmHyperlink.DestrectR = (info.ZoomRect == null ? 0 : info.ZoomRect.Right);
+            lmHyperlink.DestrectT = (info.ZoomRect == null ? 0 : info.ZoomRect.Top);
+            lmHyperlink.DestrectB = (info.ZoomRect == null ? 0 : info.ZoomRect.Bottom);
+            lmHyperlink.Deleted = info.Deleted;
 
             return lmHyperlink;
         }
@@ -894,23 +894,23 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                 BookmarkKey = info.BookmarkKey,
                 DocumentKey = info.DocumentKey,
                 Title = info.Title,
-                Color = (long)info.Color,
-                Style = (long)info.Style,
-                Magnification = (long)info.Magnification,
+                Color = info.Color,
+                Style = info.Style,
+                Magnification = info.Magnification,
                 Nameddest = info.NamedDest,
-                Openinwindow = (long)info.OpenInWindow,
-                Pagejustification = (long)info.PageJustification,
-                ActionType = (long)info.ActionType,
+                Openinwindow = info.OpenInWindow,
+                Pagejustification = info.PageJustification,
+                ActionType = info.ActionType,
                 DestdocKey = info.DestDocKey,
                 Destdocname = info.DestFile,
-                DestPg = (long)info.DestPage,
-                Zoom = (long)info.Zoom,
-                DestrectL = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Left),
-                DestrectR = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Right),
-                DestrectT = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Top),
-                DestrectB = (long)(info.ZoomRect == null ? 0 : info.ZoomRect.Bottom),
-                Isopen = (long)info.IsOpen,
-                Indent = (long)info.LevelIndent,
+                DestPg = info.DestPage,
+                Zoom = info.Zoom,
+                DestrectL = (info.ZoomRect == null ? 0 : info.ZoomRect.Left),
+                DestrectR = (info.ZoomRect == null ? 0 : info.ZoomRect.Right),
+                DestrectT = (info.ZoomRect == null ? 0 : info.ZoomRect.Top),
+                DestrectB = (info.ZoomRect == null ? 0 : info.ZoomRect.Bottom),
+                Isopen = info.IsOpen,
+                Indent = info.LevelIndent,
                 Sortorder = (long)info.SortOrder,
                 Parentkey = info.ParentKey,
                 Deleted = info.Deleted
@@ -1311,8 +1311,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
                 return retVal;
             }
             VlmFile vcmFile = CreateVcmFile();
-            DateTime? createdDate = string.IsNullOrEmpty(document.CreatedDate) ? null : (DateTime?)Convert.ToDateTime(document.CreatedDate);
-            DateTime? modifiedDate = string.IsNullOrEmpty(document.ModifiedDate) ? null : (DateTime?)Convert.ToDateTime(document.ModifiedDate);
+            DateTime? createdDate = string.IsNullOrEmpty(document.CreatedDate) ? null : Convert.ToDateTime(document.CreatedDate);
+            DateTime? modifiedDate = string.IsNullOrEmpty(document.ModifiedDate) ? null : Convert.ToDateTime(document.ModifiedDate);
             vcmFile.SetData(document.Dms, document.Volume, document.InitialId, document.ObjectId,
                             document.Version, document.ContentType, document.RefPath,
                             document.FileName, document.IsPrimaryRendition, document.PageCount,

@@ -1290,8 +1290,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			{
 				VlmFile vlmFile = DataModelCreation.CreateVcmFile();
 				
-				DateTime? createdDate = string.IsNullOrEmpty(dmsInfo.CreatedDate) ? (DateTime?)null : Convert.ToDateTime(dmsInfo.CreatedDate);
-				DateTime? modifiedDate = string.IsNullOrEmpty(dmsInfo.ModifiedDate) ? (DateTime?)null : Convert.ToDateTime(dmsInfo.ModifiedDate);
+				DateTime? createdDate = string.IsNullOrEmpty(dmsInfo.CreatedDate) ? null : Convert.ToDateTime(dmsInfo.CreatedDate);
+				DateTime? modifiedDate = string.IsNullOrEmpty(dmsInfo.ModifiedDate) ? null : Convert.ToDateTime(dmsInfo.ModifiedDate);
 
 				vlmFile.SetData(dmsInfo.Dms, dmsInfo.Volume, dmsInfo.InitialId, dmsInfo.ObjectId, dmsInfo.Version, dmsInfo.ContentType, dmsInfo.RefPath, dmsInfo.FileName, dmsInfo.IsPrimaryRendition, dmsInfo.PageCount, createdDate, modifiedDate);
 				
@@ -1834,8 +1834,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Core
 			{
 				VlmFile vlmFile = DataModelCreation.CreateVcmFile();
 
-				DateTime? createdDate = string.IsNullOrEmpty(dmsInfo.CreatedDate) ? (DateTime?)null : Convert.ToDateTime(dmsInfo.CreatedDate);
-				DateTime? modifiedDate = string.IsNullOrEmpty(dmsInfo.ModifiedDate) ? (DateTime?)null : Convert.ToDateTime(dmsInfo.ModifiedDate);
+				DateTime? createdDate = string.IsNullOrEmpty(dmsInfo.CreatedDate) ? null : Convert.ToDateTime(dmsInfo.CreatedDate);
+				DateTime? modifiedDate = string.IsNullOrEmpty(dmsInfo.ModifiedDate) ? null : Convert.ToDateTime(dmsInfo.ModifiedDate);
 
 				vlmFile.SetData(dmsInfo.Dms, dmsInfo.Volume, dmsInfo.InitialId, dmsInfo.ObjectId, dmsInfo.Version, dmsInfo.ContentType, dmsInfo.RefPath, dmsInfo.FileName,
 								dmsInfo.IsPrimaryRendition, dmsInfo.PageCount, createdDate, modifiedDate);

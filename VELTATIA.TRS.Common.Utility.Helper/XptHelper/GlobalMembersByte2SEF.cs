@@ -42,7 +42,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
                             // Exponent
                             E = ((b0 & 127) << 1) + ((b1 & 128) >> 7);
                             // Fraction
-                            F =  (uint)(((uint)(b1 & 127) << 16) + ((int)b2 << 8) + b3) ;
+                            F =  (uint)(((uint)(b1 & 127) << 16) + (b2 << 8) + b3) ;
                             break;
                         
      
@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
                 // Exponent
                 E = (b0 & 127);
                 // Fraction
-                F =  (uint)(((uint)(b1) << 16) + ((int)b2 << 8) + b3) ;
+                F =  (uint)(((uint)(b1) << 16) + (b2 << 8) + b3) ;
                 break;
             
 
@@ -85,7 +85,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
                 // Exponent
                 E = ((b0 & 127) << 1) + ((b1 & 128) >> 7);
                 // Fraction
-                F =  (uint)(((uint)(b1 & 127) << 16) + ((int)b2 << 8) + b3);
+                F =  (uint)(((uint)(b1 & 127) << 16) + (b2 << 8) + b3);
                 break;
           
 
@@ -145,7 +145,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
                         // Exponent
                         E = ((b0 & 127) << 4) + ((b1 & 240) >> 4);
                         // Fraction 1
-                        L1 =  (uint)(((uint)(b1 & 15) << 16) + ((int)b2 << 8) + b3) ;
+                        L1 =  (uint)(((uint)(b1 & 15) << 16) + (b2 << 8) + b3) ;
                         // Fraction 2
                         L2 =  (uint)(((uint)(b4 << 24)) + ((int)b5 << 16) + ((int)b6 << 8) + b7) ;
                         break;
@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.XptHelper
                 E = (b0 & 127);
 
                 // Fraction 1
-                L1 =  (uint)(((uint)(b1) << 16) + ((int)b2 << 8) + b3);
+                L1 =  (uint)(((uint)(b1) << 16) + (b2 << 8) + b3);
 
                 // Fraction 2
                 L2 =  (uint)(((uint)(b4 << 24)) + ((int)b5 << 16) + ((int)b6 << 8) + b7) ;

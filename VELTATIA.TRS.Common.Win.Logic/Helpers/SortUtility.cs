@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.Common.Win.Logic.Helpers
         private static double? SortOrder(DataRowView row)
         {
             object value = row[SortOrderColumn];
-            return value == null || value == DBNull.Value ? (double?)null : Convert.ToDouble(value);
+            return value == null || value == DBNull.Value ? null : Convert.ToDouble(value);
         }
 
         private static void Swap(DataRowView[] rows, int i, int j)

@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
         private SASNamestr _ns;
         private SASFormat _safmt;
 
-        public static string TypeName(SASType type) { return type == SASType.Numeric ? _num : type == SASType.Character ? _char : (string)null; }
+        public static string TypeName(SASType type) { return type == SASType.Numeric ? _num : type == SASType.Character ? _char : null; }
         public SASFormat Format { get { return _safmt; } set { _safmt = value; } }
 
         public SASColumn(SASNamestr ns)

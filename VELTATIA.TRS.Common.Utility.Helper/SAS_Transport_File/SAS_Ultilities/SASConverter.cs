@@ -535,21 +535,21 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 			// because bits operation can't be applied to byte values
 
-			uint byte1 = (uint)tempdata[0];
+			uint byte1 = tempdata[0];
 
-			uint byte2 = (uint)tempdata[1];
+			uint byte2 = tempdata[1];
 
-			uint byte3 = (uint)tempdata[2];
+			uint byte3 = tempdata[2];
 
-			uint byte4 = (uint)tempdata[3];
+			uint byte4 = tempdata[3];
 
-			uint byte5 = (uint)tempdata[4];
+			uint byte5 = tempdata[4];
 
-			uint byte6 = (uint)tempdata[5];
+			uint byte6 = tempdata[5];
 
-			uint byte7 = (uint)tempdata[6];
+			uint byte7 = tempdata[6];
 
-			uint byte8 = (uint)tempdata[7];
+			uint byte8 = tempdata[7];
 
 
 
@@ -559,19 +559,19 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 			// l2: the rightmost (low order) 32 bits
 
-			uint l1 = (uint)(byte1 << 24);
+			uint l1 = (byte1 << 24);
 
-			uint l2 = (uint)(byte2 << 16);
+			uint l2 = (byte2 << 16);
 
-			uint l3 = (uint)(byte3 << 8);
+			uint l3 = (byte3 << 8);
 
 
 
-			uint l5 = (uint)(byte5 << 24);
+			uint l5 = (byte5 << 24);
 
-			uint l6 = (uint)(byte6 << 16);
+			uint l6 = (byte6 << 16);
 
-			uint l7 = (uint)(byte7 << 8);
+			uint l7 = (byte7 << 8);
 
 
 
@@ -659,7 +659,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 				// d2: the right half 32 bits mantissa
 
-				tempH2 = (uint)((tempH2 >> shift)
+				tempH2 = ((tempH2 >> shift)
 
 					+ ((h3 & 0x00000007)
 
@@ -685,7 +685,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper.SAS_Transport_File.SAS_Ultilities
 
 			// The IEEE exponent occupies bits 20 to 30 of the high word, and the sign stays at bit
 			// 31.
-			tempH1 = (uint)((tempH1 & 0xffefffff)
+			tempH1 = ((tempH1 & 0xffefffff)
 
 				| (adj << 20) | (h3 & 0x80000000));
 
