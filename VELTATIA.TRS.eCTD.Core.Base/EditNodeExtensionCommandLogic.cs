@@ -132,12 +132,12 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     {
                         folderName = CreateMetaDataWith4Params(ng, "FolderName", dlgFolderName, 1);
                         folderName.NodeGroup = ng;
-                        ((IWCFObject<EctdMetadata>)folderName).InsertDb();
+                        folderName.InsertDb();
                     }
                     else
                     {
                         folderName.Value = dlgFolderName;
-                        ((IWCFObject<EctdMetadata>)folderName).UpdateDb();
+                        folderName.UpdateDb();
                     }
                     #endregion
 
@@ -146,19 +146,19 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     if (leafPath == null)
                     {
                         leafPath = CreateMetaDataWith4Params(ng, "LeafPath", VELTATIA.TRS.Common.Win.IO.Path.Combine(folderObject.LeafPath, dlgFolderName), 2);
-                        ((IWCFObject<EctdMetadata>)leafPath).InsertDb();
+                        leafPath.InsertDb();
                     }
                     else
                     {
                         leafPath.Value = VELTATIA.TRS.Common.Win.IO.Path.Combine(folderObject.LeafPath, dlgFolderName);
-                        ((IWCFObject<EctdMetadata>)leafPath).UpdateDb();
+                        leafPath.UpdateDb();
                     }
                     #endregion
 
                     // IsSubFolder is always inserted as "true" here. Its presence, not its value,
                     // is what line 105 tests on the next edit.
                     isSubFolder = CreateMetaDataWith4Params(ng, "IsSubFolder", "true", 3);
-                    ((IWCFObject<EctdMetadata>)isSubFolder).InsertDb();
+                    isSubFolder.InsertDb();
 
                     // Adding to the collection and reassigning Properties keeps the in-memory node
                     // in step with the rows just written.
@@ -178,7 +178,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     if(leafPath != null)
                     {
                         leafPath.Value = folderObject.LeafPath;
-                        ((IWCFObject<EctdMetadata>)leafPath).UpdateDb();
+                        leafPath.UpdateDb();
                         success = true;
                     }
                 }
@@ -200,9 +200,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     if (!dlgIsNodeExtensionSubfolder)
                     {
                         //Clear Subfolder
-                        ((IWCFObject<EctdMetadata>)leafPath).DeleteDb();
-                        ((IWCFObject<EctdMetadata>)isSubFolder).DeleteDb();
-                        ((IWCFObject<EctdMetadata>)folderName).DeleteDb();
+                        leafPath.DeleteDb();
+                        isSubFolder.DeleteDb();
+                        folderName.DeleteDb();
 
                         // The database rows were deleted above. Removing them here stops a later
                         // GetMetaData from returning deleted rows.
@@ -224,11 +224,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                         if (leafPath.Value != VELTATIA.TRS.Common.Win.IO.Path.Combine(folderObject.ParentFolder.LeafPath + "/", dlgFolderName))
                         {
                             leafPath.Value = VELTATIA.TRS.Common.Win.IO.Path.Combine(folderObject.ParentFolder.LeafPath + "/", dlgFolderName);
-                            ((IWCFObject<EctdMetadata>)leafPath).UpdateDb();
+                            leafPath.UpdateDb();
                             // The folder node takes the new path so that line 223 and the
                             // subfolder walk see it.
                             folderObject.LeafPath = leafPath.Value;
-                            ((IWCFObject<EctdFoldernode>)folderObject).UpdateDb();
+                            folderObject.UpdateDb();
                         }
                     }
                     success = true;
@@ -237,14 +237,14 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
             //UpdateTitle
             title.Value = dlgTitle;
-            ((IWCFObject<EctdMetadata>)title).UpdateDb();
+            title.UpdateDb();
 
             // FolderName is created here when no branch above created it.
             if (folderName == null)
             {
                 //Create FolderName Property
                 folderName = CreateMetaDataWith4Params(ng, "FolderName", dlgFolderName, 2);
-                ((IWCFObject<EctdMetadata>)folderName).InsertDb();
+                folderName.InsertDb();
                 metaDataCollectionReferences.Add(folderName);
                 ng.Properties = metaDataCollectionReferences;
             }
@@ -252,11 +252,11 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 //Update FolderName Property
                 folderName.Value = dlgFolderName;
-                ((IWCFObject<EctdMetadata>)folderName).UpdateDb();
+                folderName.UpdateDb();
             }
 
             //Update Node Group
-            ((IWCFObject<EctdNodegroup>)ng).UpdateDb();
+            ng.UpdateDb();
 
             // Read after the updates above, so it holds the folder's current path.
             string newValueFolderName = folderObject.LeafPath;
@@ -299,9 +299,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 if (leafPath != null)
                 {
                     leafPath.Value = subFolder.LeafPath;
-                    ((IWCFObject<EctdMetadata>)leafPath).UpdateDb();
+                    leafPath.UpdateDb();
                 }
-                ((IWCFObject<EctdFoldernode>)subFolder).UpdateDb();
+                subFolder.UpdateDb();
             }
         }
     }

@@ -1001,7 +1001,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     if (leaf.FileLocator == FileLocator.External)
                     {
                         string destination = GetDestinationLocation(leaf, mlDetails);
-                        DmsFile file = (DmsFile)GetSourceDmsDocument(leaf, true, out errmsg);
+                        DmsFile file = GetSourceDmsDocument(leaf, true, out errmsg);
                         if (file != null)
                         {
                             if (MoveFile(leaf, destination, file, mlDetails, out errmsg))
@@ -1052,7 +1052,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                     {
                         if (!StringHelper.IsNullOrEmpty(leaf.Submission.Destination))
                         {
-                            DmsFile file = (DmsFile)GetSourceDmsDocument(leaf, false, out errmsg);
+                            DmsFile file = GetSourceDmsDocument(leaf, false, out errmsg);
                             if (file != null)
                             {
                                 string destination = leaf.Submission.Destination;
@@ -1075,7 +1075,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                             destination = leaf.Submission.Destination;
                         }
 
-                        DmsFile file = (DmsFile)GetSourceDmsDocument(leaf, false, out errmsg);
+                        DmsFile file = GetSourceDmsDocument(leaf, false, out errmsg);
                         if (file != null)
                         {
                             if (MoveFile(leaf, destination, file, movedDetails, out errmsg))

@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 					// Assembly.Load throws if the assembly is missing, so the null check below
 					// does not cover that case.
 					Assembly assembly = Assembly.Load("VELTATIA.TRS.Common.Win.Resource");
-					if (assembly != (Assembly)null)
+					if (assembly != null)
 					{
 						_logResourceManager = new ResourceManager("VELTATIA.TRS.Common.Win.Resource.eCTDXPressLogMessage", assembly);
 					}

@@ -102,7 +102,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
                 Log.DebugFormat(@"ELNEREN href: {0}", (((ILeaf)elneren).LeafElement == null) ? String.Empty : ((VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf)((ILeaf)elneren).LeafElement).HRef);
                 try
                 {
-                    IFolder folder = ((ILeaf)elneren).Folder;
+                    IFolder folder = elneren.Folder;
                     // Studies with no resolved folder are skipped without any error being logged.
                     if (folder == null) continue;
 
@@ -110,7 +110,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
                     elnerenService.Title = elneren.InnerTitle;
                     elnerenService.StudyID = elneren.StudyId;
 
-                    ILeafObject leafObject = this.CreateElnerenLeafObject((IElneren)elneren, folder.Handle, elnerenService.ID);
+                    ILeafObject leafObject = this.CreateElnerenLeafObject(elneren, folder.Handle, elnerenService.ID);
                     elnerenService.StudyLeaf = leafObject;
 
                     // Both audit entries are written before the leaf is inserted into the folder.
@@ -170,7 +170,7 @@ namespace VELTATIA.TRS.eCTD.ELNEREN.Base.Logic
 
                     // This catch itself throws if the leaf element is null, since Id is read from
                     // it.
-                    object[] messageParameters = new object[] { ((VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf)((ILeaf)elneren).LeafElement).Id, ElnerenID }; ;
+                    object[] messageParameters = new object[] { ((VELTATIA.TRS.eCTD.Core.Interface.Agents.ILeaf)(elneren).LeafElement).Id, ElnerenID }; ;
                     this.Settings.Logger.ImportError(this.Handle, ex, messageFormat, messageParameters);
                 }
             }

@@ -284,7 +284,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
             ProcessIndexLeaves(index);
 
-            if (((ConfigurationSettings)CompileSettings).Job.Options.NodeExtension)
+            if (CompileSettings.Job.Options.NodeExtension)
             {
                 AdjustSortOrder(index.DocumentElement);
             }
@@ -309,7 +309,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             // Cumulative submissions apply the template holders of every earlier submission in
             // order. Only the last one gets includeAdmin set to true. With no earlier submissions,
             // nothing is processed.
-            if (((ConfigurationSettings)CompileSettings).IsCumulativeSubmission)
+            if (CompileSettings.IsCumulativeSubmission)
             {
                 ISubmissionBase[] submissions = GetPreviousSubmissions(document);
                 ISubmissionBase previousSubmission = submissions.Length == 0 ? null : submissions[submissions.Length - 1];
@@ -367,7 +367,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
         protected virtual void CopyIndexDtdFiles()
         {
-            IDirectory dtdFolder = ((ConfigurationSettings)CompileSettings)
+            IDirectory dtdFolder = (CompileSettings)
                 .DmsWorkingSubmissionDirectory
                 .CreateSubDirectory("util\\dtd");
 
@@ -380,7 +380,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
         protected virtual void CopyIndexStyleSheetFiles()
         {
-            IDirectory styleFolder = ((ConfigurationSettings)CompileSettings)
+            IDirectory styleFolder = (CompileSettings)
                 .DmsWorkingSubmissionDirectory
                 .CreateSubDirectory("util\\style");
             _stringIchXsl = string.Empty;
@@ -407,7 +407,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             try
             {
                 Task updateCheckSumWork = UpdateCheckSumForTheListOfLeaves(cancelTokenSource.Token);
-                bool isCumulativeSubmission = ((ConfigurationSettings)CompileSettings).IsCumulativeSubmission;
+                bool isCumulativeSubmission = CompileSettings.IsCumulativeSubmission;
                 if (isCumulativeSubmission)
                 {
                     ILeaf[] filteredLeaves = GetLeaves();
@@ -445,7 +445,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                     }
                     InitializeLocalCopies(leavesFilteredAgain);
 
-                    ProcessLeaves(index, leavesFilteredAgain, ((ConfigurationSettings)CompileSettings).IsCumulativeSubmission);
+                    ProcessLeaves(index, leavesFilteredAgain, CompileSettings.IsCumulativeSubmission);
 
                     // Dispose the file
                     foreach (var leaf in leavesFilteredAgain)
@@ -997,7 +997,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
         public override string GetHRef(bool isRegional, ILeaf leaf)
         {
-            if (!((ConfigurationSettings)CompileSettings).IsCumulativeSubmission)
+            if (!CompileSettings.IsCumulativeSubmission)
             {
                 return base.GetHRef(isRegional, leaf);
             }
@@ -1023,8 +1023,8 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
         protected override IFolder GetLeafParentFolder(ILeaf leaf)
         {
-            if (!((ConfigurationSettings)CompileSettings).IsCumulativeSubmission ||
-                !((ConfigurationSettings)CompileSettings).NodeExtension)
+            if (!CompileSettings.IsCumulativeSubmission ||
+                !CompileSettings.NodeExtension)
             {
                 return base.GetLeafParentFolder(leaf);
             }
@@ -1048,7 +1048,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         {
             // Outside cumulative mode every node group allows extension. In cumulative mode,
             // special folders never allow it.
-            if (!((ConfigurationSettings)CompileSettings).IsCumulativeSubmission) return true;
+            if (!CompileSettings.IsCumulativeSubmission) return true;
 
             if (nodeGroup == null) return false;
             return !IsSpecialFolder(nodeGroup);
@@ -1059,7 +1059,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         /// </summary>
         public override string AddDefaultNamespace(string xml)
         {
-            if (((ConfigurationSettings)CompileSettings).IsCumulativeSubmission)
+            if (CompileSettings.IsCumulativeSubmission)
                 return xml.Replace(@"<ectdxpress-template>", @"<ectdxpress-template xmlns=""universal"">");
 
             return xml;
@@ -1068,7 +1068,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         protected override void AdjustSortOrder(IXmlElement parent, bool isRegional = false)
         {
             // Sorting is skipped entirely for cumulative submissions.
-            if (((ConfigurationSettings)CompileSettings).IsCumulativeSubmission) return;
+            if (CompileSettings.IsCumulativeSubmission) return;
             base.AdjustSortOrder(parent);
         }
 
@@ -1079,10 +1079,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         protected virtual bool IsSpecialFolder(IFolder folder)
         {
             if (folder.NodeGroup.IsNodeExtension &&
-                ((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions != null &&
-                ((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions.Count() > 0)
+                CompileSettings.SpecialFolderDefinitions != null &&
+                CompileSettings.SpecialFolderDefinitions.Count() > 0)
             {
-                if (((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions.Any(x => x.Title == folder.Title))
+                if (CompileSettings.SpecialFolderDefinitions.Any(x => x.Title == folder.Title))
                 {
                     return true;
                 }
@@ -1095,10 +1095,10 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         protected virtual bool IsSpecialFolder(INodeGroup nodeGroup)
         {
             if (nodeGroup.IsNodeExtension &&
-                ((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions != null &&
-                ((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions.Count() > 0)
+                CompileSettings.SpecialFolderDefinitions != null &&
+                CompileSettings.SpecialFolderDefinitions.Count() > 0)
             {
-                if (((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions.Any(x => x.ParentTemplateNodeId == nodeGroup.ParentTemplateNodeID))
+                if (CompileSettings.SpecialFolderDefinitions.Any(x => x.ParentTemplateNodeId == nodeGroup.ParentTemplateNodeID))
                 {
                     string title = (nodeGroup.Properties as MetaDataCollection)
                                     .GetMetaDataValue("Title");
@@ -1106,7 +1106,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
                     // A group without a Title is not special, and its parents are not checked.
                     if (title != null)
                     {
-                        if (((ConfigurationSettings)CompileSettings).SpecialFolderDefinitions.Any(x => x.Title == title))
+                        if (CompileSettings.SpecialFolderDefinitions.Any(x => x.Title == title))
                         {
                             return true;
                         }
@@ -1121,11 +1121,11 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
         {
             // In cumulative mode, the regional leaf is built here. It replaces the previous
             // sequence's regional leaf, or counts as new when there is no previous sequence.
-            if (((ConfigurationSettings)CompileSettings).IsCumulativeSubmission)
+            if (CompileSettings.IsCumulativeSubmission)
             {
 
                 XmlDocument xmlDocument = index.Handle;
-                IServerRegionDtd region = ((ConfigurationSettings)CompileSettings).ServerRegion;
+                IServerRegionDtd region = CompileSettings.ServerRegion;
                 IAttributeNames attributeNames = base.CreateAttributeNames();
 
                 string title = region.FileNameWithoutExtension;

@@ -236,7 +236,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             n = SetLanguageCode(n, languageCode);
 
             // Update n in database
-            ((IWCFObject<EctdLeafnode>)n).InsertDb();
+            n.InsertDb();
             // Runs after InsertDb because it may call UpdateDb on the stored leaf.
             SetEAEUProperties(n, leaf);
             Settings.Logger.Log(n, $"AuditTrail.Leaf.Created.3", n.Name, n.LeafID, name);

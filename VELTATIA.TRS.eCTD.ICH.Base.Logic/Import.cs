@@ -340,7 +340,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             var ichSchema = serverService.EctdIchDtd.CreateTemplateSchema(ichTemplate);
             var ichDocument = CreateXmlService.Value.InitializeXmlTemplate(ichSchema);
 
-            var index = (Interface.Xml.IIchIndexXmlDocument)CreateIndexXmlDocument3ParamsWithSchema(XmlSubmission, ichDocument, ichSchema);
+            var index = CreateIndexXmlDocument3ParamsWithSchema(XmlSubmission, ichDocument, ichSchema);
             CreateIndexXml(index, ichTemplate, ichSchema, isValidation);
             // Empty folders are removed before template mappings are replaced. The order of these
             // steps determines the final document, so it must not change.

@@ -65,7 +65,7 @@ namespace VELTATIA.TRS.eCTD.Placeholder.Logic
                     string fileName = document.GetFileNameFromHref(document.HRef);
                     document.PrepareHref(Path.Combine(document.ParentFolder.LeafPath, fileName), false);
                     document.HRef = document.xlinkHref;
-                    ((IWCFObject<EctdLeafnode>)document).UpdateDb();
+                    document.UpdateDb();
                     Log.InfoFormat("Document {0} moved back to {1}", document.ID, document.HRef);
                 }
             }

@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 
                 // long.MaxValue means the target is a deleted old version; no link is copied for
                 // it.
-                newKey = CopyLinkInfos.GetTargetLeafKey((Common.Core.Interface.ILeaf)sourceLeaf);
+                newKey = CopyLinkInfos.GetTargetLeafKey(sourceLeaf);
 
                 // Some links reference an old version that has been deleted, so there is no need to copy the link to the new version.
                 if (newKey == long.MaxValue)
@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                     continue;
                 }
 
-                sourceLeaf.CopyLinksTo((Common.Core.Interface.ILeaf)destLeaf, CopyLinkInfos, logger);
+                sourceLeaf.CopyLinksTo(destLeaf, CopyLinkInfos, logger);
             }
         }
 
@@ -196,7 +196,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             {
                 ILeafObject leaf = (ILeafObject)leaves[i];
                 // Example: three leaves with orders 2.5, 7, 10 become 1, 2, 3.
-                leaf.SortOrder = (double)(i + 1);
+                leaf.SortOrder = (i + 1);
             }
         }
 
@@ -451,7 +451,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                 ILeaf oldLeaf = de.Value as ILeaf;
                 if (invalidLeaf == null || oldLeaf == null) continue;
                 // The key leaf is pointed at the value leaf, and only the value leaf is saved.
-                invalidLeaf.SetReference((eCTD.Core.Interface.Agents.ILeaf)oldLeaf);
+                invalidLeaf.SetReference(oldLeaf);
                 oldLeaf.Save();
             }
         }

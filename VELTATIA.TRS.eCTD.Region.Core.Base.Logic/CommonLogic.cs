@@ -59,13 +59,13 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // With no existing children, the caller's order is used directly as the sort order.
             if (childrens.Count == 0)
             {
-                sortOrder = (double)order;
+                sortOrder = order;
             }
             else
             {
                 // The result depends on the children being in ascending sort order, because only
                 // the last matched child is read. A missing SortOrder counts as 0.
-                sortOrder = ((IWCFObject<EctdNodegroup>)childrens[childrens.Count - 1]).DataModel.SortOrder.GetValueOrDefault();
+                sortOrder = childrens[childrens.Count - 1].DataModel.SortOrder.GetValueOrDefault();
                 // Places the new entry halfway between the last matching sibling's sort order and
                 // order + 1. Example: last sibling at 3 and order 10 gives (3 + 10 + 1) / 2 = 7.
                 // The "* 1" leaves the value unchanged, and the division is done in double, so

@@ -442,11 +442,11 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             // directory; otherwise they go under the submission directory itself.
             if (schema.StyleSheetToRegional || schema.DtdToRegional)
             {
-                directory = ((ConfigurationSettings)CompileSettings).DmsWorkingSubmissionDirectory.CreateSubDirectory(((ConfigurationSettings)CompileSettings).ServerRegion.FolderPath);
+                directory = CompileSettings.DmsWorkingSubmissionDirectory.CreateSubDirectory(CompileSettings.ServerRegion.FolderPath);
             }
             else
             {
-                directory = ((ConfigurationSettings)CompileSettings).DmsWorkingSubmissionDirectory;
+                directory = CompileSettings.DmsWorkingSubmissionDirectory;
             }
 
             CopyRegionalDtdFiles(schema, directory);

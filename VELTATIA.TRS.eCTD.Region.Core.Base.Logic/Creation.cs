@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
             {
                 foreach (long publicationID in publicationInfo)
                 {
-                    IPublication pub = PublicationInstance().Open(publicationID, (IUser)null);
+                    IPublication pub = PublicationInstance().Open(publicationID, null);
 
                     if (pub != null)
                     {
@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 
                 string value = submission.SequenceNumber.ToString("0000");
 
-                submission.SaveMetadata((IMetaData)null, nodeGroup, metaDataName.SequenceNumber, value, nodeGroupIndex);
+                submission.SaveMetadata(null, nodeGroup, metaDataName.SequenceNumber, value, nodeGroupIndex);
             }
             catch (Exception ex)
             {

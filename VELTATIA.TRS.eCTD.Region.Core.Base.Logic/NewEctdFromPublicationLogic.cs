@@ -391,7 +391,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 		public virtual void UpdateICHMetadataFromPublication(IPublication publication, ISubmission submission)
 		{
 			_clientIchMefPackage = TrsApplication.Value.FindIchMefPackage(submission.IchTemplate.Version) as IClientMefPackage;
-            ((VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIch)_clientIchMefPackage.EctdIchDtd).Creation().UpdateICHMetadataFromPublication(publication, submission);
+            _clientIchMefPackage.EctdIchDtd.Creation().UpdateICHMetadataFromPublication(publication, submission);
 		}
 
 		/* This is the copy from publication considering virtual links*/
@@ -1086,7 +1086,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 			if (leaf.LeafType == LeafType.Placeholder)
 			{
 				href = System.IO.Path.Combine(leaf.ParentFolder.LeafPath, fileName);
-				leaf.HRef = ((string)href.ToLower()).Replace('\\', '/');
+				leaf.HRef = href.ToLower().Replace('\\', '/');
 			}
 			else
 			{
@@ -1348,7 +1348,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 				// Modules other than 1 are resolved by the ICH package, which
 				// UpdateICHMetadataFromPublication loads. That method must run before
 				// UpdateNodeFromPublication.
-				parentFolder = ((VELTATIA.TRS.eCTD.ICH.Base.Interface.IClientIch)_clientIchMefPackage.EctdIchDtd).Creation().GetTargetFolder(_submission, title, parentNode.ShortTitle, pubNode, moduleNum, _folderCollection);
+				parentFolder = _clientIchMefPackage.EctdIchDtd.Creation().GetTargetFolder(_submission, title, parentNode.ShortTitle, pubNode, moduleNum, _folderCollection);
 			}
 			
 			if(parentFolder != null) _parentFoldersCache.Add(parentNode, parentFolder);

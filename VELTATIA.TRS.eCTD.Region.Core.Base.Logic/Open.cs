@@ -37,7 +37,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
 		{
 			ISubmission o = SubmissionInstance();
 			o.Application = app;
-			((IWCFObject<EctdSubmission>)o).DataModel = ((IWCFObject<EctdSubmission>)o).Data2Object(drSubmissions);
+			o.DataModel = o.Data2Object(drSubmissions);
 			INodeGroup node = NodeGroupInstance();
 			node.ID = -1;
 			node.OwnerSubmission = o;

@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic
                         Log.Debug("Cannot get SpecificICHNodeGroup configuration: ", e);
                         specific_ich_nodegroup = string.Empty;
                     }
-                    var ichCreation = ((IClientIch)pack.EctdIchDtd).Creation();
+                    var ichCreation = pack.EctdIchDtd.Creation();
                     ichCreation.TypeICH = specific_ich_nodegroup;
                     ichCreation.CloneICHMetadata(selectedSubmission, this);
                 }

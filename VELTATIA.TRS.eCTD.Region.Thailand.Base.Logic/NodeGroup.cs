@@ -34,12 +34,12 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
 				if (!Regex.IsMatch(result, matchPattern, RegexOptions.IgnoreCase))
 					continue;
 
-				var propValue = ((IEscaped)udprop).Value;
+				var propValue = udprop.Value;
 
 				if (escape)
 				{
 					propValue = trim
-						? ((IEscaped)udprop).EscapedValue
+						? udprop.EscapedValue
 						: udprop.UntrimmedEscapedValue;
 				}
 

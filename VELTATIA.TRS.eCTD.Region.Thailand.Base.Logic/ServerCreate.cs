@@ -30,8 +30,8 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
             submission.ApplicationKey = ((IIdObject)createSubmissionInfo.Application)?.ID ?? 0;
             submission.Application = createSubmissionInfo.Application as IEctdApplication;
 
-            submission.IchVersion = ((ITemplate)createSubmissionInfo.ICHTemplate).Version;
-            submission.RegionVersion = ((ITemplate)createSubmissionInfo.RegionalTemplate).Version;
+            submission.IchVersion = createSubmissionInfo.ICHTemplate.Version;
+            submission.RegionVersion = createSubmissionInfo.RegionalTemplate.Version;
             // Any failure from here on is logged and rethrown, so the caller never gets back a
             // submission whose Create or metadata steps failed.
             try
@@ -47,12 +47,12 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic
                 {
                     ServerSubmission serverSubmission = submission as ServerSubmission;
                     
-                    ((VELTATIA.TRS.Common.Core.Logic.Submission)serverSubmission).CreateSubmissionAdditions(createSubmissionInfo.InheritingSubmissions);
+                    serverSubmission.CreateSubmissionAdditions(createSubmissionInfo.InheritingSubmissions);
                 }
             }
             catch (System.Exception ex)
             {
-                Log.Error((object)ex);
+                Log.Error(ex);
                 throw;
             }
 

@@ -247,7 +247,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
                     // does not implement it throws while the caller enumerates the result. The
                     // filter is also lazy, so it sees whatever is in the cache when the caller
                     // enumerates.
-                    return templates.Where(t => ((VELTATIA.TRS.Common.Core.Interface.ITemplate)t).Category.EqualsIgnoreCase(category));
+                    return templates.Where(t => t.Category.EqualsIgnoreCase(category));
                 case "ich":
                     var row2 = allTemplates == null ? null :
                                from r in allTemplates.Tables[0].Rows.Cast<DataRow>()
@@ -269,7 +269,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
                             }
                         }
                     }
-                    return templates.Where(t => ((VELTATIA.TRS.Common.Core.Interface.ITemplate)t).Category.EqualsIgnoreCase(category));
+                    return templates.Where(t => t.Category.EqualsIgnoreCase(category));
                 case "nodegroup":
                     var row3 = allTemplates == null ? null :
                                from r in allTemplates.Tables[0].Rows.Cast<DataRow>()
@@ -291,7 +291,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
                             }
                         }
                     }
-                    return templates.Where(t => ((VELTATIA.TRS.Common.Core.Interface.ITemplate)t).Category.EqualsIgnoreCase(category));
+                    return templates.Where(t => t.Category.EqualsIgnoreCase(category));
                 // Any category that is not elneren, ich or nodegroup is handled as regional, using the
                 // "Type" column as the region.
                 default: //regional
@@ -316,7 +316,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
                             }
                         }
                     }
-                    return templates.Where(t => ((VELTATIA.TRS.Common.Core.Interface.ITemplate)t).Category.EqualsIgnoreCase(category));
+                    return templates.Where(t => t.Category.EqualsIgnoreCase(category));
 
 
 

@@ -130,7 +130,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                 fdSubmission = CreateFirstDocSubmission(
                     settings.TargetVolume.Handle,
                     settings.FirstDocWebServiceURL,
-                    ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).TargetVersion,
+                    settings.TargetVersion,
                     credentials,
                     CreateFDAttributes().GetFDAttributes(submission)
                 );
@@ -152,7 +152,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
         public virtual void ArchiveByFirstDocWebService(IConfigurationSettings settings)
         {
             Directory source = CreateDirectory().Open(
-                (VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings,
+                settings,
                 ((ConfigurationSettings)settings).SourceDirectory
             ) as Directory;
 
@@ -189,7 +189,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                 catch(Exception ex)
                 {
                     var cause = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.HandleMessageException("ArchiveByFirstDocWebService", ex);
-                    ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.ArchiveError(settings.SourceSubmission, ex,
+                    settings.Logger.ArchiveError(settings.SourceSubmission, ex,
                         "Error.Archive.File.Failed.2", file.FullName, cause);
                 }
             }
@@ -199,7 +199,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
         public virtual void ArchiveByDriver(IConfigurationSettings settings)
         {
             Directory source = CreateDirectory().Open(
-                (VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings,
+                settings,
                 ((ConfigurationSettings)settings).SourceDirectory
             ) as Directory;
 
@@ -213,7 +213,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                     string endpoint = ServiceHelper.DmsManager.GetDriverServiceEndpoint(settings.TargetDriver.Name);
                     bool supported = rep.CanSupportBatchTask(
                                             endpoint,
-                                            ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Job.JobType.ToString(),
+                                            settings.Job.JobType.ToString(),
                                             settings.TargetDirectoryPath.FullName);
                     // Bulk archiving is used only when the target driver reports batch support for
                     // this job type and target path. Otherwise files are copied one by one with
@@ -224,7 +224,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                         if (((ConfigurationSettings)settings).SourceWorkingDocumentDirectoryPath != null)
                         {
                             sourceWorkingDocuments = CreateDirectory().Open(
-                            (VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings,
+                            settings,
                             ((ConfigurationSettings)settings).SourceWorkingDocumentDirectoryPath
                             ) as Directory;
                         }
@@ -241,7 +241,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                             if (((ConfigurationSettings)settings).SourceWorkingDocumentDirectoryPath != null)
                             {
                                 Directory sourceWorkingDocuments = CreateDirectory().Open(
-                                    (VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings,
+                                    settings,
                                     ((ConfigurationSettings)settings).SourceWorkingDocumentDirectoryPath
                                     ) as Directory;
                                 ArchiveWorkingDocumentByDriver(settings, sourceWorkingDocuments);
@@ -307,7 +307,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                     catch (Exception ex)
                     {
                         var cause = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.HandleMessageException("ArchiveByDriver", ex);
-                        ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.ArchiveError(((ConfigurationSettings)settings).SourceSubmission, ex,
+                        settings.Logger.ArchiveError(((ConfigurationSettings)settings).SourceSubmission, ex,
                             "Error.Archive.File.Failed.2", file.FullName, cause);
                     }
                 }
@@ -328,7 +328,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                     {
                         var cause = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.HandleMessageException("ArchiveByDriver", ex);
                         _log.Error(string.Format("Archiving Working Documents {0} failed: {1}", file.Path.FullName, cause));
-                        ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.ArchiveWarning(((ConfigurationSettings)settings).SourceSubmission, ex,
+                        settings.Logger.ArchiveWarning(((ConfigurationSettings)settings).SourceSubmission, ex,
                             "Error.Archive.File.Failed.2", file.Path.FullName, cause);
                     }
                 }
@@ -346,7 +346,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                 {
                     // The index file name is taken from the last path segment of IndexXmlPath.
                     // This is recomputed for every collection but does not depend on the loop.
-                    var srcIndexSplit = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).IndexXmlPath.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
+                    var srcIndexSplit = settings.IndexXmlPath.Split(VELTATIA.TRS.Common.Win.IO.Path.DirectorySeparatorChars);
                     var sourceFileName = srcIndexSplit[srcIndexSplit.Length - 1];
                     var tortenexZipTypes = ConfigurationManager.AppSettings["TortenexVaultZipFileType"];
                     // A missing app setting makes Split throw on null, and that exception escapes
@@ -425,7 +425,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                         catch (Exception ex)
                         {
                             var cause = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.HandleMessageException("ArchiveByBulk", ex);
-                            ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.ArchiveError(((ConfigurationSettings)settings).SourceSubmission, ex,
+                            settings.Logger.ArchiveError(((ConfigurationSettings)settings).SourceSubmission, ex,
                                 "Error.Archive.File.Failed.2", file.FullName, cause);
                         }
                     }
@@ -469,7 +469,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                                     // stop the submission archive.
                                     var cause = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.HandleMessageException("ArchiveByBulk", ex);
                                     _log.Error(string.Format("Archiving Working Documents failed: {0}", cause));
-                                    ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.ArchiveWarning(((ConfigurationSettings)settings).SourceSubmission, ex,
+                                    settings.Logger.ArchiveWarning(((ConfigurationSettings)settings).SourceSubmission, ex,
                                         "Error.Archive.File.Failed.2", file.Path.FullName, cause);
                                 }
                             }
@@ -479,7 +479,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                     {
                         var cause = ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.HandleMessageException("ArchiveByDriver", ex2);
                         _log.Error(string.Format("Archiving Working Documents failed: {0}", cause));
-                        ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Logger.ArchiveWarning(((ConfigurationSettings)settings).SourceSubmission, ex2,
+                        settings.Logger.ArchiveWarning(((ConfigurationSettings)settings).SourceSubmission, ex2,
                             "Error.Archive.Failed.1", cause);
                     }
                 }
@@ -492,7 +492,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                     param["OutputPath"] = settings.TargetDirectoryPath.FullName;
                     // All files reach the target in one batch call from the stage folder. Per-file
                     // attribute mapping and SaveOutput are not applied on this path.
-                    repository.PerformBatchTask(endpoint, ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).Job.JobType.ToString(), param);
+                    repository.PerformBatchTask(endpoint, settings.Job.JobType.ToString(), param);
                 }
             }
             finally
@@ -519,7 +519,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                 target = ((ConfigurationSettings)settings).TargetDirectory.CreateSubDirectory(parentPath) as Directory;
             }
 
-            return file.CopyTo(target, ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).TargetDocumentType, ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).TargetVersion);
+            return file.CopyTo(target, settings.TargetDocumentType, settings.TargetVersion);
         }
 
         protected virtual DmsRendition CopyWorkingDocuments(IConfigurationSettings settings, Dms.File file)
@@ -533,7 +533,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                 target = ((ConfigurationSettings)settings).TargetWorkingDocumentDirectory.CreateSubDirectory(parentPath) as Directory;
             }
 
-            return file.CopyTo(target, ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).TargetDocumentType, ((VELTATIA.TRS.eCTD.Core.Interface.IConfigurationSettings)settings).TargetVersion);
+            return file.CopyTo(target, settings.TargetDocumentType, settings.TargetVersion);
         }
 
         protected virtual DmsAttributeInfo[] GetAttributes(ConfigurationSettings settings, Leaf leaf,
@@ -551,7 +551,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
             {
                 // Without a rendition, as on the web service path, the attributes are mapped by
                 // driver and volume names instead of by version.
-                dmsVersion = rendition == null ? null : ((IDmsRepositoryCore)rep).RenditionGetVersion(rendition);
+                dmsVersion = rendition == null ? null : rep.RenditionGetVersion(rendition);
             }
             var dmsAttributes = rendition == null ? attrs.GetDmsAttributes(leaf, file, settings.TargetDriver.Name, settings.TargetVolume.Name)
                 : attrs.GetDmsAttributes(leaf, file, dmsVersion);
@@ -645,7 +645,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
 
             using (IDmsMetaRepository rep = ServiceHelper.GetDmsMetaRepository())
             {
-                dmsVersion = ((IDmsRepositoryCore)rep).RenditionGetVersion(rendition);
+                dmsVersion = rep.RenditionGetVersion(rendition);
             }
             // The repository name is copied from the rendition onto the version before the import.
             dmsVersion.DmsRepositoryName = rendition.DmsRepositoryName;
@@ -659,7 +659,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                         // still runs.
                         if (dmsAttributes != null && dmsAttributes.Length > 0)
                         {
-                            var logEntries = ((IDmsRepositoryCore)repository).ObjectImport(dmsVersion, dmsAttributes);
+                            var logEntries = repository.ObjectImport(dmsVersion, dmsAttributes);
                             if (logEntries != null && logEntries.Any())
                             {
                                 // Each attribute that failed to import is reported as a warning
@@ -668,7 +668,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
                                 {
                                     var logEntry = new VELTATIA.TRS.Common.Logging.LogEntry.LogEntry(_logMessages.AttributeImportFailed);
                                     logEntry.AddArguments(entry.Arguments.ToArray());
-                                    ((VELTATIA.TRS.Common.Logging.Interface.ITrsLogger)Logger).Warn(logEntry);
+                                    Logger.Warn(logEntry);
                                 }
                             }
                         }

@@ -1880,7 +1880,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
             // at most the existing target is opened.
             bool isEmptyOrDeleted = StringHelper.IsNullOrEmpty(href, true) || (leaf.Operation == Operation.Delete);
             IDirectoryPath directoryPath = (DirectoryPath) dmsWorkingSubmissionDirectory.Path;
-            IFilePath path = directoryPath.Combine(href, true, targetDocumentType, (Label[]) null);
+            IFilePath path = directoryPath.Combine(href, true, targetDocumentType, null);
             bool isCompiling = IsCompiling(leaf, path);
             IFile targetFile = null;
 
@@ -1913,7 +1913,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                             string originPath = Path.Combine(Settings.Job.Options.OriginalDestination,
                                                     sourceLeaf.Submission.Application.Name,
                                                     sourceLeaf.Submission.Name);
-                            IFilePath originFilePath = CompileSettings.CreateDmsDirectoryPath(originPath).Combine(GetHRef(false, leaf), true, Settings.TargetDocumentType, (Label[]) null);
+                            IFilePath originFilePath = CompileSettings.CreateDmsDirectoryPath(originPath).Combine(GetHRef(false, leaf), true, Settings.TargetDocumentType, null);
                             IFile originFile = GetFileService().Open(settings, originFilePath, contentType, out exception);
                             if (originFile != null)
                             {
@@ -2108,7 +2108,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Compile
                     Log.DebugFormat("BaseCompiler.1384: Retrieve file from DMS: {0}", dmsFile != null);
                     if (dmsFile != null)
                     {
-                        targetFile = GetFileService().Open(Settings, dmsFile, rendition.ContentType, (Label[]) null);
+                        targetFile = GetFileService().Open(Settings, dmsFile, rendition.ContentType, null);
                     }
                 }
                 SetApplicationVersion(xmlLeafElement, leaf);

@@ -115,7 +115,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 		public IDirectory Create(IConfigurationSettings settings, IDirectoryPath path)
 		{
 			if (!path.IsValid) return null;
-			var volume = CreateVolume.Value.Open(settings, (IPath)path);
+			var volume = CreateVolume.Value.Open(settings, path);
 			return volume.CreateDirectory(path);
 		}
 
@@ -139,7 +139,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 			// DirectoryNotFoundException carrying the full name.
 			var exception = new DirectoryNotFoundException(path.FullName);
 			if(!path.IsValid) throw exception;
-			var volume = CreateVolume.Value.Open(settings, (IPath)path);
+			var volume = CreateVolume.Value.Open(settings, path);
 			var directory = volume.RootDirectory;
 			if(path.IsRoot) return directory;
 			string name = null;
@@ -150,7 +150,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 				{
 					using (var getDMSService = GetServiceHelper.Value.GetDmsMetaRepository())
 					{
-						volume.Login((IPath)path);
+						volume.Login(path);
 						var folder = getDMSService.VolumeGetDmsFolder(volume.Handle, path.FullNameWithoutVolume);
 						if(folder == null) throw exception;
 						return CreateDirectoryWith2Params1(settings, folder);
@@ -177,7 +177,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 			// Unlike Open, this reports failure as false instead of throwing. A root path counts
 			// as existing once its volume opens.
 			if (!path.IsValid) return false;
-			var volume = CreateVolume.Value.Open(settings, (IPath)path);
+			var volume = CreateVolume.Value.Open(settings, path);
 			if (path.IsRoot) return true;
 			var driverName = GetServiceHelper.Value.DmsManager.GetDriverName(volume.Handle.DmsRepositoryName);
 			var directory = volume.RootDirectory;
@@ -235,7 +235,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 				if(subDirectory != null) return subDirectory;
 				var subPath = this.Path as DirectoryPath;
 				subPath = subPath.Combine(name) as DirectoryPath;
-				this.Volume.Login((IPath)subPath);
+				this.Volume.Login(subPath);
 			}
 			catch (Exception ex)
 			{
@@ -249,7 +249,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 					// The message uses the combined path, so it names the full missing location
 					// rather than only the segment.
 					if(folder == null) throw new DirectoryNotFoundException(path.FullName);
-					var subDirectory = (Directory) ((IFileSystem)CreateDirectory()).CreateInstance(this, folder);
+					var subDirectory = (Directory) CreateDirectory().CreateInstance(this, folder);
 					// Later calls with the same name return this instance without another
 					// repository query.
 					_subDirectories[name] = subDirectory;
@@ -315,7 +315,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 					{
 						// Logs in against the parent of the file being searched for, not against
 						// this directory's path.
-						this.Volume.Login((IPath)finding.Parent);
+						this.Volume.Login(finding.Parent);
 						return getDmsService.FolderContainsWithLabels(this.Handle, finding.Name, finding.DocumentType, finding.Labels);
 					}
 				}
@@ -336,7 +336,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 				{
 					using (var getDmsService = GetServiceHelper.Value.GetDmsMetaRepository())
 					{
-						this.Volume.Login((IPath)this.Path);
+						this.Volume.Login(this.Path);
 						return getDmsService.FolderContains(this.Handle, name, documentType);
 					}
 				}
@@ -350,7 +350,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 
 		public virtual ICollection GetFiles(string name)
 		{
-			this.Volume.Login((IPath)this.Path);
+			this.Volume.Login(this.Path);
 			// A null filter is passed on as an empty string, so the collection never receives
 			// null.
 			if (name == null)
@@ -365,7 +365,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 			var path = this.Path;
 			// The login target includes the filter name only when one is given.
 			if(!string.IsNullOrEmpty(name)) path = path.Combine(name);
-			this.Volume.Login((IPath)path);
+			this.Volume.Login(path);
 			if (name == null)
 			{
 				name = string.Empty;
@@ -429,7 +429,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 		{
 			var path = this.Path;
 			if (name != null && name.Length > 0) path = path.Combine(name);
-			this.Volume.Login((IPath)path);
+			this.Volume.Login(path);
 			// A null or empty name gives the unfiltered collection.
 			return string.IsNullOrEmpty(name)
 				? this.CreateFileSystemCollectionWithParam(this)
@@ -607,7 +607,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 					using (var getDmsService = GetServiceHelper.Value.GetDmsMetaRepository())
 					{
 						var subPath = this.Path.Combine(path);
-						this.Volume.Login((IPath)subPath);
+						this.Volume.Login(subPath);
 						var folder = getDmsService.FolderCreateFolder(this.Handle, path);
 						return base.CreateDirectoryWith2Params1(this.Settings, folder);
 					}

@@ -186,7 +186,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
             {
                 get
                 {
-                    return (object)CreateFileSystem.Invoke().CreateInstance(_parent, (DmsObject)(_enumerator.Current));
+                    return CreateFileSystem.Invoke().CreateInstance(_parent, (DmsObject)(_enumerator.Current));
                 }
             }
 

@@ -388,10 +388,10 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 
             public virtual int Compare(IUserMapping x, IUserMapping y)
             {
-                if (((object)x) == ((object)y)) return 0;
+                if ((x) == (y)) return 0;
 
-                IUserMapping __x = (IUserMapping)x;
-                IUserMapping __y = (IUserMapping)y;
+                IUserMapping __x = x;
+                IUserMapping __y = y;
 
                 string xVolume = __x.DataModel.Volume.ToLower();
                 string yVolume = __y.DataModel.Volume.ToLower();

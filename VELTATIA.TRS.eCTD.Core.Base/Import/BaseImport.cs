@@ -436,7 +436,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         // TrimStart takes a set of characters, so it strips every leading '.' and '/' rather than
         // whole "../" prefixes. For example, "../../app/0001/m1/a.pdf" becomes
         // "app/0001/m1/a.pdf". The result is lowercased before any matching.
-        string reference = ((ILeaf)leaf).HRef;
+        string reference = leaf.HRef;
         reference = reference.TrimStart("../".ToCharArray()).ToLower();
         //4594: optinal feature. regional can support Asia Canada etc. 
         if (UpdateReferenceHref != null)
@@ -562,7 +562,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         foreach (var newIn in leafEnumerable)
         {
           string folderName = newIn.ParentFolder.LeafPath?.ToLower(); ;
-          string hRef = ((ILeaf)newIn).HRef?.ToLower(); ;
+          string hRef = newIn.HRef?.ToLower(); ;
           if (hRef.IndexOf(folderName) > -1)
           {
             newLeafEnumerable.Add(newIn);
@@ -631,7 +631,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         {
           // No warning is given when the leaf's modified leaf has the same href, meaning the file
           // kept its own path in the lifecycle.
-          if (leaf2.ModifiedLeaf == null || (((ILeaf)leaf2.ModifiedLeaf).HRef != ((ILeaf)leaf2).HRef))
+          if (leaf2.ModifiedLeaf == null || (leaf2.ModifiedLeaf.HRef != leaf2.HRef))
             _configurationSettings.Logger.ImportWarning(Handle, "Warning.Import.Reference.Original.NotExist.1", leaf2.LeafID);
           continue;
         }
@@ -651,7 +651,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
         return;
 
       if ((leafObject.ModifiedLeaf != null)
-          && (String.Compare(((ILeaf)leafObject.ModifiedLeaf).HRef, ((ILeaf)leafObject).HRef, true) == 0)) return;
+          && (String.Compare(leafObject.ModifiedLeaf.HRef, leafObject.HRef, true) == 0)) return;
 
       if (leafObject.Checksum != referenceLeaf.Checksum)
       {
@@ -660,7 +660,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       }
 
       leafObject.LeafType = LeafType.Reference;
-      leafObject.ReferenceLeafNodeKey = ((IIdObject)referenceLeaf).ID;
+      leafObject.ReferenceLeafNodeKey = referenceLeaf.ID;
 
       // [6/3/2015] v3.8.5.012: review for session call fix
       leafObject.UpdateDb();
@@ -682,7 +682,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
       //do match in the current submission node and overwrite after screening 
       foreach (ILeafObject leaf in submission.Leaves)
       {
-        if (string.IsNullOrEmpty(((ILeaf)leaf).HRef))
+        if (string.IsNullOrEmpty(leaf.HRef))
         {
           continue;
         }
@@ -1055,7 +1055,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Import
     /// <param name="leaf"></param>
     public string GetHRef(bool isRegional, ILeafObject leaf)
     {
-      string originalHRef = ((ILeaf)leaf).HRef;
+      string originalHRef = leaf.HRef;
       if (StringHelper.IsNullOrEmpty(originalHRef, true))
         return String.Empty;
 

@@ -136,7 +136,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Model
                 row[LeafIdColumn] = leafId;
                 row[ChecksumColumn] = (object)checksum ?? DBNull.Value;
                 row[HRefColumn] = (object)hRef ?? DBNull.Value;
-                row[FileIdColumn] = file == null ? (object)DBNull.Value : file.Id;
+                row[FileIdColumn] = file == null ? DBNull.Value : file.Id;
                 row[ModifiedFileColumn] = (object)modifiedFile ?? DBNull.Value;
                 row[OperationColumn] = (object)operation ?? DBNull.Value;
                 Rows.Add(row);

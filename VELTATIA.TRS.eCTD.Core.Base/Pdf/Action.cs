@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
 
                 entry.AddArgument("File Name", _file.FullName);
 
-                ((ITrsLogger)logger).Warn(entry);
+                logger.Warn(entry);
             }
             else
             {
@@ -116,7 +116,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                     entry.AddArgument("File Name", _file.FullName);
                     entry.AddArgument("Action Type", Type.ToString());
 
-                    ((ITrsLogger)logger).Warn(entry);
+                    logger.Warn(entry);
                     break;
             }
         }
@@ -140,7 +140,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                     {
                         ILogEntry entry = new LogEntry(LogMessages().PdfUnknownAction);
                         entry.AddArguments(argumentsFilteredOutDocType);
-                        ((ITrsLogger)logger).Error(entry);
+                        logger.Error(entry);
                         if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForUnknownActionBookmarks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.BmkUnknownAction);
@@ -155,7 +155,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                     {
                         ILogEntry entry = new LogEntry(LogMessages().PdfUnknownAction);
                         entry.AddArguments(argumentsFilteredOutDocType);
-                        ((ITrsLogger)logger).Error(entry);
+                        logger.Error(entry);
                         if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForUnknownActionHyperlinks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.LnkUnknownAction);
@@ -238,7 +238,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                         ILogEntry entry = new LogEntry(LogMessages().BlankLinkInPdf);
                         addArguments(entry);
                         entry.AddArgument("Destination Page", destinationPage);
-                        ((ITrsLogger)logger).Warn(entry);
+                        logger.Warn(entry);
                         if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForBrokenBookmarks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.BmkDestNotAvailable);
@@ -256,7 +256,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                         ILogEntry entry = new LogEntry(LogMessages().BrokenLinkInPdf);
                         addArguments(entry);
                         entry.AddArgument("Destination Page", destinationPage);
-                        ((ITrsLogger)logger).Warn(entry);
+                        logger.Warn(entry);
                         if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForBrokenHyperlinks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.LnkDestNotAvailable);
@@ -267,7 +267,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Pdf
                         ILogEntry entry = new LogEntry(LogMessages().BlankLinkInPdf);
                         addArguments(entry);
                         entry.AddArgument("Destination Page", destinationPage);
-                        ((ITrsLogger)logger).Warn(entry);
+                        logger.Warn(entry);
                         if (_pdfValidationStatistic != null && _pdfValidationStatistic.StatisticForBrokenHyperlinks)
                         {
                             _pdfValidationStatistic.IncreaseStatisticNumberByOption(StatisticOptions.LnkDestNotAvailable);

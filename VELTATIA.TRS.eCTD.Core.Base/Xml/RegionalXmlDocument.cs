@@ -354,13 +354,13 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
 				// The version comes from the submission's regional document, not necessarily this
 				// one. The schema's DTD version is preferred, with the document's schema version
 				// as the fallback.
-				var regionalVersion = ((IXmlDocument)submissionObj.Documents.Regional).Schema == null
+				var regionalVersion = submissionObj.Documents.Regional.Schema == null
 					? null
-					: ((IXmlDocument)submissionObj.Documents.Regional).Schema.DtdVersion;
+					: submissionObj.Documents.Regional.Schema.DtdVersion;
 
 				if (string.IsNullOrEmpty(regionalVersion))
 				{
-					regionalVersion = ((IXmlDocument)submissionObj.Documents.Regional).SchemaVersion;
+					regionalVersion = submissionObj.Documents.Regional.SchemaVersion;
 				}
 
 				var ret = this.GetRegionSupported(submissionObj.Settings, region.Name.ToString(), regionalVersion);

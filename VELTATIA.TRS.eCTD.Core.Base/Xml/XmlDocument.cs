@@ -600,7 +600,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                     string target = "xml-stylesheet";
                     string data = string.Format("type=\"text/xsl\" href=\"{0}\"", styleSheet);
                     processingInstruction = Handle.CreateProcessingInstruction(target, data);
-                    XmlNode referenceNode = documentType != null ? (XmlNode)documentType : declaration;
+                    XmlNode referenceNode = documentType != null ? documentType : declaration;
                     XmlNode insertedInstruction = Handle.InsertAfter(processingInstruction, referenceNode);
                     if (insertedInstruction is XmlProcessingInstruction) processingInstruction = (XmlProcessingInstruction)insertedInstruction;
                 }

@@ -290,7 +290,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic.Xml
                 {
                     using (var xmlReader = new XmlTextReader(localPath))
                     {
-                        xmlReader.XmlResolver = (XmlResolver)Resolver;
+                        xmlReader.XmlResolver = Resolver;
                         Handle.Load(xmlReader);
                     }
                 }                

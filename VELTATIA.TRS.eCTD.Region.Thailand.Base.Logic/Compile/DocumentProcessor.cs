@@ -27,7 +27,7 @@ namespace VELTATIA.TRS.eCTD.Region.Thailand.Base.Logic.Compile
         protected override void ShowLogPdfFailedLog(ILeaf leaf, ConfigurationSettings settings, IFile file)
         {
             // Adding Error Details if the PDF validation is included in Compile.
-            if (((VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings)settings).Job.Options.AdditionalValidation)
+            if (settings.Job.Options.AdditionalValidation)
                 ((VELTATIA.TRS.eCTD.Core.Base.ConfigurationSettings)settings).Logger.CompileError(leaf.Handle, "Error.Validate.Pdf.Failed.1", "File Name:" + file.Name);
         }
     }
