@@ -500,19 +500,19 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
                                 }
                                 break;
                             case "node-short-title":
-                                if (((IPubNode)selectedDocumentNode).ShortTitle != XpathValue)
+                                if (selectedDocumentNode.ShortTitle != XpathValue)
                                 {
                                     isChangedInMetaData = true;
                                 }
                                 break;
                             case "node-output-mapping":
-                                if (((IPubNode)selectedDocumentNode).OutputMapping != XpathValue)
+                                if (selectedDocumentNode.OutputMapping != XpathValue)
                                 {
                                     isChangedInMetaData = true;
                                 }
                                 break;
                             case "node-number":
-                                if (((IPubNode)selectedDocumentNode).NodeNumber != XpathValue)
+                                if (selectedDocumentNode.NodeNumber != XpathValue)
                                 {
                                     isChangedInMetaData = true;
                                 }
@@ -897,13 +897,13 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
                                             }
                                             break;
                                         case "node-short-title":
-                                            ((IPubNode)selectedNode).ShortTitle = XpathValue;
+                                            selectedNode.ShortTitle = XpathValue;
                                             break;
                                         case "node-output-mapping":
-                                            ((IPubNode)selectedNode).OutputMapping = XpathValue;
+                                            selectedNode.OutputMapping = XpathValue;
                                             break;
                                         case "node-number":
-                                            ((IPubNode)selectedNode).NodeNumber = XpathValue;
+                                            selectedNode.NodeNumber = XpathValue;
                                             break;
                                     }
                                 }

@@ -2225,7 +2225,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             var mergeTargetDocumentID = -1L;
             if (docNodesToMerge.Count > 0)
             {
-                mergeTargetDocumentID = ((PubNode)docNodesToMerge[0]).Document.ID;
+                mergeTargetDocumentID = docNodesToMerge[0].Document.ID;
             }
             else
             {
@@ -2236,37 +2236,37 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 
             for (int i = 0; i < docNodesToMerge.Count; i++)
             {
-                ((PubNodeCollection)((PubNode)docNodesToMerge[i]).Siblings).Remove(docNodesToMerge[i]);
+                ((PubNodeCollection)(docNodesToMerge[i]).Siblings).Remove(docNodesToMerge[i]);
 
                 // The first document becomes the outline's own document and the merge target.
                 // Later documents become children of the outline, hidden from the table, and copy
                 // the first one's scaling, bookmarks, PDF version and master page.
                 if (i == 0)
                 {
-                    newOutNode.Document = ((PubNode)docNodesToMerge[0]).Document;
-                    newOutNode.Name = ((PubNode)docNodesToMerge[0]).Name;
+                    newOutNode.Document = docNodesToMerge[0].Document;
+                    newOutNode.Name = docNodesToMerge[0].Name;
                     newOutNode.Document.MergeTarget = mergeTargetDocumentID;
-                    newOutNode.IsScaleDown = ((PubNode)docNodesToMerge[0]).IsScaleDown;
+                    newOutNode.IsScaleDown = docNodesToMerge[0].IsScaleDown;
                     ((IOutlineNode)newOutNode).BookmarkOptions = docNodesToMerge[0].BookmarkOptions;
                     newOutNode.Document.UpdateDb();
                 }
                 else
                 {
                     ((PubNodeCollection)newOutNode.ChildNodes).Add(docNodesToMerge[i]);
-                    ((PubNode)docNodesToMerge[i]).OmitFromTable = true;
-                    ((PubNode)docNodesToMerge[i]).IsScaleDown = ((PubNode)docNodesToMerge[0]).IsScaleDown;
+                    docNodesToMerge[i].OmitFromTable = true;
+                    docNodesToMerge[i].IsScaleDown = docNodesToMerge[0].IsScaleDown;
                     docNodesToMerge[i].BookmarkOptions = docNodesToMerge[0].BookmarkOptions;
-                    ((PubNode)docNodesToMerge[i]).Document.MergeTarget = mergeTargetDocumentID;
-                    ((PubNode)docNodesToMerge[i]).Document.BookmarkType = ((PubNode)docNodesToMerge[0]).Document.BookmarkType;
-                    ((PubNode)docNodesToMerge[i]).Document.OutputPDFVersion = ((PubNode)docNodesToMerge[0]).Document.OutputPDFVersion;
-                    ((PubNode)docNodesToMerge[i]).Document.MasterPage = ((PubNode)docNodesToMerge[0]).Document.MasterPage;
-                    ((PubNode)docNodesToMerge[i]).Document.MasterPageType = ((PubNode)docNodesToMerge[0]).Document.MasterPageType;
-                    ((PubNode)docNodesToMerge[i]).UpdateDb();
-                    ((PubNode)docNodesToMerge[i]).Document.UpdateDb();
+                    docNodesToMerge[i].Document.MergeTarget = mergeTargetDocumentID;
+                    docNodesToMerge[i].Document.BookmarkType = docNodesToMerge[0].Document.BookmarkType;
+                    docNodesToMerge[i].Document.OutputPDFVersion = docNodesToMerge[0].Document.OutputPDFVersion;
+                    docNodesToMerge[i].Document.MasterPage = docNodesToMerge[0].Document.MasterPage;
+                    docNodesToMerge[i].Document.MasterPageType = docNodesToMerge[0].Document.MasterPageType;
+                    docNodesToMerge[i].UpdateDb();
+                    docNodesToMerge[i].Document.UpdateDb();
                 }
             }
 
-            ((PubNode)docNodesToMerge[0]).DeleteDb();
+            docNodesToMerge[0].DeleteDb();
             newOutNode.UpdateDb();
             publicationNode.LogLogicalMergeAuditTrail();
             return true;

@@ -96,7 +96,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 if ((node is ISlipNode || node is ITabNode || node is INodeCoverPageNode || (node is ICoverNode)) && Publication.IsHybrid)
                 {
                     // delete the slip/marker
-                    ((IWCFObject<IpubNode>)node).DeleteDb();
+                    node.DeleteDb();
                 }
 
                 if (node is ITableNode)
@@ -106,17 +106,17 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     if (tableObject != null)
                     {
                         tableNode.TableContent.Table = tableObject;
-                        ((IWCFObject<IpubToccontent>)tableNode.TableContent).UpdateDb();
+                        tableNode.TableContent.UpdateDb();
                     }
                     else
                     {
-                        ((IWCFObject<IpubNode>)tableNode).DeleteDb();
+                        tableNode.DeleteDb();
                     }
                 }
                 if (Publication.IsHybrid)
                 {
                     node.Volume = volume;
-                    ((IWCFObject<IpubNode>)node).UpdateDb();
+                    node.UpdateDb();
                 }
             }
         }
@@ -147,7 +147,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             // The root is cloned with ID -1 so it counts as new, and it is set as the publication
             // root before the walk, because later lookups go through Publication.RootNode.
             IPubNode newRootNode = Publication.RootNode.Clone();
-            ((IIdObject)newRootNode).ID = -1;
+            newRootNode.ID = -1;
             newRootNode.Publication = Publication; // because IOutlineNode is FirstDoc with no publication and IPublication has it customit.publication as null			
             Publication.RootNode = newRootNode;	// need to set otherwise exception in foreach method
 
@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                         // The document row is inserted before the node so the node can point to
                         // it.
                         if (newnode.Document != null)
-                            ((IWCFObject<IpubDocument>)newnode.Document).InsertDb();
+                            newnode.Document.InsertDb();
                         break;
 
                     // In hybrid publications, topic markers and node cover pages are removed from
@@ -237,7 +237,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 }
 
                 newnode.Volume = volume;
-                ((IWCFObject<IpubNode>)newnode).InsertDb();
+                newnode.InsertDb();
 
                 // In a merged section, the section and all its merged documents get the section's
                 // document ID as merge target. That ID only exists after the insert above.
@@ -245,13 +245,13 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 {
                     foreach (IDocumentNode mergedNode in ((IOutlineNode)newnode).GetMergedDocumentNodes())
                     {
-                        ((IPubNode)mergedNode).Document.MergeTarget =
+                        mergedNode.Document.MergeTarget =
                             newnode.Document.ID;
-                        ((IWCFObject<IpubDocument>)((IPubNode)mergedNode).Document).UpdateDb();
+                        ((mergedNode).Document).UpdateDb();
                     }
 
                     newnode.Document.MergeTarget = newnode.Document.ID;
-                    ((IWCFObject<IpubDocument>)newnode.Document).UpdateDb();
+                    newnode.Document.UpdateDb();
                 }
 
                 newnode = newnode.NextNode;
@@ -372,7 +372,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                             IPubNode woinkyNodeMatch = Publication.RootNode.NextNode;
                             for (; woinkyNodeMatch != null; woinkyNodeMatch = woinkyNodeMatch.NextNode)
                             {
-                                if (woinkyNodeMatch.Tag != null && ((IIdObject)originalNode).ID == (long)woinkyNodeMatch.Tag)
+                                if (woinkyNodeMatch.Tag != null && originalNode.ID == (long)woinkyNodeMatch.Tag)
                                     break;
                             }
 
@@ -385,12 +385,12 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                                 continue;
                             }
 
-                            currentTableNode.TableContent.ReferenceObjectKey = ((IIdObject)woinkyNodeMatch).ID;
+                            currentTableNode.TableContent.ReferenceObjectKey = woinkyNodeMatch.ID;
                         }
 
-                        ((IWCFObject<IpubToccontent>)currentTableNode.TableContent).InsertDb();
+                        currentTableNode.TableContent.InsertDb();
                         currentTableNode.Volume = volume;
-                        ((IWCFObject<IpubNode>)currentTableNode).InsertDb();
+                        currentTableNode.InsertDb();
                     }
                     else
                     {
@@ -407,7 +407,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                             continue;
                         }
                         cn.Volume = volume;
-                        ((IWCFObject<IpubNode>)cn).InsertDb();
+                        cn.InsertDb();
                     }
                 }
                 newnode = newnode.NextNode;

@@ -9,7 +9,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
     [Flags]
     public enum EctdImportModuleInfo
     {
-        Regional = (int)ModuleBits.Regional,
-        ICH = (int)ModuleBits.Ich
+        Regional = ModuleBits.Regional,
+        ICH = ModuleBits.Ich
     }
 }

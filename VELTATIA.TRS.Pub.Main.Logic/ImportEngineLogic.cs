@@ -416,7 +416,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
         public void DetachWorkerProcess()
         {
             if (_worker != null)
-                ((IDisposable)_worker).Dispose();
+                _worker.Dispose();
             _worker = null;
         }
 

@@ -54,8 +54,8 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 
                 // The document row goes in first so that the node row can point at it.
                 if (newNode.Document != null)
-                    ((IWCFObject<IpubDocument>)newNode.Document).InsertDb();
-                ((IWCFObject<IpubNode>)newNode).InsertDb();
+                    newNode.Document.InsertDb();
+                newNode.InsertDb();
 
                 RecImportNodes(xmlNode, newNode, false);
             }

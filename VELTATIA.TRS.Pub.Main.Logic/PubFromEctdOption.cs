@@ -11,8 +11,8 @@ namespace VELTATIA.TRS.Pub.Main.Logic
     [Flags]
     public enum PubFromEctdOption
     {
-        REMOVE_EMPTY_OUTLINES = (int)PubFromEctdOptionBits.LeaveEmptyOutline,
-        NO_PDF_MIGRATE = (int)PubFromEctdOptionBits.PdfRenditionOnly,
-        NO_VLM_MIGRATE = (int)PubFromEctdOptionBits.NotMigrateLinks
+        REMOVE_EMPTY_OUTLINES = PubFromEctdOptionBits.LeaveEmptyOutline,
+        NO_PDF_MIGRATE = PubFromEctdOptionBits.PdfRenditionOnly,
+        NO_VLM_MIGRATE = PubFromEctdOptionBits.NotMigrateLinks
     }
 }

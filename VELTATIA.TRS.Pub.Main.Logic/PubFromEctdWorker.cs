@@ -540,7 +540,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     {
                         ServiceHelper.AuditTrailService.AuditAsync(new TrsHistory(_customObject.Publication.ID, 8,
                     "AuditTrail.Publication.CreatedFromEctd.2",
-                    ((INamedObject)_customObject.Publication).Name, appList));
+                    _customObject.Publication.Name, appList));
                     }
 
                     // This counts the root's children after cleanup, so a run that made only empty
@@ -648,7 +648,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 foreach (IPubNode node in parent.ChildNodes)
                 {
                     if (node is IOutlineNode &&
-                        ((INamedObject)node).Name == title &&
+                        node.Name == title &&
                         node.NodeNumber == nodeNbr)
                     {
                         currentNode = node as IOutlineNode;
@@ -669,7 +669,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     if (folder.FolderType == FolderType.MAINTITLE && parent.NodeNumber == nodeNbr)
                         currentNode.NodeNumber = String.Empty;
                     else currentNode.NodeNumber = nodeNbr;
-                    ((INamedObject)currentNode).Name = title;
+                    currentNode.Name = title;
                     if (folder.FolderType == FolderType.MAINTITLE)
                         currentNode.SortOrder = folderSortOrder.Value;
                     else currentNode.SortOrder = sortOrder;
@@ -892,7 +892,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                                         // empty node number, so later leaves in the same subfolder
                                         // reuse the node made by the first.
                                         if (node is IOutlineNode &&
-                                            ((INamedObject)node).Name == sCurrent &&
+                                            node.Name == sCurrent &&
                                             node.NodeNumber == string.Empty)
                                         {
                                             newNode = node as IOutlineNode;
@@ -905,7 +905,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                                         SetStatusMessage("Creating Outline Node for Subfolder: " + sCurrent, MessageSeverity.Information);
                                         newNode = CreateOutlineNode();
                                         newNode.NodeNumber = string.Empty;
-                                        ((INamedObject)newNode).Name = sCurrent;
+                                        newNode.Name = sCurrent;
                                         newNode.SortOrder = 1.0;
                                         newNode.Volume = volume;
                                         newNode.OutputMapping = string.Format("{0}\\{1}", curNode.OutputMapping, sCurrent);
@@ -1298,7 +1298,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     GetOutputMappingAndShortTitleFromLeaf(leaf.HRef, out outMap, out shTitle);
                     // A document counts as a duplicate only when its name, output mapping, short
                     // title and rendition ID all match.
-                    if (((INamedObject)node).Name == leaf.Name
+                    if (node.Name == leaf.Name
                         && StringHelper.Equals(node.OutputMapping, outMap, true)
                         && StringHelper.Equals(node.ShortTitle, shTitle, true)
                         && leaf.DmsRendition != null
@@ -1314,7 +1314,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     string outMap;
                     string shTitle;
                     GetOutputMappingAndShortTitleFromLeaf(leaf.HRef, out outMap, out shTitle);
-                    if (((INamedObject)node).Name == leaf.Name
+                    if (node.Name == leaf.Name
                         && StringHelper.Equals(node.OutputMapping, outMap, true)
                         && StringHelper.Equals(node.ShortTitle, shTitle, true))
                     {
@@ -1401,7 +1401,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     return;
                 }
 
-                _linkGroupId = ((IdObject)vlmLinkGroup).ID;
+                _linkGroupId = vlmLinkGroup.ID;
             }
 
             var linkGroupType = "EXCTDXP\\SubmissionKey\\" + subId; //Submission key
@@ -1487,7 +1487,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 {
                     return;
                 }
-                _bookmarkGroupId = ((IdObject)vlmBookmarkGroup).ID;
+                _bookmarkGroupId = vlmBookmarkGroup.ID;
             }
 
             var bookmarkGroupType = "EXCTDXP\\SubmissionKey\\" + subId;

@@ -278,7 +278,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             if (obj is ICategory)
             {
                 ICategory cat = GetCategoryService();
-                ((IWCFObject<IpubExplorer>)cat).DataModel = ((IWCFObject<IpubExplorer>)obj).DataModel;
+                cat.DataModel = ((IWCFObject<IpubExplorer>)obj).DataModel;
                 if (cat.Name != newName)
                 {
                     cat.Name = newName;
@@ -288,7 +288,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             else if (obj is IProduct)
             {
                 var prod = GetProductService();
-                ((IWCFObject<IpubExplorer>)prod).DataModel = ((IWCFObject<IpubExplorer>)obj).DataModel;
+                prod.DataModel = ((IWCFObject<IpubExplorer>)obj).DataModel;
                 if (prod.Name != newName)
                 {
                     prod.Name = newName;
@@ -298,7 +298,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
             else if (obj is IPublicationType)
             {
                 var pubType = GetPublicationTypeService();
-                ((IWCFObject<IpubExplorer>)pubType).DataModel = ((IWCFObject<IpubExplorer>)obj).DataModel;
+                pubType.DataModel = ((IWCFObject<IpubExplorer>)obj).DataModel;
                 if (pubType.Name != newName)
                 {
                     pubType.Name = newName;
@@ -346,15 +346,15 @@ namespace VELTATIA.TRS.Pub.Main.Logic
 
                 // Save coverpage into database
                 if (completedPanelLogic.Publication.CoverPage != null)
-                    ((IWCFObject<IpubCoverpage>)completedPanelLogic.Publication.CoverPage).InsertDb();
+                    completedPanelLogic.Publication.CoverPage.InsertDb();
 
                 // Save default node coverpage into database
                 if (completedPanelLogic.Publication.DefaultNodeCoverPage != null)
-                    ((IWCFObject<IpubCoverpage>)completedPanelLogic.Publication.DefaultNodeCoverPage).InsertDb();
+                    completedPanelLogic.Publication.DefaultNodeCoverPage.InsertDb();
 
                 // Save tab in DB if any.
                 if (completedPanelLogic.Publication.Tab != null)
-                    ((IWCFObject<IpubTab>)completedPanelLogic.Publication.Tab).InsertDb();
+                    completedPanelLogic.Publication.Tab.InsertDb();
 
                 System.Collections.SortedList customVars = null;
 
@@ -375,7 +375,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 if (completedPanelLogic.CustomObject.WizType != Framework.Interface.Enums.WizType.WIZTYPE_BASIC_PHASE)
                 {
                     // inserting the publication
-                    ((IWCFObject<IpubPublication>)completedPanelLogic.Publication).InsertDb();
+                    completedPanelLogic.Publication.InsertDb();
 
                     // Volumes are inserted only when the wizard type is not COA. A COA wizard gets
                     // its single default volume from CreateDefaultVolume further down.
@@ -386,7 +386,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                             //this volume must be assigned a publication
                             vol.Publication = completedPanelLogic.Publication;
 
-                            ((IWCFObject<IpubVolume>)vol).InsertDb();
+                            vol.InsertDb();
                         }
                     }
                 }
@@ -395,7 +395,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 {
                     foreach (ITable table in completedPanelLogic.Publication.Tables)
                     {
-                        ((IWCFObject<IpubToc>)table).InsertDb();
+                        table.InsertDb();
                     }
                 }
 
@@ -455,12 +455,12 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                         throw;
                     }
 
-                    ((IWCFObject<IpubPublication>)completedPanelLogic.Publication).UpdateDb();
+                    completedPanelLogic.Publication.UpdateDb();
                 }
 
                 if (completedPanelLogic.CustomObject.WizType == Framework.Interface.Enums.WizType.WIZTYPE_BASIC_PHASE)
                 {
-                    ((IWCFObject<IpubPublication>)completedPanelLogic.Publication).UpdateDb();
+                    completedPanelLogic.Publication.UpdateDb();
                 }
 
                 // Volume tables and the new publication's privileges are created only for wizard

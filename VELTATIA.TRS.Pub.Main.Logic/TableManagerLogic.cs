@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                             }
                             // An ID of zero marks an entry that has no stored row yet, so it is
                             // inserted; any other ID updates the existing row.
-                            if(nextEntry.ID == (long)0)
+                            if(nextEntry.ID == 0)
                             {
                                 nextEntry.InsertDb();
                             }

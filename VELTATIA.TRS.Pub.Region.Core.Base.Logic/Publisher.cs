@@ -4520,7 +4520,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 
             try
             {
-                linearize = (bool)_pubOptions.PdfWebOptimization;
+                linearize = _pubOptions.PdfWebOptimization;
             }
             catch(Exception e)
             {

@@ -430,11 +430,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                     Common.PDF.Interface.IBookmark addedBookmark = null;
                     if (leftPaddingValue > leftPaddingValuePre)
                     {
-                        parentHashValue = (Common.PDF.Interface.IBookmark)currBookmark;
+                        parentHashValue = currBookmark;
                     }
                     else if (leftPaddingValue == leftPaddingValuePre)
                     {
-                        parentHashValue = (Common.PDF.Interface.IBookmark)currBookmark.Parent;
+                        parentHashValue = currBookmark.Parent;
                     }
                     else if (leftPaddingValue < leftPaddingValuePre)
                     {

@@ -41,7 +41,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             {
                 try
                 {
-                    return GetTabProcessor(_job, ((IPubTemplate)_targetPub.Tab.TabTemplate).Document, _targetPub.Tab.TabTemplate.Height, _targetPub.Tab.TabTemplate.Width, _logWriter);
+                    return GetTabProcessor(_job, _targetPub.Tab.TabTemplate.Document, _targetPub.Tab.TabTemplate.Height, _targetPub.Tab.TabTemplate.Width, _logWriter);
                 }
                 catch (Exception e)
                 {
@@ -304,21 +304,21 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                 {
                     case NodeType.BackCoverNode:
                         if ((node as INodeCoverPageNode).CountAsPage)
-                            return _counterMap[((IIdObject)node).ID];
+                            return _counterMap[node.ID];
                         break;
                     case NodeType.PageNode:
-                        return _counterMap[((IIdObject)node).ID];
+                        return _counterMap[node.ID];
                     case NodeType.ArticleNode:
                         if ((node as IOutlineNode).Document != null)
-                            return _counterMap[((IIdObject)node).ID];
+                            return _counterMap[node.ID];
                         break;
                     case NodeType.FrontCoverNode:
                         if (node.Publication.CoverPage.CountAsPage)
-                            return _counterMap[((IIdObject)node).ID];
+                            return _counterMap[node.ID];
                         break;
                     case NodeType.TablePageNode:
                         if (node.Publication.PubOptions.CountTablePage)
-                            return _counterMap[((IIdObject)node).ID];
+                            return _counterMap[node.ID];
                         break;                   
                 }
             }
@@ -383,7 +383,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                                 return false;
                             }
 
-                            if (_targetPub.OutPutLocation != null && ((INamedObject)_targetPub).Name != null)
+                            if (_targetPub.OutPutLocation != null && _targetPub.Name != null)
                             {
                                 //generate word tabs file
                                 if (!tabProc.GenerateWordTab(pdfPath))

@@ -899,7 +899,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             IBookmark parentBookmark;
             // Ancestors are created first, up to but not including the root node. This keeps the
             // bookmark nesting the same as the outline.
-            if ((object)parentNode.ParentNode != null && (object)parentNode.ParentNode != _targetPub.RootNode)
+            if (parentNode.ParentNode != null && parentNode.ParentNode != _targetPub.RootNode)
                 parentBookmark = CreatePubStructBookmarks(doc, parentNode.ParentNode as IOutlineNode, root, ref createdStructs);
             else
                 parentBookmark = root;
@@ -914,7 +914,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
             }
             // A node from another volume gets placeholder text, with $name$ replaced by the
             // evaluated name.
-            if ((object)parentNode.Volume != _targetVol)
+            if (parentNode.Volume != _targetVol)
                 name = _targetPub.PubOptions.PlaceHolderBookmarkText.Replace("$name$", name);
             IPubNode firstDocNode = parentNode.GetFirstDocumentChildNodeInVol(true, true, _targetVol);
             if (firstDocNode == null) Log.Debug("COULDN'T GET PHYSICAL CHILD");

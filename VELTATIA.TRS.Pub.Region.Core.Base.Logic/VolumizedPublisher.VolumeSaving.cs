@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                         // never refers to a version that does not exist yet.
                         _targetVol.OutputDmsRendition = output;
 
-                        ((IWCFObject<IpubVolume>)_targetVol).UpdateDb();
+                        _targetVol.UpdateDb();
 
                         // Template publications have no publication type or product, so their
                         // audit entry leaves those names out.
@@ -194,7 +194,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                             rep.FileCheckInWithPath(curFile, _tmpPsPath, jdfContentType, ver);
 
                             _targetVol.PrinterOutputDmsRendition = DmsRenditionService.GetByDmsContent(new DmsContent(curFile, jdfContentType));
-                            ((IWCFObject<IpubVolume>)_targetVol).UpdateDb();
+                            _targetVol.UpdateDb();
 
                             if (_targetVol.Publication.IsTemplate)
                             {
@@ -250,7 +250,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                                 }
 
                                 _targetVol.PrinterOutputDmsRendition = DmsRenditionService.GetByDmsContent(new DmsContent(curFile, jobContentType));
-                                ((IWCFObject<IpubVolume>)_targetVol).UpdateDb();
+                                _targetVol.UpdateDb();
 
                                 if (_targetVol.Publication.IsTemplate)
                                 {
@@ -300,7 +300,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                                 }
 
                                 _targetVol.PrinterOutputDmsRendition = DmsRenditionService.GetByDmsContent(new DmsContent(curFile, psContentType));
-                                ((IWCFObject<IpubVolume>)_targetVol).UpdateDb();
+                                _targetVol.UpdateDb();
 
                                 if (_targetVol.Publication.IsTemplate)
                                 {
@@ -417,7 +417,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                         IDmsRendition output = DmsRenditionService.GetByDmsContent(content);
 
                         _targetVol.OutputDmsRendition = output;
-                        ((IWCFObject<IpubVolume>)_targetVol).UpdateDb();
+                        _targetVol.UpdateDb();
 
                         if (_targetVol.Publication.IsTemplate)
                         {
@@ -562,7 +562,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                     {
                         // Math.Round runs before the integer conversion, so "9.75" becomes 97500
                         // and does not lose a fraction to truncation.
-                        size = Convert.ToInt32(Math.Round(helper.ToDouble(_targetPub.XrefFontSize) * (double)10000));
+                        size = Convert.ToInt32(Math.Round(helper.ToDouble(_targetPub.XrefFontSize) * 10000));
                     }
                     catch (Exception ex)
                     {
@@ -591,7 +591,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                     int orient = pdfPage.Orientation;
                     // Inches go to points (times 72) and then to stamp units (times 10000), so 0.5
                     // inch becomes 0.5 * 72 * 10000 = 360000.
-                    int over = Convert.ToInt32(overMargin * (double)72 * 10000);
+                    int over = Convert.ToInt32(overMargin * 72 * 10000);
 
                     // The label takes the page rotation, so it reads the same way as the page
                     // content.

@@ -167,7 +167,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
             var tab = ixp3Common.ImportTab();
             if (tab != null)
                 Publication.Tab = tab;
-            ((IWCFObject<IpubPublication>)Publication).UpdateDb();
+            Publication.UpdateDb();
             ImportEngineLogic.HandleProcessCancellation();
 
             ImportNodes(StandardDoc.NodesNode, Publication.RootNode, ixp3Common);
@@ -179,7 +179,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
                 if (tableNode == null || tableNode.TableContent == null) continue;
                 tableNode.TableContent.ReferenceObjectKey = ImportEngineLogic.GetNewReferenceObjectKey(
                     tableNode.TableContent.ReferenceObjectKey, tableNode.TableType, Publication);
-                ((IWCFObject<IpubToccontent>)tableNode.TableContent).UpdateDb();
+                tableNode.TableContent.UpdateDb();
             }
             ImportEngineLogic.ImportTablesForImportedPublication(Publication);
         }
@@ -213,7 +213,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
                 newNode.SortOrder = sortOrder += 1;
 
                 ((PubNodeCollection)parentNode.ChildNodes).Add(newNode);
-                ((IWCFObject<IpubNode>)newNode).InsertDb();
+                newNode.InsertDb();
 
                 ImportNodes(xmlNode, newNode, ixp3Common);
             }

@@ -91,7 +91,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
             // cancellation is checked between the two phases.
             ImportPublication();
 
-            ((IWorkerProcessHelper)_importEngine.ImportEngineLogic).HandleProcessCancellation();
+            _importEngine.ImportEngineLogic.HandleProcessCancellation();
 
             // Volumes are created first inside ImportNodes so that node volume keys can be
             // resolved while nodes are built.
@@ -559,7 +559,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
                 StandardDoc.CreateAttribute(stdChild, "volumeKey", GetVolumeKey(child));
                 standardNode.AppendChild(stdChild);
 
-                ((IWorkerProcessHelper)_importEngine.ImportEngineLogic).HandleProcessCancellation();
+                _importEngine.ImportEngineLogic.HandleProcessCancellation();
 
                 // Recursion follows document order, so the current volume key flows from earlier
                 // nodes to later ones.
@@ -803,7 +803,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
                 {
                     volumeNumber = node.Attributes["Name"].Value;
 
-                    ((IWorkerProcessHelper)_importEngine.ImportEngineLogic).HandleProcessCancellation();
+                    _importEngine.ImportEngineLogic.HandleProcessCancellation();
 
                     StandardDoc.CreateVolume(volumeNumber, hasToC, stdVolType, stdStyleKey, stdMasterPageKey);
                 }

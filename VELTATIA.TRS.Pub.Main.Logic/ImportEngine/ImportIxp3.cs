@@ -111,14 +111,14 @@ namespace VELTATIA.TRS.Pub.Main.Logic.ImportEngine
 
                 _xmlDoc = new XmlDocument();
                 _xmlDoc.Load(strFileName);
-                ((IWorkerProcessHelper)_importEngine.ImportEngineLogic).HandleProcessCancellation();
+                _importEngine.ImportEngineLogic.HandleProcessCancellation();
 
                 //Determine which IXP mode we are in and create objects to handle it
                 this.Ixp3Common = ImportIxp3Logic.CreateIxp3Common(this.StandardDoc, _xmlDoc, _importEngine.Publication);
                 // The common helper joins the worker process only when one is attached, so
                 // cancellation reaches node import.
-                if (((IWorkerProcessHelper)this._importEngine.ImportEngineLogic).AttachedWorkerProcess != null)
-                    ((IWorkerProcessHelper)this._importEngine.ImportEngineLogic).AttachedWorkerProcess.AttachToHelperObjects(new IWorkerProcessHelper[] { this.Ixp3Common }, false);
+                if (this._importEngine.ImportEngineLogic.AttachedWorkerProcess != null)
+                    this._importEngine.ImportEngineLogic.AttachedWorkerProcess.AttachToHelperObjects(new IWorkerProcessHelper[] { this.Ixp3Common }, false);
                 // Nodes are imported before publication settings, the reverse of the IXP 1.0
                 // order.
                 this.Ixp3Common.ImportNodesFromXml();

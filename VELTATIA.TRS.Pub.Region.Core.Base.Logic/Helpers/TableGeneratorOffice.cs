@@ -274,7 +274,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                     }
 
                     //this string parser instance is used to get a list of the levels from the string that was just validated as being well-formatted
-                    IStringParser parser = (IStringParser)this.GetStringParser();
+                    IStringParser parser = this.GetStringParser();
 
                     //converts hte string into an arraylist and checks to make sure the information is valid.
                     ArrayList levelslist = parser.ParseLevelStringWithSpaces(levels);

@@ -312,7 +312,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Helpers
                 xmlData.Properties.Visible = false;
                 xmlData.Properties.Size = "8";
                 xmlData.Text = XmlInformationID + xDoc.InnerXml;
-                var newParagraph = new Paragraph((OpenXmlElement)xmlData.Handle);
+                var newParagraph = new Paragraph(xmlData.Handle);
                 // The appended paragraph becomes the document's last paragraph, which
                 // RetrieveXmlFromWord relies on.
                 VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables.OpenXMLParagraph appendedParagraph = tableMainPart.AddParagraph(newParagraph);

@@ -1056,7 +1056,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.JobTicket
 
             // A single carriage return byte separates the saved ticket from the PDF bytes that
             // follow it.
-            byte[] delim = { (byte)13 };
+            byte[] delim = { 13 };
             writer.Write(delim);
 
             FileStream fileIn = File.OpenRead(pdfPath);

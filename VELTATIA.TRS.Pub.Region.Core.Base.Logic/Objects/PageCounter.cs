@@ -73,7 +73,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects
 
             pC.SectionPageNum = GetSectionPageNumber(node);
 
-            pC.DocPageCount = (int)noPages;
+            pC.DocPageCount = noPages;
             // Each node's document starts counting at its own page 1.
             pC.DocPageStarter.Add(node.ID, 1);
             if (node.GetDocument() != null)
@@ -137,9 +137,9 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Objects
                                 // The file extension comes from the DMS volume that holds the
                                 // file, so the same content type can map differently per volume.
                                 VELTATIA.TRS.WCF.DMS.Domain.DmsVolume volume = ServiceHelper.DmsManager.GetDmsVolumeFromFullPath(dmsFile.FullPath);
-                                docDosExt = ((IDmsRepositoryCore)dmsMetaRepository).VolumeContentType2DosExt(volume, contentType);
+                                docDosExt = dmsMetaRepository.VolumeContentType2DosExt(volume, contentType);
                                 string temppdffile = GetPublisherTempFilePath(docDosExt, null, null);
-                                ((IDmsRepositoryCore)dmsMetaRepository).FileGetFileWithContentType(dmsFile, contentType, temppdffile, null);
+                                dmsMetaRepository.FileGetFileWithContentType(dmsFile, contentType, temppdffile, null);
                                 return temppdffile;
                             }
                         }

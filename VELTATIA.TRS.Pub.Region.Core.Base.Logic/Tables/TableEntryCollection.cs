@@ -903,7 +903,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tables
 				if (!_retreived)
 				{
 					_dsTableEntries =
-						GetDbTableEntryNodesRepository().GetTableEntryNodesByTableNode(((DataDomain.IIdObject)OwnerTable).ID);
+						GetDbTableEntryNodesRepository().GetTableEntryNodesByTableNode(OwnerTable.ID);
 
 					if (_dsTableEntries != null && _dsTableEntries.Tables != null 
 						&& _dsTableEntries.Tables.Count > 0 && _dsTableEntries.Tables[0].Rows != null 

@@ -667,12 +667,12 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Tabs
             {
                 if (Document != null)
                 {
-                    ((IDisposable)Document).Dispose();
+                    Document.Dispose();
                 }
 
                 if (_application != null)
                 {
-                    ((IDisposable)_application).Dispose();
+                    _application.Dispose();
                 }
             }
             

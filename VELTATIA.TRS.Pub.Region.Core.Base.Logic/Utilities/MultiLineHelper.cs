@@ -203,7 +203,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
             // narrow or wide letter makes the guess less accurate. GetNumCharsInWidth corrects it.
             var symWidth = pdfText.GetWidthOfText(curText[0].ToString());
             // A first character of zero width would divide by zero here.
-            var numCharsInWidth = (int)(width / symWidth);
+            var numCharsInWidth = (width / symWidth);
 
             // Change default break index to account for percentage 1st line occupied
             breakIdx = GetBreakIndex(breakIdx, numCharsInWidth);
@@ -384,8 +384,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.Utilities
                         // The work around then is to statically change the breaking
                         // factor to half of the size of the string so that we will
                         // almost always match against a sep index.
-                        if (numBetweenBreak >= (int)(actVal / 2))
-                            numBetweenBreak = (int)(actVal / 2);
+                        if (numBetweenBreak >= (actVal / 2))
+                            numBetweenBreak = (actVal / 2);
 
                         // Later overflows keep the spacing set here.
                         broke = true;

@@ -7,6 +7,6 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Enums
     /// </summary>
     public enum eAuditTrailEventType
     {
-        Publication = (int)SubjectType.INT_PUBLICATION
+        Publication = SubjectType.INT_PUBLICATION
     }
 }
