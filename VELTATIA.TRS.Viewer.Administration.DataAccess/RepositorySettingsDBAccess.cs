@@ -180,7 +180,7 @@ namespace VELTATIA.TRS.Viewer.Administration.DataAccess
 
         private static object Flag(bool? value)
         {
-            return value.HasValue ? (object)(value.Value ? 1 : 0) : DBNull.Value;
+            return value.HasValue ? (value.Value ? 1 : 0) : DBNull.Value;
         }
 
         private static DbParameter P(string name, object value)

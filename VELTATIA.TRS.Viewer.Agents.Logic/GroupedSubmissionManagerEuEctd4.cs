@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         /// </summary>
         public override Ectd4Submission CopyToEctd4SubmissionFromRegionSubmisson(Ectd4Submission priSubmission)
         {
-            return ((Submission)priSubmission).CopyTo<Submission, EuEctd4Submission>();
+            return priSubmission.CopyTo<Submission, EuEctd4Submission>();
         }
     }
 }

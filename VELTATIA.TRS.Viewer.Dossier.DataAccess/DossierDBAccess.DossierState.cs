@@ -506,7 +506,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                             dossier = new DossierItem
                             {
                                 Name = Convert.ToString(r["DossierName"]),
-                                Id = (long)key,
+                                Id = key,
                                 Region = Convert.ToString(r["Region"]),
                                 DossierType = Convert.ToString(r["DossierType"]),
                                 Repository = repo

@@ -244,12 +244,12 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     paraList.Add(new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter
                     {
                         Name = "NPRDOSSIERKEY",
-                        Value = nonPriSubInfo.DossierKey > 0 ? nonPriSubInfo.DossierKey : (object)System.DBNull.Value
+                        Value = nonPriSubInfo.DossierKey > 0 ? nonPriSubInfo.DossierKey : System.DBNull.Value
                     });
                     paraList.Add(new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter
                     {
                         Name = "NPRSUBKEY",
-                        Value = nonPriSubInfo.SequenceKey > 0 ? nonPriSubInfo.SequenceKey : (object)System.DBNull.Value
+                        Value = nonPriSubInfo.SequenceKey > 0 ? nonPriSubInfo.SequenceKey : System.DBNull.Value
                     });
                     paraList.Add(new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter
                     {
@@ -460,12 +460,12 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     paraList.Add(new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter
                     {
                         Name = "NPRDOSSIERKEY",
-                        Value = sub.DossierKey > 0 ? sub.DossierKey : (object)System.DBNull.Value
+                        Value = sub.DossierKey > 0 ? sub.DossierKey : System.DBNull.Value
                     });
                     paraList.Add(new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter
                     {
                         Name = "NPRSUBKEY",
-                        Value = sub.SequenceKey > 0 ? sub.SequenceKey : (object)System.DBNull.Value
+                        Value = sub.SequenceKey > 0 ? sub.SequenceKey : System.DBNull.Value
                     });
                     paraList.Add(new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter
                     {

@@ -516,9 +516,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             parameterList.Add(new DbParameter { Name = Util.Const.ColumName.LAST_UPDATE_TIME, Value = Util.DotnetDateToSqlDate(submission.LastModifiedDate) });
             parameterList.Add(new DbParameter { Name = Util.Const.ColumName.LAST_MODIFIED_DATE, Value = Util.DotnetDateToSqlDate(submission.LastModifiedDate) });
             // Missing object ids and dossier type are stored as NULL, not as empty strings.
-            parameterList.Add(new DbParameter { Name = Util.Const.ColumName.IND_INDEX, Value = submission.IndexObjectId != null ? (object)submission.IndexObjectId : DBNull.Value });
-            parameterList.Add(new DbParameter { Name = Util.Const.ColumName.IND_REGIONAL, Value = submission.RegionalObjectId != null ? (object)submission.RegionalObjectId : DBNull.Value });
-            parameterList.Add(new DbParameter { Name = Util.Const.ColumName.DOSSIER_TYPE, Value = submission.DossierType != null ? (object)submission.DossierType : DBNull.Value });
+            parameterList.Add(new DbParameter { Name = Util.Const.ColumName.IND_INDEX, Value = submission.IndexObjectId != null ? submission.IndexObjectId : DBNull.Value });
+            parameterList.Add(new DbParameter { Name = Util.Const.ColumName.IND_REGIONAL, Value = submission.RegionalObjectId != null ? submission.RegionalObjectId : DBNull.Value });
+            parameterList.Add(new DbParameter { Name = Util.Const.ColumName.DOSSIER_TYPE, Value = submission.DossierType != null ? submission.DossierType : DBNull.Value });
 
             string subQuery = string.Format(" where ((SELECT COUNT({0}) FROM {1} WHERE {2} = {3} AND {4} = ?) = 0)"
                                                 , Util.Const.ColumName.SUBMISSION_KEY

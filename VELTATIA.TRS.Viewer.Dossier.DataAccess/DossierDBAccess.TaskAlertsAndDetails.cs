@@ -164,13 +164,13 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
         {
             var value = GetRowValue(row, columnName);
             // Null or DBNull becomes null; anything else goes through Util.Db2Long.
-            return value == DBNull.Value || value == null ? (long?)null : Util.Db2Long(value);
+            return value == DBNull.Value || value == null ? null : Util.Db2Long(value);
         }
 
         private static DateTime? GetNullableDateTime(DataRow row, string columnName)
         {
             var value = GetRowValue(row, columnName);
-            return value == DBNull.Value || value == null ? (DateTime?)null : Convert.ToDateTime(value);
+            return value == DBNull.Value || value == null ? null : Convert.ToDateTime(value);
         }
 
         public void UpsertTaskNotificationQueue(TaskNotificationQueueItem item)

@@ -38,14 +38,14 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 				DossierKey = row["dossierkey"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["dossierkey"]),
 				SubmissionNumber = row["submissionNumber"]?.ToString(),
 				SubmissionKey = (!row.Table.Columns.Contains("SubmissionKey") || row["SubmissionKey"] == DBNull.Value)
-					? (long?)null
+					? null
 					: Convert.ToInt64(row["SubmissionKey"]),
 				DossierName = row.Table.Columns.Contains("DossierName") ? row["DossierName"]?.ToString() : null,
 				DossierType = seqDossierType,
 				ArchivePath = row.Table.Columns.Contains("ArchivePath") ? row["ArchivePath"]?.ToString() : null,
 				ArchiveType = row.Table.Columns.Contains("ArchiveType") ? row["ArchiveType"]?.ToString() : null,
 				ValidationKey = (!row.Table.Columns.Contains("ValidationKey") || row["ValidationKey"] == DBNull.Value)
-					? (long?)null
+					? null
 					: Convert.ToInt64(row["ValidationKey"]),
 				ValidationStatus = row.Table.Columns.Contains("ValidationStatus")
 					? row["ValidationStatus"]?.ToString()
@@ -59,10 +59,10 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 				Leader = row["leader"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["leader"]),
 				Delegator = row["delegator"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["delegator"]),
 				Priority = row["priority"] == DBNull.Value
-					? (TaskPriority?)null
+					? null
 					: (TaskPriority)Convert.ToInt32(row["priority"]),
 				Category = row["category"] == DBNull.Value
-					? (TaskCategory?)null
+					? null
 					: (TaskCategory)Convert.ToInt32(row["category"]),
 				Status = row["status"]?.ToString(),
 				RfiLinkId = row["rfilinkid"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["rfilinkid"]),
@@ -84,7 +84,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 				AssignTo = row["assignto"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["assignto"]),
 				AttachmentId = row["attachmentid"] == DBNull.Value ? (long?)null : Convert.ToInt64(row["attachmentid"]),
 				Priority = row["priority"] == DBNull.Value
-					? (TaskPriority?)null
+					? null
 					: (TaskPriority)Convert.ToInt32(row["priority"]),
 				Status = row["status"]?.ToString()
 			};

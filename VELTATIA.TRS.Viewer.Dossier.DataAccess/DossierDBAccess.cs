@@ -172,13 +172,13 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
 
 			_log.Error("Process insert new dossier");
 			//Check if the dossier is connection or NEE
-			int? repositoryKey = dossier.Repository?.Key == 0 ? null : (int?)dossier.Repository?.Key;
+			int? repositoryKey = dossier.Repository?.Key == 0 ? null : dossier.Repository?.Key;
 			if (repositoryKey != null)
 			{
 				dossier.Stage = DossierStage.NEE;
 			}
 
-			int? collaborationKey = (int?)dossier.Connection?.Key == 0 ? null : (int?)dossier.Connection?.Key;
+			int? collaborationKey = dossier.Connection?.Key == 0 ? null : dossier.Connection?.Key;
 			if (collaborationKey != null)
 			{
 				dossier.Stage = DossierStage.Ectd;

@@ -302,7 +302,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             }
             // If no format applied or the formatted title came out empty, the folder's own Title
             // is used.
-            if (string.IsNullOrEmpty(folderTitle)) folderTitle = ((Content)metadataFolder).Title;
+            if (string.IsNullOrEmpty(folderTitle)) folderTitle = metadataFolder.Title;
             return folderTitle;
         }
 

@@ -421,7 +421,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
             node.ModuleNumber = leafNode.Module;
             node.LeafId = leafNode.LeafId;
 
-            node.SubmissionKey = (long)submission.SubmissionKey;
+            node.SubmissionKey = submission.SubmissionKey;
             node.CouCode = leafNode.EctdAttributes["code"];
             node.XlinkHref = leafNode.XlinkHref;
             node.Submission = submission.SequenceNumber;
@@ -504,12 +504,12 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                 if (leafNode.IsReferenceLeaf)
                 {
                     if (submission.Dossier.Submissions.ContainsKey(leafNode.ReferenceSequence))
-                        node.SubmissionKey = (long)submission.Dossier.Submissions[leafNode.ReferenceSequence].SubmissionKey;
+                        node.SubmissionKey = submission.Dossier.Submissions[leafNode.ReferenceSequence].SubmissionKey;
                     else
                     {
                         string[] seqNumbers = { leafNode.ReferenceSequence };
                         var dossier = GetDossierEntityWithPriviledge(submission.Dossier.Repository, leafNode.ReferenceDossier, seqNumbers);
-                        node.SubmissionKey = (long)dossier.Submissions[leafNode.ReferenceSequence].SubmissionKey;
+                        node.SubmissionKey = dossier.Submissions[leafNode.ReferenceSequence].SubmissionKey;
                     }
                     if (leafNode.ReferenceSubmissionKey == 0)
                         leafNode.ReferenceSubmissionKey = node.SubmissionKey;

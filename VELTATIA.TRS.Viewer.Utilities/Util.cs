@@ -109,13 +109,13 @@ namespace VELTATIA.TRS.Viewer.Utilities
         {
             if (IsNull(value)) return null;
             if (value is DateTime date) return date;
-            return DateTime.TryParse(System.Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsed) ? parsed : (DateTime?)null;
+            return DateTime.TryParse(System.Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsed) ? parsed : null;
         }
 
         /// <summary>A date for a query parameter: DateTime.MinValue (no date) becomes DBNull.</summary>
         public static object DotnetDateToSqlDate(DateTime? value)
         {
-            return value == null || value.Value == DateTime.MinValue ? (object)DBNull.Value : value.Value;
+            return value == null || value.Value == DateTime.MinValue ? DBNull.Value : value.Value;
         }
 
         public static object DotnetNullableDateToSqlDate(this DateTime? value)
