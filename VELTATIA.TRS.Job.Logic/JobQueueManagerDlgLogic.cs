@@ -235,7 +235,7 @@ namespace VELTATIA.TRS.Job.Logic
         /// <returns>string</returns>
         public string GetDescription(ITaskLog taskLog)
         {
-            return FormatterService.Value.GetDescription((IJobLogEntry)taskLog);
+            return FormatterService.Value.GetDescription(taskLog);
         }
 
         public IJob GetJobWithID(long id)

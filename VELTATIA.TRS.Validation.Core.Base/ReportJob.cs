@@ -702,7 +702,7 @@ namespace VELTATIA.TRS.Validation.Core.Base
                 IList<IProcessLog> list = _processLogDic[error];
                 foreach (var item in list)
                 {
-                    var args = ((IJobLogEntry)item).Arguments.ToArray();
+                    var args = item.Arguments.ToArray();
                     string subTypeText = GetParameterValue(args[0], "Submission Type");
                     string noSection = GetParameterValue(args[1], "Invalid Section");
                     if (string.IsNullOrEmpty(noSection))

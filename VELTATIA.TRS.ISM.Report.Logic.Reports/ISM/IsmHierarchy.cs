@@ -399,7 +399,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
             {
                 if (_dsGrantedAppDS == null)
                 {
-                    _dsGrantedAppDS = EctdApplication.GetGrantedApplicationDataSet((ISecurityObject)ServiceHelper.LoginService.User, true, false, null);
+                    _dsGrantedAppDS = EctdApplication.GetGrantedApplicationDataSet(ServiceHelper.LoginService.User, true, false, null);
                 }
                 return _dsGrantedAppDS;
             }
@@ -871,7 +871,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.ISM
             {
                 ReportColumn column = new ReportColumn
                 {
-                    Title = (string)this.ReportManager().GetUIResource(resList, dc.ColumnName),
+                    Title = this.ReportManager().GetUIResource(resList, dc.ColumnName),
                     Field = char.ToLower(dc.ColumnName.Replace(" ", "").Replace("/", "")[0]) +
                     dc.ColumnName.Replace(" ", "").Replace("/", "").Substring(1),
                     Width = 200

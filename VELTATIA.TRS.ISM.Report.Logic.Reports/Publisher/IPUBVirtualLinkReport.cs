@@ -744,7 +744,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.Publisher
             foreach (DataColumn column in dtReport.Columns)
             {
                 ReportColumn reportColumn = new ReportColumn();
-                reportColumn.Title = (string)ReportManager().GetUIResource(resourceKeys, column.ColumnName);
+                reportColumn.Title = ReportManager().GetUIResource(resourceKeys, column.ColumnName);
                 // The field name is the column name with spaces and slashes removed and the first
                 // letter lowered. For example, "Source File ID" becomes "sourceFileID",
                 // "Link/Bookmark/Annotation" becomes "linkBookmarkAnnotation" and "Text of the

@@ -156,9 +156,9 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
             {
                 // Criteria are read by position, so their order must match variables 1, 2 and 3
                 // from GetVariables.
-                string appKey = ((object)dataRequest.CriteriaValues[0].Value).ToString();
-                string subKey = ((object)dataRequest.CriteriaValues[1].Value).ToString();
-                string stat = ((object)dataRequest.CriteriaValues[2].Value).ToString();
+                string appKey = dataRequest.CriteriaValues[0].Value.ToString();
+                string subKey = dataRequest.CriteriaValues[1].Value.ToString();
+                string stat = dataRequest.CriteriaValues[2].Value.ToString();
 
                 // Empty application or sequence is rejected here and returned as an error message
                 // by the CustomException handler.
@@ -308,7 +308,7 @@ namespace VELTATIA.TRS.ISM.Report.Logic.Reports.eCTD
                                             .Select(row => new { Application = row["Application"], Sequence = row["Sequence"], Status = row["Status"], CreationDate = row["Creation Date"] });
 
             // Counts the rows left after the view filter.
-            rds.Total = (long)rds.Data.Count();
+            rds.Total = rds.Data.Count();
 
             foreach (var col in rds.Columns)
             {

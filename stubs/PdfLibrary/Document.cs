@@ -469,7 +469,7 @@ namespace VELTATIA.TRS.Common.PDF.Library
                 bottom = top;
                 top = upper;
             }
-            PdfItem Number(int value) => value == Int32.MinValue || value == Int32.MaxValue ? (PdfItem)PdfNull.Value : new PdfReal(value / 10000.0);
+            PdfItem Number(int value) => value == Int32.MinValue || value == Int32.MaxValue ? PdfNull.Value : new PdfReal(value / 10000.0);
             var destination = new PdfArray(Opened, page);
             switch ((fitType ?? string.Empty).ToUpperInvariant())
             {
