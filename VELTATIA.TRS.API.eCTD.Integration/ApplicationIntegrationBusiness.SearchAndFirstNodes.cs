@@ -342,8 +342,7 @@ namespace VELTATIA.TRS.API.eCTD.Integration
             }
 
             app.Submissions = seqDict.Values.ToList();
-            var bResult = M1 && M2 && M3 && M4 && M5;
-            return bResult;
+            return M1 && M2 && M3 && M4 && M5;
         }
         private EctdNodeGroup ConvertToNodeGroupModelFirstNode(IEctdApplication application, INodeGroup nodegroup, string[] modules, string readMode = "")
         {

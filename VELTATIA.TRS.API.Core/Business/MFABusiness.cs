@@ -236,8 +236,7 @@ namespace VELTATIA.TRS.API.Core.Business
                 // Null when the setting is missing or empty; it is passed on unchanged to build
                 // the authenticator URI.
                 string appName = GetStringConfiguration("MFA.AuthenticatorUri");
-                var response = await user.LoadSharedKeyAndQrCodeUriAsync(UserManager, appName);
-                return response;
+                return await user.LoadSharedKeyAndQrCodeUriAsync(UserManager, appName);
             }
             catch (Exception ex)
             {

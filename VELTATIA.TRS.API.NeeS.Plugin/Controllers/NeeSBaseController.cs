@@ -40,8 +40,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Controllers
             {
                 // Plugin configuration is read from the folder of the assembly of the concrete
                 // controller, not from the host's folder.
-                var pluginRoot = Path.GetDirectoryName(GetType().Assembly.Location);
-                return pluginRoot;
+                return Path.GetDirectoryName(GetType().Assembly.Location);
             }
         }
 

@@ -1385,14 +1385,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         protected IUserGroupBusiness CreateUserGroupBusiness(bool isTransaction = false)
         {
             var dao = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object>() { isTransaction });
-            var b = DIContainerAccess.Instance.Resolve<IUserGroupBusiness>(new List<object>() { dao });
-            return b;
+            return DIContainerAccess.Instance.Resolve<IUserGroupBusiness>(new List<object>() { dao });
         }
         protected IGrantedObjectBusiness CreateGrantedObjectBusiness(bool isTransaction = false)
         {
             var dao = DIContainerAccess.Instance.Resolve<IAclEntryDBAccess>(new List<object>() { isTransaction });
-            var b = DIContainerAccess.Instance.Resolve<IGrantedObjectBusiness>(new List<object>() { dao });
-            return b;
+            return DIContainerAccess.Instance.Resolve<IGrantedObjectBusiness>(new List<object>() { dao });
         }
 
         #endregion

@@ -1356,8 +1356,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                 }
 
-                var apps = await Task.FromResult(temp);
-                return apps;
+                return await Task.FromResult(temp);
             }
             catch (Exception e)
             {

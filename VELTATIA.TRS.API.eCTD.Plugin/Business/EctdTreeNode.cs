@@ -111,8 +111,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // by the two-argument Initialize never have a current submission.
                 if (!(Tag is IFolderObject folder)) return null;
                 if (_currentSubmission == null) return null;
-                var f = folder.GetCurrentFolder(_currentSubmission);
-                return f;
+                return folder.GetCurrentFolder(_currentSubmission);
             }
         }
 

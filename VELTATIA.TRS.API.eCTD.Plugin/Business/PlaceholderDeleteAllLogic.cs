@@ -494,8 +494,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             var hasPrivilege = (privileges != null && (privileges.GetPrivilege(AccessPrivileges.Regional) && privileges.GetPrivilege(AccessPrivileges.MedDRA) && privileges.GetPrivilege(AccessPrivileges.WHO) &&
                                     privileges.GetPrivilege(AccessPrivileges.ATC) && privileges.GetPrivilege(AccessPrivileges.UCUM)));
 
-            var check = isOpen && hasPrivilege;
-            return check;
+            return isOpen && hasPrivilege;
         }
 
      

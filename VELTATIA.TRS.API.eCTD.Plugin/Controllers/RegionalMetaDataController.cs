@@ -33,23 +33,19 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
         {
             TrsApplication = () =>
             {
-                var result = PluginPackage.PluginContainer.Resolve<ITrsApplication>();
-                return result;
+                return PluginPackage.PluginContainer.Resolve<ITrsApplication>();
             };
             ApplicationService = () =>
             {
-                var result = PluginPackage.PluginContainer.Resolve<Business.Application>();
-                return result;
+                return PluginPackage.PluginContainer.Resolve<Business.Application>();
             };
             ApplicationExplorerService = () =>
             {
-                var result = PluginPackage.PluginContainer.Resolve<Business.ApplicationExplorer>();
-                return result;
+                return PluginPackage.PluginContainer.Resolve<Business.ApplicationExplorer>();
             };
             EctdFrameworkCommonService = () =>
             {
-                var result = PluginPackage.PluginContainer.Resolve<Business.EctdFrameworkCommon>();
-                return result;
+                return PluginPackage.PluginContainer.Resolve<Business.EctdFrameworkCommon>();
             };
         }
 

@@ -87,8 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 
                 var rows = metaData.GetDescriptiveMetaData(metadataname, metaDataFile, true, parameters);
 
-                var results = rows.ToArray();
-                return results;
+                return rows.ToArray();
             }
             catch (Exception ex)
             {

@@ -110,8 +110,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Models.RecentDossier
             registry = GetRegistryFactory().CreateRegistry(UserLogonFactoryKey);
             var userKey = registry.Users.OpenSubKey(user, false) ?? registry.Users.CreateSubKey(user);
             var widgetSettings = userKey.OpenSubKey(DossierWidgetsKey, false) ?? userKey.CreateSubKey(DossierWidgetsKey);
-            var recent = widgetSettings.OpenSubKey(RecentDossierName, false) ?? widgetSettings.CreateSubKey(RecentDossierName);
-            return recent;
+            return widgetSettings.OpenSubKey(RecentDossierName, false) ?? widgetSettings.CreateSubKey(RecentDossierName);
         }
 
         public void Dispose()
