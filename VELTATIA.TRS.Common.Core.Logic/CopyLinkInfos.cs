@@ -340,8 +340,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
 			if (parentFolder.NodeGroup.IsNodeExtension)
 				return this.GetCompatibleFolder(submission, parentFolder.ParentFolder);
 			var folders = submission.FindFolders(parentFolder.TemplateNodeID);
-			var folder = this.SelectFolder(folders, parentFolder);
-			return folder;
+			return this.SelectFolder(folders, parentFolder);
 		}
 
 		public virtual bool IsProcessed(ILeafObject leaf)

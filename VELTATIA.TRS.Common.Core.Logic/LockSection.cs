@@ -96,8 +96,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             long autoReleasedLockSectionTime = 0;
             long.TryParse(ConfigurationManager.AppSettings["AutoReleaseLockSectionTime"], out autoReleasedLockSectionTime);
             DateTime limitedDatetime = DateTime.Now.AddHours(-autoReleasedLockSectionTime);
-            var folderNodeLock = DBFolderNodeLockRepository.GetFolderNodeLock(submissionKey, limitedDatetime);
-            return folderNodeLock;
+            return DBFolderNodeLockRepository.GetFolderNodeLock(submissionKey, limitedDatetime);
         }
 
         public IList<FolderNodeLock> GetLockSectionMultipleSubmissions(IList<long> submissionKeys)
@@ -105,8 +104,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             long autoReleasedLockSectionTime = 0;
             long.TryParse(ConfigurationManager.AppSettings["AutoReleaseLockSectionTime"], out autoReleasedLockSectionTime);
             DateTime limitedDatetime = DateTime.Now.AddHours(-autoReleasedLockSectionTime);
-            var folderNodeLock = DBFolderNodeLockRepository.GetFolderNodeLock(submissionKeys, limitedDatetime);
-            return folderNodeLock;
+            return DBFolderNodeLockRepository.GetFolderNodeLock(submissionKeys, limitedDatetime);
         }
 
         public long? DeleteLockSection(long folderNodeKey)

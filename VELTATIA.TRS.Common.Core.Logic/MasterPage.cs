@@ -189,8 +189,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// </summary>
         public DataSet GetPubTemplate()
         {
-            var pubTemplateDataSet = DBPubTemplateRepository.GetRelatedDmsRenditionsOfTemplatesByTemplateType((long)TemplateType.MasterPage);
-            return pubTemplateDataSet;
+            return DBPubTemplateRepository.GetRelatedDmsRenditionsOfTemplatesByTemplateType((long)TemplateType.MasterPage);
         }
 
         public IMasterPage CreateMasterPage(DmsContent sourceContent)

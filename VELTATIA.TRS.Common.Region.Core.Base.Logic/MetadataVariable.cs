@@ -17,8 +17,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// <returns></returns>
         protected virtual double GetDefaultNodeGroupSortOrder(string templateNodeId)
         {
-            var d = 0;
-            return d;
+            return 0;
         }
 
         /// <summary>

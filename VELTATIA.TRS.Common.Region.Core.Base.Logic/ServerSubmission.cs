@@ -173,8 +173,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 list.AddRange(FindLeaves(rendition));
             // The cast to LeafObject[] requires every found leaf to be a LeafObject; otherwise
             // ToArray throws. Leaves matching several renditions appear once per match.
-            var leaves = (LeafObject[])list.ToArray(typeof(LeafObject));
-            return leaves;
+            return (LeafObject[])list.ToArray(typeof(LeafObject));
         }
 
         public override ILeafObject FindFirstLeaf(IDmsRendition rendition)
@@ -434,8 +433,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         {
             var leafKey = GetDBSubmissionRepository().SelectSingleLeaf(ID, renditionKey);
             // A null or zero key from the repository means no leaf matches, and null is returned.
-            var leaf = leafKey != null && (long)leafKey != 0 ? ObjectGeneratorService().GetLeafInfo(leafKey.Value) : null;
-            return leaf;
+            return leafKey != null && (long)leafKey != 0 ? ObjectGeneratorService().GetLeafInfo(leafKey.Value) : null;
         }
 
         /// <summary>

@@ -152,8 +152,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Package.Logic
                 }
             });
             if (!clientMefPackages.Any()) return Enumerable.Empty<IClientMefPackage>();
-            var clientMefPackages2 = clientMefPackages.ToList();
-            return clientMefPackages2;
+            return clientMefPackages.ToList();
         }
     }
 }

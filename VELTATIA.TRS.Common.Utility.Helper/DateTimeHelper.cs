@@ -224,8 +224,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
                 {
                 if (!TryParseAny(datetime, out DateTimeOffset dto)) return result;
                 var utcValue = dto.UtcDateTime;
-                var tzValue = ConvertDateTimeFromLocalZone2UserZone(utcValue, timezone) ;
-                return tzValue;
+                return ConvertDateTimeFromLocalZone2UserZone(utcValue, timezone);
 
                 }
             catch (Exception ex)

@@ -726,8 +726,7 @@ namespace VELTATIA.TRS.Common.Utility.Helper
 			if (query == null)
 				return new List<string>();
 
-			var elementList = query.ToList();
-			return elementList;
+			return query.ToList();
 		}
 
 		private IEnumerable<string> GetRequiredAttributeNameList(XmlSchemaComplexType complexType)

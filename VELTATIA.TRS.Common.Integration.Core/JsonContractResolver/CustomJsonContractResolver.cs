@@ -59,8 +59,7 @@ namespace VELTATIA.TRS.Common.Integration.Core.JsonContractResolver
             }
             // Properties without an Order keep null, which sorts first, ahead of the numbered
             // ones; OrderBy is stable so their relative order is kept.
-            var orderedProp = properties.OrderBy(p => p.Order).ToList();
-            return orderedProp;
+            return properties.OrderBy(p => p.Order).ToList();
         }
     }
 }

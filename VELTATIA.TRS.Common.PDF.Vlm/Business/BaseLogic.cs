@@ -100,8 +100,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 var loggedinUsersPrivileges = user.GetCombinedPrivileges("DEFAULT", "", LoggedinUser.ProductId) as Privileges;
                 if (loggedinUsersPrivileges == null) return false;
 
-                var adminPrivilege = loggedinUsersPrivileges.GetPrivilege(adminPriv);
-                return adminPrivilege;
+                return loggedinUsersPrivileges.GetPrivilege(adminPriv);
             }
             catch (Exception ex)
             {
