@@ -296,8 +296,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 // Node extension templates ignore the version and get a fresh instance from the
                 // injected factory on every call.
-                var nodeExtensionTemplate = this.CreateEctdTemplateInstance.Invoke();
-                return nodeExtensionTemplate;
+                return this.CreateEctdTemplateInstance.Invoke();
             }
             else
             {

@@ -130,8 +130,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
 
         private string GetMetaDataValue(INodeGroup nodeGroup, string metadata)
         {
-            var mdVal = FindMetaData(nodeGroup, metadata);
-            return mdVal;
+            return FindMetaData(nodeGroup, metadata);
         }
 
         /// <summary>

@@ -1992,8 +1992,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
             {
                 var supportedLang = configuration?.AppSettings.Settings["SupportLanguageCodeSection"]?.Value;
                 if (string.IsNullOrEmpty(supportedLang)) return null;
-                var langCodeList = supportedLang.Split(',').ToList();
-                return langCodeList;
+                return supportedLang.Split(',').ToList();
             }
             catch (Exception ex)
             {

@@ -443,8 +443,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         {
             get
             {
-                var result = Configuration.ReportConfiguration;
-                return result;
+                return Configuration.ReportConfiguration;
             }
         }
 
@@ -452,8 +451,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
         {
             get
             {
-                var result = Configuration.ValidationReportConfiguration;
-                return result;
+                return Configuration.ValidationReportConfiguration;
             }
         }
 

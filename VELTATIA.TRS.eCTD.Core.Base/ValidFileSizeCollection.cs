@@ -122,8 +122,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base
                 // Unlike the single-argument overload, the file type is lowered on both sides and
                 // the log message must match exactly, including case. A null FileType on an item
                 // or a null fileType argument throws here.
-                var validFileSizes = _validFileSizes.Where(item => item.FileType.ToLower() == fileType.ToLower() && item.LogMessage == logMessage).ToList();
-                return validFileSizes;
+                return _validFileSizes.Where(item => item.FileType.ToLower() == fileType.ToLower() && item.LogMessage == logMessage).ToList();
             }
         }
     }

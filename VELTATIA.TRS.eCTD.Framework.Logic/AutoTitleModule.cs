@@ -243,8 +243,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
         {
             // For a PUI folder the properties come from the folder above it, since the PUI
             // folder's own node group is not used.
-            var collection = leaf.ParentFolder.FolderType == FolderType.Folder_PUI ? this.FrameworkCommonLogic.GetParentFolder(leaf.ParentFolder).NodeGroup.Properties as MetaDataCollection : leaf.ParentFolder.NodeGroup.Properties as MetaDataCollection;
-            return collection;
+            return leaf.ParentFolder.FolderType == FolderType.Folder_PUI ? this.FrameworkCommonLogic.GetParentFolder(leaf.ParentFolder).NodeGroup.Properties as MetaDataCollection : leaf.ParentFolder.NodeGroup.Properties as MetaDataCollection;
         }
 
         /// <summary>

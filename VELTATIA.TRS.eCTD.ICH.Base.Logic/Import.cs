@@ -2632,8 +2632,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             }
             // If sequenceNumber or modifiedFileId is null, string.Format inserts an empty string.
             // A leaf with no earlier match therefore yields "..//index.xml#".
-            var modifiedFile = string.Format(value, sequenceNumber, modifiedFileId);
-            return modifiedFile;
+            return string.Format(value, sequenceNumber, modifiedFileId);
         }
 
         /// <summary>

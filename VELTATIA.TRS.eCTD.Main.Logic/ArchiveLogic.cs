@@ -260,8 +260,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 			if (xmlDocument == null) return string.Empty;
 			Func<string, XmlDocument> func = delegate (string elnerenPath)
 			{
-				var xmlDoc = this.LoadXmlDocument(elnerenPath);
-				return xmlDoc;
+				return this.LoadXmlDocument(elnerenPath);
 			};
 
 			var elnerenVersionList = this.DataProcessor.Value.GetElnerenVersions(xmlDocument, indexXmlPath, func);
@@ -286,8 +285,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 		{
 			var xmlDocument = this.LoadXmlDocument(indexXmlPath);
 			if (xmlDocument == null) return string.Empty;
-			var ichVersion = this.DataProcessor.Value.GetDtdVersion(xmlDocument);
-			return ichVersion;
+			return this.DataProcessor.Value.GetDtdVersion(xmlDocument);
 		}
 
 		/// <summary>

@@ -617,8 +617,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
             var indexXml = LoadXmlDocument(indexXmlPath);
             Func<string, XmlDocument> loadXmlDocumentByPath = elnerenPath =>
             {
-                var elnerenXml = LoadXmlDocument(elnerenPath);
-                return elnerenXml;
+                return LoadXmlDocument(elnerenPath);
             };
             var elnerenVersions = DataProcessor.Value.GetElnerenVersions(indexXml, indexXmlPath, loadXmlDocumentByPath);
 
@@ -634,8 +633,7 @@ namespace VELTATIA.TRS.eCTD.Main.Logic
 
             Func<string, XmlDocument> loadXmlDocumentByPath = elnerenPath =>
             {
-                var elnerenXml = LoadXmlDocument(elnerenPath);
-                return elnerenXml;
+                return LoadXmlDocument(elnerenPath);
             };
             var elnerenVersions = DataProcessor.Value.GetElnerenVersions(indexXml, indexXmlPath, loadXmlDocumentByPath);
             // Versions are made distinct and tried from highest to lowest. The first one with an

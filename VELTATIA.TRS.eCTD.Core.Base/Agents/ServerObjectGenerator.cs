@@ -344,8 +344,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
             }
             else if (type.ToLower() == "node extension")
             {
-                var rowNodeExtension = CreateEctdTemplateInstance();
-                return rowNodeExtension;
+                return CreateEctdTemplateInstance();
             }
             return FindRegionMefPackage(type, version)?.EctdTemplate?.CreateNewEctdTemplate?.Invoke();
         }

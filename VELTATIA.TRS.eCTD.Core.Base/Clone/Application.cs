@@ -49,8 +49,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
             get
             {
                 // Builds a new wrapper for every submission on each read. Nothing is cached.
-                var subs = Handle.AllSubmissions.Cast<VELTATIA.TRS.Common.Core.Interface.ISubmission>().Select(t => CreateSubmissionFunc(this, t)).ToArray();
-                return subs;
+                return Handle.AllSubmissions.Cast<VELTATIA.TRS.Common.Core.Interface.ISubmission>().Select(t => CreateSubmissionFunc(this, t)).ToArray();
             }
         }
 

@@ -253,8 +253,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
 					Handle.SortOrder += CalculateOffsetSortOrder(targetFolderObj, ref offsetSortOrderDic);
 				}
 
-				var clonedLeaf = CreateLeaf(submission, targetFolderObj, operation, isUpdateHref, languageCodes);
-				return clonedLeaf;
+				return CreateLeaf(submission, targetFolderObj, operation, isUpdateHref, languageCodes);
 			}
 
 			return null;

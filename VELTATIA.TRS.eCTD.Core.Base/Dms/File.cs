@@ -1370,8 +1370,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
             try
             {
                 byte[] binaryData = System.IO.File.ReadAllBytes(filePath);
-                var base64Data = System.Convert.ToBase64String(binaryData);
-                return base64Data;
+                return System.Convert.ToBase64String(binaryData);
             }
             catch (System.Exception ex)
             {

@@ -30,8 +30,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.PdfValidation
             {
                 // ToList builds a new list on every read, so adding to or removing from the result
                 // leaves the job options unchanged.
-                var FilePaths = Job.Options.FilePaths.ToList();
-                return FilePaths;
+                return Job.Options.FilePaths.ToList();
             }
         }
     }

@@ -348,8 +348,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                 // node-extension children count only when they contain a leaf at some depth. New
                 // leaves therefore land after such extension blocks, but not after empty ones.
                 var children = _element.SelectElements("(leaf|(node-extension[.//leaf]))");
-                var last = children.Count() == 0 ? null : children.Last();
-                return last;
+                return children.Count() == 0 ? null : children.Last();
             }
         }
 
