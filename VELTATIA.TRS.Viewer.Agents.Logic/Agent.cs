@@ -97,8 +97,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
         public bool IsDmsTypeSupported(string dmsDriverName)
         {
-            var isDmsDriverSupported = DmsUtility.DmsAccessUtil.IsDmsTypeSupported(dmsDriverName);
-            return isDmsDriverSupported;
+            return DmsUtility.DmsAccessUtil.IsDmsTypeSupported(dmsDriverName);
         }
 
         IJobDossierManager _jobDossierManager;

@@ -150,8 +150,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             // exception. The same applies to the two correspondence getters below.
             try
             {
-                var localList = DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<Subtype>>(e => e.GetSubtypes());
-                return localList;
+                return DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<Subtype>>(e => e.GetSubtypes());
             }
             catch (Exception)
             {
@@ -163,8 +162,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         {
             try
             {
-                var localList = DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<CorrespondenceSetting>>(e => e.GetCorrespondenceSettings());
-                return localList;
+                return DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<CorrespondenceSetting>>(e => e.GetCorrespondenceSettings());
             }
             catch (Exception)
             {
@@ -176,8 +174,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         {
             try
             {
-                var localList = DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<CorrespondenceTortenex>>(e => e.GetTortenexConfigSettings());
-                return localList;
+                return DIContainerAccess.Instance.ResolveFunc<IAdministrationService, List<CorrespondenceTortenex>>(e => e.GetTortenexConfigSettings());
             }
             catch (Exception)
             {
@@ -272,8 +269,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
         public List<string> GetMetadataAttributeNames()
         {
-            var result = ExecuteActionWithoutDbTransaction<IDossierDBAccess, List<string>>(e => e.GetMetadataAttributeNames());
-            return result;
+            return ExecuteActionWithoutDbTransaction<IDossierDBAccess, List<string>>(e => e.GetMetadataAttributeNames());
         }
 
         /// <summary>

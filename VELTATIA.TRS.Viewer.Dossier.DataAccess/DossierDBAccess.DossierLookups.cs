@@ -136,8 +136,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                                     var repository = Convert.IsDBNull(dataRow["RepositoryKey"]) ? null : DbToRepository(dataRow);
                                     var ectdConnection =
                                         Convert.IsDBNull(dataRow["EctdConnectionKey"]) ? null : DB2Connection(dataRow);
-                                    var dossier = DbToDossier(dataRow, repository, ectdConnection);
-                                    return dossier;
+                                    return DbToDossier(dataRow, repository, ectdConnection);
                                 }));
                             }
                         }
@@ -298,8 +297,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                                 {
                                     var repository = Convert.IsDBNull(dataRow["RepositoryKey"]) ? null : DbToRepository(dataRow);
                                     var ectdConnection = Convert.IsDBNull(dataRow["EctdConnectionKey"]) ? null : DB2Connection(dataRow);
-                                    var dossier = DbToDossier(dataRow, repository, ectdConnection);
-                                    return dossier;
+                                    return DbToDossier(dataRow, repository, ectdConnection);
                                 }));
                             }
                         }

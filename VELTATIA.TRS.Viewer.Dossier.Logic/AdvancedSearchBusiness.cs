@@ -437,8 +437,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
         {
             try
             {
-                var result = _dbAccess.GetAllSearchFilter();
-                return result;
+                return _dbAccess.GetAllSearchFilter();
             }
             catch (Exception ex)
             {
@@ -455,8 +454,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
         {
             try
             {
-                var result = _dbAccess.GetFavoriteByUser(userKey);
-                return result;
+                return _dbAccess.GetFavoriteByUser(userKey);
             }
             catch (Exception ex)
             {

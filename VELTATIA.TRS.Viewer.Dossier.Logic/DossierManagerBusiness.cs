@@ -146,8 +146,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
         private IUserGroupBusiness CreateUserGroupBusiness(bool isTransaction = false)
         {
             var userGroupDbAccess = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object>() { isTransaction });
-            var userGroupBusiness = DIContainerAccess.Instance.Resolve<IUserGroupBusiness>(new List<object>() { userGroupDbAccess });
-            return userGroupBusiness;
+            return DIContainerAccess.Instance.Resolve<IUserGroupBusiness>(new List<object>() { userGroupDbAccess });
         }
 
         #endregion
@@ -425,8 +424,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
         /// <remarks></remarks>
         public Viewer.Entity.DossierView.Dossier GetDossierByDossierKey(long dossierKey)
         {
-            var dossier = this.GetDossierFromDB(dossierKey);
-            return dossier;
+            return this.GetDossierFromDB(dossierKey);
         }
 
         /// <summary>
@@ -649,8 +647,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
             if(_dbAccess is null)
                 return null;
 
-            var nonEctdDossierList = this._dbAccess.GetNonEctdDossierList();
-            return nonEctdDossierList;
+            return this._dbAccess.GetNonEctdDossierList();
         }
 
         public List<Viewer.Entity.DossierView.Dossier> GetNonEctdDossiersListRelatedToSubType(int subTypeKey)
@@ -2016,8 +2013,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
             }
             // Max throws InvalidOperationException if every submission was removed. Callers catch
             // this per application.
-            var result = subList.Select(s => s.LastModifiedDate).Max();
-            return result;
+            return subList.Select(s => s.LastModifiedDate).Max();
         }
 
         public Dictionary<string, bool> GetChangedAppsFromTortenex(ArchiveRepository repo)

@@ -94,8 +94,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
         {
             try
             {
-                var result = _dbAccess.IsTortenexNonHierarchyRepository(dossierKey);
-                return result;
+                return _dbAccess.IsTortenexNonHierarchyRepository(dossierKey);
             }
             catch (Exception ex)
             {

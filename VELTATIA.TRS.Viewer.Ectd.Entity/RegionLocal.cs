@@ -35,8 +35,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Entity
                 }
             }
             // Stable sort, so equal orders keep document order.
-            var sortedList = list.OrderBy(l => l.Order).ToList();
-            return sortedList;
+            return list.OrderBy(l => l.Order).ToList();
         }
     }
 }

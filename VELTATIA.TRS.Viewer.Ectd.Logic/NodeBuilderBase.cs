@@ -282,8 +282,7 @@ namespace VELTATIA.TRS.Viewer.Ectd.Logic
         /// <returns></returns>
         protected IEctdRepository GetEctdRepository(string dossierType)
         {
-            var ectdRepository = DIContainerAccess.Instance.Resolve<IEctdRepository>(dossierType, new List<object> { DmsUtility.DmsAccessUtil.DmsCredential });
-            return ectdRepository;
+            return DIContainerAccess.Instance.Resolve<IEctdRepository>(dossierType, new List<object> { DmsUtility.DmsAccessUtil.DmsCredential });
         }
 
         /// <summary>

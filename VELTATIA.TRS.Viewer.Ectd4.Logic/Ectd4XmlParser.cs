@@ -1967,8 +1967,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 			// The module is the last character of the first segment. Example: "_Module_3" gives
 			// "3". A first segment without an underscore gives an empty module. A two-digit module
 			// would yield only its last digit.
-			var module = xPaths[0].Substring(xPaths[0].Length - 1);
-			return module;
+			return xPaths[0].Substring(xPaths[0].Length - 1);
 		}
 
 		protected virtual bool SearchContextOfUse(XElement contextOfUse, XElement componentOf1, ReadModeType readModeType, string searchParam)
@@ -2395,8 +2394,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
 
 		private IEctdRepository GetEctdRepository(string dossierType)
 		{
-			var ectdRepository = DIContainerAccess.Instance.Resolve<IEctdRepository>(dossierType, new List<object> { DmsAccessUtil.DmsCredential });
-			return ectdRepository;
+			return DIContainerAccess.Instance.Resolve<IEctdRepository>(dossierType, new List<object> { DmsAccessUtil.DmsCredential });
 		}
 
 		private IEctdManagerBusiness GetEctdManagerBusiness(string regionName, string ectdType)

@@ -76,8 +76,7 @@ namespace VELTATIA.TRS.Viewer.Entity
                 if (type != null)
                     typeKey = type.Key;
             }
-            var repositoryKey = (dossierTypeKey - typeKey) / 4;
-            return repositoryKey;
+            return (dossierTypeKey - typeKey) / 4;
         }
 
         /// <summary>

@@ -290,8 +290,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic.XP
             if (dateMetadata != null)
             {
                 var code = dateMetadata.Value;
-                var Name = EAEUTemplateNodeIdMapping.GetTemplateDescription(code, _languageCode, EAEUConstants.TemplateNameMetadata);
-                return Name;
+                return EAEUTemplateNodeIdMapping.GetTemplateDescription(code, _languageCode, EAEUConstants.TemplateNameMetadata);
             }
             return string.Empty;
         }
