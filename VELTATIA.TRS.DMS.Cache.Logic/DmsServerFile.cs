@@ -51,8 +51,7 @@ namespace VELTATIA.TRS.DMS.Cache.Logic
         {
             get
             {
-                var driverName = ServiceHelper().DmsManager.GetDriverName(_dmsFile.DmsRepositoryName);
-                return driverName;
+                return ServiceHelper().DmsManager.GetDriverName(_dmsFile.DmsRepositoryName);
             }
         }
 

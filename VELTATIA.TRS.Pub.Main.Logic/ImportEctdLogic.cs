@@ -193,8 +193,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                 }
             }
 
-            var num2 = nodeTitle.Length - 1;
-            return num2;
+            return nodeTitle.Length - 1;
         }
 
         public void GetMappingInfo(ref string title, ref string parentNode, ref string shortTitle, ref string number, XmlNode mappingNode, XmlNode ectdNode,

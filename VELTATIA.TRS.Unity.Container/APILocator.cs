@@ -121,8 +121,7 @@ namespace VELTATIA.TRS.Unity.Container
 
             var containerConfiguration = new ContainerConfiguration().WithAssemblies(assemblies, conventionBuilder);
             var compositionHost = containerConfiguration.CreateContainer();
-            var policies = compositionHost.GetExports<IPolicy>();
-            return policies;
+            return compositionHost.GetExports<IPolicy>();
         }
     }
 }

@@ -134,8 +134,7 @@ namespace VELTATIA.TRS.Validation.Region.Core.Base
             });
 
             if (!clientMefPackages.Any()) return Enumerable.Empty<IValClientMefPackage>();
-            var allRegionPackages = clientMefPackages.ToList();
-            return allRegionPackages;
+            return clientMefPackages.ToList();
         }
         
         /// <summary>

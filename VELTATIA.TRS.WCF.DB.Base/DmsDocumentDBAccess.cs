@@ -168,8 +168,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
 					// ExecuteNonQuery returns an int, which is widened to long? for the return
 					// type.
-					var numRowsProcessed = updateCommand.ExecuteNonQuery();
-					return numRowsProcessed;
+					return updateCommand.ExecuteNonQuery();
 				}
 				catch (Exception ex)
 				{

@@ -49,8 +49,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.ExecuteNonQuery();
                     // The output value is only read after execution. If it comes back as DBNull,
                     // this cast throws InvalidCastException instead of returning null.
-                    var ret = (Int64?) metadataMasterKeyPrm.Value;
-                    return ret;
+                    return (Int64?) metadataMasterKeyPrm.Value;
                 }
                 catch (Exception excp)
                 {

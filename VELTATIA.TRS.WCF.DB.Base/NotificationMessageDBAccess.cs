@@ -185,8 +185,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                     cmd.ExecuteNonQuery();
                     // A DBNull output value makes this cast throw rather than give null.
-                    var ret = ((Int64?) notificationMessageKeyPrm.Value);
-                    return ret;
+                    return ((Int64?) notificationMessageKeyPrm.Value);
                 }
                 catch (Exception excp)
                 {

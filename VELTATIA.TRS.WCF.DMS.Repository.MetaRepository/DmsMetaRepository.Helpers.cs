@@ -125,8 +125,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
         /// </summary>
         public string GetVolumeName(string txtUrl, string endPoint) {
             using (IDmsRepository dmsRepository = EndPointToRepository(endPoint)) {
-                var volumeName = dmsRepository.VolumeGetNameFromUrl(txtUrl);
-                return volumeName;
+                return dmsRepository.VolumeGetNameFromUrl(txtUrl);
             }
         }
 
@@ -137,8 +136,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository {
         {
             using (IDmsRepository dmsRepository = EndPointToRepository(endPoint))
             {
-                var result = dmsRepository.GetDmsTimeZone();
-                return result;
+                return dmsRepository.GetDmsTimeZone();
             }
         }
 

@@ -175,8 +175,7 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 		{
 			try
 			{
-				var tempFile = new TempFile();
-				return tempFile;
+				return new TempFile();
 			}
 			catch (Exception ex)
 			{
