@@ -69,9 +69,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             ObjectGeneratorService = null;
             // IsValueCreated avoids creating a repository only to dispose it. The cast throws if
             // the resolved repository does not implement IDisposable.
-            if (GetDBEctdTemplateRepository.IsValueCreated) GetDBEctdTemplateRepository.Value.Dispose();
+            if (GetDBEctdTemplateRepository.IsValueCreated) ((IDisposable)GetDBEctdTemplateRepository.Value).Dispose();
             GetDBEctdTemplateRepository = null;
-            if (GetDBSubmissionRepository.IsValueCreated) GetDBSubmissionRepository.Value.Dispose();
+            if (GetDBSubmissionRepository.IsValueCreated) ((IDisposable)GetDBSubmissionRepository.Value).Dispose();
             GetDBSubmissionRepository = null;
             if (GetDBLeafNodeRepository.IsValueCreated) GetDBLeafNodeRepository.Value.Dispose();
             GetDBLeafNodeRepository = null;

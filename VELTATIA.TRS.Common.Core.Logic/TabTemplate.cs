@@ -333,7 +333,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IDmsRendition dmsrendition = this.GetDmsRendition().GetByDmsContent(sourceContent);
 
             // DmsFile must be a DmsObjectInfo, or the cast throws InvalidCastException.
-            updateTabTemplate.Name = sourceContent.DmsFile.Name;
+            updateTabTemplate.Name = ((DmsObjectInfo)sourceContent.DmsFile).Name;
             updateTabTemplate.Document = dmsrendition;
             updateTabTemplate.UpdateDb();
             return updateTabTemplate;

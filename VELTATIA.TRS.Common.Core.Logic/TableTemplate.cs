@@ -225,7 +225,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             ITableTemplate tempTableTemplate = this.GetTableTemplateService();
             // The content's file name becomes the template name. DmsFile must be a DmsObjectInfo,
             // or the cast throws InvalidCastException.
-            tempTableTemplate.Name = sourceContent.DmsFile.Name;
+            tempTableTemplate.Name = ((DmsObjectInfo)sourceContent.DmsFile).Name;
             tempTableTemplate.Document = dmsrendition;
 
             // InsertDb has already run on the returned object.
@@ -320,7 +320,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             IDmsRendition dmsrendition = this.GetDmsRendition().GetByDmsContent(sourceContent);
 
             // DmsFile must be a DmsObjectInfo, or the cast throws InvalidCastException.
-            updateTableTemplate.Name = sourceContent.DmsFile.Name;
+            updateTableTemplate.Name = ((DmsObjectInfo)sourceContent.DmsFile).Name;
             updateTableTemplate.Document = dmsrendition;
             updateTableTemplate.UpdateDb();
             return updateTableTemplate;

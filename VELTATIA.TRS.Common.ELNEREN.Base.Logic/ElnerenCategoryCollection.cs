@@ -101,7 +101,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                 {
                     // Every NodeGroup must also be an IWCFObject of EctdNodegroup, otherwise the
                     // cast throws.
-                    double sortOrderCat = ((this[i].NodeGroup)).DataModel.SortOrder ?? 0;
+                    double sortOrderCat = ((IWCFObject<EctdNodegroup>)(this[i].NodeGroup)).DataModel.SortOrder ?? 0;
                     
                     if (sortOrderCat > lastSortOrder)
                         lastSortOrder = sortOrderCat;

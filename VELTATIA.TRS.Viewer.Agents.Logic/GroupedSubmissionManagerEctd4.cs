@@ -56,7 +56,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
         {
             // Converts the primary submission to UsEctd4Submission; the cast throws if the
             // argument is not a Submission.
-            return priSubmission.CopyTo<Submission, UsEctd4Submission>();
+            return ((Submission)priSubmission).CopyTo<Submission, UsEctd4Submission>();
         }
     }
 }

@@ -46,7 +46,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     // The channel is typed only as the contract interface, so it is cast to
                     // IDisposable to close it.
                     if (dbService != null)
-                        dbService.Dispose();
+                        ((IDisposable)dbService).Dispose();
                 }
                 
             }
@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 finally
                 {
                     if (dbService != null)
-                        dbService.Dispose();
+                        ((IDisposable)dbService).Dispose();
                 }
 
             }

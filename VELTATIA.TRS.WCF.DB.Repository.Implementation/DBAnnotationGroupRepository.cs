@@ -44,7 +44,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     // The channel is typed only as the contract interface, so it is cast to
                     // IDisposable to close it.
                     if (dbService != null)
-                        dbService.Dispose();
+                        ((IDisposable)dbService).Dispose();
                 }
                 
             }
@@ -71,7 +71,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 finally
                 {
                     if (dbService != null)
-                        dbService.Dispose();
+                        ((IDisposable)dbService).Dispose();
                 }
                 
             }

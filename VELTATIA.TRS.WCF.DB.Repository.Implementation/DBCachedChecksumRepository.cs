@@ -50,7 +50,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     // This cast throws InvalidCastException unless the base factory implements
                     // IDBServiceFactory for this service. That error is logged and rethrown like
                     // any service error.
-                    dbAccess = DBServiceFactory.CreateChannel();
+                    dbAccess = ((IDBServiceFactory<IDBCachedChecksumService>) DBServiceFactory).CreateChannel();
                     return ((IRepository<VelvovoCachedchecksum>) dbAccess).AddNew(param);
                 }
                 catch (Exception ex)
@@ -80,7 +80,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbAccess = DBServiceFactory.CreateChannel();
+                    dbAccess = ((IDBServiceFactory<IDBCachedChecksumService>) DBServiceFactory).CreateChannel();
                     return ((IRepository<VelvovoCachedchecksum>) dbAccess).Update(param);
                 }
                 catch (Exception ex)
@@ -103,7 +103,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbAccess = DBServiceFactory.CreateChannel();
+                    dbAccess = ((IDBServiceFactory<IDBCachedChecksumService>) DBServiceFactory).CreateChannel();
                     return ((IRepository<VelvovoCachedchecksum>) dbAccess).Delete(param);
                 }
                 catch (Exception ex)
@@ -126,7 +126,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 try
                 {
-                    dbAccess = DBServiceFactory.CreateChannel();
+                    dbAccess = ((IDBServiceFactory<IDBCachedChecksumService>) DBServiceFactory).CreateChannel();
                     // The channel must also implement ICachedChecksumDBAccess. The lookup is by
                     // rendition key, not by primary key.
                     return dbAccess.GetCachedChecksumByRenditionKey(dmsrenditionkey);

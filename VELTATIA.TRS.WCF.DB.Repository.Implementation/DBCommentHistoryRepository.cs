@@ -92,7 +92,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     dbService = DBServiceFactory.CreateChannel();
                     // The channel must also implement IDBAccess. A failed cast is logged and
                     // rethrown like any service error.
-                    return dbService.Query1DataSet(param);
+                    return ((IDBAccess) dbService).Query1DataSet(param);
                 }
                 catch (Exception ex)
                 {

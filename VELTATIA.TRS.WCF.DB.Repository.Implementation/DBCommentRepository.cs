@@ -163,7 +163,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     dbService = DBServiceFactory.CreateChannel();
                     // The channel must implement IDBAccess as well as IRepository. A failed cast
                     // is logged and rethrown.
-                    return dbService.Query1DataSet(leafnodeKey);
+                    return ((IDBAccess) dbService).Query1DataSet(leafnodeKey);
                 }
                 catch (Exception ex)
                 {

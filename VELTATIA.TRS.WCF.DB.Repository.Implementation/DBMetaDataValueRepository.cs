@@ -52,7 +52,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             {
                 // The contract interface declares no Dispose, so the cast is needed; it throws
                 // InvalidCastException if the channel object does not implement IDisposable.
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -73,7 +73,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -94,7 +94,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -139,7 +139,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -160,7 +160,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -181,7 +181,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 
@@ -202,7 +202,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             }
             finally
             {
-                if (channel != null) { channel.Dispose(); }
+                if (channel != null) { ((IDisposable)channel).Dispose(); }
             }
         }
 

@@ -51,7 +51,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 {
                     // The cast is needed because the service contract has no Dispose; the channel
                     // must implement IDisposable or the cast throws here.
-                    if (channel != null) { channel.Dispose(); }
+                    if (channel != null) { ((IDisposable)channel).Dispose(); }
                 }
             }
 		}
@@ -75,7 +75,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { channel.Dispose(); }
+                    if (channel != null) { ((IDisposable)channel).Dispose(); }
                 }
             }
 		}
@@ -99,7 +99,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { channel.Dispose(); }
+                    if (channel != null) { ((IDisposable)channel).Dispose(); }
                 }
             }
 		}
@@ -127,7 +127,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { channel.Dispose(); }
+                    if (channel != null) { ((IDisposable)channel).Dispose(); }
                 }
             }
 		}
@@ -154,7 +154,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { channel.Dispose(); }
+                    if (channel != null) { ((IDisposable)channel).Dispose(); }
                 }
             }
 		}
@@ -178,7 +178,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (channel != null) { channel.Dispose(); }
+                    if (channel != null) { ((IDisposable)channel).Dispose(); }
                 }
             }
 		}

@@ -61,7 +61,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 {
                     // The cast reaches Dispose through the channel object's IDisposable
                     // implementation rather than through the contract type.
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -114,7 +114,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -164,7 +164,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -190,7 +190,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -213,7 +213,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -240,7 +240,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -266,7 +266,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }
@@ -335,7 +335,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                 }
                 finally
                 {
-                    if (methodRuntime != null) methodRuntime.Dispose();
+                    if (methodRuntime != null) ((IDisposable)methodRuntime).Dispose();
                 }
             }
         }

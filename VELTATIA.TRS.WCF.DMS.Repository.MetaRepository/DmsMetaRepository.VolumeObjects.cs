@@ -67,7 +67,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The cast throws InvalidCastException if the repository for this name does not
                 // implement IDmsRepositoryCore. The broker does not check this beforehand.
-                return dmsRepository.VolumeCreateFolder(volume, fullName, nativeType);
+                return ((IDmsRepositoryCore)dmsRepository).VolumeCreateFolder(volume, fullName, nativeType);
             }
         }
 
@@ -107,7 +107,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The cast throws InvalidCastException if the repository does not implement
                 // IDmsRepositoryCore.
-                return dmsRepository.VolumeCreateFolderCascade(volume, fullPath, cascade, nativeType);
+                return ((IDmsRepositoryCore)dmsRepository).VolumeCreateFolderCascade(volume, fullPath, cascade, nativeType);
             }
         }
 
@@ -522,7 +522,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
             {
                 // The cast throws InvalidCastException if the repository does not implement
                 // IDmsRepositoryCore.
-                return dmsRepository.VolumeGetSearchCriteria(volume);
+                return ((IDmsRepositoryCore)dmsRepository).VolumeGetSearchCriteria(volume);
             }
         }
 
@@ -540,7 +540,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 // This cast is to IDmsRepositoryGetters, not IDmsRepositoryCore. The repository
                 // for this endpoint must implement that interface, or an InvalidCastException is
                 // thrown.
-                return dmsRepository.GetContentTypesConfigs();
+                return ((IDmsRepositoryGetters)dmsRepository).GetContentTypesConfigs();
             }
         }
 
@@ -598,7 +598,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
                 // The repository must implement IDmsExecute, or this cast throws
                 // InvalidCastException. The DataTable is returned before the repository is
                 // disposed.
-                return dmsRepository.ExecuteQuery(volume, queryString);
+                return ((IDmsExecute)dmsRepository).ExecuteQuery(volume, queryString);
             }
         }
 

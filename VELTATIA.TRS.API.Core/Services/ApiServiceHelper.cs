@@ -74,7 +74,7 @@ namespace VELTATIA.TRS.API.Core.Services
                     // The cast requires the language service to also implement IService, or this
                     // read throws. Only the first creation is recorded, so it is never listed
                     // twice.
-                    _serviceList.Add(_languageService);
+                    _serviceList.Add((IService)_languageService);
                 }
                 return _languageService;
             }
@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.API.Core.Services
                     _resourceService = GetResourceService();
                     // Recorded so that InitializeService and UnloadAllServices reach it. It must
                     // implement IService.
-                    _serviceList.Add(_resourceService);
+                    _serviceList.Add((IService)_resourceService);
                 }
                 return _resourceService;
             }

@@ -87,8 +87,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 }
                 // Both casts assume the model uses the same enum values and the same element type
                 // as the template.
-                autoNumberTemplate.Application = autonumberTemplateModel.Application;
-                autoNumberTemplate.TypeApplications = autonumberTemplateModel.TypeApplications;
+                autoNumberTemplate.Application = (AutoNumberApplication)autonumberTemplateModel.Application;
+                autoNumberTemplate.TypeApplications = (NodeType[])autonumberTemplateModel.TypeApplications;
                 IList<TreeNodeModel> treeNodeModels = new List<TreeNodeModel>();
                 var pub = await GetPublicationLogicService.GetPublication(pubId, save);
                 // Application is compared on the incoming model, not on the template built from

@@ -406,7 +406,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     // A region and version pair, or an ICH version, that has no entry counts as
                     // not outdated. The cast throws if the application is not the Win interface,
                     // and HasPrivilege turns that into false.
-                    var submissionInfo = TrsApplication.RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
+                    var submissionInfo = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication).RegionDtdInfos.FirstOrDefault(x => x.RegionName == region && x.RegionDTDVersion == dtdVersion);
                     if (submissionInfo == null)
                     {
                         return false;

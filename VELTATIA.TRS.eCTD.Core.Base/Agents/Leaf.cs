@@ -677,7 +677,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
             appPath = appPath.Parent.Combine(appToCombine.Name);
             var subPathToCombine = appPath.Combine(subPath.Name);
             // The leaf must also implement INode, or this cast throws InvalidCastException.
-            var dmsRendition = leaf.DmsRendition;
+            var dmsRendition = ((INode)leaf).DmsRendition;
             // Only the first label of the rendition's version is used to locate the file.
             var labels = dmsRendition == null ? new[] { new LabelHelper().Current } : new[] { dmsRendition.Version.Labels[0] };
             var filePath = subPathToCombine.Combine(leaf.HRef, true, documentType, labels);

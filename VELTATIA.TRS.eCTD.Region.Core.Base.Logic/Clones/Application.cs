@@ -13,7 +13,7 @@ namespace VELTATIA.TRS.eCTD.Region.Core.Base.Logic.Clones
         /// The cast throws InvalidCastException if the settings do not also implement the eCTD
         /// settings interface.
         /// </summary>
-        public Application(IEctdApplication ectdApplication, string applicationName, IConfigurationSettings configurationSettings) : base(ectdApplication, applicationName, configurationSettings)
+        public Application(IEctdApplication ectdApplication, string applicationName, IConfigurationSettings configurationSettings) : base(ectdApplication, applicationName, (eCTD.Core.Interface.IConfigurationSettings)configurationSettings)
         {
         }
     }

@@ -59,7 +59,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
             // The cast requires the application to implement IEctdApplication. A missing
             // application or submission surfaces as an exception from IsVisible rather than as
             // false.
-            IEctdApplication iEctdApplication = currenApplication;
+            IEctdApplication iEctdApplication = (IEctdApplication)currenApplication;
             // Takes the first submission whose ID matches, or null.
             var currentSubmission = iEctdApplication.Submissions.Cast<VELTATIA.TRS.Common.Core.Interface.ISubmission>().FirstOrDefault(x => x.ID == SubmissionId);
 
