@@ -73,7 +73,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             GetDBEctdTemplateRepository = null;
             if (GetDBSubmissionRepository.IsValueCreated) ((IDisposable)GetDBSubmissionRepository.Value).Dispose();
             GetDBSubmissionRepository = null;
-            if (GetDBLeafNodeRepository.IsValueCreated) ((IDisposable)GetDBLeafNodeRepository.Value).Dispose();
+            if (GetDBLeafNodeRepository.IsValueCreated) GetDBLeafNodeRepository.Value.Dispose();
             GetDBLeafNodeRepository = null;
             GetServiceHelper = null;
             CreateMetaData = null;

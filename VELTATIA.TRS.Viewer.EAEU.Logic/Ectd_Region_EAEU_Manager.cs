@@ -302,7 +302,7 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             }
             // If no format applied or the formatted title came out empty, the folder's own Title
             // is used.
-            if (string.IsNullOrEmpty(folderTitle)) folderTitle = ((Content)metadataFolder).Title;
+            if (string.IsNullOrEmpty(folderTitle)) folderTitle = metadataFolder.Title;
             return folderTitle;
         }
 
@@ -362,7 +362,6 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             return value;
         }
 
-        #region Sprint-31
         public string GetCodebyLeafPath(string leafPath, string langCode, string templateName = null)
         {
             if (string.IsNullOrEmpty(templateName)) templateName = EAEUConstants.TemplateNameOutlineTree;
@@ -417,6 +416,5 @@ namespace VELTATIA.TRS.Viewer.EAEU.Logic
             }
             return code;
         }
-        #endregion
     }
 }

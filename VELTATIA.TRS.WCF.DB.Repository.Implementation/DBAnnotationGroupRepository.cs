@@ -108,7 +108,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
             finally
             {
                 if (dbService != null)
-                    ((IDisposable)dbService).Dispose();
+                    dbService.Dispose();
             }
         }
     }

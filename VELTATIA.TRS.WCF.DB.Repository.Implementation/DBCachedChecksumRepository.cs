@@ -129,7 +129,7 @@ namespace VELTATIA.TRS.WCF.DB.Repository.Implementation
                     dbAccess = ((IDBServiceFactory<IDBCachedChecksumService>) DBServiceFactory).CreateChannel();
                     // The channel must also implement ICachedChecksumDBAccess. The lookup is by
                     // rendition key, not by primary key.
-                    return ((ICachedChecksumDBAccess) dbAccess).GetCachedChecksumByRenditionKey(dmsrenditionkey);
+                    return dbAccess.GetCachedChecksumByRenditionKey(dmsrenditionkey);
                 }
                 catch (Exception ex)
                 {

@@ -87,8 +87,8 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
             var collection = new MetaDataCollection();
             foreach (var data in array)
             {
-                var item1 = data as MetaData;
-                collection.Add(item1);
+                var metaData = data as MetaData;
+                collection.Add(metaData);
             }
 
             return collection;
@@ -243,8 +243,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
         {
             // For a PUI folder the properties come from the folder above it, since the PUI
             // folder's own node group is not used.
-            var collection = leaf.ParentFolder.FolderType == FolderType.Folder_PUI ? this.FrameworkCommonLogic.GetParentFolder(leaf.ParentFolder).NodeGroup.Properties as MetaDataCollection : leaf.ParentFolder.NodeGroup.Properties as MetaDataCollection;
-            return collection;
+            return leaf.ParentFolder.FolderType == FolderType.Folder_PUI ? this.FrameworkCommonLogic.GetParentFolder(leaf.ParentFolder).NodeGroup.Properties as MetaDataCollection : leaf.ParentFolder.NodeGroup.Properties as MetaDataCollection;
         }
 
         /// <summary>
@@ -480,7 +479,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
             if (property != null)
             {
-                //set Title fix defect 20210
+                //set Title
 
                 object tt = property.GetValue("XmlLang");
                 if(tt!=null)
@@ -500,7 +499,7 @@ namespace VELTATIA.TRS.eCTD.Framework.Logic
 
             if (string.IsNullOrWhiteSpace(autoTitle))
             {
-                //set Title fix defect 20210
+                //set Title
                 var languages = this.GetFrameworkCommonLogic().GetSupportLanguageCode(leaf.Submission?.RegionConfiguration);
                 if (languages != null)
                 {

@@ -340,7 +340,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             var ichSchema = serverService.EctdIchDtd.CreateTemplateSchema(ichTemplate);
             var ichDocument = CreateXmlService.Value.InitializeXmlTemplate(ichSchema);
 
-            var index = (Interface.Xml.IIchIndexXmlDocument)CreateIndexXmlDocument3ParamsWithSchema(XmlSubmission, ichDocument, ichSchema);
+            var index = CreateIndexXmlDocument3ParamsWithSchema(XmlSubmission, ichDocument, ichSchema);
             CreateIndexXml(index, ichTemplate, ichSchema, isValidation);
             // Empty folders are removed before template mappings are replaced. The order of these
             // steps determines the final document, so it must not change.
@@ -1440,7 +1440,6 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             xmlDocument.SetTypeAttribute(newLeafElement);
 
             // Checksum subelements:
-            // SRMP-1239/TRSLXUAT-4939
             if (eaeuProperties != null)
             {
                 eaeuProperties.TryGetValue(drugAttributeEnumTextAlgKey, out checkAlg);
@@ -2428,7 +2427,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
 
         private bool IsIchLeaf(string path)
         {
-            // We need to convert "\" into "/": SRMP-1240/TRSLXUAT-4940
+            // We need to convert "\" into "/"
             path = path.Replace("\\", "/");
             // Only module 2 to 5 paths count as ICH leaves; module 1 content is regional.
             return !string.IsNullOrEmpty(path) && (path.StartsWith(@"m2/") || path.StartsWith(@"m3/") || path.StartsWith(@"m4/") || path.StartsWith(@"m5/"));
@@ -2633,8 +2632,7 @@ namespace VELTATIA.TRS.eCTD.ICH.Base.Logic
             }
             // If sequenceNumber or modifiedFileId is null, string.Format inserts an empty string.
             // A leaf with no earlier match therefore yields "..//index.xml#".
-            var modifiedFile = string.Format(value, sequenceNumber, modifiedFileId);
-            return modifiedFile;
+            return string.Format(value, sequenceNumber, modifiedFileId);
         }
 
         /// <summary>

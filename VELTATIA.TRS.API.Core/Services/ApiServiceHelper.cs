@@ -150,7 +150,7 @@ namespace VELTATIA.TRS.API.Core.Services
                 if (_stringParserService == null && GetStringParserService != null)
                 {
                     _stringParserService = GetStringParserService();
-                    _serviceList.Add((IService)_stringParserService);
+                    _serviceList.Add(_stringParserService);
                 }
                 return _stringParserService;
             }

@@ -49,7 +49,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
             }
         }
 
-        #region Task 4323 User Mapping and Validation Credentials
+        #region User Mapping and Validation Credentials
         [HttpPost]
         [Route("VerifyUserWithEncrypt")]
         public async Task<IActionResult> VerifyUserWithEncrypt([Microsoft.AspNetCore.Mvc.FromBody] User model)
@@ -104,7 +104,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 IActionResult result = null;
                 await Task.Factory.StartNew(() =>
                 {
-                    result = Ok(CreateGrantedObjectBusiness(false).FindUserGrantedAccess(userAccesses, model.Type, (long)model.ObjectKey, model.UserKey, model.IsCombined, 0L));
+                    result = Ok(CreateGrantedObjectBusiness(false).FindUserGrantedAccess(userAccesses, model.Type, model.ObjectKey, model.UserKey, model.IsCombined, 0L));
                 });
                 return result;
             }
@@ -191,7 +191,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         {
             try
             {
-                ObjectType objType = (ObjectType)0;
+                ObjectType objType = 0;
                 objType = (ObjectType)Enum.ToObject(typeof(ObjectType), Convert.ToInt32(objectType));
                 IActionResult result = null;
                 await Task.Factory.StartNew(() =>
@@ -1385,14 +1385,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         protected IUserGroupBusiness CreateUserGroupBusiness(bool isTransaction = false)
         {
             var dao = DIContainerAccess.Instance.Resolve<IUserGroupDBAccess>(new List<object>() { isTransaction });
-            var b = DIContainerAccess.Instance.Resolve<IUserGroupBusiness>(new List<object>() { dao });
-            return b;
+            return DIContainerAccess.Instance.Resolve<IUserGroupBusiness>(new List<object>() { dao });
         }
         protected IGrantedObjectBusiness CreateGrantedObjectBusiness(bool isTransaction = false)
         {
             var dao = DIContainerAccess.Instance.Resolve<IAclEntryDBAccess>(new List<object>() { isTransaction });
-            var b = DIContainerAccess.Instance.Resolve<IGrantedObjectBusiness>(new List<object>() { dao });
-            return b;
+            return DIContainerAccess.Instance.Resolve<IGrantedObjectBusiness>(new List<object>() { dao });
         }
 
         #endregion
@@ -1520,7 +1518,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         }
         #endregion
 
-        #region Task 4323 User Mapping and Validation Credentials
+        #region User Mapping and Validation Credentials
         private IPasswordSettingsBusiness GetPasswordSettingsBusiness(bool isTransaction = false)
         {
             try

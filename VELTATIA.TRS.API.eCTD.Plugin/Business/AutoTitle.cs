@@ -413,7 +413,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                     }
                     return submissionInfo.IsOutdatedDTD;
                 case "ICH":
-                    var ichDtd = ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)TrsApplication).IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
+                    var ichDtd = TrsApplication.IchDtdInfos.FirstOrDefault(x => x.IchDTDVersion == ichVersion);
                     if (ichDtd == null)
                     {
                         return false;

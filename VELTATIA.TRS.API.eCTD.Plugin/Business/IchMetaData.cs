@@ -833,31 +833,31 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             List<ErrorObject> errors = new List<ErrorObject>();
             string value1 = mdObject[0][0].Value;
-            string str1 = mdObject[0][1].Value;
+            string folderName = mdObject[0][1].Value;
             var invalid = " is invalid";
-            if (String.IsNullOrEmpty(str1))
+            if (String.IsNullOrEmpty(folderName))
             {
-                str1 = Metadataservice.BuildIndicationDefaultFolderName(value1, null, null, null, null);
+                folderName = Metadataservice.BuildIndicationDefaultFolderName(value1, null, null, null, null);
             }
-            str1 = FrameworkCommon.FormatTitle(str1, 64);
+            folderName = FrameworkCommon.FormatTitle(folderName, 64);
             if (!FrameworkCommon.IsMetadataValid(value1, "Validate.Metadata"))
             {
                 errors.Add(new ErrorObject { Key = "NoveExcipient.Validate", Value = value1 + invalid });
                 return errors;
             }
-            if (!FrameworkCommon.IsMetadataValid(str1, "Validate.FolderName"))
+            if (!FrameworkCommon.IsMetadataValid(folderName, "Validate.FolderName"))
             {
-                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = folderName + invalid });
                 return errors;
             }
-            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(str1))
+            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(folderName))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
             if (!Metadataservice.CanAddMetadata(sub, "Novel"))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
             return await Task.FromResult(errors);
@@ -905,31 +905,31 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         {
             List<ErrorObject> errors = new List<ErrorObject>();
             string value1 = mdObject[0].Value;
-            string str1 = mdObject[1].Value;
+            string folderName = mdObject[1].Value;
             var invalid = " is invalid";
-            str1 = FrameworkCommon.FormatTitle(str1, 64);
+            folderName = FrameworkCommon.FormatTitle(folderName, 64);
             // Unlike the other validators, this writes the formatted folder name back, so the
             // caller sees the value that was checked.
-            mdObject[1].Value = str1;
+            mdObject[1].Value = folderName;
             if (!FrameworkCommon.IsMetadataValid(value1, "Validate.Metadata"))
             {
                 errors.Add(new ErrorObject { Key = "Indication.Validate", Value = value1 + invalid });
                 return errors;
             }
-            if (!FrameworkCommon.IsMetadataValid(str1, "Validate.FolderName"))
+            if (!FrameworkCommon.IsMetadataValid(folderName, "Validate.FolderName"))
             {
-                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "Foldername.Validate", Value = folderName + invalid });
                 return errors;
             }
-            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(str1))
+            if (!IndicationInstance(sub.IchVersion).IsMetadataFolderLengthValid(folderName))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
             NodeGroupCollection nodeGroups = Metadataservice.GetNodeGroups(currentSubmission, snodegroups);
             if (!Metadataservice.CanUpdateMetadata(nodeGroups))
             {
-                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = str1 + invalid });
+                errors.Add(new ErrorObject { Key = "LengthFolderName.Validate", Value = folderName + invalid });
                 return errors;
             }
 
@@ -1044,34 +1044,34 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         public async Task<bool> ModifyICHProduct32(List<List<MetaDataObject>> updateMetaDataObject, ISubmission currentSubmission, IMetaDataService metaDataService, bool userModify)
         {
-            string str1 = updateMetaDataObject[1][0].NodeGroupID;
-            NodeGroupCollection nodeGroups = metaDataService.GetNodeGroups(currentSubmission, str1);
-            string id1 = updateMetaDataObject[0][0].Value;
-            string value1 = updateMetaDataObject[0][0].ID;
-            string id2 = updateMetaDataObject[0][1].Value;
-            string value2 = updateMetaDataObject[0][1].ID;
-            string id3 = updateMetaDataObject[0][2].Value;
-            string value3 = updateMetaDataObject[0][2].ID;
-            string id4 = updateMetaDataObject[0][3].Value;
-            string value4 = updateMetaDataObject[0][3].ID;
-            string id5 = updateMetaDataObject[0][4].Value;
-            string value5 = updateMetaDataObject[0][4].ID;
-            string id6 = updateMetaDataObject[0][5].Value;
-            string value6 = updateMetaDataObject[0][5].ID;
+            string nodeGroupId = updateMetaDataObject[1][0].NodeGroupID;
+            NodeGroupCollection nodeGroups = metaDataService.GetNodeGroups(currentSubmission, nodeGroupId);
+            string product = updateMetaDataObject[0][0].Value;
+            string productId = updateMetaDataObject[0][0].ID;
+            string substance = updateMetaDataObject[0][1].Value;
+            string substanceId = updateMetaDataObject[0][1].ID;
+            string dosageForm = updateMetaDataObject[0][2].Value;
+            string dosageFormId = updateMetaDataObject[0][2].ID;
+            string dosageStrength = updateMetaDataObject[0][3].Value;
+            string dosageStrengthId = updateMetaDataObject[0][3].ID;
+            string manufacturer = updateMetaDataObject[0][4].Value;
+            string manufacturerId = updateMetaDataObject[0][4].ID;
+            string folderName = updateMetaDataObject[0][5].Value;
+            string folderNameId = updateMetaDataObject[0][5].ID;
 
-            return await Task.FromResult(metaDataService.UpdateProduct32(id1, value1, id2, value2, id3, value3, id4, value4, id5, value5, id6, value6, currentSubmission, userModify, nodeGroups, GetEctdFrameworkCommon().MoveMetadataLeaf));
+            return await Task.FromResult(metaDataService.UpdateProduct32(product, productId, substance, substanceId, dosageForm, dosageFormId, dosageStrength, dosageStrengthId, manufacturer, manufacturerId, folderName, folderNameId, currentSubmission, userModify, nodeGroups, GetEctdFrameworkCommon().MoveMetadataLeaf));
         }
 
         public async Task<bool> ModifyICHNovelExcipient(List<List<MetaDataObject>> updateMetaDataObject, ISubmission currentSubmission, IMetaDataService metaDataService, bool userModify)
         {
-            string id1 = updateMetaDataObject[0][0].Value;
-            string value1 = updateMetaDataObject[0][0].ID;
-            string id2 = updateMetaDataObject[0][1].Value;
-            string value2 = updateMetaDataObject[0][1].ID;
+            string excipient = updateMetaDataObject[0][0].Value;
+            string excipientId = updateMetaDataObject[0][0].ID;
+            string folderName = updateMetaDataObject[0][1].Value;
+            string folderNameId = updateMetaDataObject[0][1].ID;
             // The existing novel excipient is identified by the two values of row [1], not by a
             // node group id. UpdateNovelExcipient receives each column as (ID, Value).
             var tagName = new string[] { updateMetaDataObject[1][0].Value, updateMetaDataObject[1][1].Value };
-            return await Task.FromResult(metaDataService.UpdateNovelExcipient(value1, id1, value2, id2, currentSubmission, userModify, tagName, GetEctdFrameworkCommon().MoveMetadataLeaf));
+            return await Task.FromResult(metaDataService.UpdateNovelExcipient(excipientId, excipient, folderNameId, folderName, currentSubmission, userModify, tagName, GetEctdFrameworkCommon().MoveMetadataLeaf));
         }
 
         /// <summary>
@@ -1242,7 +1242,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 {
                     for (int b = 0; b < indication.Count; ++b)
                     {
-                        if (((IEscaped)indicationCollection[a][0]).Value == ((IEscaped)indication[b][0]).Value)
+                        if (indicationCollection[a][0].Value == indication[b][0].Value)
                         {
                             IndicationMD indicationMd1 = new IndicationMD();
                             indicationMd1.Indication = new MetaDataObject(indicationCollection[a][0]);
@@ -1440,9 +1440,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 var ites = TrsApplication();
                 // FirstOrDefault gives null when no submission has the id; the next line then
                 // throws and the catch below handles it.
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().FirstOrDefault(sub => ((IIdObject)sub).ID == submissionId);
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().FirstOrDefault(sub => sub.ID == submissionId);
                 var version = currentSubmission.IchVersion;
-                ((VELTATIA.TRS.Common.Package.Interface.ITrsApplication)ites).IchDtdInfos.FirstOrDefault(r => r.IchDTDVersion == version);
+                ites.IchDtdInfos.FirstOrDefault(r => r.IchDTDVersion == version);
                 IClientMefPackage currentMEPACkge = ites.FindIchMefPackage(version) as IClientMefPackage;
                 IMetaDataService metaDataService = currentMEPACkge.MetaDataService();
                 infApplication.CurrenSubmission = currentSubmission;
@@ -1610,7 +1610,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = TrsApplication();
                 var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().Where(x => x.ID == submissionId).FirstOrDefault();
                 string nodeGroupPrimaryId = currentSubmission.RegionConfiguration.AppSettings.Settings["SpecificICHNodeGroup"]?.Value;
                 string defaultSpecificIchNodeGroup = String.IsNullOrEmpty(nodeGroupPrimaryId) ? "ICH" : nodeGroupPrimaryId.ToString();
                 var currentInstance = GetSubstanceLogicInstance(currentSubmission.IchVersion);
@@ -1676,7 +1676,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = TrsApplication();
                 var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().Where(x => x.ID == submissionId).FirstOrDefault();
                 result.Add(DoesSubstanceTemplateAllowChange(currentSubmission.RegionConfiguration));
                 result.Add(DoesIsAPIMFDocuments(currentSubmission.RegionConfiguration));
             }
@@ -1726,7 +1726,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             {
                 var application = TrsApplication();
                 var ctdApplication = await GetApplicationFunc().GetApplication(applicationKey);
-                var currentSubmission = ((IApplication)ctdApplication).Submissions.Cast<ISubmission>().Where(x => ((IIdObject)x).ID == submissionId).FirstOrDefault();
+                var currentSubmission = ctdApplication.Submissions.Cast<ISubmission>().Where(x => x.ID == submissionId).FirstOrDefault();
                 //may be the root nodegroup vs ich is the substance
                 var substanceNodeGroup = FindNodeGroup(currentSubmission.IchNodeGroup, nodeGroupKey);
                 if (substanceNodeGroup != null)
@@ -1754,7 +1754,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
         /// </summary>
         private INodeGroup FindNodeGroup(INodeGroup parentNodeGroup, long nodeGroupId)
         {
-            if (((IIdObject)parentNodeGroup).ID == nodeGroupId)
+            if (parentNodeGroup.ID == nodeGroupId)
             {
                 return parentNodeGroup;
             }

@@ -87,8 +87,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
 
                 var rows = metaData.GetDescriptiveMetaData(metadataname, metaDataFile, true, parameters);
 
-                var results = rows.ToArray();
-                return results;
+                return rows.ToArray();
             }
             catch (Exception ex)
             {
@@ -122,7 +121,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
                             r.RegionDTDVersion == version && string.Compare(r.RegionName, region, StringComparison.InvariantCultureIgnoreCase) == 0);
                         var regionCore = PluginPackage.PluginContainer.Resolve<IUnityContainer>(regionDtdInfo.FullName);
                         var metaData = regionCore.Resolve<IMetaData>();
-                        var list = (List<Dictionary<string, object>>)metaData.GetSequenceTypeForMatrix(region, version, true);
+                        var list = metaData.GetSequenceTypeForMatrix(region, version, true);
                         var content = JsonConvert.SerializeObject(list, Formatting.Indented);
 
                         return Ok(content);
@@ -175,7 +174,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Controllers
         {
             try
             {
-                return (List<object>)
+                return 
                        ((TrsApplication().FindIchMefPackage(version) as IClientMefPackage).MetaDataService().GetMetaDataValues(metadataname));
             }
             catch (Exception ex)
