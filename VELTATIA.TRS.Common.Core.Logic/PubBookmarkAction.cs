@@ -145,7 +145,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
                                 int bottom = viewRect.bottom == Int32.MinValue ? 0 : viewRect.bottom;
 
                                 IRectangle rect = new Rectangle(0, 0, 0, 0);
-                                Rectangle = (rect.FromLTRB(left, top, right, bottom));
+                                Rectangle = rect.FromLTRB(left, top, right, bottom);
                             }
                             catch (Exception error)
                             {

@@ -423,18 +423,18 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
         {
             INodeGroup ng = NodeGroupInstance();
 
-            ((ng)).DataModel.NodeGroupKey = 0;
+            ng.DataModel.NodeGroupKey = 0;
             ng.ParentGroup = this.NodeGroup;
 
             // Each category takes the last sort order plus one. Its three metadata rows are
             // numbered from that value, so for last order 3 the category is 4 and the rows are 4,
             // 5 and 6.
             double newElnerenCagegorySortOrder = ((ElnerenCategoryCollection)ElnerenCategories).LastSortOrder + 1;
-            ((ng)).DataModel.SortOrder = newElnerenCagegorySortOrder;
+            ng.DataModel.SortOrder = newElnerenCagegorySortOrder;
 
             ng.OwnerSubmission = submission;
             ng.Template = template;
-            ((ng)).DataModel.ParentTemplateNodeId = ng.Template.ParentTemplateNodeID;
+            ng.DataModel.ParentTemplateNodeId = ng.Template.ParentTemplateNodeID;
 
             //category
             IMetaData catMeta = GetMetadata(ng, ElnerenMetadataVariable().Category, categoryName ?? string.Empty, (long)newElnerenCagegorySortOrder);
@@ -448,7 +448,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IMetaData valMeta = GetMetadata(ng, ElnerenMetadataVariable().Value, categoryValue ?? string.Empty, (long)(newElnerenCagegorySortOrder + 2));
             ((MetaDataCollection)(ng.Properties)).Add(valMeta);
 
-            ((ng)).InsertDb();
+            ng.InsertDb();
             if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
 
 
@@ -475,7 +475,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             {
                 if ((sc.Name == categoryName) && (sc.Value == categoryValue))
                 {
-                    ((sc.NodeGroup)).DeleteDb();
+                    sc.NodeGroup.DeleteDb();
                     if (this.StudyLeaf != null) GetServiceHelper().AuditTrailService.Audit(new TrsHistory(this.StudyLeaf.ID, 4, "AuditTrail.Leaf.ElnerenModified.1", StudyID));
                     ((NodeGroupCollection)(_nodeGroup.NodeGroups)).Remove(sc.NodeGroup);
                     scc.Remove(sc);
@@ -624,11 +624,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IElneren elneren = ElnerenInstance();
             INodeGroup ng = NodeGroupInstance();
 
-            ((ng)).DataModel.NodeGroupKey = 0;
+            ng.DataModel.NodeGroupKey = 0;
             ng.ParentGroup = parent.NodeGroup;
             ng.OwnerSubmission = parent.NodeGroup.OwnerSubmission;
-            ((ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
-            ((ng)).DataModel.SortOrder = 1;
+            ng.DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
+            ng.DataModel.SortOrder = 1;
 
             // The first template matching type "ELNEREN" and the given version is used. If none
             // matches, a TrsException is thrown before anything is stored.
@@ -643,22 +643,22 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 
             ng.Template = t;
 
-            ((ng)).InsertDb();
+            ng.InsertDb();
             ng.BuildFolderTree();
             ng.RootFolder.Module = parent.Module;
 
             // The root folder takes the submission key that the node group's insert produced. If
             // that key is null, the folder keeps its own.
-            if (((ng)).DataModel?.SubmissionKey != null)
+            if (ng.DataModel?.SubmissionKey != null)
             {
-                ((ng.RootFolder)).DataModel.SubmissionKey = Convert.ToInt64(((ng)).DataModel.SubmissionKey);
+                ng.RootFolder.DataModel.SubmissionKey = Convert.ToInt64(ng.DataModel.SubmissionKey);
             }
-            ((ng.RootFolder)).InsertDb();
+            ng.RootFolder.InsertDb();
 
             ((NodeGroupCollection)(ng.ParentGroup.NodeGroups)).Add(ng);
 
             elneren.NodeGroup = ng;
-            elneren.ID = ((ng)).DataModel.NodeGroupKey;
+            elneren.ID = ng.DataModel.NodeGroupKey;
 
             return elneren;
         }
@@ -668,11 +668,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IElneren elneren = ElnerenInstance();
             INodeGroup ng = NodeGroupInstance();
 
-            ((ng)).DataModel.NodeGroupKey = 0;
+            ng.DataModel.NodeGroupKey = 0;
             ng.ParentGroup = parent.NodeGroup;
             ng.OwnerSubmission = parent.NodeGroup.OwnerSubmission;
-            ((ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
-            ((ng)).DataModel.SortOrder = sortOrder != -1 ? sortOrder : ng.ParentGroup.LastChildSortOrder + 1;
+            ng.DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
+            ng.DataModel.SortOrder = sortOrder != -1 ? sortOrder : ng.ParentGroup.LastChildSortOrder + 1;
 
             IEctdTemplate t = CreateEctdTemplate().GetEctdTemplates("ELNEREN", templateVersion, string.Empty).FirstOrDefault();
             if (t == null)
@@ -692,16 +692,16 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
                 ((MetaDataCollection)(ng.Properties)).Add(md);
             }
 
-            ((ng)).InsertDb();
+            ng.InsertDb();
             ng.BuildFolderTree();
             ng.RootFolder.Module = parent.Module;
 
-            ((ng.RootFolder)).InsertDb();
+            ng.RootFolder.InsertDb();
 
             ((NodeGroupCollection)(ng.ParentGroup.NodeGroups)).Add(ng);
 
             elneren.NodeGroup = ng;
-            elneren.ID = ((ng)).DataModel.NodeGroupKey;
+            elneren.ID = ng.DataModel.NodeGroupKey;
 
             elnerenNodeGroupKey = elneren.ID;
             // Both keys are only known after the inserts above, which is why they are read at the
@@ -716,7 +716,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             INodeGroup root = null;
             foreach (INodeGroup ng in leaf.ParentFolder.NodeGroup.NodeGroups)
             {
-                if (((ng)).DataModel.NodeGroupKey == leaf.NodeGroupKey)
+                if (ng.DataModel.NodeGroupKey == leaf.NodeGroupKey)
                 {
                     root = ng;
                     break;
@@ -771,11 +771,11 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
             IFolderObject parent = leaf.ParentFolder;
             INodeGroup ng = NodeGroupInstance();
 
-            ((ng)).DataModel.NodeGroupKey = 0;
+            ng.DataModel.NodeGroupKey = 0;
             ng.ParentGroup = parent.NodeGroup;
             ng.OwnerSubmission = parent.NodeGroup.OwnerSubmission;
-            ((ng)).DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
-            ((ng)).DataModel.SortOrder = ng.ParentGroup.LastChildSortOrder + 1;
+            ng.DataModel.ParentTemplateNodeId = parent.TemplateNodeID;
+            ng.DataModel.SortOrder = ng.ParentGroup.LastChildSortOrder + 1;
 
             // GetElnerenTemplate throws unless a derived class overrides it, so repair depends on the
             // concrete ELNEREN version.
@@ -790,7 +790,7 @@ namespace VELTATIA.TRS.Common.ELNEREN.Base.Logic
 
             ng.Template = t;
 
-            ((ng)).InsertDb();
+            ng.InsertDb();
             ng.BuildFolderTree();
             ng.RootFolder.Module = parent.Module;
 

@@ -22,7 +22,7 @@ namespace VELTATIA.TRS.Common.PDF.Logic
 
         public static double ASFixedToDouble(int value)
         {
-            return ((value) / fixedOne);
+            return (value / fixedOne);
         }
 
         /// <summary>

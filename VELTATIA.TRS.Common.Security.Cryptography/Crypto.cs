@@ -215,7 +215,7 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
             outvalue &= 0x7f;
           if (j < 7)
             outvalue = outvalue >> 1;
-          z = (char)((z) << 1);
+          z = (char)(z << 1);
         }
         value[i] = (char)outvalue;
       }
@@ -284,7 +284,7 @@ namespace VELTATIA.TRS.Common.Security.Cryptography
             out_val &= 0x7f;
           if (j < 7)
             out_val = out_val >> 1;
-          z = (char)((z) << 1);
+          z = (char)(z << 1);
         }
         result[i] = (char)out_val;
       }

@@ -368,7 +368,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             XmlNode topNode = XmlDoc.SelectSingleNode("/velvovo-publication/RootNode");
             if (topNode != null)
             {
-                CreateNodes(topNode, (this.StandardDoc.NodesNode));
+                CreateNodes(topNode, this.StandardDoc.NodesNode);
             }
 
         }

@@ -247,7 +247,7 @@ namespace VELTATIA.TRS.Pub.Main.Logic
                     {
                         mergedNode.Document.MergeTarget =
                             newnode.Document.ID;
-                        ((mergedNode).Document).UpdateDb();
+                        mergedNode.Document.UpdateDb();
                     }
 
                     newnode.Document.MergeTarget = newnode.Document.ID;

@@ -87,7 +87,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 
                     var rowsAffected = updateCommand.ExecuteNonQuery();
                     // Returns the affected row count, not an attribute key as AddNew does.
-                    return (rowsAffected);
+                    return rowsAffected;
                 }
                 catch (Exception ex)
                 {

@@ -62,7 +62,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 {
                     cmd.Parameters.Add("MetaDataKey", OleDbType.BigInt, 0, "MetaDataKey").Value = metadataKey;
 
-                    return (cmd.ExecuteNonQuery());
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception e)
                 {
@@ -82,7 +82,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                     cmd.Parameters.Add("MetaDataValue", OleDbType.VarWChar, 2000, "MetaDataValue").Value = param.MetadataValue;
                     cmd.Parameters.Add("SortOrder", OleDbType.Double, 0, "SortOrder").Value = param.SortOrder;
 
-                    return (cmd.ExecuteNonQuery());
+                    return cmd.ExecuteNonQuery();
                 }
                 catch (Exception e)
                 {

@@ -111,7 +111,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                         }
 
                         // For SQL Server, no domain update is needed when there is no domain
-                        if ((GetDbProvider()) == DbProvider.SQLSERVER && domain == null)
+                        if (GetDbProvider() == DbProvider.SQLSERVER && domain == null)
                             return newInsertedUser;
 
                         // Update "Domain" column separately as it is NTEXT in SQL Server (SP wouldn't able to handle NTEXT column)

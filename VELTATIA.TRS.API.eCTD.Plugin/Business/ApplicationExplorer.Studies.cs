@@ -539,7 +539,7 @@ public partial class ApplicationExplorer : IDisposable
             // An ELNEREN whose root folder has ID 0 is reloaded from the leaf of the full application.
             if (elneren.NodeGroup?.RootFolder?.ID == 0)
             {
-                var appLeaf = GetApplication(((leaf).Submission.Application).ID, true).Result.GetLeaf(leaf.ID);
+                var appLeaf = GetApplication(leaf.Submission.Application.ID, true).Result.GetLeaf(leaf.ID);
                 elneren = elnerenLogic.GetElneren(appLeaf);
             }
             lstf.Add(elneren);

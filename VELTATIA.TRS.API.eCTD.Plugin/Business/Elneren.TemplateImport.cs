@@ -234,7 +234,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
 
         public async Task<long[]> RemoveDocumentContents(long applicationKey, long submissionKey, string leafNodeKeys)
         {
-            var submission = ((await GetApplicationFunc.Value.GetApplication(applicationKey))).Submissions.Cast<ISubmission>().Where(x => x.ID == submissionKey).FirstOrDefault();
+            var submission = (await GetApplicationFunc.Value.GetApplication(applicationKey)).Submissions.Cast<ISubmission>().Where(x => x.ID == submissionKey).FirstOrDefault();
             // leafNodeKeys is a JSON array of leaf IDs, for example "[101,102]".
             var lstLeafKeys = JsonConvert.DeserializeObject<List<long>>(leafNodeKeys);
             // For applications titled exactly API, MHRA or Health Canada (case-sensitive), files

@@ -388,7 +388,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Dms
 
             public virtual int Compare(IUserMapping x, IUserMapping y)
             {
-                if ((x) == (y)) return 0;
+                if (x == y) return 0;
 
                 IUserMapping __x = x;
                 IUserMapping __y = y;
