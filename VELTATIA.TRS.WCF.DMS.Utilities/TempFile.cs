@@ -61,6 +61,11 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 
 		#region Methods
 		/// <summary>
+		/// The folder that holds every temp file's own folder.
+		/// </summary>
+		public static string Folder => _directory.FullName;
+
+		/// <summary>
 		/// This method gets the full name of our temp file where we will store our document.
 		/// </summary>
 		/// <param name="fileName">Pass the document name</param>

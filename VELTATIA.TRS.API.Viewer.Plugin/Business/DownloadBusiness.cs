@@ -18,7 +18,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
     public class DownloadBusiness : ViewerBaseBusiness
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(DownloadBusiness));
-        private const string DownloadFolderName = "ViewerDownload";
+        internal const string DownloadFolderName = "ViewerDownload";
 
         /// <summary>
         /// Copies the file (the version asked for, else its latest) into a folder of its own under

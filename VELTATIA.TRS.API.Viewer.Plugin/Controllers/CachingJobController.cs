@@ -108,6 +108,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
         {
             try
             {
+                // Only the export files, which the export writes under the temp file folder, are served.
+                if (!Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(VELTATIA.TRS.WCF.DMS.Utilities.TempFile.Folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new UnauthorizedAccessException("The requested file is outside the export folder.");
+                }
                 var memory = new MemoryStream();
                 using (var stream = new FileStream(filePath, FileMode.Open))
                 {

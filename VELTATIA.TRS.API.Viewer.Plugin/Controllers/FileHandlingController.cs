@@ -91,7 +91,10 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 		public ActionResult getPDFFileByBlob([FromQuery] DmsListViewItemModel item)
 		{
 			var itemPath = !string.IsNullOrEmpty(item.DestinationCachedPath) ? item.DestinationCachedPath : "";
-			if (!System.IO.File.Exists(itemPath))
+			// The cached path is taken under the cache location and must stay inside it.
+			var cacheLocation = Path.GetFullPath(CacheConfiguration.Instance.GetCacheLocation()).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			itemPath = Path.GetFullPath(Path.Combine(cacheLocation, itemPath));
+			if (!itemPath.StartsWith(cacheLocation, StringComparison.OrdinalIgnoreCase) || !System.IO.File.Exists(itemPath))
 			{
 				return this.BadRequest(new { Response = "File not found" });
 			}
@@ -113,6 +116,11 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
 
             try
             {
+                // Only the local copies that download-dms-file makes under the download folder are served.
+                if (!Path.GetFullPath(item.FullPath).StartsWith(Path.Combine(Path.GetTempPath(), DownloadBusiness.DownloadFolderName) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new UnauthorizedAccessException("The requested file is outside the download folder.");
+                }
                 var memory = new MemoryStream();
                 using (var stream = new FileStream(item.FullPath, FileMode.Open))
                 {

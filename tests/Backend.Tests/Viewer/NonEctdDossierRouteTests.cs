@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -143,7 +144,13 @@ namespace Backend.Tests.Viewer
             await Map(volume);
 
             var download = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/download-dms-file", new JObject { ["FullPath"] = dossier.Folder + @"\cover.pdf" }.ToString()));
-            Assert.Equal("%PDF-1.4 cover", File.ReadAllText(P(download, "fullPath").Value<string>()));
+            string copy = P(download, "fullPath").Value<string>();
+            Assert.Equal("%PDF-1.4 cover", File.ReadAllText(copy));
+
+            // The local copy is served; the volume's own file, outside the download folder, is not.
+            const string Serve = "/api/viewer/FileHandling/downloadfile?ContentType=application/pdf&FullPath=";
+            Assert.Equal("%PDF-1.4 cover", await Send(HttpMethod.Get, Serve + Uri.EscapeDataString(copy)));
+            Assert.False(P(JObject.Parse(await Send(HttpMethod.Get, Serve + Uri.EscapeDataString(Path.Combine(LocalFolder(volume), "cover.pdf")))), "success").Value<bool>());
         }
 
         [Fact]
@@ -200,6 +207,21 @@ namespace Backend.Tests.Viewer
                 new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "NonOutlineTree", ["Url"] = dossier.Folder + @"\data.xml" }.ToString()));
             var content = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/xml-content", P(prepared, "result")[0].ToString()));
             Assert.Contains("<title>XML text</title>", P(content, "fileContent").Value<string>());
+        }
+
+        [Fact]
+        public async Task ACachedCopyIsServedByTheCachedPathItsPreparationGivesButAFileOutsideTheCacheIsNot()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            File.WriteAllText(Path.Combine(LocalFolder(volume), "data.xml"), "<study/>");
+            await Map(volume);
+
+            var prepared = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "NonOutlineTree", ["Url"] = dossier.Folder + @"\data.xml" }.ToString()));
+            const string Blob = "/api/viewer/FileHandling/getPDFFileByBlob?ContentType=text/xml&DestinationCachedPath=";
+            await Send(HttpMethod.Get, Blob + Uri.EscapeDataString(Path.Combine(LocalFolder(volume), "data.xml")), expected: HttpStatusCode.BadRequest);
+            Assert.Equal("<study/>", await Send(HttpMethod.Get, Blob + Uri.EscapeDataString(P(P(prepared, "result")[0], "destinationCachedPath").Value<string>())));
         }
 
         [Fact]

@@ -149,6 +149,21 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task AnExportedCachingJobFileIsDownloadedButAFileOutsideTheExportsIsNot()
+        {
+            var start = new DateTime(1800, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
+            var folder = Unique("download-");
+            Sql("INSERT INTO vwr_cachingjob (startdatetime, statusflag, jobtype, foldername) VALUES (@start, 1, 0, @folder)", ("start", start), ("folder", folder));
+            var condition = new JObject { ["StartDateTime"] = start.ToString("yyyy/MM/dd"), ["EndDateTime"] = start.AddDays(1).ToString("yyyy/MM/dd"), ["FilterObjectList"] = new JArray() }.ToString();
+            var file = JArray.Parse(await Send(HttpMethod.Post, "/api/viewer/CachingJob/export-cachingjob/false", condition)).Select(f => (string)f).Single(f => f.EndsWith("CachingJob.csv"));
+            var outside = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Unique("outside-") + ".csv");
+            System.IO.File.WriteAllText(outside, folder);
+
+            Assert.Contains(folder, await Send(HttpMethod.Get, "/api/viewer/CachingJob/caching-job-file?filePath=" + Uri.EscapeDataString(file)));
+            await Send(HttpMethod.Get, "/api/viewer/CachingJob/caching-job-file?filePath=" + Uri.EscapeDataString(outside), expected: HttpStatusCode.InternalServerError);
+        }
+
+        [Fact]
         public async Task TheJobViewExportsAJobAndItsLogToFilesAndDeletesThem()
         {
             var start = new DateTime(1800, 1, 1).AddDays(new Random().Next(36500)).AddHours(10);
