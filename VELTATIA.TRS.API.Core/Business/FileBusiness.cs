@@ -1057,19 +1057,23 @@ namespace VELTATIA.TRS.API.Core.Business
                             XmlResolver = null
                         };
                         var transformObj = new System.Xml.Xsl.XslCompiledTransform();
+                        // The stylesheet and its imports are read only from the document's own folder;
+                        // remote addresses are refused and the document is shown as XML.
+                        var resolver = new FolderXmlResolver(Path.GetDirectoryName(target));
 
                         // Embedded scripts and the document() function stay disabled for stylesheets
                         if (isUrl)
                         {
-                            transformObj.Load(xsltPath, System.Xml.Xsl.XsltSettings.Default, new System.Xml.XmlUrlResolver());
+                            transformObj.Load(xsltPath, System.Xml.Xsl.XsltSettings.Default, resolver);
                         }
                         else
                         {
+                            if (!resolver.Holds(xsltPath)) throw new System.Xml.XmlException("The stylesheet is outside the document's folder: " + xsltPath);
                             var xslXmlReader = System.Xml.XmlReader.Create(xsltPath, xmlReaderSettings);
-                            transformObj.Load(xslXmlReader, System.Xml.Xsl.XsltSettings.Default, new System.Xml.XmlUrlResolver());
+                            transformObj.Load(xslXmlReader, System.Xml.Xsl.XsltSettings.Default, resolver);
                         }
 
-                        transformObj.Transform(doc.CreateReader(), null, writer, new System.Xml.XmlUrlResolver());
+                        transformObj.Transform(doc.CreateReader(), null, writer, resolver);
                     }
                     transForm = outputXmlDoc.ToString();
 

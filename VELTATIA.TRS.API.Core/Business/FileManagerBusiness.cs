@@ -835,7 +835,7 @@ namespace VELTATIA.TRS.API.Core.Business
             catch (Exception)
             {
             }
-            return new ErrorMessage { Success = true, Message = string.Empty };
+            return new ErrorMessage { Success = false, Message = NotAccessConfig };
         }
 
         private ErrorMessage CheckSubmissionAccessRight(DownloadDmsInfo downloadDmsInfo, string folderType, List<ConfigFolderModel> configFolders, object accessRight)

@@ -906,16 +906,19 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                         xrs.DtdProcessing = DtdProcessing.Parse;
                         xrs.ConformanceLevel = ConformanceLevel.Auto;
                         System.Xml.Xsl.XslCompiledTransform cTransform = new System.Xml.Xsl.XslCompiledTransform();
+                        // Imports and document() read only the local copy folder of the stylesheet (see
+                        // XslConverter); a remote stylesheet is refused and the document is shown as XML.
+                        var resolver = new FolderXmlResolver(Path.Combine(Path.GetDirectoryName(destinationFilePath), Path.GetFileNameWithoutExtension(destinationFilePath)));
                         if (isURL)
                         {
-                            cTransform.Load(item, new XsltSettings(true, false), new XmlUrlResolver());
+                            cTransform.Load(item, new XsltSettings(true, false), resolver);
                         }
                         else
                         {
                             XmlDocument customElneren = XslConverter(item, fileInfo);
-                            cTransform.Load(customElneren, new XsltSettings(true, false), new XmlUrlResolver());
+                            cTransform.Load(customElneren, new XsltSettings(true, false), resolver);
                         }
-                        cTransform.Transform(doc.CreateReader(), null, writer, new XmlUrlResolver());
+                        cTransform.Transform(doc.CreateReader(), null, writer, resolver);
                     } // writer.Close() happens now
 
                     responseContents = xDoc.ToString();

@@ -506,6 +506,67 @@ namespace Backend.Tests.ApiCore
             Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
         }
 
+        /// <summary>A DMS repository whose file fetch writes the given text to the asked place.</summary>
+        public class XmlWritingRepository : System.Reflection.DispatchProxy
+        {
+            public string Content;
+
+            protected override object Invoke(System.Reflection.MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name == "FileGetFileWithContentType") File.WriteAllText((string)args[2], Content);
+                return null;
+            }
+        }
+
+        [Fact]
+        public void AnXmlStylesheetIsTakenOnlyFromTheDocumentsOwnFolder()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "api-core-xsl-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(root, "document");
+            Directory.CreateDirectory(folder);
+            const string stylesheet = "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:template match=\"/\"><p>styled</p></xsl:template></xsl:stylesheet>";
+            File.WriteAllText(Path.Combine(folder, "style.xsl"), stylesheet);
+            File.WriteAllText(Path.Combine(root, "style.xsl"), stylesheet);
+
+            string Build(string href)
+            {
+                var repository = System.Reflection.DispatchProxy.Create<VELTATIA.TRS.WCF.DMS.Repository.Interface.IDmsMetaRepository, XmlWritingRepository>();
+                ((XmlWritingRepository)(object)repository).Content = "<?xml-stylesheet type=\"text/xsl\" href=\"" + href + "\"?><doc>plain</doc>";
+                var business = new VELTATIA.TRS.API.Core.Business.FileBusiness(() => repository, () => null, () => null, () => null, () => null);
+                return business.BuildXml(new VELTATIA.TRS.WCF.DMS.Domain.DmsFile(), out _, Path.Combine(folder, "document.xml"));
+            }
+
+            Assert.Contains("styled", Build("style.xsl"));
+            Assert.DoesNotContain("styled", Build("../style.xsl"));
+            Assert.DoesNotContain("styled", Build(Path.Combine(root, "style.xsl")));
+        }
+
+        [Fact]
+        public void AnUploadCheckOnTheCopyFolderThatCannotBeMadeIsARefusal()
+        {
+            string file = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath;
+            string copy = @"\\Copy-" + Guid.NewGuid().ToString("N") + @"\";
+            var xml = new System.Xml.XmlDocument();
+            xml.Load(file);
+            var folder = xml.CreateElement("CopyFolder");
+            folder.SetAttribute("name", copy);
+            xml.DocumentElement["RemoteFileManager"]["Folders"].AppendChild(folder);
+            xml.Save(file);
+            try
+            {
+                var business = new VELTATIA.TRS.API.Core.Business.FileManagerBusiness(() => null, () => null, () => null, () => null, null);
+                // A paste of a folder into itself checks an empty upload path.
+                Assert.False(business.HasXPAccessRightOnUpload(copy + "Application", "upload", "").Success);
+            }
+            finally
+            {
+                xml.Load(file);
+                var added = xml.DocumentElement["RemoteFileManager"]["Folders"].SelectSingleNode("CopyFolder[@name='" + copy + "']");
+                added?.ParentNode.RemoveChild(added);
+                xml.Save(file);
+            }
+        }
+
         #endregion
     }
 }

@@ -225,6 +225,38 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task AnXmlDocumentNamingARemoteStylesheetIsShownAsXmlWithoutFetchingIt()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var fetched = listener.AcceptTcpClientAsync().ContinueWith(accepted =>
+            {
+                using (var client = accepted.Result)
+                {
+                    client.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                }
+            });
+            try
+            {
+                string volume = Unique("nonectd-");
+                var dossier = SeedDossier(volume);
+                File.WriteAllText(Path.Combine(LocalFolder(volume), "data.xml"), "<?xml-stylesheet type=\"text/xsl\" href=\"http://127.0.0.1:"
+                    + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/style.xsl\"?><study><title>XML text</title></study>");
+                await Map(volume);
+
+                var prepared = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                    new JObject { ["DossierKey"] = dossier.Key, ["OpenSource"] = "NonOutlineTree", ["Url"] = dossier.Folder + @"\data.xml" }.ToString()));
+                var content = JObject.Parse(await Send(HttpMethod.Post, "/api/viewer/FileHandling/xml-content", P(prepared, "result")[0].ToString()));
+                Assert.Contains("<title>XML text</title>", P(content, "fileContent").Value<string>());
+                Assert.False(fetched.IsCompleted, "the stylesheet was fetched");
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public async Task AMappingReadByItsKeyIsTheMappingTheListGives()
         {
             await Map(Unique("nonectd-"));
