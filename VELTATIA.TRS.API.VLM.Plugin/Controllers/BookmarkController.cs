@@ -113,9 +113,9 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
         }
 
         /// <summary>
-        /// Delete all virtual bookmarks for a specific dmsDoc and user
+        /// Delete all virtual bookmarks for a specific dmsDoc and the current user
         /// </summary>
-        /// <param name="user">nick name of the user</param>
+        /// <param name="user">nick name of the user; unused, the current user's bookmarks are deleted</param>
         /// <param name="dmsInfo">info of the dms doc</param>
         /// <returns>
         /// IActionResult result
@@ -138,7 +138,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
             {
                 using (var bookmarkFunc = this._bookMarkFunc())
                 {
-                    var allVirtualBookmarks = bookmarkFunc.GetAllVirtualBookmarks(dmsInfo, user);
+                    var allVirtualBookmarks = bookmarkFunc.GetAllVirtualBookmarks(dmsInfo, this.CurrentUser.UserName);
                     dbCommand = bookmarkFunc.DeleteVirtualBookmarks(allVirtualBookmarks);
                 }
             }

@@ -577,7 +577,7 @@ namespace VELTATIA.TRS.API.VLM.Plugin.Controllers
                 {
                     result = await Task.Run(() =>
                     {
-                        return documentBus.UpdateDocStateToDB(dmsRenditionKey, userId, keyName, isLock);
+                        return documentBus.UpdateDocStateToDB(dmsRenditionKey, CurrentUser.UserName, keyName, isLock);
                     });
                 }
 

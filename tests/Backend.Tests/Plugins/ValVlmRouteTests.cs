@@ -35,12 +35,12 @@ namespace Backend.Tests.Plugins
             _factory = factory.WithWebHostBuilder(builder => builder.UseSetting("Tokens:Key", Key));
         }
 
-        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null, string sid = null)
+        private async Task<HttpResponseMessage> Send(HttpMethod method, string path, string json = null, string sid = null, string name = null)
         {
             var cache = (IDistributedCache)_factory.Services.GetService(typeof(IDistributedCache));
             cache.SetString("valvlm-session", "valvlm-session");
             var credentials = new SigningCredentials(new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Key)), SecurityAlgorithms.HmacSha512);
-            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", sid ?? _sid), new Claim("nameid", "tester"), new Claim("website", "local"), new Claim("typ", "1") };
+            var claims = new[] { new Claim("SessionId", "valvlm-session"), new Claim("sid", sid ?? _sid), new Claim("nameid", name ?? "tester"), new Claim("website", "local"), new Claim("typ", "1") };
             var request = new HttpRequestMessage(method, path);
             request.Headers.Add("Authorization", "Bearer " + new JwtSecurityTokenHandler().WriteToken(
                 new JwtSecurityToken(null, null, claims, DateTime.UtcNow, DateTime.UtcNow.AddMinutes(5), credentials)));
@@ -248,6 +248,17 @@ namespace Backend.Tests.Plugins
             Assert.True(state.Value<bool>("isLocked"));
             Assert.Equal("tester", state.Value<string>("author"));
             Assert.True((DateTime.Now - state.Value<DateTime>("lockDate")).Duration() < TimeSpan.FromMinutes(5));
+        }
+
+        [Fact]
+        public async Task AStateSetByRenditionKeyIsSetUnderTheCurrentUserNotTheOneInTheRoute()
+        {
+            string initialId = "mine-" + Guid.NewGuid().ToString("N");
+            await Send(HttpMethod.Post, "/api/vlm/dmsdocument/UpdateDocState/Bookmark%20Lock/true/5", Document(initialId), name: "other");
+            long key = JObject.Parse(await Body(HttpMethod.Get, $"/api/vlm/dmsdocument/GetFullDmsInfo?dms=File%20System&volume=vlm-tests&contentType=pdf&version=1.0&initialId={initialId}")).Value<long>("documentKey");
+
+            Assert.Equal("true", await Body(HttpMethod.Patch, $"/api/vlm/dmsdocument/updateDocStateToDB/{key}/other/Bookmark%20Lock/true"));
+            Assert.Equal("tester", JObject.Parse(await Body(HttpMethod.Post, "/api/vlm/dmsdocument/DocIsLocked/Bookmark%20Lock", Document(initialId))).Value<string>("author"));
         }
         #endregion
         #region Migration
