@@ -1728,9 +1728,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
 
         private static string EscapeVqlValue(string value)
         {
-            // Single quotes are backslash-escaped so a value cannot end the quoted literal in the
-            // VQL text. A null value stays null.
-            return value?.Replace("'", "\\'");
+            // Backslashes and single quotes are backslash-escaped so a value cannot end the quoted
+            // literal in the VQL text. A null value stays null.
+            return value?.Replace("\\", "\\\\").Replace("'", "\\'");
         }
 
         private string BuildTortenexUrl(TortenexProxy proxy, string dmsFileObjectId, string dmsFileName)

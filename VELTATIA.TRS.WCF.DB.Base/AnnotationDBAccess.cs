@@ -370,8 +370,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     DataSet result = new DataSet();
-                    string query = string.Format(Convert.ToString(param0), param1);
-                    result.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query2DataSet", CommandType.Text, query, QueryTableDelegate, "LmAnnotation"));
+                    result.Tables.Add(QueryFormat("Query2DataSet", Convert.ToString(param0), "LmAnnotation", param1));
                     return result;
                 }
                 catch (Exception ex)
@@ -391,8 +390,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     DataSet result = new DataSet();
-                    string query = string.Format(Convert.ToString(param0), param1, param2);
-                    result.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query3DataSet", CommandType.Text, query, QueryTableDelegate, "LmAnnotation"));
+                    result.Tables.Add(QueryFormat("Query3DataSet", Convert.ToString(param0), "LmAnnotation", param1, param2));
                     return result;
                 }
                 catch (Exception ex)
@@ -412,8 +410,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     DataSet result = new DataSet();
-                    string query = string.Format(Convert.ToString(param0), param1, param2, param3);
-                    result.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query4DataSet", CommandType.Text, query, QueryTableDelegate, "LmAnnotation"));
+                    result.Tables.Add(QueryFormat("Query4DataSet", Convert.ToString(param0), "LmAnnotation", param1, param2, param3));
                     return result;
                 }
                 catch (Exception ex)
@@ -433,8 +430,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     DataSet result = new DataSet();
-                    string query = string.Format(Convert.ToString(param0), param1, param2, param3, param4);
-                    result.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query5DataSet", CommandType.Text, query, QueryTableDelegate, "LmAnnotation"));
+                    result.Tables.Add(QueryFormat("Query5DataSet", Convert.ToString(param0), "LmAnnotation", param1, param2, param3, param4));
                     return result;
                 }
                 catch (Exception ex)

@@ -158,10 +158,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(queryString), param1);
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query2DataSet", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationgroup"));
+                    ds.Tables.Add(QueryFormat("Query2DataSet", Convert.ToString(queryString), "LmAnnotationgroup", param1));
                     return ds;
                 }
                 catch (Exception e)
@@ -180,10 +177,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format((Convert.ToString(param0)), param1, param2);
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query3DataSet", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationgroup"));
+                    ds.Tables.Add(QueryFormat("Query3DataSet", Convert.ToString(param0), "LmAnnotationgroup", param1, param2));
                     return ds;
                 }
                 catch (Exception e)
@@ -202,11 +196,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(queryString), param1, param2, param3);
-
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationgroup"));
+                    ds.Tables.Add(QueryFormat("Query", Convert.ToString(queryString), "LmAnnotationgroup", param1, param2, param3));
                     return ds;
                 }
                 catch (Exception e)
@@ -225,11 +215,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(queryString), param1, param2, param3, param4);
-
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationgroup"));
+                    ds.Tables.Add(QueryFormat("Query", Convert.ToString(queryString), "LmAnnotationgroup", param1, param2, param3, param4));
                     return ds;
                 }
                 catch (Exception e)

@@ -130,10 +130,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(param0), param1);
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query2DataSet", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationrelationship"));
+                    ds.Tables.Add(QueryFormat("Query2DataSet", Convert.ToString(param0), "LmAnnotationrelationship", param1));
                     return ds;
                 }
                 catch (Exception e)
@@ -152,10 +149,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(param0), param1, param2);
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query3DataSet", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationrelationship"));
+                    ds.Tables.Add(QueryFormat("Query3DataSet", Convert.ToString(param0), "LmAnnotationrelationship", param1, param2));
                     return ds;
                 }
                 catch (Exception e)
@@ -174,11 +168,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(param0), param1, param2, param3);
-
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query4DataSet", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationrelationship"));
+                    ds.Tables.Add(QueryFormat("Query4DataSet", Convert.ToString(param0), "LmAnnotationrelationship", param1, param2, param3));
                     return ds;
                 }
                 catch (Exception e)
@@ -197,11 +187,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 try
                 {
                     var ds = new DataSet();
-                    string queryText = string.Format(Convert.ToString(param0), param1, param2, param3, param4);
-
-                    ds.Tables.Add(TrsGenericConnectCommand1Param<DataTable, string>("Query5DataSet", CommandType.Text,
-                        queryText,
-                        QueryTableDelegate, "LmAnnotationrelationship"));
+                    ds.Tables.Add(QueryFormat("Query5DataSet", Convert.ToString(param0), "LmAnnotationrelationship", param1, param2, param3, param4));
                     return ds;
                 }
                 catch (Exception e)

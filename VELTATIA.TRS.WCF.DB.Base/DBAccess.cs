@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Data.OleDb;
 using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using log4net;
 using Npgsql;
 using VELTATIA.TRS.Common.Configuration.AppSetting;
@@ -185,6 +186,17 @@ namespace VELTATIA.TRS.WCF.DB.Base
                 }
                 return QueryTableDelegate(cmd, tableName);
             }, values);
+        }
+
+        /// <summary>
+        /// Runs a text command given as a format whose items ({0}, {1}, ..., bare or in single quotes)
+        /// stand for values: each item becomes a "?" marker bound to its value, as QueryTable binds.
+        /// </summary>
+        protected DataTable QueryFormat(string methodName, string format, string tableName, params object[] values)
+        {
+            List<object> bound = new List<object>();
+            string sql = Regex.Replace(format, @"('?)\{(\d+)\}\1", m => { bound.Add(values[int.Parse(m.Groups[2].Value)]); return "?"; });
+            return QueryTable(methodName, sql, tableName, bound.ToArray());
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using Unity;
 using VELTATIA.TRS.Common.Data.Domain;
@@ -24,6 +25,20 @@ namespace Backend.Tests.Db
 
         [Fact]
         public void AnnotationRelationship_AddNew() => AddNew<IDBAnnotationRelationshipService, LmAnnotationrelationship>();
+
+        [Theory]
+        [InlineData(typeof(IDBAnnotationGroupService))]
+        [InlineData(typeof(IDBAnnotationRelationshipService))]
+        [InlineData(typeof(IDBAnnotationService))]
+        public void AnnotationQueries_MatchAValueWithAQuote(Type serviceType)
+        {
+            string name = "O'Neil " + DateTime.Now.Ticks;
+            long? key = Service<IDBAnnotationGroupService>().AddNew(new LmAnnotationgroup { AnnotationgroupName = name });
+            dynamic service = DbTestSettings.ServiceContainer().Resolve(serviceType);
+            const string sql = "select * from lm_annotationgroup where annotationgroup_name = '{0}' and annotationgroup_key = {1}";
+            Assert.Single(((DataSet)service.Query3DataSet(sql, name, key.Value)).Tables[0].Rows);
+            Assert.Single(((DataSet)service.Query5DataSet(sql + " and {1} = {2} and {3} = {3}", name, key.Value, key.Value, 1)).Tables[0].Rows);
+        }
 
         [Fact]
         public void ApplicationHistory_AddNew() => AddNew<IDBApplicationHistoryService, EctdApplicationhistory>();
