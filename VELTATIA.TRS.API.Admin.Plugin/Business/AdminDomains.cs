@@ -57,7 +57,6 @@ public class AdminDomains : BaseAdminLogic
         try
         {
             var domainConfigModelArray = new ArrayList();
-            var childPair = new Dictionary<string, IList>();
             var data2Model = new DomainConfigModel();
 
             var appSettings = GetConfiguration();
@@ -73,6 +72,7 @@ public class AdminDomains : BaseAdminLogic
                     else
                     {
                         var grandModelArray = new ArrayList();
+                        var childPair = new Dictionary<string, IList>();
                         foreach (var grand in appSettings.GetSection(child.Path).GetChildren())
                             grandModelArray.Add(data2Model.Data2Model(grand.Key, grand.Value));
                         childPair.Add(child.Key, grandModelArray);

@@ -689,6 +689,17 @@ namespace Backend.Tests.Plugins
             Assert.Equal("[[{\"key\":\"PortNumber\",\"value\":\"389\"},{\"key\":\"Protocol\",\"value\":\"LDAP\"}],[{\"key\":\"LogonType\",\"value\":\"3\"},{\"key\":\"Protocol\",\"value\":\"NETWORK\"}]]",
                 await (await Send(HttpMethod.Get, "/api/admin/admindomains/configdomains")).Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public async Task TwoDomainProtocolsWithASubsectionOfTheSameNameEachOfferTheirOwn()
+        {
+            var configured = new AdminRouteTests(_factory.WithWebHostBuilder(builder => builder
+                .UseSetting("Domain:Protocol:NETWORK:Options:Timeout", "30").UseSetting("Domain:Protocol:LDAP:Options:Timeout", "60")));
+            configured.AsNewUser(admin: true);
+            Assert.Equal("[[{\"Options\":[{\"key\":\"Timeout\",\"value\":\"60\"}]},{\"key\":\"PortNumber\",\"value\":\"389\"},{\"key\":\"Protocol\",\"value\":\"LDAP\"}]," +
+                "[{\"key\":\"LogonType\",\"value\":\"3\"},{\"Options\":[{\"key\":\"Timeout\",\"value\":\"30\"}]},{\"key\":\"Protocol\",\"value\":\"NETWORK\"}]]",
+                await (await configured.Send(HttpMethod.Get, "/api/admin/admindomains/configdomains")).Content.ReadAsStringAsync());
+        }
         #endregion
     }
 }
