@@ -47,8 +47,8 @@ namespace VELTATIA.TRS.DB.Interface.Tables
         Reports = 19,
         /// <summary> Connection.</summary>
         Connection = 20,
-        /// <summary> Publication type.</summary>
-        tmsPubType = 21,
+        /// <summary> Publication type, product and category: the explorer nodes above a publication.</summary>
+        tmsPubType = PubExplorer,
 
         // Other names of the types above.
         UserGroup = Group,

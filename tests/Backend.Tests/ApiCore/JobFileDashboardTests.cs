@@ -203,6 +203,36 @@ namespace Backend.Tests.ApiCore
             Assert.Equal("false", await privilege.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task RunTimesByTypeCountThePublishingJobsOfAPublicationWhoseProductGrantsTheTasks()
+        {
+            string name = Unique("pubjobs");
+            string token = StoredUserToken(name);
+            // Category > product > publication type > publication, a publishing job of it that ran 90 seconds, and
+            // the user's task rights on the product node as the publisher access panel stores them.
+            using (var connection = Open())
+            using (var command = new NpgsqlCommand(@"WITH c AS (INSERT INTO ipub_explorer (name, type, parentobjectkey, isdeleted) VALUES (@name, 2, 0, 0) RETURNING pubexplorerkey),
+                p AS (INSERT INTO ipub_explorer (name, type, parentobjectkey, isdeleted) SELECT @name, 1, pubexplorerkey, 0 FROM c RETURNING pubexplorerkey),
+                t AS (INSERT INTO ipub_explorer (name, type, parentobjectkey, isdeleted) SELECT @name, 3, pubexplorerkey, 0 FROM p RETURNING pubexplorerkey),
+                pub AS (INSERT INTO ipub_publication (publicationname, publicationtypekey, isdeleted) SELECT @name, pubexplorerkey, 0 FROM t RETURNING publicationkey),
+                job AS (INSERT INTO velvovo_jobqueue (jobtype, jobstatus, itemkey, productkey, startdate, enddate, error, warning, information)
+                    SELECT @type, 2, publicationkey, (SELECT productkey FROM velvovo_products WHERE productname = 'Publisher'), LOCALTIMESTAMP - interval '1 hour 90 seconds', LOCALTIMESTAMP - interval '1 hour', 0, 0, 0 FROM pub)
+                INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey)
+                SELECT p.pubexplorerkey, @node, u.userkey, @rights, (SELECT productkey FROM velvovo_products WHERE productname = 'VELVOVOPublisher') FROM p, velvovo_usergroup u WHERE u.username = @name", connection))
+            {
+                command.Parameters.AddWithValue("name", name);
+                command.Parameters.AddWithValue("type", (long)JobQueueType.Publishing);
+                command.Parameters.AddWithValue("node", (long)VELTATIA.TRS.DB.Interface.Tables.ObjectType.pOBJECTGRANTEDPUBLICATIONS);
+                command.Parameters.AddWithValue("rights", (long)VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges.taskView);
+                command.ExecuteNonQuery();
+            }
+
+            var request = new HttpRequestMessage(HttpMethod.Get, "/api/widget/time-process-jobqueue-bytype");
+            request.Headers.Add("Authorization", "Bearer " + token);
+            var response = await _factory.CreateClient().SendAsync(request);
+            Assert.Equal($"[{{\"jobTypeId\":{(int)JobQueueType.Publishing},\"jobType\":\"Publishing\",\"total\":90}}]", await response.Content.ReadAsStringAsync());
+        }
+
         #endregion
 
         #region Error paths
