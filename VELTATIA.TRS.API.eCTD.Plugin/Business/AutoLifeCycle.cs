@@ -1210,10 +1210,10 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                             }
 
                             model.CheckedState = false;
+                            // Counted only once handled, so a pass that handles nothing ends the
+                            // outer loop.
+                            count++;
                         }
-                        // Counted even when the source is not yet in TargetMap, which makes the
-                        // outer loop run another pass.
-                        count++;
                     }
                     else
                     {

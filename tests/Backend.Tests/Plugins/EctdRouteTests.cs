@@ -715,6 +715,29 @@ namespace Backend.Tests.Plugins
                 Assert.Equal(stored, Sql("SELECT isdetached FROM ectd_submission WHERE submissionkey = @sub", ("sub", sub)));
             }
         }
+
+        [Fact]
+        public async Task ALifeCycleRunEndsWhenACheckedLeafsSourceIsNeverReplaced()
+        {
+            string user = (string)Sql("SELECT username FROM velvovo_usergroup WHERE userkey = @key", ("key", AsNewUser(true)));
+            long app = NewApplication();
+            long sub = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            // The opened sequence's tree holds the selected leaf 1 and leaves 2 and 3; leaf 3 links to leaf 2,
+            // whose own node is left unchecked, so leaf 2 gets no replacement.
+            var root = new VELTATIA.TRS.API.eCTD.Plugin.Business.EctdTreeNode();
+            foreach (long id in new long[] { 1, 2, 3 })
+            {
+                root.Nodes.Add(new VELTATIA.TRS.API.eCTD.Plugin.Business.EctdTreeNode { ID = id, Tag = new VELTATIA.TRS.Common.Core.Logic.LeafObject { ID = id } });
+            }
+            ((VELTATIA.TRS.Cache.ICacheFactory)_factory.Services.GetService(typeof(VELTATIA.TRS.Cache.ICacheFactory)))
+                .GetCacheManager(user, typeof(VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationExplorer).FullName)
+                .AddOrUpdate($"IEctdApplication_app_{app}_sub_{sub}_currentTreeNodes", root);
+
+            var run = Send(HttpMethod.Post, $"/api/ectd/AutoLifeCycle/performLifeCycle?applicationKey={app}&submissionKey={sub}",
+                "[{\"leafID\":\"1\",\"ancestorID\":\"10\",\"child\":[{\"ancestorID\":\"2\",\"parentLeafID\":\"1\",\"child\":[{\"checkedState\":true,\"ancestorID\":\"3\",\"parentLeafID\":\"2\",\"child\":[]}]}]}]");
+            Assert.Same(run, await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(60))));
+        }
+
         #endregion
 
         #region Attribute mapping, audit trail, dossier widget, XML metadata
