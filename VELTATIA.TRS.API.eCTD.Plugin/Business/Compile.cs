@@ -281,7 +281,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
             options.ExcludePdfBinaries = jobQueueOptions.ExcludePdfBinaries;
         }
 
-        public async void SetDMSOptions(IJobOptions options, VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue jobQueueOptions)
+        public void SetDMSOptions(IJobOptions options, VELTATIA.TRS.API.eCTD.Plugin.Models.JobQueue jobQueueOptions)
         {
             if (!string.IsNullOrEmpty(jobQueueOptions.CompileOutputLocation))
             {
@@ -295,7 +295,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 }
 
                 var obj = this.GetApplication.Value;
-                var app = await obj?.GetApplication(jobQueueOptions.ApplicationId, true, null);
+                var app = obj?.GetApplication(jobQueueOptions.ApplicationId, true, null).GetAwaiter().GetResult();
                 if (app != null && app.Submissions is SubmissionCollection submissions)
                 {
                     var submission = submissions.GetSubmission(jobQueueOptions.SubmissionId);

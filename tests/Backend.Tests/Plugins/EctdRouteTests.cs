@@ -738,6 +738,19 @@ namespace Backend.Tests.Plugins
             Assert.Same(run, await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(60))));
         }
 
+        [Fact]
+        public async Task ACompileJobWhoseOptionsFailAnswers500AndTheProgramStaysUp()
+        {
+            long user = AsNewUser(true);
+            long app = NewApplication();
+            long sub = (long)Sql("SELECT submissionkey FROM ectd_submission WHERE applicationkey = @app", ("app", app));
+            Sql("INSERT INTO velvovo_aclentry (objectkey, objecttype, userkey, privilege, productkey) VALUES (@sub, 4, @user, @compile, 1)", ("sub", sub), ("user", user), ("compile", 1L << 30));
+            // The same custom attribute twice, with an output location set.
+            var response = await Send(HttpMethod.Post, "/api/ectd/sectionvalidate",
+                $"{{\"jobType\":\"CompileLeaf\",\"applicationId\":{app},\"submissionId\":{sub},\"compileOutputLocation\":\"out\",\"customAttributes\":[{{\"dmsAttribute\":\"title\",\"value\":\"a\"}},{{\"dmsAttribute\":\"title\",\"value\":\"b\"}}],\"selectedLeafCompile\":[{{\"id\":7,\"sequence\":\"0000\",\"href\":\"m1/cover.pdf\"}}]}}");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Equal(0L, Sql("SELECT count(*) FROM velvovo_jobqueue WHERE subitemkey = @sub", ("sub", sub)));
+        }
         #endregion
 
         #region Attribute mapping, audit trail, dossier widget, XML metadata
