@@ -93,9 +93,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
             }
             long LeafObjectId;
             if (_elneren.ConfigurationSettings.PreserveLeafID)
-                LeafObjectId = submission.GetLeafObjectIdFromLeafId(refId);
-            else
                 LeafObjectId = submission.GetLeafObjectIdFromLeafIdPreserveLeafID(refId);
+            else
+                LeafObjectId = submission.GetLeafObjectIdFromLeafId(refId);
 
             // A zero ID means the submission has no leaf with that ID.
             if (LeafObjectId == 0)

@@ -995,15 +995,15 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Clone
                     continue;
                 }
                 long leafId;
-                // The lookup used here is the opposite of the one CreateElneren picks for the same
-                // PreserveLeafID value.
+                // The lookup used here is the one CreateElneren picks for the same PreserveLeafID
+                // value.
                 if (ConfigurationSettings.PreserveLeafID)
                 {
-                    leafId = targetSubmission.GetLeafObjectIdFromLeafId(content.ReferenceLeafId);
+                    leafId = targetSubmission.GetLeafObjectIdFromLeafIdPreserveLeafID(content.ReferenceLeafId);
                 }
                 else
                 {
-                    leafId = targetSubmission.GetLeafObjectIdFromLeafIdPreserveLeafID(content.ReferenceLeafId);
+                    leafId = targetSubmission.GetLeafObjectIdFromLeafId(content.ReferenceLeafId);
                 }
                 hdl.AddDocContent(leafId, content.Title, content.FileTag, content.SiteId, false);
             }
