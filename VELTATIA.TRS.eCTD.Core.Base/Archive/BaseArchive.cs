@@ -118,7 +118,7 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Archive
         {
             if (fdSubmission == null)
             {
-                var submission = settings.SourceSubmission.Handle;
+                var submission = settings.SourceSubmission?.Handle;
                 if (submission == null)
                     throw new NotSupportedException("Source Submission can't be found");
                 // The DMS login must happen before the credentials are built and the submission is
