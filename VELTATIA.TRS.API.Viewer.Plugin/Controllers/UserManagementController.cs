@@ -443,7 +443,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Controllers
                 IActionResult result = null;
                 await Task.Factory.StartNew(() =>
                 {
-                    _privBusiness.SaveViewerAdminPrivileges(model);
+                    _privBusiness.SaveViewerAdminPrivileges(model).Wait();
 
                     result = Ok();
                 });

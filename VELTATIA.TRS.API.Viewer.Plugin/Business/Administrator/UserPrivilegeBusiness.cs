@@ -128,7 +128,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
         /// notifies the affected users. The order matters: license check, guard, then snapshot,
         /// save, audit and notify.
         /// </summary>
-        public async void SaveViewerAdminPrivileges(ViewerAdministratorPrivileges model)
+        public async Task SaveViewerAdminPrivileges(ViewerAdministratorPrivileges model)
         {
             var userGroup = DIContainerAccessPlugin.Instance.ResolveFunc<IUserManagementService, IUserGroup>(t => t.GetUserGroup(model.UserId));
             var userManagementService = DIContainerAccessPlugin.Instance.ResolveFunc<IUserManagementService, bool>(t => t.IsDeActiveUser(model.UserId));
@@ -169,6 +169,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Administrator
             catch (Exception ex)
             {
                 _log.Error("Failed to save Viewer Admin Privileges:", ex);
+                throw;
             }
         }
 

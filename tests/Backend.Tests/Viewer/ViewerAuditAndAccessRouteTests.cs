@@ -87,6 +87,13 @@ namespace Backend.Tests.Viewer
             Assert.Contains("Viewer privileges of user ", (string)entry["action"]);
             Assert.Contains("Publish False to False; ", (string)entry["action"]);
         }
+
+        [Fact]
+        public async Task ASaveOfViewerPrivilegesThatFailsIsAnsweredAsAFailure()
+        {
+            string account = Db.DbTestSettings.NewUser();
+            Assert.Equal(HttpStatusCode.BadGateway, (await Send(HttpMethod.Post, "/api/viewer/UserManagement/SaveViewerAdminPrivileges", "{\"userId\":" + account + "}")).StatusCode);
+        }
         #endregion
 
         #region Audit trail report
