@@ -216,7 +216,8 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 if (application.Stage == DossierStage.InProcess)
                 {
                     var cacheManager = GetCacheFactory().GetCacheManager("AnnotationReportBusiness", typeof(AnnotationReportBusiness).FullName);
-                    var cacheKey = $"Viewer_GetEctdXPOfAnnotation_{requestAnnotation.DossierKey}_{sequenceNumber}";
+                    // Each user has an entry of their own, as the access flags of its submissions are the user's.
+                    var cacheKey = $"Viewer_GetEctdXPOfAnnotation_{requestAnnotation.DossierKey}_{sequenceNumber}_{CurrentUser.ID}";
                     var cachedData = cacheManager.GetData(cacheKey) as EctdApplication;
                     if (cachedData == null)
                     {
