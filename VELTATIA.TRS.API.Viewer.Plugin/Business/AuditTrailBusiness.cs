@@ -89,7 +89,9 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             var timeZoneid = _apiUserService.GetCurrentTimeZoneUser(user);
 
             var convertCondition = new AuditTrailReportPagingCondition();
-            convertCondition.PageSize = condition.PageSize;
+            // A description filter is matched below, after the query, so the query then reads every
+            // row and the filtered rows are paged there.
+            convertCondition.PageSize = !string.IsNullOrEmpty(condition.FilterObjectList.FirstOrDefault(x => x.ColumnName == "Description")?.Value) ? 0 : condition.PageSize;
             convertCondition.PageIndex = condition.PageIndex;
             convertCondition.SortColumn = condition.SortColumn;
             convertCondition.SortType = condition.SortType;
@@ -183,12 +185,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                                   where x.ColumnName == "Description"
                                   select x.Type).FirstOrDefault();
 
-                // Description text is not filtered by the service, so matching runs here, over the
-                // page the service returned.
+                // Description text is not filtered by the service, so matching runs here, over all
+                // the rows the service returned.
                 if (filterValue != null && filterValue != "")
                 {
                     results = FilterByDescription(filterValue, filterType, results);
-                    // The filtered list is paged again with a 1-based index, e.g. PageSize 20 and
+                    // The filtered list is paged with a 1-based index, e.g. PageSize 20 and
                     // PageIndex 2 skip 20 and take 20; TotalRecord now counts only filtered rows.
                     results.AuditTrailList = results.AuditTrailList.Skip(condition.PageSize * (condition.PageIndex - 1)).Take(condition.PageSize).ToList();
                 }

@@ -129,6 +129,26 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public async Task ADescriptionFilterKeepsTheReportsLaterPagesAndCountsEveryMatch()
+        {
+            string user = "described-" + Guid.NewGuid().ToString("N");
+            foreach (var month in new[] { 3, 5, 7 })
+            {
+                Scalar("INSERT INTO vwr_audittrail (username, auditdatetime, actiontype, objecttype, description, parameters) VALUES (@user, @time, 1, 1, @description, '')",
+                    ("user", user), ("time", new DateTime(2001, month, 1, 10, 0, 0)), ("description", "entry " + month));
+            }
+
+            var response = await Send(HttpMethod.Post, "/api/viewer/AuditTrailReport/GetAuditTrailRecordByPaging",
+                "{\"PageSize\":2,\"PageIndex\":2,\"SortColumn\":\"AuditDateTime\",\"SortType\":\"asc\",\"UserName\":\"" + user + "\",\"ActionType\":\"\",\"ObjectType\":\"\"," +
+                "\"FromDate\":\"2001/01/01 00:00:00\",\"ToDate\":\"2001/12/01 00:00:00\",\"FilterObjectList\":[{},{},{},{},{\"ColumnName\":\"Description\",\"Type\":\"Contains\",\"Value\":\"entry\"}]}");
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+
+            var report = JObject.Parse(await response.Content.ReadAsStringAsync());
+            Assert.Equal("entry 7", (string)Assert.Single(report["auditTrailList"])["description"]);
+            Assert.Equal(3, (int)report["totalRecord"]);
+        }
+
+        [Fact]
         public async Task TheReportsColumnFiltersNarrowItToTheMatchingEntries()
         {
             string user = "filtered-" + Guid.NewGuid().ToString("N");
