@@ -491,7 +491,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     {
                         if (!CanAccessVolume(fileUncPath))
                         {
-                            if (!CanAccessVolume(fileUncPath))
+                            if (!CanAccessVolume(fullPath))
                             {
                                 throw new Exception("NotMapping" + "|" + fileUncPath);
                             }
