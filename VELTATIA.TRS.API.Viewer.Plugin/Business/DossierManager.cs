@@ -1049,7 +1049,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             return null;
         }
 
-        public EctdApplication GetFullSingleViewDossierFromCache(long dossierKey, string sequenceNumber)
+        public EctdApplication GetFullSingleViewDossierFromCache(long dossierKey, string dossierType, string sequenceNumber)
         {
             var dossierWihSubmisions = GetEctdApplicationWihSubmissions(dossierKey);
             if (dossierWihSubmisions == null)
@@ -1057,7 +1057,12 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                 return null;
             }
 
-            string cacheKey = $"GetDossierByPaging_{dossierKey}_{sequenceNumber}";
+            // The key that GetDossierByPaging stores a finished single view under.
+            string cacheKey = $"GetDossierByPaging_{dossierKey}_{dossierType}_{sequenceNumber}";
+            if (dossierWihSubmisions.Stage == DossierStage.Working)
+            {
+                cacheKey = "Completed_" + LoginSection + "_" + cacheKey;
+            }
             var dossier = GetDossierCache(cacheKey, dossierWihSubmisions.LastCachingDate.HasValue ? dossierWihSubmisions.LastCachingDate.Value : DateTime.MinValue);
             if (dossier != null)
             {

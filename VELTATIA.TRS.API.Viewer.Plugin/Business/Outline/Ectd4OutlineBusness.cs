@@ -788,7 +788,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                             {
                                 ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp);
                             }
-                            tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(CurrentDossier.DossierKey, docSouce.SourceSequenceNumber);
+                            tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(CurrentDossier.DossierKey, targetDossier.DossierType, docSouce.SourceSequenceNumber);
                             if (tmpFullDossier != null)
                             {
                                 ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp);
@@ -805,7 +805,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.NonPrimarySubmission.SequenceNumber);
                                 }
-                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.NonPrimarySubmission.DossierKey, groupSubmission.NonPrimarySubmission.SequenceNumber);
+                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.NonPrimarySubmission.DossierKey, dossierType, groupSubmission.NonPrimarySubmission.SequenceNumber);
                                 if (tmpFullDossier != null)
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.NonPrimarySubmission.SequenceNumber);
@@ -820,7 +820,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business.Outline
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.PrimarySubmission.SequenceNumber);
                                 }
-                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.PrimarySubmission.DossierKey, groupSubmission.PrimarySubmission.SequenceNumber);
+                                tmpFullDossier = _dossierManager.GetFullSingleViewDossierFromCache(groupSubmission.PrimarySubmission.DossierKey, dossierType, groupSubmission.PrimarySubmission.SequenceNumber);
                                 if (tmpFullDossier != null)
                                 {
                                     ProcessReferenceLeaf(tmpFullDossier, docSouce, origin, cloneApp, groupSubmission.PrimarySubmission.SequenceNumber);
