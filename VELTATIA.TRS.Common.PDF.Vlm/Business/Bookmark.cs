@@ -415,8 +415,8 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
         }
 
 		/// <summary>
-		/// Inserts every bookmark with a key of 0 or less, up to 5 at once. Each inserted object
-		/// gets its new BookmarkKey, which also fills the caller's sequence.
+		/// Inserts every bookmark with a key of 0 or less, one at a time in input order. Each
+		/// inserted object gets its new BookmarkKey, which also fills the caller's sequence.
 		/// </summary>
 		private void AppendNewVirtualBookmarks(IEnumerable<BookmarkInfoDataEx> bookmarks, DmsInfo dms = null)
         {
@@ -429,8 +429,7 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                 }
 
                 var currentUser = ServiceHelper.LoginService.User.Name;
-                var options = new ParallelOptions() { MaxDegreeOfParallelism = 5 };
-                Parallel.ForEach(newVirtualBookmarks, options, (bookmark) =>
+                foreach (var bookmark in newVirtualBookmarks)
                 {
                     LMBookmarkInfo lmBookmarkInfo = new LMBookmarkInfo();
                     // The destination is looked up from DestFile when DestDoc lacks any of Dms,
@@ -450,26 +449,22 @@ namespace VELTATIA.TRS.Common.PDF.Vlm.Business
                     // same input sequence.
                     if (bookmark.ParentBookmarkKey == -1 && bookmark.ParentIndex >= 0)
                     {
-                        long parentKey = -1;
-                        // Busy-waits without a delay until the parent's parallel insert has stored
-                        // its key. It never ends if that parent is never inserted or ParentIndex
-                        // is out of range. Items on one worker thread can also wait on a parent
-                        // queued behind them.
-                        while (parentKey <= 0)
+                        // The parent comes before its child in the input, so its insert has run.
+                        // A child whose parent has no key (its insert failed, or ParentIndex is
+                        // out of range) is not inserted and keeps its key of 0 or less.
+                        long parentKey = FindParentVirtualBookmarkKey(bookmark, bookmarks);
+                        if (parentKey <= 0)
                         {
-                            parentKey = FindParentVirtualBookmarkKey(bookmark, bookmarks);
-                            if (parentKey > 0)
-                            {
-                                lmBookmarkInfo.ParentKey = parentKey;
-                            }
+                            continue;
                         }
+                        lmBookmarkInfo.ParentKey = parentKey;
                     }
                     long bookmarkKey, sourceDocKey, destDocKey;
                     if (VBookmarkManager.InsertBookmarkInfo(lmBookmarkInfo, out bookmarkKey, out sourceDocKey, out destDocKey))
                     {
                         bookmark.BookmarkKey = bookmarkKey;
                     }
-                });
+                }
             }
             catch (Exception exc)
             {

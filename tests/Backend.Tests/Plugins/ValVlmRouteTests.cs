@@ -362,6 +362,18 @@ namespace Backend.Tests.Plugins
         }
 
         [Fact]
+        public async Task ASaveWhoseNewParentIsNotStoredAnswersAndLeavesItsChildUnstored()
+        {
+            string initialId = "orphan-" + Guid.NewGuid().ToString("N");
+            // A link to another PDF without its destination document is not stored.
+            var save = Body(HttpMethod.Post, "/api/vlm/bookmark/saveBookmark",
+                $"{{\"dms\":{Document(initialId)},\"bookmarks\":[{{\"title\":\"Other PDF\",\"parentBookmarkKey\":-1,\"parentIndex\":-1,\"actionType\":1,\"destPage\":1}},{{\"title\":\"Child\",\"parentBookmarkKey\":-1,\"parentIndex\":0,\"levelIndent\":1,\"destPage\":2}}]}}");
+            Assert.Same(save, await Task.WhenAny(save, Task.Delay(TimeSpan.FromSeconds(30))));
+
+            Assert.Equal(new long[] { 0, 0 }, JObject.Parse(await save)["bookmarkKeys"].Select(k => k.Value<long>()));
+        }
+
+        [Fact]
         public async Task TheBookmarksReadFromThePdfAndARootInsertedBesideThemAreMigratedButNotOneWithoutAParent()
         {
             string initialId = "outline-" + Guid.NewGuid().ToString("N");
