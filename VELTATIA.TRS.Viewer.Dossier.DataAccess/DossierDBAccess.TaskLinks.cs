@@ -236,7 +236,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
         }
 
         /// <summary>
-        /// Get the list of all tasks
+        /// Get the list of tasks of one sequence of a dossier
         /// </summary>
         /// <param name="dossierKey"></param>
         /// <param name="sequenceNumber"></param>
@@ -244,8 +244,10 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
         public List<TaskListBySequence> GetTaskBySequenceAndDossierKey(long dossierKey, string sequenceNumber)
         {
             List<TaskListBySequence> taskListBySequences = new List<TaskListBySequence>();
-            string sqlCommandText = string.Format("SELECT * FROM {0}", "vwr_task");
+            string sqlCommandText = string.Format("SELECT * FROM {0} WHERE dossierkey = ? AND submissionnumber = ?", "vwr_task");
             IVwrDbCommand cmd = _dbAccess.GetCommandInstance(sqlCommandText);
+            cmd.AddParameter("dossierkey", dossierKey);
+            cmd.AddParameter("submissionnumber", sequenceNumber);
 
             DataTable dtResult = _dbAccess.ExecuteQuery(cmd);
             if (dtResult != null)

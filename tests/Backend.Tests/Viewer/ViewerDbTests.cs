@@ -167,6 +167,42 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void TheTasksOfOneSequenceOfADossierAreListedAlone()
+        {
+            UseTestDatabase();
+            long dossierKey = 700000000 + new Random().Next(1, 99999999);
+            using (var dal = new AccessDal(false))
+            {
+                foreach (var (dossier, sequence, title) in new[] { (dossierKey, "0001", "review"), (dossierKey, "0002", "later"), (dossierKey + 1, "0001", "elsewhere") })
+                {
+                    dal.ExecuteNonQuery("INSERT INTO vwr_task (dossierkey, submissionnumber, title, status) VALUES (?, ?, ?, 'New')",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossier },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = sequence },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = title }
+                        });
+                }
+                try
+                {
+                    using (var db = new DossierDBAccess(false))
+                    {
+                        Assert.Equal(new[] { "review" }, db.GetTaskBySequenceAndDossierKey(dossierKey, "0001").Select(t => t.Title));
+                    }
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM vwr_task WHERE dossierkey IN (?, ?)",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                        {
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey },
+                            new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey + 1 }
+                        });
+                }
+            }
+        }
+
+        [Fact]
         public void UserMappingsAreReadForTheUserOrGroupOnly()
         {
             UseTestDatabase();
