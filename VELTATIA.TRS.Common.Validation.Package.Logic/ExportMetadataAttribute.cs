@@ -14,6 +14,7 @@ namespace VELTATIA.TRS.Common.Validation.Package.Logic
             ValidationCategory category = ValidationCategory.All, string frsDepedency = "",
             ValidationType type = ValidationType.Package,
             ValidationCondition executingCondition = ValidationCondition.IndividualPackage)
+            : base(typeof(IValidation))
         {
             FRSID = frsName;
             JobOption = option;

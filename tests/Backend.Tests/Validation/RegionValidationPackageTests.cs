@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Unity;
+using VELTATIA.TRS.Common.Validation.Package.Logic;
+using VELTATIA.TRS.eCTD.Validation.Core.Interface;
+using VELTATIA.TRS.Job.Interface.Enums;
 using VELTATIA.TRS.Validation.Region.Core.Base;
 using VELTATIA.TRS.Validation.Region.Core.Interface;
 using Xunit;
@@ -17,6 +20,23 @@ namespace Backend.Tests.Validation
             string program = typeof(ValidationMefPackage).Assembly.Location;
             return new ComposeRegionDTDLocator().Compose(new RegionDTDLocator(),
                 new List<string> { Path.GetDirectoryName(program) }, Path.GetFileName(program));
+        }
+
+        [ExportMetadata("FRS-1", Names.CheckFileSize, "eu", "3.1.1")]
+        public class FileSizeRule : IValidation
+        {
+        }
+
+        [Fact]
+        public void AValidationExportedWithItsMetadataIsFound()
+        {
+            string tests = typeof(FileSizeRule).Assembly.Location;
+            var locator = new ComposeValidationLocator().Compose(
+                new List<string> { Path.GetDirectoryName(tests) }, Path.GetFileName(tests));
+
+            var rule = Assert.Single(locator.AllValidations);
+            Assert.Equal("eu", rule.Metadata.Region);
+            Assert.IsType<FileSizeRule>(rule.Value);
         }
 
         [Fact]
