@@ -5,12 +5,12 @@ using System.Xml.Serialization;
 namespace VELTATIA.TRS.WCF.DMS.ServiceObjects
 {
     /// <summary>
-    /// Message contract variant of DmsFileResponse; Result has no header or body attribute of its
-    /// own.
+    /// Message contract variant of DmsFileResponse; Result is the message body.
     /// </summary>
     [MessageContract]
     public class DmsFileMessageResponse : MessageResponseBase
     {
+        [MessageBodyMember]
         public DmsFile Result { get; set; }
 
         public DmsFileMessageResponse() : base()

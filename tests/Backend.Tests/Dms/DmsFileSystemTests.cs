@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using Unity;
 using VELTATIA.TRS.Cache;
 using VELTATIA.TRS.Common.Core.Interface;
@@ -13,6 +14,7 @@ using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Implementation.FileSystem;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using VELTATIA.TRS.WCF.DMS.Repository.Package;
+using VELTATIA.TRS.WCF.DMS.ServiceObjects;
 using Xunit;
 
 namespace Backend.Tests.Dms
@@ -98,6 +100,15 @@ namespace Backend.Tests.Dms
 
             Assert.Throws<CommunicationException>(() => repository.GetConfigValue("key"));
             Assert.Throws<CommunicationException>(() => repository.GetConfigValue("key"));
+        }
+
+        [Fact]
+        public void AFileMessageResponseCarriesItsFile()
+        {
+            var converter = TypedMessageConverter.Create(typeof(DmsFileMessageResponse), "FileGetFile");
+            var sent = converter.ToMessage(new DmsFileMessageResponse(new DmsFile { Name = "index.xml" }));
+
+            Assert.Equal("index.xml", ((DmsFileMessageResponse)converter.FromMessage(sent)).Result.Name);
         }
 
         private IDmsMetaRepository Meta()
