@@ -9,6 +9,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
     public interface IDmsRepositoryProperties
     {
         bool AdjustReferencePathOnDmsdriver { get; }
+        bool CanIgnoreCheckNameOccupied { get; }
         bool CanSupportAttribute { get; }
         bool CanSupportDirectCopy { get; }
         bool CanSupportDocumentType { get; }

@@ -19,8 +19,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.MetaRepository
         {
             using (var rep = EndPointToRepository(endpoint))
             {
-                // Returns the repository's CanSupportAttribute value.
-                return rep.CanSupportAttribute;
+                return rep.CanIgnoreCheckNameOccupied;
             }
         }
  

@@ -103,6 +103,16 @@ namespace Backend.Tests.Dms
         }
 
         [Fact]
+        public void TheFileSystemDriverKeepsTheNameOccupiedCheck()
+        {
+            using (var meta = Meta())
+            {
+                Assert.True(meta.CanSupportAttribute("File System"));
+                Assert.False(meta.CanIgnoreCheckNameOccupied("File System"));
+            }
+        }
+
+        [Fact]
         public void AFileMessageResponseCarriesItsFile()
         {
             var converter = TypedMessageConverter.Create(typeof(DmsFileMessageResponse), "FileGetFile");
