@@ -53,10 +53,10 @@ namespace VELTATIA.TRS.Common.Win.Base.Win32
           e=new InvalidOperationException();
           break;
         case 2:
-          e=new System.IO.DirectoryNotFoundException();
+          e=new System.IO.FileNotFoundException();
           break;
         case 3:
-          e=new System.IO.FileNotFoundException();
+          e=new System.IO.DirectoryNotFoundException();
           break;
         case 4:
           e=new System.IO.FileLoadException();

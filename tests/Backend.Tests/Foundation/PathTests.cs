@@ -39,6 +39,15 @@ namespace Backend.Tests.Foundation
         }
 
         [Fact]
+        public void AMissingFileAndAMissingFolderGiveTheirOwnExceptions()
+        {
+            var convert = new VELTATIA.TRS.Common.Win.Base.Win32.VELVOVOConvert();
+
+            Assert.IsType<System.IO.FileNotFoundException>(convert.ToException(2));
+            Assert.IsType<System.IO.DirectoryNotFoundException>(convert.ToException(3));
+        }
+
+        [Fact]
         public void LongPathsAreSplitWithoutTheFrameworkLimit()
         {
             string folder = "root/" + new string('d', 300);
