@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Logging.Timer;
@@ -114,7 +115,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 						var attributes = repository.FileGetAttributes(pdfFile);
 						if (attributes != null)
 						{
-							var propertiesNames = new ArrayList(attributes.ToArray());
+							var propertiesNames = new ArrayList(attributes.Select(a => a.AttributeType.Name).ToArray());
 
 							// An attribute matches by exact name first, then by lower case, then
 							// by upper case; only the first matching form is updated. A key such
@@ -132,11 +133,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 									var attr = attributes.FirstOrDefault(a => a.AttributeType.Name.Equals(sPropName));
 									if (!StringHelper.IsNullOrEmpty(attributeValue, false))
 									{
-										attr.AttributeType.Name = attributeValue;
+										attr.Values = new List<object> { attributeValue };
 									}
 									else
 									{
-										attr.AttributeType.Name = propertiesList[sPropName].ToString();
+										attr.Values = new List<object> { propertiesList[sPropName].ToString() };
 									}
 								}
 								else if (propertiesNames.Contains(sPropName.ToLower()))
@@ -145,11 +146,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 									var attr = attributes.FirstOrDefault(a => a.AttributeType.Name.Equals(sPropName.ToLower()));
 									if (!StringHelper.IsNullOrEmpty(attributeValue, false))
 									{
-										attr.AttributeType.Name = attributeValue;
+										attr.Values = new List<object> { attributeValue };
 									}
 									else
 									{
-										attr.AttributeType.Name = propertiesList[sPropName].ToString();
+										attr.Values = new List<object> { propertiesList[sPropName].ToString() };
 									}
 								}
 								else if (propertiesNames.Contains(sPropName.ToUpper()))
@@ -158,11 +159,11 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 									var attr = attributes.FirstOrDefault(a => a.AttributeType.Name.Equals(sPropName.ToUpper()));
 									if (!StringHelper.IsNullOrEmpty(attributeValue, false))
 									{
-										attr.AttributeType.Name = attributeValue;
+										attr.Values = new List<object> { attributeValue };
 									}
 									else
 									{
-										attr.AttributeType.Name = propertiesList[sPropName].ToString();
+										attr.Values = new List<object> { propertiesList[sPropName].ToString() };
 									}
 								}
 							}

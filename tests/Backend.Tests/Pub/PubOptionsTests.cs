@@ -1,7 +1,15 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Pub.Region.Core.Base.Logic;
+using VELTATIA.TRS.WCF.DMS.Domain;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Xunit;
 
 namespace Backend.Tests.Pub
@@ -56,6 +64,44 @@ namespace Backend.Tests.Pub
 
             read.InitializeOptions(null);
             Assert.Equal("US", read.Region);
+        }
+
+        // A table's DMS property is written as the value of the stored file's attribute that has
+        // its name (here in lower case); the attribute keeps its name.
+        [Fact]
+        public void ATablesDmsPropertyIsSavedAsTheValueOfTheFilesAttributeOfThatName()
+        {
+            var title = new DmsAttribute { AttributeType = new AttributeType { Name = "title" }, Values = new List<object> { "old" } };
+            IList<DmsAttributeInfo> saved = null;
+            var repository = Fake<IDmsMetaRepository>.Create((method, args) => method.Name switch
+            {
+                "FileGetAttributes" => new List<DmsAttribute> { title },
+                "ObjectSaveAttrChanges" => saved = (IList<DmsAttributeInfo>)args[1],
+                _ => null
+            });
+            var container = new UnityContainer();
+            container.RegisterInstance(Fake<IServiceHelper>.Create((method, args) => repository));
+            // The value names no variable, so its evaluation gives it back as it stands.
+            container.RegisterInstance(Fake<IPubVariableEvaluator>.Create((method, args) => args[0]));
+
+            container.Resolve<FileProperties>().SetDmsProperties(new SortedList { ["Title"] = "Table of Contents" }, new DmsFile(), null);
+
+            Assert.Equal("title", saved.Single().AttributeType.Name);
+            Assert.Equal("Table of Contents", saved.Single().Values.Single());
+        }
+
+        public class Fake<T> : DispatchProxy
+        {
+            private Func<MethodInfo, object[], object> _handler;
+
+            public static T Create(Func<MethodInfo, object[], object> handler)
+            {
+                var fake = DispatchProxy.Create<T, Fake<T>>();
+                ((Fake<T>)(object)fake)._handler = handler;
+                return fake;
+            }
+
+            protected override object Invoke(MethodInfo targetMethod, object[] args) => _handler(targetMethod, args);
         }
     }
 }
