@@ -30,9 +30,11 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         /// fails to load, the map stays empty and InfoType returns null for every tag except the
         /// special case.
         /// </summary>
-        public FileTag(LeafObject leaf)
+        public FileTag(LeafObject leaf, Lazy<ITrsApplication> trsApplication, Func<Common.Configuration.Base.Configuration> getConfiguration)
         {
             _leaf = leaf;
+            TrsApplication = trsApplication;
+            GetConfiguration = getConfiguration;
             if (_fileTags.Count == 0)
             {
                 var mefPackage = TrsApplication.Value.FindElnerenMefPackage(leaf.Submission.ElnerenVersion) as IServerMefPackage;

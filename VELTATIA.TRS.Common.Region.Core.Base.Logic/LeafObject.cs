@@ -1,3 +1,4 @@
+using System;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Common.Utility.Helper;
@@ -17,6 +18,12 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         {
         }
 
+        [Dependency]
+        public Lazy<Common.Package.Interface.ITrsApplication> TrsApplication { get; set; }
+
+        [Dependency]
+        public Func<Common.Configuration.Base.Configuration> GetConfiguration { get; set; }
+
         /// <summary>
         /// Computed fresh from a FileTag built over this leaf on every read, never cached.
         /// </summary>
@@ -24,7 +31,7 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         {
             get
             {
-                var fileTag = new FileTag(this);
+                var fileTag = new FileTag(this, TrsApplication, GetConfiguration);
                 return fileTag.InfoType;
             }
         }
