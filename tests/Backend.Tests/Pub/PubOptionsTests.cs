@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Unity;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Common.Core.Logic;
@@ -11,6 +10,7 @@ using VELTATIA.TRS.Pub.Region.Core.Base.Logic;
 using VELTATIA.TRS.WCF.DMS.Domain;
 using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Xunit;
+using static Backend.Tests.Dms.FileBaseCacheTests;
 
 namespace Backend.Tests.Pub
 {
@@ -88,20 +88,6 @@ namespace Backend.Tests.Pub
 
             Assert.Equal("title", saved.Single().AttributeType.Name);
             Assert.Equal("Table of Contents", saved.Single().Values.Single());
-        }
-
-        public class Fake<T> : DispatchProxy
-        {
-            private Func<MethodInfo, object[], object> _handler;
-
-            public static T Create(Func<MethodInfo, object[], object> handler)
-            {
-                var fake = DispatchProxy.Create<T, Fake<T>>();
-                ((Fake<T>)(object)fake)._handler = handler;
-                return fake;
-            }
-
-            protected override object Invoke(MethodInfo targetMethod, object[] args) => _handler(targetMethod, args);
         }
     }
 }
