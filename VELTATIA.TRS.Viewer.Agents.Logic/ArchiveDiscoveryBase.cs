@@ -377,6 +377,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                 _log.Error(ex);
                 BusinessLogger.AddCachingLogForMonitoringRepositoryFailed(jobId, archivedRep, ex.Message);
                 BusinessLogger.UpdateCachingJob(jobId, JobStatus.Completed_With_Error);
+                jobId = -1;
                 return false;
             }
             finally
