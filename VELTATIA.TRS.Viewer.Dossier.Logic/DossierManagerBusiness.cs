@@ -950,7 +950,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
             {
                 var dossierTypeProcess = string.IsNullOrEmpty(dossierType) ? eCTDApplication.DossierType : dossierType;
                 var allSubmissionsDossierTypeProcess = submissionsProcess(dmsCredential, eCTDApplication, dossierTypeProcess);
-                allSubmissions.AddRange(eCTDApplication.Submissions?.Select(x => x.Value).ToList());
+                allSubmissions.AddRange(allSubmissionsDossierTypeProcess);
             }
             allSubmissions.ForEach(submission =>
             {
