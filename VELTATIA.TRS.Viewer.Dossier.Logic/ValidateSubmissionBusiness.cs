@@ -67,8 +67,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
         {
             try
             {
-                // Queries by dossier key using the submission key value.
-                return _dbAccess.GetValidateSubmissionsByDossierKey(submissionKey);
+                return _dbAccess.GetValidateSubmissionsBySubmissionKey(submissionKey);
             }
             catch (Exception ex)
             {

@@ -240,6 +240,36 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void TheValidationsOfASubmissionAreListedByItsSubmissionKey()
+        {
+            UseTestDatabase();
+            long dossierKey = 600000000 + new Random().Next(1, 99999999);
+            using (var dal = new AccessDal(false))
+            {
+                var submissionKey = Convert.ToInt64(dal.ExecuteQuery("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, inactive) VALUES (?, '0003', 0) RETURNING submissionkey",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey } }).Rows[0][0]);
+                dal.ExecuteNonQuery("INSERT INTO vwr_indx_validatesubmission (dossierkey, submissionkey, validationstatus) VALUES (?, ?, 'Passed')",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                    {
+                        new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey },
+                        new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = submissionKey }
+                    });
+                try
+                {
+                    var business = new VELTATIA.TRS.Viewer.Dossier.Logic.ValidateSubmissionBusiness(new ValidateSubmissionDBAccess(), null);
+                    Assert.Equal(new[] { "0003:Passed" }, business.GetValidateSubmissionsBySubmissionKey(submissionKey).Select(v => v.SequenceNumber + ":" + v.ValidationStatus));
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM vwr_indx_validatesubmission WHERE dossierkey = ?",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey } });
+                    dal.ExecuteNonQuery("DELETE FROM vwr_indx_submission WHERE dossierkey = ?",
+                        new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey } });
+                }
+            }
+        }
+
+        [Fact]
         public void InactiveUsersAreListedOnlyWhenAskedForAndAGroupIsReadAsAGroup()
         {
             UseTestDatabase();
