@@ -110,10 +110,10 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                     {
                         var nodeContent = (Ectd4NodeContent)ectd3NodeContent;
                         var parentUxNode = treeNodes.FirstOrDefault(n => n.NodeName == nodeContent.Name);
-                        // For accessible submissions, only folders already in treeNodes are
+                        // For inaccessible submissions, only folders already in treeNodes are
                         // processed. Otherwise parentUxNode stays null and the node is added as a
                         // new one below.
-                        if (submission.CanAccess && parentUxNode == null)
+                        if (!submission.CanAccess && parentUxNode == null)
                             continue;
 
                         // NoWhere folders merged across submissions keep the smallest sort order.
