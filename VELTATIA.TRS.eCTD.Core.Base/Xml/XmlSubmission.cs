@@ -394,8 +394,8 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
                     if (Settings.CopyFile)
                     {
                         IDirectoryPath dmsPath = Settings.DmsCopyPath;
-                        dmsPath = dmsPath.Combine(Handle.Application.Name);
-                        dmsPath = dmsPath.Combine(Handle.Name);
+                        dmsPath = dmsPath.Combine(Application.Name);
+                        dmsPath = dmsPath.Combine(Name);
                         _submissionFolder = CreateDmsDirectory().Create(Settings, dmsPath);
                     }
                 }

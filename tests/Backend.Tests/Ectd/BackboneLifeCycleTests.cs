@@ -1,7 +1,11 @@
 using System.Linq;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
+using VELTATIA.TRS.eCTD.Core.Interface;
+using VELTATIA.TRS.eCTD.Core.Interface.Dms;
+using VELTATIA.TRS.eCTD.Core.Interface.Xml;
 using Xunit;
+using static Backend.Tests.Dms.FileBaseCacheTests;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using SystemXml = System.Xml;
 
@@ -82,6 +86,27 @@ namespace Backend.Tests.Ectd
             var picked = ((INode)new XmlElement(null, tree.DocumentElement)).SelectNode(new XmlElement(null, other.DocumentElement));
 
             Assert.Same(tree.DocumentElement.ChildNodes[1], ((XmlElement)picked).Handle);
+        }
+
+        // With copying on, sequence 0002 read from the folder of application "app" is copied to
+        // the copy path, then the application's name, then the sequence's.
+        [Fact]
+        public void TheCopyFolderOfASequenceReadFromItsFolderIsNamedByItsApplicationAndItself()
+        {
+            IDirectoryPath PathOf(string fullName) => Fake<IDirectoryPath>.Create((m, a) =>
+                m.Name == "Combine" && a.Length == 1 ? PathOf(fullName + "/" + a[0]) : m.Name == "get_FullName" ? fullName : null);
+            var settings = Fake<IConfigurationSettings>.Create((m, a) =>
+                m.Name == "get_CopyFile" ? true : m.Name == "get_DmsCopyPath" ? PathOf("copy") : null);
+            var application = Fake<IXmlApplication>.Create((m, a) =>
+                m.Name == "get_Name" ? "app" : m.Name == "get_Settings" ? settings : null);
+            IDirectoryPath created = null;
+            IDirectory folder = null;
+            folder = Fake<IDirectory>.Create((m, a) => { created = (IDirectoryPath)a[1]; return folder; });
+
+            var submission = new XmlSubmission(application, "0002") { CreateDmsDirectory = () => folder };
+
+            Assert.Same(folder, submission.SubmissionFolder);
+            Assert.Equal("copy/app/0002", created.FullName);
         }
     }
 }
