@@ -468,15 +468,14 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Agents
 
     public virtual void Dispose()
     {
-      // The handle is read after _ectdSubmission is cleared, and both fields are the same, so the
-      // Dispose call on the next line always sees null.
+      // The handle is disposed before _ectdSubmission, the field it reads, is cleared.
       _leaves = null;
       _configurationSettings = null;
+      ((IDisposable)Handle)?.Dispose();
       _ectdSubmission = null;
       _previous = null;
       _submissionFolder = null;
       _xmlSubmission = null;
-      ((IDisposable)Handle)?.Dispose();
         GetTeamplate = null;
         GetSchemas = null;
         Regionals = null;

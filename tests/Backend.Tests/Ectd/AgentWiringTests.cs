@@ -5,6 +5,7 @@ using Unity;
 using VELTATIA.TRS.eCTD.Agent.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using Xunit;
+using static Backend.Tests.Dms.FileBaseCacheTests;
 
 namespace Backend.Tests.Ectd
 {
@@ -41,6 +42,19 @@ namespace Backend.Tests.Ectd
             index.LoadXml("<ectd><!-- module 1 --><m1-administrative-information-and-prescribing-information dtd-version=\"3.2\"/></ectd>");
 
             Assert.Equal("3.2", container.Resolve<IDataProcessor>().GetDtdVersion(index));
+        }
+
+        // An agent over a sequence releases the sequence when it is released itself.
+        [Fact]
+        public void ReleasingASubmissionAgentReleasesItsSequence()
+        {
+            bool released = false;
+            var sequence = Fake<VELTATIA.TRS.Common.Core.Interface.ISubmission>.Create((m, a) => { released |= m.Name == "Dispose"; return null; });
+            var agent = new VELTATIA.TRS.eCTD.Core.Base.Archive.Submission { Handle = sequence };
+
+            agent.Dispose();
+
+            Assert.True(released);
         }
     }
 }
