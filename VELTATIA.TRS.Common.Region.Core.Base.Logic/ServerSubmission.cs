@@ -30,6 +30,9 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
         [Dependency]
         public Func<IEctdTemplate> GetEctdTemplate { get; set; }
 
+        [Dependency]
+        public Func<UserGroup> CreateUserGroup { get; set; }
+
         /// <summary>
         /// Throws rather than returning null when no "ICH" group exists, so callers can dereference
         /// the result directly.
@@ -467,9 +470,8 @@ namespace VELTATIA.TRS.Common.Region.Core.Base.Logic
                 grantedObj.Grant(secObj);
                 serviceHelper.AuditTrailService.Audit(new TrsHistory(secObj.ID, 7, $"AuditTrail.{(secObj is IUser?"User":"Group")}.SubmissionPrivilegesModified.4", new[] { "READ", secObj.Name, Name, Application.Name }));
             }
-            // This second pass has no check for the logged-in user, so anyone still holding Update
-            // or Delete after the first pass is also set to read-only, including the current user.
-            foreach (var secObj in trsUser.GetUsers(false))
+            // This second pass sets every group still holding Update or Delete to read-only.
+            foreach (ISecurityObject secObj in CreateUserGroup().GetUserGroups())
             {
                 var priv = GetPrivileges(secObj, false);
                 if (priv == null)
