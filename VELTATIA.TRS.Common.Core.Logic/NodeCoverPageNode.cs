@@ -144,9 +144,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
 
         /// <summary>
-        /// Returns a copy that is not yet attached to any collection. The copy shares the same
-        /// cover-page object as this node, and that cover is written to the database here, so
-        /// cloning has a storage side effect. A null CoverPage throws at the InsertDb call.
+        /// Returns a copy that is not yet attached to any collection. The copy takes a copy of
+        /// this node's cover page, and that copy is written to the database here, so cloning has
+        /// a storage side effect. A null CoverPage throws at the Clone call.
         /// </summary>
         public override IPubNode Clone()
         {
@@ -161,9 +161,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
             coverPageNode.IsStartOfVolume = IsStartOfVolume;
             coverPageNode.IsScaleDown = IsScaleDown;
 
-            // The cover is reused rather than copied, so later changes to it are seen by both the
-            // original node and the clone.
-            var cover = CoverPage;
+            // The cover is copied rather than reused, so storing it leaves this node's cover and
+            // its ID as they are.
+            var cover = CoverPage.Clone() as ICoverPage;
             cover.InsertDb();
             coverPageNode.CoverPage = cover;
 

@@ -130,5 +130,22 @@ namespace Backend.Tests.Plugins
             tab.DeleteDb();
             Assert.Null(Row("SELECT * FROM ipub_tab WHERE tabkey = @key", tab.ID));
         }
+
+        [Fact]
+        public void ACoverPageNodesCopyStoresItsOwnCoverAndLeavesTheNodesStoredCover()
+        {
+            ICoverPage cover = _container.Resolve<ICoverPage>();
+            cover.CountAsPage = true;
+            cover.InsertDb();
+            long stored = cover.ID;
+            INodeCoverPageNode node = _container.Resolve<INodeCoverPageNode>();
+            node.CoverPage = cover;
+
+            var copy = (INodeCoverPageNode)node.Clone();
+
+            Assert.Equal(stored, node.CoverPage.ID);
+            Assert.NotEqual(stored, copy.CoverPage.ID);
+            Assert.NotNull(Row("SELECT * FROM ipub_coverpage WHERE coverpagekey = @key", copy.CoverPage.ID));
+        }
     }
 }
