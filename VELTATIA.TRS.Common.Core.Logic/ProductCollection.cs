@@ -22,9 +22,9 @@ namespace VELTATIA.TRS.Common.Core.Logic
         /// <returns></returns>
         public int Add(IProduct product)
         {
-            // The product's category is pointed at this whole collection, so products from several
-            // categories all share it. Insert and the indexer do not do this.
-            if (product.Category != null) product.Category.Products = this;
+            // The product also joins its own category's product list, so each category lists only its
+            // own products. Insert and the indexer do not do this.
+            if (product.Category != null && product.Category.Products != this) ((IList)product.Category.Products).Add(product);
             return (List.Add(product));
         }
 

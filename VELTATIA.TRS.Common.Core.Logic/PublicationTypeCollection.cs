@@ -22,10 +22,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
 
         public int Add(IPublicationType publicationType)
         {
-            // Adding a type that has a product points that product's PublicationTypes at this
-            // collection, replacing any earlier one.
-            if (publicationType.Product != null)
-                publicationType.Product.PublicationTypes = this;
+            // Adding a type that has a product also adds it to that product's own PublicationTypes,
+            // so each product lists only its own types.
+            if (publicationType.Product != null && publicationType.Product.PublicationTypes != this)
+                ((IList)publicationType.Product.PublicationTypes).Add(publicationType);
             return List.Add(publicationType);
         }
 

@@ -111,6 +111,22 @@ namespace Backend.Tests.Pub
         }
 
         [Fact]
+        public void ThePublicationTree_ListsUnderEachCategoryAndProductOnlyItsOwn()
+        {
+            // A second category > product > publication type beside the test's own.
+            long parent = 0;
+            long[] other = new long[3];
+            for (int i = 0; i < 3; i++)
+                parent = other[i] = _explorer.AddNew(new IpubExplorer { Name = "pub-test-" + Guid.NewGuid().ToString("N"), Type = new[] { 2, 1, 3 }[i], ParentObjectKey = parent, Isdeleted = 0 }).Value;
+
+            _container.Resolve<Publication>().GetPublications(false, out var ctgs, out var products, out var pubTypes, true, true);
+            foreach (long key in other)
+                _explorer.Delete(key);
+            Assert.Equal(new[] { _nodes[1] }, ctgs.Cast<ICategory>().Single(c => c.ID == _nodes[0]).Products.Cast<IProduct>().Select(p => p.ID));
+            Assert.Equal(new[] { _nodes[2] }, products.Cast<IProduct>().Single(p => p.ID == _nodes[1]).PublicationTypes.Cast<IPublicationType>().Select(t => t.ID));
+        }
+
+        [Fact]
         public void LoadingAPublication_ReadsEveryTableThePublicationFactoryBuildsFrom()
         {
             var ds = _container.Resolve<IDBPublicationRepository>().LoadPublication(_publication.ID);
