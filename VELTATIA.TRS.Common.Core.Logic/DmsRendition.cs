@@ -242,7 +242,10 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual IDmsRendition ShallowClone()
         {
-            return (IDmsRendition)MemberwiseClone();
+            // The clone takes its own copy of the row, so changing its ID leaves this rendition's as it is.
+            DmsRendition clone = (DmsRendition)MemberwiseClone();
+            clone.DataModel = DataModel.DeepCloneDataContract();
+            return clone;
         }
         public virtual void UpdateStatusByRenditionKey(long dmsRenditionKey, string status)
         {

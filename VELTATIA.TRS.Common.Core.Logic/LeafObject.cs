@@ -529,7 +529,12 @@ namespace VELTATIA.TRS.Common.Core.Logic
         }
         public virtual ILeaf ShallowClone()
         {
-            return (ILeaf)MemberwiseClone();
+            // The clone takes its own copy of the row and of the rendition, so changing its ID or its
+            // rendition's ID leaves this leaf's as they are.
+            LeafObject clone = (LeafObject)MemberwiseClone();
+            clone.DataModel = DataModel.DeepCloneDataContract();
+            clone.DmsRendition = DmsRendition?.ShallowClone();
+            return clone;
         }
         public virtual INodeContainer NodeContainer
         {

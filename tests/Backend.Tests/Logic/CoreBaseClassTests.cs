@@ -223,6 +223,21 @@ namespace Backend.Tests.Logic
             Assert.Equal("m2/23-qos/quality-overall-summary.pdf", main.GetNewHrefForReferenceLeafs(main, sameSequence));
         }
 
+        [Fact]
+        public void AStandInForAnUnresolvedLinkTarget_TakesNegatedIdsWithoutChangingTheTargetLeafOrItsRendition()
+        {
+            var target = new LeafObject { ID = 7, DmsRendition = new DmsRendition { ID = 9 } };
+
+            // As a hyperlink copy makes its stand-in when the target has no counterpart.
+            ILeaf standIn = target.ShallowClone();
+            standIn.ID *= -1;
+            standIn.DmsRendition.ID *= -1;
+
+            Assert.Equal(7, target.ID);
+            Assert.Equal(9, target.DmsRendition.ID);
+            Assert.Equal(-9, standIn.DmsRendition.ID);
+        }
+
         private static LeafObject LeafOfSequence(Submission sequence, string leafId, string href, string modifiedFileId, string modifiedFile)
         {
             var group = new NodeGroup { OwnerSubmission = sequence };
