@@ -258,8 +258,8 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 							byte[] bytes_buffer = br.ReadBytes(bytes_to_read);
 							bw.Write(bytes_buffer);
 							// A short read ends the loop. When the length is an exact multiple of
-							// packetSize, a final pass reads zero bytes. Errors are logged and not
-							// rethrown, so a partial file can remain.
+							// packetSize, a final pass reads zero bytes. Errors are logged and
+							// rethrown; a partial file can remain.
 							if (bytes_buffer.Length < bytes_to_read)
 							{
 								break;
@@ -269,6 +269,7 @@ namespace VELTATIA.TRS.WCF.DMS.Utilities
 					catch (Exception ex)
 					{
 						Log.Error("Cannot write content to file:" + tempFileName, ex);
+						throw;
 					}
 				}
 			}

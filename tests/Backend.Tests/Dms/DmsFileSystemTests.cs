@@ -75,6 +75,19 @@ namespace Backend.Tests.Dms
         }
 
         [Fact]
+        public void AFileThatCannotBeWrittenWholeIsAnError()
+        {
+            File.WriteAllText(Path.Combine(_root, "Submissions", "0000", "big.xml"), new string('a', 100000));
+            using (var meta = Meta())
+            {
+                var folder = meta.VolumeGetDmsFolder(meta.GetVolume("File System", "Submissions"), "0000");
+                var file = meta.FolderGetDmsFileFromPath(folder, "big.xml", "xml");
+                // /dev/full: a disk with no room left, so writing the copy fails partway.
+                Assert.Throws<IOException>(() => meta.FileGetFileWithContentType(file, "xml", "/dev/full"));
+            }
+        }
+
+        [Fact]
         public void AnUnknownEndpointOrAnOperationTheDriverLacksIsAnError()
         {
             using (var meta = Meta())
