@@ -157,10 +157,10 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							break;
 					}
 
-					// This is the general form with a single IN list. An empty key list yields "IN
-					// ()", which is not valid SQL.
+					// This is the general form with a single IN list. An empty key list gives "IN
+					// (NULL)", which matches no lock, as "IN ()" is not valid SQL.
 					string strSql = "SELECT FolderNodeLockKey, FolderNodekey, SubmissionKey, LockBy, LockDate " +
-									"FROM ECTD_FOLDERNODELOCK WHERE SubmissionKey IN (" + string.Join(",", submissionKeys.ToArray()) + ") " +
+									"FROM ECTD_FOLDERNODELOCK WHERE SubmissionKey IN (" + (submissionKeys.Any() ? string.Join(",", submissionKeys.ToArray()) : "NULL") + ") " +
 									"AND LockDate > "+ strWhere;
 
 					// Oracle rejects IN lists with more than 1000 expressions. Larger key sets are

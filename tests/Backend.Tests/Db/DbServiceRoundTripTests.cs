@@ -47,6 +47,15 @@ namespace Backend.Tests.Db
         public void Application_AddNewThenFind() => RoundTrip<IDBApplicationService, EctdApplication>(e => e.ApplicationName);
 
         [Fact]
+        public void Application_OneWithoutSubmissionsLoadsWithNoEditLocks()
+        {
+            dynamic service = Service<IDBApplicationService>();
+            long? key = service.AddNew(Filled<EctdApplication>());
+            DataSet loaded = service.Execute1DataSet(key.Value);
+            Assert.Empty(loaded.Tables["ectd_editlock"].Rows);
+        }
+
+        [Fact]
         public void AttrMapping_AddNew() => AddNew<IDBAttrMappingService, VelvovoAttrmapping>();
 
         [Fact]
