@@ -1652,7 +1652,8 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
 
         public Image GetDocumentIcon(string driverName)
         {
-            // Icons are cached per driver name and only read from that cache.
+            // Icons are cached per driver name; a driver's first request fills the cache from its
+            // repository.
             if (this._documentIcons.ContainsKey(driverName))
             {
                 return this._documentIcons[driverName];
@@ -1662,6 +1663,7 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             {
                 var driverEndpoint =
                     this.ServiceHelper.DmsManager.GetDriverServiceEndpoint(driverName);
+                this._documentIcons[driverName] = repo.Icons(driverEndpoint)?.ToBitmap();
                 return this._documentIcons[driverName];
             }
         }

@@ -100,6 +100,7 @@ namespace VELTATIA.TRS.WCF.DMS.Repository.Interface
         string GetSupportLookupObjectID(string endpoint);
         DmsVolume GetVolume(string endpoint, string name);
         string GetVolumeName(string txtUrl, string endPoint);
+        System.Drawing.Icon Icons(string endpoint);
         bool IgnoreCaseComparePath(string endpoint);
         IList<char> InvalidNameChars(string endpoint);
         bool IsCaseInsensitiveToCheckPathInCombo(string endpoint);

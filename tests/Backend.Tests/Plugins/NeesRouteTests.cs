@@ -18,6 +18,7 @@ using Newtonsoft.Json.Linq;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Common.Core.Interface;
 using VELTATIA.TRS.Pub.Main.Logic.WorkerProcess;
+using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Xunit;
 using AccessPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges;
 using AdminPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges;
@@ -749,6 +750,24 @@ namespace Backend.Tests.Plugins
             Assert.Equal(new[] { name, other }.OrderBy(n => n), JArray.Parse(body).Select(p => (string)p["name"]));
         }
         #endregion
+
+        // A driver's first icon request fills the cache from its repository's icon for the driver's endpoint.
+        [Fact]
+        public void ADriversDocumentIconIsAskedOfItsRepositoryOnItsFirstRequest()
+        {
+            string asked = null;
+            var repository = Dms.FileBaseCacheTests.Fake<IDmsMetaRepository>.Create((m, a) =>
+            {
+                if (m.Name == "Icons") asked = (string)a[0];
+                return null;
+            });
+            var manager = Dms.FileBaseCacheTests.Fake<IDmsManager>.Create((m, a) => m.Name == nameof(IDmsManager.GetDriverServiceEndpoint) ? "endpoint-" + a[0] : null);
+            var helper = Dms.FileBaseCacheTests.Fake<IServiceHelper>.Create((m, a) => m.Name == "get_DmsManager" ? manager : repository);
+            var logic = new VELTATIA.TRS.Pub.Framework.Logic.PublicationBrowserLogic { GetServiceHelper = () => helper };
+
+            Assert.Null(logic.GetDocumentIcon("Documentum"));
+            Assert.Equal("endpoint-Documentum", asked);
+        }
 
         [Fact]
         public async Task NeesRoutesRefuseCallersWithoutASession()
