@@ -569,7 +569,8 @@ namespace  VELTATIA.TRS.API.Viewer.Plugin.Business
             }
             catch (Exception ex)
             {
-                Log.ErrorFormat("Cannot Get Tortenex Config Setting.", ex);
+                Log.Error("Cannot Get Tortenex Config Setting.", ex);
+                throw;
             }
             return await Task.FromResult(correspondences);
         }

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json.Linq;
+using Unity;
 using VELTATIA.TRS.API.Viewer.Plugin;
 using VELTATIA.TRS.Viewer.Entity.DossierView;
 using VELTATIA.TRS.Viewer.UserManagement.Entity;
@@ -95,6 +96,27 @@ namespace Backend.Tests.Viewer
 
             Assert.Contains(JArray.Parse(await Send(HttpMethod.Get, "/api/viewer/CorrespondenceSetting/regular")),
                 c => c.Children<JProperty>().Any(p => p.Value.Type == JTokenType.String && p.Value.Value<string>() == folder));
+        }
+
+        [Fact]
+        public async Task TortenexCorrespondenceSettingsThatCannotBeReadFailTheReadInsteadOfListingNone()
+        {
+            // The stored Tortenex settings are cut short, so they are no XML. (Their route also needs a
+            // Tortenex licence, which the test's host has not, so the business is asked directly.)
+            const string Entry = "GARVANEX.Correspondence.VV";
+            var stored = Sql("SELECT configvalue FROM vwr_config WHERE configentry = @entry", ("entry", Entry));
+            Sql("INSERT INTO vwr_config (configentry, configvalue, configtype) VALUES (@entry, '<CorrespondenceVV><TortenexVault>', 6) " +
+                "ON CONFLICT (configentry) DO UPDATE SET configvalue = excluded.configvalue", ("entry", Entry));
+            try
+            {
+                var viewer = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Viewer Plugin");
+                await Assert.ThrowsAsync<System.Xml.XmlException>(() => viewer.Resolve<VELTATIA.TRS.API.Viewer.Plugin.Business.CorrespondenceSettingBusiness>().GetTortenexConfigSettings());
+            }
+            finally
+            {
+                Sql(stored == null ? "DELETE FROM vwr_config WHERE configentry = @entry" : "UPDATE vwr_config SET configvalue = @value WHERE configentry = @entry",
+                    ("entry", Entry), ("value", stored ?? ""));
+            }
         }
         #endregion
 
