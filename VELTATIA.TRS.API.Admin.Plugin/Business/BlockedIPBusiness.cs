@@ -69,7 +69,7 @@ namespace VELTATIA.TRS.API.Admin.Plugin.Business
                     {
                         // Conversion happens only after filtering and sorting, so the window check
                         // uses the stored times.
-                        item.BlockedDate = DateTimeHelper.ConvertDateTimeFromUserZoneToLocalZone(item.BlockedDate, userTimeZone);
+                        item.BlockedDate = DateTimeHelper.ConvertDateTimeFromLocalZone2UserZone(item.BlockedDate, userTimeZone);
                     }
                     listBlockedIp = BlockedIpList;
                 }

@@ -283,6 +283,24 @@ namespace Backend.Tests.Plugins
             var webtop = await Send(HttpMethod.Get, "/api/admin/admindmsmanagement/GetWebtopUrlDocumentum/no-such-volume");
             Assert.Equal("{\"content\":null}", await webtop.Content.ReadAsStringAsync());
         }
+
+        [Fact]
+        public async Task ABlockedAddressIsListedWithItsBlockTimeInTheUsersTimeZone()
+        {
+            long user = AsNewUser(admin: true);
+            // The user works in Tokyo time; the address was blocked just now, stored in server time as a failed login stores it.
+            Sql("WITH k AS (INSERT INTO velvovo_registry (parentkey, name) SELECT registrykey, username FROM velvovo_registry, velvovo_usergroup " +
+                "WHERE name = 'Users' AND parentkey = 0 AND userkey = @u RETURNING registrykey) INSERT INTO velvovo_registryvalue (registrykey, name, typecode, value) " +
+                "SELECT registrykey, 'Time Zone', 18, 'Asia/Tokyo' FROM k", ("u", user));
+            string address = "10.77." + new Random().Next(256) + "." + new Random().Next(256);
+            var blocked = DateTime.Now;
+            blocked = blocked.AddTicks(-(blocked.Ticks % TimeSpan.TicksPerSecond));
+            Sql("INSERT INTO velvovo_config (configname, valuename, stringvalue) VALUES ('IP Address', @address, @time)", ("address", address), ("time", blocked.ToString()));
+
+            var listed = Newtonsoft.Json.Linq.JArray.Parse(await (await Send(HttpMethod.Get, "/api/admin/blockedip/get-blocked-ip-address")).Content.ReadAsStringAsync());
+            var entry = Assert.Single(listed, b => (string)b["ipAddress"] == address);
+            Assert.Equal(TimeZoneInfo.ConvertTime(blocked, TimeZoneInfo.FindSystemTimeZoneById("Asia/Tokyo")), (DateTime)entry["blockedDate"]);
+        }
         #endregion
 
         #region DMS credentials
