@@ -139,6 +139,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business
                 // Stored for UpdateAssignUserData, which marks a user as checked when they already
                 // hold a review on this node.
                 _nodeKey = nodekey;
+                // The submission of the node's leaf, which AssignLoad marks enabled for the users granted on it.
+                _submissionId = ectdApp.GetLeaf(nodekey)?.Submission?.ID ?? 0;
                 // AssignLoad runs synchronously on the calling thread. The task is already
                 // complete when returned.
                 return await Task.FromResult(this.AssignLoad(ectdApp));
