@@ -402,9 +402,9 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.Commands
                     }
                 }
 
-                // Only an explicit false blocks; a package without primary-submission logic does
-                // not restrict.
-                if (ClientMefPackage.EctdPrimarySubmissionLogic?.IsPrimarySubmission(SelectedSubmission) == false)
+                // No region package for the selected submission blocks. Otherwise only an explicit
+                // false blocks; a package without primary-submission logic does not restrict.
+                if (ClientMefPackage == null || ClientMefPackage.EctdPrimarySubmissionLogic?.IsPrimarySubmission(SelectedSubmission) == false)
                 {
                     return false;
                 }
