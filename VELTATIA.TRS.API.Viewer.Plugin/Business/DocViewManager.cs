@@ -283,7 +283,7 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
             if (currentDossier.DossierType != "Non-eCTD")
             {
                 // In case open the source leaf from openSource is not Correspondence, will get entire EctDApplication with process mode = Submission
-                if ((OpenSource)Enum.Parse(typeof(OpenSource), openSource) != OpenSource.Correspondence)
+                if (string.IsNullOrEmpty(openSource) || (OpenSource)Enum.Parse(typeof(OpenSource), openSource) != OpenSource.Correspondence)
                 {
                     if (!string.IsNullOrEmpty(fileInfo.LeafId) || !string.IsNullOrEmpty(fileInfo.Url))
                     {

@@ -192,6 +192,21 @@ namespace Backend.Tests.Viewer
             Assert.False(P(prepared, "success").Value<bool>(), prepared.ToString());
             Assert.Equal("You do not have permission to view this document", Says(prepared));
         }
+
+        [Fact]
+        public async Task AnEctdDocumentWhoseOpenSourceComesOnlyInItsAddressIsPreparedWithoutAnError()
+        {
+            string volume = Unique("nonectd-");
+            var dossier = SeedDossier(volume);
+            var ectd = (long)Sql("INSERT INTO vwr_archivedossier (dossiername, dossiertype, region, repositorykey, relativepath) SELECT @name, 'eCTD', 'US', repositorykey, '' FROM vwr_archivedossier WHERE dossierkey = @dossier RETURNING dossierkey",
+                ("name", Unique("ectd-")), ("dossier", dossier.Key));
+            Sql("INSERT INTO vwr_indx_submission (dossierkey, sequencenumber, lastcacheddate, dossiertype) VALUES (@d, '0000', now(), 'eCTD')", ("d", ectd));
+            Grant(ectd);
+
+            // No open source of its own: the request goes on to read the document (Send expects no server error).
+            await Send(HttpMethod.Post, "/api/viewer/FileHandling/preparation",
+                new JObject { ["DossierKey"] = ectd, ["Url"] = dossier.Folder + @"\0000\m1\cover.pdf?openSource=OutlineTree" }.ToString());
+        }
         #endregion
 
         #region Cached XML content and mappings by key
