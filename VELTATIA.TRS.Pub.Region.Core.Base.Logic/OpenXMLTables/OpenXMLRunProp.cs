@@ -12,8 +12,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
         }
 
         /// <summary>
-        /// Same inverted sense as the paragraph version: the getter is true when Vanish exists,
-        /// while setting true removes it.
+        /// Same sense as the paragraph version: the getter is true when no Vanish element is
+        /// present, and setting true removes it.
         /// </summary>
         public bool Visible
         {
@@ -21,7 +21,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic.OpenXMLTables
             {
                 var vanish = Handle.Descendants<Vanish>().FirstOrDefault();
 
-                return vanish != null;
+                return vanish == null;
             }
             set
             {
