@@ -513,10 +513,10 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
                     return type == NodeType.Insert || type == NodeType.Placeholder || type == NodeType.Tab;
 
                 case ExcludeSpecialSheets.EXCLUDE_TABS_AND_SUBSECTIONS:
-                    return type == NodeType.Insert || type == NodeType.Placeholder || type == NodeType.SubSection;
+                    return type == NodeType.SubSection || type == NodeType.Tab;
 
                 case ExcludeSpecialSheets.EXCLUDE_IPS:
-                    return type == NodeType.SubSection || type == NodeType.Tab;
+                    return type == NodeType.Insert || type == NodeType.Placeholder || type == NodeType.SubSection;
 
                 case ExcludeSpecialSheets.EXCLUDE_SPECALSHEETS_TAB_SUBSECTIONS:
                     return type == NodeType.SubSection || type == NodeType.Tab || type == NodeType.Insert || type == NodeType.Placeholder;
