@@ -406,7 +406,7 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
 				LogicalItem li = new LogicalItem();
 				if (miName != null)
 				{
-					li.Name = miName.Invoke(obj, new object[0]).ToString();
+					li.Name = miName.Invoke(obj, new object[0])?.ToString();
 				}
 				else if (nameMember == string.Empty)
 				{

@@ -81,6 +81,16 @@ namespace Backend.Tests.Pub
             Assert.Equal("2", section.GetCurrentNodeNumber(2, ref levels));
         }
 
+        [Fact]
+        public void AListElementWhoseNameIsNullIsAddedAmongTheOthersUnderItsValue()
+        {
+            var list = new ArrayList { new DictionaryEntry("Intro", 1), new DictionaryEntry(null, 2), new DictionaryEntry("End", 3) };
+
+            var items = new LogicalItemCollection().FromList(list, "Key", "Value", null);
+
+            Assert.Equal(new[] { "Intro", "2", "End" }, items.Cast<LogicalItem>().Select(i => i.ToString()).ToArray());
+        }
+
         [Theory]
         [InlineData(AutoNumberType.Number, 5, 10, "5.15")]
         [InlineData(AutoNumberType.UpperLetter, 1, 26, "A.AA")]
