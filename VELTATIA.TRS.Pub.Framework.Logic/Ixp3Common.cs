@@ -1750,7 +1750,8 @@ namespace VELTATIA.TRS.Pub.Framework.Logic
             {
                 if (string.Compare(xmlNode.Attributes["type"].Value, "Slip") == 0 ||
                     string.Compare(xmlNode.Attributes["type"].Value, "Tab") == 0 ||
-                    string.Compare(xmlNode.Attributes["type"].Value, "Cover") == 0)
+                    string.Compare(xmlNode.Attributes["type"].Value, "Cover") == 0 ||
+                    string.Compare(xmlNode.Attributes["type"].Value, "NodeCoverPage") == 0)
                     return true;
             }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Xml;
 using VELTATIA.TRS.Common.Core.Logic;
+using VELTATIA.TRS.Common.Data.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Interface.Enums;
 using VELTATIA.TRS.Pub.Framework.Logic;
 using VELTATIA.TRS.Pub.Main.Logic;
@@ -57,6 +59,16 @@ namespace Backend.Tests.Pub
             engine.Publication = new Publication();
             engine.StandardDoc = new StandardDoc();
             Assert.Throws<NotSupportedException>(() => engine.Import());
+        }
+
+        [Fact]
+        public void APlainPdfPublicationLeavesOutTheNodeCoverPagesOfTheFile()
+        {
+            var publication = new Publication { PubOptions = new PubOptions { OutputType = OutputType.Plain_PDF } };
+            var node = new XmlDocument();
+            node.LoadXml("<Node type='NodeCoverPage' documentKey='7'/>");
+
+            Assert.True(new Ixp3Common(new StandardDoc(), null, publication, ImportType.VELVOVO30, DocImportType.DOC).FilterNode(node.DocumentElement));
         }
     }
 }
