@@ -729,6 +729,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
             catch (Exception ex)
             {
                 Log.Error("SetObjectAddPublication thrown error", ex);
+                throw;
             }
 
             return newPublication;

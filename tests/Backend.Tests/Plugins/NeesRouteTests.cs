@@ -281,6 +281,17 @@ namespace Backend.Tests.Plugins
         /// </summary>
         private async Task<long> NewPublication(string name)
         {
+            var response = await CreatePublication(name, "");
+            var body = await response.Content.ReadAsStringAsync();
+            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
+            return (long)JObject.Parse(body)["publicationId"];
+        }
+
+        /// <summary>
+        /// The CreatePublication call of NewPublication, with the further members of the model given.
+        /// </summary>
+        private async Task<HttpResponseMessage> CreatePublication(string name, string members)
+        {
             long[] explorer = new long[3];
             long parent = 0;
             for (int i = 0; i < 3; i++)
@@ -289,11 +300,8 @@ namespace Backend.Tests.Plugins
                     ("name", Unique("nees-")), ("type", (long)new[] { 2, 1, 3 }[i]), ("parent", parent));
             }
 
-            var response = await Send(HttpMethod.Post, "/api/nees/Publication/CreatePublication",
-                $"{{\"name\":\"{name}\",\"categoryID\":{explorer[0]},\"productID\":{explorer[1]},\"publicationTypeID\":{explorer[2]},\"outputType\":0,\"volumeSize\":500,\"tableLocation\":\"/tables/{name}\"}}");
-            var body = await response.Content.ReadAsStringAsync();
-            Assert.True(response.StatusCode == HttpStatusCode.OK, body);
-            return (long)JObject.Parse(body)["publicationId"];
+            return await Send(HttpMethod.Post, "/api/nees/Publication/CreatePublication",
+                $"{{\"name\":\"{name}\",\"categoryID\":{explorer[0]},\"productID\":{explorer[1]},\"publicationTypeID\":{explorer[2]},\"outputType\":0,\"volumeSize\":500,\"tableLocation\":\"/tables/{name}\"{members}}}");
         }
 
         private long NodeKey(long publication, string title)
@@ -353,6 +361,17 @@ namespace Backend.Tests.Plugins
             Assert.Equal("/tables/" + name, Sql("SELECT toclocation FROM ipub_publication WHERE publicationkey = @pub", ("pub", id)));
             Assert.Equal(Convert.ToInt64(Sql("SELECT productkey FROM velvovo_products WHERE productname = 'Publisher'")),
                 Convert.ToInt64(Sql("SELECT productkey FROM velvovo_aclentry WHERE objecttype = 14 AND objectkey = @pub AND userkey = @user", ("pub", id), ("user", long.Parse(_sid)))));
+        }
+
+        [Fact]
+        public async Task APublicationWhoseTemplateCannotBeOpenedIsNotMade()
+        {
+            AsAdministrator();
+            long before = (long)Sql("SELECT count(*) FROM ipub_publication");
+
+            var response = await CreatePublication(Unique("pub-"), ",\"publicationTemplateID\":999999999,\"usePropertiesPubTemplate\":true");
+            Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
+            Assert.Equal(before, Sql("SELECT count(*) FROM ipub_publication"));
         }
 
         [Fact]
