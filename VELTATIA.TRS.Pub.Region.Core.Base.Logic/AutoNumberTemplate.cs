@@ -15,7 +15,8 @@ namespace VELTATIA.TRS.Pub.Region.Core.Base.Logic
     /// <summary>
     /// An auto numbering template: one AutoNumberLevel for each tree level to number, which nodes
     /// it applies to and which node types get a number. Saved and loaded as an
-    /// ArrayOfAutoNumberLevel XML file (the levels only).
+    /// ArrayOfAutoNumberLevel XML file; the serializer maps the levels only, and the saving and
+    /// loading code keeps the application and node types in the root's attributes.
     /// </summary>
     [XmlRoot("ArrayOfAutoNumberLevel")]
     public class AutoNumberTemplate : List<AutoNumberLevel>

@@ -181,9 +181,15 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
             // Deserializes as AutoNumberTemplate. ExportAutonumberLevelModelToFile writes a root
             // named ArrayOfAutoNumberLevel, so loading a saved file depends on how the template
-            // type maps to that root.
+            // type maps to that root. The serializer reads the levels only; the application and
+            // the node types are read from the root's attributes (a file without them keeps the
+            // template's defaults).
             var ser = new XmlSerializer(typeof(AutoNumberTemplate));
             var autonumTemplate = ser.Deserialize(rd) as AutoNumberTemplate;
+            if (doc.DocumentElement.HasAttribute("Application"))
+                autonumTemplate.Application = (AutoNumberApplication)Enum.Parse(typeof(AutoNumberApplication), doc.DocumentElement.GetAttribute("Application"));
+            if (doc.DocumentElement.HasAttribute("TypeApplications"))
+                autonumTemplate.TypeApplications = Array.ConvertAll(doc.DocumentElement.GetAttribute("TypeApplications").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), t => (NodeType)Enum.Parse(typeof(NodeType), t));
 
             autoNumberLoadModel.NeeSAutonumberLevelModels = new List<NeeSAutonumberLevelModel>();
             foreach (AutoNumberLevel anl in autonumTemplate)
@@ -213,8 +219,8 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
         }
 
         /// <summary>
-        /// The template is filled in here but never written. The file content comes from the raw
-        /// level models passed to ExportAutonumberLevelModelToFile.
+        /// The template is filled in here; the file content comes from the raw level models passed
+        /// to ExportAutonumberLevelModelToFile, with the template's application and node types.
         /// </summary>
         private async Task<bool> SaveXml(NeeSAutonumberLevelModel[] autoLevelModels, AutoNumberApplication application, NodeType[] typeApplications, string path)
         {
@@ -234,7 +240,7 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
                 var dmsFolder = await GetDmsFolderBusiness().GetFolder(folderPath, true);
 
                 // This call logs its own errors and rethrows them, so they reach the catch below.
-                ExportAutonumberLevelModelToFile(autoLevelModels, dmsFolder, fileName);
+                ExportAutonumberLevelModelToFile(autoLevelModels, autoNumberTemplate.Application, autoNumberTemplate.TypeApplications, dmsFolder, fileName);
                 return await Task.FromResult(true);
             }
             catch (Exception ex)
@@ -263,17 +269,21 @@ namespace VELTATIA.TRS.API.NeeS.Plugin.Business
 
 
         /// <summary>
-        /// Writes an XML declaration, then an ArrayOfAutoNumberLevel root, then one AutoNumberLevel
-        /// element per model, and stores the result in the given folder.
+        /// Writes an XML declaration, then an ArrayOfAutoNumberLevel root (the application and the
+        /// node types, space separated, in its attributes), then one AutoNumberLevel element per
+        /// model, and stores the result in the given folder.
         /// </summary>
-        public void ExportAutonumberLevelModelToFile(NeeSAutonumberLevelModel[] autoLevelModels, DmsFolder dmsFolder, string fileName)
+        public void ExportAutonumberLevelModelToFile(NeeSAutonumberLevelModel[] autoLevelModels, AutoNumberApplication application, NodeType[] typeApplications, DmsFolder dmsFolder, string fileName)
         {
             try
             {
                 XmlDocument xmlOutput = new XmlDocument();
                 XmlNode header = xmlOutput.CreateNode(XmlNodeType.XmlDeclaration, "", "");
                 xmlOutput.AppendChild(header);
-                XmlNode arrayRoot = xmlOutput.CreateElement("", "ArrayOfAutoNumberLevel", "");
+                XmlElement arrayRoot = xmlOutput.CreateElement("", "ArrayOfAutoNumberLevel", "");
+                arrayRoot.SetAttribute("Application", application.ToString());
+                if (typeApplications != null)
+                    arrayRoot.SetAttribute("TypeApplications", string.Join(" ", typeApplications));
                 xmlOutput.AppendChild(arrayRoot);
                 foreach (NeeSAutonumberLevelModel autoLevelModel in autoLevelModels)
                 {

@@ -22,6 +22,7 @@ using VELTATIA.TRS.WCF.DMS.Repository.Interface;
 using Xunit;
 using AccessPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AccessPrivileges;
 using AdminPrivileges = VELTATIA.TRS.Common.Data.Interface.Enums.AdminPrivileges;
+using AutoNumberApplication = VELTATIA.TRS.Pub.Region.Core.Base.Enums.AutoNumberApplication;
 using DocumentUpdateTypes = VELTATIA.TRS.Pub.Framework.Interface.Enums.DocumentUpdateTypes;
 using NodeType = VELTATIA.TRS.Common.Data.Interface.Enums.NodeType;
 using TableContentType = VELTATIA.TRS.Common.Data.Interface.Enums.TableContentType;
@@ -628,6 +629,21 @@ namespace Backend.Tests.Plugins
             Assert.True(loaded.StatusCode == HttpStatusCode.OK, body);
             var level = JObject.Parse(body)["neeSAutonumberLevelModels"].Single();
             Assert.Equal((3, 2, "{0}."), ((int)level["startAt"], (int)level["incrementBy"], (string)level["formatString"]));
+        }
+
+        [Fact]
+        public async Task AnAutoNumberingLoadsBackWithTheNodesAndTypesItAppliesTo()
+        {
+            string path = $@"\\{DmsVolume("readme.txt", "")}\docs\applied.ixnt";
+            await Send(HttpMethod.Post, "/api/nees/AutoNumber/SaveAutoNumberTemplate", new JObject
+            {
+                ["NeeSAutonumberLevelModels"] = JArray.Parse("[{\"Level\":1}]"), ["IxntPath"] = path,
+                ["Application"] = (int)AutoNumberApplication.SelectedNodesAndAllChildren, ["TypeApplications"] = new JArray((int)NodeType.Document)
+            }.ToString());
+
+            var loaded = JObject.Parse(await (await Send(HttpMethod.Patch, "/api/nees/AutoNumber/LoadAutonumberTemplate", new JObject { ["IxntPath"] = path }.ToString())).Content.ReadAsStringAsync());
+            Assert.Equal((int)AutoNumberApplication.SelectedNodesAndAllChildren, (int)loaded["application"]);
+            Assert.Equal(new[] { (int)NodeType.Document }, loaded["typeApplications"].Select(t => (int)t));
         }
         #endregion
 
