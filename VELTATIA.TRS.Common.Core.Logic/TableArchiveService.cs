@@ -258,7 +258,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             {
                 try
                 {
-                    hklastarchivedkey = DBTableArchiveRepository.ArchiveDeletedHyperlinks(userName);
+                    hklastarchivedkey = DBTableArchiveRepository.ArchivePublicationHyperlinks(userName, publicationKey);
                 }
                 catch (Exception ex)
                 {
@@ -270,7 +270,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             {
                 try
                 {
-                    bmlastarchivedkey = DBTableArchiveRepository.ArchiveDeletedBookmarks(userName);
+                    bmlastarchivedkey = DBTableArchiveRepository.ArchivePublicationBookmarks(userName, publicationKey);
                 }
                 catch (Exception ex)
                 {
@@ -281,7 +281,7 @@ namespace VELTATIA.TRS.Common.Core.Logic
             {
                 try
                 {
-                    anlastarchivedkey = DBTableArchiveRepository.ArchiveDeletedAnnotations(userName);
+                    anlastarchivedkey = DBTableArchiveRepository.ArchivePublicationAnnotations(userName, publicationKey);
                 }
                 catch (Exception ex)
                 {
