@@ -302,6 +302,7 @@ namespace VELTATIA.TRS.DMS.Cache.Logic
             {
                 reader = new StreamReader(this.ConfigFile, Encoding.UTF8);
                 _repository = this._xmlSerializer.Deserialize(reader) as Repository;
+                this._sweepFileList.Clear();
             }
             catch(Exception ex)
             {
@@ -469,6 +470,7 @@ namespace VELTATIA.TRS.DMS.Cache.Logic
             }
 
             this._repository.RemoveAll();
+            this._sweepFileList.Clear();
             this.SaveXml();
         }       
 
@@ -504,7 +506,8 @@ namespace VELTATIA.TRS.DMS.Cache.Logic
                 }
             }
 
-            // The sorted list persists across calls and is rebuilt only once it is empty.
+            // The sorted list persists across calls and is rebuilt only once it is empty; Clear and
+            // OpenXml empty it along with the index they replace.
             if (this._sweepFileList.Count == 0)
             {
                 this._sweepFileList = this._repository.GetSweepFileList();

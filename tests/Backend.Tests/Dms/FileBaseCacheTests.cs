@@ -117,6 +117,28 @@ namespace Backend.Tests.Dms
             Assert.False(Directory.Exists(repository));
         }
 
+        // A sweep leaves the second of two entries listed; after a clear, the next sweep evicts
+        // the entry registered since instead of looking up the cleared one.
+        [Fact]
+        public void ASweepAfterAClearEvictsWhatWasRegisteredSince()
+        {
+            string filler = Path.Combine(_cache.RepositoryPath, "CacheFile_filler");
+            _file.Size = 600;
+            Store();
+            _file.NativeObjectID = @"\0000\other.pdf";
+            Store();
+            File.WriteAllText(filler, new string('x', 1200));
+            _cache.MaxSize = 1000;
+
+            _cache.Clear(_cache.RepositoryPath);
+            _file.NativeObjectID = @"\0000\third.pdf";
+            Store();
+            File.WriteAllText(filler, new string('x', 1200));
+            _cache.MaxSize = 1000;
+
+            Assert.Null(_cache.GetCachePath(_file, "pdf"));
+        }
+
         private string Store()
         {
             var path = _cache.Register(_file, "pdf", () => "sum");
