@@ -184,7 +184,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             DmsCredential dmsCredential = this.GetDmsCredential();
             List<ArchiveRepository> repositories = GetArchiveRepositories();
             List<ArchiveRepository> archivedReps = repositories.Where(rep => rep.Status == 1 && !rep.IsDeleted).ToList();
-            foreach (ArchiveRepository repo in repositories)
+            foreach (ArchiveRepository repo in archivedReps)
             {
                 if (!DmsAccessUtil.CanAccessVolume(dmsCredential, repo.ArchivePath, ArchiveType))
                 {
