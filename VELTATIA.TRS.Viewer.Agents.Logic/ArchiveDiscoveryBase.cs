@@ -31,6 +31,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
         protected Dictionary<string, Dossier> DBDossiers = new Dictionary<string, Dossier>();
         protected Dictionary<string, string> failDossiers = new Dictionary<string, string>();
+        private bool _folderReadFailed = false;
 
         private List<ArchiveRepository> _firstTimeProccessedRepositories = new List<ArchiveRepository>();
         private Collection<long> _excludedDossierKeys = new Collection<long>();
@@ -326,8 +327,10 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
 
                 // DBDossiers starts as every dossier in the database for this repository. Each
                 // dossier found or deliberately skipped during the scan is removed, and whatever
-                // is left is handed to ProccessDeleteDossiers as gone from the DMS.
+                // is left is handed to ProccessDeleteDossiers as gone from the DMS, unless a
+                // folder could not be read.
                 DBDossiers = JobDossierManager.GetArchivedDossierListFromDB(archivedRep);
+                _folderReadFailed = false;
 
                 DmsFolder dmsFolder = DmsAccessUtil.GetInformationDmsFolder(archivedRep.ArchivePath, dmsCredential);
                 if (dmsFolder != null)
@@ -363,9 +366,9 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
                     return false;
                 }
 
-                // Deletion is skipped when the scan was cancelled, because DBDossiers would still
-                // hold dossiers that were never visited.
-                if (archivedRep.Status != (int)RepositoryStatus.Disabled)
+                // Deletion is skipped when the scan was cancelled or a folder could not be read,
+                // because DBDossiers would still hold dossiers that were never visited.
+                if (archivedRep.Status != (int)RepositoryStatus.Disabled && !_folderReadFailed)
                 {
                     ProccessDeleteDossiers(DBDossiers, IsFirstTimeDiscovery(archivedRep), JobType);
                 }
@@ -570,6 +573,7 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             catch (Exception ex)
             {
                 _log.Error(ex);
+                _folderReadFailed = true;
             }
         }
 
