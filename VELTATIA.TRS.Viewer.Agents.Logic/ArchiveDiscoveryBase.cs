@@ -401,7 +401,8 @@ namespace VELTATIA.TRS.Viewer.Agents.Logic
             {
                 // Recursion stops below the repository's SearchingLevel. Folders that failed once
                 // are keyed by full path in failDossiers and are not tried again for the life of
-                // this instance.
+                // this instance; their dossiers are kept, not taken as gone from the DMS.
+                if (failDossiers.ContainsKey(dmsFolder.FullPath)) DBDossiers.Remove(dmsFolder.Name);
                 if (searchLevel > archivedRep.SearchingLevel || archivedRep.Status == (int)RepositoryStatus.Disabled || failDossiers.ContainsKey(dmsFolder.FullPath))
                 {
                     return;
