@@ -165,7 +165,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                 if (item.IsDelete)
                 {
                     DeleteRelatedTask(item.RelatedTaskId);
-                    DeleteRelatedTask(reverseRelatedTask.RelatedTaskId);
+                    DeleteRelatedTask(GetRelatedTasks(reverseRelatedTask.TaskId).FirstOrDefault(r => r.AssignmentId == reverseRelatedTask.AssignmentId)?.RelatedTaskId ?? 0);
                     continue;
                 }
 
