@@ -342,10 +342,11 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     }
                     else
                     {
-                        // This branch returns only comments assigned directly to the user and not
-                        // deleted. The isDeleted argument is not applied here.
-                        condition = " where a.assigneduserkey = ? and a.IsDeleted = 0 and a.LeafNodeKey = l.LeafNodeKey and b.SubmissionKey = a.SubmissionKey and c.ApplicationKey = b.ApplicationKey";
+                        // This branch returns only comments assigned directly to the user, deleted
+                        // or not as isDeleted asks.
+                        condition = " where a.assigneduserkey = ? and a.IsDeleted = ? and a.LeafNodeKey = l.LeafNodeKey and b.SubmissionKey = a.SubmissionKey and c.ApplicationKey = b.ApplicationKey";
                         parameters.Add(new DbParameter { Name = "assigneduserkey", Value = userid });
+                        parameters.Add(new DbParameter { Name = "deleted", Value = Convert.ToInt32(isDeleted) });
                     }
                 }
                 // The condition string is appended directly, so it must begin with " where".
@@ -385,8 +386,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                     }
                     else
                     {
-                        condition = " where a.assigneduserkey = ? and a.IsDeleted = 0";
+                        condition = " where a.assigneduserkey = ? and a.IsDeleted = ?";
                         parameters.Add(new DbParameter { Name = "assigneduserkey", Value = userid });
+                        parameters.Add(new DbParameter { Name = "deleted", Value = Convert.ToInt32(isDeleted) });
                     }
                 }
                 var strQuery = "select a.commentkey, a.dossierkey, a.leafid, a.sectionpath, a.sequencenumber, a.subject, a.note, a.attachedfile, a.commentstatus,   a.CommentType, a.userkey, a.assigneduserkey, a.parentkey, a.accesstype, a.isdeleted, a.creationdate, a.updateddate  from vwr_ectd_comment a " + condition + " Order By a.CommentKey ASC ";

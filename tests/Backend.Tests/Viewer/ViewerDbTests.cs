@@ -270,6 +270,31 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void TheDeletedCommentsAssignedToAUserAreListedAsDeletedOnes()
+        {
+            UseTestDatabase();
+            long userKey = 500000000 + new Random().Next(1, 99999999);
+            var user = new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey } };
+            using (var dal = new AccessDal(false))
+            {
+                dal.ExecuteNonQuery("INSERT INTO vwr_ectd_comment (dossierkey, subject, assigneduserkey, isdeleted) VALUES (1, 'live', ?, 0), (1, 'deleted', ?, 1)",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { user[0], user[0] });
+                try
+                {
+                    using (var db = new DossierDBAccess(false))
+                    {
+                        var table = db.GetDeletedComments(userKey, 1, true, false, DossierStage.Archive, false, null);
+                        Assert.Equal(new[] { "deleted" }, table.Rows.Cast<System.Data.DataRow>().Select(r => r["subject"].ToString()));
+                    }
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM vwr_ectd_comment WHERE assigneduserkey = ?", user);
+                }
+            }
+        }
+
+        [Fact]
         public void InactiveUsersAreListedOnlyWhenAskedForAndAGroupIsReadAsAGroup()
         {
             UseTestDatabase();
