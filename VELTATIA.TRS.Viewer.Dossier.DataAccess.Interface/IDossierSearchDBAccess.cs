@@ -14,7 +14,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface
     public interface IDossierSearchDBAccess
     {
         List<Dossier> GetDossiersBySearchCriteria(List<DossierSearchCriteria> dossierCriteriaConfig, List<AdvancedSearchCriteria> adavancedSearchCriteria, long userKey);
-        List<Dossier> GetGroupSubmissionByApplicationNumberKeys(List<AdvancedSearchCriteria> applicationNumberCriterias);
+        List<Dossier> GetGroupSubmissionByApplicationNumberKeys(List<AdvancedSearchCriteria> applicationNumberCriterias, long userKey);
         IEnumerable<Dossier> GetDossierByRegionalNavigate(IEnumerable<RegionalCriteria> criteria, string appNumber, long userKey);
         List<Dossier> SearchDossiers(string keyword, string wildcard, long userKey);
         Dossier GetDossier(string documentPath);

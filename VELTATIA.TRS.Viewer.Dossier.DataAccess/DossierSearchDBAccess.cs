@@ -68,7 +68,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             return GetDossiers(query, parameters);
         }
 
-        public List<Dossier> GetGroupSubmissionByApplicationNumberKeys(List<AdvancedSearchCriteria> applicationNumberCriterias)
+        public List<Dossier> GetGroupSubmissionByApplicationNumberKeys(List<AdvancedSearchCriteria> applicationNumberCriterias, long userKey)
         {
 
             if (applicationNumberCriterias == null || !applicationNumberCriterias.Any())
@@ -77,11 +77,11 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             }
 
             List<DbParameter> parameters = new List<DbParameter>();
-            var query = BuildGroupSubmissionQuery(applicationNumberCriterias, parameters);
+            var query = BuildGroupSubmissionQuery(applicationNumberCriterias, parameters, userKey);
             return GetDossiers(query, parameters);
         }
 
-        private string BuildGroupSubmissionQuery(List<AdvancedSearchCriteria> applicationNumberCriterias, List<DbParameter> parameters)
+        private string BuildGroupSubmissionQuery(List<AdvancedSearchCriteria> applicationNumberCriterias, List<DbParameter> parameters, long userKey)
         {
             List<string> conditions = new List<string>();
             // Only the first criterion's operator is used for the whole query. The caller has
@@ -112,8 +112,8 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
             // operators collapse to the first one.
             var strWhere=string.Join($" {Enum.GetName(typeof(SearchOperator), opearator)} ", conditions).Trim();
 
-            // The outer query adds a per-dossier submission count and a favourite marker. The
-            // favourite join here has no user filter, so any user's favourite marks the dossier.
+            // The outer query adds a per-dossier submission count and the user's favourite marker.
+            // Its user key placeholder comes after those of the conditions.
             var query = String.Format(@"SELECT x.*,(SELECT COUNT(*) FROM VWR_INDX_SUBMISSION f where f.DossierKey = x.DossierKey) as SubmissionCount, y.DossierKey as FavoriteDossier 
                         FROM 
                         ( 
@@ -124,8 +124,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.DataAccess
                         LEFT JOIN 
                         (
                             SELECT DossierKey FROM VWR_FavoriteDossier 
-                            WHERE TMFViewKey IS NULL
+                            WHERE UserKey = ? AND TMFViewKey IS NULL
                         ) y ON x.DossierKey = y.DossierKey",strWhere);
+            parameters.Add(new DbParameter() { Name = "UserKey", Value = userKey });
             return query;
         }
 

@@ -295,6 +295,44 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void AGroupSubmissionLookupListsADossierOnceMarkedAsFavouriteOnlyForTheUserWhoKeepsIt()
+        {
+            UseTestDatabase();
+            long userKey = 400000000 + new Random().Next(1, 99999999);
+            var number = "app-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var dal = new AccessDal(false))
+            {
+                var dossierKey = Convert.ToInt64(dal.ExecuteQuery("INSERT INTO vwr_archivedossier (dossiername, dossiertype) VALUES (?, 'eCTD') RETURNING dossierkey",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = number } }).Rows[0][0]);
+                var dossier = new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey } };
+                dal.ExecuteNonQuery("WITH s AS (INSERT INTO vwr_indx_submission (dossierkey, sequencenumber) VALUES (?, '0000') RETURNING submissionkey) INSERT INTO vwr_indx_metadata (submissionkey, value) SELECT submissionkey, ? FROM s",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { dossier[0], new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = number } });
+                dal.ExecuteNonQuery("INSERT INTO vwr_favoritedossier (userkey, dossierkey) VALUES (?, ?), (?, ?)",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                    {
+                        new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey }, dossier[0],
+                        new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey + 1 }, dossier[0]
+                    });
+                try
+                {
+                    using (var search = new DossierSearchDBAccess())
+                    {
+                        var criteria = new List<VELTATIA.TRS.Viewer.AdvancedSearch.Entity.AdvancedSearchCriteria> { new VELTATIA.TRS.Viewer.AdvancedSearch.Entity.AdvancedSearchCriteria { AttributeValue = number } };
+                        Assert.Equal(new[] { true }, search.GetGroupSubmissionByApplicationNumberKeys(criteria, userKey).Select(d => d.IsFavorite));
+                        Assert.Equal(new[] { false }, search.GetGroupSubmissionByApplicationNumberKeys(criteria, userKey + 2).Select(d => d.IsFavorite));
+                    }
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM vwr_favoritedossier WHERE dossierkey = ?", dossier);
+                    dal.ExecuteNonQuery("DELETE FROM vwr_indx_metadata WHERE submissionkey IN (SELECT submissionkey FROM vwr_indx_submission WHERE dossierkey = ?)", dossier);
+                    dal.ExecuteNonQuery("DELETE FROM vwr_indx_submission WHERE dossierkey = ?", dossier);
+                    dal.ExecuteNonQuery("DELETE FROM vwr_archivedossier WHERE dossierkey = ?", dossier);
+                }
+            }
+        }
+
+        [Fact]
         public void InactiveUsersAreListedOnlyWhenAskedForAndAGroupIsReadAsAGroup()
         {
             UseTestDatabase();
