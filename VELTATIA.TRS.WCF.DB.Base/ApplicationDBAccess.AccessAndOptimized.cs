@@ -134,7 +134,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 					DbProvider dbProvider = GetDbProvider();
 					// This default is the SQL Server form. ODBC and unknown providers keep it,
 					// because their cases leave strWhere unchanged.
-					string strWhere = $"CONVERT(DATETIME, '{expectedDate}')";
+					string strWhere = CreateDateString(dbProvider, expectedDate);
 					switch(dbProvider)
 					{
 						case DbProvider.OracleProvider: 
@@ -144,12 +144,12 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							strWhere = "TO_DATE( '" + expectedDate.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + dbFormatDateTime + "')";
 							break;
 						case DbProvider.MicrosoftSqlProvider:
-							// The DateTime is interpolated with the current culture's default
-							// format, so SQL Server must be able to parse that text.
-							strWhere = $"CONVERT(DATETIME, '{expectedDate}')";
+							// The DateTime is written in the invariant yyyy-MM-dd HH:mm:ss layout
+							// (style 120), so SQL Server reads it whatever the culture.
+							strWhere = CreateDateString(dbProvider, expectedDate);
 							break;
 						case DbProvider.HyperSqlProvider:
-							strWhere = string.Format("CAST('{0}' AS DATE)", expectedDate);
+							strWhere = CreateDateString(dbProvider, expectedDate);
 							break;
 						case DbProvider.OdbcProvider:
 							break;

@@ -56,6 +56,28 @@ namespace Backend.Tests.Db
         }
 
         [Fact]
+        public void Application_UnderADayFirstCultureLoadsWithoutALockPastTheReleaseTime()
+        {
+            dynamic service = Service<IDBApplicationService>();
+            long? key = service.AddNew(Filled<EctdApplication>());
+            EctdSubmission submission = Filled<EctdSubmission>();
+            submission.ApplicationKey = key.Value;
+            long? submissionKey = Service<IDBSubmissionService>().AddNew(submission);
+            Service<IDBFolderNodeLockService>().AddFolderNodeLock(new FolderNodeLock { FolderNodekey = 1, SubmissionKey = submissionKey.Value, LockBy = 1, LockDate = DateTime.Now.AddMinutes(-1) });
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                DataSet loaded = service.Execute1DataSet(key.Value);
+                Assert.Empty(loaded.Tables["ectd_editlock"].Rows);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void AttrMapping_AddNew() => AddNew<IDBAttrMappingService, VelvovoAttrmapping>();
 
         [Fact]
