@@ -2076,6 +2076,8 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
                 var dossier = _dbAccess.GetDossierItemByDossierName(repo, dossierName);
                 var vvApp = GetTortenexDossierByDossierName(repo, dossierName);
                 var result = new Dictionary<string, bool>();
+                // A dossier the vault does not hold is left out, as the bulk check leaves it out.
+                if(vvApp == null) return result;
                 var subErr = TortenexSubmissionErrorCache.GetSubmissionErrors().Where(sub => sub.IndexId != string.Empty).Select(sub => TortenexUtil.GetTortenexObjectId(sub.IndexId));
                 try
                 {
