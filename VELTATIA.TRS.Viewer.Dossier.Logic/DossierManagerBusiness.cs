@@ -1855,8 +1855,9 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
                 var dmsCredential = DmsAccessUtil.CreateDmsCredential(CurrentUser);
                 var volume = DmsAccessUtil.GetVolumeName(repositoryPath, dmsCredential);
                 // Only correspondence configs for the volume behind this repository path take part
-                // in the filter.
+                // in the filter. With none of them, no application has correspondence to look for.
                 var correspondenceConfigs = configs.Where(c => c.Volume == volume).ToList();
+                if(correspondenceConfigs.Count == 0) return result;
                 var sqlQuery = "SELECT id, name__v, (SELECT id, name__v FROM document_applications__vr WHERE {0} LIMIT 1) " +
                     "FROM application__v where status__v = 'active__v'";
                 var param = "";
@@ -1868,8 +1869,7 @@ namespace VELTATIA.TRS.Viewer.Dossier.Logic
                     param += string.IsNullOrEmpty(c.Classification.Trim()) ? "" : $" AND classification__v='{EscapeVqlValue(c.Classification)}'";
                     param += ") OR ";
                 });
-                // Removes the trailing " OR " (four characters) left by the last config. The guard
-                // matters because no config may match the volume, leaving `param` empty.
+                // Removes the trailing " OR " (four characters) left by the last config.
                 if(!string.IsNullOrEmpty(param)) param = param.Substring(0, param.Length - 4);
                 sqlQuery = string.Format(sqlQuery, param);
                 var sqlResult = DmsAccessUtil.ExecuteQuery(repositoryPath, sqlQuery, dmsCredential);

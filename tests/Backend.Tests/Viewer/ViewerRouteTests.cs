@@ -218,6 +218,18 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void TheTortenexCorrespondenceCheckOfAVolumeThatNoCorrespondenceSettingNamesAnswersNoneInsteadOfFailing()
+        {
+            _factory.Services.GetService(typeof(IUnityContainer));
+            var business = DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.Dossier.Interface.IDossierManagerBusiness>(new List<object>
+                { DIContainerAccess.Instance.Resolve<VELTATIA.TRS.Viewer.Dossier.DataAccess.Interface.IDossierDBAccess>(new List<object> { false }), new VELTATIA.TRS.Viewer.UserManagement.Entity.TrsVwrUser { ID = long.Parse(_sid), Name = "tester" } });
+            var configs = new List<VELTATIA.TRS.Viewer.Administration.Entity.CorrespondenceTortenex>
+                { new VELTATIA.TRS.Viewer.Administration.Entity.CorrespondenceTortenex { Volume = Unique("other-"), Type = "letter", SubType = "", Classification = "" } };
+
+            Assert.Empty(business.GetTortenexAppHasCorrespondence(@"\\" + Unique("vault-") + @"\archive", configs));
+        }
+
+        [Fact]
         public async Task TheDossierManagementListOfAFileSystemRepositoryRecordsTheDossiersItsAgentFindsAndListsThoseTheLicenceAllows()
         {
             var (volume, dossier, prefix, type) = (Unique("managed"), Unique("letters-"), Unique("letter"), Unique("type-"));
