@@ -2070,12 +2070,14 @@ namespace VELTATIA.TRS.API.Viewer.Plugin.Business
                     string cachedEAEUPath = GetCacheFilePath(url);
                     if (CacheConfiguration.Instance.IsDMSCachePath())
                     {
-                        dmsCredential = CreateDmsCacheLocationCredential();
+                        DmsCredential cacheCredential = CreateDmsCacheLocationCredential();
                         try
                         {
-                            cachedEaEuFileExist = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFile(cachedEAEUPath, dmsCredential) != null;
+                            cachedEaEuFileExist = VELTATIA.TRS.Viewer.DmsUtility.DmsAccessUtil.GetFile(cachedEAEUPath, cacheCredential) != null;
                         }
                         catch { }
+                        // Only the cached copy is read with the cache location's credential; the original leaf keeps the user's.
+                        if (cachedEaEuFileExist) dmsCredential = cacheCredential;
                     }
                     else
                     {
