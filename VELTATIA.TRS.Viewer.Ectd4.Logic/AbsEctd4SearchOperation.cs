@@ -369,7 +369,7 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
             if (templateIds.Count > 0 && !string.IsNullOrEmpty(nodeElementPath))
             {
                 var positionSequenceList = nodeElementPath.Split('.');
-                string path = string.Empty;
+                string path = nodeElementPath;
                 if (content != null && content is Ectd4Leaf)
                 {
                     var leaf = content as Ectd4Leaf;
@@ -382,8 +382,6 @@ namespace VELTATIA.TRS.Viewer.Ectd4.Logic
                     }
                     else
                     {
-                        // Without a leaf, path stays empty, so only a template entry keyed by the
-                        // empty string can match.
                         path = content.TreeParentFullPath;
                     }
                 }
