@@ -1309,10 +1309,9 @@ namespace VELTATIA.TRS.eCTD.Core.Base.Xml
             }
             var checksum = Checksum;
             var dmsChecksum = file.Checksum;
-            // The comparison is ordinal and case-sensitive, so checksums that differ only in hex
-            // letter case count as a mismatch. A null attribute never matches a file checksum that
-            // is not null.
-            if (string.Equals(checksum, dmsChecksum))
+            // The comparison ignores case, so checksums that differ only in hex letter case
+            // match. A null attribute never matches a file checksum that is not null.
+            if (string.Equals(checksum, dmsChecksum, StringComparison.OrdinalIgnoreCase))
                 return;
 
             var type = XmlElement.Document.Type;

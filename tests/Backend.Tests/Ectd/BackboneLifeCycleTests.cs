@@ -1,11 +1,17 @@
+using System;
 using System.Linq;
 using VELTATIA.TRS.Common.Data.Interface.Enums;
+using VELTATIA.TRS.Common.Logging.Interface;
+using VELTATIA.TRS.Common.Logging.LogEntry;
 using VELTATIA.TRS.eCTD.Core.Base.Xml;
 using VELTATIA.TRS.eCTD.Core.Interface;
 using VELTATIA.TRS.eCTD.Core.Interface.Dms;
 using VELTATIA.TRS.eCTD.Core.Interface.Xml;
+using VELTATIA.TRS.Job.Logic;
 using Xunit;
 using static Backend.Tests.Dms.FileBaseCacheTests;
+using IFile = VELTATIA.TRS.eCTD.Core.Interface.Dms.IFile;
+using IJob = VELTATIA.TRS.Job.Interface.IJob;
 using INode = VELTATIA.TRS.eCTD.Core.Interface.Agents.INode;
 using SystemXml = System.Xml;
 
@@ -67,6 +73,27 @@ namespace Backend.Tests.Ectd
             Assert.Contains("operation=\"replace\"", document.OuterXml);
             Assert.Equal(Operation.Replace, reread[0].Operation);
             Assert.Equal("0001", reread[0].GetModifiedSequence());
+        }
+
+        // The backbone gives the cover's checksum in lower-case hex, the stored file the same one
+        // in upper case: the intact file is not reported.
+        [Fact]
+        public void AChecksumThatDiffersOnlyInLetterCaseMatchesTheStoredFile()
+        {
+            var (xml, _) = Read(Backbone);
+            var job = Fake<IJob>.Create((m, a) => m.Name == "get_Options" ? new JobOptions { CheckChecksum = true } : null);
+            var settings = Fake<IConfigurationSettings>.Create((m, a) => m.Name == "get_Job" ? job : null);
+            var document = Fake<IXmlDocument>.Create((m, a) => m.Name == "get_Settings" ? settings : null);
+            var leaf = new LeafElement(new XmlElement(document, (SystemXml.XmlElement)xml.GetElementsByTagName("leaf")[0]))
+            {
+                GetLogMessages = new Lazy<ILogMessages>(() => new LogMessages()),
+                DmsFile = Fake<IFile>.Create((m, a) => m.Name == "get_Length" ? 1L : m.Name == "get_Checksum" ? "AA" : null)
+            };
+            int errors = 0;
+
+            leaf.ValidateChecksum(null, Fake<ILogger>.Create((m, a) => m.Name == "Error" ? ++errors : null));
+
+            Assert.Equal(0, errors);
         }
 
         [Fact]
