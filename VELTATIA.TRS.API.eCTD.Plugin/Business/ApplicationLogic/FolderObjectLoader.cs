@@ -263,7 +263,8 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
     }
 
     /// <summary>
-    /// Same as Open but also records the application ID first; exceptions are swallowed here.
+    /// Same as Open but also records the application ID first; any exception is passed on to the
+    /// caller, as in Open.
     /// </summary>
     public override void OnThreadStart()
     {
@@ -283,6 +284,7 @@ namespace VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic
       }
       catch (Exception)
       {
+        throw;
       }
     }
 

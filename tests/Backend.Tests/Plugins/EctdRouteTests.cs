@@ -261,6 +261,20 @@ namespace Backend.Tests.Plugins
             }
         }
 
+        // The folder of the node fails its lookup while the folder loads on its thread: the load
+        // passes the failure on instead of ending as if it had loaded.
+        [Fact]
+        public void AFolderLoadOnItsThreadPassesOnAFailedLookup()
+        {
+            var container = ((IUnityContainer)_factory.Services.GetService(typeof(IUnityContainer))).Resolve<IUnityContainer>("Ectd Plugin");
+            var folder = Dms.FileBaseCacheTests.Fake<ILifeCycleFolder>.Create((m, a) => throw new InvalidOperationException("lookup failed"));
+            using (var loader = container.Resolve<Func<VELTATIA.TRS.API.eCTD.Plugin.Business.EctdTreeNode, VELTATIA.TRS.API.eCTD.Plugin.Business.ApplicationLogic.FolderObjectLoader>>()(
+                new VELTATIA.TRS.API.eCTD.Plugin.Business.EctdTreeNode { Tag = folder }))
+            {
+                Assert.Throws<InvalidOperationException>(() => loader.OnThreadStart());
+            }
+        }
+
         [Fact]
         public async Task AUserWithoutReviewsHasAnEmptyReviewList()
         {
