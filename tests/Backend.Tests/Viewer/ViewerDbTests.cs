@@ -298,6 +298,9 @@ namespace Backend.Tests.Viewer
         public void AGroupSubmissionLookupListsADossierOnceMarkedAsFavouriteOnlyForTheUserWhoKeepsIt()
         {
             UseTestDatabase();
+            // The search resolves its connection through the process-wide DIContainerAccess, where a test
+            // host may have left its disposed container.
+            VELTATIA.TRS.Viewer.Plugin.DIContainerAccess.Instance.RegisterInstance(new Unity.UnityContainer());
             long userKey = 400000000 + new Random().Next(1, 99999999);
             var number = "app-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             using (var dal = new AccessDal(false))
