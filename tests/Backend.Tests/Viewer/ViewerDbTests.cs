@@ -270,6 +270,72 @@ namespace Backend.Tests.Viewer
         }
 
         [Fact]
+        public void TheDeletedCommentsAssignedToAUserAreListedAsDeletedOnes()
+        {
+            UseTestDatabase();
+            long userKey = 500000000 + new Random().Next(1, 99999999);
+            var user = new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey } };
+            using (var dal = new AccessDal(false))
+            {
+                dal.ExecuteNonQuery("INSERT INTO vwr_ectd_comment (dossierkey, subject, assigneduserkey, isdeleted) VALUES (1, 'live', ?, 0), (1, 'deleted', ?, 1)",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { user[0], user[0] });
+                try
+                {
+                    using (var db = new DossierDBAccess(false))
+                    {
+                        var table = db.GetDeletedComments(userKey, 1, true, false, DossierStage.Archive, false, null);
+                        Assert.Equal(new[] { "deleted" }, table.Rows.Cast<System.Data.DataRow>().Select(r => r["subject"].ToString()));
+                    }
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM vwr_ectd_comment WHERE assigneduserkey = ?", user);
+                }
+            }
+        }
+
+        [Fact]
+        public void AGroupSubmissionLookupListsADossierOnceMarkedAsFavouriteOnlyForTheUserWhoKeepsIt()
+        {
+            UseTestDatabase();
+            // The search resolves its connection through the process-wide DIContainerAccess, where a test
+            // host may have left its disposed container.
+            VELTATIA.TRS.Viewer.Plugin.DIContainerAccess.Instance.RegisterInstance(new Unity.UnityContainer());
+            long userKey = 400000000 + new Random().Next(1, 99999999);
+            var number = "app-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (var dal = new AccessDal(false))
+            {
+                var dossierKey = Convert.ToInt64(dal.ExecuteQuery("INSERT INTO vwr_archivedossier (dossiername, dossiertype) VALUES (?, 'eCTD') RETURNING dossierkey",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = number } }).Rows[0][0]);
+                var dossier = new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = dossierKey } };
+                dal.ExecuteNonQuery("WITH s AS (INSERT INTO vwr_indx_submission (dossierkey, sequencenumber) VALUES (?, '0000') RETURNING submissionkey) INSERT INTO vwr_indx_metadata (submissionkey, value) SELECT submissionkey, ? FROM s",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter> { dossier[0], new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = number } });
+                dal.ExecuteNonQuery("INSERT INTO vwr_favoritedossier (userkey, dossierkey) VALUES (?, ?), (?, ?)",
+                    new List<VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter>
+                    {
+                        new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey }, dossier[0],
+                        new VELTATIA.TRS.Viewer.DataAccess.Interface.DbParameter { Value = userKey + 1 }, dossier[0]
+                    });
+                try
+                {
+                    using (var search = new DossierSearchDBAccess())
+                    {
+                        var criteria = new List<VELTATIA.TRS.Viewer.AdvancedSearch.Entity.AdvancedSearchCriteria> { new VELTATIA.TRS.Viewer.AdvancedSearch.Entity.AdvancedSearchCriteria { AttributeValue = number } };
+                        Assert.Equal(new[] { true }, search.GetGroupSubmissionByApplicationNumberKeys(criteria, userKey).Select(d => d.IsFavorite));
+                        Assert.Equal(new[] { false }, search.GetGroupSubmissionByApplicationNumberKeys(criteria, userKey + 2).Select(d => d.IsFavorite));
+                    }
+                }
+                finally
+                {
+                    dal.ExecuteNonQuery("DELETE FROM vwr_favoritedossier WHERE dossierkey = ?", dossier);
+                    dal.ExecuteNonQuery("DELETE FROM vwr_indx_metadata WHERE submissionkey IN (SELECT submissionkey FROM vwr_indx_submission WHERE dossierkey = ?)", dossier);
+                    dal.ExecuteNonQuery("DELETE FROM vwr_indx_submission WHERE dossierkey = ?", dossier);
+                    dal.ExecuteNonQuery("DELETE FROM vwr_archivedossier WHERE dossierkey = ?", dossier);
+                }
+            }
+        }
+
+        [Fact]
         public void InactiveUsersAreListedOnlyWhenAskedForAndAGroupIsReadAsAGroup()
         {
             UseTestDatabase();
