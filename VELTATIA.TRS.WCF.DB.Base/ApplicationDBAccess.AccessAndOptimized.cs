@@ -132,8 +132,8 @@ namespace VELTATIA.TRS.WCF.DB.Base
 					DataTable dt = new DataTable("ectd_editlock");
 
 					DbProvider dbProvider = GetDbProvider();
-					// This default is the SQL Server form. ODBC and unknown providers keep it,
-					// because their cases leave strWhere unchanged.
+					// This default is the provider's invariant yyyy-MM-dd HH:mm:ss literal (style 120
+					// for SQL Server), read the same whatever the culture. Only Oracle replaces it.
 					string strWhere = CreateDateString(dbProvider, expectedDate);
 					switch(dbProvider)
 					{
@@ -144,13 +144,7 @@ namespace VELTATIA.TRS.WCF.DB.Base
 							strWhere = "TO_DATE( '" + expectedDate.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + dbFormatDateTime + "')";
 							break;
 						case DbProvider.MicrosoftSqlProvider:
-							// The DateTime is written in the invariant yyyy-MM-dd HH:mm:ss layout
-							// (style 120), so SQL Server reads it whatever the culture.
-							strWhere = CreateDateString(dbProvider, expectedDate);
-							break;
 						case DbProvider.HyperSqlProvider:
-							strWhere = CreateDateString(dbProvider, expectedDate);
-							break;
 						case DbProvider.OdbcProvider:
 							break;
 						default:
